@@ -1,0 +1,36 @@
+using QUARONEX.LibGo.Vector;
+using System.Data;
+
+namespace QUARONEX.LibGo.Data.Feature.SpecialColumns.GeometryColumnSetter
+{
+    /// <summary>
+    /// Writes the multipolygon total ring length as its perimeter. A null geometry writes DBNull. A
+    /// geometry that is not a DMultiPolygon throws InvalidCastException.
+    /// </summary>
+    public class MultiPolygonPerimeterColumnSetter : IGeometryColumnValueSetter
+    {
+        private readonly DataColumn column;
+
+        public MultiPolygonPerimeterColumnSetter(DataColumn column)
+        {
+            this.column = column;
+        }
+
+        public bool IsColumnUsed(int columnIdx)
+        {
+            return column.Ordinal == columnIdx;
+        }
+
+        public void SetGeometryColumnValue(FeatureRow feature, DGeometry newGeometry)
+        {
+            if (newGeometry != null)
+            {
+                feature.SetField(column, ((DMultiPolygon)newGeometry).TotalLength);
+            }
+            else
+            {
+                feature[column] = System.DBNull.Value;
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Data;
+using QUARONEX.LibGo.Vector;
+
+namespace QUARONEX.LibGo.Data.Feature.SpecialColumns.GeometryColumnSetter;
+
+public class XPositionColumnSetter: IGeometryColumnValueSetter
+{
+    private readonly DataColumn column;
+
+    public XPositionColumnSetter(DataColumn column)
+    {
+        this.column = column;
+    }
+    public bool IsColumnUsed(int columnIdx)
+    {
+        return column.Ordinal == columnIdx;
+    }
+
+    /// <summary>
+    /// Writes the point's X into the column. The geometry is cast to DPoint, so only point
+    /// geometries are expected. Null sets DBNull.
+    /// </summary>
+    public void SetGeometryColumnValue(FeatureRow feature, DGeometry? newGeometry)
+    {
+        if (newGeometry != null)
+            feature.SetField(column, ((DPoint)newGeometry).X);
+        else
+            feature[column] = DBNull.Value;
+    }
+}

@@ -1,0 +1,29 @@
+using System.Xml;
+using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Xml;
+
+namespace QUARONEX.LibGo.Data.PointCloud;
+
+public class PlyCloudDatasetLoader : CloudDatasetLoader
+{
+    public override CloudDataset TryLoad(
+      PointCloudFormat cloudFormat,
+      string path,
+      ExportImportSettings importSettings,
+      XmlNode xmlNode,
+      ImportErrorLogger errorLogger)
+    {
+      if (cloudFormat != PointCloudFormat.Ply)
+        return (CloudDataset) null;
+      int colorMax = 0;
+      // ColorMax starts at 0 here. If the attribute is absent, the intensity scale 255/0 becomes
+      // infinite.
+      importSettings.importAttribute<int>(xmlNode, "ColorMax", ref colorMax, errorLogger);
+      ISpatRef spatRef = (ISpatRef) null;
+      string spatRefWkt = (string) null;
+      // The spatial reference is optional and stays null when it is missing from the XML.
+      if (importSettings.importOptionalAttribute<string>(xmlNode, "SpatialReference", ref spatRefWkt, errorLogger))
+        spatRef = SpatRefHelpers.CreateFromWkt(spatRefWkt, true);
+      return (CloudDataset) new PlyCloudDataset(path, spatRef, colorMax);
+    }
+}

@@ -1,0 +1,210 @@
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.IO;
+using QUARONEX.LibGo.IO.Serialization;
+using System;
+using System.Runtime.CompilerServices;
+
+namespace QUARONEX.LibGo.Data.Raster
+{
+    /// <summary>
+    /// ulong, cached in unordered dictionary
+    /// </summary>
+    public readonly struct ULongCachedDictBandData : IBandData<ulong>, IToPixelTypeConverter<ulong>
+    {
+        /// <summary>
+        /// Every pixel read and write goes through this one cache object, so copies of this struct
+        /// share the same pixels.
+        /// </summary>
+        private readonly CachedBandDataClass<ulong, ULongCachedDictBandData, DictBlockProviderWrap<ulong, ULongCachedDictBandData>> data;
+
+        public BandDataMode BandDataMode => BandDataMode.CachedDict;
+
+        /// <summary>
+        /// Returns a new instance backed by a fresh cache; the instance it is called on is left
+        /// unchanged.
+        /// </summary>
+        public IBandData<ulong> Create(DataRasterInfo<ulong> rasterInfo, IBandReaderWriter<ulong> bandReaderWriter, Datasets.BandInfo bandInfo, CacheManager manager)
+        {
+            return new ULongCachedDictBandData(rasterInfo, bandReaderWriter, bandInfo, manager);
+        }
+
+        private ULongCachedDictBandData(DataRasterInfo<ulong> rasterInfo, IBandReaderWriter<ulong> bandReaderWriter, Datasets.BandInfo bandInfo, CacheManager manager)
+        {
+            Info = rasterInfo;
+            // Info is assigned before the cache is built because its value is passed to the cache.
+            data = new CachedBandDataClass<ulong, ULongCachedDictBandData, DictBlockProviderWrap<ulong, ULongCachedDictBandData>>(Info, bandReaderWriter, bandInfo, manager);
+        }
+
+
+        //--------------------------------------------------
+
+        public DataRasterInfo<ulong> Info { get; }
+
+        public IBandDataClass<ulong> BandDataClass => data;
+
+        public int BlockCountX => data.BlockCountX;
+
+        public int BlockCountY => data.BlockCountY;
+
+        public int BlockSizeX => data.BlockSizeX;
+
+        public int BlockSizeY => data.BlockSizeY;
+
+
+        //--------------------------------------------------
+
+        public ulong this[int x, int y] { get => data[x, y]; set => data[x, y] = value; }
+
+        public double GetDouble(int x, int y)
+        {
+            // Above 2^53, a double cannot hold every ulong, so large pixels read back rounded.
+            return data[x, y];
+        }
+
+        public void SetDouble(int x, int y, double val)
+        {
+            // Adding 0.5 and then truncating rounds half up: 2.4 gives 2 and 2.5 gives 3.
+            data[x, y] = (ulong)(val + 0.5);
+        }
+
+        public float GetFloat(int x, int y)
+        {
+            return data[x, y];
+        }
+
+        public void SetFloat(int x, int y, float val)
+        {
+            data[x, y] = (ulong)(val + 0.5f);
+        }
+
+        public int GetInt(int x, int y)
+        {
+            // The narrowing cast keeps only the low 32 bits in an unchecked context.
+            return (int)data[x, y];
+        }
+
+        public void SetInt(int x, int y, int val)
+        {
+            // Negative ints sign-extend, so -1 is stored as 18446744073709551615.
+            data[x, y] = (ulong)val;
+        }
+
+        public uint GetUInt(int x, int y)
+        {
+            return (uint)data[x, y];
+        }
+
+        public void SetUInt(int x, int y, uint val)
+        {
+            data[x, y] = val;
+        }
+
+        public short GetShort(int x, int y)
+        {
+            return (short)data[x, y];
+        }
+
+        public void SetInt(int x, int y, short val)
+        {
+            data[x, y] = (ulong)val;
+        }
+
+        public ushort GetUShort(int x, int y)
+        {
+            return (ushort)data[x, y];
+        }
+
+        public void SetUShort(int x, int y, ushort val)
+        {
+            data[x, y] = val;
+        }
+
+        public sbyte GetSByte(int x, int y)
+        {
+            return (sbyte)data[x, y];
+        }
+
+        public void SetSByte(int x, int y, sbyte val)
+        {
+            data[x, y] = (ulong)val;
+        }
+
+        public byte GetByte(int x, int y)
+        {
+            return (byte)data[x, y];
+        }
+
+        public void SetByte(int x, int y, byte val)
+        {
+            data[x, y] = val;
+        }
+
+
+        //--------------------------------------------------
+
+        public bool IsEqual(ulong a, ulong b)
+        {
+            return a == b;
+        }
+
+        public bool IsDifferent(ulong a, ulong b)
+        {
+            return a != b;
+        }
+
+
+        //--------------------------------------------------
+
+        public bool IsNoDataValue(ulong a)
+        {
+            // With no no-data value defined, no pixel counts as no-data, including zero.
+            return Info.HasNoDataVal && a == Info.NoDataValue;
+        }
+
+        public bool IsValidValue(ulong a)
+        {
+            // This is the exact negation of IsNoDataValue, so with no no-data value defined every
+            // value is valid.
+            return !Info.HasNoDataVal || a != Info.NoDataValue;
+        }
+
+
+        //--------------------------------------------------
+
+        public double ToDouble(ulong a)
+        {
+            return a;
+        }
+
+        public float ToFloat(ulong a)
+        {
+            return a;
+        }
+
+        public int ToInt(ulong a)
+        {
+            // Like GetInt, this keeps only the low 32 bits.
+            return (int)a;
+        }
+
+        public ulong ToPixelType(double a)
+        {
+            // Rounding is half up by adding 0.5 and truncating, so 7.5 gives 8.
+            return (ulong)(a + 0.5);
+        }
+
+        public ulong ClampToPixelType(double a)
+        {
+            // The rounding offset is added before clamping, so the clamp bounds the value that is
+            // actually cast; 2.6 plus 0.5 is 3.1, which gives 3.
+            ulong val = (ulong)Math.Min(Info.PossibleMaxValue, Math.Max(Info.PossibleMinValue, a + 0.5));
+            // A result equal to the no-data value is replaced by the fallback value, so the
+            // no-data marker is never produced here.
+            if (Info.HasNoDataVal && val == Info.NoDataValue)
+            {
+                val = Info.FallbackValue;
+            }
+            return val;
+        }
+    }
+}

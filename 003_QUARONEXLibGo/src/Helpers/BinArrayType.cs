@@ -1,0 +1,12 @@
+namespace QUARONEX.LibGo.Helpers
+{
+    /// <summary>
+    /// Element width of a binary array.
+    /// </summary>
+    public enum BinArrayType
+    {
+        UShort,
+        UInt,
+        ULong
+    };
+}

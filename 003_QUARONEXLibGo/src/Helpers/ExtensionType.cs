@@ -1,0 +1,12 @@
+namespace QUARONEX.LibGo.Helpers
+{
+    /// <summary>
+    /// Kind of installable unit.
+    /// </summary>
+    public enum ExtensionType
+    {
+        Package,
+        Module,
+        Extension,
+    }
+}

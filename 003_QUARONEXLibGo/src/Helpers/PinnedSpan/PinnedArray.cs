@@ -1,0 +1,26 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace QUARONEX.LibGo.Helpers.PinnedSpan;
+
+public sealed class PinnedArray<T> : PinnedData where T : unmanaged
+{
+    private T[]? array;
+    public unsafe PinnedArray(int length, bool zero)
+    {
+        // Allocating on the pinned heap keeps the address stable, so the pointer stays valid while
+        // the array is referenced.
+        array = zero ? GC.AllocateArray<T>(length, true) : GC.AllocateUninitializedArray<T>(length, true);
+        // Reading element 0 throws when length is 0.
+        pointer = new IntPtr(Unsafe.AsPointer(ref array[0]));
+        // The product is computed in int, so huge element sizes times length can overflow.
+        SizeInBytes = length * sizeof(T);
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        // Dropping the array reference lets the GC reclaim the pinned memory.
+        array = null;
+        base.Dispose(disposing);
+    }
+}

@@ -1,0 +1,18 @@
+namespace QUARONEX.LibGo.Raster
+{
+	/// <summary>
+	/// Automatic leaves the choice of method to the implementation.
+	/// </summary>
+	public enum ResamplingTypes
+	{
+		Automatic,
+		Bilinear,
+		AreaResample,
+		NearestNeighbor,
+		MaxValueNeighbor,
+		MinValueNeighbor,
+		MaxValueAreaResample,
+		MinValueAreaResample,
+		Bicubic
+	}
+}

@@ -1,0 +1,12 @@
+using System.Collections.Immutable;
+
+namespace QUARONEX.LibGo.Vector.Helpers
+{
+    /// <summary>
+    /// Direction computer with no extra state.
+    /// </summary>
+    public class SimpleDirectionComputer : IDirectionComputer
+    {
+
+    }
+}

@@ -1,0 +1,35 @@
+using OSGeo.OGR;
+
+namespace QUARONEX.LibGo.Data.GDAL.Feature
+{
+	/// <summary>
+	/// Edit capabilities of a feature table; the single-flag constructor grants or denies all of
+	/// them together.
+	/// </summary>
+	public class FeatureTableCaps
+	{
+		public readonly bool AddFeature;
+		public readonly bool DeleteFeature;
+		public readonly bool EditFeature;
+		public readonly bool AddField;
+		public readonly bool DeleteField;
+
+		public FeatureTableCaps(bool editable)
+		{
+			this.AddFeature = editable;
+			this.DeleteFeature = editable;
+			this.EditFeature = editable;
+			this.AddField = editable;
+			this.DeleteField = editable;
+		}
+
+		public FeatureTableCaps(bool addFeature, bool deleteFeature, bool editFeature, bool addField, bool deleteField)
+		{
+			this.AddFeature = addFeature;
+			this.DeleteFeature = deleteFeature;
+			this.EditFeature = editFeature;
+			this.AddField = addField;
+			this.DeleteField = deleteField;
+		}
+	}
+}

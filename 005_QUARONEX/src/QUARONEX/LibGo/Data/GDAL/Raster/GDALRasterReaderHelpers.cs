@@ -1,0 +1,483 @@
+using OSGeo.GDAL;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using QUARONEX.LibGo.Raster;
+using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
+using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Indices;
+
+namespace QUARONEX.LibGo.Data.GDAL.Raster
+{
+    public static class GDALRasterReaderHelpers
+    {
+        /// <summary>
+        /// Identity geotransform: origin at zero, one unit per pixel, no rotation, and the row step
+        /// is positive.
+        /// </summary>
+        public static readonly double[] EMPTYGEOTRANSFORM = new[] { (double)0, 1, 0, 0, 0, 1 };
+
+        /// <summary>
+        /// Gets the driver.
+        /// </summary>
+        /// <param name="ext">The ext.</param>
+        /// <param name="rasterInformation">The raster information.</param>
+        /// <param name="creationOptions">The creation options.</param>
+        /// <returns></returns>
+        public static string getDriver(string ext, RasterInformation rasterInformation, RasterCreationOptions creationOptions,
+            out List<string> defaultOptions)
+        {
+            // Optimal is the fallback so the TIFF branch below can read Tiled and Compression
+            // without a null check.
+            creationOptions = creationOptions ?? RasterCreationOptions.Optimal;
+
+            Index2 tileSize =
+                Blocks.GetSize(rasterInformation.PixelType);
+
+            // The .img block-size search starts from the smaller tile side so that a square block
+            // never exceeds either tile dimension.
+            int maxTileSize =
+                Math.Min(tileSize.X, tileSize.Y);
+
+            defaultOptions = new List<string>();
+
+            string driver = null;
+
+            if (creationOptions?.Extras != null)
+            {
+                // Extras may hold objects other than strings; those are skipped. If several
+                // DRIVER= entries appear, the last one is used.
+                foreach (string option in creationOptions.Extras.OfType<string>())
+                {
+                    if (option.StartsWith("DRIVER=", StringComparison.OrdinalIgnoreCase))
+                    {
+                        driver = option.Substring("DRIVER=".Length);
+                    }
+                    else
+                    {
+                        defaultOptions.Add(option);
+                    }
+                }
+            }
+
+            // The sub-byte types are stored as bytes (see getDataType), so NBITS tells the driver
+            // how many bits per pixel are actually used.
+            switch (rasterInformation.PixelType)
+            {
+                case RasterPixelType.Bit:
+                    defaultOptions.Add("NBITS=1");
+                    break;
+
+                case RasterPixelType.Quad:
+                    defaultOptions.Add("NBITS=2");
+                    break;
+
+                case RasterPixelType.Nibble:
+                    defaultOptions.Add("NBITS=4");
+                    break;
+            }
+
+            if (!string.IsNullOrEmpty(driver))
+                return driver;
+
+            if (!string.IsNullOrEmpty(ext))
+            {
+                string id = null;
+                // Lower-casing makes ".TIF" and ".tif" match the same case. Only ".tif" is matched
+                // here, so ".tiff" has no case and falls through to the exception.
+                ext = ext.ToLower();
+
+                switch (ext)
+                {
+                    case ".bmp":
+                        defaultOptions.Add("WORLDFILE=YES");
+                        id = "BMP";
+                        break;
+
+                    case ".png":
+                        defaultOptions.Add("WORLDFILE=YES");
+                        id = "PNG";
+                        break;
+
+                    case ".jpg":
+                    case ".jpeg":
+                        defaultOptions.Add("WORLDFILE=YES");
+                        defaultOptions.Add("QUALITY=95");
+                        id = "JPEG";
+                        break;
+
+                    case ".tif":
+                        // url: https://gdal.org/drivers/raster/gtiff.html
+                       if (creationOptions.Tiled && (rasterInformation.Width > 2 * tileSize.X ||
+                           rasterInformation.Height > 2 * tileSize.Y))
+                        {
+                            // TIFF tiling hurts performance on small images
+                            defaultOptions.Add("TILED=YES");
+                            defaultOptions.Add("BLOCKXSIZE=" + tileSize.X);
+                            defaultOptions.Add("BLOCKYSIZE=" + tileSize.Y);
+                            defaultOptions.Add("INTERLEAVE=BAND");
+                        }
+                        else
+                        {
+                            defaultOptions.Add("TILED=NO");
+                        }
+
+                        if (!string.IsNullOrEmpty(creationOptions.Compression))
+                        {
+                            // https://libtiff.gitlab.io/libtiff/specification/ [page 87]
+                            defaultOptions.Add("COMPRESS=" + creationOptions.Compression);
+
+                            if (creationOptions.Compression.Equals("LZW", StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                // This depends on the enum order: only types declared after Nibble
+                                // get horizontal differencing. The 1, 2 and 4 bit types do not.
+                                if (rasterInformation.PixelType > RasterPixelType.Nibble) //Predictor=1 default and will only produce bigger compressed file sizes
+                                {
+                                    defaultOptions.Add("PREDICTOR=2");
+                                }
+                            }
+                            else if (creationOptions.Compression.Equals("DEFLATE", StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                if (rasterInformation.PixelType > RasterPixelType.Nibble)	 //Predictor=1 default and will only produce bigger compressed file sizes
+                                {
+                                    defaultOptions.Add("PREDICTOR=2");
+                                }
+                            }
+                            else if (creationOptions.Compression.Equals("JPEG", StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                // no need to set anything special
+                            }
+
+                            // With compression the final size can't be predicted up front, so
+                            // BigTIFF is forced; without it the driver decides from the expected
+                            // size.
+                            defaultOptions.Add("BIGTIFF=YES");
+                        }
+                        else
+                        {
+                            defaultOptions.Add("BIGTIFF=IF_SAFER");
+                        }
+
+
+                        id = "GTiff";
+                        break;
+
+                    case ".img":
+
+                        //lookup a good block size
+                        int blockSize;
+                        // Halves the block size while it is larger than the bigger image side,
+                        // stopping at 64 at the least. For example, with a 512 start and a 100x90
+                        // image the loop gives 512, 256, 128, then stops at 64. With a 1000x50
+                        // image it stays at 512.
+                        for (blockSize = maxTileSize;
+                            blockSize >= 64 && blockSize > Math.Max(rasterInformation.Width,
+                                rasterInformation.Height);
+                            blockSize /= 2)
+                        {
+                        }
+
+                        defaultOptions.Add("BLOCKSIZE=" + blockSize);
+                        id = "HFA";
+
+                        break;
+
+                    case ".bt":
+                        id = "BT";
+                        break;
+
+                    case ".ecw":
+                        id = "ECW";
+                        break;
+
+                    case ".fits":
+                        id = "FITS";
+                        break;
+
+                    case ".gif":
+                        defaultOptions.Add("WORLDFILE=ON");
+                        id = "GIF";
+                        break;
+
+                    case ".hdf":
+                        id = "HDF4";
+                        break;
+
+                    case ".hdr":
+                        id = "EHdr";
+                        break;
+
+                    case ".mem":
+                        id = "MEM";
+                        break;
+
+                    case ".nc":
+                        id = "netCDF";
+                        break;
+
+                    case ".ntf":
+                        id = "NITF";
+                        break;
+
+                    case ".jp2":
+                        id = "JP2OpenJPEG";
+                        break;
+
+                    case ".mbtiles":
+                        id = "MBTiles";
+                        // Single-band rasters get paletted PNG tiles. Three and four bands use
+                        // full PNG. Any other band count sets no tile format.
+                        if (rasterInformation.BandCount == 1)
+                        {
+                            defaultOptions.Add("TILE_FORMAT=PNG8");
+                        }
+                        else if (rasterInformation.BandCount == 3)
+                        {
+                            defaultOptions.Add("TILE_FORMAT=PNG");
+                        }
+                        else if (rasterInformation.BandCount == 4)
+                        {
+                            defaultOptions.Add("TILE_FORMAT=PNG");
+                        }
+
+
+                        break;
+                }
+
+                if (!string.IsNullOrWhiteSpace(id))
+                {
+                    // Options configured globally per driver id are appended after the defaults,
+                    // so they come later in the list than the settings above. They apply only when
+                    // the driver was found by extension, not through DRIVER=.
+                    if (GDALInitializer.CreationOptions.TryGetValue(id, out Dictionary<string, string> driverSpecificOptions))
+                    {
+                        //create options given in string format, like 'TILED=YES' are supported only
+                        foreach (var option in driverSpecificOptions)
+                        {
+                            defaultOptions.Add(option.Key + "=" + option.Value.ToString());
+                        }
+                    }
+
+                    return id;
+                }
+            }
+
+            throw new Exception("Could not determine GDAL Raster Driver for extension '" + ext + "'");
+        }
+
+        /// <summary>
+        /// Creates the dataset on disk (or in memory for MEM), then writes the geotransform,
+        /// projection and per-band no-data. Failures in those three steps are logged and do not
+        /// abort creation.
+        /// </summary>
+        public static Dataset createDataset(string fileName,
+            RasterInformation info,
+            RasterCreationOptions creationOptions)
+        {
+            string driverName = getDriver(Path.GetExtension(fileName), info, creationOptions, out List<string> options);
+
+            Driver driver =
+                Gdal.GdalGetDriverByName(driverName);
+
+            // A MEM dataset has no file, so the folder and file cleanup is skipped.
+            if (driverName != "MEM")
+            {
+                // clean up before
+                string folder = PathEx.GetParentPath(fileName);
+                if (!FS.DirectoryExists(folder))
+                {
+                    FS.CreateDirectory(folder);
+                }
+                else
+                {
+                    try
+                    {
+                        // Existing raster files at this path are deleted before Create. A failed
+                        // delete is only logged, and Create is still attempted.
+                        FS.DeleteRasterFiles(fileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        GlobalLog.LogWarning(ex);
+                    }
+                }
+            }
+            string[] driverOptions = null;
+
+            // An empty option list is passed as null rather than as an empty array.
+            if (options?.Count > 0)
+            {
+                driverOptions = options.ToArray();
+            }
+
+            Dataset dataset = driver.Create(fileName,
+                info.Width,
+                info.Height,
+                info.BandCount,
+                getDataType(info.PixelType),
+                driverOptions);
+
+            double[] geoTransform = new double[6];
+            // A skewed layout writes its corner and both step vectors directly, which allows
+            // rotation terms.
+            if (info.Skew != null)
+            {
+                geoTransform[0] = info.Skew.Corner.X;
+                geoTransform[1] = info.Skew.ColumnStep.X;
+                geoTransform[2] = info.Skew.RowStep.X;
+                geoTransform[3] = info.Skew.Corner.Y;
+                geoTransform[4] = info.Skew.ColumnStep.Y;
+                geoTransform[5] = info.Skew.RowStep.Y;
+            }
+            else
+            {
+                // North-up layout: the origin is the top-left corner, so the Y origin is the
+                // extent's maximum and the row step is negative. For example, a 10 m cell with
+                // Max.Y 5000 gives {X, 10, 0, 5000, 0, -10}.
+                geoTransform[0] = info.Origin.X;
+                geoTransform[1] = info.CellSize.X;
+                geoTransform[2] = 0;
+                geoTransform[3] = info.Extent.Max.Y;
+                geoTransform[4] = 0;
+                geoTransform[5] = -info.CellSize.Y;
+            }
+
+            try
+            {
+                dataset.SetGeoTransform(geoTransform);
+            }
+            catch (Exception ex)
+            {
+                GlobalLog.LogError(ex);
+            }
+
+            if (info.SpatRef != null)
+            {
+                try
+                {
+                    dataset.SetSpatialRef(info.SpatRef.GetOsrSpatialReference());
+                }
+                catch (Exception ex)
+                {
+                    GlobalLog.LogError(ex);
+                }
+            }
+
+            if (info.NullableNoDataValue.HasValue)
+            {
+                for (int band = 0; band < info.BandCount; band++)
+                {
+                    try
+                    {
+                        // Band numbers in the GDAL library start at 1, so loop index 0 is band 1.
+                        // The same value is set on every band.
+                        dataset.GetRasterBand(1 + band).SetNoDataValue(info.NullableNoDataValue.Value);
+                    }
+                    catch (Exception ex)
+                    {
+                        GlobalLog.LogError(ex);
+                    }
+                }
+
+            }
+
+            return dataset;
+        }
+
+        public static GDALDataType getDataType(RasterPixelType type)
+        {
+            switch (type)
+            {
+                case RasterPixelType.Signed_8bit:
+                    return GDALDataType.GDT_Int8;
+
+                // Bit, Quad and Nibble all share byte storage. Their real bit depth is carried by
+                // the NBITS option set in getDriver, so the reverse mapping returns them as
+                // Unsigned_8bit.
+                case RasterPixelType.Bit:
+                case RasterPixelType.Quad:
+                case RasterPixelType.Nibble:
+                case RasterPixelType.Unsigned_8bit:
+                    return GDALDataType.GDT_Byte;
+
+                case RasterPixelType.Signed_16bit:
+                    return GDALDataType.GDT_Int16;
+
+                case RasterPixelType.Unsigned_16bit:
+                    return GDALDataType.GDT_UInt16;
+
+                case RasterPixelType.Signed_32bit:
+                    return GDALDataType.GDT_Int32;
+
+                case RasterPixelType.Unsigned_32bit:
+                    return GDALDataType.GDT_UInt32;
+
+                case RasterPixelType.Float_32bit:
+                    return GDALDataType.GDT_Float32;
+
+                case RasterPixelType.Float_64bit:
+                    return GDALDataType.GDT_Float64;
+
+                case RasterPixelType.Signed_64bit:
+                    return GDALDataType.GDT_Int64;
+
+                case RasterPixelType.Unsigned_64bit:
+                    return GDALDataType.GDT_UInt64;
+
+                case RasterPixelType.Float_16bit:
+                    return GDALDataType.GDT_Float16;
+
+                default:
+                    // Unmapped pixel types become GDT_Unknown, which Create is given unchanged.
+                    return GDALDataType.GDT_Unknown;
+            }
+        }
+
+        public static RasterPixelType getDataType(GDALDataType type)
+        {
+            switch (type)
+            {
+                case GDALDataType.GDT_Byte:
+                    return RasterPixelType.Unsigned_8bit;
+
+                case GDALDataType.GDT_Int8:
+                    return RasterPixelType.Signed_8bit;
+
+                case GDALDataType.GDT_Int16:
+                    return RasterPixelType.Signed_16bit;
+
+                case GDALDataType.GDT_UInt16:
+                    return RasterPixelType.Unsigned_16bit;
+
+                case GDALDataType.GDT_Int32:
+                    return RasterPixelType.Signed_32bit;
+
+                case GDALDataType.GDT_UInt32:
+                    return RasterPixelType.Unsigned_32bit;
+
+                case GDALDataType.GDT_Float32:
+                    return RasterPixelType.Float_32bit;
+
+                case GDALDataType.GDT_Float64:
+                    return RasterPixelType.Float_64bit;
+
+                case GDALDataType.GDT_Int64:
+                    return RasterPixelType.Signed_64bit;
+
+                case GDALDataType.GDT_UInt64:
+                    return RasterPixelType.Unsigned_64bit;
+
+                case GDALDataType.GDT_Float16:
+                    return RasterPixelType.Float_16bit;
+
+                default:
+                    // (RasterPixelType)(-1) marks a library type with no counterpart.
+                    // GetSubDatasets tests for exactly this value.
+                    return (RasterPixelType)(-1);
+            }
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.ComponentModel;
+using System.Drawing.Design;
+using QUARONEX.LibGo.Drawing.Vector.UI;
+using QUARONEX.LibGo.WinForms;
+
+namespace QUARONEX.LibGo.Drawing.Vector.UITypeEditors
+{
+	public class LabelingEditor : UITypeEditor
+	{
+		private ITypeDescriptorContext context;
+
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			if (context?.PropertyDescriptor?.IsReadOnly != true)
+				return UITypeEditorEditStyle.Modal;
+
+			return UITypeEditorEditStyle.None;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			this.context = context;
+			SymbolLists symbologyLists = null;
+			// Symbol lists offered in the dialog come from the property's SymbologyListsAttribute;
+			// without it none are passed.
+			if (context.PropertyDescriptor.Attributes[typeof(SymbologyListsAttribute)] is SymbologyListsAttribute attr)
+				symbologyLists = attr.SymbolLists;
+
+			using (var form = EditSymbologyHelper.CreateChangeSymbolForm(value as Labeling, symbologyLists)) {
+				// Changes made in the dialog are written to the property while it is open.
+				form.RegisterHandler(symbolChanged);
+
+				form.ShowDialogEx();
+				// The dialog's current symbol is returned whatever the dialog result is.
+				return form.CurrentSymbol;
+			}
+		}
+
+		void symbolChanged(SymbologyPart part, Labeling newSymbol)
+		{
+			context.PropertyDescriptor.SetValue(context.Instance, newSymbol);
+		}
+
+		public override bool GetPaintValueSupported(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		public override void PaintValue(global::System.Drawing.Design.PaintValueEventArgs e)
+		{
+			try {
+				if (e.Value is Labeling l)
+					l.DrawPreview(SymbolCacheInstance.DefaultSymbolCacheInstance, e.Graphics, e.Bounds, Symbology.DisplayDpi, drawBackground: true, withAntialiasing: true);
+			}
+			catch {
+				//ignore
+			}
+		}
+	}
+}

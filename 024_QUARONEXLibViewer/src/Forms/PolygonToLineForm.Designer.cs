@@ -1,0 +1,149 @@
+namespace QUARONEX.LibViewer.Forms {
+    partial class PolygonToLineForm {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing) {
+            if (disposing && (components != null)) {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent() {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PolygonToLineForm));
+            this.button_start = new System.Windows.Forms.Button();
+            this.label1 = new System.Windows.Forms.Label();
+            this.btnShowHelp = new System.Windows.Forms.Button();
+            this.button_browse = new System.Windows.Forms.Button();
+            this.label2 = new System.Windows.Forms.Label();
+            this.textBox_file = new System.Windows.Forms.TextBox();
+            this.checkBox_selected = new System.Windows.Forms.CheckBox();
+            this.button_SelectLayer = new System.Windows.Forms.Button();
+            this.textBox_SelectedLayer = new System.Windows.Forms.TextBox();
+            this.button_cancel = new System.Windows.Forms.Button();
+            this.checkBoxCleanBorders = new System.Windows.Forms.CheckBox();
+            this.checkBoxPreventMultiparts = new System.Windows.Forms.CheckBox();
+            this.SuspendLayout();
+            // 
+            // button_start
+            // 
+            resources.ApplyResources(this.button_start, "button_start");
+            this.button_start.Name = "button_start";
+            this.button_start.UseVisualStyleBackColor = true;
+            this.button_start.Click += new System.EventHandler(this.button_start_Click);
+            // 
+            // label1
+            // 
+            resources.ApplyResources(this.label1, "label1");
+            this.label1.Name = "label1";
+            // 
+            // btnShowHelp
+            // 
+            resources.ApplyResources(this.btnShowHelp, "btnShowHelp");
+            this.btnShowHelp.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.btnShowHelp.FlatAppearance.BorderSize = 0;
+            this.btnShowHelp.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
+            this.btnShowHelp.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
+            this.btnShowHelp.Image = ResLibViewerImages.help_unselected;
+            this.btnShowHelp.Name = "btnShowHelp";
+            this.btnShowHelp.TabStop = false;
+            this.btnShowHelp.UseVisualStyleBackColor = false;
+            // 
+            // button_browse
+            // 
+            resources.ApplyResources(this.button_browse, "button_browse");
+            this.button_browse.Name = "button_browse";
+            this.button_browse.UseVisualStyleBackColor = true;
+            this.button_browse.Click += new System.EventHandler(this.button_browse_Click);
+            // 
+            // label2
+            // 
+            resources.ApplyResources(this.label2, "label2");
+            this.label2.Name = "label2";
+            // 
+            // textBox_file
+            // 
+            resources.ApplyResources(this.textBox_file, "textBox_file");
+            this.textBox_file.Name = "textBox_file";
+            // 
+            // checkBox_selected
+            // 
+            resources.ApplyResources(this.checkBox_selected, "checkBox_selected");
+            this.checkBox_selected.Name = "checkBox_selected";
+            this.checkBox_selected.UseVisualStyleBackColor = true;
+            // 
+            // button_SelectLayer
+            // 
+            this.button_SelectLayer.Image = ResLibViewerImages.select_layer_small;
+            resources.ApplyResources(this.button_SelectLayer, "button_SelectLayer");
+            this.button_SelectLayer.Name = "button_SelectLayer";
+            this.button_SelectLayer.UseVisualStyleBackColor = true;
+            this.button_SelectLayer.Click += new System.EventHandler(this.button_SelectLayer_Click);
+            // 
+            // textBox_SelectedLayer
+            // 
+            this.textBox_SelectedLayer.BackColor = System.Drawing.Color.FromArgb(235, 240, 245);
+            resources.ApplyResources(this.textBox_SelectedLayer, "textBox_SelectedLayer");
+            this.textBox_SelectedLayer.Name = "textBox_SelectedLayer";
+            this.textBox_SelectedLayer.ReadOnly = true;
+            // 
+            // button_cancel
+            // 
+            resources.ApplyResources(this.button_cancel, "button_cancel");
+            this.button_cancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.button_cancel.Name = "button_cancel";
+            this.button_cancel.UseVisualStyleBackColor = true;
+            this.button_cancel.Click += new System.EventHandler(this.button_cancel_Click);
+            // 
+            // checkBoxCleanBorders
+            // 
+            resources.ApplyResources(this.checkBoxCleanBorders, "checkBoxCleanBorders");
+            this.checkBoxCleanBorders.Name = "checkBoxCleanBorders";
+            this.checkBoxCleanBorders.UseVisualStyleBackColor = true;
+            this.checkBoxCleanBorders.CheckedChanged += new System.EventHandler(this.checkBoxCleanBorders_CheckedChanged);
+            // 
+            // checkBoxPreventMultiparts
+            // 
+            resources.ApplyResources(this.checkBoxPreventMultiparts, "checkBoxPreventMultiparts");
+            this.checkBoxPreventMultiparts.Name = "checkBoxPreventMultiparts";
+            this.checkBoxPreventMultiparts.UseVisualStyleBackColor = true;
+            // 
+            // PolygonToLineForm
+            // 
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.CancelButton = this.button_cancel;
+            this.Controls.Add(this.checkBoxPreventMultiparts);
+            this.Controls.Add(this.checkBoxCleanBorders);
+            this.Controls.Add(this.button_cancel);
+            this.Controls.Add(this.textBox_SelectedLayer);
+            this.Controls.Add(this.button_SelectLayer);
+            this.Controls.Add(this.checkBox_selected);
+            this.Controls.Add(this.button_browse);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.textBox_file);
+            this.Controls.Add(this.btnShowHelp);
+            this.Controls.Add(this.button_start);
+            this.Controls.Add(this.label1);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "PolygonToLineForm";
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        private System.Windows.Forms.Button button_start;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Button btnShowHelp;
+        private System.Windows.Forms.Button button_browse;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.TextBox textBox_file;
+        private System.Windows.Forms.CheckBox checkBox_selected;
+        private System.Windows.Forms.Button button_SelectLayer;
+        private System.Windows.Forms.TextBox textBox_SelectedLayer;
+        private System.Windows.Forms.Button button_cancel;
+        private System.Windows.Forms.CheckBox checkBoxCleanBorders;
+        private System.Windows.Forms.CheckBox checkBoxPreventMultiparts;
+    }
+}

@@ -1,0 +1,21 @@
+namespace QUARONEX.LibViewer.Helpers.AddPointConstraints;
+
+/// <summary>
+/// Only stores the angle and the Relative flag. The snap label uses the generic constraint text.
+/// </summary>
+public class AddPointAngleConstraint : IAddPointConstraint, QUARONEX.LibGo.Vector.Helpers.ISnapInfo
+{
+    public readonly double Angle;
+    public readonly bool Relative;
+
+    public string GetSnapLabelText(QUARONEX.LibGo.Vector.Helpers.Snapped snapped)
+    {
+        return QUARONEX.LibGo.Vector.Helpers.SimpleSnapInfo.GetSimpleSnapLabelText(ResLibViewerStrings.Constraint, snapped);
+    }
+
+    public AddPointAngleConstraint(double angle, bool relative)
+    {
+        this.Angle = angle;
+        this.Relative = relative;
+    }
+}

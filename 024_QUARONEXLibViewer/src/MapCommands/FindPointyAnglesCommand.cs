@@ -1,0 +1,33 @@
+using QUARONEX.LibGo.WinForms;
+using System;
+using System.Windows.Forms;
+using QUARONEX.LibViewer.Forms;
+
+namespace QUARONEX.LibViewer.MapCommands
+{
+	/// <summary>
+	/// Opens the pointy-angle check, one of the topology checks. This command has no shortcut.
+	/// </summary>
+	public class FindPointyAnglesCommand : ButtonBaseCommand
+	{
+		public FindPointyAnglesCommand(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem) :
+			base(_main, ResLibViewerStrings.Find_Pointy_Angles, null, true, _button, _menuItem, true, "TopologicalChecks")
+		{
+
+		}
+
+
+		public override void OnClick(object sender, EventArgs e)
+		{
+			GuiHelpers.ShowOnTopOf(new FindPointyAnglesForm(main), main.Form);
+		}
+
+		public override bool AllowKeyShortCut
+		{
+			get
+			{
+				return false;
+			}
+		}
+	}
+}

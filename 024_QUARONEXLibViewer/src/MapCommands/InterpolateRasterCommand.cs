@@ -1,0 +1,40 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibViewer.Forms;
+
+namespace QUARONEX.LibViewer.MapCommands
+{
+    [ToolboxItem(false)]
+    public class InterpolateRasterCommand : ButtonBaseCommand
+    {
+        public InterpolateRasterCommand(MapViewerManager _main, ToolStripItem _button,
+            ToolStripMenuItem _menuItem) :
+            base(_main, ResLibViewerStrings.Create_Interpolated_Raster, null, true, _button,
+                _menuItem, true, "RasterInterpolation")
+        {
+
+        }       
+
+        public override void OnClick(object sender, System.EventArgs e)
+        {
+            // Opens the interpolation form over the main window; the command itself keeps no
+            // state.
+            GuiHelpers.ShowOnTopOf(new InterpolateRasterForm(main), main.Form);
+        }
+
+        /// <summary>
+        /// No keyboard shortcut; the tool is started from its button or menu item only.
+        /// </summary>
+        public override bool AllowKeyShortCut
+        {
+            get
+            {
+                return false;
+            }
+        }
+        
+
+    }
+
+}

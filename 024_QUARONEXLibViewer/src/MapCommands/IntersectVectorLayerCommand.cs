@@ -1,0 +1,39 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibViewer.Forms;
+
+namespace QUARONEX.LibViewer.MapCommands
+{
+    [ToolboxItem(false)]
+    public class IntersectVectorLayerCommand : ButtonBaseCommand
+    {
+        public IntersectVectorLayerCommand(MapViewerManager _main, ToolStripItem _button,
+            ToolStripMenuItem _menuItem) :
+            base(_main, ResLibViewerStrings.Intersect_Vector_Layer, null, true, _button,
+                _menuItem, true, "FeatureLayerIntersectionDifference")
+        {
+
+        }       
+
+        public override void OnClick(object sender, System.EventArgs e)
+        {
+            // Opens the intersection form over the main window; the command itself keeps no state.
+            GuiHelpers.ShowOnTopOf(new IntersectVectorLayerForm(main), main.Form);
+        }
+
+        /// <summary>
+        /// No keyboard shortcut; the tool is started from its button or menu item only.
+        /// </summary>
+        public override bool AllowKeyShortCut
+        {
+            get
+            {
+                return false;
+            }
+        }
+        
+
+    }
+
+}

@@ -1,0 +1,37 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibViewer.Forms;
+
+namespace QUARONEX.LibViewer.MapCommands
+{
+    [ToolboxItem(false)]
+    public class MergeFeatureClassesCommand : ButtonBaseCommand
+    {
+        public MergeFeatureClassesCommand(MapViewerManager _main, ToolStripItem _button, 
+            ToolStripMenuItem _menuItem) :
+            base(_main, ResLibViewerStrings.Merge_FeatureClasses, null, true, _button,
+                _menuItem, true, "MergeFeatureClasses")
+        {
+
+        }     
+        
+
+        public override void OnClick(object sender, System.EventArgs e)
+        {
+            // Opens the class-merge form over the main window; the command itself keeps no state.
+            GuiHelpers.ShowOnTopOf(new MergeFeatureClassesForm(main), main.Form);                     
+        }
+
+        /// <summary>
+        /// No keyboard shortcut; the tool is started from its button or menu item only.
+        /// </summary>
+        public override bool AllowKeyShortCut
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

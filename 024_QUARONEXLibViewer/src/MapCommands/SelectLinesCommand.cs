@@ -1,0 +1,38 @@
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibViewer.Forms;
+using System;
+using System.Windows.Forms;
+
+namespace QUARONEX.LibViewer.MapCommands
+{
+    /// <summary>
+    /// Opens the select lines form on top of the main form.
+    /// </summary>
+    public class SelectLinesCommand : ButtonBaseCommand
+    {
+        #region Public Constructors
+
+        public SelectLinesCommand(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem) : 
+            base(_main, ResLibViewerStrings.Select_Lines, null, true, _button, _menuItem, true, "TopologicalChecks")
+        {
+        }
+
+        #endregion Public Constructors
+
+        #region ICommand
+
+        /// <summary>
+        /// Key shortcuts are turned off for this command, so it runs only from its button or menu
+        /// item.
+        /// </summary>
+        public override bool AllowKeyShortCut => false;
+
+        public override void OnClick(object sender, EventArgs e)
+        {
+            // Every click creates a new form, so several can be open at once.
+            GuiHelpers.ShowOnTopOf(new SelectLinesForm(main), main.Form);
+        }
+
+        #endregion ICommand
+    }
+}

@@ -1,0 +1,25 @@
+using QUARONEX.LibGo.Drawing;
+using QUARONEX.LibGo.Drawing.Vector;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.MultiUser;
+using QUARONEX.LibGo.Raster;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.Symbols;
+
+namespace QUARONEX.LibViewer.Modules
+{
+    /// <summary>
+    /// Module that only supplies name and category for the web services group; it adds no menu
+    /// entries.
+    /// </summary>
+    public sealed class ModuleReverseGeocoding : ModuleBase
+    {
+        public const string Name = "ReverseGeocoding";
+
+        public override string LocalizedDescription { get { return ResLibViewerStrings.Reverse_Geocoding; } }
+
+        public override string LocalizedCategory { get { return ResLibViewerStrings.Web_Services; } }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Drawing.Design;
+using System.Windows.Forms;
+using System.ComponentModel;
+using QUARONEX.LibGo.PropertyBag.PropBag;
+using QUARONEX.LibViewer.Layer;
+
+namespace QUARONEX.LibViewer.UITypeEditors
+{
+    /// <summary>
+    /// Opens the feature layer's filter query dialog; the layer itself applies the query.
+    /// </summary>
+    public class DefinitionQueryTypeEditor : UITypeEditor
+    {
+        // Indicates the editor's style with a pop-up dialog window
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext? context)
+        {
+            if (context?.PropertyDescriptor?.IsReadOnly != true)
+            {
+                return UITypeEditorEditStyle.Modal;
+            }
+            else
+            {
+                return UITypeEditorEditStyle.None;
+            }
+        }
+
+        // Displays the pop-up dialog window
+        public override object EditValue(ITypeDescriptorContext? context, IServiceProvider? provider, object? value)
+        {
+            if (context.PropertyDescriptor is PropSpecDescriptor spec)
+            {
+                if (spec.PropItem is FeatureLayer layer)
+                {
+                    layer.ShowDefinitionQueryForm();
+                }
+            }
+            // The property value is not changed here; the layer's own dialog holds the result.
+            return value;
+        }
+    }
+}

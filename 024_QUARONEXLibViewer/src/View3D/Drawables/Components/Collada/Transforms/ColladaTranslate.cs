@@ -1,0 +1,43 @@
+using QUARONEX.LibViewer.View3D.Effects;
+using QUARONEX.LibViewer.Materials;
+using QUARONEX.LibViewer.Platform.Files;
+using QUARONEX.LibViewer.Shaders.ShaderNodes;
+using QUARONEX.LibViewer.Textures;
+using QUARONEX.LibViewer.View3D.Drawables.VisualComponents;
+using QUARONEX.LibViewer.View3D.RenderSystem.RenderStates;
+using QUARONEX.LibViewer.View3D.Resources;
+using QUARONEX.LibViewer.View3D.Resources.Containers;
+using QUARONEX.LibViewer.View3D.Resources.Managers;
+using QUARONEX.LibViewer.With_ReSharper;
+
+using Material = QUARONEX.LibViewer.Materials.Material;
+
+using System.Xml;
+
+using Quaternion = QUARONEX.LibGo.Vector.DQuaternion;
+using Vector3 = QUARONEX.LibGo.Vector.DVector3;
+using Vector2 = QUARONEX.LibGo.Vector.DVector2;
+using Matrix = QUARONEX.LibGo.Vector.DMatrix4x4;
+using Color = QUARONEX.LibGo.Vector.DColor;
+using Silk.NET.Maths;
+
+namespace QUARONEX.LibViewer.View3D.Drawables.Components.Collada.Transforms
+{
+	public class ColladaTranslate : ColladaTransformNode
+	{
+		public ColladaTranslate(XmlNode node)
+			: base(node)
+		{
+		}
+
+		public override void GetMatrices(out DInstanceMatrix matrix, out Matrix4X4<double> inverseMatrix)
+		{
+			Vector3 translation = new Vector3(this [0], this [1], this [2]);
+			// Builds the forward matrix through DInstanceMatrix, which is the only place this
+			// method sets the inverse-transpose part.
+			DInstanceMatrix.Translation(translation, out matrix);
+			// The inverse simply negates the offset, so no general inversion is needed.
+			inverseMatrix = Matrix4X4.CreateTranslation(-this [0], -this [1], -this [2]);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using QUARONEX.LibViewer.View3D.Enums;
+
+namespace QUARONEX.LibViewer.View3D.Enums
+{
+	public enum OvrMirrorMode
+	{
+		Disabled,
+		SingleEye,
+		WarpedBothEyes
+	}
+}

@@ -1,0 +1,10 @@
+using QUARONEX.LibViewer.View3D.Enums;
+
+namespace QUARONEX.LibViewer.View3D.Enums
+{
+	public enum StreamingMode
+	{
+		OnHold,
+		Direct
+	}
+}

@@ -1,0 +1,9 @@
+namespace QUARONEX.LibViewer.View3D.Helpers
+{
+    public enum VRDragWorldMode
+    {
+        None,
+        Left,
+        Right
+    }
+}
