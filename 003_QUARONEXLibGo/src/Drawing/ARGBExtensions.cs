@@ -67,7 +67,7 @@ namespace QUARONEX.LibGo.Drawing
             // Black has max 0, so saturation is set to 0 to avoid dividing by zero.
             double saturation = max == 0 ? 0.0 : (1.0 - (double)min / max);
 
-            return new AHSV(alpha: _this.Alpha, hue: (float)hue, saturation: (float)(saturation), value: (float)max);
+            return new AHSV(_this.Alpha, (float)hue, (float)(saturation), (float)max);
         }
 
         public static RGBA ToRGBA(this in ARGB _this)
