@@ -7,7 +7,7 @@ namespace QUARONEX.LibGo.Vector
 	/// <summary>
 	/// Representation of a vector of length 3 over doubles with all kinds of properties and operators
 	/// </summary>
-	public partial struct DVector3 : IEquatable<DVector3>, IComparable<DVector3>
+	public partial struct DVector3 : IEquatable<DVector3>
 	{
 		public static readonly DVector3 UnitX = new DVector3(1, 0, 0);
 		public static readonly DVector3 UnitY = new DVector3(0, 1, 0);
@@ -39,14 +39,6 @@ namespace QUARONEX.LibGo.Vector
 			X = buffer[0];
 			Y = buffer[1];
 			Z = buffer[2];
-		}
-
-		[Pure]
-		public readonly int CompareTo(DVector3 b)
-		{
-			// Orders by X, then by Y, then by Z.
-			if (X != b.X) return X.CompareTo(b.X);
-			return Y == b.Y ? Z.CompareTo(b.Z) : Y.CompareTo(b.Y);
 		}
 
 		[Pure]
@@ -109,25 +101,10 @@ namespace QUARONEX.LibGo.Vector
 			return new DVector3(left.X - right.X, left.Y - right.Y, left.Z - right.Z);
 		}
 
-		public static DVector3 operator *(in DVector3 left, double right)
-		{
-			return new DVector3(left.X * right, left.Y * right, left.Z * right);
-		}
-
-		public static DVector3 operator *(double right, in DVector3 left)
-		{
-			return new DVector3(left.X * right, left.Y * right, left.Z * right);
-		}
-
 		public static DVector3 operator *(in DVector3 left, in DVector3 right)
 		{
 			// This is a component-wise product, not the dot product; see Dot.
 			return new DVector3(left.X * right.X, left.Y * right.Y, left.Z * right.Z);
-		}
-
-		public static DVector3 operator /(in DVector3 left, double right)
-		{
-			return new DVector3(left.X / right, left.Y / right, left.Z / right);
 		}
 
 		public static DVector3 operator /(in DVector3 left, in DVector3 right)
@@ -209,7 +186,7 @@ namespace QUARONEX.LibGo.Vector
 		public static bool RayIntersectsPlane(in DVector3 position, in DVector3 direction, in DVector3 normal, double d, out double distance)
 		{
 			double direct = Dot(normal, direction);
-			if (Math.Abs(direct) < 1e-12)
+			if (Math.Abs(direct) < 1e-14)
 			{
 				distance = 0;
 				return false;
