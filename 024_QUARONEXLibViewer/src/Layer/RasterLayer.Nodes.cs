@@ -1,3 +1,5 @@
+using QUARONEX.LibGo.Drawing;
+
 namespace QUARONEX.LibViewer.Layer;
 
 /// <summary>

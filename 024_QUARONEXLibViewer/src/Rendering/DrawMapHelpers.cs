@@ -366,7 +366,7 @@ public static class DrawMapHelpers
 		// The half-width is at least four box heights or one eighth of the map width; the
 		// half-height is a quarter box height.
 		var extentSizeInPix = new DVector2(Math.Max(scalebarBoxHeightInch * 4, mapInfo.FullExtent.Width / mapInfo.CellSize.X / 8), scalebarBoxHeightInch / 4);
-		var extentSizeInMap = DVector2.Scale(ref mapInfo.CellSize, ref extentSizeInPix);
+		var extentSizeInMap = DVector2.Scale(in mapInfo.CellSize, in extentSizeInPix);
 		var scalebarExtent = new Extent();
 		scalebarExtent.Min.X = mapInfo.FullExtent.Center.X - extentSizeInMap.X;
 		scalebarExtent.Max.X = mapInfo.FullExtent.Center.X + extentSizeInMap.X;

@@ -10,14 +10,14 @@ public static class DCollision
     public static bool RayIntersectsPlane(in DRay ray, in DPlane plane, out double distance)
     {
         // A zero dot product means the ray runs parallel to the plane and never hits it.
-        var denominator = DVector3.Dot(ref plane.Normal, ref ray.Direction);
+        var denominator = DVector3.Dot(in plane.Normal, in ray.Direction);
         if (IsZero(denominator))
         {
             distance = 0d;
             return false;
         }
 
-        var scs = DVector3.Dot(ref plane.Normal, ref ray.Position);
+        var scs = DVector3.Dot(in plane.Normal, in ray.Position);
         // Solves Normal·(P + t·Dir) + D = 0 for t; the distance is in units of the direction
         // length.
         distance = (-plane.D - scs) / denominator;

@@ -7,11 +7,8 @@ using QUARONEX.LibViewer.With_ReSharper;
 
 using System.Xml;
 
-using Quaternion = QUARONEX.LibGo.Vector.DQuaternion;
-using Color = QUARONEX.LibGo.Vector.DColor;
 using Vector3 = QUARONEX.LibGo.Vector.DVector3;
 using Vector2 = QUARONEX.LibGo.Vector.DVector2;
-using Matrix = QUARONEX.LibGo.Vector.DMatrix4x4;
 
 using Silk.NET.Maths;
 

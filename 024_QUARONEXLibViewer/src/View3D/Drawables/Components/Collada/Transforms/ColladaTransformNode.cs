@@ -5,11 +5,8 @@ using System;
 using System.Globalization;
 using System.Xml;
 
-using Quaternion = QUARONEX.LibGo.Vector.DQuaternion;
 using Vector3 = QUARONEX.LibGo.Vector.DVector3;
 using Vector2 = QUARONEX.LibGo.Vector.DVector2;
-using Matrix = QUARONEX.LibGo.Vector.DMatrix4x4;
-using Color = QUARONEX.LibGo.Vector.DColor;
 using Silk.NET.Maths;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.Collada.Transforms
