@@ -1,5 +1,3 @@
-using QUARONEX.LibGo.Data.ReaderWriter;
-using QUARONEX.LibGo.Excep;
 using QUARONEX.LibGo.Helpers.StringEncoding;
 
 namespace OSGeo.GDAL

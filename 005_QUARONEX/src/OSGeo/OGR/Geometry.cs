@@ -1,7 +1,6 @@
 using System;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.GDAL;
-using QUARONEX.LibGo.Excep;
 using QUARONEX.LibGo.Helpers.StringEncoding;
 using OSGeo.GDAL;
 using OSGeo.OSR;

@@ -1,7 +1,6 @@
 using System;
 using QUARONEX.LibGo.Data.GDAL;
 using QUARONEX.LibGo.Data.GDAL.Helpers;
-using QUARONEX.LibGo.Data.OGR;
 using QUARONEX.LibGo.Vector;
 using OSGeo.GDAL;
 using OSGeo.OGR;

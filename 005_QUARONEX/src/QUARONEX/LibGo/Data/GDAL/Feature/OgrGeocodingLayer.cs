@@ -4,7 +4,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.GDAL.Helpers;
 using QUARONEX.LibGo.Helpers;
 
-using DataSource = OSGeo.OGR.DataSource;
 using Feature = OSGeo.OGR.Feature;
 using FieldType = OSGeo.OGR.OGRFieldType;
 

@@ -4,7 +4,6 @@ using OSGeo.OGR;
 using OSGeo.GDAL;
 
 
-using DataSource = OSGeo.OGR.DataSource;
 
 namespace QUARONEX.LibGo.Data.GDAL.Feature
 {

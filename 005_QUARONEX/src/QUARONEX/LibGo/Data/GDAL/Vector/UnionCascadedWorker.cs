@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.Data.GDAL.Feature;
-using QUARONEX.LibGo.Data.GDAL.OgrApi;
 using QUARONEX.LibGo.Threading;
 using QUARONEX.LibGo.Vector;
 using OgrGeometry = OSGeo.OGR.Geometry;
