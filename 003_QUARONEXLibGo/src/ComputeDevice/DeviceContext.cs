@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Memory;
 
 #pragma warning disable 108
 

@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Data.Vector;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Vector;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Xml;
-using QUARONEX.LibGo.Gis.Renderers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Xml;
 

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Math;
 using Newtonsoft.Json;
 
 namespace QUARONEX.LibGo.Drawing;

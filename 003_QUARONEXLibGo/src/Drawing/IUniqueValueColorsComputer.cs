@@ -1,7 +1,6 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.Utility;
 
 namespace QUARONEX.LibGo.Drawing;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Microsoft.Extensions.Logging;
 using static System.Math;
 
 namespace QUARONEX.LibGo.Helpers
@@ -12,12 +13,12 @@ namespace QUARONEX.LibGo.Helpers
         /// Only immediate messages are written, to a shared Debug-level console writer. There is no
         /// dialog, progress bar or end message, so callers must accept null outputs.
         /// </summary>
-        public void CreateProcessDialog(ProcessInfo processInfo, LogLevel endMessageCondition, out IDisposable dialogDisposer, out IProgressBarCreator progressBarCreator, out ILogWriter endMessageLogWriter, out ILogWriter immediateLogWriter)
+        public void CreateProcessDialog(ProcessInfo processInfo, bool allowProgressBars, LogLevel endMessageCondition, LogLevel endMessageLogLevel, LogLevel immediateLogLevel, out IDisposable dialogDisposer, out IProgressBarCreator progressBarCreator, out ILogger uiLogger, out LogLevel uiLogFilter)
         {
             dialogDisposer = null;
             progressBarCreator = null;
-            endMessageLogWriter = null;
-            immediateLogWriter = cachedImmediateLogWriter;
+            uiLogger = cachedImmediateLogWriter;
+            uiLogFilter = immediateLogLevel;
         }
 
         /// <summary>
@@ -37,12 +38,12 @@ namespace QUARONEX.LibGo.Helpers
         /// <summary>
         /// Every output is null, including the immediate writer. Callers must allow for that.
         /// </summary>
-        public void CreateProcessDialog(ProcessInfo processInfo, LogLevel endMessageCondition, out IDisposable dialogDisposer, out IProgressBarCreator progressBarCreator, out ILogWriter endMessageLogWriter, out ILogWriter immediateLogWriter)
+        public void CreateProcessDialog(ProcessInfo processInfo, bool allowProgressBars, LogLevel endMessageCondition, LogLevel endMessageLogLevel, LogLevel immediateLogLevel, out IDisposable dialogDisposer, out IProgressBarCreator progressBarCreator, out ILogger uiLogger, out LogLevel uiLogFilter)
         {
             dialogDisposer = null;
             progressBarCreator = null;
-            endMessageLogWriter = null;
-            immediateLogWriter = null;
+            uiLogger = null;
+            uiLogFilter = LogLevel.None;
         }
 
         public IDisposable HideProcessDialog()

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using QUARONEX.LibGo.Data.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster.CacheUsage;
-using QUARONEX.LibGo.Runtime;
 using Microsoft.Extensions.Logging;
 
 namespace QUARONEX.LibGo.Helpers;

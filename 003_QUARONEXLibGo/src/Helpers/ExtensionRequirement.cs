@@ -1,5 +1,4 @@
 using QUARONEX.LibGo;
-using QUARONEX.LibGo.Dialogs;
 
 namespace QUARONEX.LibGo.Helpers
 {

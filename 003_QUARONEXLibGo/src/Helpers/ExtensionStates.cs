@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using QUARONEX.LibGo.Collections;
-using QUARONEX.LibGo.Dialogs;
 using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Helpers

@@ -57,7 +57,7 @@ namespace QUARONEX.LibGo.Helpers
         public const LogLevel Errors      = LogLevel.Error;
 
         public static LogLevel
-        GetHigher(LogLevel level1, LogLevel level2)
+        GetHigher(this LogLevel level1, LogLevel level2)
         {
             // Higher means more severe, since LogLevel values grow from Trace to None.
             return level1 <= level2 ? level2 : level1;

@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Data.Feature.Schema;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.Raster;
 using System;

@@ -5,7 +5,6 @@ using System.Linq;
 using QUARONEX.LibGo.Data.Helpers;
 using System.Collections.Generic;
 using QUARONEX.LibGo.Zip;
-using QUARONEX.LibGo.Json;
 
 namespace QUARONEX.LibGo.Helpers
 {

@@ -1,5 +1,3 @@
-using QUARONEX.LibGo.Exceptions;
-using QUARONEX.LibGo.Helpers.HelperClasses;
 
 namespace QUARONEX.LibGo.Helpers
 {

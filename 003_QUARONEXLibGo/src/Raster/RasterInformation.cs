@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.MultiDimension;
 using QUARONEX.LibGo.Vector;
 
 // ReSharper disable once CheckNamespace

@@ -1,7 +1,6 @@
 using System.Numerics;
 using System.Runtime.CompilerServices;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Rendering;
 using QUARONEX.LibGo.Vector;
 using static QUARONEX.LibGo.Helpers.MiscHelpers;
 

@@ -1,7 +1,6 @@
 using System.Numerics;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
-using QUARONEX.LibGo.Helpers.Random;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Vector;
 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag.Helpers;
+using APropSpec = QUARONEX.LibGo.PropertyBag.PropBag.APropSpec;
 
 namespace QUARONEX.LibGo.PropertyBag.Attributes;
 

@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.PropertyBag.Helpers;
+using APropSpec = QUARONEX.LibGo.PropertyBag.PropBag.APropSpec;
 
 namespace QUARONEX.LibGo.PropertyBag.Helpers;
 

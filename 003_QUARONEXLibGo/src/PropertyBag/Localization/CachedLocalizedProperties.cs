@@ -8,6 +8,7 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Localization;
+using APropSpec = QUARONEX.LibGo.PropertyBag.PropBag.APropSpec;
 
 namespace QUARONEX.LibGo.PropertyBag.Localization;
 

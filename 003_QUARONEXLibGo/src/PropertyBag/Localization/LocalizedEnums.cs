@@ -6,6 +6,7 @@ using System.Threading;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.PropertyBag.Attributes;
+using APropSpec = QUARONEX.LibGo.PropertyBag.PropBag.APropSpec;
 
 namespace QUARONEX.LibGo.PropertyBag.Localization;
 

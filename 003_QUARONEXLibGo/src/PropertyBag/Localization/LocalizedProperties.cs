@@ -6,6 +6,7 @@ using System.Threading;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
+using APropSpec = QUARONEX.LibGo.PropertyBag.PropBag.APropSpec;
 
 namespace QUARONEX.LibGo.PropertyBag.Localization;
 
