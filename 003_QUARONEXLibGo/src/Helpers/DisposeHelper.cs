@@ -23,7 +23,7 @@ public static class DisposeHelper
     /// <summary>
     /// Combines two disposables into a disposable so that both instances will always get disposed, even in case of exceptions.
     /// </summary>
-    public static IDisposable Create(IDisposable a, IDisposable b)
+    public static IDisposable Create(this IDisposable a, IDisposable b)
     {
         // Null inputs are dropped. If both are null, the result is null.
         if(a == null)return b;
