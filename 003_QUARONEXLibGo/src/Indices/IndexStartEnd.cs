@@ -1,0 +1,26 @@
+namespace QUARONEX.LibGo.Indices
+{
+	/// <summary>
+	/// A range of int indices; Start and End are both inclusive
+	/// </summary>
+	public struct IndexStartEnd
+	{
+		public int Start;
+		public int End;
+
+		public IndexStartEnd(int start, int end)
+		{
+			Start = start;
+			End = end;
+		}
+
+		/// <summary>
+		/// The range 0 to length-1
+		/// </summary>
+		public IndexStartEnd(int length)
+		{
+			Start = 0;
+			End = length - 1;
+		}
+	}
+}
