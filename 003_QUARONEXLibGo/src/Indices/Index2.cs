@@ -31,15 +31,7 @@ namespace QUARONEX.LibGo.Indices
 		[Pure]
 		public override readonly string ToString() => $"Index2 [{X}, {Y}]";
 
-		public static bool operator ==(in Index2 left, in Index2 right) => left.X == right.X && left.Y == right.Y;
-
-		public static bool operator !=(in Index2 left, in Index2 right) => left.X != right.X || left.Y != right.Y;
-
 		public static Index2 operator -(in Index2 value) => new Index2(-value.X, -value.Y);
-
-		public static Index2 operator +(in Index2 left, in Index2 right) => new Index2(left.X + right.X, left.Y + right.Y);
-
-		public static Index2 operator -(in Index2 left, in Index2 right) => new Index2(left.X - right.X, left.Y - right.Y);
 
 		/// <summary>
 		/// Divides each component by the divisor's, rounding up: (10, 7) by (4, 4) gives (3, 2)
@@ -56,8 +48,8 @@ namespace QUARONEX.LibGo.Indices
 		[Pure]
 		public readonly bool isInRange(int x, int y, double multC)
 		{
-			long dx = X - x;
-			long dy = Y - y;
+			long dx = (long)X - x;
+			long dy = (long)Y - y;
 			return dx * dx + dy * dy <= multC;
 		}
 

@@ -8,12 +8,6 @@ namespace QUARONEX.LibGo.Indices
 		public Index3 Start;
 		public Index3 End;
 
-		public IndexBoundingBox(Index3 start, Index3 end)
-		{
-			Start = start;
-			End = end;
-		}
-
 		public readonly bool IsEmpty => End.X < Start.X || End.Y < Start.Y || End.Z < Start.Z;
 
 		public readonly Index3 Size => new Index3(End.X - Start.X + 1, End.Y - Start.Y + 1, End.Z - Start.Z + 1);

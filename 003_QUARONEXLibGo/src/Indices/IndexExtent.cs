@@ -132,17 +132,13 @@ namespace QUARONEX.LibGo.Indices
 		}
 
 		[Pure]
-		public readonly bool Equals(IndexExtent other) => Start == other.Start && End == other.End;
+		public readonly bool Equals(IndexExtent other) => Start.Equals(other.Start) && End.Equals(other.End);
 
 		[Pure]
 		public override readonly bool Equals(object obj) => obj is IndexExtent other && Equals(other);
 
 		[Pure]
 		public override readonly int GetHashCode() => (Start.GetHashCode() * 397) ^ End.GetHashCode();
-
-		public static bool operator ==(in IndexExtent left, in IndexExtent right) => left.Equals(right);
-
-		public static bool operator !=(in IndexExtent left, in IndexExtent right) => !left.Equals(right);
 
 		[Pure]
 		public override readonly string ToString() => $"IndexExtent [{Start.X}, {Start.Y}] - [{End.X}, {End.Y}]";

@@ -8,12 +8,6 @@ namespace QUARONEX.LibGo.Indices
 		public int Start;
 		public int End;
 
-		public IndexStartEnd(int start, int end)
-		{
-			Start = start;
-			End = end;
-		}
-
 		/// <summary>
 		/// The range 0 to length-1
 		/// </summary>

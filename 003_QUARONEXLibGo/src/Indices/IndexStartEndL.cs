@@ -8,12 +8,6 @@ namespace QUARONEX.LibGo.Indices
 		public long Start;
 		public long End;
 
-		public IndexStartEndL(long start, long end)
-		{
-			Start = start;
-			End = end;
-		}
-
 		/// <summary>
 		/// The range 0 to length-1
 		/// </summary>

@@ -13,8 +13,5 @@ namespace QUARONEX.LibGo.Indices
 			X = _X;
 			Y = _Y;
 		}
-
-		[Pure]
-		public override readonly string ToString() => $"LongIndex2 [{X}, {Y}]";
 	}
 }

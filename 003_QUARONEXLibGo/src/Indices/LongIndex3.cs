@@ -15,8 +15,5 @@ namespace QUARONEX.LibGo.Indices
 			Y = _Y;
 			Z = _Z;
 		}
-
-		[Pure]
-		public override readonly string ToString() => $"LongIndex3 [{X}, {Y}, {Z}]";
 	}
 }

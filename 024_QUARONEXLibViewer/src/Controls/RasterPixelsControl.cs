@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Indices.Extension;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
