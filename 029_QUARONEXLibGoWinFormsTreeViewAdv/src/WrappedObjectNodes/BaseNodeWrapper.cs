@@ -66,9 +66,9 @@ namespace QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes
 				bool isSelectable;
 				UseWrappedNode use = classifier.DetermineUseWrappedNode(subNode, out isSelectable);
 
-				// A node classed NO is skipped together with its whole subtree, so nothing under
+				// A node classed Never is skipped together with its whole subtree, so nothing under
 				// it is counted or shown.
-				if (use == UseWrappedNode.NO)
+				if (use == UseWrappedNode.Never)
 					continue;
 
 				WrappedObjectNode subWrapped = new WrappedObjectNode(subNode, subNode.Name, !subNode.IsLeaf, isSelectable)
