@@ -182,9 +182,9 @@ namespace QUARONEX.LibViewer.Helpers
         /// table column allows nulls. Then come the conditional entries, if any. Otherwise the
         /// column's fixed look-up or pick-list entries follow.
         /// </summary>
-        public OrderedDictionary<object, LookUpEntry> GetLutDictionary(int rowIndex)
+        public OrderedListDictionary<object, LookUpEntry> GetLutDictionary(int rowIndex)
         {
-            OrderedDictionary<object, LookUpEntry> lut = new OrderedDictionary<object, LookUpEntry>();
+            OrderedListDictionary<object, LookUpEntry> lut = new OrderedListDictionary<object, LookUpEntry>();
 
             bool isNullAble = FeatureLayer.FeatureTable.Columns[ColumnInfo.Column].AllowDBNull;
 
@@ -259,7 +259,7 @@ namespace QUARONEX.LibViewer.Helpers
             DataGridViewLookUpComboBoxColumn iColumn = (DataGridViewLookUpComboBoxColumn)DataGridView.Columns[ColumnIndex];
             LookUpComboBoxEditingControl iEditingControl = (LookUpComboBoxEditingControl)DataGridView.EditingControl;
 
-            OrderedDictionary<object, LookUpEntry> lutDict = iColumn.GetLutDictionary(rowIndex);
+            OrderedListDictionary<object, LookUpEntry> lutDict = iColumn.GetLutDictionary(rowIndex);
             // The list is refilled each time an edit starts, because conditional entries depend on
             // the row being edited.
             iEditingControl.Items.Clear();

@@ -10,7 +10,7 @@ namespace QUARONEX.LibGo.Collections
     /// _list[i] always hold the key and value at position i, and _dict maps each key to that i.
     /// Every mutation must keep all three in step.
     /// </summary>
-    public class OrderedDictionary<TKey, TValue> : IList<TValue>, IDictionary<TKey, TValue>
+    public class OrderedListDictionary<TKey, TValue> : IList<TValue>, IDictionary<TKey, TValue>
     {
         readonly Dictionary<TKey, int> _dict;
         readonly List<TKey> _keys;
@@ -18,18 +18,18 @@ namespace QUARONEX.LibGo.Collections
         readonly List<TValue> _list;
         readonly ReadOnlyCollection<TValue> _listRead;
         readonly bool _readonly;
-        OrderedDictionary<TKey, TValue> _read;
+        OrderedListDictionary<TKey, TValue> _read;
 
-        public OrderedDictionary() : this(0) {
+        public OrderedListDictionary() : this(0) {
         }
 
-        public OrderedDictionary(IEqualityComparer<TKey> comparer) : this(0, comparer) {
+        public OrderedListDictionary(IEqualityComparer<TKey> comparer) : this(0, comparer) {
         }
 
-        public OrderedDictionary(int capacity) : this(capacity, null) {
+        public OrderedListDictionary(int capacity) : this(capacity, null) {
         }
 
-        public OrderedDictionary(int capacity, IEqualityComparer<TKey> comparer) {
+        public OrderedListDictionary(int capacity, IEqualityComparer<TKey> comparer) {
             _dict = new Dictionary<TKey, int>(capacity, comparer);
             _list = new List<TValue>(capacity);
             _keys = new List<TKey>(capacity);
@@ -41,7 +41,7 @@ namespace QUARONEX.LibGo.Collections
         /// Builds a read-only view that shares the parent's storage, so later changes to the parent
         /// show through it.
         /// </summary>
-        protected OrderedDictionary(OrderedDictionary<TKey, TValue> parent) {
+        protected OrderedListDictionary(OrderedListDictionary<TKey, TValue> parent) {
             if (parent == null) {
                 throw new ArgumentNullException(nameof(parent));
             }
@@ -228,13 +228,13 @@ namespace QUARONEX.LibGo.Collections
             return GetEnumerator();
         }
 
-        public OrderedDictionary<TKey, TValue> AsReadOnly() {
+        public OrderedListDictionary<TKey, TValue> AsReadOnly() {
             if (_readonly) {
                 return this;
             }
 
             // The view is made once and cached, so repeated calls return the same instance.
-            return _read ?? (_read = new OrderedDictionary<TKey, TValue>(this));
+            return _read ?? (_read = new OrderedListDictionary<TKey, TValue>(this));
         }
 
         public bool RemoveAt(int index) {

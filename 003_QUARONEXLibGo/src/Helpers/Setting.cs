@@ -1,0 +1,29 @@
+namespace QUARONEX.LibGo.Helpers;
+
+/// <summary>
+/// An optional override: a setting made with a value is set, even when that value is the type's
+/// default (false, 0, null); a setting made without one leaves the decision to the receiver,
+/// which then detects or keeps its own value.
+/// </summary>
+public sealed class Setting<T>
+{
+	/// <summary>
+	/// A setting that is not set.
+	/// </summary>
+	public Setting()
+	{
+	}
+
+	public Setting(T value)
+	{
+		Value = value;
+		IsSet = true;
+	}
+
+	public bool IsSet { get; }
+
+	/// <summary>
+	/// The given value, or default when not set.
+	/// </summary>
+	public T Value { get; }
+}
