@@ -229,7 +229,7 @@ namespace QUARONEX.LibGo.Data.PgSQL
             ImportInfoFromXml(importSettings, xmlNode, errorLogger,
                               out string? connection, out string? name, out string? query, out SpecialColumnNames? specialColumnNames,
                               out string? filterWhereClause, out DGeometry? filterGeometry, out WorkingUnitFilter? workingUnitFilter,
-                              out Setting<GeometryType>? shapeTypeSetting, out Setting<bool>? zAwareSetting, out Setting<ISpatRef>? srcSpatRefSetting,
+                              out Setting<GeometryType> shapeTypeSetting, out Setting<bool> zAwareSetting, out Setting<ISpatRef> srcSpatRefSetting,
                               out OverrideColumnProperty[]? overrideColumnProperties);
 
             return new PgSQLFeatureTableLoader(connection, name, query, specialColumnNames, filterWhereClause, filterGeometry, workingUnitFilter, shapeTypeSetting, zAwareSetting, srcSpatRefSetting, overrideColumnProperties);

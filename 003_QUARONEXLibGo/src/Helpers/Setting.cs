@@ -3,17 +3,10 @@ namespace QUARONEX.LibGo.Helpers;
 /// <summary>
 /// An optional override: a setting made with a value is set, even when that value is the type's
 /// default (false, 0, null); a setting made without one leaves the decision to the receiver,
-/// which then detects or keeps its own value.
+/// which then detects or keeps its own value. <c>default</c> and <c>new()</c> are not set.
 /// </summary>
-public sealed class Setting<T>
+public readonly struct Setting<T>
 {
-	/// <summary>
-	/// A setting that is not set.
-	/// </summary>
-	public Setting()
-	{
-	}
-
 	public Setting(T value)
 	{
 		Value = value;

@@ -26,7 +26,7 @@ namespace QUARONEX.LibGo.Data.Feature {
 		/// Returns null when the provider cannot build a loader; every nullable filter or setting
 		/// argument may be left null.
 		/// </summary>
-		FeatureTableLoader? CreateLoader(string connection, string name, string query, SpecialColumnNames? specialColumnNames, string? filterWhereClause, DGeometry? filterGeometry, WorkingUnitFilter workingUnitFilter, Setting<GeometryType>? shapeTypeSetting, Setting<bool>? zAwareSetting, Setting<ISpatRef>? srcSpatRefSetting, OverrideColumnProperty[]? overrideColumnProperties);
+		FeatureTableLoader? CreateLoader(string connection, string name, string query, SpecialColumnNames? specialColumnNames, string? filterWhereClause, DGeometry? filterGeometry, WorkingUnitFilter workingUnitFilter, Setting<GeometryType> shapeTypeSetting, Setting<bool> zAwareSetting, Setting<ISpatRef> srcSpatRefSetting, OverrideColumnProperty[]? overrideColumnProperties);
 	}
 
 }
