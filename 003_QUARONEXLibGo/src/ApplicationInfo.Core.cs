@@ -134,14 +134,14 @@ namespace QUARONEX.LibGo
                     // unparsable one only logs a warning.
                     if (proxyUsage != null) {
                         if (Enum.TryParse(proxyUsage, ignoreCase: true, out ProxyUsage usage)) {
-                            // Defaults used for SystemDefault, which ignores credentials and
+                            // Defaults used for SystemProxy, which ignores credentials and
                             // custom proxy keys entirely.
                             ProxyCredentials credentials = ProxyCredentials.None;
                             string customProxyAddress = null;
                             string customProxyCredentials = null;
                             bool customProxyBypassOnLocal = true;
 
-                            if (usage != ProxyUsage.SystemDefault) {
+                            if (usage != ProxyUsage.SystemProxy) {
                                 // credentials
                                 string strCredentials = appSettings["ProxyCredentials"];
                                 if (strCredentials != null
