@@ -53,13 +53,22 @@ namespace QUARONEX.LibGo.Helpers
         }
 
         /// <summary>
-        /// Disposes obj, if any, and sets the reference to null.
+        /// Disposes obj, if any, and sets the reference to null; returns null.
         /// </summary>
-        public static void Dispose<T>(ref T obj) where T : class, IDisposable
+        public static T Dispose<T>(ref T obj) where T : class, IDisposable
         {
             var o = obj;
             obj = null;
             o?.Dispose();
+            return null;
+        }
+
+        public static T? Dispose<T>(ref T? obj) where T : struct, IDisposable
+        {
+            var o = obj;
+            obj = null;
+            o?.Dispose();
+            return null;
         }
 
         public static void Swap<T>(ref T a, ref T b)
