@@ -427,11 +427,11 @@ public static class GDALInitializer
         var ps = WebRequestHelper.ProxySettings;
         if (ps is { })
         {
-            if (ps.Usage != ProxyUsage.UseNoProxy)
+            if (ps.Usage != ProxyUsage.Disabled)
             {
                 string proxyAddress;
                 string proxyLogin;
-                if (ps.Usage == ProxyUsage.UseSystemProxy)
+                if (ps.Usage == ProxyUsage.SystemProxy)
                 {
                     // Get the system proxy
                     var proxy = WebRequest.GetSystemWebProxy();
