@@ -16,7 +16,7 @@ public static class CheckInputHelper
         try
         {
             var ok = true;
-            var props = instance.GetType().GetOptionAndValueProperties();
+            var props = ReflectionHelpers.GetOptionAndValueProperties(instance.GetType());
             foreach (var curProp in props)
             {
                 var value = curProp.Item1.GetValue(instance);

@@ -4,15 +4,6 @@ namespace QUARONEX.LibGo.Helpers;
 
 public static class CommandLineHelpers
 {
-	public static NotParsed<TT> ToNotParsed<TT, TO>(this ParserResult<TO> parseResult, params Error[] additionalErrors)
-	{
-		// Throws InvalidCastException unless the result is NotParsed; the caller must check the
-		// tag first.
-		var errors = ((NotParsed<TO>)parseResult).Errors.Concat(additionalErrors);
-
-		return NotParsed<TT>.FromErrorList(parseResult.CurrentType, errors.ToArray());
-	}
-
 	/// <summary>
 	/// Returns default on failure, so a null return cannot tell a failed parse from a parsed null
 	/// value.

@@ -95,7 +95,7 @@ public sealed class CommandLineOptions(string? name, bool isSubOption, string st
 		// Drops empty tokens, such as a bare end brace stripped to nothing.
 		if (!string.IsNullOrEmpty(token))
 		{
-			Arguments.Add(Parser.UnescapeStringValue(token));
+			Arguments.Add(token);
 		}
 	}
 

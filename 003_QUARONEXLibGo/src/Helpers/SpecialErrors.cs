@@ -24,6 +24,17 @@ public sealed class InvalidInputError : CustomError
 	}
 }
 
+/// <summary>
+/// An error that only carries its text, e.g. an exception's message or a sub-option the parser did not know.
+/// </summary>
+public sealed class MessageError : CustomError
+{
+	public MessageError(string message)
+	{
+		Message = message;
+	}
+}
+
 public sealed class InvalidAppError : CustomError
 {
 	public InvalidAppError(string message)

@@ -96,7 +96,7 @@ public sealed class SubOptionsParser
     /// Matches the sub-option name without leading dashes against each property's tokens, honoring
     /// the parser's case sensitivity; the first matching property wins.
     /// </summary>
-    public ParserResult<object> ParseSubOption(Parser parser, CommandLineOptions subOption, Disposables disposables)
+    public List<Error> ParseSubOption(Parser parser, CommandLineOptions subOption, Disposables disposables)
     {
         var trimmedName = subOption.Name.TrimStart('-');
         var comparison = parser.Settings.CaseSensitive ? StringComparison.InvariantCulture : StringComparison.InvariantCultureIgnoreCase;
@@ -117,7 +117,7 @@ public sealed class SubOptionsParser
             }
         }
         // No token matched, which is reported as an unknown option.
-        return NotParsed<object>.FromErrorList(InstanceType, [new UnknownOptionError(subOption.Name)]);
+        return [new MessageError($"Option '{subOption.Name}' is unknown.")];
     }
 
     /// <summary>
@@ -134,7 +134,7 @@ public sealed class SubOptionsParser
             }
             else if (property.Attribute.Required)
             {
-                errors.Add(new MissingRequiredOptionError(new NameInfo(string.Empty, string.Join(" or ", property.Tokens.Select(static t => t.Item1)))));
+                errors.Add(new MessageError($"Required option '{string.Join(" or ", property.Tokens.Select(static t => t.Item1))}' is missing."));
             }
         }
     }

@@ -7,15 +7,15 @@ namespace QUARONEX.LibGo.Helpers;
 /// <summary>
 /// Extends unparsing to write sub-option properties as nested blocks after the regular options.
 /// </summary>
-public class UnParserWithSubOptions : UnParser
+public class UnParserWithSubOptions
 {
     public string StartBrace { get; set; } = "{";
     public string EndBrace { get; set; } = "}";
 
-    public override string FormatNiceCommandLine<T>(T options, string linePrefix)
+    public string FormatNiceCommandLine<T>(T options, string linePrefix)
     {
         var sb = new StringBuilder();
-        sb.Append(base.FormatNiceCommandLine(options, linePrefix));
+        sb.Append(formatNiceOptions(options, linePrefix));
 
         var subOptionsParser = new SubOptionsParser(options.GetType());
         foreach (var subOptionProperty in subOptionsParser.Properties)
@@ -54,9 +54,9 @@ public class UnParserWithSubOptions : UnParser
         return sb.ToString();
     }
 
-    public override string FormatCommandLine<T>(T options, Action<UnParserSettings> configuration)
+    public string FormatCommandLine<T>(T options, Action<UnParserSettings> configuration)
     {
-        var line = base.FormatCommandLine(options, configuration);
+        var line = Parser.Default.FormatCommandLine(options, configuration);
 
         var subOptionsParser = new SubOptionsParser(options.GetType());
         foreach (var subOptionProperty in subOptionsParser.Properties)
@@ -83,6 +83,24 @@ public class UnParserWithSubOptions : UnParser
         }
 
         return line;
+    }
+
+    /// <summary>
+    /// One line "name: value" per option or value that is set (null and empty lists are left out).
+    /// </summary>
+    private static string formatNiceOptions(object options, string linePrefix)
+    {
+        var sb = new StringBuilder();
+        foreach (var (property, attribute) in ReflectionHelpers.GetOptionAndValueProperties(options.GetType()))
+        {
+            var value = property.GetValue(options);
+            if (value == null || value is IList { Count: 0 })
+                continue;
+            var text = value is IEnumerable items and not string ? string.Join(", ", items.Cast<object>()) : value.ToString();
+            var name = (attribute as OptionAttribute)?.LongName ?? property.Name;
+            sb.Append($"{linePrefix}{(string.IsNullOrEmpty(name) ? property.Name : name)}: {text}{Environment.NewLine}");
+        }
+        return sb.ToString();
     }
 
     /// <summary>
