@@ -117,7 +117,7 @@ public abstract class LibGoApp<TR> : LibGoApp where TR : AppResult
 
 			// The log file is appended to rather than overwritten, and it stays open until the run
 			// ends or throws.
-			using (FileLogWriter fileLogWriter = new FileLogWriter(LogFile, supportChinese: true, appendExisting: true, tabsInsteadOfSpaces: false, null, LogFileLevel))
+			using (FileLogWriter fileLogWriter = new FileLogWriter(LogFile, addTimestamp: true, createImmediately: true, append: true, null, LogFileLevel))
 			{
 				try
 				{

@@ -20,7 +20,7 @@ public sealed class AppVersionAttribute : Attribute
 
 public static class LibGoAppHelpers
 {
-	public static string GetAppName(Type type)
+	public static string GetAppName(this Type type)
 	{
 		return CheckAppName(type.Name);
 	}
@@ -29,7 +29,7 @@ public static class LibGoAppHelpers
 	/// Removes one trailing "App", matched case-sensitively. For example, "ReprojectApp" becomes
 	/// "Reproject", and a name that is exactly "App" becomes empty.
 	/// </summary>
-	public static string CheckAppName(string name)
+	public static string CheckAppName(this string name)
 	{
 		if (name.EndsWith("App", StringComparison.Ordinal))
 		{
@@ -39,7 +39,7 @@ public static class LibGoAppHelpers
 		return name;
 	}
 
-	public static string GetAppDescription(Type type)
+	public static string GetAppDescription(this Type type)
 	{
 		return type.GetCustomAttribute<DescriptionAttribute>()?.Description ?? string.Empty;
 	}

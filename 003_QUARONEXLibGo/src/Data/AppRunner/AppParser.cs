@@ -9,7 +9,6 @@ using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
 using CommandLine;
-using CommandLine.Core;
 using CommandLine.Text;
 using QUARONEX.LibGo.AppRunner;
 using QUARONEX.LibGo.Collections;
@@ -259,23 +258,18 @@ public static class AppParser
                         // user wants to list apps
                         var autoBuild = new HelpText(new CustomSentenceBuilder(), AppParser.GetHeader(), string.Empty);
                         autoBuild.AddPreOptionsLine("The following apps are available" + path + ":");
-                        autoBuild.AdditionalNewLineAfterOption = true;
-                        autoBuild.AddDashesToOption = false;
-                        autoBuild.AddHelpAndVersionCommands = false;
+                        autoBuild.AutoHelp = false;
+                        autoBuild.AutoVersion = false;
 
-                        var specs = new List<Specification>();
+                        // Each app is shown as a name-plus-description line, followed by an empty line.
+                        var nameWidth = selectedApps.Select(t => t.GetAppName().Length).DefaultIfEmpty(0).Max();
                         foreach (var appType in selectedApps)
                         {
-                            // Each app is shown as a switch without dashes, giving a
-                            // name-plus-description table from the help builder.
-                            specs.Add(OptionSpecification.NewSwitch(string.Empty, appType.GetAppName(), false,
-                                appType.GetAppDescription(), string.Empty, false));
+                            autoBuild.AddPostOptionsLine(
+                                $"  {appType.GetAppName().PadRight(nameWidth)}    {appType.GetAppDescription()}");
+                            autoBuild.AddPostOptionsLine(string.Empty);
                         }
 
-                        autoBuild.AddOptions(
-                            // ReSharper disable once AssignNullToNotNullAttribute
-                            NotParsed<object>.FromErrorList(typeof(object)),
-                            specs.Cast<Specification>());
                         textWriter.WriteLine(autoBuild);
                     }
                     else if (!string.IsNullOrEmpty(options.AppName))
@@ -304,68 +298,62 @@ public static class AppParser
                                             true; // e.g. median and Median equivalent
                                     });
                                     var pres = ParseWithSubOptions.ParseArguments(parser2, app, commandLine, disposables);
-                                    if (pres is Parsed<LibGoApp> _)
+                                    if (pres.Count == 0)
                                     {
                                         // check manually on select
                                         var errors = new List<InvalidInputError>();
                                         // With checkInput false the app is returned after parsing
                                         // alone, without its own input validation.
-                                        if (!checkInput || app.CheckInput(errors))
+                                        if (!checkInput || app.CheckInput(errors, false))
                                         {
                                             return true;
                                         }
                                         else
                                         {
                                             // ReSharper disable once AssignNullToNotNullAttribute
-                                            GenerateHelpText(
-                                                NotParsed<LibGoApp>.FromErrorList(selectedApp,
-                                                    errors.Cast<Error>().ToArray()), false, textWriter);
+                                            GenerateHelpText(selectedApp, errors, false, textWriter);
                                         }
                                     }
                                     else
                                     {
-                                        GenerateHelpText((NotParsed<LibGoApp>)pres, false, textWriter);
+                                        GenerateHelpText(selectedApp, pres, false, textWriter);
                                     }
                                 }
                                 catch (Exception e)
                                 {
                                     // generate error
-                                    GenerateHelpText(
-                                        NotParsed<LibGoApp>.FromErrorList(selectedApp, new MessageError(e.Message)),
-                                        false, textWriter);
+                                    GenerateHelpText(selectedApp, [new MessageError(e.Message)], false, textWriter);
                                 }
                             }
                             else
                             {
                                 // With --help and a known app, only that app's help is printed and
                                 // nothing runs.
-                                GenerateHelpText(NotParsed<LibGoApp>.FromErrorList(selectedApp), false, textWriter);
+                                GenerateHelpText(selectedApp, [], false, textWriter);
                             }
                         }
                         else
                         {
-                            GenerateHelpText(
-                                NotParsed<AppOptions>.FromErrorList(typeof(AppOptions), new InvalidAppError(
-                                    $"The requested app '{options.AppName}' was not found{path}.")), true, textWriter);
+                            GenerateHelpText(typeof(AppOptions), [new InvalidAppError(
+                                    $"The requested app '{options.AppName}' was not found{path}.")], true, textWriter);
                         }
                     }
                     else
                     {
                         // Neither an app name nor --list was given, so the general runner help is
                         // shown.
-                        GenerateHelpText(NotParsed<AppOptions>.FromErrorList(typeof(AppOptions)), true, textWriter);
+                        GenerateHelpText(typeof(AppOptions), [], true, textWriter);
                     }
                 }
                 else
                 {
-                    GenerateHelpText((NotParsed<AppOptions>)opt, true, textWriter);
+                    GenerateHelpText(typeof(AppOptions), opt.Errors, true, textWriter);
                 }
             }
         }
         catch (Exception e)
         {
-            GenerateHelpText(NotParsed<AppOptions>.FromErrorList(typeof(AppOptions), new MessageError(e.Message)), true,
-                textWriter);
+            GenerateHelpText(typeof(AppOptions), [new MessageError(e.Message)], true, textWriter);
         }
 
         // Every path except a parsed and validated app ends here; app stays null unless it was
@@ -430,11 +418,12 @@ public static class AppParser
                         maxDisplayWidth - indentNum,
                     AdditionalNewLineAfterOption = true,
                     AddDashesToOption = true,
-                    AddHelpAndVersionCommands = false
+                    AutoHelp = false,
+                    AutoVersion = false
                 };
                 // An empty error list on the token type makes the builder render only that type's
                 // options.
-                autoBuild.AddOptions(NotParsed<object>.FromErrorList(token.Item2), null);
+                autoBuild.AddOptions(ParseEmpty(token.Item2));
 
                 // Each new line of the built help gets the current indent so nested blocks line
                 // up; trailing blank lines are trimmed so the closing brace follows directly.
@@ -455,26 +444,55 @@ public static class AppParser
         }
     }
 
-    private static void GenerateHelpText<T>(NotParsed<T> notParsed, bool addHelpAndVersionCommands,
+    private static void GenerateHelpText(Type currentType, IEnumerable<Error> errors, bool addHelpAndVersionCommands,
         TextWriter textWriter)
     {
-        // Help is wrapped at 80 columns; the unparser hides the application alias in usage
-        // examples.
-        var autoBuild = HelpText.AutoBuild(
-            notParsed, 80, null,
-            addHelpAndVersionCommands, new CustomSentenceBuilder(), new UnParserWithSubOptions
-                {IncludeApplicationAlias = false}
-        );
-        autoBuild.Heading = AppParser.GetHeader();
-        autoBuild.Copyright = string.Empty;
+        // Help is wrapped at 80 columns: the given errors, the usage examples of the type, then
+        // its options.
+        var typeResult = ParseEmpty(currentType);
+        var sentenceBuilder = new CustomSentenceBuilder();
+        var autoBuild = new HelpText(sentenceBuilder, AppParser.GetHeader(), string.Empty)
+        {
+            MaximumDisplayWidth = 80,
+            AdditionalNewLineAfterOption = true,
+            AutoHelp = addHelpAndVersionCommands,
+            AutoVersion = addHelpAndVersionCommands
+        };
+
+        // Help and version requests are no errors to show.
+        var errorLines = errors.Where(e => e.Tag is not (ErrorType.HelpRequestedError or ErrorType.VersionRequestedError))
+            .Select(e => "  " + sentenceBuilder.FormatError(e)).ToList();
+        if (errorLines.Count > 0)
+        {
+            autoBuild.AddPreOptionsLine(Environment.NewLine + sentenceBuilder.ErrorsHeadingText());
+            autoBuild.AddPreOptionsLines(errorLines);
+        }
+
+        var usageLines = HelpText.RenderUsageTextAsLines(typeResult, example => example).ToList();
+        if (usageLines.Count > 0)
+        {
+            autoBuild.AddPreOptionsLine(Environment.NewLine + sentenceBuilder.UsageHeadingText());
+            autoBuild.AddPreOptionsLines(usageLines);
+        }
 
         autoBuild.AddPreOptionsLine(string.Empty);
         autoBuild.AddPreOptionsLine(string.Empty);
         autoBuild.AddPreOptionsLine("The following options are available:");
+        autoBuild.AddOptions(typeResult);
 
         textWriter.Write(autoBuild);
         // Sub-options are printed after the standard help, starting at an indent of two.
-        AppParser.GenerateSubOptionsHelp(notParsed.CurrentType, textWriter,  autoBuild.MaximumDisplayWidth, 2);
+        AppParser.GenerateSubOptionsHelp(currentType, textWriter,  autoBuild.MaximumDisplayWidth, 2);
+    }
+
+    /// <summary>
+    /// Parses no arguments into a new instance of the type: the help text takes the type's options
+    /// and usage examples from that result.
+    /// </summary>
+    private static ParserResult<object> ParseEmpty(Type type)
+    {
+        using var parser = new Parser(with => with.HelpWriter = null);
+        return parser.ParseArguments(() => Activator.CreateInstance(type), []);
     }
 
     private static ParserResult<AppOptions> ParseOptions(CommandLineOptions commandLine)
@@ -496,8 +514,26 @@ public static class AppParser
 }
 
 /// <summary> A CommandLineParser custom sentence builder. </summary>
-public class CustomSentenceBuilder : DefaultSentenceBuilder
+public class CustomSentenceBuilder : SentenceBuilder
 {
+    /// <summary> The package's own sentences, used for every text not set here. </summary>
+    private readonly SentenceBuilder defaults = SentenceBuilder.Create();
+
+    public override Func<string> RequiredWord => defaults.RequiredWord;
+
+    public override Func<string> OptionGroupWord => defaults.OptionGroupWord;
+
+    public override Func<bool, string> HelpCommandText => defaults.HelpCommandText;
+
+    public override Func<bool, string> VersionCommandText => defaults.VersionCommandText;
+
+    /// <summary> Our own errors carry their text; the others are worded by the package. </summary>
+    public override Func<Error, string> FormatError =>
+        error => error is CustomError custom ? custom.Message : defaults.FormatError(error);
+
+    public override Func<IEnumerable<MutuallyExclusiveSetError>, string> FormatMutuallyExclusiveSetErrors =>
+        defaults.FormatMutuallyExclusiveSetErrors;
+
     /// <summary> Gets the errors heading text. </summary>
     /// <value> The errors heading text. </value>
     public override Func<string> ErrorsHeadingText =>  () =>
