@@ -1,6 +1,6 @@
 using QUARONEX.LibGo.ComputeDevice;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Parallel;
+
 
 namespace QUARONEX.LibGo.Processing.Correlator
 {

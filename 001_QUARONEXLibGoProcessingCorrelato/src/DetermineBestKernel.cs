@@ -1,5 +1,5 @@
 using QUARONEX.LibGo.ComputeDevice;
-using QUARONEX.LibGo.Parallel;
+
 
 namespace QUARONEX.LibGo.Processing.Correlator
 {

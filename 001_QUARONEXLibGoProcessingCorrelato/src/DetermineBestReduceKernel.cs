@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 using QUARONEX.LibGo.ComputeDevice;
-using QUARONEX.LibGo.Parallel;
+
 
 namespace QUARONEX.LibGo.Processing.Correlator
 {

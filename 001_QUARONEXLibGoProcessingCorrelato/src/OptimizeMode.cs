@@ -1,0 +1,10 @@
+namespace QUARONEX.LibGo.Processing.Correlator
+{
+    /// <summary>
+    /// The raster whose points are optimised.
+    /// </summary>
+    public enum OptimizeMode
+    {
+        Master
+    }
+}
