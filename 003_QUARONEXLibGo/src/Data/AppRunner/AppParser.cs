@@ -455,6 +455,7 @@ public static class AppParser
         {
             MaximumDisplayWidth = 80,
             AdditionalNewLineAfterOption = true,
+            AddDashesToOption = true,
             AutoHelp = addHelpAndVersionCommands,
             AutoVersion = addHelpAndVersionCommands
         };
