@@ -84,7 +84,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
                 // Tile the target area into blocks of at most 4096x4096 pixels, the same limit
                 // used for the single-call path above; each block gets its own DrawMapInfo and is
                 // drawn separately.
-                IndexExtentParts parts = IndexExtentParts.GetParts(ref fullIndexExtent, 4096, 4096);
+                IndexExtentParts parts = IndexExtentParts.GetParts(ref fullIndexExtent, 4096);
                 foreach (IndexExtent saveDirIndexExtent in parts.EnumerateParts()) {
                     DrawMapInfo saveDirMapInfo = mapInfo.GetPartDrawMapInfo(saveDirIndexExtent);
                     relevantIndexExtent = raster.getRelevantPixelRange(saveDirMapInfo.Extent);

@@ -184,7 +184,7 @@ public static class DrawMapHelpers
 			var indexExtent = new IndexExtent(0, 0, drawMapInfo.Width - 1, drawMapInfo.Height - 1);
 			// The map is rendered in parts of at most 1024 by 1024 pixels, so one bitmap never has
 			// to hold the whole output; progress advances by 1 / part count per finished part.
-			IndexExtentParts mapParts = IndexExtentParts.GetParts(ref indexExtent, 1024, 1024);
+			IndexExtentParts mapParts = IndexExtentParts.GetParts(ref indexExtent, 1024);
 			double progress = 0;
 			if (pb != null)
 				progress = 1d / mapParts.GetPartCount();
@@ -295,7 +295,7 @@ public static class DrawMapHelpers
 		var indexExtent = new IndexExtent(0, 0, drawInfo.Width - 1, drawInfo.Height - 1);
 		// The overlay is built in parts of at most 2048 by 2048 pixels to limit the size of each
 		// temporary bitmap.
-		foreach (IndexExtent mapPart in IndexExtentParts.GetParts(ref indexExtent, 2048, 2048).EnumerateParts())
+		foreach (IndexExtent mapPart in IndexExtentParts.GetParts(ref indexExtent, 2048).EnumerateParts())
 		{
 			var partMapInfo = drawInfo.GetPartDrawMapInfo(mapPart);
 			drawViewShed(viewShedRaster, mapSettings, partMapInfo, renderer, mapPart.Start.X, mapPart.Start.Y, invisible, visible);
@@ -324,9 +324,9 @@ public static class DrawMapHelpers
 			restrictedParts.RunForBlocks(ProcessInfo.NoDialog,
 				targetBlock =>
 				{
-					using BlockPixels<byte> data = viewShedBand.GetBlockPixels(targetBlock.RasterBlockIndex);
-					for (int j = targetBlock.PixelIndexExtent.Start.Y; j <= targetBlock.PixelIndexExtent.End.Y; j++)
-						for (int i = targetBlock.PixelIndexExtent.Start.X; i <= targetBlock.PixelIndexExtent.End.X; i++)
+					using BlockPixels<byte> data = viewShedBand.GetBlockPixels(targetBlock.Index);
+					for (int j = targetBlock.IndexExtent.Start.Y; j <= targetBlock.IndexExtent.End.Y; j++)
+						for (int i = targetBlock.IndexExtent.Start.X; i <= targetBlock.IndexExtent.End.X; i++)
 							span.SetValueUnsafe(i - X, j - Y, data[i, j] == 1 ? visible : invisible);
 				});
 		}
@@ -337,7 +337,7 @@ public static class DrawMapHelpers
 	public static void DrawShading(ProcessInfo processInfo, DrawMapSettings mapSettings, DrawMapInfo drawInfo, Renderer renderer)
 	{
 		var indexExtent = new IndexExtent(0, 0, drawInfo.Width - 1, drawInfo.Height - 1);
-		foreach (IndexExtent mapPart in IndexExtentParts.GetParts(ref indexExtent, 2048, 2048).EnumerateParts())
+		foreach (IndexExtent mapPart in IndexExtentParts.GetParts(ref indexExtent, 2048).EnumerateParts())
 		{
 			var partMapInfo = drawInfo.GetPartDrawMapInfo(mapPart);
 			var heightMap = new HeightMap(partMapInfo, HeightMapStatsMode.NotNeeded);

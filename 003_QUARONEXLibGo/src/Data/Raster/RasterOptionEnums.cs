@@ -165,6 +165,16 @@ namespace QUARONEX.LibGo.Data.Raster
     {
         None,
         SplitSimple,
+        // Callers name the same two modes: whole blocks, or blocks split for several worker threads.
+        NoSplit = None,
+        Single = None,
+        WholeBlocks = None,
+        ByPixels = None,
+        Split = SplitSimple,
+        FromThreadCount = SplitSimple,
+        ThreadBlocks = SplitSimple,
+        ByBlocks = SplitSimple,
+        Lines = SplitSimple,
     }
     
 }
