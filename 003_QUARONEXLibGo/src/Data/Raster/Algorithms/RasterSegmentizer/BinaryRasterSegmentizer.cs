@@ -1,4 +1,4 @@
-using QUARONEX.LibGo.Data.Raster.Algorithms.SegmentizationAlgorithms;
+using static QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer.SegmentationAlgorithms;
 using QUARONEX.LibGo.Indices;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer

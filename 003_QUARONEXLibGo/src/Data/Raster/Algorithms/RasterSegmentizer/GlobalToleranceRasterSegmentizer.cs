@@ -1,5 +1,5 @@
 using System;
-using QUARONEX.LibGo.Data.Raster.Algorithms.SegmentizationAlgorithms;
+using static QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer.SegmentationAlgorithms;
 using QUARONEX.LibGo.Indices;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer

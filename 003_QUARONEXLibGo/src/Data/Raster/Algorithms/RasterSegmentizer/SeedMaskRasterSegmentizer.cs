@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using QUARONEX.LibGo.Data.Raster.Algorithms.SegmentizationAlgorithms;
+using static QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer.SegmentationAlgorithms;
 using QUARONEX.LibGo.Indices;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer

@@ -5,7 +5,7 @@ using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using System;
 using System.Collections.Generic;
-using static QUARONEX.LibGo.Data.Raster.Algorithms.SegmentationAlgorithms;
+using static QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer.SegmentationAlgorithms;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer
 {
