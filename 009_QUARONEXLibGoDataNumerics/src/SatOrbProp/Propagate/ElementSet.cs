@@ -118,7 +118,7 @@ public record ElementSet(double XMO,
     double xnp = (0.07436691613317) / XNO;
     const double xnp3 = 0.66666667;
     double a1 = Math.Pow(xnp, xnp3);
-    const double cnst1 = 1.5 * C1.CK2;
+    double cnst1 = 1.5 * C1.CK2;
     double ak1 = Math.Pow(Math.Cos(XINCL), 2.0);
     double t2 = EO * EO;
     // An eccentricity of 1 or more makes this infinite or NaN, and a NaN period returns false.
