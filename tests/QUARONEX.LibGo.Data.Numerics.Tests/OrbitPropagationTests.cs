@@ -24,4 +24,16 @@ public class OrbitPropagationTests
         Assert.Equal(-0.44829, state.Velocity.Y / 1000, 0.0001);
         Assert.Equal(-7.22879, state.Velocity.Z / 1000, 0.0001);
     }
+
+    [Fact]
+    public void TwelveHourOrbitIsDeepSpace()
+    {
+        // Deep-space test case of Spacetrack Report No. 3 (period about 10.5 hours).
+        var deep = new TleEntry("11801",
+            "1 11801U          80230.29629788  .01431103  00000-0  14311-1       8",
+            "2 11801  46.7916 230.4354 7318036  47.4722  10.4117  2.28537848     6");
+
+        Assert.True(deep.CreateOrbit().ElementSet.isDeep());
+        Assert.False(Tle.CreateOrbit().ElementSet.isDeep());
+    }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Text.Json.Serialization;
 using CommandLine;
 using QUARONEX.LibGo.PropertyBag;
-using QUARONEX.LibGo.JSON;
 
 namespace QUARONEX.LibGo.Data.Numerics.PanSharpening;
 

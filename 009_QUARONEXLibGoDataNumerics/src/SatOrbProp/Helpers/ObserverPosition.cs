@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Spatiotemporal;
 using QUARONEX.LibGo.Vector;
 using System;
 

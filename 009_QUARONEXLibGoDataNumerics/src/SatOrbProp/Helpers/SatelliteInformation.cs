@@ -2,7 +2,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
-using QUARONEX.LibGo.Spatiotemporal;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 using System;
