@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Drawing;
-using QUARONEX.LibGo.Extensions;
 using QUARONEX.LibGo.WinForms.ColorPicker;
 using QUARONEX.LibGo.WinForms.Helpers;
 

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
-using QUARONEX.LibGo.Extensions;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms.Forms;
 using Microsoft.Extensions.Logging;
