@@ -7,7 +7,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
     /// combined with OR.
     /// </summary>
     [Flags]
-    public enum TextureFlags : byte
+    public enum TextureFlags : ushort
     {
         Nothing = 0x0,
         ForceSRGB = 0x1,
@@ -16,6 +16,9 @@ namespace QUARONEX.LibGo.Data.DirectXTex
         AlphaClip = 0x8,
         AlphaFull = 0x10,
         CompressionAllowed = 0x20,
-        UseDirectComputeBC7 = 0x40
+        UseDirectComputeBC7 = 0x40,
+        QuickCompress = 0x80,
+        DitherCompression = 0x100,
+        SrgbInCompression = 0x200
     }
 }
