@@ -1,6 +1,7 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Data.GDI;
 using QUARONEX.LibGo.Data.Helpers;
+using ImageTileEncoder = QUARONEX.LibGo.Data.GDI.ImageTileEncoder;
 using System.Drawing.Imaging;
 using System.IO;
 
@@ -16,7 +17,7 @@ namespace QUARONEX.LibGo.Drawing.Raster
 
         private readonly ImageTileEncoder transparentEncoder;
 
-        public override RasterStoredObjectDataFormat Format => RasterStoredObjectDataFormat.JpegPng;
+        public override RasterStoredObjectDataFormat Format => RasterStoredObjectDataFormat.JpegEx;
 
         public override float Quality { get; }
 

@@ -1,6 +1,7 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Data.GDI;
 using QUARONEX.LibGo.Data.Helpers;
+using ImageTileEncoder = QUARONEX.LibGo.Data.GDI.ImageTileEncoder;
 using System.Drawing.Imaging;
 using System.IO;
 

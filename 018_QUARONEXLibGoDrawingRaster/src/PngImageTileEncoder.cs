@@ -3,6 +3,7 @@ using System.IO;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Data.GDI;
 using QUARONEX.LibGo.Data.Helpers;
+using ImageTileEncoder = QUARONEX.LibGo.Data.GDI.ImageTileEncoder;
 
 namespace QUARONEX.LibGo.Drawing.Raster
 {
