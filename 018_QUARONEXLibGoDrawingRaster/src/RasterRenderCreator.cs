@@ -1,7 +1,6 @@
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
-using QUARONEX.LibGo.Flags;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.NumericConverters;
 using QUARONEX.LibGo.Indices;

@@ -3,7 +3,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Logging;
 using QUARONEX.LibGo.Raster;
 
 namespace QUARONEX.LibGo.Drawing.Raster;
