@@ -184,7 +184,7 @@ namespace QUARONEX.LibGo.Data.Feature
             }
             return similarColumn;
         }
-        public static bool IsNumericType(Type? type)
+        public static bool IsNumericType(this Type? type)
         {
             if (type == null)
                 return false;
@@ -297,6 +297,12 @@ namespace QUARONEX.LibGo.Data.Feature
                 colNew.ExtendedProperties[key] = column.ExtendedProperties[key];
             }
             return colNew;
+        }
+        public static DataColumn CreateColumn(string name, Type type, bool isNullable = true, int maxLength = -1)
+        {
+            DataColumn col = CreateColumn(name, type, null, true, maxLength);
+            col.AllowDBNull = isNullable;
+            return col;
         }
         public static DataColumn CreateColumn(string _Name, Type _Type, object _DefaultValue, bool _Editable)
         {

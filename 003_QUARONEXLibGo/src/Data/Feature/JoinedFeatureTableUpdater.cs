@@ -6,7 +6,6 @@ using System.Linq;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Data.Cache.Helpers;
 using QUARONEX.LibGo.CoordinateSystems;
 using System;
 using System.Linq;

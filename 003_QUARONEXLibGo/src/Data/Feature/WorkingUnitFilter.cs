@@ -1,8 +1,6 @@
-using QUARONEX.LibGo.Expressions;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Data.Cache.Helpers;
 
 namespace QUARONEX.LibGo.Data.Feature
 {
