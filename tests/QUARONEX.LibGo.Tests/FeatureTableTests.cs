@@ -1,0 +1,66 @@
+using System.Data;
+using System.Xml;
+using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.UndoRedo;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Xml;
+
+namespace QUARONEX.LibGo.Tests;
+
+// A CSV layer as a project stores and reopens it: the loader's creation info is exported and read
+// back through FeatureTableLoader, which finds the CSV loader by its type.
+public class FeatureTableTests
+{
+    private sealed class Buttons : IHasUndoRedoButtons
+    {
+        public void SetUndoButtonEnabled(bool enable, string tooltip) { }
+        public void SetRedoButtonEnabled(bool enable, string tooltip) { }
+    }
+
+    private static FeatureTable Load(string csv)
+    {
+        string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+        File.WriteAllText(path, csv);
+        var columns = new Dictionary<string, Type> { ["NAME"] = typeof(string), ["X"] = typeof(double), ["Y"] = typeof(double) };
+        var loader = new CsvFeatureTableLoader(path, ColumnSeparatorString.Semicolon, ".", "X", "Y", "", columns, null);
+        var doc = new XmlDocument();
+        var layerNode = doc.AppendChild(doc.CreateElement("Layer"))!;
+        layerNode.AppendChild(loader.ExportToXml(new ExportImportSettings((string)null), doc));
+        return FeatureTableLoader.ImportLoader(new ExportImportSettings((string)null), layerNode, null).OpenExisting(ProcessInfo.NoDialog);
+    }
+
+    [Fact]
+    public void Csv_LoadsRowsAndPointGeometries()
+    {
+        using var table = Load("Name;X;Y\nA;1.5;2\nB;3;4\n");
+        var rows = table.Rows.Cast<FeatureRow>().ToList();
+        Assert.Equal(["A", "B"], rows.Select(r => (string)r["NAME"]));
+        var point = Assert.IsType<DPoint>(rows[0].Geometry);
+        Assert.Equal(new DVector2(1.5, 2), point.Vec2);
+        Assert.Equal(DataRowState.Unchanged, rows[1].RowState);
+    }
+
+    [Fact]
+    public void Csv_MalformedRowIsSkipped_OthersKeepTheirLineIds()
+    {
+        using var table = Load("Name;X;Y\nA;1;2\nB;x;4\nC;5;6\n");
+        Assert.Equal([0, 2], table.Rows.Cast<FeatureRow>().Select(r => (int)r["FID"]));
+    }
+
+    [Fact]
+    public void AttributeEdit_UndoAndRedo()
+    {
+        using var table = Load("Name;X;Y\nA;1;2\n");
+        var manager = new UndoRedoManager(new Buttons());
+        table.UndoRedoManager = manager;
+        table.StartEditing();
+        var row = (FeatureRow)table.Rows[0];
+        row["NAME"] = "Z";
+
+        Assert.True(manager.Undo());
+        Assert.Equal("A", row["NAME"]);
+        Assert.True(manager.Redo());
+        Assert.Equal("Z", row["NAME"]);
+    }
+}
