@@ -20,6 +20,8 @@ public class CredentialStore : BaseCredentialStore
         LoadFromFolder(Path.Combine(MiscHelpers.ProgramFolder, "Credentials"), true);
     }
 
+    public bool AddCredential(string id, AuthenticationEntry entry) => AddEntry(id, entry);
+
     public static void GetAuthenticationTypeAndId(string url, out string type, out string id)
     {
         var options = WebRequestHelper.GetOpenOptions(ref url);

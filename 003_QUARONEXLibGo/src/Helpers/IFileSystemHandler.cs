@@ -9,7 +9,7 @@ public interface IFileSystemHandler
 
     bool FileExists(string path);
 
-    (string relPath, bool isDirectory)[] GetEntries(string path, RecursiveMode recursive, bool skipHidden=false);
+    (string path, bool isDirectory)[] GetEntries(string path, RecursiveMode recursive, bool skipHidden=false);
 
     string[] GetFiles(string path, bool skipHidden=false);
     string[] GetDirectories(string path, bool skipHidden = false);

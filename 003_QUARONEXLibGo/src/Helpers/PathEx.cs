@@ -57,7 +57,7 @@ namespace QUARONEX.LibGo.Helpers
         /// rootLength is the length of the root prefix; e.g. "C:\x" gives 2 and "//srv/share/x"
         /// gives 5, the index of the separator after the server.
         /// </summary>
-        public static bool IsPathRooted(string? path, out int rootLength, out bool preferBackslashAsSep, out PathStyle pathStyle)
+        public static bool IsPathRooted(this string? path, out int rootLength, out bool preferBackslashAsSep, out PathStyle pathStyle)
         {
             if (!string.IsNullOrEmpty(path))
             {
@@ -300,7 +300,7 @@ namespace QUARONEX.LibGo.Helpers
                         }
                         else
                         {
-                            newParts.Add((part.start, part.end, PathPartType.ParentDirIndicator));
+                            newParts.Add((part.start, part.end, PathPartType.SuperFolderKeyword));
                         }
                     }
                 }
@@ -402,7 +402,7 @@ namespace QUARONEX.LibGo.Helpers
             return result;
         }
 
-        public static string? NormalizeRooted(string? path)
+        public static string? NormalizeRooted(this string? path)
         {
             bool isRooted;
             int rootLength;

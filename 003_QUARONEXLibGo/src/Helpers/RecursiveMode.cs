@@ -11,5 +11,10 @@ namespace QUARONEX.LibGo.Helpers
 		None = 0,
 		Folders = 1,
 		Zip = 2,
+		NonRecursive = None,
+		Recursive = Folders,
+		ExpandZips = Zip,
+		Default = Folders,
+		AllZipFiles = Folders | Zip,
 	}
 }
