@@ -42,7 +42,7 @@ public class EmbeddedResourceCache
                 foreach (XmlNode childNode in embeddedResourcesNode.ChildNodes)
                 {
                     int embeddedId = -1;
-                    if (Xml.XmlHelper.importAttribute(exportImportSettings, childNode, EmbeddedIdStr, ref embeddedId))
+                    if (Xml.XmlHelper.importAttribute(exportImportSettings, childNode, EmbeddedIdStr, ref embeddedId, null))
                     {
                         lastIndex = Math.Max(lastIndex, embeddedId);
                         embeddedResourcesNodes.Add(embeddedId, childNode);

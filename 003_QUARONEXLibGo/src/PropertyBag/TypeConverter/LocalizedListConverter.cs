@@ -46,7 +46,7 @@ public class LocalizedListConverter : System.ComponentModel.TypeConverter
         ILocalizedList? list = getList(context);
         if (list != null)
         {
-            object[] values = list.GetValues();
+            var values = list.GetValues();
             return new StandardValuesCollection(values);
         }
         return null;
