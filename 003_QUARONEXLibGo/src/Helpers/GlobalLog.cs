@@ -233,6 +233,10 @@ namespace QUARONEX.LibGo.Helpers
         public static void LogWarning(Exception exc) { Logger.LogWarning(exc); }
         public static void LogWarning(Exception exc, string message) { Logger.LogWarning(exc, message); }
         public static void LogWarning(string message) { Logger.LogWarning(message); }
+        /// <summary>
+        /// With silentLogWriter the message goes to the background loggers only, not to the UI.
+        /// </summary>
+        public static void LogWarning(string message, bool silentLogWriter) { (silentLogWriter ? BgLogger : Logger).LogWarning(message); }
 
         public static void LogError(Exception exc) { Logger.LogError(exc); }
         public static void LogError(Exception exc, string message) { Logger.LogError(exc, message); }
