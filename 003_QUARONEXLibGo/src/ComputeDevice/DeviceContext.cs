@@ -15,7 +15,7 @@ public static class RunTypeExtensions
     /// <summary>
     /// RunType is used as a flag set; any value that carries the Blocking bit counts as blocking.
     /// </summary>
-    public static bool IsBlocking(this RunType runType) => (runType & RunType.Blocking) != RunType.Undefined;
+    public static bool IsBlocking(this RunType runType) => (runType & RunType.Blocking) != 0;
 }
 
 /// <summary>
@@ -48,7 +48,7 @@ public readonly struct KernelGrid
         // rounded up in each dimension.
         var blockSize = WorkGroupSizeHelper.GetOptimal2DWorkSize(totalSize, warpSize, maxThreadCount);
         return new KernelGrid(
-            MiscHelpers.DivRoundUp(totalSize, blockSize),
+            totalSize.DivRoundUp(blockSize),
             blockSize);
     }
 

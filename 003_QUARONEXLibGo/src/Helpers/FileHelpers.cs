@@ -63,7 +63,7 @@ namespace QUARONEX.LibGo.Helpers
         /// The folder path ending with a directory separator, e.g. "C:\Data" gives "C:\Data\".
         /// Null or empty is returned unchanged.
         /// </summary>
-        public static string FolderNameWithFinalBSlash(string folder)
+        public static string FolderNameWithFinalBSlash(this string folder)
         {
             if (string.IsNullOrEmpty(folder) || folder[^1] == '\\' || folder[^1] == '/')
                 return folder;

@@ -1,6 +1,7 @@
 using System.Text;
 using QUARONEX.LibGo.Helpers;
 using ICSharpCode.SharpZipLib.Zip;
+using static System.IO.Compression.ZipFileExtensions;
 namespace QUARONEX.LibGo.Zip;
 
 public static class ZipHelpers
@@ -181,9 +182,9 @@ public static class ZipHelpers
             throw new ArgumentNullException(nameof(destinationDirectoryName));
         }
 
-        // isStreamOwner: true means the caller's stream is closed when extraction ends, even if it
+        // leaveOpen: false means the caller's stream is closed when extraction ends, even if it
         // fails.
-        using var zf = new ZipFile(sourceArchiveStream, isStreamOwner: true, ZipStringCodec);
+        using var zf = new ZipFile(sourceArchiveStream, leaveOpen: false, ZipStringCodec);
         var destinationDirectoryFullPath = System.IO.Directory.CreateDirectory(destinationDirectoryName).FullName;
         if (!System.IO.Path.EndsInDirectorySeparator(destinationDirectoryFullPath))
         {

@@ -60,6 +60,16 @@ namespace QUARONEX.LibGo.Helpers.PinnedSpan
 
 		/// <summary>
 		/// Masks Aligned16, Aligned32, Aligned64 </summary>
-		AlignedMask  = Aligned16 | Aligned32 | Aligned64
+		AlignedMask  = Aligned16 | Aligned32 | Aligned64,
+
+		Align16 = Aligned16,
+		Align32 = Aligned32,
+		Align64 = Aligned64,
+		ExtraModeMask = AlignedMask,
+
+		/// <summary>
+		/// Asks the creator of a texture's memory to keep it addressable by Direct3D.
+		/// </summary>
+		EnsureAddressingIsPossibleInD3D = 128
 	}
 }

@@ -1,0 +1,38 @@
+using System;
+using QUARONEX.LibGo.Helpers.PinnedSpan;
+using QUARONEX.LibGo.Indices;
+using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Vector;
+namespace QUARONEX.LibGo.Helpers.StatsComputer;
+public readonly struct FloatStatsComputer : IStatsComputer<Single>
+{
+    public CombinableHistogram<Single> ComputeHistogram(in PinnedSpan2D<Single> data, in IndexExtent indexExtent, in MinMax minMax, NoDataInfo<Single> noDataInfo)
+    {
+        // The bin array type is chosen from the cell count, widened to 64 bits so a large extent
+        // cannot overflow; e.g. 70000 x 70000 is 4.9e9 cells.
+        var histogram = new FloatHistogram(minMax, BinArray.GetFittingBinArrayType((UInt64) indexExtent.Width * (UInt64) indexExtent.Height));
+
+        // No-data cells are skipped, so the total count can be lower than the cell count.
+        data.ComputeHist(indexExtent, noDataInfo, histogram);
+        return histogram;
+    }
+
+    /// <summary>
+    /// Gives a histogram with no counts, for example to combine partial histograms into.
+    /// </summary>
+    public CombinableHistogram<Single> CreateEmptyHistogram(in MinMax minMax, BinArrayType binArrayType)
+    {
+        return new FloatHistogram(in minMax, binArrayType);
+    }
+    #region Explicit Interface Methods
+
+    CombinableHistogram<Single> IStatsComputer<Single>.ComputeHistogram(in PinnedSpan2D<Single> data, in IndexExtent indexExtent, in MinMax minMax, NoDataInfo<Single> noDataInfo)
+    {
+        return ComputeHistogram(in data, in indexExtent, in minMax, noDataInfo);
+    }
+    CombinableHistogram<Single> IStatsComputer<Single>.CreateEmptyHistogram(in MinMax minMax, BinArrayType binArrayType)
+    {
+        return CreateEmptyHistogram(in minMax, binArrayType);
+    }
+    #endregion
+}
