@@ -8,6 +8,8 @@ public sealed class Disposer : IDisposable
 {
 	private readonly List<IDisposable> disposables = new();
 
+	public static Disposer Create() => new();
+
 	/// <summary>
 	/// Returns the object given, so a call can wrap its creation.
 	/// </summary>
