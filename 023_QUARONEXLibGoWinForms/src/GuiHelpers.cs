@@ -1110,7 +1110,7 @@ namespace QUARONEX.LibGo.WinForms
                 {
                     // Only a result of 0 from GetMatchingFilterIndex rejects the name. An empty
                     // filter, a filter containing *.* and a file name without extension all pass.
-                    MessageBoxEx.Show(ResLibGoStrings.SaveFile_InvalidExtension, ResLibGoStrings.Error, MessageBoxExButtons.Ok, MessageBoxExIcon.Warning);
+                    MessageBoxEx.Show(ResLibGoStrings.SaveFile_InvalidExtension, ResLibGoStrings.Error, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
                     return null;
                 }
                 // The directory is remembered only for an accepted name. Cancelling or a rejected

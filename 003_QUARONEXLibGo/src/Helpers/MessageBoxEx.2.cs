@@ -60,7 +60,11 @@ namespace QUARONEX.LibGo.Helpers
 		YesAllYesNoNoAll,
 		YesAllYesNo,
 		YesNoNoAll,
-		YesNoNoAllCancel
+		YesNoNoAllCancel,
+		/// <summary>
+		/// No set given: the box shows a single OK button.
+		/// </summary>
+		None
 	}
 
 	//The following values are the possible icon bits:

@@ -290,7 +290,7 @@ public sealed class WinFormsMessageBox
                 AddButton(MessageBoxExResult.Cancel);
                 break;
 
-            case MessageBoxExButtons.YesYesAllNoNoAll:
+            case MessageBoxExButtons.YesAllYesNoNoAll:
                 // In this layout, and in YesYesAllNo, YesAll comes before Yes.
                 AddButton(MessageBoxExResult.YesAll);
                 AddButton(MessageBoxExResult.Yes);
@@ -298,7 +298,7 @@ public sealed class WinFormsMessageBox
                 AddButton(MessageBoxExResult.NoAll);
                 break;
 
-            case MessageBoxExButtons.YesYesAllNo:
+            case MessageBoxExButtons.YesAllYesNo:
                 AddButton(MessageBoxExResult.YesAll);
                 AddButton(MessageBoxExResult.Yes);
                 AddButton(MessageBoxExResult.No);
