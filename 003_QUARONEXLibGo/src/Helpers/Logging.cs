@@ -70,7 +70,7 @@ namespace QUARONEX.LibGo.Helpers
         }
 
         public static string
-        GetLocalized(LogLevel level)
+        GetLocalized(this LogLevel level)
         {
             switch (level)
             {

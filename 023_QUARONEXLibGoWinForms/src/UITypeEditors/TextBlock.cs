@@ -1,5 +1,5 @@
 using System.Xml;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibGo.WinForms.Forms;

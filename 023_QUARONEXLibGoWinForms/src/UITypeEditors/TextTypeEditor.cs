@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using QUARONEX.LibGo.PropertyBag.Helpers;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms.Forms;
 
 namespace QUARONEX.LibGo.WinForms.UITypeEditors

@@ -2,7 +2,7 @@ using System;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using System.ComponentModel;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers.Expressions;
 

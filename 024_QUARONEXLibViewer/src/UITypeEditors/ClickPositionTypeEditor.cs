@@ -3,7 +3,7 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.ComponentModel;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Forms;
 

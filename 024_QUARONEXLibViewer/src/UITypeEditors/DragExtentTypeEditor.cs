@@ -1,5 +1,5 @@
 using QUARONEX.LibGo.Drawing.Vector.P2;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Forms;

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.UiTypeEditor;
 using QUARONEX.LibViewer.Helpers.Expressions;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 
 namespace QUARONEX.LibViewer.UITypeEditors
 {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using QUARONEX.LibViewer.HistogramViewer;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 
 namespace QUARONEX.LibViewer.UITypeEditors
 {

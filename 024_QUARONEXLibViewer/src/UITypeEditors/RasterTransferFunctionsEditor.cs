@@ -10,7 +10,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 
 namespace QUARONEX.LibViewer.UITypeEditors
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.NodeBinding;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Forms;

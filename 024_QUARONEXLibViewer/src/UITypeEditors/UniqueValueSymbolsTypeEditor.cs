@@ -8,7 +8,7 @@ using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Drawing.Vector.UITypeEditors;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Forms;

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using System.Drawing.Design;
 
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms.Forms;
 
 namespace QUARONEX.LibGo.WinForms.TreeViewAdv.UITypeEditors;
