@@ -18,7 +18,7 @@ public static partial class Generic
     /// the matching branch survives. The (object) round-trip is then removed rather than boxing.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveOptimization | MethodImplOptions.AggressiveInlining)]
-    public static double ToDouble<TFrom>(TFrom val) where TFrom : unmanaged, IBinaryNumber<TFrom>
+    public static double ToDouble<TFrom>(this TFrom val) where TFrom : unmanaged, IBinaryNumber<TFrom>
     {
         if (typeof(TFrom) == typeof(double))
             return (double)(object)val;
@@ -149,7 +149,7 @@ public static partial class Generic
     /// the cast yields.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveOptimization | MethodImplOptions.AggressiveInlining)]
-    public static TTo FromDouble<TTo>(double val) where TTo : unmanaged, IBinaryNumber<TTo>
+    public static TTo FromDouble<TTo>(this double val) where TTo : unmanaged, IBinaryNumber<TTo>
     {
         if (typeof(TTo) == typeof(double))
             return (TTo)(object)val;

@@ -1,4 +1,4 @@
-using QUARONEX.LibGo.Data.Utils;
+using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.NumericConverters;
 using QUARONEX.LibGo.Indices;
@@ -487,7 +487,7 @@ namespace QUARONEX.LibGo.Data.Raster
                         // histogram is told to skip the nodata value.
                         var noDataCnt = fullExtent.TotalNumber - result[beb.BandIndex]!.Stats.Count;
                         result[beb.BandIndex]!.Histogram ??= NumericConverter<TPixelType>.StatsComputer.ComputeHistogram(bandSpan,
-                            fullExtent, result[beb.BandIndex]!.Stats.MinMax, hasNoData: noDataCnt > 0 ? this.Raster.NoDataInfo : null);
+                            fullExtent, result[beb.BandIndex]!.Stats.MinMax, noDataInfo: noDataCnt > 0 ? this.Raster.NoDataInfo : null);
                     }
                     // The shared entry array is updated directly, so later lookups find the new
                     // stats without going through SetBlockStats.
@@ -571,6 +571,19 @@ namespace QUARONEX.LibGo.Data.Raster
             {
                 return null;
             }
+        }
+
+        BlockPixels<TPixelType> getBlockPixels(RasterBlock<TPixelType> block, int dataBandIndex) =>
+            new BlockPixels<TPixelType>(block, dataBandIndex, new Index2(block.BlockIndex.X << shiftX, block.BlockIndex.Y << shiftY), Raster, Raster.NoDataInfo);
+
+        /// <summary>
+        /// The band pixels of block bindex; edge blocks end at the band's last pixel.
+        /// </summary>
+        public IndexExtent GetIndexExtentOfBlock(Index2 bindex)
+        {
+            int startX = bindex.X << shiftX;
+            int startY = bindex.Y << shiftY;
+            return new IndexExtent(startX, startY, Math.Min(startX + blockSize.X, Raster.Width) - 1, Math.Min(startY + blockSize.Y, Raster.Height) - 1);
         }
 
         public IAdviseReadHelper AdviseRead(List<IndexExtent> indexExtents)

@@ -60,6 +60,27 @@ public struct CachedBlock<TPixelType> where TPixelType : unmanaged, IBinaryNumbe
 	/// <summary>
 	/// Sets the block as current block, without adjusting any of the other blocks
 	/// </summary>
+	/// <summary>
+	/// Makes the block bindex current if it is one of the additional cached blocks; the former
+	/// current block takes its slot with its edited flag.
+	/// </summary>
+	public bool TrySetCurrentBlockFromCache(Index2 bindex)
+	{
+		for (int i = 0; i < AdditionalCachedBlockCount; i++)
+		{
+			var (block, flags) = AdditionalBlocks[i];
+			if (block == null)
+				return false;
+			if (block.BlockIndex.Equals(bindex))
+			{
+				AdditionalBlocks[i] = (currentBlock!, editedFlag);
+				setCurrentBlock(block, flags);
+				return true;
+			}
+		}
+		return false;
+	}
+
 	public void setCurrentBlock(RasterBlock<TPixelType> block, RasterBlockFlags blockFlags)
 	{
 		this.currentBlock = block;

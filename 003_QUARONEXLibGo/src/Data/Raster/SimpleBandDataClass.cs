@@ -185,6 +185,9 @@ public sealed partial class SimpleBandDataClass<TPixelType>
         return getBlockPixels(GetBlock(bindex), dataBandIndex);
     }
 
+    BlockPixels<TPixelType> getBlockPixels(RasterBlock<TPixelType> block, int dataBandIndex) =>
+        new BlockPixels<TPixelType>(block, dataBandIndex, default, raster, raster.NoDataInfo);
+
     public RasterBlock<TPixelType> GetBlock(Index2 bindex)
     {
         // Only block (0,0) exists; any other index throws.

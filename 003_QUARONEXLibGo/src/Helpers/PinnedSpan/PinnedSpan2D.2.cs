@@ -21,6 +21,11 @@ public readonly partial struct PinnedSpan2D<T>: ISpan2D<T> where T : unmanaged
     /// </summary>
     public bool IsContinuous => Stride.X == 1 && Stride.Y == Size.X;
     
+    /// <summary>
+    /// All pixels of the span, from (0, 0).
+    /// </summary>
+    public IndexExtent GetFullIndexExtent() => new IndexExtent(0, 0, Size.X - 1, Size.Y - 1);
+
     public unsafe PinnedSpan2D(T* pointer, Index2 size, LongIndex2 stride)
     {
         Pointer = pointer;
