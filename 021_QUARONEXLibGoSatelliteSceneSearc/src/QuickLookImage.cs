@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using Newtonsoft.Json;
 

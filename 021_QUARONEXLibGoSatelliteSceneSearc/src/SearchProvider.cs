@@ -13,7 +13,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
 using QUARONEX.LibGo.Data.Helpers;
-using QUARONEX.LibGo.Extensions;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;

@@ -15,7 +15,7 @@ namespace QUARONEX.LibGo.Data.Feature
 {
     public static class FeatureTableHelpers
     {
-        public static FeatureTableLoader OpenFeatureTableLoader(string filepath)
+        public static FeatureTableLoader OpenFeatureTableLoader(this string filepath)
         {
             if (filepath.EndsWith(".layer", StringComparison.InvariantCultureIgnoreCase))
             {

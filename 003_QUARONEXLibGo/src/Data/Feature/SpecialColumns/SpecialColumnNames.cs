@@ -143,12 +143,13 @@ public class SpecialColumnNames : IXmlExportable
     {
       this.Type = type;
       defaultColumnNames = new Dictionary<SpecialColumn, string>();
-      string prefix = type == SpecialColumnNamesDefaultsType.Undefined ? "Undefined_" : null;
+      bool undefined = type is SpecialColumnNamesDefaultsType.Undefined or SpecialColumnNamesDefaultsType.SceneSearch;
+      string prefix = undefined ? "Undefined_" : null;
       foreach (var item in Enum.GetValues<SpecialColumn>())
         defaultColumnNames.Add(item, prefix + item.ToString());
 
       // All other types share the short column names below, mostly ten characters or fewer.
-      if (type != SpecialColumnNamesDefaultsType.Undefined)
+      if (!undefined)
       {
         defaultColumnNames[SpecialColumn.Name] = "NAME";
         defaultColumnNames[SpecialColumn.Point_X] = "SHAPE_X";

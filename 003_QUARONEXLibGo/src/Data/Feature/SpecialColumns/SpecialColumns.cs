@@ -94,7 +94,11 @@ namespace QUARONEX.LibGo.Data.Feature.SpecialColumns {
 	public enum SpecialColumnNamesDefaultsType {
 		Undefined,
 		Databases,
-		GeoDatabases
+		GeoDatabases,
+		/// <summary>
+		/// Scene catalogues: only the columns a search provider names are special, like Undefined.
+		/// </summary>
+		SceneSearch
 	}
 
 }
