@@ -392,13 +392,13 @@ public static class GDALInitializer
     private static OrganizePolygonMode ParseOrganizePolygonMode(string value, OrganizePolygonMode defaultMode)
     {
         if ("DEFAULT".Equals(value, StringComparison.InvariantCultureIgnoreCase))
-            return OrganizePolygonMode.Recommended;
+            return OrganizePolygonMode.AssumeNothing;
         else if ("NO_SELF_INTERSECTION".Equals(value, StringComparison.InvariantCultureIgnoreCase))
-            return OrganizePolygonMode.IgnoreSelfIntersection;
+            return OrganizePolygonMode.AssumeNoSelfIntersection;
         else if ("ONLY_CCW".Equals(value, StringComparison.InvariantCultureIgnoreCase))
-            return OrganizePolygonMode.OnlyCCW;
+            return OrganizePolygonMode.AssumeCorrectOrientation;
         else if ("CCW_INNER_JUST_AFTER_CW_OUTER".Equals(value, StringComparison.InvariantCultureIgnoreCase))
-            return OrganizePolygonMode.OnlyCCWInnerJustAfterCW;
+            return OrganizePolygonMode.AssumeCorrectOrientationAndOrder;
         else if ("SKIP".Equals(value, StringComparison.InvariantCultureIgnoreCase))
             return OrganizePolygonMode.Skip;
         else

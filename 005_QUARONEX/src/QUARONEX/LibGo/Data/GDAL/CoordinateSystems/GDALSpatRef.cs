@@ -867,7 +867,7 @@ namespace QUARONEX.LibGo.Data.GDAL.CoordinateSystems
         }
 
         /// <inheritdoc />
-        public (string name, QUARONEX.LibGo.CoordinateSystems.OGRAxisOrientation orientation)[] GetDataAxis()
+        public (string Name, QUARONEX.LibGo.CoordinateSystems.OGRAxisOrientation Orientation)[] GetDataAxis()
         {
             lock (lockObject)
             {

@@ -32,16 +32,16 @@ public class GDALGpxDatasetCreator : IGpxDatasetCreator
             var wpTable = new FeatureTable();
             new GDALFeatureTableUpdater<FeatureTable>(ProcessInfo.NoDialog, wpTable, GDALFeatureTableLoader.Create(filePath, "waypoints"), wpLayer, false, fileTableCaps, GeometryType.Point, true, false, false,
                 SpatRefHelpers.GcsWgs84, destSpatRef);
-            using var trkLayer = ds.CreateLayer("tracks", GeometryType.MultiLineString, true, SpatRefHelpers.GcsWgs84, null);
+            using var trkLayer = ds.CreateLayer("tracks", GeometryType.Polyline, true, SpatRefHelpers.GcsWgs84, null);
             var trkTable = new FeatureTable();
-            new GDALFeatureTableUpdater<FeatureTable>(ProcessInfo.NoDialog, trkTable, GDALFeatureTableLoader.Create(filePath, "tracks"), trkLayer, false, fileTableCaps, GeometryType.MultiLineString, true, false, false,
+            new GDALFeatureTableUpdater<FeatureTable>(ProcessInfo.NoDialog, trkTable, GDALFeatureTableLoader.Create(filePath, "tracks"), trkLayer, false, fileTableCaps, GeometryType.Polyline, true, false, false,
                 SpatRefHelpers.GcsWgs84, destSpatRef);
             // Without this option the GPX driver would write the routes layer as tracks.
             var creationOptions = StringOptions.AddIfNew(null, "FORCE_GPX_ROUTE", "YES");
             var ftCreationOptions = new FeatureTableCreationOptions(false, null, creationOptions);
-            using var rtLayer = ds.CreateLayer("routes", GeometryType.MultiLineString, true, SpatRefHelpers.GcsWgs84, ftCreationOptions);
+            using var rtLayer = ds.CreateLayer("routes", GeometryType.Polyline, true, SpatRefHelpers.GcsWgs84, ftCreationOptions);
             var rtTable = new FeatureTable();
-            new GDALFeatureTableUpdater<FeatureTable>(ProcessInfo.NoDialog, rtTable, GDALFeatureTableLoader.Create(filePath, "routes"), rtLayer, false, fileTableCaps, GeometryType.MultiLineString, true, false, false,
+            new GDALFeatureTableUpdater<FeatureTable>(ProcessInfo.NoDialog, rtTable, GDALFeatureTableLoader.Create(filePath, "routes"), rtLayer, false, fileTableCaps, GeometryType.Polyline, true, false, false,
                 SpatRefHelpers.GcsWgs84, destSpatRef);
             // A null collection leaves its layer empty; an empty collection starts and stops
             // editing without inserting anything.

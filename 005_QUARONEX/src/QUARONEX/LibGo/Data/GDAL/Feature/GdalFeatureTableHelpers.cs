@@ -269,13 +269,13 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
                     }
 
                     //single polygons and lines are handled as their multi types
-                    if (geoType == GeometryType.FlatMultiPolygon)
+                    if (geoType == GeometryType.SinglePolygon)
                     {
                         geoType = GeometryType.MultiPolygon;
                     }
-                    else if (geoType == GeometryType.LineString)
+                    else if (geoType == GeometryType.Line)
                     {
-                        geoType = GeometryType.FlatMultiLineString;
+                        geoType = GeometryType.Polyline;
                     }
 
                 }
@@ -921,22 +921,22 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
             OGRwkbGeometryType ogrGeotype;
             switch (shapeType)
             {
-                case GeometryType.None:
+                case GeometryType.Unknown:
                     ogrGeotype = OGRwkbGeometryType.wkbUnknown;
                     break;
-                case GeometryType.SinglePoint:
+                case GeometryType.Point:
                     ogrGeotype = OGRwkbGeometryType.wkbPoint;
                     break;
-                case GeometryType.LineString:
+                case GeometryType.Line:
                     ogrGeotype = OGRwkbGeometryType.wkbLineString;
                     break;
-                case GeometryType.FlatMultiPolygon:
+                case GeometryType.SinglePolygon:
                     ogrGeotype = OGRwkbGeometryType.wkbPolygon;
                     break;
-                case GeometryType.FlatMultiPoint:
+                case GeometryType.MultiPoint:
                     ogrGeotype = OGRwkbGeometryType.wkbMultiPoint;
                     break;
-                case GeometryType.FlatMultiLineString:
+                case GeometryType.Polyline:
                     ogrGeotype = OGRwkbGeometryType.wkbMultiLineString;
                     break;
                 case GeometryType.MultiPolygon:
@@ -945,10 +945,10 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
                 case GeometryType.GeometryCollection:
                     ogrGeotype = OGRwkbGeometryType.wkbGeometryCollection;
                     break;
-                case GeometryType.NoGeometry:
+                case GeometryType.None:
                     ogrGeotype = OGRwkbGeometryType.wkbNone;
                     break;
-                case GeometryType.LinearRing:
+                case GeometryType.Ring:
                     ogrGeotype = OGRwkbGeometryType.wkbLinearRing;
                     break;
                 default:
@@ -978,22 +978,22 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
             switch (type)
             {
                 case OGRwkbGeometryType.wkbUnknown:
-                    shapeType = GeometryType.None;
+                    shapeType = GeometryType.Unknown;
                     break;
                 case OGRwkbGeometryType.wkbPoint:
-                    shapeType = GeometryType.SinglePoint;
+                    shapeType = GeometryType.Point;
                     break;
                 case OGRwkbGeometryType.wkbLineString:
-                    shapeType = GeometryType.LineString;
+                    shapeType = GeometryType.Line;
                     break;
                 case OGRwkbGeometryType.wkbPolygon:
-                    shapeType = GeometryType.FlatMultiPolygon;
+                    shapeType = GeometryType.SinglePolygon;
                     break;
                 case OGRwkbGeometryType.wkbMultiPoint:
-                    shapeType = GeometryType.FlatMultiPoint;
+                    shapeType = GeometryType.MultiPoint;
                     break;
                 case OGRwkbGeometryType.wkbMultiLineString:
-                    shapeType = GeometryType.FlatMultiLineString;
+                    shapeType = GeometryType.Polyline;
                     break;
                 case OGRwkbGeometryType.wkbMultiPolygon:
                     shapeType = GeometryType.MultiPolygon;
@@ -1016,7 +1016,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
                     wasConverted = true;
                     break;
                 case OGRwkbGeometryType.wkbTriangle:
-                    shapeType = GeometryType.FlatMultiPolygon;
+                    shapeType = GeometryType.SinglePolygon;
                     wasConverted = true;
                     break;
                 // Curved geometry types are rejected. OpenExisting lets this exception propagate,
@@ -1028,10 +1028,10 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
                 case OGRwkbGeometryType.wkbMultiCurve:
                     throw new Exception("Geometry Type not supported");
                 case OGRwkbGeometryType.wkbNone:
-                    shapeType = GeometryType.NoGeometry;
+                    shapeType = GeometryType.None;
                     break;
                 case OGRwkbGeometryType.wkbLinearRing:
-                    shapeType = GeometryType.LinearRing;
+                    shapeType = GeometryType.Ring;
                     break;              
                 default:
                     throw new Exception("Geometry Type not supported");

@@ -66,9 +66,9 @@ public sealed class GeocodingFeatureTableLoader : FeatureTableLoader
                         {
                             shapeType = GeometryType.MultiPolygon;
                         }
-                        else if (shapeType == GeometryType.LineString)
+                        else if (shapeType == GeometryType.Line)
                         {
-                            shapeType = GeometryType.MultiLineString;
+                            shapeType = GeometryType.Polyline;
                         }
                     }
                     var fileTableCaps = new FeatureTableCaps(false);

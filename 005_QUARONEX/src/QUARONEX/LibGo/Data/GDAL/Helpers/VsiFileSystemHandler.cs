@@ -234,7 +234,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Helpers
 			return Cpl.CheckFileExists(path);
 		}
 
-		public unsafe (string Path, bool IsDirectory)[] GetEntries(string path, RecursiveMode recursive, bool skipHidden = false)
+		public unsafe (string path, bool isDirectory)[] GetEntries(string path, RecursiveMode recursive, bool skipHidden = false)
 		{
 			// A depth of -1 walks the whole tree, while 0 lists only the immediate children.
 			var dir = Cpl.VSIOpenDir(path, recursive.HasFlag(RecursiveMode.Recursive) ? -1 : 0, null);

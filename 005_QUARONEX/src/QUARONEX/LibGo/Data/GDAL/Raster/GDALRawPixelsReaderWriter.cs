@@ -4,7 +4,6 @@ using System.Xml;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.GDAL.Helpers;
 using QUARONEX.LibGo.Data.Raster;
-using QUARONEX.LibGo.Diagnostics;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.NumericConverters;

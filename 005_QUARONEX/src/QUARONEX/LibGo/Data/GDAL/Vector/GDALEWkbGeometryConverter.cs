@@ -3,7 +3,7 @@ using QUARONEX.LibGo.Vector.GeometryConverters;
 namespace QUARONEX.LibGo.Data.GDAL.Vector;
 /// <summary>
 /// Extended WKB wrapper that hands all work to a plain WKB converter, asking it for
-/// WkbStyle.Extended when writing.
+/// WkbStyle.EWkb when writing.
 /// </summary>
 public class GDALEWkbGeometryConverter : IEWkbGeometryConverter
 {
@@ -57,10 +57,10 @@ public class GDALEWkbGeometryConverter : IEWkbGeometryConverter
     /// </summary>
     public byte[] ToSource(DGeometry geo, ISpatRef spatRef)
     {
-        return wkbConverter.ToSource(geo, spatRef, WkbStyle.Extended, BitConverter.IsLittleEndian);
+        return wkbConverter.ToSource(geo, spatRef, WkbStyle.EWkb, BitConverter.IsLittleEndian);
     }
     public byte[] ToSource(DGeometry geo, ISpatRef spatRef, bool littleEndian)
     {
-        return wkbConverter.ToSource(geo, spatRef, WkbStyle.Extended, littleEndian);
+        return wkbConverter.ToSource(geo, spatRef, WkbStyle.EWkb, littleEndian);
     }
 }

@@ -155,7 +155,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 
 			var multiPolygon = DMultiPolygon.Create(
 				sngPolies.MoveOrCopyToImmutable());
-			if (organizePolygonMode != OrganizePolygonMode.None)
+			if (organizePolygonMode != OrganizePolygonMode.Skip)
 			{
 				multiPolygon = OrganizePolygonHelper.OrganizePolygon(multiPolygon, organizePolygonMode);
 			}
@@ -211,7 +211,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 					}
 				}
 				var sPol = new DSinglePolygon(eRing, iRings.MoveOrCopyToImmutable());
-				if (organizePolygonMode != OrganizePolygonMode.None)
+				if (organizePolygonMode != OrganizePolygonMode.Skip)
 				{
 					var newDGeo = OrganizePolygonHelper.OrganizePolygon(new DMultiPolygon(sPol), organizePolygonMode);
 					return newDGeo.Polygons.Length == 1 ? newDGeo.Polygons[0] : newDGeo;
@@ -549,7 +549,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 			// Repair happens only when MakeValid is requested and OGR reports the geometry as
 			// invalid. The original geometry is disposed and replaced by the repaired copy.
 			if (geoGDAL != null &&
-				geoOpCheckMode.HasFlag(GeoOpCheckModeBase.MakeValid) && !geoGDAL.IsValid())
+				geoOpCheckMode.HasFlag(GeoOpCheckModeBase.InputValidate) && !geoGDAL.IsValid())
 			{
 				var newGeoGDAL = geoGDAL.MakeValid();
 				geoGDAL.Dispose();
@@ -580,9 +580,9 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 					return GetGDALRing((DRing)geo);
 				case GeometryType.Envelope:
 					return GetGDALEnvelopeGeometry((DEnvelope)geo);
-				case GeometryType.MultiPatchGeometry:
+				case GeometryType.MultiPatch:
 					return GetGDALMultiPatch((DMultiPatch)geo);
-				case GeometryType.Polygon:
+				case GeometryType.SinglePolygon:
 					return GetGDALSinglePolygon((DSinglePolygon)geo);
 				default:
 					// Any GeoType without a case here, including new enum members, fails at run
@@ -601,7 +601,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 				// The repaired copy is created only for reading. It is disposed in the finally
 				// block after conversion, while the caller's geometry is never modified or
 				// disposed.
-				if (geoOpCheckMode.HasFlag(GeoOpCheckModeBase.MakeValidOnRead) && !geo.IsValid())
+				if (geoOpCheckMode.HasFlag(GeoOpCheckModeBase.OutputValidate) && !geo.IsValid())
 				{
 					geoGDAL = geo.MakeValid();
 					geo = geoGDAL;
@@ -630,11 +630,11 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 			{
 				case GeometryType.MultiPolygon:
 					return MultiPolygonFromGDAL(geo, spatRef, isCollectionType
-						? OrganizePolygonMode.None
+						? OrganizePolygonMode.Skip
 						: organizePolygonMode);
-				case GeometryType.Polygon:
+				case GeometryType.SinglePolygon:
 					return SinglePolygonFromGDAL(geo, spatRef, isCollectionType
-						? OrganizePolygonMode.None
+						? OrganizePolygonMode.Skip
 						: organizePolygonMode);
 				case GeometryType.Polyline:
 					return PolylineFromGDAL(geo, spatRef);
@@ -650,7 +650,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 
 				case GeometryType.GeometryCollection:
 					return GeometryCollectionFromGDAL(geo, spatRef, isCollectionType
-						? OrganizePolygonMode.None
+						? OrganizePolygonMode.Skip
 						: organizePolygonMode);
 				case GeometryType.Ring:
 					return RingFromGDAL(geo, spatRef);
@@ -680,7 +680,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 			try
 			{
 				// implement a branch for more performance
-				if (transform != null && organizePolygonMode == OrganizePolygonMode.None &&
+				if (transform != null && organizePolygonMode == OrganizePolygonMode.Skip &&
 					transform is GDALReprojectionTransform gdalReproTransform)
 				{
 					if (!(gdalReproTransform.SetSpatRef &&

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Data.GDAL.Feature;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Render;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using OSGeo.OGR;
@@ -146,7 +145,7 @@ public class GDALGeometryOperator : IGeometryOperator
         {
             using var fixedEGometry = geom.MakeValid();
             polygon = DGeometry.GetPolygonComponents(
-                GDALGeometryConverter.FromGDAL(fixedEGometry, polygon.SpatRef, OrganizePolygonMode.KeepOriginal));
+                GDALGeometryConverter.FromGDAL(fixedEGometry, polygon.SpatRef, OrganizePolygonMode.Skip));
         }
         return polygon;
     }
@@ -155,7 +154,7 @@ public class GDALGeometryOperator : IGeometryOperator
     {
         // Validity is tested without conversion checks, and a polygon that is already valid comes
         // back as the same instance, not a copy.
-        using var geom = GDALGeometryConverter.GetGDAL(polygon, GeoOpCheckModeBase.NoChecking);
+        using var geom = GDALGeometryConverter.GetGDAL(polygon, GeoOpCheckModeBase.Nothing);
         if (geom.IsValid())
         {
             return polygon;
@@ -166,7 +165,7 @@ public class GDALGeometryOperator : IGeometryOperator
         using var fixedEGometry = ConstructValidMultiPolygon(polygon);
         var result = DGeometry.GetPolygonComponents(
             GDALGeometryConverter.FromGDAL(
-                fixedEGometry, GeoOpCheckModeBase.NoChecking, polygon.SpatRef, OrganizePolygonMode.KeepOriginal));
+                fixedEGometry, GeoOpCheckModeBase.Nothing, polygon.SpatRef, OrganizePolygonMode.Skip));
         // Repair can return a geometry without Z, so heights are copied back from the input
         // whenever the input had them.
         if (result != null && polygon.IsZAware && !result.IsZAware)
@@ -379,7 +378,7 @@ public class GDALGeometryOperator : IGeometryOperator
             var resultGeom2 = buffer == 0 ? resultGeom : resultGeom.Buffer(buffer, quadSegs);
             try
             {
-                return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal);
+                return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip);
             }
             finally
             {
@@ -414,7 +413,7 @@ public class GDALGeometryOperator : IGeometryOperator
         }
         using var geom = GDALGeometryConverter.GetGDAL(first, geoOpCheckMode);
         using var resultGeom2 = geom!.Buffer(distance, quadSegs);
-        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal);
+        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip);
     }
 
     public DGeometry? ComputeBufferedSquared(
@@ -444,14 +443,14 @@ public class GDALGeometryOperator : IGeometryOperator
     {
         using var geom = GDALGeometryConverter.GetGDAL(first, geoOpCheckMode);
         using var resultGeom2 = geom.Centroid();
-        return DGeometry.ToPoint(GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal), true, true);
+        return DGeometry.ToPoint(GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip), true, true);
     }
 
     public DGeometry? ComputeConvexHull(GeoOpCheckModeBase geoOpCheckMode, DGeometry first)
     {
         using var geom = GDALGeometryConverter.GetGDAL(first, geoOpCheckMode);
         using var resultGeom2 = geom.ConvexHull();
-        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal);
+        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip);
     }
 
     #endregion MinimumBounding, ...
@@ -464,7 +463,7 @@ public class GDALGeometryOperator : IGeometryOperator
         using var geom = GDALGeometryConverter.GetGDAL(first, geoOpCheckMode);
         using var geomOther = GDALGeometryConverter.GetGDAL(other, geoOpCheckMode);
         using var resultGeom2 = geom.Difference(geomOther);
-        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal);
+        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip);
     }
 
     public double ComputeDistance(
@@ -481,7 +480,7 @@ public class GDALGeometryOperator : IGeometryOperator
         using var geom = GDALGeometryConverter.GetGDAL(first, geoOpCheckMode);
         using var geomOther = GDALGeometryConverter.GetGDAL(other, geoOpCheckMode);
         using var resultGeom2 = geom.Intersection(geomOther);
-        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal);
+        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip);
     }
 
     public DGeometry? ComputeSymmetricDifference(
@@ -490,7 +489,7 @@ public class GDALGeometryOperator : IGeometryOperator
         using var geom = GDALGeometryConverter.GetGDAL(first, geoOpCheckMode);
         using var geomOther = GDALGeometryConverter.GetGDAL(other, geoOpCheckMode);
         using var resultGeom2 = geom.SymmetricDifference(geomOther);
-        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal);
+        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip);
     }
 
     public DGeometry? ComputeUnion(
@@ -499,7 +498,7 @@ public class GDALGeometryOperator : IGeometryOperator
         using var geom = GDALGeometryConverter.GetGDAL(first, geoOpCheckMode);
         using var geomOther = GDALGeometryConverter.GetGDAL(other, geoOpCheckMode);
         using var resultGeom2 = geom.Union(geomOther);
-        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.KeepOriginal);
+        return GDALGeometryConverter.FromGDAL(resultGeom2, geoOpCheckMode, first.SpatRef, OrganizePolygonMode.Skip);
     }
 
     public DMultiPolygon ComputeUnionCascaded(
@@ -572,7 +571,7 @@ public class GDALGeometryOperator : IGeometryOperator
         using var resultGeom2 = resultGeom.UnionCascaded();
         return DGeometry.GetPolygonComponents(
             GDALGeometryConverter.FromGDAL(
-                resultGeom2, geoOpCheckMode, firstPoly.SpatRef, OrganizePolygonMode.KeepOriginal));
+                resultGeom2, geoOpCheckMode, firstPoly.SpatRef, OrganizePolygonMode.Skip));
     }
 
     public DMultiPolygon ComputeUnaryUnionPolygon(
@@ -601,7 +600,7 @@ public class GDALGeometryOperator : IGeometryOperator
         using var resultGeom2 = resultGeom.UnaryUnion();
         return DGeometry.GetPolygonComponents(
             GDALGeometryConverter.FromGDAL(
-                resultGeom2, geoOpCheckMode, firstPoly.SpatRef, OrganizePolygonMode.KeepOriginal));
+                resultGeom2, geoOpCheckMode, firstPoly.SpatRef, OrganizePolygonMode.Skip));
     }
 
     public DGeometry? ComputeUnaryUnion(
@@ -629,7 +628,7 @@ public class GDALGeometryOperator : IGeometryOperator
 
         using var resultGeom2 = resultGeom.UnaryUnion();
         return GDALGeometryConverter.FromGDAL(
-            resultGeom2, geoOpCheckMode, firstGeom.SpatRef, OrganizePolygonMode.KeepOriginal);
+            resultGeom2, geoOpCheckMode, firstGeom.SpatRef, OrganizePolygonMode.Skip);
     }
 
     public IPreparedGeometry ComputeUnaryUnion(

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.GDAL;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using OSGeo.GDAL;

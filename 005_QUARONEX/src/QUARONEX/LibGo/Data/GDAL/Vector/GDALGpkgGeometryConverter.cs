@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.GDAL;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
@@ -106,7 +105,7 @@ public class GDALGpkgGeometryConverter : IGpkgGeometryConverter
 
 			try
 			{
-				var result = GDALGeometryConverter.FromGDAL(wkbGeometry, sourceSpatRef, targetSpatRef, OrganizePolygonMode.DoNotOrganize, true, geometryType, true, true, transform);
+				var result = GDALGeometryConverter.FromGDAL(wkbGeometry, sourceSpatRef, targetSpatRef, OrganizePolygonMode.Skip, true, geometryType, true, true, transform);
 				return result;
 			}
 			finally

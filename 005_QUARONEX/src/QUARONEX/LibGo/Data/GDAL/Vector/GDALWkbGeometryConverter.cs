@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.GDAL;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
@@ -119,7 +118,7 @@ public class GDALWkbGeometryConverter : IWkbGeometryConverter
 
 						try
 						{
-							var result = GDALGeometryConverter.FromGDAL(wkbGeometry, sourceSpatRef, targetSpatRef, OrganizePolygonMode.DoNotOrganize, true, geometryType, true, true, transform);
+							var result = GDALGeometryConverter.FromGDAL(wkbGeometry, sourceSpatRef, targetSpatRef, OrganizePolygonMode.Skip, true, geometryType, true, true, transform);
 							return result;
 						}
 						finally
@@ -148,7 +147,7 @@ public class GDALWkbGeometryConverter : IWkbGeometryConverter
 
 			try
 			{
-				var result = GDALGeometryConverter.FromGDAL(wkbGeometryWKB, sourceSpatRef, targetSpatRef, OrganizePolygonMode.DoNotOrganize, true, geometryType, true, true, transform);
+				var result = GDALGeometryConverter.FromGDAL(wkbGeometryWKB, sourceSpatRef, targetSpatRef, OrganizePolygonMode.Skip, true, geometryType, true, true, transform);
 				return result;
 			}
 			finally
@@ -158,7 +157,7 @@ public class GDALWkbGeometryConverter : IWkbGeometryConverter
 		}
 	}
 
-	public byte[]? ToSource(DGeometry geo, ISpatRef spatRef) => ToSource(geo, spatRef, WkbStyle.WKB, BitConverter.IsLittleEndian);
+	public byte[]? ToSource(DGeometry geo, ISpatRef spatRef) => ToSource(geo, spatRef, WkbStyle.Normal, BitConverter.IsLittleEndian);
 
 	/// <summary>
 	/// The default style is ISO WKB in this machine's byte order. An SRID is embedded only for EWKB
@@ -182,18 +181,18 @@ public class GDALWkbGeometryConverter : IWkbGeometryConverter
 
 		var bufflen = geom.WkbSize();
 
-		var srid_added_size = (srid > 0 && wkbStyle == WkbStyle.EWKB) ? 4 : 0;
+		var srid_added_size = (srid > 0 && wkbStyle == WkbStyle.EWkb) ? 4 : 0;
 
 		var toReturn = new byte[bufflen + srid_added_size];
 
 		fixed (byte* buffer = toReturn)
 		{
-			if (wkbStyle == WkbStyle.WKB)
+			if (wkbStyle == WkbStyle.Normal)
 			{
 				// The export starts 4 bytes in when an SRID is to be added, leaving room to
 				// rebuild the header afterwards.
 				geom.ExportToIsoWkb(littleEndian ? OGRwkbByteOrder.wkbNDR : OGRwkbByteOrder.wkbXDR, buffer+srid_added_size);
-			} else if (wkbStyle == WkbStyle.EWKB)
+			} else if (wkbStyle == WkbStyle.EWkb)
 				{
 				geom.ExportToWkb(littleEndian ? OGRwkbByteOrder.wkbNDR : OGRwkbByteOrder.wkbXDR, buffer+ srid_added_size);
 			}

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.GDAL;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Vector.Helpers;
@@ -39,7 +38,7 @@ public class GDALWktGeometryConverter : IGeometryConverter<string>
 		try
 		{
 			// WKT rings are already grouped by the text, so polygons are not organized.
-			var result = GDALGeometryConverter.FromGDAL(wkbGeometry, spatRef, OrganizePolygonMode.DoNotOrganize);
+			var result = GDALGeometryConverter.FromGDAL(wkbGeometry, spatRef, OrganizePolygonMode.Skip);
 			return result;
 		}
 		finally
@@ -78,7 +77,7 @@ public class GDALWktGeometryConverter : IGeometryConverter<string>
 
 		try
 		{
-			var result = GDALGeometryConverter.FromGDAL(wkbGeometry, sourceSpatRef, targetSpatRef, OrganizePolygonMode.DoNotOrganize, true, geometryType, true, true, transform);
+			var result = GDALGeometryConverter.FromGDAL(wkbGeometry, sourceSpatRef, targetSpatRef, OrganizePolygonMode.Skip, true, geometryType, true, true, transform);
 			return result;
 		}
 		finally

@@ -1,8 +1,8 @@
 using OSGeo.GDAL;
 using QUARONEX.LibGo.Data.GDAL.Vector;
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
-using GeometryCollection = QUARONEX.LibGo.Vector.GeometryCollection;
 
 namespace QUARONEX.LibGo.Data.GDAL.Vector;
 
@@ -24,7 +24,7 @@ public static class GeosGeometryConverter
 			return GeosGeometry.CreateEmptyPolygon();
 		}
 
-		var wkbStyle = WkbStyle.WKB;
+		var wkbStyle = WkbStyle.Normal;
 		var srid = 0;
 
 		var wkbsize = geom.GetWkbSize(wkbStyle, srid);
@@ -41,7 +41,7 @@ public static class GeosGeometryConverter
 			{
 				fixed (byte* ptr = span)
 				{
-					var IntPtr = new Helpers.WriteBuffer(ptr, wkbsize);
+					var IntPtr = new QUARONEX.LibGo.Helpers.WriteBuffer(ptr, wkbsize);
 					geom.WriteWkbBytes(IntPtr, wkbStyle, srid);
 				}
 			}
@@ -50,7 +50,7 @@ public static class GeosGeometryConverter
 			var _geos = reader.Read(span);
 
 			// Repair the geometry if validity checking after transformation is requested.
-			if (geoOpCheckModeBase.HasFlag(GeoOpCheckModeBase.GeoOpCheckValidAfterTransform) && !_geos.IsValid())
+			if (geoOpCheckModeBase.HasFlag(GeoOpCheckModeBase.InputValidate) && !_geos.IsValid())
 			{
 				// MakeValid returns a new geometry, so the invalid original is disposed and only
 				// the repaired one is returned.
@@ -65,6 +65,48 @@ public static class GeosGeometryConverter
 		{
 			// The buffer goes back to the pool only after GEOS has read the span.
 			System.Buffers.ArrayPool<byte>.Shared.Return(area);
+		}
+	}
+
+	public static GeosGeometry GetGeos(this DGeometry geom)
+	{
+		return geom.GetGeos(GeoOpCheckModeBase.Nothing);
+	}
+
+	/// <summary>
+	/// Reads the GEOS geometry back through WKB. A null input gives null. Repairing the output is
+	/// left to the callers (GeosGeometryOperator.validateOutput, GeosPreparedGeometryImpl), which
+	/// pass their check mode on.
+	/// </summary>
+	public static DGeometry FromGeos(this GeosGeometry geos, GeoOpCheckModeBase geoOpCheckModeBase, ISpatRef spatRef)
+	{
+		if (geos == null)
+		{
+			return null;
+		}
+
+		var context = GeosContext.Get();
+		var writer = GeosNativeMethods.GEOSWKBWriter_create_r(context.Handle);
+		context.checkNotNull(writer.Ptr);
+		try
+		{
+			var wkb = GeosNativeMethods.GEOSWKBWriter_write_r(context.Handle, writer, geos.Handle, out var size);
+			context.checkNotNull(wkb);
+			try
+			{
+				unsafe
+				{
+					return BasicWkbGeometryConverter.FromReadBuffer(new QUARONEX.LibGo.Helpers.ReadBuffer((byte*)wkb, (int)size), spatRef, out _);
+				}
+			}
+			finally
+			{
+				GeosNativeMethods.GEOSFree_r(context.Handle, wkb);
+			}
+		}
+		finally
+		{
+			GeosNativeMethods.GEOSWKBWriter_destroy_r(context.Handle, writer);
 		}
 	}
 }

@@ -107,7 +107,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector {
             using (GeosGeometry geo = polygon.GetGeos()) {
                 if (!geo.IsValid()) {
                     using (GeosGeometry geoValid = geo.MakeValid()) {
-                        return DGeometry.GetPolygonComponents(geoValid.FromGeos(GeoOpCheckModeBase.None, polygon.SpatRef));
+                        return DGeometry.GetPolygonComponents(geoValid.FromGeos(GeoOpCheckModeBase.Nothing, polygon.SpatRef));
                     }
                 }
             }
@@ -122,7 +122,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector {
 
                 // Unclear if self intersection along multi polygons is possible? If so the code below should work...
                 using (GeosGeometry geoNewValid = ConstructValidMultiPolygon(polygon)) {
-                    DMultiPolygon mp = DGeometry.GetPolygonComponents(geoNewValid.FromGeos(GeoOpCheckModeBase.None, polygon.SpatRef));
+                    DMultiPolygon mp = DGeometry.GetPolygonComponents(geoNewValid.FromGeos(GeoOpCheckModeBase.Nothing, polygon.SpatRef));
                     // Going through the repair can lose Z values, so heights are copied back from
                     // the input when the input had them and the result does not.
                     if ((mp != null) && polygon.IsZAware && (!mp.IsZAware)) {
@@ -170,22 +170,22 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector {
             // from its exterior ring minus the union of its holes, so holes that overlap each
             // other or stick out of the shell still give a valid area.
             if (singlePoly.IsConfirmedValid()) {
-                singlePolyValid = singlePoly.GetGeos(GeoOpCheckModeBase.NoSelfIntersectInRingsCheck);
+                singlePolyValid = singlePoly.GetGeos(GeoOpCheckModeBase.Nothing);
             }
             else {
                 // The shell alone is built as a polygon without holes, so the rings are never
                 // checked against each other for intersection.
-                singlePolyValid = new DSinglePolygon(singlePoly.ExRing).GetGeos(GeoOpCheckModeBase.NoSelfIntersectInRingsCheck);
+                singlePolyValid = new DSinglePolygon(singlePoly.ExRing).GetGeos(GeoOpCheckModeBase.Nothing);
                 if (singlePoly.InRings.Length > 0) {
                     GeosGeometry totalHoleGeometry;
                     if (singlePoly.InRings.Length == 1) {
-                        totalHoleGeometry = new DSinglePolygon(singlePoly.InRings[0]).GetGeos(GeoOpCheckModeBase.NoSelfIntersectInRingsCheck);
+                        totalHoleGeometry = new DSinglePolygon(singlePoly.InRings[0]).GetGeos(GeoOpCheckModeBase.Nothing);
                     }
                     else {
                         List<GeosGeometry> holePolys = new List<GeosGeometry>(singlePoly.InRings.Length);
                         try {
                             foreach (DRing inRing in singlePoly.InRings) {
-                                GeosGeometry inPolyValid = new DSinglePolygon(inRing).GetGeos(GeoOpCheckModeBase.NoSelfIntersectInRingsCheck);
+                                GeosGeometry inPolyValid = new DSinglePolygon(inRing).GetGeos(GeoOpCheckModeBase.Nothing);
                                 holePolys.Add(inPolyValid);
                             }
 
@@ -516,7 +516,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector {
         /// argument.
         /// </summary>
         internal static GeosGeometry validateOutput(GeosGeometry geo, GeoOpCheckModeBase geoCheckBase) {
-            if (geoCheckBase.HasFlag(GeoOpCheckModeBase.ValidateOutput)) {
+            if (geoCheckBase.HasFlag(GeoOpCheckModeBase.OutputValidate)) {
                 if (!geo.IsValid()) {
                     GeosGeometry geoValid = geo.MakeValid();
                     geo.Dispose();

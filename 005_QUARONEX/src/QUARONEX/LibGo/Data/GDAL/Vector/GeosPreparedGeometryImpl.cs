@@ -113,7 +113,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
 
                             // Validity repair on the converted geometry happens only when the mode
                             // asks for it on output.
-                            if (geometry != null && ((geoOpCheckMode & GeoOpCheckModeBase.UseToValidOnGeoOutputOps) != 0))
+                            if (geometry != null && ((geoOpCheckMode & GeoOpCheckModeBase.OutputValidate) != 0))
                             {
                                 geometry = geometry.GetValid();
                             }

@@ -117,7 +117,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster.Algorithms
 				cols.Add(DataTableHelpers.CreateColumn("height", typeof(double), null, true));
 				// Creates the output table first, so that the layer and its "height" field exist
 				// before the data source is reopened for update.
-				FeatureTableLoader.CreateLoader(isoShapeFile).CreateNew(GeometryType.MultiLineString, false, cols, dem.SpatRef).Dispose();
+				FeatureTableLoader.CreateLoader(isoShapeFile).CreateNew(GeometryType.Polyline, false, cols, dem.SpatRef).Dispose();
 
 				string openPath = isoShapeFile;
 				string[] dsOpenOptions = OgrDataSource.GetDataSourceOpenOptions(ref openPath);
