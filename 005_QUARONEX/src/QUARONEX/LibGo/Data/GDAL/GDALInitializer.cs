@@ -71,12 +71,12 @@ public static class GDALInitializer
 
             GeometryOperator.SetDefaultGeometryOperator(new GeosGeometryOperator(300));
             GeometryConverter.Initialize(
-                wkbConverter: new GDALWkbGeometryConverter(1000),
-                eWkbConverter: new GDALEWkbGeometryConverter(1000),
-                geoPackageConverter: new GDALGpkgGeometryConverter(1000),
-                wktConverter: new GDALWktGeometryConverter(1000),
-                gmlConverter: new GDALGmlGeometryConverter(1000),
-                shapeConverter: new GDALShapeGeometryConverter(1000)
+                new GDALWkbGeometryConverter(1000),
+                new GDALEWkbGeometryConverter(1000),
+                new GDALGpkgGeometryConverter(1000),
+                new GDALWktGeometryConverter(1000),
+                new GDALGmlGeometryConverter(1000),
+                new GDALShapeGeometryConverter(1000)
             );
 
             RasterCreator.AddProvider(new GDALRasterReaderProvider(1000));
@@ -143,6 +143,10 @@ public static class GDALInitializer
 
         try
         {
+            // The resolver must be in place before the first call into GDAL loads the library.
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux) && !GDALDLLSRegistered.HasValue)
+                NativeLibrary.SetDllImportResolver(typeof(GeosNativeMethods).Assembly, LinuxResolveGeosDllImport);
+
             // Folder discovery runs only off Linux, where the native libraries are expected to
             // find their data themselves. Failures here are only logged, so GDAL can still start
             // with its built-in defaults.
@@ -328,8 +332,6 @@ public static class GDALInitializer
             // the direct call applies the current settings straight away.
             WebRequestHelper.ProxySettingsChanged += UpdateProxySettings;
             UpdateProxySettings();
-            if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
-                NativeLibrary.SetDllImportResolver(typeof(GeosNativeMethods).Assembly, LinuxResolveGeosDllImport);
         }
         catch (Exception ex)
         {
@@ -340,12 +342,15 @@ public static class GDALInitializer
     }
 
     /// <summary>
-    /// On Linux, only requests for geos_c are redirected to libgeos_c.so.1. After one failed load,
+    /// On Linux, requests for gdal go to libgdal.so.32 (Debian ships only the versioned file) and
+    /// requests for geos_c to libgeos_c.so.1. After one failed GEOS load,
     /// later requests get IntPtr.Zero at once, which leaves resolution to the runtime's default
     /// search.
     /// </summary>
     private static IntPtr LinuxResolveGeosDllImport(string libraryName, Assembly assembly, DllImportSearchPath? searchPath) 
     {
+        if (GDAL_DLL.Equals(libraryName))
+            return NativeLibrary.TryLoad("libgdal.so.32", assembly, searchPath, out var gdal) ? gdal : IntPtr.Zero;
         if ("geos_c".Equals(libraryName) && !geosLibraryFailed)
         {
             try
@@ -463,9 +468,9 @@ public static class GDALInitializer
                     proxyAddress = ps.CustomProxyAddress;
                 }
 
-                if (ps.Credentials == ProxyCredentials.UseGlobalCredentials)
+                if (ps.Credentials == ProxyCredentials.System)
                     proxyLogin = ":";
-                else if (ps.Credentials == ProxyCredentials.SpecifyCredentials)
+                else if (ps.Credentials == ProxyCredentials.Custom)
                     proxyLogin = ps.CustomProxyCredentials;
                 else
                     proxyLogin = string.Empty;
