@@ -49,7 +49,7 @@ public static class RasterBitmapHelpers {
             var alpha255 = (byte)255;
 
             using (var pixels = raster.GetPixels()) {
-                if (raster.PixelType != RasterPixelType.Byte) {
+                if (raster.PixelType != RasterPixelType.PT_UCHAR) {
                     var scaling = new double[] {
                         1.0,
                         1.0,

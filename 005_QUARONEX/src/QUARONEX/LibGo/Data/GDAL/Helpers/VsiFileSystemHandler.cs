@@ -20,7 +20,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Helpers
 		/// </summary>
 		public IFileSystemHandler TryGetHandler(string path, PathStyle pathStyle)
 		{
-			if (pathStyle == PathStyle.Virtual)
+			if (pathStyle == PathStyle.VsiPath)
 			{
 				if (VsiFileSystemHandler.IsVsiS3Path(path, out var bucketName))
 					VsiFileSystemHandler.CheckVsiS3Credentials(bucketName);

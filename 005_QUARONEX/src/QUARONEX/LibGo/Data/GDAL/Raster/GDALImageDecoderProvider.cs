@@ -21,7 +21,7 @@ public class GDALImageDecoderProvider : ImageDecoderProvider
         var pixelType = NumericConverters.NumericConverter<TPixelType>.PixelType;
         // Only single-band 8-bit MRF tiles get an explicit data type open option; every other case
         // opens with the format's own type.
-        if ("image/mrf".Equals(imageFormat, StringComparison.OrdinalIgnoreCase) && pixelType == RasterPixelType.UInt8 && bandCount == 1)
+        if ("image/mrf".Equals(imageFormat, StringComparison.OrdinalIgnoreCase) && pixelType == RasterPixelType.PT_UCHAR && bandCount == 1)
         {
             return new GDALImageDecoder<TPixelType>(pixelType, bandCount, true);
         }

@@ -67,15 +67,15 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
             // how many bits per pixel are actually used.
             switch (rasterInformation.PixelType)
             {
-                case RasterPixelType.Bit:
+                case RasterPixelType.PT_U1:
                     defaultOptions.Add("NBITS=1");
                     break;
 
-                case RasterPixelType.Quad:
+                case RasterPixelType.PT_U2:
                     defaultOptions.Add("NBITS=2");
                     break;
 
-                case RasterPixelType.Nibble:
+                case RasterPixelType.PT_U4:
                     defaultOptions.Add("NBITS=4");
                     break;
             }
@@ -134,14 +134,14 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
                             {
                                 // This depends on the enum order: only types declared after Nibble
                                 // get horizontal differencing. The 1, 2 and 4 bit types do not.
-                                if (rasterInformation.PixelType > RasterPixelType.Nibble) //Predictor=1 default and will only produce bigger compressed file sizes
+                                if (rasterInformation.PixelType > RasterPixelType.PT_U4) //Predictor=1 default and will only produce bigger compressed file sizes
                                 {
                                     defaultOptions.Add("PREDICTOR=2");
                                 }
                             }
                             else if (creationOptions.Compression.Equals("DEFLATE", StringComparison.InvariantCultureIgnoreCase))
                             {
-                                if (rasterInformation.PixelType > RasterPixelType.Nibble)	 //Predictor=1 default and will only produce bigger compressed file sizes
+                                if (rasterInformation.PixelType > RasterPixelType.PT_U4)	 //Predictor=1 default and will only produce bigger compressed file sizes
                                 {
                                     defaultOptions.Add("PREDICTOR=2");
                                 }
@@ -391,43 +391,43 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
         {
             switch (type)
             {
-                case RasterPixelType.Signed_8bit:
+                case RasterPixelType.PT_CHAR:
                     return GDALDataType.GDT_Int8;
 
                 // Bit, Quad and Nibble all share byte storage. Their real bit depth is carried by
                 // the NBITS option set in getDriver, so the reverse mapping returns them as
                 // Unsigned_8bit.
-                case RasterPixelType.Bit:
-                case RasterPixelType.Quad:
-                case RasterPixelType.Nibble:
-                case RasterPixelType.Unsigned_8bit:
+                case RasterPixelType.PT_U1:
+                case RasterPixelType.PT_U2:
+                case RasterPixelType.PT_U4:
+                case RasterPixelType.PT_UCHAR:
                     return GDALDataType.GDT_Byte;
 
-                case RasterPixelType.Signed_16bit:
+                case RasterPixelType.PT_SHORT:
                     return GDALDataType.GDT_Int16;
 
-                case RasterPixelType.Unsigned_16bit:
+                case RasterPixelType.PT_USHORT:
                     return GDALDataType.GDT_UInt16;
 
-                case RasterPixelType.Signed_32bit:
+                case RasterPixelType.PT_LONG:
                     return GDALDataType.GDT_Int32;
 
-                case RasterPixelType.Unsigned_32bit:
+                case RasterPixelType.PT_ULONG:
                     return GDALDataType.GDT_UInt32;
 
-                case RasterPixelType.Float_32bit:
+                case RasterPixelType.PT_FLOAT:
                     return GDALDataType.GDT_Float32;
 
-                case RasterPixelType.Float_64bit:
+                case RasterPixelType.PT_DOUBLE:
                     return GDALDataType.GDT_Float64;
 
-                case RasterPixelType.Signed_64bit:
+                case RasterPixelType.PT_Int64:
                     return GDALDataType.GDT_Int64;
 
-                case RasterPixelType.Unsigned_64bit:
+                case RasterPixelType.PT_UInt64:
                     return GDALDataType.GDT_UInt64;
 
-                case RasterPixelType.Float_16bit:
+                case RasterPixelType.PT_HALF:
                     return GDALDataType.GDT_Float16;
 
                 default:
@@ -441,37 +441,37 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
             switch (type)
             {
                 case GDALDataType.GDT_Byte:
-                    return RasterPixelType.Unsigned_8bit;
+                    return RasterPixelType.PT_UCHAR;
 
                 case GDALDataType.GDT_Int8:
-                    return RasterPixelType.Signed_8bit;
+                    return RasterPixelType.PT_CHAR;
 
                 case GDALDataType.GDT_Int16:
-                    return RasterPixelType.Signed_16bit;
+                    return RasterPixelType.PT_SHORT;
 
                 case GDALDataType.GDT_UInt16:
-                    return RasterPixelType.Unsigned_16bit;
+                    return RasterPixelType.PT_USHORT;
 
                 case GDALDataType.GDT_Int32:
-                    return RasterPixelType.Signed_32bit;
+                    return RasterPixelType.PT_LONG;
 
                 case GDALDataType.GDT_UInt32:
-                    return RasterPixelType.Unsigned_32bit;
+                    return RasterPixelType.PT_ULONG;
 
                 case GDALDataType.GDT_Float32:
-                    return RasterPixelType.Float_32bit;
+                    return RasterPixelType.PT_FLOAT;
 
                 case GDALDataType.GDT_Float64:
-                    return RasterPixelType.Float_64bit;
+                    return RasterPixelType.PT_DOUBLE;
 
                 case GDALDataType.GDT_Int64:
-                    return RasterPixelType.Signed_64bit;
+                    return RasterPixelType.PT_Int64;
 
                 case GDALDataType.GDT_UInt64:
-                    return RasterPixelType.Unsigned_64bit;
+                    return RasterPixelType.PT_UInt64;
 
                 case GDALDataType.GDT_Float16:
-                    return RasterPixelType.Float_16bit;
+                    return RasterPixelType.PT_HALF;
 
                 default:
                     // (RasterPixelType)(-1) marks a library type with no counterpart.

@@ -366,7 +366,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
 
    public override void CreateCopy(ProcessInfo processInfo, string filePath, RasterCreationOptions creationOptions)
    {
-      using (var pb = processInfo.Pbc?.Create("Creating Raster Copy", ProgressStyle.MarqueePercentage))
+      using (var pb = processInfo.Pbc?.Create("Creating Raster Copy", ProgressStyle.Marquee))
       {
          var driverType = GDALRasterReaderHelpers.getDriver(IO.Path.GetExtension(filePath), info, creationOptions,
             out var opts);
@@ -505,7 +505,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
                         if (needsToReportProgress)
                         {
                            progress = processInfo.Pbc?.Create(ResLibGoStrings.Computing_Band_Statistics,
-                              ProgressStyle.MarqueePercentage);
+                              ProgressStyle.Marquee);
                         }
 
                         progDlg = GDALProgress.Create(processInfo, progress, false);
@@ -619,7 +619,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
                         if (progress == null && needsToReportProgress)
                         {
                            progress = processInfo.Pbc?.Create(ResLibGoStrings.Computing_Histogram,
-                              ProgressStyle.MarqueePercentage);
+                              ProgressStyle.Marquee);
                         }
                         else if (progress != null)
                         {
@@ -1218,7 +1218,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
                         {
                            // JPEG is only chosen for 8-bit RGB without a palette, because lossy
                            // compression would corrupt palette indices and other data.
-                           if (!hasColorTable && info.BandCount == 3 && info.PixelType == RasterPixelType.UInt8) { Cpl.SetConfigOption("COMPRESS_OVERVIEW", "JPEG"); }
+                           if (!hasColorTable && info.BandCount == 3 && info.PixelType == RasterPixelType.PT_UCHAR) { Cpl.SetConfigOption("COMPRESS_OVERVIEW", "JPEG"); }
                            else
                            {
                               // LZW or DEFLATE

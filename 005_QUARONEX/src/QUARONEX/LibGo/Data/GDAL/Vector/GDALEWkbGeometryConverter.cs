@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 namespace QUARONEX.LibGo.Data.GDAL.Vector;
 /// <summary>

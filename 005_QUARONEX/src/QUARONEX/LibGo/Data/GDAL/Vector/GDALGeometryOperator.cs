@@ -637,7 +637,7 @@ public class GDALGeometryOperator : IGeometryOperator
         // The null-forgiving operator relies on the overload above, which throws on an empty list
         // instead of returning null.
         return new DummyPreparedGeometry(ComputeUnaryUnion(
-                ProcessInfo.NoDialog, geoOpCheckMode, geometries.Select(g => g.Geometry).ToList())!, geoOpCheckMode);
+                ProcessInfo.NoDialog, geoOpCheckMode, geometries.Select(g => g.Geometry).ToList())!, (GeoOpCheckMode)geoOpCheckMode);
     }
 
     public DGeometryCollection ComputeDelaunayTriangulation(
@@ -655,7 +655,7 @@ public class GDALGeometryOperator : IGeometryOperator
     public IPreparedGeometry CreatePreparedGeometry(GeoOpCheckModeBase geoOpCheckMode, DGeometry geometry)
     {
         // The geometry is only wrapped together with the check mode, and nothing is precomputed.
-        return new DummyPreparedGeometry(geometry, geoOpCheckMode);
+        return new DummyPreparedGeometry(geometry, (GeoOpCheckMode)geoOpCheckMode);
     }
 
     #endregion Difference, Distance, ...

@@ -86,7 +86,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster.Algorithms
 					// ceil(500) = 500 columns, before the low-pass filter runs.
 					var smoothDem = RasterCreator.CreateResampledVersion(processInfo, dem, new int[] { 0 }, dem.getExtent(indexExtent),
 						(int)Math.Ceiling(indexExtent.Width * smoothing), (int)Math.Ceiling(indexExtent.Height * smoothing), ResamplingTypes.NearestNeighbor,
-						0, RasterPixelType.Float32, null, RasterCreationOptions.Optimal, false, false);
+						0, RasterPixelType.PT_FLOAT, null, RasterCreationOptions.Optimal, false, false);
 
 					try
 					{
@@ -95,7 +95,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster.Algorithms
 						// Kernel size is always odd: smoothing 2.5 gives 2*2+1 = 5, and smoothing
 						// 4 gives 2*2+1 = 5 as well.
 						RasterCreator.CreateFilteredVersion(processInfo, smoothDem, new int[] { 0 }, FilterKernel.Create(DataFilter.FilterType.GaussLowPass,
-							((int)(smoothing / 2)) * 2 + 1, 4, 0, -1), RasterPixelType.Float32, smoothDem.NullableNoDataValue,
+							((int)(smoothing / 2)) * 2 + 1, 4, 0, -1), RasterPixelType.PT_FLOAT, smoothDem.NullableNoDataValue,
 							filteredFilePath, RasterCreationOptions.Optimal).Dispose();
 					}
 					finally
@@ -110,7 +110,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster.Algorithms
 				}
 			}
 
-			using (var pb = processInfo.Pbc?.Create(ResLibGoStrings.Creating_Isolines, ProgressStyle.Normal))
+			using (var pb = processInfo.Pbc?.Create(ResLibGoStrings.Creating_Isolines, ProgressStyle.Continuous))
 			{
 				var inBand = inDataSet.GetRasterBand(1);
 				var cols = new List<DataColumn>();
