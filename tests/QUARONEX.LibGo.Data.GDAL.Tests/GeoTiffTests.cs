@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Loader;
 using OSGeo.GDAL;
+using OSGeo.OGR;
 using OSGeo.OSR;
 
 namespace QUARONEX.LibGo.Data.GDAL.Tests;
@@ -13,10 +14,11 @@ public class GeoTiffTests
 {
     static GeoTiffTests()
     {
-        // Debian ships only the versioned file (libgdal.so.32) without the -dev package, which the
-        // runtime's probing for "gdal" does not find.
+        // Debian ships only the versioned files (libgdal.so.32, libgeos_c.so.1) without the -dev
+        // packages, which the runtime's probing for "gdal" and "geos_c" does not find. Mapped as
+        // GDALInitializer maps them, until GDALInitializer itself builds.
         AssemblyLoadContext.Default.ResolvingUnmanagedDll += (Assembly assembly, string name) =>
-            name == "gdal" && NativeLibrary.TryLoad("libgdal.so.32", out var handle) ? handle : IntPtr.Zero;
+            NativeLibrary.TryLoad(name == "gdal" ? "libgdal.so.32" : name == "geos_c" ? "libgeos_c.so.1" : name, out var handle) ? handle : IntPtr.Zero;
         Gdal.AllRegister();
     }
 
@@ -64,5 +66,44 @@ public class GeoTiffTests
         var ex = Assert.ThrowsAny<Exception>(() => Gdal.GdalOpenRaster(path, GDALAccess.GA_ReadOnly, null));
 
         Assert.Contains("No such file or directory", ex.Message);
+    }
+    [Fact]
+    public unsafe void PointReprojectsBetweenEpsgCodes()
+    {
+        using var wgs84 = new SpatialReference("");
+        wgs84.ImportFromUserInput("EPSG:4326");
+        wgs84.SetAxisMappingStrategy(OSRAxisMappingStrategy.OAMS_TRADITIONAL_GIS_ORDER);
+        using var utm32 = new SpatialReference("");
+        utm32.ImportFromUserInput("EPSG:32632");
+        using var transform = new CoordinateTransformation(wgs84, utm32);
+        double x = 9, y = 0, z = 0;
+
+        transform.Transform(1, &x, &y, &z);
+
+        Assert.Equal(500000, x, 3);
+        Assert.Equal(0, y, 3);
+    }
+
+    [Fact]
+    public unsafe void GeosIntersectionOfOverlappingSquares()
+    {
+        using var a = ToGeos("POLYGON((0 0,2 0,2 2,0 2,0 0))");
+        using var b = ToGeos("POLYGON((1 1,3 1,3 3,1 3,1 1))");
+
+        using var cut = a.Intersection(b);
+
+        Assert.True(a.Intersects(b));
+        Assert.True(cut.Within(a) && cut.Within(b));
+        Assert.False(cut.Equals(a));
+    }
+
+    private static unsafe GeosGeometry ToGeos(string wkt)
+    {
+        using var ogr = Ogr.GeometryCreateFromWkt(wkt);
+        var wkb = new byte[ogr.WkbSize()];
+        fixed (byte* p = wkb)
+            ogr.ExportToWkb(OGRwkbByteOrder.wkbNDR, p);
+        using var reader = GeosWKBReader.Create();
+        return reader.Read(wkb);
     }
 }
