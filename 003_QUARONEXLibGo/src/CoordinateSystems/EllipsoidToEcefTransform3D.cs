@@ -20,12 +20,12 @@ namespace QUARONEX.LibGo.CoordinateSystems
             TargetSpatRef = targetSpatRef;
         }
 
-        public DVector3 Transform3D(in DVector3 vec)
+        public DVector3 Transform3D(DVector3 vec)
         {
             return EcefTransformation.ToEcef(vec);
         }
 
-        public bool TryTransform3D(in DVector3 inVec, out DVector3 outVec)
+        public bool TryTransform3D(DVector3 inVec, out DVector3 outVec)
         {
             // ToEcef never reports failure, so Try always returns true.
             outVec = Transform3D(inVec);

@@ -95,12 +95,12 @@ namespace QUARONEX.LibGo.CoordinateSystems
         /// Height is taken as 0 and the output height is dropped, so a 2D round trip ignores any
         /// vertical shift.
         /// </summary>
-        public DVector2 Transform(in DVector2 ddPos)
+        public DVector2 Transform(DVector2 ddPos)
         {
             return Transform3D(new DVector3(in ddPos, 0.0)).getVec2();
         }
 
-        public DVector3 Transform3D(in DVector3 ddPos)
+        public DVector3 Transform3D(DVector3 ddPos)
         {
             var result = sourceEcef.ToEcef(ddPos);
             // Small-angle rotation matrix, scaled and then translated, applied in geocentric
@@ -115,13 +115,13 @@ namespace QUARONEX.LibGo.CoordinateSystems
             return targetEcef.FromEcef(result);
         }
 
-        public bool TryTransform(in DVector2 inVec, out DVector2 outVec)
+        public bool TryTransform(DVector2 inVec, out DVector2 outVec)
         {
             outVec = Transform(inVec);
             return true;
         }
 
-        public bool TryTransform3D(in DVector3 inVec, out DVector3 outVec)
+        public bool TryTransform3D(DVector3 inVec, out DVector3 outVec)
         {
             outVec = Transform3D(inVec);
             return true;

@@ -11,7 +11,7 @@ namespace QUARONEX.LibGo.CoordinateSystems
     /// Offset and scale are stored for both axes. Consumers read them through the Offset and Scale
     /// properties.
     /// </summary>
-    public sealed class OffsetScaleTransform : ICoordTransform
+    public sealed partial class OffsetScaleTransform : ICoordTransform
     {
         private readonly DVector2 offset;
         private readonly DVector2 scale;

@@ -9,7 +9,7 @@ namespace QUARONEX.LibGo.CoordinateSystems
     /// This is the 3D counterpart that holds per-axis offset and scale. Its fields are readonly
     /// after construction.
     /// </summary>
-    public sealed class OffsetScaleTransform3D : ICoordTransform3D
+    public sealed partial class OffsetScaleTransform3D : ICoordTransform3D
     {
         private readonly DVector3 offset;
         private readonly DVector3 scale;

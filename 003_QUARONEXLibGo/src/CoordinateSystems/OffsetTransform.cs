@@ -10,7 +10,7 @@ namespace QUARONEX.LibGo.CoordinateSystems
     /// <summary>
     /// Translation only. The Offset field is readonly, so one instance can be shared freely.
     /// </summary>
-    public sealed class OffsetTransform : ICoordTransform
+    public sealed partial class OffsetTransform : ICoordTransform
     {
         public readonly DVector2 Offset;
 

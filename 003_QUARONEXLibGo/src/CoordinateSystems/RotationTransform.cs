@@ -31,7 +31,7 @@ public sealed class RotationTransform : ICoordTransform
     /// </summary>
     public double SetRotationPoint(DVector2 rotationPoint)
     {
-        Angle = GeometryHelpers.GetAzimuth(this.center, rotationPoint);
+        Angle = GeometryHelpers.GetAzimuth(rotationPoint - this.center);
         return Angle;
     }
 

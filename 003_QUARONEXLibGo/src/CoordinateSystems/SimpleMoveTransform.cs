@@ -7,7 +7,7 @@ namespace QUARONEX.LibGo.CoordinateSystems;
 /// Shifts coordinates by a fixed offset. It holds no state apart from that offset, so the same
 /// instance is returned wherever a copy, a per-thread version or a matching version is requested.
 /// </summary>
-public sealed class SimpleMoveTransform : ICoordTransform
+public sealed partial class SimpleMoveTransform : ICoordTransform
 {
     private readonly DVector2 dif;
 

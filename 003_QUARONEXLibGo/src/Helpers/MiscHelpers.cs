@@ -142,7 +142,7 @@ namespace QUARONEX.LibGo.Helpers
         /// value rounded to digits significant digits, e.g. 1234.5 with 2 gives 1200 and 0.012345
         /// with 3 gives 0.0123.
         /// </summary>
-        public static double GetNiceNumber(double value, int digits = 1)
+        public static double GetNiceNumber(this double value, int digits = 1)
         {
             if (value == 0 || double.IsNaN(value) || double.IsInfinity(value))
                 return value;

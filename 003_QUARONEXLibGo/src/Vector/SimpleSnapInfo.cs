@@ -1,5 +1,6 @@
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Localization;
+using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Vector
 {

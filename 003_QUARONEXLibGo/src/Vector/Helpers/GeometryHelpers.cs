@@ -241,7 +241,7 @@ public static partial class GeometryHelpers
         }
     }
 
-    public static double GetAzimuth(DVector2 v)
+    public static double GetAzimuth(this DVector2 v)
     {
         double l = v.Length();
         if (l == 0.0)
@@ -270,7 +270,7 @@ public static partial class GeometryHelpers
         return extent;
     }
 
-    public static Extent ProjectExtent(Extent extent, ICoordTransform coordTransform, double refX = Double.NaN)
+    public static Extent ProjectExtent(this Extent extent, ICoordTransform coordTransform, double refX = Double.NaN)
     {
         if (coordTransform == null) return extent;
         if (extent.isEmpty) return Extent.Empty;
