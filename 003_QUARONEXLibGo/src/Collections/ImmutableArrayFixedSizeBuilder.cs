@@ -21,6 +21,23 @@ public sealed class ImmutableArrayFixedSizeBuilder<T>
 	public ref T this[int index] => ref items[index];
 
 	/// <summary>
+	/// Copies all of <paramref name="source"/> to this builder, starting at <paramref name="destinationIndex"/>.
+	/// </summary>
+	public void SetRange(ImmutableArray<T> source, int destinationIndex)
+	{
+		source.CopyTo(items, destinationIndex);
+	}
+
+	/// <summary>
+	/// Copies <paramref name="length"/> elements of <paramref name="source"/> from <paramref name="sourceIndex"/>
+	/// to this builder at <paramref name="destinationIndex"/>.
+	/// </summary>
+	public void SetRange(ImmutableArray<T> source, int sourceIndex, int destinationIndex, int length)
+	{
+		source.CopyTo(sourceIndex, items, destinationIndex, length);
+	}
+
+	/// <summary>
 	/// Hands the filled array over; the builder is empty afterwards.
 	/// </summary>
 	public ImmutableArray<T> MoveToImmutable()

@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Mathematics;
 using QUARONEX.LibGo.Vector.Helpers;
 using System;
 using System.Collections.Generic;

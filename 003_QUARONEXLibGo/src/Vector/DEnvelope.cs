@@ -93,12 +93,12 @@ namespace QUARONEX.LibGo.Vector
 			}
 		}
 
-		public override IEnumerable<(DVector2 Pos, DSinglePolygon Geometry, DVector2 VisualContext)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+		public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
 		{
 			return GetPolygon().EnumerateLabelPoints(onlyOne, minExtentDiagLenSq);
 		}
 
-		public override IEnumerable<(DVector2 Pos, float Angle, DSinglePolygon Geometry, DVector2 VisualContext)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+		public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
 		{
 			return GetPolygon().EnumerateRotatedLabelPoints(onlyOne, minExtentDiagLenSq);
 		}
@@ -178,7 +178,7 @@ namespace QUARONEX.LibGo.Vector
 		}
 
 		public DEnvelope(Extent extent, ISpatRef spatRef)
-			: base(spatRef, hasZ: false)
+			: base(spatRef, zAware: false)
 		{
 			if (extent.isEmpty)
 			{
@@ -190,7 +190,7 @@ namespace QUARONEX.LibGo.Vector
 		}
 
 		public DEnvelope(Extent extent, double minZ, double maxZ, ISpatRef spatRef)
-			: base(spatRef, hasZ: true)
+			: base(spatRef, zAware: true)
 		{
 			if (extent.isEmpty || minZ > maxZ)
 			{
@@ -202,7 +202,7 @@ namespace QUARONEX.LibGo.Vector
 		}
 
 		public DEnvelope(DVector3 min, DVector3 max, ISpatRef spatRef)
-			: base(spatRef, hasZ: true)
+			: base(spatRef, zAware: true)
 		{
 			extent = new Extent(min.getVec2(), max.getVec2());
 			ZMin = min.Z;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Expressions;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Xml;

@@ -21,7 +21,7 @@ partial class DGeometryCollection
         }
     }
 
-    public override IEnumerable<(DVector2 pos, DSinglePolygon geo, DVector2 normal)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+    public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
     {
         // With onlyOne set, only the polygon part, else the line part, else the first child is
         // labeled; other kinds are ignored even if they are larger.
@@ -30,7 +30,7 @@ partial class DGeometryCollection
         return Geometries.SelectMany(g => g.EnumerateLabelPoints(false, minExtentDiagLenSq));
     }
 
-    public override IEnumerable<(DVector2 pos, float angle, DSinglePolygon geo, DVector2 normal)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+    public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
     {
         if (onlyOne) return GetMostSignificantPart().EnumerateRotatedLabelPoints(true, minExtentDiagLenSq);
         return Geometries.SelectMany(g => g.EnumerateRotatedLabelPoints(false, minExtentDiagLenSq));

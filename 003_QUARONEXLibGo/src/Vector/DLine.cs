@@ -1,14 +1,12 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.SpatialIndexing;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Vector.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
-using GlobalPointAndVector;
 
 namespace QUARONEX.LibGo.Vector
 {
@@ -265,13 +263,13 @@ namespace QUARONEX.LibGo.Vector
             }
         }
 
-        public override IEnumerable<(DVector2 labelPoint, DSinglePolygon labelZone, DVector2 anchorPoint)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+        public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
         {
             // A line yields a single label point with no label zone and a default anchor.
             yield return (LabelPoint, null, new DVector2());
         }
 
-        public override IEnumerable<(DVector2 labelPoint, float angle, DSinglePolygon labelZone, DVector2 anchorPoint)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+        public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
         {
             yield return (LabelPoint, 0, null, new DVector2());
         }

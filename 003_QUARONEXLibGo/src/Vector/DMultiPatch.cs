@@ -1,7 +1,6 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.MathTools;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Vector.Helpers;
 using System;
@@ -255,11 +254,11 @@ namespace QUARONEX.LibGo.Vector {
 			}
 		}
 
-		public override IEnumerable<(DVector2 pos, DSinglePolygon poly, DVector2 borderPos)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq) {
+		public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq) {
 			if (verts.Length > 0) yield return (Extent.Center, null, default);
 		}
 
-		public override IEnumerable<(DVector2 pos, float angle, DSinglePolygon poly, DVector2 borderPos)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq) {
+		public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq) {
 			if (verts.Length > 0) yield return (Extent.Center, 0f, null, default);
 		}
 

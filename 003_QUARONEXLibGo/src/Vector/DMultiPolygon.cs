@@ -5,9 +5,7 @@ using System.IO;
 using System.Linq;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.FileFormats.PrettyXml;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.PictureRendering;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Vector.Helpers;
 
@@ -259,7 +257,7 @@ namespace QUARONEX.LibGo.Vector {
 							List<ProblemPosition> intersections = problems != null ? new List<ProblemPosition> () : null;
 							for (int i = 0; i < valid.Polygons.Length; i++) {
 								for (int j = i + 1; j < valid.Polygons.Length; j++) {
-									if (GeometryIntersection.IsSinglePolygonIntersectingSinglePolygon (valid.Polygons [i], valid.Polygons [j], intersections, GeometryProblem.OverlappingPolysProblem)) {
+									if (GeometryIntersection.IsSinglePolygonIntersectingSinglePolygon (valid.Polygons [i], valid.Polygons [j], intersections, GeometryProblem.RingIntersection)) {
 										loops = true;
 										if (problems == null) break;
 									}
@@ -300,7 +298,7 @@ namespace QUARONEX.LibGo.Vector {
 				loops |= Polygons [i].HasLoops (problems);
 				if (loops && problems == null) return true;
 				for (int j = i + 1; j < Polygons.Length; j++) {
-					loops |= SplitInfo.HasIntersections (Polygons [i].ExRing, Polygons [j].ExRing, problems, GeometryProblem.OverlappingPolysProblem);
+					loops |= SplitInfo.HasIntersections (Polygons [i].ExRing, Polygons [j].ExRing, problems, GeometryProblem.RingIntersection);
 					if (loops && problems == null) return true;
 				}
 			}
@@ -444,7 +442,7 @@ namespace QUARONEX.LibGo.Vector {
 		/// <summary>
 		/// With onlyOne on several parts, only the part with the largest area is labelled.
 		/// </summary>
-		public override IEnumerable<(DVector2 labelPos, DSinglePolygon part, DVector2 partLabelPos)> EnumerateLabelPoints (bool onlyOne, double minExtentDiagLenSq) {
+		public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints (bool onlyOne, double minExtentDiagLenSq) {
 			if (Polygons.Length == 1) {
 				return Polygons [0].EnumerateLabelPoints (onlyOne, minExtentDiagLenSq);
 			} else {
@@ -456,7 +454,7 @@ namespace QUARONEX.LibGo.Vector {
 			}
 		}
 
-		public override IEnumerable<(DVector2 labelPos, float rotation, DSinglePolygon part, DVector2 partLabelPos)> EnumerateRotatedLabelPoints (bool onlyOne, double minExtentDiagLenSq) {
+		public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints (bool onlyOne, double minExtentDiagLenSq) {
 			if (Polygons.Length == 1) {
 				return Polygons [0].EnumerateRotatedLabelPoints (onlyOne, minExtentDiagLenSq);
 			} else {
@@ -618,7 +616,7 @@ namespace QUARONEX.LibGo.Vector {
 		}
 
 		public override DBoundingBox GetBoundingBox () {
-			return new DBoundingBox (in Extent, MinZ, MaxZ);
+			return new DBoundingBox (Extent, MinZ, MaxZ);
 		}
 
 		public override GeometryType GeoType {
@@ -713,7 +711,7 @@ namespace QUARONEX.LibGo.Vector {
 					// to count this ring as enclosed.
 					if (otherExtent.ContainsWithTolerance (in ext, Precision)) {
 						foreach (DVector2 point in ring.Points) {
-							if (otherRing.IsInside (point)) {
+							if (otherRing.IsInside (point, false)) {
 								return false;
 							}
 						}
@@ -1301,6 +1299,7 @@ namespace QUARONEX.LibGo.Vector {
 		#endregion
 
 		#region Helpers
+#if PRETTYXML_API // remnant of the former string-conversion API (ToPlainText/PrettyXml overrides that DGeometry no longer declares); nothing calls it
 		#region String Conversion
 		#region plain text conversion
 		public override string ToPlainText (StringType stringType) {
@@ -1344,6 +1343,7 @@ namespace QUARONEX.LibGo.Vector {
 		#endregion
 
 		#endregion
+#endif
 
 		#endregion
 

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.IO;
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -14,7 +13,7 @@ namespace QUARONEX.LibGo.Vector
     /// so a path needs at least two points for segment methods and at least one for StartPoint and
     /// EndPoint.
     /// </summary>
-    public abstract class DPath : DPointCollection
+    public abstract partial class DPath : DPointCollection
     {
         /// <summary>
         /// Filled lazily by Length; a null value means not yet computed. Copying constructors share
@@ -458,12 +457,12 @@ namespace QUARONEX.LibGo.Vector
                 {
                     // Every vertex passed is reported with factor 0, so callers see each corner
                     // along the path.
-                    yield return new SegmentPosition(i, 0.0);
+                    yield return createSegmentPosition(i, 0.0);
 
                     fraction = offset;
                     abPos = Points[i];
                     ab = Points[i + 1] - abPos;
-                    segLen = ab.Length;
+                    segLen = ab.Length();
 
                     // Walks forward until the remaining distance fits within the current segment.
                     while (fraction > segLen)
@@ -491,18 +490,18 @@ namespace QUARONEX.LibGo.Vector
                         }
 
                         fraction -= segLen;
-                        segLen = ab.Length;
+                        segLen = ab.Length();
 
                         if (!(fraction <= segLen))
                         {
-                            yield return new SegmentPosition(i, 0.0);
+                            yield return createSegmentPosition(i, 0.0);
                         }
                     }
 
                     // Factor = fraction / segLen. For example, a 3 m remainder on a 12 m segment
                     // gives 0.25.
                     point = abPos + ab * (fraction / segLen);
-                    yield return new SegmentPosition(i, fraction / segLen);
+                    yield return createSegmentPosition(i, fraction / segLen);
 
                     // After the first point, the steps use pointEvery instead of the initial
                     // offset.
@@ -517,7 +516,7 @@ namespace QUARONEX.LibGo.Vector
                         {
                             abPos = Points[i];
                             ab = Points[i + 1] - abPos;
-                            segLen = ab.Length;
+                            segLen = ab.Length();
                             while (fraction > segLen)
                             {
                                 if (i >= Points.Length - 2)
@@ -540,12 +539,12 @@ namespace QUARONEX.LibGo.Vector
                                 }
 
                                 fraction -= segLen;
-                                segLen = ab.Length;
+                                segLen = ab.Length();
 
                                 if (fraction <= segLen)
                                 {
                                     found = true;
-                                    yield return new SegmentPosition(i, fraction / segLen);
+                                    yield return createSegmentPosition(i, fraction / segLen);
                                     point = abPos + ab * (fraction / segLen);
                                     offset = pointEvery;
                                     // The decrement undoes the loop's ++i, so the next step
@@ -554,14 +553,14 @@ namespace QUARONEX.LibGo.Vector
                                     break;
                                 }
 
-                                yield return new SegmentPosition(i, 0.0);
+                                yield return createSegmentPosition(i, 0.0);
                             }
                         }
                     } while (found);
 
                     if (created(point, defaultPoint))
                     {
-                        yield return new SegmentPosition(Points.Length - 2, 1.0);
+                        yield return createSegmentPosition(Points.Length - 2, 1.0);
                         yield break;
                     }
 
@@ -571,7 +570,7 @@ namespace QUARONEX.LibGo.Vector
                 }
 
                 // Always ends with the path's end point, that is, factor 1 on the last segment.
-                yield return new SegmentPosition(Points.Length - 2, 1.0);
+                yield return createSegmentPosition(Points.Length - 2, 1.0);
             }
         }
 
@@ -600,18 +599,18 @@ namespace QUARONEX.LibGo.Vector
                     DVector2 middle = Points[0] + (EndPoint - Points[0]) * 0.5;
                     double startFactor;
                     int startId = getNearestSegment(middle, double.MaxValue, out _, out _, out startFactor).Value;
-                    yield return ((new SegmentPosition(startId, startFactor), Length - 2.0 * offset));
+                    yield return ((createSegmentPosition(startId, startFactor), Length - 2.0 * offset));
                     yield break;
                 }
                 
                 for (i = 0; i < Points.Length - 1; ++i)
                 {
-                    yield return ((new SegmentPosition(i, 0.0), Length - (i == 0 ? 0.0 : getDistToIndex(i))));
+                    yield return ((createSegmentPosition(i, 0.0), Length - (i == 0 ? 0.0 : getDistToIndex(i))));
 
                     fraction = offset;
                     abPos = Points[i];
                     ab = Points[i + 1] - abPos;
-                    segLen = ab.Length;
+                    segLen = ab.Length();
 
                     while (fraction > segLen)
                     {
@@ -639,16 +638,16 @@ namespace QUARONEX.LibGo.Vector
                         }
 
                         fraction -= segLen;
-                        segLen = ab.Length;
+                        segLen = ab.Length();
 
                         if (!(fraction <= segLen))
                         {
-                            yield return ((new SegmentPosition(i, 0.0), Length - (totalLen + segLen)));
+                            yield return ((createSegmentPosition(i, 0.0), Length - (totalLen + segLen)));
                         }
                     }
 
                     point = abPos + ab * (fraction / segLen);
-                    yield return ((new SegmentPosition(i, fraction / segLen), Length - (getDistToIndex(i) + (fraction / segLen) * ab.Length)));
+                    yield return ((createSegmentPosition(i, fraction / segLen), Length - (getDistToIndex(i) + (fraction / segLen) * ab.Length())));
 
                     offset = pointEvery;
                     defaultPoint = point;
@@ -663,7 +662,7 @@ namespace QUARONEX.LibGo.Vector
 
                             abPos = Points[i];
                             ab = Points[i + 1] - abPos;
-                            segLen = ab.Length;
+                            segLen = ab.Length();
                             while (fraction > segLen)
                             {
                                 if (i >= Points.Length - 2)
@@ -687,33 +686,33 @@ namespace QUARONEX.LibGo.Vector
                                 }
                                 
                                 fraction -= segLen;
-                                segLen = ab.Length;
+                                segLen = ab.Length();
 
                                 if (fraction <= segLen)
                                 {
                                     found = true;
-                                    yield return ((new SegmentPosition(i, fraction / segLen), Length - (getDistToIndex(i) + fraction)));
+                                    yield return ((createSegmentPosition(i, fraction / segLen), Length - (getDistToIndex(i) + fraction)));
                                     point = abPos + ab * (fraction / segLen);
                                     offset = pointEvery;
                                     i--;
                                     break;
                                 }
 
-                                yield return ((new SegmentPosition(i, 0.0), Length - (totalLen + segLen)));
+                                yield return ((createSegmentPosition(i, 0.0), Length - (totalLen + segLen)));
                             }
                         }
                     } while (found);
 
                     if (created(point, defaultPoint))
                     {
-                        yield return ((new SegmentPosition(Points.Length - 2, 1.0), Length - EndPoint.DistanceToVector(point)));
+                        yield return ((createSegmentPosition(Points.Length - 2, 1.0), Length - EndPoint.DistanceToVector(point)));
                         yield break;
                     }
 
                     offset -= (segLen - fraction);
                 }
 
-                yield return ((new SegmentPosition(Points.Length - 2, 1.0), EndPoint.DistanceToVector(Points[Points.Length - 2])));
+                yield return ((createSegmentPosition(Points.Length - 2, 1.0), EndPoint.DistanceToVector(Points[Points.Length - 2])));
             }
         }
 

@@ -8,7 +8,7 @@ using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Vector;
 
-public abstract class DPointCollection : DGeometry {
+public abstract partial class DPointCollection : DGeometry {
 	public const int MAX_BOX_CNT = 1000 * 1000;
 
 	public const int MIN_PNTS_PER_BOX = 50;

@@ -90,14 +90,14 @@ namespace QUARONEX.LibGo.Vector
             }
         }
 
-        public override IEnumerable<(DVector2 labelPos, DSinglePolygon part, DVector2 partLabelPos)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+        public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
         {
             // A single line keeps its own label behaviour, including the onlyOne flag.
             if (Lines.Length == 1)
                 return Lines[0].EnumerateLabelPoints(onlyOne, minExtentDiagLenSq);
             // With several lines and one label wanted, the label goes on the longest line.
             if (onlyOne)
-                return EnumerableExtension.MaxBy(Lines, p => p.Length).EnumerateLabelPoints(true, minExtentDiagLenSq);
+                return Lines.MaxBy(p => p.Length).EnumerateLabelPoints(true, minExtentDiagLenSq);
             return Lines.SelectMany(g => g.EnumerateLabelPoints(false, minExtentDiagLenSq));
         }
 
@@ -116,12 +116,12 @@ namespace QUARONEX.LibGo.Vector
             }
         }
 
-        public override IEnumerable<(DVector2 labelPos, float rotationRad, DSinglePolygon part, DVector2 partLabelPos)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+        public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
         {
             if (Lines.Length == 1)
                 return Lines[0].EnumerateRotatedLabelPoints(onlyOne, minExtentDiagLenSq);
             if (onlyOne)
-                return EnumerableExtension.MaxBy(Lines, p => p.Length).EnumerateRotatedLabelPoints(true, minExtentDiagLenSq);
+                return Lines.MaxBy(p => p.Length).EnumerateRotatedLabelPoints(true, minExtentDiagLenSq);
             return Lines.SelectMany(g => g.EnumerateRotatedLabelPoints(false, minExtentDiagLenSq));
         }
 

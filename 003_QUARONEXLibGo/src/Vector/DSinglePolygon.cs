@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Vector.GeometryBuilders;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Vector.Helpers;
 
@@ -24,7 +23,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 	public readonly ImmutableArray<DRing> InRings;
 
 	public DSinglePolygon(Extent extent, ISpatRef spatRef)
-		: base(spatRef, isZAware: false)
+		: base(spatRef, zAware: false)
 	{
 		if (!extent.isEmpty)
 		{
@@ -36,7 +35,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 	}
 
 	public DSinglePolygon(ImmutableArray<DVector2> _vecs, ISpatRef spatRef)
-		: base(spatRef, isZAware: false)
+		: base(spatRef, zAware: false)
 	{
 		ExRing = new DRing(_vecs, spatRef);
 		InRings = ImmutableArray<DRing>.Empty;
@@ -232,7 +231,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 						{
 							// A hole touching or crossing the exterior ring needs a rebuild;
 							// without a problem list the first hit is enough and the scan stops.
-							if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.ExRing, list, GeometryProblem.Intersections))
+							if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.ExRing, list, GeometryProblem.RingIntersection))
 							{
 								flag = true;
 								if (list == null)
@@ -253,7 +252,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 							// either hole lying inside the other.
 							for (int k = j + 1; k < dSinglePolygon.InRings.Length; k++)
 							{
-								if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.InRings[k], list, GeometryProblem.Intersections))
+								if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.InRings[k], list, GeometryProblem.RingIntersection))
 								{
 									flag = true;
 									if (list == null)
@@ -360,7 +359,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 			problems?.Add(new ProblemPosition(GeometryProblem.Degenerated, ring.StartPoint));
 			return null;
 		}
-		if (SplitInfo.HasSelfIntersections(validRing, possibleProblems, GeometryProblem.SelfIntersections))
+		if (SplitInfo.HasSelfIntersections(validRing, possibleProblems, GeometryProblem.SelfIntersection))
 		{
 			needsReconstruct = true;
 			// Without a problem list the winding check is skipped, since the caller will rebuild
@@ -507,7 +506,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 		}
 	}
 
-	public override IEnumerable<(DVector2 points, DSinglePolygon shape, DVector2 extremeCorner)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+	public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
 	{
 		// When minExtentDiagLenSq is positive, polygons whose extent diagonal (squared) is below
 		// it get no label; zero or negative turns the filter off.
@@ -518,7 +517,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 		}
 	}
 
-	public override IEnumerable<(DVector2 fixPoint, float deviation, DSinglePolygon shape, DVector2 points)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+	public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
 	{
 		if (!(minExtentDiagLenSq > 0.0) || !(Extent.Diag.LengthSq() < minExtentDiagLenSq))
 		{
@@ -736,26 +735,26 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 	public bool HasLoops(List<ProblemPosition> problems)
 	{
 		bool flag = false;
-		flag |= SplitInfo.HasSelfIntersections(ExRing, problems, GeometryProblem.Intersections | GeometryProblem.RingOrientation);
+		flag |= SplitInfo.HasSelfIntersections(ExRing, problems, GeometryProblem.SelfIntersection);
 		if (flag && problems == null)
 		{
 			return true;
 		}
 		for (int i = 0; i < InRings.Length; i++)
 		{
-			flag |= SplitInfo.HasSelfIntersections(InRings[i], problems, GeometryProblem.Path | GeometryProblem.HoleOrientation);
+			flag |= SplitInfo.HasSelfIntersections(InRings[i], problems, GeometryProblem.SelfIntersection);
 			if (flag && problems == null)
 			{
 				return true;
 			}
-			flag |= SplitInfo.HasIntersections(ExRing, InRings[i], problems, GeometryProblem.HoleIntersections);
+			flag |= SplitInfo.HasIntersections(ExRing, InRings[i], problems, GeometryProblem.RingIntersection);
 			if (flag && problems == null)
 			{
 				return true;
 			}
 			for (int j = i + 1; j < InRings.Length; j++)
 			{
-				flag |= SplitInfo.HasIntersections(InRings[i], InRings[j], problems, GeometryProblem.Path | GeometryProblem.RingStructure);
+				flag |= SplitInfo.HasIntersections(InRings[i], InRings[j], problems, GeometryProblem.RingIntersection);
 				if (flag && problems == null)
 				{
 					return true;

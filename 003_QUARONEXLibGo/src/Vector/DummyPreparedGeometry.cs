@@ -96,7 +96,7 @@ public class DummyPreparedGeometry : IPreparedGeometry
 	public bool ContainsXY(double x, double y)
 	{
 		// The test point is built from x and y alone, with no spatial reference set on it.
-		return GeometryOperator.Contains(geometry, new DPoint(x, y), geoOpCheck);
+		return GeometryOperator.Contains(geometry, new DPoint(x, y, geometry.SpatRef), geoOpCheck);
 	}
 
 	/// <summary>

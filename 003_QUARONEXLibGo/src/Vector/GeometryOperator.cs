@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector.Helpers;
-using QUARONEX.LibGo.Vector.PreparedGeometries;
 
 namespace QUARONEX.LibGo.Vector
 {

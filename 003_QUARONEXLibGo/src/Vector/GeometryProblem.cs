@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Exceptions;
 
 namespace QUARONEX.LibGo.Vector
 {

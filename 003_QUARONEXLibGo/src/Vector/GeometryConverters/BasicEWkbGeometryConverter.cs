@@ -57,12 +57,12 @@ public class BasicEWkbGeometryConverter : IEWkbGeometryConverter, IGeometryConve
     /// </summary>
     public byte[] ToSource(DGeometry geo, ISpatRef spatRef)
     {
-        return wkbConverter.ToSource(geo, spatRef, WkbStyle.CompatibilityEwkb, BitConverter.IsLittleEndian);
+        return wkbConverter.ToSource(geo, spatRef, WkbStyle.EWkb, BitConverter.IsLittleEndian);
     }
 
     public byte[] ToSource(DGeometry geo, ISpatRef spatRef, bool littleEndian)
     {
-        return wkbConverter.ToSource(geo, spatRef, WkbStyle.CompatibilityEwkb, littleEndian);
+        return wkbConverter.ToSource(geo, spatRef, WkbStyle.EWkb, littleEndian);
     }
 
     public int Priority { get; }

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using static System.Runtime.InteropServices.MemoryMarshal;

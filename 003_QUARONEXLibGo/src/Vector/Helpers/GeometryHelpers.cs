@@ -497,7 +497,7 @@ public static partial class GeometryHelpers
     #endregion
 
     #region GeographicCoordinates
-    public static void CheckGeographicX(ref double x, double refX)
+    public static void CheckGeographicX(ref this double x, double refX)
     {
         if (x - refX < -180) x += 360;
         else if (x - refX > 180) x -= 360;

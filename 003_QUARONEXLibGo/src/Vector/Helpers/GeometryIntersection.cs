@@ -1176,7 +1176,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
                     // With onlyCountExRing set, the test is made against the exterior ring; how
                     // holes are treated is left to IsInside. One point inside is enough to count
                     // as intersecting.
-                    if (dSinglePolygon.IsInside(dPoint, onlyCountExRing: true))
+                    if (dSinglePolygon.IsInside(dPoint, includeBorders: true))
                     {
                         return true;
                     };
@@ -1196,7 +1196,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
                 foreach (var dPoint in dMultiPoint.Points)
                 {
                     // Same point-in-area rule, applied across all member polygons.
-                    if (dMultiPolygon.IsInside(dPoint, onlyCountExRing: true))
+                    if (dMultiPolygon.IsInside(dPoint, includeBorders: true))
                     {
                         return true;
                     };
@@ -1333,12 +1333,12 @@ namespace QUARONEX.LibGo.Vector.Helpers
         /// </summary>
         public static bool IsPointIntersectingSinglePolygon(DPoint dPoint, DSinglePolygon dSinglePolygon)
         {
-            return dSinglePolygon.IsInside(dPoint.Vec2, onlyCountExRing:true);
+            return dSinglePolygon.IsInside(dPoint.Vec2, includeBorders: true);
         }
 
         public static bool IsPointIntersectingMultiPolygon(DPoint dPoint, DMultiPolygon dMultiPolygon)
         {
-            return dMultiPolygon.IsInside(dPoint.Vec2, onlyCountExRing: true);
+            return dMultiPolygon.IsInside(dPoint.Vec2, includeBorders: true);
         }
 
         public static bool IsPointIntersectingEnvelope(DPoint dPoint, DEnvelope dEnvelope)

@@ -253,8 +253,8 @@ public static class GeometryOverlap {
             // Containment is re-tested against the full polygon, holes included. A vertex that
             // falls in a hole does not return here. It goes on to the hole checks and the sampling
             // below.
-            if (dSinglePolygonA.IsInside(dSinglePolygonB.ExRing.Points[0])) return true;
-            if (dSinglePolygonB.IsInside(dSinglePolygonA.ExRing.Points[0])) return true;
+            if (dSinglePolygonA.IsInside(dSinglePolygonB.ExRing.Points[0], false)) return true;
+            if (dSinglePolygonB.IsInside(dSinglePolygonA.ExRing.Points[0], false)) return true;
 		} else {
             var polylineA = splitInfoA.SplitPath(false,out var polylineRejectA);
             var polylineB = splitInfoB.SplitPath(false,out var polylineRejectB);

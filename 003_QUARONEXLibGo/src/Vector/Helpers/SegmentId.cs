@@ -6,7 +6,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
     /// <summary>
     /// Identifies a segment by exterior ring, interior ring and segment index.
     /// </summary>
-    public struct SegmentId : IEquatable<SegmentId>
+    public partial struct SegmentId : IEquatable<SegmentId>
     {
         public int exteriorId;
 

@@ -5,7 +5,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
     /// <summary>
     /// Direction computer with no extra state.
     /// </summary>
-    public class SimpleDirectionComputer : IDirectionComputer
+    public partial class SimpleDirectionComputer : IDirectionComputer
     {
 
     }

@@ -5,7 +5,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
     /// <summary>
     /// Wraps another direction computer, which is supplied at construction.
     /// </summary>
-    public class UprightDirectionComputer : IDirectionComputer
+    public partial class UprightDirectionComputer : IDirectionComputer
     {
         private readonly IDirectionComputer internalComputer;
 

@@ -4,7 +4,7 @@ namespace QUARONEX.LibGo.Vector.Helpers;
 /// Identifies a vertex by exterior ring, interior ring and vertex index; all three fields take part
 /// in equality and hashing.
 /// </summary>
-public struct VertexId : IEquatable<VertexId>
+public partial struct VertexId : IEquatable<VertexId>
 {
     public int exteriorId;
     public int interiorId;

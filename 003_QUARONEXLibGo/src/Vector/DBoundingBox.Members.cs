@@ -1,0 +1,13 @@
+namespace QUARONEX.LibGo.Vector
+{
+	public partial struct DBoundingBox
+	{
+		[Pure]
+		public readonly bool Equals(DBoundingBox other) => Min == other.Min && Max == other.Max;
+
+		[Pure]
+		public override readonly bool Equals(object obj) => obj is DBoundingBox other && Equals(other);
+
+		private readonly DVector3 getCenter() => new DVector3((Min.X + Max.X) * 0.5, (Min.Y + Max.Y) * 0.5, (Min.Z + Max.Z) * 0.5);
+	}
+}
