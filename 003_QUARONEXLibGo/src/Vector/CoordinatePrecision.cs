@@ -7,7 +7,7 @@ namespace QUARONEX.LibGo.Vector
 	/// <summary>
 	/// Utility class to hold tolerances for snapping/merging/nodding
 	/// </summary>
-	public sealed class CoordinatePrecision
+	public sealed partial class CoordinatePrecision
 	{
 		/// <summary>
 		/// All presets derive the duplicate tolerance as twice the identical tolerance, so 5e-08

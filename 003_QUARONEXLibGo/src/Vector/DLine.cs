@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace QUARONEX.LibGo.Vector
 {
-    public sealed class DLine : DPath
+    public sealed partial class DLine : DPath
     {
         Cached<DGeometry> cachedValidLine;
 

@@ -489,7 +489,7 @@ namespace QUARONEX.LibGo.Vector
 
                         // Splitting is only worth doing if an intersection asks for a part to be
                         // discarded; plain crossings keep both sides.
-                        if (splitInfo.Intersections.Any(isec => isec.discard != SplitInfo.discardMode.keepBoth))
+                        if (splitInfo.Intersections.Any(isec => isec.discard != 0))
                         {
                             DPolyline removedOverlaps;
                             DPolyline splittedPath = splitInfo.SplitPath(false, out removedOverlaps);
@@ -1007,7 +1007,7 @@ namespace QUARONEX.LibGo.Vector
                     // A split point counts only if it lies on the line within PointsIdenticalTol.
                     int? nearestSegment = line.getNearestSegment(splitPoint, Precision.PointsIdenticalTol, out _, out _, out double nearestSegmentFactor);
                     if (nearestSegment != null)
-                        sI.Add(new SplitInfo.SecInfo(nearestSegment.Value, nearestSegmentFactor, splitPoint));
+                        sI.Add(new SplitInfo.SecInfo(nearestSegment.Value, nearestSegmentFactor, splitPoint, 0));
                 }
                 if (sI.SplitCount > 0)
                 {

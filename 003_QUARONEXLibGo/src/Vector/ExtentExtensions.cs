@@ -22,7 +22,7 @@ public static class ExtentExtensions
 		if (Y > _this.Max.Y) _this.Max.Y = Y;
 	}
 
-	[QUARONEX.LibGo.Helpers.SafeMultiRef]
+	[QUARONEX.LibGo.SafeMultiRef]
 	public static void Include(ref this Extent _this,in Extent extent)
 	{
 		if (extent.Min.X < _this.Min.X) _this.Min.X = extent.Min.X;
@@ -31,7 +31,7 @@ public static class ExtentExtensions
 		if (extent.Max.Y > _this.Max.Y) _this.Max.Y = extent.Max.Y;
 	}
 
-	[QUARONEX.LibGo.Helpers.SafeMultiRef]
+	[QUARONEX.LibGo.SafeMultiRef]
 	public static void Union(ref this Extent _this,in Extent extent)
 	{
 		if (!extent.isEmpty)

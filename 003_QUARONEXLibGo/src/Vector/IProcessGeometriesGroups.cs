@@ -1,6 +1,5 @@
 using System.Collections;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.Random;
 using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Vector;

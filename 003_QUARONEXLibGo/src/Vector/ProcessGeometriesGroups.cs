@@ -543,7 +543,7 @@ namespace QUARONEX.LibGo.Vector {
                 try {
                   DGeometry? geometryTmp = item.AddMissingVertices.GetAdjustedGeometry(out item.AddMissingAdjustmentCount,
                                                                                        tmpProblems,
-                                                                                       priority: isPrioritySnap);
+                                                                                       isPrioritySnap);
                   // An unchanged geometry is revalidated only when snapping is on, since snapping
                   // may still move its vertices.
                   if (geometryTmp != null && (!ReferenceEquals(geometryTmp, item.geometry) || modSnapChecks)) {

@@ -329,7 +329,7 @@ public static class GeometryOverlap {
                     if (splitInfo.getSecInfo(k).idx != parentInfo.idx) break;
                     if (splitInfo.getSecInfo(k).discard == 0){ num2 = (parentInfo.s + splitInfo.getSecInfo(k).s) / 2.0; break; }
 				}
-                if (otherPolygon.IsInside(splitInfo.Path.GetPosition(parentInfo.idx,num2))) return true;
+                if (otherPolygon.IsInside(splitInfo.Path.GetPosition(parentInfo.idx,num2), false)) return true;
             }
             if (parentInfo.s != 1.0){
                 // With no kept neighbour after it, the sample is halfway from s to the segment
@@ -339,7 +339,7 @@ public static class GeometryOverlap {
                     if (splitInfo.getSecInfo(l).idx != parentInfo.idx) break;
                     if (splitInfo.getSecInfo(l).discard == 0){ t = (parentInfo.s + splitInfo.getSecInfo(l).s) / 2.0; break;}
 				}
-                if (otherPolygon.IsInside(splitInfo.Path.GetPosition(parentInfo.idx,t))) return true;
+                if (otherPolygon.IsInside(splitInfo.Path.GetPosition(parentInfo.idx,t), false)) return true;
             }
         }
         return false;

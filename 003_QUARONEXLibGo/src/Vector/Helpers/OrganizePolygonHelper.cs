@@ -131,7 +131,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
         public static DMultiPolygon OrganizePolygon(DMultiPolygon poly, OrganizePolygonMode mode, List<ProblemPosition> problems)
         {
             // A single polygon without holes has nothing to reorganize.
-            if (mode == OrganizePolygonMode.None || poly == null || (poly.Polygons.Length == 1 && poly.Polygons[0].InRings.Length == 0))
+            if (mode == OrganizePolygonMode.Skip || poly == null || (poly.Polygons.Length == 1 && poly.Polygons[0].InRings.Length == 0))
             {
                 return poly;
             }
@@ -322,7 +322,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
                     // The prev > 0 bound never looks at split 0 as a neighbour.
                     for (int prev = j - 1; prev > 0 && splitInfo.getSecInfo(prev).idx == secInfo.idx; prev--)
                     {
-                        if (splitInfo.getSecInfo(prev).discard == SplitInfo.SecInfo.DiscardFlags.None)
+                        if (splitInfo.getSecInfo(prev).discard == 0)
                         {
                             prevFactor = (secInfo.s + splitInfo.getSecInfo(prev).s) / 2.0;
                             break;
@@ -338,7 +338,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
                     double nextFactor = 1.0 - (1.0 - secInfo.s) / 2.0;
                     for (int next = j + 1; next < splitCount && splitInfo.getSecInfo(next).idx == secInfo.idx; next++)
                     {
-                        if (splitInfo.getSecInfo(next).discard == SplitInfo.SecInfo.DiscardFlags.None)
+                        if (splitInfo.getSecInfo(next).discard == 0)
                         {
                             nextFactor = (secInfo.s + splitInfo.getSecInfo(next).s) / 2.0;
                             break;
