@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace QUARONEX.LibGo.Vector
 {
-    public sealed class DMultiPoint : DPointCollection
+    public sealed partial class DMultiPoint : DPointCollection
     {
         public static DMultiPoint Create(ImmutableArray<DVector2> _verts, ISpatRef _spatRef)
         {

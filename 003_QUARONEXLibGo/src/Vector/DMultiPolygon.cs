@@ -10,7 +10,7 @@ using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Vector {
-	public sealed class DMultiPolygon : DGeometry {
+	public sealed partial class DMultiPolygon : DGeometry {
 		#region constructors
 		/// <summary>
 		/// Creates a DMultiPolygon or returns null if no polygons are given.

@@ -12,7 +12,7 @@ namespace QUARONEX.LibGo.Vector
     /// Immutable single point. Z is 0 whenever the point is not z-aware, so comparisons and writes
     /// can ignore it.
     /// </summary>
-    public sealed class DPoint : DGeometry
+    public sealed partial class DPoint : DGeometry
     {
         #region properties
 

@@ -10,7 +10,7 @@ using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Vector;
 
-public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
+public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 {
 	private Cached<DGeometry> cachedValidPolygon;
 
@@ -528,7 +528,7 @@ public sealed class DSinglePolygon : DGeometry, IComputeAxisAlignedLineCuts
 
 	public override void AddLabelParts(List<LabelGeometryPart> parts, bool onlyOneLabel)
 	{
-		parts.Add(new LabelGeometryPart(this, GeometryType.Polygon, isClosed: true));
+		parts.Add(new LabelGeometryPart(this, GeometryType.Polygon, true));
 	}
 
 	public override int PointCount

@@ -119,7 +119,7 @@ public class BasicGpkgGeometryConverter : IGpkgGeometryConverter, IGeometryConve
             // Flags byte: only bit 1 (little endian) is set, which also means no envelope.
             writeBuffer.WriteByte(writeBuffer.IsLittleEndian ? (byte)1 : (byte)0);
             writeBuffer.WriteInt32(epsgOfSpatRef);
-            geo.WriteWkbBytes(writeBuffer, WkbStyle.Normal);
+            geo.WriteWkbBytes(writeBuffer, WkbStyle.Normal, epsgOfSpatRef);
         }
 
         return buffer;

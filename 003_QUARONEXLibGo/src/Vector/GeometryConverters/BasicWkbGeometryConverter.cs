@@ -78,7 +78,7 @@ public partial class BasicWkbGeometryConverter : IWkbGeometryConverter, IGeometr
         GeometryType? geometryType, ICoordTransform transform, out int srid)
     {
         var geometry = FromReadBuffer(readBuffer, sourceSpatRef, out srid);
-        if (geometryType.HasValue) geometry = DGeometry.ToGeometryType(geometryType.Value, geometry, true);
+        if (geometryType.HasValue) geometry = DGeometry.ToGeometryType(geometryType.Value, geometry, true, true);
 
         if (transform is not null) geometry = geometry?.CreateTransformed(transform);
 

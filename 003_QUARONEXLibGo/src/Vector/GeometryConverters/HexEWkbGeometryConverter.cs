@@ -29,7 +29,7 @@ namespace QUARONEX.LibGo.Vector.GeometryConverters
             // Null and empty strings both yield null without calling the EWkb converter.
             if (string.IsNullOrEmpty(hexEWkb))
                 return null;
-            byte[] ewkb = HexConversionHelper.HexToBytes(hexEWkb);
+            byte[] ewkb = Convert.FromHexString(hexEWkb);
             return ewkbConverter.FromSource((ReadOnlySpan<byte>)ewkb, spatRef);
         }
 
@@ -37,7 +37,7 @@ namespace QUARONEX.LibGo.Vector.GeometryConverters
         {
             if (string.IsNullOrEmpty(hexEWkb))
                 return null;
-            byte[] ewkb = HexConversionHelper.HexToBytes(hexEWkb);
+            byte[] ewkb = Convert.FromHexString(hexEWkb);
             return ewkbConverter.FromSource((ReadOnlySpan<byte>)ewkb, sourceSpatRef, targetSpatRef, geometryType, transform);
         }
 
@@ -47,7 +47,7 @@ namespace QUARONEX.LibGo.Vector.GeometryConverters
             if (geo is null)
                 return null;
             // Casts to the byte[] interface to choose that ToSource overload.
-            return HexConversionHelper.BytesToHex(((IGeometryConverter<byte[]>)ewkbConverter).ToSource(geo, spatRef));
+            return Convert.ToHexString(((IGeometryConverter<byte[]>)ewkbConverter).ToSource(geo, spatRef));
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace QUARONEX.LibGo.Vector.Helpers
 {
-    public static class ComputeLabelPosition
+    public static partial class ComputeLabelPosition
     {
         [UnsafeMultiRef()]
         public static bool TryGetCenterOfWidestCut(List<double> cuts, ref double widestCutSize, ref double widestCutCenter)
