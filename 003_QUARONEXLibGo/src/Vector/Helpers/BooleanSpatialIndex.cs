@@ -11,7 +11,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
     /// <summary>
     /// Boolean spatial index with (1 / true) if there are any geometric contents in the cell and (0 / false) if there is no geometry in the cell
     /// </summary>
-    public sealed class BooleanSpatialIndex : BaseSpatialIndex
+    public sealed partial class BooleanSpatialIndex : BaseSpatialIndex
     {
         /// <summary>
         /// Cells are stored row by row: cell (x, y) lives at x + y * CellCountX.
@@ -561,49 +561,6 @@ namespace QUARONEX.LibGo.Vector.Helpers
         {
             // Cast to double so the ratio is not truncated to zero by integer division.
             return GetFillCount() / (double)GetTotalCount();
-        }
-
-        /// <summary>
-        /// Converts this index to a raster
-        /// </summary>
-        public DataRaster ConvertToRaster(ISpatRef spatRef, string filePath)
-        {
-            RasterInformation rasterInfo = new(
-                 CellCountX,
-                 CellCountY,
-                 RasterPixelType.PT_UCHAR,
-                 0,
-                 1,
-                 Extent.Min,
-                 new DVector2(CellSizeX, CellSizeY),
-                 spatRef);
-
-            var raster = RasterCreator.CreateRaster(filePath, rasterInfo);
-
-            try
-            {
-                using (var rasterBand = raster[0].GetPixels())
-                {
-                    // Raster rows run top down while cell rows run bottom up, so row yi reads cell
-                    // row End.Y - yi.
-                    for (int yi = 0; yi < raster.Height; yi++)
-                    {
-                        for (int xi = 0; xi < raster.Width; xi++)
-                        {
-                            if (GetValueAtIndex(new Index2(xi, cellsIndexExtent.End.Y - yi)))
-                                rasterBand.SetByte(xi, yi, (byte)1);
-                        }
-                    }
-
-                    return raster;
-                }
-            }
-            catch
-            {
-                // The raster is disposed only when filling fails; on success the caller owns it.
-                raster.Dispose();
-                throw;
-            }
         }
     }
 }
