@@ -1,24 +1,28 @@
 namespace QUARONEX.LibGo.Helpers;
 
 /// <summary>
-/// Collects disposables and disposes them together, the last registered first.
+/// Keeps objects alive until the disposer itself is disposed, then disposes them in reverse order
+/// of registration.
 /// </summary>
 public sealed class Disposer : IDisposable
 {
-	private readonly List<IDisposable> items = new();
+	private readonly List<IDisposable> disposables = new();
 
-	/// <summary>Registers <paramref name="item"/> (null is ignored) and returns it.</summary>
-	public T Register<T>(T item) where T : IDisposable
+	public static Disposer Create() => new();
+
+	/// <summary>
+	/// Returns the object given, so a call can wrap its creation.
+	/// </summary>
+	public T Register<T>(T disposable) where T : IDisposable
 	{
-		if (item != null)
-			items.Add(item);
-		return item;
+		disposables.Add(disposable);
+		return disposable;
 	}
 
 	public void Dispose()
 	{
-		for (int i = items.Count - 1; i >= 0; i--)
-			items[i].Dispose();
-		items.Clear();
+		for (int i = disposables.Count - 1; i >= 0; i--)
+			disposables[i]?.Dispose();
+		disposables.Clear();
 	}
 }
