@@ -1,0 +1,63 @@
+using System.Collections.Immutable;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Vector.GeometryConverters;
+
+namespace QUARONEX.LibGo.Tests;
+
+// Vector data is stored and exchanged as WKB (files, GeoPackage, PostGIS EWKB); every geometry kind must come back
+// from the project's converters as it went in. Selection and editing rest on the point-in-polygon rule.
+public class GeometryTests
+{
+    private static DRing Ring(params double[] xy)
+    {
+        var points = new DVector2[xy.Length / 2];
+        for (int i = 0; i < points.Length; i++)
+            points[i] = new DVector2(xy[2 * i], xy[2 * i + 1]);
+        return new DRing(ImmutableArray.Create(points), null);
+    }
+
+    private static readonly DSinglePolygon Square = new(Ring(0, 0, 0, 10, 10, 10, 10, 0, 0, 0), ImmutableArray.Create(Ring(4, 4, 6, 4, 6, 6, 4, 6, 4, 4)));
+
+    public static TheoryData<DGeometry> AllKinds()
+    {
+        var line = new DLine(ImmutableArray.Create(new DVector2(0, 0), new DVector2(5, 1), new DVector2(9, 7)), null);
+        var line3D = new DLine(ImmutableArray.Create(new DVector2(1, 1), new DVector2(2, 3)), ImmutableArray.Create(10.0, 12.5), null);
+        return new TheoryData<DGeometry>
+        {
+            new DPoint(3.5, -2.25, null),
+            new DMultiPoint(ImmutableArray.Create(new DVector2(1, 2), new DVector2(3, 4)), null),
+            new DPolyline(line),
+            new DPolyline(ImmutableArray.Create(line, line3D.CreateAdjustedLine(null, false))),
+            new DPolyline(line3D),
+            new DMultiPolygon(Square),
+            new DMultiPolygon(ImmutableArray.Create(Square, new DSinglePolygon(Ring(20, 0, 20, 5, 25, 5, 20, 0)))),
+            new DGeometryCollection(ImmutableArray.Create<DGeometry>(new DPoint(1, 1, null), new DPolyline(line)), null, false),
+        };
+    }
+
+    [Theory]
+    [MemberData(nameof(AllKinds))]
+    public void Wkb_And_HexEWkb_RoundTrip(DGeometry geometry)
+    {
+        byte[] wkb = GeometryConverter.WkbConverter.ToSource(geometry, null);
+        DGeometry back = GeometryConverter.WkbConverter.FromSource(wkb, null);
+        Assert.Equal(geometry.GetType(), back.GetType());
+        Assert.True(geometry.IsSame(back));
+
+        string hex = GeometryConverter.HexEWkbConverter.ToSource(geometry, null);
+        Assert.True(geometry.IsSame(GeometryConverter.HexEWkbConverter.FromSource(hex, null)));
+    }
+
+    [Fact]
+    public void PointInPolygon_HonoursHolesAndBorder()
+    {
+        var polygon = new DMultiPolygon(Square);
+        Assert.True(polygon.IsInside(new DVector2(2, 2), false));
+        Assert.False(polygon.IsInside(new DVector2(5, 5), false));   // in the hole
+        Assert.False(polygon.IsInside(new DVector2(11, 5), false));  // outside
+        Assert.True(polygon.IsInside(new DVector2(0, 5), true));     // on the border, counted when asked
+        Assert.False(polygon.IsInside(new DVector2(0, 5), false));
+        Assert.False(polygon.HitTest(new Extent(4.5, 4.5, 5.5, 5.5)));  // extent wholly inside the hole
+        Assert.True(polygon.HitTest(new Extent(9, 9, 12, 12)));
+    }
+}
