@@ -90,14 +90,14 @@ namespace QUARONEX.LibGo.Vector
             }
         }
 
-        public override IEnumerable<(DVector2 labelPos, DSinglePolygon part, DVector2 partLabelPos)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+        public override IEnumerable<(DVector2, DSinglePolygon, DVector2)> EnumerateLabelPoints(bool onlyOne, double minExtentDiagLenSq)
         {
             // A single line keeps its own label behaviour, including the onlyOne flag.
             if (Lines.Length == 1)
                 return Lines[0].EnumerateLabelPoints(onlyOne, minExtentDiagLenSq);
             // With several lines and one label wanted, the label goes on the longest line.
             if (onlyOne)
-                return EnumerableExtension.MaxBy(Lines, p => p.Length).EnumerateLabelPoints(true, minExtentDiagLenSq);
+                return Lines.MaxBy(p => p.Length).EnumerateLabelPoints(true, minExtentDiagLenSq);
             return Lines.SelectMany(g => g.EnumerateLabelPoints(false, minExtentDiagLenSq));
         }
 
@@ -116,12 +116,12 @@ namespace QUARONEX.LibGo.Vector
             }
         }
 
-        public override IEnumerable<(DVector2 labelPos, float rotationRad, DSinglePolygon part, DVector2 partLabelPos)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
+        public override IEnumerable<(DVector2, float, DSinglePolygon, DVector2)> EnumerateRotatedLabelPoints(bool onlyOne, double minExtentDiagLenSq)
         {
             if (Lines.Length == 1)
                 return Lines[0].EnumerateRotatedLabelPoints(onlyOne, minExtentDiagLenSq);
             if (onlyOne)
-                return EnumerableExtension.MaxBy(Lines, p => p.Length).EnumerateRotatedLabelPoints(true, minExtentDiagLenSq);
+                return Lines.MaxBy(p => p.Length).EnumerateRotatedLabelPoints(true, minExtentDiagLenSq);
             return Lines.SelectMany(g => g.EnumerateRotatedLabelPoints(false, minExtentDiagLenSq));
         }
 
@@ -489,7 +489,7 @@ namespace QUARONEX.LibGo.Vector
 
                         // Splitting is only worth doing if an intersection asks for a part to be
                         // discarded; plain crossings keep both sides.
-                        if (splitInfo.Intersections.Any(isec => isec.discard != SplitInfo.discardMode.keepBoth))
+                        if (splitInfo.Intersections.Any(isec => isec.discard != 0))
                         {
                             DPolyline removedOverlaps;
                             DPolyline splittedPath = splitInfo.SplitPath(false, out removedOverlaps);
@@ -1007,7 +1007,7 @@ namespace QUARONEX.LibGo.Vector
                     // A split point counts only if it lies on the line within PointsIdenticalTol.
                     int? nearestSegment = line.getNearestSegment(splitPoint, Precision.PointsIdenticalTol, out _, out _, out double nearestSegmentFactor);
                     if (nearestSegment != null)
-                        sI.Add(new SplitInfo.SecInfo(nearestSegment.Value, nearestSegmentFactor, splitPoint));
+                        sI.Add(new SplitInfo.SecInfo(nearestSegment.Value, nearestSegmentFactor, splitPoint, 0));
                 }
                 if (sI.SplitCount > 0)
                 {
