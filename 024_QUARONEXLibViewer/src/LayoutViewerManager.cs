@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.BasicGeometries;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;

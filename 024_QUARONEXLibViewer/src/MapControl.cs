@@ -3,7 +3,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Drawing.Raster;
-using QUARONEX.LibGo.Drawing.Raster.RasterDrawers;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;

@@ -3,7 +3,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Resources;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Helpers;

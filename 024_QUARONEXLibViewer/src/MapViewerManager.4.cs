@@ -3,7 +3,6 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Geometries;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapTools;
 using global::QUARONEX.LibGo.PropertyBag;

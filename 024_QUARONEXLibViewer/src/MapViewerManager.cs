@@ -12,7 +12,6 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.ImageUtil;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Helpers;

@@ -7,28 +7,21 @@ using System.Windows.Forms;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data;
-using QUARONEX.LibGo.Data.Drivers.Gdal;
 using QUARONEX.LibGo.Data.Raster;
-using QUARONEX.LibGo.Data.Tiled;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using WeifenLuo.WinFormsUI.Docking;
 using GraphicsType = QUARONEX.LibViewer.Layer.GraphicsType;
 using QUARONEX.LibViewer.Forms;
-using QUARONEX.LibViewer.Graphics;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Project;
 using QUARONEX.LibViewer.Settings;
 using QUARONEX.LibViewer.ViewerForms;
-using QUARONEX.LibGo.UI;
 using System.Windows.Threading;
 using QUARONEX.LibViewer.GraphicElements;
-using QUARONEX.LibViewer.ToolTips;
-using QUARONEX.LibGo.Vector.Geometry;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
-using QUARONEX.LibVx.Layers;
 
 namespace QUARONEX.LibViewer
 {

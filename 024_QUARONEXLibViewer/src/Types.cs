@@ -7,7 +7,6 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.View3D.Helpers.PickingHelper;
 
 namespace QUARONEX.LibViewer {
 	public delegate void LayerSelectionChangedEventHandler(MapViewerManager manager, LayerSelection selection);

@@ -7,13 +7,9 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Xml;
 
-using QUARONEX.Infrastructure.Common.MethodExtenders;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.Infrastructure.Vector;
-using QUARONEX.MapObjects2;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.Window;
 
 namespace QUARONEX.LibViewer.Layer
 {

@@ -27,7 +27,6 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.UndoRedo;
 using QUARONEX.LibViewer.Project;
-using QUARONEX.LibViewer.Properties;
 using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.View3D;
 using QUARONEX.LibViewer.View3D.Animation;
@@ -35,7 +34,6 @@ using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
-using QUARONEX.LibViewer.View3D.Helpers.Serialization;
 using Vortice.Direct3D11;
 
 namespace QUARONEX.LibViewer.Layer

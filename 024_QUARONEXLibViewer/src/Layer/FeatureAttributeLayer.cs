@@ -7,11 +7,8 @@ using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.Helpers.ContextMenuCreaters;
-using QUARONEX.LibViewer.Helpers.Controls;
 using QUARONEX.LibViewer.Helpers.Expressions;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Rendering.Display;
 using QUARONEX.LibViewer.Rendering.Printing;
 using QUARONEX.LibViewer.UITypeEditors;
 using System;
@@ -22,7 +19,6 @@ using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using QUARONEX.LibViewer.Helpers.Events;
 
 
 namespace QUARONEX.LibViewer.Layer

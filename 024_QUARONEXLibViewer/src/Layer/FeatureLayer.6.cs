@@ -1,7 +1,5 @@
-using QUARONEX.LibGo.Data.ColumnBased;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.ColumnHelpers;
-using QUARONEX.LibGo.Drawing.Helpers.Chromatic;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
@@ -11,7 +9,6 @@ using QUARONEX.LibViewer.UITypeEditors;
 using QUARONEX.LibViewer.View3D;
 using QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables;
 using QUARONEX.LibViewer.View3D.Enums;
-using QUARONEX.LibViewer.View3D.Extending;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Mathematics;
@@ -30,21 +27,10 @@ using Ray = Vortice.Mathematics.Ray;
 namespace QUARONEX.LibViewer.Layer;
 using System.Linq;
 using QUARONEX.LibGo.Collections;
-using QUARONEX.LibGo.Data.OGRImpl;
-using QUARONEX.LibGo.Data.OGRImpl.Entities;
-using QUARONEX.LibGo.Data.ORC;
-using QUARONEX.LibGo.Drawing.Vector.SymbolDescriptors;
-using QUARONEX.LibGo.PropertyBag.Export;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibViewer.Helpers.Expressions;
-using QUARONEX.LibViewer.PropertyBagExtensions;
 using QUARONEX.LibViewer.View3D.Drawables;
-using QUARONEX.LibViewer.View3D.Sensitivity;
-using QUARONEX.LibViewer.View3D.Sensitivity.Symbology;
-using QUARONEX.LibGo.Drawing.Helpers;
-using QUARONEX.LibGo.Drawing.Vector.Info;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibGo.Plugin.SubFeatureLayer;
 
 public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, DataColumn>
 {

@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using System.Xml;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Data.Layers.GraphicsElements;
-using QUARONEX.LibGo.Data.LocalConstants;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;

@@ -4,7 +4,6 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.OSM;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.UndoRedo;

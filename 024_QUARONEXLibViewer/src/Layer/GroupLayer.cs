@@ -14,7 +14,6 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.Layer.Dialogs;
 
 namespace QUARONEX.LibViewer.Layer;
 

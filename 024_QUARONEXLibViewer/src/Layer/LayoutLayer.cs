@@ -10,7 +10,6 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.View3D.Rendering;
 using QUARONEX.LibViewer.Rendering;
 
 namespace QUARONEX.LibViewer.Layer;

@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.Xml;
-using QUARONEX.LibResources;
 using QUARONEX.LibViewer.Helpers;
 using System.Xml;
 

@@ -12,7 +12,6 @@ using QUARONEX.LibViewer.View3D;
 using QUARONEX.LibViewer.View3D.Helpers;
 using System.Xml.XPath;
 using QUARONEX.LibGo;
-using QUARONEX.LibViewer.Layer.Dialogs;
 
 namespace QUARONEX.LibViewer.Layer;
 

@@ -3,7 +3,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.FileIO.Collada;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.Xml;

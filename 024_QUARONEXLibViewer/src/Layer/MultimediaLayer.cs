@@ -1,17 +1,13 @@
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.FileIO.Grid;
-using QUARONEX.LibGo.FileIO.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.StringExtensions;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.Xml;
-using QUARONEX.LibViewer.Compression;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Rendering;

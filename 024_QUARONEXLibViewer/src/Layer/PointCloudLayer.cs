@@ -8,7 +8,6 @@ using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.Validation;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Attributes;
 using QUARONEX.LibGo.PropertyBag.Helpers;

@@ -18,31 +18,18 @@ using QUARONEX.LibViewer.UITypeEditors;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Drawing.Raster.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Extensions;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
-using QUARONEX.LibGo.Drawing.Raster.Renderers;
-using QUARONEX.LibGo.Drawing.Vector.Renderers;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Vector.Helpers;
-using QUARONEX.LibViewer.Layer.Base;
 using QUARONEX.LibViewer.View3D;
-using QUARONEX.LibViewer.View3D.Rendering;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Drawables;
-using QUARONEX.LibViewer.Gui3D;
-using QUARONEX.LibViewer.Layers;
 using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.GraphicElements;
-using QUARONEX.LibViewer.Units;
-using QUARONEX.LibGo.Data.Raster.Files;
-using QUARONEX.LibGo.Data.Raster.Ex;
-using QUARONEX.LibGo.Helpers.InterApp;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
-using QUARONEX.LibGo.Vector.Converters;
 
 // disable warning CA1416: This call site is reachable on all platforms. 'Image.FromFile(string)' is unsupported on: 'android', 'ios'
 #pragma warning disable CA1416

@@ -6,10 +6,8 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.Forms;
-using QUARONEX.LibGo.WinForms.Dialogs;
 using System.Windows.Forms;
 
-using QUARONEX.LibGo.VectorObjects;
 using QUARONEX.LibGo.Helpers;
 
 namespace QUARONEX.LibViewer.Layer

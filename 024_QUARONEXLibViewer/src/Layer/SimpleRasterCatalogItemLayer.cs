@@ -1,12 +1,9 @@
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
-using QUARONEX.LibGo.Data.Raster.DistributedTasks;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.Renderers.Symbology;
-using QUARONEX.LibGo.Utils;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;

@@ -32,7 +32,6 @@ using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
-using QUARONEX.LibViewer.Properties;
 using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.UITypeEditors;
 using QUARONEX.LibGo.WinForms;

@@ -11,7 +11,6 @@ using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.PropertyBag.Localization;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.ShapeFiles.Writer;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;

@@ -1,11 +1,7 @@
 using System;
-using QUARONEX.LibGo.Data.Vector;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Data.Raster.Image;
-using QUARONEX.LibGo.Data.Vector.Geometry;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Software.Licensing;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Modules;

@@ -2,7 +2,6 @@ using QUARONEX.LibGo;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Functions;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;

@@ -1,10 +1,7 @@
 using QUARONEX.LibViewer.Helpers;
 
-using QUARONEX.LibGo.DataAccess;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Drawing.Vector.VectorGraphics;
 using QUARONEX.LibGo.PropertyBag;
-using QUARONEX.LibGo.Reflection;
 using QUARONEX.LibGo.Xml;
 
 

@@ -6,12 +6,9 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.ViewerForms;
 
 using QUARONEX.LibGo;
-using QUARONEX.LibGo.DataAccess;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Drawing.Vector.VectorGraphics;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
-using QUARONEX.LibGo.Reflection;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Layer;

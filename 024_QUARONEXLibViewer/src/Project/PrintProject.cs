@@ -7,8 +7,6 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 
 using QUARONEX.LibGo;
-using QUARONEX.LibGo.DataAccess;
-using QUARONEX.LibGo.Reflection;
 using QUARONEX.LibGo.Xml;
 
 

@@ -3,9 +3,7 @@ using System.Drawing.Drawing2D;
 using QUARONEX.LibViewer.Helpers;
 
 using QUARONEX.LibGo;
-using QUARONEX.LibGo.DataAccess;
 using QUARONEX.LibGo.PropertyBag;
-using QUARONEX.LibGo.Reflection;
 using QUARONEX.LibGo.Xml;
 
 

@@ -15,12 +15,10 @@ using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.KML;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using ProcessInfo = QUARONEX.LibGo.Helpers.ProcessInfo;
 
 namespace QUARONEX.LibViewer.Rendering;

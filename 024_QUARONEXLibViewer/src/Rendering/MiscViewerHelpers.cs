@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Forms;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;

@@ -6,7 +6,6 @@ using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
-using QUARONEX.LibViewer.Extra;
 using QUARONEX.LibViewer.Helpers;
 using System;
 

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Globals.Resources;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibViewer.Layer;

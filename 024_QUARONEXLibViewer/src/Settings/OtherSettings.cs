@@ -3,7 +3,6 @@ using QUARONEX.LibGo.ComputeDevice;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Localization;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.PropertyBag.Localization;
 using QUARONEX.LibGo.PropertyBag.TypeConverter;

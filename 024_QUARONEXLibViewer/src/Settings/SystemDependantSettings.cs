@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.ComputeDevice;
-using QUARONEX.LibGo.Exts;
 using QUARONEX.LibGo.MultiUser;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;

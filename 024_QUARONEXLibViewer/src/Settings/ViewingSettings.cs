@@ -9,7 +9,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Drawing.Vector.UITypeEditors;
 using QUARONEX.LibViewer.GraphicElements;
-using QUARONEX.LibViewer.GraphicElements.Disk.ReconstructionSource;
 using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.UITypeEditors;
 using QUARONEX.LibGo.Indices;

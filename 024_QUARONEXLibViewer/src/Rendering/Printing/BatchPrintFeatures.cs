@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Vector.Snapping;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;

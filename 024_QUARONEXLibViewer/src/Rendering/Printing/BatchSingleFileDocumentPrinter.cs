@@ -2,8 +2,6 @@ namespace QUARONEX.LibViewer.Rendering.Printing
 {
     using QUARONEX.LibGo.Drawing.Vector;
     using QUARONEX.LibGo.Helpers;
-    using QUARONEX.LibViewer.BatchPrint;
-    using QUARONEX.LibViewer.Maps;
     using System;
 
     /// <summary>

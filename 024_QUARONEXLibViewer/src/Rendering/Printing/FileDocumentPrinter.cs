@@ -4,7 +4,6 @@ namespace QUARONEX.LibViewer.Rendering.Printing
     using QUARONEX.LibGo.Drawing.Vector;
     using QUARONEX.LibGo.Helpers;
     using QUARONEX.LibViewer.Layer;
-    using QUARONEX.LibViewer.Maps;
 
     /// <summary>
     /// Renders the map to a raster image file using the prepared DrawMapInfo, which holds the pixel

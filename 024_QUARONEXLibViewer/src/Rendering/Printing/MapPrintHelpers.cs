@@ -5,7 +5,6 @@ namespace QUARONEX.LibViewer.Rendering.Printing
     using QUARONEX.LibGo.Drawing.Vector;
     using QUARONEX.LibGo.Helpers;
     using QUARONEX.LibGo.Vector;
-    using QUARONEX.LibViewer.BatchPrint;
     using QUARONEX.LibViewer.Layer;
     using System;
     using System.Collections.Generic;
