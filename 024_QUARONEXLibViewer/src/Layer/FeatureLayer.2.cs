@@ -30,7 +30,7 @@ using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.Vector;
 using Grendgine_Collada;
 using WeifenLuo.WinFormsUI.Docking;
-using ResLibViewerStrings = QUARONEX.LibViewer.Helpers.ResLibViewerStrings;
+using ResLibViewerStrings = QUARONEX.LibViewer.ResLibViewerStrings;
 using Vortice.DXGI;
 
 namespace QUARONEX.LibViewer.Layer
