@@ -1,6 +1,8 @@
 using System.Collections.Immutable;
+using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
+using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Tests;
 
@@ -59,5 +61,16 @@ public class GeometryTests
         Assert.False(polygon.IsInside(new DVector2(0, 5), false));
         Assert.False(polygon.HitTest(new Extent(4.5, 4.5, 5.5, 5.5)));  // extent wholly inside the hole
         Assert.True(polygon.HitTest(new Extent(9, 9, 12, 12)));
+    }
+
+    // Line-to-polygon (fill) builds each face enclosed by the lines once, as a clockwise exterior ring.
+    [Fact]
+    public void LinesToPolygons_OneFacePerEnclosedArea()
+    {
+        DPolyline line(params double[] c) => new(new DLine(ImmutableArray.Create(new DVector2(c[0], c[1]), new DVector2(c[2], c[3])), null));
+        var lines = new List<DPolyline> { line(0, 0, 10, 0), line(10, 0, 10, 10), line(10, 10, 0, 10), line(0, 10, 0, 0), line(5, 0, 5, 10) };
+        var faces = LinesToPolygonsHelpers.GetConnectedPolygons(ProcessInfo.NoDialog, lines, true);
+        Assert.Equal(2, faces.Count);
+        Assert.All(faces, f => Assert.Equal(50, f.Area, 9));
     }
 }

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using ExtentExtensions = QUARONEX.LibGo.ExtentExtensions;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Geometry;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 
@@ -181,7 +179,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
 				// A polygon with more than one hole goes through GetValidMultiPolygon.
 				if (inner.Count > 1)
 				{
-					result = result.GetValidMultiPolygon();
+					result = result.GetValidMultiPolygon(null);
 				}
 				return result;
 			}
@@ -280,7 +278,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
 			var results = new List<DMultiPolygon>(closedRings.Count);
 			foreach (var ring in closedRings)
 			{
-				DMultiPolygon polygon = new DMultiPolygon(new DSinglePolygon(ring.Area < 0 ? ring.getReversedRing() : ring)).GetValidMultiPolygon();
+				DMultiPolygon polygon = new DMultiPolygon(new DSinglePolygon(ring.Area < 0 ? ring.getReversedRing() : ring)).GetValidMultiPolygon(null);
 				if (polygon != null)
 				{
 					foreach (var result in results)
@@ -973,7 +971,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
 					FinalPolygon = new DMultiPolygon(new DSinglePolygon(ExRing, InnerRings.ToImmutableArray()));
 				}
 
-				FinalPolygon = FinalPolygon.GetValidMultiPolygon(); // smoothen
+				FinalPolygon = FinalPolygon.GetValidMultiPolygon(null); // smoothen
 			}
 		}
 
