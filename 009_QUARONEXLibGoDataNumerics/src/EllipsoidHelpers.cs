@@ -1,4 +1,4 @@
-using QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
+using static QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
 using QUARONEX.LibGo.Vector;
 using MathNet.Numerics.LinearAlgebra;
 using System;

@@ -183,23 +183,23 @@ public class EstimateTransformationParametersInstance
         Matrix<double> A;
         switch (typ)
         {
-            case PointCoordTansformType.LINEAR2:
+            case PointCoordTansformType.Affine:
                 {
                     A = createMatrixAforAffineTransformation();
                     break;
                 }
-            case PointCoordTansformType.BILINEAR2:
+            case PointCoordTansformType.Bilinear:
                 {
                     A = createMatrixAforBilineareTransformation();
                     break;
                 }
 
-            case PointCoordTansformType.FIVEPOINT2:
+            case PointCoordTansformType.FivePointTransform:
                 {
                     A = createMatrixAfor5PointTransformation();
                     break;
                 }
-            case PointCoordTansformType.POLYNOM2SEC:
+            case PointCoordTansformType.SixPointTransform:
                 {
                     A = createMatrixAfor2ndDegreePolynomTransformation();
                     break;

@@ -26,7 +26,7 @@ namespace QUARONEX.LibGo.Data.Numerics
     /// Holds p control points plus three affine weights stored after them, at indexes p, p+1 and
     /// p+2.
     /// </summary>
-    public class ThinPlateSpline : IInterpolator, IDisposable
+    public partial class ThinPlateSpline : IInterpolator, IDisposable
     {
         private readonly DVector3[] control_points;
         private readonly int p;

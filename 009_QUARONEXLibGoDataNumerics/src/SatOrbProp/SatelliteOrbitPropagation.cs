@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
-using QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
-using QUARONEX.LibGo.CoordinateSystems.EllipsoidalMeasurements;
+using static QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
+using static QUARONEX.LibGo.CoordinateSystems.EllipsoidalMeasurements;
 using QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers;
 using QUARONEX.LibGo.Data.Numerics.SatOrbProp.Propagate;
 using QUARONEX.LibGo.Helpers;
