@@ -19,6 +19,11 @@ namespace QUARONEX.LibGo.Helpers
             return filter == null ? enumerable : enumerable.Where(t => filter.MatchesFilter(selector(t)));
         }
 
+        public static ParallelQuery<T> ApplyFilter<T, TF>(this ParallelQuery<T> enumerable, TF filter) where TF : class, IFilter<T>
+        {
+            return filter == null ? enumerable : enumerable.Where(t => filter.MatchesFilter(t));
+        }
+
         /// <summary>
         /// The lambda is built as an expression tree that calls MatchesFilter. A query provider
         /// that translates expressions has to be able to handle that call, or it must run in

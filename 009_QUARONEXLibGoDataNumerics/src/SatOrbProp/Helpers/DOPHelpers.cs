@@ -91,7 +91,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers
             var progressStep = 1 / (double) popTime.Count;
 
             using var progressBar = processInfo.Pbc?.Create(ResLibGoDataStrings.Computing_DOP_values,
-                ProgressStyle.ThreeElements);
+                ProgressStyle.Continuous);
 
             // Epochs are processed in parallel, so results arrive in any order and are sorted at
             // the end.

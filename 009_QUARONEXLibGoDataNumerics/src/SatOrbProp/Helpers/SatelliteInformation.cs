@@ -204,7 +204,7 @@ public class SopPath(SopPoint closestPoint, List<SopPoint> pathPoints, DSinglePo
                     }
 
                     potentialSwathPolygonWgs84 =
-                        new DMultiPolygon(swathPolygons.ToImmutableArray()).GetValidMultiPolygon();
+                        new DMultiPolygon(swathPolygons.ToImmutableArray()).GetValidMultiPolygon(null);
                 }
             }
             catch

@@ -6,7 +6,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers
     /// <summary>
     /// Provides information about the satellite position at a given time.
     /// </summary>
-    public class SatellitePosition
+    public partial class SatellitePosition
     {
         /// <summary>
         /// Position of the satellite in ECI coordinates.

@@ -6,7 +6,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers
     /// <summary>
     /// Sun relation information
     /// </summary>
-    public class SunRelationInfo
+    public partial class SunRelationInfo
     {
         /// <summary>
         /// Sun azimuth from satellite viewpoint.

@@ -6,7 +6,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers
     /// <summary>
     /// Topocentric horizon information and other values of interest.
     /// </summary>
-    public class TopoHorizonInfo
+    public partial class TopoHorizonInfo
     {
         /// <summary>
         /// Target azimuth.
