@@ -26,7 +26,7 @@ using OSGeo.GDAL;
 
 namespace QUARONEX.LibGo.Data.GDAL;
 
-public static class GDALInitializer
+public static partial class GDALInitializer
 {
     public const string GDAL_VERSION = "3.11.4";
     public const string GDAL_DLL = "gdal";
@@ -36,7 +36,6 @@ public static class GDALInitializer
     public static string UserConfigFolder;
     public static bool InitializedDefault { get; private set; } = false;
     public static Dictionary<string, Dictionary<string, string>> CreationOptions = new();
-    public static int MaxConsecutiveErrors = 10;
     public static bool RewindPolygonOnWriteShapeBin = false;
     public static OrganizePolygonMode OrganizePolygonModeShapeBin = OrganizePolygonMode.Skip;
     public static OrganizePolygonMode OrganizePolygonModeGml = OrganizePolygonMode.Skip;

@@ -1,0 +1,8 @@
+namespace QUARONEX.LibGo.Data.GDAL;
+
+// Settings of GDALInitializer that the OSGeo bindings read (Ogr.2.cs); kept apart from GDALInitializer.cs, which
+// registers the raster and feature providers, so the bindings build while those wait on 003.
+public static partial class GDALInitializer
+{
+    public static int MaxConsecutiveErrors = 10;
+}
