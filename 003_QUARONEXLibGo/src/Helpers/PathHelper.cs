@@ -54,6 +54,8 @@ namespace QUARONEX.LibGo.Helpers
 		FileOpen = 2,
 		FileCreate = 4,
 		FileOpenOrCreate = 6,
-		Any = 7
+		Any = 7,
+		Input = FileOpen,
+		Output = FileCreate
 	}
 }

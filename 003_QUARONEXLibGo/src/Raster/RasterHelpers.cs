@@ -254,7 +254,7 @@ public static class RasterHelpers
     }
 
 
-    public static IndexExtent GetIndexExtent(Extent extent, RasterInformation rasterInfo)
+    public static IndexExtent GetIndexExtent(this Extent extent, RasterInformation rasterInfo)
     {
         // Half a cell is moved inward from each edge so the sampled points are pixel centres; this
         // keeps a point exactly on a shared border from landing in the neighbouring pixel.

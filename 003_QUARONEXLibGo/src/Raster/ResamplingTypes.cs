@@ -13,6 +13,8 @@ namespace QUARONEX.LibGo.Raster
 		MinValueNeighbor,
 		MaxValueAreaResample,
 		MinValueAreaResample,
-		Bicubic
+		Bicubic,
+		None = NearestNeighbor,
+		Average = AreaResample
 	}
 }
