@@ -4,11 +4,14 @@ using System.Runtime.Loader;
 using OSGeo.GDAL;
 using OSGeo.OGR;
 using OSGeo.OSR;
+using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.GDAL.Tests;
 
 /// <summary>
-/// Raster round trip through the project's own GDAL bindings, against Debian's libgdal32.
+/// Raster and vector files, reprojection and GEOS through the project's own GDAL bindings and GDALSpatRef, against Debian's libgdal32.
 /// </summary>
 public class GeoTiffTests
 {
@@ -68,20 +71,53 @@ public class GeoTiffTests
         Assert.Contains("No such file or directory", ex.Message);
     }
     [Fact]
-    public unsafe void PointReprojectsBetweenEpsgCodes()
+    public void PointReprojectsBetweenEpsgCodes()
     {
-        using var wgs84 = new SpatialReference("");
-        wgs84.ImportFromUserInput("EPSG:4326");
-        wgs84.SetAxisMappingStrategy(OSRAxisMappingStrategy.OAMS_TRADITIONAL_GIS_ORDER);
-        using var utm32 = new SpatialReference("");
-        utm32.ImportFromUserInput("EPSG:32632");
-        using var transform = new CoordinateTransformation(wgs84, utm32);
-        double x = 9, y = 0, z = 0;
+        var wgs84 = GDALSpatRef.CreateFromEpsg(4326);
+        var utm32 = GDALSpatRef.CreateFromEpsg(32632);
+        using var transform = GDALSpatRef.GetReprojectionTransform(wgs84, utm32);
 
-        transform.Transform(1, &x, &y, &z);
+        var utm = transform.Transform(new DVector2(9, 0));
 
-        Assert.Equal(500000, x, 3);
-        Assert.Equal(0, y, 3);
+        Assert.Equal(500000, utm.X, 3);
+        Assert.Equal(0, utm.Y, 3);
+    }
+
+    [Fact]
+    public unsafe void ShapefileKeepsFeaturesAndSpatialReference()
+    {
+        var folder = Directory.CreateTempSubdirectory("gdaltest");
+        try
+        {
+            var path = Path.Combine(folder.FullName, "points.shp");
+            var utm32 = GDALSpatRef.CreateFromEpsg(32632);
+            using (var driver = Gdal.GdalGetDriverByName("ESRI Shapefile"))
+            using (var created = driver.Create(path, 0, 0, 0, GDALDataType.GDT_Unknown, null))
+            {
+                var layer = created.CreateLayer("points", utm32.OsrSpatialReference, OGRwkbGeometryType.wkbPoint, null);
+                using (var field = new FieldDefn("name", OGRFieldType.OFTString))
+                    layer.CreateField(field, 1);
+                using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                feature.SetFieldString(0, "well");
+                feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt("POINT (500100 5000200)"));
+                layer.CreateFeature(feature);
+            }
+
+            using var opened = Gdal.GdalOpenVector(path, GDALAccess.GA_ReadOnly, null);
+            var readLayer = opened.GetLayerByIndex(0);
+            using var read = readLayer.GetNextFeature(ProcessInfo.NoDialog, "test");
+            var point = read.GetGeometryRef();
+            var readSrs = GDALSpatRef.CreateFromOsr(readLayer.GetSpatialRef());
+
+            Assert.Equal("well", read.GetFieldAsString(0));
+            Assert.Equal("POINT (500100 5000200)", point.ExportToWkt());
+            Assert.True(GDALSpatRef.IsEqual(utm32, readSrs));
+            Assert.Null(readLayer.GetNextFeature(ProcessInfo.NoDialog, "test"));
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
     }
 
     [Fact]

@@ -143,7 +143,9 @@ public enum PointCoordTansformType
 	Bilinear = 4,
 	FivePointTransform = 5,
 	SixPointTransform = 6,
-	ThinPlateSpline = -2
+	ThinPlateSpline = -2,
+	// As many polynomial terms as the points allow (like Automatic), named for the callers that offer it beside the fixed fits.
+	All = -3
 }
 
 public interface IInterpolator : IDisposable

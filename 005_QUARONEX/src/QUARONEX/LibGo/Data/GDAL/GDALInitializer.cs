@@ -40,7 +40,6 @@ public static partial class GDALInitializer
     public static OrganizePolygonMode OrganizePolygonModeShapeBin = OrganizePolygonMode.Skip;
     public static OrganizePolygonMode OrganizePolygonModeGml = OrganizePolygonMode.Skip;
     public static int VectorMBTilesMaxZoom = 11;
-    public static bool LibGoTryFixTOWGS84 = false;
     public static GdalAdviseReadMode AdviseReadMode = GdalAdviseReadMode.Buffer;
 
     public static bool? GDALDLLSRegistered { get; private set; }

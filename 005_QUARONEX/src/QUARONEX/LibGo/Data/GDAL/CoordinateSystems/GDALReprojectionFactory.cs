@@ -38,7 +38,7 @@ namespace QUARONEX.LibGo.Data.GDAL.CoordinateSystems
         /// <summary>
         /// Options, direction and area of interest are passed through unchanged to GDALSpatRef.
         /// </summary>
-        public IReprojectionTransform? GetReprojectionTransform(ISpatRef fromSR, ISpatRef toSR, string? options, bool reverse, Vector.Extent areaOfInterest)
+        public IReprojectionTransform? GetReprojectionTransform(ISpatRef fromSR, ISpatRef toSR, string? options, bool reverse, LibGo.Vector.Extent areaOfInterest)
             => GDALSpatRef.GetReprojectionTransform(fromSR, toSR, options, reverse, areaOfInterest);
     }
 }

@@ -130,11 +130,11 @@ public sealed unsafe class GDALReprojectionTransform : IReprojectionTransform
         }
         // Closes both point lists into rings by repeating the first point; a sign change in area
         // means the orientation flipped.
-        var dRing1 = new DRing(fromPoints.Append(fromPoints[0]).ToImmutableArray());
-        var dRing2 = new DRing(toPoints.Append(toPoints[0]).ToImmutableArray());
+        var dRing1 = new DRing(fromPoints.Append(fromPoints[0]).ToImmutableArray(), null);
+        var dRing2 = new DRing(toPoints.Append(toPoints[0]).ToImmutableArray(), null);
         // A flipped orientation or a self-intersecting target ring means the approximation would
         // fold, so the exact transform is returned instead.
-        if (Math.Sign(dRing1.Area) != Math.Sign(dRing2.Area) || dRing2.HasSelfIntersections())
+        if (Math.Sign(dRing1.Area) != Math.Sign(dRing2.Area) || SplitInfo.HasSelfIntersections(dRing2))
         {
             mustBeUsed = true;
             toPoints = null;
