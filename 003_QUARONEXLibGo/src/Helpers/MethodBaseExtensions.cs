@@ -9,7 +9,7 @@ namespace QUARONEX.LibGo.Helpers
 		/// <summary>
 		/// Exception transparent Invoke
 		/// </summary>
-		public static object InvokeEx(this MethodBase method, object obj, object[] parameters)
+		public static object InvokeEx(this MethodBase method, object obj, params object[] parameters)
 		{
 			try
 			{

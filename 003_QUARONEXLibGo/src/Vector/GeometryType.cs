@@ -71,9 +71,15 @@ namespace QUARONEX.LibGo.Vector
 		/// </summary>
 		GeometryCollection,
 		/// <summary>
-		/// Unknown is last and also covers types not recognized.
+		/// Unknown also covers types not recognized.
 		/// </summary>
-		Unknown
+		Unknown,
+
+		/// <summary>
+		/// Drawn shapes kept as polygons; tables of these types get area and length columns.
+		/// </summary>
+		Rectangle,
+		Ellipse
 
 	}
 }

@@ -41,8 +41,8 @@ public class DBFeatureTableInfoSource : IFeatureTableInfoSource
 
       conn.GetGeometryInfo(tableName, dataColumns, out SpecialColumn geomColumnId, out string geomColumnName, out ISpatRef geometrySpatRef, out GeometryType shapeType, out bool zAware);
 
-      // The last argument marks a plain table as opposed to a custom query.
-      return new FeatureTableInfo(Connection, tableName, tableQuery, shapeType, zAware, false, geometrySpatRef, dataColumns, tableQuery == null);
+      // A plain table (no custom query) takes a where clause; extent and working-unit filters are not offered.
+      return new FeatureTableInfo(Connection, tableName, tableQuery, shapeType, zAware, false, geometrySpatRef, dataColumns, tableQuery == null, false, false);
     }
   }
 

@@ -73,11 +73,11 @@ namespace QUARONEX.LibGo.Data.Feature
             }
             return false;
         }
-        public static DataColumn? FindColumn(DataColumnCollection columns, string? columnName)
+        public static DataColumn? FindColumn(this DataColumnCollection columns, string? columnName)
         {
             return FindColumn(columns.Cast<DataColumn>(), columnName);
         }
-        public static DataColumn? FindColumn(IEnumerable<DataColumn> columns, string? columnName)
+        public static DataColumn? FindColumn(this IEnumerable<DataColumn> columns, string? columnName)
         {
             if (string.IsNullOrEmpty(columnName))
                 return null;
@@ -162,7 +162,7 @@ namespace QUARONEX.LibGo.Data.Feature
         /// <param name="columns">Columns.</param>
         /// <param name="columnName">Column name.</param>
         /// <param name="columnType">Column type.</param>
-        public static DataColumn? FindSimilarColumn(DataColumnCollection columns, string? columnName, Type columnType)
+        public static DataColumn? FindSimilarColumn(this DataColumnCollection columns, string? columnName, Type columnType)
         {
             // Returns the shortest column whose name contains columnName, ignoring case, with an
             // exactly matching type. Because of <= and the backward scan, ties go to the earliest
@@ -273,7 +273,7 @@ namespace QUARONEX.LibGo.Data.Feature
             }
             return column.ColumnName + " [" + typeStr + suffix + "]";
         }
-        public static DataColumn CreateColumnCopy(DataColumn column)
+        public static DataColumn CreateColumnCopy(this DataColumn column)
         {
             return CreateColumnCopy(column, column.ColumnName);
         }
@@ -281,7 +281,7 @@ namespace QUARONEX.LibGo.Data.Feature
         /// Copies schema settings and extended properties, but not the expression, caption or table
         /// membership.
         /// </summary>
-        public static DataColumn CreateColumnCopy(DataColumn column, string newName)
+        public static DataColumn CreateColumnCopy(this DataColumn column, string newName)
         {
             DataColumn colNew = new DataColumn(newName, column.DataType)
             {

@@ -441,7 +441,7 @@ namespace QUARONEX.LibGo.Data.Feature
     {
       // The last argument requests source-system geometry columns only when a real source
       // reference exists and no custom transform is used.
-      if (specialColumnNames != null && specialColumnNames.DefaultsType != SpecialColumnDefaultsType.None)
+      if (specialColumnNames != null && specialColumnNames.DefaultsType != SpecialColumnNamesDefaultsType.None)
         return specialColumnNames.GetMissingGeometryColumns(Columns.Cast<DataColumn>().ToList(), shapeType, zAware, SrcSpatRef != null && !IsCustomTransformation);
       return null;
     }
@@ -1762,7 +1762,7 @@ namespace QUARONEX.LibGo.Data.Feature
       EditingStarted?.Invoke(this);
     }
 
-    public void StopEditing(ProcessInfo processInfo, bool save)
+    public void StopEditing(ProcessInfo processInfo, bool save = true)
     {
       if (IsReadOnly)
         throw new Exception($"FeatureTable ({TableName}) is readonly ({IsReadOnlyReason})");

@@ -79,7 +79,7 @@ namespace QUARONEX.LibGo.Data.Feature
 
                 double progress = 0;
                 int totalFeatures;
-                if (processInfo.Pbc != null && featureRows.TryGetCount(out totalFeatures))
+                if (processInfo.Pbc != null && featureRows.TryGetNonEnumeratedCount(out totalFeatures))
                 {
                     // Each row adds this fraction, so the bar reaches 1.0 after the last row.
                     // Example: 200 rows give 0.005 per row. If the count can't be got cheaply,
@@ -87,9 +87,9 @@ namespace QUARONEX.LibGo.Data.Feature
                     progress = 1.0 / totalFeatures;
                 }
 
-                // A known per-row fraction picks the Marquee style and an unknown count picks
-                // Banded. The bar is only created when a progress bar factory is present.
-                IProgressBar pb = processInfo.Pbc?.Create(ResLibGoDataStrings.Processing, progress > 0 ? ProgressStyle.Marquee : ProgressStyle.Banded);
+                // A known per-row fraction picks the Continuous style and an unknown count picks
+                // Marquee. The bar is only created when a progress bar factory is present.
+                IProgressBar pb = processInfo.Pbc?.Create(ResLibGoDataStrings.Processing, progress > 0 ? ProgressStyle.Continuous : ProgressStyle.Marquee);
 
                 try
                 {

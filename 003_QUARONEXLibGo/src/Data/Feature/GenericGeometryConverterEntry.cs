@@ -16,7 +16,7 @@ public abstract class GenericGeometryConverterEntry : GeometryConverterEntry
 {
   public readonly SpecialColumns.SpecialColumn[] SpecialColumns;
 
-  public static GenericGeometryConverterEntry<T> Create<T>(string name, IGeometryConverter<T> converter, bool? zAware, params SpecialColumns.SpecialColumn[] specialColumns) =>
+  public static GenericGeometryConverterEntry<T> Create<T>(string name, IGeometryConverter<T> converter, bool? zAware = null, params SpecialColumns.SpecialColumn[] specialColumns) =>
     new(name, converter, zAware, specialColumns);
 
   protected GenericGeometryConverterEntry(string name, bool? zAware, SpecialColumns.SpecialColumn[] specialColumns)
@@ -51,7 +51,7 @@ public class GenericGeometryConverterEntry<T> : GenericGeometryConverterEntry
 
         // A reading converter is only built when a concrete shape type is set; otherwise the ref
         // argument is left as the caller passed it.
-        if (featureTable.ShapeTypeSetting.IsSet && (featureTable.ShapeTypeSetting.Value != GeometryType.Undefined))
+        if (featureTable.ShapeTypeSetting.IsSet && (featureTable.ShapeTypeSetting.Value != GeometryType.Unknown))
           columnToGeometryConverter = new SpecialColumns.ColumnToGeometryConverter.GenericColumnToGeometryConverter<T>(dc, featureTable.ShapeType, Converter);
       }
     }

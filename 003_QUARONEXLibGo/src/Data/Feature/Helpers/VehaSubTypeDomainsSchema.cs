@@ -71,7 +71,7 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                 // Check for geometry-specific domain first (applies when subtype determines geometry type)
                 if (SubTypeDomains.TryGetValue((column.ColumnName, dataTable.ShapeType), out var domain))
                 {
-                    dataTable.GetOrCreateColumnHelper(column).EditHelper = new SubtypeDomainEditHelper(column, mainColumn, domain)
+                    dataTable.GetOrCreateColumnHelper(column).EditHelper = new SubtypeDomainEditHelper(column, mainColumn, domain, true)
                     {
                       AddValueToDisplayName  = false,
                     };
@@ -81,7 +81,7 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                     // Check for regular subtype domain
                     if (SubTypes.TryGetValue(fc_name, out domain))
                     {
-                        dataTable.GetOrCreateColumnHelper(column).EditHelper = new SubtypeDomainEditHelper(column, mainColumn, domain)
+                        dataTable.GetOrCreateColumnHelper(column).EditHelper = new SubtypeDomainEditHelper(column, mainColumn, domain, true)
                         {
                             AddValueToDisplayName = false,
                         };
@@ -91,19 +91,19 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                 // The per-subtype helpers are set after the edit helper, and only when at least
                 // one subtype is listed.
                 if (readonlyList.Count > 0)
-                    dataTable.GetOrCreateColumnHelper(column).ReadonlyColumnHelper = new SubtypeReadonlyColumnHelper(column, mainColumn, readonlyList);
+                    dataTable.GetOrCreateColumnHelper(column).ReadonlyColumnHelper = new SubtypeReadonlyColumnHelper(column, mainColumn, readonlyList, true);
 
                 if (hiddenList.Count > 0)
-                    dataTable.GetOrCreateColumnHelper(column).HiddenColumnHelper = new SubtypeHiddenColumnHelper(column, mainColumn, hiddenList);
+                    dataTable.GetOrCreateColumnHelper(column).HiddenColumnHelper = new SubtypeHiddenColumnHelper(column, mainColumn, hiddenList, true);
             }
             // Fixed rules run after the per-column loop, so an always-hidden or always-read-only
             // entry replaces any per-subtype helper set above for the same field.
             if (HiddenFields.TryGetValue(fc_name, out var hiddenFields))
                 foreach (string fieldName in hiddenFields)
-                    dataTable.GetOrCreateColumnHelper(fieldName).HiddenColumnHelper = new AlwaysHiddenColumnHelper();
+                    dataTable.GetOrCreateColumnHelper(fieldName).HiddenColumnHelper = new AlwaysHiddenColumnHelper(true);
             if (ReadonlyFields.TryGetValue(fc_name, out var readonlyFields))
                 foreach (string fieldName in readonlyFields)
-                    dataTable.GetOrCreateColumnHelper(fieldName).ReadonlyColumnHelper = new AlwaysReadonlyColumnHelper();
+                    dataTable.GetOrCreateColumnHelper(fieldName).ReadonlyColumnHelper = new AlwaysReadonlyColumnHelper(true);
             if (PreventCopyFields.TryGetValue(fc_name, out var preventCopyFields))
                 foreach (string fieldName in preventCopyFields)
                 {

@@ -143,7 +143,7 @@ public class SpecialColumnNames : IXmlExportable
     {
       this.Type = type;
       defaultColumnNames = new Dictionary<SpecialColumn, string>();
-      bool undefined = type is SpecialColumnNamesDefaultsType.Undefined or SpecialColumnNamesDefaultsType.SceneSearch;
+      bool undefined = type is SpecialColumnNamesDefaultsType.Undefined or SpecialColumnNamesDefaultsType.SceneSearch or SpecialColumnNamesDefaultsType.None;
       string prefix = undefined ? "Undefined_" : null;
       foreach (var item in Enum.GetValues<SpecialColumn>())
         defaultColumnNames.Add(item, prefix + item.ToString());
@@ -178,9 +178,9 @@ public class SpecialColumnNames : IXmlExportable
         defaultColumnNames[SpecialColumn.Geometry_TextCoordinateList] = "GEO_TextCoordinateList";
         defaultColumnNames[SpecialColumn.Geometry_TextCoordinateListInJsonArray] = "GEO_TextCoordinateListInJsonArray";
 
-        // GeoDatabases maps line length and polygon perimeter to the same "SHAPE_LENGTH" name, so
+        // GeoDatabases and Esri map line length and polygon perimeter to the same "SHAPE_LENGTH" name, so
         // a table can only hold one of them under defaults.
-        if (type == SpecialColumnNamesDefaultsType.GeoDatabases)
+        if (type is SpecialColumnNamesDefaultsType.GeoDatabases or SpecialColumnNamesDefaultsType.Esri)
         {
           defaultColumnNames[SpecialColumn.Polyline_Length] = "SHAPE_LENGTH";
           defaultColumnNames[SpecialColumn.Polygon_Perimeter] = "SHAPE_LENGTH";

@@ -98,7 +98,19 @@ namespace QUARONEX.LibGo.Data.Feature.SpecialColumns {
 		/// <summary>
 		/// Scene catalogues: only the columns a search provider names are special, like Undefined.
 		/// </summary>
-		SceneSearch
+		SceneSearch,
+		/// <summary>
+		/// No special columns: a table of this type gets no geometry columns added.
+		/// </summary>
+		None,
+		/// <summary>
+		/// Esri tables, which name line length and polygon perimeter SHAPE_LENGTH like GeoDatabases.
+		/// </summary>
+		Esri,
+		Simple,
+		Shapefile,
+		GeoPackage,
+		FeatureTable
 	}
 
 }

@@ -1,0 +1,13 @@
+namespace QUARONEX.LibGo.Helpers;
+
+public static class EnumerableExtensions
+{
+	/// <summary>
+	/// Runs the action for each item, in order.
+	/// </summary>
+	public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+	{
+		foreach (T item in items)
+			action(item);
+	}
+}
