@@ -48,19 +48,22 @@ public class FeatureTableTests
         Assert.Equal([0, 2], table.Rows.Cast<FeatureRow>().Select(r => (int)r["FID"]));
     }
 
+    // A CSV table opens read-only (its loader gives no updater), so the edit runs on an in-memory
+    // table as the program's temporary layers do.
     [Fact]
-    public void AttributeEdit_UndoAndRedo()
+    public void GeometryEdit_UndoAndRedo()
     {
-        using var table = Load("Name;X;Y\nA;1;2\n");
+        using var table = new TempFeatureTableLoader(GeometryType.Point, false, null).OpenExisting(ProcessInfo.NoDialog);
         var manager = new UndoRedoManager(new Buttons());
         table.UndoRedoManager = manager;
         table.StartEditing();
-        var row = (FeatureRow)table.Rows[0];
-        row["NAME"] = "Z";
+        var row = table.CreateAndAttachNewFeature();
+        row.Geometry = new DPoint(1, 2, null);
+        row.Geometry = new DPoint(5, 6, null);
 
         Assert.True(manager.Undo());
-        Assert.Equal("A", row["NAME"]);
+        Assert.Equal(new DVector2(1, 2), ((DPoint)row.Geometry).Vec2);
         Assert.True(manager.Redo());
-        Assert.Equal("Z", row["NAME"]);
+        Assert.Equal(new DVector2(5, 6), ((DPoint)row.Geometry).Vec2);
     }
 }
