@@ -8,6 +8,6 @@ namespace QUARONEX.LibGo.Vector
 		[Pure]
 		public override readonly bool Equals(object obj) => obj is DBoundingBox other && Equals(other);
 
-		private readonly DVector3 getCenter() => new DVector3((Min.X + Max.X) * 0.5, (Min.Y + Max.Y) * 0.5, (Min.Z + Max.Z) * 0.5);
+		public readonly DVector3 getCenter() => new DVector3((Min.X + Max.X) * 0.5, (Min.Y + Max.Y) * 0.5, (Min.Z + Max.Z) * 0.5);
 	}
 }
