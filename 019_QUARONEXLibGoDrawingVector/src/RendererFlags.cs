@@ -2,12 +2,9 @@ using System.ComponentModel.Design;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.CoordinateSystems.Datums;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Numbers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Geometries;
 using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Drawing.Vector;
