@@ -204,7 +204,17 @@ public enum LineSymbol3DStyle
     /// <summary>
     ///   The <see cref="LineSymbol3D" /> appears as tube.
     /// </summary>
-    Tube
+    Tube,
+
+    /// <summary>
+    ///   The <see cref="LineSymbol3D" /> appears as flat strip facing the viewer.
+    /// </summary>
+    Strip,
+
+    /// <summary>
+    ///   The <see cref="LineSymbol3D" /> appears as line one pixel wide.
+    /// </summary>
+    PixelLine
 }
 
 /// <summary>

@@ -82,6 +82,14 @@ namespace QUARONEX.LibGo.Drawing.Vector
             return new GdiMultiFillBrush(gdiBrushes);
         }
 
+        /// <summary>
+        /// The preview without transparency, as the property grid editor draws it.
+        /// </summary>
+        public void DrawPreview(SymbolCacheInstance cacheInstance, Graphics graphics, Rectangle rectangle, float dpi)
+        {
+            DrawPreview(cacheInstance, graphics, rectangle, dpi, 0f);
+        }
+
         public override void DrawPreview(SymbolCacheInstance cacheInstance, Graphics graphics, Rectangle rectangle, float dpi, float transparency)
         {
             GdiFillBrush brush = GetGdiBrush(new SymbolSettings(cacheInstance, dpi), transparency);
