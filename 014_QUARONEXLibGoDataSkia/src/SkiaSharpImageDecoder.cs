@@ -6,7 +6,7 @@ namespace QUARONEX.LibGo.Data.Skia
     /// Maps each stored band index to the colour channel it decodes into; for Bgra8888 the red and
     /// blue bands trade places.
     /// </summary>
-    public class SkiaSharpImageDecoder : Helpers.IImageDecoder
+    public partial class SkiaSharpImageDecoder : Helpers.IImageDecoder
     {
         public readonly int DataBandCount;
         public readonly int BytesPerPixelPerBand;

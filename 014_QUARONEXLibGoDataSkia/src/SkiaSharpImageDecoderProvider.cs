@@ -18,7 +18,7 @@ namespace QUARONEX.LibGo.Data.Skia {
 
             var pixelType = NumericConverters.NumericConverter<TPixelType>.PixelType;
 
-            if (pixelType == RasterPixelType.Byte) {
+            if (pixelType == RasterPixelType.PT_UCHAR) {
                 if (bandCount == 1) {
                     return new SkiaSharpImageDecoder(bandCount, 1, 1, SKColorType.Gray8);
                 }
@@ -34,7 +34,7 @@ namespace QUARONEX.LibGo.Data.Skia {
                     return new SkiaSharpImageDecoder(bandCount, 4, 1, SKImageInfo.PlatformColorType);
                 }
             }
-            else if (pixelType == RasterPixelType.uInt16) {
+            else if (pixelType == RasterPixelType.PT_USHORT) {
                 if (bandCount == 1) {
                     return new SkiaSharpImageDecoder(bandCount, 1, 2, SKColorType.Alpha16);
                 }

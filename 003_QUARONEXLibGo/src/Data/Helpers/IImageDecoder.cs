@@ -15,6 +15,10 @@ namespace QUARONEX.LibGo.Data.Helpers {
 		GDAL = 5,
 		ImageSharp = 6,
 		SkiaSharp = 7,
+		Imagery = 8,
+		Jpeg = 9,
+		Png = 10,
+		Bmp = 11,
 		JpegEx = 15
 	}
 
