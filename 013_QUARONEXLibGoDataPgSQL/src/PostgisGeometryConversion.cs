@@ -126,7 +126,7 @@ internal sealed class DGeometryStreamingConverter<T> : PgStreamingConverter<T> w
 	public override Size GetSize(SizeContext context, T value, ref object? writeState)
 	{
 		var epsg = value.SpatRef?.GetEPSG() ?? 0;
-		return value.GetWkbSize(WkbStyle.Basic, epsg);
+		return value.GetWkbSize(WkbStyle.EWkb, epsg);
 	}
 
 	public override void Write(PgWriter writer, T value)
@@ -174,7 +174,7 @@ public class PostgisGeometryConverter : IGeometryConverter<object?>
 		if (geo == null)
 			return null;
 		// Bytes are written in the machine's native byte order, which the WKB header records.
-		var bytes = GeometryConverter.WkbConverter.ToSource(geo, spatRef, WkbStyle.Basic, BitConverter.IsLittleEndian);
+		var bytes = GeometryConverter.WkbConverter.ToSource(geo, spatRef, WkbStyle.Normal, BitConverter.IsLittleEndian);
 		if (bytes == null)
 			return null;
 		return new PostgisRawGeometry(bytes);
@@ -187,9 +187,9 @@ public class PostgisGeometryConverter : IGeometryConverter<object?>
 	public static string GetPostGisType(GeometryType geometryType) => geometryType switch
 	{
 		GeometryType.MultiPolygon => "MULTIPOLYGON",
-		GeometryType.Polygon => "POLYGON",
-		GeometryType.MultiLineString => "MULTILINESTRING",
-		GeometryType.LineString => "LINESTRING",
+		GeometryType.SinglePolygon => "POLYGON",
+		GeometryType.Polyline => "MULTILINESTRING",
+		GeometryType.Line => "LINESTRING",
 		GeometryType.MultiPoint => "MULTIPOINT",
 		GeometryType.Point => "POINT",
 		GeometryType.GeometryCollection => "GEOMETRYCOLLECTION",
@@ -202,8 +202,8 @@ public class PostgisGeometryConverter : IGeometryConverter<object?>
 	public static GeometryType GetGeometryType(string postGisType) => 
 		"MULTIPOLYGON".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.MultiPolygon :
 		"POLYGON".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.Polygon :
-		 "MULTILINESTRING".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.MultiLineString :
-		 "LINESTRING".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.LineString :
+		 "MULTILINESTRING".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.Polyline :
+		 "LINESTRING".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.Line :
 		 "MULTIPOINT".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.MultiPoint :
 		 "POINT".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.Point :
 		 "GEOMETRYCOLLECTION".Equals(postGisType, StringComparison.OrdinalIgnoreCase) ? GeometryType.GeometryCollection :
