@@ -107,16 +107,16 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
         }
 
         /// <summary>
-        /// Maps GeoJSON names to internal types. LineString becomes Polyline, and MultiLineString
-        /// becomes MultiPolyline.
+        /// Maps GeoJSON names to internal types. LineString becomes Line, and MultiLineString
+        /// becomes Polyline.
         /// </summary>
         private static GeometryType GetGeometryType(GeoJsonGeometryType geoJsonGeometryType) {
             switch(geoJsonGeometryType) {
             case GeoJsonGeometryType.Point: return GeometryType.Point;
-            case GeoJsonGeometryType.LineString: return GeometryType.Polyline;
-            case GeoJsonGeometryType.Polygon: return GeometryType.Polygon;
+            case GeoJsonGeometryType.LineString: return GeometryType.Line;
+            case GeoJsonGeometryType.Polygon: return GeometryType.SinglePolygon;
             case GeoJsonGeometryType.MultiPoint: return GeometryType.MultiPoint;
-            case GeoJsonGeometryType.MultiLineString: return GeometryType.MultiPolyline;
+            case GeoJsonGeometryType.MultiLineString: return GeometryType.Polyline;
             case GeoJsonGeometryType.MultiPolygon: return GeometryType.MultiPolygon;
             case GeoJsonGeometryType.GeometryCollection: return GeometryType.GeometryCollection;
             default: return GeometryType.Unknown;
@@ -212,7 +212,7 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
                         break;
                     }
                     break;
-                case GeometryType.Polygon:
+                case GeometryType.SinglePolygon:
                     switch(arrayDepth) {
                     case 2:
                         var ring = GetRing(coords, sourceSpatRef);
@@ -227,7 +227,7 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
                         break;
                     }
                     break;
-                case GeometryType.MultiPolyline:
+                case GeometryType.Polyline:
                     switch(arrayDepth) {
                     case 2:
                         var line = GetLine(coords, sourceSpatRef);
@@ -242,7 +242,7 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
                         break;
                     }
                     break;
-                case GeometryType.Polyline:
+                case GeometryType.Line:
                     switch(arrayDepth) {
                     case 2:
                         geo = GetLine(coords, sourceSpatRef);

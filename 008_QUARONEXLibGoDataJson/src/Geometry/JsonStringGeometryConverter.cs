@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using Newtonsoft.Json;
 using System;

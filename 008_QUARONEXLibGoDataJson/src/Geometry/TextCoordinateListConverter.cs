@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.GeometryConverters;
 using QUARONEX.LibGo.Vector.Helpers;
 using Newtonsoft.Json.Linq;
@@ -81,7 +82,7 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
             }
             switch(geometryType) {
             case GeometryType.MultiPolygon:
-            case GeometryType.Polygon:
+            case GeometryType.SinglePolygon:
                 // Rings are forced closed. A nearly matching last point is replaced by the exact
                 // first point, so the ring closes bit-for-bit.
                 if(!CoordinatePrecision.DefaultUnknownPrecision.PointsIdentical(pointList[0], pointList[pointList.Count - 1])) {
@@ -90,12 +91,12 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
                     pointList[pointList.Count - 1] = pointList[0];
                 }
                 DSinglePolygon sPoly = new DSinglePolygon(pointList.ToImmutableArray(), sourceSpatRef).CreateTransformedSinglePolygon(transform);
-                return geometryType == GeometryType.Polygon
+                return geometryType == GeometryType.SinglePolygon
                     ? sPoly
                     : new DMultiPolygon(sPoly);
-            case GeometryType.MultiPolyline:
-                return new DPolyline(pointList.ToImmutableArray(), sourceSpatRef).CreateTransformed(transform);
             case GeometryType.Polyline:
+                return new DPolyline(pointList.ToImmutableArray(), sourceSpatRef).CreateTransformed(transform);
+            case GeometryType.Line:
                 return new DLine(pointList.ToImmutableArray(), sourceSpatRef).CreateTransformed(transform);
             case GeometryType.MultiPoint:
                 DMultiPoint mp = new DMultiPoint(pointList.ToImmutableArray(), sourceSpatRef);
