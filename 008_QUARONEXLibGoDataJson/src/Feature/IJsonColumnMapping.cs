@@ -1,6 +1,5 @@
 using System.Data;
 using Microsoft.Extensions.Logging;
-using GeoJSON.Net.Feature;
 using Newtonsoft.Json.Linq;
 
 namespace QUARONEX.LibGo.Data.Json.Feature
