@@ -22,7 +22,6 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Layer.EditLayers.Model;
 using QUARONEX.LibViewer.Tools;
 using QUARONEX.LibViewer.MapCommands;
-using QUARONEX.LibViewer.Properties;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Buffers;

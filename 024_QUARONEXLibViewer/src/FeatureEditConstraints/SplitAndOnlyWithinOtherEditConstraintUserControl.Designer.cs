@@ -55,7 +55,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             // buttonSelectOtherLayer
             // 
             resources.ApplyResources(this.buttonSelectOtherLayer, "buttonSelectOtherLayer");
-            this.buttonSelectOtherLayer.Image = global::QUARONEX.LibViewer.Properties.ResLibViewerImages.select_layer_small;
+            this.buttonSelectOtherLayer.Image = global::QUARONEX.LibViewer.ResLibViewerImages.select_layer_small;
             this.buttonSelectOtherLayer.Name = "buttonSelectOtherLayer";
             this.buttonSelectOtherLayer.UseVisualStyleBackColor = true;
             this.buttonSelectOtherLayer.Click += new System.EventHandler(this.buttonSelectOtherLayer_Click);
@@ -112,7 +112,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             // button_add
             // 
             resources.ApplyResources(this.button_add, "button_add");
-            this.button_add.Image = global::QUARONEX.LibViewer.Properties.ResLibViewerImages.plus;
+            this.button_add.Image = global::QUARONEX.LibViewer.ResLibViewerImages.plus;
             this.button_add.Name = "button_add";
             this.button_add.UseVisualStyleBackColor = true;
             this.button_add.Click += new System.EventHandler(this.button_add_Click);
@@ -120,7 +120,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             // button_remove
             // 
             resources.ApplyResources(this.button_remove, "button_remove");
-            this.button_remove.Image = global::QUARONEX.LibViewer.Properties.ResLibViewerImages.Minus;
+            this.button_remove.Image = global::QUARONEX.LibViewer.ResLibViewerImages.Minus;
             this.button_remove.Name = "button_remove";
             this.button_remove.UseVisualStyleBackColor = true;
             this.button_remove.Click += new System.EventHandler(this.button_remove_Click);

@@ -10,7 +10,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibViewer.Helpers.Expressions;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {

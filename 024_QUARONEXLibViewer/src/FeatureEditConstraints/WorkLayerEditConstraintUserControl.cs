@@ -1,7 +1,6 @@
 using System;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibViewer.Properties;
 
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {

@@ -71,7 +71,7 @@ partial class CompareAttributesForm
             this.btnShowHelp.FlatAppearance.BorderSize = 0;
             this.btnShowHelp.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
             this.btnShowHelp.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-            this.btnShowHelp.Image = global::QUARONEX.LibViewer.Forms.ResLibViewerImages.help_unselected;
+            this.btnShowHelp.Image = global::QUARONEX.LibViewer.ResLibViewerImages.help_unselected;
             this.btnShowHelp.Name = "btnShowHelp";
             this.btnShowHelp.TabStop = false;
             this.btnShowHelp.UseVisualStyleBackColor = false;
@@ -83,7 +83,7 @@ partial class CompareAttributesForm
             this.buttonZoomPan.FlatAppearance.BorderSize = 0;
             this.buttonZoomPan.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
             this.buttonZoomPan.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-            this.buttonZoomPan.Image = global::QUARONEX.LibViewer.Forms.ResLibViewerImages.zoom_selection;
+            this.buttonZoomPan.Image = global::QUARONEX.LibViewer.ResLibViewerImages.zoom_selection;
             this.buttonZoomPan.Name = "buttonZoomPan";
             this.buttonZoomPan.TabStop = false;
             this.toolTip1.SetToolTip(this.buttonZoomPan, resources.GetString("buttonZoomPan.ToolTip"));
@@ -97,7 +97,7 @@ partial class CompareAttributesForm
             this.buttonRefresh.FlatAppearance.BorderSize = 0;
             this.buttonRefresh.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
             this.buttonRefresh.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-            this.buttonRefresh.Image = global::QUARONEX.LibViewer.Forms.ResLibViewerImages.cmd_reload_data;
+            this.buttonRefresh.Image = global::QUARONEX.LibViewer.ResLibViewerImages.cmd_reload_data;
             this.buttonRefresh.Name = "buttonRefresh";
             this.buttonRefresh.TabStop = false;
             this.toolTip1.SetToolTip(this.buttonRefresh, resources.GetString("buttonRefresh.ToolTip"));
@@ -111,7 +111,7 @@ partial class CompareAttributesForm
             this.buttonIncreaseWidth.FlatAppearance.BorderSize = 0;
             this.buttonIncreaseWidth.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
             this.buttonIncreaseWidth.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-            this.buttonIncreaseWidth.Image = global::QUARONEX.LibViewer.Forms.ResLibViewerImages.IncreaseWidth;
+            this.buttonIncreaseWidth.Image = global::QUARONEX.LibViewer.ResLibViewerImages.IncreaseWidth;
             this.buttonIncreaseWidth.Name = "buttonIncreaseWidth";
             this.buttonIncreaseWidth.TabStop = false;
             this.toolTip1.SetToolTip(this.buttonIncreaseWidth, resources.GetString("buttonIncreaseWidth.ToolTip"));
@@ -125,7 +125,7 @@ partial class CompareAttributesForm
             this.buttonDecreaseWidth.FlatAppearance.BorderSize = 0;
             this.buttonDecreaseWidth.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
             this.buttonDecreaseWidth.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-            this.buttonDecreaseWidth.Image = global::QUARONEX.LibViewer.Forms.ResLibViewerImages.DecreaseWidth;
+            this.buttonDecreaseWidth.Image = global::QUARONEX.LibViewer.ResLibViewerImages.DecreaseWidth;
             this.buttonDecreaseWidth.Name = "buttonDecreaseWidth";
             this.buttonDecreaseWidth.TabStop = false;
             this.toolTip1.SetToolTip(this.buttonDecreaseWidth, resources.GetString("buttonDecreaseWidth.ToolTip"));
@@ -139,7 +139,7 @@ partial class CompareAttributesForm
             this.buttonUpdate.FlatAppearance.BorderSize = 0;
             this.buttonUpdate.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
             this.buttonUpdate.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-            this.buttonUpdate.Image = global::QUARONEX.LibViewer.Forms.ResLibViewerImages.refresh;
+            this.buttonUpdate.Image = global::QUARONEX.LibViewer.ResLibViewerImages.refresh;
             this.buttonUpdate.Name = "buttonUpdate";
             this.buttonUpdate.TabStop = false;
             this.toolTip1.SetToolTip(this.buttonUpdate, resources.GetString("buttonUpdate.ToolTip"));

@@ -114,7 +114,7 @@ namespace QUARONEX.LibViewer.Forms
       private void button_SelectLayer_Click(object sender, EventArgs e)
       {
          var rootWrappedNode = BaseNodeWrapper<LibViewer.Layer.BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, new RasterLayerClassifier());
-         var form = new SelectFromTreeForm(Properties.ResLibViewerStrings.Select_Layer, rootWrappedNode, this.rasterLayer);
+         var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootWrappedNode, this.rasterLayer);
          if (form.ShowDialogEx() == DialogResult.OK)
          {
             this.setRasterLayer(form.SelectedObject as LibViewer.Layer.RasterLayer);
@@ -162,7 +162,7 @@ namespace QUARONEX.LibViewer.Forms
                {
                   // Labels count from 1, but the item added for i sits at list position i - 1,
                   // which is the band index the export reads.
-                  this.checkedListBox_bands.Items.Add(Properties.ResLibViewerStrings.Band + i.ToString(), CheckState.Checked);
+                  this.checkedListBox_bands.Items.Add(ResLibViewerStrings.Band + i.ToString(), CheckState.Checked);
                }
             }
          }
@@ -192,7 +192,7 @@ namespace QUARONEX.LibViewer.Forms
       {
          if ((this.extentControl1.GetExtent() == null) || (string.IsNullOrWhiteSpace(this.textBox_file.Text)) || (this.checkedListBox_bands.CheckedIndices.Count == 0))
          {
-            MessageBoxEx.Show(Properties.ResLibViewerStrings.Check_your_input_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
+            MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
             return;
          }
 
@@ -202,7 +202,7 @@ namespace QUARONEX.LibViewer.Forms
          // Stops before the file is opened, so an extent outside the raster creates no file.
          if (range.isEmpty)
          {
-            MessageBoxEx.Show(Properties.ResLibViewerStrings.Specified_extent_does_not_intersect_raster_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
+            MessageBoxEx.Show(ResLibViewerStrings.Specified_extent_does_not_intersect_raster_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
             return;
          }
 
@@ -387,7 +387,7 @@ namespace QUARONEX.LibViewer.Forms
          // button_SelectLayer
          // 
          resources.ApplyResources(this.button_SelectLayer, "button_SelectLayer");
-         this.button_SelectLayer.Image = Properties.ResLibViewerImages.select_layer_small;
+         this.button_SelectLayer.Image = ResLibViewerImages.select_layer_small;
          this.button_SelectLayer.Name = "button_SelectLayer";
          this.button_SelectLayer.UseVisualStyleBackColor = true;
          this.button_SelectLayer.Click += new EventHandler(this.button_SelectLayer_Click);
@@ -424,7 +424,7 @@ namespace QUARONEX.LibViewer.Forms
          // button_none
          // 
          resources.ApplyResources(this.button_none, "button_none");
-         this.button_none.Image = Properties.ResLibViewerImages.Uncheck_All;
+         this.button_none.Image = ResLibViewerImages.Uncheck_All;
          this.button_none.Name = "button_none";
          this.button_none.UseVisualStyleBackColor = true;
          this.button_none.Click += new EventHandler(this.button_none_Click);
@@ -432,7 +432,7 @@ namespace QUARONEX.LibViewer.Forms
          // button_all
          // 
          resources.ApplyResources(this.button_all, "button_all");
-         this.button_all.Image = Properties.ResLibViewerImages.Check_All;
+         this.button_all.Image = ResLibViewerImages.Check_All;
          this.button_all.Name = "button_all";
          this.button_all.UseVisualStyleBackColor = true;
          this.button_all.Click += new EventHandler(this.button_all_Click);
@@ -496,7 +496,7 @@ namespace QUARONEX.LibViewer.Forms
          // button_inv
          // 
          resources.ApplyResources(this.button_inv, "button_inv");
-         this.button_inv.Image = Properties.ResLibViewerImages.Toggle_Checked;
+         this.button_inv.Image = ResLibViewerImages.Toggle_Checked;
          this.button_inv.Name = "button_inv";
          this.button_inv.UseVisualStyleBackColor = true;
          this.button_inv.Click += new EventHandler(this.button_inv_Click);
@@ -508,7 +508,7 @@ namespace QUARONEX.LibViewer.Forms
          this.btnShowHelp.FlatAppearance.BorderSize = 0;
          this.btnShowHelp.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
          this.btnShowHelp.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-         this.btnShowHelp.Image = Properties.ResLibViewerImages.help_unselected;
+         this.btnShowHelp.Image = ResLibViewerImages.help_unselected;
          this.btnShowHelp.Name = "btnShowHelp";
          this.btnShowHelp.TabStop = false;
          this.btnShowHelp.UseVisualStyleBackColor = false;

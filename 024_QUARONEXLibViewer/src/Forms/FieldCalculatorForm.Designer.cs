@@ -79,7 +79,7 @@ namespace QUARONEX.LibViewer.Forms
             this.btnShowHelp.FlatAppearance.BorderSize = 0;
             this.btnShowHelp.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
             this.btnShowHelp.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-            this.btnShowHelp.Image = Resources.ResLibViewerImages.help_unselected;
+            this.btnShowHelp.Image = ResLibViewerImages.help_unselected;
             this.btnShowHelp.Name = "btnShowHelp";
             this.btnShowHelp.TabStop = false;
             this.btnShowHelp.UseVisualStyleBackColor = false;

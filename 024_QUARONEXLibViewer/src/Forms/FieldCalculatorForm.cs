@@ -58,20 +58,20 @@ namespace QUARONEX.LibViewer.Forms
             textBox_value.Visible = false;
             comboBox_OtherField.Visible = false;
             // These operations take no argument, so both inputs stay hidden.
-            if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Square_root ||
-                    comboBox_Operation.Text == Resources.ResLibViewerStrings.Cube_root ||
-                    comboBox_Operation.Text == Resources.ResLibViewerStrings.Inverse ||
-                    comboBox_Operation.Text == Resources.ResLibViewerStrings.Absolute_Value)
+            if (comboBox_Operation.Text == ResLibViewerStrings.Square_root ||
+                    comboBox_Operation.Text == ResLibViewerStrings.Cube_root ||
+                    comboBox_Operation.Text == ResLibViewerStrings.Inverse ||
+                    comboBox_Operation.Text == ResLibViewerStrings.Absolute_Value)
             {
                 textBox_value.Visible = false;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Add ||
-                    comboBox_Operation.Text == Resources.ResLibViewerStrings.Subtract ||
-                    comboBox_Operation.Text == Resources.ResLibViewerStrings.Multiply ||
-                    comboBox_Operation.Text == Resources.ResLibViewerStrings.Divide)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Add ||
+                    comboBox_Operation.Text == ResLibViewerStrings.Subtract ||
+                    comboBox_Operation.Text == ResLibViewerStrings.Multiply ||
+                    comboBox_Operation.Text == ResLibViewerStrings.Divide)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.Other_Field_or_a_Specific_Value;
+                label_Help.Text = ResLibViewerStrings.Other_Field_or_a_Specific_Value;
                 textBox_value.Visible = false;
                 comboBox_OtherField.Visible = true;
                 // Arithmetic offers only numeric columns as the second operand. Copy From and Add
@@ -86,45 +86,45 @@ namespace QUARONEX.LibViewer.Forms
                 // DropDown lets the user type a number instead of picking a numeric column.
                 comboBox_OtherField.DropDownStyle = ComboBoxStyle.DropDown;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Set_To)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Set_To)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.A_Specific_Value;
+                label_Help.Text = ResLibViewerStrings.A_Specific_Value;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Replace)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Replace)
             {
-                label_Help.Text = Resources.ResLibViewerStrings._old___new_;
+                label_Help.Text = ResLibViewerStrings._old___new_;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Sub_String)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Sub_String)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.StartIndex_Length__e_g__0_2_for_the_first_two_characters_;
+                label_Help.Text = ResLibViewerStrings.StartIndex_Length__e_g__0_2_for_the_first_two_characters_;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Round)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Round)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.The_Number_of_Decimals;
+                label_Help.Text = ResLibViewerStrings.The_Number_of_Decimals;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Power_Of)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Power_Of)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.The_Exponent;
+                label_Help.Text = ResLibViewerStrings.The_Exponent;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Modulo)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Modulo)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.The_divisor;
+                label_Help.Text = ResLibViewerStrings.The_divisor;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Copy_From)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Copy_From)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.Other_Field;
+                label_Help.Text = ResLibViewerStrings.Other_Field;
                 textBox_value.Visible = false;
                 comboBox_OtherField.Visible = true;
                 foreach (DataColumn dc in featureLayer.FeatureTable.Columns)
@@ -134,9 +134,9 @@ namespace QUARONEX.LibViewer.Forms
                 // DropDownList: Copy From accepts only an existing column, never free text.
                 comboBox_OtherField.DropDownStyle = ComboBoxStyle.DropDownList;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Add_String)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Add_String)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.Other_Field_or_a_Specific_String;
+                label_Help.Text = ResLibViewerStrings.Other_Field_or_a_Specific_String;
                 textBox_value.Visible = false;
                 comboBox_OtherField.Visible = true;
                 foreach (DataColumn dc in featureLayer.FeatureTable.Columns)
@@ -146,23 +146,23 @@ namespace QUARONEX.LibViewer.Forms
                 // Add String accepts either any column or a typed literal string.
                 comboBox_OtherField.DropDownStyle = ComboBoxStyle.DropDown;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Random_Number)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Random_Number)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.Max;
+                label_Help.Text = ResLibViewerStrings.Max;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Joined_Value)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Joined_Value)
             {
                 // The label can be clicked to open the helper dialogs in showSubForm. It has no
                 // effect for other operations.
-                label_Help.Text = Resources.ResLibViewerStrings.JoinField__OtherLayer__OtherJoinField__ValueField + "\r\n" + Resources.ResLibViewerStrings._click_here_;
+                label_Help.Text = ResLibViewerStrings.JoinField__OtherLayer__OtherJoinField__ValueField + "\r\n" + ResLibViewerStrings._click_here_;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Expression)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Expression)
             {
-                label_Help.Text = Resources.ResLibViewerStrings.Expression + "\r\n" + Resources.ResLibViewerStrings._click_here_;
+                label_Help.Text = ResLibViewerStrings.Expression + "\r\n" + ResLibViewerStrings._click_here_;
                 textBox_value.Visible = true;
                 comboBox_OtherField.Visible = false;
             }
@@ -187,15 +187,15 @@ namespace QUARONEX.LibViewer.Forms
                 // before the action is built.
                 if (!featureLayer.Editing)
                 {
-                    WinFormsMessageBox messageBox1 = WinFormsMessageBoxManager.CreateMessageBox(this.Text + " " + Resources.ResLibViewerStrings.Starting_Edit_Session_);
+                    WinFormsMessageBox messageBox1 = WinFormsMessageBoxManager.CreateMessageBox(this.Text + " " + ResLibViewerStrings.Starting_Edit_Session_);
                     // The user can save the response, and a saved response is reused, so the
                     // notice can be turned off for good.
                     messageBox1.AllowSaveResponse = true;
                     messageBox1.UseSavedResponse = true;
-                    messageBox1.Text = Resources.ResLibViewerStrings.Starting_Edit_Session_;
+                    messageBox1.Text = ResLibViewerStrings.Starting_Edit_Session_;
                     messageBox1.Icon = LibGo.Helpers.MessageBoxExIcon.Information;
                     messageBox1.Caption = this.Text;
-                    messageBox1.SaveResponseText = Resources.ResLibViewerStrings.Do_not_show_again_;
+                    messageBox1.SaveResponseText = ResLibViewerStrings.Do_not_show_again_;
                     messageBox1.ShowDialog();
                     featureLayer.StartEditing(true);
                     // The layer is registered as the edited layer only when no other layer already
@@ -227,7 +227,7 @@ namespace QUARONEX.LibViewer.Forms
             }
             catch (Exception ex)
             {
-                string msg = Resources.ResLibViewerStrings.Check_your_input_;
+                string msg = ResLibViewerStrings.Check_your_input_;
                 if (!string.IsNullOrEmpty(ex.Message))
                 {
                     msg += "\n\n" + ex.Message;
@@ -310,7 +310,7 @@ namespace QUARONEX.LibViewer.Forms
                         this.Text, LibGo.Helpers.MessageBoxExButtons.Ok,
                         LibGo.Helpers.MessageBoxExIcon.Warning);
                 }
-                LibGo.Helpers.MessageBoxEx.Show(string.Format(Resources.ResLibViewerStrings.Updated__0__Features_, countChanged),
+                LibGo.Helpers.MessageBoxEx.Show(string.Format(ResLibViewerStrings.Updated__0__Features_, countChanged),
                     this.Text, LibGo.Helpers.MessageBoxExButtons.Ok,
                     LibGo.Helpers.MessageBoxExIcon.Information);
             }
@@ -331,37 +331,37 @@ namespace QUARONEX.LibViewer.Forms
             string previousOperation = comboBox_Operation.Text;
             comboBox_Operation.SelectedIndex = -1;
             comboBox_Operation.Items.Clear();
-            comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Copy_From);
-            comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Set_To);
+            comboBox_Operation.Items.Add(ResLibViewerStrings.Copy_From);
+            comboBox_Operation.Items.Add(ResLibViewerStrings.Set_To);
             DataColumn dc = comboBox_field.SelectedItem as DataColumn;
             // Arithmetic and random values are offered only for numeric columns, and the string
             // edits only for string columns.
             if (dc != null && DataTableHelpers.IsNumericType(dc.DataType))
             {
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Add);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Subtract);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Multiply);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Divide);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Square_root);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Cube_root);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Inverse);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Round);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Absolute_Value);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Power_Of);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Modulo);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Random_Number);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Add);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Subtract);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Multiply);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Divide);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Square_root);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Cube_root);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Inverse);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Round);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Absolute_Value);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Power_Of);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Modulo);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Random_Number);
             }
             if (dc != null && dc.DataType == typeof(string))
             {
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Add_String);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Sub_String);
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Replace);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Add_String);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Sub_String);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Replace);
             }
-            comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Joined_Value);
+            comboBox_Operation.Items.Add(ResLibViewerStrings.Joined_Value);
             // Expressions are offered only when this extension is enabled in the app config.
             if (featureLayer.Main.AppConfig.IsExtensionEnabled("FieldCalculatorExpression"))
             {
-                comboBox_Operation.Items.Add(Resources.ResLibViewerStrings.Expression);
+                comboBox_Operation.Items.Add(ResLibViewerStrings.Expression);
             }
 
             if (comboBox_Operation.Items.Contains(previousOperation))
@@ -405,7 +405,7 @@ namespace QUARONEX.LibViewer.Forms
         void showSubForm()
         {
 
-            if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Expression)
+            if (comboBox_Operation.Text == ResLibViewerStrings.Expression)
             {
                 string result = textBox_value.Text;
 
@@ -432,16 +432,16 @@ namespace QUARONEX.LibViewer.Forms
                     textBox_value.Text = userResult;
                 }
             }
-            else if (comboBox_Operation.Text == Resources.ResLibViewerStrings.Joined_Value)
+            else if (comboBox_Operation.Text == ResLibViewerStrings.Joined_Value)
             {
-                string field=GuiHelpers.GetUserStringFromComboBox(Resources.ResLibViewerStrings.Join_Field, featureLayer.FeatureTable.Columns.Cast<DataColumn>().Select(p => p.ColumnName).ToList(), -1, true);
+                string field=GuiHelpers.GetUserStringFromComboBox(ResLibViewerStrings.Join_Field, featureLayer.FeatureTable.Columns.Cast<DataColumn>().Select(p => p.ColumnName).ToList(), -1, true);
                 if (!string.IsNullOrEmpty(field))
                 {
 
-                    SelectFeatureLayerAndFieldForm f2 = new SelectFeatureLayerAndFieldForm(featureLayer.Main, new FeatureLayerClassifier(), null, false, Resources.ResLibViewerStrings.Join_Layer, "FieldCalculatorJoinedValues", false);
+                    SelectFeatureLayerAndFieldForm f2 = new SelectFeatureLayerAndFieldForm(featureLayer.Main, new FeatureLayerClassifier(), null, false, ResLibViewerStrings.Join_Layer, "FieldCalculatorJoinedValues", false);
                     if (GuiHelpers.ShowDialogEx(f2, this) == DialogResult.OK)
                     {
-                        string field2 = GuiHelpers.GetUserStringFromComboBox(Resources.ResLibViewerStrings.Value_Field, f2.FeatureLayer.FeatureTable.Columns.Cast<DataColumn>().Select(p => p.ColumnName).ToList(), -1, true);
+                        string field2 = GuiHelpers.GetUserStringFromComboBox(ResLibViewerStrings.Value_Field, f2.FeatureLayer.FeatureTable.Columns.Cast<DataColumn>().Select(p => p.ColumnName).ToList(), -1, true);
                         if (!string.IsNullOrEmpty(field2))
                         {
                             // Same order as the help text, semicolon separated, e.g.

@@ -58,14 +58,14 @@ namespace QUARONEX.LibViewer.Forms
 			this.btnShowHelp.FlatAppearance.BorderSize = 0;
 			this.btnShowHelp.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
 			this.btnShowHelp.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-			this.btnShowHelp.Image = global::QUARONEX.LibViewer.Properties.ResLibViewerImages.help_unselected;
+			this.btnShowHelp.Image = global::QUARONEX.LibViewer.ResLibViewerImages.help_unselected;
 			this.btnShowHelp.Name = "btnShowHelp";
 			this.btnShowHelp.TabStop = false;
 			this.btnShowHelp.UseVisualStyleBackColor = false;
 			// 
 			// button_SelectMainLayer
 			// 
-			this.button_SelectMainLayer.Image = global::QUARONEX.LibViewer.Properties.ResLibViewerImages.select_layer_small;
+			this.button_SelectMainLayer.Image = global::QUARONEX.LibViewer.ResLibViewerImages.select_layer_small;
 			resources.ApplyResources(this.button_SelectMainLayer, "button_SelectMainLayer");
 			this.button_SelectMainLayer.Name = "button_SelectMainLayer";
 			this.button_SelectMainLayer.UseVisualStyleBackColor = true;
@@ -118,7 +118,7 @@ namespace QUARONEX.LibViewer.Forms
 			// 
 			// button_SelectedJoinedLayer
 			// 
-			this.button_SelectedJoinedLayer.Image = global::QUARONEX.LibViewer.Properties.ResLibViewerImages.select_layer_small;
+			this.button_SelectedJoinedLayer.Image = global::QUARONEX.LibViewer.ResLibViewerImages.select_layer_small;
 			resources.ApplyResources(this.button_SelectedJoinedLayer, "button_SelectedJoinedLayer");
 			this.button_SelectedJoinedLayer.Name = "button_SelectedJoinedLayer";
 			this.button_SelectedJoinedLayer.UseVisualStyleBackColor = true;

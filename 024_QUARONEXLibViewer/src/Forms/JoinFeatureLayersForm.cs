@@ -11,9 +11,8 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 
-using ResLibViewerStrings = QUARONEX.LibViewer.Properties.ResLibViewerStrings;
+using ResLibViewerStrings = QUARONEX.LibViewer.ResLibViewerStrings;
 using ResLibGoDataStrings = QUARONEX.LibGo.Data.ResLibGoDataStrings;
 
 namespace QUARONEX.LibViewer.Forms

@@ -24,11 +24,10 @@ using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Infos;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using QUARONEX.LibViewer.View3D.Controls;
 using QUARONEX.LibViewer.Renderable;
 
-using ResLibViewerStrings = QUARONEX.LibViewer.Properties.ResLibViewerStrings;
+using ResLibViewerStrings = QUARONEX.LibViewer.ResLibViewerStrings;
 
 namespace QUARONEX.LibViewer.Forms
 {

@@ -14,7 +14,6 @@ using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapTools;
-using QUARONEX.LibViewer.Properties;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;

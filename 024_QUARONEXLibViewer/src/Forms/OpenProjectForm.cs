@@ -143,11 +143,11 @@ namespace QUARONEX.LibViewer.Forms
 			{
 				if (path.EndsWith(".cmp", StringComparison.InvariantCultureIgnoreCase) || path.EndsWith(".cmpaux", StringComparison.InvariantCultureIgnoreCase))
 				{
-					return new ImageIconDrawer(QUARONEX.LibViewer.Forms.ResLibViewerImages.CyraVel_express);
+					return new ImageIconDrawer(QUARONEX.LibViewer.ResLibViewerImages.CyraVel_express);
 				}
-				return new ImageIconDrawer(QUARONEX.LibViewer.Forms.ResLibViewerImages.CyraVel_full);
+				return new ImageIconDrawer(QUARONEX.LibViewer.ResLibViewerImages.CyraVel_full);
 			}
-			return new ImageIconDrawer(QUARONEX.LibViewer.Forms.ResLibViewerImages.Folder);
+			return new ImageIconDrawer(QUARONEX.LibViewer.ResLibViewerImages.Folder);
 		}
 
 		private string getFullPathForSelectedItem(ListBox listBox)
@@ -483,7 +483,7 @@ namespace QUARONEX.LibViewer.Forms
 			this.btnShowHelp.FlatAppearance.BorderSize = 0;
 			this.btnShowHelp.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Transparent;
 			this.btnShowHelp.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Transparent;
-			this.btnShowHelp.Image = QUARONEX.LibViewer.Forms.ResLibViewerImages.help_unselected;
+			this.btnShowHelp.Image = QUARONEX.LibViewer.ResLibViewerImages.help_unselected;
 			this.btnShowHelp.Name = "btnShowHelp";
 			this.btnShowHelp.TabStop = false;
 			this.btnShowHelp.UseVisualStyleBackColor = false;

@@ -10,7 +10,6 @@ using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -13,7 +13,6 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibViewer.Properties;
 
 namespace QUARONEX.LibViewer.Forms
 {

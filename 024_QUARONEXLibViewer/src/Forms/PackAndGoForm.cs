@@ -9,7 +9,6 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

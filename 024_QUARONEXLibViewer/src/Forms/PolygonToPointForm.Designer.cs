@@ -1,4 +1,3 @@
-using QUARONEX.LibViewer.Resources;
 
 namespace QUARONEX.LibViewer.Forms;
 

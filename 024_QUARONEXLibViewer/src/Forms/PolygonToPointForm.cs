@@ -12,7 +12,6 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -18,7 +18,6 @@ using QUARONEX.LibGo.Vector.IO;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
-using QUARONEX.LibViewer.Properties;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibGo.Drawing.Vector;

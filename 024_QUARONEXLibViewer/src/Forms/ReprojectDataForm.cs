@@ -19,7 +19,6 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.Resources;
 using QUARONEX.LibGo.Vector.Helpers;
 using ResLibGoDataStrings = QUARONEX.LibGo.Data.ResLibGoDataStrings;
 

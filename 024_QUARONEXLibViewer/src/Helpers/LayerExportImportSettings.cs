@@ -5,7 +5,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
-using QUARONEX.LibViewer.Properties;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Xml;
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using QUARONEX.LibViewer.UITypeEditors;
-using QUARONEX.LibViewer.Properties;
 
 namespace QUARONEX.LibViewer.Helpers
 {

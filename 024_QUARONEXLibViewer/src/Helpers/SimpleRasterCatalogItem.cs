@@ -19,7 +19,6 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.HistogramViewer;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using QUARONEX.LibViewer.UITypeEditors;
 
 namespace QUARONEX.LibViewer.Helpers;

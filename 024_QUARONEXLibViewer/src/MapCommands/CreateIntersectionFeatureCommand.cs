@@ -3,7 +3,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.MapTools;
-using QUARONEX.LibViewer.Resources;
 using System.Windows.Forms;
 using QUARONEX.LibGo.WinForms;
 

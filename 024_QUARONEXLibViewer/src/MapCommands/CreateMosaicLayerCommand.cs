@@ -11,7 +11,6 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Resources;
 using System.Windows.Forms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Helpers;

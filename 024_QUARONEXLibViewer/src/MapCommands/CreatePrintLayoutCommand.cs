@@ -1,4 +1,3 @@
-using QUARONEX.LibViewer.Resources;
 using System;
 using System.Linq;
 using System.Windows.Forms;

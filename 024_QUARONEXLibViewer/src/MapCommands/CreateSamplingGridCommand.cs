@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Forms;
-using QUARONEX.LibViewer.Resources;
 
 namespace QUARONEX.LibViewer.MapCommands
 {

@@ -6,7 +6,6 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Resources;
 using System.Windows.Forms;
 using QUARONEX.LibViewer.View3D.Controls;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.NodeStatesProvider;

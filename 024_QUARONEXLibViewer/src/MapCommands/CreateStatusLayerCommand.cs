@@ -6,7 +6,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Resources;
 using System.Data;
 using System.Windows.Forms;
 using QUARONEX.LibViewer.Helpers;

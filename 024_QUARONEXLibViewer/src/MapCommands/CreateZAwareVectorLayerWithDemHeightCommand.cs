@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Forms;
-using QUARONEX.LibViewer.Resources;
 using System.Windows.Forms;
 
 namespace QUARONEX.LibViewer.MapCommands

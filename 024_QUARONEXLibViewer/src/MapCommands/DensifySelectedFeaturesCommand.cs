@@ -4,7 +4,6 @@ using QUARONEX.LibGo;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibViewer.Resources;
 using System.Windows.Forms;
 using QUARONEX.LibGo.WinForms.Forms;
 

@@ -37,10 +37,10 @@ namespace QUARONEX.LibViewer.MapCommands
 		private readonly List<double> hdops = new List<double>();
 		
 		public StartEndGpsFeatureCommand(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions) :
-			base(_main, Resources.ResLibViewerStrings.Start_GPS_Feature, Resources.ResLibViewerImages.StartGPSFeature,
+			base(_main, ResLibViewerStrings.Start_GPS_Feature, ResLibViewerImages.StartGPSFeature,
 			         arrangeable, _button, _menuItem, true, requiredExtensions)
 		{
-			Category = Resources.ResLibViewerStrings.Feature_Editing;
+			Category = ResLibViewerStrings.Feature_Editing;
 			
 			lineElement = new ShapeElement("GPS EditSketch Line", null, main.FeatureEditingSettings.SketchLineSymbology);
 			pointsElement = new ShapeElement("GPS EditSketch Vertices", null, main.FeatureEditingSettings.VertexSymbology);
@@ -97,7 +97,7 @@ namespace QUARONEX.LibViewer.MapCommands
 					}
 				}
 				else
-					MessageBoxEx.Show(Resources.ResLibViewerStrings.GPS_offline_, Button.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Information);
+					MessageBoxEx.Show(ResLibViewerStrings.GPS_offline_, Button.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Information);
 			}
 			catch (Exception ex)
 			{
@@ -109,13 +109,13 @@ namespace QUARONEX.LibViewer.MapCommands
 		{
 			if (Started)
 			{
-				Text = Resources.ResLibViewerStrings.Finish_GPS_Feature;
-				Icon = Resources.ResLibViewerImages.StopGPSFeature;
+				Text = ResLibViewerStrings.Finish_GPS_Feature;
+				Icon = ResLibViewerImages.StopGPSFeature;
 			}
 			else
 			{
-				Text = Resources.ResLibViewerStrings.Start_GPS_Feature;
-				Icon = Resources.ResLibViewerImages.StartGPSFeature;
+				Text = ResLibViewerStrings.Start_GPS_Feature;
+				Icon = ResLibViewerImages.StartGPSFeature;
 			}
 			main.UpdateMapCommands();
 		}
@@ -149,7 +149,7 @@ namespace QUARONEX.LibViewer.MapCommands
 				// below.
 				if (mapPoints.Count < 3)
 				{
-					MessageBoxEx.Show(Resources.ResLibViewerStrings.Not_enough_vertices_yet_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Asterisk);
+					MessageBoxEx.Show(ResLibViewerStrings.Not_enough_vertices_yet_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Asterisk);
 					return;
 				}
 				
@@ -162,7 +162,7 @@ namespace QUARONEX.LibViewer.MapCommands
 			{
 				if (mapPoints.Count < 2)
 				{
-					MessageBoxEx.Show(Resources.ResLibViewerStrings.Not_enough_vertices_yet_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Asterisk);
+					MessageBoxEx.Show(ResLibViewerStrings.Not_enough_vertices_yet_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Asterisk);
 					return;
 				}
 				

@@ -16,9 +16,9 @@ namespace QUARONEX.LibViewer.MapCommands
 	{
 		
 		public StartFeatureEditingCommand (MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-			base (_main, Resources.ResLibViewerStrings.StartEditing, Resources.ResLibViewerImages.StartEditing, arrangeable, _button, _menuItem, true, "BasicFeatureEditTools")
+			base (_main, ResLibViewerStrings.StartEditing, ResLibViewerImages.StartEditing, arrangeable, _button, _menuItem, true, "BasicFeatureEditTools")
 		{
-			Category = Resources.ResLibViewerStrings.Feature_Editing;
+			Category = ResLibViewerStrings.Feature_Editing;
 		}
 		
 		public override void OnClick(object sender, EventArgs e)
@@ -85,7 +85,7 @@ namespace QUARONEX.LibViewer.MapCommands
 				
 				if (layersWithoutWUFilter.Count > 0)
 				{
-					if (MessageBoxEx.Show (Resources.ResLibViewerStrings.You_have_not_selected_a_Working_Unit__Are_you_sure_you_want_to_start_editing_, Resources.ResLibViewerStrings.StartEditing, MessageBoxExButtons.YesNo, MessageBoxExIcon.Information) == MessageBoxExResult.Yes)
+					if (MessageBoxEx.Show (ResLibViewerStrings.You_have_not_selected_a_Working_Unit__Are_you_sure_you_want_to_start_editing_, ResLibViewerStrings.StartEditing, MessageBoxExButtons.YesNo, MessageBoxExIcon.Information) == MessageBoxExResult.Yes)
 					{
 						foreach (FeatureLayer layer in layersWithoutWUFilter)
 						{
@@ -121,26 +121,26 @@ namespace QUARONEX.LibViewer.MapCommands
 			// The warning dialogs come after EndUpdate so the map is redrawn while they are shown.
 			if (layersWithDifferentSpatRef.Count > 0)
 			{
-				WinFormsMessageBox mb = WinFormsMessageBoxManager.CreateMessageBox (Resources.ResLibViewerStrings.TopologyInDifferentSpatRefWarning);
+				WinFormsMessageBox mb = WinFormsMessageBoxManager.CreateMessageBox (ResLibViewerStrings.TopologyInDifferentSpatRefWarning);
 				mb.AllowSaveResponse = true;
 				// A saved "do not show again" answer stops the dialog from appearing.
 				mb.UseSavedResponse = true;
-				mb.Text = Resources.ResLibViewerStrings.TopologyInDifferentSpatRefWarning;
+				mb.Text = ResLibViewerStrings.TopologyInDifferentSpatRefWarning;
 				mb.Icon = MessageBoxExIcon.Information;
-				mb.Caption = Resources.ResLibViewerStrings.StartEditing;
-				mb.SaveResponseText = Resources.ResLibViewerStrings.Do_not_show_again_;
+				mb.Caption = ResLibViewerStrings.StartEditing;
+				mb.SaveResponseText = ResLibViewerStrings.Do_not_show_again_;
 				mb.ShowDialog();
 			}
 			
 			if (filteredLayers.Count > 0)
 			{
-				WinFormsMessageBox mb = WinFormsMessageBoxManager.CreateMessageBox (Resources.ResLibViewerStrings.There_is_a_query_condition_on_this_layer__so_you_might_not_see_all_features_);
+				WinFormsMessageBox mb = WinFormsMessageBoxManager.CreateMessageBox (ResLibViewerStrings.There_is_a_query_condition_on_this_layer__so_you_might_not_see_all_features_);
 				mb.AllowSaveResponse = true;
 				mb.UseSavedResponse = true;
-				mb.Text = Resources.ResLibViewerStrings.There_is_a_query_condition_on_this_layer__so_you_might_not_see_all_features_;
+				mb.Text = ResLibViewerStrings.There_is_a_query_condition_on_this_layer__so_you_might_not_see_all_features_;
 				mb.Icon = MessageBoxExIcon.Information;
-				mb.Caption = Resources.ResLibViewerStrings.StartEditing;
-				mb.SaveResponseText = Resources.ResLibViewerStrings.Do_not_show_again_;
+				mb.Caption = ResLibViewerStrings.StartEditing;
+				mb.SaveResponseText = ResLibViewerStrings.Do_not_show_again_;
 				mb.ShowDialog();
 			}
 		}

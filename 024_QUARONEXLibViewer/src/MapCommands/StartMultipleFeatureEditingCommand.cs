@@ -15,10 +15,10 @@ namespace QUARONEX.LibViewer.MapCommands
 	{
 		
 		public StartMultipleFeatureEditingCommand (MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-			base (_main, Resources.ResLibViewerStrings.Start_Editing_for_Multiple_Layers, Resources.ResLibViewerImages.StartMultipleEditing,
+			base (_main, ResLibViewerStrings.Start_Editing_for_Multiple_Layers, ResLibViewerImages.StartMultipleEditing,
 				arrangeable, _button, _menuItem, true, "BasicFeatureEditTools")
 		{
-			Category = Resources.ResLibViewerStrings.Feature_Editing;
+			Category = ResLibViewerStrings.Feature_Editing;
 		}
 		
 		public override void OnClick(object sender, EventArgs e)
@@ -54,7 +54,7 @@ namespace QUARONEX.LibViewer.MapCommands
 					// A single candidate is taken without a dialog.
 					if (visibleFeatureLayers.Count > 1)
 					{
-						SelectFromTreeForm f = new SelectFromTreeForm(Resources.ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.Selection, 1, int.MaxValue);
+						SelectFromTreeForm f = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.Selection, 1, int.MaxValue);
 						if (f.ShowDialogEx() == DialogResult.OK)
 						{
 							foreach (object obj in (object[]) f.SelectedObjects)

@@ -7,9 +7,9 @@ namespace QUARONEX.LibViewer.MapCommands
 	public class StopAllFeatureEditingCommand : ButtonBaseCommand
 	{
 		public StopAllFeatureEditingCommand(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-			base(_main, Resources.ResLibViewerStrings.stopalledits, Resources.ResLibViewerImages.StopAllEditing, arrangeable, _button, _menuItem, true, "BasicFeatureEditTools")
+			base(_main, ResLibViewerStrings.stopalledits, ResLibViewerImages.StopAllEditing, arrangeable, _button, _menuItem, true, "BasicFeatureEditTools")
 		{
-			Category = Resources.ResLibViewerStrings.Feature_Editing;
+			Category = ResLibViewerStrings.Feature_Editing;
 		}
 		
 		public override void OnClick(object sender, EventArgs e)

@@ -10,9 +10,9 @@ namespace QUARONEX.LibViewer.MapCommands
 	public class StopFeatureEditingCommand : ButtonBaseCommand
 	{
 		public StopFeatureEditingCommand (MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-			base (_main, Resources.ResLibViewerStrings.StopEditing, Resources.ResLibViewerImages.StopEditing, arrangeable, _button, _menuItem, true, "BasicFeatureEditTools")
+			base (_main, ResLibViewerStrings.StopEditing, ResLibViewerImages.StopEditing, arrangeable, _button, _menuItem, true, "BasicFeatureEditTools")
 		{
-			Category = Resources.ResLibViewerStrings.Feature_Editing;
+			Category = ResLibViewerStrings.Feature_Editing;
 		}
 		
 		public override void OnClick(object sender, EventArgs e)
@@ -39,7 +39,7 @@ namespace QUARONEX.LibViewer.MapCommands
 					string names = string.Join(", ", layers.Select(l => "'" + l.Name + "'"));
 					// With onlyIfSaving the prompt is OK/Cancel, so OK means save; otherwise No
 					// means discard.
-					var resp = MessageBoxEx.Show(string.Format(Resources.ResLibViewerStrings.Save_Edits_for_FeatureLayer___0___, names), onlyIfSaving ? Resources.ResLibViewerStrings.SaveEdits : Resources.ResLibViewerStrings.StopEditing, onlyIfSaving ? MessageBoxExButtons.OKCancel : MessageBoxExButtons.YesNoCancel, MessageBoxExIcon.Question);
+					var resp = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Save_Edits_for_FeatureLayer___0___, names), onlyIfSaving ? ResLibViewerStrings.SaveEdits : ResLibViewerStrings.StopEditing, onlyIfSaving ? MessageBoxExButtons.OKCancel : MessageBoxExButtons.YesNoCancel, MessageBoxExIcon.Question);
 					if (resp == MessageBoxExResult.Cancel)
 						return false;
 					
@@ -49,7 +49,7 @@ namespace QUARONEX.LibViewer.MapCommands
 				main.SuspendDrawing();
 				try
 				{
-					ProcessInfo.Create(out var process, Resources.ResLibViewerStrings.Save);
+					ProcessInfo.Create(out var process, ResLibViewerStrings.Save);
 					using (process)
 					{
 						foreach (var layer in layers)

@@ -8,7 +8,7 @@ namespace QUARONEX.LibViewer.MapCommands
 	public class SymmetricDifferenceVectorLayerCommand : ButtonBaseCommand
 	{
 		public SymmetricDifferenceVectorLayerCommand(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-			base(_main, Resources.ResLibViewerStrings.Symmetrical_Difference_of_Vector_Layers, null, true, _button, _menuItem, true, "FeatureLayerIntersectionDifference")
+			base(_main, ResLibViewerStrings.Symmetrical_Difference_of_Vector_Layers, null, true, _button, _menuItem, true, "FeatureLayerIntersectionDifference")
 		{
 			
 		}

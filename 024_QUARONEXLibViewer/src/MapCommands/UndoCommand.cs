@@ -7,7 +7,7 @@ namespace QUARONEX.LibViewer.MapCommands
 	public class UndoCommand : BaseUndoRedoCommand
 	{
 		public UndoCommand(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-			base(_main, Resources.ResLibViewerStrings.Undo, Resources.ResLibViewerImages.Edit_undo, arrangeable, _button, _menuItem)
+			base(_main, ResLibViewerStrings.Undo, ResLibViewerImages.Edit_undo, arrangeable, _button, _menuItem)
 		{
 			
 		}
@@ -16,7 +16,7 @@ namespace QUARONEX.LibViewer.MapCommands
 		{
 			string msg;
 			// A critical undo runs only after the user confirms with OK.
-			if (main.UndoRedoManager.IsUndoCritical(out msg) && MessageBoxEx.Show(msg, Resources.ResLibViewerStrings.Undo, MessageBoxExButtons.OKCancel, MessageBoxExIcon.Information) != MessageBoxExResult.OK)
+			if (main.UndoRedoManager.IsUndoCritical(out msg) && MessageBoxEx.Show(msg, ResLibViewerStrings.Undo, MessageBoxExButtons.OKCancel, MessageBoxExIcon.Information) != MessageBoxExResult.OK)
 				return;
 			
 			main.UndoOperation();

@@ -8,7 +8,7 @@ namespace QUARONEX.LibViewer.MapCommands
 	public class UnionPolygonsCommand : ButtonBaseCommand
 	{
 		public UnionPolygonsCommand(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-			base(_main, Resources.ResLibViewerStrings.Union_Polygons, null, true, _button, _menuItem, true, "UnionPolygons")
+			base(_main, ResLibViewerStrings.Union_Polygons, null, true, _button, _menuItem, true, "UnionPolygons")
 		{
 			
 		}

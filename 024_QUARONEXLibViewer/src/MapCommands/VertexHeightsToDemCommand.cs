@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using QUARONEX.LibViewer.View3D.Controls;
 using System;
 using System.Collections.Generic;

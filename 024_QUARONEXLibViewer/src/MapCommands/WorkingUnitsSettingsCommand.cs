@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Properties;
 using System;
 using System.Windows.Forms;
 

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Forms;
-using QUARONEX.LibViewer.Properties;
 using System;
 using System.Windows.Forms;
 

@@ -1,5 +1,4 @@
 using QUARONEX.LibViewer.Forms;
-using QUARONEX.LibViewer.Properties;
 using System;
 using System.Linq;
 using System.Windows.Forms;

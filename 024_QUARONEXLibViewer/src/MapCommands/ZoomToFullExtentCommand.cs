@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibViewer.Main.Data;
 using QUARONEX.LibViewer.MapTools;
-using QUARONEX.LibViewer.Properties;
 using QUARONEX.LibViewer.View3D.Controls;
 using System;
 using System.Windows.Forms;

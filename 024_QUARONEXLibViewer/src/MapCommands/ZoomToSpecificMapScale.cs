@@ -1,4 +1,3 @@
-using QUARONEX.LibViewer.Properties;
 using System;
 using System.Windows.Forms;
 

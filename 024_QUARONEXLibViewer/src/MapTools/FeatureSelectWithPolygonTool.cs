@@ -5,7 +5,6 @@ using QUARONEX.LibGo.Vector;
 using global::QUARONEX.LibGo.Vector.Helpers;
 using global::QUARONEX.LibViewer.Helpers;
 using global::QUARONEX.LibViewer.Layer;
-using global::QUARONEX.LibViewer.Resources;
 using global::QUARONEX.LibGo.PropertyBag.Localization;
 using QUARONEX.LibGo.WinForms.Helpers;
 using System;
