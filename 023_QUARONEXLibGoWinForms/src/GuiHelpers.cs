@@ -18,6 +18,7 @@ using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.Xml;
 using Microsoft.Extensions.Logging;
+using Ookii.Dialogs.WinForms;
 
 namespace QUARONEX.LibGo.WinForms
 {

@@ -93,7 +93,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
         /// Shows the button only when a topic exists for the key and hides it otherwise; the return
         /// value tells the caller which happened.
         /// </summary>
-        public bool InitHelpButton(Button helpButton, string mainTopic, string subTopic)
+        public bool InitHelpButton(Button helpButton, string mainTopic, string subTopic = null)
         {
             bool isMainTopic;
             var key = getTopicKey(mainTopic, subTopic, out isMainTopic);
