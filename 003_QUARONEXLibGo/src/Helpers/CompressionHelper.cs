@@ -3,7 +3,7 @@ using System.IO.Compression;
 namespace QUARONEX.LibGo.Helpers;
 
 /// <summary>
-/// Deflate, GZip and Brotli at their fastest or optimal level (see <see cref="CompressionType"/>).
+/// Compresses and decompresses byte arrays with the stream format and level a CompressionType names.
 /// </summary>
 public static class CompressionHelper
 {
@@ -11,23 +11,20 @@ public static class CompressionHelper
     {
         if (compressionType == CompressionType.None)
             return data;
-
-        using var target = new MemoryStream();
-        using (var compressor = CreateStream(compressionType, target, CompressionMode.Compress))
-            compressor.Write(data);
-        return target.ToArray();
+        using var output = new MemoryStream();
+        using (Stream compressor = CreateStream(compressionType, output, CompressionMode.Compress))
+            compressor.Write(data, 0, data.Length);
+        return output.ToArray();
     }
 
     public static byte[] Decompress(CompressionType compressionType, byte[] data)
     {
         if (compressionType == CompressionType.None)
             return data;
-
-        using var source = new MemoryStream(data);
-        using var decompressor = CreateStream(compressionType, source, CompressionMode.Decompress);
-        using var target = new MemoryStream();
-        decompressor.CopyTo(target);
-        return target.ToArray();
+        using var output = new MemoryStream();
+        using (Stream decompressor = CreateStream(compressionType, new MemoryStream(data), CompressionMode.Decompress))
+            decompressor.CopyTo(output);
+        return output.ToArray();
     }
 
     /// <summary>
@@ -99,26 +96,24 @@ public static class CompressionHelper
 
     private static Stream CreateStream(CompressionType compressionType, Stream stream, CompressionMode mode)
     {
-        if (mode == CompressionMode.Decompress)
+        bool compress = mode == CompressionMode.Compress;
+        switch (compressionType)
         {
-            return compressionType switch
-            {
-                CompressionType.DeflateFastest or CompressionType.DeflateOptimal => new DeflateStream(stream, mode, true),
-                CompressionType.GZipFastest or CompressionType.GZipOptimal => new GZipStream(stream, mode, true),
-                CompressionType.BrotliFastest or CompressionType.BrotliOptimal => new BrotliStream(stream, mode, true),
-                _ => throw new NotSupportedException($"Compression type {compressionType} is not supported.")
-            };
+            case CompressionType.DeflateFastest:
+            case CompressionType.DeflateOptimal:
+                return compress ? new DeflateStream(stream, Level(compressionType)) : new DeflateStream(stream, mode);
+            case CompressionType.GZipFastest:
+            case CompressionType.GZipOptimal:
+                return compress ? new GZipStream(stream, Level(compressionType)) : new GZipStream(stream, mode);
+            case CompressionType.BrotliFastest:
+            case CompressionType.BrotliOptimal:
+                return compress ? new BrotliStream(stream, Level(compressionType)) : new BrotliStream(stream, mode);
+            default:
+                throw new ArgumentOutOfRangeException(nameof(compressionType), compressionType, null);
         }
-
-        return compressionType switch
-        {
-            CompressionType.DeflateFastest => new DeflateStream(stream, CompressionLevel.Fastest, true),
-            CompressionType.DeflateOptimal => new DeflateStream(stream, CompressionLevel.Optimal, true),
-            CompressionType.GZipFastest => new GZipStream(stream, CompressionLevel.Fastest, true),
-            CompressionType.GZipOptimal => new GZipStream(stream, CompressionLevel.Optimal, true),
-            CompressionType.BrotliFastest => new BrotliStream(stream, CompressionLevel.Fastest, true),
-            CompressionType.BrotliOptimal => new BrotliStream(stream, CompressionLevel.Optimal, true),
-            _ => throw new NotSupportedException($"Compression type {compressionType} is not supported.")
-        };
     }
+
+    private static CompressionLevel Level(CompressionType compressionType) =>
+        compressionType is CompressionType.DeflateFastest or CompressionType.GZipFastest or CompressionType.BrotliFastest
+            ? CompressionLevel.Fastest : CompressionLevel.Optimal;
 }
