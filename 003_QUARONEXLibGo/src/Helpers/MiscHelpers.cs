@@ -79,7 +79,7 @@ namespace QUARONEX.LibGo.Helpers
         /// <summary>
         /// Swaps a and b if a is greater, so that a &lt;= b afterwards.
         /// </summary>
-        public static void SwapIfNec<T>(ref T a, ref T b) where T : IComparable<T>
+        public static void SwapIfNec<T>(this ref T a, ref T b) where T : struct, IComparable<T>
         {
             if (a.CompareTo(b) > 0)
                 (a, b) = (b, a);

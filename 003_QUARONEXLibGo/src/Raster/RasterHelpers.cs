@@ -190,6 +190,15 @@ public static class RasterHelpers
         return GetSnappedOrigin(origin, cellsize, new DVector2(0d, 0d));
     }
 
+    /// <summary>
+    /// Moves origin down onto the grid of cellsize that passes through snapping.
+    /// </summary>
+    public static DVector2 GetSnappedOrigin(DVector2 origin, DVector2 cellsize, DVector2 snapping)
+    {
+        return new DVector2(snapping.X + Math.Floor((origin.X - snapping.X) / cellsize.X) * cellsize.X,
+            snapping.Y + Math.Floor((origin.Y - snapping.Y) / cellsize.Y) * cellsize.Y);
+    }
+
     public static bool HasIdenticalCellSize(RasterInformation raster1, RasterInformation raster2)
     {
         var cellSize1x = raster1.CellSize.X;

@@ -481,7 +481,7 @@ namespace QUARONEX.LibGo.Raster
             Extent innerRasterExtent = Extent;
             // Shrinking by half a cell keeps the extent's edges at pixel centres, so the Floor and
             // Ceiling in MapToPixel stay within 0 to Width-1 and 0 to Height-1.
-            innerRasterExtent.Expand(-CellSize.X/2, -CellSize.Y/2);
+            innerRasterExtent.Expand(-CellSize.X/2, -CellSize.Y/2, false);
 
             extent=Extent.Intersect(extent, innerRasterExtent);
 
@@ -493,7 +493,7 @@ namespace QUARONEX.LibGo.Raster
         public IndexExtent getRelevantPixelRange(Extent extent)
         {
             Extent innerRasterExtent = Extent;
-            innerRasterExtent.Expand(-CellSize.X/2, -CellSize.Y/2);
+            innerRasterExtent.Expand(-CellSize.X/2, -CellSize.Y/2, false);
 
             extent=Extent.Intersect(extent, innerRasterExtent);
 
@@ -628,6 +628,22 @@ namespace QUARONEX.LibGo.Raster
         public double MapToDPixelY(double Y)
         {
             return Height-0.5-(Y-Origin.Y)/CellSize.Y;
+        }
+
+        /// <summary>
+        /// Raster coordinates with pixel i spanning [i, i+1), so a cast to int gives the pixel.
+        /// </summary>
+        public DVector2 MapToRasterf(DVector2 vec)
+        {
+            return new DVector2((vec.X-Origin.X)/CellSize.X, Height-(vec.Y-Origin.Y)/CellSize.Y);
+        }
+
+        /// <summary>
+        /// The extent as a polygon in SpatRef, made once.
+        /// </summary>
+        public DMultiPolygon GetExtentPolygon()
+        {
+            return extentPolygon ??= new DMultiPolygon(Extent, SpatRef);
         }
 
         public void GetGCPsTransforms(PointCoordTansformType pointCoordTansformType,

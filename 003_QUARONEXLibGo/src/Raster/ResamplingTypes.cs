@@ -13,6 +13,9 @@ namespace QUARONEX.LibGo.Raster
 		MinValueNeighbor,
 		MaxValueAreaResample,
 		MinValueAreaResample,
-		Bicubic
+		Bicubic,
+		// names other callers use for the same methods
+		Default = Automatic,
+		NearestNeighbour = NearestNeighbor,
 	}
 }

@@ -4,8 +4,14 @@ namespace QUARONEX.LibGo.Data.Raster;
 
 /// <summary>
 /// Backed by byte; Approximate allows estimated statistics where Full computes them exactly.
+/// ApproxIfEmpty takes approximate statistics only where none are at hand; ComputeHistogram asks
+/// for a histogram along with the statistics.
 /// </summary>
+[Flags]
 public enum GetStatsMode : byte {
 	Approximate,
-	Full
+	Full,
+	ApproxIfEmpty,
+	ComputeHistogram = 4,
+	Approx = Approximate,
 }

@@ -26,6 +26,9 @@ namespace QUARONEX.LibGo.Data.Raster
         /// all no data pixels in the target raster file are not changed
         /// </summary>
         SkipTargetNoData,
+        // names Band.PrepareInsertData gives: copy all values as they are, or set the target's no data where the source has none
+        NoDataIgnored = Direct,
+        NoDataNotIgnored = DirectWithNoData,
     };
 
     /// <summary>
