@@ -1546,7 +1546,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     }
 
     public void InsertTransformed(ProcessInfo processInfo,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes resamplingType, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1560,7 +1560,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     private void insertTransformedGenHelper<TConverter, TSourcePixelType, TSourceBandData>(
         ProcessInfo processInfo,
         object converter,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1579,7 +1579,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     }
 
     public void InsertAdjustedTransformed<TValueAdjustment>(ProcessInfo processInfo,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes resamplingType, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1592,7 +1592,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
 
     private void insertAdjustedTransformedGenHelper<TSourcePixelType, TSourceBandData, TValueAdjustment>(
         ProcessInfo processInfo,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1612,7 +1612,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
 
     public void InsertTransformed<TConverter, TSourcePixelType, TSourceBandData>(ProcessInfo processInfo,
         TConverter converter,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         Band<TSourcePixelType, TSourceBandData> source, ProjectionQuality projectionQuality,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1650,13 +1650,13 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                 // Values are copied raw only when no adjustment is applied and both pixel types
                 // are equal.
                 bool canCopyValuesSamePixelType = !converter.ValuesWillBeAdjusted && typeof(TPixelType) == typeof(TSourcePixelType);
-                blockParts.RunForBlocks<CoordinateSystems.ICoordTransform>(processInfo, (targetBlockInfo, state, threadTransform) =>
+                blockParts.RunForBlocks<QUARONEX.LibGo.CoordinateSystems.ICoordTransform>(processInfo, (targetBlockInfo, state, threadTransform) =>
                 {
                     // Sequential runs (null state) use the caller's transform. Each parallel
                     // worker creates its own copy once, keeps it in the thread-local state, and
                     // the finally delegate disposes it; the caller's transform is never disposed
                     // here.
-                    CoordinateSystems.ICoordTransform transf1 = null;
+                    QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf1 = null;
                     if (threadTransform == null)
                     {
                         if (state == null)
@@ -1701,7 +1701,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
         TConverter converter,
         BlockPixels<TTargetPixelType> targetBlock,
         ProjectionQuality projectionQuality,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         bool canCopyValuesSamePixelType)
         where TTargetPixelType : unmanaged, System.Numerics.IBinaryNumber<TTargetPixelType>

@@ -75,6 +75,19 @@ public sealed unsafe partial class BandPixels<TPixelType, TBandData>
 
     NoDataInfo<TPixelType> IPixels<TPixelType>.NoDataInfo => NoDataInfo;
 
+    bool IPixels.HasNoData => NoDataInfo.HasNoDataValue;
+
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValue(int x, int y) => ref ((ISpan2D<TPixelType>)this).GetDangerousRefValue(new Index2(x, y));
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValue(Index2 index)
+    {
+        bandData.CheckCachedBlock(ref cachedBlock, ref index);
+        // The caller may write through the reference, so the block is written back on release.
+        cachedBlock.editedFlag = RasterBlockFlags.PixelSet;
+        return ref cachedBlock.span.GetRefValue(index);
+    }
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValueUnsafe(int x, int y) => ref ((ISpan2D<TPixelType>)this).GetDangerousRefValue(new Index2(x, y));
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValueUnsafe(Index2 index) => ref ((ISpan2D<TPixelType>)this).GetDangerousRefValue(index);
+
     Index2 ISpan2D.GetSize() => Size;
 
     /// <summary>

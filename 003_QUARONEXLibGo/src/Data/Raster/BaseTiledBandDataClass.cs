@@ -524,6 +524,39 @@ namespace QUARONEX.LibGo.Data.Raster
                 }
             }
         }
+        /// <summary>
+        /// Makes the block that holds pixel index the current block and turns index into its
+        /// position inside that block.
+        /// </summary>
+        public void CheckCachedBlock(ref CachedBlock<TPixelType> cachedBlock, ref Index2 index)
+        {
+            var bindex = new Index2(index.X >> shiftX, index.Y >> shiftY);
+            if (cachedBlock.currentBlock == null || !cachedBlock.currentBlockIndex.Equals(bindex))
+            {
+                setCurrentBlock(ref cachedBlock, bindex);
+            }
+            index = new Index2(index.X & maskX, index.Y & maskY);
+        }
+
+        /// <summary>
+        /// Grows the extent outward to whole blocks, clipped to the band.
+        /// </summary>
+        public void SnapIndexExtentToBlocks(ref IndexExtent indexExtent)
+        {
+            var first = GetIndexExtentOfBlock(new Index2(indexExtent.Start.X >> shiftX, indexExtent.Start.Y >> shiftY));
+            var last = GetIndexExtentOfBlock(new Index2(indexExtent.End.X >> shiftX, indexExtent.End.Y >> shiftY));
+            indexExtent = new IndexExtent(first.Start.X, first.Start.Y, last.End.X, last.End.Y);
+        }
+
+        /// <summary>
+        /// A new, not yet loaded block; edge blocks hold only the band's remaining pixels.
+        /// </summary>
+        protected RasterBlock<TPixelType> createBlock(Index2 bindex)
+        {
+            var ie = GetIndexExtentOfBlock(bindex);
+            return RasterBlock<TPixelType, TBandData>.Create(BandData, bindex, new Index2(ie.Width, ie.Height), BlockSetup, new(), newBlockFlags, 0);
+        }
+
         void setCurrentBlock(ref CachedBlock<TPixelType> cachedBlock, Index2 bindex)
         {
             if (!cachedBlock.TrySetCurrentBlockFromCache(bindex))

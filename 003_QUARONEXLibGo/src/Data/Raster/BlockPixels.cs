@@ -20,6 +20,8 @@ public sealed class BlockPixels<TPixelType> : IBlockPixels, IPixels<TPixelType>
     public readonly Index2 Start;
     public RasterInformation Info { get; }
     public NoDataInfo<TPixelType> NoDataInfo { get; }
+
+    public bool HasNoData => NoDataInfo.HasNoDataValue;
     RasterBlockFlags addFlags;
     bool disposed;
 

@@ -7,7 +7,7 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.NumericConverters;
 using QUARONEX.LibGo.Raster;
-using Res = ResLibGoStrings;
+using Res = QUARONEX.LibGo.ResLibGoStrings;
 using System.Numerics;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;

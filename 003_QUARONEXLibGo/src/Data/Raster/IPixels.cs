@@ -10,7 +10,7 @@ namespace QUARONEX.LibGo.Data.Raster;
 /// and setters check the index through ISpan2D. The Unsafe variants are meant for callers that have
 /// already checked the index.
 /// </summary>
-public interface IPixels : ISpan2D
+public partial interface IPixels : ISpan2D
 {
     RasterInformation Info { get; }
 

@@ -8,7 +8,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Geometry;
 
 namespace QUARONEX.LibGo.Data.Raster
 {

@@ -18,16 +18,8 @@ public enum BlockHasNoData : byte {
 	False
 }
 
-/// <summary>
-/// NoDataInfo is null when the pixels have no no-data value.
-/// </summary>
-public interface IPixels<TPixelType> where TPixelType : unmanaged, IBinaryNumber<TPixelType> {
-	NoDataInfo<TPixelType>? NoDataInfo {
-		get;
-	}
-}
-
-public interface IPixels {
+// IPixels<TPixelType> with its NoDataInfo stands in IPixels.cs.
+public partial interface IPixels {
 	bool HasNoData {
 		get;
 	}
