@@ -676,7 +676,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
             var extentS = target.Extent;
             // The extent is shrunk by half a cell so that edge pixels of the target are not
             // counted into the neighbouring source pixel.
-            extentS.Expand(target.CellSize.X / -2, target.CellSize.Y / -2);
+            extentS.Expand(target.CellSize.X / -2, target.CellSize.Y / -2, false);
             var indexExtent = this.Info.getRelevantPixelRange(extentS);
 
             // Z component of the normal from the Sobel-style kernel: its weights add up to 8 times
@@ -2037,7 +2037,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
             // bands return what is stored, which may be null.
             if (!WasEdited && retS == null)
             {
-                return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true,
+                return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true,
                     forceComputation: false, Raster.getFullIndexExtent(), withHist: false, statsMode);
             }
 
@@ -2058,7 +2058,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
         // required but only approximate ones exist.
         if (s == null || (withHist && s.hist == null) || (s.isApprox && statsMode == GetStatsMode.Full))
         {
-            return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true,
+            return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true,
                 forceComputation: true, Raster.getFullIndexExtent(), withHist, statsMode);
         }
         else
@@ -2071,7 +2071,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
 
     public BandStats ComputeStatistics(ProcessInfo processInfo, bool forceComputation, in Indices.IndexExtent indexExtent, bool withHist, GetStatsMode statsMode)
     {
-        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true, forceComputation,
+        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true, forceComputation,
             indexExtent,
    withHist,
             statsMode);
@@ -2081,7 +2081,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     {
         // The extent is widened to whole blocks and passed back to the caller through ref.
         dataClass.SnapIndexExtentToBlocks(ref indexExtent);
-        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true, forceComputation, indexExtent,
+        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true, forceComputation, indexExtent,
             withHist,
             statsMode);
     }

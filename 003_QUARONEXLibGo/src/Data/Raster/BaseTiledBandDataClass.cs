@@ -525,6 +525,66 @@ namespace QUARONEX.LibGo.Data.Raster
             }
         }
         /// <summary>
+        /// Statistics of the pixels in indexExtent, combined from the blocks it touches. With
+        /// allowCachedStats, stored band and block statistics are used unless forceComputation asks
+        /// for new ones; statistics of the whole band are recorded for the band.
+        /// </summary>
+        public QUARONEX.LibGo.Raster.BandStats ComputeStatistics(ProcessInfo processInfo, int bandIndex, int dataBandIndex, bool allowCachedStats,
+            bool forceComputation, in IndexExtent indexExtent, bool withHist, GetStatsMode statsMode)
+        {
+            bool wholeBand = indexExtent.Equals(Raster.getFullIndexExtent());
+            if (wholeBand && allowCachedStats && !forceComputation && Stats.GetBandStats(bandIndex) is QUARONEX.LibGo.Raster.BandStats known && (!withHist || known.hist != null))
+                return known;
+
+            BandStatsCombiner<TPixelType> combiner = default;
+            for (int by = indexExtent.Start.Y >> shiftY; by <= indexExtent.End.Y >> shiftY; by++)
+            {
+                for (int bx = indexExtent.Start.X >> shiftX; bx <= indexExtent.End.X >> shiftX; bx++)
+                {
+                    processInfo.ThrowIfCancellationRequested();
+                    var bindex = new Index2(bx, by);
+                    var blockExtent = GetIndexExtentOfBlock(bindex);
+                    var part = IndexExtent.Intersect(blockExtent, indexExtent);
+                    if (part.Equals(blockExtent))
+                    {
+                        if (!allowCachedStats)
+                            Stats.SetBlockStats(bindex, bandIndex, null);
+                        // null when the block holds no data
+                        var blockStats = GetOrComputeBlockStats(bindex, withHist, bandIndex);
+                        combiner.Add(blockStats?.Stats ?? default, part.TotalNumber, blockStats?.Histogram);
+                    }
+                    else if (GetBlockIfHasData(bindex) is RasterBlock<TPixelType> block)
+                    {
+                        try
+                        {
+                            var span = block.GetBlockSpan(dataBandIndex);
+                            var rel = new IndexExtent(part.Start.X - blockExtent.Start.X, part.Start.Y - blockExtent.Start.Y,
+                                part.End.X - blockExtent.Start.X, part.End.Y - blockExtent.Start.Y);
+                            span.ComputeStats(rel, this.Raster.NoDataInfo, out var partStats);
+                            var hist = withHist && partStats.Count > 0
+                                ? NumericConverter<TPixelType>.StatsComputer.ComputeHistogram(span, rel, partStats.MinMax, this.Raster.NoDataInfo)
+                                : null;
+                            combiner.Add(partStats, part.TotalNumber, hist);
+                        }
+                        finally
+                        {
+                            ReleaseBlock(block, RasterBlockFlags.Nothing);
+                        }
+                    }
+                    else
+                    {
+                        combiner.Add(default, part.TotalNumber, null);
+                    }
+                }
+            }
+
+            var res = combiner.GetBandStats(withHist);
+            if (wholeBand)
+                Stats.SetBandStats(res, bandIndex);
+            return res;
+        }
+
+        /// <summary>
         /// Makes the block that holds pixel index the current block and turns index into its
         /// position inside that block.
         /// </summary>

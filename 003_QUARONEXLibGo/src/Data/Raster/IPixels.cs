@@ -108,6 +108,10 @@ public partial interface IPixels : ISpan2D
     bool TryGetValidFloatUnsafe(Index2 index, out float val);
     bool TryGetValidDoubleUnsafe(int x, int y, out double val);
     bool TryGetValidDoubleUnsafe(Index2 index, out double val);
+    /// <summary>
+    /// The name Band.cs gives TryGetValidDoubleUnsafe.
+    /// </summary>
+    bool IsValidValueUnsafe(int x, int y, out double val) => TryGetValidDoubleUnsafe(x, y, out val);
 
     /// <summary>
     /// Outside the raster this returns 0, so a caller cannot tell an out-of-range read from a
@@ -135,21 +139,21 @@ public partial interface IPixels : ISpan2D
     {
         switch (Info.PixelType)
         {
-            case RasterPixelType.Byte:
+            case RasterPixelType.PT_UCHAR:
                 if (val < byte.MinValue)
                     val = byte.MinValue;
                 else if (val > byte.MaxValue)
                     val = byte.MaxValue;
                 break;
 
-            case RasterPixelType.Int:
+            case RasterPixelType.PT_LONG:
                 if (val < int.MinValue)
                     val = int.MinValue;
                 else if (val > int.MaxValue)
                     val = int.MaxValue;
                 break;
 
-            case RasterPixelType.Float:
+            case RasterPixelType.PT_FLOAT:
                 if (val < float.MinValue)
                     val = float.MinValue;
                 else if (val > float.MaxValue)

@@ -1,5 +1,4 @@
 using System.Numerics;
-using QUARONEX.LibGo.Converters;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;

@@ -17,10 +17,10 @@ public readonly struct BandIndexPair(int bandIndex, int dataIndex)
 
 public class RasterBlockSetup(
     Index2 size,
-    bool compact,
-    bool pixelInterleaved,
-    int dataChannelsPerBlock,
-    ImmutableArray<BandIndexPair> combinedChannelIndices)
+    bool compact = false,
+    bool pixelInterleaved = false,
+    int dataChannelsPerBlock = 1,
+    ImmutableArray<BandIndexPair> combinedChannelIndices = default)
 {
     public readonly Index2 BlockSize = size;
     public readonly bool CompactBlocks = compact;

@@ -123,6 +123,7 @@ namespace QUARONEX.LibGo.Data.Raster
         None,       // if not needed, do not call the GdalReader for saving stats
         Remove,      // if no stats are available (could not be retrieved) then remove stats (or mark as failed)
         Set,        // save the retrieved stats at the end
+        Save = Set, // name DataRaster gives it
     }
 
     /// <summary>

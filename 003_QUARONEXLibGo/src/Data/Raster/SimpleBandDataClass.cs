@@ -3,6 +3,7 @@ using System.Numerics;
 using System.Runtime.CompilerServices;
 
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Helpers.NumericConverters;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
@@ -259,6 +260,34 @@ public sealed partial class SimpleBandDataClass<TPixelType>
             Index2.Zero,
             restrictedIndexExtent
             );
+    }
+
+    /// <summary>
+    /// Statistics of the pixels in indexExtent of the one block. With allowCachedStats, stored
+    /// statistics are used unless forceComputation asks for new ones; statistics of the whole band
+    /// are recorded for the band.
+    /// </summary>
+    public BandStats ComputeStatistics(ProcessInfo processInfo, int bandIndex, int dataBandIndex, bool allowCachedStats,
+        bool forceComputation, in IndexExtent indexExtent, bool withHist, GetStatsMode statsMode)
+    {
+        bool wholeBand = indexExtent.Equals(raster.getFullIndexExtent());
+        lock (fullStatsLockObject)
+        {
+            if (wholeBand && allowCachedStats && !forceComputation && Stats.GetBandStats(bandIndex) is BandStats known && (!withHist || known.hist != null))
+                return known;
+
+            var span = block.GetBlockSpan(dataBandIndex);
+            span.ComputeStats(indexExtent, raster.NoDataInfo, out var stats);
+            var hist = withHist && stats.Count > 0
+                ? NumericConverter<TPixelType>.StatsComputer.ComputeHistogram(span, indexExtent, stats.MinMax, raster.NoDataInfo)
+                : null;
+            BandStatsCombiner<TPixelType> combiner = default;
+            combiner.Add(stats, indexExtent.TotalNumber, hist);
+            var res = combiner.GetBandStats(withHist);
+            if (wholeBand)
+                Stats.SetBandStats(res, bandIndex);
+            return res;
+        }
     }
 
     /// <summary>

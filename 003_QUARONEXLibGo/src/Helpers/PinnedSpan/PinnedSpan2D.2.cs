@@ -71,7 +71,7 @@ public readonly partial struct PinnedSpan2D<T>: ISpan2D<T> where T : unmanaged
         set => SetValue(x, y, value);
     }
         
-    T ISpan2D<T>.this[Index2 index]
+    public T this[Index2 index]
     {
         [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
         get => GetValue(index);
