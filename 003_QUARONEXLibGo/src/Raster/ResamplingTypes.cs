@@ -17,5 +17,7 @@ namespace QUARONEX.LibGo.Raster
 		// names other callers use for the same methods
 		Default = Automatic,
 		NearestNeighbour = NearestNeighbor,
+		None = NearestNeighbor,
+		Average = AreaResample,
 	}
 }
