@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Imaging;
 using QUARONEX.LibGo.Indices;
 using System;
 using System.Collections.Generic;

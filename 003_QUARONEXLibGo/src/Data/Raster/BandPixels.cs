@@ -77,6 +77,11 @@ public sealed unsafe partial class BandPixels<TPixelType, TBandData>
 
     bool IPixels.HasNoData => NoDataInfo.HasNoDataValue;
 
+    /// <summary>
+    /// The name Band.cs gives TryGetValidDoubleUnsafe.
+    /// </summary>
+    public bool IsValidValueUnsafe(int x, int y, out double val) => TryGetValidDoubleUnsafe(x, y, out val);
+
     ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValue(int x, int y) => ref ((ISpan2D<TPixelType>)this).GetDangerousRefValue(new Index2(x, y));
     ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValue(Index2 index)
     {

@@ -108,10 +108,6 @@ public partial interface IPixels : ISpan2D
     bool TryGetValidFloatUnsafe(Index2 index, out float val);
     bool TryGetValidDoubleUnsafe(int x, int y, out double val);
     bool TryGetValidDoubleUnsafe(Index2 index, out double val);
-    /// <summary>
-    /// The name Band.cs gives TryGetValidDoubleUnsafe.
-    /// </summary>
-    bool IsValidValueUnsafe(int x, int y, out double val) => TryGetValidDoubleUnsafe(x, y, out val);
 
     /// <summary>
     /// Outside the raster this returns 0, so a caller cannot tell an out-of-range read from a

@@ -478,7 +478,7 @@ namespace QUARONEX.LibGo.Data.Raster
             (RasterInformation targetInfo,
             TConverter converter, BlockPixels<TPixelType> targetBlock,
             ProjectionQuality projectionQuality,
-            CoordinateSystems.ICoordTransform transf, ResamplingTypes type, double noDataThresh,
+            QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf, ResamplingTypes type, double noDataThresh,
             bool insertNoData, bool canCopyValuesSamePixelType,
             Band<TSourcePixelType, TSourceBandData> source)
             where TPixelType : unmanaged, IBinaryNumber<TPixelType> where TConverter : struct, IPixelConverter<TSourcePixelType, TPixelType>
@@ -540,7 +540,7 @@ namespace QUARONEX.LibGo.Data.Raster
 
                     // dispose early if possible
                     // this way fasterTransformation uses less resources
-                    using (CoordinateSystems.ICoordTransform fasterTransformation =
+                    using (QUARONEX.LibGo.CoordinateSystems.ICoordTransform fasterTransformation =
                         transf.CreateFastApproxTransform(subBlockBoundaries, out DVector2[] feedbackTransformedVertices,
                         out bool feedbackHasValidTransf))
                     {
@@ -561,7 +561,7 @@ namespace QUARONEX.LibGo.Data.Raster
             (RasterBandMapping mapping, RasterInformation targetInfo,
             TConverter[] converter, MappedRasterBlockPixels<TPixelType> targetBlocks,
             ProjectionQuality projectionQuality,
-            CoordinateSystems.ICoordTransform transf, ResamplingTypes type, double noDataThresh,
+            QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf, ResamplingTypes type, double noDataThresh,
             bool insertNoData, bool canCopyValuesSamePixelType,
             DataRaster<TSourcePixelType, TSourceBandData> source)
             where TPixelType : unmanaged, IBinaryNumber<TPixelType> where TConverter : struct, IPixelConverter<TSourcePixelType, TPixelType>
@@ -620,7 +620,7 @@ namespace QUARONEX.LibGo.Data.Raster
 
                     // dispose early if possible
                     // this way fasterTransformation uses less resources
-                    using (CoordinateSystems.ICoordTransform fasterTransformation = 
+                    using (QUARONEX.LibGo.CoordinateSystems.ICoordTransform fasterTransformation = 
                         transf.CreateFastApproxTransform(subBlockBoundaries, out DVector2[] feedbackTransformedVertices,
                         out bool feedbackHasValidTransf))
                     {
@@ -639,7 +639,7 @@ namespace QUARONEX.LibGo.Data.Raster
         /// </summary>
         public static void InsertTransformed<TPixelType, TConverter, TSourcePixelType, TSourceBandData>
             (RasterInformation targetInfo, TConverter converter, BlockPixels<TPixelType> targetBlock,
-            IndexExtent targetIndexExtent, CoordinateSystems.ICoordTransform transf,
+            IndexExtent targetIndexExtent, QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
             ResamplingTypes type, double noDataThresh,
             bool insertNoData, bool canCopyValuesSamePixelType,
             Band<TSourcePixelType, TSourceBandData> source)
@@ -818,7 +818,7 @@ namespace QUARONEX.LibGo.Data.Raster
         /// </summary>
         public static void InsertTransformedMultiBand<TPixelType, TConverter, TSourcePixelType, TSourceBandData>
             (RasterBandMapping mapping, RasterInformation targetInfo, TConverter[] converter, MappedRasterBlockPixels<TPixelType> targetBlocks,
-            IndexExtent targetIndexExtent, CoordinateSystems.ICoordTransform transf,
+            IndexExtent targetIndexExtent, QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
             ResamplingTypes type, double noDataThresh,
             bool insertNoData, bool canCopyValuesSamePixelType,
             DataRaster<TSourcePixelType, TSourceBandData> source)

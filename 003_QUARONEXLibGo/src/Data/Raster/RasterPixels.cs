@@ -45,6 +45,11 @@ public abstract partial class RasterPixels<TPixelType> : RasterPixels
 	public readonly DataRaster<TPixelType> Raster;
 	private readonly IBandPixels<TPixelType>[] pixels;
 
+	protected RasterPixels(DataRaster<TPixelType> raster, IBandPixels<TPixelType>[] pixels) : base(raster, pixels) {
+		Raster = raster;
+		this.pixels = pixels;
+	}
+
 	public new IBandPixels<TPixelType> this[int index] {
 		[MethodImpl(MethodImplOptions.AggressiveOptimization | MethodImplOptions.AggressiveInlining)]
 		get => pixels[index];
@@ -58,6 +63,11 @@ public sealed partial class RasterPixels<TPixelType, TBandData> : RasterPixels<T
 	where TBandData : struct, IBandData<TPixelType> {
 	public readonly DataRaster<TPixelType, TBandData> Raster;
 	private readonly BandPixels<TPixelType, TBandData>[] pixels;
+
+	private RasterPixels(DataRaster<TPixelType, TBandData> raster, BandPixels<TPixelType, TBandData>[] pixels) : base(raster, pixels) {
+		Raster = raster;
+		this.pixels = pixels;
+	}
 
 	/// <summary>
 	/// Opens pixel access for every band in band order; indexing matches raster band indices.
@@ -128,6 +138,10 @@ public abstract class RasterBlockPixels : IDisposable {
 public sealed partial class RasterBlockPixels<TPixelType> : RasterBlockPixels
 	where TPixelType : unmanaged, IBinaryNumber<TPixelType> {
 	private readonly BlockPixels<TPixelType>[] pixels;
+
+	private RasterBlockPixels(BlockPixels<TPixelType>[] pixels) : base(pixels) {
+		this.pixels = pixels;
+	}
 
 	/// <summary>
 	/// Every band is opened on the same block index.

@@ -120,6 +120,11 @@ public partial class MappedRasterPixels<TPixelType> : MappedRasterPixels
 	public readonly DataRaster<TPixelType> Raster;
 	private readonly IBandPixels<TPixelType>[] pixels;
 
+	public MappedRasterPixels(DataRaster<TPixelType> raster, IBandPixels<TPixelType>[] pixels, IDisposable?[] disposables) : base(raster, pixels, disposables) {
+		Raster = raster;
+		this.pixels = pixels;
+	}
+
 	public new IBandPixels<TPixelType> this[int index] {
 		[MethodImpl(MethodImplOptions.AggressiveOptimization | MethodImplOptions.AggressiveInlining)]
 		get => pixels[index];
@@ -133,6 +138,11 @@ public sealed partial class MappedRasterPixels<TPixelType, TBandData> : MappedRa
 	where TBandData : struct, IBandData<TPixelType> {
 	public readonly DataRaster<TPixelType, TBandData> Raster;
 	private readonly BandPixels<TPixelType, TBandData>[] pixels;
+
+	private MappedRasterPixels(DataRaster<TPixelType, TBandData> raster, BandPixels<TPixelType, TBandData>[] pixels, IDisposable?[] disposables) : base(raster, pixels, disposables) {
+		Raster = raster;
+		this.pixels = pixels;
+	}
 
 	/// <summary>
 	/// Target band t is opened from raster band t; unmapped targets stay null, so index only mapped
@@ -217,6 +227,10 @@ public class MappedRasterBlockPixels : IDisposable {
 public sealed partial class MappedRasterBlockPixels<TPixelType> : MappedRasterBlockPixels
 	where TPixelType : unmanaged, IBinaryNumber<TPixelType> {
 	private readonly BlockPixels<TPixelType>[] pixels;
+
+	private MappedRasterBlockPixels(BlockPixels<TPixelType>[] pixels, IDisposable?[] disposables) : base(pixels, disposables) {
+		this.pixels = pixels;
+	}
 
 	/// <summary>
 	/// As with whole bands, unmapped target slots stay null.
