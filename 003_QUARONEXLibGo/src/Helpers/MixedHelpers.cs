@@ -191,6 +191,16 @@ namespace QUARONEX.LibGo.Helpers
             return str.ToUpperInvariant().Contains(token.ToUpperInvariant());
         }
 
+        /// <summary>
+        /// The text from start on, without leading blanks, up to the next blank: "X=  1.5 m" from 2 gives "1.5".
+        /// </summary>
+        public static string GetTrimmedStringToFirstSpace(this string str, int start)
+        {
+            var rest = str.Substring(start).TrimStart();
+            int end = rest.IndexOf(' ');
+            return end < 0 ? rest.TrimEnd() : rest.Substring(0, end);
+        }
+
         public static string RemoveWhitespace(this string str)
         {
             return new string(str.Where(c => !char.IsWhiteSpace(c)).ToArray());

@@ -1004,3 +1004,11 @@ public sealed unsafe partial class BandPixels<TPixelType, TBandData>
     [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
     public void SetDoubleClamped(Index2 index, double val) => SetValue(index, Generic.FromDoubleClamped<TPixelType>(val, NoDataInfo));
 }
+
+/// <summary>
+/// Helpers the band algorithms call on BandPixels without pixel type.
+/// </summary>
+public static class BandPixels
+{
+    public static double min(double a, double b, double c) => Math.Min(a, Math.Min(b, c));
+}
