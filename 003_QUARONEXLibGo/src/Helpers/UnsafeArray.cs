@@ -31,6 +31,15 @@ namespace QUARONEX.LibGo.Helpers
             }
         }
 
+        public ref T this[int i]
+        {
+            get
+            {
+                checkIndex(i);
+                return ref Pointer[i];
+            }
+        }
+
         public void Dispose()
         {
             Marshal.FreeHGlobal(new IntPtr(Pointer));

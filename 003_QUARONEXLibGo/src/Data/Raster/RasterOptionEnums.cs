@@ -60,6 +60,7 @@ namespace QUARONEX.LibGo.Data.Raster
         Medium = 64, // default
         Low = 128,
         UltraLow = 128 * 2,
+        Exact = Full, // name RasterBlockHelpers gives it
     };
 
     public enum PyramidLevelBias
