@@ -192,6 +192,18 @@ namespace QUARONEX.LibGo.Helpers
         }
 
         /// <summary>
+        /// The array as T[]; an array of another element type (e.g. object[] of boxed T) is copied.
+        /// </summary>
+        public static T[] GetTypedArray<T>(this Array arr)
+        {
+            if (arr is T[] typed)
+                return typed;
+            var res = new T[arr.Length];
+            Array.Copy(arr, res, arr.Length);
+            return res;
+        }
+
+        /// <summary>
         /// The text from start on, without leading blanks, up to the next blank: "X=  1.5 m" from 2 gives "1.5".
         /// </summary>
         public static string GetTrimmedStringToFirstSpace(this string str, int start)
