@@ -26,6 +26,9 @@ namespace QUARONEX.LibGo.Data.Raster
         /// all no data pixels in the target raster file are not changed
         /// </summary>
         SkipTargetNoData,
+        // names Band.PrepareInsertData gives: copy all values as they are, or set the target's no data where the source has none
+        NoDataIgnored = Direct,
+        NoDataNotIgnored = DirectWithNoData,
     };
 
     /// <summary>
@@ -57,6 +60,7 @@ namespace QUARONEX.LibGo.Data.Raster
         Medium = 64, // default
         Low = 128,
         UltraLow = 128 * 2,
+        Exact = Full, // name RasterBlockHelpers gives it
     };
 
     public enum PyramidLevelBias
@@ -120,6 +124,7 @@ namespace QUARONEX.LibGo.Data.Raster
         None,       // if not needed, do not call the GdalReader for saving stats
         Remove,      // if no stats are available (could not be retrieved) then remove stats (or mark as failed)
         Set,        // save the retrieved stats at the end
+        Save = Set, // name DataRaster gives it
     }
 
     /// <summary>
