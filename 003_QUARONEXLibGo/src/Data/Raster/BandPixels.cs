@@ -75,6 +75,24 @@ public sealed unsafe partial class BandPixels<TPixelType, TBandData>
 
     NoDataInfo<TPixelType> IPixels<TPixelType>.NoDataInfo => NoDataInfo;
 
+    bool IPixels.HasNoData => NoDataInfo.HasNoDataValue;
+
+    /// <summary>
+    /// The name Band.cs gives TryGetValidDoubleUnsafe.
+    /// </summary>
+    public bool IsValidValueUnsafe(int x, int y, out double val) => TryGetValidDoubleUnsafe(x, y, out val);
+
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValue(int x, int y) => ref ((ISpan2D<TPixelType>)this).GetDangerousRefValue(new Index2(x, y));
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValue(Index2 index)
+    {
+        bandData.CheckCachedBlock(ref cachedBlock, ref index);
+        // The caller may write through the reference, so the block is written back on release.
+        cachedBlock.editedFlag = RasterBlockFlags.PixelSet;
+        return ref cachedBlock.span.GetRefValue(index);
+    }
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValueUnsafe(int x, int y) => ref ((ISpan2D<TPixelType>)this).GetDangerousRefValue(new Index2(x, y));
+    ref TPixelType ISpan2D<TPixelType>.GetDangerousRefValueUnsafe(Index2 index) => ref ((ISpan2D<TPixelType>)this).GetDangerousRefValue(index);
+
     Index2 ISpan2D.GetSize() => Size;
 
     /// <summary>
@@ -985,4 +1003,12 @@ public sealed unsafe partial class BandPixels<TPixelType, TBandData>
     /// <param name="val">the value</param>
     [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
     public void SetDoubleClamped(Index2 index, double val) => SetValue(index, Generic.FromDoubleClamped<TPixelType>(val, NoDataInfo));
+}
+
+/// <summary>
+/// Helpers the band algorithms call on BandPixels without pixel type.
+/// </summary>
+public static class BandPixels
+{
+    public static double min(double a, double b, double c) => Math.Min(a, Math.Min(b, c));
 }

@@ -10,7 +10,7 @@ namespace QUARONEX.LibGo.Data.Raster;
 /// and setters check the index through ISpan2D. The Unsafe variants are meant for callers that have
 /// already checked the index.
 /// </summary>
-public interface IPixels : ISpan2D
+public partial interface IPixels : ISpan2D
 {
     RasterInformation Info { get; }
 
@@ -135,21 +135,21 @@ public interface IPixels : ISpan2D
     {
         switch (Info.PixelType)
         {
-            case RasterPixelType.Byte:
+            case RasterPixelType.PT_UCHAR:
                 if (val < byte.MinValue)
                     val = byte.MinValue;
                 else if (val > byte.MaxValue)
                     val = byte.MaxValue;
                 break;
 
-            case RasterPixelType.Int:
+            case RasterPixelType.PT_LONG:
                 if (val < int.MinValue)
                     val = int.MinValue;
                 else if (val > int.MaxValue)
                     val = int.MaxValue;
                 break;
 
-            case RasterPixelType.Float:
+            case RasterPixelType.PT_FLOAT:
                 if (val < float.MinValue)
                     val = float.MinValue;
                 else if (val > float.MaxValue)
