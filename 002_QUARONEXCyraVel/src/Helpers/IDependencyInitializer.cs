@@ -1,7 +1,4 @@
 using System.Security;
-using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibGo.Directories;
-using QUARONEX.LibGo.IO;
 
 
 namespace QUARONEX.CyraVel.Helpers
