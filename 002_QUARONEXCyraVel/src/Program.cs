@@ -11,6 +11,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Microsoft.Extensions.Logging;
 using QUARONEX.CyraVel.Forms;
 using QUARONEX.CyraVel.Helpers;
 using QUARONEX.LibGo;
@@ -64,6 +65,15 @@ namespace QUARONEX.CyraVel
         [STAThread]
         public static int Main(bool isExpress, string[] args)
         {
+            return Run(isExpress, null, args);
+        }
+
+        /// <summary>
+        /// The start of both forms: Program.Main registers the library providers itself (null
+        /// dependencyInitializer), Startup.Start hands them to the program's IDependencyInitializer.
+        /// </summary>
+        internal static int Run(bool isExpress, IDependencyInitializer dependencyInitializer, string[] args)
+        {
             string fullAppName = isExpress ? "CyraVelExpress" : "CyraVel";
             Icon icon = isExpress ? ResCyraVelImages.CyraVelExpress_Icon : ResCyraVelImages.CyraVel_Icon;
             WinFormsExceptionLogger exceptionLogger = GuiHelpers.InitializeWinForms(false, icon);
@@ -102,9 +112,8 @@ namespace QUARONEX.CyraVel
                 {
                     MessageBoxEx.SetMessageBoxProvider(new DummyMessageBoxProvider());
                     GlobalLog.RemoveLogger(exceptionLogger);
-                    GlobalLog.AddLogger(ConsoleLogWriter.Global);
+                    GlobalLog.AddLogger(new ConsoleLogWriter(LogLevel.Trace));
                     ProcessInfo.SetDialogProvider(new ConsoleProcessDialogProvider());
-                    ProcessInfo.DefaultImmediateLogLevel = LogLevel.Verbose;
                 }
 
                 if (cmdArgList.Any(p => p.Keyword == "-SameInstance"))
@@ -206,8 +215,7 @@ namespace QUARONEX.CyraVel
                 {
                     GlobalLog.AddLogger(new FileLogWriter(
                             Path.Combine(appConfig.LocalUserFolderPath, "Log", $"{appConfig.AppName}_{DateTime.Now:yyyyMMdd-HHmmss}.txt")
-                            , true, false, true, ApplicationInfo.FullName + ApplicationInfo.NameAdditional + " " + ApplicationInfo.InfoVersion + " (" + (Environment.Is64BitProcess ? "x64" : "x86") + ")", LogLevel.Error | LogLevel.Info)
-                        , true);
+                            , true, false, true, ApplicationInfo.FullName + ApplicationInfo.NameAdditional + " " + ApplicationInfo.InfoVersion + " (" + (Environment.Is64BitProcess ? "x64" : "x86") + ")", LogLevel.Information));
                 }
 
                 // load culture info
@@ -372,69 +380,76 @@ namespace QUARONEX.CyraVel
                     ThreadPool.SetMinThreads(20, Math.Max(20, minCompletionPortThreads));
                 }
 
-                // setup native lib path
-                EnvironmentHelper.AddDefaultNativeLibFolder();
-
-                // script compilation
-                ScriptCompiler.SetDefaultCSharpCompiler(new RoslynCSharpCompiler());
-                ScriptCompiler.AddScriptingTypes(DataScriptingTypes.GetScriptingTypes());
-                ScriptCompiler.AddScriptingTypes(GdiScriptingTypes.GetScriptingTypes());
-
-                // init GDAL library
-                GDALInitializer.UserConfigFolder = appConfig.UserFolderPath;
-                // UserConfigFolder must be set before InitializeDefault so that GDAL picks up the
-                // user configuration folder.
-                GDALInitializer.InitializeDefault((IEnumerable<string>)null);
-
-                // init Numerics library
-                NumericsInitializer.InitializeDefault();
-
-                // set default property categories
-                PropBag.SetDefaultCategoryPriorities(PropBag.Categories);
-
-                // set image loaders
-                ImageDecoderProviderManager.AddProvider(new GdiImageDecoderProvider());
-                ImageDecoderProviderManager.AddProvider(new DxTexImageDecoderProvider());
-                ImageDecoderProviderManager.AddProvider(new WebPImageDecoderProvider());
-                // Decoder providers are registered before ImageLoaderEx is made the default.
-                ImageLoaderEx.UseAsDefault();
-
-                // set cloud dataset loader
-                CloudDatasetLoader.RegisterLoader(new LasCloudDatasetLoader());
-
-                // add gps readers
-                GpsReaderProvider.RegisterProvider(new LocationServiceGpsReaderProvider());
-                GpsReaderProvider.RegisterProvider(new NmeaGpsReaderProvider());
-
-                // add feature table loaders
-                FeatureTableLoader.AddProvider(new JsonFeatureTableLoaderProvider());
-
-                // add file stream readers
-                FileStreamReader.AddProvider(new BinStorageStreamReaderProvider());
-
-                // add connection providers
-                WrappedDBConnection.AddConnectionProvider(new WrappedOdbcConnectionProvider());
-                RegisterOleDBHelper.RegisterIfSupported();
-                WrappedDBConnection.AddConnectionProvider(new WrappedMicrosoftSqlConnectionProvider());
-                WrappedDBConnection.AddConnectionProvider(new WrappedPgSQLConnectionProvider());
-                WrappedDBConnection.AddConnectionProvider(new WrappedSQLiteConnectionProvider());
-
-                // init tile cache storage factory
-                TileCacheStorageHelpers.AddProvider(new DatabaseTileCacheStorageFactory());
-
-                // The SqlGeometry converters and operator are optional. If they fail to load, the
-                // error is logged and startup continues without them.
-                try
+                if (dependencyInitializer != null)
                 {
-                    // init sql cs geometry converters
-                    GeometryConverter.InitSqlGeographyConverter(new SqlGeographyConverter());
-                    GeometryConverter.InitSqlGeometryConverter(new SqlGeometryConverter());
-                    // init sqlgeometry operator if possible
-                    GeometryOperator.SetDefaultGeometryOperator(new SqlGeometryOperator());
+                    dependencyInitializer.InitDependencies(appConfig.UserFolderPath);
                 }
-                catch (Exception e)
+                else
                 {
-                    GlobalLog.LogError(e, "Could not load SqlGeometry Library.");
+                    // setup native lib path
+                    EnvironmentHelper.AddDefaultNativeLibFolder();
+
+                    // script compilation
+                    ScriptCompiler.SetDefaultCSharpCompiler(new RoslynCSharpCompiler());
+                    ScriptCompiler.AddScriptingTypes(DataScriptingTypes.GetScriptingTypes());
+                    ScriptCompiler.AddScriptingTypes(GdiScriptingTypes.GetScriptingTypes());
+
+                    // init GDAL library
+                    GDALInitializer.UserConfigFolder = appConfig.UserFolderPath;
+                    // UserConfigFolder must be set before InitializeDefault so that GDAL picks up the
+                    // user configuration folder.
+                    GDALInitializer.InitializeDefault((IEnumerable<string>)null);
+
+                    // init Numerics library
+                    NumericsInitializer.InitializeDefault();
+
+                    // set default property categories
+                    PropBag.SetDefaultCategoryPriorities(PropBag.Categories);
+
+                    // set image loaders
+                    ImageDecoderProviderManager.AddProvider(new GdiImageDecoderProvider());
+                    ImageDecoderProviderManager.AddProvider(new DxTexImageDecoderProvider());
+                    ImageDecoderProviderManager.AddProvider(new WebPImageDecoderProvider());
+                    // Decoder providers are registered before ImageLoaderEx is made the default.
+                    ImageLoaderEx.UseAsDefault();
+
+                    // set cloud dataset loader
+                    CloudDatasetLoader.RegisterLoader(new LasCloudDatasetLoader());
+
+                    // add gps readers
+                    GpsReaderProvider.RegisterProvider(new LocationServiceGpsReaderProvider());
+                    GpsReaderProvider.RegisterProvider(new NmeaGpsReaderProvider());
+
+                    // add feature table loaders
+                    FeatureTableLoader.AddProvider(new JsonFeatureTableLoaderProvider());
+
+                    // add file stream readers
+                    FileStreamReader.AddProvider(new BinStorageStreamReaderProvider());
+
+                    // add connection providers
+                    WrappedDBConnection.AddConnectionProvider(new WrappedOdbcConnectionProvider());
+                    RegisterOleDBHelper.RegisterIfSupported();
+                    WrappedDBConnection.AddConnectionProvider(new WrappedMicrosoftSqlConnectionProvider());
+                    WrappedDBConnection.AddConnectionProvider(new WrappedPgSQLConnectionProvider());
+                    WrappedDBConnection.AddConnectionProvider(new WrappedSQLiteConnectionProvider());
+
+                    // init tile cache storage factory
+                    TileCacheStorageHelpers.AddProvider(new DatabaseTileCacheStorageFactory());
+
+                    // The SqlGeometry converters and operator are optional. If they fail to load, the
+                    // error is logged and startup continues without them.
+                    try
+                    {
+                        // init sql cs geometry converters
+                        GeometryConverter.InitSqlGeographyConverter(new SqlGeographyConverter());
+                        GeometryConverter.InitSqlGeometryConverter(new SqlGeometryConverter());
+                        // init sqlgeometry operator if possible
+                        GeometryOperator.SetDefaultGeometryOperator(new SqlGeometryOperator());
+                    }
+                    catch (Exception e)
+                    {
+                        GlobalLog.LogError(e, "Could not load SqlGeometry Library.");
+                    }
                 }
 
                 // cache settings
@@ -610,6 +625,8 @@ namespace QUARONEX.CyraVel
                 GlobalLog.LogError(ex, "Cleanup crashed");
             }
 
+            DoDebugChecks(exceptionLogger, dependencyInitializer);
+
             // save and dispose usage log
             if(appConfig.CreateUsageLog)
                 SaveUsageLogHelpers.SaveUsageLog(appConfig.UsageLog, appConfig.UsageLogConfigFilePath, appConfig.LocalUserFolderPath + "Log");
@@ -623,7 +640,7 @@ namespace QUARONEX.CyraVel
         /// hidden exceptions.
         /// </summary>
         [Conditional("DEBUG")]
-        private static void DoDebugChecks(WinFormsExceptionLogger exceptionLogger)
+        private static void DoDebugChecks(WinFormsExceptionLogger exceptionLogger, IDependencyInitializer dependencyInitializer)
         {
             // global resources
             GeoidHelpers.DisposeUndulation();
@@ -645,7 +662,7 @@ namespace QUARONEX.CyraVel
             }
 
             // check if remaining entries exists in OgrLayerSource
-            string infoAboutOpenLayerSources = OgrLayerSource.GetInfoAboutOpenLayerSources();
+            string infoAboutOpenLayerSources = dependencyInitializer != null ? dependencyInitializer.GetOpenLayerSources() : OgrLayerSource.GetInfoAboutOpenLayerSources();
             if (infoAboutOpenLayerSources != null)
             {
                 GlobalLog.LogWarning(infoAboutOpenLayerSources, true);
