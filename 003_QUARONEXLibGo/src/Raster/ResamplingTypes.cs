@@ -14,7 +14,10 @@ namespace QUARONEX.LibGo.Raster
 		MaxValueAreaResample,
 		MinValueAreaResample,
 		Bicubic,
+		// names other callers use for the same methods
+		Default = Automatic,
+		NearestNeighbour = NearestNeighbor,
 		None = NearestNeighbor,
-		Average = AreaResample
+		Average = AreaResample,
 	}
 }
