@@ -76,7 +76,7 @@ namespace QUARONEX.CyraVel
         {
             string fullAppName = isExpress ? "CyraVelExpress" : "CyraVel";
             Icon icon = isExpress ? ResCyraVelImages.CyraVelExpress_Icon : ResCyraVelImages.CyraVel_Icon;
-            WinFormsExceptionLogger exceptionLogger = GuiHelpers.InitializeWinForms(false, icon);
+            WinFormsExceptionLogger exceptionLogger = GuiHelpers.InitializeWinForms(icon);
 
             ApplicationInfo.SetFromAssembly(Assembly.GetExecutingAssembly());
             ApplicationInfo.Name = "CyraVel";
@@ -177,7 +177,7 @@ namespace QUARONEX.CyraVel
 
                 if (isExpress)
                 {
-                    appConfig = AppConfig.ReadStringAppConfig(fullAppName, ResCyraVelImages.CyraVelExpressTemplate, "2.0.7");
+                    appConfig = AppConfig.ReadStringAppConfig(fullAppName, ResCyraVelImages.CyraVelExpressTemplate, "2.0.7", true, false, true);
                     // check if express version is intended for internal use
                     if (string.Equals(Environment.UserDomainName, "CORP.EXAMPLE", StringComparison.OrdinalIgnoreCase))
                     {
