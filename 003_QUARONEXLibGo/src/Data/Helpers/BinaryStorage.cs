@@ -230,6 +230,26 @@ public sealed class BinaryStorage : IDisposable
     }
 
     /// <summary>
+    /// Holds the storage's read lock until disposed, so that several reads see the same data.
+    /// </summary>
+    public IDisposable CreateReadLock()
+    {
+        lockSlim.EnterReadLock();
+        return new ReadLockRelease(lockSlim);
+    }
+
+    private sealed class ReadLockRelease(ReaderWriterLockSlim lockSlim) : IDisposable
+    {
+        private int released;
+
+        public void Dispose()
+        {
+            if (Interlocked.Exchange(ref released, 1) == 0)
+                lockSlim.ExitReadLock();
+        }
+    }
+
+    /// <summary>
     /// Writes data as a new blob. The caller holds the write lock.
     /// </summary>
     internal Blob WriteUnsafe(ReadOnlySpan<byte> data, CompressionType usedCompression, int uncompressedCount, long initialUncompressedCount)
