@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.Data.Helpers;
+using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 
 namespace QUARONEX.LibGo.Tests;
@@ -89,5 +90,78 @@ public sealed class BinaryStorageTests : IDisposable
         Assert.True(FS.DirectoryExists(path + "/docs"));
         Assert.Equal([PathEx.Combine(path, "docs/readme.txt")], FS.GetFiles(path + "/docs"));
         Assert.Equal("hello", FS.ReadAllText(path + "/docs/readme.txt"));
+    }
+
+    private static System.Buffers.IMemoryOwner<byte> Owned(byte[] data)
+    {
+        var buffer = BufferHandler.CreateTemp<byte>();
+        buffer.SetLength(data.Length, false, out var span);
+        data.CopyTo(span);
+        return buffer.ReleaseMemoryOwner();
+    }
+
+    [Fact]
+    public void TileCacheTilesAndInfosAreMergedFromTheTempFileAndReadAfterReopen()
+    {
+        var basePath = Path.Combine(folder, "osm");
+        var tile = Bytes(3000, 11);
+
+        // writes go to a temp file in the background; it is merged into the main file on reopening
+        using (var cache = new BinaryTileCacheStorage(basePath, CompressionType.DeflateFastest, true, false))
+        {
+            cache.SaveTile(12, 2200, 1343, Owned(tile));
+            cache.SaveTileInfo(12, 2200, 1343, ["OSM contributors"], 20200101, 20211231);
+        }
+
+        using (var cache = new BinaryTileCacheStorage(basePath, CompressionType.None, true, false))
+        {
+            Assert.Empty(Directory.GetFiles(folder, "*.cachetmp"));
+            using var buffer = BufferHandler.CreateTemp<byte>();
+            Assert.True(cache.HasTileCached(12, 2200, 1343));
+            Assert.True(cache.GetTile(12, 2200, 1343, buffer));
+            Assert.Equal(tile, buffer.GetSpan().ToArray());
+            Assert.False(cache.GetTile(12, 2201, 1343, buffer));
+            Assert.Equal(0, buffer.Length);
+
+            var copyrights = new CopyrightsHelper();
+            var dates = new CaptureDateRangeHelper();
+            Assert.True(cache.GetTileInfo(12, 2200, 1343, copyrights, dates));
+            Assert.Equal(["OSM contributors"], copyrights.GetCopyrights());
+            Assert.Equal("20200101 - 20211231", dates.GetDateRangeString());
+            Assert.False(cache.GetTileInfo(13, 2200, 1343, copyrights, dates));
+        }
+    }
+
+    [Fact]
+    public void TreeCacheLeavesAreMergedAndReadAfterReopen()
+    {
+        var basePath = Path.Combine(folder, "google3d");
+        var model = Bytes(5000, 17);
+        var packed = new byte[8000];
+
+        using (var cache = new TreeDictionaryCacheStorage(basePath, 0))
+        {
+            var path = cache.Root.GetSubPath("tileset").GetSubPath("7");
+            cache.SaveTile(path, "a.glb", Owned(model), CompressionType.None);
+            cache.SaveTile(path, "b.glb", Owned(packed), CompressionType.DeflateOptimal);
+        }
+
+        using (var cache = new TreeDictionaryCacheStorage(basePath, 0))
+        {
+            var path = cache.Root.GetSubPath("tileset").GetSubPath("7");
+            using var buffer = BufferHandler.CreateTemp<byte>();
+            Assert.True(cache.GetTile(path, "a.glb", buffer));
+            Assert.Equal(model, buffer.GetSpan().ToArray());
+            Assert.True(cache.GetTile(path, "b.glb", buffer));
+            Assert.Equal(packed, buffer.GetSpan().ToArray());
+            Assert.False(cache.GetTile(cache.Root.GetSubPath("tileset"), "a.glb", buffer));
+        }
+
+        using (var storage = new BinaryStorage(basePath + ".3dcache", false))
+        {
+            var tree = Assert.IsType<TreeDictionaryObject>(storage.Get("treecache"));
+            // the header and both leaves, merged from the temp file
+            Assert.Equal(3, tree.GetInfo().CombinedBlobCount);
+        }
     }
 }
