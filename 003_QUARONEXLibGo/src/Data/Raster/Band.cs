@@ -676,7 +676,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
             var extentS = target.Extent;
             // The extent is shrunk by half a cell so that edge pixels of the target are not
             // counted into the neighbouring source pixel.
-            extentS.Expand(target.CellSize.X / -2, target.CellSize.Y / -2);
+            extentS.Expand(target.CellSize.X / -2, target.CellSize.Y / -2, false);
             var indexExtent = this.Info.getRelevantPixelRange(extentS);
 
             // Z component of the normal from the Sobel-style kernel: its weights add up to 8 times
@@ -1546,7 +1546,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     }
 
     public void InsertTransformed(ProcessInfo processInfo,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes resamplingType, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1560,7 +1560,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     private void insertTransformedGenHelper<TConverter, TSourcePixelType, TSourceBandData>(
         ProcessInfo processInfo,
         object converter,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1579,7 +1579,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     }
 
     public void InsertAdjustedTransformed<TValueAdjustment>(ProcessInfo processInfo,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes resamplingType, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1592,7 +1592,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
 
     private void insertAdjustedTransformedGenHelper<TSourcePixelType, TSourceBandData, TValueAdjustment>(
         ProcessInfo processInfo,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         IBand source, ProjectionQuality projectionQuality,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1612,7 +1612,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
 
     public void InsertTransformed<TConverter, TSourcePixelType, TSourceBandData>(ProcessInfo processInfo,
         TConverter converter,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         Band<TSourcePixelType, TSourceBandData> source, ProjectionQuality projectionQuality,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         Indices.IndexExtent targetIndexExtent,
@@ -1650,13 +1650,13 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                 // Values are copied raw only when no adjustment is applied and both pixel types
                 // are equal.
                 bool canCopyValuesSamePixelType = !converter.ValuesWillBeAdjusted && typeof(TPixelType) == typeof(TSourcePixelType);
-                blockParts.RunForBlocks<CoordinateSystems.ICoordTransform>(processInfo, (targetBlockInfo, state, threadTransform) =>
+                blockParts.RunForBlocks<QUARONEX.LibGo.CoordinateSystems.ICoordTransform>(processInfo, (targetBlockInfo, state, threadTransform) =>
                 {
                     // Sequential runs (null state) use the caller's transform. Each parallel
                     // worker creates its own copy once, keeps it in the thread-local state, and
                     // the finally delegate disposes it; the caller's transform is never disposed
                     // here.
-                    CoordinateSystems.ICoordTransform transf1 = null;
+                    QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf1 = null;
                     if (threadTransform == null)
                     {
                         if (state == null)
@@ -1701,7 +1701,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
         TConverter converter,
         BlockPixels<TTargetPixelType> targetBlock,
         ProjectionQuality projectionQuality,
-        CoordinateSystems.ICoordTransform transf,
+        QUARONEX.LibGo.CoordinateSystems.ICoordTransform transf,
         ResamplingTypes type, double noDataThresh, bool insertNoData,
         bool canCopyValuesSamePixelType)
         where TTargetPixelType : unmanaged, System.Numerics.IBinaryNumber<TTargetPixelType>
@@ -2037,7 +2037,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
             // bands return what is stored, which may be null.
             if (!WasEdited && retS == null)
             {
-                return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true,
+                return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true,
                     forceComputation: false, Raster.getFullIndexExtent(), withHist: false, statsMode);
             }
 
@@ -2058,7 +2058,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
         // required but only approximate ones exist.
         if (s == null || (withHist && s.hist == null) || (s.isApprox && statsMode == GetStatsMode.Full))
         {
-            return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true,
+            return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true,
                 forceComputation: true, Raster.getFullIndexExtent(), withHist, statsMode);
         }
         else
@@ -2071,7 +2071,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
 
     public BandStats ComputeStatistics(ProcessInfo processInfo, bool forceComputation, in Indices.IndexExtent indexExtent, bool withHist, GetStatsMode statsMode)
     {
-        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true, forceComputation,
+        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true, forceComputation,
             indexExtent,
    withHist,
             statsMode);
@@ -2081,7 +2081,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     {
         // The extent is widened to whole blocks and passed back to the caller through ref.
         dataClass.SnapIndexExtentToBlocks(ref indexExtent);
-        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, recordStats: true, forceComputation, indexExtent,
+        return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true, forceComputation, indexExtent,
             withHist,
             statsMode);
     }
