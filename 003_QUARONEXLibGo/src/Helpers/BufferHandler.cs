@@ -160,6 +160,18 @@ public sealed class BufferHandler<T> : IDisposable
     }
 
     /// <summary>
+    /// Takes over owner's memory (disposed with the handler) with length items in use, in place of
+    /// the current memory.
+    /// </summary>
+    public void ReplaceMemoryOwner(IMemoryOwner<T> newOwner, int newLength)
+    {
+        owner?.Dispose();
+        owner = newOwner;
+        memory = newOwner.Memory;
+        length = newLength;
+    }
+
+    /// <summary>
     /// Hands the memory (cut to the used length) to the caller, who then disposes it; the handler
     /// is empty afterwards.
     /// </summary>
