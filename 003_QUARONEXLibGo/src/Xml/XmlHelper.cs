@@ -222,7 +222,7 @@ public static class XmlHelper
     /// <param name="name">The name.</param>
     /// <param name="value">The value.</param>
     /// <returns></returns>
-    public static XmlAttribute exportAttribute(ExportImportSettings exportSettings, XmlDocument doc, XmlNode parent, string name, object value)
+    public static XmlAttribute exportAttribute(this ExportImportSettings exportSettings, XmlDocument doc, XmlNode parent, string name, object value)
     {
         var attr = doc.CreateAttribute(name);
         exportToNode(exportSettings, attr, value);
@@ -240,7 +240,7 @@ public static class XmlHelper
     /// <param name="value">The value.</param>
     /// <param name="errorLogger">The error logger.</param>
     /// <returns></returns>
-    public static bool importAttribute<T>(ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
+    public static bool importAttribute<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
     {
         var attr = parent.Attributes.GetNamedItem(name);
         if (attr != null) return TryGetValueFromXml(importSettings, attr, ref value, errorLogger);
@@ -257,7 +257,7 @@ public static class XmlHelper
     /// <param name="value">The value.</param>
     /// <param name="errorLogger">The error logger.</param>
     /// <returns></returns>
-    public static bool importOptionalAttribute<T>(ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
+    public static bool importOptionalAttribute<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
     {
         var attr = parent.Attributes.GetNamedItem(name);
         return attr != null && TryGetValueFromXml(importSettings, attr, ref value, errorLogger);
@@ -327,7 +327,7 @@ public static class XmlHelper
     /// <param name="name">The name of the Node.</param>
     /// <param name="value">The value.</param>
     /// <returns>The Node.</returns>
-    public static XmlNode exportValue(ExportImportSettings exportSettings, XmlDocument doc, XmlNode parent, string name, object value)
+    public static XmlNode exportValue(this ExportImportSettings exportSettings, XmlDocument doc, XmlNode parent, string name, object value)
     {
         var node = doc.CreateElement(name);
         exportToNode(exportSettings, node, value);
@@ -398,7 +398,7 @@ public static class XmlHelper
     /// <param name="value">Return Value</param>
     /// <param name="errorLogger">The error logger.</param>
     /// <returns>Import was sucessfull or not.</returns>
-    public static bool importValue<T>(ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
+    public static bool importValue<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
     {
         // The XPath lookup is tried first. The direct child scan is a fallback for names that are
         // not valid XPath, though it only finds immediate children.
@@ -455,7 +455,7 @@ public static class XmlHelper
     /// <param name="value">Return Value</param>
     /// <param name="errorLogger">The error logger.</param>
     /// <returns>if value is imported from XML</returns>
-    public static bool importOptionalValue<T>(ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
+    public static bool importOptionalValue<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
     {
         var node = parent.SelectSingleNode(name);
         return node != null && TryGetValueFromXml(importSettings, node, ref value, errorLogger);
@@ -1489,7 +1489,7 @@ public static class XmlHelper
     /// <param name="parent">The parent.</param>
     /// <param name="childName">Name of child.</param>
     /// <returns></returns>
-    public static List<XmlNode> GetChildNodes(XmlNode parent, string childName)
+    public static List<XmlNode> GetChildNodes(this XmlNode parent, string childName)
     {
         var childNodes = new List<XmlNode>();
         if (parent == null) return childNodes;
@@ -1507,7 +1507,7 @@ public static class XmlHelper
     /// <param name="rootNode">The root node.</param>
     /// <param name="childName">Name of child.</param>
     /// <returns></returns>
-    public static XmlNode GetFirstNode(XmlNode rootNode, string childName)
+    public static XmlNode GetFirstNode(this XmlNode rootNode, string childName)
     {
         if (rootNode == null) return null;
 
@@ -1531,7 +1531,7 @@ public static class XmlHelper
     /// <param name="parent">The parent.</param>
     /// <param name="childName">Name of child.</param>
     /// <returns></returns>
-    public static XmlNode GetFirstChildNode(XmlNode parent, string childName)
+    public static XmlNode GetFirstChildNode(this XmlNode parent, string childName)
     {
         if (parent == null) return null;
 

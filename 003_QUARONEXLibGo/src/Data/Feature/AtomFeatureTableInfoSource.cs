@@ -207,7 +207,7 @@ public sealed class AtomFeatureTableInfoSource : IFeatureTableInfoSource
 
     public static XmlNode GetTableNode(XmlDocument xmlDocument, string name)
     {
-        var node = xmlDocument.DocumentElement!;
+        XmlNode node = xmlDocument.DocumentElement!;
 
         // Any name except "feed" is a backslash-separated path of child elements below the
         // document root, e.g. "a\b" walks to root/a/b.
