@@ -186,7 +186,7 @@ public static class AppParser
         assemblyPath = assemblyPath.NormalizeRooted();
         // The one-second argument lets the existence check wait briefly, e.g. for a file that is
         // still being written.
-        if (assemblyPath.FileExistsEx(1000))
+        if (FS.FileExistsEx(assemblyPath, 1000))
         {
             // A .cs path is compiled from source together with the files it gathers; any other
             // existing file is loaded as a binary assembly.
