@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectLayer_Click(object sender, System.EventArgs e)
         {
             var rootNode = parentManager.LayerGroup.getWrappedLayersRoot(new LayerClassifier());
-            var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.PredicateMultiple, 2, 1000, select: layers);
+            var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.PredicateMultiple, 2, 1000, layers);
             // The earlier choice is passed in above as the preselection and then cleared here, so
             // cancelling the picker leaves no layers and OK will then refuse with a warning.
             layers = null;
@@ -174,7 +174,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // This compares exact types, so subclasses of TextLayer are not offered.
             var rootNode = layoutMapViewerManager.GraphicsGroup.getWrappedLayersRoot(new PredicateLayerClassifier(l => l.GetType() == typeof(TextLayer)));
-            var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.PredicateMultiple, 0, 1000, select: labelLayers);
+            var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.PredicateMultiple, 0, 1000, labelLayers);
             // Cancelling the picker leaves labelLayers null, and it is passed to BatchPrintLayers
             // like that.
             labelLayers = null;

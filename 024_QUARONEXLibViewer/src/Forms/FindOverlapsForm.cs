@@ -363,7 +363,7 @@ namespace QUARONEX.LibViewer.Forms
 				new PredicateLayerClassifier(l => l is FeatureLayer fl && (fl.ShapeType == GeometryType.DMultiPolygon || fl.ShapeType == GeometryType.DPolyline)));
 
 			// Preselects the current layers. The tree offers only polygon and line layers.
-			SelectFromTreeForm f = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, SelectFromTreeMode.SelectLeaves, min: 1, max: 100, checkedObjects: this.featLayers.ToArray());
+			SelectFromTreeForm f = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, SelectFromTreeMode.SelectLeaves, 1, 100, this.featLayers.ToArray());
 			if (GuiHelpers.ShowDialogEx(f) == DialogResult.OK)
 			{
 				this.setFeatureLayer(f.SelectedObjects);

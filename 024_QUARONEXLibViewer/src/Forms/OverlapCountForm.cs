@@ -249,7 +249,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_selectOverlappinglayer_Click(object sender, EventArgs e)
         {
             var wrapped = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new FeatureLayerClassifier(), null);
-            var dlg = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrapped, SelectFromTreeMode.MultiSelect, minSelectionCount: 1, maxSelectionCount: int.MaxValue, overlappingFeatureLayers);
+            var dlg = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrapped, SelectFromTreeMode.MultiSelect, 1, int.MaxValue, overlappingFeatureLayers);
             if (dlg.ShowDialogEx() == DialogResult.OK)
             {
                 // A new selection replaces the previous list of overlapping layers.

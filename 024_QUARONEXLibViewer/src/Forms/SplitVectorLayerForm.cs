@@ -370,7 +370,7 @@ namespace QUARONEX.LibViewer.Forms
             var wrappedLayers = BaseLayer.getWrappedLayersRoot(this.main.LayerGroup,
                 filter);
             var form = new LibGo.WinForms.TreeViewAdv.SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrappedLayers, LibGo.WinForms.TreeViewAdv.SelectFromTreeMode.Multiple
-                , minSelected: 1, maxSelected: int.MaxValue, preselectedObjects: this.splitLayers);
+                , 1, int.MaxValue, this.splitLayers);
             if (form.ShowDialogEx() == DialogResult.OK)
             {
                 this.setSplitLayers(form.SelectedObjects);

@@ -13,6 +13,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
+using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.FeatureEditConstraints;

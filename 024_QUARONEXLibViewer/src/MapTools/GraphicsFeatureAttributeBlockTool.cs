@@ -9,6 +9,7 @@ using QUARONEX.LibGo.Security;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 
 
