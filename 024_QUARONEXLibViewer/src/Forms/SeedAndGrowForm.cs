@@ -1313,7 +1313,7 @@ namespace QUARONEX.LibViewer.Forms
                 }
 
 
-                var f = new MultiSelectFromTreeForm(ResLibViewerStrings.Delete, null, fileDic.Keys.ToList());
+                var f = new MultiSelectFromTreeForm(ResLibViewerStrings.Delete, null, fileDic.Keys.ToList(), null);
                 if (GuiHelpers.ShowDialogEx(f) == DialogResult.OK)
                 {
                     foreach (var s in f.SelectedObjects.Cast<string>())
