@@ -25,21 +25,21 @@ public class DxTexImageDecoderProvider : ImageDecoderProvider
 
         var pixelType = NumericConverter<TPixelType>.PixelType;
         var format = DXGI_FORMAT.UNKNOWN;
-        if (pixelType == RasterPixelType.UInt8)
+        if (pixelType == RasterPixelType.PT_UCHAR)
         {
             if (bandCount == 1)
                 format = DXGI_FORMAT.R8_UNORM;
             else if (bandCount == 3 || bandCount == 4)
                 format = DXGI_FORMAT.R8G8B8A8_UNORM;
         }
-        else if (pixelType == RasterPixelType.Int8)
+        else if (pixelType == RasterPixelType.PT_CHAR)
         {
             if (bandCount == 1)
                 format = DXGI_FORMAT.R8_SINT;
             else if (bandCount == 3 || bandCount == 4)
                 format = DXGI_FORMAT.R8G8B8A8_SINT;
         }
-        else if (pixelType == RasterPixelType.UInt16)
+        else if (pixelType == RasterPixelType.PT_USHORT)
         {
             if (bandCount == 1)
                 format = DXGI_FORMAT.R16_UNORM;
@@ -48,7 +48,7 @@ public class DxTexImageDecoderProvider : ImageDecoderProvider
             else if (bandCount == 3 || bandCount == 4)
                 format = DXGI_FORMAT.R16G16B16A16_UNORM;
         }
-        else if (pixelType == RasterPixelType.Int16)
+        else if (pixelType == RasterPixelType.PT_SHORT)
         {
             if (bandCount == 1)
                 format = DXGI_FORMAT.R16_SINT;
@@ -57,7 +57,7 @@ public class DxTexImageDecoderProvider : ImageDecoderProvider
             else if (bandCount == 3 || bandCount == 4)
                 format = DXGI_FORMAT.R16G16B16A16_SINT;
         }
-        else if (pixelType == RasterPixelType.UInt32)
+        else if (pixelType == RasterPixelType.PT_ULONG)
         {
             if (bandCount == 1)
                 format = DXGI_FORMAT.R32_UINT;
@@ -68,7 +68,7 @@ public class DxTexImageDecoderProvider : ImageDecoderProvider
             else if (bandCount == 4)
                 format = DXGI_FORMAT.R32G32B32A32_UINT;
         }
-        else if (pixelType == RasterPixelType.Int32)
+        else if (pixelType == RasterPixelType.PT_LONG)
         {
             if (bandCount == 1)
                 format = DXGI_FORMAT.R32_SINT;
@@ -79,7 +79,7 @@ public class DxTexImageDecoderProvider : ImageDecoderProvider
             else if (bandCount == 4)
                 format = DXGI_FORMAT.R32G32B32A32_SINT;
         }
-        else if (pixelType == RasterPixelType.Float32)
+        else if (pixelType == RasterPixelType.PT_FLOAT)
         {
             if (bandCount == 1)
                 format = DXGI_FORMAT.R32_FLOAT;

@@ -49,7 +49,7 @@ public abstract class BaseRasterRender : IDisposable
 	/// </summary>
 	public RasterInformation GetRenderedRasterInfo()
 		=> new(origRasterInfo.Width, origRasterInfo.Height,
-			RasterPixelType.Float32, null, 4,
+			RasterPixelType.PT_FLOAT, null, 4,
 			origRasterInfo.Origin, origRasterInfo.CellSize,
 			origRasterInfo.SpatRef);
 

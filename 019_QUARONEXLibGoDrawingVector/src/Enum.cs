@@ -555,5 +555,11 @@ public enum RendererFlag
     /// <summary>
     ///  <see cref="MapImage.ConvertTextToGraphicsEnabled" />.
     /// </summary>
-    ConvertTextToGraphics = 512
+    ConvertTextToGraphics = 512,
+
+    // names callers use
+    None = Default,
+    DisableSymbolCaching = DoNotCache,
+    DoNotAntialias = DoNotAntiAlias,
+    DontSmooth = DoNotAntiAlias
 }

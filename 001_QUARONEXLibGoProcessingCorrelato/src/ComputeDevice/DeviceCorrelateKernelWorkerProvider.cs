@@ -27,7 +27,7 @@ namespace QUARONEX.LibGo.Processing.Correlator.ComputeDevice
                     Context,
                     (context, filterSize) => new DeviceCorrelateProgram(context, filterSize)
                 );
-                if (deviceId.Type == ComputeDeviceType.Gpu)
+                if (deviceId.Type == ComputeDeviceType.GPU)
                 {
                     DetermineBestReducePrograms = new DeviceDetermineBestReduceSpecializedProgram(Context);
                 }

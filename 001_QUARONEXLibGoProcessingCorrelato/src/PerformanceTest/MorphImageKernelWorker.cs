@@ -140,7 +140,7 @@ namespace QUARONEX.LibGo.Processing.Correlator.PerformanceTest
                 (MorphImageKernelWorkerProvider worker, int repeat, string name) friendlyNameWorker = default;
                 try
                 {
-                    int repeat = device.Type == ComputeDeviceType.Cpu ? cpuRepeats : gpuRepeats;
+                    int repeat = device.Type == ComputeDeviceType.CPU ? cpuRepeats : gpuRepeats;
                     var tmpProvider = new DeviceMorphImageKernelWorkerProvider(device);
                     friendlyNameWorker = (tmpProvider, repeat, device.FullName);
                 }

@@ -18,7 +18,7 @@ namespace QUARONEX.CyraVel.Helpers
 			if (!string.IsNullOrEmpty(appConfigFilePath)) {
 				appConfig = AppConfig.ReadNormalAppConfig(mainPackageName, appConfigFilePath, CyraVelVersion.InformationalVersion, true, false, true);
 				appConfig.DefaultUpdateRepository = null;
-				appConfig.AutoUpdaterMode = AutoUpdaterMode.DoNothing;
+				appConfig.AutoUpdaterMode = AutoUpdaterMode.Disabled;
 				appConfig.AllowDisablingUpdater = false;
 				return appConfig;
 			}
@@ -36,7 +36,7 @@ namespace QUARONEX.CyraVel.Helpers
 				if (File.Exists(filePath)) {
 					appConfig = AppConfig.ReadNormalAppConfig(mainPackageName, filePath, CyraVelVersion.InformationalVersion, true, false, true);
 					appConfig.DefaultUpdateRepository = null;
-					appConfig.AutoUpdaterMode = AutoUpdaterMode.DoNothing;
+					appConfig.AutoUpdaterMode = AutoUpdaterMode.Disabled;
 					appConfig.AllowDisablingUpdater = false;
 					// Templates may reference extensions that are not installed, so missing ones
 					// are tolerated.

@@ -28,6 +28,7 @@ namespace QUARONEX.LibGo.Helpers
 		/// </summary>
 		YesAll,
 		NoAll,
+		NO = No, // name callers use
 	}
 
 	// From https://msdn.microsoft.com/en-us/library/ms644982(VS.85).aspx#MB_ABORTRETRYIGNORE (taking text)
@@ -64,7 +65,11 @@ namespace QUARONEX.LibGo.Helpers
 		/// <summary>
 		/// No set given: the box shows a single OK button.
 		/// </summary>
-		None
+		None,
+		// names callers use
+		Ok = OK,
+		OkCancel = OKCancel,
+		YES_NO = YesNo
 	}
 
 	//The following values are the possible icon bits:
@@ -98,6 +103,15 @@ namespace QUARONEX.LibGo.Helpers
 		Exclamation,
 		Warning,
 		Asterisk,
-		Information
+		Information,
+		// names callers use
+		Info = Information,
+		INFO = Information,
+		INFORMATION = Information,
+		Warn = Warning,
+		WARNING = Warning,
+		warning = Warning,
+		ERROR = Error,
+		QUESTION = Question
 	}
 }

@@ -19,5 +19,11 @@ namespace QUARONEX.LibGo.Raster
 		NearestNeighbour = NearestNeighbor,
 		None = NearestNeighbor,
 		Average = AreaResample,
+		NEAREST = NearestNeighbor,
+		Nearest_Neighbour = NearestNeighbor,
+		BILINEAR = Bilinear,
+		Cubic = Bicubic,
+		CUBIC = Bicubic,
+		CubicConvolution = Bicubic,
 	}
 }

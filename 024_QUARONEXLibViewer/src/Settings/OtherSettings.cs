@@ -593,7 +593,7 @@ namespace QUARONEX.LibViewer.Settings
             PropBag.SuspendPropBagChanges();
             try
             {
-                PropBag["CheckForUpdate"].Browsable = appConfig != null && appConfig.AutoUpdaterMode != AutoUpdaterMode.DoNotUpdate && appConfig.AllowDisablingUpdater;
+                PropBag["CheckForUpdate"].Browsable = appConfig != null && appConfig.AutoUpdaterMode != AutoUpdaterMode.Disabled && appConfig.AllowDisablingUpdater;
                 PropBag["ProxyAddress"].Browsable = proxyUsage == ProxyUsage.Custom;
                 PropBag["ProxyBypassOnLocal"].Browsable = proxyUsage == ProxyUsage.Custom;
                 PropBag["ProxyCredentials"].Browsable = proxyUsage != ProxyUsage.NoProxy;

@@ -6,7 +6,16 @@ namespace QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes
     {
         Never,
         OnlyWithSubNodes,
-        Always
+        Always,
+        // names classifiers use: not shown / shown when a child is kept / always shown
+        No = Never,
+        NoUse = Never,
+        NEVER = Never,
+        Yes = OnlyWithSubNodes,
+        ONLY_IF_REQUIRED = OnlyWithSubNodes,
+        YesAndSelectable = Always,
+        UseWrappedOwner = Always,
+        Force = Always
     }
 
     /// <summary>

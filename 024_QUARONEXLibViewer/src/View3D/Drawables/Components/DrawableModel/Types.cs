@@ -57,6 +57,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel {
 		Unchecked = 0,
 		OpaqueOnly = 1,
 		TransparentOnly = 2,
-		Mixed = 3
+		Mixed = 3,
+		Unknown = Unchecked // name callers use
 	}
 }

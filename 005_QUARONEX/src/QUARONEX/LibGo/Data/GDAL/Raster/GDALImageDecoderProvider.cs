@@ -15,7 +15,7 @@ public class GDALImageDecoderProvider : ImageDecoderProvider
 
     public override IImageDecoder? GetImageDecoder<TPixelType>(ImageDecoderType? type, int bandCount, string imageFormat)
     {
-        if (type != null && type != ImageDecoderType.Gdal)
+        if (type != null && type != ImageDecoderType.GDAL)
             return null;
 
         var pixelType = NumericConverters.NumericConverter<TPixelType>.PixelType;
