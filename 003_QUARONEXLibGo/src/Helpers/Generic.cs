@@ -271,7 +271,7 @@ public static partial class Generic
     }
 
     [MethodImpl(MethodImplOptions.AggressiveOptimization | MethodImplOptions.AggressiveInlining)]
-    public static TTo FromDoubleClamped<TTo>(double val, NoDataInfo<TTo> info)
+    public static TTo FromDoubleClamped<TTo>(this double val, NoDataInfo<TTo> info)
         where TTo : unmanaged, IBinaryNumber<TTo>
     {
         // Converts a double to TTo, rounding it and clamping it into the range given by

@@ -86,7 +86,7 @@ public class RasterInfoAndStats : RasterInformation {
 		origin = XmlHelper.importDVec2(importSettings, node, "Origin", errorLogger);
 		cellSize = XmlHelper.importDVec2(importSettings, node, "CellSize", errorLogger);
 		if (XmlHelper.importOptionalValue(importSettings, node, "SpatialReference", ref spatialReference, errorLogger)) {
-			spatRef = CoordinateSystems.SpatRefHelpers.CreateFromWkt(spatialReference, true);
+			spatRef = QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.CreateFromWkt(spatialReference, true);
 		}
 
 		RasterInformation info = new RasterInformation(width, height, pixelType, nullableNoDataValue, bandCount, origin, cellSize, spatRef);
