@@ -344,7 +344,7 @@ namespace QUARONEX.LibGo.SatelliteSceneSearch {
 
 				var resultFeatures = new UniqueList<FeatureRow>();
 				foreach (FeatureRow feature in featureTable.ValidFeatures) {
-					DMultiPolygon gwc = feature.Geometry?.GetPolygonComponents()?.GetValidMultiPolygon();
+					DMultiPolygon gwc = feature.Geometry?.GetPolygonComponents()?.GetValidMultiPolygon(null);
 					// A scene is dropped when it has no valid polygon or does not overlap the
 					// search polygon. With no search polygon, only the validity check applies.
 					if (gwc == null || polygon != null && !gwc.Overlaps(polygon)) {

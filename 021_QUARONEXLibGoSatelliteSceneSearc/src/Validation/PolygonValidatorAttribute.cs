@@ -24,7 +24,7 @@ namespace QUARONEX.LibGo.SatelliteSceneSearch.Validation
                 // The text is accepted only if it parses as a DMultiPolygon and GetValid() returns
                 // non-null.
                 if (GeometryConverter.WktConverter.FromSource(value.ToString(), SpatRefHelpers.GcsWgs84,
-                    SpatRefHelpers.GcsWgs84, GeometryType.MultiPolygon) is DMultiPolygon multipolygon && multipolygon.GetValid() != null)
+                    SpatRefHelpers.GcsWgs84, GeometryType.MultiPolygon, null) is DMultiPolygon multipolygon && multipolygon.GetValid() != null)
                     return ValidationResult.Success;
 
             }
