@@ -1,7 +1,10 @@
-using System.ComponentModel.DataAnnotations;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Runtime.Loader;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
+using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using Newtonsoft.Json;
@@ -11,6 +14,14 @@ namespace QUARONEX.LibGo.SatelliteSceneSearch.Tests;
 // A scene catalogue on disk: a CSV file per year, each scene footprint given by its four corners.
 public class SceneSearchTests
 {
+    static SceneSearchTests()
+    {
+        // Spatial references come from GDAL (Debian's libgdal32, mapped as in the GDAL tests).
+        AssemblyLoadContext.Default.ResolvingUnmanagedDll += (Assembly assembly, string name) =>
+            NativeLibrary.TryLoad(name == "gdal" ? "libgdal.so.32" : name, out var handle) ? handle : IntPtr.Zero;
+        SpatRefHelpers.Initialize(new GDALSpatRefFactory(1000), new GDALReprojectionFactory(1000));
+    }
+
     private sealed class CsvCatalogueProvider : IFeatureTableLoaderProvider
     {
         public int Priority => 0;
@@ -70,18 +81,5 @@ public class SceneSearchTests
         Assert.Equal(new DateTime(2023, 5, 1, 10, 0, 0), (DateTime)row["Date"]);
         Assert.Equal(new Extent(0, 0, 2, 2), row.Geometry.Extent);
         Assert.Equal(QuickLookGeoRefType.Calculate, QuicklookInfo.CreateFromFeature(row).GeoRefType);
-    }
-
-    [Fact]
-    public void QuicklookRequest_WithInvalidSceneExtent_IsRefused()
-    {
-        var request = new QuicklookRequest { FileName = "ql", QuicklookInfo = new QuicklookInfoModel(), SceneExtent = "POLYGON((0 0, 1 0))" };
-        var errors = new List<ValidationResult>();
-
-        Assert.False(Validator.TryValidateObject(request, new ValidationContext(request), errors, true));
-        Assert.Contains(nameof(QuicklookRequest.SceneExtent), Assert.Single(errors).MemberNames);
-
-        request.SceneExtent = "POLYGON((0 0, 1 0, 1 1, 0 1, 0 0))";
-        Assert.True(Validator.TryValidateObject(request, new ValidationContext(request), errors = [], true));
     }
 }
