@@ -188,6 +188,22 @@ public sealed partial class PropBag : ICustomTypeDescriptor
     }
 
     /// <summary>
+    /// obj is its own change handler; no default values are captured.
+    /// </summary>
+    public void addProperties(IProperties obj, string? defaultCat, params Attribute[] filter)
+    {
+        addProperties(obj, obj, defaultCat, filter, false);
+    }
+
+    /// <summary>
+    /// Without a filter every public property of obj is added; no default values are captured.
+    /// </summary>
+    public void addProperties(object obj, IProperties? propItem, string? defaultCat, params Attribute[] filter)
+    {
+        addProperties(obj, propItem, defaultCat, filter, false);
+    }
+
+    /// <summary>
     /// Properties come from the runtime type of obj, filtered by the given attributes. A null
     /// defaultCat falls back to the bag's main category.
     /// </summary>

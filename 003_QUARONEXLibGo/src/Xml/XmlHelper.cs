@@ -240,7 +240,7 @@ public static class XmlHelper
     /// <param name="value">The value.</param>
     /// <param name="errorLogger">The error logger.</param>
     /// <returns></returns>
-    public static bool importAttribute<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
+    public static bool importAttribute<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger? errorLogger = null)
     {
         var attr = parent.Attributes.GetNamedItem(name);
         if (attr != null) return TryGetValueFromXml(importSettings, attr, ref value, errorLogger);
