@@ -672,6 +672,18 @@ namespace QUARONEX.LibGo.WinForms
             form.ShowOnTopOf(parent, formLocationAndSize);
         }
 
+        /// <summary>shows a form on top of the active form, see ShowOnTopOf(Form, Form)</summary>
+        public static void ShowOnTopOf(this Form form)
+        {
+            form.ShowOnTopOf(GetActiveForm());
+        }
+
+        /// <summary>the active form of the application, else its last open visible form (null if there is none)</summary>
+        public static Form GetActiveForm()
+        {
+            return Form.ActiveForm ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+        }
+
         /// <summary>shows a form of the same type as the parent on top of it using the right title icon</summary>
         public static void ShowAt(this Form form, Form parent, Point pnt)
         {
@@ -992,7 +1004,7 @@ namespace QUARONEX.LibGo.WinForms
         }
 
         /// <summary>Opens a file dialog, stores and restores the last used directory. Leaves the filterIndex at 1 if filterIndex has an illegal value.</summary>
-        public static string BrowseFile(string filter, int filterIndex, string initialDirectory, string restoreKey, string initalFile = null)
+        public static string BrowseFile(string filter, int filterIndex, string initialDirectory, string restoreKey = null, string initalFile = null)
         {
             var ofd = new OpenFileDialog();
             if (!string.IsNullOrEmpty(filter))

@@ -291,7 +291,7 @@ public sealed partial class PropBag : ICustomTypeDescriptor
     }
     
     public PropSpecVal addProperty(IProperties? propItem, string name, string? displayName, string? category, string? categoryKey, Type type,
-        object? value, bool readOnly, bool useDefaultVal, object? defaultValue)
+        object? value, bool readOnly, bool useDefaultVal = false, object? defaultValue = null)
     {
         if (category == null)
             category = mainCat;

@@ -95,7 +95,7 @@ namespace QUARONEX.LibGo.WinForms.Controls {
 
         void buttonExport_Click(object sender, EventArgs e) {
             try {
-                var path = GuiHelpers.BrowseDirectory(type: credentialStore is ConnectionStore ? "Connections" : "Credentials");
+                var path = GuiHelpers.BrowseDirectory(null, credentialStore is ConnectionStore ? "Connections" : "Credentials");
                 if (!string.IsNullOrEmpty(path)) {
                     using System.IO.StringWriter writer = new();
                     int errs = 0;
@@ -121,8 +121,8 @@ namespace QUARONEX.LibGo.WinForms.Controls {
                 // The filter drops the first character of the extension for its label, for example
                 // ".abc" gives "abc|*.abc". FileExtension must be at least one character long.
                 var files = GuiHelpers.BrowseFiles(
-                    credentialStore.FileExtension[1..] + "|*" + credentialStore.FileExtension,
-                    type: credentialStore is ConnectionStore ? "Connections" : "Credentials");
+                    credentialStore.FileExtension[1..] + "|*" + credentialStore.FileExtension, 1, null,
+                    credentialStore is ConnectionStore ? "Connections" : "Credentials");
                 if (files != null) {
                     // An exception from any file stops the remaining imports and skips the reload
                     // and the message. The reported count is the number of files picked.

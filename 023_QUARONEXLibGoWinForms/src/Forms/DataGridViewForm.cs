@@ -81,7 +81,7 @@ public partial class DataGridViewForm : Form
         }
         catch (Exception ex)
         {
-            Helpers.GlobalLog.LogError(ex);
+            LibGo.Helpers.GlobalLog.LogError(ex);
         }
     }
 
