@@ -7,7 +7,6 @@ using QUARONEX.LibGo.Vector;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq;
-using QUARONEX.LibGo.Extensions;
 
 namespace QUARONEX.LibGo.Data.Json.Feature
 {

@@ -217,8 +217,8 @@ namespace QUARONEX.LibGo.Data.Json.Feature
                         processInfo.LogWarning(value);
                 }
 
-                // MultiPolygonLine is used unless a shape type was set explicitly.
-                var geometryType = GeometryType.MultiPolygonLine;
+                // Any geometry type (Unknown) is used unless a shape type was set explicitly.
+                var geometryType = GeometryType.Unknown;
                 if (ShapeTypeSetting.IsSet)
                     geometryType = ShapeTypeSetting.Value;
 
