@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Feature.OgcSqlEnc;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
@@ -72,7 +71,7 @@ public sealed class SQLiteFeatureTableLoader : SqlFeatureTableLoader
 		string text2 = null;
 		if (text != null)
 		{
-			text2 = importSettings.GetAbsolutePath(text, dataSource: true);
+			text2 = importSettings.GetAbsolutePath(text, true);
 			connection = connection.Replace(text, text2);
 		}
 		// The file path stays null when the connection string holds no Data Source.

@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Feature.OgcSqlEnc;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
 using QUARONEX.LibGo.Helpers;
 using System;

@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Feature.OgcSqlEnc;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
@@ -26,7 +25,7 @@ public class WrappedSQLiteConnectionProvider : WrappedDBConnectionProvider
 		return null;
 	}
 
-	public override FeatureTableLoader CreateLoader(string connection, string name, string query, SpecialColumnNames specialColumnNames, string filterWhereClause, DGeometry filterGeometry, WorkingUnitFilter workingUnitFilter, Setting<GeometryType> shapeTypeSetting, Setting<bool> zAwareSetting, Setting<CoordinateSystems.ISpatRef> srcSpatRefSetting, OverrideColumnProperty[] overrideColumnProperties)
+	public override FeatureTableLoader CreateLoader(string connection, string name, string query, SpecialColumnNames specialColumnNames, string filterWhereClause, DGeometry filterGeometry, WorkingUnitFilter workingUnitFilter, Setting<GeometryType> shapeTypeSetting, Setting<bool> zAwareSetting, Setting<LibGo.CoordinateSystems.ISpatRef> srcSpatRefSetting, OverrideColumnProperty[] overrideColumnProperties)
 	{
 		if (connection.StartsWith("SQLite:", StringComparison.InvariantCultureIgnoreCase))
 		{
