@@ -58,7 +58,7 @@ namespace QUARONEX.LibGo.Data.Odbc
         /// <returns>Returns a FeatureTableLoader object.</returns>
         public override FeatureTableLoader CreateLoader(string connection, string name, string query, SpecialColumnNames specialColumnNames, 
             string filterWhereClause, DGeometry filterGeometry, WorkingUnitFilter workingUnitFilter, Setting<GeometryType> shapeTypeSetting,
-            Setting<bool> zAwareSetting, Setting<CoordinateSystems.ISpatRef> srcSpatRefSetting, OverrideColumnProperty[] overrideColumnProperties)
+            Setting<bool> zAwareSetting, Setting<LibGo.CoordinateSystems.ISpatRef> srcSpatRefSetting, OverrideColumnProperty[] overrideColumnProperties)
         {
             // Uses the same marker test as OpenConnection, so a string this provider accepts for
             // loading is also one it can open.
