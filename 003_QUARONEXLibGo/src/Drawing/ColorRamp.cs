@@ -120,6 +120,27 @@ namespace QUARONEX.LibGo.Drawing {
       return Data[4 * i + alphaChan];
     }
 
+    /// <summary>
+    /// Grey value of the ramp at s, for a ramp used on one channel: s is clamped to [0, 1] in
+    /// place and the red channel at s returned.
+    /// </summary>
+    public double GetRawValueAt(ref double s) {
+      s = Math.Clamp(s, 0, 1);
+      return getColor(s, redChan);
+    }
+
+    /// <summary>
+    /// Colour of the ramp at s; s is clamped to [0, 1] in place.
+    /// </summary>
+    public void GetColorAt(ref double s, out double red, out double green, out double blue, out double alpha) {
+      s = Math.Clamp(s, 0, 1);
+      var cv = getColorUnsafe(s);
+      red = cv.Red;
+      green = cv.Green;
+      blue = cv.Blue;
+      alpha = cv.Alpha;
+    }
+
   }
 
 }

@@ -38,6 +38,24 @@ namespace QUARONEX.LibGo.Indices
 		}
 
 		/// <summary>
+		/// Runs body for each part; body may stop the loop through the loop state, which is null
+		/// when run on one thread.
+		/// </summary>
+		public void RunForBlocks(ProcessInfo processInfo, Action<(Index2 Index, IndexExtent IndexExtent), ParallelLoopState?> body)
+		{
+			if (processInfo.WorkerThreadCount <= 1)
+			{
+				foreach (var part in EnumerateParts())
+				{
+					processInfo.ThrowIfCancellationRequested();
+					body(part, null);
+				}
+				return;
+			}
+			Parallel.ForEach(EnumerateParts(), processInfo.CreateParallelOptions(), body);
+		}
+
+		/// <summary>
 		/// Runs body for each part with a state per thread, created by localInit and handed to
 		/// localFinally at the end. Run on one thread, the loop state passed to body is null.
 		/// </summary>

@@ -1,12 +1,9 @@
 using System;
 using System.Xml.Serialization;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.ESRIShape;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
-using QUARONEX.LibGo.IO.Helpers;
-using QUARONEX.LibGo.Vector.IO;
 
 namespace QUARONEX.LibGo.Data.CoordinateSystems
 {
@@ -27,11 +24,9 @@ namespace QUARONEX.LibGo.Data.CoordinateSystems
             double errImagePointX = 0.1, double errImagePointY = 0.1, double errPhi = 1.0, double errLambda = 1.0,
             double errH = 1.0)
         {
-            // Converts a metric error to degrees by dividing by the WGS84 equatorial radius. Note
-            // that the input is squared first, so the stored value scales with the square of the
-            // metre error (1 m gives about 9e-6).
-            errPhi = (errPhi * errPhi) / 6378137.0 * 180.0 / Math.PI;
-            errLambda = (errLambda * errLambda) / 6378137.0 * 180.0 / Math.PI;
+            // Converts a metric error to degrees by dividing by the WGS84 equatorial radius.
+            errPhi = errPhi / 6378137.0 * 180.0 / Math.PI;
+            errLambda = errLambda / 6378137.0 * 180.0 / Math.PI;
 
             PointID = pointID;
             ImageCoords = new DVector2(imageCoords.X, imageCoords.Y);

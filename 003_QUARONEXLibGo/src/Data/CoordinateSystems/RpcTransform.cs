@@ -9,10 +9,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
-using QUARONEX.LibGo.Vector.IO;
-using QUARONEX.LibGo.IO.Helpers;
-using QUARONEX.LibGo.ML.RegressionLevenbergMarquardt;
-using QUARONEX.LibGo.ML.VecOpsAutoDiff;
 using Index2 = QUARONEX.LibGo.Indices.Index2;
 
 namespace QUARONEX.LibGo.Data.CoordinateSystems

@@ -809,12 +809,12 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                                                          2 * RY * LSn - L.Y * Rn,
                                                          2 * NZ * LSn - L.Z * Rn);
 
-                                var LVecn = LVec.LengthSquared();
+                                var LVecn = LVec.LengthSq();
                                 if (LVecn != 0)
                                 {
                                     // Cosine of the angle between the view and reflected light,
                                     // scaled to 0..255; negative values mean no highlight.
-                                    SRn = V.Dot(LVec) * specular / Math.Sqrt(LVecn * Rn);
+                                    SRn = DVector3.Dot(V, LVec) * specular / Math.Sqrt(LVecn * Rn);
                                     if (SRn < 0) SRn = 0;
                                 }
                                 else

@@ -614,7 +614,7 @@ namespace QUARONEX.LibGo.Data.Raster
                     using var disposable = ProcessInfo.Create(out var processInfo, Res.Computing_Band_Statistics);
                     try
                     {
-                        stats = new RasterInfoAndStats(processInfo, this, computeStats, saveHistogramWhenDisposing);
+                        stats = new RasterInfoAndStats(processInfo, this, computeStats, saveHistogramWhenDisposing, GetStatsMode.Full);
                     }
                     catch (Exception exc) { processInfo.LogWarning(exc); }
                 }

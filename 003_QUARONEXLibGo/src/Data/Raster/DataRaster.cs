@@ -447,6 +447,13 @@ public abstract class DataRaster<TPixelType> : DataRaster
     public new readonly IRasterReaderWriter<TPixelType> RasterReaderWriter;
     private readonly IBand<TPixelType>[] bands;
 
+    protected DataRaster(IRasterReaderWriter<TPixelType> rasterReaderWriter, ThreadSafeCacheManager cacheManager, IBand<TPixelType>[] bandArray)
+        : base(rasterReaderWriter, cacheManager, bandArray) {
+        RasterReaderWriter = rasterReaderWriter;
+        bands = bandArray;
+        NoDataInfo = new NoDataInfo<TPixelType>(NullableNoDataValue);
+    }
+
     /// <summary>
     /// The typed no-data info is updated only when the base value really changed, which keeps the
     /// two in step.

@@ -318,6 +318,26 @@ namespace QUARONEX.LibGo.Data.Raster
         public override bool IsDynamicLevelOffsetRelevant => true;
         public override bool UseDynamicLevelOffset { get; set; }
 
+        /// <summary>
+        /// Fills the block by projecting it into the source through the backward transform.
+        /// </summary>
+        public void FillBlock(int bandIndex, bool insertNoData, BlockPixels<TPixelType> targetBlock)
+        {
+            var bwTransform = bwTransformCache.Get();
+            try
+            {
+                RasterBlockHelpers.InsertTransformed(info, converter[bandIndex], targetBlock, TransformQuality, bwTransform,
+                    resampleType, 0, insertNoData, canCopyValuesSamePixelType, origRaster[bandIndex]);
+            }
+            finally
+            {
+                bwTransformCache.Return(bwTransform);
+            }
+        }
+
+        public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+            => FillBlockFromOther(this, blockSetup, bandIndex, block, initValue, allocatorMode);
+
         public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
         {
             throw new NotSupportedException();

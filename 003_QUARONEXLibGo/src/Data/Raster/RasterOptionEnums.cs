@@ -125,6 +125,7 @@ namespace QUARONEX.LibGo.Data.Raster
         Remove,      // if no stats are available (could not be retrieved) then remove stats (or mark as failed)
         Set,        // save the retrieved stats at the end
         Save = Set, // name DataRaster gives it
+        Compute,    // no stats at hand: the reader computes them when saving
     }
 
     /// <summary>

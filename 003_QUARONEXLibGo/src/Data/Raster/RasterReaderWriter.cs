@@ -1,8 +1,8 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Data.Raster.Intern;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
@@ -27,6 +27,61 @@ namespace QUARONEX.LibGo.Data.Raster {
         public abstract RasterBlockSetup NativeBlockSetup { get; }
         public abstract void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue);
         public abstract void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block);
+
+        /// <summary>
+        /// Reads through ReadBlockInternal; an error the shared policy lets pass leaves the block
+        /// filled with initValue.
+        /// </summary>
+        public void ReadBlock(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+        {
+            try
+            {
+                ReadBlockInternal(blockSetup, bandIndex, block, initValue);
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception ex)
+            {
+                if (!RasterReadingWriting.ContinueOnReadWriteError(this, block.BlockIndex.X, block.BlockIndex.Y, false, ex))
+                    throw;
+                if (block.pinnedData.Pointer == IntPtr.Zero)
+                    InitBlock(blockSetup, block, false, initValue, PinnedAllocatorMode.Default);
+            }
+        }
+
+        public void WriteBlock(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
+        {
+            try
+            {
+                WriteBlockInternal(blockSetup, bandIndex, block);
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception ex)
+            {
+                if (!RasterReadingWriting.ContinueOnReadWriteError(this, block.BlockIndex.X, block.BlockIndex.Y, true, ex))
+                    throw;
+            }
+        }
+
+        /// <summary>
+        /// ReadBlockInternal of the readers that fill blocks from another raster
+        /// (IOtherRasterReaderWriter): the block is allocated with initValue and each of its data
+        /// channels filled by FillBlock.
+        /// </summary>
+        protected void FillBlockFromOther(IOtherRasterReaderWriter<TPixelType> other, RasterBlockSetup blockSetup, int bandIndex,
+            RasterBlock<TPixelType> block, TPixelType initValue, PinnedAllocatorMode allocatorMode)
+        {
+            InitBlock(blockSetup, block, false, initValue, allocatorMode);
+            var start = new Index2(block.BlockIndex.X * blockSetup.BlockSize.X, block.BlockIndex.Y * blockSetup.BlockSize.Y);
+            var noDataInfo = new NoDataInfo<TPixelType>(Info.NullableNoDataValue);
+            // the pixels are not disposed: the block is still being loaded and is not yet handed out
+            if (blockSetup.CombinedChannelIndices.IsNotDefault())
+            {
+                foreach (var chancom in blockSetup.CombinedChannelIndices)
+                    other.FillBlock(chancom.BandIndex, true, new BlockPixels<TPixelType>(block, chancom.DataIndex, start, Info, noDataInfo));
+            }
+            else
+                other.FillBlock(bandIndex, true, new BlockPixels<TPixelType>(block, 0, start, Info, noDataInfo));
+        }
 
 
 
@@ -409,7 +464,7 @@ namespace QUARONEX.LibGo.Data.Raster {
         protected bool[] bandIsLoading;
 
         protected static unsafe void InitBlock(RasterBlockSetup blockSetup, RasterBlock<TPixelType> block,
-                bool forceZero, TPixelType initValue, PinnedSpan.PinnedAllocatorMode allocatorMode)
+                bool forceZero, TPixelType initValue, PinnedAllocatorMode allocatorMode)
         {
             // A zero init value lets the allocator hand back zeroed memory, so the explicit fill
             // below is skipped; forceZero still asks for zeroed memory even when the block is then
@@ -417,7 +472,7 @@ namespace QUARONEX.LibGo.Data.Raster {
             bool initValueIsZero = Generic.IsEqual(initValue, default);
             // The element count is the byte size divided by the pixel size, e.g. a 256x256 block
             // of 4-byte pixels is 262144 bytes and 65536 elements.
-            block.pinnedData = PinnedSpan.PinnedAllocator.Allocate<TPixelType>(block.SizeInBytes / sizeof(TPixelType), forceZero || initValueIsZero, allocatorMode);
+            block.pinnedData = PinnedAllocator.Allocate<TPixelType>(block.SizeInBytes / sizeof(TPixelType), forceZero || initValueIsZero, allocatorMode);
             if (!initValueIsZero)   // if we can init with zeros we can use zero init memory otherwise we have to set it explicitly
             {
                 // When channels are stored as separate data arrays, each combined channel's span

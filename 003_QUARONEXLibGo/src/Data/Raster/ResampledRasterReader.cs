@@ -63,7 +63,7 @@ public sealed class ResampledRasterReader<TPixelType, TConverter, TSourcePixelTy
     /// </summary>
     readonly bool copyValuesSamePixelType;
 
-    readonly PinnedSpan.PinnedAllocatorMode allocatorMode;
+    readonly QUARONEX.LibGo.Helpers.PinnedSpan.PinnedAllocatorMode allocatorMode;
 
     public override bool UsesResampleType => true;
     public override ResamplingTypes ResampleType => resampleType;
@@ -190,6 +190,9 @@ public sealed class ResampledRasterReader<TPixelType, TConverter, TSourcePixelTy
         RasterBlockHelpers.InsertResampled(converter[bandIndex], targetBlock
             , resampleType, 0, insertNoData, copyValuesSamePixelType, origRaster[bandIndex]);
     }
+
+    public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+        => FillBlockFromOther(this, blockSetup, bandIndex, block, initValue, allocatorMode);
 
     public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
     {

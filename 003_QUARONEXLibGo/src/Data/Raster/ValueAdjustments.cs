@@ -4,11 +4,8 @@ using System.Linq;
 using System.Xml;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Logging;
-using QUARONEX.LibGo.Misc.Metadata;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Version;
 using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Data.Raster;
