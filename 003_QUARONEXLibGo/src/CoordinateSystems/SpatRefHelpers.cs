@@ -100,7 +100,7 @@ public static class SpatRefHelpers
 		return SpatRefFactory.IsEqual(a, b);
 	}
 
-	public static bool IsEqualOrCannotTransform(ISpatRef a, ISpatRef b)
+	public static bool IsEqualOrCannotTransform(this ISpatRef a, ISpatRef b)
 	{
 		if (ReferenceEquals(a, b) || a == null || b == null)
 			return true;

@@ -898,6 +898,20 @@ namespace QUARONEX.LibGo.Raster
             newHeight=(int) Math.Ceiling(fullHeight/Math.Pow(2, newLevelIdx));
         }
 
+        /// <summary>
+        /// Information of pyramid level newLevelIdx of a raster: the size of GetLevelSize, cells
+        /// 2^newLevelIdx times as large, and the same upper-left corner.
+        /// </summary>
+        public static RasterInformation GetLevelRasterInfo(RasterInformation fullInfo, int newLevelIdx)
+        {
+            GetLevelSize(fullInfo.Width, fullInfo.Height, newLevelIdx, out int newWidth, out int newHeight);
+            var factor = Math.Pow(2, newLevelIdx);
+            var cellSize = new DVector2(fullInfo.CellSize.X * factor, fullInfo.CellSize.Y * factor);
+            var origin = new DVector2(fullInfo.Extent.Min.X, fullInfo.Extent.Max.Y - newHeight * cellSize.Y);
+            return new RasterInformation(newWidth, newHeight, fullInfo.PixelType, fullInfo.NullableNoDataValue, fullInfo.BandCount,
+                origin, cellSize, fullInfo.SpatRef);
+        }
+
         public static int DetermineLevelOffset(DVector2 targetCellSize, DVector2 sourceCellSize)
         {
             int levelOffset = 0;

@@ -379,7 +379,7 @@ namespace QUARONEX.LibGo.Data.Raster
             if(!hasNoDat) noData = null;
 
             bool hasSpatRef = reader.ReadBoolean();
-            CoordinateSystems.ISpatRef? retSpatRef = null;
+            QUARONEX.LibGo.CoordinateSystems.ISpatRef? retSpatRef = null;
             if (hasSpatRef)
             {
                 // The spatial reference is a fixed 4096-byte ASCII field padded with zeros. The
@@ -397,7 +397,7 @@ namespace QUARONEX.LibGo.Data.Raster
                 if(firstZero >= 0)
                 {
                     wkt = wkt.Substring(0, firstZero);
-                    retSpatRef = CoordinateSystems.SpatRefHelpers.CreateFromWkt(wkt, true);
+                    retSpatRef = QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.CreateFromWkt(wkt, true);
                 }
             }
 
@@ -505,7 +505,7 @@ namespace QUARONEX.LibGo.Data.Raster
         {
             // The placeholder number type is swapped for the actual pixel type when the generic
             // method is called.
-            return (IRasterReaderWriter)Helpers.Generics.Call(CreateReader<Helpers.NumericConverters.DummyNumber>, fileName, info, RasterInformation.GetPixelType(info.PixelType));
+            return (IRasterReaderWriter)QUARONEX.LibGo.Helpers.Generics.Call(CreateReader<QUARONEX.LibGo.Helpers.NumericConverters.DummyNumber>, fileName, info, RasterInformation.GetPixelType(info.PixelType));
         }
 
         public static RaLeRasterReaderWriter<TPixelType> CreateReader<TPixelType>(
@@ -562,8 +562,8 @@ namespace QUARONEX.LibGo.Data.Raster
                 System.IO.FileOptions.RandomAccess | System.IO.FileOptions.Asynchronous);
 
 
-            return (IRasterReaderWriter)Helpers.Generics.Call(
-                CreateReaderFromStream<Helpers.NumericConverters.DummyNumber>,
+            return (IRasterReaderWriter)QUARONEX.LibGo.Helpers.Generics.Call(
+                CreateReaderFromStream<QUARONEX.LibGo.Helpers.NumericConverters.DummyNumber>,
                 edit, ds, RasterInformation.GetPixelType(info.PixelType));
         }
 
@@ -572,7 +572,7 @@ namespace QUARONEX.LibGo.Data.Raster
             DataRaster full, string folder, bool createPLevels, 
             ThreadSafeCacheManager? manager = null, BandDataMode? bandDataMode = default)
         {
-            Helpers.IProgressBar? inPbc = null;
+            QUARONEX.LibGo.Helpers.IProgressBar? inPbc = null;
             if (createPLevels)
                 inPbc = processInfo.Pbc?.Create("Converting Raster to RaLe", QUARONEX.LibGo.Helpers.ProgressStyle.Marquee);
 

@@ -29,6 +29,8 @@ public sealed unsafe class PinnedMemory2D<T> : IDisposable where T : unmanaged
 
     public Index2 Size => span.Size;
 
+    public PinnedSpan2D<T> GetSpan2D() => span;
+
     public PinnedMemory2D(PinnedData data, Index2 size, LongIndex2 stride)
     {
         this.data = data;

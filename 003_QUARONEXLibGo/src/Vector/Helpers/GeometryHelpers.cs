@@ -292,7 +292,7 @@ public static partial class GeometryHelpers
         return result;
     }
 
-    public static bool TryProjectExtent(Extent extent, out Extent outExtent, ICoordTransform coordTransform, double refX = Double.NaN)
+    public static bool TryProjectExtent(this Extent extent, out Extent outExtent, ICoordTransform coordTransform, double refX = Double.NaN)
     {
         if (coordTransform == null) { outExtent = extent; return true; }
         if (extent.isEmpty) { outExtent = Extent.Empty; return true; }
