@@ -70,7 +70,7 @@ namespace QUARONEX.LibGo.Data.PgSQL
                         // column is left as it is.
                         if (type != null)
                         {
-                            dataTable.Columns[parameter.SourceColumn].ExtendedProperties.Add(ExtendedColumnProperty.ArrayType, type);
+                            dataTable.Columns[parameter.SourceColumn].ExtendedProperties.Add(ExtendedColumnProperty.ArrayElementType, type);
                         }
                     }
                 }
@@ -163,11 +163,11 @@ namespace QUARONEX.LibGo.Data.PgSQL
                     // Geometry source precedence is the WKB hex column, then WKB, then the native
                     // shape column. After those come the WKB parameter, WKT, and finally X/Y
                     // columns for points.
-                    DataColumn? dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.SHAPE_WKBHex]];
+                    DataColumn? dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.Geometry_HEXEWKB]];
                     if (dataColumn == null)
-                        dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.SHAPE_WKB]];
+                        dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.Geometry_EWKB]];
                     if (dataColumn == null)
-                        dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.SHAPE]];
+                        dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.Geometry_Postgis]];
 
                     if (dataColumn != null)
                     {
@@ -177,7 +177,7 @@ namespace QUARONEX.LibGo.Data.PgSQL
                     }
                     else
                     {
-                        dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.SHAPE_WKB_PARAM]];
+                        dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.Geometry_WKB]];
                         if (dataColumn != null)
                         {
                             // Raw WKB columns must be turned into geometries with the SRID before
@@ -186,7 +186,7 @@ namespace QUARONEX.LibGo.Data.PgSQL
                         }
                         else
                         {
-                            dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.SHAPE_WKT]];
+                            dataColumn = dataColumnCollection[specialColumnNames[SpecialColumn.Geometry_WKT]];
                             if (dataColumn != null)
                             {
                                 geometryColStr = $"ST_GeomFromText(\"{dataColumn.ColumnName}\",{epsg})";
@@ -194,8 +194,8 @@ namespace QUARONEX.LibGo.Data.PgSQL
                             else if (shapeTypeSetting.Value == GeometryType.Point)
                             {
                                 // X/Y columns are only used to build geometries for point layers.
-                                DataColumn? xColumn = dataColumnCollection[specialColumnNames[SpecialColumn.SHAPE_X]];
-                                DataColumn? yColumn = dataColumnCollection[specialColumnNames[SpecialColumn.SHAPE_Y]];
+                                DataColumn? xColumn = dataColumnCollection[specialColumnNames[SpecialColumn.Point_X]];
+                                DataColumn? yColumn = dataColumnCollection[specialColumnNames[SpecialColumn.Point_Y]];
                                 if (xColumn != null && yColumn != null)
                                 {
                                     geometryColStr = $"ST_SetSRID(ST_MakePoint(\"{xColumn.ColumnName}\",\"{yColumn.ColumnName}\"),{epsg})";

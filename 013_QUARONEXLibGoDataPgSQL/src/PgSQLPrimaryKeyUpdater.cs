@@ -37,7 +37,7 @@ public sealed class PgSQLPrimaryKeyUpdater : WrappedDBConnection.IPrimaryKeyUpda
     {
         // Only successful inserts are handled, and the query runs right after each insert, before
         // the next row.
-        if (e.Status == UpdateStatus.Continue && e.StatementType == StatementType.Insert)
+        if (e.Status == UpdateStatus.Continue && e.StatementType == System.Data.StatementType.Insert)
         {
             e.Row[dataTable.PrimaryKey[0]] = idCMD.ExecuteScalar();
         }

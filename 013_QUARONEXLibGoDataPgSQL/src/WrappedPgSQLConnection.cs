@@ -109,7 +109,7 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     /// </summary>
     public override bool GetGeometryInfo(string table, IEnumerable<DataColumn> columns, out SpecialColumn geometryColumnType, out string geometryColumn, out ISpatRef spatRef, out GeometryType geometryType, out bool zaware)
     {
-        geometryColumnType = SpecialColumn.Geometry;
+        geometryColumnType = SpecialColumn.Geometry_Postgis;
         geometryColumn = null;
         spatRef = null;
         geometryType = GeometryType.Unknown;

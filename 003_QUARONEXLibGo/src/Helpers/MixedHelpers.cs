@@ -218,6 +218,50 @@ namespace QUARONEX.LibGo.Helpers
             return new string(str.Where(c => !char.IsWhiteSpace(c)).ToArray());
         }
 
+        /// <summary>
+        /// Index of the first c outside quote pairs (-1 if none): '.' in "\"a.b\".c" gives 5.
+        /// </summary>
+        public static int GetFirstIndextOfNotWithin(this string str, char c, char quote)
+        {
+            bool within = false;
+            for (int i = 0; i < str.Length; i++)
+            {
+                if (str[i] == quote)
+                    within = !within;
+                else if (str[i] == c && !within)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Replaces oldValue only where it is not part of a longer word: "@p1" is not replaced in "@p10".
+        /// </summary>
+        public static string ReplaceWholeWord(this string str, string oldValue, string newValue, StringComparison comparison)
+        {
+            static bool isWordChar(char ch) => char.IsLetterOrDigit(ch) || ch == '_';
+            var sb = new System.Text.StringBuilder();
+            int start = 0;
+            int index;
+            while ((index = str.IndexOf(oldValue, start, comparison)) >= 0)
+            {
+                int end = index + oldValue.Length;
+                bool wholeWord = (index == 0 || !isWordChar(oldValue[0]) || !isWordChar(str[index - 1]))
+                                 && (end == str.Length || !isWordChar(oldValue[^1]) || !isWordChar(str[end]));
+                sb.Append(str, start, index - start).Append(wholeWord ? newValue : oldValue);
+                start = end;
+            }
+            return sb.Append(str, start, str.Length - start).ToString();
+        }
+
+        /// <summary>
+        /// Upper-case hex digits, two per byte: { 1, 171 } gives "01AB".
+        /// </summary>
+        public static string BytesToHex(this byte[] bytes)
+        {
+            return Convert.ToHexString(bytes);
+        }
+
         public static bool CanBeConstructed(this Type type)
         {
             if (type.IsAbstract)
