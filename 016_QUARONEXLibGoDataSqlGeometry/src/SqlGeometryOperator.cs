@@ -182,7 +182,7 @@ namespace QUARONEX.LibGo.Data.SqlGeometry
 		{
 			Microsoft.SqlServer.Types.SqlGeometry nativeCentroid = first.ToSqlGeometry(geoOpCheckMode).STCentroid();
 
-			return nativeCentroid.ToDGeometry(geoOpCheckMode, first.SpatRef).ToPoint();
+			return nativeCentroid.ToDGeometry(geoOpCheckMode, first.SpatRef).ToPoint(true, true);
 		}
 
 		public DGeometry ComputeConvexHull(GeoOpCheckModeBase geoOpCheckMode, DGeometry first)
@@ -287,7 +287,7 @@ namespace QUARONEX.LibGo.Data.SqlGeometry
 			// A single polygon is returned unchanged and unrepaired as a multipolygon.
 			if (polygons.Length == 1)
 			{
-				return polygons[0].ToMultiPolygon();
+				return polygons[0].ToMultiPolygon(true, true);
 			}
 
 			if (polygons.Length == 2)
@@ -514,12 +514,12 @@ namespace QUARONEX.LibGo.Data.SqlGeometry
 		{
 			// The prepared geometries are unwrapped, unioned without a progress dialog and wrapped
 			// again.
-			return new DummyPreparedGeometry(ComputeUnaryUnion(ProcessInfo.NoDialog, geoOpCheckMode, geometries.Select(g => g.Geometry).ToList()), geoOpCheckMode);
+			return new DummyPreparedGeometry(ComputeUnaryUnion(ProcessInfo.NoDialog, geoOpCheckMode, geometries.Select(g => g.Geometry).ToList()), (GeoOpCheckMode)geoOpCheckMode);
 		}
 
 		public IPreparedGeometry CreatePreparedGeometry(GeoOpCheckModeBase geoOpCheckMode, DGeometry geometry)
 		{
-			return new DummyPreparedGeometry(geometry, geoOpCheckMode);
+			return new DummyPreparedGeometry(geometry, (GeoOpCheckMode)geoOpCheckMode);
 		}
 
 		public DGeometryCollection ComputeDelaunayTriangulation(GeoOpCheckModeBase geoCheckBase, DMultiPoint mp, double tolerance)

@@ -97,6 +97,10 @@ public enum GeoOpCheckModeBase
 	///   There is no error check
 	/// </summary>
 	Nothing = 0, // No check
+	/// <summary>
+	/// The SQL Server operator's name for Nothing.
+	/// </summary>
+	Disabled = Nothing,
 
 	/// <summary>
 	///   Validates the input geometry
@@ -106,5 +110,15 @@ public enum GeoOpCheckModeBase
 	/// <summary>
 	///   Validates the output geometry.
 	/// </summary>
-	OutputValidate = GeoOpCheckMode.OutputValidate // checks the geometry object
+	OutputValidate = GeoOpCheckMode.OutputValidate, // checks the geometry object
+
+	/// <summary>
+	/// SQL Server operator only (bits GeoOpCheckMode leaves free): makes each geometry valid
+	/// (MakeValid) as it is handed to SQL Server.
+	/// </summary>
+	MSSQL_ValidateOutputs = 16384,
+	/// <summary>
+	/// SQL Server operator only: makes each SQL Server result valid and checks its winding order.
+	/// </summary>
+	ForceValidator = 32768
 }
