@@ -19,7 +19,7 @@ namespace QUARONEX.LibGo.Data.Skia;
 
 [Description("CreateQuicklookApp.")]
 public class CreateQuicklookApp : RasterCreationApp<AppResult> {
-    [PathProp(PathType.Read, null, null, true)]
+    [PathProp(PathType.FileOpen, null, null, true)]
     [Option("input", Required = true, HelpText = "The path to the raster file to be processed.")]
     public EventualRaster InputRaster { get; set; }
 
@@ -41,7 +41,7 @@ public class CreateQuicklookApp : RasterCreationApp<AppResult> {
     [Option(HelpText = "The 0 based indices of the bands to be used. Leave empty to use all input bands in the original order. Only the first three bands are used for jpeg, png and webp.")]
     public List<int> UsedBands { get; set; }
 
-    [PathProp(PathType.Write, "GeoTIFF (*.tif)|*.tif|ERDAS Image(*.img)|*.img|JPEG(*.jpg)|*.jpg|PNG(*.png)|*.png|WebP(*.webp)|*.webp", "RasterOutput", true)]
+    [PathProp(PathType.FileCreate, "GeoTIFF (*.tif)|*.tif|ERDAS Image(*.img)|*.img|JPEG(*.jpg)|*.jpg|PNG(*.png)|*.png|WebP(*.webp)|*.webp", "RasterOutput", true)]
     [Option("output", Required = true, HelpText = "The path for the output raster file.")]
     public string OutputRasterPath { get; set; }
 
