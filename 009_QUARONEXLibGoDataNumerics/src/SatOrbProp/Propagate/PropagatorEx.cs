@@ -14,12 +14,8 @@ public class PropagatorEx
     public PropagatorEx(TleOrbit orbit)
     {
         this.orbit = orbit;
-        if (orbit.ElementSet.isDeep())
-        {
-            throw new NotSupportedException($"{orbit.SatelliteName}: orbits with a period of 225 minutes or more need the deep-space model (SDP4), which is not available.");
-        }
-
-        propagator = new Sgp4Propagator(orbit.ElementSet);
+        // Orbits with a period of 225 minutes or more take the deep-space model.
+        propagator = orbit.ElementSet.isDeep() ? new Sdp4Propagator(orbit.ElementSet) : new Sgp4Propagator(orbit.ElementSet);
     }
 
     /// <summary>

@@ -8,11 +8,11 @@ namespace QUARONEX.LibGo.Data.Numerics.SatOrbProp.Propagate;
 /// </summary>
 public class Sgp4Propagator : AbstractPropagator
 {
-    private readonly ElementSet es;
+    protected readonly ElementSet es;
     private readonly bool isimp;
-    private readonly double aodp, xnodp, cosio, sinio, x3thm1, x1mth2, x7thm1, eta;
-    private readonly double c1, c4, c5, d2, d3, d4, delmo, sinmo, omgcof, xmcof, xnodcf;
-    private readonly double t2cof, t3cof, t4cof, t5cof, xlcof, aycof, xmdot, omgdot, xnodot;
+    protected readonly double aodp, xnodp, cosio, sinio, x3thm1, x1mth2, x7thm1;
+    private readonly double eta, c5, d2, d3, d4, delmo, sinmo, omgcof, xmcof, t3cof, t4cof, t5cof;
+    protected readonly double c1, c4, xnodcf, t2cof, xlcof, aycof, xmdot, omgdot, xnodot;
 
     public Sgp4Propagator(ElementSet es)
     {
@@ -125,6 +125,15 @@ public class Sgp4Propagator : AbstractPropagator
         double a = aodp * tempa * tempa;
         double e = es.EO - tempe;
         double xl = xmp + omega + xnode + xnodp * templ;
+        return Periodics(a, e, omega, xnode, xl, es.XINCL);
+    }
+
+    /// <summary>
+    /// Long and short period periodics of the mean elements after the secular update, and the
+    /// position and velocity they give.
+    /// </summary>
+    protected OrbitalState Periodics(double a, double e, double omega, double xnode, double xl, double xinc)
+    {
         double beta = Math.Sqrt(1.0 - e * e);
         double xn = C1.XKE / Math.Pow(a, 1.5);
 
@@ -187,7 +196,7 @@ public class Sgp4Propagator : AbstractPropagator
         double rk = r * (1.0 - 1.5 * temp2 * betal * x3thm1) + 0.5 * temp1 * x1mth2 * cos2u;
         double uk = u - 0.25 * temp2 * x7thm1 * sin2u;
         double xnodek = xnode + 1.5 * temp2 * cosio * sin2u;
-        double xinck = es.XINCL + 1.5 * temp2 * cosio * sinio * cos2u;
+        double xinck = xinc + 1.5 * temp2 * cosio * sinio * cos2u;
         double rdotk = rdot - xn * temp1 * x1mth2 * sin2u;
         double rfdotk = rfdot + xn * temp1 * (x1mth2 * cos2u + 1.5 * x3thm1);
 
