@@ -1,5 +1,7 @@
+using QUARONEX.LibGo.Data.Numerics.SatOrbProp;
 using QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers;
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.Numerics.Tests;
 
@@ -45,5 +47,29 @@ public class OrbitPropagationTests
         Assert.Equal(-1.30113538, state.Velocity.X / 1000, 0.0001);
         Assert.Equal(-1.15131518, state.Velocity.Y / 1000, 0.0001);
         Assert.Equal(-0.28333528, state.Velocity.Z / 1000, 0.0001);
+    }
+
+    [Fact]
+    public void GeostationarySatelliteStaysOverItsStation()
+    {
+        // Period of one sidereal day: SDP4 with the synchronous resonance terms.
+        var geo = new TleEntry("GEO",
+            "1 28626U 05008A   08210.50000000 -.00000100  00000-0  10000-3 0  9995",
+            "2 28626   0.0500 100.0000 0002000  50.0000 210.0000  1.00272000 12340");
+        var propagator = geo.GetPropagator();
+        var satellite = new SatelliteInformation { Name = "GEO", MaxOffNadirAngle = 45 };
+        var day = new SimulationParameters(geo.CreateOrbit().EpochTimeJulian, 25, 3600);
+
+        var first = SatelliteOrbitPropagation.GenerateSopPoints(ProcessInfo.NoDialog, propagator, satellite,
+            day with { stepCount = 1 }, new ObserverPosition(new DVector3(0, 0, 0)), null, null).Single();
+        var below = new ObserverPosition(new DVector3(first.Position.X, first.Position.Y, 0));
+        var opposite = new ObserverPosition(new DVector3(first.Position.X + 180, 0, 0));
+
+        // Seen from the ground below, the satellite stays near the zenith all day; from the far
+        // side of the earth it never rises.
+        Assert.All(SatelliteOrbitPropagation.GenerateSopPoints(ProcessInfo.NoDialog, propagator, satellite, day, below, null, null),
+            p => Assert.InRange(p.TargetElevation, 85, 90));
+        Assert.All(SatelliteOrbitPropagation.GenerateSopPoints(ProcessInfo.NoDialog, propagator, satellite, day, opposite, null, null),
+            p => Assert.True(p.TargetElevation < 0));
     }
 }
