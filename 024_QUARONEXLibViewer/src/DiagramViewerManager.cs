@@ -137,7 +137,7 @@ public class DiagramViewerManager : GuiMapViewerManager
     {
         throw new Exception("Cannot add new MapViewer!");
     }
-    public override LibGo.Viewers.IMapControl? GetActiveMapControl()
+    public override IMapControl? GetActiveMapControl()
     {
         return form.MapControl;
     }

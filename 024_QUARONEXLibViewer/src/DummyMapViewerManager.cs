@@ -60,7 +60,7 @@ public class DummyMapViewerManager : MapViewerManager
         // always create Pyramids using the default settings
         return new AlwaysCreatePyramid(PyramidOptions.Default, true);
     }
-    public override LibGo.Viewers.IMapControl? GetActiveMapControl()
+    public override IMapControl? GetActiveMapControl()
     {
         return activeMapControl;
     }

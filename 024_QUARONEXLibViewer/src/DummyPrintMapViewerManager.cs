@@ -46,7 +46,7 @@ public class DummyPrintMapViewerManager : MapViewerManager
         return new AlwaysCreatePyramid(PyramidOptions.Default, true);
     }
 
-    public override LibGo.Viewers.IMapControl GetActiveMapControl()
+    public override IMapControl GetActiveMapControl()
     {
         return mapControl;
     }

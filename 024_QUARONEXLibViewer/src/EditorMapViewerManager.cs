@@ -106,7 +106,7 @@ public class EditorMapViewerManager : GuiMapViewerManager
     {
         throw new Exception("Cannot add new MapViewer!");
     }
-    public override LibGo.Viewers.IMapControl? GetActiveMapControl()
+    public override IMapControl? GetActiveMapControl()
     {
         return MapControl;
     }

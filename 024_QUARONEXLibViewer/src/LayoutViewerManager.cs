@@ -130,7 +130,7 @@ namespace QUARONEX.LibViewer
         {
             throw new Exception("Cannot add new MapViewer!");
         }
-        public override LibGo.Viewers.IMapControl? GetActiveMapControl()
+        public override IMapControl? GetActiveMapControl()
         {
             return MapControl;
         }

@@ -2,16 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using QUARONEX.LibGo.Belisarius;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Statics;
-using QUARONEX.LibViewer.Symbols;
-using QUARONEX.LibViewer.Symbols.Editing;
-
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {
     /// <summary>

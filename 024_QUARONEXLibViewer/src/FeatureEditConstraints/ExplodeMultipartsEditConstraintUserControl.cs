@@ -6,8 +6,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Statics;
-
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {
     /// <summary>

@@ -2,16 +2,11 @@ using System.Linq;
 using System.Windows.Forms;
 using Grendgine.Collada;
 using QUARONEX.LibGo.Data;
-using QUARONEX.LibGo.Data.BusinessLogic;
-using QUARONEX.LibGo.Data.Builder;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Statics;
-using QUARONEX.LibViewer.Symbols.Editing;
-
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {
     /// <summary>

@@ -7,10 +7,7 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Validation;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibViewer.Forms.SimpleInput;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Statics;
-
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {
     /// <summary>

@@ -10,7 +10,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 using QUARONEX.LibGo.Data.Raster.Algorithms.PixelProcessors;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.Controls;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;

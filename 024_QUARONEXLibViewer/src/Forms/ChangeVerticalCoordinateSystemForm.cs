@@ -13,7 +13,6 @@ using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.Helpers3D;
 using QUARONEX.LibViewer.Layer;
 
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;

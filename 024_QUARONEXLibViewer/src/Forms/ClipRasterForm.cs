@@ -1,10 +1,8 @@
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Raster;
-using QUARONEX.LibGo.Tools.BorderTools;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.Extension;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Helpers;

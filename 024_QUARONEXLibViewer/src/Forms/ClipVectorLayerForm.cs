@@ -5,7 +5,6 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.Helpers;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.NativeInterfaces;
 using QUARONEX.LibGo.Threading;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;

@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.WinGDI;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;

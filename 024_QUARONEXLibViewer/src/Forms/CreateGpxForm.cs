@@ -1,18 +1,13 @@
-using QUARONEX.LibGo.Data.Feature.FeatureTables;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Model;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.WinForms.Helpers.HelpTopicProvider;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Object2d;
-using QUARONEX.LibViewer.Renderer;
 using System.ComponentModel;
 
 namespace QUARONEX.LibViewer.Forms

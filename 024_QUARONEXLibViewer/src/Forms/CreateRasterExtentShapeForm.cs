@@ -18,7 +18,6 @@ using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Controls;
-using QUARONEX.LibViewer.Data.Search.Controls;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;

@@ -5,7 +5,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Raster.Helpers;
-using QUARONEX.LibGo.Forms;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag.Localization;
 using QUARONEX.LibGo.Raster;

@@ -11,7 +11,6 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.Helpers.Enums;
 using QUARONEX.LibViewer.Layer;
 
 namespace QUARONEX.LibViewer.Forms

@@ -5,7 +5,7 @@ using System.Xml;
 
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.WinForms.Helpers.TabOrderManager;
+using static QUARONEX.LibGo.WinForms.Helpers.TabOrderManager;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;

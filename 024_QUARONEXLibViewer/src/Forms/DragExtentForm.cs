@@ -1,7 +1,7 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibViewer.Helpers.LocalizedExpressions;
+using static QUARONEX.LibViewer.Helpers.LocalizedExpressions;
 
 namespace QUARONEX.LibViewer.Forms
 {

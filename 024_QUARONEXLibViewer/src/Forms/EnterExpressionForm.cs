@@ -1,12 +1,10 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Helpers;
-using QUARONEX.LibGo.Extensions;
-using QUARONEX.LibGo.Geometry;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibViewer.Helpers.LocalizedExpressions;
+using static QUARONEX.LibViewer.Helpers.LocalizedExpressions;
 
 namespace QUARONEX.LibViewer.Forms
 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Data;
 using QUARONEX;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Vector.Geometries;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.WinForms;

@@ -1,9 +1,7 @@
 using System.ComponentModel;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.WinForms.GuiStrings;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibViewer.Catalog;
 using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Rendering;

@@ -1,10 +1,7 @@
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Library;
-using QUARONEX.LibGo.SatelliteSceneSearch.Services;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.PreProcessing;
 using QUARONEX.LibViewer.Rendering.Printing;
 using System;
 using System.ComponentModel;

@@ -1,10 +1,8 @@
-using QUARONEX.LibGo.Algorithms.Strings;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms.PolygonExtraction;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.SpatialReferences;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Stream;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;

@@ -4,7 +4,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
-using QUARONEX.LibViewer.Drawing;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;

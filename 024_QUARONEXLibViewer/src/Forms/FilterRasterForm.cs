@@ -18,7 +18,7 @@ using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibGo.Helpers.DataFilter;
+using static QUARONEX.LibGo.Helpers.DataFilter;
 
 #endregion
 

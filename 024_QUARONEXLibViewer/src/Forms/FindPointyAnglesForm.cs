@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Primitives;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;

@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Arithmetic;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;

@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.Resources;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

@@ -4,29 +4,20 @@ using System.Windows.Forms;
 using System.Xml;
 
 using QUARONEX.LibGo;
-using QUARONEX.LibGo.ArrayEx;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.DataClasses;
-using QUARONEX.LibGo.DataClasses.Selections;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Extensions;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.WinForms;
 
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.ObjectFormStuff;
-
 using QUARONEX.LibGo.Xml;
 
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.Infos;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Controls;
-using QUARONEX.LibViewer.Renderable;
-
 using ResLibViewerStrings = QUARONEX.LibViewer.ResLibViewerStrings;
 
 namespace QUARONEX.LibViewer.Forms

@@ -9,7 +9,6 @@ namespace QUARONEX.LibViewer.Forms
 	using QUARONEX.LibGo.WinForms;
 	using QUARONEX.LibGo.WinForms.Helpers;
 	using QUARONEX.LibGo.WinForms.TreeViewAdv;
-	using QUARONEX.LibGo.WinForms.TreeViewAdv.Actions;
 	using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 	using QUARONEX.LibViewer.Helpers;
 	using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;

@@ -5,7 +5,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.Services;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.PointCloud;
 

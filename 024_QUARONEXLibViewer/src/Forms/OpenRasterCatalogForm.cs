@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag.Localization;
-using QUARONEX.LibGo.Quadtree;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;

@@ -8,7 +8,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Drawing.Raster;
-using QUARONEX.LibGo.Quadtree;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibGo.WinForms;

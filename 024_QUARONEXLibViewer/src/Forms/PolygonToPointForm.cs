@@ -1,9 +1,7 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Enums.WinForms;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.SpatialReferenceSystems.Projections;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;

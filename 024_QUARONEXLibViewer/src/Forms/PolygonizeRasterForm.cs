@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
-using QUARONEX.LibGo.DataSources.Raster;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;

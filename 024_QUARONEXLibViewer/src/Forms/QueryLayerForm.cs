@@ -14,7 +14,6 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.IO;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;

@@ -19,7 +19,6 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibGo.Xml;
-using QUARONEX.LibViewer.Helpers.Drawing;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapTools;

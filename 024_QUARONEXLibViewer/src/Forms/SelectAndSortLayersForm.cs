@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using QUARONEX.LibGo;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Map;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibGo.Helpers;

@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.VectorTile.DataOnVectorTile;
 using QUARONEX.LibGo.WinForms;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using QUARONEX.LibGo;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.MapTools;
 using QUARONEX.LibGo.PropertyBag.Localization;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;

@@ -2,7 +2,6 @@ using QUARONEX.LibGo;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.Extensions;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibViewer.Layer;

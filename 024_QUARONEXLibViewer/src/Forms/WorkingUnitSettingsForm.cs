@@ -9,8 +9,6 @@ namespace QUARONEX.LibViewer.Forms {
 	using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 	using QUARONEX.LibGo.Xml;
 	using QUARONEX.LibViewer.Layer;
-	using QUARONEX.LibViewer.Xml;
-
 	using System.Collections.Generic;
 	using System.Linq;
 	using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;

@@ -9,7 +9,6 @@ using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Helpers.Symbols;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers;
-using QUARONEX.LibViewer.View3D.Helpers.Materials;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;

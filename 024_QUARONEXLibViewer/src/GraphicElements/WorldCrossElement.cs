@@ -8,7 +8,6 @@ using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using Vortice.Direct3D11;
-using QUARONEX.LibViewer.View3D.MeshContexts;
 using QUARONEX.LibGo.Drawing;
 using System.Numerics;
 

@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.Data.Feature.ColumnHelpers;
-using QUARONEX.LibViewer.Forms.Settings;
 using System.Collections.Generic;
 namespace QUARONEX.LibViewer.Helpers
 {

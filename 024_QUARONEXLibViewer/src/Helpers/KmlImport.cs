@@ -1,7 +1,6 @@
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.CoordinateTransformation;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;

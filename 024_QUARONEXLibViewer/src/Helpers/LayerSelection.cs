@@ -182,7 +182,7 @@ namespace QUARONEX.LibViewer.Helpers
             }
         }
 
-        public void CheckSelected(QUARONEX.LibViewer.Helpers.IMapControl mapControl, bool setChecked)
+        public void CheckSelected(QUARONEX.LibViewer.IMapControl mapControl, bool setChecked)
         {
             if (SelectedLayers.Count > 0)
             {
@@ -197,7 +197,7 @@ namespace QUARONEX.LibViewer.Helpers
             }
         }
 
-        public void ToggleSelected(QUARONEX.LibViewer.Helpers.IMapControl mapControl)
+        public void ToggleSelected(QUARONEX.LibViewer.IMapControl mapControl)
         {
             if (SelectedLayers.Count > 0)
             {
@@ -216,7 +216,7 @@ namespace QUARONEX.LibViewer.Helpers
         /// Textures exist only in the 3D viewer; other controls are ignored, and only layers inside
         /// the 3D extent are changed.
         /// </summary>
-        public void CheckSelectedTexture(QUARONEX.LibViewer.Helpers.IMapControl mapControl, bool setChecked)
+        public void CheckSelectedTexture(QUARONEX.LibViewer.IMapControl mapControl, bool setChecked)
         {
             if (SelectedLayers.Count > 0)
                 if (mapControl is QUARONEX.LibViewer.View3D.Controls.ViewerControl control)
@@ -232,7 +232,7 @@ namespace QUARONEX.LibViewer.Helpers
                 }
         }
 
-        public void ToggleSelectedTexture(QUARONEX.LibViewer.Helpers.IMapControl mapControl)
+        public void ToggleSelectedTexture(QUARONEX.LibViewer.IMapControl mapControl)
         {
             if (SelectedLayers.Count > 0)
                 if (mapControl is QUARONEX.LibViewer.View3D.Controls.ViewerControl control)
@@ -280,7 +280,7 @@ namespace QUARONEX.LibViewer.Helpers
         /// One selected layer shows its own menu; several show the combined menu, which is null if
         /// no entry applied, and then nothing is shown.
         /// </summary>
-        public void ShowLayerContextMenu(QUARONEX.LibViewer.Helpers.IMapControl mapControl, System.Windows.Forms.Control control, System.Drawing.Point location)
+        public void ShowLayerContextMenu(QUARONEX.LibViewer.IMapControl mapControl, System.Windows.Forms.Control control, System.Drawing.Point location)
         {
             if (SelectedLayers.Count > 0)
                 if (SelectedLayers.Count == 1)
@@ -493,7 +493,7 @@ namespace QUARONEX.LibViewer.Helpers
 
         #region Public methods
 
-        public void ZoomToSelected(QUARONEX.LibViewer.Helpers.IMapControl mapControl)
+        public void ZoomToSelected(QUARONEX.LibViewer.IMapControl mapControl)
         {
             main.ZoomTo(SelectedLayers, mapControl);
             mapControl.Focus();
@@ -503,7 +503,7 @@ namespace QUARONEX.LibViewer.Helpers
         /// Grouping needs a common parent, every layer allowing drag, and no mix of graphics and
         /// non-graphics layers; the parent is cast to the matching group type.
         /// </summary>
-        public void MoveSelectedToNewGroup(QUARONEX.LibViewer.Helpers.IMapControl mapControl)
+        public void MoveSelectedToNewGroup(QUARONEX.LibViewer.IMapControl mapControl)
         {
             if (SelectedLayers.Count > 0)
             {
@@ -604,7 +604,7 @@ namespace QUARONEX.LibViewer.Helpers
                     ContextMenu.Items.Add(new System.Windows.Forms.ToolStripSeparator());
             }
 
-            public MultiSelectionContextMenu(QUARONEX.LibViewer.Helpers.IMapControl mapControl, LayerSelection layerSelection)
+            public MultiSelectionContextMenu(QUARONEX.LibViewer.IMapControl mapControl, LayerSelection layerSelection)
             {
                 this.mapControl = mapControl;
                 this.layerSelection = layerSelection;

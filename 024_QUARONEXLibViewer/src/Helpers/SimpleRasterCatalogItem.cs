@@ -13,7 +13,7 @@ using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.DGeometry;
+using static QUARONEX.LibGo.Vector.DGeometry;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Xml;

@@ -1,6 +1,6 @@
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
-using QUARONEX.LibGo.Vector.DGeometry;
+using static QUARONEX.LibGo.Vector.DGeometry;
 
 namespace QUARONEX.LibViewer.Helpers;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;

@@ -36,7 +36,7 @@ using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.HistogramViewer;
 using QUARONEX.LibViewer.UITypeEditors;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
-using IMapControl = QUARONEX.LibGo.Drawing.Vector.IMapControl;
+using IMapControl = QUARONEX.LibViewer.IMapControl;
 using Size = System.Drawing.Size;
 using Point = System.Drawing.Point;
 

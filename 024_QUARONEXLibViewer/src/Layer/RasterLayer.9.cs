@@ -18,7 +18,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.PropertyBag;
-using QUARONEX.LibGo.PropertyBag.PropBag;
+using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.SatelliteSceneSearch;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;

@@ -1,7 +1,5 @@
 using QUARONEX.LibGo;
-using QUARONEX.LibGo.Controls;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.ExMath;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibGo.WinForms.Helpers;

@@ -8,7 +8,6 @@ using QUARONEX.LibGo.Helpers;
 
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.MapControls;
 using QUARONEX.LibViewer.MapCommands;
 
 #endregion

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibViewer.Main.Data;
 using QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibViewer.View3D.Controls;
 using System;

@@ -4,19 +4,13 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.SatelliteSceneSearch.Maxar;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Editing;
-using QUARONEX.LibGo.Vector.FeatureEditing;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.Symbols;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Symbols;
-
 namespace QUARONEX.LibViewer.MapTools
 {
     /// <summary>

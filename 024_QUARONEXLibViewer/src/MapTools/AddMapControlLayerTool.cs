@@ -1,9 +1,6 @@
 using System.Windows.Forms;
-using QUARONEX.LibGo.Configuration;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Editing;
-using QUARONEX.LibGo.Vector.FeatureEditing;
 using QUARONEX.LibViewer.Layer;
 
 namespace QUARONEX.LibViewer.MapTools

@@ -3,8 +3,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibViewer.Symbols;
-
 namespace QUARONEX.LibViewer.MapTools
 {
     /// <summary>

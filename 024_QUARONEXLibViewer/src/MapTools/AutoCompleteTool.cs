@@ -7,14 +7,10 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.SatelliteSceneSearch.Maxar;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Editing;
-using QUARONEX.LibGo.Vector.FeatureEditing;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.Symbols;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Settings;
 

@@ -9,24 +9,14 @@ using System.Drawing.Drawing2D;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.IO;
 using QUARONEX.LibGo.Threading;
-using QUARONEX.LibGo.Geodesy;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo.Vector.Helpers;
-using QUARONEX.LibGo.Vector.DxfTools;
 using QUARONEX.LibGo.WinForms.Helpers;
 
-using QUARONEX.LibViewer.Gis;
-using QUARONEX.LibViewer.Gis.Project;
-using QUARONEX.LibViewer.Gis.Layer;
-using QUARONEX.LibViewer.Gps;
-using QUARONEX.LibViewer.Ifc;
 using QUARONEX.LibViewer.GraphicElements;
-using QUARONEX.LibViewer.Coordinates;
-using QUARONEX.LibViewer.MapMeasuring;
 using QUARONEX.LibViewer.Forms;
 
 

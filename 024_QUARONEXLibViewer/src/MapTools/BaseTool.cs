@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Localization;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
@@ -14,10 +13,6 @@ using QUARONEX.LibViewer.View3D.Helpers;
 using Rectangle = System.Drawing.Rectangle;
 using Point = System.Drawing.Point;
 using Image = System.Drawing.Image;
-using QUARONEX.LibGo.Licensing;
-
-
-
 namespace QUARONEX.LibViewer.MapTools
 {
 	/// <summary>

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Localization;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.GraphicElements;

@@ -7,8 +7,6 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Licensing;
-using QUARONEX.LibGo.Localization;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.GraphicElements;

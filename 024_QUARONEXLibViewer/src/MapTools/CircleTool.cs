@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Localization;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.GraphicElements;
 

@@ -8,7 +8,6 @@ using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Version3;
 using static QUARONEX.LibGo.Vector.GeometryOperator;
 using static QUARONEX.LibGo.Vector.Helpers.LinesToPolygonsHelpers;
 using GlobalLog = QUARONEX.LibGo.Helpers.GlobalLog;

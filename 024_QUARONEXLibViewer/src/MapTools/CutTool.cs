@@ -19,8 +19,6 @@ using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Tools;
-
 namespace QUARONEX.LibViewer.MapTools
 {
     public class CutTool : BaseSketchTool

@@ -4,8 +4,6 @@ using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.Thread;
-using QUARONEX.LibGo.Security;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer;

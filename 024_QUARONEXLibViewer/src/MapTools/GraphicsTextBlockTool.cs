@@ -1,12 +1,7 @@
-using QUARONEX.LibGo.WinForms.Dialogs;
 using System;
 using System.Windows.Forms;
-using QUARONEX.LibGo.ApplicationBase;
-using QUARONEX.LibGo.DebugHelpers;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Extensions;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Interfaces;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
@@ -14,15 +9,12 @@ using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Legend;
 using SharpGen.Runtime.Win32;
 using QUARONEX.LibViewer.View3D;
 using QUARONEX.LibViewer.View3D.Controls;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
-using QUARONEX.LibViewer.Editing;
-
 namespace QUARONEX.LibViewer.MapTools;
 
 /// <summary>

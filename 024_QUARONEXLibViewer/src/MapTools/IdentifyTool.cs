@@ -14,7 +14,6 @@ using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
-using QUARONEX.LibGo.WinForms.TreeViewAdv.Model;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;

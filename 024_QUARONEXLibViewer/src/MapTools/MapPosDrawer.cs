@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using QUARONEX.LibGo.Base;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Extensions;

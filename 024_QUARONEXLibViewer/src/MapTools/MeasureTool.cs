@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Operators;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Forms;

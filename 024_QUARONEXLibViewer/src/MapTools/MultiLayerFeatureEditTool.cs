@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Factories;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using QUARONEX.LibGo.Base.StrRes;
 using QUARONEX.LibGo.Raster;
 
 namespace QUARONEX.LibViewer.MapTools;

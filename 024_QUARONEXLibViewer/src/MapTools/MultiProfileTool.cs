@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using QUARONEX.LibGo;
-using QUARONEX.LibGo.Base;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
@@ -13,8 +12,6 @@ using QUARONEX.LibViewer.Extensions;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.SQLite;
-
 namespace QUARONEX.LibViewer.MapTools;
 
 /// <summary>

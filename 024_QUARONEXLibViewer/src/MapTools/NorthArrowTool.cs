@@ -10,7 +10,6 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibViewer.IO;
 using QUARONEX.LibViewer.View3D.Controls;
 
 

@@ -8,7 +8,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Geom;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
@@ -21,8 +20,8 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Helpers;
-using IMapControl = QUARONEX.LibViewer.Controls.IMapControl;
-using MapControl = QUARONEX.LibViewer.Controls.MapControl;
+using IMapControl = QUARONEX.LibViewer.IMapControl;
+using MapControl = QUARONEX.LibViewer.MapControl;
 
 namespace QUARONEX.LibViewer.MapTools {
     /// <summary>

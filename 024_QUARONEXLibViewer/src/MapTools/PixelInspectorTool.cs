@@ -12,8 +12,8 @@ using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers;
-using IMapControl = QUARONEX.LibViewer.Controls.IMapControl;
-using MapControl = QUARONEX.LibViewer.Controls.MapControl;
+using IMapControl = QUARONEX.LibViewer.IMapControl;
+using MapControl = QUARONEX.LibViewer.MapControl;
 
 namespace QUARONEX.LibViewer.MapTools {
     /// <summary>

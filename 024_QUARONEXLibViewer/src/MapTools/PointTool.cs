@@ -3,7 +3,7 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibViewer.Helpers;
-using MapControl = QUARONEX.LibViewer.Controls.MapControl;
+using MapControl = QUARONEX.LibViewer.MapControl;
 
 namespace QUARONEX.LibViewer.MapTools {
     /// <summary>

@@ -13,7 +13,7 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Controls;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;
-using MapControl = QUARONEX.LibViewer.Controls.MapControl;
+using MapControl = QUARONEX.LibViewer.MapControl;
 
 namespace QUARONEX.LibViewer.MapTools {
     /// <summary>

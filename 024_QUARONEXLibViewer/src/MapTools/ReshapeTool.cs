@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.Helpers;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Enumerables.Enumerators;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;

@@ -3,7 +3,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Drawing.Vector.UI;
-using QUARONEX.LibGo.Enumerables;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;

@@ -6,9 +6,6 @@ using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Symbols;
-using QUARONEX.LibViewer.Vertices;
-
 namespace QUARONEX.LibViewer.Modules
 {
     /// <summary>

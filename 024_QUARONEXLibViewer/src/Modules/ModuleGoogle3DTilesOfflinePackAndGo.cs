@@ -1,8 +1,5 @@
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibViewer.Symbols;
-using QUARONEX.LibViewer.Vertices;
-
 namespace QUARONEX.LibViewer.Modules
 {
     /// <summary>

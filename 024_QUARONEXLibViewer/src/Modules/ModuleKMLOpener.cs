@@ -4,15 +4,11 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Symbols;
-using QUARONEX.LibGo.DataExchange;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.MultiUser;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.WinForms.Symbols;
-
 namespace QUARONEX.LibViewer.Modules
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using QUARONEX.AppBase.Interfaces;
-using QUARONEX.LibGo.Interfaces.GIS;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Helpers;

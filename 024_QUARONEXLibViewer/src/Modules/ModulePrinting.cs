@@ -1,7 +1,4 @@
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibViewer.Layout;
-using QUARONEX.LibViewer.Layout.LayoutViewer;
-
 namespace QUARONEX.LibViewer.Modules;
 
 public sealed class ModulePrinting : ModuleBase

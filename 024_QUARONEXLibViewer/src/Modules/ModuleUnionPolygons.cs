@@ -1,19 +1,13 @@
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.SatelliteSceneSearch.Maxar;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Editing;
-using QUARONEX.LibGo.Vector.FeatureEditing;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.Symbols;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using MapToolsViewer = QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Symbols;
-using NativeMethods = QUARONEX.LibGo.WinForms.Helpers.NativeMethods;
 
 namespace QUARONEX.LibViewer.Modules
 {

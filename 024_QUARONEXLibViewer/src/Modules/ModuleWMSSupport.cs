@@ -6,8 +6,6 @@ using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Symbols;
-
 namespace QUARONEX.LibViewer.Modules
 {
     /// <summary>

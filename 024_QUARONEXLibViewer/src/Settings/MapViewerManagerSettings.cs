@@ -28,6 +28,7 @@ public class MapViewerManagerSettings
 	public readonly ViewingSettings ViewingSettings;
 	public readonly SearchSettings SearchSettings;
 	public readonly FeatureEditingSettings FeatureEditingSettings;
+	public readonly GpsSettings GpsSettings;
 	public readonly KeyShortCutManager KeyShortCutManager;
 	public readonly SpecialKeyControls SpecialKeyControls;
 
@@ -51,6 +52,7 @@ public class MapViewerManagerSettings
 			ViewingSettings = parentManager.ViewingSettings;
 			SearchSettings = parentManager.SearchSettings;
 			FeatureEditingSettings = parentManager.FeatureEditingSettings;
+			GpsSettings = parentManager.GpsSettings;
 			KeyShortCutManager = parentManager.KeyShortCutManager;
 			SpecialKeyControls = parentManager.SpecialKeyControls;
 		}
@@ -61,6 +63,7 @@ public class MapViewerManagerSettings
 			ViewingSettings = new ViewingSettings(appConfig, SymbolLists);
 			SearchSettings = new SearchSettings(appConfig);
 			FeatureEditingSettings = new FeatureEditingSettings(appConfig);
+			GpsSettings = new GpsSettings();
 			KeyShortCutManager = new KeyShortCutManager();
 			SpecialKeyControls = new SpecialKeyControls(appConfig, KeyShortCutManager);
 		}
@@ -87,6 +90,7 @@ public class MapViewerManagerSettings
 		ViewingSettings = settings.ViewingSettings;
 		SearchSettings = settings.SearchSettings;
 		FeatureEditingSettings = settings.FeatureEditingSettings;
+		GpsSettings = settings.GpsSettings;
 		KeyShortCutManager = keyShortCutManager ?? settings.KeyShortCutManager;
 		SpecialKeyControls = keyShortCutManager == null ? settings.SpecialKeyControls : new SpecialKeyControls(settings.AppConfig, keyShortCutManager);
 	}

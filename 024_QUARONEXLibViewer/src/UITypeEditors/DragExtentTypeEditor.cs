@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Drawing.Vector.P2;
 using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;

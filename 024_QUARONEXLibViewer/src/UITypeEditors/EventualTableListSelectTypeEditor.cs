@@ -7,7 +7,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
-using QUARONEX.LibGo.WinForms.UiTypeEditor;
 using QUARONEX.LibViewer.Layer;
 
 namespace QUARONEX.LibViewer.UITypeEditors

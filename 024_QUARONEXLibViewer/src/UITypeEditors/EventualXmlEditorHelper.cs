@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.Serializers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Forms;
 

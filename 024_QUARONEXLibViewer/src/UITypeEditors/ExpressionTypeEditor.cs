@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Helpers;
 using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.WinForms.UiTypeEditor;
 using QUARONEX.LibViewer.Helpers.Expressions;
 using QUARONEX.LibViewer.Layer;
 

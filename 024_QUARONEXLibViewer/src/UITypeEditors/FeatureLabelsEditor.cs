@@ -4,12 +4,9 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.WinForms.UiTypeEditor;
 using 
 System.Collections.Generic;
 using QUARONEX.LibViewer.Forms;
-using QUARONEX.LibViewer.Layer.FeatureLayers;
-
 namespace QUARONEX.LibViewer.UITypeEditors
 {
 	public class FeatureLabelsEditor : UITypeEditor

@@ -6,7 +6,6 @@ using QUARONEX.LibGo.Helpers;
 using static QUARONEX.LibGo.PropertyBag.PropBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
-using QUARONEX.LibGo.WinForms.TreeViewAdv.NodeBinding;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 
 namespace QUARONEX.LibViewer.UITypeEditors

@@ -6,8 +6,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using QUARONEX.LibViewer.Global;
-
 namespace QUARONEX.LibViewer.Helpers.ArrangeableCommands
 {
     /// <summary>

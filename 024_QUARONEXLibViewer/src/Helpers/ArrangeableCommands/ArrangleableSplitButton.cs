@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
 using QUARONEX.LibGo.Xml;
-using QUARONEX.LibViewer.Global;
 using System.Xml;
 using System.Windows.Forms;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QUARONEX.LibGo.Vector.Analysis;
 using System.Data;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo;

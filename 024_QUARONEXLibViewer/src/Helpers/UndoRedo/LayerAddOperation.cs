@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.IO;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Layer;

@@ -1,8 +1,6 @@
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibGo.IO;
-
 namespace QUARONEX.LibViewer.Helpers.UndoRedo;
 
 public class LayerRemoveOperation : SimpleUndoRedoOperation

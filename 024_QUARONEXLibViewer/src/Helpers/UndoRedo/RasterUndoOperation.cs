@@ -1,5 +1,4 @@
 using System.IO;
-using QUARONEX.LibGo.IO;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Layer;
