@@ -1,6 +1,3 @@
-using System.Reflection;
-using System.Runtime.InteropServices;
-using System.Runtime.Loader;
 using OSGeo.GDAL;
 using OSGeo.OGR;
 using OSGeo.OSR;
@@ -17,11 +14,7 @@ public class GeoTiffTests
 {
     static GeoTiffTests()
     {
-        // Debian ships only the versioned files (libgdal.so.32, libgeos_c.so.1) without the -dev
-        // packages, which the runtime's probing for "gdal" and "geos_c" does not find. Mapped as
-        // GDALInitializer maps them, until GDALInitializer itself builds.
-        AssemblyLoadContext.Default.ResolvingUnmanagedDll += (Assembly assembly, string name) =>
-            NativeLibrary.TryLoad(name == "gdal" ? "libgdal.so.32" : name == "geos_c" ? "libgeos_c.so.1" : name, out var handle) ? handle : IntPtr.Zero;
+        GdalTestSetup.EnsureInitialized();
         Gdal.AllRegister();
     }
 

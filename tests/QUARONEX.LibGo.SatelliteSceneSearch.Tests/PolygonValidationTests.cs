@@ -1,10 +1,13 @@
 using System.ComponentModel.DataAnnotations;
+using QUARONEX.LibGo.Data.GDAL.Tests;
 
 namespace QUARONEX.LibGo.SatelliteSceneSearch.Tests;
 
 // Parses the scene extent through GeometryConverter.WktConverter (GDAL's WKT converter, registered by GDALInitializer).
 public class PolygonValidationTests
 {
+    static PolygonValidationTests() => GdalTestSetup.EnsureInitialized();
+
     [Fact]
     public void QuicklookRequest_WithInvalidSceneExtent_IsRefused()
     {

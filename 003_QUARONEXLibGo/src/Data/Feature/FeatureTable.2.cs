@@ -49,7 +49,11 @@ public enum ExtendedColumnProperty
 	Precision,
 	Width,
 	DateTimeFormat,
-	ArrayElementType
+	ArrayElementType,
+
+	// names the GDAL feature helpers use: the decimals of a number column (OGR field precision), the format of a date/time column
+	UnnecessaryDecimals = Precision,
+	CustomFormat = DateTimeFormat
 }
 
 public delegate void ColumnDefinitionsChangedEventHandler(FeatureTable featClass);

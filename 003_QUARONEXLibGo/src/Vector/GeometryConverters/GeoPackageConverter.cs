@@ -52,6 +52,12 @@ public enum GeoPackageGeometryFlag : byte
 	/// </summary>
 	Reserved1 = 64,
 	Reserved2 = 128,
+
+	// names the GDAL GeoPackage converter uses for the envelope codes
+	EnvelopeXy = EnvelopeXY,
+	EnvelopeZ = EnvelopeXYZ,
+	EnvelopeYZ = EnvelopeXYM,
+	EnvelopeXyz = EnvelopeXYZM,
 }
 
 #pragma warning disable CS0618

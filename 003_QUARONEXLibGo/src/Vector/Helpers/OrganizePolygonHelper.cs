@@ -128,7 +128,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
         /// Rebuilds the multipolygon only when some ring changed its role or its shell, and
         /// otherwise returns the same instance. Problems may be null.
         /// </summary>
-        public static DMultiPolygon OrganizePolygon(DMultiPolygon poly, OrganizePolygonMode mode, List<ProblemPosition> problems)
+        public static DMultiPolygon OrganizePolygon(DMultiPolygon poly, OrganizePolygonMode mode, List<ProblemPosition> problems = null)
         {
             // A single polygon without holes has nothing to reorganize.
             if (mode == OrganizePolygonMode.Skip || poly == null || (poly.Polygons.Length == 1 && poly.Polygons[0].InRings.Length == 0))

@@ -37,9 +37,6 @@ public static partial class GDALInitializer
     public static bool InitializedDefault { get; private set; } = false;
     public static Dictionary<string, Dictionary<string, string>> CreationOptions = new();
     public static bool RewindPolygonOnWriteShapeBin = false;
-    public static OrganizePolygonMode OrganizePolygonModeShapeBin = OrganizePolygonMode.Skip;
-    public static OrganizePolygonMode OrganizePolygonModeGml = OrganizePolygonMode.Skip;
-    public static int VectorMBTilesMaxZoom = 11;
     public static GdalAdviseReadMode AdviseReadMode = GdalAdviseReadMode.Buffer;
 
     public static bool? GDALDLLSRegistered { get; private set; }

@@ -10,7 +10,7 @@ namespace QUARONEX.LibGo.Data.GDAL.CoordinateSystems
         /// <summary>
         /// Gets underlying OSGeo.OSR SpatialReference object
         /// </summary>
-        public static OSGeo.OSR.SpatialReference GetOsrSpatialReference(QUARONEX.LibGo.CoordinateSystems.ISpatRef spatRef)
+        public static OSGeo.OSR.SpatialReference GetOsrSpatialReference(this QUARONEX.LibGo.CoordinateSystems.ISpatRef spatRef)
         {
             // Non-GDAL implementations are converted from WKT; a null input gives null.
             return GDALSpatRef.GetGDALSpatRef(spatRef)?.OsrSpatialReference;

@@ -23,12 +23,12 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
 			this.DeleteField = editable;
 		}
 
-		public FeatureTableCaps(bool addFeature, bool deleteFeature, bool editFeature, bool addField, bool deleteField)
+		public FeatureTableCaps(bool sequentialWrite, bool deleteFeature, bool updateFeature, bool createField, bool deleteField)
 		{
-			this.AddFeature = addFeature;
+			this.AddFeature = sequentialWrite;
 			this.DeleteFeature = deleteFeature;
-			this.EditFeature = editFeature;
-			this.AddField = addField;
+			this.EditFeature = updateFeature;
+			this.AddField = createField;
 			this.DeleteField = deleteField;
 		}
 	}

@@ -97,15 +97,15 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
         public static GDALFeatureTableLoader Create(
             string connection,
             string name,
-            string query,
-            SpecialColumnNames specialColumnNames,
-            string? filterWhereClause,
-            DGeometry? filterGeometry,
-            WorkingUnitFilter? workingUnitFilter,
-            Setting<GeometryType> shapeTypeSetting,
-            Setting<bool> zAwareSetting,
-            Setting<ISpatRef> srcSpatRefSetting,
-            OverrideColumnProperty[] overrideColumnProperties)
+            string query = null,
+            SpecialColumnNames specialColumnNames = null,
+            string? filterWhereClause = null,
+            DGeometry? filterGeometry = null,
+            WorkingUnitFilter? workingUnitFilter = null,
+            Setting<GeometryType> shapeTypeSetting = default,
+            Setting<bool> zAwareSetting = default,
+            Setting<ISpatRef> srcSpatRefSetting = default,
+            OverrideColumnProperty[] overrideColumnProperties = null)
         {
             // The file path is derived here once, so every clone made through Create recomputes it
             // from whatever connection it is given.

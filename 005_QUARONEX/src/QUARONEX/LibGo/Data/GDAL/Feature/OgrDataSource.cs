@@ -222,7 +222,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
         /// Creates or reopens a dataset chosen by file extension; only rooted, valid paths go
         /// through the extension switch, and other connections are opened for update.
         /// </summary>
-        public static OgrDataSource CreateDataSource(string connection, FeatureTableCreationOptions creationOptions)
+        public static OgrDataSource CreateDataSource(string connection, FeatureTableCreationOptions creationOptions = null)
         {
 			creationOptions = creationOptions ?? FeatureTableCreationOptions.Default;
 

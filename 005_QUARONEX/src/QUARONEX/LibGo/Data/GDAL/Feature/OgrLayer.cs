@@ -4,7 +4,6 @@ using System.Data;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Feature.Attributes;
 using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;

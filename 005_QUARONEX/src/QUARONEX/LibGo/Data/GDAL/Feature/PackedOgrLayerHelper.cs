@@ -1,7 +1,6 @@
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Vfs;
 using OSGeo.GDAL;
 using OSGeo.OGR;
 using System;

@@ -8,7 +8,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector;
 /// <summary>
 /// Appends coordinates to an OGR geometry, either 3D or 2D depending on zAware.
 /// </summary>
-public static class GDALVectorDataHelpers
+public static partial class GDALVectorDataHelpers
 {
 	/// <summary>
 	/// When heights are used, they need at least as many entries as vecs. A default (uninitialized)
