@@ -166,7 +166,7 @@ namespace QUARONEX.LibViewer.MapTools
                 {
                     // The selection is cleared according to the user's setting before the new
                     // feature is selected, just as for a manual sketch.
-                    if (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature == ClearSelectionBeforeSketch.ActiveLayer)
+                    if (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature == ClearSelectionBeforeSketch.EditedLayer)
                     {
                         layer.ClearFeatureSelection();
                     }

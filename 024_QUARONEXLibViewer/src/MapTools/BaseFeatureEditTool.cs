@@ -230,7 +230,7 @@ namespace QUARONEX.LibViewer.MapTools
                 for (var i = 0; i < lines.Count; i++)
                     newFeatures[i].Geometry = new DPolyline(lines[i]);
                 var polylineFeatures = newFeatures.Where(f => f.IsValid() && f.Geometry is DPolyline);
-                if (main.FeatureEditingSettings.SelectionAfterCut == SelectionAfterCut.Both)
+                if (main.FeatureEditingSettings.SelectionAfterCut == SelectionAfterCut.KeepAll)
                     editFeature.Layer.SetFeatureSelection(false, false, polylineFeatures);
                 else if (main.FeatureEditingSettings.SelectionAfterCut == SelectionAfterCut.None)
                     editFeature.Layer.ClearFeatureSelection();

@@ -163,7 +163,7 @@ public class CompleteTool : BaseSketchTool
 			{
 				switch (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature)
 				{
-					case ClearSelectionBeforeSketch.CurrentLayer:
+					case ClearSelectionBeforeSketch.EditedLayer:
 						layer.ClearFeatureSelection();
 						break;
 					case ClearSelectionBeforeSketch.AllLayers:

@@ -389,7 +389,7 @@ namespace QUARONEX.LibViewer.MapTools
                                             layer.AttachNewFeature(features[partIndex]);
                                             switch (main.FeatureEditingSettings.SelectionAfterCut)
                                             {
-                                                case SelectionAfterCut.First:
+                                                case SelectionAfterCut.KeepAll:
                                                     layer.SetFeatureSelection(true, false, features[partIndex]);
                                                     break;
                                                 case SelectionAfterCut.Smallest:
@@ -438,7 +438,7 @@ namespace QUARONEX.LibViewer.MapTools
                                                 layer.AttachNewFeature(features[partIndex]);
                                                 switch (main.FeatureEditingSettings.SelectionAfterCut)
                                                 {
-                                                    case SelectionAfterCut.First:
+                                                    case SelectionAfterCut.KeepAll:
                                                         layer.SetFeatureSelection(true, false, features[partIndex]);
                                                         break;
                                                     case SelectionAfterCut.Smallest:

@@ -142,7 +142,7 @@ public sealed class FeatureRectangleTool : BaseRectangleTool
             else if (mode == SketchToolMode.CreateNew)
             {
                 // Start new selection (needed before because of changes)
-                if (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature == ClearSelectionBeforeSketch.Enabled)
+                if (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature == ClearSelectionBeforeSketch.EditedLayer)
                     layer.ClearFeatureSelection();
                 else if (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature ==
                          ClearSelectionBeforeSketch.AllLayers)

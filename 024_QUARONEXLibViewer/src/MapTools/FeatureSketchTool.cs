@@ -297,7 +297,7 @@ public class FeatureSketchTool : BaseSketchTool
                 {
                     main.ClearFeatureSelection();
                 }
-                else if (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature == ClearSelectionBeforeSketch.WorkLayer)
+                else if (main.FeatureEditingSettings.ClearSelectionBeforeSketchingNewFeature == ClearSelectionBeforeSketch.EditedLayer)
                 {
                     layer.ClearFeatureSelection();
                 }

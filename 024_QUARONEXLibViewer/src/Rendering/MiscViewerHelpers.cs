@@ -26,7 +26,7 @@ namespace QUARONEX.LibViewer.Rendering
 			{
 			// Projected coordinates, or coordinates without a spatial reference, are shown in
 			// linear units; metres unless the units differ from 1.0.
-			if (mapPos.SpatRef == null || !mapPos.SpatRef.IsGeographic() && coordinateDisplayFormat == CoordinateDisplayFormat.Default)
+			if (mapPos.SpatRef == null || !mapPos.SpatRef.IsGeographic() && coordinateDisplayFormat == CoordinateDisplayFormat.MapUnit)
 			{
 				string u = ResLibGoStrings.m;
 				if (mapPos.SpatRef != null && mapPos.SpatRef.GetLinearUnits() != 1.0)
@@ -34,7 +34,7 @@ namespace QUARONEX.LibViewer.Rendering
 				const string decimalFormat = "0.0#";
 				return $"{mapPos.X.ToString(decimalFormat)}{u}  {mapPos.Y.ToString(decimalFormat)}{u}";
 			}
-			else if (coordinateDisplayFormat == CoordinateDisplayFormat.DecimalDegree || coordinateDisplayFormat == CoordinateDisplayFormat.Default)
+			else if (coordinateDisplayFormat == CoordinateDisplayFormat.DecimalDegree || coordinateDisplayFormat == CoordinateDisplayFormat.MapUnit)
 			{
 				// Projected coordinates are first reprojected to their geographic system for
 				// degree output.

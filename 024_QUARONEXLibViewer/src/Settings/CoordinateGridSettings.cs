@@ -159,7 +159,7 @@ public abstract class CoordinateGridSettings
 	{
 		// Always false, so nothing is written back from it.
 		get => false;
-		set => GridMode = value ? GridMode.Ticks : GridMode.Off;
+		set => GridMode = value ? GridMode.Ticks : GridMode.Lines;
 	}
 	[PropGrid]
 	[Category("Symbology")]
@@ -220,7 +220,7 @@ public abstract class CoordinateGridSettings
 				propBag["Transparency"].Browsable = false;
 				propBag["SymbolScale"].Browsable = false;
 				propBag["GridMode"].Browsable = showGrid;
-				propBag["TickSize"].Browsable = showGrid && (GridMode != GridMode.Off);
+				propBag["TickSize"].Browsable = showGrid && (GridMode != GridMode.Lines);
 				propBag["UseMapSpatialReference"].Browsable = showGrid && allowCustomSpatRef;
 				propBag["SpatialReferenceString"].Browsable = showGrid && allowCustomSpatRef && !useMapSpatialReference;
 				propBag["AutomaticStepSize"].Browsable = showGrid;

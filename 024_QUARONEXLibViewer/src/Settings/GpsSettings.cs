@@ -16,7 +16,7 @@ public class GpsSettings : BaseSettings
 	public GpsSettings()
 		: base("Gps")
 	{
-		PropBag.addProperties(this, CategoryKey, [new PropGridAttribute()], ensureAllAreDefined: true, runIfInheritedClass: false);
+		PropBag.addProperties(this, CategoryKey, [new PropGridAttribute()], true, false);
 		PropBag.Localize(LocalizedSettingsProperties.Localization);
 		UpdatePropBagVisibility();
 		SetSaveableCategories(CategoryKey);

@@ -22,7 +22,7 @@ public class SearchSettings : BaseSettings
         this.appConfig = appConfig;
         // Properties are registered before localizing and visibility updates, since those steps
         // act on the registered set.
-        PropBag.addProperties(this, CategoryKey, [new PropGridAttribute()], ensureAllAreDefined: true, runIfInheritedClass: false);
+        PropBag.addProperties(this, CategoryKey, [new PropGridAttribute()], true, false);
         PropBag.Localize(LocalizedSettingsProperties.Localization);
         UpdatePropBagVisibility();
         SetSaveableCategories(CategoryKey);

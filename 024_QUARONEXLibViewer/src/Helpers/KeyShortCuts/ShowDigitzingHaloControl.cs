@@ -18,6 +18,12 @@ public class ShowDigitzingHaloControl : SpecialKeyControl
 	{
 	}
 
+	public ShowDigitzingHaloControl(KeyControlsList list, string name, string category, System.Drawing.Image icon, string typeStr,
+			Keys defaultKey1, ExtensionRequirement extensionRequirement)
+		: this(list, name, category, icon, typeStr, defaultKey1, Keys.None, extensionRequirement)
+	{
+	}
+
 	public void ToggleHalo(MapViewerManager main)
 	{
 		// The previous halo is always removed first, so toggling never leaves two halos in the

@@ -29,6 +29,15 @@ public class SpecialKeyControl : BaseKeyControl
 		this.list.AddKeyControl(this);
 	}
 
+	/// <summary>
+	/// One default key (or none), no second key.
+	/// </summary>
+	public SpecialKeyControl(KeyControlsList list, string name, string category, System.Drawing.Image icon, string typeStr,
+			Keys defaultKey1 = Keys.None, ExtensionRequirement? extensionRequirement = null)
+		: this(list, name, category, icon, typeStr, defaultKey1, Keys.None, extensionRequirement)
+	{
+	}
+
 	protected override void Dispose(bool disposing)
 	{
 		// Unregisters only on explicit disposal.
