@@ -129,7 +129,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
     }
 
-    public sealed class GdiPointSymbolPen : GdiSinglePen
+    public sealed partial class GdiPointSymbolPen : GdiSinglePen
     {
         public readonly GdiMultiPointSymbol PointSymbol;
         public readonly float PointSymbolDistance;

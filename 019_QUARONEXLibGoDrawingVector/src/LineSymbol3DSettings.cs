@@ -171,7 +171,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
 
         [PropGridAttribute]
-        [NumberEditorInfo(min: 0, max: 1, decimalPlaces: 2)]
+        [NumberEditorInfo(min: 0, max: 1, decimals: 2)]
         public float Roughness
         {
             get => roughness;
@@ -186,7 +186,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
 
         [PropGridAttribute]
-        [NumberEditorInfo(min: 0, max: 1, decimalPlaces: 2)]
+        [NumberEditorInfo(min: 0, max: 1, decimals: 2)]
         public float Metallic
         {
             get => metallic;

@@ -239,7 +239,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
 
         [PropGridAttribute]
         [Category("Symbology")]
-        [NumberEditorInfo(min: 1, max: 20, decimalPlaces: 1)]
+        [NumberEditorInfo(min: 1, max: 20, decimals: 1)]
         public float Width
         {
             get => width;
@@ -316,7 +316,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
         
         [PropGridAttribute]
         [Category("Symbology")]
-        [NumberEditorInfo(min: 0, max: 100, decimalPlaces: 0)]
+        [NumberEditorInfo(min: 0, max: 100, decimals: 0)]
         public float DashOffset
         {
             get => dashOffset;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace QUARONEX.IxreVel.Drawing.Vector.UI;
+namespace QUARONEX.LibGo.Drawing.Vector.UI;
 
 /// <summary>
 /// List box that draws each bound item as a centred preview of iconSize with its caption under it;

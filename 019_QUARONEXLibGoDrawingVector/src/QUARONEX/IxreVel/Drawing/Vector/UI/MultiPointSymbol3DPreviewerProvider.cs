@@ -1,8 +1,7 @@
-using QUARONEX.IxreVel.Data.Feature;
-using QUARONEX.IxreVel.Helpers;
+using QUARONEX.LibGo.Helpers;
 using System;
 
-namespace QUARONEX.IxreVel.Drawing.Vector.UI;
+namespace QUARONEX.LibGo.Drawing.Vector.UI;
 
 public abstract class MultiPointSymbol3DPreviewerProvider
 {
@@ -32,7 +31,7 @@ public abstract class MultiPointSymbol3DPreviewerProvider
         if (Instance == null)
         {
             MessageBoxEx.Show("3D Point Symbols can only be created when the 3D Viewer is available.",
-                            ResIxreVelStrings.Error, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
+                            ResLibGoStrings.Error, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
 
             return false;
         }
