@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -69,6 +71,64 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
 
         protected abstract void DrawSimplePreview(Graphics graphics, Rectangle rectangle, float transparency);
+
+        /// <summary>
+        /// Writes name, category, preview angles and the rendered preview as attributes (and a
+        /// PreviewImage child) of the symbol's node.
+        /// </summary>
+        protected void exportBase(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, "SymbolName", Name);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Category), Category);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(PreviewAzimuth), PreviewAzimuth);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(PreviewElevation), PreviewElevation);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(PreviewDpiScaling), PreviewDpiScaling);
+            if (exportSettings == null || exportSettings.ExportSymbolPreviews)
+                Preview?.ExportToXml(exportSettings, xmlNode, "PreviewImage");
+        }
+
+        /// <summary>
+        /// Reads what <see cref="exportBase"/> wrote; values that are missing keep what the caller passed.
+        /// </summary>
+        protected static void importBase(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger,
+            ref string name, ref string category, ref int previewAzimuth, ref int previewElevation,
+            out ImageResource preview, out float previewDpiScaling)
+        {
+            importSettings.importOptionalAttribute(xmlNode, "SymbolName", ref name, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Category), ref category, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(PreviewAzimuth), ref previewAzimuth, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(PreviewElevation), ref previewElevation, errorLogger);
+            previewDpiScaling = 1f;
+            importSettings.importOptionalAttribute(xmlNode, nameof(PreviewDpiScaling), ref previewDpiScaling, errorLogger);
+            preview = ImageResource.ImportFromXml(importSettings, xmlNode, "PreviewImage", errorLogger);
+        }
+
+        /// <summary>
+        /// A file path as saved: relative to the settings' folders where it lies under one.
+        /// </summary>
+        protected static string exportPath(ExportImportSettings exportSettings, string path)
+        {
+            return exportSettings == null ? path : exportSettings.GetRelativePath(path);
+        }
+
+        /// <summary>
+        /// A file path read back from XML: absolute again, and null for an empty one (no file).
+        /// </summary>
+        protected static string importPath(ExportImportSettings importSettings, string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            return importSettings == null ? path : importSettings.GetAbsolutePath(path);
+        }
+
+        protected bool baseEquals(BaseSymbol3D other)
+        {
+            return GetType() == other.GetType() && Name == other.Name && Category == other.Category &&
+                PreviewAzimuth == other.PreviewAzimuth && PreviewElevation == other.PreviewElevation;
+        }
+
+        protected int baseHashCode() => HashCode.Combine(GetType(), Name, Category, PreviewAzimuth, PreviewElevation);
 
         public override string ToString()
         {

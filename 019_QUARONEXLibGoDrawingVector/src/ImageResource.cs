@@ -1,37 +1,48 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
     /// <summary>
-    /// An image used by symbols: read from a file on first use, or held in memory under an id.
+    /// An image used by symbols: read from a file on first use, or held in memory under an id
+    /// (given as an image or as PNG data in base64, as symbol XML stores it).
     /// </summary>
     public sealed class ImageResource
     {
         public readonly Guid Id;
         public readonly string FilePath;
+        private string base64;
         private Image image;
 
-        private ImageResource(Guid id, string filePath, Image image)
+        private ImageResource(Guid id, string filePath, string base64, Image image)
         {
             Id = id;
             FilePath = filePath;
+            this.base64 = base64;
             this.image = image;
         }
 
         public static ImageResource Create(string filePath)
         {
-            return new ImageResource(Guid.Empty, filePath, null);
-        }
-
-        public static ImageResource Create(Guid id, string filePath, Image image)
-        {
-            return new ImageResource(id, filePath, image);
+            return new ImageResource(Guid.Empty, filePath, null, null);
         }
 
         /// <summary>
-        /// The image, read from <see cref="FilePath"/> on first use; a blank 1 x 1 bitmap when the
-        /// file cannot be read.
+        /// An image held in memory: <paramref name="image"/>, or else the PNG data in
+        /// <paramref name="base64"/>, decoded on first use.
+        /// </summary>
+        public static ImageResource Create(Guid id, string base64, Image image)
+        {
+            return new ImageResource(id, null, base64, image);
+        }
+
+        /// <summary>
+        /// The image, read from its base64 data or from <see cref="FilePath"/> on first use; a blank
+        /// 1 x 1 bitmap when it cannot be read.
         /// </summary>
         public Image Image
         {
@@ -41,11 +52,14 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 {
                     try
                     {
-                        image = ImageLoader.Default.LoadImage(FilePath);
+                        if (base64 != null)
+                            image = new Bitmap(new MemoryStream(Convert.FromBase64String(base64)));
+                        else
+                            image = ImageLoader.Default.LoadImage(FilePath);
                     }
                     catch (Exception ex)
                     {
-                        QUARONEX.LibGo.Helpers.GlobalLog.LogError(ex, "Could not load image " + FilePath);
+                        QUARONEX.LibGo.Helpers.GlobalLog.LogError(ex, "Could not load image " + (FilePath ?? Id.ToString()));
                     }
                     image ??= new Bitmap(1, 1);
                 }
@@ -56,5 +70,37 @@ namespace QUARONEX.LibGo.Drawing.Vector
         public int Width => Image.Width;
 
         public int Height => Image.Height;
+
+        /// <summary>
+        /// Writes the image as a child node with its id and the PNG data in base64.
+        /// </summary>
+        internal void ExportToXml(ExportImportSettings exportSettings, XmlNode parent, string nodeName)
+        {
+            if (base64 == null)
+            {
+                using var stream = new MemoryStream();
+                Image.Save(stream, ImageFormat.Png);
+                base64 = Convert.ToBase64String(stream.ToArray());
+            }
+            XmlDocument doc = parent.OwnerDocument;
+            XmlNode node = XmlHelper.createNode(doc, parent, nodeName);
+            exportSettings.exportAttribute(doc, node, "Guid", Id);
+            exportSettings.exportAttribute(doc, node, "Base64", base64);
+        }
+
+        /// <summary>
+        /// Reads what <see cref="ExportToXml"/> wrote; null without such a node or data.
+        /// </summary>
+        internal static ImageResource ImportFromXml(ExportImportSettings importSettings, XmlNode parent, string nodeName, ImportErrorLogger errorLogger)
+        {
+            XmlNode node = parent.SelectSingleNode(nodeName);
+            if (node == null)
+                return null;
+            Guid id = Guid.Empty;
+            string data = null;
+            importSettings.importOptionalAttribute(node, "Guid", ref id, errorLogger);
+            importSettings.importOptionalAttribute(node, "Base64", ref data, errorLogger);
+            return string.IsNullOrEmpty(data) ? null : Create(id, data, null);
+        }
     }
 }

@@ -1,4 +1,7 @@
+using System;
 using System.Drawing;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -6,7 +9,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
     /// How the 3D viewer draws lines: as a simple line, a flat strip or a tube of the given colour
     /// and size, with PBR roughness and metallic values.
     /// </summary>
-    public sealed class LineSymbol3D : BaseSymbol3D
+    public sealed class LineSymbol3D : BaseSymbol3D, IXmlExportableResource, IEquatable<LineSymbol3D>
     {
         public static readonly LineSymbol3D Default = Create(Color.Black, "Default", CategoryGeneral);
 
@@ -81,6 +84,61 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 color, symbol.Roughness, symbol.Metallic, symbol.SizeUnit, symbol.SizeMeter, symbol.SizeScene,
                 symbol.Shading, symbol.CastAndReceiveShadows);
         }
+
+        public void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportBase(exportSettings, xmlNode);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Style), Style);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Color), Color);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Roughness), Roughness);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Metallic), Metallic);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(SizeUnit), SizeUnit);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(SizeMeter), SizeMeter);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(SizeScene), SizeScene);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Shading), Shading);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(CastAndReceiveShadows), CastAndReceiveShadows);
+        }
+
+        public static LineSymbol3D ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
+        {
+            LineSymbol3D d = Default;
+            string name = d.Name, category = d.Category;
+            int azimuth = d.PreviewAzimuth, elevation = d.PreviewElevation;
+            importBase(importSettings, xmlNode, errorLogger, ref name, ref category, ref azimuth, ref elevation,
+                out ImageResource preview, out float previewDpiScaling);
+            LineSymbol3DStyle style = d.Style;
+            Color color = d.Color;
+            float roughness = d.Roughness, metallic = d.Metallic, sizeMeter = d.SizeMeter, sizeScene = d.SizeScene;
+            SizeUnit sizeUnit = d.SizeUnit;
+            bool shading = d.Shading, castAndReceiveShadows = d.CastAndReceiveShadows;
+            importSettings.importOptionalAttribute(xmlNode, nameof(Style), ref style, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Color), ref color, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Roughness), ref roughness, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Metallic), ref metallic, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(SizeUnit), ref sizeUnit, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(SizeMeter), ref sizeMeter, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(SizeScene), ref sizeScene, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Shading), ref shading, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(CastAndReceiveShadows), ref castAndReceiveShadows, errorLogger);
+            return Create(name, category, azimuth, elevation, preview, previewDpiScaling, style, color, roughness, metallic, sizeUnit,
+                sizeMeter, sizeScene, shading, castAndReceiveShadows);
+        }
+
+        /// <summary>
+        /// Equal name, category, preview angles and values; the rendered preview is not compared.
+        /// </summary>
+        public bool Equals(LineSymbol3D other)
+        {
+            return ReferenceEquals(this, other) || other is not null && baseEquals(other) && Style == other.Style &&
+                Color == other.Color && Roughness == other.Roughness && Metallic == other.Metallic &&
+                SizeUnit == other.SizeUnit && SizeMeter == other.SizeMeter && SizeScene == other.SizeScene &&
+                Shading == other.Shading && CastAndReceiveShadows == other.CastAndReceiveShadows;
+        }
+
+        public override bool Equals(object obj) => obj is LineSymbol3D other && Equals(other);
+
+        public override int GetHashCode() => HashCode.Combine(baseHashCode(), Style, Color, SizeUnit, SizeMeter, SizeScene);
 
         protected override void DrawSimplePreview(Graphics graphics, Rectangle rectangle, float transparency)
         {
