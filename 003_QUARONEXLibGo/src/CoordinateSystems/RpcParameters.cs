@@ -615,6 +615,18 @@ public class RpcParameters : IBinaryExportable
     /// Scalars are copied by value. Coefficients are copied element by element into the copy's own
     /// arrays, so changes to one object do not reach the other.
     /// </summary>
+    /// <summary>
+    /// Copy for the part of the image that starts at pixel indexExtent.Start: line and sample
+    /// offsets shifted by that start.
+    /// </summary>
+    public RpcParameters GetAdjustedRpcParameters(Indices.IndexExtent indexExtent)
+    {
+        var copy = CreateCopy();
+        copy.LINE_OFF -= indexExtent.Start.Y;
+        copy.SAMP_OFF -= indexExtent.Start.X;
+        return copy;
+    }
+
     public RpcParameters CreateCopy()
     {
         var copy = new RpcParameters

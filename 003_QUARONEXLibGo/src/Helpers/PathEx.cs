@@ -560,7 +560,7 @@ namespace QUARONEX.LibGo.Helpers
             return path[(lastSlashPos + 1)..lastExtSepPos];
         }
 
-        public static string? GetParentPath(string? path)
+        public static string? GetParentPath(this string? path)
         {
             if (string.IsNullOrEmpty(path))
             {

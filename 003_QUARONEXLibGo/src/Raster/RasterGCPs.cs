@@ -28,6 +28,18 @@ namespace QUARONEX.LibGo.Raster
                 Gcps=new RasterGCP[0];
         }
 
+        /// <summary>
+        /// The same points for the part of the raster that starts at pixel indexExtent.Start: file
+        /// coordinates shifted by that start.
+        /// </summary>
+        public RasterGCPs GetAdjustedGcps(Indices.IndexExtent indexExtent)
+        {
+            var gcps = new RasterGCP[Gcps.Length];
+            for (int i = 0; i < gcps.Length; i++)
+                gcps[i] = new RasterGCP(Gcps[i].ID, Gcps[i].FileCoordinate - new Vector.DVector2(indexExtent.Start.X, indexExtent.Start.Y), Gcps[i].MapCoordinate, Gcps[i].Info);
+            return new RasterGCPs(gcps, SpatRef);
+        }
+
         public IEnumerator<RasterGCP> GetEnumerator()
         {
             return ((IEnumerable<RasterGCP>) Gcps).GetEnumerator();

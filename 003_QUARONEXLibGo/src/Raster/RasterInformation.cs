@@ -912,6 +912,35 @@ namespace QUARONEX.LibGo.Raster
                 origin, cellSize, fullInfo.SpatRef);
         }
 
+        /// <summary>
+        /// Affine transforms between the raster's own (unskewed) extent and the map positions its
+        /// Skew gives the pixels (map = Corner + column * ColumnStep + row * RowStep): first map to
+        /// raster, then raster to map.
+        /// </summary>
+        public void GetSkewTransforms(out ICoordTransform mapToRaster, out ICoordTransform rasterToMap)
+        {
+            DVector2[] rasterPoints = [new(Extent.Min.X, Extent.Max.Y), new(Extent.Max.X, Extent.Max.Y), new(Extent.Min.X, Extent.Min.Y)];
+            DVector2[] mapPoints = [Skew.Corner, Skew.Corner + Width * Skew.ColumnStep, Skew.Corner + Height * Skew.RowStep];
+            rasterToMap = PointCoordTransform.Create(rasterPoints, mapPoints, PointCoordTansformType.Affine);
+            mapToRaster = PointCoordTransform.Create(mapPoints, rasterPoints, PointCoordTansformType.Affine);
+        }
+
+        /// <summary>
+        /// Same grid (size, origin, cell size), pixel type, band count, no-data value and spatial
+        /// reference, and the same skew, GCPs and RPC objects.
+        /// </summary>
+        public static bool IsEqual(RasterInformation a, RasterInformation b)
+        {
+            if (ReferenceEquals(a, b))
+                return true;
+            if (a == null || b == null)
+                return false;
+            return a.Width == b.Width && a.Height == b.Height && a.PixelType == b.PixelType && a.BandCount == b.BandCount
+                && a.NullableNoDataValue == b.NullableNoDataValue && a.Origin == b.Origin && a.CellSize == b.CellSize
+                && a.Skew == b.Skew && a.Gcps == b.Gcps && a.RpcParameters == b.RpcParameters
+                && SpatRefHelpers.IsEqual(a.SpatRef, b.SpatRef);
+        }
+
         public static int DetermineLevelOffset(DVector2 targetCellSize, DVector2 sourceCellSize)
         {
             int levelOffset = 0;

@@ -50,6 +50,15 @@ namespace QUARONEX.LibGo.Raster
             RowStep.Y = br.ReadDouble();
         }
 
+        /// <summary>
+        /// Skew of the part of the raster that starts at pixel indexExtent.Start: the corner moves
+        /// by that many column and row steps, the steps stay.
+        /// </summary>
+        public RasterSkew GetAdjustedSkew(Indices.IndexExtent indexExtent)
+        {
+            return new RasterSkew(Corner + indexExtent.Start.X * ColumnStep + indexExtent.Start.Y * RowStep, ColumnStep, RowStep);
+        }
+
         /// <inheritdoc />
         public void ExportTo(BinaryWriter bw)
         {

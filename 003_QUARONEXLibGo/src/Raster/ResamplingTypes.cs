@@ -25,5 +25,6 @@ namespace QUARONEX.LibGo.Raster
 		Cubic = Bicubic,
 		CUBIC = Bicubic,
 		CubicConvolution = Bicubic,
+		SinglePixel = NearestNeighbor,
 	}
 }

@@ -431,6 +431,11 @@ namespace QUARONEX.LibGo.Data.CoordinateSystems
             return CreateReverse(false, false);
         }
 
+        public ICoordTransform CreateReverse(bool useDEM)
+        {
+            return CreateReverse(useDEM, false);
+        }
+
         public ICoordTransform CreateReverse(bool useDEM, bool failOnDegredation)
         {
             // extract four extent corners
@@ -488,6 +493,25 @@ namespace QUARONEX.LibGo.Data.CoordinateSystems
         public void GetAzimuthElevation(out double azimuth, out double elevation, out DVector2[] corners)
         {
             GetAzimuthElevation(out azimuth, out elevation, out corners, out _);
+        }
+
+        /// <summary>
+        /// Direction to the sensor seen from the ground point of the image centre (lon/lat at the
+        /// offset height): raising the height moves that ground point toward the sensor, the
+        /// direction of the shift is the azimuth (degrees from north), its slope the elevation.
+        /// </summary>
+        public void GetAzimuthElevation(out double azimuth, out double elevation, out DVector2[] corners, out DVector2 center)
+        {
+            corners = GetCorners();
+            var centerPixel = rasterInfo.Extent.Center;
+            double h0 = rpcParameters.HEIGHT_OFF;
+            double h1 = h0 + rpcParameters.HEIGHT_SCALE;
+            center = TransformFileToMapCoordinate(centerPixel, h0);
+            var upper = TransformFileToMapCoordinate(centerPixel, h1);
+            double dist = EllipsoidalMeasurements.ComputeDistance(center, upper);
+            var shift = new DVector2((upper.X - center.X) * Math.Cos(GeometryHelpers.DegreeToRadian(center.Y)), upper.Y - center.Y);
+            azimuth = shift.GetAzimuth();
+            elevation = GeometryHelpers.RadianToDegree(Math.Atan2(h1 - h0, dist));
         }
 
         public ICoordTransform CreateVersionForOtherThread()

@@ -169,7 +169,7 @@ namespace QUARONEX.LibGo.Data.Helpers
 		/// With sourceBands, band i takes only rasterfiles[i] and band sourceBands[i] + 1, since
 		/// VRT bands start at 1; without it every band reads all files.
 		/// </summary>
-		public VRTDataset(string vrtFile, RasterInformation rasterInfo, DataRaster[] rasterfiles, int[] sourceBands, ResamplingTypes resamplingType = ResamplingTypes.NearestNeighbor)
+		public VRTDataset(string vrtFile, RasterInformation rasterInfo, DataRaster[] rasterfiles, int[] sourceBands = null, ResamplingTypes resamplingType = ResamplingTypes.NearestNeighbor)
 		{
 			SetRasterInfo(rasterInfo);
 			VRTRasterBand = new VRTRasterBand[rasterInfo.BandCount];
@@ -311,6 +311,53 @@ namespace QUARONEX.LibGo.Data.Helpers
 
 		public VRTRasterBand()
 		{
+		}
+
+		/// <summary>
+		/// Band number band (from 1) of a VRT of rasterInfo that takes, from each file, band
+		/// bandMapping[band - 1] + 1, placed at the file's position in the VRT grid; file paths are
+		/// written relative to the VRT's folder when relativeToVrt is set.
+		/// </summary>
+		public VRTRasterBand(string vrtFile, int band, RasterInformation rasterInfo, string[] files, bool relativeToVrt,
+			RasterInformation[] fileInfos, int[] bandMapping, ResamplingTypes resamplingType)
+			: this(vrtFile, band, rasterInfo, files, relativeToVrt, fileInfos, files.Select(_ => bandMapping[band - 1] + 1).ToArray(), resamplingType, true)
+		{
+		}
+
+		/// <summary>
+		/// Band number band of a VRT of rasterInfo over the rasters' files: with sourceBands, raster
+		/// i gives its band sourceBands[i] (from 1), without it each raster gives its band number
+		/// band.
+		/// </summary>
+		public VRTRasterBand(string vrtFile, int band, RasterInformation rasterInfo, DataRaster[] rasters, int[] sourceBands, ResamplingTypes resamplingType)
+			: this(vrtFile, band, rasterInfo, rasters.Select(r => r.FilePath).ToArray(), false, rasters.Select(r => (RasterInformation)r).ToArray(),
+				sourceBands ?? rasters.Select(_ => band).ToArray(), resamplingType, true)
+		{
+		}
+
+		private VRTRasterBand(string vrtFile, int band, RasterInformation rasterInfo, string[] files, bool relativeToVrt,
+			RasterInformation[] fileInfos, int[] sourceBands, ResamplingTypes resamplingType, bool _)
+		{
+			this.band = band;
+			dataType = VRTHelpers.GetVRTDataType(rasterInfo.PixelType);
+			if (rasterInfo.NullableNoDataValue.HasValue)
+				NoDataValue = rasterInfo.NullableNoDataValue.Value.ToString("R", CultureInfo.InvariantCulture);
+			var vrtFolder = Path.GetDirectoryName(Path.GetFullPath(vrtFile));
+			ComplexSource = new ComplexSource[files.Length];
+			for (int i = 0; i < files.Length; i++)
+			{
+				var info = fileInfos[i];
+				var dst = new Rect
+				{
+					xOff = (int)Math.Round((info.Extent.Min.X - rasterInfo.Extent.Min.X) / rasterInfo.CellSize.X),
+					yOff = (int)Math.Round((rasterInfo.Extent.Max.Y - info.Extent.Max.Y) / rasterInfo.CellSize.Y),
+					xSize = (int)Math.Round(info.Extent.Width / rasterInfo.CellSize.X),
+					ySize = (int)Math.Round(info.Extent.Height / rasterInfo.CellSize.Y)
+				};
+				var src = new Rect { xOff = 0, yOff = 0, xSize = info.Width, ySize = info.Height };
+				var file = relativeToVrt ? Path.GetRelativePath(vrtFolder, Path.GetFullPath(files[i])) : files[i];
+				ComplexSource[i] = new ComplexSource(sourceBands[i], file, relativeToVrt ? 1 : 0, info.NullableNoDataValue, src, dst, resamplingType);
+			}
 		}
 	}
 

@@ -19,7 +19,7 @@ public class BinStorageRasterReaderProvider : BaseRasterReaderProvider
     /// <inheritdoc />
     public override void AddSupportedFileExtensions(KnownFileExtensions extensions)
     {
-        extensions.Add(new KnownFileExtension(".rstr", "Pack&Go Raster"));
+        extensions.Add(new KnownFileExtension(".rstr", "Pack&Go Raster", true));
     }
 
     public override RasterReaderType ReaderType => RasterReaderType.RaLe;

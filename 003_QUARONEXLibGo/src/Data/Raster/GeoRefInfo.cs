@@ -71,7 +71,7 @@ public class GeoRefInfo
 		for (var i = 0; i < retVal.Length; i++) {
 			// Target points must be at least as many as the source points; each control point is
 			// named by its index.
-			retVal[i] = new RasterGCP(i.ToString() ,sourceGCPs[i], new DVector3(targetGCPs![i]));
+			retVal[i] = new RasterGCP(i.ToString() ,sourceGCPs[i], new DVector3(targetGCPs![i]), "");
 		}
 		return new RasterGCPs(retVal, spatRef);
 	}

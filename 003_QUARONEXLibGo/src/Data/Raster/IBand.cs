@@ -132,6 +132,10 @@ public interface IBand {
 	/// Returns null when no statistics are at hand.
 	/// </summary>
 	public BandStats? TryGetStats(GetStatsMode statsMode);
+	/// <summary>
+	/// Stored statistics, or approximate ones computed for an unedited band.
+	/// </summary>
+	public BandStats? TryGetStats() => TryGetStats(GetStatsMode.Approx);
 	public BandStats? TryGetStats(ProcessInfo processInfo, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode);
 
 	public BandStats ComputeStats(ProcessInfo processInfo, GetStatsMode statsMode);

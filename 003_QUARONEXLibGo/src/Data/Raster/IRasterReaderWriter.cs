@@ -246,7 +246,7 @@ public interface IRasterReaderWriter : IDisposable
     /// <summary>
     /// Returns null when no data raster can be built for this reader.
     /// </summary>
-    DataRaster? GetRaster(bool hasData, ThreadSafeCacheManager manager, BandDataMode? mode);
+    DataRaster? GetRaster(bool hasData, ThreadSafeCacheManager? manager = null, BandDataMode? mode = null);
     
     RasterInfoAndStats GetRasterInfoAndStats();
     

@@ -534,6 +534,15 @@ namespace QUARONEX.LibGo.Data.Raster
       return GetSuggestedLevelFromFactor(cellsizeFactor);
     }
 
+    /// <summary>
+    /// Level for showing the area the points span (in the raster's reference system) on size
+    /// pixels.
+    /// </summary>
+    public int GetSuggestedLevel(Span<DVector2> points, Index2 size)
+    {
+      return GetSuggestedLevel(new Extent(points), size);
+    }
+
     public int GetSuggestedLevel(Extent extent, Index2 size, ISpatRef spatialReference)
     {
       // Reprojects only when the reference differs and can be transformed; otherwise the extent is

@@ -7,6 +7,7 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.CoordinateSystems;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Data.Raster;
 
@@ -162,10 +163,34 @@ public static partial class ProjectedRasterReader
     }
   }
 
+  /// <summary>
+  /// Information of the projected raster: the source extent projected forward (widened by the
+  /// footprints of the extra forward transforms where given, e.g. with and without DEM heights),
+  /// square cells of the projected diagonal over the source's pixel diagonal, same pixel type and
+  /// band count, no skew, GCPs or RPC.
+  /// </summary>
+  public static RasterInformation CreateTransformedRasterInfo(RasterInformation origRaster, double? newNoDataValue,
+    ICoordTransform fwTransform, ICoordTransform bwTransform, ISpatRef targetSpatRef,
+    ICoordTransform? demBwTransform = null, ICoordTransform? demFwTransform = null)
+  {
+    var extent = GeometryHelpers.ProjectExtent(origRaster.Extent, fwTransform);
+    if (demBwTransform != null)
+      extent.Union(GeometryHelpers.ProjectExtent(origRaster.Extent, demBwTransform));
+    if (demFwTransform != null)
+      extent.Union(GeometryHelpers.ProjectExtent(origRaster.Extent, demFwTransform));
+
+    var cell = extent.Diag.Length() / Math.Sqrt((double)origRaster.Width * origRaster.Width + (double)origRaster.Height * origRaster.Height);
+    var width = Math.Max(1, (int)Math.Ceiling(extent.Width / cell));
+    var height = Math.Max(1, (int)Math.Ceiling(extent.Height / cell));
+    var origin = new DVector2(extent.Min.X, extent.Max.Y - height * cell);
+    return new RasterInformation(width, height, origRaster.PixelType, newNoDataValue, origRaster.BandCount,
+      origin, new DVector2(cell, cell), targetSpatRef);
+  }
+
   public static IRasterReaderWriter CreateProjectedReader(RasterInformation info, ICoordTransform fwTransform,
                                                           ICoordTransform bwTransform, ProjectionQuality suggestedQuality, ResamplingTypes resampleType,
-                                                          UsageOffer<DataRaster> origRasterOffer, SharedUsageOffer<ManagedRasterLevels?> levels, int levelOffset,
-                                                          ValueAdjustments valueAdjustments, bool useDynamicLevelOffset = false)
+                                                          UsageOffer<DataRaster> origRasterOffer, SharedUsageOffer<ManagedRasterLevels?> levels = null, int levelOffset = 0,
+                                                          ValueAdjustments valueAdjustments = null, bool useDynamicLevelOffset = false)
   {
     // Wraps plain transforms in a local shared pool; the local usages are disposed on return, so
     // the reader keeps them alive only through the shares it holds.

@@ -14,7 +14,7 @@ public class RaLeRasterReaderProvider : BaseRasterReaderProvider
     /// <inheritdoc />
     public override void AddSupportedFileExtensions(KnownFileExtensions extensions)
     {
-        extensions.Add(new KnownFileExtension(".rale", "RasterLevel"));
+        extensions.Add(new KnownFileExtension(".rale", "RasterLevel", true));
     }
 
     public override RasterReaderType ReaderType => RasterReaderType.RaLe;

@@ -143,7 +143,7 @@ public static partial class RasterCreator
             // did open, every earlier provider failure is logged as a warning.
             for (int i = reader == null ? 1 : 0; i < exceptions.Count; i++)
             {
-                exceptions[i].LogWarning();
+                GlobalLog.LogWarning(exceptions[i]);
             }
         }
         if (reader != null)
@@ -185,7 +185,7 @@ public static partial class RasterCreator
             // exception when nothing opened.
             for (int i = reader == null ? 1 : 0; i < exceptions.Count; i++)
             {
-                exceptions[i].LogWarning();
+                GlobalLog.LogWarning(exceptions[i]);
             }
         }
         if (reader != null)
@@ -219,7 +219,7 @@ public static partial class RasterCreator
                 }
                 catch (Exception ex)
                 {
-                    ex.LogWarning("Could not open with preferred reader type.");
+                    GlobalLog.LogWarning(ex, "Could not open with preferred reader type.");
                 }
             }
         }
@@ -254,7 +254,7 @@ public static partial class RasterCreator
         {
             for (int i = subDatasets == null ? 1 : 0; i < exceptions.Count; i++)
             {
-                exceptions[i].LogWarning();
+                GlobalLog.LogWarning(exceptions[i]);
             }
         }
         if (subDatasets != null)
@@ -290,7 +290,7 @@ public static partial class RasterCreator
                 }
                 catch (Exception ex)
                 {
-                    ex.LogWarning("Could not open with preferred reader type.");
+                    GlobalLog.LogWarning(ex, "Could not open with preferred reader type.");
                 }
             }
         }
@@ -322,7 +322,7 @@ public static partial class RasterCreator
         {
             for (int i = reader == null ? 1 : 0; i < exceptions.Count; i++)
             {
-                exceptions[i].LogWarning();
+                GlobalLog.LogWarning(exceptions[i]);
             }
         }
         if (reader != null)
@@ -351,7 +351,7 @@ public static partial class RasterCreator
                 }
                 catch (Exception ex)
                 {
-                    ex.LogWarning("Could not open with preferred reader type.");
+                    GlobalLog.LogWarning(ex, "Could not open with preferred reader type.");
                 }
             }
         }
@@ -386,7 +386,7 @@ public static partial class RasterCreator
         {
             for (int i = reader == null ? 1 : 0; i < exceptions.Count; i++)
             {
-                exceptions[i].LogWarning();
+                GlobalLog.LogWarning(exceptions[i]);
             }
         }
         if (reader != null)
@@ -415,7 +415,7 @@ public static partial class RasterCreator
                 }
                 catch (Exception ex)
                 {
-                    ex.LogWarning("Could not open with preferred reader type.");
+                    GlobalLog.LogWarning(ex, "Could not open with preferred reader type.");
                 }
             }
         }
@@ -446,7 +446,7 @@ public static partial class RasterCreator
         {
             for (int i = reader == null ? 1 : 0; i < exceptions.Count; i++)
             {
-                exceptions[i].LogWarning();
+                GlobalLog.LogWarning(exceptions[i]);
             }
         }
         if (reader != null)
@@ -475,7 +475,7 @@ public static partial class RasterCreator
                 }
                 catch (Exception ex)
                 {
-                    ex.LogWarning("Could not open with preferred reader type.");
+                    GlobalLog.LogWarning(ex, "Could not open with preferred reader type.");
                 }
             }
         }
@@ -869,6 +869,33 @@ public static partial class RasterCreator
         // size 4.
         DVector2 cellSize = new DVector2(extent.Diag.X / width, extent.Diag.Y / height);
         return CreateResampledVersion(processInfo, orig, bandMapping, min, cellSize, width, height, type, noDataThresh, pixelType, fileName, creationOptions, computeStatsAndHist, requestImmediateWrite, manager, bandDataMode);
+    }
+    /// <summary>
+    /// New raster of width x height cells of cellSize from origin (lower-left corner), in the
+    /// source's reference system and no-data value, filled by resampling the mapped source bands.
+    /// </summary>
+    public static DataRaster CreateResampledVersion(ProcessInfo processInfo, DataRaster orig, int[] bandMapping, DVector2 origin, DVector2 cellSize, int width, int height, ResamplingTypes type, double noDataThresh, RasterPixelType pixelType, string fileName, RasterCreationOptions creationOptions, bool computeStatsAndHist = false, bool requestImmediateWrite = false, ThreadSafeCacheManager manager = null, BandDataMode? bandDataMode = null)
+    {
+        DataRaster raster = null;
+        try
+        {
+            bandMapping ??= RasterHelpers.GetDefaultMapping(orig.BandCount);
+            RasterInformation info = new RasterInformation(width, height, pixelType, orig.NullableNoDataValue, bandMapping.Length, origin, cellSize, orig.SpatRef);
+            raster = CreateRaster(fileName, info, creationOptions, manager, bandDataMode);
+            if (computeStatsAndHist)
+            {
+                raster.SaveSeparateStatsWhenDisposing = true;
+                raster.SaveBlockStatsWhenDisposing = true;
+                raster.SaveHistogramWhenDisposing = true;
+            }
+            raster.InsertResampled(processInfo, orig, bandMapping, type, noDataThresh, true, raster.getFullIndexExtent(), requestImmediateWrite);
+            return raster;
+        }
+        catch
+        {
+            raster?.Discard();
+            throw;
+        }
     }
     public static DataRaster CreateTransformedVersion(ProcessInfo processInfo, DataRaster orig, int[] bandMapping, ICoordTransform transf, RasterInformation transformedInfo, ProjectionQuality projectionQuality, ResamplingTypes type, double noDataThresh, string fileName, RasterCreationOptions creationOptions, bool requestImmediateWrite = false, ThreadSafeCacheManager manager = null, BandDataMode? bandDataMode = null)
     {
@@ -1285,7 +1312,7 @@ public static partial class RasterCreator
             // Each extent is shrunk by half a cell to its pixel-centre bounds before union, so
             // rasters with different cell sizes line up by centres; the union is then grown back
             // by half of the finest cell.
-            rasterExt.Expand(-rasterInfo.CellSize.X / 2.0, -rasterInfo.CellSize.Y / 2.0);
+            rasterExt.Expand(-rasterInfo.CellSize.X / 2.0, -rasterInfo.CellSize.Y / 2.0, false);
             ext.Union(rasterExt);
         }
 
@@ -1296,7 +1323,7 @@ public static partial class RasterCreator
             return new RasterInformation(1, 1, pixelType, noDataValue, bandCount, new DVector2(-9.9999999999999e+13, -9.9999999999999e+13), new DVector2(1.0, 1.0), spatRef);
         }
 
-        ext.Expand(cellSize.X / 2.0, cellSize.Y / 2.0);
+        ext.Expand(cellSize.X / 2.0, cellSize.Y / 2.0, false);
         if (snapping.X != double.MaxValue)
         {
             // Moves the origin onto the grid of the snapping raster so its pixels align with the

@@ -61,6 +61,8 @@ namespace QUARONEX.LibGo.Data.Raster
         Low = 128,
         UltraLow = 128 * 2,
         Exact = Full, // name RasterBlockHelpers gives it
+        NearlyExact = High, // names RpcTransformDem gives the DEM projection qualities
+        Quarter = Low,
     };
 
     public enum PyramidLevelBias

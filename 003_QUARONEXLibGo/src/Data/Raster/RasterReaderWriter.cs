@@ -448,7 +448,7 @@ namespace QUARONEX.LibGo.Data.Raster {
         /// The band data type is picked at run time from the mode, so the generic overload is
         /// called through reflection with the dummy type replaced.
         /// </summary>
-        public DataRaster GetRaster(bool hasData, ThreadSafeCacheManager manager, BandDataMode? mode = null)
+        public DataRaster GetRaster(bool hasData, ThreadSafeCacheManager? manager = null, BandDataMode? mode = null)
         {
             var mmode = mode ?? BandDataHelper.DetermineMode(this.Info, this.EditMode);
             Type bandDataType = BandDataHelper.GetBandDataType<TPixelType>(mmode);

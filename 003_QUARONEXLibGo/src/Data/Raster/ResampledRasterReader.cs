@@ -12,7 +12,7 @@ namespace QUARONEX.LibGo.Data.Raster;
 /// </summary>
 public static class ResampledRasterReader
 {
-    public static IRasterReaderWriter CreateResampledReader(RasterInformation info, UsageOffer<DataRaster> origRasterOffer, ResamplingTypes resampleType, ValueAdjustments valueAdjustments, SharedUsageOffer<ManagedRasterLevels>? origLevels = null, int levelOffset = 0)
+    public static IRasterReaderWriter CreateResampledReader(RasterInformation info, UsageOffer<DataRaster> origRasterOffer, ResamplingTypes resampleType, ValueAdjustments? valueAdjustments = null, SharedUsageOffer<ManagedRasterLevels>? origLevels = null, int levelOffset = 0)
     {
         // The per-band converters come out as object[]; converter[0] picks the converter type, so
         // every band must share it.
@@ -20,7 +20,7 @@ public static class ResampledRasterReader
 
         // The Dummy type arguments are replaced at runtime by the four types after the arguments,
         // in order: target pixel, converter, source pixel, source band data.
-        IRasterReaderWriter result = Generics.Call(createResampledReaderGenHelper<DummyNumber, DummyPixelConverter<DummyNumber, DummyNumber>, DummyNumber, DummyBandData<DummyNumber>>,
+        IRasterReaderWriter result = (IRasterReaderWriter)Generics.Call(createResampledReaderGenHelper<DummyNumber, DummyPixelConverter<DummyNumber, DummyNumber>, DummyNumber, DummyBandData<DummyNumber>>,
             info, origRasterOffer, resampleType, converter, adjustments, origLevels, levelOffset,
             RasterInformation.GetPixelType(info.PixelType), converter[0].GetType(), origRasterOffer.Resource.GetPixelType(), origRasterOffer.Resource.GetBandDataType());
         return result;

@@ -17,7 +17,7 @@ public class SatImageReaderProvider : BaseRasterReaderProvider
 
     public override void AddSupportedFileExtensions(KnownFileExtensions extensions)
     {
-        extensions.Add(new KnownFileExtension(".safe", "Sentinel2Manifest"));
+        extensions.Add(new KnownFileExtension(".safe", "Sentinel2Manifest", false));
     }
 
     public override RasterReaderType ReaderType => RasterReaderType.DataRasterReader;

@@ -23,7 +23,7 @@ public class VirtualCalculatedRasterReaderProvider : BaseRasterReaderProvider
 
     public override void AddSupportedFileExtensions(KnownFileExtensions extensions)
     {
-        extensions.Add(new KnownFileExtension(".vcrf", "Virtual Calculated Raster Format"));
+        extensions.Add(new KnownFileExtension(".vcrf", "Virtual Calculated Raster Format", false));
     }
 
 

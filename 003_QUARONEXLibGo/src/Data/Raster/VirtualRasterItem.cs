@@ -84,7 +84,7 @@ public class VirtualRasterItem : CachedItem
             using (SharedUsage<ManagedRasterLevels> raster = GetRasterUsage())
             {
                 IBand displayBand = raster.Resource.GetFullRaster()[band];
-                bandStats[band] = displayBand.TryGetStats(processInfo, forceStatsComputation, forceHistComputation, statsMode);
+                bandStats[band] = displayBand.TryGetStats(processInfo ?? ProcessInfo.NoDialog, forceStatsComputation, forceHistComputation, statsMode);
             }
 
         }

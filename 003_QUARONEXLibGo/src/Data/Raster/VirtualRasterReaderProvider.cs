@@ -15,7 +15,7 @@ public class VirtualRasterReaderProvider : BaseRasterReaderProvider
 
     public override void AddSupportedFileExtensions(KnownFileExtensions extensions)
     {
-        extensions.Add(new KnownFileExtension(".vrf", "Virtual Raster Format"));
+        extensions.Add(new KnownFileExtension(".vrf", "Virtual Raster Format", false));
     }
 
 

@@ -3,6 +3,7 @@ using System.Numerics;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
+using NumericConverters = QUARONEX.LibGo.Helpers.NumericConverters;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 
@@ -14,7 +15,7 @@ public static class NormalComputer
     /// </summary>
     public static INormalComputer Create(IBandPixels band, NormalComputerInfo info)
     {
-        return Generics.Call<IBandPixels, NormalComputerInfo, INormalComputer>(
+        return (INormalComputer)Generics.Call<IBandPixels, NormalComputerInfo, INormalComputer>(
             createGenHelper<NumericConverters.DummyNumber, DummyBandData<NumericConverters.DummyNumber>>, band, info,
             new[] { band.Band.GetPixelType(), band.Band.GetBandDataType() });
     }
@@ -74,7 +75,7 @@ public readonly struct NormalComputerInfo
             // For geographic rasters the cell size in degrees is scaled to meters at the extent's
             // centre latitude. Without this, slopes would mix degrees with height units.
             DVector2 exactCellSize =
-                CoordinateSystems.SpatRefHelpers.GetMeterDegreeScale(rasterInfo.Extent.Center.Y);
+                QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GetMeterDegreeScale(rasterInfo.Extent.Center.Y);
             cellSizeX *= exactCellSize.X;
             cellSizeY *= exactCellSize.Y;
         }
