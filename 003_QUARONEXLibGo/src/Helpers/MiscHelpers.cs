@@ -194,7 +194,7 @@ namespace QUARONEX.LibGo.Helpers
             return (end < 0 ? text.Substring(startIndex) : text.Substring(startIndex, end - startIndex)).Trim();
         }
 
-        public static string ReplaceString(string text, string oldValue, string newValue, StringComparison comparison)
+        public static string ReplaceString(this string text, string oldValue, string newValue, StringComparison comparison)
             => ReplaceString(text, oldValue, newValue, comparison, out _);
 
         /// <summary>

@@ -150,7 +150,7 @@ namespace QUARONEX.LibGo.Data.CoordinateSystems
                             {
                                 // Strips the "#" comment marker and the key, leaving the two
                                 // numbers.
-                                str3 = str3.Replace("RPCOrigin", "", StringComparison.OrdinalIgnoreCase).Replace("#", "");
+                                str3 = str3.ReplaceString("RPCOrigin", "", StringComparison.OrdinalIgnoreCase).Replace("#", "");
                                 string[] strParan3 = str3.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                                 rpcParameters.RPCOriginX = double.Parse(strParan3[0], CultureInfo.InvariantCulture);
                                 rpcParameters.RPCOriginY = double.Parse(strParan3[1], CultureInfo.InvariantCulture);

@@ -14,4 +14,5 @@ public enum GetStatsMode : byte {
 	ApproxIfEmpty,
 	ComputeHistogram = 4,
 	Approx = Approximate,
+	Full_Without_Hist = Full,
 }

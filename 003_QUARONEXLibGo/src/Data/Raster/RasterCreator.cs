@@ -31,12 +31,7 @@ public static partial class RasterCreator
     /// </summary>
     static IRasterReaderProvider[] providers = new IRasterReaderProvider[] {
         new RaLeRasterReaderProvider(10),
-        new BinStorageRasterReaderProvider(10),
-        new TmsRasterReaderProvider(20),
-        new VirtualRasterReaderProvider(20),
-        new VirtualCalculatedRasterReaderProvider(19),
-        new SatImageReaderProvider(20),
-        new SegyRasterReaderProvider(100)
+        // the other built-in providers are added in RasterCreator.Providers.cs
     }; //lower priority values are called first
     /// <summary>
     /// Lower Priority values sort first, so those providers are tried first by every open and

@@ -94,7 +94,7 @@ public static partial class DataMasks
 
     public static IndexExtent DetermineDataExtent(IBand data, double noDataValue)
     {
-        return Generics.Call(determineDataExtentGenHelper<DummyNumber, DummyBandData<DummyNumber>>, data, noDataValue,
+        return (IndexExtent)Generics.Call(determineDataExtentGenHelper<DummyNumber, DummyBandData<DummyNumber>>, data, noDataValue,
             data.GetPixelType(),
             data.GetBandDataType());
     }
@@ -411,7 +411,7 @@ public static partial class DataMasks
     /// </param>
     public static DataRaster createBorderedIntMask(IBand data, double searchVal, int goodVal, int badVal, int borderVal, BandDataMode? mode = null)
     {
-        var bandDataMode = mode ?? BandDataHelper.DetermineMode(data.Info, forceDefaultOnWritable: true);
+        var bandDataMode = mode ?? BandDataHelper.DetermineMode(data.Info, editMode: true);
         return (DataRaster)Generics.Call(
             createBorderedIntMask<DummyBandData<int>>, data, searchVal, goodVal, badVal, borderVal,
             BandDataHelper.GetBandDataType(RasterPixelType.PT_LONG, bandDataMode)
@@ -423,7 +423,7 @@ public static partial class DataMasks
     /// </param>
     public static DataRaster createThresholdBorderedIntMask(IBand data, double threshold, int greaterOrEqualVal, int smallerVal, int borderVal, BandDataMode? mode = null)
     {
-        var bandDataMode = mode ?? BandDataHelper.DetermineMode(data.Info, forceDefaultOnWritable: true);
+        var bandDataMode = mode ?? BandDataHelper.DetermineMode(data.Info, editMode: true);
         return (DataRaster)Generics.Call(
             createThresholdBorderedIntMask<DummyBandData<int>>, data, threshold, greaterOrEqualVal, smallerVal, borderVal,
             BandDataHelper.GetBandDataType(RasterPixelType.PT_LONG, bandDataMode)
@@ -432,7 +432,7 @@ public static partial class DataMasks
 
 
     public static Dictionary<int, DMultiPolygonWithBorderInfo> maskToPolygons(IBand mData, DataRaster? rData, double minArea, double minHoleArea, bool weed, BorderInfoMode borderInfoMode) =>
-        Generics.Call(maskToPolygonsGenHelper<DummyBandData<int>>, mData, rData,
+        (Dictionary<int, DMultiPolygonWithBorderInfo>)Generics.Call(maskToPolygonsGenHelper<DummyBandData<int>>, mData, rData,
                 minArea, minHoleArea, weed,
                 borderInfoMode,
                 mData.GetBandDataType()

@@ -21,7 +21,7 @@ public class DSinglePolygonWithBorderInfoComposer
         if (BorderInfo != null) inRingBorderInfos.Add(inRingBorderInfo);
     }
 
-    public DSinglePolygonWithBorderInfoComposer(DRing exRing, DRingBorderInfo borderInfo, int inRingCapacity)
+    public DSinglePolygonWithBorderInfoComposer(DRing exRing, DRingBorderInfo borderInfo, int inRingCapacity = 0)
     {
         Ring = exRing;
         BorderInfo = borderInfo;
