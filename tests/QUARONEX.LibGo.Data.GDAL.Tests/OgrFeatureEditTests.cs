@@ -1,0 +1,67 @@
+using System.Data;
+using OSGeo.GDAL;
+using OSGeo.OGR;
+using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
+using QUARONEX.LibGo.Data.GDAL.Feature;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
+
+namespace QUARONEX.LibGo.Data.GDAL.Tests;
+
+public class OgrFeatureEditTests
+{
+    static OgrFeatureEditTests()
+    {
+        GdalTestSetup.EnsureInitialized();
+        Gdal.AllRegister();
+        FeatureTableLoader.AddProvider(new GDALFeatureTableLoaderProvider(1000));
+    }
+
+    // A shapefile opened through the registered GDAL loader is edited (attribute, geometry, a new
+    // and a deleted feature), saved and read again by a new loader.
+    [Fact]
+    public void ShapefileEdits_SavedAndReadAgain()
+    {
+        var folder = Directory.CreateTempSubdirectory("gdaltest");
+        try
+        {
+            var path = Path.Combine(folder.FullName, "points.shp");
+            using (var driver = Gdal.GdalGetDriverByName("ESRI Shapefile"))
+            using (var created = driver.Create(path, 0, 0, 0, GDALDataType.GDT_Unknown, null))
+            {
+                var layer = created.CreateLayer("points", GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference, OGRwkbGeometryType.wkbPoint, null);
+                using (var field = new FieldDefn("name", OGRFieldType.OFTString))
+                    layer.CreateField(field, 1);
+                foreach (var (name, wkt) in new[] { ("A", "POINT (1 2)"), ("B", "POINT (3 4)"), ("C", "POINT (5 6)") })
+                {
+                    using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                    feature.SetFieldString(0, name);
+                    feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt(wkt));
+                    layer.CreateFeature(feature);
+                }
+            }
+
+            using (var table = FeatureTableLoader.CreateLoader(path, "points").OpenExisting(ProcessInfo.NoDialog))
+            {
+                var rows = table.Rows.Cast<FeatureRow>().ToList();
+                table.StartEditing();
+                rows[0]["name"] = "A2";
+                rows[1].Geometry = new DPoint(30, 40, table.DestSpatRef);
+                rows[2].Delete();
+                var added = table.CreateAndAttachNewFeature();
+                added["name"] = "D";
+                added.Geometry = new DPoint(7, 8, table.DestSpatRef);
+                table.StopEditing(ProcessInfo.NoDialog, true);
+            }
+
+            using var reread = FeatureTableLoader.CreateLoader(path, "points").OpenExisting(ProcessInfo.NoDialog);
+            var read = reread.Rows.Cast<FeatureRow>().ToDictionary(r => (string)r["name"], r => ((DPoint)r.Geometry).Vec2);
+            Assert.Equal(new Dictionary<string, DVector2> { ["A2"] = new(1, 2), ["B"] = new(30, 40), ["D"] = new(7, 8) }, read);
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+}
