@@ -73,4 +73,17 @@ public class GeometryTests
         Assert.Equal(2, faces.Count);
         Assert.All(faces, f => Assert.Equal(50, f.Area, 9));
     }
+    // A run of close inner vertices becomes their mean (or the run's vertex nearest to it); the end points stay.
+    [Fact]
+    public void AverageSimplifiers_MergeRunsOfCloseVertices()
+    {
+        var line = new DLine(ImmutableArray.Create(new DVector2(0, 0), new DVector2(1, 0), new DVector2(1.2, 0.3), new DVector2(1.4, 0), new DVector2(5, 0)), null);
+
+        var averaged = line.CreateGeneralizedLine(0.5, new AverageLineSimplifier());
+        var nearest = line.CreateGeneralizedLine(0.5, new AverageNearestLineSimplifier());
+
+        static IEnumerable<DVector2> rounded(DLine l) => l.Points.Select(p => new DVector2(Math.Round(p.X, 9), Math.Round(p.Y, 9)));
+        Assert.Equal([new(0, 0), new(1.2, 0.1), new(5, 0)], rounded(averaged));
+        Assert.Equal([new(0, 0), new(1.2, 0.3), new(5, 0)], rounded(nearest));
+    }
 }

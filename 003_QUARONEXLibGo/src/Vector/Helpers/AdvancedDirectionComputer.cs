@@ -2,7 +2,7 @@ using System.Collections.Immutable;
 
 namespace QUARONEX.LibGo.Vector.Helpers
 {
-    public class AdvancedDirectionComputer : IDirectionComputer
+    public partial class AdvancedDirectionComputer : IDirectionComputer
     {
         /// <summary>
         /// Test circle: 9 vertices of a circle of radius diameter / 2 around the origin.

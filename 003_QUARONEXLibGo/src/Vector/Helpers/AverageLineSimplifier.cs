@@ -5,7 +5,7 @@ namespace QUARONEX.LibGo.Vector.Helpers {
     /// An implementation of the IGeometrySimplifier interface.
     /// </summary>
     /// <threadsafety static="true" instance="true"/>
-    public class AverageLineSimplifier : IGeometrySimplifier {
+    public partial class AverageLineSimplifier : IGeometrySimplifier {
         /// <summary>
         /// Holds no state, so one instance can be shared between threads.
         /// </summary>

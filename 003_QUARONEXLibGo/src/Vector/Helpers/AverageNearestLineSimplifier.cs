@@ -5,7 +5,7 @@ namespace QUARONEX.LibGo.Vector.Helpers {
     /// An implementation of the IGeometrySimplifier interface.
     /// </summary>
     /// <threadsafety static="true" instance="true"/>
-    public class AverageNearestLineSimplifier : IGeometrySimplifier {
+    public partial class AverageNearestLineSimplifier : IGeometrySimplifier {
         /// <summary>
         /// Holds no state, so one instance can be shared between threads.
         /// </summary>
