@@ -20,6 +20,16 @@ public enum GeoOpCheckMode
 	/// </summary>
 	DefaultValidateOnly = 2,
 	DefaultValidateOutputOnly = 4,
+	/// <summary>
+	/// The name callers of another version use for <see cref="Default"/>: the configured default checks, which
+	/// validate and also convert (filter) the input.
+	/// </summary>
+	DefaultValidateAndConvert = Default,
+	/// <summary>
+	/// The geometries are only used for their boundary lines (UnionPolygonHelpers); no check of this version
+	/// depends on it, so it adds none.
+	/// </summary>
+	LinesOnly = 16,
 
 	/// <summary>
 	///   Validates the input geometry
@@ -84,6 +94,10 @@ public enum GeoOpCheckMode
 	/// </summary>
 	CheckMissingVerticesIncludingSelf =
 		CheckMissingVertices | ModIncludeSelfIntersection,
+	/// <summary>
+	/// The name callers of another version use for the fullest check, <see cref="CheckMissingVerticesIncludingSelf"/>.
+	/// </summary>
+	FullCheck = CheckMissingVerticesIncludingSelf,
 }
 
 /// <summary>
