@@ -66,4 +66,18 @@ public class FeatureTableTests
         Assert.True(manager.Redo());
         Assert.Equal(new DVector2(5, 6), ((DPoint)row.Geometry).Vec2);
     }
+    // A work layer keeps lines split where they cross and joins two ends that meet alone.
+    [Fact]
+    public void WorkLayer_SplitsCrossingLinesAndJoinsMeetingEnds()
+    {
+        using var table = new TempFeatureTableLoader(GeometryType.Polyline, false, null).OpenExisting(ProcessInfo.NoDialog);
+        table.StartEditing();
+        DPolyline line(double x1, double y1, double x2, double y2) => new(DLine.Create(new DVector2(x1, y1), new DVector2(x2, y2), null));
+
+        new BaseWorkLayerEditConstraint(table).FillLines(ProcessInfo.NoDialog, [line(0, 0, 10, 0), line(5, -5, 5, 5), line(10, 0, 20, 0)], true);
+
+        var lines = table.ValidFeatures.Select(f => ((DPolyline)f.Geometry).Lines.Single())
+            .Select(l => $"{l.StartPoint.X},{l.StartPoint.Y}-{l.EndPoint.X},{l.EndPoint.Y}").Order();
+        Assert.Equal(["0,0-5,0", "5,-5-5,0", "5,0-20,0", "5,0-5,5"], lines);
+    }
 }

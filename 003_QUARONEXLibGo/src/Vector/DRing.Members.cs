@@ -16,6 +16,13 @@ namespace QUARONEX.LibGo.Vector
         }
 
         /// <summary>
+        /// Heights from the Z of the points only when zAware (as the DLine constructor of this form).
+        /// </summary>
+        public DRing(ICollection<DVector3> verts, ISpatRef spatRef, bool zAware) : base(verts, spatRef, zAware)
+        {
+        }
+
+        /// <summary>
         /// Takes over caches known to hold for the given points (e.g. after a change of spatial reference only).
         /// </summary>
         public DRing(ImmutableArray<DVector2> points, ImmutableArray<double> heights, ISpatRef spatRef,

@@ -414,14 +414,14 @@ namespace QUARONEX.LibGo.Data.Feature
             if (CleanAdjustedGeometries)
             {
                 var vertexCleaner = new VertexCleaner(polyline.Precision.PointsDuplicateTol);
-                polyline = polyline.CreateFilteredPolyline(vertexCleaner);
+                polyline = polyline.CreateFilteredPolyline(vertexCleaner, null);
                 if (polyline != null)
                 {
                     IAddMissingVertices missingVertices = polyline.PrepareMissingVertices();
-                    GeometryAddMissingVertices.AddMissingVerticesForSelfIntersections(missingVertices, polyline.Precision.PointsIdenticalTol);
-                    polyline = DGeometry.GetLineComponents(missingVertices.GetAdjustedGeometry(out _));
+                    GeometryAddMissingVertices.AddMissingVerticesForSelfIntersections(missingVertices, polyline.Precision.PointsIdenticalTol, false);
+                    polyline = DGeometry.GetLineComponents(missingVertices.GetAdjustedGeometry(out _, null, false));
 
-                    polyline = polyline?.CreateFilteredPolyline(vertexCleaner);
+                    polyline = polyline?.CreateFilteredPolyline(vertexCleaner, null);
                 }
 
                 if (polyline == null) return;
@@ -564,7 +564,7 @@ namespace QUARONEX.LibGo.Data.Feature
 
             DLine line = builder.BuildLine();
 
-            line = precision.RemoveDuplicatesFromLine(line);
+            line = precision.RemoveDuplicatesFromLine(line, null);
             if (line != null)
             {
                 a.Feature.Geometry = new DPolyline(line);
