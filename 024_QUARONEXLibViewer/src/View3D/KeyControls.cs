@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using QUARONEX.LibViewer;
-using QUARONEX.LibViewer.Localization;
 using QUARONEX.LibViewer.Settings;
 using QUARONEX.LibViewer.View3D.Helpers.UserInput;
 

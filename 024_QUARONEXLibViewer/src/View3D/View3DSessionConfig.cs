@@ -4,11 +4,8 @@ using System.Xml;
 using Vortice.DXGI;
 
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.ManagementCentre;
 using QUARONEX.LibGo.MultiUser;
 using QUARONEX.LibGo.Xml;
-using QUARONEX.LibViewer.Common;
-using QUARONEX.LibViewer.View3D.Devices.Interaction;
 using QUARONEX.LibViewer.View3D.Enums;
 
 namespace QUARONEX.LibViewer.View3D

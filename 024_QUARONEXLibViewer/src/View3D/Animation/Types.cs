@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Drawables.Components;
 using QUARONEX.LibViewer.View3D.Enums;
-using QUARONEX.LibViewer.View3D.View;
 using Vortice.Direct3D11;
 
 namespace QUARONEX.LibViewer.View3D.Animation {

@@ -10,7 +10,6 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Drawables.TextureDrawables;
 using QUARONEX.LibViewer.View3D.Drawables.Components;
 using QUARONEX.LibViewer.View3D.Helpers;
-using QUARONEX.LibViewer.View3D.Helpers.Configuration;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Mathematics;

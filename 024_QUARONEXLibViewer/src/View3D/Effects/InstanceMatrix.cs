@@ -130,7 +130,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
             return mat;
         }
 
-        [QUARONEX.LibGo.Helpers.SafeMultiRef]
+        [QUARONEX.LibGo.SafeMultiRef]
         public static void Multiply(in InstanceMatrix left, in InstanceMatrix right, out InstanceMatrix result)
         {
             // The result goes through a local first, so result may be the same variable as left or
@@ -139,7 +139,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
             result = res;
         }
 
-        [QUARONEX.LibGo.Helpers.UnsafeMultiRef]
+        [QUARONEX.LibGo.UnsafeMultiRef]
         public static void MultiplyUnsafe(in InstanceMatrix left, in InstanceMatrix right, out InstanceMatrix result)
         {
             result.Matrix = Matrix4x4.Multiply(left.Matrix, right.Matrix);

@@ -1,4 +1,3 @@
-using QUARONEX.DirectX.Graphics;
 using QUARONEX.LibViewer.View3D.Helpers;
 using Vortice.Direct3D11;
 

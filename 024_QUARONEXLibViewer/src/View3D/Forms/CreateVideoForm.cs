@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Video.VideoRecording;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.View3D.Animation;

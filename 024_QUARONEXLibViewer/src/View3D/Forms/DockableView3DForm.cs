@@ -6,7 +6,6 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
-using QUARONEX.LibViewer.Style3;
 using QUARONEX.LibViewer.View3D.Controls;
 using System.Xml;
 using WeifenLuo.WinFormsUI.Docking;

@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibViewer.View3D.MapCommands;
 using QUARONEX.LibViewer.View3D.Forms;
 using System.Collections.Generic;
 using System.IO;

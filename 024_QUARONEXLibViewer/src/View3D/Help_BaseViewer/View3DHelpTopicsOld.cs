@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibViewer.View3D.MapCommands;
 using QUARONEX.LibViewer.View3D.Forms;
 using System.Collections.Generic;
 using System.IO;

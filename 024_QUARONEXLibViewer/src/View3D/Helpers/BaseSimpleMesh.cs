@@ -1,6 +1,5 @@
 using System;
 using System.Numerics;
-using QUARONEX.LibViewer.View3D.Content;
 using QUARONEX.LibViewer.View3D.Mathematics;
 using Vortice.Direct3D;
 using Vortice.Direct3D11;

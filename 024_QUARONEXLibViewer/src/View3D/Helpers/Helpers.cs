@@ -7,7 +7,6 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Animation;
-using QUARONEX.LibViewer.View3D.Extension;
 using QUARONEX.LibViewer.View3D.Forms;
 using Vortice.Direct3D11;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;

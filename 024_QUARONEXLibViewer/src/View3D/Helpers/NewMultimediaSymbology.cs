@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Tools.Enums;
 using QUARONEX.LibGo.Xml;
 using System.Drawing;
 using System.IO;

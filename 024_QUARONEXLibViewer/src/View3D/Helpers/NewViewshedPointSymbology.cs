@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Tools.Enums;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Helpers;
 using System;

@@ -12,10 +12,8 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Helpers.VRControllerModels;
-using QUARONEX.LibViewer.View3D.Rendering;
 using QUARONEX.LibViewer.View3D;
 using static QUARONEX.LibGo.Helpers.GlobalLog;
-using QUARONEX.LibGo.FileHelpers;
 
 namespace QUARONEX.LibViewer.View3D.Helpers
 {

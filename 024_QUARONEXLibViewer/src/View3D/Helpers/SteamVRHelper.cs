@@ -5,7 +5,6 @@ using System.Numerics;
 using System.Runtime.InteropServices;
 using System.Text;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Extensions;
 using QUARONEX.LibGo.Numerics;
 using Vortice.Direct3D;
 using Vortice.Direct3D11;

@@ -20,7 +20,6 @@ using QUARONEX.LibViewer.View3D.Enums;
 
 namespace QUARONEX.LibViewer.View3D.Helpers
 {
-    using QUARONEX.LibGo.Ranges;
     using QUARONEX.LibGo.Raster;
     using ContentLoading;
     using Vortice.Direct3D11;

@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Mathematics;
 using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibViewer.View3D.Helpers

@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 
-using QUARONEX.LibGo.Cameras;
-using QUARONEX.LibGo.Data.Elevation;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
@@ -24,10 +22,8 @@ using QUARONEX.LibViewer.View3D.Helpers.VRControllerModels;
 using QUARONEX.LibViewer.View3D.Helpers.VRTools;
 using QUARONEX.LibViewer.View3D.MultiUser;
 using Microsoft.Extensions.Logging;
-using QUARONEX.LibGo.Logging;
 using static QUARONEX.LibGo.Logging.LoggerConfig;
 using Vortice;
-using QUARONEX.LibViewer.View3D.Enums.Bridges;
 
 namespace QUARONEX.LibViewer.View3D.Helpers
 {

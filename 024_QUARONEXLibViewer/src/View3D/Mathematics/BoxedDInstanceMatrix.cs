@@ -1,6 +1,7 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.View3D.Helpers;
+using Silk.NET.Maths;
 
 namespace QUARONEX.LibViewer.View3D.Mathematics;
 
@@ -33,7 +34,7 @@ public class BoxedDInstanceMatrix : ICoordTransform3D
     public DVector3 Transform3D(DVector3 vec)
     {
         // The full matrix is applied as a point transform, so translation is included.
-        return DVector3.TransformCoordinate(ref vec, ref  Value.Matrix);
+        return DVector3.TransformCoordinate(in vec, in Value.Matrix);
     }
 
     public bool TryTransform3D(DVector3 inVec, out DVector3 outVec)

@@ -1,6 +1,8 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers;
+using Silk.NET.Maths;
 
 namespace QUARONEX.LibViewer.View3D.Mathematics;
 

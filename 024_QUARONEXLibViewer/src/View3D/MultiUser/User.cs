@@ -5,8 +5,6 @@ using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.View3D.Drawables;
 using QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
-using QUARONEX.LibViewer.View3D.Drawables.Helpers;
-using QUARONEX.LibViewer.View3D.Drawables.Helpers.Mesh;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Forms;
 using QUARONEX.LibViewer.View3D.Helpers;

@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibViewer.View3D.Drawables.Components;
 using QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
-using QUARONEX.LibViewer.View3D.Drawables.Helpers.Mesh;
 using QUARONEX.LibViewer.View3D.Effects;
 using System;
 using System.Collections.Generic;
@@ -17,7 +16,6 @@ using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
-using QUARONEX.LibViewer.View3D.Helpers.Xgl;
 
 namespace QUARONEX.LibViewer.View3D.MultiUser
 {

@@ -1,6 +1,5 @@
 using System;
 using QUARONEX.LibGo.Numerics;
-using QUARONEX.LibViewer.View3D.Drawables.Helpers.Mesh;
 using System.Numerics;
 using System.Runtime.CompilerServices;
 using QUARONEX.LibViewer;

@@ -6,7 +6,6 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.View3D.Enums;
-using QUARONEX.LibViewer.View3D.Extensions;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Helpers.CoordTransformation;

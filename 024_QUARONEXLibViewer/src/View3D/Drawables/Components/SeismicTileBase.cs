@@ -10,7 +10,6 @@ using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Mathematics;
-using QUARONEX.LibGo.Numerics.Transform;
 using QUARONEX.LibGo.Vector;
 using Vortice.Direct3D;
 using Vortice.Direct3D11;

@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibViewer.View3D.Drawables.Components.DisplaySettings;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Helpers.CoordTransformation;
-using QUARONEX.LibViewer.View3D.Helpers.Devices.DirectX;
-using QUARONEX.LibViewer.View3D.Helpers.Logging;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
-using QUARONEX.LibViewer.View3D.Helpers.Timing;
-using QUARONEX.LibViewer.View3D.Helpers.Utilities;
 using QUARONEX.LibViewer.View3D.Mathematics;
 using Vortice.Mathematics;
-using QUARONEX.LibViewer.View3D.SAGD;
-using QUARONEX.LibViewer.View3D.Helpers.Surfer;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components
 {

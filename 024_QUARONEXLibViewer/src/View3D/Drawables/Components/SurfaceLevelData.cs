@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibViewer.View3D.Services;
 using System;
 using System.Linq;
 using System.Numerics;

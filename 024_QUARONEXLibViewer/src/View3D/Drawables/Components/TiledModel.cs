@@ -20,7 +20,6 @@ using QUARONEX.LibViewer.View3D.Mathematics;
 
 using Vortice.Direct3D11;
 
-using QUARONEX.LibGo.Helpers.Exceptions;
 using QUARONEX.LibGo.Threading;
 using System.Net.Http;
 using QUARONEX.LibViewer.View3D.Helpers.CesiumTileset;
@@ -30,13 +29,11 @@ using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster;
 using Tile = QUARONEX.LibViewer.View3D.Helpers.CesiumTileset.Tile;
-using QUARONEX.LibGo.Helpers.Performance;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 
 using Vortice.Mathematics;
 
-using QUARONEX.LibGo.Data.Helpers.Dracoder;
 using BoundingBox = Vortice.Mathematics.BoundingBox;
 using glTF2Loader.Schema;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Mathematics;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-using QUARONEX.LibGo.ObjectModel;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Helpers;

@@ -1,7 +1,6 @@
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
-using QUARONEX.LibGo.Video.VideoStreamers;
 using QUARONEX.LibGo.WinForms.UITypeEditors;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Layer;

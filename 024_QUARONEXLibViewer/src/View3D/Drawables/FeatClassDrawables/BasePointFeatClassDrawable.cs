@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Data.Annotation;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
@@ -6,7 +5,6 @@ using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Model;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;

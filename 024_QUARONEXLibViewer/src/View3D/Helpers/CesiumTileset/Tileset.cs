@@ -1,4 +1,3 @@
-using QUARONEX.LibViewer.View3D.Drawables.Others;
 using System;
 using System.IO;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibViewer.View3D.Drawing;
 using QUARONEX.LibViewer.View3D.Mathematics;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibViewer.View3D.Drawing;
 using QUARONEX.LibViewer.View3D.Mathematics;
 using System.Collections;
 using System.Numerics;

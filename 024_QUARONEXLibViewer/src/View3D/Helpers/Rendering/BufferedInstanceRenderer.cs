@@ -1,3 +1,4 @@
+using QUARONEX.LibViewer.View3D.Effects;
 using System.Diagnostics;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering;

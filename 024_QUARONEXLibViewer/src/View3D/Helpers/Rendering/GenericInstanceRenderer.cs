@@ -1,7 +1,6 @@
 using Vortice.Direct3D11;
 using Vortice.Direct3D;
 using QUARONEX.LibViewer.View3D.Effects;
-using QUARONEX.LibViewer.View3D.Resources;
 using QUARONEX.LibGo.Helpers;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering

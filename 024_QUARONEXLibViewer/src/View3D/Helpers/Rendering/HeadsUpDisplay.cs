@@ -10,13 +10,11 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.Numerics;
-using QUARONEX.LibGo.Structures;
 using Vortice.DirectWrite;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Effects;
 using Vortice.WIC;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibViewer.View3D.Helpers.Transformation;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
 {

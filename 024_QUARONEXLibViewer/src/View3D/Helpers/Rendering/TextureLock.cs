@@ -33,13 +33,13 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
       this.subresource = subresource;
       // Mapping a texture with no CPU access for the map mode fails here, so read maps need a
       // staging texture.
-      Box = this.context.Map(this.texture, subresource, mapMode, mapFlags);
+      Box = this.context.Map(this.texture, (uint)subresource, mapMode, mapFlags);
     }
 
     public void Dispose()
     {
       // Dispose must run exactly once, with the same subresource that was mapped.
-      context.Unmap(texture, subresource);
+      context.Unmap(texture, (uint)subresource);
     }
   }
 }

@@ -6,8 +6,6 @@ using System.Numerics;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.IO;
-using QUARONEX.LibGo.Math;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;

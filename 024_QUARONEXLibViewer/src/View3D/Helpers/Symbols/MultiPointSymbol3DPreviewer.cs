@@ -1,10 +1,8 @@
-using QUARONEX.LibGo.Data.Collada;
+using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Drawing.Vector.Interfaces;
 using QUARONEX.LibGo.Drawing.Vector.UI;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.Threads;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;

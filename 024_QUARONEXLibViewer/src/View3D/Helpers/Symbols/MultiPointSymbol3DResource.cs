@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Drawing.Vector.Interfaces;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;

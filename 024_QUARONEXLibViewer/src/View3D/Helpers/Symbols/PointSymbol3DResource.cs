@@ -3,7 +3,6 @@ using QUARONEX.LibGo.Drawing.Vector;
 using Vortice.Mathematics;
 using Util = QUARONEX.LibGo.Helpers.MiscHelpers;
 using Vortice.Direct3D11;
-using QUARONEX.LibGo.Vector.Renderables;
 using QUARONEX.LibGo.Vector.Helpers;
 using System.Diagnostics;
 using System.Numerics;
@@ -12,7 +11,6 @@ using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Mathematics;
-using QUARONEX.LibGo.CoordSys;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibViewer.View3D.Helpers.CoordTransformation;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
-using QUARONEX.LibViewer.View3D.Helpers.VRUserControls;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.VRPages
 {

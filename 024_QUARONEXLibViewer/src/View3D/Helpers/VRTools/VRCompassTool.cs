@@ -1,5 +1,4 @@
 using Vortice.Direct3D11;
-using QUARONEX.LibViewer.View3D.Data;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using System.Numerics;

@@ -8,7 +8,6 @@ using Vortice.Mathematics;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Data.DirectXTex;
-using QUARONEX.LibGo.Geometry;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Vector;

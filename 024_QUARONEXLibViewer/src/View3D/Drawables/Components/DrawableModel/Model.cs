@@ -15,7 +15,6 @@ using QUARONEX.LibViewer.View3D.Drawables.Components.Collada;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
-using QUARONEX.LibViewer.View3D.Helpers.UserInterface;
 using QUARONEX.LibViewer.View3D.Mathematics;
 using Grendgine.Collada;
 using Microsoft.Extensions.Logging;

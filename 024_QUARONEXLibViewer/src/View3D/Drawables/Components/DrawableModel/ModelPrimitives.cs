@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibViewer.Rendering;
-using QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.Loading;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;

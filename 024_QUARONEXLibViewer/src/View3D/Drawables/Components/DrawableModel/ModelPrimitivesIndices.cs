@@ -1,4 +1,3 @@
-using QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.Loading;
 using QUARONEX.LibViewer.View3D.Helpers;
 using System;
 using System.Buffers;

@@ -1,7 +1,6 @@
 using System;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibViewer.View3D.Code.Drawing.Enums;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel {
 	public interface IDisposableResource : IDisposable {

@@ -1,5 +1,4 @@
 using System;
-using QUARONEX.LibGo.Mathematics;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.View3D.Helpers;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.View3D.Drawables.Components;
-using QUARONEX.LibViewer.View3D.Drawables.Prefabs;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers;
 

@@ -1,9 +1,4 @@
 using QUARONEX.LibViewer.View3D.Effects;
-using QUARONEX.LibViewer.Shaders;
-using QUARONEX.LibViewer.View3D.RenderSystem.RenderStates;
-using QUARONEX.LibViewer.View3D.Resources;
-using QUARONEX.LibViewer.View3D.Resources.Containers;
-using QUARONEX.LibViewer.With_ReSharper;
 
 using System;
 using System.Xml;
@@ -12,6 +7,7 @@ using Vector3 = QUARONEX.LibGo.Vector.DVector3;
 using Vector2 = QUARONEX.LibGo.Vector.DVector2;
 
 using Silk.NET.Maths;
+using QUARONEX.LibViewer.View3D.Mathematics;
 using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.Collada.Transforms

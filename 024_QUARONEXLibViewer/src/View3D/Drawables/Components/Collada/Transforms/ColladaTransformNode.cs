@@ -1,5 +1,4 @@
 using QUARONEX.LibViewer.View3D.Effects;
-using QUARONEX.LibViewer.With_ReSharper;
 
 using System;
 using System.Globalization;
@@ -8,6 +7,7 @@ using System.Xml;
 using Vector3 = QUARONEX.LibGo.Vector.DVector3;
 using Vector2 = QUARONEX.LibGo.Vector.DVector2;
 using Silk.NET.Maths;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.Collada.Transforms
 {

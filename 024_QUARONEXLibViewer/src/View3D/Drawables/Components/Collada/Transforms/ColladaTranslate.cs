@@ -1,22 +1,12 @@
 using QUARONEX.LibViewer.View3D.Effects;
-using QUARONEX.LibViewer.Materials;
-using QUARONEX.LibViewer.Platform.Files;
-using QUARONEX.LibViewer.Shaders.ShaderNodes;
-using QUARONEX.LibViewer.Textures;
-using QUARONEX.LibViewer.View3D.Drawables.VisualComponents;
-using QUARONEX.LibViewer.View3D.RenderSystem.RenderStates;
-using QUARONEX.LibViewer.View3D.Resources;
-using QUARONEX.LibViewer.View3D.Resources.Containers;
-using QUARONEX.LibViewer.View3D.Resources.Managers;
-using QUARONEX.LibViewer.With_ReSharper;
 
-using Material = QUARONEX.LibViewer.Materials.Material;
 
 using System.Xml;
 
 using Vector3 = QUARONEX.LibGo.Vector.DVector3;
 using Vector2 = QUARONEX.LibGo.Vector.DVector2;
 using Silk.NET.Maths;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.Collada.Transforms
 {

@@ -1,0 +1,32 @@
+using System.Numerics;
+using System.Runtime.InteropServices;
+using Vortice.Direct3D11;
+using Vortice.DXGI;
+
+namespace QUARONEX.LibViewer.View3D.Helpers;
+
+[StructLayout(LayoutKind.Sequential, Pack = 4)]
+public struct VertexPositionNormalTexture : IVertexPosition, IVertexNormal, IVertexTexcoord
+{
+    public Vector3 Position;
+    public Vector3 Normal;
+    public Vector2 TextureCoordinate;
+
+    public VertexPositionNormalTexture(Vector3 position, Vector3 normal, Vector2 textureCoordinate)
+    {
+        Position = position;
+        Normal = normal;
+        TextureCoordinate = textureCoordinate;
+    }
+
+    Vector3 IVertexPosition.Position { get => Position; set => Position = value; }
+    Vector3 IVertexNormal.Normal { get => Normal; set => Normal = value; }
+    Vector2 IVertexTexcoord.Texcoord { get => TextureCoordinate; set => TextureCoordinate = value; }
+
+    public static InputElementDescription[] VertexElements =>
+    [
+        new("POSITION", 0, Format.R32G32B32_Float, 0, 0),
+        new("NORMAL", 0, Format.R32G32B32_Float, 12, 0),
+        new("TEXCOORD", 0, Format.R32G32_Float, 24, 0),
+    ];
+}
