@@ -206,8 +206,8 @@ namespace QUARONEX.LibGo.Data.Helpers
 					+ (-rasterInfo.CellSize.Y).ToString("R", CultureInfo.InvariantCulture);
 			}
 			SRS = SpatRefHelpers.GetSpatRefWkt(rasterInfo.SpatRef);
-			// Called on every SetRasterInfo, so RpcParameters must be non-null.
-			this.SetRpc(rasterInfo.RpcParameters);
+			if (rasterInfo.RpcParameters != null)
+				this.SetRpc(rasterInfo.RpcParameters);
 		}
 
 		public void SetRpc(RpcParameters rpcParameters)

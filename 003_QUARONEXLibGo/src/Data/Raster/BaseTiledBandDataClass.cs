@@ -251,7 +251,7 @@ namespace QUARONEX.LibGo.Data.Raster
                 }
                 else
                 {
-                    Debug.Assert(block.refCount == 0);
+                    Debug.Assert(block.refCount == -1);
                 }
             }
         }
@@ -614,7 +614,7 @@ namespace QUARONEX.LibGo.Data.Raster
         protected RasterBlock<TPixelType> createBlock(Index2 bindex)
         {
             var ie = GetIndexExtentOfBlock(bindex);
-            return RasterBlock<TPixelType, TBandData>.Create(BandData, bindex, new Index2(ie.Width, ie.Height), BlockSetup, new(), newBlockFlags, 0);
+            return RasterBlock<TPixelType, TBandData>.Create(BandData, bindex, new Index2(ie.Width, ie.Height), BlockSetup, new(), newBlockFlags, -1);
         }
 
         void setCurrentBlock(ref CachedBlock<TPixelType> cachedBlock, Index2 bindex)
