@@ -66,6 +66,27 @@ public class RasterBandTests
     }
 
     [Fact]
+    public void Calculator_AddsTwoInputs_OnTheTargetGrid_NoDataLeftEmpty()
+    {
+        using var a = Create(300, 200, RasterPixelType.PT_FLOAT, -9999);
+        Fill(a, (x, _) => x);
+        // Coarser cells and another no-data value: resampled onto a's grid, its no-data skipped.
+        using var b = RasterCreator.CreateTmpRaster(new RasterInformation(150, 100, RasterPixelType.PT_SHORT, -1, 1, new DVector2(1000, 2000), new DVector2(4, 4), null));
+        Fill(b, (x, y) => x == 3 && y == 3 ? -1 : 1000);
+
+        var inputCreator = new RasterCalculatorInputCreator(a);
+        var sum = new ActionRasterCalculatorFunctionCreator(inputCreator.CreateInputs(new IBand[] { a[0], b[0] }, ResamplingTypes.NearestNeighbor), 1,
+            f => f._output[0] = f.input.CurrentValue[0] + f.input.CurrentValue[1]);
+        using var calculator = new RasterCalculator(inputCreator, sum);
+        using var result = calculator.ComputeRaster(ProcessInfo.NoDialog, null, RasterCreationOptions.Optimal);
+
+        using var p = result[0].GetPixels();
+        Assert.Equal(1010, p.GetDouble(10, 10));
+        Assert.Equal(1299, p.GetDouble(299, 199));
+        Assert.Equal(-9999, p.GetDouble(7, 7));
+    }
+
+    [Fact]
     public void MaskPolygons_FollowPixelEdges_WithHoles()
     {
         using var r = Create(10, 8, RasterPixelType.PT_UCHAR, 255);

@@ -92,6 +92,16 @@ public class FilterKernel
         throw new NotSupportedException($"Filter Type {type} is not supported.");
     }
 
+    /// <summary>
+    /// The kernel of the other Create, with its weights scaled to sum to one when p_normalizeSum is
+    /// set.
+    /// </summary>
+    public static FilterKernel Create(DataFilter.FilterType type, int filterSize, double invDistExp, double lat, double gaussSigma, bool centerPixelMustBeDefined = true, bool p_normalizeSum = false)
+    {
+        var kernel = Create(type, filterSize, invDistExp, lat, gaussSigma, centerPixelMustBeDefined);
+        return p_normalizeSum ? kernel.CreateNormalizedKernel() : kernel;
+    }
+
     public static FilterKernel CreateGauss(int filterSize, double sigma, bool centerPixelMustBeDefined)
     {
         return CreateGauss(filterSize, filterSize, sigma, sigma, centerPixelMustBeDefined);

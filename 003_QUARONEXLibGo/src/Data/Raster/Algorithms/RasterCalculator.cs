@@ -3,6 +3,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using System;
 using System.Threading.Tasks;
+using NumericConverters = QUARONEX.LibGo.Helpers.NumericConverters;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using QUARONEX.LibGo.DataSets;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
@@ -24,42 +23,42 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         {
             // Size is rounded to a whole number of pixels. The smoothing kernels are built with
             // their weights normalized to sum to one.
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             return new Filter(
                 FilterKernel.Create(DataFilter.FilterType.Box, s, 4, 0, -1, p_normalizeSum: true), true);
         }
         [Category("Filtering")]
         public static Filter CreateCircleFilter(double size)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             return new Filter(
                 FilterKernel.Create(DataFilter.FilterType.Circle, s, 4, 0, -1, p_normalizeSum: true), true);
         }
         [Category("Filtering")]
         public static Filter CreateGaussianFilter(double size)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             return new Filter(
                 FilterKernel.Create(DataFilter.FilterType.Gaussian, s, 4, 0, -1, p_normalizeSum: true), true);
         }
         [Category("Filtering")]
         public static Filter CreateGaussianFilter(double size, double sigma)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             return new Filter(
                 FilterKernel.Create(DataFilter.FilterType.Gaussian, s, 4, 0, sigma, true), true);
         }
         [Category("Filtering")]
         public static Filter CreateInverseDistanceFilter(double size)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             return new Filter(
                 FilterKernel.Create(DataFilter.FilterType.InverseDist, s, 4, 0, -1, true), true);
         }
         [Category("Filtering")]
         public static Filter CreateInverseDistanceFilter(double size, double exponent)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             return new Filter(
                 FilterKernel.Create(DataFilter.FilterType.InvDistCustom, s, exponent, 0, -1, true), true);
         }
@@ -124,8 +123,8 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         [Category("Filtering")]
         public static Filter CreateFilter(double width, double height, double val)
         {
-            int sizeX = Round.Int(width);
-            int sizeY = Round.Int(height);
+            int sizeX = QUARONEX.LibGo.Helpers.Round.Int(width);
+            int sizeY = QUARONEX.LibGo.Helpers.Round.Int(height);
 
             var kernel = new double[sizeX * sizeY];
             // A new array is already all zero, so filling is skipped for val 0.
@@ -154,8 +153,8 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         [Category("Filtering")]
         public static Filter CreateFilter(double width, double height, bool ignoreNoDataAndScale = false, params double[] kernel)
         {
-            int sizeX = Round.Int(width);
-            int sizeY = Round.Int(height);
+            int sizeX = QUARONEX.LibGo.Helpers.Round.Int(width);
+            int sizeY = QUARONEX.LibGo.Helpers.Round.Int(height);
 
             // A missing or empty kernel becomes all zeros of the given size. Any other length must
             // equal width * height after rounding, or this throws.
@@ -304,7 +303,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         [Category("Window Functions")]
         public void WindowMinMaxAt(RasterCalculatorInputPixels input, double size, int x, int y, out double min, out double max)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             // The window covers x - s/2 up to, but not including, x - s/2 + s. Odd sizes centre on
             // the pixel, e.g. 3 covers x-1..x+1. Even sizes lean left and up, e.g. 4 covers
             // x-2..x+1. NaN samples count as no data in all window functions.
@@ -349,7 +348,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         [Category("Window Functions")]
         public void WindowMeanStdAt(RasterCalculatorInputPixels input, double size, int x, int y, out double mean, out double std)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             int startX = x - s / 2;
             int startY = y - s / 2;
             int endX = startX + s;
@@ -388,7 +387,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         [Category("Window Functions")]
         public double WindowMedianAt(RasterCalculatorInputPixels input, double size, int x, int y)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             int startX = x - s / 2;
             int startY = y - s / 2;
             int endX = startX + s;
@@ -418,7 +417,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         [Category("Window Functions")]
         public bool WindowHasDataAt(RasterCalculatorInputPixels input, double size, int x, int y)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             int startX = x - s / 2;
             int startY = y - s / 2;
             int endX = startX + s;
@@ -440,7 +439,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         [Category("Window Functions")]
         public bool WindowHasNoDataAt(RasterCalculatorInputPixels input, double size, int x, int y)
         {
-            int s = Round.Int(size);
+            int s = QUARONEX.LibGo.Helpers.Round.Int(size);
             int startX = x - s / 2;
             int startY = y - s / 2;
             int endX = startX + s;
