@@ -441,7 +441,7 @@ namespace QUARONEX.LibGo.Data.Numerics
 
             foreach (Photo photo in this.listPhoto)
             {
-                var rpcTransform = new RpcTransform(new RasterInformation(1, 1, RasterPixelType.GRAY32BIT_FLOAT), photo.RPC);
+                var rpcTransform = new RpcTransform(new RasterInformation(1, 1, RasterPixelType.PT_FLOAT, null, 1), photo.RPC);
                 EstimateRpcTransformExtentInstance rpcTransformExtentInstance = new EstimateRpcTransformExtentInstance(rpcTransform);
                 foreach (TiePoint tp in photo.ListTiePoints)
                 {

@@ -113,6 +113,14 @@ public class EstimateRpcTransformExtentInstance
     }
 
     /// <summary>
+    /// Geographic extent (longitude, latitude) of the corners from GetCorners.
+    /// </summary>
+    public Extent GetExtent()
+    {
+        return new Extent(GetCorners());
+    }
+
+    /// <summary>
     /// Builds the 2x2 Jacobian of (line, sample) with respect to (latitude, longitude) in pixel
     /// units; rows follow line then sample, columns follow phi then lambda.
     /// </summary>
