@@ -27,14 +27,13 @@ public class AppParserTests
 
         Assert.False(parsed);
         Assert.Contains("The following apps are available:", output);
-        Assert.Contains("DataExtent", output);
-        Assert.Contains("RasterCalculator", output);
+        Assert.Contains("SetToValue", output);
     }
 
     [Fact]
     public void MissingRequiredOptionPrintsTheAppHelp()
     {
-        var (parsed, output) = parse("--run", "DataExtent", "--output", "extent.shp");
+        var (parsed, output) = parse("--run", "SetToValue", "--output", "out.tif", "--polygons", "p.shp", "--value", "1");
 
         Assert.False(parsed);
         Assert.Contains("Required option 'input' is missing.", output);

@@ -56,6 +56,11 @@ namespace QUARONEX.LibGo.Helpers
 		FileOpenOrCreate = 6,
 		Any = 7,
 		Input = FileOpen,
-		Output = FileCreate
+		Output = FileCreate,
+		// names the correlator apps use
+		File = FileOpen,
+		OutputFile = FileCreate,
+		Folder = Directory,
+		Table = FileOpen
 	}
 }

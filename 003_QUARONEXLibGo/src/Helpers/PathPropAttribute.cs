@@ -10,7 +10,8 @@ public sealed class PathPropAttribute(
 	PathType pathType = PathType.Any,
 	string? fileFilter = null,
 	string? restoreKey = null,
-	bool fileExistCheck = true) : Attribute
+	bool fileExistCheck = true,
+	bool required = false) : Attribute
 {
 	public PathType Target { get; } = pathType;
 	public string? FileFilter { get; } = fileFilter;
@@ -19,4 +20,8 @@ public sealed class PathPropAttribute(
 	/// False leaves the existence check off for this property.
 	/// </summary>
 	public bool FileExistCheck { get; } = fileExistCheck;
+	/// <summary>
+	/// Marks a path the app needs, also where its option is not marked Required.
+	/// </summary>
+	public bool Required { get; } = required;
 }
