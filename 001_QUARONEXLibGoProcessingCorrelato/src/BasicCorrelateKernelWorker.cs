@@ -15,8 +15,8 @@ namespace QUARONEX.LibGo.Processing.Correlator
         }
 
         protected override BestResult correlateInternal(
-            DataRaster<float, FloatSimpleBandData> masterRasterData,
-            DataRaster<float, FloatSimpleBandData> slaveRasterData,
+            DataRaster<float, SimpleBandData<float>> masterRasterData,
+            DataRaster<float, SimpleBandData<float>> slaveRasterData,
             in CorrelateKernelArgs args)
         {
             var a = args;

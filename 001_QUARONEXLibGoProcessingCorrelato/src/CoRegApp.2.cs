@@ -6,21 +6,14 @@ using System.Xml.Serialization;
 using CommandLine;
 
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.ExceptionHandling;
 using QUARONEX.LibGo.AppRunner;
-using QUARONEX.LibGo.Numerics.P19;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.CoordinateSystems;
-using QUARONEX.LibGo.Logging;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.IO;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
-using QUARONEX.LibGo.IO.Algorithms;
-using QUARONEX.LibGo.LibMath;
 using QUARONEX.LibGo.Vector;
-using P19VectorIO = QUARONEX.LibGo.Vector.VectorIO;
 
 namespace QUARONEX.LibGo.Processing.Correlator
 {

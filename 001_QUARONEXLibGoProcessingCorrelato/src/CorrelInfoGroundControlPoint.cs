@@ -2,14 +2,13 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.LibMath;
 
 namespace QUARONEX.LibGo.Processing.Correlator
 {
     /// <summary>
     /// CorrelInfoGroundControlPoint
     /// </summary>
-    public class CorrelInfoGroundControlPoint : GroundControlPoint
+    public partial class CorrelInfoGroundControlPoint : GroundControlPoint
     {
         /// <summary>
         /// The coresponding correlinfo.

@@ -32,7 +32,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
         public readonly bool Has1AOrRpc;
         public readonly bool IsLV2A;
 
-        private Dictionary<CorrelSectorRasterInfo, DataRaster<float, FloatSimpleBandData>> rDatas;
+        private Dictionary<CorrelSectorRasterInfo, DataRaster<float, SimpleBandData<float>>> rDatas;
 
         private DataRaster dRasterData;
         private ICoordTransform rasterToMapTransformation;
@@ -43,7 +43,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
         public CorrelRaster(DataRaster raster, string uniqueN, int band, ISpatRef spatialReference, bool ignore1A,
             double noDataValue, SharedUsageOffer<ManagedRasterLevels> dem, bool demIsGeoidal)
         {
-            rDatas = new Dictionary<CorrelSectorRasterInfo, DataRaster<float, FloatSimpleBandData>>();
+            rDatas = new Dictionary<CorrelSectorRasterInfo, DataRaster<float, SimpleBandData<float>>>();
             using (CurrentThread.CreateLock())
             {
                 this.spatialReference = spatialReference;
@@ -138,13 +138,13 @@ namespace QUARONEX.LibGo.Processing.Correlator
         /// and the cached instance is returned. Without keepCache the caller owns the returned
         /// data.
         /// </summary>
-        private DataRaster<float, FloatSimpleBandData> addToCacheAndReturn(CorrelSectorRasterInfo correlSectorRasterInfo, DataRaster<float, FloatSimpleBandData> data, bool keepCache)
+        private DataRaster<float, SimpleBandData<float>> addToCacheAndReturn(CorrelSectorRasterInfo correlSectorRasterInfo, DataRaster<float, SimpleBandData<float>> data, bool keepCache)
         {
             if (keepCache)
             {
                 using (CurrentThread.CreateLock())
                 {
-                    if (rDatas.TryGetValue(correlSectorRasterInfo, out DataRaster<float, FloatSimpleBandData> dup))
+                    if (rDatas.TryGetValue(correlSectorRasterInfo, out DataRaster<float, SimpleBandData<float>> dup))
                     {
                         data.Dispose();
                         data = dup;

@@ -13,10 +13,10 @@ namespace QUARONEX.LibGo.Processing.Correlator
     public class CorrelSectorRaster
     {
         private readonly   CorrelRaster                                                                          correlRaster;
-        public readonly    DataRaster<float, FloatSimpleBandData>                                          RasterData;
+        public readonly    DataRaster<float, SimpleBandData<float>>                                          RasterData;
         public readonly    bool                                                                                  untransformedCorrelation;
 
-        public CorrelSectorRaster(CorrelRaster correlRaster, bool untransformedCorrelation, DataRaster<float, FloatSimpleBandData> rData)
+        public CorrelSectorRaster(CorrelRaster correlRaster, bool untransformedCorrelation, DataRaster<float, SimpleBandData<float>> rData)
         {
             this.correlRaster = correlRaster;
             this.untransformedCorrelation = untransformedCorrelation;

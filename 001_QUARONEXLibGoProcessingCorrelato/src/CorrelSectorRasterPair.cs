@@ -6,7 +6,6 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Indices;
 
 using QUARONEX.LibGo.Vector;
-using DSize = QUARONEX.LibGo.Vector.DSize;
 
 namespace QUARONEX.LibGo.Processing.Correlator
 {

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using QUARONEX.LibGo.ComputeDevice;
-using QUARONEX.LibGo.Data.Image;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.LibMath;
-using QUARONEX.LibGo.Logging;
-using QUARONEX.LibGo.PerformanceMonitoring;
 using QUARONEX.LibGo.Processing.Correlator.ComputeDevice;
 using QUARONEX.LibGo.Vector;
 
@@ -115,9 +111,9 @@ namespace QUARONEX.LibGo.Processing.Correlator
         /// <param name="slaveSearchPosition">The slave search position.</param>
         /// <returns>The correlation result.</returns>
         public CorrelResult Correlate(ProcessInfo processInfo,
-            DataRaster<float, FloatSimpleBandData> masterRasterData,
+            DataRaster<float, SimpleBandData<float>> masterRasterData,
             Index2 masterSearchPosition,
-            DataRaster<float, FloatSimpleBandData> slaveRasterData,
+            DataRaster<float, SimpleBandData<float>> slaveRasterData,
             Index2 slaveSearchPosition)
         {
             CorrelResult res = new CorrelResult();
@@ -174,9 +170,9 @@ namespace QUARONEX.LibGo.Processing.Correlator
         }
 
         private bool createArgs(int masterFilterRadius,
-            DataRaster<float, FloatSimpleBandData> masterRasterData,
+            DataRaster<float, SimpleBandData<float>> masterRasterData,
             Index2 masterSearchPosition,
-            DataRaster<float, FloatSimpleBandData> slaveRasterData,
+            DataRaster<float, SimpleBandData<float>> slaveRasterData,
             Index2 slaveSearchPosition,
             double mean,
             out CorrelateKernelArgs args)
@@ -221,7 +217,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
         }
 
         private CorrelResultType calculateSearchRectangle(int masterFilterRadius,
-            DataRaster<float, FloatSimpleBandData> masterRasterData,
+            DataRaster<float, SimpleBandData<float>> masterRasterData,
             Index2 masterSearchPosition,
             out double mean,
             out double stdDev)
@@ -289,8 +285,8 @@ namespace QUARONEX.LibGo.Processing.Correlator
         /// <param name="a">The arguments.</param>
         /// <returns>The correlation results.</returns>
         protected abstract BestResult correlateInternal(
-            DataRaster<float, FloatSimpleBandData> masterRasterData,
-            DataRaster<float, FloatSimpleBandData> slaveRasterData, in CorrelateKernelArgs a);
+            DataRaster<float, SimpleBandData<float>> masterRasterData,
+            DataRaster<float, SimpleBandData<float>> slaveRasterData, in CorrelateKernelArgs a);
 
         /// <summary>
         /// Clears the internal cache.

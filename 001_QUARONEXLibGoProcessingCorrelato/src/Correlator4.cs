@@ -1241,7 +1241,7 @@ public partial class Correlator4
     // touches the raster edge returns 0, so such points rank as having no spread.
     if (left < 0 || top < 0 || right > csRaster.RasterData.Width - 1 || bottom > csRaster.RasterData.Height - 1)
       return 0.0;
-    FloatSimpleBandData data = (FloatSimpleBandData) csRaster.RasterData[0].Data;
+    SimpleBandData<float> data = (SimpleBandData<float>) csRaster.RasterData[0].Data;
     float noDataValue = data.Info.NoDataValue;
     for (int row = top; row <= bottom; ++row)
     {

@@ -7,7 +7,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
-using QUARONEX.LibGo.Data.Raster.Decompression;
 using QUARONEX.LibGo.Data.Raster.MetaData;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;

@@ -1,18 +1,13 @@
 using System;
 using System.Xml.Serialization;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.ExceptionHandling;
 using QUARONEX.LibGo.AppRunner;
-using QUARONEX.LibGo.Numerics.P19;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.CoordinateSystems;
-using QUARONEX.LibGo.Logging;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
-using QUARONEX.LibGo.IO.Algorithms;
-using QUARONEX.LibGo.LibMath;
 using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Processing.Correlator

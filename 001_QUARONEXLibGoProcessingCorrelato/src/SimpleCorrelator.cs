@@ -134,10 +134,10 @@ namespace QUARONEX.LibGo.Processing.Correlator
         /// keeps the band's no-data value, cell size and spatial reference, placed at the window's
         /// map position.
         /// </summary>
-        private DataRaster<float, FloatSimpleBandData> getFloatRaster(IBand band, IndexExtent ie)
+        private DataRaster<float, SimpleBandData<float>> getFloatRaster(IBand band, IndexExtent ie)
         {
             Extent ieExtent = band.Info.getExtent(ie);
-            var newRaster = RasterCreator.CreateTmpRaster<float, FloatSimpleBandData>(
+            var newRaster = RasterCreator.CreateTmpRaster<float, SimpleBandData<float>>(
                 new RasterInformation(
                     ie.Width,
                     ie.Height,

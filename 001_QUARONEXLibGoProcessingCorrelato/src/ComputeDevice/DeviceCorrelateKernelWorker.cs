@@ -25,7 +25,7 @@ namespace QUARONEX.LibGo.Processing.Correlator.ComputeDevice
         /// Keys are raster instances, so changed data in the same raster is not uploaded again
         /// until ClearCache.
         /// </summary>
-        private readonly Dictionary<DataRaster<float, FloatSimpleBandData>, DeviceBuffer<float>> deviceCache;
+        private readonly Dictionary<DataRaster<float, SimpleBandData<float>>, DeviceBuffer<float>> deviceCache;
 
         public DeviceCorrelateKernelWorker(DeviceCorrelateKernelWorkerProvider provider, string name, int filtersize, int searchsizex, int searchsizey, double maxNoDataPerc)
             : base(name, filtersize, searchsizex, searchsizey, maxNoDataPerc)
@@ -68,12 +68,12 @@ namespace QUARONEX.LibGo.Processing.Correlator.ComputeDevice
                 this.ResultBuffer = CommandQueue.AllocateBuffer<BestResult>(DeviceBufferFlags.AllocHostPtr, 1);
             }
 
-            this.deviceCache = new Dictionary<DataRaster<float, FloatSimpleBandData>, DeviceBuffer<float>>();
+            this.deviceCache = new Dictionary<DataRaster<float, SimpleBandData<float>>, DeviceBuffer<float>>();
         }
 
         protected override BestResult correlateInternal(
-            DataRaster<float, FloatSimpleBandData> masterRasterData,
-            DataRaster<float, FloatSimpleBandData> slaveRasterData,
+            DataRaster<float, SimpleBandData<float>> masterRasterData,
+            DataRaster<float, SimpleBandData<float>> slaveRasterData,
             in CorrelateKernelArgs args
         )
         {
@@ -128,7 +128,7 @@ namespace QUARONEX.LibGo.Processing.Correlator.ComputeDevice
         /// </summary>
         /// <param name="raster">Instance to copy</param>
         /// <returns>Device buffer</returns>
-        public DeviceBuffer<float> GetDeviceData(DataRaster<float, FloatSimpleBandData> raster)
+        public DeviceBuffer<float> GetDeviceData(DataRaster<float, SimpleBandData<float>> raster)
         {
             // Only the first call for a raster copies it; later calls return the same buffer.
             if (!this.deviceCache.TryGetValue(raster, out var buffer))
