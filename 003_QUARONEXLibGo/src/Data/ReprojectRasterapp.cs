@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Image;
 using QUARONEX.LibGo.Raster;
 using CommandLine;
 using QUARONEX.LibGo.CoordinateSystems;

@@ -1,11 +1,7 @@
 using System;
-using QUARONEX.LibGo.Algorithms;
-using QUARONEX.LibGo.Exceptions;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.IntPtrUnsafe;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Logging;
 using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.CoordinateSystems;

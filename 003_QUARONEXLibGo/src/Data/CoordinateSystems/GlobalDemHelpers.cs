@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Log;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 

@@ -2,7 +2,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.Log;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 

@@ -1,5 +1,4 @@
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.Log;
 using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.CoordinateSystems;

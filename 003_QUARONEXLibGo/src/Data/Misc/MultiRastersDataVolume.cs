@@ -5,7 +5,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Logging;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 

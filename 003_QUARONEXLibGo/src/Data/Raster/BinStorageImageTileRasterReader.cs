@@ -5,8 +5,6 @@ using Microsoft.Extensions.Logging;
 using System.Numerics;
 using System.Runtime.CompilerServices;
 using QUARONEX.LibGo.Data.Raster;
-using QUARONEX.LibGo.Data.Internal;
-using QUARONEX.LibGo.Data.Image;
 
 namespace QUARONEX.LibGo.Data.Raster;
 

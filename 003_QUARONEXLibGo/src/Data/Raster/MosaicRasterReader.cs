@@ -7,11 +7,8 @@ using System.Threading.Tasks;
 using System.Xml;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.IO;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.Raster.FormatDrivers;
-using QUARONEX.LibGo.ResourceStrings;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 

@@ -4,7 +4,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.RawRaster;
 using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.Raster

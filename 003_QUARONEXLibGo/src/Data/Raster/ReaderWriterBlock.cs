@@ -4,7 +4,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster.RasterBandData;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.RawRaster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 

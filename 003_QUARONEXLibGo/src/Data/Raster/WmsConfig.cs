@@ -12,7 +12,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Helpers;
-using QUARONEX.LibGo.DataStructures;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;

@@ -15,21 +15,12 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Xml.XPath;
 using QUARONEX.LibGo.Data.Helpers;
-using QUARONEX.LibGo.Data.Helpers.Gif;
-using QUARONEX.LibGo.Data.Vector.GeoJson;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.IO;
 using QUARONEX.LibGo.Drawing;
-using QUARONEX.LibGo.Logging;
-using QUARONEX.LibGo.Projection;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.RenderTools;
-using QUARONEX.LibGo.Shapes;
-using QUARONEX.LibGo.Shx.Rasterizing;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Version;
 
 namespace QUARONEX.LibGo.Data.Raster;
 

@@ -1,4 +1,3 @@
-using QUARONEX.LibGo.Components.DataComponents.Raster.Isolines.BurgeAlgorithm;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -4,14 +4,12 @@ using System.Xml.Serialization;
 using ThreadedAccess;
 using CommandLine;
 using QUARONEX.LibGo.Data.AppRunner;
-using QUARONEX.LibGo.Data.Product;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.NumericConverters;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.Types;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms;
 

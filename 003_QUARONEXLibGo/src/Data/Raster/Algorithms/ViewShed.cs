@@ -7,8 +7,6 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.Raster.Calculations;
-using QUARONEX.LibGo.Raster.Stats;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using Silk.NET.Maths;

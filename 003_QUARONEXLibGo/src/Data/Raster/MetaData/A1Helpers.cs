@@ -9,18 +9,14 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
-using QUARONEX.LibGo.Data.OGR;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.CoordinateSystems;
 
-using QUARONEX.LibGo.Helpers.Conversions;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Text;
-using QUARONEX.LibGo.Images;
 
 namespace QUARONEX.LibGo.Data.Raster.MetaData
 {

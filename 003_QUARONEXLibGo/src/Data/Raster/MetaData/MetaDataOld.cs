@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Xml;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
-using QUARONEX.LibGo.Data.Raster.Algorithms.ForeignArgs;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;

@@ -1,6 +1,5 @@
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Misc;
 
 using QUARONEX.LibGo.Raster;
 

@@ -4,7 +4,6 @@ using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
-using QUARONEX.LibGo.Updatables.Probability;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.PixelProcessors
 {

@@ -3,7 +3,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
-using QUARONEX.LibGo.Updatables.Probability;
 using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.PixelProcessors

@@ -2,7 +2,6 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
-using QUARONEX.LibGo.MathX;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using System;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Numerics;
 using System.Runtime.CompilerServices;
 using QUARONEX.LibGo.Collections;
-using QUARONEX.LibGo.Data.FeatureSource;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.NumericConverters;
 using QUARONEX.LibGo.Raster;

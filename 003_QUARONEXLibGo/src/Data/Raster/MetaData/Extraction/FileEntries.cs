@@ -4,10 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.IO.Compression;
 using System.Xml.Serialization;
-using QUARONEX.LibGo.Compression;
 using QUARONEX.LibGo.Data.Raster.MetaData.Helpers;
-using QUARONEX.LibGo.Files;
-using QUARONEX.LibGo.Json;
 
 namespace QUARONEX.LibGo.Data.Raster.MetaData.Extraction
 {

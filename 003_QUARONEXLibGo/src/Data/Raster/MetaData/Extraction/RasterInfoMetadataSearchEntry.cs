@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QUARONEX.LibGo.Data.CoordinateSystems;
-using QUARONEX.LibGo.Data.CoordinateSystems.Transformation;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster.MetaData.Helpers;
 using QUARONEX.LibGo.Helpers;
