@@ -20,6 +20,16 @@ public enum GeoOpCheckMode
 	/// </summary>
 	DefaultValidateOnly = 2,
 	DefaultValidateOutputOnly = 4,
+	/// <summary>
+	/// The name callers of another version use for <see cref="Default"/>: the configured default checks, which
+	/// validate and also convert (filter) the input.
+	/// </summary>
+	DefaultValidateAndConvert = Default,
+	/// <summary>
+	/// The geometries are only used for their boundary lines (UnionPolygonHelpers); no check of this version
+	/// depends on it, so it adds none.
+	/// </summary>
+	LinesOnly = 16,
 
 	/// <summary>
 	///   Validates the input geometry
@@ -84,6 +94,10 @@ public enum GeoOpCheckMode
 	/// </summary>
 	CheckMissingVerticesIncludingSelf =
 		CheckMissingVertices | ModIncludeSelfIntersection,
+	/// <summary>
+	/// The name callers of another version use for the fullest check, <see cref="CheckMissingVerticesIncludingSelf"/>.
+	/// </summary>
+	FullCheck = CheckMissingVerticesIncludingSelf,
 }
 
 /// <summary>
@@ -97,6 +111,10 @@ public enum GeoOpCheckModeBase
 	///   There is no error check
 	/// </summary>
 	Nothing = 0, // No check
+	/// <summary>
+	/// The SQL Server operator's name for Nothing.
+	/// </summary>
+	Disabled = Nothing,
 
 	/// <summary>
 	///   Validates the input geometry
@@ -106,5 +124,15 @@ public enum GeoOpCheckModeBase
 	/// <summary>
 	///   Validates the output geometry.
 	/// </summary>
-	OutputValidate = GeoOpCheckMode.OutputValidate // checks the geometry object
+	OutputValidate = GeoOpCheckMode.OutputValidate, // checks the geometry object
+
+	/// <summary>
+	/// SQL Server operator only (bits GeoOpCheckMode leaves free): makes each geometry valid
+	/// (MakeValid) as it is handed to SQL Server.
+	/// </summary>
+	MSSQL_ValidateOutputs = 16384,
+	/// <summary>
+	/// SQL Server operator only: makes each SQL Server result valid and checks its winding order.
+	/// </summary>
+	ForceValidator = 32768
 }

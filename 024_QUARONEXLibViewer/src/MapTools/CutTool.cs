@@ -19,8 +19,6 @@ using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Tools;
-
 namespace QUARONEX.LibViewer.MapTools
 {
     public class CutTool : BaseSketchTool
@@ -391,7 +389,7 @@ namespace QUARONEX.LibViewer.MapTools
                                             layer.AttachNewFeature(features[partIndex]);
                                             switch (main.FeatureEditingSettings.SelectionAfterCut)
                                             {
-                                                case SelectionAfterCut.First:
+                                                case SelectionAfterCut.KeepAll:
                                                     layer.SetFeatureSelection(true, false, features[partIndex]);
                                                     break;
                                                 case SelectionAfterCut.Smallest:
@@ -440,7 +438,7 @@ namespace QUARONEX.LibViewer.MapTools
                                                 layer.AttachNewFeature(features[partIndex]);
                                                 switch (main.FeatureEditingSettings.SelectionAfterCut)
                                                 {
-                                                    case SelectionAfterCut.First:
+                                                    case SelectionAfterCut.KeepAll:
                                                         layer.SetFeatureSelection(true, false, features[partIndex]);
                                                         break;
                                                     case SelectionAfterCut.Smallest:
