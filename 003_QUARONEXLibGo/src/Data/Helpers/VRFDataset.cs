@@ -51,7 +51,7 @@ namespace QUARONEX.LibGo.Data.Helpers
 		/// Medium.
 		/// </summary>
 		[XmlElement]
-		[DefaultValue(ProjectionQuality.Medium)]
+		[DefaultValue(Raster.ProjectionQuality.Medium)]
 		public Raster.ProjectionQuality ProjectionQuality;
 
 		[XmlElement]

@@ -18,6 +18,34 @@ namespace QUARONEX.LibGo.Data.Misc
 			return rawData.Memory;
 		}
 
+		/// <summary>
+		/// min..max stretched to 0..255.
+		/// </summary>
+		public byte[] GetAsBytes()
+		{
+			var values = GetAsFloats();
+			var asBytes = new byte[values.Length];
+			double scale = max > min ? 255.0 / (max - min) : 0;
+			for (int i = 0; i < values.Length; i++)
+				asBytes[i] = (byte)System.Math.Clamp((values[i] - min) * scale, 0, 255);
+			return asBytes;
+		}
+
+		/// <summary>
+		/// min..max stretched to 0..65535.
+		/// </summary>
+		public ushort[] GetAsUShorts()
+		{
+			var values = GetAsFloats();
+			var asUShorts = new ushort[values.Length];
+			double scale = max > min ? 65535.0 / (max - min) : 0;
+			for (int i = 0; i < values.Length; i++)
+				asUShorts[i] = (ushort)System.Math.Clamp((values[i] - min) * scale, 0, 65535);
+			return asUShorts;
+		}
+
+		public float[] GetAsFloats() => System.Runtime.InteropServices.MemoryMarshal.Cast<byte, float>(rawData!.Memory.Span).ToArray();
+
 		private readonly float min;
 		private readonly float max;
 

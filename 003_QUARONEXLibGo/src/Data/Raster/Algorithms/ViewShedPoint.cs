@@ -46,6 +46,8 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                     left.maxAngle != right.maxAngle ||
                     left.maxViewDistance != right.maxViewDistance;
         }
+        public bool Equals(ViewShedPoint other) => this == other;
+
         public override int GetHashCode()
         {
             // Combines all fields with multiplier 397 so points with equal fields hash alike.

@@ -98,7 +98,7 @@ public sealed partial class BandTransferFunction : IXmlExportable
         }
     }
 
-    public BandTransferFunction(DVector2[] points)
+    public BandTransferFunction(params DVector2[] points)
     {
         this.points = points;
     }
@@ -230,6 +230,14 @@ public sealed partial class BandTransferFunction : IXmlExportable
         }
 
         return new ColorRamp(colors);
+    }
+
+    /// <summary>
+    /// True when the function has exactly these control points.
+    /// </summary>
+    public bool IsSame(DVector2[] otherPoints)
+    {
+        return otherPoints != null && points.AsSpan().SequenceEqual(otherPoints);
     }
 
     public bool IsSame(BandTransferFunction other)

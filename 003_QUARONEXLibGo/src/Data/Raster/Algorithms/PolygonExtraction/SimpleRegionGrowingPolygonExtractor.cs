@@ -5,7 +5,7 @@ using System.Threading;
 using System.ComponentModel;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Helpers.DataFilter;
+using static QUARONEX.LibGo.Helpers.DataFilter;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;

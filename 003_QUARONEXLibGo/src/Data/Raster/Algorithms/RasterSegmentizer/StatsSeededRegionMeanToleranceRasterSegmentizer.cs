@@ -6,6 +6,7 @@ using QUARONEX.LibGo.Vector;
 using System;
 using System.Collections.Generic;
 using static QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer.SegmentationAlgorithms;
+using SimpleStats = QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer.SegmentationAlgorithms.SimpleStats;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.RasterSegmentizer
 {

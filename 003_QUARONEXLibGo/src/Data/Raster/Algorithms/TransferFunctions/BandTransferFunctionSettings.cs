@@ -4,6 +4,8 @@ using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 
+using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
+
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
 
 /// <summary>

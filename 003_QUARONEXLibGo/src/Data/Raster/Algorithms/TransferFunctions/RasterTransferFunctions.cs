@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Xml;
 using QUARONEX.LibGo.Xml;
 
+using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
+
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
 
 public sealed class RasterTransferFunctions : IXmlExportable

@@ -1,5 +1,7 @@
 using QUARONEX.LibGo.Vector;
 
+using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
+
 namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
 
 /// <summary>
