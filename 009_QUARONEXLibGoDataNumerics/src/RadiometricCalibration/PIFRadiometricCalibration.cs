@@ -11,7 +11,7 @@ namespace QUARONEX.LibGo.Data.Numerics.RadiometricCalibration;
 /// <summary>
 /// Implementation of the psuedo-invariant feature method. I.e. inter-image regression between reference image and image to be calibrated.
 /// </summary>
-public class PIFRadiometricCalibration : IRadiometricCalibrations
+public partial class PIFRadiometricCalibration : IRadiometricCalibrations
 {
     /// <summary>
     /// The sampled pixel values in each band of the image to be calibrated.
