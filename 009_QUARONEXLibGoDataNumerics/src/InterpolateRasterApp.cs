@@ -20,14 +20,14 @@ namespace QUARONEX.LibGo.Data.Numerics
     /// cancelled run can leave part of the raster unwritten.
     /// </summary>
     [AllowCancel]
-    public class InterpolateRasterApp : RasterCreationApp<RasterAppResult>
+    public partial class InterpolateRasterApp : RasterCreationApp<RasterAppResult>
     {
-        [PathProp(PathType.Raster, "<RASTER>", "RasterOutput", true)]
+        [PathProp(PathType.FileCreate, "<RASTER>", "RasterOutput", true)]
         [Option("output", Required = true, HelpText = "The path for the output raster file.")]
         public string OutputRasterPath { get; set; }
 
 
-        [PathProp(PathType.Vector, "<VECTOR>", null, true)]
+        [PathProp(PathType.FileOpen, "<VECTOR>", null, true)]
         [Option("points", Required = true, HelpText = "The path to the point layer.")]
         public EventualFeatures Points { get; set; }
 
@@ -48,7 +48,7 @@ namespace QUARONEX.LibGo.Data.Numerics
         public double CleaningTolerance { get; set; }
 
         [Option("pixeltype")]
-        RasterPixelType RasterPixelType { get; set; } = RasterPixelType.Float32;
+        RasterPixelType RasterPixelType { get; set; } = RasterPixelType.PT_FLOAT;
 
         [Option("grouppoints", Required = false, HelpText = "The number of points per group. At least the eight neighbor groups will be also used.")]
         public int GroupPointCount { get; set; } = 20;
