@@ -14,7 +14,7 @@ namespace QUARONEX.LibGo.Drawing;
 /// </summary>
 /// <param name="color">Color</param>
 /// <param name="name">optional name</param>
-public readonly struct ColorWithName(ARGB color, string? name)
+public readonly struct ColorWithName(ARGB color, string? name = null)
 {
     public readonly ARGB Color = color;
     public readonly string? Name = name;

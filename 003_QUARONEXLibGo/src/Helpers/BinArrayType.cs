@@ -7,6 +7,7 @@ namespace QUARONEX.LibGo.Helpers
     {
         UShort,
         UInt,
-        ULong
+        ULong,
+        BinArrayDictionarySerializableWithHashSet = ULong, // name the GDAL reader gives it
     };
 }

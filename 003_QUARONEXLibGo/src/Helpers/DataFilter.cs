@@ -15,6 +15,7 @@ namespace QUARONEX.LibGo.Helpers
             Box,
             Circle,
             Gaussian,
+            GaussLowPass = Gaussian, // name the GDAL contour lines give it
             GaussianAnisotrop,
             InverseDist,
             InvDistSquared,

@@ -5,5 +5,5 @@ public interface IProgressBarCreator
     /// <summary>
     /// Creates a progress bar with the given status and style.
     /// </summary>
-    IProgressBar Create(string status, ProgressStyle style);
+    IProgressBar Create(string status, ProgressStyle style = ProgressStyle.Continuous);
 }

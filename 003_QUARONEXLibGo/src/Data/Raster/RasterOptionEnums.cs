@@ -94,6 +94,7 @@ namespace QUARONEX.LibGo.Data.Raster
         IsUnsaved = 2,
         WasEdited = 4,
         WriteRequest = 8,
+        IsPinned = 16,
         /// <summary>
         /// Setting a pixel marks the block as having data, as edited and as unsaved.
         /// </summary>
@@ -119,6 +120,9 @@ namespace QUARONEX.LibGo.Data.Raster
         WMS,
         BinStorage,
         ImageTileBinStorage,
+        // names the GDAL reader and its callers give it
+        GDALRaw = GDAL,
+        Gdal = GDAL,
     };
 
     public enum ReaderStatsAction
@@ -128,6 +132,10 @@ namespace QUARONEX.LibGo.Data.Raster
         Set,        // save the retrieved stats at the end
         Save = Set, // name DataRaster gives it
         Compute,    // no stats at hand: the reader computes them when saving
+        // names the GDAL reader gives them
+        Keep = None,
+        Invalidate = Remove,
+        Approximate = Set,
     }
 
     /// <summary>

@@ -64,6 +64,9 @@ public sealed class PinnedMemoryL<T>:IDisposable where T : unmanaged
     /// <summary>The total length of the memory (maximal possible stride=1 span length).</summary>
     public long Length => span.Length;
 
+    /// <summary>The stride 1 span over the whole memory.</summary>
+    public PinnedSpanL<T> GetSpan() => span;
+
     /// <summary>Constructs a new <see cref="PinnedMemoryL{T}"/>. </summary>
     public unsafe PinnedMemoryL(PinnedData data, long length, long stride)
     {

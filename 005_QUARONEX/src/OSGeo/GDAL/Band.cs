@@ -212,7 +212,7 @@ public sealed class Band : MajorObject, IGdalObject
     /// </param>
     /// <param name="pfnProgress">Delegate to the progress function.</param>
     /// <param name="callBackData">Progress function data.</param>
-    public unsafe bool TryGetDefaultHistogramEx(out double pdfMin, out double pdfMax, out int pnBuckets, out ulong[] histogram, int bForce, Gdal.GDALProgressFuncDelegate pfnProgress, IntPtr callBackData)
+    public unsafe bool TryGetDefaultHistogramEx(out double pdfMin, out double pdfMax, out int pnBuckets, out ulong[] histogram, int bForce = 0, Gdal.GDALProgressFuncDelegate pfnProgress = null, IntPtr callBackData = default)
     {
         Cpl.ResetLastError();
         // The native call allocates this buffer, so it is copied into a managed array and then

@@ -282,7 +282,7 @@ namespace OSGeo.GDAL
         /// <param name="openOptions"></param>
         /// <param name="tryOpenThreadSafe"></param>
         /// <returns></returns>
-        public static Dataset GdalOpenRaster(string utf8_path, GDALAccess eAccess, string[] openOptions, bool tryOpenThreadSafe = false)
+        public static Dataset GdalOpenRaster(string utf8_path, GDALAccess eAccess, string[] openOptions = null, bool tryOpenThreadSafe = false)
         {
             var openFlags = (eAccess == GDALAccess.GA_Update ? GDALOpenFlags.GDAL_OF_UPDATE : GDALOpenFlags.GDAL_OF_READONLY)
                 | GDALOpenFlags.GDAL_OF_RASTER | GDALOpenFlags.GDAL_OF_VERBOSE_ERROR | GDALOpenFlags.GDAL_OF_INTERNAL;

@@ -107,7 +107,7 @@ namespace OSGeo.GDAL
         /// <summary>
         /// Set single metadata item.
         /// </summary>
-        public void SetMetadataItem(string pszName, string pszValue, string pszDomain)
+        public CPLErr SetMetadataItem(string pszName, string pszValue, string pszDomain = null)
         {
             Cpl.ResetLastError();
 
@@ -117,7 +117,9 @@ namespace OSGeo.GDAL
 
             // The returned code is checked with CheckErrorCode, so a failure only logs or throws
             // at the severity it reports.
-            Cpl.CheckErrorCode(GdalApi.GDALSetMetadataItem(BasePointer, utf8_pszName, utf8_pszValue, utf8_pszDomain));
+            var err = GdalApi.GDALSetMetadataItem(BasePointer, utf8_pszName, utf8_pszValue, utf8_pszDomain);
+            Cpl.CheckErrorCode(err);
+            return err;
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using System.Data;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.CoordinateSystems;
@@ -107,6 +108,36 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
 					}
 					featureClass.StopEditing(ProcessInfo.NoDialog, true);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Adds, for each iso height the triangle (pixel x, pixel y, value) crosses, the segment
+		/// between the two points where the height cuts its edges, in map coordinates; triangles
+		/// touching a no-data value are skipped.
+		/// </summary>
+		private static void addCuts(DataRaster raster, List<double> isoHeights, DVector3[] tri, List<DLine>[] isoLines)
+		{
+			for (int k = 0; k < 3; k++)
+				if (double.IsNaN(tri[k].Z) || (raster.HasNoDataVal && tri[k].Z == raster.DoubleNoDataValue))
+					return;
+			var cuts = new List<DVector2>(3);
+			for (int i = 0; i < isoHeights.Count; i++)
+			{
+				double h = isoHeights[i];
+				cuts.Clear();
+				for (int k = 0; k < 3; k++)
+				{
+					DVector3 a = tri[k], b = tri[(k + 1) % 3];
+					// half-open test, so a corner lying exactly on h is counted once
+					if ((a.Z < h) != (b.Z < h))
+					{
+						double t = (h - a.Z) / (b.Z - a.Z);
+						cuts.Add(raster.DPixelToMap(a.X + t * (b.X - a.X), a.Y + t * (b.Y - a.Y)));
+					}
+				}
+				if (cuts.Count == 2)
+					isoLines[i].Add(new DLine(ImmutableArray.Create(cuts[0], cuts[1]), raster.SpatRef));
 			}
 		}
 		#endregion

@@ -6,6 +6,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
 using OSGeo.GDAL;
+using NumericConverters = QUARONEX.LibGo.Helpers.NumericConverters;
 namespace QUARONEX.LibGo.Data.GDAL.Raster;
 public class GDALImageDecoderProvider : ImageDecoderProvider
 {

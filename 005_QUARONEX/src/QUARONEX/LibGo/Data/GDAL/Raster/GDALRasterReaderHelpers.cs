@@ -9,6 +9,7 @@ using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
+using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.GDAL.Raster
 {
@@ -478,6 +479,48 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
                     // GetSubDatasets tests for exactly this value.
                     return (RasterPixelType)(-1);
             }
+        }
+
+        /// <summary>
+        /// The raster information of a dataset: size, band count, pixel type and no-data value of
+        /// its first band, the geotransform (none gives EMPTYGEOTRANSFORM, i.e. pixel units with
+        /// the top-left corner at 0,0) and the spatial reference. A north-up geotransform gives
+        /// the lower-left origin and cell size; a rotated one is kept as Skew.
+        /// </summary>
+        public static RasterInformation getRasterInfo(Dataset ds, string fileName)
+        {
+            int bandCount = ds.RasterCount;
+            if (bandCount < 1)
+                throw new Exception("The dataset holds no raster bands: " + fileName);
+
+            Band firstBand = ds.GetRasterBand(1);
+            RasterPixelType pixelType = getDataType(firstBand.DataType);
+            firstBand.GetNoDataValue(out double noDataValue, out int hasNoDataValue);
+
+            double[] gt = new double[6];
+            try
+            {
+                ds.GetGeoTransform(gt);
+            }
+            catch
+            {
+                gt = (double[])EMPTYGEOTRANSFORM.Clone();
+            }
+
+            var spatRef = GDALSpatRef.CreateFromOsr(ds.GetSpatialRef());
+
+            int width = ds.RasterXSize;
+            int height = ds.RasterYSize;
+            var columnStep = new DVector2(gt[1], gt[4]);
+            var rowStep = new DVector2(gt[2], gt[5]);
+            var cellSize = new DVector2(columnStep.Length(), rowStep.Length());
+            var origin = new DVector2(gt[0], gt[3] - height * cellSize.Y);
+            RasterSkew skew = gt[2] != 0 || gt[4] != 0
+                ? new RasterSkew(new DVector2(gt[0], gt[3]), columnStep, rowStep)
+                : null;
+
+            return new RasterInformation(width, height, pixelType, hasNoDataValue != 0 ? noDataValue : null, bandCount,
+                origin, cellSize, skew, spatRef);
         }
     }
 }

@@ -17,7 +17,6 @@ using Cpl = OSGeo.GDAL.Cpl;
 using Dataset = OSGeo.GDAL.Dataset;
 using Driver = OSGeo.GDAL.Driver;
 using IO = System.IO;
-using Wkt = QUARONEX.LibGo.Projections.Wkt;
 
 namespace QUARONEX.LibGo.Data.GDAL.Raster;
 
@@ -351,6 +350,61 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
 
       // Can be turned off, but should not be permanent
       useLockingWhenReading = true;
+   }
+
+   /// <summary>
+   /// Reader/writer on a GDAL dataset it takes a share of; pyramidLevel 0 reads the full
+   /// resolution, a higher level reads the dataset's overview of that size, or resamples the full
+   /// resolution when there is none. blocksAreInitialized tells whether the dataset already holds
+   /// data (an opened file) or not (a file just created).
+   /// </summary>
+   public GDALRawPixelsReaderWriter(bool edit, SharedUsageOffer<Dataset> dsOffer, object lockObject, string filePath,
+      string[]? openOptions, int pyramidLevel, RasterInformation fullRasterInfo, bool blocksAreInitialized)
+   {
+      this.lockObject = lockObject;
+      this.pyramidLevel = pyramidLevel;
+      this.fullRasterInfo = fullRasterInfo;
+      info = pyramidLevel == 0
+         ? new RasterInformation(fullRasterInfo)
+         : RasterInformation.GetLevelRasterInfo(fullRasterInfo, pyramidLevel);
+
+      dsUsage = dsOffer.Take();
+      ds = dsUsage.Resource;
+      driverName = ds.GetDriver().GetShortName();
+
+      editMode = edit;
+      editablePyramids = edit && pyramidLevel != 0;
+      isTempRaster = false;
+      this.blocksAreInitialized = blocksAreInitialized;
+      this.filePath = filePath;
+      this.openOptions = openOptions;
+      isSecretFilePath = RasterHelpers.IsSecretFilePath(filePath);
+      name = isSecretFilePath ? "Raster Connection" : IO.Path.GetFileNameWithoutExtension(filePath);
+      isRealRawFile = pyramidLevel == 0 && FS.FileExists(filePath);
+      onlyLocalData = isRealRawFile;
+
+      DTYPE = GDALRasterReaderHelpers.getDataType(fullRasterInfo.PixelType);
+      bandMap = createDefaultBandMap(fullRasterInfo.BandCount);
+      invalidStats = new bool[fullRasterInfo.BandCount];
+      invalidHist = new bool[fullRasterInfo.BandCount];
+
+      if (pyramidLevel != 0)
+      {
+         // The overview of exactly this level's size is used; GDAL rounds overview sizes up as
+         // GetLevelSize does.
+         var firstBand = ds.GetRasterBand(bandMap[0]);
+         var cnt = firstBand.GetOverviewCount();
+         for (var i = 0; i < cnt && overViewIdx == -1; i++)
+         {
+            var ov = firstBand.GetOverview(i);
+            if (ov.XSize == info.Width && ov.YSize == info.Height)
+            {
+               overViewIdx = i;
+            }
+         }
+      }
+
+      initBands();
    }
 
    public override bool CanCreateCopy(string newFile)
@@ -1181,7 +1235,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
       // Rasters with a colour table use nearest-neighbour resampling, because averaging palette
       // indices would produce colours outside the table.
       var resampleType = hasColorTable
-         ? PyramidResampleType.NearestNeighbour.ToString()
+         ? PyramidResampleType.NEAREST.ToString()
          : pyramidOptions.ResampleType.ToString();
 
 
@@ -1336,7 +1390,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
 
                      // Building overviews with an empty list of factors removes the existing
                      // overviews.
-                     ds.BuildOverviews(PyramidResampleType.NearestNeighbour.ToString(), Array.Empty<int>(),
+                     ds.BuildOverviews(PyramidResampleType.NEAREST.ToString(), Array.Empty<int>(),
                         null,
                         IntPtr.Zero);
                   }
@@ -1587,6 +1641,120 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
       }
 
       return noDataBlock.GetSpan().Pointer;
+   }
+
+   /// <summary>
+   /// Fills the block from the GDAL bands: each data channel of the block (the combined channels
+   /// of the setup, or the one band bandIndex) is read into its place with the block's strides;
+   /// a native-sized block of a band-interleaved file is read as a whole GDAL block. Without a
+   /// dataset (a temp raster not written yet) the block keeps initValue.
+   /// </summary>
+   public override unsafe void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block,
+      TPixelType initValue)
+   {
+      InitBlock(blockSetup, block, false, initValue, allocatorMode);
+      if (ds == null || approxBands == null)
+      {
+         return;
+      }
+
+      if (useLockingWhenReading)
+      {
+         lock (lockObject)
+         {
+            transferBlock(blockSetup, bandIndex, block, false);
+         }
+      }
+      else
+      {
+         transferBlock(blockSetup, bandIndex, block, false);
+      }
+   }
+
+   /// <summary>
+   /// Writes the block's data channels into the GDAL bands (creating the temp dataset on first
+   /// write); a block without data is written as no data.
+   /// </summary>
+   public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
+   {
+      if (!EditMode) { throw new Exception("Cannot write to a raster that is not in edit mode."); }
+
+      lock (lockObject)
+      {
+         checkDsCreated();
+         if (actualBands == null) { throw new Exception("This pyramid level has no overview to write to."); }
+
+         transferBlock(blockSetup, bandIndex, block, true);
+      }
+   }
+
+   private unsafe void transferBlock(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, bool write)
+   {
+      var start = new Index2(block.BlockIndex.X * blockSetup.BlockSize.X, block.BlockIndex.Y * blockSetup.BlockSize.Y);
+      var w = Math.Min(block.ValidSize.X, info.Width - start.X);
+      var h = Math.Min(block.ValidSize.Y, info.Height - start.Y);
+      if (w <= 0 || h <= 0)
+      {
+         return;
+      }
+
+      // Level pixels are read from the full resolution (GDAL resamples them) only when the level
+      // has no overview of its own.
+      var window = new IndexExtent(start.X, start.Y, start.X + w - 1, start.Y + h - 1);
+      if (!hasCorrectResolutionData)
+      {
+         window = GetFullLevelIndexExtent(window);
+      }
+
+      var wholeNativeBlock = useReadWriteBlock && nativeBlockSetup != null &&
+                             nativeBlockSetup.BlockSize.Equals(blockSetup.BlockSize) &&
+                             !blockSetup.CompactBlocks && !blockSetup.PixelInterleaved;
+
+      var pixelSize = sizeof(TPixelType);
+      var hasData = block.pinnedData.Pointer != IntPtr.Zero;
+      var channelCount = blockSetup.CombinedChannelIndices.IsDefault ? 1 : blockSetup.CombinedChannelIndices.Length;
+      for (var c = 0; c < channelCount; c++)
+      {
+         var b = bandIndex;
+         var dataIndex = 0;
+         if (!blockSetup.CombinedChannelIndices.IsDefault)
+         {
+            b = blockSetup.CombinedChannelIndices[c].BandIndex;
+            dataIndex = blockSetup.CombinedChannelIndices[c].DataIndex;
+         }
+
+         var gdalBand = write ? actualBands![b] : approxBands![b];
+         if (!hasData)
+         {
+            // A block without data (only when writing) goes out as no data.
+            gdalBand.WriteRaster(window.Start.X, window.Start.Y, window.Width, window.Height,
+               (IntPtr)getNoDataPtr((long)w * h), w, h, DTYPE, pixelSize, (long)w * pixelSize);
+            continue;
+         }
+
+         var ptr = (IntPtr)((byte*)block.data + dataIndex * block.BandStride * pixelSize);
+         if (wholeNativeBlock && gdalBand.DataType == DTYPE)
+         {
+            if (write)
+            {
+               gdalBand.WriteBlock(block.BlockIndex.X, block.BlockIndex.Y, ptr);
+            }
+            else
+            {
+               gdalBand.ReadBlock(block.BlockIndex.X, block.BlockIndex.Y, ptr);
+            }
+         }
+         else if (write)
+         {
+            gdalBand.WriteRaster(window.Start.X, window.Start.Y, window.Width, window.Height, ptr, w, h, DTYPE,
+               block.PixelStride.X * pixelSize, block.PixelStride.Y * pixelSize);
+         }
+         else
+         {
+            gdalBand.ReadRaster(window.Start.X, window.Start.Y, window.Width, window.Height, ptr, w, h, DTYPE,
+               block.PixelStride.X * pixelSize, block.PixelStride.Y * pixelSize);
+         }
+      }
    }
    #endregion
 }

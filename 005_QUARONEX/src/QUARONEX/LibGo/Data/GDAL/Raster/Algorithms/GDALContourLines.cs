@@ -95,7 +95,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster.Algorithms
 						// Kernel size is always odd: smoothing 2.5 gives 2*2+1 = 5, and smoothing
 						// 4 gives 2*2+1 = 5 as well.
 						RasterCreator.CreateFilteredVersion(processInfo, smoothDem, new int[] { 0 }, FilterKernel.Create(DataFilter.FilterType.GaussLowPass,
-							((int)(smoothing / 2)) * 2 + 1, 4, 0, -1), RasterPixelType.PT_FLOAT, smoothDem.NullableNoDataValue,
+							((int)(smoothing / 2)) * 2 + 1, 4, 0, -1, true), RasterPixelType.PT_FLOAT, smoothDem.NullableNoDataValue,
 							filteredFilePath, RasterCreationOptions.Optimal).Dispose();
 					}
 					finally
