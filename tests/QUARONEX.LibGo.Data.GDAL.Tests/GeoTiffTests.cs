@@ -2,6 +2,8 @@ using OSGeo.GDAL;
 using OSGeo.OGR;
 using OSGeo.OSR;
 using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
+using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 
@@ -15,38 +17,74 @@ public class GeoTiffTests
     static GeoTiffTests()
     {
         GdalTestSetup.EnsureInitialized();
-        Gdal.AllRegister();
     }
 
     [Fact]
-    public unsafe void GeoTiffKeepsPixelsAndSpatialReference()
+    public unsafe void GeoTiffOpensThroughRasterCreator()
     {
         var folder = Directory.CreateTempSubdirectory("gdaltest");
         try
         {
             var path = Path.Combine(folder.FullName, "small.tif");
-            byte[] pixels = [1, 2, 3, 40, 50, 60];
+            short[] pixels = [1, 2, -9, 40, 50, 60, 7, 8, 9, 10, 11, 12];
             using var utm32 = new SpatialReference("");
             utm32.ImportFromUserInput("EPSG:32632");
-
             using (var driver = Gdal.GdalGetDriverByName("GTiff"))
-            using (var created = driver.Create(path, 3, 2, 1, GDALDataType.GDT_Byte, null))
+            using (var created = driver.Create(path, 3, 2, 2, GDALDataType.GDT_Int16, null))
             {
                 created.SetSpatialRef(utm32);
                 created.SetGeoTransform([500000, 10, 0, 5000000, 0, -10]);
-                fixed (byte* p = pixels)
-                    created.GetRasterBand(1).WriteRaster(0, 0, 3, 2, (IntPtr)p, 3, 2, GDALDataType.GDT_Byte, 0, 0);
+                fixed (short* p = pixels)
+                    for (var b = 1; b <= 2; b++)
+                    {
+                        created.GetRasterBand(b).SetNoDataValue(-9);
+                        created.GetRasterBand(b).WriteRaster(0, 0, 3, 2, (IntPtr)(p + (b - 1) * 6), 3, 2, GDALDataType.GDT_Int16, 0, 0);
+                    }
             }
 
-            using var opened = Gdal.GdalOpenRaster(path, GDALAccess.GA_ReadOnly, null);
-            var read = new byte[6];
-            fixed (byte* p = read)
-                opened.GetRasterBand(1).ReadRaster(0, 0, 3, 2, (IntPtr)p, 3, 2, GDALDataType.GDT_Byte, 0, 0);
-            using var readSrs = opened.GetSpatialRef();
+            using var raster = RasterCreator.OpenRasterFromFile(path, false);
 
-            Assert.Equal(pixels, read);
-            Assert.Equal(GDALDataType.GDT_Byte, opened.GetRasterBand(1).DataType);
-            Assert.Equal(1, readSrs.IsSame(utm32));
+            Assert.Equal((3, 2, 2, RasterPixelType.PT_SHORT, -9.0), (raster.Width, raster.Height, raster.BandCount, raster.PixelType, raster.NullableNoDataValue));
+            Assert.Equal(new Extent(500000, 4999980, 500030, 5000000), raster.Extent);
+            Assert.Equal(32632, raster.SpatRef.GetEPSG());
+            using (var band0 = raster[0].GetPixels())
+            using (var band1 = raster[1].GetPixels())
+            {
+                Assert.Equal(40, band0.GetDouble(0, 1));
+                Assert.Equal(12, band1.GetDouble(2, 1));
+            }
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+
+    [Fact]
+    public unsafe void GeoTiffWrittenThroughRasterCreator()
+    {
+        var folder = Directory.CreateTempSubdirectory("gdaltest");
+        try
+        {
+            var path = Path.Combine(folder.FullName, "written.tif");
+            var info = new RasterInformation(300, 200, RasterPixelType.PT_FLOAT, -1, 1, new DVector2(500000, 4998000), new DVector2(10, 10),
+                GDALSpatRef.CreateFromEpsg(32632));
+            using (var raster = RasterCreator.CreateRaster(path, info, RasterCreationOptions.Optimal))
+            using (var p = raster[0].GetPixels())
+                for (var y = 0; y < 200; y++)
+                    for (var x = 0; x < 300; x++)
+                        p.SetDouble(x, y, x + 1000 * y);
+
+            using var opened = Gdal.GdalOpenRaster(path, GDALAccess.GA_ReadOnly);
+            var read = new float[2];
+            fixed (float* p = read)
+                opened.GetRasterBand(1).ReadRaster(299, 198, 1, 2, (IntPtr)p, 1, 2, GDALDataType.GDT_Float32, 0, 0);
+            var geoTransform = new double[6];
+            opened.GetGeoTransform(geoTransform);
+
+            Assert.Equal([198299f, 199299f], read);
+            Assert.Equal([500000, 10, 0, 5000000, 0, -10], geoTransform);
+            Assert.Equal(32632, GDALSpatRef.CreateFromOsr(opened.GetSpatialRef()).GetEPSG());
         }
         finally
         {

@@ -14,7 +14,6 @@ public class OgrFeatureEditTests
     static OgrFeatureEditTests()
     {
         GdalTestSetup.EnsureInitialized();
-        Gdal.AllRegister();
         FeatureTableLoader.AddProvider(new GDALFeatureTableLoaderProvider(1000));
     }
 
