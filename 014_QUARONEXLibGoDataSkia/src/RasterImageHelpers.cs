@@ -36,7 +36,7 @@ public static class RasterImageHelpers {
         using var pixels = raster.GetPixels();
         // Non-byte pixels are mapped linearly to 0..255 per channel with offset min and factor
         // 255/(max-min). Example: min 100, max 1100 maps 600 to 127.5.
-        if (raster.PixelType != RasterPixelType.Byte) {
+        if (raster.PixelType != RasterPixelType.PT_UCHAR) {
             var arguments = new double[] { 1, 1, 1, 1 };
             var offsets = new double[4];
             var stats = raster[redIndex].TryGetStats(processInfo);

@@ -3,6 +3,7 @@ using QUARONEX.LibGo.Helpers;
 using SkiaSharp;
 using System;
 using QUARONEX.LibGo.Raster;
+using NumericConverters = QUARONEX.LibGo.Helpers.NumericConverters;
 
 namespace QUARONEX.LibGo.Data.Skia {
     public class SkiaSharpImageDecoderProvider : ImageDecoderProvider {

@@ -136,6 +136,10 @@ public interface IBand {
 	/// Stored statistics, or approximate ones computed for an unedited band.
 	/// </summary>
 	public BandStats? TryGetStats() => TryGetStats(GetStatsMode.Approx);
+	/// <summary>
+	/// As TryGetStats(), with the process info a computation reports to.
+	/// </summary>
+	public BandStats? TryGetStats(ProcessInfo processInfo) => TryGetStats(processInfo, false, false, GetStatsMode.Approx);
 	public BandStats? TryGetStats(ProcessInfo processInfo, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode);
 
 	public BandStats ComputeStats(ProcessInfo processInfo, GetStatsMode statsMode);
