@@ -9,7 +9,7 @@ namespace QUARONEX.LibGo.WinForms.TreeViewAdv
         public ExtensionHiddenRootNode HiddenRoot { get; }
 
         /// <summary>
-        /// Adds each valid Folder or File extension, plus Package ones only when includePackages is
+        /// Adds each valid Module or Extension, plus Package ones only when includePackages is
         /// set, under its category folder.
         /// </summary>
         public ExtensionTreeBuilder(AppConfig appConfig, bool includePackages)
@@ -20,7 +20,7 @@ namespace QUARONEX.LibGo.WinForms.TreeViewAdv
             {
                 if (extension.IsValid && 
                     ((includePackages && extension.Type == ExtensionType.Package)
-                   || extension.Type == ExtensionType.Folder || extension.Type == ExtensionType.File))
+                   || extension.Type == ExtensionType.Module || extension.Type == ExtensionType.Extension))
                 {
                     var folder = getFolder(extension.LocalizedCategory);
                     folder.SubNodes.Add(new ExtensionNode(extension));
