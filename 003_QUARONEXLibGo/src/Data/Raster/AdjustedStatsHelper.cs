@@ -20,7 +20,7 @@ public class AdjustedStatsHelper
 
     public BandStats? GetAdjustedStats(ProcessInfo processInfo, double backgroundValue, double backgroundValueTolerance, ManagedRasterLevels raster, int bandIdx)
     {
-        var originalStats = raster.GetFullRaster()[bandIdx].ComputeStats(processInfo, isPublic: false, mode: GetStatsMode.ApproxMinMaxMean);
+        var originalStats = raster.GetFullRaster()[bandIdx].ComputeStats(processInfo, false, GetStatsMode.Approximate);
         if (originalStats == null)
             return null;
 
@@ -92,7 +92,7 @@ public class AdjustedStatsHelper
                     if (originalStats.hist == null)
                     {
                         // Have to compute the Histogram, or sample the Values.
-                        originalStats = raster.GetFullRaster()[bandIdx].ComputeStats(processInfo, isPublic: true, mode: GetStatsMode.ApproxMinMaxMean);
+                        originalStats = raster.GetFullRaster()[bandIdx].ComputeStats(processInfo, true, GetStatsMode.Approximate);
                         if (originalStats?.hist == null)
                             return originalStats;
                     }
@@ -124,7 +124,7 @@ public class AdjustedStatsHelper
                 sum2 = MiscHelpers.SqrtSafe(sum2 / (double)nonBackgroundPixels - sum * sum);
                 // Min and max are the original, unadjusted ones. Only the mean and the stddev
                 // leave out background pixels.
-                stats = new BandStats(hasStats: true, validPixelCount: 1, originalStats.min, originalStats.max, sum, sum2, statsAreApproximated: true);
+                stats = new BandStats(originalStats.noDataValCntIsAccurate, originalStats.noDataValCnt, originalStats.min, originalStats.max, sum, sum2, isApprox: true);
             }
         }
 

@@ -5,6 +5,15 @@ namespace QUARONEX.LibGo.Helpers.PinnedSpan;
 
 public readonly partial struct PinnedSpan2D<T> where T : unmanaged
 {
+    /// <summary>
+    /// The element at (x, y) by reference, with the bounds check of GetRefValue.
+    /// </summary>
+    public ref T this[int x, int y]
+    {
+        [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
+        get => ref GetRefValue(x, y);
+    }
+
     [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
     public unsafe ref T GetRefValue(int x, int y)
     {

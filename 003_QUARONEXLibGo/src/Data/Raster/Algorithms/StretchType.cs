@@ -24,4 +24,9 @@ public enum StretchType
     /// min max from stats
     /// </summary>
     Custom,
+
+    /// <summary>
+    /// Name the raster renderers use for the custom transfer functions.
+    /// </summary>
+    FixedUserFunction = Custom,
 }

@@ -4,7 +4,7 @@ using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 
-namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
+namespace QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 
 /// <summary>
 /// Editable control points of one band's curve, kept sorted by X with Y clamped to [0,1]. The built

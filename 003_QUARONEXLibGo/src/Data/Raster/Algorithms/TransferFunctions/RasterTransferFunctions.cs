@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using QUARONEX.LibGo.Xml;
 
-namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
+namespace QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 
 public sealed class RasterTransferFunctions : IXmlExportable
 {

@@ -1,6 +1,6 @@
 using QUARONEX.LibGo.Vector;
 
-namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
+namespace QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 
 /// <summary>
 /// Per-band settings for a raster. Any band edit clears the cached RasterTransferFunctions so
