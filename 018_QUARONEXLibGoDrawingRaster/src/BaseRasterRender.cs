@@ -18,6 +18,39 @@ public abstract class BaseRasterRender : IDisposable
 
     public virtual bool IsAlphaPremultiplied => false;
 
+	/// <summary>
+	/// Draws indexExtent of the raster into span, whose pixel (0, 0) is the extent's start. With more
+	/// than one thread, renderers that allow it draw bands of rows side by side.
+	/// </summary>
+	public void Render(PinnedSpan2D<ARGB> span, IndexExtent indexExtent, int threadCount,
+		out bool hasTransparentPixels)
+	{
+		int partCount = Math.Min(threadCount, indexExtent.Height);
+		if (DISABLE_MULTI_THREADING || !SupportsMultiThreading || partCount <= 1)
+		{
+			renderToBitMap(span, indexExtent, out hasTransparentPixels);
+			return;
+		}
+
+		int rowsPerPart = (indexExtent.Height + partCount - 1) / partCount;
+		bool anyTransparent = false;
+		Parallel.For(0, partCount, new ParallelOptions { MaxDegreeOfParallelism = partCount }, part =>
+		{
+			int firstRow = part * rowsPerPart;
+			int lastRow = Math.Min(firstRow + rowsPerPart, indexExtent.Height) - 1;
+			if (firstRow > lastRow)
+				return;
+
+			var partSpan = span.GetSpan2D(new IndexExtent(0, firstRow, indexExtent.Width - 1, lastRow));
+			var partExtent = new IndexExtent(indexExtent.Start.X, indexExtent.Start.Y + firstRow,
+				indexExtent.End.X, indexExtent.Start.Y + lastRow);
+			renderToBitMap(partSpan, partExtent, out bool partTransparent);
+			if (partTransparent)
+				Volatile.Write(ref anyTransparent, true);
+		});
+		hasTransparentPixels = anyTransparent;
+	}
+
     public MinMax? MinMax
 	{
 		get;

@@ -4,7 +4,6 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster;
-using QUARONEX.LibGo.Data.Raster.Accessing;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;

@@ -51,7 +51,7 @@ public sealed class ColorRampRender<TPixelType, TBandData> : BaseRasterRender
             // to another class.
             if (stretchStatsType == Helpers.StretchStatsType.AreaOfView &&
                 stretchType != StretchType.FixedUserFunction)
-                bandStats = this.raster[band].ComputeStatistics(ProcessInfo.NoDialog, true, ref fullIndexExtent);
+                bandStats = this.raster[band].ComputeStatistics(ProcessInfo.NoDialog, true, fullIndexExtent, false, GetStatsMode.Approx);
             else
             {
                 if (stretchType == StretchType.StandardDeviation)
@@ -61,7 +61,7 @@ public sealed class ColorRampRender<TPixelType, TBandData> : BaseRasterRender
                             band);
                 else
                     using (ProcessInfo.Create(out var processInfo, Computing_Band_Statistics))
-                        bandStats = rasterLevels.GetFullRaster()[band].ComputeStats(processInfo);
+                        bandStats = rasterLevels.GetFullRaster()[band].ComputeStats(processInfo, GetStatsMode.Approx);
             }
             if (stretchType == StretchType.StandardDeviation)
             {

@@ -75,7 +75,7 @@ public sealed class ColorRampRenderCustomStretch<TPixelType, TBandData>(
    private readonly ColorRamp colorRamp = colorRamp;
 
    /// <inheritdoc />
-   protected override void renderToBitMap(in PinnedSpan2D<ARGB> span, in IndexExtent indexExtent,
+   protected override void renderToBitMap(PinnedSpan2D<ARGB> span, IndexExtent indexExtent,
       out bool hasTransparentPixels)
    {
       hasTransparentPixels = false;

@@ -43,7 +43,7 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
       // Alpha comes from a fourth mapped band only when one exists and is not -1; otherwise every
       // pixel gets full alpha.
       useAlphaChannel = bandMapping.Length > 3 && bandMapping[3] != -1;
-      this.bandMapping = new RasterBandMapping(bandMapping, clone: true);
+      this.bandMapping = new RasterBandMapping(bandMapping, trimEnd: false);
       this.raster = raster;
 
       // Each channel is mapped as (value - weightedMin) * weightedMul, so min and mul hold the
@@ -64,18 +64,18 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
             weightedMul[i] = 1.0 / 255.0;
          }
       }
-      else if (stretchStatsType == StretchStatsType.AreaOfView && stretchType != StretchType.Auto)
+      else if (stretchStatsType == StretchStatsType.AreaOfView && stretchType != StretchType.FixedUserFunction)
       {
          for (int i = 0; i < 3; i++)
          {
             // Statistics are recomputed over the full view extent with the cache ignored, so the
             // stretch follows what is visible.
-            BandStats stats = raster[bandMapping[i]].ComputeStatistics(ProcessInfo.NoDialog, ignoreCache: true,
-               ref fullIndexExtent, forceHistComputation: false);
+            BandStats stats = raster[bandMapping[i]].ComputeStatistics(ProcessInfo.NoDialog, forceComputation: true,
+               fullIndexExtent, withHist: false, GetStatsMode.Approx);
             noDataTmp[i] = raster[bandMapping[i]].Info.DoubleNoDataValue;
-            if (stretchType == StretchType.Custom)
+            if (stretchType == StretchType.StandardDeviation)
             {
-               // A custom stretch clips to mean ± stdDevFactor·stdDev, kept inside the actual min
+               // A standard deviation stretch clips to mean ± stdDevFactor·stdDev, kept inside the actual min
                // and max; e.g. mean 100, stdDev 20, factor 2, min 50 gives 60..140.
                double statsMin = Math.Max(stats.mean - stdDevFactor * stats.stdDev, stats.min);
                double statsMax = Math.Min(stats.mean + stdDevFactor * stats.stdDev, stats.max);
@@ -107,9 +107,9 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
          for (int i = 0; i < 3; i++)
          {
             noDataTmp[i] = raster[bandMapping[i]].Info.DoubleNoDataValue;
-            if (stretchType == StretchType.Custom)
+            if (stretchType == StretchType.StandardDeviation)
             {
-               // Auto or whole-raster custom stretches use statistics adjusted for the background
+               // Whole-raster standard deviation stretches use statistics adjusted for the background
                // value and tolerance, taken from the raster levels.
                BandStats stats = adjustedStatsHelper.GetAdjustedStats(processInfo, backgroundValue,
                   backgroundTolerance, rasterLevels, bandMapping[i]);
@@ -131,7 +131,7 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
                // Min/max stretches outside the view mode use statistics of the full-resolution
                // raster, with the cache allowed.
                BandStats stats = rasterLevels.GetFullRaster()[bandMapping[i]]
-                  .ComputeStats(processInfo, ignoreCache: false);
+                  .ComputeStats(processInfo, GetStatsMode.Approx);
 
                weightedMin[i] = stats.min;
                weightedMul[i] = 1.0 / (stats.max - stats.min);
@@ -144,7 +144,7 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
    }
 
    /// <inheritdoc />
-   protected override void renderToBitMap(in PinnedSpan2D<ARGB> span, in IndexExtent indexExtent,
+   protected override void renderToBitMap(PinnedSpan2D<ARGB> span, IndexExtent indexExtent,
       out bool hasTransparentPixels)
    {
       hasTransparentPixels = false;
@@ -154,7 +154,7 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
                in raster.GetRelevantBlocks(in indexExtent, SplitBlockMode.WholeBlocks).EnumerateParts())
       {   
          using MappedRasterBlockPixels<TPixelType> pixels = 
-            raster.GetSourceBlockPixels(bandMapping, in blockBase);
+            raster.GetSourceBlockPixels(bandMapping, blockBase);
          
          BlockPixels<TPixelType> redPixels = pixels[0];
          BlockPixels<TPixelType> greenPixels = pixels[1];

@@ -26,7 +26,7 @@ public sealed class PixelValueRenderCustomStretch<TPixelType, TBandData>(
    /// <inheritdoc />
    public override bool SupportsMultiThreading => true;
 
-   private readonly RasterBandMapping bandMapping = new(bandMapping, clone: true);
+   private readonly RasterBandMapping bandMapping = new(bandMapping, trimEnd: false);
    private readonly bool useAlphaChannel = bandMapping.Length > 3 && bandMapping[3] != -1;
 
    private readonly RasterTransferFunctions stretchFunctions = stretchFunctions;
@@ -71,7 +71,7 @@ public sealed class PixelValueRenderCustomStretch<TPixelType, TBandData>(
       : null;
 
    /// <inheritdoc />
-   protected override void renderToBitMap(in PinnedSpan2D<ARGB> span, in IndexExtent indexExtent, 
+   protected override void renderToBitMap(PinnedSpan2D<ARGB> span, IndexExtent indexExtent, 
       out bool hasTransparentPixels)
    {
       hasTransparentPixels = false;
@@ -81,7 +81,7 @@ public sealed class PixelValueRenderCustomStretch<TPixelType, TBandData>(
                in raster.GetRelevantBlocks(in indexExtent, SplitBlockMode.WholeBlocks).EnumerateParts())
       {
          using MappedRasterBlockPixels<TPixelType> pixels =
-            raster.GetSourceBlockPixels(bandMapping, in blockBase);
+            raster.GetSourceBlockPixels(bandMapping, blockBase);
 
          BlockPixels<TPixelType> redPixels = pixels[0];
          BlockPixels<TPixelType> greenPixels = pixels[1];

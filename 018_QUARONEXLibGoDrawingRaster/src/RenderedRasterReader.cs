@@ -43,7 +43,7 @@ public class RenderedRasterReader : RasterReaderWriter<byte>
 
       RasterInformation rendInfo = this.renderer.GetRenderedRasterInfo();
 
-      info = new RasterInformation(rendInfo, RasterPixelType.Byte, noDataValue, numBands);
+      info = new RasterInformation(rendInfo, RasterPixelType.PT_UCHAR, noDataValue, numBands);
 
       // We have to set these manually...
       origInfo = null;
@@ -58,12 +58,12 @@ public class RenderedRasterReader : RasterReaderWriter<byte>
       BandIndexPair[] bandInfos = new BandIndexPair[numBands];
       // Raster band 0 reads the ARGB memory's channel 2 and band 2 reads channel 0, which swaps
       // blue and red into RGB order.
-      bandInfos[0] = new BandIndexPair(rasterBandIdx: 0, readerBandIdx: 2);
-      bandInfos[1] = new BandIndexPair(rasterBandIdx: 1, readerBandIdx: 1);
-      bandInfos[2] = new BandIndexPair(rasterBandIdx: 2, readerBandIdx: 0);
+      bandInfos[0] = new BandIndexPair(bandIndex: 0, dataIndex: 2);
+      bandInfos[1] = new BandIndexPair(bandIndex: 1, dataIndex: 1);
+      bandInfos[2] = new BandIndexPair(bandIndex: 2, dataIndex: 0);
       if (this.useAlphaChannel)
       {
-         bandInfos[3] = new BandIndexPair(rasterBandIdx: 3, readerBandIdx: 3);
+         bandInfos[3] = new BandIndexPair(bandIndex: 3, dataIndex: 3);
       }
 
       // Every block holds 4 interleaved bytes per pixel, matching the ARGB layout even when only 3
@@ -80,7 +80,7 @@ public class RenderedRasterReader : RasterReaderWriter<byte>
    }
 
    /// <inheritdoc />
-   public override RasterReaderType ReaderType => RasterReaderType.Virtual;
+   public override RasterReaderType ReaderType => RasterReaderType.DataRasterReader;
 
    /// <inheritdoc />
    public override void FlushCache()
@@ -166,6 +166,20 @@ public class RenderedRasterReader : RasterReaderWriter<byte>
             }
          }
       }
+   }
+
+   /// <inheritdoc />
+   public override unsafe void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex,
+      RasterBlock<byte> block, byte initValue)
+   {
+      // The block holds all channels interleaved as ARGB pixels, so one render fills every band.
+      InitBlock(blockSetup, block, false, initValue, allocatorMode);
+      var start = new Index2(block.BlockIndex.X * blockSetup.BlockSize.X, block.BlockIndex.Y * blockSetup.BlockSize.Y);
+      var indexExtent = new IndexExtent(start.X, start.Y, start.X + block.ValidSize.X - 1, start.Y + block.ValidSize.Y - 1);
+      var spanARGB = new PinnedSpan2D<ARGB>((ARGB*)block.data, block.ValidSize,
+         new LongIndex2(block.PixelStride.X / sizeof(ARGB), block.PixelStride.Y / sizeof(ARGB)));
+      renderer.Render(spanARGB, indexExtent, 1, out _);
+      adjustNoData(in spanARGB);
    }
 
    /// <inheritdoc />

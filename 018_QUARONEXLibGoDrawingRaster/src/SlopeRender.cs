@@ -39,7 +39,7 @@ public sealed class SlopeRender<TPixelType, TBandData>(DataRaster<TPixelType, TB
    private readonly NormalComputerInfo normalComputerInfo = new NormalComputerInfo(raster[bandIdx], 1.0);
 
    /// <inheritdoc />
-   protected override void renderToBitMap(in PinnedSpan2D<ARGB> span, in IndexExtent indexExtent, out bool hasTransparentPixels)
+   protected override void renderToBitMap(PinnedSpan2D<ARGB> span, IndexExtent indexExtent, out bool hasTransparentPixels)
    {
       hasTransparentPixels = false;
       ColorValue color;

@@ -40,7 +40,7 @@ public sealed class UniqueValueRender<TPixelType, TBandData>(
    private readonly double noData = raster.DoubleNoDataValue;
 
    /// <inheritdoc />
-   protected override void renderToBitMap(in PinnedSpan2D<ARGB> span, in IndexExtent indexExtent, out bool hasTransparentPixels)
+   protected override void renderToBitMap(PinnedSpan2D<ARGB> span, IndexExtent indexExtent, out bool hasTransparentPixels)
    {
       hasTransparentPixels = false;
 

@@ -53,7 +53,7 @@ namespace QUARONEX.LibGo.Drawing.Raster.Helpers
                                                              double backgroundTolerance,
                                                              ColorValue noDataColor)
         {
-            BandStats stats = rasterBand.ComputeStats(processInfo, false);
+            BandStats stats = rasterBand.ComputeStats(processInfo, false, GetStatsMode.Approx);
             double noData = rasterBand.Info.DoubleNoDataValue;
 
             return CreateStdDevTransfer(stats, noData, stdDevFactor, colorRamp, gamma, alphaFac, backgroundValue,
@@ -89,7 +89,7 @@ namespace QUARONEX.LibGo.Drawing.Raster.Helpers
 
             // Statistics are approximate and limited to the pixel range, so they can differ from
             // the full-band values.
-            BandStats stats = rasterBand.ComputeApproxPartStatistics(processInfo, true, ref pixelRange, false);
+            BandStats stats = rasterBand.ComputeApproxPartStatistics(processInfo, true, ref pixelRange, false, GetStatsMode.Approx);
             double noData = rasterBand.Info.DoubleNoDataValue;
 
             return CreateStdDevTransfer(stats, noData, stdDevFactor, colorRamp, gamma, alphaFac, backgroundValue,

@@ -47,7 +47,7 @@ namespace QUARONEX.LibGo.Drawing.Raster.Helpers
             for (int i = 0; i < 3; i++)
             {
                 // compute stats (may force compute, but than it takes a few seconds)
-                BandStats stats = raster[bandMapping[i]].ComputeStats(processInfo, false);
+                BandStats stats = raster[bandMapping[i]].ComputeStats(processInfo, false, GetStatsMode.Approx);
                 // store no data value
                 noData[i] = raster[bandMapping[i]].Info.DoubleNoDataValue;
                 // set offset
@@ -97,7 +97,7 @@ namespace QUARONEX.LibGo.Drawing.Raster.Helpers
             {
 
                 // The same pixel range is used for all three bands.
-                BandStats stats = raster[bandMapping[i]].ComputeApproxPartStatistics(processInfo, true, ref pixelRange, false);
+                BandStats stats = raster[bandMapping[i]].ComputeApproxPartStatistics(processInfo, true, ref pixelRange, false, GetStatsMode.Approx);
                 // store no data value
                 noData[i] = raster[bandMapping[i]].Info.DoubleNoDataValue;
                 // set offset

@@ -6,6 +6,10 @@ namespace QUARONEX.LibGo.Drawing.Raster.Helpers;
 public enum RendererType
 {
     Direct,
+    /// <summary>
+    /// Name the renderer factory uses for direct pixel value drawing.
+    /// </summary>
+    Undefined = Direct,
     ColorRamp,
     Classified,
     UniqueValue,
