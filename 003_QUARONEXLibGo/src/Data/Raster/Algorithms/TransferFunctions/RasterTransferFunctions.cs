@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using QUARONEX.LibGo.Xml;
 
-using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
-
-namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
+namespace QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 
 public sealed class RasterTransferFunctions : IXmlExportable
 {

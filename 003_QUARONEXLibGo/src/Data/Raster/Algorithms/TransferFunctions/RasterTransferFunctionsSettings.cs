@@ -1,8 +1,6 @@
 using QUARONEX.LibGo.Vector;
 
-using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
-
-namespace QUARONEX.LibGo.Data.Raster.Algorithms.TransferFunctions;
+namespace QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 
 /// <summary>
 /// Per-band settings for a raster. Any band edit clears the cached RasterTransferFunctions so
