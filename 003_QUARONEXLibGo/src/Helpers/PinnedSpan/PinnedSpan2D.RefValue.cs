@@ -28,13 +28,6 @@ public readonly partial struct PinnedSpan2D<T> where T : unmanaged
         return ref *(Pointer + index.X * Stride.X + index.Y * Stride.Y);
     }
 
-    /// <summary>Element x of row y, bounds checked as GetRefValue.</summary>
-    public ref T this[int x, int y]
-    {
-        [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
-        get => ref GetRefValue(x, y);
-    }
-
     /// <summary>
     /// No bounds check here; an index outside Size refers to memory outside the view.
     /// </summary>
