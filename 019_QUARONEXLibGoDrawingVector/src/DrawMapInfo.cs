@@ -56,7 +56,7 @@ public partial class DrawMapInfo : RasterInformation, IEquatable<DrawMapInfo>
         int height,
         DVector2 origin,
         DVector2 cellSize,
-        ISpatRef spatRef, float dpi) : base(width, height, RasterPixelType.DoubleBit, null, 4, origin, cellSize, spatRef)
+        ISpatRef spatRef, float dpi) : base(width, height, RasterPixelType.PT_DOUBLE, null, 4, origin, cellSize, spatRef)
     {
         FullExtent = this.Extent;
         DPI = dpi;
@@ -69,7 +69,7 @@ public partial class DrawMapInfo : RasterInformation, IEquatable<DrawMapInfo>
         DVector2 cellSize,
         ISpatRef spatRef,
         Extent fullExtent,
-        float dpi) : base(width, height, RasterPixelType.DoubleBit, null, 4, origin, cellSize, spatRef)
+        float dpi) : base(width, height, RasterPixelType.PT_DOUBLE, null, 4, origin, cellSize, spatRef)
     {
         FullExtent = fullExtent;
         DPI = dpi;
@@ -77,7 +77,7 @@ public partial class DrawMapInfo : RasterInformation, IEquatable<DrawMapInfo>
     }
 
     public DrawMapInfo(Extent extent, int width, int height, ISpatRef spatRef, Extent fullExtent, float dpi) :
-        base(width, height, RasterPixelType.DoubleBit, null, 4, extent, spatRef)
+        base(width, height, RasterPixelType.PT_DOUBLE, null, 4, extent, spatRef)
     { 
         FullExtent = fullExtent;
         DPI = dpi;

@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
+using System.Collections.Generic;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -8,7 +11,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
     /// A polygon fill made of brushes painted one over the other, the first at the bottom. A fill
     /// without brushes (<see cref="Hollow"/>) leaves polygons unfilled.
     /// </summary>
-    public sealed class FillBrush : BaseSymbolWithNameAndCategory
+    public sealed class FillBrush : BaseSymbolWithNameAndCategory, IXmlExportableResource
     {
         public static readonly FillBrush Hollow = Create("Hollow", CategoryGeneral);
         public static readonly FillBrush Default = CreateSolid("Default", CategoryGeneral, Color.LightGray);
@@ -103,5 +106,35 @@ namespace QUARONEX.LibGo.Drawing.Vector
         {
             return string.IsNullOrEmpty(Name) ? base.ToString() : Name;
         }
-    }
+    
+        /// <summary>
+        /// Writes name and category as attributes and each brush as a "Brush" child, bottom brush first.
+        /// </summary>
+        public void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, "SymbolName", Name);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Category), Category);
+            foreach (SingleFillBrush brush in brushes)
+                brush.ExportToXml(exportSettings, XmlHelper.createNode(doc, xmlNode, "Brush"));
+        }
+
+        /// <summary>
+        /// Reads what <see cref="ExportToXml"/> wrote; brushes of an unknown type are left out (logged).
+        /// </summary>
+        public static FillBrush ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
+        {
+            string name = null, category = null;
+            importSettings.importOptionalAttribute(xmlNode, "SymbolName", ref name, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Category), ref category, errorLogger);
+            var result = new List<SingleFillBrush>();
+            foreach (XmlNode node in xmlNode.GetChildNodes("Brush"))
+            {
+                SingleFillBrush brush = SingleFillBrush.ImportFromXml(importSettings, node, errorLogger);
+                if (brush != null)
+                    result.Add(brush);
+            }
+            return Create(name, category, result.ToArray());
+        }
+}
 }

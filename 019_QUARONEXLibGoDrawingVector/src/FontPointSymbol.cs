@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -38,5 +40,19 @@ namespace QUARONEX.LibGo.Drawing.Vector
         {
             return new GdiFontPointSymbol(this, settings, transparency);
         }
-    }
+    
+        /// <summary>
+        /// The character is written as its code, the font family by name.
+        /// </summary>
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Character), (int)Character);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(FontSize), FontSize);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(FontColor), FontColor);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(FontFamily), FontFamily?.Name);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(FontStyle), FontStyle);
+        }
+}
 }

@@ -222,19 +222,19 @@ namespace QUARONEX.LibGo.Drawing.Vector
             }
 
             IDirectionComputer directionComputer = null;
-            if (RotateSymbolMode == PathDirectionComputationMode.RotateAccurate)
+            if (RotateSymbolMode == PathDirectionComputationMode.Advanced)
             {
                 directionComputer = new AdvancedDirectionComputer(width * cellSizeX);
             }
-            else if (RotateSymbolMode == PathDirectionComputationMode.RotateSimple)
+            else if (RotateSymbolMode == PathDirectionComputationMode.Simple)
             {
                 directionComputer = new SimpleDirectionComputer();
             }
-            else if (RotateSymbolMode == PathDirectionComputationMode.RotateAccurateUpright)
+            else if (RotateSymbolMode == PathDirectionComputationMode.AdvancedUpright)
             {
                 directionComputer = new UprightDirectionComputer(new AdvancedDirectionComputer(width * cellSizeX));
             }
-            else if (RotateSymbolMode == PathDirectionComputationMode.RotateSimpleUpright)
+            else if (RotateSymbolMode == PathDirectionComputationMode.SimpleUpright)
             {
                 directionComputer = new UprightDirectionComputer(new SimpleDirectionComputer());
             }

@@ -1,5 +1,7 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -45,5 +47,15 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 g.FillRectangle(brush, 0, 0, 8, 8);
             return new GdiTextureFillBrush(new TextureBrush(tile, WrapMode.Tile), 1, 1, Rotation);
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, nameof(HatchStyle), HatchStyle);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(ForeColor), ForeColor);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(BackColor), BackColor);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Rotation), Rotation);
+        }
+}
 }

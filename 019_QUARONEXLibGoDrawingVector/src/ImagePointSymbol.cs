@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -38,5 +40,14 @@ namespace QUARONEX.LibGo.Drawing.Vector
         {
             return GdiImagePointSymbol.Create(this, settings, transparency);
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            Image?.ExportToXml(exportSettings, xmlNode, nameof(Image));
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Width), Width);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Height), Height);
+        }
+}
 }

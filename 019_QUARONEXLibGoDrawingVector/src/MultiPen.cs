@@ -1,12 +1,15 @@
 using System;
 using System.Drawing;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
+using System.Collections.Generic;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
     /// <summary>
     /// A line symbol made of pens drawn one over the other, the first pen at the bottom.
     /// </summary>
-    public sealed class MultiPen : BaseSymbolWithNameAndCategory
+    public sealed class MultiPen : BaseSymbolWithNameAndCategory, IXmlExportableResource
     {
         public static readonly MultiPen Default = CreateSimplePen("Default", CategoryGeneral, Color.Black, 1);
         public static readonly MultiPen NoLine = Create("No Line", CategoryGeneral);
@@ -93,5 +96,35 @@ namespace QUARONEX.LibGo.Drawing.Vector
         {
             return string.IsNullOrEmpty(Name) ? base.ToString() : Name;
         }
-    }
+    
+        /// <summary>
+        /// Writes name and category as attributes and each pen as a "Pen" child, bottom pen first.
+        /// </summary>
+        public void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, "SymbolName", Name);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Category), Category);
+            foreach (SinglePen pen in pens)
+                pen.ExportToXml(exportSettings, XmlHelper.createNode(doc, xmlNode, "Pen"));
+        }
+
+        /// <summary>
+        /// Reads what <see cref="ExportToXml"/> wrote; pens of an unknown type are left out (logged).
+        /// </summary>
+        public static MultiPen ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
+        {
+            string name = null, category = null;
+            importSettings.importOptionalAttribute(xmlNode, "SymbolName", ref name, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Category), ref category, errorLogger);
+            var result = new List<SinglePen>();
+            foreach (XmlNode node in xmlNode.GetChildNodes("Pen"))
+            {
+                SinglePen pen = SinglePen.ImportFromXml(importSettings, node, errorLogger);
+                if (pen != null)
+                    result.Add(pen);
+            }
+            return Create(name, category, result.ToArray());
+        }
+}
 }

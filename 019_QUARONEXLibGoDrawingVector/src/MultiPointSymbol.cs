@@ -1,5 +1,8 @@
 using System;
 using System.Drawing;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
+using System.Collections.Generic;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -7,7 +10,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
     /// A point symbol made of parts drawn one over the other at the same map point, the first
     /// part at the bottom.
     /// </summary>
-    public sealed class MultiPointSymbol : BaseSymbolWithNameAndCategory
+    public sealed class MultiPointSymbol : BaseSymbolWithNameAndCategory, IXmlExportableResource
     {
         public static readonly MultiPointSymbol Empty = Create("Empty", CategoryGeneral);
         public static readonly MultiPointSymbol Default = Create("Default", CategoryGeneral,
@@ -128,5 +131,35 @@ namespace QUARONEX.LibGo.Drawing.Vector
         {
             return string.IsNullOrEmpty(Name) ? base.ToString() : Name;
         }
-    }
+    
+        /// <summary>
+        /// Writes name and category as attributes and each part as a "Symbol" child, bottom part first.
+        /// </summary>
+        public void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, "SymbolName", Name);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Category), Category);
+            foreach (PointSymbol symbol in symbols)
+                symbol.ExportToXml(exportSettings, XmlHelper.createNode(doc, xmlNode, "Symbol"));
+        }
+
+        /// <summary>
+        /// Reads what <see cref="ExportToXml"/> wrote; parts of an unknown type are left out (logged).
+        /// </summary>
+        public static MultiPointSymbol ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
+        {
+            string name = null, category = null;
+            importSettings.importOptionalAttribute(xmlNode, "SymbolName", ref name, errorLogger);
+            importSettings.importOptionalAttribute(xmlNode, nameof(Category), ref category, errorLogger);
+            var result = new List<PointSymbol>();
+            foreach (XmlNode node in xmlNode.GetChildNodes("Symbol"))
+            {
+                PointSymbol symbol = PointSymbol.ImportFromXml(importSettings, node, errorLogger);
+                if (symbol != null)
+                    result.Add(symbol);
+            }
+            return Create(name, category, result.ToArray());
+        }
+}
 }

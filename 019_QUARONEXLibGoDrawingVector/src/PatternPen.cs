@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
+using System;
+using System.Linq;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -127,5 +131,41 @@ namespace QUARONEX.LibGo.Drawing.Vector
             }
             return new GdiPatternPen(pens.ToArray());
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Color), Color);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Width), Width);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Alignment), Alignment);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(StartCap), StartCap);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(EndCap), EndCap);
+            var rows = new string[LinePattern.GetLength(0)];
+            for (int row = 0; row < rows.Length; row++)
+            {
+                var chars = new char[LinePattern.GetLength(1)];
+                for (int i = 0; i < chars.Length; i++)
+                    chars[i] = LinePattern[row, i] ? '1' : '0';
+                rows[row] = new string(chars);
+            }
+            exportSettings.exportAttribute(doc, xmlNode, nameof(LinePattern), string.Join(" ", rows));
+        }
+
+        /// <summary>
+        /// Reads the pattern as written: one row of 1 (drawn) and 0 (gap) per parallel stroke,
+        /// rows separated by spaces; null (the default pattern) for an empty or ragged text.
+        /// </summary>
+        internal static bool[,] StringToPattern(string text)
+        {
+            string[] rows = string.IsNullOrEmpty(text) ? Array.Empty<string>() : text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (rows.Length == 0 || rows.Any(r => r.Length != rows[0].Length))
+                return null;
+            var pattern = new bool[rows.Length, rows[0].Length];
+            for (int row = 0; row < rows.Length; row++)
+                for (int i = 0; i < rows[row].Length; i++)
+                    pattern[row, i] = rows[row][i] == '1';
+            return pattern;
+        }
+}
 }

@@ -1,5 +1,7 @@
 using System.Drawing;
 using QUARONEX.LibGo.Vector.Helpers;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -46,5 +48,19 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 PointSymbolDistance * dpiFactor, PointSymbolOffset * dpiFactor, AnchorStart, AnchorEnd,
                 RotateSymbolMode, ClipLine, ClipBorder * dpiFactor);
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            XmlHelper.ExportResourceToXml(exportSettings, XmlHelper.createNode(doc, xmlNode, nameof(PointSymbol)), PointSymbol);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(PointSymbolDistance), PointSymbolDistance);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(PointSymbolOffset), PointSymbolOffset);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(AnchorStart), AnchorStart);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(AnchorEnd), AnchorEnd);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(RotateSymbolMode), RotateSymbolMode);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(ClipLine), ClipLine);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(ClipBorder), ClipBorder);
+        }
+}
 }

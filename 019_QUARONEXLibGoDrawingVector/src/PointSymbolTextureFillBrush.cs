@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -54,5 +56,16 @@ namespace QUARONEX.LibGo.Drawing.Vector
             }
             return new GdiTextureFillBrush(new TextureBrush(tile, WrapMode), 1, 1, Rotation);
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            XmlHelper.ExportResourceToXml(exportSettings, XmlHelper.createNode(doc, xmlNode, nameof(PointSymbol)), PointSymbol);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(WrapMode), WrapMode);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Margin), Margin);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(BackColor), BackColor);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Rotation), Rotation);
+        }
+}
 }

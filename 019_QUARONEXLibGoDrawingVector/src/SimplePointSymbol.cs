@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -52,5 +54,17 @@ namespace QUARONEX.LibGo.Drawing.Vector
         {
             return GdiSimplePointSymbol.Create(this, settings, transparency);
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, nameof(SymbolType), SymbolType);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(SymbolWidth), SymbolWidth);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(SymbolHeight), SymbolHeight);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(VertexCount), VertexCount);
+            XmlHelper.ExportResourceToXml(exportSettings, XmlHelper.createNode(doc, xmlNode, nameof(FillBrush)), FillBrush);
+            XmlHelper.ExportResourceToXml(exportSettings, XmlHelper.createNode(doc, xmlNode, nameof(LinePen)), LinePen);
+        }
+}
 }

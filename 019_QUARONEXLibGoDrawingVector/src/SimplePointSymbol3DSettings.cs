@@ -78,7 +78,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             {
                 // Inputs are clamped into [0, 1] before the comparison, so setting 1.5 after 1
                 // counts as no change.
-                var val = (float) value.ClampZeroOne();
+                var val = (float) MiscHelpers.ClampZeroOne(value);
                 if (roughness != val)
                 {
                     roughness = val;
@@ -95,7 +95,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             get => metallic;
             set
             {
-                var val = (float) value.ClampZeroOne();
+                var val = (float) MiscHelpers.ClampZeroOne(value);
                 if (metallic != val)
                 {
                     metallic = val;

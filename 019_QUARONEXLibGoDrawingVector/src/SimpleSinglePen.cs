@@ -1,5 +1,10 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
+using System;
+using System.Globalization;
+using System.Linq;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -97,5 +102,38 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 pen.CompoundArray = CompoundArray;
             return new GdiSimplePen(pen);
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Color), Color);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Width), Width);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Alignment), Alignment);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(StartCap), StartCap);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(EndCap), EndCap);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(DashStyle), DashStyle);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(DashPattern), FloatsToString(DashPattern));
+            exportSettings.exportAttribute(doc, xmlNode, nameof(DashOffset), DashOffset);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(CompoundArray), FloatsToString(CompoundArray));
+            exportSettings.exportAttribute(doc, xmlNode, nameof(DashCap), DashCap);
+        }
+
+        /// <summary>
+        /// The values separated by spaces, in the invariant culture; null for no array.
+        /// </summary>
+        internal static string FloatsToString(float[] values)
+        {
+            return values == null ? null : string.Join(" ", values.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
+        }
+
+        /// <summary>
+        /// Reads what <see cref="FloatsToString"/> wrote; null for an empty text.
+        /// </summary>
+        internal static float[] StringToFloats(string text)
+        {
+            return string.IsNullOrEmpty(text) ? null :
+                text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+        }
+}
 }

@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -25,5 +27,11 @@ namespace QUARONEX.LibGo.Drawing.Vector
         {
             return new GdiSolidFillBrush(new SolidBrush(SinglePen.ApplyTransparency(Color, transparency)));
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            exportSettings.exportAttribute(xmlNode.OwnerDocument, xmlNode, nameof(Color), Color);
+        }
+}
 }

@@ -1,6 +1,8 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Xml;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Drawing.Vector
 {
@@ -63,5 +65,20 @@ namespace QUARONEX.LibGo.Drawing.Vector
             float scale = ImageDPI > 0 ? settings.DPI / ImageDPI : 1;
             return new GdiTextureFillBrush(brush, scale, scale, Rotation);
         }
-    }
+    
+        internal override void ExportToXml(ExportImportSettings exportSettings, XmlNode xmlNode)
+        {
+            base.ExportToXml(exportSettings, xmlNode);
+            XmlDocument doc = xmlNode.OwnerDocument;
+            Image?.ExportToXml(exportSettings, xmlNode, nameof(Image));
+            exportSettings.exportAttribute(doc, xmlNode, nameof(WrapMode), WrapMode);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(ImageDPI), ImageDPI);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(ReplaceColors), ReplaceColors);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(ReplaceColor1), ReplaceColor1);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(NewColor1), NewColor1);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(ReplaceColor2), ReplaceColor2);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(NewColor2), NewColor2);
+            exportSettings.exportAttribute(doc, xmlNode, nameof(Rotation), Rotation);
+        }
+}
 }

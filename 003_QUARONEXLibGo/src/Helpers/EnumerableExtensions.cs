@@ -10,4 +10,12 @@ public static class EnumerableExtensions
 		foreach (T item in items)
 			action(item);
 	}
+
+	/// <summary>
+	/// The item as a sequence of one.
+	/// </summary>
+	public static IEnumerable<T> FromSingleItem<T>(this T item)
+	{
+		yield return item;
+	}
 }

@@ -7,7 +7,6 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 	using QUARONEX.LibGo.WinForms;
 	using QUARONEX.LibGo.WinForms.Helpers;
 	using System.Windows.Forms;
-	using QUARONEX.LibGo.Drawing.Vector.Renderers;
 	using QUARONEX.LibGo.Drawing.Vector.UITypeEditors;
 	using QUARONEX.LibGo.WinForms.Controls;
 

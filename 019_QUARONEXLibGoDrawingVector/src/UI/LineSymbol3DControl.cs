@@ -3,16 +3,13 @@ using System.ComponentModel;
 using System.Runtime;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Drawing;
-using QUARONEX.LibGo.Drawing.Vector.Properties;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.PropertyBag.Localization;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.WinForms.Drawing;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.Tools.LibGoPropertyGrid;
 
 namespace QUARONEX.LibGo.Drawing.Vector.UI
 {

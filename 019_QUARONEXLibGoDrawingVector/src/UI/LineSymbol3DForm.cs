@@ -2,10 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using QUARONEX.LibGo.Drawing.Vector.Properties;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.WinForms.Drawing;
 using QUARONEX.LibGo.WinForms.Helpers;
 
 namespace QUARONEX.LibGo.Drawing.Vector.UI

@@ -97,7 +97,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                 propBag.addProperties(this.dataGridView_lines.SelectedRows[0].DataBoundItem, this, "LineSymbol", new Attribute[] { new PropGridAttribute() });
                 propBag["PointSymbol"].setAttribute(new SymbologyListsAttribute(this.DefaultSymbolLists));
 
-                RestrictedLocalizedList rotateSymbolModes = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.Default, PathDirectionComputationMode.SimplePath, PathDirectionComputationMode.Angle);
+                RestrictedLocalizedList rotateSymbolModes = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.None, PathDirectionComputationMode.Simple, PathDirectionComputationMode.Advanced);
                 propBag["RotateSymbolMode"].setListConverter(rotateSymbolModes);
 
                 propBag.Localize(Symbology.LocalizedProperties);

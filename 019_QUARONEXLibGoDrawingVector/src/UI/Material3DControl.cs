@@ -183,7 +183,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                 // Each texture row depends on the style, and some also need shading. Its factor
                 // and channel rows appear once a path is set, and the plain value row is shown
                 // only when no path is set.
-                propBag["AlbedoTexture"].Browsable = style != Material3DStyle.None;
+                propBag["AlbedoTexture"].Browsable = style != Material3DStyle.Color;
                 propBag["AlbedoFactor"].Browsable = hasAlbedoTexture;
                 propBag["AlbedoColor"].Browsable = !hasAlbedoTexture;
                 
