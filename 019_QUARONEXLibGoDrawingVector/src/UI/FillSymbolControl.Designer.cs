@@ -147,7 +147,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			// button_downLine
 			// 
 			resources.ApplyResources(this.button_downLine, "button_downLine");
-			this.button_downLine.Image = global::ResLibGoDrawingVectorImages.Down;
+			this.button_downLine.Image = global::QUARONEX.LibGo.Drawing.Vector.ResLibGoDrawingVectorImages.Down;
 			this.button_downLine.Name = "button_downLine";
 			this.button_downLine.UseVisualStyleBackColor = true;
 			this.button_downLine.Click += new System.EventHandler(this.button_downLine_Click);
@@ -155,7 +155,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			// button_addLine
 			// 
 			resources.ApplyResources(this.button_addLine, "button_addLine");
-			this.button_addLine.Image = global::ResLibGoDrawingVectorImages.Plus;
+			this.button_addLine.Image = global::QUARONEX.LibGo.Drawing.Vector.ResLibGoDrawingVectorImages.Plus;
 			this.button_addLine.Name = "button_addLine";
 			this.button_addLine.UseVisualStyleBackColor = true;
 			this.button_addLine.Click += new System.EventHandler(this.button_addLine_Click);
@@ -163,7 +163,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			// button_upLine
 			// 
 			resources.ApplyResources(this.button_upLine, "button_upLine");
-			this.button_upLine.Image = global::ResLibGoDrawingVectorImages.Up;
+			this.button_upLine.Image = global::QUARONEX.LibGo.Drawing.Vector.ResLibGoDrawingVectorImages.Up;
 			this.button_upLine.Name = "button_upLine";
 			this.button_upLine.UseVisualStyleBackColor = true;
 			this.button_upLine.Click += new System.EventHandler(this.button_upLine_Click);
@@ -171,7 +171,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			// button_deleteLine
 			// 
 			resources.ApplyResources(this.button_deleteLine, "button_deleteLine");
-			this.button_deleteLine.Image = global::ResLibGoDrawingVectorImages.Minus;
+			this.button_deleteLine.Image = global::QUARONEX.LibGo.Drawing.Vector.ResLibGoDrawingVectorImages.Minus;
 			this.button_deleteLine.Name = "button_deleteLine";
 			this.button_deleteLine.UseVisualStyleBackColor = true;
 			this.button_deleteLine.Click += new System.EventHandler(this.button_deleteLine_Click);

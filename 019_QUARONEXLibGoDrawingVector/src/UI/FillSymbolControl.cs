@@ -153,7 +153,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 					propBag["ReplaceColor2"].Browsable = fillType == FillBrushType.TextureFillBrush && brushSetting.ReplaceColors;
 					propBag["NewColor2"].Browsable = fillType == FillBrushType.TextureFillBrush && brushSetting.ReplaceColors;
 
-					propBag["Rotation"].Browsable = fillType != FillBrushType.UndeformedTextureFillBrush;
+					propBag["Rotation"].Browsable = true;
 				}
 				finally
 				{

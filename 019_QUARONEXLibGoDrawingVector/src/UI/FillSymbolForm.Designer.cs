@@ -69,7 +69,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			this.btnShowHelp.FlatAppearance.BorderSize = 0;
 			this.btnShowHelp.FlatAppearance.MouseDownBackColor = global::System.Drawing.Color.Transparent;
 			this.btnShowHelp.FlatAppearance.MouseOverBackColor = global::System.Drawing.Color.Transparent;
-			this.btnShowHelp.Image = global::ResLibGoDrawingVectorImages.help_unselected;
+			this.btnShowHelp.Image = global::QUARONEX.LibGo.Drawing.Vector.ResLibGoDrawingVectorImages.help_unselected;
 			this.btnShowHelp.Name = "btnShowHelp";
 			this.btnShowHelp.TabStop = false;
 			this.btnShowHelp.UseVisualStyleBackColor = false;

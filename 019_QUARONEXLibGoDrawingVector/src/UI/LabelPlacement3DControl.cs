@@ -72,8 +72,8 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 
             // Without symbol lists, the helper gets a null list and still allows new files.
             listHelper = new SymbolListHelper<LabelPlacement3D>(symbolListControl1, DefaultSymbolLists?.LabelPlacements3D, GuiHelpers.GetDpiScaledSize(64, 48),
-                allowNewFiles: DefaultSymbolLists == null || DefaultSymbolLists.AllowNewFiles,
-                orientation: ToolStripTextDirection.Vertical270);
+                DefaultSymbolLists == null || DefaultSymbolLists.AllowNewFiles, SelectionMode.One,
+                textDirection: ToolStripTextDirection.Vertical270);
 
             listHelper.SelectedSymbolChanged += ListHelperOnSelectedSymbolChanged;
         }
@@ -161,9 +161,9 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                 // Min/max size limits appear only for non-pixel units. Each factor row appears
                 // only when its restriction is not False.
                 propBag["RestrictMinSize"].Browsable = lblVisible && LabelPlacement3D.LabelSizeUnit != SizeUnit.Pixel;
-                propBag["MinPixelFactor"].Browsable = lblVisible && LabelPlacement3D.LabelSizeUnit != SizeUnit.Pixel && LabelPlacement3D.RestrictMinSize != FlagRestrictSize.False;
+                propBag["MinPixelFactor"].Browsable = lblVisible && LabelPlacement3D.LabelSizeUnit != SizeUnit.Pixel && LabelPlacement3D.RestrictMinSize != RestrictLabelSizeMode.Off;
                 propBag["RestrictMaxSize"].Browsable = lblVisible && LabelPlacement3D.LabelSizeUnit != SizeUnit.Pixel;
-                propBag["MaxPixelFactor"].Browsable = lblVisible && LabelPlacement3D.LabelSizeUnit != SizeUnit.Pixel && LabelPlacement3D.RestrictMaxSize != FlagRestrictSize.False;
+                propBag["MaxPixelFactor"].Browsable = lblVisible && LabelPlacement3D.LabelSizeUnit != SizeUnit.Pixel && LabelPlacement3D.RestrictMaxSize != RestrictLabelSizeMode.Off;
 
                 // LabelBoard hidden if _labelType is None
                 propBag["LabelBoard"].Browsable = lblVisible;

@@ -320,7 +320,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                     provider.CreateLineSymbolPreviewer(
                         previewViewerControl1.Width,
                         previewViewerControl1.Height,
-                        numSamples: 4,
+                        sampleCount: 4,
                         dpiScaling: GuiHelpers.DpiScaling,
                         previewViewerControl1.Handle);
         }
@@ -347,10 +347,10 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
             listHelper = new SymbolListHelper<LineSymbol3D>(
                 this.symbolListControl1,
                 DefaultSymbolLists?.LineSymbols3D,
-                size: GuiHelpers.GetDpiScaledSize(32, 32),
-                allowNewFiles: DefaultSymbolLists == null ? true : DefaultSymbolLists.AllowNewFiles,
-                selectionMode: SelectionMode.One,
-                autoInit: true);
+                GuiHelpers.GetDpiScaledSize(32, 32),
+                DefaultSymbolLists == null ? true : DefaultSymbolLists.AllowNewFiles,
+                SelectionMode.One,
+                true);
             listHelper.SelectedSymbolChanged += ListHelperOnSelectedSymbolChanged;
         }
 
@@ -387,7 +387,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
             this.textBox_Category.Text = LineSymbol.Category;
 
             var propBag = new PropBag();
-            propBag.addProperties(this.LineSymbol, propObj: this, "LineSymbol3D", level2PropAttrs: new Attribute[]{
+            propBag.addProperties(this.LineSymbol, this, "LineSymbol3D", new Attribute[]{
                 new PropGridAttribute()});
 
             // Only Meter and Scene are offered, matching the two size rows that
@@ -430,13 +430,13 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
             {
                 // SOLID hides shading, material and size rows. Metallic and Roughness also need
                 // Shading. Exactly one size row shows, chosen by the unit.
-                propBag["Shading"].Browsable = LineSymbol.Line3DStyle != LineGraphicTypeEnum.SOLID;
-                propBag["Metallic"].Browsable = propBag["Roughness"].Browsable = LineSymbol.Line3DStyle != LineGraphicTypeEnum.SOLID && LineSymbol.Shading;
+                propBag["Shading"].Browsable = LineSymbol.Line3DStyle != LineSymbol3DStyle.PixelLine;
+                propBag["Metallic"].Browsable = propBag["Roughness"].Browsable = LineSymbol.Line3DStyle != LineSymbol3DStyle.PixelLine && LineSymbol.Shading;
 
-                propBag["Line3DSizeUnit"].Browsable = LineSymbol.Line3DStyle != LineGraphicTypeEnum.SOLID;
-                propBag["Line3DSizeMeter"].Browsable = LineSymbol.Line3DStyle != LineGraphicTypeEnum.SOLID &&
+                propBag["Line3DSizeUnit"].Browsable = LineSymbol.Line3DStyle != LineSymbol3DStyle.PixelLine;
+                propBag["Line3DSizeMeter"].Browsable = LineSymbol.Line3DStyle != LineSymbol3DStyle.PixelLine &&
                                                        LineSymbol.Line3DSizeUnit == SizeUnit.Meter;
-                propBag["Line3DSizeScene"].Browsable = LineSymbol.Line3DStyle != LineGraphicTypeEnum.SOLID &&
+                propBag["Line3DSizeScene"].Browsable = LineSymbol.Line3DStyle != LineSymbol3DStyle.PixelLine &&
                                                        LineSymbol.Line3DSizeUnit == SizeUnit.Scene;
             }
             finally

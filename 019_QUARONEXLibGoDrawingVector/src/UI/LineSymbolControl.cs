@@ -48,7 +48,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 
             // With no lists given, a null symbol list is passed and saving new files stays
             // allowed.
-            this.listHelper = new SymbolListHelper<MultiPen>(this.symbolListControl1, this.DefaultSymbolLists?.MultiPens, GuiHelpers.GetDpiScaledSize(64, 16), DefaultSymbolLists == null || DefaultSymbolLists.AllowNewFiles);
+            this.listHelper = new SymbolListHelper<MultiPen>(this.symbolListControl1, this.DefaultSymbolLists?.MultiPens, GuiHelpers.GetDpiScaledSize(64, 16), DefaultSymbolLists == null || DefaultSymbolLists.AllowNewFiles, SelectionMode.One);
             this.listHelper.SelectedSymbolChanged += this.ListHelperOnSelectedSymbolChanged;
         }
 

@@ -47,7 +47,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 
         private void PointSymbolControl_Load(object sender, EventArgs e)
         {
-            GuiHelpers.ResizeDescriptionArea(propertyGrid_PointSymbolProperties);
+            GuiHelpers.ResizeDescriptionArea(propertyGrid_PointSymbolProperties, 5);
         }
 
         /// <summary>

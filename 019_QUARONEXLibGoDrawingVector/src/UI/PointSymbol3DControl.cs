@@ -8,6 +8,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.PropertyBag.Localization;
+using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.WinForms.UITypeEditors;

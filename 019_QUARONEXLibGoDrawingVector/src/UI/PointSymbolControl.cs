@@ -140,7 +140,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			{
 				PointSymbolSettings symbol = (PointSymbolSettings) this.dataGridView_pointsymbols.SelectedRows[0].DataBoundItem;
 				PropBag propBag = new PropBag();
-				propBag.addProperties(symbol, this, "LineSymbol", (new PropGridAttribute()).Arr());
+				propBag.addProperties(symbol, this, "LineSymbol", new PropGridAttribute());
 				propBag.Localize(Symbology.LocalizedProperties);
 
 				if (symbol is SimplePointSymbolSettings)
