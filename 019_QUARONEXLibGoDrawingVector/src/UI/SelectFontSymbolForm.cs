@@ -16,6 +16,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
         private readonly ComboBox comboBox_Font = new() { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
         private readonly TextBox textBox_Character = new() { MaxLength = 1, Dock = DockStyle.Top };
         private readonly Label label_Preview = new() { TextAlign = ContentAlignment.MiddleCenter, Dock = DockStyle.Fill };
+        private Font previewFont;
 
         public SelectFontSymbolForm(FontSymbol fontSymbol)
         {
@@ -37,7 +38,9 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
         private void updatePreview()
         {
             string family = comboBox_Font.SelectedItem as string ?? FontFamily.GenericSansSerif.Name;
-            label_Preview.Font = new Font(FontFamilyResource.Create(family).FontFamily, 48f);
+            Font oldFont = previewFont;
+            label_Preview.Font = previewFont = new Font(FontFamilyResource.Create(family).FontFamily, 48f);
+            oldFont?.Dispose();
             label_Preview.Text = textBox_Character.Text;
         }
 
@@ -51,6 +54,13 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                     : null;
             }
             base.OnFormClosing(e);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (disposing)
+                previewFont?.Dispose();
         }
     }
 }
