@@ -7,7 +7,6 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 	using QUARONEX.LibGo.WinForms;
 	using QUARONEX.LibGo.WinForms.Helpers;
 	using System.Windows.Forms;
-	using QUARONEX.LibGo.Drawing.Vector.Renderers;
 	using QUARONEX.LibGo.Drawing.Vector.UITypeEditors;
 	using QUARONEX.LibGo.WinForms.Controls;
 
@@ -154,7 +153,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 					propBag["ReplaceColor2"].Browsable = fillType == FillBrushType.TextureFillBrush && brushSetting.ReplaceColors;
 					propBag["NewColor2"].Browsable = fillType == FillBrushType.TextureFillBrush && brushSetting.ReplaceColors;
 
-					propBag["Rotation"].Browsable = fillType != FillBrushType.UndeformedTextureFillBrush;
+					propBag["Rotation"].Browsable = true;
 				}
 				finally
 				{

@@ -48,7 +48,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 
             // With no lists given, a null symbol list is passed and saving new files stays
             // allowed.
-            this.listHelper = new SymbolListHelper<MultiPen>(this.symbolListControl1, this.DefaultSymbolLists?.MultiPens, GuiHelpers.GetDpiScaledSize(64, 16), DefaultSymbolLists == null || DefaultSymbolLists.AllowNewFiles);
+            this.listHelper = new SymbolListHelper<MultiPen>(this.symbolListControl1, this.DefaultSymbolLists?.MultiPens, GuiHelpers.GetDpiScaledSize(64, 16), DefaultSymbolLists == null || DefaultSymbolLists.AllowNewFiles, SelectionMode.One);
             this.listHelper.SelectedSymbolChanged += this.ListHelperOnSelectedSymbolChanged;
         }
 
@@ -97,7 +97,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                 propBag.addProperties(this.dataGridView_lines.SelectedRows[0].DataBoundItem, this, "LineSymbol", new Attribute[] { new PropGridAttribute() });
                 propBag["PointSymbol"].setAttribute(new SymbologyListsAttribute(this.DefaultSymbolLists));
 
-                RestrictedLocalizedList rotateSymbolModes = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.Default, PathDirectionComputationMode.SimplePath, PathDirectionComputationMode.Angle);
+                RestrictedLocalizedList rotateSymbolModes = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.None, PathDirectionComputationMode.Simple, PathDirectionComputationMode.Advanced);
                 propBag["RotateSymbolMode"].setListConverter(rotateSymbolModes);
 
                 propBag.Localize(Symbology.LocalizedProperties);
