@@ -7,6 +7,8 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Vector.Helpers;
+using QUARONEX.LibGo.Helpers.NumericConverters;
 
 namespace QUARONEX.LibGo.Data.Raster.Algorithms;
 
@@ -39,6 +41,83 @@ public class SplitAndTileApp : LibGoApp<SplitAndTileAppResult>
     public List<EventualXml<SplitAndTileOutputConfig>> OutputConfigs { get; set; }
 
     /// <summary>
+    /// Writes the input once per output config: into the config's (or the transform's) spatial reference and cell
+    /// size, grown by ExtentBuffer pixels, split into tiles of about TileSizeInBytes (plus TileBuffer pixels on each
+    /// side), each tile written through the raster writer and listed in the result.
+    /// </summary>
+    protected override SplitAndTileAppResult RunInternal(ProcessInfo processInfo)
+    {
+        var result = new SplitAndTileAppResult { Rasters = new List<List<EventualRaster>>(), TransTransforms = new List<(ICoordTransform, ICoordTransform)>() };
+        try
+        {
+            DataRaster input = InputRaster.Get();
+            string baseName = OutputName ?? System.IO.Path.GetFileNameWithoutExtension(InputRaster.Path);
+            foreach (var configXml in OutputConfigs)
+            {
+                SplitAndTileOutputConfig config = configXml.Get();
+                if (config.StretchType != StretchType.None || config.TileSchema != TileSchema.None || config.CreateQuicklook
+                    || !string.IsNullOrEmpty(config.CustomStretchConfigFile) || !string.IsNullOrEmpty(config.CustomStretchConfigExtension))
+                    throw new NotSupportedException("Stretching, tile schemas and quicklooks are not supported by SplitAndTile.");
+
+                // the transforms map the output (FwTransform's target) to the input; a configured spatial reference
+                // other than that is reached through a reprojection in front of them
+                ISpatRef baseSpatRef = FwTransform is { SetSpatRef: true } ? FwTransform.TargetSpatRef : input.SpatRef;
+                ISpatRef outSpatRef = string.IsNullOrWhiteSpace(config.SpatialReference) ? baseSpatRef : SpatRefHelpers.CreateFromFileOrString(config.SpatialReference);
+                ICoordTransform toBase = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(outSpatRef, baseSpatRef);
+                ICoordTransform fromBase = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(baseSpatRef, outSpatRef);
+                result.TransTransforms.Add((toBase, fromBase));
+                ICoordTransform usedTransform = toBase == null ? Transform : Transform == null ? toBase : new CombinedCoordTransform(toBase, Transform);
+                Extent outExtent = input.Extent;
+                if (FwTransform != null)
+                    outExtent = outExtent.ProjectExtent(FwTransform);
+                if (fromBase != null)
+                    outExtent = outExtent.ProjectExtent(fromBase);
+
+                double cellsize = config.Cellsize > 0 ? config.Cellsize : usedTransform == null ? input.MinCellSize : throw new InvalidOperationException("The output cellsize needs to be set when transforming.");
+                DVector2 cellSize = usedTransform == null && config.Cellsize <= 0 ? input.CellSize : new DVector2(cellsize, cellsize);
+                int[] bands = config.Bands is { Length: > 0 } ? config.Bands : Enumerable.Range(0, input.BandCount).ToArray();
+                RasterPixelType pixelType = config.PixelType == RasterPixelType.PT_UNKNOWN ? input.PixelType : config.PixelType;
+                double? noData = config.NoDataValue is double nd && !double.IsNaN(nd) ? nd : input.NullableNoDataValue;
+                string extension = string.IsNullOrEmpty(config.FileExtension) ? DefaultFileExtension : config.FileExtension;
+                var creationOptions = new RasterCreationOptions(config.LZWTiff ? "LZW" : RasterCreationOptions.NoCompression, config.TiledTiff);
+
+                // the full output grid, grown by the extent buffer
+                int fullWidth = (int)Math.Ceiling(outExtent.Width / cellSize.X - 1e-6) + 2 * config.ExtentBuffer;
+                int fullHeight = (int)Math.Ceiling(outExtent.Height / cellSize.Y - 1e-6) + 2 * config.ExtentBuffer;
+                var fullOrigin = new DVector2(outExtent.Min.X - config.ExtentBuffer * cellSize.X, outExtent.Max.Y + config.ExtentBuffer * cellSize.Y - fullHeight * cellSize.Y);
+                var fullInfo = new RasterInformation(fullWidth, fullHeight, pixelType, noData, bands.Length, fullOrigin, cellSize, outSpatRef);
+
+                // square tiles of about TileSizeInBytes; 0 writes one raster
+                int tileSize = config.TileSizeInBytes > 0 ? Math.Max(1, (int)Math.Sqrt(config.TileSizeInBytes / (double)fullInfo.BytesPerPixel)) : Math.Max(fullWidth, fullHeight);
+                int tilesX = (fullWidth + tileSize - 1) / tileSize, tilesY = (fullHeight + tileSize - 1) / tileSize;
+                var rasters = new List<EventualRaster>();
+                result.Rasters.Add(rasters);
+                for (int ty = 0; ty < tilesY; ty++)
+                for (int tx = 0; tx < tilesX; tx++)
+                {
+                    processInfo.ThrowIfCancellationRequested();
+                    int x0 = Math.Max(0, tx * tileSize - config.TileBuffer), y0 = Math.Max(0, ty * tileSize - config.TileBuffer);
+                    int x1 = Math.Min(fullWidth, (tx + 1) * tileSize + config.TileBuffer), y1 = Math.Min(fullHeight, (ty + 1) * tileSize + config.TileBuffer);
+                    var tileOrigin = new DVector2(fullOrigin.X + x0 * cellSize.X, fullOrigin.Y + (fullHeight - y1) * cellSize.Y);
+                    var tileInfo = new RasterInformation(x1 - x0, y1 - y0, pixelType, noData, bands.Length, tileOrigin, cellSize, outSpatRef);
+                    string name = baseName + config.BandCombinationName + (tilesX * tilesY > 1 ? $"_{ty}_{tx}" : "") + "." + extension;
+                    DataRaster tile = InsertDataHelper<DummyValueAdjustment>(processInfo, input, bands, System.IO.Path.Combine(OutputDirectory, name), tileInfo,
+                        creationOptions, usedTransform, config.ResamplingType, null, fullInfo, config.CheckAndDeleteEmptyTiles, true);
+                    if (tile != null)
+                        rasters.Add(new EventualRaster(tile));
+                }
+            }
+            var done = result;
+            result = null;
+            return done;
+        }
+        finally
+        {
+            result?.Dispose();
+        }
+    }
+
+    /// <summary>
     /// Writes the input data into a new tile, copying directly when the cell grids match, otherwise
     /// resampling or reprojecting; stretching is applied when adjustments are given.
     /// </summary>
@@ -61,11 +140,11 @@ public class SplitAndTileApp : LibGoApp<SplitAndTileAppResult>
                 Extent intersect = Extent.Intersect(outputTileRaster.Extent, inputRaster.Extent);
                 if (stretchAdjustment != null)
                     outputTileRaster.InsertAdjustedData(processInfo, inputRaster, usedBands, true,
-                        outputTileRaster.getIndexExtent(intersect).Start, inputRaster.getIndexExtent(intersect),
+                        intersect.GetIndexExtent(outputTileRaster).Start, intersect.GetIndexExtent(inputRaster),
                         stretchAdjustment, requestImmediateWrite);
                 else
                     outputTileRaster.InsertData(processInfo, inputRaster, usedBands, true,
-                        outputTileRaster.getIndexExtent(intersect).Start, inputRaster.getIndexExtent(intersect),
+                        intersect.GetIndexExtent(outputTileRaster).Start, intersect.GetIndexExtent(inputRaster),
                         requestImmediateWrite);
             }
             else if (stretchAdjustment != null)
@@ -91,7 +170,7 @@ public class SplitAndTileApp : LibGoApp<SplitAndTileAppResult>
         if (returnNullIfAllNoData)
         {
             BandStats stats =
-                outputTileRaster[0].ComputeStats(processInfo, GetStatsMode.NoDataCountVerbose);
+                outputTileRaster[0].ComputeStats(processInfo, GetStatsMode.Full);
             outputTileRaster.DisableComputeBlockStatsWhenUnloadingBlock();
             // A tile made only of NoData in its first band is discarded and its files deleted, and
             // null tells the caller to skip it.
