@@ -37,7 +37,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
             {
                 // AutoFlush keeps every finished line in the log file even if processing throws
                 // midway.
-                logStreamWriter= new StreamWriter(correlatorProject.outputFolder.FolderNameWithFinalBSlash() + "Extent_Create_Log_" + DateTime.Now.getDateTimeString() + ".txt"){ AutoFlush= true};
+                logStreamWriter= new StreamWriter(correlatorProject.outputFolder.FolderNameWithFinalBSlash() + "Extent_Create_Log_" + MiscHelpers.getDateTimeString(DateTime.Now) + ".txt"){ AutoFlush= true};
 
                 // A null or empty master list throws, and the catch below logs the message. A null
                 // slave list is treated as empty.

@@ -79,7 +79,7 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData
             return (hasDMAPfile(file) || hasRPTfile(file) || hasIMDfile(file) || RasterCreator.OpenRasterInfo(file, null).RpcParameters != null);
         }
 
-        public static bool has1AfileOrRPC(DataRaster raster)
+        public static bool has1AfileOrRPC(this DataRaster raster)
         {
             return (hasDMAPfile(raster.FilePath) || hasRPTfile(raster.FilePath) || hasIMDfile(raster.FilePath) || raster.RpcParameters != null);
         }
@@ -132,7 +132,7 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData
             return File.Exists(file[..^3] + "IMD");
         }
 
-        public static bool isLV2A(DataRaster raster)
+        public static bool isLV2A(this DataRaster raster)
         {
             if (raster.EditMode)
                 return false;
@@ -155,7 +155,7 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData
         /// <summary>
         /// Gets an approximate extent polygon of the real data-extent (no borders and so)
         /// </summary>
-        public static DMultiPolygon Get1AExtentPolygon(DataRaster raster, ISpatRef destSpatialRef, bool dataExtent, double noDataValue, string dem, bool demIsGeoidal)
+        public static DMultiPolygon Get1AExtentPolygon(this DataRaster raster, ISpatRef destSpatialRef, bool dataExtent, double noDataValue, string dem, bool demIsGeoidal)
         {
             // RPC path: the outline is built in image coordinates, moved to WGS84 through the
             // reverse RPC model, and then reprojected to destSpatialRef.
@@ -211,7 +211,7 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData
             if (!read1Afile(raster.FilePath, out inPoints, destSpatialRef))
                 return null;
             var builder = new ImmutableArrayFixedSizeBuilder<DVector2>(inPoints.Length + 1);
-            builder.SetRange(inPoints, 0);
+            builder.SetRange(System.Collections.Immutable.ImmutableArray.Create(inPoints), 0);
             // The ring is closed by repeating the first corner, so four corners give five points.
             builder[builder.Length - 1] = builder[0];
             return new DMultiPolygon(builder.MoveToImmutable(), destSpatialRef);
