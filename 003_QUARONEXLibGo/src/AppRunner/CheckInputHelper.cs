@@ -95,6 +95,8 @@ public static class CheckInputHelper
                             }
                         }
                     }
+                    if (!ok && ta.ReturnIfInvalid)
+                        return false;
                 }
             }
 

@@ -91,13 +91,13 @@ public abstract class LibGoApp<TR> : LibGoApp where TR : AppResult
 
 			if (!string.IsNullOrEmpty(TempFolder))
 			{
-				oldTmpFolderPath = RasterHelpers.GetTmpFolderPath(useApplicationSpecificFolder: false);
+				oldTmpFolderPath = RasterHelpers.GetTmpFolderPath(createFolder: false);
 				RasterHelpers.SetTmpFolderPath(TempFolder);
 			}
 
 			if (!string.IsNullOrEmpty(TmsCacheFolder))
 			{
-				oldTmsCacheFolderPath = RasterHelpers.GetTmsChacheFolderPath(useApplicationSpecificFolder: false);
+				oldTmsCacheFolderPath = RasterHelpers.GetTmsChacheFolderPath(createFolder: false);
 				RasterHelpers.SetTmsChacheFolderPath(TmsCacheFolder);
 			}
 

@@ -237,7 +237,7 @@ public class CreatePyramidsAndStatsApp : LibGoApp<AppResult>
 						{
 							// With Recompute, statistics are always computed again, and the
 							// histogram too if ComputeHist is set.
-							raster[i].ComputeStats(processInfo, this.ComputeHist);
+							raster[i].ComputeStats(processInfo, this.ComputeHist, GetStatsMode.Full);
 						}
 					}
 				}
@@ -249,7 +249,7 @@ public class CreatePyramidsAndStatsApp : LibGoApp<AppResult>
 						{
 							// Without Recompute, existing statistics are kept and only missing
 							// ones are computed.
-							raster[i].TryGetStats(processInfo, this.ComputeStats, this.ComputeHist);
+							raster[i].TryGetStats(processInfo, this.ComputeStats, this.ComputeHist, GetStatsMode.Full);
 						}
 					}
 				}

@@ -52,7 +52,7 @@ public class SetToValueApp : RasterCreationApp<RasterAppResult>
                 RasterCreationOptions);
             // Copies every band one-to-one into the new raster so the pixel data matches the input
             // before cutting.
-            outputRaster.InsertData(processInfo, inputRaster, RasterHelpers.GetDefaultMapping(inputRaster.BandCount));
+            outputRaster.InsertData(processInfo, inputRaster, RasterHelpers.GetDefaultMapping(inputRaster.BandCount), true, new QUARONEX.LibGo.Indices.Index2(0, 0), false);
         }
         else
         {

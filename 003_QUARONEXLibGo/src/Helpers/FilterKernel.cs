@@ -51,10 +51,12 @@ public class FilterKernel
 
     /// <summary>
     /// filterSize, invDistExp, lat and gaussSigma are used only by the types that need them; a type
-    /// not listed throws NotSupportedException.
+    /// not listed throws NotSupportedException. p_normalizeSum scales the weights to sum to one.
     /// </summary>
-    public static FilterKernel Create(DataFilter.FilterType type, int filterSize = -1, double invDistExp = 4.0, double lat = 0.0, double gaussSigma = -1.0, bool centerPixelMustBeDefined = true)
+    public static FilterKernel Create(DataFilter.FilterType type, int filterSize = -1, double invDistExp = 4.0, double lat = 0.0, double gaussSigma = -1.0, bool centerPixelMustBeDefined = true, bool p_normalizeSum = false)
     {
+        if (p_normalizeSum)
+            return Create(type, filterSize, invDistExp, lat, gaussSigma, centerPixelMustBeDefined).CreateNormalizedKernel();
         switch (type)
         {
             case DataFilter.FilterType.Prewitt3X:
@@ -90,16 +92,6 @@ public class FilterKernel
                 return CreateInvDist(filterSize, invDistExp, centerPixelMustBeDefined);
         }
         throw new NotSupportedException($"Filter Type {type} is not supported.");
-    }
-
-    /// <summary>
-    /// The kernel of the other Create, with its weights scaled to sum to one when p_normalizeSum is
-    /// set.
-    /// </summary>
-    public static FilterKernel Create(DataFilter.FilterType type, int filterSize, double invDistExp, double lat, double gaussSigma, bool centerPixelMustBeDefined = true, bool p_normalizeSum = false)
-    {
-        var kernel = Create(type, filterSize, invDistExp, lat, gaussSigma, centerPixelMustBeDefined);
-        return p_normalizeSum ? kernel.CreateNormalizedKernel() : kernel;
     }
 
     public static FilterKernel CreateGauss(int filterSize, double sigma, bool centerPixelMustBeDefined)

@@ -10,7 +10,8 @@ public sealed class PathPropAttribute(
 	PathType pathType = PathType.Any,
 	string? fileFilter = null,
 	string? restoreKey = null,
-	bool fileExistCheck = true) : Attribute
+	bool fileExistCheck = true,
+	bool returnIfInvalid = false) : Attribute
 {
 	public PathType Target { get; } = pathType;
 	public string? FileFilter { get; } = fileFilter;
@@ -19,4 +20,8 @@ public sealed class PathPropAttribute(
 	/// False leaves the existence check off for this property.
 	/// </summary>
 	public bool FileExistCheck { get; } = fileExistCheck;
+	/// <summary>
+	/// True stops the input check at this property when its input is found invalid.
+	/// </summary>
+	public bool ReturnIfInvalid { get; } = returnIfInvalid;
 }

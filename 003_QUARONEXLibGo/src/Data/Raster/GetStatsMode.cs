@@ -15,4 +15,5 @@ public enum GetStatsMode : byte {
 	ComputeHistogram = 4,
 	Approx = Approximate,
 	Full_Without_Hist = Full,
+	FromUnusedRasterLevel = Approximate,
 }

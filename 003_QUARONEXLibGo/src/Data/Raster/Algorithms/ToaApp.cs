@@ -83,7 +83,7 @@ public class ToaApp : RasterCreationApp<RasterAppResult>
     }
 
     [Option("output", Required = true, HelpText = "The path for the output raster file.")]
-    [PathProp(PathType.FileCreate, creationTemplate: "<RASTER>", creationOptionProperty: "RasterOutput")]
+    [PathProp(PathType.FileCreate, "<RASTER>", "RasterOutput")]
     public string OutputRasterPath { get; set; } = null!;
 
     /// <summary>
@@ -113,7 +113,7 @@ public class ToaApp : RasterCreationApp<RasterAppResult>
     /// Picks the generic pixel and band-data types at runtime from outputPixelType. The Dummy type
     /// arguments only identify the method and are replaced by the types in the array.
     /// </summary>
-    public static DataRaster ProcessPhoto(ProcessInfo? processInfo, DataRaster inputRaster, int[] usedBands,
+    public static DataRaster ProcessPhoto(ProcessInfo processInfo, DataRaster inputRaster, int[] usedBands,
         double solarZenith, double[] gain, double[] bias, double[] solarIR, string outputPath,
         RasterPixelType outputPixelType, double outputScaleFactor, double? outputNoDataValue,
         RasterCreationOptions creationOptions)
@@ -127,7 +127,7 @@ public class ToaApp : RasterCreationApp<RasterAppResult>
                 }) as DataRaster;
     }
 
-    private static DataRaster processPhoto<TPixelType, TBandData>(ProcessInfo? processInfo, DataRaster inputRaster,
+    private static DataRaster processPhoto<TPixelType, TBandData>(ProcessInfo processInfo, DataRaster inputRaster,
         int[] usedBands, double solarZenith, double[] gain, double[] bias, double[] solarIR, string outputPath,
         RasterPixelType outputPixelType, double outputScaleFactor, double? outputNoDataValue,
         RasterCreationOptions creationOptions)
