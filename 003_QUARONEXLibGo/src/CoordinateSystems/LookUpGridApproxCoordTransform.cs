@@ -23,6 +23,29 @@ namespace QUARONEX.LibGo.CoordinateSystems
         private readonly RasterInformation rasterInformation;
         private readonly ICoordTransform[][] coordTransforms;
 
+        /// <summary>
+        /// cells x cells grid over extent (row 0 at the top); each cell gets the fast approximation
+        /// the full transform gives for the cell's four corners.
+        /// </summary>
+        private LookUpGridApproxCoordTransform(ICoordTransform fullTransform, Extent extent, int cells)
+        {
+            SetSpatRef = fullTransform.SetSpatRef;
+            TargetSpatRef = fullTransform.TargetSpatRef;
+            var cellSize = new DVector2(extent.Width / cells, extent.Height / cells);
+            rasterInformation = new RasterInformation(cells, cells, RasterPixelType.PT_UCHAR, null, 1, extent.Min, cellSize, null);
+            coordTransforms = new ICoordTransform[cells][];
+            for (int x = 0; x < cells; x++)
+            {
+                coordTransforms[x] = new ICoordTransform[cells];
+                for (int y = 0; y < cells; y++)
+                {
+                    var min = new DVector2(extent.Min.X + x * cellSize.X, extent.Max.Y - (y + 1) * cellSize.Y);
+                    var cell = new Extent(min, min + cellSize);
+                    coordTransforms[x][y] = fullTransform.CreateFastApproxTransform(cell.getCorners(), out _, out _);
+                }
+            }
+        }
+
         public DVector2 Transform(DVector2 vec)
         {
             // Points outside the grid extent are clamped to the nearest edge cell, so they reuse

@@ -584,6 +584,10 @@ public static partial class RasterCreator
         IRasterReaderWriter<TPixelType> reader = (IRasterReaderWriter<TPixelType>)CreateRasterWriter(fileName, info, creationOptions);
         return reader.GetRaster<TBandData>(false, manager);
     }
+    /// <summary>
+    /// With the optimal creation options.
+    /// </summary>
+    public static DataRaster CreateRaster(string fileName, RasterInformation info) => CreateRaster(fileName, info, RasterCreationOptions.Optimal);
     public static DataRaster CreateRaster(string fileName, RasterInformation info, RasterCreationOptions creationOptions, ThreadSafeCacheManager manager = null, BandDataMode? mode = null)
     {
         return CreateRasterWriter(fileName, info, creationOptions).GetRaster(false, manager, mode);
