@@ -24,7 +24,7 @@ public sealed class ShiftedRasterReader<TPixelType, TConverter, TSourcePixelType
     private readonly DataRaster<TSourcePixelType, TSourceBandData> origRaster;
     private readonly TConverter[] converter;
     private readonly IValueAdjustment[] valueAdjustment;
-    private readonly PinnedSpan.PinnedAllocatorMode allocatorMode;
+    private readonly QUARONEX.LibGo.Helpers.PinnedSpan.PinnedAllocatorMode allocatorMode;
     private readonly Index2 shift;
     private readonly bool isSamePixelType;
 
@@ -42,7 +42,7 @@ public sealed class ShiftedRasterReader<TPixelType, TConverter, TSourcePixelType
 
     public override bool OnlyLocalData => origRaster.OnlyLocalData;
 
-    public override void AdviseReadInternal(ProcessInfo? processInfo, ReadOnlySpan<int> bands, IEnumerable<IndexExtent> missingExtents)
+    public override void AdviseReadInternal(ProcessInfo processInfo, ReadOnlySpan<int> bands, IEnumerable<IndexExtent> missingExtents)
     {
         // Missing extents are turned into map extents on this grid and then into source pixel
         // ranges. Ranges that fall outside the source are dropped, so the source is only asked for
@@ -136,6 +136,18 @@ public sealed class ShiftedRasterReader<TPixelType, TConverter, TSourcePixelType
         get { return null; }
     }
 
+    /// <summary>
+    /// The source cells are the same size and shifted by whole pixels, so nearest sampling copies
+    /// each source pixel through the band's converter.
+    /// </summary>
+    public void FillBlock(int bandIndex, bool insertNoData, BlockPixels<TPixelType> targetBlock)
+    {
+        RasterBlockHelpers.InsertResampled(converter[bandIndex], targetBlock, ResamplingTypes.NearestNeighbor, 0, insertNoData, isSamePixelType, origRaster[bandIndex]);
+    }
+
+    public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+        => FillBlockFromOther(this, blockSetup, bandIndex, block, initValue, allocatorMode);
+
     public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
     {
         throw new NotSupportedException();
@@ -145,7 +157,7 @@ public sealed class ShiftedRasterReader<TPixelType, TConverter, TSourcePixelType
     {
     }
 
-    public override BandStats? TryGetBandStats(ProcessInfo? processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
+    public override BandStats? TryGetBandStats(ProcessInfo processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
     {
         // Statistics come from the source band. When adjustments are present, they are rewritten
         // through the same per-band adjustment that is applied to the pixels.

@@ -17,7 +17,7 @@ public static class ShiftedRasterReader
 
         // Same runtime type dispatch as the resampled factory; converter[0] picks the converter
         // type for all bands.
-        IRasterReaderWriter result = Generics.Call(createShiftedReaderGenHelper<DummyNumber, DummyPixelConverter<DummyNumber, DummyNumber>, DummyNumber, DummyBandData<DummyNumber>>,
+        IRasterReaderWriter result = (IRasterReaderWriter)Generics.Call(createShiftedReaderGenHelper<DummyNumber, DummyPixelConverter<DummyNumber, DummyNumber>, DummyNumber, DummyBandData<DummyNumber>>,
             info, origRasterOffer, converter, adjustments,
             RasterInformation.GetPixelType(info.PixelType), converter[0].GetType(), origRasterOffer.Resource.GetPixelType(), origRasterOffer.Resource.GetBandDataType());
         return result;
