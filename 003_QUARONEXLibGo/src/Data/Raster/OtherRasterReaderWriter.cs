@@ -117,10 +117,56 @@ public sealed class OtherRasterReaderWriter<TPixelType,TBandData> : RasterReader
   /// <summary>
   /// No statistics are kept for a part, so callers get none.
   /// </summary>
-  public override QUARONEX.LibGo.Raster.BandStats? TryGetBandStats(ProcessInfo? processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
+  public override QUARONEX.LibGo.Raster.BandStats? TryGetBandStats(ProcessInfo processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
   {
     return null;
   }
 
   public override RasterBlockSetup? NativeBlockSetup => null;
+
+  /// <summary>
+  /// The block's pixels are the source pixels offset by the start of the part.
+  /// </summary>
+  public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+  {
+    InitBlock(blockSetup, block, false, initValue, allocatorMode);
+    foreach (var (band, target) in blockChannels(blockSetup, bandIndex, block))
+    {
+      using var source = origRaster[band].GetPixels();
+      var extent = target.GetIndexExtent();
+      for (int y = extent.Start.Y; y <= extent.End.Y; y++)
+        for (int x = extent.Start.X; x <= extent.End.X; x++)
+          target[x, y] = source[x + part.Start.X, y + part.Start.Y];
+    }
+  }
+
+  /// <summary>
+  /// Writes the block back into the source at the start of the part; only in edit mode.
+  /// </summary>
+  public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
+  {
+    if (!editMode)
+      throw new NotSupportedException();
+    foreach (var (band, pixels) in blockChannels(blockSetup, bandIndex, block))
+    {
+      using var target = origRaster[band].GetPixels();
+      var extent = pixels.GetIndexExtent();
+      for (int y = extent.Start.Y; y <= extent.End.Y; y++)
+        for (int x = extent.Start.X; x <= extent.End.X; x++)
+          target[x + part.Start.X, y + part.Start.Y] = pixels[x, y];
+    }
+  }
+
+  private System.Collections.Generic.IEnumerable<(int band, BlockPixels<TPixelType> pixels)> blockChannels(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
+  {
+    var start = new Index2(block.BlockIndex.X * blockSetup.BlockSize.X, block.BlockIndex.Y * blockSetup.BlockSize.Y);
+    var noDataInfo = new NoDataInfo<TPixelType>(Info.NullableNoDataValue);
+    if (!blockSetup.CombinedChannelIndices.IsDefault)
+    {
+      foreach (var chancom in blockSetup.CombinedChannelIndices)
+        yield return (chancom.BandIndex, new BlockPixels<TPixelType>(block, chancom.DataIndex, start, Info, noDataInfo));
+    }
+    else
+      yield return (bandIndex, new BlockPixels<TPixelType>(block, 0, start, Info, noDataInfo));
+  }
 }
