@@ -11,7 +11,8 @@ public sealed class PathPropAttribute(
 	string? fileFilter = null,
 	string? restoreKey = null,
 	bool fileExistCheck = true,
-	bool required = false) : Attribute
+	bool required = false,
+	bool returnIfInvalid = false) : Attribute
 {
 	public PathType Target { get; } = pathType;
 	public string? FileFilter { get; } = fileFilter;
@@ -24,4 +25,8 @@ public sealed class PathPropAttribute(
 	/// Marks a path the app needs, also where its option is not marked Required.
 	/// </summary>
 	public bool Required { get; } = required;
+	/// <summary>
+	/// True stops the input check at this property when its input is found invalid.
+	/// </summary>
+	public bool ReturnIfInvalid { get; } = returnIfInvalid;
 }
