@@ -37,10 +37,10 @@ public class Node
     public string? Name { get; set; }
     public int? Mesh { get; set; }
     public int[]? Children { get; set; }
-    public float[] Matrix { get; set; } = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
-    public float[] Scale { get; set; } = { 1, 1, 1 };
-    public float[] Rotation { get; set; } = { 0, 0, 0, 1 };
-    public float[] Translation { get; set; } = { 0, 0, 0 };
+    public double[] Matrix { get; set; } = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
+    public double[] Scale { get; set; } = { 1, 1, 1 };
+    public double[] Rotation { get; set; } = { 0, 0, 0, 1 };
+    public double[] Translation { get; set; } = { 0, 0, 0 };
 }
 
 public class Mesh
@@ -76,8 +76,8 @@ public class Accessor
     public int Count { get; set; }
     [JsonConverter(typeof(StringEnumConverter))]
     public TypeEnum Type { get; set; }
-    public float[]? Max { get; set; }
-    public float[]? Min { get; set; }
+    public double[]? Max { get; set; }
+    public double[]? Min { get; set; }
 
     public enum ComponentTypeEnum
     {
@@ -121,7 +121,7 @@ public class Material
     public MaterialNormalTextureInfo? NormalTexture { get; set; }
     public MaterialOcclusionTextureInfo? OcclusionTexture { get; set; }
     public TextureInfo? EmissiveTexture { get; set; }
-    public float[] EmissiveFactor { get; set; } = { 0, 0, 0 };
+    public double[] EmissiveFactor { get; set; } = { 0, 0, 0 };
     [JsonConverter(typeof(StringEnumConverter))]
     public AlphaModeEnum AlphaMode { get; set; } = AlphaModeEnum.OPAQUE;
     public float AlphaCutoff { get; set; } = 0.5f;
@@ -138,7 +138,7 @@ public class Material
 
 public class MaterialPbrMetallicRoughness
 {
-    public float[] BaseColorFactor { get; set; } = { 1, 1, 1, 1 };
+    public double[] BaseColorFactor { get; set; } = { 1, 1, 1, 1 };
     public TextureInfo? BaseColorTexture { get; set; }
     public float MetallicFactor { get; set; } = 1;
     public float RoughnessFactor { get; set; } = 1;
