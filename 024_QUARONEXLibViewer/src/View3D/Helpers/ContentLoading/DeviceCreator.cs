@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using QUARONEX.LibViewer.View3D.Helpers.Symbols;
 using Vortice.Direct3D11;
 using Vortice.Direct3D;
-using Silk.NET.OpenXR;
 using Vortice.DXGI.Debug;
 using Vortice.DXGI;
 using SharpGen.Runtime;

@@ -16,7 +16,6 @@ using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Mathematics;
-using Grendgine.Collada;
 using Microsoft.Extensions.Logging;
 using DirectXTexNet;
 using Vortice.Direct3D11;
