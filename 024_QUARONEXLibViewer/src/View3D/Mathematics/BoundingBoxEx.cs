@@ -1,0 +1,30 @@
+using System.Numerics;
+using Vortice.Mathematics;
+
+namespace QUARONEX.LibViewer.View3D.Mathematics;
+
+public static class BoundingBoxEx
+{
+    /// <summary>An inverted box (Min = +max, Max = -max) that contains nothing and grows from the first point merged in.</summary>
+    public static readonly BoundingBox Empty = new(new Vector3(float.MaxValue), new Vector3(float.MinValue));
+
+    /// <summary>
+    /// The axis-aligned box around the eight transformed corners, so it stays exact for any
+    /// (also non-uniform or projective) matrix.
+    /// </summary>
+    public static void TransformNonUniform(in BoundingBox box, in Matrix4x4 transform, out BoundingBox result)
+    {
+        var min = new Vector3(float.MaxValue);
+        var max = new Vector3(float.MinValue);
+        for (int i = 0; i < 8; i++)
+        {
+            var corner = new Vector3((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z);
+            var v = Vector4.Transform(corner, transform);
+            var p = new Vector3(v.X, v.Y, v.Z) / v.W;
+            min = Vector3.Min(min, p);
+            max = Vector3.Max(max, p);
+        }
+
+        result = new BoundingBox(min, max);
+    }
+}
