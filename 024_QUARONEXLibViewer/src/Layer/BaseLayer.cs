@@ -846,7 +846,7 @@ namespace QUARONEX.LibViewer.Layer
         /// </summary>
         public virtual int SelectFeatures(ILayerCheckStateProvider nodeStates, DrawMapInfo mapInfo,
             DMultiPolygon polygon, bool add, bool removeIfSelected,
-            GeometryRelation geometryRelation = GeometryRelation.Default, string relatePattern = null)
+            GeometryRelation geometryRelation = GeometryRelation.Intersects, string relatePattern = null)
         {
             return 0;
         }

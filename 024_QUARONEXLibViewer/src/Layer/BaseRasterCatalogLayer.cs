@@ -1,3 +1,4 @@
+using QUARONEX.LibViewer.Helpers.UndoRedo;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Drawing.Vector;

@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 
 namespace QUARONEX.LibViewer.Layer;

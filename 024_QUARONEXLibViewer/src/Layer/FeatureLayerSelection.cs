@@ -1,3 +1,5 @@
+using QUARONEX.LibGo.Collections;
+using QUARONEX.LibGo.Data.Feature;
 namespace QUARONEX.LibViewer.Layer;
 
 /// <summary>

@@ -33,6 +33,7 @@ namespace QUARONEX.LibViewer.Layer
     using System.Xml;
     using Vortice.Direct3D11;
     using Vortice.Mathematics;
+    using Color = System.Drawing.Color;
     using HorizontalAlignment = System.Windows.Forms.HorizontalAlignment;
     using GLibGeometryHelpers = QUARONEX.LibGo.Vector.Helpers.GeometryHelpers;
 

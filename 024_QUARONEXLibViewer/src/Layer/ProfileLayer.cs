@@ -34,6 +34,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
+using Color = System.Drawing.Color;
 
 namespace QUARONEX.LibViewer.Layer
 {

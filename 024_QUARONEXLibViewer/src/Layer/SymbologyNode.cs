@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 
 namespace QUARONEX.LibViewer.Layer;

@@ -1,3 +1,5 @@
+using QUARONEX.LibGo.Drawing.Vector;
+using QUARONEX.LibGo.Drawing.Vector.UI;
 namespace QUARONEX.LibViewer.Layer;
 
 /// <summary>

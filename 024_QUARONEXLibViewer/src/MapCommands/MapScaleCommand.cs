@@ -1,3 +1,4 @@
+using QUARONEX.LibViewer.Rendering;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.Drawing.Vector;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,3 +1,4 @@
+using QUARONEX.LibViewer.Helpers;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -103,7 +103,7 @@ namespace QUARONEX.LibViewer.Rendering.Printing {
 		/// <summary>
 		/// Takes any number of layer and feature pairs in one call.
 		/// </summary>
-		void ApplyValue(params (FeatureLayer, FeatureRow)[] features);
+		void ApplyValue(params (FeatureLayer layer, FeatureRow feature)[] features);
 		void ApplySelectedFeatureAttributes();
 	}
 }
