@@ -23,8 +23,10 @@ namespace QUARONEX.LibGo.Processing.Correlator
             var output = new float[a.searchsizex * a.searchsizey];
             BestResult result;
             // As on the device, the whole raster is one block of width times height floats.
-            fixed (float* master = masterRasterData[0].Data.BandDataClass.GetBlockData(0, 0))
-            fixed (float* slave = slaveRasterData[0].Data.BandDataClass.GetBlockData(0, 0))
+            using var masterPixels = masterRasterData[0].TryGetSingleBlockPixels();
+            using var slavePixels = slaveRasterData[0].TryGetSingleBlockPixels();
+            fixed (float* master = masterPixels.GetSpan().CreateContinuousReadOnlySpan())
+            fixed (float* slave = slavePixels.GetSpan().CreateContinuousReadOnlySpan())
             fixed (float* outputPtr = output)
             {
                 float* m = master, s = slave, o = outputPtr;

@@ -136,7 +136,7 @@ namespace QUARONEX.LibGo.Processing.Correlator {
                 DEnvelope masterExtent = new DEnvelope(InputRaster.Get().Extent, InputRaster.Get().SpatRef);
                 if (rpcConfig != null) {
                     if (InputRaster.Get().RpcParameters != null) {
-                        rpcTransform = new RpcTransform(InputRaster.Get(), InputRaster.Get().RpcParameters, DEM.Offer(), true, demIsGeoidal: DEMIsGeoidal);
+                        rpcTransform = new RpcTransform(InputRaster.Get(), InputRaster.Get().RpcParameters, DEM.Offer(), true, geoidal: DEMIsGeoidal);
                         // With an RPC model, the input footprint comes from the ground-projected
                         // corners in WGS84 rather than from the raw image extent. References are
                         // searched using this footprint.

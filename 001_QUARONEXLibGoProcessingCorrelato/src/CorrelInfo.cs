@@ -5,7 +5,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
 	/// <summary>
 	/// Result record for one correlation point between a master and a slave raster.
 	/// </summary>
-	public class CorrelInfo
+	public partial class CorrelInfo
 	{
 		public CorrelResultType correlResult;
 

@@ -1,7 +1,7 @@
 namespace QUARONEX.LibGo.Processing.Correlator
 {
     /// <summary>
-    /// The distance of the neighbours of a correlation point: one pixel or half a pixel.
+    /// The distance of the neighbours of a correlation point: one filter window or half of one.
     /// </summary>
     public enum CorrelNeighborDistance
     {

@@ -16,7 +16,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
     /// Wraps a raster with the map-to-raster and raster-to-map transforms to the project spatial
     /// reference, and caches sector data. Calls take the current-thread lock.
     /// </summary>
-    public sealed class CorrelRaster : IDisposable
+    public sealed partial class CorrelRaster : IDisposable
     {
         public readonly bool hasOnTheFlyTransformation;
         public readonly bool ignored1A;

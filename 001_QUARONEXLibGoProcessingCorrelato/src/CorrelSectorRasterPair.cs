@@ -13,7 +13,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
     /// Master/slave pair within one sector, holding loaded sector rasters, an optional pre-shift
     /// and cached correlation results.
     /// </summary>
-    public class CorrelSectorRasterPair
+    public partial class CorrelSectorRasterPair
     {
         public readonly DMultiPolygon polygon;
 

@@ -236,8 +236,8 @@ namespace QUARONEX.LibGo.Processing.Correlator
                 return CorrelResultType.ArrayTooSmall;
             }
 
-            var masterData = masterRasterData[0].Data;
-            float noDataValue = masterData.Info.NoDataValue;
+            using var masterData = masterRasterData[0].TryGetSingleBlockPixels();
+            float noDataValue = masterData.NoDataInfo.NoDataValue;
             double sum = 0;
 
             double sum2 = 0;

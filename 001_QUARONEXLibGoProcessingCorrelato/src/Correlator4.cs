@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using System.Data;
 using System.Diagnostics;
 using System.Globalization;
@@ -111,7 +112,7 @@ public partial class Correlator4
           // The threshold is in square kilometres and is compared in square metres. For example,
           // 2.5 gives 2,500,000 m². Without a threshold, sectors are still built on the
           // intersection when no extent is ready.
-          if (sectorizeOnIntersectionThresh > 0.0 || extents.Count<CorrelExtent>((Func<CorrelExtent, bool>) (p => p.status == EventallyRasterStatus.Ready)) == 0)
+          if (sectorizeOnIntersectionThresh > 0.0 || extents.Count<CorrelExtent>((Func<CorrelExtent, bool>) (p => p.status < 2)) == 0)
           {
             polygon = extents[0].polygon;
             for (int index = 1; index < extents.Count; ++index)
@@ -137,7 +138,7 @@ public partial class Correlator4
           }
           // The fallback sector area is the union of the ready extents only.
           if (polygon == null)
-            polygon = GeometryOperator.ComputeUnionCascaded(extents.Where<CorrelExtent>((Func<CorrelExtent, bool>) (p => p.status == EventallyRasterStatus.Ready)).SelectMany<CorrelExtent, DSinglePolygon>((Func<CorrelExtent, IEnumerable<DSinglePolygon>>) (p => (IEnumerable<DSinglePolygon>) p.polygon.Polygons)).ToList<DSinglePolygon>(), true, true);
+            polygon = GeometryOperator.ComputeUnionCascaded(extents.Where<CorrelExtent>((Func<CorrelExtent, bool>) (p => p.status < 2)).SelectMany<CorrelExtent, DSinglePolygon>((Func<CorrelExtent, IEnumerable<DSinglePolygon>>) (p => (IEnumerable<DSinglePolygon>) p.polygon.Polygons)).ToList<DSinglePolygon>());
           // The polygon is grown by extentBuffer before being split into sectors.
           DMultiPolygon bufferedPolygon = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered((DGeometry) polygon, corrProject.extentBuffer));
           List<DMultiPolygon> polygons;
@@ -228,7 +229,7 @@ public partial class Correlator4
           featureTable.Dispose();
           // With no polygon features, excludePolygon stays null and nothing is excluded by vector.
           if (list.Count > 0)
-            excludePolygon = new DMultiPolygon(list.ToRoArray<DSinglePolygon>());
+            excludePolygon = new DMultiPolygon(list.ToImmutableArray());
         }
       }
       List<CorrelInfo> points = new List<CorrelInfo>();
@@ -506,7 +507,8 @@ public partial class Correlator4
                   DVector2 vec2 = correlInfo.slaveMapCoord.Vec2;
                   if (toDemTransform != null)
                     vec2 = toDemTransform.Transform(vec2);
-                  correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(vec2, correlSetting.DeltaHSize, dem, ref correlInfo.slaveHeight);
+                  using (IBandPixels demPixels = dem[0].GetPixels())
+                    correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(vec2, correlSetting.DeltaHSize, demPixels, out correlInfo.slaveHeight);
                   // Geoidal DEM heights are converted to ellipsoidal heights at the slave position
                   // in WGS84 coordinates, so stored heights share one vertical datum.
                   if (this.correlatorProject.DEMisGeoidal)
@@ -617,7 +619,7 @@ public partial class Correlator4
           }
           featureTable.Dispose();
           if (list.Count > 0)
-            excludePolygon = new DMultiPolygon(list.ToRoArray<DSinglePolygon>());
+            excludePolygon = new DMultiPolygon(list.ToImmutableArray());
         }
       }
       List<CorrelInfo> points = new List<CorrelInfo>();
@@ -630,7 +632,7 @@ public partial class Correlator4
         (CorrelRaster, DMultiPolygon) tuple = (new CorrelRaster(((EventuallyShared<DataRaster>) extent.raster).Get(), extent.uniqueN, extent.band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal), extent.polygon);
         // Rasters still initializing are kept apart. They can only be the slave of a reference
         // pair.
-        if (extent.status != EventallyRasterStatus.Initializing)
+        if (extent.status < 2)
           readyRasters.Add(tuple);
         else
           initializingRasters.Add(tuple);
@@ -904,7 +906,8 @@ public partial class Correlator4
               DVector2 vec2 = correlInfo.slaveMapCoord.Vec2;
               if (toDemTransform != null)
                 vec2 = toDemTransform.Transform(vec2);
-              correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(vec2, correlSetting.DeltaHSize, dem, ref correlInfo.slaveHeight);
+              using (IBandPixels demPixels = dem[0].GetPixels())
+                correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(vec2, correlSetting.DeltaHSize, demPixels, out correlInfo.slaveHeight);
               if (this.correlatorProject.DEMisGeoidal)
               {
                 DVector2 vector2 = correlInfo.slaveMapCoord.Vec2;
@@ -1209,7 +1212,7 @@ public partial class Correlator4
       // The line runs from the point along its shift, stretched by scaleFactor. For example, scale
       // 10 and xshift 0.5 move the end 5 map units along X.
       DVector2 end = new DVector2() { X = start.X + (double) scaleFactor * Convert.ToDouble(((DataRow) validFeature)[xfield], (IFormatProvider) CultureInfo.InvariantCulture), Y = start.Y + (double) scaleFactor * Convert.ToDouble(((DataRow) validFeature)[yfield], (IFormatProvider) CultureInfo.InvariantCulture) };
-      DPolyline line = new DPolyline(RoArray.Create<DVector2>(start, end), validFeature.Geometry.SpatRef);
+      DPolyline line = new DPolyline(ImmutableArray.Create(start, end), validFeature.Geometry.SpatRef);
       FeatureRow featureRow = lines.CreateAndAttachNewFeature();
       featureRow.Geometry = (DGeometry) line;
       FeatureTableHelpers.CopyAttributes(validFeature, featureRow, (Dictionary<string, string>) null, (UniqueList<string>) null);
@@ -1241,8 +1244,8 @@ public partial class Correlator4
     // touches the raster edge returns 0, so such points rank as having no spread.
     if (left < 0 || top < 0 || right > csRaster.RasterData.Width - 1 || bottom > csRaster.RasterData.Height - 1)
       return 0.0;
-    SimpleBandData<float> data = (SimpleBandData<float>) csRaster.RasterData[0].Data;
-    float noDataValue = data.Info.NoDataValue;
+    using BlockPixels<float> data = csRaster.RasterData[0].TryGetSingleBlockPixels();
+    float noDataValue = data.NoDataInfo.NoDataValue;
     for (int row = top; row <= bottom; ++row)
     {
       for (int column = left; column <= right; ++column)

@@ -127,7 +127,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
 
         public bool coRegKeepResolution = true;
 
-        public PointCoordTansformType coRegPointCoordTansformType = PointCoordTansformType.Polynomial2;
+        public PointCoordTansformType coRegPointCoordTansformType = PointCoordTansformType.SixPointTransform; // the second-order polynomial (six terms)
 
         public ResamplingTypes coRegResamplingType = ResamplingTypes.Cubic;
 

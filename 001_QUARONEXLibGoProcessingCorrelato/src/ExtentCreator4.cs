@@ -253,18 +253,18 @@ namespace QUARONEX.LibGo.Processing.Correlator
                 {
                     if (!raster.Get().EditMode)
                     {
-                        using var mrl = RasterCreator.OpenRasterLevels(raster.Path, ResamplingTypes.Average);
+                        using var mrl = RasterCreator.OpenRasterLevels(raster.Path, ResamplingTypes.Average, null, NeverCreatePyramid.Instance, false);
                         // The project no-data value is used only when the raster defines none of
                         // its own.
-                        correlExtentPolygon = mrl.GetApproximateDataExtent(mrl.FullRasterInfo.HasNoDataVal ? null : correlatorProject.noDataValue);
+                        correlExtentPolygon = RasterAlgorithms.GetApproximateDataExtent(mrl, mrl.FullRasterInfo.HasNoDataVal ? null : correlatorProject.noDataValue);
                     }
                     else
                     {
                         var band1 = raster.Get()[0];
-                        var mask_bows = band1.ComputeOuterDataRings(raster.Get().HasNoDataVal ? null : correlatorProject.noDataValue);
+                        var mask_bows = DataMasks.ComputeOuterDataRings(band1, raster.Get().HasNoDataVal ? null : correlatorProject.noDataValue, 1.0);
                         // A generalization tolerance of 0.9 of the smaller cell size removes stair
                         // steps of the pixel outline but keeps shape detail above one cell.
-                        correlExtentPolygon = mask_bows?.CreateGeneralizedMultiPolygon(Math.Min(raster.Get().CellSize.X, raster.Get().CellSize.Y)*0.9, new DouglasPeuckerLineSimplifier(llog:false));
+                        correlExtentPolygon = mask_bows?.CreateGeneralizedMultiPolygon(Math.Min(raster.Get().CellSize.X, raster.Get().CellSize.Y)*0.9, new DouglasPeuckerLineSimplifier());
                     }
                 }
                 else // use the extent of the full origianl image

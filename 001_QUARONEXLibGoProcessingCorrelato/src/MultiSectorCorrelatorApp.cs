@@ -114,7 +114,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                         }
                         else
                         {
-                            using var sector = CorrelSector.Create(feature, null, correlatorProject);
+                            using var sector = CorrelSector.Create(feature, null, correlatorProject, null);
                             sectorPoints = correlator.Correlate(processInfo, new List<CorrelSector>() { sector });
                         }
 

@@ -84,7 +84,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                     Extent e1 = ext1.Geometry.Extent;
                     // Only the master box is expanded, so the buffer is applied once on the box
                     // test and once on the slave polygon below.
-                    e1.Expand(correlatorProject.extentBuffer, correlatorProject.extentBuffer);
+                    e1.Expand(correlatorProject.extentBuffer, correlatorProject.extentBuffer, false);
                     Extent e2 = ext2.Geometry.Extent;
                     Extent inter = Extent.Intersect(ref e1, ref e2);
                     if (inter.isEmpty) continue;

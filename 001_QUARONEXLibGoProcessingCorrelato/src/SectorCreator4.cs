@@ -128,7 +128,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                                         var m_intersectPoly = GeometryOperator.ComputeIntersection(
                                                 m_sec,
                                                 b.polygon
-                                                , precise: false).GetPolygonComponents();
+                                                , checkMissingVertices: false).GetPolygonComponents();
 
                                         // A zero minOX or minOY turns that size threshold off.
                                         // Otherwise the overlap must be strictly larger than the
@@ -219,7 +219,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                                         // envelope grows by extentBuffer and is intersected with
                                         // the slave envelope. This is only a cheap pre-check
                                         // before the exact polygon work.
-                                        extentBuffer.Expand(correlatorProject.extentBuffer, correlatorProject.extentBuffer, isGeographic: false);
+                                        extentBuffer.Expand(correlatorProject.extentBuffer, correlatorProject.extentBuffer, asRatio: false);
                                         var b_extent = b.polygon.Extent;
                                         var __b_intersect = Extent.Intersect(ref extentBuffer, ref b_extent);
 
@@ -238,7 +238,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                                                                             b.polygon,
                                                                             correlatorProject.extentBuffer),
                                                                         a.polygon,
-                                                                        precise: false).GetPolygonComponents();
+                                                                        checkMissingVertices: false).GetPolygonComponents();
 
                                                 if (m_GeoPoly != null)
                                                 {
@@ -256,7 +256,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                                                         var __intersectPoly = GeometryOperator.ComputeIntersection(
                                                             m_GeoPoly,
                                                             temp_m_sec,
-                                                            precise: false).GetPolygonComponents();
+                                                            checkMissingVertices: false).GetPolygonComponents();
 
                                                         if (__intersectPoly != null)
                                                         {
@@ -330,7 +330,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                         var m_TmpPoly = GeometryOperator.ComputeIntersection(
                             pPolygon,
                             m_EnvelopeMPoly,
-                            precise: false).GetPolygonComponents(); ;
+                            checkMissingVertices: false).GetPolygonComponents(); ;
 
                         if (m_TmpPoly != null)
                         {
@@ -363,7 +363,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                         var m_TmpPoly = GeometryOperator.ComputeIntersection(
                                 pPolygon,
                                 m_EnvelopeMPoly,
-                                precise: false).GetPolygonComponents(); ;
+                                checkMissingVertices: false).GetPolygonComponents(); ;
 
                         // The tmppoly is used to not make the sectors longer if there is actually no data (far from the middle of the sector)
                         if (m_TmpPoly != null)
@@ -396,7 +396,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                         DMultiPolygon m_Polytemp = GeometryOperator.ComputeIntersection(
                             pPolygon,
                             new DMultiPolygon(m_ExtentNew, pPolygon.SpatRef),
-                            precise: true).GetPolygonComponents();
+                            checkMissingVertices: true).GetPolygonComponents();
 
                         if (m_Polytemp != null)
                         {
@@ -487,7 +487,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                         var m_Polytemp1 = GeometryOperator.ComputeIntersection(
                             pPolygon,
                             m_EnvelopeMPoly,
-                            precise: false).GetPolygonComponents();
+                            checkMissingVertices: false).GetPolygonComponents();
 
                         if (m_Polytemp1 != null)
                         {
@@ -532,7 +532,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                             var m_Polytemp = GeometryOperator.ComputeIntersection(
                                 pPolygon,
                                 new DMultiPolygon(box_env_new, pPolygon.SpatRef),
-                                precise: true).GetPolygonComponents();
+                                checkMissingVertices: true).GetPolygonComponents();
 
 
                             if (m_Polytemp != null)
@@ -653,7 +653,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
             creator.Dispose();
 
             return FeatureTableHelpers.OpenFeatureTableLoader(file)
-                .OpenExisting(ProcessInfo.NoDialog, srcSpatRef: null, destSpatRef: null, opSpatRef: null);
+                .OpenExisting(ProcessInfo.NoDialog);
         }
 
 

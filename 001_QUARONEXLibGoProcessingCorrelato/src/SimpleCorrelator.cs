@@ -117,14 +117,14 @@ namespace QUARONEX.LibGo.Processing.Correlator
         {
             List<DataColumn> fields = new List<DataColumn>()
             {
-                DataTableHelpers.CreateColumn( "ShiftX", typeof(double), allowDBNull: true),
-                DataTableHelpers.CreateColumn( "ShiftY", typeof(double), allowDBNull: true),
-                DataTableHelpers.CreateColumn( "MapPosX",typeof(double), allowDBNull: true),
-                DataTableHelpers.CreateColumn( "MapPosY",typeof(double), allowDBNull: true),
-                DataTableHelpers.CreateColumn( "FilePosX", typeof(double), allowDBNull: true),
-                DataTableHelpers.CreateColumn( "FilePosY", typeof(double), allowDBNull: true),
-                DataTableHelpers.CreateColumn( "bestK", typeof(double), allowDBNull: true),
-                DataTableHelpers.CreateColumn( "ShiftDiff", typeof(double), allowDBNull: true),
+                DataTableHelpers.CreateColumn( "ShiftX", typeof(double), isNullable: true),
+                DataTableHelpers.CreateColumn( "ShiftY", typeof(double), isNullable: true),
+                DataTableHelpers.CreateColumn( "MapPosX",typeof(double), isNullable: true),
+                DataTableHelpers.CreateColumn( "MapPosY",typeof(double), isNullable: true),
+                DataTableHelpers.CreateColumn( "FilePosX", typeof(double), isNullable: true),
+                DataTableHelpers.CreateColumn( "FilePosY", typeof(double), isNullable: true),
+                DataTableHelpers.CreateColumn( "bestK", typeof(double), isNullable: true),
+                DataTableHelpers.CreateColumn( "ShiftDiff", typeof(double), isNullable: true),
             };
             return fields;
         }
@@ -141,7 +141,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                 new RasterInformation(
                     ie.Width,
                     ie.Height,
-                    RasterPixelType.Float32,
+                    RasterPixelType.PT_FLOAT,
                     band.Info.NullableNoDataValue,
                     1,
                     ieExtent.Min,
@@ -153,12 +153,9 @@ namespace QUARONEX.LibGo.Processing.Correlator
                 ProcessInfo.NoDialog,
                 band,
                 true,
-                0,
-                0,
-                ie.Start.X,
-                ie.Start.Y,
-                ie.End.X,
-                ie.End.Y
+                Index2.Zero,
+                ie,
+                false
             );
             return newRaster;
         }

@@ -57,15 +57,16 @@ namespace QUARONEX.LibGo.Processing.Correlator.ComputeDevice
             else
                 this.Output = new float[outputSize];
 
-            // The output buffer is only read by the host when the host search is used, so only
-            // then is it host-mapped.
+            // The device buffer flags hold no host-mapping hint, so the output buffer is a plain
+            // read-write buffer whichever search reads it.
             this.OutputBuffer = CommandQueue.AllocateBuffer<float>(
-                this.useDetermineBestKernel ? DeviceBufferFlags.None : DeviceBufferFlags.AllocHostPtr,
-                outputSize
+                DeviceBufferFlags.MemReadWrite,
+                outputSize,
+                RunType.Blocking
             );
             if (this.useDetermineBestKernel)
             {
-                this.ResultBuffer = CommandQueue.AllocateBuffer<BestResult>(DeviceBufferFlags.AllocHostPtr, 1);
+                this.ResultBuffer = CommandQueue.AllocateBuffer<BestResult>(DeviceBufferFlags.MemReadWrite, 1, RunType.Blocking);
             }
 
             this.deviceCache = new Dictionary<DataRaster<float, SimpleBandData<float>>, DeviceBuffer<float>>();
@@ -109,13 +110,13 @@ namespace QUARONEX.LibGo.Processing.Correlator.ComputeDevice
                 }
                 CommandQueue.Finish();
 
-                CommandQueue.CopyToHost(&results, ResultBuffer!, 1);
+                CommandQueue.CopyToHost(&results, ResultBuffer!, 1, RunType.Blocking);
             }
             else
             {
                 fixed (float* ptr = Output)
                 {
-                    CommandQueue.CopyToHost(ptr, OutputBuffer, Output!.Length);
+                    CommandQueue.CopyToHost(ptr, OutputBuffer, Output!.Length, RunType.Blocking);
                     DetermineBestKernel.determineBest(ptr, Searchsize.X, Searchsize.Y, &results);
                 }
             }
@@ -136,14 +137,16 @@ namespace QUARONEX.LibGo.Processing.Correlator.ComputeDevice
                 int size = raster.Width * raster.Height;
 
                 buffer = this.CommandQueue.AllocateBuffer<float>(
-                    DeviceBufferFlags.CopyHostPtr | DeviceBufferFlags.ReadOnly,
-                    size
+                    DeviceBufferFlags.MemReadOnly,
+                    size,
+                    RunType.Blocking
                 );
                 // Only block 0,0 of band 0 is copied, so the raster is expected to hold all its
                 // cells in one block of width times height floats.
-                fixed (float* ptr = raster[0].Data.BandDataClass.GetBlockData(0, 0))
+                using var pixels = raster[0].TryGetSingleBlockPixels();
+                fixed (float* ptr = pixels.GetSpan().CreateContinuousReadOnlySpan())
                 {
-                    this.CommandQueue.CopyFromHost(buffer, ptr, size);
+                    this.CommandQueue.CopyFromHost(buffer, ptr, size, RunType.Blocking);
                 }
 
                 this.deviceCache.Add(raster, buffer);

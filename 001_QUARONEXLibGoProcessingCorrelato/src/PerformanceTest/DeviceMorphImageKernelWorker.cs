@@ -33,14 +33,14 @@ namespace QUARONEX.LibGo.Processing.Correlator.PerformanceTest
             if (width != lastWidth || height != lastHeight)
             {
                 ClearCache();
-                imgInBuf = commandQueue.AllocateBuffer<byte>(DeviceBufferFlags.CopyHostPtr | DeviceBufferFlags.ReadOnly, width * height);
-                imgOutBuf = commandQueue.AllocateBuffer<byte>(DeviceBufferFlags.AllocHostPtr | DeviceBufferFlags.WriteOnly, width * height);
+                imgInBuf = commandQueue.AllocateBuffer<byte>(DeviceBufferFlags.MemReadOnly, width * height, RunType.Blocking);
+                imgOutBuf = commandQueue.AllocateBuffer<byte>(DeviceBufferFlags.MemWriteOnly, width * height, RunType.Blocking);
                 lastWidth = width;
                 lastHeight = height;
             }
 
             //fillup buffers
-            commandQueue.CopyFromHost(imgInBuf, inputPtr, width * height);
+            commandQueue.CopyFromHost(imgInBuf, inputPtr, width * height, RunType.Blocking);
 
             // The tuple's field order must match the kernel's argument order in LaunchKernel.
             provider.Program.LaunchKernel(commandQueue, op, (imgInBuf, width, height, size, imgOutBuf));
@@ -48,7 +48,7 @@ namespace QUARONEX.LibGo.Processing.Correlator.PerformanceTest
             // The kernel has to finish before its result is read back to the host.
             commandQueue.Finish(); //sync
 
-            commandQueue.CopyToHost(outputPtr, imgOutBuf, width * height);
+            commandQueue.CopyToHost(outputPtr, imgOutBuf, width * height, RunType.Blocking);
         }
 
         public void ClearCache()
