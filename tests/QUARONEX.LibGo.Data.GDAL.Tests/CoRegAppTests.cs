@@ -1,0 +1,94 @@
+using OSGeo.GDAL;
+using OSGeo.OGR;
+using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Data.GDAL.Feature;
+using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Processing.Correlator;
+using QUARONEX.LibGo.Raster;
+using QUARONEX.LibGo.Vector;
+
+namespace QUARONEX.LibGo.Data.GDAL.Tests;
+
+public class CoRegAppTests
+{
+    static CoRegAppTests()
+    {
+        GdalTestSetup.EnsureInitialized();
+        Gdal.AllRegister();
+        FeatureTableLoader.AddProvider(new GDALFeatureTableLoaderProvider(1000));
+    }
+
+    static double texture(double x, double y) =>
+        100 + 40 * Math.Sin(x * 0.31) * Math.Cos(y * 0.23) + 30 * Math.Sin((x + 2 * y) * 0.17) + 20 * Math.Cos((3 * x - y) * 0.11);
+
+    static void writeRaster(string file, ISpatRef spatRef, int dx, int dy)
+    {
+        using var raster = RasterCreator.CreateRaster(file, new RasterInformation(120, 120, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(10, 10), spatRef), RasterCreationOptions.Optimal);
+        using var p = raster[0].GetPixels();
+        for (int y = 0; y < 120; y++)
+            for (int x = 0; x < 120; x++)
+                p.SetDouble(x, y, texture(x - dx, y - dy));
+    }
+
+    // The reference is the input moved by 3 cells east and 2 cells south (10 m cells): the reference
+    // correlation finds that shift at every point, and CoRegApp reports it as its RMSE.
+    [Fact]
+    public void CoReg_ReportsTheShiftOfTheReference()
+    {
+        var folder = Directory.CreateTempSubdirectory("coreg");
+        try
+        {
+            var spatRef = SpatRefHelpers.CreateFromEpsg(32632);
+            var input = Path.Combine(folder.FullName, "input.tif");
+            var reference = Path.Combine(folder.FullName, "reference.tif");
+            var dem = Path.Combine(folder.FullName, "dem.tif");
+            var references = Path.Combine(folder.FullName, "references.gpkg");
+            writeRaster(input, spatRef, 0, 0);
+            writeRaster(reference, spatRef, 3, 2);
+            using (var raster = RasterCreator.CreateRaster(dem, new RasterInformation(12, 12, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(100, 100), spatRef), RasterCreationOptions.Optimal))
+                raster[0].SetAllTo(ProcessInfo.NoDialog, 100.0, true);
+            using (var driver = Gdal.GdalGetDriverByName("GPKG"))
+            using (var created = driver.Create(references, 0, 0, 0, GDALDataType.GDT_Unknown, null))
+            using (var sr = new OSGeo.OSR.SpatialReference(null))
+            {
+                sr.ImportFromUserInput("EPSG:32632");
+                var layer = created.CreateLayer("references", sr, OGRwkbGeometryType.wkbMultiPolygon, null);
+                using (var field = new FieldDefn("file", OGRFieldType.OFTString))
+                    layer.CreateField(field, 1);
+                using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                feature.SetFieldString(0, reference);
+                feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt("MULTIPOLYGON (((500000 5000000, 500000 5001200, 501200 5001200, 501200 5000000, 500000 5000000)))"));
+                layer.CreateFeature(feature);
+            }
+            var correlConfig = Path.Combine(folder.FullName, "correl.xml");
+            new CorrelatorProject
+            {
+                masterFolder = folder.FullName, slaveFolder = folder.FullName, outputFolder = folder.FullName, pairNameSchema = "", destRes = 10,
+                numSectors = 4, maxValPerSector = 5, multiCore = false, completeLog = false, lineScale1 = 0, lineScale2 = 0,
+                correlSettings = { },
+            }.ExportToXml(correlConfig);
+
+            using var app = new CoRegApp
+            {
+                InputRaster = new EventualRaster(input),
+                WorkingDir = Path.Combine(folder.FullName, "work"),
+                ReferenceTable = new EventualTable(references),
+                DEM = new EventualRasterLevels(dem),
+                CoRegConfig = new EventualXml<CoRegConfig>(null, new CoRegConfig { RefRMSEThresh = 1000, ReprojToRefBelowThresh = false, MinGcp = 4 }),
+                // the ground control points take their image errors from it, RPCs or not
+                RpcRefinementConfig = new EventualXml<RpcRefinementConfig>(null, new RpcRefinementConfig { StdDevA0 = 1, StdDevB0 = 1 }),
+                RefCorrelConfig = correlConfig,
+                CheckCorrelConfig = correlConfig,
+            };
+            using var result = (CoRegAppResult)app.RunBase(ProcessInfo.NoDialog);
+            Assert.True(result.ValidCount >= 4);
+            Assert.Equal(Math.Sqrt(30 * 30 + 20 * 20), result.RMSER, 0.5);
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+}
