@@ -68,7 +68,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.CoordTransformation
         {
             // Only the position decides; the box itself is not grown here, CheckWorldBBox
             // recomputes it later.
-            if (!FullWorldBBox.isPointInside(ref newWorldPos))
+            if (!FullWorldBBox.isPointInside(in newWorldPos))
             {
                 InvalidateWorldBBox();                    
                 return true;
@@ -87,8 +87,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.CoordTransformation
             var wbb = FullWorldBBox;
             // Testing only the two corners is enough because the part box and the world box are
             // both axis-aligned.
-            if (! wbb.isPointInside(ref newPartWorldBBox.Min) ||
-                ! wbb.isPointInside(ref newPartWorldBBox.Max) )
+            if (! wbb.isPointInside(in newPartWorldBBox.Min) ||
+                ! wbb.isPointInside(in newPartWorldBBox.Max) )
             {
                 InvalidateWorldBBox();
                 return true;

@@ -210,7 +210,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Symbols
 				if (sphere.Radius > 20f * view.Transform.LoadedLocalExtentMaxLen) return true;
 
 				// A mirroring scale inverts the effect mode before it is masked by the filter.
-				effectMode = ((effectMode.Inverse(symbolRenderData.TempResultingScale.ScaleIsMirror())) & EffectModeFilter);
+				effectMode = ((effectMode.Inverse(DXHelpers.ScaleIsMirror(symbolRenderData.TempResultingScale))) & EffectModeFilter);
 
 				if (HasHalfTransparencies)
 				{

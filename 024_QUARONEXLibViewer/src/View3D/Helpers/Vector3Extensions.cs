@@ -1,0 +1,27 @@
+using System.Numerics;
+
+// In the namespace the callers import (QUARONEX.LibGo.Numerics); only the 3D viewer uses these.
+namespace QUARONEX.LibGo.Numerics;
+
+/// <summary>
+/// Small value operations on System.Numerics vectors used by the 3D viewer.
+/// </summary>
+public static class Vector3Extensions
+{
+    /// <summary>The unit vector in the same direction, or the zero vector for a zero-length vector (no NaN).</summary>
+    public static Vector3 NormalizedSafe(this Vector3 vector)
+    {
+        var length = vector.Length();
+        return length > 0 ? vector / length : Vector3.Zero;
+    }
+
+    /// <summary>Z multiplied by the factor, e.g. a metric vector to local with the vertical exaggeration.</summary>
+    public static Vector3 ScaledZ(this Vector3 vector, float factor) => new(vector.X, vector.Y, vector.Z * factor);
+
+    /// <summary>Z divided by the factor (inverse of ScaledZ).</summary>
+    public static Vector3 InvScaledZ(this Vector3 vector, float factor) => new(vector.X, vector.Y, vector.Z / factor);
+
+    public static Vector3 ReplacedZ(this Vector3 vector, float z) => new(vector.X, vector.Y, z);
+
+    public static float GetMaxComponent(this Vector3 vector) => MathF.Max(vector.X, MathF.Max(vector.Y, vector.Z));
+}
