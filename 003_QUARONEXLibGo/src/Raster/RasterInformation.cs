@@ -8,7 +8,7 @@ using QUARONEX.LibGo.Vector;
 // ReSharper disable once CheckNamespace
 namespace QUARONEX.LibGo.Raster
 {
-    public class RasterInformation
+    public partial class RasterInformation
     {
         /// <summary>
         /// The width of the raster in pixels.

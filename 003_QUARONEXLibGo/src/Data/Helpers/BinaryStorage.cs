@@ -112,9 +112,9 @@ public sealed class BinaryStorage : IDisposable
         }
     }
 
-    public IEnumerable<T> GetObjects<T>() where T : StoredObject
+    public List<T> GetObjects<T>() where T : StoredObject
     {
-        return GetObjects(o => o is T).Cast<T>();
+        return GetObjects(o => o is T).Cast<T>().ToList();
     }
 
     public bool HasObjects(Func<StoredObject, bool> predicate)

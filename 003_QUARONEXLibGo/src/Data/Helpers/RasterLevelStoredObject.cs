@@ -56,7 +56,7 @@ public class RasterLevelStoredObject : IBinaryExportable
         if (hSr)
         {
             var wkt = reader.ReadString();
-            sref = wkt.CreateFromWkt();
+            sref = SpatRefHelpers.CreateFromWkt(wkt);
         }
 
         RasterSkew skew = null;
@@ -81,7 +81,7 @@ public class RasterLevelStoredObject : IBinaryExportable
                 // this tag every element stays null.
                 case IdBandStats:
                     for (var i = 0; i < readBandStats.Length; i++)
-                        readBandStats[i] = QUARONEX.LibGo.Raster.BandStats.ImportFrom(rd);
+                        readBandStats[i] = QUARONEX.LibGo.Raster.BandStats.ImportFrom(rd, false, false);
                     break;
                 case IdZfpParameters:
                     // ZFP parameters stay null unless this tag is present, which callers can use
@@ -146,7 +146,7 @@ public class RasterLevelStoredObject : IBinaryExportable
             writer.WriteSubObject(IdBandStats, bw =>
             {
                 foreach (var st in bandStats)
-                    QUARONEX.LibGo.Raster.BandStats.ExportTo(bw, st);
+                    QUARONEX.LibGo.Raster.BandStats.ExportTo(bw, st, false);
             });
 
         // An array whose entries all have MinBits 0 is treated as absent and not stored.

@@ -40,7 +40,7 @@ public static class BinStorageBandReaderWriter
             // Default object name, e.g. "C:\data\dem.rstr" becomes "dem.rstr".
             rasterName = Path.GetFileNameWithoutExtension(filePath)+".rstr";
         }
-        var blockSize = rasterInfo.PixelType.GetSize();
+        var blockSize = Blocks.GetSize(rasterInfo.PixelType);
         var rasterStoredObject = new Helpers.RasterStoredObject(storageUsage.Resource, rasterName, rasterInfo, compressType, compressType, RasterStoredObjectDataFormat.RawSeparateBands, zfpParameters, blockSizeX: blockSize.X, blockSizeY: blockSize.Y);
         // The byte type argument is only a template; the call is re-dispatched with the pixel type
         // of level 0.

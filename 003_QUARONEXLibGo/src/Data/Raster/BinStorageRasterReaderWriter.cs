@@ -16,7 +16,7 @@ namespace QUARONEX.LibGo.Data.Raster
     /// Reads and writes one level of a raster kept in a binary storage container, with band
     /// statistics cached on that level so they are written back with the storage.
     /// </summary>
-    public sealed class BinStorageRasterReaderWriter<TPixelType> : RasterReaderWriter<TPixelType> where TPixelType : unmanaged, IBinaryNumber<TPixelType>
+    public sealed partial class BinStorageRasterReaderWriter<TPixelType> : RasterReaderWriter<TPixelType> where TPixelType : unmanaged, IBinaryNumber<TPixelType>
     {
         private readonly SharedUsage<BinaryStorage> binStorageUsage;
 
@@ -67,7 +67,7 @@ namespace QUARONEX.LibGo.Data.Raster
             }
         }
 
-        public override BandStats? TryGetBandStats(ProcessInfo? processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
+        public override BandStats? TryGetBandStats(ProcessInfo processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
         {
             // Returns only what is already cached for the band; no computation is done here
             // whatever the force flags or mode request.
@@ -135,7 +135,7 @@ namespace QUARONEX.LibGo.Data.Raster
 
         public override bool OnlyLocalData => true;
 
-        public override void CreatePyramid(ProcessInfo? processInfo, PyramidOptions? pyramidOptions)
+        public override void CreatePyramid(ProcessInfo processInfo, PyramidOptions? pyramidOptions)
         {
             pyramidOptions = pyramidOptions ?? PyramidOptions.Optimal;
 

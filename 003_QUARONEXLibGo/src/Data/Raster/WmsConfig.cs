@@ -207,7 +207,7 @@ namespace QUARONEX.LibGo.Data.Raster
 				{
 					// Calls the generic factory with the element type that matches DataType.
 					// DataType values not in the pixel type table return false.
-					webTileRasterReader = (IWmsRasterReader) Generics.Call(tryCreateWebTileRasterReader<NumericConverters.DummyNumber>, filePath, name, new[] {RasterInformation.GetPixelType(pixelType)})!;
+					webTileRasterReader = (IWmsRasterReader) Generics.Call(tryCreateWebTileRasterReader<QUARONEX.LibGo.Helpers.NumericConverters.DummyNumber>, filePath, name, new[] {RasterInformation.GetPixelType(pixelType)})!;
 					return webTileRasterReader != null;
 				}
 			} catch (Exception e)
@@ -392,7 +392,7 @@ namespace QUARONEX.LibGo.Data.Raster
 				if (imageDecoder == null)
 					return null;
 
-				var pixelType = NumericConverters.NumericConverter<TPixelType>.PixelType;
+				var pixelType = QUARONEX.LibGo.Helpers.NumericConverters.NumericConverter<TPixelType>.PixelType;
 				var isWms = IsWms;
 				var isImageServer = IsImageServer;
 				var isVirtualEarth = IsVirtualEarth;

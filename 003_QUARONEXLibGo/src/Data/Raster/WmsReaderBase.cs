@@ -14,6 +14,7 @@ using System.Numerics;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Xml.XPath;
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
@@ -29,7 +30,7 @@ namespace QUARONEX.LibGo.Data.Raster;
 /// Each tile is decoded by the image decoder, and all coordinates are in pixels of the current
 /// level.
 /// </summary>
-public abstract class BaseImageTileRasterReader<TPixelType> : RasterReaderWriter<TPixelType> where TPixelType : unmanaged, IBinaryNumber<TPixelType>
+public abstract partial class BaseImageTileRasterReader<TPixelType> : RasterReaderWriter<TPixelType> where TPixelType : unmanaged, IBinaryNumber<TPixelType>
 {
     protected readonly int tileSizeX;
     protected readonly int tileSizeY;
@@ -40,7 +41,7 @@ public abstract class BaseImageTileRasterReader<TPixelType> : RasterReaderWriter
 
     internal readonly IImageDecoder tileImageDecoder;
 
-    private PinnedSpan.PinnedAllocatorMode allocatorMode;
+    private PinnedAllocatorMode allocatorMode;
     private readonly RasterBlockSetup nativeBlockSetup;
     protected abstract ImageData getBlockImage(int tX, int tY, int width, int height);
 
@@ -91,7 +92,7 @@ public abstract class BaseImageTileRasterReader<TPixelType> : RasterReaderWriter
 
     public override void ClearCachedStats() { }
 
-    public override BandStats? TryGetBandStats(ProcessInfo? processInfo, int idx, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
+    public override BandStats? TryGetBandStats(ProcessInfo processInfo, int idx, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
     {
         // Tile servers give no real statistics, so values are estimated from the pixel type's
         // possible range, clamped to -32768..65535. For a byte type this gives min 0, max 255,
