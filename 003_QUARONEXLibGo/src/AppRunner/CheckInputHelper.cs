@@ -22,8 +22,9 @@ public static class CheckInputHelper
                 var value = curProp.Item1.GetValue(instance);
                 // Uses the option's long name, falling back to the property name for messages.
                 var optionName = (curProp.Item2 as OptionAttribute)?.LongName.WithDefault(curProp.Item1.Name);
+                // IEnumerable<T> options count as lists: the command line parser fills them with arrays.
                 var isList = curProp.Item1.PropertyType.IsGenericType
-                    && curProp.Item1.PropertyType.GetGenericTypeDefinition() == typeof(List<>);
+                    && (curProp.Item1.PropertyType.GetGenericTypeDefinition() == typeof(List<>) || curProp.Item1.PropertyType.GetGenericTypeDefinition() == typeof(IEnumerable<>));
 
                 if (checkRequired)
                 {

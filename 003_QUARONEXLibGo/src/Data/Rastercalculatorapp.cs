@@ -22,7 +22,7 @@ namespace QUARONEX.LibGo.Data
     {
         [PathProp(PathType.FileOpen)]
         [Option("inputs", Required = true, HelpText = "The paths to the raster files to be processed.")]
-        public List<EventualRaster> InputRasters { get; set; }
+        public IEnumerable<EventualRaster> InputRasters { get; set; }
 
         [PathProp(PathType.FileCreate, "<RASTER>", "RasterOutput")]
         [Option("output", Required = true, HelpText = "The path for the output raster file.")]
@@ -88,7 +88,7 @@ namespace QUARONEX.LibGo.Data
             creator.Origin = defaultRI.Origin;
             creator.CellSize = defaultRI.CellSize;
             creator.Size = new System.Drawing.Size(defaultRI.Width, defaultRI.Height);
-            creator.SpatRef = defaultRI.SpatRef;
+            creator.SpatRef = new Setting<QUARONEX.LibGo.CoordinateSystems.ISpatRef>(defaultRI.SpatRef);
             // Config values override only when set; null falls back to the first raster's pixel
             // type and NoData.
             creator.PixelType = Config.PixelType ?? defaultRI.PixelType;

@@ -71,7 +71,7 @@ namespace QUARONEX.LibGo.Data
                 // output extent is filled.
                 outputRaster.InsertTransformed(processInfo,
                     outgoingInverseCoordTransInfo, usedInputRaster, indexMapping,
-                     this.Config.ProjectionQuality, this.Config.ResamplingType, 0.0, true, outputRaster.getFullIndexExtent());
+                     this.Config.ProjectionQuality, this.Config.ResamplingType, 0.0, true, outputRaster.getFullIndexExtent(), false);
 
                 // A cancellation during the transform still goes through the catch block, so no
                 // partial output is left behind.

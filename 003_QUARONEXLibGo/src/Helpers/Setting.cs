@@ -19,4 +19,9 @@ public readonly struct Setting<T>
 	/// The given value, or default when not set.
 	/// </summary>
 	public T Value { get; }
+
+	/// <summary>
+	/// A value assigned where a setting is expected is a set setting.
+	/// </summary>
+	public static implicit operator Setting<T>(T value) => new Setting<T>(value);
 }

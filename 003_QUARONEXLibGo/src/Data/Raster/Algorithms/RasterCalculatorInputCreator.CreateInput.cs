@@ -24,7 +24,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
             {
                 return new ResampleRasterCalculatorInput(bandIndex, raster, null, 0, parameter.ResamplingType, raster.CellSize, stats);
             }
-            if (raster.NullableNoDataValue == TargetInfo.NullableNoDataValue)
+            if (!raster.NullableNoDataValue.HasValue)
             {
                 return new CorrectNoDataRasterCalculatorInput(bandIndex, raster, null, 0, parameter.ResamplingType, raster.CellSize, stats);
             }

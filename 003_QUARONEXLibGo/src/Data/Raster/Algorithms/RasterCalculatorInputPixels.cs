@@ -32,6 +32,12 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
 
         public double CurrentValue => this[CurrentIndex.X, CurrentIndex.Y];
 
+        /// <summary>
+        /// An input stands for its value at the output pixel being computed in calculator
+        /// expressions (input[0] + input[1], IsNoData(a)).
+        /// </summary>
+        public static implicit operator double(RasterCalculatorInputPixels input) => input.CurrentValue;
+
         public double CellSizeX => cellSize.X;
         public double CellSizeY => cellSize.Y;
 
