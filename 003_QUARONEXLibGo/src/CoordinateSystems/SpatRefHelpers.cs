@@ -71,7 +71,7 @@ public static class SpatRefHelpers
 		return SpatRefFactory.CreateFromWkt(wkt, checkToWgs84Units);
 	}
 
-	public static ISpatRef CreateFromEpsg(int epsg, bool checkToWgs84Units = true)
+	public static ISpatRef CreateFromEpsg(this int epsg, bool checkToWgs84Units = true)
 	{
 		return SpatRefFactory.CreateFromEpsg(epsg, checkToWgs84Units);
 	}

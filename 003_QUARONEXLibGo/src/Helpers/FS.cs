@@ -238,7 +238,7 @@ public static class FS
         return GetFilesEx(path, searchString, recursive ? RecursiveMode.Recursive : RecursiveMode.NonRecursive, skipHidden);
     }
 
-    public static string[] GetFilesEx(string path, string searchString, RecursiveMode recursive, bool skipHidden=false)
+    public static string[] GetFilesEx(string path, string searchString, RecursiveMode recursive = RecursiveMode.Default, bool skipHidden=false)
     {
         return GetEntriesEx(path, searchString, recursive, skipHidden).Where(f => !f.isFolder).Select(f => f.path).ToArray();
     }

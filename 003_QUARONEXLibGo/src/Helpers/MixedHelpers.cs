@@ -144,7 +144,7 @@ namespace QUARONEX.LibGo.Helpers
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
         }
 
-        public static object ChangeTypeEx(object value, Type targetType)
+        public static object ChangeTypeEx(this object value, Type targetType)
         {
             // For nullable targets, null and blank strings give null. Other values convert to the
             // underlying type.
@@ -183,6 +183,11 @@ namespace QUARONEX.LibGo.Helpers
                 return mapValue;
             else
                 return "Unknown";  /* this should never occur */
+        }
+
+        public static double Square(this double value)
+        {
+            return value * value;
         }
 
         public static bool ContainsNoCase(this string str, string token)

@@ -1466,7 +1466,7 @@ public static class XmlHelper
     /// <param name="element">The element.</param>
     /// <param name="name">The ending of element name.</param>
     /// <returns></returns>
-    public static IList<XElement> GetAllChildren(XElement element, string name)
+    public static IList<XElement> GetAllChildren(this XElement element, string name)
     {
         var elements = new List<XElement>();
         foreach (var child in element.Elements())

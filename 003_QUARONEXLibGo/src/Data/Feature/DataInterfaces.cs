@@ -304,11 +304,11 @@ namespace QUARONEX.LibGo.Data.Feature
             col.AllowDBNull = isNullable;
             return col;
         }
-        public static DataColumn CreateColumn(string _Name, Type _Type, object _DefaultValue, bool _Editable)
+        public static DataColumn CreateColumn(this string _Name, Type _Type, object _DefaultValue, bool _Editable)
         {
             return CreateColumn(_Name, _Type, _DefaultValue, _Editable, -1);
         }
-        public static DataColumn CreateColumn(string _Name, Type _Type, object _DefaultValue, bool _Editable, int _Length)
+        public static DataColumn CreateColumn(this string _Name, Type _Type, object _DefaultValue, bool _Editable, int _Length)
         {
             DataColumn col = new DataColumn(_Name, _Type)
             {

@@ -11,7 +11,7 @@ namespace QUARONEX.LibGo.Data.Helpers
 		/// Footprint of an RPC raster in WGS84 lon/lat: the corners of its pixel extent projected
 		/// through its RPC at the offset height.
 		/// </summary>
-		public static DMultiPolygon GetRpcExtent(RasterInformation rasterInfo)
+		public static DMultiPolygon GetRpcExtent(this RasterInformation rasterInfo)
 		{
 			using var transform = new RpcTransform(rasterInfo, rasterInfo.RpcParameters);
 			var corners = transform.GetCorners();

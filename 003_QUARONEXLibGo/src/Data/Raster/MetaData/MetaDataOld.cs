@@ -474,7 +474,7 @@ public class MetaDataOld
             {
                 // The no-data value passed here is null when the raster declares its own, and 0
                 // otherwise. For the exact path, 0 is then the value treated as outside the data.
-                return DataMasks.ComputeOuterDataRings(raster.GetFullRaster()[band], raster.FullRasterInfo.HasNoDataVal ? null : 0);
+                return DataMasks.ComputeOuterDataRings(raster.GetFullRaster()[band], raster.FullRasterInfo.HasNoDataVal ? null : 0, 1.0);
             }
 
             // The approximate path gets an explicit no-data value: the raster's own if declared,

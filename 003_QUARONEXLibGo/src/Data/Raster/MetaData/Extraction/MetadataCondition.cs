@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
+using QUARONEX.LibGo.Helpers;
 #nullable enable
 namespace QUARONEX.LibGo.Data.Raster.MetaData.Extraction
 {

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
-using ProjNet.CoordinateSystems;
 
 namespace QUARONEX.LibGo.Data.Raster.MetaData.Extraction
 {

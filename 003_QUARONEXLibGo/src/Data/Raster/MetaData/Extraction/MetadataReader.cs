@@ -99,8 +99,9 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData.Extraction
 			if ( double.IsNaN ( metaData.SunEl ) || double.IsNaN ( metaData.SunAz ) ) {
 				DPoint? point = metaData.Extent?.ComputeCentroid ( GeoOpCheckMode.DefaultValidateOnly );
 				// Without an extent convertible to WGS84 the angles stay NaN.
-				if ( point?.ToWGS84 () != null ) {
-					SunPosition.CalculateSunPosition ( metaData.Date, point.Y, point.X, out double azimuth, out double elevation );
+				DPoint? pointWgs84 = point?.ToWGS84 ();
+				if ( pointWgs84 != null ) {
+					SunPosition.CalculateSunPosition ( metaData.Date, pointWgs84.Y, pointWgs84.X, out double azimuth, out double elevation );
 					metaData.SunAz = azimuth;
 					metaData.SunEl = elevation;
 				}

@@ -40,10 +40,10 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData.Extraction
 				case RasterInfoFunction.ProjectionName:
 					return this.RasterLevels.FullRasterInfo.SpatRef.Name;
 				case RasterInfoFunction.PixelType:
-					return this.RasterLevels.FullRasterInfo.PixelType.ToInvariantString();
+					return QUARONEX.LibGo.Raster.RasterPixelTypeExtensions.ToInvariantString(this.RasterLevels.FullRasterInfo.PixelType);
 				
 				case RasterInfoFunction.ExtentWKT:
-					return GeometryConverter.WktConverter.ToSource(this.RasterLevels.FullRasterInfo.GetExtentPolygon());
+					return GeometryConverter.WktConverter.ToSource(this.RasterLevels.FullRasterInfo.GetExtentPolygon(), this.RasterLevels.FullRasterInfo.SpatRef);
 				case RasterInfoFunction.SimpleExtent:
 					return this.RasterLevels.FullRasterInfo.GetExtentPolygon();
 

@@ -11,6 +11,7 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster.MetaData.Extraction;
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.Raster.MetaData.Helpers;
 
