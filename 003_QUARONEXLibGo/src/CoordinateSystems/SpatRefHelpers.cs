@@ -66,8 +66,14 @@ public static class SpatRefHelpers
 	/// <summary>WGS 84 earth-centred, earth-fixed (EPSG:4978).</summary>
 	public static ISpatRef Ecef => ecef ??= CreateFromEpsg(4978);
 
+	/// <summary>
+	/// A blank WKT (e.g. a dataset without a reference system) gives null, as the factories give,
+	/// without needing one.
+	/// </summary>
 	public static ISpatRef CreateFromWkt(string wkt, bool checkToWgs84Units = true)
 	{
+		if (string.IsNullOrWhiteSpace(wkt))
+			return null;
 		return SpatRefFactory.CreateFromWkt(wkt, checkToWgs84Units);
 	}
 

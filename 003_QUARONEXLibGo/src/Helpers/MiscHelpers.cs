@@ -126,6 +126,8 @@ namespace QUARONEX.LibGo.Helpers
         /// </summary>
         public static T DivRoundUp<T>(T a, T b) where T : IBinaryInteger<T> => (a + b - T.One) / b;
 
+        public static Indices.Index2 DivRoundUp(Indices.Index2 a, Indices.Index2 b) => a.DivRoundUp(b);
+
         public static bool IsPowerOfTwo(ulong value) => BitOperations.IsPow2(value);
 
         /// <summary>

@@ -73,6 +73,18 @@ namespace QUARONEX.LibGo.Indices
 		}
 
 		/// <summary>
+		/// Adds startOffset to Start and endOffset to End, e.g. a filter's extent (-1,-1)..(1,1)
+		/// widens the extent by one pixel on each side.
+		/// </summary>
+		public void Adjust(Index2 startOffset, Index2 endOffset)
+		{
+			Start.X += startOffset.X;
+			Start.Y += startOffset.Y;
+			End.X += endOffset.X;
+			End.Y += endOffset.Y;
+		}
+
+		/// <summary>
 		/// Cuts the extent into parts of at most partWidth x partHeight, row by row
 		/// </summary>
 		public static IEnumerable<IndexExtent> EnumerateParts(IndexExtent extent, int partWidth, int partHeight)

@@ -59,7 +59,7 @@ public static class ExtentExtensions
 		_this.Max.Y += len;
 	}
 
-	public static void Expand(ref this Extent _this, double x, double y, bool asRatio)
+	public static void Expand(ref this Extent _this, double x, double y, bool asRatio = false)
 	{
 		if (asRatio)
 		{

@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
@@ -26,7 +27,7 @@ namespace QUARONEX.LibGo.Data.Raster
         {
             // Dispatches on the calculator's pixel type; byte is only the placeholder type
             // argument for the generic helper.
-            return Generics.Call<SharedUsageOffer<RasterCalculator>, string, string, IRasterReaderWriter>(createCalculatedReaderGenHelper<byte>, calculatorOffer, filePath, name, RasterInformation.GetPixelType(calculatorOffer.Resource.RasterInfo.PixelType));
+            return (IRasterReaderWriter)Generics.Call<SharedUsageOffer<RasterCalculator>, string, string, IRasterReaderWriter>(createCalculatedReaderGenHelper<byte>, calculatorOffer, filePath, name, RasterInformation.GetPixelType(calculatorOffer.Resource.RasterInfo.PixelType));
         }
 
         private static IRasterReaderWriter createCalculatedReaderGenHelper<TPixelType>(SharedUsageOffer<RasterCalculator> calculatorOffer, string filePath, string name) where TPixelType : unmanaged, IBinaryNumber<TPixelType>
@@ -140,7 +141,7 @@ namespace QUARONEX.LibGo.Data.Raster
         {
         }
 
-        public override BandStats? TryGetBandStats(ProcessInfo? processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
+        public override BandStats? TryGetBandStats(ProcessInfo processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)
         {
             // Approximate stats are only given for exact requests without histograms on the base
             // level; other cases return null.
@@ -180,6 +181,52 @@ namespace QUARONEX.LibGo.Data.Raster
             }
             else
                 return null;
+        }
+
+        /// <summary>
+        /// Runs the calculator's functions for each pixel of the block on this reader's level; the
+        /// outputs of the functions, in order, are the bands, and a NaN output leaves initValue.
+        /// </summary>
+        public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+        {
+            InitBlock(blockSetup, block, false, initValue, allocatorMode);
+            var start = new Index2(block.BlockIndex.X * blockSetup.BlockSize.X, block.BlockIndex.Y * blockSetup.BlockSize.Y);
+            var bandPixels = new BlockPixels<TPixelType>[info.BandCount];
+            if (blockSetup.CombinedChannelIndices.IsNotDefault())
+            {
+                foreach (var chancom in blockSetup.CombinedChannelIndices)
+                    bandPixels[chancom.BandIndex] = new BlockPixels<TPixelType>(block, chancom.DataIndex, start, info, noDataInfo);
+            }
+            else
+                bandPixels[bandIndex] = new BlockPixels<TPixelType>(block, 0, start, info, noDataInfo);
+            var extent = bandPixels.First(p => p != null).GetIndexExtent();
+
+            using var functions = new RasterCalculatorFunctions(new PixelIndex(info, ProcessInfo.NoDialog, level), calculatorUsage.Resource.FunctionCreators);
+            PixelIndex pixelIndex = functions.PixelIndex;
+            for (int y = extent.Start.Y; y <= extent.End.Y; y++)
+            {
+                pixelIndex.Y = y;
+                for (int x = extent.Start.X; x <= extent.End.X; x++)
+                {
+                    pixelIndex.X = x;
+                    int b = 0;
+                    foreach (RasterCalculatorFunction function in functions.Functions)
+                    {
+                        function.Compute();
+                        double[] output = function._output;
+                        for (int i = 0; i < output.Length; i++, b++)
+                        {
+                            if (bandPixels[b] != null && !double.IsNaN(output[i]))
+                                bandPixels[b].SetValueUnsafe(x, y, Generic.FromDouble<TPixelType>(output[i]));
+                        }
+                    }
+                }
+            }
+        }
+
+        public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
+        {
+            throw new NotSupportedException();
         }
 
         public override IRasterReaderWriter<TPixelType> GetRasterReaderForLvl(int newLevelIdx, ResamplingTypes resampleType)

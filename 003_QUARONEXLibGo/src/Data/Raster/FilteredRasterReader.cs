@@ -150,6 +150,35 @@ public sealed class FilteredRasterReader<TPixelType>
     }
 
     /// <summary>
+    /// Each pixel of the block gets the kernel applied around the same pixel of the source band;
+    /// where the kernel gives no value, the no-data value is written if insertNoData is set.
+    /// </summary>
+    public void FillBlock(int bandIndex, bool insertNoData, BlockPixels<TPixelType> targetBlock)
+    {
+        var extent = targetBlock.GetIndexExtent();
+        using var source = origRaster[bandIndex].GetPixels();
+        double noData = targetBlock.NoDataInfo.DoubleNoDataValue;
+        for (int y = extent.Start.Y; y <= extent.End.Y; y++)
+        {
+            for (int x = extent.Start.X; x <= extent.End.X; x++)
+            {
+                if (source.TryGetInterpolatedValue(filterKernel, x, y, out double value))
+                    targetBlock.SetDoubleClamped(x, y, value);
+                else if (insertNoData)
+                    targetBlock.SetDouble(x, y, noData);
+            }
+        }
+    }
+
+    public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+        => FillBlockFromOther(this, blockSetup, bandIndex, block, initValue, allocatorMode);
+
+    public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
+    {
+        throw new NotSupportedException();
+    }
+
+    /// <summary>
     /// If stats are already cached return them, otherwise return <c>null</c>.
     /// </summary>
     public override BandStats TryGetBandStats(ProcessInfo processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode)

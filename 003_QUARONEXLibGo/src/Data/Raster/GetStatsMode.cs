@@ -15,5 +15,6 @@ public enum GetStatsMode : byte {
 	ComputeHistogram = 4,
 	Approx = Approximate,
 	Full_Without_Hist = Full,
+	Exact = Full,
 	FromUnusedRasterLevel = Approximate,
 }

@@ -5,12 +5,14 @@ using System.Linq;
 using System.Numerics;
 using System.Threading.Tasks;
 using System.Xml;
+using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
+using PinnedSpan = QUARONEX.LibGo.Helpers.PinnedSpan;
 
 namespace QUARONEX.LibGo.Data.Raster
 {
@@ -412,6 +414,97 @@ namespace QUARONEX.LibGo.Data.Raster
                     buffer[count++] = sourceBand;
             }
             return buffer.Slice(0, count);
+        }
+
+        /// <summary>
+        /// The block starts with initValue; each item whose pixel range meets the block then writes
+        /// its valid pixels over it in item order (the overview, where used, supplies the pixels of
+        /// every item's area). A clipped item is read into a scratch block and copied inside its
+        /// clip polygon, feathered at the polygon's border; a failing item is reported and skipped.
+        /// </summary>
+        public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+        {
+            InitBlock(blockSetup, block, false, initValue, allocatorMode);
+            var start = new Index2(block.BlockIndex.X * blockSetup.BlockSize.X, block.BlockIndex.Y * blockSetup.BlockSize.Y);
+            if (blockSetup.CombinedChannelIndices.IsNotDefault())
+            {
+                foreach (var chancom in blockSetup.CombinedChannelIndices)
+                    fillBand(chancom.BandIndex, new BlockPixels<TPixelType>(block, chancom.DataIndex, start, Info, noDataInfo), initValue);
+            }
+            else
+                fillBand(bandIndex, new BlockPixels<TPixelType>(block, 0, start, Info, noDataInfo), initValue);
+        }
+
+        private void fillBand(int band, BlockPixels<TPixelType> target, TPixelType initValue)
+        {
+            var targetExtent = target.GetIndexExtent();
+            foreach (MosaicReaderItem<TPixelType> item in this.rasterReaders)
+            {
+                try
+                {
+                    if (item.GetMappedSourceBandIndex(band) == -1)
+                        continue;
+                    var cutExtent = IndexExtent.Intersect(in item.IndexExtent, in targetExtent);
+                    if (cutExtent.isEmpty)
+                        continue;
+
+                    bool clipped = false;
+                    DMultiPolygon clipPoly = null, featherPoly = null;
+                    DPolyline featherLines = null;
+                    if (item.ClipPolygonInPixelSpace != null)
+                    {
+                        // pixel centres lie on whole numbers, so the cells of the cut reach half a pixel beyond it
+                        var clipCutOut = new Extent(cutExtent.Start.X - 0.5, cutExtent.Start.Y - 0.5, cutExtent.End.X + 0.5, cutExtent.End.Y + 0.5);
+                        var clipBoundCutOut = new DSinglePolygon(clipCutOut, null);
+                        var curClipPoly = DGeometry.GetPolygonComponents(GeometryOperator.ComputeIntersection(clipBoundCutOut, item.ClipPolygonInPixelSpace, true));
+                        if (curClipPoly == null)
+                            continue;
+                        clipPoly = curClipPoly;
+                        if (item.FeatheringPixels > 0)
+                            clipPoly = DGeometry.GetPolygonComponents(GeometryOperator.ComputeIntersection(clipBoundCutOut, item.UnFeatheredPolygonInPixelSpace, true));
+                        // a single hole-free rectangle of the cut-out's area: the item covers the cut fully
+                        if (clipPoly == null || clipPoly.Polygons.Length != 1 || clipPoly.Polygons[0].InRings.Length != 0 || clipPoly.Polygons[0].ExRing.PointCount != 5
+                            || Math.Abs(clipPoly.Area - clipCutOut.Height * clipCutOut.Width) > 1)
+                        {
+                            clipped = true;
+                            if (item.FeatheringPixels > 0)
+                            {
+                                var globalClipCutOut = clipCutOut;
+                                globalClipCutOut.Expand(item.FeatheringPixels);
+                                featherPoly = DGeometry.GetPolygonComponents(GeometryOperator.ComputeDifference(curClipPoly, clipPoly, true));
+                                featherLines = DGeometry.GetLineComponents(GeometryOperator.ComputeIntersection(new DSinglePolygon(globalClipCutOut, null),
+                                    item.ClipPolygonInPixelSpace.ToPolyline(false, false), true));
+                            }
+                        }
+                    }
+
+                    var source = this.overviewReader ?? item;
+                    int sourceBand = source.GetMappedSourceBandIndex(band);
+                    if (sourceBand == -1)
+                        continue;
+                    if (!clipped)
+                    {
+                        source.FillBlock(sourceBand, false, target);
+                        continue;
+                    }
+
+                    var size = target.GetSize();
+                    var scratch = new SingleRasterBlock<TPixelType>(size.X * size.Y * System.Runtime.CompilerServices.Unsafe.SizeOf<TPixelType>(), Index2.Zero, size,
+                        new LongIndex2(1, size.X), (long)size.X * size.Y, null, RasterBlockFlags.IsPinned, 0);
+                    InitBlock(new RasterBlockSetup(size, true, false, 1, default), scratch, false, initValue, allocatorMode);
+                    using (scratch.pinnedData)
+                    {
+                        var scratchPixels = new BlockPixels<TPixelType>(scratch, 0, target.Start, Info, noDataInfo);
+                        source.FillBlock(sourceBand, false, scratchPixels);
+                        CopyClipped(scratchPixels, target, clipPoly, featherPoly, featherLines, item.FeatheringPixels);
+                    }
+                }
+                catch (OperationCanceledException) { throw; }
+                catch (Exception ex) // a failing item (e.g. a download not available) does not fail the block
+                {
+                    RasterReadingWriting.ContinueOnReadWriteError(this, targetExtent.Start.X, targetExtent.Start.Y, false, ex);
+                }
+            }
         }
 
         public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)

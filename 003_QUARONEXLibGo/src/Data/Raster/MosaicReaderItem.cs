@@ -29,6 +29,29 @@ public class MosaicReaderItem<TPixelType> : CachedItem
   public int FeatheringPixels { get; }
 
   /// <summary>
+  /// The item's clip polygon (map coordinates of the mosaic) is taken into the mosaic's pixel
+  /// space; with feathering, its core shrunk by the feather width is kept unblended.
+  /// </summary>
+  public MosaicReaderItem(OtherReaderCache<TPixelType> cacheManager, VirtualRasterItem rasterItem, MosaicRasterReader<TPixelType> targetReader,
+    IndexExtent indexExtent, int featheringPixels) : base(cacheManager)
+  {
+    this.cacheManager = cacheManager;
+    RasterItem = rasterItem;
+    this.targetReader = targetReader;
+    IndexExtent = indexExtent;
+    FeatheringPixels = featheringPixels;
+    if (rasterItem.ClipPolygon != null)
+    {
+      var info = targetReader.Info;
+      using var toPixel = new OffsetScaleTransform(new DVector2(-(info.Origin.X + 0.5 * info.CellSize.X), -(info.Origin.Y + (info.Height - 0.5) * info.CellSize.Y)),
+        new DVector2(1 / info.CellSize.X, -1 / info.CellSize.Y));
+      ClipPolygonInPixelSpace = rasterItem.ClipPolygon.CreateTransformedMultiPolygon(toPixel);
+      if (featheringPixels > 0)
+        UnFeatheredPolygonInPixelSpace = DGeometry.GetPolygonComponents(ClipPolygonInPixelSpace.ComputeBuffered(-featheringPixels));
+    }
+  }
+
+  /// <summary>
   /// A TargetBand of -1 maps every target band to the same index; otherwise only the matching
   /// target band maps to SourceBand and all others return -1.
   /// </summary>
@@ -164,7 +187,7 @@ public class MosaicReaderItem<TPixelType> : CachedItem
     readerUsage.Resource.FillBlock(sourceBandIndex, insertNoData, targetBlock);
   }
 
-  internal void AdviseRead(ProcessInfo? processInfo, ReadOnlySpan<int> sourceBands, IEnumerable<IndexExtent> tmpList)
+  internal void AdviseRead(ProcessInfo processInfo, ReadOnlySpan<int> sourceBands, IEnumerable<IndexExtent> tmpList)
   {
     using var readerUsage = CreateUsage();
     readerUsage.Resource.AdviseRead(processInfo, sourceBands, tmpList);

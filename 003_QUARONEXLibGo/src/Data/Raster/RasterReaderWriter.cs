@@ -456,7 +456,7 @@ namespace QUARONEX.LibGo.Data.Raster {
                     (this.GetRaster<DummyBandData<TPixelType>>, hasData, manager, new Type[] { bandDataType });
         }
 
-        public DataRaster<TPixelType, TBandData> GetRaster<TBandData>(bool hasData, ThreadSafeCacheManager? cacheManager) where TBandData : struct, IBandData<TPixelType>
+        public DataRaster<TPixelType, TBandData> GetRaster<TBandData>(bool hasData, ThreadSafeCacheManager? cacheManager = null) where TBandData : struct, IBandData<TPixelType>
             => new(this, cacheManager ?? ThreadSafeCacheManager.Global, new Band<TPixelType, TBandData>[info.BandCount], hasData);
 
         public virtual bool BlocksAreInitialized => true;

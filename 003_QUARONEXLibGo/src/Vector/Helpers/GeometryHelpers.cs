@@ -257,7 +257,7 @@ public static partial class GeometryHelpers
         return d;
     }
 
-    public static Extent ProjectExtent(Extent extent, ISpatRef fromSpatRef, ISpatRef toSpatRef)
+    public static Extent ProjectExtent(this Extent extent, ISpatRef fromSpatRef, ISpatRef toSpatRef)
     {
         if (!SpatRefHelpers.IsEqualOrCannotTransform(fromSpatRef, toSpatRef))
         {
