@@ -18,7 +18,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
     /// compiled (with the registered C# compiler) into a <see cref="RasterCalculatorFunction"/>
     /// whose Compute runs it, and its outputs follow those of the expressions before it.
     /// </summary>
-    public sealed class RasterCalculatorCreator
+    public sealed partial class RasterCalculatorCreator
     {
         public Setting<DVector2> Origin { get; set; }
         public Setting<DVector2> CellSize { get; set; }
@@ -35,7 +35,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
 
         public List<RasterCalculatorExpression> Expressions { get; } = new List<RasterCalculatorExpression>();
 
-        public RasterCalculator CreateRasterCalculator()
+        public RasterCalculator CreateRasterCalculator(IAskToCreatePyramid askToCreatePyramid = null)
         {
             if (Expressions.Count == 0)
                 throw new Exception("No expression defined");
@@ -66,7 +66,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
 
             var functionTypes = compile();
 
-            var inputCreator = new RasterCalculatorInputCreator(targetInfo);
+            var inputCreator = new RasterCalculatorInputCreator(targetInfo) { AskToCreatePyramid = askToCreatePyramid };
             var functionCreators = new List<RasterCalculatorFunctionCreator>();
             try
             {
@@ -104,6 +104,15 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                 sb.AppendLine($"public sealed class {classNames[i]} : global::{baseName}");
                 sb.AppendLine("{");
                 sb.AppendLine($"public {classNames[i]}(global::{typeof(RasterCalculatorInputsPixels).FullName} input, double[] output) : base(input, output) {{ }}");
+                // a parameter's name stands for its value at the current pixel
+                var parameters = expression.Parameters ?? new List<RasterCalculatorParameter>();
+                for (int p = 0; p < parameters.Count; p++)
+                {
+                    string parameterName = parameters[p].ParameterName;
+                    if (parameterName != null && System.Text.RegularExpressions.Regex.IsMatch(parameterName, "^[A-Za-z_][A-Za-z0-9_]*$")
+                        && parameters.FindIndex(q => q.ParameterName == parameterName) == p)
+                        sb.AppendLine($"private double {parameterName} => input[{p}];");
+                }
                 sb.AppendLine("public override void Compute()");
                 sb.AppendLine("{");
                 // unset outputs stay unwritten (NaN)
