@@ -112,7 +112,7 @@ namespace QUARONEX.LibGo.Helpers
         /// The square root, 0 for a negative value (a variance computed as mean of squares minus
         /// squared mean may come out slightly negative).
         /// </summary>
-        public static double SqrtSafe(double value) => value > 0 ? Math.Sqrt(value) : 0;
+        public static double SqrtSafe(this double value) => value > 0 ? Math.Sqrt(value) : 0;
 
         /// <summary>
         /// Acos of value clamped to [-1, 1], so rounding errors of a dot product give no NaN.

@@ -8,6 +8,11 @@ namespace QUARONEX.LibGo.Vector
 		[Pure]
 		public override readonly bool Equals(object obj) => obj is DBoundingBox other && Equals(other);
 
+		/// <summary>
+		/// The vector from Min to Max.
+		/// </summary>
+		public readonly DVector3 getDiag() => new DVector3(Max.X - Min.X, Max.Y - Min.Y, Max.Z - Min.Z);
+
 		public readonly DVector3 getCenter() => new DVector3((Min.X + Max.X) * 0.5, (Min.Y + Max.Y) * 0.5, (Min.Z + Max.Z) * 0.5);
 	}
 }

@@ -17,6 +17,8 @@ public sealed class BlobArray : IBinaryExportable
 
     internal int Count => blobs.Length;
 
+    public int BlobCount => blobs.Length;
+
     public BlobArray(StoredObject parent, int count)
     {
         Parent = parent;

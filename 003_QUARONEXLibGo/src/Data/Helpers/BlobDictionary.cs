@@ -56,6 +56,22 @@ public sealed class BlobDictionary : IBinaryExportable
         }, target);
     }
 
+    /// <summary>
+    /// A copy of all blobs under their keys in parent's storage, recompressed when useCompression
+    /// is given.
+    /// </summary>
+    public BlobDictionary CreateCopy(StoredObject parent, CompressionType? useCompression)
+    {
+        KeyValuePair<long, Blob>[] entries;
+        lock (blobs)
+            entries = blobs.ToArray();
+
+        var copy = new BlobDictionary(parent, entries.Length);
+        foreach (var (key, blob) in entries)
+            copy.blobs[key] = ChildBlobs.Copy(Parent, blob, parent, useCompression, blob.UncompressedLength);
+        return copy;
+    }
+
     public long GetTotalUncompressedSize() => Snapshot().Sum(b => (long)b.UncompressedLength);
 
     public long GetTotalCompressedSize() => Snapshot().Sum(b => (long)b.ActualLength);

@@ -4,6 +4,7 @@ namespace QUARONEX.LibGo.Data.Helpers {
 	/// Explicit values; keep the numbers stable.
 	/// </summary>
 	public enum ModelTextureFormat {
+		None = 0,
 		Jpeg = 1,
 		Png = 2,
 		DDS = 3

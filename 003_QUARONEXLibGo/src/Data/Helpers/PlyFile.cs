@@ -248,11 +248,11 @@ public sealed class PlyFile : IDisposable
                     case "property":
                         if ("list".Equals(parts[1], StringComparison.InvariantCultureIgnoreCase))
                         {
-                            baseElement.AddProperty(Generics.Call(createListProperty<int, int>, parts[4], parts[2], parts[3], getType(parts[2]), getType(parts[3])));
+                            baseElement.AddProperty((PlyBaseProperty)Generics.Call(createListProperty<int, int>, parts[4], parts[2], parts[3], getType(parts[2]), getType(parts[3])));
                         }
                         else
                         {
-                            baseElement.AddProperty(Generics.Call(createProperty<int>, parts[2], parts[1], getType(parts[1])));
+                            baseElement.AddProperty((PlyBaseProperty)Generics.Call(createProperty<int>, parts[2], parts[1], getType(parts[1])));
                         }
                         break;
                 }

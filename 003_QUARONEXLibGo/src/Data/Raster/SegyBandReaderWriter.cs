@@ -4,6 +4,7 @@ using System.Numerics;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
+using NumericConverters = QUARONEX.LibGo.Helpers.NumericConverters;
 
 namespace QUARONEX.LibGo.Data.Raster;
 

@@ -1,6 +1,7 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
+using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
@@ -10,24 +11,13 @@ using DummyNumber = QUARONEX.LibGo.Helpers.NumericConverters.DummyNumber;
 namespace QUARONEX.LibGo.Data.Raster;
 
 /// <summary>
-/// Exposes the sample depth of an opened trace file without its pixel type.
-/// </summary>
-public interface ISegyRasterReaderWriter
-{
-    /// <summary>
-    /// Depth of Samples
-    /// </summary>
-    double Depth { get; }
-}
-
-/// <summary>
 /// One column per trace and one row per sample. Read-only; the file stays open until Dispose.
 /// </summary>
 public sealed class SegyRasterReaderWriter<TPixelType> : RasterReaderWriter<TPixelType>, ISegyRasterReaderWriter where TPixelType :unmanaged, IBinaryNumber<TPixelType>
 {
     int dataFormat;
     FileStream? ds;
-    readonly PinnedSpan.PinnedAllocatorMode allocatorMode;
+    readonly PinnedAllocatorMode allocatorMode;
     
     readonly SegyBandReaderWriter.BaseBandReader<TPixelType> bandReader;
     readonly object lockObject = new object();
@@ -120,6 +110,26 @@ public sealed class SegyRasterReaderWriter<TPixelType> : RasterReaderWriter<TPix
     }
     public override RasterBlockSetup? NativeBlockSetup => null;
 
+    /// <summary>
+    /// Fills the block's samples from the traces it covers; reads are serialized because the band
+    /// reader shares one file stream and one trace buffer.
+    /// </summary>
+    public override void ReadBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block, TPixelType initValue)
+    {
+        InitBlock(blockSetup, block, false, initValue, this.allocatorMode);
+        var start = new Index2(block.BlockIndex.X * blockSetup.BlockSize.X, block.BlockIndex.Y * blockSetup.BlockSize.Y);
+        lock (this.lockObject)
+        {
+            if (blockSetup.CombinedChannelIndices.IsNotDefault())
+            {
+                foreach (var chancom in blockSetup.CombinedChannelIndices)
+                    this.bandReader.readBlock(start, block.GetBlockSpan(chancom.DataIndex));
+            }
+            else
+                this.bandReader.readBlock(start, block.GetBlockSpan(0));
+        }
+    }
+
     public override void WriteBlockInternal(RasterBlockSetup blockSetup, int bandIndex, RasterBlock<TPixelType> block)
     {
         throw new NotSupportedException();
@@ -152,7 +162,7 @@ public static class SegyRasterReaderHelpers
         // The raster extent is the unit square; map positions of traces are carried separately by
         // the shot points.
         var info = new RasterInformation(width, height, pixelType, tlf, 1, ul, lr, null);
-        return Generics.Call(CreateReader<DummyNumber>, filePath, info, dataFormat, 
+        return (ISegyRasterReaderWriter)Generics.Call(CreateReader<DummyNumber>, filePath, info, dataFormat, 
         baseHeight, sampleInterval, shotpoints,
         RasterInformation.GetPixelType(info.PixelType));
     }

@@ -72,7 +72,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                 {
                     // Per-band accumulated weights, so each cell holds the weighted mean of every
                     // value spread onto it.
-                    using (DataRaster weights = RasterCreator.CreateTmpRaster(new RasterInformation(raster, RasterPixelType.PT_FLOAT, noDataVal: 0d, bandCount: this.Zcols.Length), null))
+                    using (DataRaster weights = RasterCreator.CreateTmpRaster(new RasterInformation(raster, RasterPixelType.PT_FLOAT, noDataVal: 0d, BandCount: this.Zcols.Length), null))
                     {
                         float val;
                         int count = list.Count;

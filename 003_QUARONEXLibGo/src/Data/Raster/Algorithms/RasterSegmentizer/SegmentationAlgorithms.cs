@@ -92,7 +92,7 @@ public static partial class SegmentationAlgorithms
     ThreadSafeCacheManager? cacheManager = null)
   {
     // Dispatches to the generic overload that matches the raster's pixel and band data type.
-    return Generics.Call(getSmallRegionsGenHelper<DummyNumber, DummyBandData<DummyNumber>>,
+    return (List<Tuple<DMultiPolygon, double, int>>)Generics.Call(getSmallRegionsGenHelper<DummyNumber, DummyBandData<DummyNumber>>,
       processInfo, raster, skipValues, seedIndexExtent, maxPixelCount, neighbor8, maskPath, maskCreationOptions, keepMaskRaster, cacheManager,
       [raster.GetPixelType(), raster.GetBandDataType()])!;
   }
