@@ -27,7 +27,7 @@ public class MosaicRasterTests
             new VRFDataset(new RasterInformation(10, 3, RasterPixelType.PT_FLOAT, -1, 1, new DVector2(1000, 2000), new DVector2(2, 2), null),
                 [new VRFItem { FilePath = "t0.rale" }, new VRFItem { FilePath = "t1.rale" }], ResamplingTypes.NearestNeighbor).Save(vrf);
 
-            using var mosaic = VRFHelpers.OpenVrf(vrf, null).GetRaster(true);
+            using var mosaic = RasterCreator.OpenRasterFromFile(vrf, false);
             Assert.Equal(10, mosaic.Width);
             using var m = mosaic[0].GetPixels();
             Assert.Equal(112, m.GetDouble(2, 1));

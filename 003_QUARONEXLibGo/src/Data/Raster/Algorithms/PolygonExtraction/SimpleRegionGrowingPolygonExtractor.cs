@@ -430,7 +430,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.PolygonExtraction
                     using (var instance = DummyUsage.Create(lastInputRaster))
                     {
                         var frr = new FilteredRasterReader<float>(instance.OfferTransfer(), FilterKernel.Create(filterType, filterSize), processInfo.WorkerThreadCount);
-                        lastUsedFilteredRaster = frr.GetRaster(useCache: true, cacheManager, mode);
+                        lastUsedFilteredRaster = frr.GetRaster(true, cacheManager, mode);
                     }
                 }
             }
@@ -562,7 +562,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.PolygonExtraction
             var ret = new System.Collections.Generic.List<DMultiPolygon>();
             foreach (var polygon in polygons)
             {
-                ret.Add(polygon.GetValidMultiPolygon());
+                ret.Add(polygon.GetValidMultiPolygon(null));
             }
             return ret;
         }
