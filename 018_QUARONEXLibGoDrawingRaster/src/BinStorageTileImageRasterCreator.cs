@@ -44,7 +44,7 @@ public static class BinStorageTileImageRasterCreator
             // Limits the rendered area to the part of the full index extent that lies inside
             // fileExtent.
             if (fileExtent is not null)
-                indexExtent = render.GetRenderedRasterInfo().getClampedIndexExtent(fileExtent.Value);
+                indexExtent = render.GetRenderedRasterInfo().getIndexExtent(fileExtent.Value);
             var tempInfo = render.GetRenderedRasterInfo();
             var rasterInfoLevel = new RasterInformation(indexExtent.Width, indexExtent.Height, tempInfo.PixelType,
                 tempInfo.NullableNoDataValue, encoder.ResultingBandCount,
@@ -195,7 +195,7 @@ public static class BinStorageTileImageRasterCreator
                 var gdalBandStats = new BandStats(true, (long)nodataCount, statsComputer.min,
                     statsComputer.max,
                     dAvg, dStdDev, false);
-                gdalBandStats.hist = new(new(0, 0, new ULongBinArray(statsComputer.hist)));
+                gdalBandStats.hist = new ByteHistogram(new CombinableHistogramSetup(0, 0, new ULongBinArray(statsComputer.hist)));
                 rasterLevelStoredObj.BandStats[i] = gdalBandStats;
             }
         }
