@@ -56,7 +56,7 @@ public class VirtualRasterItem : CachedItem
         return bandStats;
     }
 
-    public BandStats? TryGetBandStats(ProcessInfo? processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode, bool adjusted)
+    public BandStats? TryGetBandStats(ProcessInfo? processInfo, int band, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode, bool adjusted = true)
     {
         if (bandStats == null)
         {

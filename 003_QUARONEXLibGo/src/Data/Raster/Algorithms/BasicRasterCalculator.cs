@@ -96,7 +96,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                     var allRasterBlocks = res_raster.GetAllBlocks(processInfo.WorkerThreadCount>1 ? SplitBlockMode.Lines : SplitBlockMode.None); // no splitting if one thread
                     // Progress counts up by one part per block, e.g. 4 parts add 0.25 each.
                     float progressIncrement = 1.0f / allRasterBlocks.GetPartCount();
-                    allRasterBlocks.RunForBlocks(processInfo, (targetBlock) =>
+                    allRasterBlocks.RunForBlocks(processInfo, ((Index2 Pos, IndexExtent ExtentRes) targetBlock) =>
                     {
 
                         // Each block opens its own pixel readers, so parallel blocks do not share
