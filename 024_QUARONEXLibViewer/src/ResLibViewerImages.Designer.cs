@@ -71,6 +71,10 @@ public class ResLibViewerImages
 	public static Bitmap LayoutLayer => (Bitmap)ResourceManager.GetObject("LayoutLayer", resourceCulture);
 	public static Bitmap MainGraphicsLayer => (Bitmap)ResourceManager.GetObject("MainGraphicsLayer", resourceCulture);
 	public static Bitmap MainGroupLayer => (Bitmap)ResourceManager.GetObject("MainGroupLayer", resourceCulture);
+	public static Bitmap MapAdd => (Bitmap)ResourceManager.GetObject("MapAdd", resourceCulture);
+	public static Bitmap MapControlPan => (Bitmap)ResourceManager.GetObject("MapControlPan", resourceCulture);
+	public static Bitmap MapControlZoomIn => (Bitmap)ResourceManager.GetObject("MapControlZoomIn", resourceCulture);
+	public static Bitmap MapControlZoomOut => (Bitmap)ResourceManager.GetObject("MapControlZoomOut", resourceCulture);
 	public static Bitmap MapLayer => (Bitmap)ResourceManager.GetObject("MapLayer", resourceCulture);
 	public static Bitmap Minus => (Bitmap)ResourceManager.GetObject("Minus", resourceCulture);
 	public static Bitmap Missing => (Bitmap)ResourceManager.GetObject("Missing", resourceCulture);

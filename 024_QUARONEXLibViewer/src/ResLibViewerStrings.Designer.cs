@@ -54,6 +54,7 @@ public class ResLibViewerStrings
 	public static string Add_raster_as_separate_layer => ResourceManager.GetString("Add_raster_as_separate_layer", resourceCulture);
 	public static string Add_raster_to_catalog => ResourceManager.GetString("Add_raster_to_catalog", resourceCulture);
 	public static string Add_selected_filepaths_as_layer => ResourceManager.GetString("Add_selected_filepaths_as_layer", resourceCulture);
+	public static string AddMap => ResourceManager.GetString("AddMap", resourceCulture);
 	public static string AlignWithRaster => ResourceManager.GetString("AlignWithRaster", resourceCulture);
 	public static string Align_View_to_Acquisition_Angle => ResourceManager.GetString("Align_View_to_Acquisition_Angle", resourceCulture);
 	public static string Alignment => ResourceManager.GetString("Alignment", resourceCulture);
@@ -195,6 +196,7 @@ public class ResLibViewerStrings
 	public static string Pan_Left => ResourceManager.GetString("Pan_Left", resourceCulture);
 	public static string Pan_Right => ResourceManager.GetString("Pan_Right", resourceCulture);
 	public static string Pan_Up => ResourceManager.GetString("Pan_Up", resourceCulture);
+	public static string PanMap => ResourceManager.GetString("PanMap", resourceCulture);
 	public static string PixelBorder => ResourceManager.GetString("PixelBorder", resourceCulture);
 	public static string PixelCenter => ResourceManager.GetString("PixelCenter", resourceCulture);
 	public static string Polygon => ResourceManager.GetString("Polygon", resourceCulture);
@@ -315,6 +317,8 @@ public class ResLibViewerStrings
 	public static string X_Min => ResourceManager.GetString("X_Min", resourceCulture);
 	public static string Y_Max => ResourceManager.GetString("Y_Max", resourceCulture);
 	public static string Y_Min => ResourceManager.GetString("Y_Min", resourceCulture);
+	public static string ZoomInMapControlLayer => ResourceManager.GetString("ZoomInMapControlLayer", resourceCulture);
+	public static string ZoomOutMapControlLayer => ResourceManager.GetString("ZoomOutMapControlLayer", resourceCulture);
 	public static string ZoomToSpecifiedPyramidLevel => ResourceManager.GetString("ZoomToSpecifiedPyramidLevel", resourceCulture);
 	public static string Zoom_To_Layer => ResourceManager.GetString("Zoom_To_Layer", resourceCulture);
 	public static string Zoom_to_Cut_Line => ResourceManager.GetString("Zoom_to_Cut_Line", resourceCulture);

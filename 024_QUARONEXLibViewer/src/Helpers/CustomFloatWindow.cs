@@ -52,14 +52,17 @@ namespace QUARONEX.LibViewer.Helpers
 			this.FormBorderStyle = FormBorderStyle.Sizable;
 			this.ShowInTaskbar = true;
 			this.ShowIcon = true;
+			// the served FloatWindow has no DefaultText/DefaultIcon to override
+			this.Text = DefaultText;
+			this.Icon = DefaultIcon;
 
 			ResumeLayout(false);
 			PerformLayout();
 		}
 		
-		protected override string DefaultText => ApplicationInfo.FullName;
+		protected string DefaultText => ApplicationInfo.FullName;
 
-		protected override System.Drawing.Icon DefaultIcon => GuiHelpers.DefaultFormIcon;
+		protected System.Drawing.Icon DefaultIcon => GuiHelpers.DefaultFormIcon;
 
 		[System.Diagnostics.DebuggerStepThrough]
 		protected override void WndProc(ref Message m)

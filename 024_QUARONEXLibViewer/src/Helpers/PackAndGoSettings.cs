@@ -139,12 +139,12 @@ namespace QUARONEX.LibViewer.Helpers {
                             projectXml.Save(memoryStream);
                             ArraySegment<byte> buffer = memoryStream.GetBufferForced();
                             StoredObject projectBlob = new SingleBlob(binStorageUsage.Resource, print ? "layoutproject" : "project");
-                            projectBlob.Write(buffer, buffer.Count, CompressionType.Brotli);
+                            projectBlob.Write(buffer, buffer.Count, CompressionType.BrotliOptimal);
                         }
                         if (protectionBytes != null)
                         {
                             StoredObject protectionBlob = new SingleBlob(binStorageUsage.Resource, "projectprotection");
-                            protectionBlob.Write(protectionBytes, protectionBytes.Length, CompressionType.Brotli);
+                            protectionBlob.Write(protectionBytes, protectionBytes.Length, CompressionType.BrotliOptimal);
                         }
                         ProcessInfo.LogInfo(string.Format(ResLibViewerStrings.Created_new_0_, Path.GetFileName(project.FilePath)));
                         chopCount = binStorageUsage.Resource.ChopCount;
@@ -198,12 +198,12 @@ namespace QUARONEX.LibViewer.Helpers {
                 return PathEx.Combine("[RelativeFolder]", packedPath);
             }
             string targetPath = GetFreeFileName(Path.Combine(subDir, FileHelpers.CleanFileName(Path.GetFileName(file), false)));
-            PackFileTo(file, targetPath, uncompressedSize, CompressionType.Brotli);
+            PackFileTo(file, targetPath, uncompressedSize, CompressionType.BrotliOptimal);
             packedFiles.Add(file, targetPath);
             return PathEx.Combine("[RelativeFolder]", targetPath);
         }
 
-        public void PackDataTo(Span<byte> data, string relTargetPath, long? uncompressedSize = null, CompressionType compressionType = CompressionType.Brotli)
+        public void PackDataTo(Span<byte> data, string relTargetPath, long? uncompressedSize = null, CompressionType compressionType = CompressionType.BrotliOptimal)
         {
             try
             {
@@ -235,7 +235,7 @@ namespace QUARONEX.LibViewer.Helpers {
             }
         }
 
-        public void PackFileTo(string sourcePath, string relTargetPath, long? uncompressedSize = null, CompressionType compressionType = CompressionType.Brotli)
+        public void PackFileTo(string sourcePath, string relTargetPath, long? uncompressedSize = null, CompressionType compressionType = CompressionType.BrotliOptimal)
         {
             try
             {

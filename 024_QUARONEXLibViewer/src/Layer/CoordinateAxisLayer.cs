@@ -598,6 +598,8 @@ namespace QUARONEX.LibViewer.Layer
 
         public override bool AllowKmlExport => false;
 
+        protected override string ExportKmlStyle(KmlExport kmlExport) => throw new NotSupportedException();
+
         public override bool AllowGpkgShapeExport => false;
 
         public static BaseLayer? ImportLayerFromXml(LayerExportImportSettings importSettings, XmlNode? xmlNode,

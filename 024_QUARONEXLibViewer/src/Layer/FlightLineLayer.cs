@@ -525,7 +525,7 @@ namespace QUARONEX.LibViewer.Layer {
         }
 
         [PropGrid]
-        [NumberEditorInfo(0, 1000, decimalPlaces: 2)]
+        [NumberEditorInfo(0, 1000, decimals: 2)]
         [Category("Symbology3D")]
         public float SizeMeter {
             get { return sizeMeter; }
@@ -540,7 +540,7 @@ namespace QUARONEX.LibViewer.Layer {
         }
 
         [PropGrid]
-        [NumberEditorInfo(0, 100, decimalPlaces: 2)]
+        [NumberEditorInfo(0, 100, decimals: 2)]
         [Category("Symbology3D")]
         public float SizeScene {
             get { return sizeScene; }

@@ -159,6 +159,8 @@ public class GridLayer : GraphicsElementLayer
 
   public override bool AllowKmlExport => false;
 
+  protected override string ExportKmlStyle(KmlExport kmlExport) => throw new NotSupportedException();
+
   public override bool AllowGpkgShapeExport => false;
 
   public override XmlNode ExportGraphicsToKml(KmlExport kmlExport)

@@ -356,6 +356,8 @@ namespace QUARONEX.LibViewer.Layer
 
 		public override bool AllowKmlExport => false;
 
+		protected override string ExportKmlStyle(KmlExport kmlExport) => throw new NotSupportedException();
+
 		public override XmlNode? ExportGraphicsToKml(KmlExport kmlExport)
 		{
 			return null;

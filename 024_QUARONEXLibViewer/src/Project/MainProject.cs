@@ -42,7 +42,7 @@ namespace QUARONEX.LibViewer.Project
 
         }
 
-        protected override void LoadAdditionalProjectSettings(ExportImportSettings importSettings, XmlNode projectNode, ImportErrorLogger errorLogger)
+        protected override void LoadAdditionalProjectSettings(LayerExportImportSettings importSettings, XmlNode projectNode, ImportErrorLogger errorLogger)
         {
             XmlNode settingsNode = projectNode.SelectSingleNode("Settings");
             if (settingsNode != null)
@@ -74,7 +74,7 @@ namespace QUARONEX.LibViewer.Project
         }
 
 
-        protected override void SaveAdditionalProjectSettings(ExportImportSettings exportSettings, XmlDocument xmlDoc, XmlNode projectNode)
+        protected override void SaveAdditionalProjectSettings(LayerExportImportSettings exportSettings, XmlDocument xmlDoc, XmlNode projectNode)
         {
             // While project settings are ignored, the stored copy is written back as read, so
             // saving does not drop settings the user chose not to apply.

@@ -278,7 +278,7 @@ public class ViewingSettings : BaseSettings
     [PropGrid]
     [Category("Symbology")]
     [Editor(typeof(ColorPickerEditor), typeof(System.Drawing.Design.UITypeEditor))]
-    [ColorPickerMode(canChangeAlphaChannel: false)]
+    [ColorPickerMode(withAlpha: false)]
     [TypeConverter(typeof(ColorPickerConverter))]
     public Color BackGroundColor
     {
