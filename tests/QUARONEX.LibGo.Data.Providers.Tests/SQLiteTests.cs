@@ -1,4 +1,7 @@
+using System.Buffers;
 using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Data.SQLite;
 using QUARONEX.LibGo.Helpers;
 
@@ -50,5 +53,43 @@ public class SQLiteTests
         {
             File.Delete(path);
         }
+    }
+
+    // The tile cache the program registers at start stores a tile in its SQLite database under the
+    // TMS cache folder; a second storage of the same name finds it there.
+    [Fact]
+    public void SQLiteTileCache_SavesAndFindsTile()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        Directory.CreateDirectory(folder);
+        RasterHelpers.SetTmsChacheFolderPath(folder);
+        TileCacheStorageHelpers.AddProvider(new DatabaseTileCacheStorageFactory(100));
+        byte[] tile = [1, 2, 3, 4, 5];
+        try
+        {
+            using (var storage = TileCacheStorageHelpers.GetTileCacheStorage("test layer", "SQLite", false)!)
+            {
+                var owner = MemoryPool<byte>.Shared.Rent(tile.Length);
+                tile.CopyTo(owner.Memory.Span);
+                storage.Resource.SaveTile(3, 4, 5, new SlicedOwner(owner, tile.Length));
+            }
+
+            using var reopened = TileCacheStorageHelpers.GetTileCacheStorage("test layer", "SQLite", false)!;
+            Assert.True(reopened.Resource.HasTileCached(3, 4, 5));
+            Assert.False(reopened.Resource.HasTileCached(3, 5, 4));
+            using var buffer = BufferHandler.CreateTemp<byte>();
+            Assert.True(reopened.Resource.GetTile(3, 4, 5, buffer));
+            Assert.Equal(tile, buffer.GetSpan().ToArray());
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    private sealed class SlicedOwner(IMemoryOwner<byte> owner, int length) : IMemoryOwner<byte>
+    {
+        public Memory<byte> Memory => owner.Memory[..length];
+        public void Dispose() => owner.Dispose();
     }
 }
