@@ -18,7 +18,11 @@ namespace QUARONEX.LibGo.Data.PointCloud {
 		Ascii = 0,
 		Las = 1,
 		Ply = 2,
-		Bst = 3
+		Bst = 3,
+		/// <summary>
+		/// The binary storage form under the name the viewer's packing writes.
+		/// </summary>
+		NativePointCloud = Bst
 	}
 
 }
