@@ -62,7 +62,7 @@ namespace QUARONEX.LibGo.Processing.Correlator {
         public string CheckCorrelConfig { get; set; }
 
         [PathProp(PathType.File, "xml")] [Option("outputConfig", Required = false, HelpText = "Path to an XML file containing the output settings. Multiple references possible.", Separator = ',')]
-        public List<EventualXml<SplitAndTileOutputConfig>> OutputConfigs { get; set; }
+        public IEnumerable<EventualXml<SplitAndTileOutputConfig>> OutputConfigs { get; set; }
 
         [Usage] public static IEnumerable<Example> UsageExamples {
             get {
@@ -118,7 +118,7 @@ namespace QUARONEX.LibGo.Processing.Correlator {
                     RpcRefinementConfig.SaveTo(keepDir);
                 File.Copy(RefCorrelConfig, Path.Combine(keepDir, Path.GetFileName(RefCorrelConfig)), true);
                 File.Copy(CheckCorrelConfig, Path.Combine(keepDir, Path.GetFileName(CheckCorrelConfig)), true);
-                OutputConfigs?.ForEach(c => c.SaveTo(keepDir));
+                foreach (var c in OutputConfigs ?? []) c.SaveTo(keepDir);
 
                 RpcTransform rpcTransform = null;
                 // The filters must be set before the tables are reset or written to. Otherwise

@@ -39,7 +39,7 @@ public class CreateQuicklookApp : RasterCreationApp<AppResult> {
     public double CellsizeFactor { get; set; } = 20;
 
     [Option(HelpText = "The 0 based indices of the bands to be used. Leave empty to use all input bands in the original order. Only the first three bands are used for jpeg, png and webp.")]
-    public List<int> UsedBands { get; set; }
+    public IEnumerable<int> UsedBands { get; set; }
 
     [PathProp(PathType.FileCreate, "GeoTIFF (*.tif)|*.tif|ERDAS Image(*.img)|*.img|JPEG(*.jpg)|*.jpg|PNG(*.png)|*.png|WebP(*.webp)|*.webp", "RasterOutput", true)]
     [Option("output", Required = true, HelpText = "The path for the output raster file.")]
@@ -169,7 +169,7 @@ public class CreateQuicklookApp : RasterCreationApp<AppResult> {
         }
 
         int[] usedBands = RasterHelpers.GetDefaultMapping(raster.BandCount);
-        if (UsedBands != null && UsedBands.Count > 0) {
+        if (UsedBands != null && UsedBands.Any()) {
             usedBands = UsedBands.ToArray();
         }
 

@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.AppRunner;
+using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.AppRunner;
 using QUARONEX.LibGo.Helpers;
 
@@ -38,6 +39,19 @@ public class AppParserTests
         Assert.False(parsed);
         Assert.Contains("Required option 'input' is missing.", output);
         Assert.Contains("The path to the raster file to be processed.", output);
+    }
+
+    [Fact]
+    public void ListOptionReachesTheApp()
+    {
+        var writer = new StringWriter();
+        using var disposables = new Disposables();
+        var parsed = AppParser.ParseCommandLine(["--run", "CreatePyramidsAndStats", "--input", "in.tif", "--pyramidFactors", "2", "4"], false, writer, disposables, out var app);
+        using (app)
+        {
+            Assert.True(parsed, writer.ToString());
+            Assert.Equal([2, 4], ((CreatePyramidsAndStatsApp)app).PyramidFactors!);
+        }
     }
 
     [Fact]

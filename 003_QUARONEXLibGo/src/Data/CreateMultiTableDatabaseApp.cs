@@ -23,7 +23,7 @@ public class CreateMultiTableDatabaseApp : LibGoApp<AppResult>
 {
 	[PathProp(PathType.FileOpen, "<VECTOR>", returnIfInvalid: true)]
 	[Option("table", Required = true, HelpText = "The path to the input tables.")]
-	public List<EventualTable>? InputTables { get; set;}
+	public IEnumerable<EventualTable>? InputTables { get; set;}
 	
 	[PathProp(PathType.FileCreate, "GeoPackage|*.gpkg", "VectorOutput", returnIfInvalid: true)]
 	[Option("output", Required = true, HelpText = "The path for the output file. If the output is a directory, the input will be exported as shapes.")]
@@ -52,7 +52,7 @@ public class CreateMultiTableDatabaseApp : LibGoApp<AppResult>
 				
 				inputTables.Add(FeatureTableHelpers.ExportFeatureTable(processInfo, curOutputPath, item.TableName, item, null, item.DestSpatRef, item.ShapeType, item.ZAware, null, new FeatureTableCreationOptions(true, null, null), null));
 
-				pb?.IncrementProgress(1d / InputTables.Count);
+				pb?.IncrementProgress(1d / InputTables.Count());
 
 				processInfo.ThrowIfCancellationRequested();
 			}

@@ -55,7 +55,7 @@ public class CreatePyramidsAndStatsApp : LibGoApp<AppResult>
 	[Option("pyramidLevelSkips", Default = 1)]
 	public int NumberOfPyramidLevelSkips { get; set;} = 1;
 	[Option("pyramidFactors")]
-	public List<int>? PyramidFactors { get; set;}
+	public IEnumerable<int>? PyramidFactors { get; set;}
 	[Option("definedPyramidSize", Default = 2_000_000L)]
 	public long DefinedPyramidSize { get; set;} = 2_000_000;
 	[Option("rrd", Default = false, HelpText = "Whether pyramid in rrd format will be created.")]

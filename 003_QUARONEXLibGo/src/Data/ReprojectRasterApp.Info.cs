@@ -27,7 +27,7 @@ namespace QUARONEX.LibGo.Data
             ISpatRef targetSpatRef = string.IsNullOrWhiteSpace(config.TargetSpatialReference) ? sourceSpatRef : SpatRefHelpers.CreateFromFileOrString(config.TargetSpatialReference);
             double? noData = config.OverrideNoData ?? DataRaster.GetTransformedNoDataValue(inputRaster);
 
-            indexMapping = (config.UsedBands != null && config.UsedBands.Count > 0) ? config.UsedBands.ToArray() : Enumerable.Range(0, inputRaster.BandCount).ToArray();
+            indexMapping = (config.UsedBands != null && config.UsedBands.Any()) ? config.UsedBands.ToArray() : Enumerable.Range(0, inputRaster.BandCount).ToArray();
 
             RasterInformation sourceInfo = ReferenceEquals(sourceSpatRef, inputRaster.SpatRef) ? inputRaster : new RasterInformation(inputRaster, sourceSpatRef);
 

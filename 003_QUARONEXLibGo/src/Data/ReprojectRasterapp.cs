@@ -156,7 +156,7 @@ namespace QUARONEX.LibGo.Data
             public int ExtentBuffer { get; set; }
 
             [Option("usedBands", HelpText = "The 0 based indices of the bands to be used. Leave empty to use all input bands.")]
-            public List<int> UsedBands { get; set; }
+            public IEnumerable<int> UsedBands { get; set; }
         }
     }
 }

@@ -50,14 +50,14 @@ public abstract class BaseCsPanSharpeningOptions : BasePanSharpeningOptions
     public bool AutoIntensityWeights { get; set; } = true;
     [Option(Required = false, HelpText =
         "The intensity weights. Only used when AutoIntensityWeights is disabled.", Default = null)]
-    public List<float>? IntensityWeights { get; set; } = null;
+    public IEnumerable<float>? IntensityWeights { get; set; } = null;
 
     public override void CheckOptions(int bandCount)
     {
         // Manual weights must give exactly one weight per MS band.
         if (!AutoIntensityWeights)
         {
-            if (IntensityWeights == null || IntensityWeights.Count != bandCount)
+            if (IntensityWeights == null || IntensityWeights.Count() != bandCount)
                 throw new Exception(
                     "The number of intensity weights does not match the band count.");
         }

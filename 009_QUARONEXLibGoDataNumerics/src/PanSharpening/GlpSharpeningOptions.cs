@@ -12,7 +12,7 @@ public class GlpSharpeningOptions : BaseMraSharpeningOptions
     [Option(Required = false, HelpText =
         "The values of the amplitude response at the Nyquist frequency " +
         "for each MS band. When not specified, 0.29 is used for each band.")]
-    public List<float>? GNyq { get; set; } = null;
+    public IEnumerable<float>? GNyq { get; set; } = null;
     [Option(Required = false, HelpText =
         "Whether the filtered PAN should be resampled to MS resolution and back to PAN resolution. " +
         "Only possible for special ratio between PAN and MS.", Default = false)]
@@ -28,7 +28,7 @@ public class GlpSharpeningOptions : BaseMraSharpeningOptions
     {
         // An empty or missing list falls back to the default per band, so only a list of the wrong
         // nonzero length is rejected.
-        if (GNyq != null && GNyq.Count != 0 && GNyq.Count != bandCount)
+        if (GNyq != null && GNyq.Any() && GNyq.Count() != bandCount)
             throw new Exception("The number of GNyq parameters does not match the band count.");
     }
 

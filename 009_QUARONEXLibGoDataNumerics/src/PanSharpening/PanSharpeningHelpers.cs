@@ -661,7 +661,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                     float[] gnyq;
                     // Without per band GNyq values, 0.29 is used for every band. It is the Nyquist
                     // gain passed to GetLowPassFilterLine.
-                    if (fusionHelper_glp.GNyq == null || fusionHelper_glp.GNyq.Count == 0)
+                    if (fusionHelper_glp.GNyq == null || !fusionHelper_glp.GNyq.Any())
                     { gnyq = Enumerable.Repeat(0.29f, bandCount).ToArray(); }
                     else
                     { gnyq = fusionHelper_glp.GNyq.ToArray(); }

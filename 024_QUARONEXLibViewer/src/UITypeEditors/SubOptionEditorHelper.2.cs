@@ -238,7 +238,7 @@ namespace QUARONEX.LibViewer.UITypeEditors {
         } else if (prop.PropertyType.IsGenericType && prop.PropertyType.GetGenericTypeDefinition() == typeof(EventualXml<>)) {
           prop.SetAttribute(new EditorAttribute(typeof(EditorFuncTypeEditor), typeof(UITypeEditor)));
           prop.setAttribute(new EditorFuncAttribute(EventualXmlEditorHelper.GetEditorFunc(prop.PropertyType.GetGenericArguments()[0], prop.DisplayName), disposables));
-        } else if (prop.PropertyType.IsGenericType && prop.PropertyType.GetGenericTypeDefinition() == typeof(List<>)) {
+        } else if (prop.PropertyType.IsGenericType && (prop.PropertyType.GetGenericTypeDefinition() == typeof(List<>) || prop.PropertyType.GetGenericTypeDefinition() == typeof(IEnumerable<>))) {
           Type itemType = prop.PropertyType.GetGenericArguments()[0];
           // Every list gets the generic item string converter unless a number list converter is
           // set instead. Because this attribute is set after the type-specific ones, it is the

@@ -7,7 +7,7 @@ using System.Linq;
 namespace QUARONEX.LibGo.PropertyBag.TypeConverter;
 
 /// <summary>
-/// Shows a List&lt;T&gt; as semicolon-separated text and reads such text back into a new list.
+/// Shows a List&lt;T&gt; (or any sequence of T) as semicolon-separated text and reads such text back into a new list.
 /// </summary>
 public class NumberListConverter<T> : System.ComponentModel.TypeConverter
 {
@@ -17,7 +17,7 @@ public class NumberListConverter<T> : System.ComponentModel.TypeConverter
     }
     public override object ConvertTo(ITypeDescriptorContext? context, CultureInfo? culture, object? value, System.Type destinationType)
     {
-        if(value is List<T> list)
+        if(value is IEnumerable<T> list)
         {
             // Items use the current culture, so with a comma decimal separator 1.5 shows as 1,5.
             return string.Join(';', list.Select(a => Convert.ToString(a)));

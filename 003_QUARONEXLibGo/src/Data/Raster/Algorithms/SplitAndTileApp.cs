@@ -38,7 +38,7 @@ public class SplitAndTileApp : LibGoApp<SplitAndTileAppResult>
         HelpText =
             "Path to an XML file containing the output settings. Multiple references possible.",
         Separator = ',')]
-    public List<EventualXml<SplitAndTileOutputConfig>> OutputConfigs { get; set; }
+    public IEnumerable<EventualXml<SplitAndTileOutputConfig>> OutputConfigs { get; set; }
 
     /// <summary>
     /// Writes the input once per output config: into the config's (or the transform's) spatial reference and cell

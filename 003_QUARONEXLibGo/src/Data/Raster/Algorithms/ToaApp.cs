@@ -45,22 +45,22 @@ public class ToaApp : RasterCreationApp<RasterAppResult>
         [Option("usedBands", Required = false,
             HelpText =
                 "The 0 based indices of original bands used in the input raster, or in other words, the indices of bias, gain and solorIR to be used in this process.", Separator = ';')]
-        public List<int> UsedBands { get; set; } = null!;
+        public IEnumerable<int> UsedBands { get; set; } = null!;
 
         [Option("gain", Required = true,
             HelpText =
                 "The gain values. Use UsedBands to specify which values should be used for the input raster band combination.", Separator = ';')]
-        public List<double> Gain { get; set; } = null!;
+        public IEnumerable<double> Gain { get; set; } = null!;
 
         [Option("bias", Required = true,
             HelpText =
                 "The bias values. Use UsedBands to specify which values should be used for the input raster band combination.", Separator = ';')]
-        public List<double> Bias { get; set; } = null!;
+        public IEnumerable<double> Bias { get; set; } = null!;
 
         [Option("solarIR", Required = true,
             HelpText =
                 "The solarIR values. Use UsedBands to specify which values should be used for the input raster band combination.", Separator = ';')]
-        public List<double> SolarIr { get; set; } = null!;
+        public IEnumerable<double> SolarIr { get; set; } = null!;
 
         /// <summary>
         /// Multiplies the reflectance before it is written, so fractional reflectance can be stored
