@@ -21,12 +21,12 @@ using System.Text;
 using Vortice.Direct3D11;
 using Vortice.DXGI;
 using Vortice.Mathematics;
-using BlendState = Vortice.Direct3D11.BlendState;
 using Buffer = glTFLoader.Schema.Buffer;
 using Image = glTFLoader.Schema.Image;
 using Material = glTFLoader.Schema.Material;
 
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibViewer.View3D.Mathematics;
 namespace QUARONEX.LibViewer.View3D.Helpers;
 
 public class Gltf1Loader : GltfLoader {

@@ -31,6 +31,7 @@ using Node = glTF2Loader.Schema.Node;
 using Scene = glTF2Loader.Schema.Scene;
 using Texture = glTF2Loader.Schema.Texture;
 using BoundingBox = Vortice.Mathematics.BoundingBox;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Helpers;
 

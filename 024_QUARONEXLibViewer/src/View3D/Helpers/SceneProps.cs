@@ -24,6 +24,8 @@ using QUARONEX.LibGo.Drawing.Vector.UITypeEditors;
 using System.Drawing.Design;
 using QUARONEX.LibViewer.View3D.Helpers.Symbols;
 using QUARONEX.LibViewer.Layer;
+using Color = System.Drawing.Color;
+using Material3D = QUARONEX.LibGo.Drawing.Vector.Material3D;
 using ModelData = QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelData;
 using Model = QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.Model;
 using ModelNode = QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelNode;

@@ -1,3 +1,4 @@
+using System.Numerics;
 using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibViewer.View3D.Helpers

@@ -22,7 +22,6 @@ using QUARONEX.LibViewer.View3D.Helpers.VRControllerModels;
 using QUARONEX.LibViewer.View3D.Helpers.VRTools;
 using QUARONEX.LibViewer.View3D.MultiUser;
 using Microsoft.Extensions.Logging;
-using static QUARONEX.LibGo.Logging.LoggerConfig;
 using Vortice;
 
 namespace QUARONEX.LibViewer.View3D.Helpers

@@ -13,6 +13,7 @@ using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibViewer.View3D.Helpers.CesiumTileset;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components;
 

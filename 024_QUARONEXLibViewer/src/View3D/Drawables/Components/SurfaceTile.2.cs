@@ -22,7 +22,6 @@ using Vortice.DXGI;
 using System.Collections.Generic;
 using System;
 using System.Threading;
-using QUARONEX.LibGo.Helpers.StreamExtensions;
 using System.Runtime.InteropServices;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components;

@@ -1,6 +1,8 @@
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Vector;
+using System.Numerics;
+using Vortice.Mathematics;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables

@@ -9,6 +9,7 @@ using System;
 using System.Numerics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.CesiumTileset
 {

@@ -18,7 +18,6 @@ using SharpGen.Runtime;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using Key = QUARONEX.LibViewer.View3D.Helpers.Shaders.Key;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 

@@ -13,7 +13,6 @@ using QUARONEX.LibGo.Numerics;
 using Vortice.DirectWrite;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Effects;
-using Vortice.WIC;
 using QUARONEX.LibGo.WinForms.Helpers;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering

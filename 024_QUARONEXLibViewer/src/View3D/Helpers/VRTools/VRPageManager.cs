@@ -16,6 +16,7 @@ using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Helpers.VRPages;
 using QUARONEX.LibViewer.View3D.Mathematics;
+using Size = System.Drawing.Size;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.VRTools
 {

@@ -24,6 +24,7 @@ using Grendgine.Collada.Enums;
 using Grendgine.Collada.Collada_FX.Technique_Common;
 using Grendgine.Collada.Collada_FX.Profiles.COMMON;
 using QUARONEX.LibViewer.View3D.Helpers;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.Collada;
 

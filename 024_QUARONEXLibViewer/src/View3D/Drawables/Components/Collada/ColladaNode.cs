@@ -3,6 +3,7 @@ using QUARONEX.LibViewer.View3D.Effects;
 using Silk.NET.Maths;
 
 using System.Collections.Generic;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.Collada
 {

@@ -18,6 +18,7 @@ using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using QUARONEX.LibViewer.View3D.Mathematics;
 using Microsoft.Extensions.Logging;
 using DirectXTexNet;
+using Matrix4x4d = Silk.NET.Maths.Matrix4X4<double>;
 using Vortice.Direct3D11;
 using Vortice.DXGI;
 using Vortice.Mathematics;
@@ -25,7 +26,7 @@ using Buffer = QUARONEX.LibViewer.View3D.Helpers.Buffer;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
 
-public sealed class Model : IInstanceRenderer
+public sealed class Model : IInstanceRenderer, IDisposableEx
 {
 	#region Debug Usage Tracking
 
@@ -560,7 +561,7 @@ public sealed class ModelImage
 	public readonly TextureSource Source;
 	public TextureOptions TextureOptions;
 
-	internal CachedItemUsage<TextureSourceAndOptions, TextureResource>? resourceUsage;
+	internal QUARONEX.LibViewer.View3D.Helpers.ContentLoading.CachedItemUsage<TextureSourceAndOptions, TextureResource>? resourceUsage;
 	internal TextureResource? resource => resourceUsage!.Item;
 	private ShaderResourceView<ID3D11Texture2D>? resourceView;
 

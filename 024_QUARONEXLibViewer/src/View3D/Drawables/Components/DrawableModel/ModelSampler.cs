@@ -38,6 +38,15 @@ public sealed partial class ModelSampler
         this.hashCode = descr.GetHashCode();
     }
 
+    public static bool operator ==(ModelSampler? left, ModelSampler? right)
+    {
+        if (ReferenceEquals(left, right))
+            return true;
+        if (left is null || right is null)
+            return false;
+        return left.hashCode == right.hashCode && left.Description.Equals(right.Description);
+    }
+
     public static bool operator !=(ModelSampler? left, ModelSampler? right)
     {
         return !(left == right);

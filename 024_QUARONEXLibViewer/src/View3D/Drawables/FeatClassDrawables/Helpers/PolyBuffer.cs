@@ -24,7 +24,7 @@ public abstract class PolyBuffer<TP> : IDisposable where TP : DGeometry
     public float LineRadius;
     public bool LinesAreTransparent;
 
-    public abstract IEnumerable<(DVector2 position, int idx, double distAtLine, PolyBufferPart<TP> Part, DPath path)> EnumerateLabelPoints(bool onlyOne, bool alongLines, double labelEvery);
+    public abstract IEnumerable<(DVector2 position, int segmentId, double segmentFactor, PolyBufferPart<TP> part, DPath path)> EnumerateLabelPoints(bool onlyOne, bool alongLines, double labelEvery);
 
     #region IDisposable Support
 

@@ -10,6 +10,7 @@ using System;
 using System.Numerics;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
 {

@@ -88,7 +88,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
             }
         }
 
-        public override IEnumerable<(DVector2 pos, int segmentId, double segmentFactor,
+        public override IEnumerable<(DVector2 position, int segmentId, double segmentFactor,
                                      PolyBufferPart<DLine> part, DPath path)> EnumerateLabelPoints(
                                                      bool onlyOne, bool alongLines, double labelEvery)
         {
