@@ -33,8 +33,8 @@ using QUARONEX.LibViewer.View3D.MultiUser;
 using Vortice.Direct3D11;
 using Vortice.DXGI;
 using static QUARONEX.LibViewer.View3D.Helpers.DrawNodes;
-using static QUARONEX.LibViewer.View3D.Helpers.VectorHelpers;
 using static QUARONEX.LibViewer.View3D.Helpers.VRSystemHelpers;
+using TreeViewAdv = QUARONEX.LibGo.WinForms.TreeViewAdv.TreeViewAdv;
 
 namespace QUARONEX.LibViewer.View3D
 {
