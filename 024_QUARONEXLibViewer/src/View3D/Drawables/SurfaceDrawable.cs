@@ -9,6 +9,7 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Drawables.Components;
 using QUARONEX.LibViewer.View3D.Drawables.Components.SurfaceTextures;
+using QUARONEX.LibViewer.View3D.Drawables.Elevation.ElVis;
 using QUARONEX.LibViewer.View3D.Drawables.TextureDrawables;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Enums;

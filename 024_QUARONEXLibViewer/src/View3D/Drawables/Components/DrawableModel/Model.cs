@@ -22,7 +22,6 @@ using Matrix4x4d = Silk.NET.Maths.Matrix4X4<double>;
 using Vortice.Direct3D11;
 using Vortice.DXGI;
 using Vortice.Mathematics;
-using Buffer = QUARONEX.LibViewer.View3D.Helpers.Buffer;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
 

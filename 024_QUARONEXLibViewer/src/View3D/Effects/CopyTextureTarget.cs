@@ -1,7 +1,7 @@
 using Vortice.Direct3D11;
 using Vortice.DXGI;
 
-namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
+namespace QUARONEX.LibViewer.View3D.Effects
 {
     /// <summary>
     /// A 2D texture of the given size, mip count and format with a render target view, for
