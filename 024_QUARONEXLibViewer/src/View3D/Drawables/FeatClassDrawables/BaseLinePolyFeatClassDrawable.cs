@@ -177,6 +177,18 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
             changedFeatures.Clear();
         }
 
+        /// <summary>
+        /// Takes the layer's height, offset, extrusion and line scale expressions afresh before the
+        /// buffers are generated; each is null when its value does not come from attributes.
+        /// </summary>
+        protected virtual void PrepareFeatureEntryGeneration(ref bool expressionError)
+        {
+            baseHeightExpression = featureLayer.ZValueMode == ZValueModeEnum.AttributeValues ? featureLayer.heightExpression?.GetExpression(ref expressionError) : null;
+            heightOffsetExpression = featureLayer.ZValueMode == ZValueModeEnum.RespectValueZ ? featureLayer.heightOffsetExpression?.GetExpression(ref expressionError) : null;
+            extrusionHeightExpression = featureLayer.ZValueModeExtrusion == ExtrusionHeightMode.AttributeValues ? featureLayer.extrusionHeightExpression?.GetExpression(ref expressionError) : null;
+            lineScaleExpression = DrawLines != 0 && featureLayer.LineScalingMode == AdditionalLineScalingMode.Scale ? featureLayer.scaleLineExpression?.GetExpression(ref expressionError) : null;
+        }
+
         protected void UpdateBuffers()
         {
             // Buffers are rebuilt lazily, from callers that read the cache. A full rebuild takes

@@ -68,6 +68,24 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
             return DBoundingBox.Empty;
         }
 
+        /// <summary>The box of all features, computed on first use and kept until invalidateBBox.</summary>
+        public override DBoundingBox WorldBBox
+        {
+            get
+            {
+                if (_worldBBox is null)
+                {
+                    DBoundingBox bbox = DBoundingBox.Empty;
+                    foreach (var entry in EnumerateFeatures())
+                    {
+                        bbox.Include(entry.WorldBBox);
+                    }
+                    _worldBBox = bbox;
+                }
+                return _worldBBox.Value;
+            }
+        }
+
         public override FeatureLayerSelection GetFeaturesInside(ViewSettings activeView, in Ray centerRay, in BoundingFrustumEx frustum)
         {
             FeatureLayerSelection flr = new FeatureLayerSelection(featureLayer);
