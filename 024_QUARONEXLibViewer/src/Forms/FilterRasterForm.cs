@@ -19,6 +19,7 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
 using static QUARONEX.LibGo.Helpers.DataFilter;
+using FilterType = QUARONEX.LibGo.Helpers.DataFilter.FilterType;
 
 #endregion
 

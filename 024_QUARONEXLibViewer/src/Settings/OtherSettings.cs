@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using ThreadSafeCacheManager = QUARONEX.LibGo.Data.Raster.ThreadSafeCacheManager;
 
 
 namespace QUARONEX.LibViewer.Settings

@@ -1,6 +1,4 @@
-using QUARONEX.LibGo.Drawing.Vector;
-
-namespace QUARONEX.LibViewer.Layer;
+namespace QUARONEX.LibGo.Drawing.Vector;
 
 /// <summary>
 /// The symbology of one unique value, the name the legend shows for it (empty: the value itself),
