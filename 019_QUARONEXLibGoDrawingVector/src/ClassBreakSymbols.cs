@@ -23,6 +23,11 @@ public class ClassBreakSymbols : IXmlExportable
                                      markMinMaxAsUpToDate);
     }
 
+    public void InvalidateMinMax()
+    {
+        MinMaxUpToDate = false;
+    }
+
     public bool MinMaxUpToDate { get; private set; }
 
     public void UpdateMinMax(double min, double max)

@@ -250,7 +250,7 @@ public class EllipseElement : MultiEllipseElement
 /// Draws one ellipse per radius pair around a shared center. The arrays must have equal length, but
 /// this is checked only in the constructor.
 /// </summary>
-public class MultiEllipseElement : BaseElement
+public partial class MultiEllipseElement : BaseElement
 {
     public DPoint Center;
     public double[] RadiX;

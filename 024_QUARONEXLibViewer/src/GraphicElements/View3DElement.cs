@@ -15,7 +15,7 @@ namespace QUARONEX.LibViewer.GraphicElements
     /// <summary>
     /// Element named "3D View Object"; the shown code overrides no drawing.
     /// </summary>
-    public class View3DElement : BaseElement
+    public partial class View3DElement : BaseElement
     {
         public DVector3 vEye, vEyeLeft, vEyeRight;
         readonly List<DVector3> vecs;

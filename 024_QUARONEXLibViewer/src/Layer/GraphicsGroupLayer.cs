@@ -734,7 +734,7 @@ public class GraphicsGroupLayer : BaseGraphicsLayer, IDXResourceContainerParent
     }
 
     public override BaseLayer? Intersect(ViewSettings view, in DRay ray, IntersectMode isecMode,
-                                         out IntersectInformation? ii)
+                                         out IntersectInformation ii)
     {
         // normally "this" shouldn't be passed to DrawNodes.Intersect, but top level Graphics group layer should be intersected like
         // a normal group, whereas non-toplevel-Graphics groups should behave special with intersections...

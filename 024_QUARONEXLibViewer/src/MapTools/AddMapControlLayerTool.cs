@@ -8,7 +8,7 @@ namespace QUARONEX.LibViewer.MapTools
     /// <summary>
     /// Extent tool for map frames. This class never overrides extentFinished.
     /// </summary>
-    public class AddMapControlLayerTool : BaseExtentTool
+    public partial class AddMapControlLayerTool : BaseExtentTool
     {
         public AddMapControlLayerTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions) :
             base(_main, ResLibViewerStrings.AddMap, ResLibViewerImages.MapAdd, arrangeable, _button, _menuItem, true, GeometryType.Ellipse,

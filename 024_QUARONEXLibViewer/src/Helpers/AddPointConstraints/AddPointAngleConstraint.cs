@@ -3,7 +3,7 @@ namespace QUARONEX.LibViewer.Helpers.AddPointConstraints;
 /// <summary>
 /// Only stores the angle and the Relative flag. The snap label uses the generic constraint text.
 /// </summary>
-public class AddPointAngleConstraint : IAddPointConstraint, QUARONEX.LibGo.Vector.Helpers.ISnapInfo
+public partial class AddPointAngleConstraint : IAddPointConstraint, QUARONEX.LibGo.Vector.Helpers.ISnapInfo
 {
     public readonly double Angle;
     public readonly bool Relative;

@@ -3,7 +3,7 @@ namespace QUARONEX.LibViewer.Helpers.AddPointConstraints;
 /// <summary>
 /// Only stores the length value; this class applies nothing itself.
 /// </summary>
-public class AddPointLengthConstraint : IAddPointConstraint
+public partial class AddPointLengthConstraint : IAddPointConstraint
 {
     public readonly double Length;
         
