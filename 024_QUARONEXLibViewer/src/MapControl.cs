@@ -12,6 +12,7 @@ using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.NodeControls;
+using NodeStatesProvider = QUARONEX.LibGo.WinForms.TreeViewAdv.NodeStatesProvider;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;

@@ -18,8 +18,6 @@ using LibGo.Helpers;
 using LibGo.Vector;
 using LibGo.WinForms;
 
-using PropertyMapping;
-
 using Resources;
 using Settings;
 using LibGo.WinForms.Helpers;
