@@ -293,7 +293,23 @@ public enum SymbologyPropertyType
     /// <summary>
     ///   Symbol property for images.
     /// </summary>
-    Image
+    Image,
+
+    // Other names the callers use for the same kinds (the enum is not shown localized).
+    /// <summary>No symbology properties.</summary>
+    None = Unused, NoUI = Unused, NoSymbologyProperty = Unused, Null = Unused,
+    /// <summary>Mixed or unknown geometries; a feature's own geometry picks its kind.</summary>
+    FromGeometry = Generic, Unknown = Generic,
+    /// <summary>Point symbols.</summary>
+    Symbol = Point, PointMapSymbol = Point, DynamicPoint = Point,
+    /// <summary>Fill and outline.</summary>
+    PolygonSymbol = Polygon, FillAndLine = Polygon, RectangleSymbology = Polygon, FillTransparencyOutlineOutlineWidth = Polygon, ClassBreak = Polygon,
+    /// <summary>Lines.</summary>
+    Line = Polyline, LineString = Polyline, PolylineSymbol = Polyline, ALine = Polyline, LineSymbology = Polyline, LineColor = Polyline, LinePointLabel = Polyline, FirstPoint = Polyline,
+    /// <summary>Labels.</summary>
+    Label = Text,
+    /// <summary>Images.</summary>
+    FillColor = Image
 }
 
 /// <summary>

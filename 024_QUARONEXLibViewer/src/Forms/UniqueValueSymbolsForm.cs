@@ -155,13 +155,13 @@ namespace QUARONEX.LibViewer.Forms
 
             // The primary parts decide the random symbology of newly added values. They are also
             // the colour ramp target when there is no column menu.
-            PrimarySymbologyParts = (comp != null) ? comp.GetPrimarySymbologyParts() : Symbology.GetPrimarySymbologyParts(uniqueValueSymbols.SymbologyType);
+            PrimarySymbologyParts = (comp != null) ? comp.GetPrimarySymbologyParts() : Symbology.GetPrimarySymbologyParts(uniqueValueSymbols.SymbologyType, false);
 
             var symbologyParts = (comp != null) ? comp.GetUniqueValueSymbologyParts() : null;
 
             // Used when there is no computer or when it supplies no parts.
             if (symbologyParts == null)
-                symbologyParts = Symbology.GetSymbologyParts(uniqueValueSymbols.SymbologyType);
+                symbologyParts = Symbology.GetSymbologyParts(uniqueValueSymbols.SymbologyType, false);
 
             List<SymbologyColumn> columns = new List<SymbologyColumn>();
             foreach (var symbologyPart in symbologyParts)
