@@ -21,7 +21,6 @@ using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Rendering;
-using SearchOption = QUARONEX.LibGo.WinForms.Forms.FlexFileDialog.SearchOption;
 using QUARONEX.LibViewer.HistogramViewer;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibGo.MultiUser;
@@ -38,8 +37,6 @@ using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
-using OpenExrFileHandling = QUARONEX.LibGo.Data.Raster.OpenExrFileHandling;
-using GxmGml = QUARONEX.LibGo.Gml;
 using System.CodeDom.Compiler;
 using Microsoft.Extensions.Logging;
 using Silk.NET.OpenXR;
@@ -95,7 +92,7 @@ namespace QUARONEX.LibViewer.Layer
         LayerExportImportSettings settingsCopy = new LayerExportImportSettings(Main, new ExportImportSettings(), true);
         // Targets are all other raster layers; this layer itself is excluded.
         ApplyPropertiesTo(
-          new PredicateLayerClassifier(delegate(TreeViewAdv.Nodes.INode l) { return l != this && l is RasterLayer; }),
+          new PredicateLayerClassifier(delegate(INode l) { return l != this && l is RasterLayer; }),
           CreatePropertiesXmlNode(settingsNormal), settingsCopy, importErrorLogger);
       }
       catch (Exception ex)
@@ -116,7 +113,7 @@ namespace QUARONEX.LibViewer.Layer
         // Only symbology is copied here; other properties of the targets stay unchanged.
         ApplyPropertiesTo(
           new PredicateLayerClassifier(
-            delegate (TreeViewAdv.Nodes.INode l) { return l != this && l is RasterLayer; }),
+            delegate (INode l) { return l != this && l is RasterLayer; }),
             CreateSymbologyXmlNode(), settingsNormal, importErrorLogger);
       }
       catch (Exception ex)
@@ -540,9 +537,9 @@ namespace QUARONEX.LibViewer.Layer
       base.OnAddedToTree();
     }
 
-    public override bool IsNodeValidDropTarget(int dropPosIndex, IEnumerable<TreeViewAdv.Nodes.INode> draggedNodes)
+    public override bool IsNodeValidDropTarget(int dropPosIndex, IEnumerable<INode> draggedNodes)
     {
-      List<TreeViewAdv.Nodes.INode> nodes = draggedNodes.ToList();
+      List<INode> nodes = draggedNodes.ToList();
       // Only if called on same tree!
       if (nodes.Any(n => n.ParentNode != this))
         return false;

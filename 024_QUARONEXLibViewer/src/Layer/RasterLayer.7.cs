@@ -40,7 +40,6 @@ using Rotator = QUARONEX.LibViewer.View3D.Helpers.Geometry.Rotator;
 using Vector3 = System.Numerics.Vector3;
 using Size = System.Drawing.Size;
 using Appearance = QUARONEX.LibViewer.View3D.Helpers.Geometry.Appearance;
-using Paths = System.Collections.Generic.List<QUARONEX.LibGo.Geometry2D.Path<QUARONEX.LibGo.Geometry2D.UIntPointIM>>;
 using IBand = QUARONEX.LibGo.Data.Raster.IBand;
 
 namespace QUARONEX.LibViewer.Layer

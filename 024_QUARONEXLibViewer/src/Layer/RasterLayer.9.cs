@@ -39,8 +39,6 @@ using QUARONEX.LibViewer.View3D.Mathematics;
 using Microsoft.Extensions.Logging;
 using Vortice.Direct3D11;
 using Vortice.DXGI;
-using static QUARONEX.LibGo.Data.CoordinateSystems.SpatRefTransformExtensions;
-using ColorConverter = QUARONEX.LibGo.Drawing.Color.ColorConverter;
 
 namespace QUARONEX.LibViewer.Layer
 {

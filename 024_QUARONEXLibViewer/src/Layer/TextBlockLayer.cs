@@ -19,7 +19,6 @@ using System.Xml;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Layer;
-using TreeNode = QUARONEX.LibGo.WinForms.TreeViewAdv.TreeNode;
 using QUARONEX.LibGo.Data.GDI;
 using QUARONEX.LibViewer.Rendering;
 

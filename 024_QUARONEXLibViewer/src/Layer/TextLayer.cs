@@ -21,7 +21,6 @@ using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
-using TreeNode = QUARONEX.LibGo.WinForms.TreeViewAdv.TreeNode;
 using QUARONEX.LibViewer.Rendering;
 
 namespace QUARONEX.LibViewer.Layer

@@ -15,7 +15,6 @@ using Vortice.Mathematics;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Data.Feature.ColumnHelpers;
-using static QUARONEX.LibGo.Data.Feature.ColumnHelpers.DateColumnHelper;
 
 namespace QUARONEX.LibViewer.Layer {
 	/// <summary>

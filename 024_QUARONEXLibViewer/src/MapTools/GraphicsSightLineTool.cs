@@ -24,8 +24,6 @@ using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using Color = System.Drawing.Color;
-using LegendItem = QUARONEX.LibViewer.Legend.LegendItem;
-using Size = QUARONEX.LibGo.Extensions.Size;
 
 namespace QUARONEX.LibViewer.MapTools;
 

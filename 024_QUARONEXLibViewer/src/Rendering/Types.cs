@@ -17,7 +17,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
-using DimensionsMethod = QUARONEX.LibGo.Vector.Helpers.DimensionsMethod;
 
 namespace QUARONEX.LibViewer.Rendering {
 	/// <summary>
