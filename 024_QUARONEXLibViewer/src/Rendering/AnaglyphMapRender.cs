@@ -8,7 +8,7 @@ using Index2 = QUARONEX.LibGo.Indices.Index2;
 namespace QUARONEX.LibViewer.Rendering
 {
 
-    public sealed class AnaglyphMapRender : BaseRasterRender
+    public sealed partial class AnaglyphMapRender : BaseRasterRender
     {
         private readonly int maxPixelShift;
 
