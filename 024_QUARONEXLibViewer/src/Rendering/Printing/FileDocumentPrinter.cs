@@ -9,7 +9,7 @@ namespace QUARONEX.LibViewer.Rendering.Printing
     /// Renders the map to a raster image file using the prepared DrawMapInfo, which holds the pixel
     /// size and resolution.
     /// </summary>
-    public class FileDocumentPrinter : IDocumentPrinter
+    public partial class FileDocumentPrinter : IDocumentPrinter
     {
         private readonly DrawMapSettings mapSettings;
         private string filePath;
