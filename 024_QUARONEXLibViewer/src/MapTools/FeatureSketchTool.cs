@@ -20,7 +20,6 @@ using LibGo.WinForms;
 
 using PropertyMapping;
 
-using Resources;
 using Settings;
 using LibGo.WinForms.Helpers;
 

@@ -6,7 +6,6 @@ using Helpers;
 
 using LibGo.Vector;
 
-using Resources;
 
 /// <summary>
 /// Sketch tool that snaps to the top active work layer instead of the usual snapping targets.
