@@ -18,7 +18,6 @@ using LibGo.Helpers;
 using LibGo.Vector;
 using LibGo.WinForms;
 
-using Resources;
 using Settings;
 using LibGo.WinForms.Helpers;
 
