@@ -1,5 +1,6 @@
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Raster;
 
 namespace QUARONEX.LibGo.Data.CoordinateSystems;
 
