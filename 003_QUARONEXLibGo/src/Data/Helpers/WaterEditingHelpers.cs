@@ -91,7 +91,7 @@ namespace QUARONEX.LibGo.Data.Helpers
 			using (var pb = processInfo.Pbc?.Create(ResLibGoDataStrings.Processing, ProgressStyle.Continuous))
 			{
 				var bankingPolygons = DGeometry.GetPolygonComponents(
-					GeometryOperator.ComputeBuffered(lakePolygon, buffer.Value, recursiveLevel: 2));
+					GeometryOperator.ComputeBuffered(lakePolygon, buffer.Value));
 				pb?.IncrementProgress(factor);
 				processInfo.ThrowIfCancellationRequested();
 
@@ -117,7 +117,7 @@ namespace QUARONEX.LibGo.Data.Helpers
 
 				// just in case due to missing precision smoothen the polygon
 				bankingPolygons = DGeometry.GetPolygonComponents(
-					GeometryOperator.ComputeBuffered(bankingPolygons, buffer.Value * 0.001, recursiveLevel: 2));
+					GeometryOperator.ComputeBuffered(bankingPolygons, buffer.Value * 0.001));
 				return bankingPolygons;
 			}
 		}
