@@ -30,7 +30,7 @@ public static class GeometryCleaner
             using (ProcessGeometriesGroups<CheckGeometryEntry<FeatureRow>> g = new ProcessGeometriesGroups<CheckGeometryEntry<FeatureRow>>())
             {
                 ProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>> group = 
-                    g.Add(t.ValidFeatures.CreateGroupExFromEnumerable(f=>new CheckGeometryEntry<FeatureRow>(f,f.Geometry), false, haveExtendedGeometry, true));
+                    g.Add(ProcessGeometriesHelper.CreateGroupExFromEnumerable(t.ValidFeatures, f=>new CheckGeometryEntry<FeatureRow>(f,f.Geometry), false, haveExtendedGeometry, true));
                 GeoOpCheckMode geoOpCheckMode = GeoOpCheckMode.ModOrganizePolygons | GeoOpCheckMode.InputFilter;
                 if (haveExtendedGeometry)
                 {
@@ -193,7 +193,7 @@ public static class GeometryCleaner
     )
     {
         groups.FinishAndValidate(processInfo, progressBarText, geoOpCheckMode, spatialIndexOptions, pointCheckTolerance, vertexCleaner, strictSnapPriorityGroupCount,
-            calculatePolygonNetwork: false, collectProblems: collectProblems, addNullGeometriesAsProblems: addNullGeometriesAsProblems,
+            collectProblems: collectProblems, addNullGeometriesAsProblems: addNullGeometriesAsProblems,
             addLoopsAsProblems: addLoopsAsProblems);
         List<ProblemPosition> problemList = collectProblems ? new List<ProblemPosition>() : null;
         int addMissingAdjustmentCount = 0;
@@ -207,7 +207,7 @@ public static class GeometryCleaner
                     // type.
                     if (gI.Geometry != null && !ReferenceEquals(gI.Geometry,gI.OldGeometry) && gI.Geometry.GeoType!=gI.OldGeometry.GeoType)
                     {
-                        gI.SetGeometry(DGeometry.ToGeometryType(gI.OldGeometry.GeoType, gI.Geometry, true, false));
+                        gI.geometry = DGeometry.ToGeometryType(gI.OldGeometry.GeoType, gI.Geometry, true, false);
                         // If converting back yields null, the feature is recorded as Degenerated
                         // at the first point of its input.
                         if (collectProblems && gI.Geometry == null)
@@ -222,7 +222,7 @@ public static class GeometryCleaner
                     // count no longer adds to the total.
                     if (gI.Geometry != null && gI.OldGeometry.IsSame(gI.Geometry))
                     {
-                        gI.SetGeometry(gI.OldGeometry);
+                        gI.geometry = gI.OldGeometry;
                         gI.AddMissingAdjustmentCount = 0;
                     }
 
