@@ -117,7 +117,7 @@ namespace QUARONEX.LibGo.Helpers
         /// <summary>
         /// Acos of value clamped to [-1, 1], so rounding errors of a dot product give no NaN.
         /// </summary>
-        public static T AcosSafe<T>(T value) where T : IFloatingPointIeee754<T> => T.Acos(T.Clamp(value, -T.One, T.One));
+        public static T AcosSafe<T>(this T value) where T : IFloatingPointIeee754<T> => T.Acos(T.Clamp(value, -T.One, T.One));
 
         public static T AsinSafe<T>(T value) where T : IFloatingPointIeee754<T> => T.Asin(T.Clamp(value, -T.One, T.One));
 

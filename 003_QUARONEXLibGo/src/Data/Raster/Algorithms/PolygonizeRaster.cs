@@ -181,7 +181,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
 			DataRaster ringIndexMaskRaster = RasterCreator.CreateRaster(filePathRingIndexRaster,
                 new RasterInformation(masksPerPixel * rasterInfo.Width, rasterInfo.Height, RasterPixelType.PT_LONG, -1, 1, 
                     rasterInfo.Origin, maskCellSize, rasterInfo.SpatRef), 
-                creationOptions, cacheManager: null, bandDataMode: BandDataMode.Cached);
+                creationOptions, manager: null, mode: BandDataMode.Cached);
 
             try
             {

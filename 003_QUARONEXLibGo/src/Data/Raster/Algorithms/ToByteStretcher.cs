@@ -25,7 +25,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
             this.noDataVal = this.plane.Info.DoubleNoDataValue;
             // Flushed first so the statistics below see pending writes.
             this.plane.Flush();
-            BandStats bandStats = this.plane.Band.ComputeStats(processInfo);
+            BandStats bandStats = this.plane.Band.ComputeStats(processInfo, GetStatsMode.Full);
             this.factor = 0.0;
             this.min = 0.0;
             double maxValue;

@@ -82,7 +82,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.ProcessRasterSteps
                     processedRaster.DemRaster.Flush();
                     // Filtering reads from the copy so pixels already changed by this step do not
                     // feed into neighbouring filter results.
-                    adjacentRaster = RasterCreator.CreateCopy(ProcessInfo.NoDialog, processedRaster.DemRaster.Band.Raster);
+                    adjacentRaster = RasterCreator.CreateCopy(ProcessInfo.NoDialog, processedRaster.DemRaster.Band.Raster, null, RasterCreationOptions.Optimal);
                     selfCreated = true;
                 }
 
