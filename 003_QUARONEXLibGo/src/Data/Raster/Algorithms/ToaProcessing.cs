@@ -3,6 +3,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
     using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
     using QUARONEX.LibGo.Data.Feature;
     using QUARONEX.LibGo.Helpers;
+    using NumericConverters = QUARONEX.LibGo.Helpers.NumericConverters;
     using QUARONEX.LibGo.Indices;
     using QUARONEX.LibGo.Raster;
     using System;
@@ -203,7 +204,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         /// </summary>
         public static void ProcessPhoto(ProcessInfo processInfo, SensorImage photo, string outputPath, RasterPixelType outputPixelType, double outputScaleFactor, double? outputNoDataValue, RasterCreationOptions creationOptions)
         {
-            using (DataRaster dataRaster = RasterCreator.OpenRasterFromFile(photo.FilePath, open_for_write: false))
+            using (DataRaster dataRaster = RasterCreator.OpenRasterFromFile(photo.FilePath, edit: false))
             {
                 DataRaster outputRaster = ProcessPhoto(processInfo, dataRaster, photo.SolarZenit, photo.SensorInfo, outputPath, outputPixelType, outputScaleFactor, outputNoDataValue, creationOptions);
                 if (processInfo.Canceled)
@@ -222,7 +223,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         /// </summary>
         public static DataRaster ProcessPhoto(ProcessInfo processInfo, DataRaster inputRaster, double solarZenit, SensorInfo sensorInfo, string outputPath, RasterPixelType outputPixelType, double outputScaleFactor, double? outputNoDataValue, RasterCreationOptions creationOptions)
         {
-            return Generics.Call(processPhoto<NumericConverters.DummyNumber, DummyBandData<NumericConverters.DummyNumber>>, processInfo, inputRaster, solarZenit, sensorInfo, outputPath, outputPixelType, outputScaleFactor, outputNoDataValue, creationOptions, RasterInformation.GetPixelType(outputPixelType), BandDataHelper.GetBandDataType(outputPixelType, BandDataMode.Cached));
+            return (DataRaster)Generics.Call(processPhoto<NumericConverters.DummyNumber, DummyBandData<NumericConverters.DummyNumber>>, processInfo, inputRaster, solarZenit, sensorInfo, outputPath, outputPixelType, outputScaleFactor, outputNoDataValue, creationOptions, RasterInformation.GetPixelType(outputPixelType), BandDataHelper.GetBandDataType(outputPixelType, BandDataMode.Cached));
         }
 
         private static DataRaster processPhoto<TPixelType, TBandData>(ProcessInfo processInfo, DataRaster inputRaster, double solarZenit, SensorInfo sensorInfo, string outputPath, RasterPixelType outputPixelType, double outputScaleFactor, double? outputNoDataValue, RasterCreationOptions creationOptions) where TPixelType : unmanaged, IBinaryNumber<TPixelType> where TBandData : struct, IBandData<TPixelType>
