@@ -366,6 +366,14 @@ namespace QUARONEX.LibGo.Raster
             initNoDataVal(noDataVal);
         }
 
+        /// <summary>
+        /// Unwritten pixels read as assumedMaxValue (it is the no-data value), e.g. a distance raster starting at a distance larger than any.
+        /// </summary>
+        public RasterInformation(int width, int height, RasterPixelType pixelType, double assumedMaxValue, int bandCount, Extent extent, ISpatRef spatRef)
+            : this(width, height, pixelType, (double?)assumedMaxValue, bandCount, extent, spatRef)
+        {
+        }
+
         private bool hasNoDataVal;
         private DMultiPolygon extentPolygon;
 

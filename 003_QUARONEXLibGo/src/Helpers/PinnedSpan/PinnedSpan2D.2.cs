@@ -228,6 +228,16 @@ public readonly partial struct PinnedSpan2D<T>: ISpan2D<T> where T : unmanaged
         CheckIndexRange(in indexExtent);
     }
 
+    public void CopyTo(in PinnedSpan2D<T> target)
+    {
+        if (!Size.Equals(target.Size))
+            ThrowHelper.ThrowArgumentOutOfRangeException(nameof(target));
+
+        for (int y = 0; y < Size.Y; y++)
+            for (int x = 0; x < Size.X; x++)
+                target.SetValueUnsafe(x, y, GetValueUnsafe(x, y));
+    }
+
     public unsafe T[] CreateContinuousArrayCopy(bool pinned = false)
     {
         // Multiplied in long so that a large X by Y cannot wrap before the limit check.

@@ -49,9 +49,9 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
         {
             IsTempRaster = string.IsNullOrEmpty(maskFilePath) && string.IsNullOrEmpty(distFilePath);
             maskRaster = RasterCreator.CreateRaster<byte, SimpleBandData<byte>>(maskFilePath, new RasterInformation(
-                width, height, RasterPixelType.PT_UCHAR, assumedMaxValue: 0, 1, extent, spatRef));
+                width, height, RasterPixelType.PT_UCHAR, assumedMaxValue: 0, 1, extent, spatRef), RasterCreationOptions.Optimal);
             distRaster = RasterCreator.CreateRaster<int, SimpleBandData<int>>(distFilePath, new RasterInformation(
-                width, height, RasterPixelType.PT_LONG, assumedMaxValue: width + height, 1, extent, spatRef));
+                width, height, RasterPixelType.PT_LONG, assumedMaxValue: width + height, 1, extent, spatRef), RasterCreationOptions.Optimal);
 
             maskPixels = maskRaster[0].GetSingleBlockPixels();
             distPixels = distRaster[0].GetSingleBlockPixels();

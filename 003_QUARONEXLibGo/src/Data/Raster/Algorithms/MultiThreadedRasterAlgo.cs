@@ -12,7 +12,7 @@ public static class MultiThreadedRasterAlgo
 {
 	public static DataRaster createFilteredVersion(DataRaster orig, string outFile, RasterPixelType newPixelType,
 		double[] kernel, bool allMustBeDefined, int threadCnt, RasterCreationOptions creationOptions,
-		CacheManager? cacheManager = null,
+		ThreadSafeCacheManager? cacheManager = null,
 		BandDataMode? bandDataMode = null)
 	{
 		DataRaster target = RasterCreator.CreateRaster(outFile,
@@ -31,7 +31,7 @@ public static class MultiThreadedRasterAlgo
 		if (threadCnt == 1)
 		{
 			for (int a = 0; a < target.BandCount; a++)
-				orig[a].CreateFilteredVersion(ProcessInfo.NoDialog, target[a], kernel, allMustBeDefined);
+				orig[a].CreateFilteredVersion(ProcessInfo.NoDialog, target[a], toFilterKernel(kernel, allMustBeDefined));
 		}
 		else
 		{
@@ -65,19 +65,28 @@ public static class MultiThreadedRasterAlgo
 					starters[a] = new FilterThreadStarter(orig, target, writeExtent, kernel, allMustBeDefined, lockObj);
 				}
 
-				ThreadFinishWaiter w = new();
+				List<Task> w = new();
 				for (int a = 0; a < threadCnt; a++)
-					w.QueueWorkItem(starters[a].RunWorkItem);
+					w.Add(Task.Run(starters[a].RunWorkItem));
 
 				// Blocks until every band is done, so the shared lock object stays valid for the
 				// whole run.
-				w.WaitForAllToFinish();
+				Task.WaitAll(w);
 			}
 			finally
 			{
 				CurrentThread.ExitLock();
 			}
 		}
+	}
+
+	/// <summary>
+	/// A square kernel of odd size centred on the pixel; allMustBeDefined asks every weighted neighbour to be defined.
+	/// </summary>
+	private static FilterKernel toFilterKernel(double[] kernel, bool allMustBeDefined)
+	{
+		int r = (int)Math.Sqrt(kernel.Length) / 2;
+		return new FilterKernel(allMustBeDefined, false, 0.0, new IndexExtent(-r, -r, r, r), kernel, true);
 	}
 
 	private sealed class FilterThreadStarter
@@ -107,16 +116,10 @@ public static class MultiThreadedRasterAlgo
 			LockObject oldLockObject = CurrentThread.SetLockObject(lockObject);
 			try
 			{
-				// Each worker uses its own read-only view of the source and a writable view
-				// limited to its row range, so threads never write the same rows.
-				DataRaster t = source.CreateThreadedReadonlyRaster(null, false);
-				DataRaster th = target.CreateThreadedRaster(null, writeExtent, true, false);
-				for (int a = 0; a < th.BandCount; a++)
-					t[a].CreateFilteredVersion(ProcessInfo.NoDialog, th[a], kernel, allMustBeDefined,
+				// Each worker writes only its row range, so threads never write the same rows.
+				for (int a = 0; a < target.BandCount; a++)
+					source[a].CreateFilteredVersion(ProcessInfo.NoDialog, target[a], toFilterKernel(kernel, allMustBeDefined),
 						writeExtent);
-
-				t.Dispose();
-				th.Dispose();
 			}
 			finally
 			{

@@ -13,8 +13,8 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.PixelProcessors
         readonly IBandPixels band;
         readonly double noDataVal;
 
-        public ComputeStatsPixelProcessor(IBandPixels band, bool withValueCount = false)
-            : base(withValueCount)
+        public ComputeStatsPixelProcessor(IBandPixels band, bool hasHistogram = false)
+            : base(hasHistogram)
         {
             this.band = band;
             // Read through band.Band.Info, while RasterInfo reports band.Info.

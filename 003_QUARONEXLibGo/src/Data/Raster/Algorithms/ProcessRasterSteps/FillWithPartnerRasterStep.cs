@@ -102,7 +102,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.ProcessRasterSteps
                             ExtentExtensions.Expand(ref poleExtent, demInfo.CellSize.Length() * 2);
                             var indexExtent = demInfo.getRelevantPixelRange(poleExtent);
                             poleExtent = demInfo.getExtent(indexExtent);
-                            partner = RasterCreator.CreateTransformedVersion(ProcessInfo.NoDialog, partner, new int[] { 0 }, ct, new RasterInformation(indexExtent.Width, indexExtent.Height, partner.PixelType, partner.NullableNoDataValue, 1, poleExtent.Min, demInfo.CellSize, demInfo.SpatRef), ProjectionQuality.Full, ResamplingTypes.Bilinear);
+                            partner = RasterCreator.CreateTransformedVersion(ProcessInfo.NoDialog, partner, new int[] { 0 }, ct, new RasterInformation(indexExtent.Width, indexExtent.Height, partner.PixelType, partner.NullableNoDataValue, 1, poleExtent.Min, demInfo.CellSize, demInfo.SpatRef), ProjectionQuality.Full, ResamplingTypes.Bilinear, 0.0, null, RasterCreationOptions.Optimal);
                         }
                         // Densifying to half a cell diagonal gives roughly one boundary sample per
                         // cell.
