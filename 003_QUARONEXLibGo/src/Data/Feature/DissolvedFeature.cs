@@ -29,7 +29,7 @@ namespace QUARONEX.LibGo.Data.Feature
 				if (geometries.Count == 0) return null;
 				if (geometries.Count == 1)
 				{
-					return DGeometry.ToGeometryType(geometryType, geometries[0]?.CreateAdjusted(spatRef, zAware));
+					return DGeometry.ToGeometryType(geometryType, geometries[0]?.CreateAdjusted(spatRef, zAware), true, false);
 				}
 
 				if (geometryType == GeometryType.Point)
@@ -37,12 +37,12 @@ namespace QUARONEX.LibGo.Data.Feature
 					// Several points cannot become one point, so only the first is kept.
 					foreach (DGeometry g in geometries)
 					{
-						return DGeometry.ToGeometryType(geometryType, g.CreateAdjusted(spatRef, zAware));
+						return DGeometry.ToGeometryType(geometryType, g.CreateAdjusted(spatRef, zAware), true, false);
 					}
 				}
 				else if (geometryType == GeometryType.MultiPoint)
 				{
-					var builder = new DMultiPointBuilder(spatRef, zAware);
+					var builder = new DMultiPointBuilder(spatRef, zAware, geometries.Count);
 					// Points within the duplicate tolerance of an earlier one are dropped, so
 					// shared locations appear once.
 					var cleaner = new VertexCleaner((spatRef?.CoordinatePrecision ?? CoordinatePrecision.DefaultUnknownPrecision).PointsDuplicateTol);

@@ -56,7 +56,7 @@ namespace QUARONEX.LibGo.Data.Feature
 				using var groups = new ProcessGeometriesGroups<ItemWithGeometry<FeatureRow>>();
 				// The group holds the features themselves, not copies, so geometry validation may
 				// act on the same objects.
-				ProcessGeometriesGroup<ItemWithGeometry<FeatureRow>> group = groups.Add(ProcessGeometriesHelper.CreateGroupFromFeatures(this.features, createCopy: false));
+				ProcessGeometriesGroup<ItemWithGeometry<FeatureRow>> group = groups.Add(ProcessGeometriesHelper.CreateGroupFromFeatures(this.features));
 				GeoOpCheckMode geoOpCheckMode = GeoOpCheckMode.Default, outputCheck = GeometryOperator.GetOutputGeoCheckMode(geoOpCheckMode);
 				groups.FinishAndValidate(processInfo, null, geoOpCheckMode, in spatialIndexOptions, pointsIdenticalTolerance);
 				// Building the index can fail to produce one; the loop below then falls back to

@@ -48,5 +48,15 @@ namespace QUARONEX.LibGo.Vector.Helpers
             list.InsertItem(entry, idx);
             return (false, count++);
         }
+
+        /// <summary>
+        /// Valid when the vertex is new (neither a repeat of a remembered vertex nor within the tolerance of one), so it is remembered.
+        /// </summary>
+        public (bool valid, long index) CheckVertex(DVector2 vertex, out DVector2 adjustedPosition)
+        {
+            long before = count;
+            long index = CheckVertex(vertex, out adjustedPosition, null).index;
+            return (count > before, index);
+        }
     }
 }
