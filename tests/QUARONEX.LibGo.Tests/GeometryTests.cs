@@ -86,4 +86,19 @@ public class GeometryTests
         Assert.Equal([new(0, 0), new(1.2, 0.1), new(5, 0)], rounded(averaged));
         Assert.Equal([new(0, 0), new(1.2, 0.3), new(5, 0)], rounded(nearest));
     }
+    // Cutting a polygon with a line (cut tool, split layer): the part of the line inside splits it, a polygon the line
+    // misses stays whole.
+    [Fact]
+    public void SplitPolygon_AlongTheLineInside()
+    {
+        var square = new DSinglePolygon(Ring(0, 0, 0, 10, 10, 10, 10, 0, 0, 0));
+        var far = new DSinglePolygon(Ring(20, 0, 20, 5, 25, 5, 20, 0));
+        var uLine = new DLine(ImmutableArray.Create(new DVector2(3, -1), new DVector2(3, 6), new DVector2(7, 6), new DVector2(7, -1)), null);
+
+        var parts = new DMultiPolygon(ImmutableArray.Create(square, far)).SplitPolygon(DPolyline.Create(uLine), false, true);
+
+        Assert.Equal([12.5, 24, 76], parts.Select(p => Math.Round(p.Area, 9)).Order());
+        Assert.Same(far, parts.Single(p => Math.Round(p.Area, 9) == 12.5));
+        Assert.Equal(2, new DMultiPolygon(square).SplitPolygon(uLine).Count);
+    }
 }
