@@ -36,7 +36,7 @@ public sealed partial class UnmanagedImageData : IImageData
 		if (totalBytes < 0)
 			totalBytes = this.height * this.rowPitch;
 
-		pinnedData = PinnedAllocator.Allocate<byte>(totalBytes, mode: PinnedAllocatorMode.Native);
+		pinnedData = PinnedAllocator.Allocate<byte>(totalBytes, zero: false, mode: PinnedAllocatorMode.Native);
 		DataPtr = pinnedData.Pointer;
 	}
 

@@ -46,6 +46,8 @@ public sealed class PinnedMemory3D<T>: IDisposable where T : unmanaged
     
     public Index3 Size => span.Size;
 
+    public PinnedSpan3D<T> GetSpan3D() => span;
+
     public unsafe PinnedMemory3D(PinnedData data, Index3 size, LongIndex3 stride)
     {
         this.data = data;
