@@ -80,4 +80,19 @@ public class FeatureTableTests
             .Select(l => $"{l.StartPoint.X},{l.StartPoint.Y}-{l.EndPoint.X},{l.EndPoint.Y}").Order();
         Assert.Equal(["0,0-5,0", "5,-5-5,0", "5,0-20,0", "5,0-5,5"], lines);
     }
+    // Dissolve: the features of a group become one feature; a point repeated by several features is kept once, and
+    // a concatenated column keeps each feature's value.
+    [Fact]
+    public void Dissolve_MergesPointsOnce_ConcatenatesValues()
+    {
+        using var table = Load("Name;X;Y\nA;1;2\nB;1;2\nC;3;4\n");
+        var group = new DissolvedFeatureGroup();
+        group.AddRange(table.Rows.Cast<FeatureRow>());
+
+        var stats = new[] { new DissolveColumnStatsInfo(table.Columns["NAME"]!, DissolveStatsOperation.Concatenate) };
+        var dissolved = Assert.Single(group.GetDissolvedFeatures(false, stats, GeometryType.MultiPoint, false, null));
+
+        Assert.Equal([new DVector2(1, 2), new DVector2(3, 4)], Assert.IsType<DMultiPoint>(dissolved.Geometry).Points.ToArray());
+        Assert.Equal("A;B;C", dissolved.Stats[0]);
+    }
 }
