@@ -133,7 +133,8 @@ public static partial class GeometryExtensions
             addPoint(second, a.pos, tol);
             for (int m = 1; m < chord.Count - 1; m++)
                 addPoint(second, chord[m], tol);
-            if (first.Count < 3 || second.Count < 3)
+            // A part without area means the chord already lies on the ring (a split made before).
+            if (first.Count < 3 || second.Count < 3 || Math.Abs(area(first)) <= tol * tol || Math.Abs(area(second)) <= tol * tol)
                 continue;
 
             ring.Clear();
@@ -148,6 +149,14 @@ public static partial class GeometryExtensions
     {
         if ((p - points[^1]).Length() > tol)
             points.Add(p);
+    }
+
+    private static double area(List<DVector2> ring)
+    {
+        double sum = 0;
+        for (int i = 0, j = ring.Count - 1; i < ring.Count; j = i++)
+            sum += ring[j].X * ring[i].Y - ring[i].X * ring[j].Y;
+        return sum / 2;
     }
 
     /// <summary>
