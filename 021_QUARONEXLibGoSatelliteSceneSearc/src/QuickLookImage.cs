@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
