@@ -350,4 +350,6 @@ public class ResLibViewerImages
 	public static Bitmap vertical => (Bitmap)ResourceManager.GetObject("vertical", resourceCulture);
 	public static Bitmap withComment => (Bitmap)ResourceManager.GetObject("withComment", resourceCulture);
 	public static Bitmap zoom_selection => (Bitmap)ResourceManager.GetObject("zoom_selection", resourceCulture);
+	public static Bitmap AddLayer => (Bitmap)ResourceManager.GetObject("AddLayer", resourceCulture);
+	public static Bitmap timeline => (Bitmap)ResourceManager.GetObject("timeline", resourceCulture);
 }

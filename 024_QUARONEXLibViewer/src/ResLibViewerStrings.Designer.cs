@@ -1045,4 +1045,13 @@ public class ResLibViewerStrings
 	public static string stopalledits => ResourceManager.GetString("stopalledits", resourceCulture);
 	public static string tolerance => ResourceManager.GetString("tolerance", resourceCulture);
 	public static string zoomtoselection => ResourceManager.GetString("zoomtoselection", resourceCulture);
+	public static string ClearCache => ResourceManager.GetString("ClearCache", resourceCulture);
+	public static string Click_At_least_one_2D_MapViewer_needed_ => ResourceManager.GetString("Click_At_least_one_2D_MapViewer_needed_", resourceCulture);
+	public static string Log_of_last_20_messages => ResourceManager.GetString("Log_of_last_20_messages", resourceCulture);
+	public static string Overwrite_0__ => ResourceManager.GetString("Overwrite_0__", resourceCulture);
+	public static string URLConnection => ResourceManager.GetString("URLConnection", resourceCulture);
+	public static string Window_Layout => ResourceManager.GetString("Window_Layout", resourceCulture);
+	public static string _0__layer_s__selected => ResourceManager.GetString("_0__layer_s__selected", resourceCulture);
+	public static string __0__Features____1__selected_ => ResourceManager.GetString("__0__Features____1__selected_", resourceCulture);
+	public static string __0__Features____1__selected____2__highlighted_ => ResourceManager.GetString("__0__Features____1__selected____2__highlighted_", resourceCulture);
 }
