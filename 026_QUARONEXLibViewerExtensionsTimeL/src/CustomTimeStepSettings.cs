@@ -2,12 +2,9 @@ using System.Xml;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Json;
-using QUARONEX.LibGo.Math;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Attributes;
 using QUARONEX.LibGo.Video;
-using QUARONEX.LibGo.UI;
 
 namespace QUARONEX.LibViewer.Extensions.TimeLine;
 

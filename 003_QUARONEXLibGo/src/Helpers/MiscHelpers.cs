@@ -17,6 +17,21 @@ namespace QUARONEX.LibGo.Helpers
         public static string ProgramFolder => AppContext.BaseDirectory;
 
         /// <summary>
+        /// Closes a WGS-84 ring piece that ends at the antimeridian around a pole: along the
+        /// antimeridian to the pole, across to the other side, so that the piece starting there
+        /// can be appended.
+        /// </summary>
+        public static void WrapAroundPole(List<Vector.DVector2> ring, bool northPole)
+        {
+            Vector.DVector2 last = ring[^1];
+            double lon = last.X < 0 ? -180.0 : 180.0;
+            double lat = northPole ? 90.0 : -90.0;
+            ring.Add(new Vector.DVector2(lon, last.Y));
+            ring.Add(new Vector.DVector2(lon, lat));
+            ring.Add(new Vector.DVector2(-lon, lat));
+        }
+
+        /// <summary>
         /// The folder the QUARONEX libraries (and their extension assemblies and configuration
         /// files) are loaded from.
         /// </summary>

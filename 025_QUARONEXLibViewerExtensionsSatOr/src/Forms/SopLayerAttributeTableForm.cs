@@ -9,9 +9,7 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Time;
 using QUARONEX.LibGo.Vector;
-using QUARONEX.LibGo.Vector.Topology;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers;
@@ -445,6 +443,19 @@ public partial class SopLayerAttributeTableForm : UserControl
         return selectionHelper.Selection
             .OrderBy(p => p.SatelliteName)
            .ThenBy(p => p.SopPoint.TimeJulian.JulianDays).ToArray();
+    }
+    /// <summary>
+    /// A view point at the satellite (its map position at its height above the ellipsoid) that
+    /// looks at the target, with the default field of view. Look and right are taken in meters,
+    /// so the angles hold in a geographic map too; looking straight down, right is east.
+    /// </summary>
+    private static FlightPoint generateFlightPoint(SopLayerPoint p, DVector3 targetPos, double time, View3D.Helpers.CoordTransformation.GlobalCoordTransform transform)
+    {
+        DVector3 satPos = new DVector3(p.MapPosition.Vec2.X, p.MapPosition.Vec2.Y, p.SopPoint.Height_above_Ell);
+        DVector3 vLook = (targetPos - satPos) * transform.ScaleToMeter;
+        DVector3 vRight = vLook.X == 0 && vLook.Y == 0 ? new DVector3(1, 0, 0) : new DVector3(vLook.Y, -vLook.X, 0);
+        FlightPoint defaults = new FlightPoint();
+        return FlightPoint.CreateFlightPoint(time, satPos, vLook, vRight, false, defaults.FieldOfView, defaults.PixelFieldOfView);
     }
     private static void generateFlightPoints(DVector3 targetPos, SopLayerPoint[] points, View3D.Helpers.CoordTransformation.GlobalCoordTransform transform, out FlightPoint[] flightPoints, out FlightAnimationSettings flightAnimationSettings)
     {

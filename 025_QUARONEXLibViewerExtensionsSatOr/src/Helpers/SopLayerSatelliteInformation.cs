@@ -9,8 +9,6 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.IO.Html;
-using QUARONEX.LibGo.Data.Text;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.Drawing.Vector;
@@ -100,7 +98,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers {
 			get {
 				if(localizedLayerProperties == null) {
 					CachedLocalizedProperties locProps = new CachedLocalizedProperties(LocalizedEnums.Default,
-							nameof(LocalizedSatOrbPropSettings), true);
+							"LocalizedSatOrbPropSettings", true);
 					locProps.LoadFromResManager(ResLibViewerExtSatOrbPropSettings.ResourceManager);
 					localizedLayerProperties = locProps;
 				}
@@ -114,7 +112,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers {
 		/// </summary>
 		public static PropBag GetPropBag(SopLayerSatelliteInformation satelliteInformation, IProperties changeHandler = null, SymbolLists symbolLists = null) {
 			PropBag bag = new PropBag();
-			bag.addProperties(satelliteInformation, changeHandler, nameof(General), new Attribute[] { new PropGridAttribute() } );
+			bag.addProperties(satelliteInformation, changeHandler, "General", new Attribute[] { new PropGridAttribute() } );
 			if(symbolLists != null) {
 				bag["PointSymbol"].SetAttribute(new SymbologyListsAttribute(symbolLists));
 				bag["LinePen"].SetAttribute(new SymbologyListsAttribute(symbolLists));

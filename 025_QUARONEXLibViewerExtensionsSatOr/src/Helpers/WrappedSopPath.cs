@@ -4,7 +4,6 @@ using System.Collections.Immutable;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using QUARONEX.LibGo.Drawing;
-using QUARONEX.LibGo.Drawing.Vector.PathPainter;
 using QUARONEX.LibGo.Vector;
 #endregion
 

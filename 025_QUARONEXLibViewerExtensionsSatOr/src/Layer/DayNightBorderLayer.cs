@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Immutable;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -7,7 +8,6 @@ using System.Xml;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Rendering;
-using QUARONEX.LibGo.Data.Time;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.PropertyBag.Attributes;
@@ -95,6 +95,36 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             this.dayNightGeometryGCS = null;
             this.dayNightGeometryProjected = null;
         }
+
+        /// <summary>
+        /// The night side of the earth at DateTimeUtc in WGS-84, cached until Invalidate: the
+        /// terminator, one vertex per degree of longitude, closed over the pole the sun does not
+        /// reach. The sun's declination is its altitude at the north pole, and the terminator
+        /// latitude follows from the altitude on the equator: tan(lat) = -sin(alt0) / sin(decl).
+        /// </summary>
+        private DMultiPolygon GetDayNightGeometry()
+        {
+            if (this.dayNightGeometryGCS == null)
+            {
+                SunPosition.CalculateSunPosition(this.dateTimeUtc, 90.0, 0.0, out _, out double declination);
+                double sinDeclination = Math.Sin(declination * Math.PI / 180.0);
+                DVector2[] ring = new DVector2[364];
+                for (int lon = -180; lon <= 180; lon++)
+                {
+                    SunPosition.CalculateSunPosition(this.dateTimeUtc, 0.0, lon, out _, out double altitudeOnEquator);
+                    double lat = Math.Atan(-Math.Sin(altitudeOnEquator * Math.PI / 180.0) / sinDeclination) * 180.0 / Math.PI;
+                    ring[lon + 180] = new DVector2(lon, lat);
+                }
+                double nightPole = declination > 0 ? -90.0 : 90.0;
+                ring[361] = new DVector2(180.0, nightPole);
+                ring[362] = new DVector2(-180.0, nightPole);
+                ring[363] = ring[0];
+                this.dayNightGeometryGCS = new DMultiPolygon(ImmutableArray.Create(ring), SpatRefHelpers.GcsWgs84);
+            }
+            return this.dayNightGeometryGCS;
+        }
+
+        protected override string ExportKmlStyle(KmlExport kmlExport) => throw new NotSupportedException();
 
         private DMultiPolygon GetDayNightGeometryProjected(Extent mapExtent)
         {

@@ -1,7 +1,7 @@
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
+using static QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Numerics.SatOrbProp;
@@ -30,7 +30,6 @@ using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Forms;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.UITypeEditors;
-using QUARONEX.LibViewer.Fcns;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
@@ -63,11 +62,11 @@ using TypeConverter = System.ComponentModel.TypeConverter;
 using Color = System.Drawing.Color;
 using BoundingBox = Vortice.Mathematics.BoundingBox;
 using Ray = Vortice.Mathematics.Ray;
+using VectorConversion = QUARONEX.LibGo.Helpers.VectorConversion;
 using System.Collections.Immutable;
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Diagnostics;
-using QUARONEX.LibViewer.View3D.Helpers.Symbols.Mesh;
 using Vortice.Mathematics;
 using Vortice.Direct3D11;
 
@@ -429,9 +428,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     /// </summary>
     protected override PropBag createPropBag()
     {
-      PropBag propBag = SymbologyPropertyBagHelpers.CreateSymbologyPropertyBag((IUISymbolizable) this, this.symbology, this.SymbPropType, this.Main.SymbolLists);
-      propBag.addProperties((ICustomTypeDescriptor) this, "Symbology", (Attribute) new PropGridAttribute());
-      propBag.addProperties((ICustomTypeDescriptor) this, "Symbology", (Attribute) new SopTargetLayer.FilterPropGridAttribute(), visible: new bool?(this.Main.AppConfig.IsExtensionEnabled("AddData")));
+      PropBag propBag = SymbologyPropertyBagHelpers.CreateSymbologyPropertyBag(this, this.symbology, this.SymbPropType, this.Main.SymbolLists);
+      propBag.addProperties(this, "Symbology", new PropGridAttribute());
+      propBag.addProperties(this, "Symbology", new SopTargetLayer.FilterPropGridAttribute());
+      foreach (PropBag.APropSpec filterSpec in propBag.PropSpecs.Values.Where(s => s.ContainsAttribute(typeof(SopTargetLayer.FilterPropGridAttribute))))
+        filterSpec.Browsable = this.Main.AppConfig.IsExtensionEnabled("AddData");
       propBag.Localize(BaseLayer.LocalizedLayerProperties);
       SelectSatelliteTypeEditor.setSatelliteSelectEditor(propBag["Satellites"], SatOrbPropExtensionLoader.GetSatelliteProperties(this.Main.AppConfig));
       propBag["Satellites"].SetAttribute((Attribute) new SymbologyListsAttribute(this.Main.SymbolLists));
@@ -640,6 +641,53 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       catch (Exception ex)
       {
         GlobalLog.LogError(ex);
+      }
+    }
+
+    /// <summary>
+    /// Writes one WGS84 polygon per orbit to file: the ground points under the orbit at which a
+    /// satellite is seen from the observer above its terrain horizon plus minElevation. Each orbit
+    /// is (name, (height above the equator, equatorial radius, polar radius)), its shape an
+    /// ellipsoid around the earth's center.
+    /// </summary>
+    private void CreateStationVisibility(ObserverPosition observerPosition, IEnumerable<(string, (double, double, double))> orbits, double minElevation, double[] minElevationAngles, string file)
+    {
+      double lon = observerPosition.GeodeticPosition.X;
+      double lat = observerPosition.GeodeticPosition.Y;
+      DVector3 upVector = new DVector3(Math.Cos(lat) * Math.Cos(lon), Math.Cos(lat) * Math.Sin(lon), Math.Sin(lat));
+      DVector3 northVector = new DVector3(-Math.Sin(lat) * Math.Cos(lon), -Math.Sin(lat) * Math.Sin(lon), Math.Cos(lat));
+      DVector3 sideVector = new DVector3(-Math.Sin(lon), Math.Cos(lon), 0.0);
+      DVector3 observerEcef = Wgs84EcefTransformation.ToEcef(observerPosition.GeographicPosition);
+      List<DataColumn> columns = new List<DataColumn>()
+      {
+        DataTableHelpers.CreateColumn("Name", typeof (string), (object) null, true),
+        DataTableHelpers.CreateColumn("Height", typeof (double), (object) null, true),
+        DataTableHelpers.CreateColumn("MinElevation", typeof (double), (object) null, true)
+      };
+      using (FeatureTable t = FeatureTableLoader.CreateLoader(file, "StationVisibility").CreateNew(GeometryType.MultiPolygon, false, columns, SpatRefHelpers.GcsWgs84, SpatRefHelpers.GcsWgs84, out Dictionary<string, string> _, new FeatureTableCreationOptions(true, (StringOptions) null, (StringOptions) null)))
+      using (FeatureTableEditHelpers.Edit(t, true))
+      {
+        foreach ((string name, (double height, double radiusEquator, double radiusPole)) in orbits)
+        {
+          // The far root of |observer + s * direction| on the orbit ellipsoid; the observer is
+          // inside it, so that root is positive.
+          DVector3 scale = new DVector3(1.0 / radiusEquator, 1.0 / radiusEquator, 1.0 / radiusPole);
+          Func<DVector3, DVector3> getEcef = direction =>
+          {
+            DVector3 o = observerEcef * scale;
+            DVector3 d = direction * scale;
+            double a = d.LengthSq();
+            double b = 2.0 * DVector3.Dot(o, d);
+            double c = o.LengthSq() - 1.0;
+            double root = (-b + Math.Sqrt(b * b - 4.0 * a * c)) / (2.0 * a);
+            return observerEcef + direction * new DVector3(root, root, root);
+          };
+          FeatureRow featureRow = t.CreateAndAttachNewFeature();
+          featureRow["Name"] = (object) name;
+          featureRow["Height"] = (object) height;
+          featureRow["MinElevation"] = (object) minElevation;
+          featureRow.Geometry = (DGeometry) GetPolygon(observerPosition, upVector, sideVector, northVector, minElevation, minElevationAngles, getEcef);
+        }
       }
     }
 
@@ -897,7 +945,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         this.SubNodes.Clear();
         for (int index = 0; index < this.satellites.Length; ++index)
-          this.SubNodes.Add((BaseLayer) new SatelliteSymbologyNode((ILayerPropertiesChanged) this, this.satellites[index].Name, this.satellites[index], true));
+          this.SubNodes.Add((BaseLayer) new SatelliteSymbologyNode(this, this.satellites[index].Name, this.satellites[index], true));
       }
       finally
       {
@@ -1854,6 +1902,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     }
 
     public override bool AllowKmlExport => false;
+
+    protected override string ExportKmlStyle(KmlExport kmlExport) => throw new NotSupportedException();
 
     public override bool AllowGpkgShapeExport => false;
 

@@ -25,7 +25,8 @@ public class SatelliteInformation : IXmlExportable
         Radar,
         Navigation,
         Communication,
-        Other
+        Other,
+        LEO, EarthResources, OpticalEarthObservation, Sensor
     }
 
     [PropGrid] public string Name { get; set; }
