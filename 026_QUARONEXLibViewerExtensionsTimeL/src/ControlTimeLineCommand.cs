@@ -12,7 +12,7 @@ public class ControlTimeLineCommand : ButtonBaseCommand
 	public override bool AllowKeyShortCut => false;
 
 	public ControlTimeLineCommand(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem)
-		: base(_main, ResLibViewerExtTimeLineStrings.TimeLine, ResLibViewerImages.timeline, radio: true, _button, _menuItem, toolbarControl: true, new string[1] { "TimeLine" })
+		: base(_main, ResLibViewerExtTimeLineStrings.TimeLine, ResLibViewerImages.timeline, true, _button, _menuItem, true, new string[1] { "TimeLine" })
 	{
 	}
 

@@ -55,7 +55,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             }
         }
 
-        public ShowTimeDiagramTool(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem) : base(_main, null, null, false, _button, _menuItem)
+        public ShowTimeDiagramTool(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem) : base(_main, null, null, false, _button, _menuItem, false)
         {
             this.main.MapControlClosedEvent += (manager, mapControl) =>
             {
@@ -271,7 +271,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                             var pt = new DVector2(xValue, value);
 
                             var subLayers = layer2.SubNodes;
-                            var newLayer = new PointLayer(form, time.ToString("yyyy-MM-dd HH:mm:ss") + ", " + value.ToString() + " | " + name, new DPoint(pt), Symbology.GetDefaultPointSymbology("Point", Color.Transparent, points.symbology.LinePen.GetMainColor(), SimplePointSymbolType.Circle, 9));
+                            var newLayer = new PointLayer(form, time.ToString("yyyy-MM-dd HH:mm:ss") + ", " + value.ToString() + " | " + name, new DPoint(pt, null), Symbology.GetDefaultPointSymbology("Point", Color.Transparent, points.symbology.LinePen.GetMainColor(), SimplePointSymbolType.Circle, 9));
                             newLayer.Text = time.ToString("yyyy-MM-dd HH:mm:ss") + "\r\n" + value.ToString();
 
                             subLayers.Add(newLayer);
@@ -285,7 +285,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                         form.MapControl.SetExpanded(layer2, false);
                         form.MapControl.SetChecked(layer2, false);
 
-                        var geo = new PolylineLayer(form, points.name, new DPolyline(new DLine(points1.ToImmutableArray())), points.symbology);
+                        var geo = new PolylineLayer(form, points.name, new DPolyline(new DLine(points1.ToImmutableArray(), null)), points.symbology);
                         layer.SubNodes.Add(geo);
                         // Runs once for each diagram with the same group layer. This stays inside
                         // the loop as it stands.

@@ -226,7 +226,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                 main.ExitLock();
             }
 
-            promptForm.Text = "PixelInfo  " + point.GetCoordinateString(main.ViewingSettings.CoordinateDisplayFormat, main.ViewingSettings.CustomSpatRef);
+            promptForm.Text = "PixelInfo  " + Rendering.MiscViewerHelpers.GetCoordinateString(point, main.ViewingSettings.CoordinateDisplayFormat, main.ViewingSettings.CustomSpatRef);
 
             promptForm.Focus();
             // Focus goes back to the map after the window is shown, so the next click and key

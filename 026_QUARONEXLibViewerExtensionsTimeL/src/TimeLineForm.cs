@@ -89,8 +89,8 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             this.timer.AutoReset = false;
             this.timer.Elapsed += this.timer_Tick;
 
-            this.showTimeValuesTool = new ShowTimeValuesTool(this.main, toolStripButton_Values);
-            this.showTimeDiagramTool = new ShowTimeDiagramTool(this.main, toolStripButton_Diagram);
+            this.showTimeValuesTool = new ShowTimeValuesTool(this.main, toolStripButton_Values, null);
+            this.showTimeDiagramTool = new ShowTimeDiagramTool(this.main, toolStripButton_Diagram, null);
 
             // Video export is offered only when the AddData extension is enabled.
             this.button_save.Visible = this.main.AppConfig.IsExtensionEnabled("AddData");
@@ -250,7 +250,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                         }
                         mapLayer.LightDirectionFromDateTime = true;
                         mapLayer.LightDirectionDate = value;
-                        mapLayer.PropValueEdited();
+                        mapLayer.PropValueEdited(null);
                     }
                     if (this.checkBoxConvertToLocal.Checked)
                     {
@@ -404,7 +404,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     {
                         mapLayer.LightDirectionFromDateTime = false;
                     }
-                    mapLayer.PropValueEdited();
+                    mapLayer.PropValueEdited(null);
                 }
             }
             catch (Exception ex)
