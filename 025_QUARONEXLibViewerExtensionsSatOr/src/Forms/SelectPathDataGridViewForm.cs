@@ -35,7 +35,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Forms
 
             this.sopTargetLayer = sopTargetLayer;
 
-            selectTool = new ExtentTool(main, toolStripButton_Select);
+            selectTool = new ExtentTool(main, toolStripButton_Select, null);
             selectTool.PointClicked += SelectTool_PointClicked;
             selectTool.ExtentChanged += SelectTool_OnExtentChanged;
 

@@ -561,8 +561,8 @@ public partial class SopLayerAttributeTableForm : UserControl
         // POINT type for the points table, or POLYLINE for swaths.
         return (sopTargetLayer.Main.EditedFeatureLayer?.Editing ?? false)
                && SopLayerPoint.LayerHasAllFields(sopTargetLayer.Main.EditedFeatureLayer) && (
-                   isPoints && sopTargetLayer.Main.EditedFeatureLayer.ShapeType == GeometryType.POINT ||
-                   !isPoints && sopTargetLayer.Main.EditedFeatureLayer.ShapeType == GeometryType.POLYLINE);
+                   isPoints && sopTargetLayer.Main.EditedFeatureLayer.ShapeType == GeometryType.Point ||
+                   !isPoints && sopTargetLayer.Main.EditedFeatureLayer.ShapeType == GeometryType.Polyline);
     }
     private void exportSelectedToolStripMenuItem_Click(object sender, EventArgs e)
     {

@@ -213,7 +213,7 @@ public class SopLayerPoint
     {
         return
         [
-            DataTableHelpers.CreateColumn("Satellite", typeof(string), null, true, maxLength: 50),
+            DataTableHelpers.CreateColumn("Satellite", typeof(string), null, true, 50),
             DataTableHelpers.CreateColumn("Time_UTC", typeof(DateTime), null,  true),
             DataTableHelpers.CreateColumn("Lon", typeof(double), null,true),
             DataTableHelpers.CreateColumn("Lat", typeof(double), null, true),
@@ -322,7 +322,7 @@ public class SopLayerPoint
         var coverageArea = GetCoverageAreaPolygon();
         if (coverageArea != null) geometries.Add(coverageArea);
 
-        return new DGeometryCollection(geometries.ToImmutableArray(), MapPosition.SpatRef);
+        return new DGeometryCollection(geometries.ToImmutableArray(), MapPosition.SpatRef, false);
     }
 
     /// <summary>
@@ -475,7 +475,7 @@ public class SopLayerPath : SopLayerPoint
         // Returning null instead of an empty collection lets callers tell that nothing is
         // drawable.
         if (geometries.Count > 0)
-            return new DGeometryCollection(geometries.ToImmutableArray(), MapPosition.SpatRef);
+            return new DGeometryCollection(geometries.ToImmutableArray(), MapPosition.SpatRef, false);
 
         return null;
     }
@@ -497,7 +497,7 @@ public class SopLayerPath : SopLayerPoint
             geometries.Add(geom);
 
         if (geometries.Count > 0)
-            return new DGeometryCollection(geometries.ToImmutableArray(), MapPosition.SpatRef);
+            return new DGeometryCollection(geometries.ToImmutableArray(), MapPosition.SpatRef, false);
 
         return null;
     }
@@ -548,7 +548,7 @@ public class SopLayerPath : SopLayerPoint
     {
         var fields = new List<System.Data.DataColumn>
         {
-            DataTableHelpers.CreateColumn("Satellite", typeof(string), null, true, maxLength: 50),
+            DataTableHelpers.CreateColumn("Satellite", typeof(string), null, true, 50),
             DataTableHelpers.CreateColumn("Time_UTC_Start", typeof(DateTime), null, true),
             DataTableHelpers.CreateColumn("Time_UTC_End", typeof(DateTime), null, true)
         };

@@ -182,7 +182,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
                         {
                             //in this case we have a projection where some part is simply missing - we redo the current map part out of values possibly out of range from WGS-84
                             var partialWgs84Extent =
-                                mapExtent.GetExpanded(1.2, 1.2, true).ProjectAtLeastPartOfExtent(Main.ToWgs84Transform, 11,
+                                GeometryHelpers.ProjectAtLeastPartOfExtent(mapExtent.GetExpanded(1.2, 1.2, true), Main.ToWgs84Transform, 11,
                                 double.NaN);
                             // If no part of the view maps to WGS-84, nothing is drawn.
                             if (partialWgs84Extent.isEmpty)

@@ -535,7 +535,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
     private void OnCreateAOSLOSXml(object sender, EventArgs e)
     {
-      GuiHelpers.ShowAtCenterOf((Form) new SelectPathDataGridViewForm(this, (DGeometry) null), this.Main.Form);
+      GuiHelpers.ShowAtCenterOf((Form) new SelectPathDataGridViewForm(this, (DMultiPolygon) null), this.Main.Form);
     }
 
     private void OnCreateAOSLOSXmlFromImagingRegion(object sender, EventArgs e)
@@ -2010,7 +2010,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       var res = pointSymbolResource.Resource;
       pointSymbolRenderOptions.SetPosition(posLocal);
       BoundingBox bbox = default;
-      bool renderedPoint = res.Render(view, context, view.EffectMode.WithShadowOrViewshed(false), ref pointSymbolRenderOptions, ref pointSymbolData, ref bbox);
+      bool renderedPoint = res.Render(view, context, view.EffectMode.WithShadowOrViewshed(false), ref pointSymbolRenderOptions, ref pointSymbolData, out bbox);
 
       if (point3dLabel != null)
       {
@@ -2038,7 +2038,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         {
           Vector3 scaling = bbox.Max - bbox.Min;
           InstanceMatrix mat = default;
-          InstanceMatrix.ScalingTranslation(ref scaling, ref bbox.Min, ref mat);
+          InstanceMatrix.ScalingTranslation(ref scaling, ref bbox.Min, out mat);
           selectionBoxInstRend.DrawInstanceBuffered(view, context, view.EffectMode.NoShadowOrViewshed(), ref mat);
         }
       }
@@ -2090,14 +2090,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       symbolRenderOptions.SetPosition(fromWorld);
       BoundingBox bbox = default;
       Ray ray1 = localFromWorld1;
-      bool flag2 = res.Intersects(view, ref symbolRenderOptions, ref info, ref bbox, ref ray1, ref distance) && (double) distance <= closestii.Dist;
+      bool flag2 = res.Intersects(view, ref symbolRenderOptions, out info, ref bbox, ref ray1, out distance) && (double) distance <= closestii.Dist;
       if (!flag2 && label != null)
-        flag2 = label.Intersects(SymbolCacheInstance.DefaultSymbolCacheInstance, view, ref ray1, ref fromWorld, ref bbox, ref distance) && (double) distance <= closestii.Dist;
+        flag2 = label.Intersects(SymbolCacheInstance.DefaultSymbolCacheInstance, view, ref ray1, ref fromWorld, ref bbox, out distance) && (double) distance <= closestii.Dist;
       if (!flag2 && isSelection && bbox.IsEmpty())
       {
         float num = 5f * view.GetToPixelFactor(symbolRenderOptions.Position);
         bbox = new BoundingBox(symbolRenderOptions.Position.Subtracted(num), symbolRenderOptions.Position.Added(num));
-        flag2 = Collision.RayIntersectsBox(ref ray1, ref bbox, ref distance) && (double) distance <= closestii.Dist;
+        flag2 = Collision.RayIntersectsBox(ref ray1, ref bbox, out distance) && (double) distance <= closestii.Dist;
       }
       if (flag2)
       {
@@ -2137,11 +2137,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           DVector3 src = this.Point3D;
           if (this.Main.ToWgs84Transform != null)
             src = this.Main.ToWgs84Transform.Transform3D(src);
-          ref Extent local = ref rasterDsmUsage.Resource.FullRasterInfo.Extent;
+          ref readonly Extent local = ref rasterDsmUsage.Resource.FullRasterInfo.Extent;
           DVector2 pnt = src.getVec2();
           if (local.isPointInside(ref pnt))
           {
-            BandStats stats = rasterDsmUsage.Resource.GetFullRaster()[0].TryGetStats(processInfo, true, false);
+            BandStats stats = rasterDsmUsage.Resource.GetFullRaster()[0].TryGetStats(processInfo, true, false, GetStatsMode.Approx);
             // When the statistics are approximate, the range is widened by half of it at both
             // ends. For example, min 100 and max 300 become -0 and 400.
             double max = stats.max + (stats.isApprox ? (stats.max - stats.min) * 0.5 : 0.0);
@@ -2249,7 +2249,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         }
         // The extra last vertex repeats the first, which closes the ring.
         vertices[vertices.Length - 1] = vertices[0];
-        dmultiPolygon = new DMultiPolygon(vertices.MoveToImmutable());
+        dmultiPolygon = new DMultiPolygon(vertices.MoveToImmutable(), null);
       }
       ((GraphicsElementLayer) this.skyMapMinElevsLayer).Geometry = (DGeometry) dmultiPolygon;
     }
@@ -2283,7 +2283,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           double y = (90.0 - targetElevation) * Math.Cos(toSatAzimuth * Math.PI / 180.0);
           Symbology pointSymbology = point.SatProps.PointSymbology.CreateCopy();
           pointSymbology.SymbolScale = 0.7f;
-          PointLayer pointLayer = new PointLayer((MapViewerManager) main, point.Time_UTC, (DGeometry) new DPoint(x, y), pointSymbology);
+          PointLayer pointLayer = new PointLayer((MapViewerManager) main, point.Time_UTC, (DGeometry) new DPoint(x, y, null), pointSymbology);
           pointLayer.Description = point.SatProps.SatelliteName;
           layer.SubNodes.Add((BaseLayer) pointLayer);
         }
@@ -2345,32 +2345,32 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             vertices6[index] = new DVector2(position, (double) dopValue.VisibleSatellites);
           }
           Symbology lineSymbology1 = Symbology.GetDefaultLineSymbology("GDOP", Color.Red);
-          PolylineLayer layer1 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "GDOP", new DPolyline(new DLine(vertices1.MoveToImmutable())), lineSymbology1);
+          PolylineLayer layer1 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "GDOP", new DPolyline(new DLine(vertices1.MoveToImmutable(), null)), lineSymbology1);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer1);
           Extent extent = layer1.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology2 = Symbology.GetDefaultLineSymbology("PDOP", Color.Blue);
-          PolylineLayer layer2 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "PDOP", new DPolyline(new DLine(vertices2.MoveToImmutable())), lineSymbology2);
+          PolylineLayer layer2 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "PDOP", new DPolyline(new DLine(vertices2.MoveToImmutable(), null)), lineSymbology2);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer2);
           extent = layer2.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology3 = Symbology.GetDefaultLineSymbology("HDOP", Color.Green);
-          PolylineLayer layer3 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "HDOP", new DPolyline(new DLine(vertices3.MoveToImmutable())), lineSymbology3);
+          PolylineLayer layer3 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "HDOP", new DPolyline(new DLine(vertices3.MoveToImmutable(), null)), lineSymbology3);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer3);
           extent = layer3.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology4 = Symbology.GetDefaultLineSymbology("VDOP", Color.DarkOrange);
-          PolylineLayer layer4 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "VDOP", new DPolyline(new DLine(vertices4.MoveToImmutable())), lineSymbology4);
+          PolylineLayer layer4 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "VDOP", new DPolyline(new DLine(vertices4.MoveToImmutable(), null)), lineSymbology4);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer4);
           extent = layer4.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology5 = Symbology.GetDefaultLineSymbology("TDOP", Color.Gray);
-          PolylineLayer layer5 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "TDOP", new DPolyline(new DLine(vertices5.MoveToImmutable())), lineSymbology5);
+          PolylineLayer layer5 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "TDOP", new DPolyline(new DLine(vertices5.MoveToImmutable(), null)), lineSymbology5);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer5);
           extent = layer5.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology6 = Symbology.GetDefaultLineSymbology("Visible Satellites", Color.Black);
-          PolylineLayer layer6 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, ResLibViewerExtSatOrbPropStrings.Visible_Satellites, new DPolyline(new DLine(vertices6.MoveToImmutable())), lineSymbology6);
+          PolylineLayer layer6 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, ResLibViewerExtSatOrbPropStrings.Visible_Satellites, new DPolyline(new DLine(vertices6.MoveToImmutable(), null)), lineSymbology6);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer6);
           CoordinateAxisXTimeLayer coordinateAxisLayer = new CoordinateAxisXTimeLayer(this.dopDiagramViewerManager.MapControl, (Symbology) null, (DPoint) null);
           coordinateAxisLayer.StartDate = dops.Min<DopValue, DateTime>((Func<DopValue, DateTime>) (p => p.Time));
@@ -2391,12 +2391,12 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
               ratio = 1.0;
             this.dopDiagramViewerManager.MapControl.CellSizeRatio = ratio;
           }
-          this.dopDiagramViewerManager.ZoomToFullExtent();
+          this.dopDiagramViewerManager.ZoomToFullExtent(this.dopDiagramViewerManager.MapControl);
           Extent fullExtent = this.dopDiagramViewerManager.MapControl.MapInfo.Extent;
           // Stretches the view vertically by 1.3 so the curves do not touch the top and bottom
           // edges.
           fullExtent.Expand(1.0, 1.3);
-          this.dopDiagramViewerManager.SetMapExtent(ref fullExtent, (IMapControl) this.dopDiagramViewerManager.MapControl);
+          this.dopDiagramViewerManager.SetMapExtent(ref fullExtent, this.dopDiagramViewerManager.MapControl);
           this.dopDiagramViewerManager.ResetExtentQueue();
           this.dopDiagramViewerManager.UndoRedoManager.ClearUndoRedos();
         }
