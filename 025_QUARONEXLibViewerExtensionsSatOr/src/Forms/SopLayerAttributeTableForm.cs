@@ -551,7 +551,8 @@ public partial class SopLayerAttributeTableForm : UserControl
         // The menu opens only if at least one item is available.
         if (contextMenuStripOptions.Items.OfType<ToolStripMenuItem>().Any(p => p.Available))
         {
-            contextMenuStripOptions.Items.UpdateSeparatorVisibilities(true);
+            // The strip's own visibility is left alone: Show below opens it at the cursor.
+            SeparatorVisibilityManager.UpdateSeparatorVisibilities(contextMenuStripOptions, false);
             contextMenuStripOptions.Show(Cursor.Position);
         }
     }

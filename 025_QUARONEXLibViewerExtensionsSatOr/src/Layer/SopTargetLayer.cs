@@ -2090,7 +2090,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       symbolRenderOptions.SetPosition(fromWorld);
       BoundingBox bbox = default;
       Ray ray1 = localFromWorld1;
-      bool flag2 = res.Intersects(view, ref symbolRenderOptions, out info, ref bbox, ref ray1, out distance) && (double) distance <= closestii.Dist;
+      bool flag2 = res.Intersects(view, ref symbolRenderOptions, ref info, out bbox, ref ray1, out distance) && (double) distance <= closestii.Dist;
       if (!flag2 && label != null)
         flag2 = label.Intersects(SymbolCacheInstance.DefaultSymbolCacheInstance, view, ref ray1, ref fromWorld, ref bbox, out distance) && (double) distance <= closestii.Dist;
       if (!flag2 && isSelection && bbox.IsEmpty())
