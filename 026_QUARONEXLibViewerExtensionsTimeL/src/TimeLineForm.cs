@@ -1,26 +1,15 @@
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Extensions;
-using QUARONEX.LibGo.Geometry.K3d;
-using QUARONEX.LibGo.Geometry.KMath.Interpolation;
-using QUARONEX.LibGo.Geometry.Path;
-using QUARONEX.LibGo.Geometry.Shape;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Logic;
-using QUARONEX.LibGo.Module.Contracts;
 using QUARONEX.LibGo.Video;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
-using QUARONEX.LibGo.WinForms.Drawing;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
-using QUARONEX.LibGo.WinForms.TreeViewAdv.Event_Args;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Layer;
-using QUARONEX.LibViewer.Layer.EditLayers.Model;
-using QUARONEX.LibViewer.Tools;
 using QUARONEX.LibViewer.MapCommands;
 using Microsoft.Extensions.Logging;
 using System;
@@ -100,8 +89,8 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             this.timer.AutoReset = false;
             this.timer.Elapsed += this.timer_Tick;
 
-            this.showTimeValuesTool = new ShowTimeValuesTool(this.main, toolStripButton_Values);
-            this.showTimeDiagramTool = new ShowTimeDiagramTool(this.main, toolStripButton_Diagram);
+            this.showTimeValuesTool = new ShowTimeValuesTool(this.main, toolStripButton_Values, null);
+            this.showTimeDiagramTool = new ShowTimeDiagramTool(this.main, toolStripButton_Diagram, null);
 
             // Video export is offered only when the AddData extension is enabled.
             this.button_save.Visible = this.main.AppConfig.IsExtensionEnabled("AddData");
@@ -261,7 +250,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                         }
                         mapLayer.LightDirectionFromDateTime = true;
                         mapLayer.LightDirectionDate = value;
-                        mapLayer.PropValueEdited();
+                        mapLayer.PropValueEdited(null);
                     }
                     if (this.checkBoxConvertToLocal.Checked)
                     {
@@ -415,7 +404,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     {
                         mapLayer.LightDirectionFromDateTime = false;
                     }
-                    mapLayer.PropValueEdited();
+                    mapLayer.PropValueEdited(null);
                 }
             }
             catch (Exception ex)

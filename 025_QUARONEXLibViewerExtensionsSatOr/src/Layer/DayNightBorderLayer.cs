@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Immutable;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -7,7 +8,6 @@ using System.Xml;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Rendering;
-using QUARONEX.LibGo.Data.Time;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.PropertyBag.Helpers;
 using QUARONEX.LibGo.PropertyBag.Attributes;
@@ -96,6 +96,36 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             this.dayNightGeometryProjected = null;
         }
 
+        /// <summary>
+        /// The night side of the earth at DateTimeUtc in WGS-84, cached until Invalidate: the
+        /// terminator, one vertex per degree of longitude, closed over the pole the sun does not
+        /// reach. The sun's declination is its altitude at the north pole, and the terminator
+        /// latitude follows from the altitude on the equator: tan(lat) = -sin(alt0) / sin(decl).
+        /// </summary>
+        private DMultiPolygon GetDayNightGeometry()
+        {
+            if (this.dayNightGeometryGCS == null)
+            {
+                SunPosition.CalculateSunPosition(this.dateTimeUtc, 90.0, 0.0, out _, out double declination);
+                double sinDeclination = Math.Sin(declination * Math.PI / 180.0);
+                DVector2[] ring = new DVector2[364];
+                for (int lon = -180; lon <= 180; lon++)
+                {
+                    SunPosition.CalculateSunPosition(this.dateTimeUtc, 0.0, lon, out _, out double altitudeOnEquator);
+                    double lat = Math.Atan(-Math.Sin(altitudeOnEquator * Math.PI / 180.0) / sinDeclination) * 180.0 / Math.PI;
+                    ring[lon + 180] = new DVector2(lon, lat);
+                }
+                double nightPole = declination > 0 ? -90.0 : 90.0;
+                ring[361] = new DVector2(180.0, nightPole);
+                ring[362] = new DVector2(-180.0, nightPole);
+                ring[363] = ring[0];
+                this.dayNightGeometryGCS = new DMultiPolygon(ImmutableArray.Create(ring), SpatRefHelpers.GcsWgs84);
+            }
+            return this.dayNightGeometryGCS;
+        }
+
+        protected override string ExportKmlStyle(KmlExport kmlExport) => throw new NotSupportedException();
+
         private DMultiPolygon GetDayNightGeometryProjected(Extent mapExtent)
         {
             if (this.dayNightGeometryProjected == null)
@@ -152,7 +182,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
                         {
                             //in this case we have a projection where some part is simply missing - we redo the current map part out of values possibly out of range from WGS-84
                             var partialWgs84Extent =
-                                mapExtent.GetExpanded(1.2, 1.2, true).ProjectAtLeastPartOfExtent(Main.ToWgs84Transform, 11,
+                                GeometryHelpers.ProjectAtLeastPartOfExtent(mapExtent.GetExpanded(1.2, 1.2, true), Main.ToWgs84Transform, 11,
                                 double.NaN);
                             // If no part of the view maps to WGS-84, nothing is drawn.
                             if (partialWgs84Extent.isEmpty)

@@ -1,7 +1,7 @@
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
-using QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
+using static QUARONEX.LibGo.CoordinateSystems.EcefTransformation;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Numerics.SatOrbProp;
@@ -30,7 +30,6 @@ using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Forms;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.UITypeEditors;
-using QUARONEX.LibViewer.Fcns;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
@@ -63,11 +62,11 @@ using TypeConverter = System.ComponentModel.TypeConverter;
 using Color = System.Drawing.Color;
 using BoundingBox = Vortice.Mathematics.BoundingBox;
 using Ray = Vortice.Mathematics.Ray;
+using VectorConversion = QUARONEX.LibGo.Helpers.VectorConversion;
 using System.Collections.Immutable;
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Diagnostics;
-using QUARONEX.LibViewer.View3D.Helpers.Symbols.Mesh;
 using Vortice.Mathematics;
 using Vortice.Direct3D11;
 
@@ -429,9 +428,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     /// </summary>
     protected override PropBag createPropBag()
     {
-      PropBag propBag = SymbologyPropertyBagHelpers.CreateSymbologyPropertyBag((IUISymbolizable) this, this.symbology, this.SymbPropType, this.Main.SymbolLists);
-      propBag.addProperties((ICustomTypeDescriptor) this, "Symbology", (Attribute) new PropGridAttribute());
-      propBag.addProperties((ICustomTypeDescriptor) this, "Symbology", (Attribute) new SopTargetLayer.FilterPropGridAttribute(), visible: new bool?(this.Main.AppConfig.IsExtensionEnabled("AddData")));
+      PropBag propBag = SymbologyPropertyBagHelpers.CreateSymbologyPropertyBag(this, this.symbology, this.SymbPropType, this.Main.SymbolLists);
+      propBag.addProperties(this, "Symbology", new PropGridAttribute());
+      propBag.addProperties(this, "Symbology", new SopTargetLayer.FilterPropGridAttribute());
+      foreach (PropBag.APropSpec filterSpec in propBag.PropSpecs.Values.Where(s => s.ContainsAttribute(typeof(SopTargetLayer.FilterPropGridAttribute))))
+        filterSpec.Browsable = this.Main.AppConfig.IsExtensionEnabled("AddData");
       propBag.Localize(BaseLayer.LocalizedLayerProperties);
       SelectSatelliteTypeEditor.setSatelliteSelectEditor(propBag["Satellites"], SatOrbPropExtensionLoader.GetSatelliteProperties(this.Main.AppConfig));
       propBag["Satellites"].SetAttribute((Attribute) new SymbologyListsAttribute(this.Main.SymbolLists));
@@ -534,7 +535,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
     private void OnCreateAOSLOSXml(object sender, EventArgs e)
     {
-      GuiHelpers.ShowAtCenterOf((Form) new SelectPathDataGridViewForm(this, (DGeometry) null), this.Main.Form);
+      GuiHelpers.ShowAtCenterOf((Form) new SelectPathDataGridViewForm(this, (DMultiPolygon) null), this.Main.Form);
     }
 
     private void OnCreateAOSLOSXmlFromImagingRegion(object sender, EventArgs e)
@@ -640,6 +641,53 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       catch (Exception ex)
       {
         GlobalLog.LogError(ex);
+      }
+    }
+
+    /// <summary>
+    /// Writes one WGS84 polygon per orbit to file: the ground points under the orbit at which a
+    /// satellite is seen from the observer above its terrain horizon plus minElevation. Each orbit
+    /// is (name, (height above the equator, equatorial radius, polar radius)), its shape an
+    /// ellipsoid around the earth's center.
+    /// </summary>
+    private void CreateStationVisibility(ObserverPosition observerPosition, IEnumerable<(string, (double, double, double))> orbits, double minElevation, double[] minElevationAngles, string file)
+    {
+      double lon = observerPosition.GeodeticPosition.X;
+      double lat = observerPosition.GeodeticPosition.Y;
+      DVector3 upVector = new DVector3(Math.Cos(lat) * Math.Cos(lon), Math.Cos(lat) * Math.Sin(lon), Math.Sin(lat));
+      DVector3 northVector = new DVector3(-Math.Sin(lat) * Math.Cos(lon), -Math.Sin(lat) * Math.Sin(lon), Math.Cos(lat));
+      DVector3 sideVector = new DVector3(-Math.Sin(lon), Math.Cos(lon), 0.0);
+      DVector3 observerEcef = Wgs84EcefTransformation.ToEcef(observerPosition.GeographicPosition);
+      List<DataColumn> columns = new List<DataColumn>()
+      {
+        DataTableHelpers.CreateColumn("Name", typeof (string), (object) null, true),
+        DataTableHelpers.CreateColumn("Height", typeof (double), (object) null, true),
+        DataTableHelpers.CreateColumn("MinElevation", typeof (double), (object) null, true)
+      };
+      using (FeatureTable t = FeatureTableLoader.CreateLoader(file, "StationVisibility").CreateNew(GeometryType.MultiPolygon, false, columns, SpatRefHelpers.GcsWgs84, SpatRefHelpers.GcsWgs84, out Dictionary<string, string> _, new FeatureTableCreationOptions(true, (StringOptions) null, (StringOptions) null)))
+      using (FeatureTableEditHelpers.Edit(t, true))
+      {
+        foreach ((string name, (double height, double radiusEquator, double radiusPole)) in orbits)
+        {
+          // The far root of |observer + s * direction| on the orbit ellipsoid; the observer is
+          // inside it, so that root is positive.
+          DVector3 scale = new DVector3(1.0 / radiusEquator, 1.0 / radiusEquator, 1.0 / radiusPole);
+          Func<DVector3, DVector3> getEcef = direction =>
+          {
+            DVector3 o = observerEcef * scale;
+            DVector3 d = direction * scale;
+            double a = d.LengthSq();
+            double b = 2.0 * DVector3.Dot(o, d);
+            double c = o.LengthSq() - 1.0;
+            double root = (-b + Math.Sqrt(b * b - 4.0 * a * c)) / (2.0 * a);
+            return observerEcef + direction * new DVector3(root, root, root);
+          };
+          FeatureRow featureRow = t.CreateAndAttachNewFeature();
+          featureRow["Name"] = (object) name;
+          featureRow["Height"] = (object) height;
+          featureRow["MinElevation"] = (object) minElevation;
+          featureRow.Geometry = (DGeometry) GetPolygon(observerPosition, upVector, sideVector, northVector, minElevation, minElevationAngles, getEcef);
+        }
       }
     }
 
@@ -897,7 +945,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         this.SubNodes.Clear();
         for (int index = 0; index < this.satellites.Length; ++index)
-          this.SubNodes.Add((BaseLayer) new SatelliteSymbologyNode((ILayerPropertiesChanged) this, this.satellites[index].Name, this.satellites[index], true));
+          this.SubNodes.Add((BaseLayer) new SatelliteSymbologyNode(this, this.satellites[index].Name, this.satellites[index], true));
       }
       finally
       {
@@ -1855,6 +1903,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
     public override bool AllowKmlExport => false;
 
+    protected override string ExportKmlStyle(KmlExport kmlExport) => throw new NotSupportedException();
+
     public override bool AllowGpkgShapeExport => false;
 
     [PropGrid]
@@ -1960,7 +2010,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       var res = pointSymbolResource.Resource;
       pointSymbolRenderOptions.SetPosition(posLocal);
       BoundingBox bbox = default;
-      bool renderedPoint = res.Render(view, context, view.EffectMode.WithShadowOrViewshed(false), ref pointSymbolRenderOptions, ref pointSymbolData, ref bbox);
+      bool renderedPoint = res.Render(view, context, view.EffectMode.WithShadowOrViewshed(false), ref pointSymbolRenderOptions, ref pointSymbolData, out bbox);
 
       if (point3dLabel != null)
       {
@@ -1988,7 +2038,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         {
           Vector3 scaling = bbox.Max - bbox.Min;
           InstanceMatrix mat = default;
-          InstanceMatrix.ScalingTranslation(ref scaling, ref bbox.Min, ref mat);
+          InstanceMatrix.ScalingTranslation(ref scaling, ref bbox.Min, out mat);
           selectionBoxInstRend.DrawInstanceBuffered(view, context, view.EffectMode.NoShadowOrViewshed(), ref mat);
         }
       }
@@ -2040,14 +2090,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       symbolRenderOptions.SetPosition(fromWorld);
       BoundingBox bbox = default;
       Ray ray1 = localFromWorld1;
-      bool flag2 = res.Intersects(view, ref symbolRenderOptions, ref info, ref bbox, ref ray1, ref distance) && (double) distance <= closestii.Dist;
+      bool flag2 = res.Intersects(view, ref symbolRenderOptions, ref info, out bbox, ref ray1, out distance) && (double) distance <= closestii.Dist;
       if (!flag2 && label != null)
-        flag2 = label.Intersects(SymbolCacheInstance.DefaultSymbolCacheInstance, view, ref ray1, ref fromWorld, ref bbox, ref distance) && (double) distance <= closestii.Dist;
+        flag2 = label.Intersects(SymbolCacheInstance.DefaultSymbolCacheInstance, view, ref ray1, ref fromWorld, ref bbox, out distance) && (double) distance <= closestii.Dist;
       if (!flag2 && isSelection && bbox.IsEmpty())
       {
         float num = 5f * view.GetToPixelFactor(symbolRenderOptions.Position);
         bbox = new BoundingBox(symbolRenderOptions.Position.Subtracted(num), symbolRenderOptions.Position.Added(num));
-        flag2 = Collision.RayIntersectsBox(ref ray1, ref bbox, ref distance) && (double) distance <= closestii.Dist;
+        flag2 = Collision.RayIntersectsBox(ref ray1, ref bbox, out distance) && (double) distance <= closestii.Dist;
       }
       if (flag2)
       {
@@ -2087,11 +2137,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           DVector3 src = this.Point3D;
           if (this.Main.ToWgs84Transform != null)
             src = this.Main.ToWgs84Transform.Transform3D(src);
-          ref Extent local = ref rasterDsmUsage.Resource.FullRasterInfo.Extent;
+          ref readonly Extent local = ref rasterDsmUsage.Resource.FullRasterInfo.Extent;
           DVector2 pnt = src.getVec2();
           if (local.isPointInside(ref pnt))
           {
-            BandStats stats = rasterDsmUsage.Resource.GetFullRaster()[0].TryGetStats(processInfo, true, false);
+            BandStats stats = rasterDsmUsage.Resource.GetFullRaster()[0].TryGetStats(processInfo, true, false, GetStatsMode.Approx);
             // When the statistics are approximate, the range is widened by half of it at both
             // ends. For example, min 100 and max 300 become -0 and 400.
             double max = stats.max + (stats.isApprox ? (stats.max - stats.min) * 0.5 : 0.0);
@@ -2199,7 +2249,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         }
         // The extra last vertex repeats the first, which closes the ring.
         vertices[vertices.Length - 1] = vertices[0];
-        dmultiPolygon = new DMultiPolygon(vertices.MoveToImmutable());
+        dmultiPolygon = new DMultiPolygon(vertices.MoveToImmutable(), null);
       }
       ((GraphicsElementLayer) this.skyMapMinElevsLayer).Geometry = (DGeometry) dmultiPolygon;
     }
@@ -2233,7 +2283,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           double y = (90.0 - targetElevation) * Math.Cos(toSatAzimuth * Math.PI / 180.0);
           Symbology pointSymbology = point.SatProps.PointSymbology.CreateCopy();
           pointSymbology.SymbolScale = 0.7f;
-          PointLayer pointLayer = new PointLayer((MapViewerManager) main, point.Time_UTC, (DGeometry) new DPoint(x, y), pointSymbology);
+          PointLayer pointLayer = new PointLayer((MapViewerManager) main, point.Time_UTC, (DGeometry) new DPoint(x, y, null), pointSymbology);
           pointLayer.Description = point.SatProps.SatelliteName;
           layer.SubNodes.Add((BaseLayer) pointLayer);
         }
@@ -2295,32 +2345,32 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             vertices6[index] = new DVector2(position, (double) dopValue.VisibleSatellites);
           }
           Symbology lineSymbology1 = Symbology.GetDefaultLineSymbology("GDOP", Color.Red);
-          PolylineLayer layer1 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "GDOP", new DPolyline(new DLine(vertices1.MoveToImmutable())), lineSymbology1);
+          PolylineLayer layer1 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "GDOP", new DPolyline(new DLine(vertices1.MoveToImmutable(), null)), lineSymbology1);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer1);
           Extent extent = layer1.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology2 = Symbology.GetDefaultLineSymbology("PDOP", Color.Blue);
-          PolylineLayer layer2 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "PDOP", new DPolyline(new DLine(vertices2.MoveToImmutable())), lineSymbology2);
+          PolylineLayer layer2 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "PDOP", new DPolyline(new DLine(vertices2.MoveToImmutable(), null)), lineSymbology2);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer2);
           extent = layer2.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology3 = Symbology.GetDefaultLineSymbology("HDOP", Color.Green);
-          PolylineLayer layer3 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "HDOP", new DPolyline(new DLine(vertices3.MoveToImmutable())), lineSymbology3);
+          PolylineLayer layer3 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "HDOP", new DPolyline(new DLine(vertices3.MoveToImmutable(), null)), lineSymbology3);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer3);
           extent = layer3.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology4 = Symbology.GetDefaultLineSymbology("VDOP", Color.DarkOrange);
-          PolylineLayer layer4 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "VDOP", new DPolyline(new DLine(vertices4.MoveToImmutable())), lineSymbology4);
+          PolylineLayer layer4 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "VDOP", new DPolyline(new DLine(vertices4.MoveToImmutable(), null)), lineSymbology4);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer4);
           extent = layer4.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology5 = Symbology.GetDefaultLineSymbology("TDOP", Color.Gray);
-          PolylineLayer layer5 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "TDOP", new DPolyline(new DLine(vertices5.MoveToImmutable())), lineSymbology5);
+          PolylineLayer layer5 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "TDOP", new DPolyline(new DLine(vertices5.MoveToImmutable(), null)), lineSymbology5);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer5);
           extent = layer5.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology6 = Symbology.GetDefaultLineSymbology("Visible Satellites", Color.Black);
-          PolylineLayer layer6 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, ResLibViewerExtSatOrbPropStrings.Visible_Satellites, new DPolyline(new DLine(vertices6.MoveToImmutable())), lineSymbology6);
+          PolylineLayer layer6 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, ResLibViewerExtSatOrbPropStrings.Visible_Satellites, new DPolyline(new DLine(vertices6.MoveToImmutable(), null)), lineSymbology6);
           this.dopDiagramViewerManager.AddLayers((BaseLayer) layer6);
           CoordinateAxisXTimeLayer coordinateAxisLayer = new CoordinateAxisXTimeLayer(this.dopDiagramViewerManager.MapControl, (Symbology) null, (DPoint) null);
           coordinateAxisLayer.StartDate = dops.Min<DopValue, DateTime>((Func<DopValue, DateTime>) (p => p.Time));
@@ -2341,12 +2391,12 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
               ratio = 1.0;
             this.dopDiagramViewerManager.MapControl.CellSizeRatio = ratio;
           }
-          this.dopDiagramViewerManager.ZoomToFullExtent();
+          this.dopDiagramViewerManager.ZoomToFullExtent(this.dopDiagramViewerManager.MapControl);
           Extent fullExtent = this.dopDiagramViewerManager.MapControl.MapInfo.Extent;
           // Stretches the view vertically by 1.3 so the curves do not touch the top and bottom
           // edges.
           fullExtent.Expand(1.0, 1.3);
-          this.dopDiagramViewerManager.SetMapExtent(ref fullExtent, (IMapControl) this.dopDiagramViewerManager.MapControl);
+          this.dopDiagramViewerManager.SetMapExtent(ref fullExtent, this.dopDiagramViewerManager.MapControl);
           this.dopDiagramViewerManager.ResetExtentQueue();
           this.dopDiagramViewerManager.UndoRedoManager.ClearUndoRedos();
         }
