@@ -19,18 +19,18 @@ public class PanSharpeningApp : RasterCreationApp<RasterAppResult>
 {
     [Option(Required = true, HelpText =
         "The path to the PAN raster file to be processed.")]
-    [PathProp(PathType.InputRaster, null, required: true)]
+    [PathProp(PathType.FileOpen, null, required: true)]
     public EventualRaster InputPan { get; set; }
     [Option(Required = false, HelpText =
         "The approximate extent of the pan to be processed.")]
     public AppExtent? Extent { get; set; }
     [Option(Required = true, HelpText =
         "The path to the MS raster file to be processed.")]
-    [PathProp(PathType.InputRaster, null, required: true)]
+    [PathProp(PathType.FileOpen, null, required: true)]
     public EventualRaster InputMs { get; set; }
     [Option(Required = true, HelpText =
         "The path for the output raster file.")]
-    [PathProp(PathType.OutputRaster, "<RASTER>", "RasterOutput", required: true)]
+    [PathProp(PathType.FileCreate, "<RASTER>", "RasterOutput", required: true)]
     public string Output { get; set; }
 
     [SubOptions(
@@ -86,7 +86,7 @@ public class PanSharpeningApp : RasterCreationApp<RasterAppResult>
 
                         // The projected box is clamped to the PAN raster, so only an extent lying
                         // fully outside it ends up empty.
-                        extentIndices = pan.getClampedIndexExtent(boundingBox);
+                        extentIndices = pan.getRelevantPixelRange(boundingBox);
 
                         if (extentIndices.Value.isEmpty)
                             throw new Exception(

@@ -66,12 +66,12 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
             }
 
             // Since the calculation of an pixel value starts in the left or upper corner of that value we have to shrink the extent by half a pixel size
-            panExtent = panExtent.GetExpanded(-0.5 * panCellSize.X, -0.5 * panCellSize.Y);
+            panExtent = panExtent.GetExpanded(-0.5 * panCellSize.X, -0.5 * panCellSize.Y, false);
 
             // determine region where pan and ms overlap
-            var msIndexExtent = msRasterOrig.getClampedIndexExtent(panExtent);
+            var msIndexExtent = msRasterOrig.getRelevantPixelRange(panExtent);
             var msExtent = msRasterOrig.getExtent(msIndexExtent);
-            var panIndexExtent = panRasterOrig.getClampedIndexExtent(msExtent);
+            var panIndexExtent = panRasterOrig.getRelevantPixelRange(msExtent);
             if (panIndexExtent.isEmpty)
             {
                 throw new Exception("Then pan and ms rasters do not overlap.");
@@ -99,7 +99,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
 
             using var msChip = RasterCreator.CreateChip(processInfo, msRasterOrig,
                                 null, msIndexExtent, RasterCreationOptions.Optimal, null,
-                                bandDataMode, RasterPixelType.Float32, msNoData, false, ms_needsStats, false, true
+                                bandDataMode, RasterPixelType.PT_FLOAT, msNoData, false, ms_needsStats, false, true
                                 ) as DataRaster<float, TBandData>;
 
             // Progress budget: 5% for the ms chip and 10% for the pan chip; the rest is shared
@@ -109,14 +109,14 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
 
             using var panChip = RasterCreator.CreateChip(processInfo, panRasterOrig,
                                 null, panIndexExtent, RasterCreationOptions.Optimal, null,
-                                bandDataMode, RasterPixelType.Float32, panNoData, false, pan_needsStats, false, true
+                                bandDataMode, RasterPixelType.PT_FLOAT, panNoData, false, pan_needsStats, false, true
                                 ) as DataRaster<float, TBandData>;
 
             const float progressPartResampling = 0.1f;
             progressBar?.IncrementProgress(progressPartResampling);
 
             // dtermine result type and nodata value
-            var resultType = options.OutputFloat ? RasterPixelType.Float32 : msRasterOrig.PixelType;
+            var resultType = options.OutputFloat ? RasterPixelType.PT_FLOAT : msRasterOrig.PixelType;
             // float.MinValue serves as nodata for float output because it cannot be confused with
             // a real fused value; otherwise the ms pixel type and nodata are kept, with 0 when ms
             // has none.
@@ -212,7 +212,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                     float panMean = (float)panRaster[0].ComputeStats(processInfo, false).mean;
 
                     using var l_msRasterNew = RasterCreator.CreateRaster<float, TBandData>(null,
-                        new RasterInformation(msRaster, RasterPixelType.Float32, float.MinValue, 1)) as DataRaster<float, TBandData>;
+                        new RasterInformation(msRaster, RasterPixelType.PT_FLOAT, float.MinValue, 1)) as DataRaster<float, TBandData>;
 
                     if (csOptions.DownScalingMode == DownScalingMode.Gauss)
                     {
@@ -220,7 +220,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                         // sigma 2 pan pixels, roughly the footprint of one ms pixel.
                         var sigma = 0.5 * panToMsRatio;
                         int kernelSize = DataFilter.determineGaussFilterSize(sigma);
-                        var filterLine = DataFilter.createFilterLine(DataFilter.FilterType.Gauss, kernelSize, sigma);
+                        var filterLine = DataFilter.createFilterLine(DataFilter.FilterType.Gaussian, kernelSize, sigma);
 
                         // With an aligned pattern, filtering and decimation by panToMsStep happen
                         // in one pass, writing straight onto the ms grid; otherwise the pan is
@@ -236,7 +236,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                             l_msRasterNew.InsertResampled(processInfo, tmpPan, null, ResamplingTypes.Bilinear, 0.4, true, l_msRasterNew.getFullIndexExtent(), false);
                         }
                     }
-                    else if (csOptions.DownScalingMode == DownScalingMode.Bilinear)
+                    else if (csOptions.DownScalingMode == DownScalingMode.PixelArea)
                     {
                         l_msRasterNew.InsertResampled(processInfo, panRaster, null, ResamplingTypes.Cubic, 0.4, true, l_msRasterNew.getFullIndexExtent(), false);
                     }
@@ -348,7 +348,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                 float l_intensityNoData = float.MinValue;
 
                 using (var intensity = RasterCreator.CreateRaster(null,
-                    new RasterInformation(panRaster, RasterPixelType.Float32, l_intensityNoData, 1),
+                    new RasterInformation(panRaster, RasterPixelType.PT_FLOAT, l_intensityNoData, 1),
                     RasterCreationOptions.Optimal, null, panRaster.BandDataMode) as DataRaster<float, TBandData>)
                 {
                     // Block statistics gathered while blocks unload let the later ComputeStats on
@@ -490,7 +490,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                         float panMean = (float)panRaster[0].ComputeStats(processInfo, false).mean;
 
                         using var tmpResult = RasterCreator.CreateRaster<float, TBandData>(null,
-                            new RasterInformation(panRaster, RasterPixelType.Float32, float.MinValue, bandCount)) as DataRaster<float, TBandData>;
+                            new RasterInformation(panRaster, RasterPixelType.PT_FLOAT, float.MinValue, bandCount)) as DataRaster<float, TBandData>;
 
                         tmpResult.EnableComputeBlockStatsWhenUnloadingBlock();
 
@@ -691,7 +691,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                                 if (doPolyUpscaling && fusionHelper_glp.ResampleFilteredPan)
                                 {
                                     using var tmpPan = RasterCreator.CreateRaster<float, TBandData>(null,
-                                        new RasterInformation(msRaster, RasterPixelType.Float32, float.MinValue, 1)) as DataRaster<float, TBandData>;
+                                        new RasterInformation(msRaster, RasterPixelType.PT_FLOAT, float.MinValue, 1)) as DataRaster<float, TBandData>;
 
                                     FilterBand(processInfo, panRaster[0], tmpPan[0], panToMsStep, filterLine);
                                     panRasterScaled = UpscaleImageSpecial(processInfo, tmpPan, panRaster, false);
@@ -979,7 +979,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                 resampleMode = ResamplingTypes.Bilinear;
             }
 
-            var newInformation = new RasterInformation(targetInfo.Width, targetInfo.Height, RasterPixelType.Float32,
+            var newInformation = new RasterInformation(targetInfo.Width, targetInfo.Height, RasterPixelType.PT_FLOAT,
                 float.MinValue, orig.BandCount, targetInfo.Origin, targetInfo.CellSize, targetInfo.SpatRef);
 
             var newRaster = RasterCreator.CreateRaster<float, TBandData>(null, newInformation) as DataRaster<float, TBandData>;

@@ -2046,6 +2046,11 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
     }
 
 
+    /// <summary>
+    /// Full statistics (the form callers of another version use).
+    /// </summary>
+    public BandStats ComputeStats(ProcessInfo processInfo, bool withHist = false) => ComputeStats(processInfo, withHist, GetStatsMode.Full);
+
     public BandStats ComputeStats(ProcessInfo processInfo, GetStatsMode statsMode)
     {
         return ComputeStats(processInfo, false, statsMode);

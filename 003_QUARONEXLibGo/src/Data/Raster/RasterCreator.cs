@@ -577,6 +577,12 @@ public static partial class RasterCreator
         IRasterReaderWriter<TPixelType> reader = (IRasterReaderWriter<TPixelType>)CreateRasterWriter(null, info, RasterCreationOptions.Optimal);
         return reader.GetRaster<TBandData>(false, manager);
     }
+    /// <summary>
+    /// With the optimal creation options.
+    /// </summary>
+    public static DataRaster<TPixelType, TBandData> CreateRaster<TPixelType, TBandData>(string fileName, RasterInformation info)
+        where TPixelType : unmanaged, IBinaryNumber<TPixelType> where TBandData : struct, IBandData<TPixelType>
+        => CreateRaster<TPixelType, TBandData>(fileName, info, RasterCreationOptions.Optimal);
     public static DataRaster<TPixelType, TBandData> CreateRaster<TPixelType, TBandData>(string fileName, RasterInformation info, RasterCreationOptions creationOptions, ThreadSafeCacheManager manager = null)
         where TPixelType : unmanaged, IBinaryNumber<TPixelType>
         where TBandData : struct, IBandData<TPixelType>
