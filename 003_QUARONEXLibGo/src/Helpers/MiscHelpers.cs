@@ -85,6 +85,15 @@ namespace QUARONEX.LibGo.Helpers
                 (a, b) = (b, a);
         }
 
+        /// <summary>
+        /// Columns (X) and rows (Y) of a grid of at least count tiles over the extent, the tiles about as wide as high.
+        /// </summary>
+        public static QUARONEX.LibGo.Indices.Index2 GetRowsCols(QUARONEX.LibGo.Vector.Extent extent, int count)
+        {
+            int cols = Math.Clamp((int)Math.Round(Math.Sqrt(count * extent.Width / extent.Height)), 1, count);
+            return new QUARONEX.LibGo.Indices.Index2(cols, (int)Math.Ceiling((double)count / cols));
+        }
+
         public static T Clamp<T>(this T value, T min, T max) where T : IComparable<T>
         {
             if (value.CompareTo(min) < 0)

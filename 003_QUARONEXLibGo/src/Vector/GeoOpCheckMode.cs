@@ -98,6 +98,11 @@ public enum GeoOpCheckMode
 	/// The name callers of another version use for the fullest check, <see cref="CheckMissingVerticesIncludingSelf"/>.
 	/// </summary>
 	FullCheck = CheckMissingVerticesIncludingSelf,
+	/// <summary>
+	/// The name callers of another version use for the fullest check where invalid geometry must not pass; the checks
+	/// of this version make the geometry valid (GetValid) rather than throw, so it is <see cref="FullCheck"/>.
+	/// </summary>
+	FullCheckExceptionOnInvalid = FullCheck,
 }
 
 /// <summary>

@@ -20,6 +20,36 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
         public bool bStart;
         public bool bAddedToWalker;
 
+        /// <summary>
+        /// The unit direction of the line where the planes of two faces meet: their normals' cross
+        /// product, turned to rise (Z &gt;= 0); a line between parallel faces stays horizontal with
+        /// the side the cross product gives. Faces of one plane (collinear edges) meet in the line
+        /// up the plane, square to their edges.
+        /// </summary>
+        public void CalculateDirection(DVector3 norm1, DVector3 norm0)
+        {
+            dir = DVector3.Cross(norm1, norm0);
+            double length = dir.Length();
+            if (length < 1e-9)
+            {
+                dir = new DVector3(-norm0.X, -norm0.Y, norm0.Z);
+                length = dir.Length();
+            }
+            dir.X /= length;
+            dir.Y /= length;
+            dir.Z /= length;
+            if (dir.Z < -1e-9)
+            {
+                dir.X = -dir.X;
+                dir.Y = -dir.Y;
+                dir.Z = -dir.Z;
+            }
+            else if (dir.Z < 1e-9)
+            {
+                dir.Z = 0;
+            }
+        }
+
         public int GetCurrentPointIndex()
         {
             return currentPointindex;

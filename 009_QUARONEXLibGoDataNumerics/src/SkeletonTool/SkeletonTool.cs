@@ -145,7 +145,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 						QUARONEX.LibGo.Vector.Extent extent = new QUARONEX.LibGo.Vector.Extent(cutExtent.Min.X + (double)j * num2, cutExtent.Min.Y + (double)i * num3, cutExtent.Min.X + (double)(j + 1) * num2, cutExtent.Min.Y + (double)(i + 1) * num3);
 						// The clip window is enlarged by the buffer so neighbouring tiles overlap.
 						// The unbuffered extent is kept as the tile's own area.
-						QUARONEX.LibGo.Vector.Extent extent2 = extent.GetExpanded(buffer, buffer);
+						QUARONEX.LibGo.Vector.Extent extent2 = extent.GetExpanded(buffer, buffer, false);
 						QUARONEX.LibGo.Vector.DMultiPolygon intersection = QUARONEX.LibGo.Vector.GeometryOperator.ComputeIntersection(polygon, new QUARONEX.LibGo.Vector.DSinglePolygon(extent2, polygon.SpatRef))?.GetPolygonComponents();
 						if (intersection != null)
 						{
@@ -192,7 +192,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 					// The cell count is capped at SpatialGridMaxCellCount and never exceeds the
 					// vertex count.
 					spatialIndex = new(inputPolygon.Extent, Math.Min(SpatialGridMaxCellCount, inputPolygon.PointCount), pointEqualityThreshold);
-					spatialIndex.Insert(inputPolygon);
+					spatialIndex.Insert(inputPolygon, SpatialGridBenefitThreshold);
 
 					if (spatialIndex.GetFillRatio() > SpatialGridBenefitThreshold)
 					{
