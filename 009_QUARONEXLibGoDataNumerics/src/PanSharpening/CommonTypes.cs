@@ -6,7 +6,11 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
     public enum DownScalingMode
     {
         PixelArea,
-        Gauss
+        Gauss,
+        /// <summary>
+        /// No downscaling, for given intensity weights, which need none.
+        /// </summary>
+        Off
     }
 
     /// <summary>
@@ -16,6 +20,10 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
     {
         Bilinear,
         Bicubic,
-        Poly23
+        Poly23,
+        /// <summary>
+        /// The name the viewer's pan sharpening form uses for <see cref="Bicubic"/>.
+        /// </summary>
+        Cubic = Bicubic
     }
 }
