@@ -187,7 +187,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 
 		/// <summary>
 		/// Finds where the line reaches the plane of each original face ahead of its start, below
-		/// maxZ and inside the extent, and queues the line by the lowest. Faces of the line are
+		/// maxZ, inside the extent and, with the spatial grid, in a cell the polygon covers, and queues the line by the lowest. Faces of the line are
 		/// skipped, and after a split (index0, index1 &gt;= 0: the third face where the line starts
 		/// and the neighbour of the split face on the other side) so are these two and, on one ring,
 		/// the faces of the range between them that does not hold the line's faces: that part of the
@@ -219,7 +219,8 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 				double t = (planeOffsets[f] - DVector3.Dot(face.norm, start)) / denominator;
 				var coord = new DVector3(start.X + t * line.dir.X, start.Y + t * line.dir.Y, start.Z + t * line.dir.Z);
 				if (t < -pointEqualityThreshold || coord.Z > maxZ
-					|| coord.X < gMinX - tolerance || coord.X > gMaxX + tolerance || coord.Y < gMinY - tolerance || coord.Y > gMaxY + tolerance)
+					|| coord.X < gMinX - tolerance || coord.X > gMaxX + tolerance || coord.Y < gMinY - tolerance || coord.Y > gMaxY + tolerance
+					|| (spatialIndex != null && !spatialIndex.GetValueAtPosition(new DVector2(coord.X + gTransform.X, coord.Y + gTransform.Y))))
 				{
 					continue;
 				}
@@ -249,6 +250,12 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 			while (unfinishedLines.TryDequeue(out var line, out _))
 			{
 				processInfo.ThrowIfCancellationRequested();
+				// a skeleton has fewer than three lines per face; more means the events run away
+				// (degenerate input), which would not end
+				if (totalLineCount > 8 * globalOriginalFaceCount + 16)
+				{
+					throw new Exception("Skeleton generation does not converge, skeleton is not complete.");
+				}
 				var isp = line.GetCurrentIntersectionPoint();
 				if (line.point[1] != null || isp == null)
 				{
