@@ -2,48 +2,27 @@ using QUARONEX.CyraVel.Forms;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.Data.Layout;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Helpers;
-using QUARONEX.LibGo.Persistence;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
-using QUARONEX.LibGo.WinForms.Backport;
 using QUARONEX.LibGo.WinForms.Helpers;
-using QUARONEX.LibGo.WinForms.TaskDialogHelpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
-using QUARONEX.LibGo.WinForms.TreeViewAdv.Tree;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Controls;
-using QUARONEX.LibViewer.Controls.CacheManager;
-using QUARONEX.LibViewer.Drawing.Layout;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.ArrangeableCommands;
-using QUARONEX.LibViewer.Helpers.Count;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.Project;
-using QUARONEX.LibViewer.Project.AuxiliaryContainer;
-using QUARONEX.LibViewer.Project.Base;
-using QUARONEX.LibViewer.Render;
+using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Symbology;
-using QUARONEX.LibViewer.Symbology.FeatureStyle;
-using QUARONEX.LibViewer.Symbology.FeatureStyle.Labeling;
-using QUARONEX.LibViewer.Symbology.FeatureStyle.Label;
-using QUARONEX.LibViewer.Symbology.FeatureStyle.Point;
-using QUARONEX.LibViewer.Symbology.FeatureStyle.PointTreeCollection;
-using QUARONEX.LibViewer.Symbology.FeatureStyle.PolyCat;
 using QUARONEX.LibViewer.ViewerForms;
-using QUARONEX.LibViewer.ViewerForms.DbfFileViewer;
 using QUARONEX.LibViewer.View3D;
 using QUARONEX.LibViewer.View3D.Controls;
-using QUARONEX.LibViewer.View3D.MapCommands;
-using QUARONEX.LibViewer.View3D.View;
-using QUARONEX.LibViewer.View3D.View3DTree;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -54,7 +33,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using GL = QUARONEX.LibViewer.Layer.GraphicsLayer;
 
 namespace QUARONEX.CyraVel;
 
@@ -253,13 +231,13 @@ public class CyraVelManager : GuiMapViewerManager
     {
         base.ChangeEventSuspender_ChangesProcessedEvent( changesArr );
 
-        if ( !changesArr.OfType<FeatureLayerChanges>().Any( changes => changes.HasFlag( FeatureLayerChangeFlags.Added ) ) )
+        if ( !changesArr.OfType<FeatureLayerChanges>().Any( changes => changes.HasFlag( FeatureLayerChangeFlags.FeatureRowCreated ) ) )
         {
             var feature = form.MeasurementFeature;
 
             if ( feature == null
                  || !changesArr.OfType<FeatureLayerChanges>().Any( changes =>
-                     changes.HasFlag( FeatureLayerChangeFlags.Edited )
+                     changes.HasFlag( FeatureLayerChangeFlags.GeometryChanged )
                      && feature.Table == changes.FeatureTable
                      && ( changes.ChangedFeatures == null || changes.ChangedFeatures.Contains( feature ) ) ) )
                 return;
@@ -678,7 +656,7 @@ public class CyraVelManager : GuiMapViewerManager
 
     public override string ProjectExtension => ".xmp";
 
-    public override List<(string FileExtension, string Description, string DocumentType)> ReadableProjectExtensions
+    public override List<(string, string, string)> ReadableProjectExtensions
     {
         get
         {

@@ -1,26 +1,11 @@
 using QUARONEX.CyraVel;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Drawing.Vector;
-using QUARONEX.LibGo.Drawing.Vector.Graphics;
-using QUARONEX.LibGo.Settings;
-using QUARONEX.LibGo.ZLogging;
 using QUARONEX.LibViewer;
-using QUARONEX.LibViewer.Base;
-using QUARONEX.LibViewer.Data;
-using QUARONEX.LibViewer.Data.File;
-using QUARONEX.LibViewer.Data.File.Raster;
-using QUARONEX.LibViewer.Data.File.Vector;
-using QUARONEX.LibViewer.Graphics;
-using QUARONEX.LibViewer.Graphics.Symbology;
-using QUARONEX.LibViewer.GraphicsInternal;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using QUARONEX.LibViewer.Raster;
 using QUARONEX.LibViewer.Rendering;
-using QUARONEX.LibViewer.Rendering.ViewFunctions;
 using QUARONEX.LibViewer.Settings;
-using QUARONEX.LibViewer.Symbology;
-using QUARONEX.LibViewer.Tools;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -57,101 +42,101 @@ namespace QUARONEX.CyraVel.Forms
             new SaveProjectAsCommand(manager, false, null, menuItem_File_SaveAs);
             new OpenRecentProjectCommand(manager, true, null, menuItem_OpenRecent);
 
-            new NewPrintLayoutCommand(manager, true, null);
-            new CreatePrintLayoutCommand(manager, true, null);
+            new NewPrintLayoutCommand(manager, true, null, null);
+            new CreatePrintLayoutCommand(manager, true, null, null);
 
-            PanTool panTool = new PanTool(manager, true);
+            PanTool panTool = new PanTool(manager, true, null, null);
             // The cast throws InvalidCastException if manager is not a MapViewerManagerSettings.
             // The pan tool is held in a local only so it can also be bound to the InstantPan
             // special key, in addition to its normal registration.
             manager.SetOtherTool(panTool, ((MapViewerManagerSettings)manager).SpecialKeyControls.InstantPan);
 
-            new ZoomInTool(manager, true);
-            new ZoomOutTool(manager, true);
+            new ZoomInTool(manager, true, null, null);
+            new ZoomOutTool(manager, true, null, null);
             // The extent, scale, undo and redo commands are stored in fields so that other code in
             // this form can reach them. The tools created on lines 58 and 59 are not stored.
-            lastExtentCommand = new LastExtentCommand(manager);
-            nextExtentCommand = new NextExtentCommand(manager);
-            zoomToFullExtentCommand = new ZoomToFullExtentCommand(manager);
-            mapScaleCommand = new MapScaleCommand(manager);
-            new GotoCommand(manager);
-            undoCommand = new UndoCommand(manager);
-            redoCommand = new RedoCommand(manager);
+            lastExtentCommand = new LastExtentCommand(manager, true, null, null);
+            nextExtentCommand = new NextExtentCommand(manager, true, null, null);
+            zoomToFullExtentCommand = new ZoomToFullExtentCommand(manager, true, null, null);
+            mapScaleCommand = new MapScaleCommand(manager, true, null, null);
+            new GotoCommand(manager, true, null, null);
+            undoCommand = new UndoCommand(manager, true, null, null);
+            redoCommand = new RedoCommand(manager, true, null, null);
 
-            new IdentifyTool(manager);
-            new LayerSelectTool(manager);
-            new GoogleMapsTool(manager);
-            new BingMapsTool(manager);
-            new KmlOpenerTool(manager);
+            new IdentifyTool(manager, true, null, null);
+            new LayerSelectTool(manager, true, null, null);
+            new GoogleMapsTool(manager, true, null, null);
+            new BingMapsTool(manager, true, null, null);
+            new KmlOpenerTool(manager, true, null, null);
 
             new PixelInfoTool(manager, true, null, null);
-            new PixelInspectorTool(manager);
+            new PixelInspectorTool(manager, true, null, null);
 
-            new ShowSpectralDiagramTool(manager);
+            new ShowSpectralDiagramTool(manager, true, null, null);
 
-            new MeasureTool(manager);
-            new MeasureLengthTool(manager);
-            new MeasureAreaTool(manager);
-            new MeasureAngleTool(manager);
-            new MeasureDistanceToSelectedFeaturesTool(manager);
+            new MeasureTool(manager, true, null, null);
+            new MeasureLengthTool(manager, true, null, null);
+            new MeasureAreaTool(manager, true, null, null);
+            new MeasureAngleTool(manager, true, null, null);
+            new MeasureDistanceToSelectedFeaturesTool(manager, true, null, null);
 
-            new ProfileTool(manager);
-            new MultiProfileTool(manager);
+            new ProfileTool(manager, true, null, null);
+            new MultiProfileTool(manager, true, null, null);
 
-            new Show3DViewerCommand(manager);
+            new Show3DViewerCommand(manager, true, null, null);
             new Show3DViewerFullExtentCommand(manager, true, null, menuItem_Window_3DViewer);
 
-            new CreateShapeFileCommand(manager);
+            new CreateShapeFileCommand(manager, true, null, null);
 
-            new ShowSelectedFeaturesAttributesCommand(manager);
-            new ShowSelectedFeaturesCoordinatesCommand(manager);
+            new ShowSelectedFeaturesAttributesCommand(manager, true, null, null);
+            new ShowSelectedFeaturesCoordinatesCommand(manager, true, null, null);
 
-            new FeatureSelectTool(manager);
-            new FeatureSelectWithPolygonIntersectsTool(manager);
-            new FeatureSelectWithPolygonCompletelyWithinTool(manager);
-            new ClearFeatureSelectionCommand(manager);
-            new ZoomToFeatureSelectionCommand(manager);
-            new ShowFeatureSelectionFormCommand(manager);
+            new FeatureSelectTool(manager, true, null, null);
+            new FeatureSelectWithPolygonIntersectsTool(manager, true, null, null);
+            new FeatureSelectWithPolygonCompletelyWithinTool(manager, true, null, null);
+            new ClearFeatureSelectionCommand(manager, true, null, null);
+            new ZoomToFeatureSelectionCommand(manager, true, null, null);
+            new ShowFeatureSelectionFormCommand(manager, true, null, null);
 
-            new ShowFeatureListFormCommand(manager);
+            new ShowFeatureListFormCommand(manager, true, null, null);
 
-            new CompareAttributesCommand(manager);
+            new CompareAttributesCommand(manager, true, null, null);
 
-            new StartFeatureEditingCommand(manager);
-            new StartMultipleFeatureEditingCommand(manager);
-            new SaveFeatureEditingCommand(manager);
-            new SaveAllFeatureEditingCommand(manager);
-            new StopFeatureEditingCommand(manager);
-            new StopAllFeatureEditingCommand(manager);
+            new StartFeatureEditingCommand(manager, true, null, null);
+            new StartMultipleFeatureEditingCommand(manager, true, null, null);
+            new SaveFeatureEditingCommand(manager, true, null, null);
+            new SaveAllFeatureEditingCommand(manager, true, null, null);
+            new StopFeatureEditingCommand(manager, true, null, null);
+            new StopAllFeatureEditingCommand(manager, true, null, null);
 
             // The edited-layer command is the only editing command kept in a field. The other
             // editing commands are created and not referenced again here.
-            editedLayerCommand = new EditedLayerCommand(manager);
-            new ShowEditedLayerFormCommand(manager);
+            editedLayerCommand = new EditedLayerCommand(manager, true, null, null);
+            new ShowEditedLayerFormCommand(manager, true, null, null);
 
-            new FeatureSketchTool(manager);
-            new FeatureEditTool(manager);
-            new MultiLayerFeatureEditTool(manager);
+            new FeatureSketchTool(manager, true, null, null);
+            new FeatureEditTool(manager, true, null, null);
+            new MultiLayerFeatureEditTool(manager, true, null, null);
 
             new ReloadLayersCommand(manager, false, null, null);
             new ReloadSelectedLayersCommand(manager, false, null, null);
 
-            new CutTool(manager);
-            new ExtendAndTrimTool(manager);
-            new AddAreaTool(manager);
-            new FeatureRectangleTool(manager);
-            new ReshapeTool(manager);
-            new MultiReshapeTool(manager);
-            new MultiMoveVertexTool(manager);
-            new FeatureRotationTool(manager);
-            new AutoCompleteTool(manager);
-            new CompleteTool(manager);
-            new FillWorkLayerTool(manager);
-            new WorkLayerSnapFeatureSketchTool(manager);
-            new CenterLineTool(manager);
-            new FeatureBrushTool(manager);
-            new StampTool(manager);
-            new SeedAndGrowCommand(manager);
+            new CutTool(manager, true, null, null);
+            new ExtendAndTrimTool(manager, true, null, null);
+            new AddAreaTool(manager, true, null, null);
+            new FeatureRectangleTool(manager, true, null, null);
+            new ReshapeTool(manager, true, null, null);
+            new MultiReshapeTool(manager, true, null, null);
+            new MultiMoveVertexTool(manager, true, null, null);
+            new FeatureRotationTool(manager, true, null, null);
+            new AutoCompleteTool(manager, true, null, null);
+            new CompleteTool(manager, true, null, null);
+            new FillWorkLayerTool(manager, true, null, null);
+            new WorkLayerSnapFeatureSketchTool(manager, true, null, null);
+            new CenterLineTool(manager, true, null, null);
+            new FeatureBrushTool(manager, true, null, null);
+            new StampTool(manager, true, null, null);
+            new SeedAndGrowCommand(manager, true, null, null);
 
             // The GPS feature command is kept in a local because the vertex command below takes it
             // as an argument, so this line must stay before line 142. The same two group names are
@@ -160,58 +145,58 @@ namespace QUARONEX.CyraVel.Forms
             StartEndGpsFeatureCommand gpsFeatureCommand = new StartEndGpsFeatureCommand(manager, true, null, null, new string[] { "GPSConnection", "BasicFeatureEditTools" });
             new AddGpsVertexCommand(manager, true, null, null, gpsFeatureCommand, new string[] { "GPSConnection", "BasicFeatureEditTools" });
 
-            new CopySelectedFeaturesCommand(manager);
-            new SmoothSelectedFeaturesCommand(manager);
-            new DensifySelectedFeaturesCommand(manager);
-            new BufferSelectedFeaturesCommand(manager);
-            new CreateBufferedFeaturesCommand(manager);
-            new SimplifySelectedFeaturesCommand(manager);
-            new FlipLineDirectionCommand(manager);
+            new CopySelectedFeaturesCommand(manager, true, null, null);
+            new SmoothSelectedFeaturesCommand(manager, true, null, null);
+            new DensifySelectedFeaturesCommand(manager, true, null, null);
+            new BufferSelectedFeaturesCommand(manager, true, null, null);
+            new CreateBufferedFeaturesCommand(manager, true, null, null);
+            new SimplifySelectedFeaturesCommand(manager, true, null, null);
+            new FlipLineDirectionCommand(manager, true, null, null);
 
             new AddGpsPointCommand(manager, true, null, null, new string[] { "GPSConnection", "BasicFeatureEditTools" });
-            new VertexHeightsToDemCommand(manager);
-            new MoveSelectedFeaturesCommand(manager);
-            new MultiMoveSelectedFeaturesCommand(manager);
-            new MergeCommand(manager);
-            new MergeToBiggerCommand(manager);
-            new MergeToNeighborWithBiggestAreaCommand(manager);
-            new MergeToNeighborWithLongestBorderCommand(manager);
-            new MergeIntersectingToSelectedCommand(manager);
-            new DissolveCommand(manager);
-            new ExplodeMultipartsCommand(manager);
-            new RemoveInnerRingsCommand(manager);
-            new RemoveInnerRingsByClickTool(manager);
-            new CreateIntersectionFeatureCommand(manager);
-            new ClipOtherFeaturesCommand(manager);
-            new ClipSelectionCommand(manager);
-            new IntersectWithOtherLayerCommand(manager);
-            new ClipWithOtherLayerCommand(manager);
-            new FillAngleAttributeTool(manager);
+            new VertexHeightsToDemCommand(manager, true, null, null);
+            new MoveSelectedFeaturesCommand(manager, true, null, null);
+            new MultiMoveSelectedFeaturesCommand(manager, true, null, null);
+            new MergeCommand(manager, true, null, null);
+            new MergeToBiggerCommand(manager, true, null, null);
+            new MergeToNeighborWithBiggestAreaCommand(manager, true, null, null);
+            new MergeToNeighborWithLongestBorderCommand(manager, true, null, null);
+            new MergeIntersectingToSelectedCommand(manager, true, null, null);
+            new DissolveCommand(manager, true, null, null);
+            new ExplodeMultipartsCommand(manager, true, null, null);
+            new RemoveInnerRingsCommand(manager, true, null, null);
+            new RemoveInnerRingsByClickTool(manager, true, null, null);
+            new CreateIntersectionFeatureCommand(manager, true, null, null);
+            new ClipOtherFeaturesCommand(manager, true, null, null);
+            new ClipSelectionCommand(manager, true, null, null);
+            new IntersectWithOtherLayerCommand(manager, true, null, null);
+            new ClipWithOtherLayerCommand(manager, true, null, null);
+            new FillAngleAttributeTool(manager, true, null, null);
 
-            new PredefinedAttributesComboBoxCommand(manager);
-            new ApplyPredefinedAttributesCommand(manager);
-            new AddPredefinedAttributeCommand(manager);
-            new EditPredefinedAttributeCommand(manager);
-            new AddPredefinedAttributesFromFieldCommand(manager);
-            new SortPredefinedAttributesCommand(manager);
-            new RemovePredefinedAttributesCommand(manager);
-            new SavePredefinedAttributesCommand(manager);
-            new ImportPredefinedAttributesCommand(manager);
-            new ShowPredefinedAttributesFormCommand(manager);
+            new PredefinedAttributesComboBoxCommand(manager, true, null, null);
+            new ApplyPredefinedAttributesCommand(manager, true, null, null);
+            new AddPredefinedAttributeCommand(manager, true, null, null);
+            new EditPredefinedAttributeCommand(manager, true, null, null);
+            new AddPredefinedAttributesFromFieldCommand(manager, true, null, null);
+            new SortPredefinedAttributesCommand(manager, true, null, null);
+            new RemovePredefinedAttributesCommand(manager, true, null, null);
+            new SavePredefinedAttributesCommand(manager, true, null, null);
+            new ImportPredefinedAttributesCommand(manager, true, null, null);
+            new ShowPredefinedAttributesFormCommand(manager, true, null, null);
 
-            new SearchFeaturesCommand(manager);
+            new SearchFeaturesCommand(manager, true, null, null);
 
             
             // One combo box command is shared by the flicker, transparency, swipe and toggle
             // commands below. It has to be created first, and all four must receive this same
             // instance, not separate ones.
-            FlickerLayerComboBoxCommand flickerLayerComboBoxCommand = new FlickerLayerComboBoxCommand(manager, true, null);
+            FlickerLayerComboBoxCommand flickerLayerComboBoxCommand = new FlickerLayerComboBoxCommand(manager, true, null, true);
             new LayerFlickerCommand(manager, true, null, null, flickerLayerComboBoxCommand, null);
             new LayerTransparencyCommand(manager, true, null, null, flickerLayerComboBoxCommand);
             new LayerSwipeTool(manager, true, null, null, flickerLayerComboBoxCommand);
             new LayerToggleCommand(manager, true, null, null, flickerLayerComboBoxCommand);
 
-            new SetRasterPropsCommand(manager);
+            new SetRasterPropsCommand(manager, true, null, null);
 
             new ToggleTopLevelLayerCommand(manager);
             new LoadSavedWindowLayoutCommand(manager);
@@ -240,8 +225,8 @@ namespace QUARONEX.CyraVel.Forms
             new ViewPointsToFlightLineCommand(manager, true, null, null, new string[] { "BasicGraphicsEditTools", "View3D", "AddData" });
             // The view-shed and sight-line tools use the short constructor, so they receive no
             // group names, unlike the graphics tools around them.
-            new GraphicsViewShedTool(manager);
-            new GraphicsSightLineTool(manager);
+            new GraphicsViewShedTool(manager, true, null, null);
+            new GraphicsSightLineTool(manager, true, null, null);
             new GraphicsMultimediaTool(manager, true, null, null, new string[] { "BasicGraphicsEditTools", "AddData" });
             new ConvertFeaturesToMultimediaLayerCommand(manager, true, null, null, new string[] { "BasicGraphicsEditTools", "AddData" });
             new AddGeoTaggedPhotoMultimediaLayerCommand(manager, true, null, null, new string[] { "BasicGraphicsEditTools", "AddData" });

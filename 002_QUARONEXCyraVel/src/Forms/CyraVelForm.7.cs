@@ -1,24 +1,16 @@
 using System;
-using QUARONEX.LibGo.IO;
 using System.Web;
-using QUARONEX.LibGo.Strings;
-using QUARONEX.LibGo.Color.HtmlColors;
 using System.Windows.Forms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibGo.Data.Feature;
-using QUARONEX.LibGo.SortAlgo;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Helpers;
-using QUARONEX.LibGo.Arrays;
-using QUARONEX.LibGo.Enums;
-using QUARONEX.LibGo.Numbers;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using QUARONEX.LibViewer;
 using QUARONEX.CyraVel.Helpers;
-using QUARONEX.LibGo.Directories;
 
 
 namespace QUARONEX.CyraVel.Forms

@@ -4,5 +4,7 @@ namespace QUARONEX.LibGo.Helpers;
 /// </summary>
 public enum AutoUpdaterMode
 {
-    Disabled, Ask, Force
+    Disabled, Ask, Force,
+    /// <summary>Asks as Ask does and shows the new version's changelog with the question.</summary>
+    Full
 }

@@ -104,6 +104,11 @@ namespace QUARONEX.LibGo.Helpers
 		Warning,
 		Asterisk,
 		Information,
+		/// <summary>
+		/// Offers to start something (e.g. the install of a new version); shown with the
+		/// information icon.
+		/// </summary>
+		Start,
 		// names callers use
 		Info = Information,
 		INFO = Information,

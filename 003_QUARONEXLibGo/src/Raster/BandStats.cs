@@ -7,6 +7,12 @@ namespace QUARONEX.LibGo.Raster
 {
     public class BandStats
     {
+        /// <summary>
+        /// Whether computing the statistics of a big raster shows a progress dialog; a program
+        /// with a user interface turns it on.
+        /// </summary>
+        public static bool ShowProgress;
+
         public readonly double min;
         public readonly double max;
         public readonly double mean;
