@@ -408,7 +408,7 @@ namespace QUARONEX.CyraVel
 
                     // set image loaders
                     ImageDecoderProviderManager.AddProvider(new GdiImageDecoderProvider());
-                    ImageDecoderProviderManager.AddProvider(new DxTexImageDecoderProvider());
+                    ImageDecoderProviderManager.AddProvider(new DxTexImageDecoderProvider(92));
                     ImageDecoderProviderManager.AddProvider(new WebPImageDecoderProvider());
                     // Decoder providers are registered before ImageLoaderEx is made the default.
                     ImageLoaderEx.UseAsDefault();

@@ -58,7 +58,7 @@ namespace QUARONEX.CyraVel.Forms
             lastExtentCommand = new LastExtentCommand(manager, true, null, null);
             nextExtentCommand = new NextExtentCommand(manager, true, null, null);
             zoomToFullExtentCommand = new ZoomToFullExtentCommand(manager, true, null, null);
-            mapScaleCommand = new MapScaleCommand(manager, true, null, null);
+            mapScaleCommand = new MapScaleCommand(manager, true, null);
             new GotoCommand(manager, true, null, null);
             undoCommand = new UndoCommand(manager, true, null, null);
             redoCommand = new RedoCommand(manager, true, null, null);
@@ -74,10 +74,10 @@ namespace QUARONEX.CyraVel.Forms
 
             new ShowSpectralDiagramTool(manager, true, null, null);
 
-            new MeasureTool(manager, true, null, null);
-            new MeasureLengthTool(manager, true, null, null);
-            new MeasureAreaTool(manager, true, null, null);
-            new MeasureAngleTool(manager, true, null, null);
+            new MeasureTool(manager, true, null, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed);
+            new MeasureLengthTool(manager, true, null, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed);
+            new MeasureAreaTool(manager, true, null, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed);
+            new MeasureAngleTool(manager, true, null, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed);
             new MeasureDistanceToSelectedFeaturesTool(manager, true, null, null);
 
             new ProfileTool(manager, true, null, null);
@@ -111,7 +111,7 @@ namespace QUARONEX.CyraVel.Forms
 
             // The edited-layer command is the only editing command kept in a field. The other
             // editing commands are created and not referenced again here.
-            editedLayerCommand = new EditedLayerCommand(manager, true, null, null);
+            editedLayerCommand = new EditedLayerCommand(manager, true, null);
             new ShowEditedLayerFormCommand(manager, true, null, null);
 
             new FeatureSketchTool(manager, true, null, null);
@@ -173,7 +173,7 @@ namespace QUARONEX.CyraVel.Forms
             new ClipWithOtherLayerCommand(manager, true, null, null);
             new FillAngleAttributeTool(manager, true, null, null);
 
-            new PredefinedAttributesComboBoxCommand(manager, true, null, null);
+            new PredefinedAttributesComboBoxCommand(manager, true, null);
             new ApplyPredefinedAttributesCommand(manager, true, null, null);
             new AddPredefinedAttributeCommand(manager, true, null, null);
             new EditPredefinedAttributeCommand(manager, true, null, null);
@@ -184,7 +184,7 @@ namespace QUARONEX.CyraVel.Forms
             new ImportPredefinedAttributesCommand(manager, true, null, null);
             new ShowPredefinedAttributesFormCommand(manager, true, null, null);
 
-            new SearchFeaturesCommand(manager, true, null, null);
+            new SearchFeaturesCommand(manager, true, null, null, null);
 
             
             // One combo box command is shared by the flicker, transparency, swipe and toggle

@@ -20,7 +20,7 @@ namespace QUARONEX.CyraVel.Forms
             // in MapControls do not enable the print layout.
             if ((from t in manager.MapControls.OfType<QUARONEX.LibViewer.MapControl>() select t).Any())
             {
-                if (manager.CreateLayoutViewer() != null)
+                if (manager.CreateLayoutViewer(null) != null)
                 {
                     // If no recent layout project is opened, the viewer just created is disposed,
                     // form first and then its manager.
@@ -189,7 +189,7 @@ namespace QUARONEX.CyraVel.Forms
         {
             try
             {
-                string fileName = GuiHelpers.BrowseFile(null, FileDialogType.LoadFileDialog, manager.OtherSettings.DefaultDataDirectory, GuiHelpers.VectorInputRestoreKey);
+                string fileName = GuiHelpers.BrowseFile(null, 0, manager.OtherSettings.DefaultDataDirectory, GuiHelpers.VectorInputRestoreKey);
                 if (fileName != null)
                 {
                     var spatRef = manager.DataLayerSpatialReference;

@@ -18,6 +18,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using WeifenLuo.WinFormsUI.Docking;
+using MapCommands = QUARONEX.LibViewer.MapCommands;
 
 namespace QUARONEX.CyraVel.Forms
 {
