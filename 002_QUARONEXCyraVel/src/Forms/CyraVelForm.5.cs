@@ -304,7 +304,7 @@ namespace QUARONEX.CyraVel.Forms
                     // mode.
                     if (!form.HasColor)
                     {
-                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Class;
+                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Classes;
                         l.UpdatePropertyVisibility();
                     }
                     manager.AddLayers(new[] { l });
@@ -329,7 +329,7 @@ namespace QUARONEX.CyraVel.Forms
                     // a point cloud without color.
                     if (!form.Format.Contains('r', StringComparison.OrdinalIgnoreCase) && !form.Format.Contains('v', StringComparison.OrdinalIgnoreCase))
                     {
-                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Class;
+                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Classes;
                         l.UpdatePropertyVisibility();// hack
                     }
                     manager.AddLayers(new[] { l });
