@@ -20,7 +20,7 @@ namespace QUARONEX.CyraVel.Forms
             // in MapControls do not enable the print layout.
             if ((from t in manager.MapControls.OfType<QUARONEX.LibViewer.MapControl>() select t).Any())
             {
-                if (manager.CreateLayoutViewer() != null)
+                if (manager.CreateLayoutViewer(null) != null)
                 {
                     // If no recent layout project is opened, the viewer just created is disposed,
                     // form first and then its manager.
@@ -189,7 +189,7 @@ namespace QUARONEX.CyraVel.Forms
         {
             try
             {
-                string fileName = GuiHelpers.BrowseFile(null, FileDialogType.LoadFileDialog, manager.OtherSettings.DefaultDataDirectory, GuiHelpers.VectorInputRestoreKey);
+                string fileName = GuiHelpers.BrowseFile(null, 0, manager.OtherSettings.DefaultDataDirectory, GuiHelpers.VectorInputRestoreKey);
                 if (fileName != null)
                 {
                     var spatRef = manager.DataLayerSpatialReference;
@@ -304,7 +304,7 @@ namespace QUARONEX.CyraVel.Forms
                     // mode.
                     if (!form.HasColor)
                     {
-                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Class;
+                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Classes;
                         l.UpdatePropertyVisibility();
                     }
                     manager.AddLayers(new[] { l });
@@ -329,7 +329,7 @@ namespace QUARONEX.CyraVel.Forms
                     // a point cloud without color.
                     if (!form.Format.Contains('r', StringComparison.OrdinalIgnoreCase) && !form.Format.Contains('v', StringComparison.OrdinalIgnoreCase))
                     {
-                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Class;
+                        l.ColorMode = LibViewer.View3D.Enums.PointCloudColorMode.Classes;
                         l.UpdatePropertyVisibility();// hack
                     }
                     manager.AddLayers(new[] { l });
