@@ -28,7 +28,7 @@ namespace QUARONEX.LibViewer.MapCommands
          base.GetStatus(out licensed, out available, out visible, out enabled);
          // Enabled only while an edited layer is in edit mode, holds DMultiPolygon shapes and is
          // not Z-aware.
-         enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing && main.EditedFeatureLayer.ShapeType == GeometryType.DMultiPolygon && !main.EditedFeatureLayer.ZAware;
+         enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing && main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon && !main.EditedFeatureLayer.ZAware;
       }
 
       public override void OnClick(object sender, EventArgs e)
@@ -102,7 +102,7 @@ namespace QUARONEX.LibViewer.MapCommands
                          fr.RowState != System.Data.DataRowState.Detached &&
                          fr.Geometry is DMultiPolygon)
                      {
-                        fr.Geometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered(fr.Geometry, size, 8, GeoOpCheckMode.ccw1));
+                        fr.Geometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered(fr.Geometry, size, 8, GeoOpCheckMode.Default));
                         // Features whose result is null are collected so the user can decide about
                         // deleting them.
                         if (fr.Geometry == null)

@@ -48,7 +48,7 @@ namespace QUARONEX.LibViewer.MapCommands
       protected ButtonBaseCommand(MapViewerManager _main, string name, Image icon, string typeString, bool arrangeable,
          ToolStripItem _button,
          ToolStripMenuItem _menuItem, bool alsoWorksIn3D, params string[] requiredExtensions)
-         : this(_main, name, icon, typeString, arrangeable, _button, _menuItem, alsoWorksIn3D, ExtensionRequirement.Create(_main.AppConfig, anyOf: true, requiredExtensions)) { }
+         : this(_main, name, icon, typeString, arrangeable, _button, _menuItem, alsoWorksIn3D, ExtensionRequirement.Create(_main.AppConfig, and: false, requiredExtensions)) { }
 
       /// <summary>
       /// Text comes from the button's text if it is not blank. Otherwise, when name is null and a

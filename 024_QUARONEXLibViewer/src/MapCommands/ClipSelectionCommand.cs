@@ -1,3 +1,6 @@
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
+
 namespace QUARONEX.LibViewer.MapCommands
 {
    public class ClipSelectionCommand : ButtonBaseCommand
@@ -12,7 +15,7 @@ namespace QUARONEX.LibViewer.MapCommands
       {
          base.GetStatus(out licensed, out available, out visible, out enabled);
          // Requires an editable, non-Z polygon layer that allows deleting features.
-         enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing && main.EditedFeatureLayer.AllowDeleteFeatures && main.EditedFeatureLayer.ShapeType == GeometryType.DMultiPolygon && !main.EditedFeatureLayer.ZAware;
+         enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing && main.EditedFeatureLayer.AllowDeleteFeatures && main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon && !main.EditedFeatureLayer.ZAware;
       }
 
       public override void OnClick(object sender, EventArgs e)

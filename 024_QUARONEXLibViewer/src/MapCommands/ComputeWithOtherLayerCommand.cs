@@ -32,7 +32,7 @@ namespace QUARONEX.LibViewer.MapCommands
             // since results may empty a feature and lead to deleting it.
             enabled &= main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing
                      && main.EditedFeatureLayer.AllowDeleteFeatures
-                     && (main.EditedFeatureLayer.ShapeType == GeometryType.Multipolygon
+                     && (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon
                         || main.EditedFeatureLayer.ShapeType == GeometryType.Polyline)
                      && !main.EditedFeatureLayer.ZAware;
         }
@@ -62,7 +62,7 @@ namespace QUARONEX.LibViewer.MapCommands
                     // layer is skipped so its features are never computed against themselves.
                     foreach (var layer in main.EnumerateLayers<FeatureLayer>())
                     {
-                        if (layer.ShapeType == GeometryType.Multipolygon && layer != main.EditedFeatureLayer)
+                        if (layer.ShapeType == GeometryType.MultiPolygon && layer != main.EditedFeatureLayer)
                         {
                             foreach (var feature in layer.SelectedFeatures)
                             {
@@ -84,7 +84,7 @@ namespace QUARONEX.LibViewer.MapCommands
                         {
                             // All mask polygons are merged once so each feature is computed
                             // against a single geometry, not once per polygon.
-                            DMultiPolygon otherPolygon = GeometryOperator.ComputeUnionCascaded(otherPolygons, GeoOpCheckMode.CheckValidity);
+                            DMultiPolygon otherPolygon = GeometryOperator.ComputeUnionCascaded(otherPolygons, GeoOpCheckMode.Validate);
 
                             List<FeatureRow> createdFeatures = new List<FeatureRow>();
                             List<FeatureRow> remainingFeatures = new List<FeatureRow>();

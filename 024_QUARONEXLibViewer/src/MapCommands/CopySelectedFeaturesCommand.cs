@@ -103,7 +103,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
                                 // Gap or overlay handling applies only when the dialog gave a
                                 // choice and both layers are polygons.
-                                if (insertIntoGaps != null && main.EditedFeatureLayer.ShapeType == GeometryType.Multipolygon
+                                if (insertIntoGaps != null && main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon
                                    && feat.Geometry is DMultiPolygon)
                                 {
                                     if (insertIntoGaps.Value)
@@ -112,7 +112,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                         foreach (FeatureRow feature in main.EditedFeatureLayer)
                                         {
                                             if (GeometryOperator.Overlaps(newGeometry, feature.Geometry,
-                                                                     GeoOpCheckMode.GuaranteeCorrectness))
+                                                                     GeoOpCheckMode.Default))
                                             {
                                                 // Each overlapping existing feature is cut out of
                                                 // the new shape in turn; once nothing is left, the
@@ -135,7 +135,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                         foreach (FeatureRow feature in main.EditedFeatureLayer)
                                         {
                                             if (GeometryOperator.Overlaps(feature.Geometry, newGeometry,
-                                                                     GeoOpCheckMode.GuaranteeCorrectness))
+                                                                     GeoOpCheckMode.Default))
                                             {
                                                 // Overlay mode cuts the new shape out of the
                                                 // existing features; a feature that vanishes fully

@@ -30,7 +30,7 @@ namespace QUARONEX.LibViewer.MapCommands
             base.GetStatus(out licensed, out available, out visible, out enabled);
             //not for Z-Aware EditedFeatureLayer
             enabled &= main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing
-                       && main.EditedFeatureLayer.ShapeType == GeometryType.Multipolygon
+                       && main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon
                        && !main.EditedFeatureLayer.ZAware;
         }
 
@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.MapCommands
             GetNumberForm form;
             // GetStatus only allows multipolygon layers, so the option-less branch does not run
             // for an enabled command.
-            if (main.EditedFeatureLayer.ShapeType == GeometryType.Multipolygon)
+            if (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon)
             {
                 form = new GetNumberForm(ResLibViewerStrings.Create_buffered,
                                        ResLibViewerStrings.Distance + " [" + ResLibGoStrings.m + "]", distance,
@@ -128,7 +128,7 @@ namespace QUARONEX.LibViewer.MapCommands
                             }
                             // 8 is passed as the segment count for rounding corners; a null result
                             // creates no feature.
-                            DMultiPolygon newGeometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered(geometry, size, 8, GeoOpCheckMode.GuaranteeCorrectness));
+                            DMultiPolygon newGeometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered(geometry, size, 8, GeoOpCheckMode.Default));
                             if (newGeometry != null)
                             {
                                 FeatureRow newFeature = main.EditedFeatureLayer.CreateAndAttachNewFeature(true);

@@ -80,7 +80,7 @@ namespace QUARONEX.LibViewer.MapCommands
             // layer switches to F32 and that type's default no-data value.
             if (!hasUniformNoDataValue)
             {
-                pixeltype = RasterPixelType.F32;
+                pixeltype = RasterPixelType.PT_FLOAT;
                 noDataValue = RasterHelpers.GetDefaultNoDataValue(pixeltype);
             }
 

@@ -29,7 +29,7 @@ namespace QUARONEX.LibViewer.MapCommands
         {
             base.GetStatus(out licensed, out available, out visible, out enabled);
             enabled &= main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing &&
-                        (main.EditedFeatureLayer.ShapeType == GeometryType.PolyLine || main.EditedFeatureLayer.ShapeType == GeometryType.Polygon);
+                        (main.EditedFeatureLayer.ShapeType == GeometryType.Polyline || main.EditedFeatureLayer.ShapeType == GeometryType.Polygon);
         }
 
         public override void OnClick(object sender, EventArgs e)

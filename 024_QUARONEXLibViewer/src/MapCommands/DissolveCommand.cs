@@ -40,8 +40,8 @@ namespace QUARONEX.LibViewer.MapCommands
 			enabled &= (main.EditedFeatureLayer != null &&
 						main.EditedFeatureLayer.Editing &&
 						(main.EditedFeatureLayer.ShapeType == GeometryType.Polygon ||
-						 main.EditedFeatureLayer.ShapeType == GeometryType.Polygon25D ||
-						 main.EditedFeatureLayer.ShapeType == GeometryType.Polygon3D ||
+						 main.EditedFeatureLayer.ShapeType == GeometryType.SinglePolygon ||
+						 main.EditedFeatureLayer.ShapeType == GeometryType.SinglePolygon ||
 						 main.EditedFeatureLayer.ShapeType == GeometryType.Polyline) &&
 						!main.EditedFeatureLayer.ZAware &&
 						!main.EditedFeatureLayer.IsWorkLayer);

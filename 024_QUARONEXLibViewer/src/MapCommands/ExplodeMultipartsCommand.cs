@@ -31,7 +31,7 @@ namespace QUARONEX.LibViewer.MapCommands
 						main.EditedFeatureLayer.Editing &&
 						main.EditedFeatureLayer.AllowCreateFeatures &&
 						(main.EditedFeatureLayer.ShapeType == GeometryType.Polygon ||
-						 main.EditedFeatureLayer.ShapeType == GeometryType.Polygon25D ||
+						 main.EditedFeatureLayer.ShapeType == GeometryType.SinglePolygon ||
 						 main.EditedFeatureLayer.ShapeType == GeometryType.Polyline));
 		}
 

@@ -85,7 +85,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                 // graphic, even with a non-empty label.
                                 if (!symbology.Labeling.IsEmpty)
                                 {
-                                    if (l.LabelPlacementMode == LabelPlacementMode.AlongLine)
+                                    if (l.LabelPlacementMode == LabelPlacementMode.AlongLines)
                                     {
                                         foreach (var labelPoint1 in geometry.EnumerateRotatedLabelPoints(l.OneLabelPerFeature, 0f))
                                         {

@@ -15,7 +15,7 @@ namespace QUARONEX.LibViewer.MapCommands
         /// </summary>
         protected readonly SpecialKeyControl[] LoadSavedWindowLayout;
 
-        public LoadSavedWindowLayoutCommand(MapViewerManager main) : base(main)
+        public LoadSavedWindowLayoutCommand(MapViewerManager main) : base(main, ResLibViewerStrings.Load_Saved_Window_Layout, null, false, true)
         {
             this.LoadSavedWindowLayout = new SpecialKeyControl[10];
             for (int i = 0; i < this.LoadSavedWindowLayout.Length; i++)

@@ -28,7 +28,7 @@ namespace QUARONEX.LibViewer.MapCommands
             enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing
                 && !main.EditedFeatureLayer.ZAware && main.EditedFeatureLayer.AllowDeleteFeatures
                 && !main.EditedFeatureLayer.IsWorkLayer
-                && (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon || main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolyline);
+                && (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon || main.EditedFeatureLayer.ShapeType == GeometryType.Polyline);
         }
 
         /// <summary> clicked on from menu</summary>

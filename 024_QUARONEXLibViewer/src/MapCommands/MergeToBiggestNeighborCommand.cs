@@ -96,7 +96,7 @@ public abstract class MergeToBiggestNeighborCommand : ButtonBaseCommand {
             if (chosenRow != null) {
                // The union can contain lines or points, so only its polygon part is kept, as the
                // layer is a polygon layer.
-               chosenRow.Geometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeUnion(chosenRow.Geometry, row.Geometry, GeoOpCheckMode.All));
+               chosenRow.Geometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeUnion(chosenRow.Geometry, row.Geometry, GeoOpCheckMode.FullCheck));
                merged.Add(chosenRow);
                remove.Add(row);
             }

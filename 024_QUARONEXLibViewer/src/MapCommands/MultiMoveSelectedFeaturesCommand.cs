@@ -32,7 +32,7 @@ public class MultiMoveSelectedFeaturesCommand : ButtonBaseCommand {
    public override void OnClick(object? sender, EventArgs e) {
       // Takes every editing layer with a geometry and a selection, not only the edited layer
       // tested in GetStatus.
-      List<FeatureLayer> featureLayers = main.FeatureLayers.Where(l => l.Editing && l.ShapeType != GeometryType.NoGeometry && l.SelectedFeaturesCount > 0).ToList();
+      List<FeatureLayer> featureLayers = main.FeatureLayers.Where(l => l.Editing && l.ShapeType != GeometryType.None && l.SelectedFeaturesCount > 0).ToList();
       if (featureLayers.Count == 0) {
          return;
       }

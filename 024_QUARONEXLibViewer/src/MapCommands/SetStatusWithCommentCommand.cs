@@ -18,7 +18,7 @@ public class SetStatusWithCommentCommand : ButtonBaseCommand
    private string lastUsed = ResLibViewerStrings.Comment;
 
    public SetStatusWithCommentCommand(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) 
-      : base(_main, ResLibViewerStrings.Set_with_Comment, ResLibViewerImages.withComment, arrangeable, _button, _menuItem, requiredExtensions: "StatusLayer")
+      : base(_main, ResLibViewerStrings.Set_with_Comment, ResLibViewerImages.withComment, arrangeable, _button, _menuItem, false, requiredExtensions: "StatusLayer")
    {
       Category = ResLibViewerStrings.Feature_Editing;
    }

@@ -73,7 +73,7 @@ public class RelevantFor3DViewerExtent : Helpers.ILayerCheckStateProvider
 
 
 public class Show3DViewerCommand(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem)
-   : ButtonBaseCommand(_main, ResLibViewerStrings.Start_3D_Viewer_with_current_map_extent, ResLibViewerImages.ShowAoi3D, arrangeable, _button, _menuItem, requiredExtensions: "View3D")
+   : ButtonBaseCommand(_main, ResLibViewerStrings.Start_3D_Viewer_with_current_map_extent, ResLibViewerImages.ShowAoi3D, arrangeable, _button, _menuItem, false, requiredExtensions: "View3D")
 {
    /// <summary>
    /// Starts the 3D viewer on the visible area, clipped to the relevant layers.

@@ -71,7 +71,7 @@ namespace QUARONEX.LibViewer.MapCommands
 						
 						// Warns only about layers with geometry whose spatial reference differs
 						// from the data layer's and can be transformed.
-						if (layer.ShapeType != GeometryType.NoGeometry && ! main.DataLayerSpatialReference.IsEqualOrCannotTransform (layer.SpatialReference))
+						if (layer.ShapeType != GeometryType.None && ! main.DataLayerSpatialReference.IsEqualOrCannotTransform (layer.SpatialReference))
 							layersWithDifferentSpatRef.Add (layer);
 						
 						if (layer.IsCurrentlyFiltered)

@@ -12,7 +12,7 @@ namespace QUARONEX.LibViewer.MapCommands
     {
         public ZoomToFeatureSelectionCommand(MapViewerManager _main, bool arrangeable,
             ToolStripItem _button, ToolStripMenuItem _menuItem) : 
-            base(_main, ResLibViewerStrings.zoomtoselection, ResLibViewerImages.zoom_selection,  arrangeable, _button, _menuItem)
+            base(_main, ResLibViewerStrings.zoomtoselection, ResLibViewerImages.zoom_selection,  arrangeable, _button, _menuItem, false)
         {
             Category = ResLibViewerStrings.Map_Viewing_Controls;
         }

@@ -11,7 +11,7 @@ namespace QUARONEX.LibViewer.MapCommands
         public ZoomToFullExtentCommand(MapViewerManager _main, bool arrangeable,
             ToolStripItem _button, ToolStripMenuItem _menuItem) : 
             base(_main, ResLibViewerStrings.Zoom_to_Full_Extent, ResLibViewerImages.FullExtent,
-                arrangeable, _button, _menuItem)
+                arrangeable, _button, _menuItem, false)
         {
             Category = ResLibViewerStrings.Map_Viewing_Controls;
         }

@@ -23,7 +23,7 @@ namespace QUARONEX.LibViewer.MapTools
         private FeatureLayer layer;
 
         public AddAreaTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
-            base(_main, ResLibViewerStrings.AddArea, ResLibViewerImages.Add_Area, arrangeable, _button, _menuItem, true, GeometryType.Area, false, false, true,
+            base(_main, ResLibViewerStrings.AddArea, ResLibViewerImages.Add_Area, arrangeable, _button, _menuItem, true, GeometryType.MultiPolygon, false, false, true,
                  SnappingOption.Always, SnappingOption.Always, SnappingOption.Never, false, "AdvancedFeatureEditTools")
         {
             Category = ResLibViewerStrings.Feature_Editing;
@@ -109,7 +109,7 @@ namespace QUARONEX.LibViewer.MapTools
                     // The union is split into polygon components before it is used, so it can be
                     // compared against and subtracted from the other features.
                     DMultiPolygon p = DGeometry.GetPolygonComponents(
-                        GeometryOperator.ComputeUnion(firstFeature.Geometry, polygon1, GeoOpCheckMode.ValidateInputGeometry_ValidateOutputGeometry));
+                        GeometryOperator.ComputeUnion(firstFeature.Geometry, polygon1, GeoOpCheckMode.Validate));
                     // Cutting happens when Shift differs from the invert setting; with the setting
                     // on, cutting is the default and Shift suppresses it. It also requires that
                     // the layer allows deletes, because an emptied feature gets removed.
@@ -120,7 +120,7 @@ namespace QUARONEX.LibViewer.MapTools
                         {
                             if (fr != firstFeature && fr.Geometry != null)
                             {
-                                if (GeometryOperator.Overlaps(fr.Geometry, p, GeoOpCheckMode.ValidateInputGeometry))
+                                if (GeometryOperator.Overlaps(fr.Geometry, p, GeoOpCheckMode.InputValidate))
                                 {
                                     // A feature whose geometry becomes null after the difference
                                     // is fully covered. It is collected here and deleted after the
@@ -184,7 +184,7 @@ namespace QUARONEX.LibViewer.MapTools
             }
 
             enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing && !main.EditedFeatureLayer.ZAware &&
-                      main.EditedFeatureLayer.ShapeType == GeometryType.Area;
+                      main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon;
         }
 
         protected override void ShowContextMenu(MapControl mapControl, MouseEventArgs e)

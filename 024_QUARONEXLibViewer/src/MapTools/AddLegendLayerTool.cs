@@ -14,8 +14,8 @@ namespace QUARONEX.LibViewer.MapTools
     public class AddLegendLayerTool : BaseExtentTool
     {
         public AddLegendLayerTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions) :
-            base(_main, ResLibViewerStrings.AddLegend, ResLibViewerImages.legend_add, arrangeable, _button, _menuItem, true, GeometryType.Ellipse,
-                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology, requiredExtensions: requiredExtensions)
+            base(_main, ResLibViewerStrings.AddLegend, ResLibViewerImages.legend_add, arrangeable, _button, _menuItem, true, 5,
+                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology, null, false, requiredExtensions: requiredExtensions)
         {
         }
 

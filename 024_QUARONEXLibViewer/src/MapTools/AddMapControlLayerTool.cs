@@ -11,8 +11,8 @@ namespace QUARONEX.LibViewer.MapTools
     public partial class AddMapControlLayerTool : BaseExtentTool
     {
         public AddMapControlLayerTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions) :
-            base(_main, ResLibViewerStrings.AddMap, ResLibViewerImages.MapAdd, arrangeable, _button, _menuItem, true, GeometryType.Ellipse,
-                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology, requiredExtensions: requiredExtensions)
+            base(_main, ResLibViewerStrings.AddMap, ResLibViewerImages.MapAdd, arrangeable, _button, _menuItem, true, 5,
+                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology, null, false, requiredExtensions: requiredExtensions)
         {
         }
 

@@ -13,7 +13,7 @@ namespace QUARONEX.LibViewer.MapTools
     {
         public AddMultiProfileLegendTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
             base(_main, ResLibViewerStrings.AddLegend, ResLibViewerImages.legend_add, arrangeable, _button, _menuItem, false, GeometryType.Point, false, false, false,
-                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed)
+                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null)
         {
             Category = ResLibViewerStrings.Graphics;
         }

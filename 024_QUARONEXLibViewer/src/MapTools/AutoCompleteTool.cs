@@ -239,7 +239,7 @@ namespace QUARONEX.LibViewer.MapTools
             }
 
             enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing && main.EditedFeatureLayer.AllowCreateFeatures &&
-                      !main.EditedFeatureLayer.ZAware && main.EditedFeatureLayer.ShapeType == GeometryType.Area;
+                      !main.EditedFeatureLayer.ZAware && main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon;
         }
 
         /// <summary>

@@ -50,7 +50,7 @@ namespace QUARONEX.LibViewer.MapTools
             this.allowHelpLineSnap = allowHelpLineSnap;
             // Snapping is on when any one of the three options is not Off; the helper is created
             // only in that case, so every use of snapElementsHelper must stay behind this flag.
-            this.Snapping = this.allowVertexSnap != SnappingOption.Off || this.allowEdgeSnap != SnappingOption.Off || this.allowHelpLineSnap != SnappingOption.Off;
+            this.Snapping = this.allowVertexSnap != SnappingOption.Never || this.allowEdgeSnap != SnappingOption.Never || this.allowHelpLineSnap != SnappingOption.Never;
             if (this.Snapping)
             {
                 this.snapElementsHelper = new SnapElementsHelper(main);

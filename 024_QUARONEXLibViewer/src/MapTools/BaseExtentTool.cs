@@ -62,7 +62,7 @@ namespace QUARONEX.LibViewer.MapTools
             this.allowHelpLineSnap = allowHelpLineSnap;
             // The snap helper exists only when at least one snapping option is not Off; it is used
             // only behind this flag.
-            this.Snapping = this.allowVertexSnap != SnappingOption.Off || this.allowEdgeSnap != SnappingOption.Off || this.allowHelpLineSnap != SnappingOption.Off;
+            this.Snapping = this.allowVertexSnap != SnappingOption.Never || this.allowEdgeSnap != SnappingOption.Never || this.allowHelpLineSnap != SnappingOption.Never;
             if (this.Snapping)
             {
                 this.snapElementsHelper = new SnapElementsHelper(main);

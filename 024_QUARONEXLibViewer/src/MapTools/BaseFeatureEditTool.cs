@@ -40,7 +40,7 @@ namespace QUARONEX.LibViewer.MapTools
             switch (geometryType)
             {
                 case GeometryType.Point:
-                case GeometryType.Multipoint:
+                case GeometryType.MultiPoint:
                 case GeometryType.Polyline:
                 case GeometryType.Polygon:
                     return true;

@@ -80,15 +80,15 @@ namespace QUARONEX.LibViewer.MapTools
                 {
                     // The default mode is global tolerance only; it is switched below when local
                     // growing is chosen.
-                    using (var extractor = new SimpleRegionGrowingPolygonExtractor(raster.BandCount, 0, this.settingsForm.GlobalTolerance, this.settingsForm.LocalTolerance) { OnlyConnected = true, GrowToleranceMode = GrowToleranceMode.OnlyGlobalTolerance })
+                    using (var extractor = new SimpleRegionGrowingPolygonExtractor(raster.BandCount, 0, this.settingsForm.GlobalTolerance, this.settingsForm.LocalTolerance) { OnlyConnected = true, GrowToleranceMode = GrowToleranceMode.GlobalTolerance })
                     {
                         if (this.settingsForm.GrowGlobal && this.settingsForm.GrowLocal)
                         {
-                            extractor.GrowToleranceMode = GrowToleranceMode.BothLocalAndGlobalTolerances;
+                            extractor.GrowToleranceMode = GrowToleranceMode.GlobalAndLocalTolerance;
                         }
                         else if (this.settingsForm.GrowLocal)
                         {
-                            extractor.GrowToleranceMode = GrowToleranceMode.OnlyLocalTolerance;
+                            extractor.GrowToleranceMode = GrowToleranceMode.LocalTolerance;
                         }
 
                         // All generalising, buffering and size filters are off so the region is

@@ -124,13 +124,13 @@ namespace QUARONEX.LibViewer.MapTools
 			switch (oldType)
 			{
 				case GeometryType.Line:
-				case GeometryType.PolyLine:
+				case GeometryType.Polyline:
 				case GeometryType.SinglePolygon:
 				case GeometryType.Polygon:
 					switch (newType)
 					{
 						case GeometryType.Line:
-						case GeometryType.PolyLine:
+						case GeometryType.Polyline:
 						case GeometryType.SinglePolygon:
 						case GeometryType.Polygon:
 							return true;
@@ -343,7 +343,7 @@ namespace QUARONEX.LibViewer.MapTools
 			}
 			// Mode None means the first position gave nothing to edit, so the click is ignored and
 			// the sketch stays empty.
-			if (this.CurrentMode == SketchToolMode.None)
+			if (this.CurrentMode == SketchToolMode.Disabled)
 				return;
 
 			// Point tools never collect steps: every click is handed on at once as a finished
@@ -386,7 +386,7 @@ namespace QUARONEX.LibViewer.MapTools
 					case GeometryType.MultiPoint:
 						geometry = this.sketch.ConstructMultiPoint(main.SpatialReference, ZAware);
 						break;
-					case GeometryType.PolyLine:
+					case GeometryType.Polyline:
 						DLine line = this.sketch.ConstructLine(false, main.SpatialReference, ZAware);
 						if (line != null)
 						{
@@ -491,7 +491,7 @@ namespace QUARONEX.LibViewer.MapTools
 				}
 
 			}
-			else if (ShapeType == GeometryType.PolyLine && sketch.StepCount > 0)
+			else if (ShapeType == GeometryType.Polyline && sketch.StepCount > 0)
 			{
 				if (sketch.StepCount > 1)
 				{
@@ -583,7 +583,7 @@ namespace QUARONEX.LibViewer.MapTools
 			{
 				switch (this.ShapeType)
 				{
-					case GeometryType.PolyLine:
+					case GeometryType.Polyline:
 					case GeometryType.Polygon:
 						return true;
 					default:

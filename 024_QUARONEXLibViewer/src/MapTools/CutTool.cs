@@ -42,14 +42,14 @@ namespace QUARONEX.LibViewer.MapTools
         _button,
         _menuItem,
         true,
-        GeometryType.DPolygon,
-        isFeatureEditTool: false,
-        setMapStateCanDraw: false,
+        GeometryType.MultiPolygon,
+        false,
+        false,
         true,
         SnappingOption.Always,
-        snappingBehaviour: SnappingOption.Always,
+        SnappingOption.Always,
         SnappingOption.Never,
-        checkConstraints: false,
+        false,
         new[] { "AdvancedFeatureEditTools" })
         {
             Category = ResLibViewerStrings.Feature_Editing;
@@ -122,28 +122,28 @@ namespace QUARONEX.LibViewer.MapTools
         {
             if (layer == null)
             {
-                return GeometryType.DPolygon;
+                return GeometryType.MultiPolygon;
             }
             else if (CurrentKeyState.IsControlPressed())
             {
                 if (main.FeatureEditingSettings.ControlKeyCutsArea)
                 {
-                    return GeometryType.DPolygon;
+                    return GeometryType.MultiPolygon;
                 }
                 else
                 {
-                    return GeometryType.DPolyline;
+                    return GeometryType.Polyline;
                 }
             }
             else
             {
                 if (main.FeatureEditingSettings.ControlKeyCutsArea)
                 {
-                    return GeometryType.DPolyline;
+                    return GeometryType.Polyline;
                 }
                 else
                 {
-                    return GeometryType.DPolygon;
+                    return GeometryType.MultiPolygon;
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace QUARONEX.LibViewer.MapTools
             base.OnMouseDown(mapControl, e);
 
             if (e.Button == MouseButtons.Right &&
-                layer.ShapeType == GeometryType.DPolygon &&
+                layer.ShapeType == GeometryType.MultiPolygon &&
                 !layer.ZAware &&
                 layer.SelectedFeatures.Count > 0 &&
                 stepCount == 0 &&
@@ -183,7 +183,7 @@ namespace QUARONEX.LibViewer.MapTools
                 DLine? cutLine = null;
                 // A line sketch on a polygon layer has to be a single line. A multi-part line is
                 // rejected before any update starts.
-                if (geometry is DPolyline cutPl && layer.ShapeType == GeometryType.DPolygon)
+                if (geometry is DPolyline cutPl && layer.ShapeType == GeometryType.MultiPolygon)
                 {
                     cutLine = cutPl.Lines[0];
                     if (cutPl.Lines.Length > 1)
@@ -215,7 +215,7 @@ namespace QUARONEX.LibViewer.MapTools
                     // in place of the original. Alt keeps only the part inside the drawn area.
                     // Both apply only to an area sketch.
                     var intersectGeom = false;
-                    if (CurrentKeyState.IsShiftPressed() && layer.ShapeType == GeometryType.DPolygon && geometry is DMultiPolygon)
+                    if (CurrentKeyState.IsShiftPressed() && layer.ShapeType == GeometryType.MultiPolygon && geometry is DMultiPolygon)
                     {
                         created = true;
                     }
@@ -243,7 +243,7 @@ namespace QUARONEX.LibViewer.MapTools
                         foreach (var f in selected)
                         {
                             if (f.Geometry != null &&
-                                GeometryOperator.Intersects(f.Geometry, geometry, GeoOpCheckMode.OverlapDetect))
+                                GeometryOperator.Intersects(f.Geometry, geometry, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 if (geometry is DMultiPolygon)
                                 {
@@ -259,14 +259,14 @@ namespace QUARONEX.LibViewer.MapTools
                                     {
                                         diff = GeometryOperator.ComputeDifference(f.Geometry, geometry);
                                     }
-                                    if (layer.ShapeType == GeometryType.DPolygon)
+                                    if (layer.ShapeType == GeometryType.MultiPolygon)
                                     {
                                         // The result is reduced to the component type of the
                                         // layer. If no such part is left, diff becomes null and
                                         // the feature is deleted.
                                         diff = DGeometry.GetPolygonComponents(diff);
                                     }
-                                    else if (layer.ShapeType == GeometryType.DPolyline)
+                                    else if (layer.ShapeType == GeometryType.Polyline)
                                     {
                                         diff = DGeometry.GetLineComponents(diff);
                                     }
@@ -321,7 +321,7 @@ namespace QUARONEX.LibViewer.MapTools
                                 {
                                     List<DGeometry> idividualGeoms = new List<DGeometry>();
                                     List<double> sizes = new List<double>();
-                                    if (layer.ShapeType == GeometryType.DPolyline)
+                                    if (layer.ShapeType == GeometryType.Polyline)
                                     {
                                         foreach (var line in ((DPolyline)f.Geometry).SplitLine(geomLine.Lines[0], false))
                                         {
@@ -329,7 +329,7 @@ namespace QUARONEX.LibViewer.MapTools
                                             sizes.Add(line.TotalLength);
                                         }
                                     }
-                                    else if (layer.ShapeType == GeometryType.DPolygon)
+                                    else if (layer.ShapeType == GeometryType.MultiPolygon)
                                     {
                                         foreach (var poly in ((DMultiPolygon)f.Geometry).SplitPolygon(cutLine))
                                         {
@@ -536,7 +536,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// </summary>
         private void clearMeasurements()
         {
-            if (!main.FeatureEditingSettings.ShowCutMeasurement || layer.ShapeType != GeometryType.DPolygon)
+            if (!main.FeatureEditingSettings.ShowCutMeasurement || layer.ShapeType != GeometryType.MultiPolygon)
             {
                 return;
             }
@@ -558,7 +558,7 @@ namespace QUARONEX.LibViewer.MapTools
             {
                 // The timer is stopped first, so each pause produces a single computation.
                 timer.Stop();
-                if (ShapeType == GeometryType.DPolyline)
+                if (ShapeType == GeometryType.Polyline)
                 {
                     if (lineElement.geometry is DLine cutLine)
                     {
@@ -576,7 +576,7 @@ namespace QUARONEX.LibViewer.MapTools
                         foreach (var f in selected)
                         {
                             if (f.Geometry != null &&
-                                GeometryOperator.Intersects(f.Geometry, cutLine, GeoOpCheckMode.OverlapDetect))
+                                GeometryOperator.Intersects(f.Geometry, cutLine, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 var inputPoly = (DMultiPolygon)f.Geometry;
                                 var cut = inputPoly.SplitPolygon(cutLine);
@@ -600,7 +600,7 @@ namespace QUARONEX.LibViewer.MapTools
                         }
                     }
                 }
-                else if (ShapeType == GeometryType.DPolygon)
+                else if (ShapeType == GeometryType.MultiPolygon)
                 {
                     if (polyElement.geometry is DMultiPolygon cutPoly)
                     {
@@ -623,7 +623,7 @@ namespace QUARONEX.LibViewer.MapTools
                         foreach (var f in selected)
                         {
                             if (f.Geometry != null &&
-                                GeometryOperator.Overlaps(f.Geometry, cutPoly, GeoOpCheckMode.OverlapDetect))
+                                GeometryOperator.Overlaps(f.Geometry, cutPoly, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 DMultiPolygon? diff;
                                 if (careAbousPartsInSelection)
@@ -715,8 +715,8 @@ namespace QUARONEX.LibViewer.MapTools
                       main.EditedFeatureLayer != null &&
                       main.EditedFeatureLayer.Editing &&
                       !main.EditedFeatureLayer.ZAware &&
-                      (main.EditedFeatureLayer.ShapeType == GeometryType.DPolygon ||
-                      main.EditedFeatureLayer.ShapeType == GeometryType.DPolyline);
+                      (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon ||
+                      main.EditedFeatureLayer.ShapeType == GeometryType.Polyline);
         }
 
         #region Static methods for other tools
@@ -741,7 +741,7 @@ namespace QUARONEX.LibViewer.MapTools
                         if (!deleted.Contains(f) &&
                             !selected.Contains(f))
                         {
-                            if (GeometryOperator.Overlaps(f.Geometry, cuttingF.Geometry, GeoOpCheckMode.OverlapDetect))
+                            if (GeometryOperator.Overlaps(f.Geometry, cuttingF.Geometry, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 try
                                 {
@@ -792,7 +792,7 @@ namespace QUARONEX.LibViewer.MapTools
                     {
                         if (!selected.Contains(f))
                         {
-                            if (GeometryOperator.Overlaps(cuttingF.Geometry, f.Geometry, GeoOpCheckMode.OverlapDetect))
+                            if (GeometryOperator.Overlaps(cuttingF.Geometry, f.Geometry, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 try
                                 {

@@ -18,7 +18,7 @@ namespace QUARONEX.LibViewer.MapTools
 
         public ExtentTool(MapViewerManager _main,
           ToolStripItem _button,
-          ToolStripMenuItem _menuItem)
+          ToolStripMenuItem _menuItem = null)
           : this(_main, _button, _menuItem, SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, _main.ViewingSettings.DragRectangleSymbology, overrideShowMeasurement: false)
         {
         }
@@ -28,7 +28,7 @@ namespace QUARONEX.LibViewer.MapTools
           ToolStripMenuItem _menuItem, SnappingOption allowVertexSnap, SnappingOption allowEdgeSnap, SnappingOption allowHelpLineSnap, Symbology rectangelElementSymbology,
           bool? overrideShowMeasurement)
           : base(_main, null, null, false, _button, _menuItem, true, 5, allowVertexSnap, allowEdgeSnap, allowHelpLineSnap, rectangelElementSymbology,
-            overrideShowMeasurement)
+            overrideShowMeasurement, false)
         {
             this.Category = ResLibViewerStrings.Graphics;
         }

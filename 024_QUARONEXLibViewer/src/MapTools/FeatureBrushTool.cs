@@ -84,7 +84,7 @@ namespace QUARONEX.LibViewer.MapTools
                 this.main.BeginUpdate();
                 try
                 {
-                    if (brushMode == BrushMode.Draw)
+                    if (brushMode == BrushMode.CreateNew)
                     {
                         // The selection is cleared before the new feature is created, so
                         // afterwards only the new feature is selected.
@@ -136,7 +136,7 @@ namespace QUARONEX.LibViewer.MapTools
 
                         foreach (var f in features)
                         {
-                            if (f.Geometry != null && GeometryOperator.Overlaps(f.Geometry, poly, GeoOpCheckMode.CanFindValidSolution))
+                            if (f.Geometry != null && GeometryOperator.Overlaps(f.Geometry, poly, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 // A failed difference is logged, the feature is left unchanged,
                                 // and the loop goes on with the other features.

@@ -128,7 +128,7 @@ public sealed class FeatureRectangleTool : BaseRectangleTool
                     // A feature without geometry simply takes the rectangle as its geometry.
                     var r = firstSelected.Geometry == null
                         ? poly
-                        : DGeometry.GetPolygonComponents(GeometryOperator.ComputeUnion(firstSelected.Geometry, poly, GeoOpCheckMode.Keep8Orient));
+                        : DGeometry.GetPolygonComponents(GeometryOperator.ComputeUnion(firstSelected.Geometry, poly, GeoOpCheckMode.Default));
 
                     if (r == null)
                         layer.DeleteFeatures(firstSelected);

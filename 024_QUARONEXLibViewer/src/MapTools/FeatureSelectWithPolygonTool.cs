@@ -53,7 +53,7 @@ namespace QUARONEX.LibViewer.MapTools
         protected FeatureSelectWithPolygonTool(MapViewerManager _main, string name, Image icon, GeometryRelation geometryRelation, string relatePattern, bool arrangeable,
                                                ToolStripItem _button, ToolStripMenuItem _menuItem)
             : base(_main, name, icon, arrangeable, _button, _menuItem, false, GeometryType.Polygon, false, false, false, SnappingOption.Always, SnappingOption.Always,
-                   SnappingOption.OnlyWhenShiftPressed)
+                   SnappingOption.OnlyWhenShiftPressed, null)
         {
             this.geometryRelation = geometryRelation;
             this.relatePattern = relatePattern;

@@ -38,7 +38,7 @@ public class FeatureSketchTool : BaseSketchTool
         // disables the tool in GetStatus.
         switch (geometryType)
         {
-            case GeometryType.Multipatch:
+            case GeometryType.MultiPatch:
             case GeometryType.Point:
             case GeometryType.Polyline:
             case GeometryType.Polygon:
@@ -343,7 +343,7 @@ public class FeatureSketchTool : BaseSketchTool
                     {
                         // The union may come back empty, leaving geometry null, and the feature is
                         // then deleted below.
-                        geometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeUnion(editedFeature.Geometry, geometry, GeoOpCheckMode.SkipCheck));
+                        geometry = DGeometry.GetPolygonComponents(GeometryOperator.ComputeUnion(editedFeature.Geometry, geometry, GeoOpCheckMode.Nothing));
                     }
                     else if (geometry is DPolyline sketched)
                     {

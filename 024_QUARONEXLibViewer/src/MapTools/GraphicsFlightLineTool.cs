@@ -22,7 +22,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsFlightLineTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.AddFlightLine, ResLibViewerImages.FlightLine, arrangeable, _button, _menuItem, true,
-                  GeometryType.PolyLine2, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
+                  GeometryType.Polyline, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
         }

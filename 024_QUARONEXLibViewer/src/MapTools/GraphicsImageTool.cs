@@ -21,7 +21,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsImageTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.AddImage, ResLibViewerImages.ImageAdd, arrangeable, _button, _menuItem, true,
-                  SimpleGeometryType.Polygon, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology,
+                  5, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology,
                   false, false, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;

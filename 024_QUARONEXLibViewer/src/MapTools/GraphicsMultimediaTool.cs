@@ -24,7 +24,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsMultimediaTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.add_multimedia, ResLibViewerImages.multimedia, arrangeable, _button, _menuItem, true,
-                  GeometryType.Point2, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
+                  GeometryType.Point, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
         }

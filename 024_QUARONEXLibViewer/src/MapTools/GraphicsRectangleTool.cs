@@ -19,7 +19,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsRectangleTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.DrawRectangle, ResLibViewerImages.GraphicsRectangleTool, arrangeable, _button, _menuItem, true,
-                  SimpleGeometryType.Polygon, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, 
+                  5, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, 
                   _main.FeatureEditingSettings.CombinedSketchSymbology, null,
                   false, requiredExtensions)
         {

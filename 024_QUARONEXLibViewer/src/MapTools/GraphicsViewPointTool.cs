@@ -25,7 +25,7 @@ public class GraphicsViewPointTool : BaseSketchTool
 
     public GraphicsViewPointTool(MapViewerManager _main, bool arrangeable, ToolStripItem? _button, ToolStripMenuItem? _menuItem, params string[]? requiredExtensions)
         : base(_main, ResLibViewerStrings.Add_View_Point, ResLibViewerImages.GraphicsViewPointTool, arrangeable, _button,
-            _menuItem, true, GeometryType.Point, requiredExtensions: requiredExtensions)
+            _menuItem, true, GeometryType.Point, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions: requiredExtensions)
     {
         Category = ResLibViewerStrings.Graphics;
     }

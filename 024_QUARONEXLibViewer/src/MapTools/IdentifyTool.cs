@@ -46,9 +46,11 @@ namespace QUARONEX.LibViewer.MapTools
         /// </summary>
         public IdentifyTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
             base(_main, ResLibViewerStrings.Identify, ResLibViewerImages.Info, arrangeable, _button, _menuItem, true, 5,
-                SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, _main.ViewingSettings.DragRectangleSymbology, useSquare: false)
+                SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, _main.ViewingSettings.DragRectangleSymbology, false, true)
         {
         }
+
+        protected override bool useSquare => false;
 
         private Cursor mapCursor;
         public override Cursor MapCursor

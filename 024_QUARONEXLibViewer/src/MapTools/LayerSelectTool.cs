@@ -17,7 +17,7 @@ namespace QUARONEX.LibViewer.MapTools
     {
         public LayerSelectTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
             base(_main, ResLibViewerStrings.Select_Layer, ResLibViewerImages.layer_select, arrangeable, _button, _menuItem, true, -1,
-                SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, _main.ViewingSettings.DragRectangleSymbology, useSquare: false)
+                SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, _main.ViewingSettings.DragRectangleSymbology, false, true)
         {
         }
 

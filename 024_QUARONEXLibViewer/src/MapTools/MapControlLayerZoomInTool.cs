@@ -20,7 +20,7 @@ namespace QUARONEX.LibViewer.MapTools
       ToolStripItem _button,
       ToolStripMenuItem _menuItem)
       : base(_main, ResLibViewerStrings.ZoomInMapControlLayer, ResLibViewerImages.MapControlZoomIn, arrangeable, _button, _menuItem, false,
-        GeometryType.Rectangle, SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, _main.ViewingSettings.DragRectangleSymbology, false, false)
+        5, SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, _main.ViewingSettings.DragRectangleSymbology, false, false)
     { }
 
     private Cursor mapCursor;

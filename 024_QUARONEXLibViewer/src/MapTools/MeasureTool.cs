@@ -305,7 +305,7 @@ namespace QUARONEX.LibViewer.MapTools
         {
             snapElementsHelper.ResetSnap();
 
-            if (ShapeType != GeometryType.Multipoint)
+            if (ShapeType != GeometryType.MultiPoint)
             {
                 sketchSource = SketchSource.None;
 

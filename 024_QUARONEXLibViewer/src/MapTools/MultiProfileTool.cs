@@ -23,13 +23,13 @@ public class MultiProfileTool : BaseSketchTool
     public MultiProfileTool(MapViewerManager _main,
         bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem)
         : base(_main, ResLibViewerStrings.CreateMultiProfile, ResLibViewerImages.MultiProfile, arrangeable, _button, _menuItem,
-            snappingEnabled: true, sketchMode: GeometryType.LineString,
-            grabBySnapping: false, sketchDrawGeometry: true, closedDrawLine: false,
-            snappingMode: SnappingOption.Always,
-            sketchSnappingMode: SnappingOption.Always,
-            nonSketchSnappingMode: SnappingOption.OnlyWhenShiftPressed,
-            checkDuplicates: null, 
-            registryToolPath: ["MultiProfile"])
+            true, GeometryType.Polyline,
+            false, true, false,
+            SnappingOption.Always,
+            SnappingOption.Always,
+            SnappingOption.OnlyWhenShiftPressed,
+            null, 
+            ["MultiProfile"])
     {
     }
 

@@ -109,7 +109,7 @@ namespace QUARONEX.LibViewer.MapTools
                     {
                         var oldSelectedFeatures = main.FeatureLayers
                             .Where(l => (main.ShowMultiCursor ? main.CombinedLayerCheckStates.IsFullyChecked(l) : mapControl.LayerNodeStates.IsFullyChecked(l))
-                                      && l.Editing && (!l.ZAware) && (l.ShapeType == GeometryType.Polyline || l.ShapeType == GeometryType.Multilinestring)).ToList()
+                                      && l.Editing && (!l.ZAware) && (l.ShapeType == GeometryType.Polyline || l.ShapeType == GeometryType.Polyline)).ToList()
                             .Where(l => l.SelectedFeaturesCount > 0)
                             .Select(fl => (FeatureLayer: fl, Features: fl.SelectedFeatures.Reverse().ToList())).ToList();
                         if (oldSelectedFeatures.Count == 0)
@@ -347,7 +347,7 @@ namespace QUARONEX.LibViewer.MapTools
             base.GetStatus(out licensed, out available, out visible, out enabled);
             // The tool is enabled only while some editable, non-Z line layer exists, and it
             // deactivates itself when none remains.
-            var any = main.FeatureLayers.Any(l => l.Editing && (!l.ZAware) && (l.ShapeType == GeometryType.Polyline || l.ShapeType == GeometryType.Multilinestring));
+            var any = main.FeatureLayers.Any(l => l.Editing && (!l.ZAware) && (l.ShapeType == GeometryType.Polyline || l.ShapeType == GeometryType.Polyline));
             if (!any)
             {
                 Deactivate();

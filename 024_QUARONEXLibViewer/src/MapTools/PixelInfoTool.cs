@@ -163,7 +163,7 @@ namespace QUARONEX.LibViewer.MapTools {
                         // Without explicit adjustments, a transfer-function stretch is turned into
                         // per-band adjustments over the 0..255 range so the shown display value
                         // matches the stretch.
-                        if (layer != null && layer.StretchType == StretchType.TransferFunction) {
+                        if (layer != null && layer.StretchType == StretchType.FixedUserFunction) {
                             adjustments = ValueAdjustments.Create(layer.StretchFunctions.Transfers.Select((BandTransferFunction s) => new BandTransferFunctionValueAdjustment(s, 255.0, 0.0)).Cast<IValueAdjustment>().ToArray());
                         }
                     }
@@ -194,7 +194,7 @@ namespace QUARONEX.LibViewer.MapTools {
                                         // Float32 values are cast to float before formatting so
                                         // they print at float precision rather than as the widened
                                         // double.
-                                        if (rasterLayer.RasterInfo.PixelType == RasterPixelType.float32) {
+                                        if (rasterLayer.RasterInfo.PixelType == RasterPixelType.PT_FLOAT) {
                                             if (adjustments != null) {
                                                 // The adjusted value is shown in parentheses after
                                                 // the raw value, e.g. "12.5  (200)".

@@ -233,7 +233,7 @@ public sealed partial class ShowSpectralDiagramTool : BaseTool
                     {
                         var symbology = entry.Key.UseDiagramLine
                             ? entry.Key.DiagramSymbology
-                            : Symbology.GetRandomSymbology(SymbologyPart.Line);
+                            : Symbology.GetRandomSymbology(SymbologyPart.LinePen);
                         var layer = new PolylineLayer(form, $"{layerNumber}: {entry.Key.Name}",
                             new DPolyline(new DLine(entry.Value.ToImmutableArray(), null)),
                             symbology);

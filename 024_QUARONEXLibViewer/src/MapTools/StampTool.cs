@@ -43,7 +43,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// </summary>
         public static bool IsGeometryTypeSupported(GeometryType geometryType)
         {
-            if (geometryType == GeometryType.Multipoint || geometryType == GeometryType.Multipolygon)
+            if (geometryType == GeometryType.MultiPoint || geometryType == GeometryType.MultiPolygon)
             {
                 return true;
             }
@@ -167,7 +167,7 @@ namespace QUARONEX.LibViewer.MapTools
                 try
                 {
                     //Erase by geometry
-                    if (main.EditedFeatureLayer.ShapeType == GeometryType.Multipolygon && CurrentKeyState.IsAltPressed())
+                    if (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon && CurrentKeyState.IsAltPressed())
                     {
                         IEnumerable<FeatureRow> features;
                         // With no selection the eraser acts on every feature of the layer,
@@ -187,7 +187,7 @@ namespace QUARONEX.LibViewer.MapTools
                         List<FeatureRow> featureToBeDeletedList = new List<FeatureRow>();
                         foreach (FeatureRow featureRow in features)
                         {
-                            if (GeometryOperator.Overlaps(featureRow.Geometry, eraserGeometry, GeoOpCheckMode.UseGPC))
+                            if (GeometryOperator.Overlaps(featureRow.Geometry, eraserGeometry, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 DMultiPolygon polys = DGeometry.GetPolygonComponents(GeometryOperator.ComputeDifference(featureRow.Geometry, eraserGeometry));
                                 // Features the eraser covers completely leave no polygon part and

@@ -18,8 +18,8 @@ public sealed class ModuleStatusLayer : ModuleBase
 
         // These commands get a boolean argument rather than a menu item, so they are not placed in
         // the Tools menu here.
-        new MapCommands.CreateStatusLayerCommand(main, true);
-        new MapCommands.SetApprovedStatusCommand(main, true);
-        new MapCommands.SetStatusWithCommentCommand(main, true);
+        new MapCommands.CreateStatusLayerCommand(main, true, null, null);
+        new MapCommands.SetApprovedStatusCommand(main, true, null, null);
+        new MapCommands.SetStatusWithCommentCommand(main, true, null, null);
     }
 }
