@@ -17,5 +17,12 @@ namespace QUARONEX.LibViewer.MapTools
         {
             Category = ResLibViewerStrings.Graphics;
         }
+
+        /// <summary>
+        /// The sketched point is not used: the tool adds no behaviour of its own.
+        /// </summary>
+        protected override void GeometrySketched(DGeometry geometry)
+        {
+        }
     }
 }

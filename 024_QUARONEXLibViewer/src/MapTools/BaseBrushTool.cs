@@ -187,6 +187,24 @@ namespace QUARONEX.LibViewer.MapTools
 			main.RefreshMaps(MapRefresh.Graphics);
 		}
 
+		/// <summary>
+		/// Grows the stroke by the brush: a circle of the brush radius at the first point, then the
+		/// segment from the last point buffered by that radius, united with the stroke so far.
+		/// </summary>
+		private void addPoint(MapControl mapControl, DVector2 pos)
+		{
+			double radius = brushElement.GetBrushSizeInMap(mapControl.MapInfo);
+			DGeometry piece = lastPoint.HasValue
+				? new DLine(System.Collections.Immutable.ImmutableArray.Create(lastPoint.Value, pos), main.SpatialReference)
+				: new DPoint(pos, main.SpatialReference);
+			DMultiPolygon buffered = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered(piece, radius));
+			var stroke = resultingPolygonElement.geometry as DMultiPolygon;
+			resultingPolygonElement.geometry = stroke == null || buffered == null
+				? stroke ?? buffered
+				: DGeometry.GetPolygonComponents(GeometryOperator.ComputeUnion(stroke, buffered));
+			lastPoint = pos;
+		}
+
 		protected virtual void OnBrushStarting(MapControl mapControl, MouseEventArgs e)
 		{
 		}

@@ -757,7 +757,7 @@ namespace QUARONEX.LibViewer.MapTools
 				if ( vid.exteriorId == -1 ) {
 					// move envelope corner
 					DVector2[] corners = env.Extent.getCorners();
-					List<DVector2> p = new List<DVector2>() { mousePos };
+					List<DVector2> pts = new List<DVector2>() { mousePos };
 					// The opposite corner of the hit one stays fixed: index (vertexId + 2) mod 4,
 					// e.g. corner 3 pairs with corner 1, so the new extent spans the mouse
 					// position and that corner.
@@ -765,8 +765,8 @@ namespace QUARONEX.LibViewer.MapTools
 					if ( i > 3 ) {
 						i -= 4;
 					}
-					p.Add( corners[i] );
-					geometry = new DEnvelope( new Extent( p ), env.SpatRef );
+					pts.Add( corners[i] );
+					geometry = new DEnvelope( new Extent( pts ), env.SpatRef );
 				}
 				else {
 					// move envelope side
@@ -837,6 +837,72 @@ namespace QUARONEX.LibViewer.MapTools
 				geometry = mb.BuildMultiPoint();
 			}
 			return geometry;
+		}
+
+		/// <summary>
+		/// The vertex of geometry nearest pos within maxDist, in the form MoveVertex takes, or null.
+		/// An envelope is dragged by its corners (exteriorId -1, vertexId the corner of
+		/// Extent.getCorners); with fullEdgeMove a side within reach is dragged when no corner is.
+		/// </summary>
+		public static VertexId? GetDragPoint( DGeometry geometry, DVector2 pos, double maxDist, bool fullEdgeMove )
+		{
+			if ( geometry is DPoint p ) {
+				return ( p.Vec2 - pos ).Length() <= maxDist ? new VertexId( 0, 0, 0 ) : null;
+			}
+			if ( geometry is DEnvelope env ) {
+				Extent extent = env.Extent;
+				DVector2[] corners = extent.getCorners();
+				int nearest = -1;
+				double nearestDist = maxDist;
+				for ( int i = 0; i < corners.Length; i++ ) {
+					double dist = ( corners[i] - pos ).Length();
+					if ( dist <= nearestDist ) {
+						nearest = i;
+						nearestDist = dist;
+					}
+				}
+				if ( nearest >= 0 ) {
+					return new VertexId( -1, 0, nearest );
+				}
+				if ( fullEdgeMove ) {
+					bool inY = pos.Y >= extent.Min.Y - maxDist && pos.Y <= extent.Max.Y + maxDist;
+					bool inX = pos.X >= extent.Min.X - maxDist && pos.X <= extent.Max.X + maxDist;
+					if ( inY && Math.Abs( pos.X - extent.Min.X ) <= maxDist ) {
+						return new VertexId( 0, 0, 0 );
+					}
+					if ( inX && Math.Abs( pos.Y - extent.Min.Y ) <= maxDist ) {
+						return new VertexId( 1, 0, 0 );
+					}
+					if ( inY && Math.Abs( pos.X - extent.Max.X ) <= maxDist ) {
+						return new VertexId( 2, 0, 0 );
+					}
+					if ( inX && Math.Abs( pos.Y - extent.Max.Y ) <= maxDist ) {
+						return new VertexId( 3, 0, 0 );
+					}
+				}
+				return null;
+			}
+			if ( geometry is DPolyline polyline ) {
+				return polyline.getNearestVertex( pos, maxDist, out DVector2 _, out double _ );
+			}
+			if ( geometry is DMultiPolygon mpg ) {
+				return mpg.getNearestVertex( pos, maxDist, out DVector2 _, out double _ );
+			}
+			if ( geometry is DMultiPoint mp ) {
+				int? vid = mp.getNearestVertex( pos, maxDist, out DVector2 _, out double _ );
+				return vid.HasValue ? new VertexId( 0, 0, vid.Value ) : null;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// GetDragPoint without side drags, together with the geometry the vertex belongs to, which
+		/// MoveVertex then takes.
+		/// </summary>
+		public static (VertexId id, DGeometry pos)? GetDragPointEx( DGeometry geometry, DVector2 pos, double maxDist )
+		{
+			VertexId? id = GetDragPoint( geometry, pos, maxDist, false );
+			return id.HasValue ? ( id.Value, geometry ) : null;
 		}
 
 		/// <summary>

@@ -48,6 +48,22 @@ namespace QUARONEX.LibViewer.MapTools
         }
 
         /// <summary>
+        /// Adds the two far corners over the edge from the first to the second step: that edge is
+        /// moved sideways by the distance of the step's position from it, measured along the edge's
+        /// normal. Each new corner keeps the height of the corner it was moved from.
+        /// </summary>
+        private void addRectanglePoints(SketchStep step)
+        {
+            DVector3 first = this.sketch[0].BestSnapPosition;
+            DVector3 second = this.sketch[1].BestSnapPosition;
+            DVector2 edge = second.getVec2() - first.getVec2();
+            DVector2 normal = DVector2.Normalize(new DVector2(-edge.Y, edge.X));
+            DVector2 offset = normal * DVector2.Dot(step.BestSnapPosition.getVec2() - second.getVec2(), normal);
+            this.sketch.AddStep(new SketchStep(new DVector3(second.getVec2() + offset, second.Z), step.SketchSource));
+            this.sketch.AddStep(new SketchStep(new DVector3(first.getVec2() + offset, first.Z), step.SketchSource));
+        }
+
+        /// <summary>
         /// Tracing is turned off for rectangles, and the empty OnAddConstraint adds no constraints.
         /// </summary>
         protected override bool isTracingAllowed { get { return false; } }

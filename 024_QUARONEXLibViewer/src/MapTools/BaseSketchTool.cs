@@ -685,6 +685,52 @@ namespace QUARONEX.LibViewer.MapTools
 			}
 		}
 		/// <summary>
+		/// Previews the next step at the cursor: the position is snapped as a click would snap it
+		/// (see OnMouseDown), the snap is shown, and the rubber band is drawn to it once the sketch
+		/// has a step. redrawDone tells whether the shape was redrawn.
+		/// </summary>
+		protected virtual void CheckMouseMove(MapControl mapControl, DVector2 mousePos, out bool redrawDone)
+		{
+			lastMouseMovePos = mousePos;
+			redrawDone = false;
+			DVector3 point = new DVector3(mousePos, SketchZAware ? GetPointHeight(mousePos) : 0d);
+
+			SketchStep step;
+			if (!mapControl.Main.SpecialKeyControls.TemporaryDisableSnapping.IsAvailable || !CurrentKeyState.IsPressed(mapControl.Main.SpecialKeyControls.TemporaryDisableSnapping))
+			{
+				var addSnapGeometries = (currentConstraint as AddPointAngleConstraint)?.GetAdditionalSnapGeometries(mapControl.MapInfo, sketch);
+				bool tracing = currentConstraint == null && isTracingEnabled && isTracingAllowed &&
+						(!mapControl.Main.SpecialKeyControls.TemporaryDisableTracing.IsAvailable || !CurrentKeyState.IsPressed(mapControl.Main.SpecialKeyControls.TemporaryDisableTracing));
+				step = SketchStepManager.DetermineSketchStep(mapControl, point, sketch.Steps, sketch.SketchSnapInfo, tracing,
+					main.FeatureEditingSettings.SnapSketch,
+					IsSnappingEnabled(allowVertexSnap),
+					IsSnappingEnabled(allowEdgeSnap),
+					true,
+					IsSnappingEnabled(allowHelpLineSnap),
+					IsSnappingEnabled(allowHelpLineSnap),
+					true,
+					addSnapGeometries,
+					this.SketchZAware, GetPointHeight, out _, out ISnapInfo best, out Snapped bestGeomSnapped, out _, out _,
+					GetSnappingHelper()
+				);
+				snapElementsHelper.UpdatePointSnap(mapControl, best, bestGeomSnapped, step.BestSnapPosition.getVec2());
+			}
+			else
+			{
+				step = new SketchStep(point, SketchSource.Viewer2D);
+				snapElementsHelper.ResetSnap();
+			}
+			currentConstraint?.ApplyConstraint(mapControl.MapInfo, this.SketchZAware ? GetPointHeight : null, sketch, ref step);
+
+			if (this.ShapeType != GeometryType.Point && this.sketch.StepCount > 0)
+			{
+				AddTemporaryMouseMovePoint(mapControl.MapInfo, step);
+				redrawDone = true;
+			}
+			RefreshGraphics();
+		}
+
+		/// <summary>
 		/// Shows the rubber-band segment to the cursor: the step is added only long enough to
 		/// rebuild the graphics, then removed, so the stored sketch never keeps it.
 		/// </summary>

@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
+using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.View3D.Controls;
 using QUARONEX.LibViewer.View3D.Helpers;
@@ -241,6 +244,92 @@ namespace QUARONEX.LibViewer.MapTools
 			e.Min.Y = info.PixelToMapY(rc.Bottom);
 
 			return new DEnvelope(e, null);
+		}
+
+		/// <summary>
+		/// The extent after zooming in or out by factor around the pixel (mouseX, mouseY); the map
+		/// position under that pixel stays in place.
+		/// </summary>
+		public static Extent ZoomExtent(bool zoomIn, double factor, RasterInformation mapInfo, int mouseX, int mouseY)
+		{
+			DVector2 center = mapInfo.PixelToMap(mouseX, mouseY);
+			double scale = zoomIn ? 1.0 / factor : factor;
+			return new Extent(center + (mapInfo.Extent.Min - center) * scale, center + (mapInfo.Extent.Max - center) * scale);
+		}
+
+		/// <summary>
+		/// Snaps pos to the nearest vertex (before any edge) of the snappable layers within the snap
+		/// distance, or else to the vertical and horizontal help lines through the vertices in view.
+		/// With useTemporaryDisableKey, holding the temporary-disable-snapping key switches snapping
+		/// off. snapElementsHelper, when given, shows the result. Returns whether pos was snapped;
+		/// snapPos is pos otherwise.
+		/// </summary>
+		protected bool SnapPosition(MapControl mapControl, DVector2 pos, SnappingOption allowVertexSnap, SnappingOption allowEdgeSnap,
+			SnappingOption allowXHelpLineSnap, SnappingOption allowYHelpLineSnap, bool useTemporaryDisableKey, SnapElementsHelper? snapElementsHelper,
+			out DVector2 snapPos, SnappingHelper? snappingHelper = null)
+		{
+			snapPos = pos;
+			snapElementsHelper?.ResetSnap();
+			if (useTemporaryDisableKey && main.SpecialKeyControls.TemporaryDisableSnapping.IsAvailable && CurrentKeyState.IsPressed(main.SpecialKeyControls.TemporaryDisableSnapping))
+			{
+				return false;
+			}
+			bool vertexSnap = IsSnappingEnabled(allowVertexSnap);
+			bool edgeSnap = IsSnappingEnabled(allowEdgeSnap);
+			bool xHelpLineSnap = IsSnappingEnabled(allowXHelpLineSnap);
+			bool yHelpLineSnap = IsSnappingEnabled(allowYHelpLineSnap);
+			snappingHelper ??= new AllLayersSnappingHelper(main);
+			double maxSnapDist = main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize;
+
+			if (vertexSnap || edgeSnap)
+			{
+				var candidates = new List<SnapPosition>();
+				snappingHelper.AddSnapPositions(mapControl, pos, maxSnapDist, edgeSnap, candidates);
+				SnapPosition? best = null;
+				foreach (SnapPosition candidate in candidates)
+				{
+					bool isVertex = (candidate.Snapped & Snapped.VertexSnap) != 0;
+					if (candidate.Distance > maxSnapDist || (isVertex ? !vertexSnap : !edgeSnap))
+					{
+						continue;
+					}
+					bool bestIsVertex = best != null && (best.Snapped & Snapped.VertexSnap) != 0;
+					if (best == null || (isVertex && !bestIsVertex) || (isVertex == bestIsVertex && candidate.Distance < best.Distance))
+					{
+						best = candidate;
+					}
+				}
+				if (best != null)
+				{
+					snapPos = best.Position;
+					snapElementsHelper?.UpdateSnap(mapControl, best.SnapInfo, best.Snapped, snapPos, null, null);
+					return true;
+				}
+			}
+
+			if (xHelpLineSnap || yHelpLineSnap)
+			{
+				Extent extent = mapControl.MapInfo.Extent;
+				var vertices = new List<SnapPosition>();
+				snappingHelper.AddSnapPositions(mapControl, pos, Math.Max(extent.Width, extent.Height), false, vertices);
+				var helpLines = new SnapPositions2D();
+				foreach (SnapPosition vertex in vertices)
+				{
+					if (extent.isPointInside(vertex.Position))
+					{
+						helpLines.AddSnap(vertex.Position);
+					}
+				}
+				double? x = xHelpLineSnap ? helpLines.XSnaps.TryToSnap(pos.X, 0, maxSnapDist, out _, out _) : null;
+				double? y = yHelpLineSnap ? helpLines.YSnaps.TryToSnap(pos.Y, 0, maxSnapDist, out _, out _) : null;
+				if (x.HasValue || y.HasValue)
+				{
+					snapPos = new DVector2(x ?? pos.X, y ?? pos.Y);
+					snapElementsHelper?.UpdateSnap(mapControl, null, Snapped.HelpLineSnap, snapPos, x, y);
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public static bool IsSnappingEnabled(SnappingOption option)

@@ -15,7 +15,7 @@ namespace QUARONEX.LibViewer.MapTools
 
         public event CircleChangedEventHandler CircleChanged;
 
-        public CircleTool(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem, SnappingOption allowVertexSnap, SnappingOption allowEdgeSnap, SnappingOption allowHelpLineSnap, Symbology ellipseElementSymbology, bool? overrideShowMeasurement) : base(_main, null, null, false, _button, _menuItem, true, GeometryType.Ellipse, allowVertexSnap, allowEdgeSnap, allowHelpLineSnap, ellipseElementSymbology, true, overrideShowMeasurement)
+        public CircleTool(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem, SnappingOption allowVertexSnap, SnappingOption allowEdgeSnap, SnappingOption allowHelpLineSnap, Symbology ellipseElementSymbology, bool? overrideShowMeasurement) : base(_main, null, null, false, _button, _menuItem, true, 5, allowVertexSnap, allowEdgeSnap, allowHelpLineSnap, ellipseElementSymbology, true, overrideShowMeasurement)
         {
 			
         }
