@@ -71,7 +71,7 @@ namespace QUARONEX.LibViewer.MapTools
 						var selectedFeature = array[i];
 						// Compares the X coordinate of each step with the list index and drops
 						// each selection whose index matches no step.
-						if (!sketch.Steps.Any(p => p.Point.X == i))
+						if (!sketch.Steps.Any(p => p.BestSnapPosition.X == i))
 						{
 							selectedFeatures.Remove(selectedFeature);
 							selectedFeature.Item1.SetFeatureSelection(false, true, selectedFeature.Item2);

@@ -123,7 +123,7 @@ public class CompleteTool : BaseSketchTool
 									// Each candidate area is cut by every existing feature in
 									// turn; an unchanged result is kept as is, otherwise only
 									// pieces still touching the sketched line survive.
-									DMultiPolygon res = DGeometry.GetPolygonComponents(ComputeDifference(mp, feature.Geometry));
+									DMultiPolygon res = DGeometry.GetPolygonComponents(GeometryOperator.ComputeDifference(mp, feature.Geometry));
 									if (ReferenceEquals(res, mp))
 										newPolygons.Add(mp);
 									else if (res != null)

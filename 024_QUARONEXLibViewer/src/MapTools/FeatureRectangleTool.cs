@@ -80,7 +80,7 @@ public sealed class FeatureRectangleTool : BaseRectangleTool
         SnappingOption.Always, SnappingOption.Always, SnappingOption.Never, null, new[] { "AdvancedFeatureEditTools" })
     {
         Category = ResLibViewerStrings.Feature_Editing;
-        UpdateShapeType(GeometryType.Polygon);
+        UpdateShapeType(GeometryType.Polygon, false, false, UseFilledPolygon);
     }
 
     protected override void OnRectangleFinished(DMultiPolygon poly, SketchToolMode mode)
@@ -189,7 +189,7 @@ public sealed class FeatureRectangleTool : BaseRectangleTool
         layer = main.EditedFeatureLayer;
 
         if (layer != null)
-            UpdateShapeType(layer.ShapeType, layer.ZAware, layer.ZAware);
+            UpdateShapeType(layer.ShapeType, layer.ZAware, layer.ZAware, UseFilledPolygon);
 
         base.ActivateInternal();
     }
@@ -201,7 +201,7 @@ public sealed class FeatureRectangleTool : BaseRectangleTool
         // Without a layer or feature table this falls back to a polygon without Z; the shape
         // element is rebuilt only when the shape type actually changed.
         if (UpdateShapeType(layer?.FeatureTable?.ShapeType ?? GeometryType.Polygon, layer?.FeatureTable?.ZAware ?? false,
-                layer?.FeatureTable?.ZAware ?? false))
+                layer?.FeatureTable?.ZAware ?? false, UseFilledPolygon))
         {
             updateShapeElement();
         }

@@ -38,7 +38,7 @@ public class FeatureRotationTool : BaseRotationTool
         if (features.Count > 0)
         {
             return new DGeometryCollection(features.SelectMany(fl => fl.Item2.Select(f => f.Geometry)).ToImmutableArray(),
-                main.SpatialReference);
+                main.SpatialReference, features.Any(fl => fl.Item1.ZAware));
         }
 
         // Null means there is nothing to rotate.

@@ -67,7 +67,7 @@ namespace QUARONEX.LibViewer.MapTools
             if (e.KeyCode == Keys.Delete)
             {
                 e.Handled = true;
-                main.LayerSelection.RemoveSelected();
+                main.LayerSelection.RemoveSelected(true);
             }
             else
             {

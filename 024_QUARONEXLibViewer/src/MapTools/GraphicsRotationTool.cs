@@ -50,7 +50,7 @@ namespace QUARONEX.LibViewer.MapTools
 
             if (graphicsLayers.Count > 0)
             {
-                return new DGeometryCollection(geometries.ToImmutableArray(), main.SpatialReference);
+                return new DGeometryCollection(geometries.ToImmutableArray(), main.SpatialReference, geometries.Any(g => g.IsZAware));
             }
             return null;
         }

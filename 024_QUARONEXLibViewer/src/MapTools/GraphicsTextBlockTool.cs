@@ -62,7 +62,7 @@ public class GraphicsTextBlockTool(MapViewerManager _main, bool arrangeable, Too
         if (e.KeyCode == Keys.Delete)
         {
             e.Handled = true;
-            main.LayerSelection.RemoveSelected();
+            main.LayerSelection.RemoveSelected(true);
         }
         else base.OnKeyDown(mapControl, e);
     }

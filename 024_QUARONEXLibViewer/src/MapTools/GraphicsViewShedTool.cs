@@ -115,6 +115,16 @@ public partial class GraphicsViewShedTool : BaseTool
     }
 
     /// <summary>
+    /// The shown viewshed point layer whose point lies within the snap distance of pos, or null.
+    /// </summary>
+    private PointLayer? GetPointLayerAt(DVector2 pos, MapControl mapControl)
+    {
+        double maxDist = main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize;
+        ILayerCheckStateProvider checkStates = main.ShowMultiCursor ? main.CombinedLayerCheckStates : mapControl.LayerNodeStates;
+        return main.AllLayers.OfType<PointLayer>().FirstOrDefault(l => l.UseForViewShed && checkStates.IsFullyChecked(l) && l.Geometry != null && l.Geometry.HitTest(pos, maxDist));
+    }
+
+    /// <summary>
     /// Creates a viewshed point layer. Returns null when the name is empty, for example when the
     /// name prompt is cancelled.
     /// </summary>
@@ -174,7 +184,7 @@ public partial class GraphicsViewShedTool : BaseTool
         if (e.KeyCode == Keys.Delete)
         {
             e.Handled = true;
-            main.LayerSelection.RemoveSelected();
+            main.LayerSelection.RemoveSelected(true);
         }
         else base.OnKeyDown(mapControl, e);
     }

@@ -290,6 +290,35 @@ namespace QUARONEX.LibViewer.MapTools
             }
         }
 
+        /// <summary>
+        /// A swipe starts from the map edge nearest pos: from the top edge it swipes down, from the
+        /// bottom up, from the left edge right and from the right edge left. Distances are taken
+        /// relative to the extent's height and width, so the diagonals divide the map. Outside the
+        /// map there is no swipe.
+        /// </summary>
+        private static SwipeDirection getSwipeDirection(MapControl mapControl, DVector2 pos)
+        {
+            Extent extent = mapControl.MapInfo.Extent;
+            if (!extent.isPointInside(pos) || extent.Width <= 0 || extent.Height <= 0)
+            {
+                return SwipeDirection.None;
+            }
+            double top = (extent.Max.Y - pos.Y) / extent.Height;
+            double bottom = (pos.Y - extent.Min.Y) / extent.Height;
+            double left = (pos.X - extent.Min.X) / extent.Width;
+            double right = (extent.Max.X - pos.X) / extent.Width;
+            double nearest = Math.Min(Math.Min(top, bottom), Math.Min(left, right));
+            if (nearest == top)
+            {
+                return SwipeDirection.Down;
+            }
+            if (nearest == bottom)
+            {
+                return SwipeDirection.Up;
+            }
+            return nearest == left ? SwipeDirection.Right : SwipeDirection.Left;
+        }
+
         private void clearSwipeExtent()
         {
             if (currentLayers != null)

@@ -126,6 +126,22 @@ public sealed partial class ShowSpectralDiagramTool : BaseTool
     private QUARONEX.LibGo.Collections.UniqueList<string>? usedLayers;
 
     /// <summary>
+    /// Lets the user choose the multi-band rasters with projected levels, shown in this map, whose
+    /// spectra the diagram plots. A cancelled choice keeps the layers chosen before.
+    /// </summary>
+    private void SelectLayers(MapControl mapControl)
+    {
+        var root = QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.RootLayer,
+            new Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(l => l is RasterLayer r && r.ProjectedLevels != null && r.BandCount > 1 && mapControl.LayerNodeStates.IsFullyChecked(r)));
+        var form = new QUARONEX.LibGo.WinForms.TreeViewAdv.SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root,
+            QUARONEX.LibGo.WinForms.TreeViewAdv.SelectFromTreeMode.MultipleInclLayers, 1, int.MaxValue);
+        if (form.ShowDialogEx() == DialogResult.OK)
+        {
+            usedLayers = new QUARONEX.LibGo.Collections.UniqueList<string>(form.SelectedObjects.Cast<BaseLayer>().Select(l => l.Name));
+        }
+    }
+
+    /// <summary>
     /// Adds one curve per raster layer to the map's diagram window, x being the 1-based band number
     /// and y the band value, and marks the point on the map with the curve number.
     /// </summary>

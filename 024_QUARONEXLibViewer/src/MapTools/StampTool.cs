@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
@@ -262,6 +263,21 @@ namespace QUARONEX.LibViewer.MapTools
             }
         }
 
+
+        /// <summary>
+        /// The picked geometry as it will be stamped: scaled around the grab position fromPoint,
+        /// moved from there to toPoint and rotated around toPoint.
+        /// </summary>
+        private DGeometry GetTranformedGeometry()
+        {
+            if (geometry == null)
+                return null;
+            using var transform = new CombinedCoordTransform(
+                new OffsetScaleTransform(-fromPoint, new DVector2(scale, scale)),
+                new OffsetTransform(toPoint),
+                new RotationTransform(toPoint, rotation));
+            return geometry.CreateTransformed(transform);
+        }
 
         public override void OnKeyDown(MapControl mapControl, KeyEventArgs e)
         {
