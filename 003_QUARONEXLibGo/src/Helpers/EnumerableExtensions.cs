@@ -18,4 +18,16 @@ public static class EnumerableExtensions
 	{
 		yield return item;
 	}
+
+	/// <summary>
+	/// The only item, or default when there is none or more than one.
+	/// </summary>
+	public static T OnlyOneOrDefault<T>(this IEnumerable<T> items)
+	{
+		using IEnumerator<T> e = items.GetEnumerator();
+		if (!e.MoveNext())
+			return default;
+		T item = e.Current;
+		return e.MoveNext() ? default : item;
+	}
 }

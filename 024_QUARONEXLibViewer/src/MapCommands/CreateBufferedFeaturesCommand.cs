@@ -120,7 +120,7 @@ namespace QUARONEX.LibViewer.MapCommands
                             {
                                 // Buffering the outline makes a ring on both sides of the border,
                                 // not a grown filled polygon.
-                                geometry = mp.ToPolyline(false);
+                                geometry = mp.ToPolyline(false, false);
                             }
                             else
                             {

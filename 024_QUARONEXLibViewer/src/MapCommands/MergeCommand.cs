@@ -127,7 +127,7 @@ namespace QUARONEX.LibViewer.MapCommands
                         polygons.Add(changeFeature.Geometry.GetPolygonComponents());
                 }
                 // One unary union over all polygons avoids a chain of pairwise unions.
-                geo = DGeometry.ToGeometryType(geometryType, GeometryOperator.ComputeUnaryUnionPolygon(ProcessInfo.NoDialog, polygons), generateValidShape: true);
+                geo = DGeometry.ToGeometryType(geometryType, GeometryOperator.ComputeUnaryUnionPolygon(ProcessInfo.NoDialog, polygons), false, false);
             }
             else
             {
@@ -142,7 +142,7 @@ namespace QUARONEX.LibViewer.MapCommands
                     }
                 }
                 // If every geometry is null, geo stays null here.
-                geo = DGeometry.ToGeometryType(geometryType, geo, generateValidShape: true);
+                geo = DGeometry.ToGeometryType(geometryType, geo, false, false);
             }
 
             // After a union, touching line parts are joined into continuous lines.

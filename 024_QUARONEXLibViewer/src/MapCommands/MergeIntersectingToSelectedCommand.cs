@@ -66,7 +66,7 @@ namespace QUARONEX.LibViewer.MapCommands
                         // Each union is cast back to the layer shape type so the result stays
                         // storable.
                         resultGeo = DGeometry.ToGeometryType(layer.ShapeType, 
-                            GeometryOperator.ComputeUnion(resultGeo, feature.Geometry), generateValidShape: true);
+                            GeometryOperator.ComputeUnion(resultGeo, feature.Geometry), false, false);
                         layer.DeleteFeatures(new []{feature});
                     }
                 }

@@ -57,7 +57,7 @@ public class PosterPrintCommand : ButtonBaseCommand {
          IDocumentPrinter dp = new NormalDocumentPrinter(DrawMapSettings.CreateDefault(layoutViewerForm.MapControl, false),
              new PosterPrintSettings(pageWidth, pageHeight, 15), pd, layoutViewerForm.LayoutLayer.PageExtent, -1, layoutViewerForm.LayoutLayer.RasterizeAll, layoutViewerForm.LayoutLayer.RasterizeMapControlLayer);
          try {
-            using ProcessInfo pi = ProcessInfo.Create(out ProcessInfo objStatus, ResLibViewerStrings.Printing, true);
+            using var pi = ProcessInfo.Create(out ProcessInfo objStatus, ResLibViewerStrings.Printing, true);
             dp.Print(objStatus);
          }
          catch (Exception ex) {

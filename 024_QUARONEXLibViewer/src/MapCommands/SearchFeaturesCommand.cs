@@ -150,7 +150,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
                     List<Exception> exceptions = new List<Exception>();
 
-                    using (ProcessInfo processInformation = ProcessInfo.Create(out ProcessInfo pi, ResLibViewerStrings.Feature_Search))
+                    using (var processInformation = ProcessInfo.Create(out ProcessInfo pi, ResLibViewerStrings.Feature_Search))
                     {
                         using (pi.Pbc?.Create(ResLibViewerStrings.Searching___, ProgressStyle.Marquee))
                         { 

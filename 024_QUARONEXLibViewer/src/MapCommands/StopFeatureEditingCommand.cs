@@ -49,8 +49,7 @@ namespace QUARONEX.LibViewer.MapCommands
 				main.SuspendDrawing();
 				try
 				{
-					ProcessInfo.Create(out var process, ResLibViewerStrings.Save);
-					using (process)
+					using (ProcessInfo.Create(out var process, ResLibViewerStrings.Save))
 					{
 						foreach (var layer in layers)
 						{

@@ -54,7 +54,7 @@ namespace QUARONEX.LibViewer.MapTools
                     // selection, so an ambiguous click never leaves several features selected.
                     if (layer.SelectFeatures(main.ShowMultiCursor ? main.CombinedLayerCheckStates : mapControl.LayerNodeStates,
                                              mapControl.MapInfo, mapControl.MapInfo.PixelToMap(e.X, e.Y),
-                                             main.FeatureEditingSettings.SnapDistPixel, true) != 1)
+                                             main.FeatureEditingSettings.SnapDistPixel, true, false) != 1)
                     {
                         layer.ClearFeatureSelection();
                     }

@@ -62,7 +62,7 @@ namespace QUARONEX.LibViewer.MapTools
                         return;
                     }
 
-                    double d = p.Extent.getDistanceToPoint(ref mapPos);
+                    double d = p.Extent.getMinDistanceToExtent(new Extent(mapPos, mapPos));
                     GeometryDistance gd = new GeometryDistance(p, d);
                     distances.Add(gd);
                 }
@@ -77,7 +77,7 @@ namespace QUARONEX.LibViewer.MapTools
 
             List<DPolyline> lines = new List<DPolyline>(span);
             Extent buildExtent = Extent.Empty;
-            using (ProcessInfo pi = ProcessInfo.Create(Text, null, logLevel: Microsoft.Extensions.Logging.LogLevel.Trace))
+            using (ProcessInfo.Create(out ProcessInfo pi, Text, null, null, Microsoft.Extensions.Logging.LogLevel.Trace))
             using (IProgressBar pb = pi.Pbc?.Create(Text, ProgressStyle.MarqueeAutomatic))
             {
                 // i advances inside the batch loop and also inside the extension loop, not in this
@@ -90,8 +90,8 @@ namespace QUARONEX.LibViewer.MapTools
                     span *= 2;
                     for (int j = 0; j < actSpan; j++)
                     {
-                        DPolyline line = distances[i].Geometry.ToPolyline(false);
-                        buildExtent.Include(line.ValueBase.Extent);
+                        DPolyline line = distances[i].Geometry.ToPolyline(false, false);
+                        buildExtent.Include(line.Extent);
                         lines.Add(line);
                         i++;
                     }
@@ -102,7 +102,7 @@ namespace QUARONEX.LibViewer.MapTools
                         // search after extra touching boundaries have been added.
                         for (int y = 0; y < 2; y++)
                         {
-                            IEnumerable<DLine> l = SplitInfo.GetSplittedLines(pi, lines, true, buildExtent);
+                            List<DLine> l = SplitInfo.GetSplittedLines(pi, lines, true, buildExtent);
 
                             PointSpatialIndex<LinesToPolygonsHelpers.PointEntry> psi =
                                 LinesToPolygonsHelpers.CreatePointSpatialIndex(buildExtent, cp.PointsDuplicateTol, l);
@@ -116,7 +116,7 @@ namespace QUARONEX.LibViewer.MapTools
                                 // Any polygon whose extent lies farther away than the found
                                 // polygon's farthest corner cannot affect it. The list is sorted,
                                 // so the scan stops at the first such one.
-                                double maxDist = extent.getMaxDistanceToPoint(ref mapPos);
+                                double maxDist = extent.getCorners().Max(c => (c - mapPos).Length());
                                 for (; i < distances.Count; i++)
                                 {
                                     GeometryDistance gd = distances[i];
@@ -129,8 +129,8 @@ namespace QUARONEX.LibViewer.MapTools
 
                                     if (Extent.Intersects(extent, gd.Geometry.Extent))
                                     {
-                                        DPolyline line = gd.Geometry.ToPolyline(false);
-                                        buildExtent.Include(line.ValueBase.Extent);
+                                        DPolyline line = gd.Geometry.ToPolyline(false, false);
+                                        buildExtent.Include(line.Extent);
                                         lines.Add(line);
                                         count++;
                                     }

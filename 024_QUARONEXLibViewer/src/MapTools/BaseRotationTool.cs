@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Drawing.Vector;
+using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;

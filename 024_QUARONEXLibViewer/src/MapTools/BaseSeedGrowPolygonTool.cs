@@ -73,7 +73,7 @@ namespace QUARONEX.LibViewer.MapTools
                 {
                     // With ViewExtent set, growth is limited to the part of the raster that is
                     // visible in the clicked map.
-                    extent = Extent.Intersect(ref this.clickedMapControl.MapInfo.Extent, ref raster.Extent);
+                    extent = Extent.Intersect(this.clickedMapControl.MapInfo.Extent, raster.Extent);
                 }
 
                 if (!extent.isEmpty)

@@ -90,7 +90,7 @@ public class CompleteTool : BaseSketchTool
 					// spatial indexes see all lines that can close an area with the sketch.
 					extent.Include(currentExtent);
 
-					geometries.Add(geom.ToPolyline());
+					geometries.Add(geom.ToPolyline(false, false));
 				}
 
 				try

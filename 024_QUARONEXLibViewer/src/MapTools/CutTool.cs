@@ -272,7 +272,7 @@ namespace QUARONEX.LibViewer.MapTools
                                     }
                                     else
                                     {
-                                        diff = DGeometry.ToGeometryType(layer.ShapeType, diff);
+                                        diff = DGeometry.ToGeometryType(layer.ShapeType, diff, false, false);
                                     }
 
                                     if (diff != null)

@@ -21,7 +21,7 @@ namespace QUARONEX.LibViewer.MapTools
             // The element stays in the graphics list for the tool's lifetime, and only its
             // geometry is swapped, so clearing the point hides the marker without removing it.
             this.pointElement = new ShapeElement("Point", null, Symbology.GetDefaultPointSymbology("Point", System.Drawing.Color.Red, 15));
-            this.Point = this.pointElement.geometry = point;
+            this.pointElement.geometry = this.Point = point;
             this.main.GraphicElements.Add(this.pointElement);
         }
 

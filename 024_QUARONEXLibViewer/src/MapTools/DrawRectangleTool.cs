@@ -21,7 +21,7 @@ namespace QUARONEX.LibViewer.MapTools
         {
             this.ExtentElement = new ShapeElement("Extent", null,
               Symbology.GetDefaultPolygonSymbology("Extent", System.Drawing.Color.Red, System.Drawing.Color.Transparent));
-            this.Extent = this.ExtentElement.geometry = envelope;
+            this.ExtentElement.geometry = this.Extent = envelope;
             this.main.GraphicElements.Add(this.ExtentElement);
         }
 

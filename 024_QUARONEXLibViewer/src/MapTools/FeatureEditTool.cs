@@ -52,7 +52,7 @@ public class FeatureEditTool : BaseFeatureEditTool
         // Editing of a single object is stopped when the edited layer has changed, so it never
         // goes on against a layer that is no longer edited.
         if (IsEditingObject && main.EditedFeatureLayer != EditLayerFeature.Layer)
-            StopObjectEditing();
+            StopObjectEditing(false);
 
         // The tool turns itself off as soon as there is no edited layer or editing has ended.
         if (main.EditedFeatureLayer == null || !main.EditedFeatureLayer.Editing)

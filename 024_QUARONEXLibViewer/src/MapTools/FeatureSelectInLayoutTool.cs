@@ -134,7 +134,7 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.ParentManager.RootLayer.SelectFeatures((ILayerCheckStateProvider) mapControl.LayerNodeStates, (DrawMapInfo) mapControl.MapInfo, pos, (double) main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
+        main.ParentManager.RootLayer.SelectFeatures((ILayerCheckStateProvider) mapControl.LayerNodeStates, (DrawMapInfo) mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
       main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.ParentManager.LayerGroup.SelectionCount), 2000);
     }
   }

@@ -126,7 +126,7 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? (ILayerCheckStateProvider) mapControl.LayerNodeStates : main.CombinedLayerCheckStates, (DrawMapInfo) mapControl.MapInfo, pos, (double) main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
+        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? (ILayerCheckStateProvider) mapControl.LayerNodeStates : main.CombinedLayerCheckStates, (DrawMapInfo) mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
       main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.LayerGroup.SelectionCount), 2000);
     }
 
@@ -266,7 +266,7 @@ namespace QUARONEX.LibViewer.MapTools
       {
         DrawMapInfo getDrawMapInfo = renderedTextureDrawable.getRenderedTextureInfo();
         DVector3 isec = intersectInfo.isec;
-        main.RootLayer.SelectFeatures((ILayerCheckStateProvider) renderedTextureDrawable.WrappedLayerTextureStates, getDrawMapInfo, isec.getVec2(), (double) main.FeatureEditingSettings.SnapDistPixel, control, shift);
+        main.RootLayer.SelectFeatures((ILayerCheckStateProvider) renderedTextureDrawable.WrappedLayerTextureStates, getDrawMapInfo, isec.getVec2(), main.FeatureEditingSettings.SnapDistPixel, control, shift);
       }
       else
       {

@@ -138,7 +138,7 @@ public class FeatureSketchTool : BaseSketchTool
                     {
                         // OnlyOneOrDefault yields null when zero or several features lie under the
                         // cursor, so an ambiguous click disables the mode instead of guessing.
-                        var feature = layer.GetFeatures(mapInfo, pos.getVec2()).OnlyOneOrDefault();
+                        var feature = layer.GetFeatures(mapInfo, pos.getVec2(), 0).OnlyOneOrDefault();
                         if (feature is not null)
                         {
                             layer.SetFeatureSelection(false, false, feature);
@@ -165,7 +165,7 @@ public class FeatureSketchTool : BaseSketchTool
                 {
                     // A polyline can only be continued from one of its ends, so every feature
                     // under the cursor is checked for a start or end point there.
-                    var features = layer.GetFeatures(mapInfo, pos.getVec2());
+                    var features = layer.GetFeatures(mapInfo, pos.getVec2(), 0);
                     FeatureRow startOrEndFeature = null;
                     FeatureRow startOrEndSelectedFeature = null;
                     var numberOfStartOrEnd = 0;

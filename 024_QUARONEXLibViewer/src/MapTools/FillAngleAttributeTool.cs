@@ -69,7 +69,7 @@ namespace QUARONEX.LibViewer.MapTools
                 // With the multi-cursor view the selection honours the combined layer check
                 // states, otherwise only this map's node states.
                 var current = main.ShowMultiCursor ? main.CombinedLayerCheckStates : mapControl.LayerNodeStates;
-                layer.SelectFeatures(current, mapControl.MapInfo, mapControl.MapInfo.PixelToMap(e.X, e.Y), main.FeatureEditingSettings.SnapDistPixel);
+                layer.SelectFeatures(current, mapControl.MapInfo, mapControl.MapInfo.PixelToMap(e.X, e.Y), main.FeatureEditingSettings.SnapDistPixel, false, false);
             }
             else
             {

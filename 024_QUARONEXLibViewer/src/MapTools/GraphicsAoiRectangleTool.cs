@@ -34,7 +34,7 @@ namespace QUARONEX.LibViewer.MapTools
                 if (!string.IsNullOrEmpty(defaultName))
                 {
                     // The rectangle is stored in the viewer's current spatial reference.
-                    var newLayer = new AoiLayer(main, defaultName, new DEnvelope(extent, main.SpatialReference));
+                    var newLayer = new AoiLayer(main, defaultName, new DEnvelope(extent, main.SpatialReference), main.GraphicsSymbology.PolygonSymbology.Create());
                     main.AddGraphicsLayers(newLayer);
                 }
             }

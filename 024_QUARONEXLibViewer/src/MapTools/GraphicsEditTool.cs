@@ -3,6 +3,7 @@ using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;

@@ -38,7 +38,7 @@ namespace QUARONEX.LibViewer.MapTools
                 if (!String.IsNullOrEmpty(userLabelMarkComment))
                 {
                     RootWrappedObjectNode rootWrObjNode = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.ParentManager.LayerGroup,
-            new WrappedLayerClassifiers.FeatureLayerClassifier(), null);
+            new Helpers.WrappedLayerClassifiers.FeatureLayerClassifier(), null);
                     SelectFromTreeForm dlg = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootWrObjNode);
                     if (GuiHelpers.ShowDialogEx(dlg) == DialogResult.OK)
                     {
@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.MapTools
                         FeatureLayer fl = dlg.SelectedObject as FeatureLayer;
                         if (fl != null)
                         {
-                            string inputString = Expressions.GenericFieldCalculatorExpressionHelper.GetUserExpression(null, fl, false);
+                            string inputString = Helpers.Expressions.GenericFieldCalculatorExpressionHelper.GetUserExpression(null, fl, false);
                             // A blank or cancelled expression leaves the label without attributes
                             // applied.
                             if (!String.IsNullOrWhiteSpace(inputString))

@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.MapTools
                 // The highest vertex is read before CreateAdjusted so the ground sample uses the
                 // sketched heights; a null sketch gives 0.
                 var maxHeight = geometry?.MaxHeight ?? 0;
-                geometry = geometry?.CreateAdjusted(geometry?.SpatRef);
+                geometry = geometry?.CreateAdjusted(geometry?.SpatRef, ZAware);
 
                 string mapName = ResLibViewerStrings.FlightLine;
                 mapName = main.SuggestLayerName(mapName);

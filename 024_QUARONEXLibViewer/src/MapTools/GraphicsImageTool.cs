@@ -35,7 +35,7 @@ namespace QUARONEX.LibViewer.MapTools
             try
             {
                 // A null result means the file dialog was cancelled, and then no layer is added.
-                string filename = GuiHelpers.BrowseFile(ImageLoader.Default.SupportedFormatsFilter, Functions.FileFunctions.FileOp.Open, main.OtherSettings.DefaultDataDirectory, "Images");
+                string filename = GuiHelpers.BrowseFile(ImageLoader.Default.SupportedFormatsFilter, 1, main.OtherSettings.DefaultDataDirectory, "Images");
 
                 if (filename != null)
                 {

@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.View3D.Drawables.Components;
 using System;
 using System.IO;
 using System.Windows.Forms;
-using static QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
+using QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
 using Vortice.Mathematics;
 using Matrix4x4 = System.Numerics.Matrix4x4;
 
@@ -49,7 +49,7 @@ namespace QUARONEX.LibViewer.MapTools
                 // files of tiled models.
                 string filename = GuiHelpers.BrowseFile(
                     "3D Model|*.b3dm;*.gltf;*.glb;*.dae;*.ply;*.zip;tiles.xml;tileset.json;*.tmdl|Tiled 3D Model|tiles.xml;*.zip;*.tmdl",
-                    Functions.FileFunctions.FileOp.Open, main.OtherSettings.DefaultDataDirectory,
+                    1, main.OtherSettings.DefaultDataDirectory,
                     GuiHelpers.DataFilesRestoreKey);
 
                 // A null result means the dialog was cancelled.

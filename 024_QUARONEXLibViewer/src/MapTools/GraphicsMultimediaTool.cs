@@ -50,7 +50,7 @@ namespace QUARONEX.LibViewer.MapTools
                     {
                         url = Path.GetFileName(url);
                     }
-                    var layer = new MultimediaLayer(main, url, dialog.MultiLineText.Replace("\r\n", ";"),geometry as DPoint);
+                    var layer = new MultimediaLayer(main, url, dialog.MultiLineText.Replace("\r\n", ";"),geometry as DPoint, main.GraphicsSymbology.MultimediaSymbology.Create());
                     // In the 3D viewer the sketched Z becomes an absolute height, and the layer is
                     // checked there.
                     if (main.GetActiveMapControl() is ViewerControl)

@@ -65,7 +65,7 @@ namespace QUARONEX.LibViewer.MapTools
                             // absolute height from the DEM.
                             if (CurrentKeyState.IsControlPressed() && main.HasDemLayersLoaded)
                             {
-                                var height = main.GetPointHeight(geom.Vec2);
+                                var height = main.GetPointHeight(geom.Vec2, -32768);
                                 // -32768 marks a height that could not be found, so the point
                                 // falls back to height 0 relative to the surface.
                                 if (height != -32768)

@@ -35,9 +35,9 @@ public class GraphicsSightLineTool(MapViewerManager _main, bool arrangeable, Too
     : BaseTool(_main, ResLibViewerStrings.AddSightLine, ResLibViewerImages.AddSightLine, arrangeable, _button, _menuItem, true, "ViewshedVisualization", "BasicGraphicsEditTools")
 {
     private readonly ShapeElement firstPointElement = new("First Point", null, null, _main.FeatureEditingSettings.SketchLineSymbology);
-    private readonly ShapeElement visibleElement = new("visibleElement", null, new Symbology(MultiPen.Create("completelyVisible", "General", SimpleSinglePen.Create(Color.Green, 6, dashStyle:DashStyle.Dash, dashPattern: [0.3f, 0.7f])), FillBrush.Hollow, MultiPointSymbol.Empty));
-    private readonly ShapeElement completelyVisibleElement = new("completelyVisibleElement", null, new Symbology(MultiPen.Create("completelyVisible", "General", SimpleSinglePen.Create(Color.Green, 6, dashStyle: DashStyle.Dash, dashPattern: [0.3f, 0.7f])), FillBrush.Hollow, MultiPointSymbol.Empty));
-    private readonly ShapeElement notVisibleElement = new("notVisibleElement", null, new Symbology(MultiPen.Create("notVisible", "General", SimpleSinglePen.Create(Color.Red, 6, dashStyle: DashStyle.Dash, dashPattern: [0.3f, 0.7f])), FillBrush.Hollow, MultiPointSymbol.Empty));
+    private readonly ShapeElement visibleElement = new("visibleElement", null, new Symbology { LinePen = MultiPen.Create("completelyVisible", "General", SimpleSinglePen.Create(Color.Green, 6, dashStyle:DashStyle.Dash, dashPattern: [0.3f, 0.7f])), FillBrush = FillBrush.Hollow, PointSymbol = MultiPointSymbol.Empty });
+    private readonly ShapeElement completelyVisibleElement = new("completelyVisibleElement", null, new Symbology { LinePen = MultiPen.Create("completelyVisible", "General", SimpleSinglePen.Create(Color.Green, 6, dashStyle: DashStyle.Dash, dashPattern: [0.3f, 0.7f])), FillBrush = FillBrush.Hollow, PointSymbol = MultiPointSymbol.Empty });
+    private readonly ShapeElement notVisibleElement = new("notVisibleElement", null, new Symbology { LinePen = MultiPen.Create("notVisible", "General", SimpleSinglePen.Create(Color.Red, 6, dashStyle: DashStyle.Dash, dashPattern: [0.3f, 0.7f])), FillBrush = FillBrush.Hollow, PointSymbol = MultiPointSymbol.Empty });
     /// <summary>
     /// The two endpoints, their heights and whether each height is relative to ground are kept in
     /// parallel arrays. All three are indexed by index.

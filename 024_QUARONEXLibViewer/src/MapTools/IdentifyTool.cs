@@ -297,7 +297,7 @@ namespace QUARONEX.LibViewer.MapTools
                             // itself uses RPC.
                             if (texture.RpcTransform == null || texture.RasterLayer.UseRpc) // with tiles rpc is not applicable
                             {
-                                ref Extent extentInRasterLayerSpatialRef =
+                                ref readonly Extent extentInRasterLayerSpatialRef =
                                     ref texture.RasterLayer.ProjectedLevels.FullRasterInfo.Extent;
 
                                 DVector2 pos = isecPos.getVec2();

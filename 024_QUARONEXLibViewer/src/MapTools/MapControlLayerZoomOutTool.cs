@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using System.IO;

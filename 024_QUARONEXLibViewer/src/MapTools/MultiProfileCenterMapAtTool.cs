@@ -12,7 +12,7 @@ public class MultiProfileCenterMapAtTool : BaseTool
     public MultiProfileCenterMapAtTool(MapViewerManager _main, bool arrangeable,
         ToolStripItem _button, ToolStripMenuItem _menuItem,
         Cursor? mapCursor = null)
-        : base(_main, ResLibViewerStrings.CenterMap, ResLibViewerImages.zoom_region, arrangeable, _button, _menuItem, barItemForFixToolStrip: false)
+        : base(_main, ResLibViewerStrings.CenterMap, ResLibViewerImages.zoom_region, arrangeable, _button, _menuItem, false)
     {
         if (mapCursor == null)
         {

@@ -85,7 +85,7 @@ public class MultiProfileTool : BaseSketchTool
             {
                 foreach (var item in cl.GetRasters(main.GetActiveOrFirstMapControl()?.LayerNodeStates).Reverse())
                 {
-                    if (item.ProjectedExtent.Intersects(path.Extent))
+                    if (Extent.Intersects(item.ProjectedExtent, path.Extent))
                     {
                         demsToUse.Add(item);
                     }
@@ -93,7 +93,7 @@ public class MultiProfileTool : BaseSketchTool
             }
             else
             {
-                if (demOrSurfaceLayer.ProjectedExtent.Intersects(path.Extent))
+                if (Extent.Intersects(demOrSurfaceLayer.ProjectedExtent, path.Extent))
                 {
                     demsToUse.Add(demOrSurfaceLayer);
                 }

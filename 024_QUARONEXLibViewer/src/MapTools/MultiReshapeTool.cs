@@ -160,7 +160,7 @@ namespace QUARONEX.LibViewer.MapTools
             // Only a feature after the first sets hit, so a single picked feature or an empty pick
             // leaves the highlight cleared; the shared line needs two or more features to be
             // meaningful.
-            DGeometry? geometry = intersectFeatures?.SelectMany(p => p.Item2).FirstOrDefault()?.Geometry?.ToPolyline();
+            DGeometry? geometry = intersectFeatures?.SelectMany(p => p.Item2).FirstOrDefault()?.Geometry?.ToPolyline(false, false);
             if (geometry != null)
             {
                 foreach (var feature in intersectFeatures!.SelectMany(p => p.Item2).Skip(1))
@@ -173,7 +173,7 @@ namespace QUARONEX.LibViewer.MapTools
                         break;
                     }
 
-                    geometry = GeometryOperator.ComputeIntersection(geometry, feature.Geometry?.ToPolyline());
+                    geometry = GeometryOperator.ComputeIntersection(geometry, feature.Geometry?.ToPolyline(false, false));
                 }
             }
 
@@ -270,7 +270,7 @@ namespace QUARONEX.LibViewer.MapTools
                             // Snap distance is in pixels. Multiplying by MinCellSize converts it
                             // to map units, e.g. 5 px at 0.2 units per pixel gives a tolerance of
                             // 1.
-                            var hitFeatures = feaures.Where(f => f.Geometry!.ToPolyline()?.HitTest(pos, main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize) ?? false).ToList();
+                            var hitFeatures = feaures.Where(f => f.Geometry!.ToPolyline(false, false)?.HitTest(pos, main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize) ?? false).ToList();
                             List<QUARONEX.LibGo.Data.Feature.FeatureRow> chosenFeatures = [hitFeatures.Count > 0 ? hitFeatures.Last() : feaures.Last()];
                             oneFeatureLayer.SetFeatureSelection(add, removeIfSelected, chosenFeatures);
                             return [(oneFeatureLayer, chosenFeatures)];
@@ -293,7 +293,7 @@ namespace QUARONEX.LibViewer.MapTools
                                 featureInfoList.Add((fl, fInfo));
                             }
 
-                            List<QUARONEX.LibGo.Data.Feature.FeatureRow> hit = fInfo.Where(f => f.Geometry!.ToPolyline()?.HitTest(pos, main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize) ?? false).ToList();
+                            List<QUARONEX.LibGo.Data.Feature.FeatureRow> hit = fInfo.Where(f => f.Geometry!.ToPolyline(false, false)?.HitTest(pos, main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize) ?? false).ToList();
                             if (hit.Count > 0)
                             {
                                 hitFeatureInfoList.Add((fl, hit));

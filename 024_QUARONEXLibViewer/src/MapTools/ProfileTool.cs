@@ -165,7 +165,7 @@ namespace QUARONEX.LibViewer.MapTools {
             // Two or more points draw a line; one point draws a point; none clears it. With fewer
             // than two points the profile is emptied.
             if (mapPoints.Count > 1) {
-                DLine geometry = new DLine(mapPoints, main.SpatialReference);
+                DLine geometry = new DLine(mapPoints, main.SpatialReference, true);
                 lineElement.geometry = geometry;
                 if (form_Profile != null && form) {
                     form_Profile.RefreshForm(geometry.Points);

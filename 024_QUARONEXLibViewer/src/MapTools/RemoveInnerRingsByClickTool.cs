@@ -97,7 +97,7 @@ public sealed class RemoveInnerRingsByClickTool : BaseTool
                                 // features are never touched; the result is passed through
                                 // GetValidMultiPolygon first.
                                 featureRow.Geometry =
-                                    new DMultiPolygon(newPolygons.ToImmutableArray()).GetValidMultiPolygon();
+                                    new DMultiPolygon(newPolygons.ToImmutableArray()).GetValidMultiPolygon(null);
                                 // Counts changed features, not removed rings; a feature losing
                                 // three holes adds one.
                                 selectedCount++;

@@ -283,7 +283,7 @@ public sealed partial class ShowSpectralDiagramTool : BaseTool
                     form.MapControl.CellSizeRatio = newCellSize;
                 }
 
-                form.ZoomToFullExtent();
+                form.ZoomToFullExtent(form.MapControl);
                 form.ResetExtentQueue();
                 // Rebuilding curves is not an undoable edit, so undo history and the extent queue
                 // are reset.
