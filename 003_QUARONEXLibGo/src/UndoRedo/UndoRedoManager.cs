@@ -49,19 +49,23 @@ namespace QUARONEX.LibGo.UndoRedo
             }
         }
 
-        public void StopOperation()
+        /// <summary>
+        /// Returns whether an entry was closed and added, so a caller can undo exactly that entry.
+        /// </summary>
+        public bool StopOperation()
         {
             lock (lockObject)
             {
                 if (groupDepth == 0 || --groupDepth > 0)
-                    return;
+                    return false;
                 var closed = group!;
                 group = null;
                 if (closed.Count == 0)
-                    return;
+                    return false;
                 push(closed.Count == 1 ? closed[0] : closed);
             }
             changed();
+            return true;
         }
 
         public void AddUndo(IUndoRedoOperation operation)

@@ -125,7 +125,7 @@ namespace QUARONEX.LibViewer.MapCommands
             }
             else
             {
-                var files = GuiHelpers.BrowseFiles(getFileFilter(), System.Windows.Forms.SelectFilesOrFolders.FilesOnly, main.OtherSettings.DefaultDataDirectory, GuiHelpers.DataFilesRestoreKey);
+                var files = GuiHelpers.BrowseFiles(getFileFilter(), 1, main.OtherSettings.DefaultDataDirectory, GuiHelpers.DataFilesRestoreKey);
                 // A null result means the dialog was cancelled, and nothing is loaded.
                 if (files != null)
                 {

@@ -3,6 +3,7 @@ using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.Rendering;
 
 
 
@@ -29,7 +30,7 @@ namespace QUARONEX.LibViewer.MapCommands
             {
                 Labeling = Labeling.Create("BottomCenter", null, System.Drawing.Color.Black)
             };
-            var layer = new TextLayer(main, name, new DPoint(x, y), symbology);
+            var layer = new TextLayer(main, name, new DPoint(x, y, main.SpatialReference), symbology);
             groupLayer.SubNodes.Add(layer);
         }
     }

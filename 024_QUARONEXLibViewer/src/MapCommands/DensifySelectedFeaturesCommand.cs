@@ -65,7 +65,7 @@ namespace QUARONEX.LibViewer.MapCommands
             // The distance is entered in meters; in geographic coordinates it is turned into
             // degrees using the length of one degree at the equator.
             if (main.SpatialReference != null && main.SpatialReference.IsGeographic())
-                dist = dist / GeodeticCalculator.LENGTH_1_DEG_ON_EQUATOR;
+                dist = dist / 111319.49079327358;
 
             var cancel = false;
             // The order is suspend drawing, start the undo operation, then begin the update; the

@@ -1,5 +1,6 @@
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Data;
+using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Vector;
 using System.Data;

@@ -72,7 +72,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                     // wholly outside the view.
                                     if (Extent.Intersects(adjustExtent.Extent, geometry.Extent))
                                     {
-                                        var intGeo = GeometryOperator.ComputeIntersection(geometry, adjustExtent, allow3D: false);
+                                        var intGeo = GeometryOperator.ComputeIntersection(geometry, adjustExtent);
                                         // A null intersection keeps the full geometry, so a
                                         // feature still gets labels.
                                         if (intGeo != null)
@@ -97,11 +97,11 @@ namespace QUARONEX.LibViewer.MapCommands
                                             // Only points that come with a polygon get rotated,
                                             // centred labeling; other points keep the layer's
                                             // alignment and rotation.
-                                            if (labelPoint1.polygon != null)
+                                            if (labelPoint1.area != null)
                                             {
                                                 var ls = LabelingSettings.Create(symbology1.Labeling);
                                                 ls.Alignment = ContentAlignment.MiddleCenter;
-                                                ls.Rotation = labelPoint1.rot;
+                                                ls.Rotation = labelPoint1.angle;
                                                 symbology1.Labeling = ls.GetLabeling();
                                             }
 

@@ -19,7 +19,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
         private readonly List<MapScale> mapScales = new List<MapScale>();
 
-        public MapScaleCommand(MapViewerManager _main, bool arrangeable, ToolStripComboBox _comboBox) : base(_main, ResLibViewerStrings.MapScale, arrangeable: arrangeable, button: false)
+        public MapScaleCommand(MapViewerManager _main, bool arrangeable, ToolStripComboBox _comboBox) : base(_main, ResLibViewerStrings.MapScale, null, arrangeable, false)
         {
             this.comboBox = _comboBox;
 
@@ -87,7 +87,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
         private void comboBox_DropDown(object sender, EventArgs e)
         {
-            sender.AdjustComboBoxDropDownWidth();
+            GuiHelpers.AdjustComboBoxDropDownWidth(sender);
         }
 
         private void comboBox_DropDownClosed(object sender, EventArgs e)

@@ -30,6 +30,6 @@ public class OpenProjectTemplatesCommand : ButtonBaseCommand {
             return;
          }
       }
-      _ = main.OpenRecentProject(true, OpenProjectTab.teProjectTemplates);
+      _ = main.OpenRecentProject(true, 3); // tab 3 of OpenProjectForm: the project templates
    }
 }

@@ -19,7 +19,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
         private readonly List<PageScale> pageScales = new List<PageScale>();
         
-        public PageScaleCommand(MapViewerManager _main, bool arrangeable, ToolStripComboBox _comboBox) : base(_main, ResLibViewerStrings.MapScale, arrangeable: arrangeable, button: false)
+        public PageScaleCommand(MapViewerManager _main, bool arrangeable, ToolStripComboBox _comboBox) : base(_main, ResLibViewerStrings.MapScale, null, arrangeable, false)
         {
             this.comboBox = _comboBox;
 
@@ -88,7 +88,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
         private void comboBox_DropDown(object sender, EventArgs e)
         {
-            sender.AdjustComboBoxDropDownWidth();
+            GuiHelpers.AdjustComboBoxDropDownWidth(sender);
         }
 
         private void comboBox_DropDownClosed(object sender, EventArgs e)

@@ -71,7 +71,7 @@ namespace QUARONEX.LibViewer.MapCommands
             for (int i = 0; i < this.SetPredefinedAttributes.Length; i++)
                 this.SetPredefinedAttributes[i] = new SpecialKeyControl(this.main.SpecialKeyControls,
                     ResLibViewerStrings.Set_Predefined_Attributes_ + " " + (i + 1).ToString(), ResLibViewerStrings.Feature_Editing,
-                    ResLibViewerImages.keyboard_command, "QUARONEX.LibViewer.SpecialKeyControls.SetPredefinedAttributes" + i.ToString(),  ExtensionRequirement);
+                    ResLibViewerImages.keyboard_command, "QUARONEX.LibViewer.SpecialKeyControls.SetPredefinedAttributes" + i.ToString(), Keys.None, Keys.None, ExtensionRequirement);
 
             this.UpdateStatus();
         }

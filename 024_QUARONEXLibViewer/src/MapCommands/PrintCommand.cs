@@ -22,6 +22,6 @@ public class PrintCommand : ButtonBaseCommand {
 
    public override void OnClick(object? sender, EventArgs e) {
       // Null is passed as the argument; the form decides the printer settings.
-      layoutViewerForm.StartPrinting(null);
+      layoutViewerForm.StartPrinting(null, null);
    }
 }

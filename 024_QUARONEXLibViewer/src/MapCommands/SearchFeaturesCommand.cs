@@ -270,7 +270,7 @@ namespace QUARONEX.LibViewer.MapCommands
                         {
                             DockableIdentifyForm form = this.main.GetOrCreateIdentifyForm();
                             form.Show(this.main.DockPanel, this.main.Form);
-                            form.UserControl.Fill(layers);
+                            form.UserControl.Fill(layers, null);
                         }
                         else
                         {

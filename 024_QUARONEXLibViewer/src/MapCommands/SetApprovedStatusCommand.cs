@@ -43,7 +43,7 @@ namespace QUARONEX.LibViewer.MapCommands
         /// </summary>
         public static void AddStatusFeature(FeatureLayer statusLayer, string comment = "OK")
         {
-            IMapInfoPanel panel = statusLayer.Main.GetActiveOrFirstLinkedMapControl();
+            var panel = statusLayer.Main.GetActiveOrFirstLinkedMapControl();
             // Without a linked map control there is no extent, so nothing is added.
             if (panel == null)
                 return;

@@ -26,7 +26,7 @@ public class RelevantFor3DViewerExtent : Helpers.ILayerCheckStateProvider
          mapExtent.Expand(1.1, 1.1);
       if ((useActiveMapControlExtent || needFullExtent) && mc != null)
       {
-         Extent mc_extent = QUARONEX.LibGo.Raster.RasterInformationExtensions.Extent(mc.MapInfo);
+         Extent mc_extent = mc.MapInfo.Extent;
          if (needFullExtent)
          {
             if (mc_extent.Width > 0 && mc_extent.Height > 0)

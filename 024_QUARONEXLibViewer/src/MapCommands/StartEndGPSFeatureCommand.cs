@@ -105,6 +105,19 @@ namespace QUARONEX.LibViewer.MapCommands
 			}
 		}
 		
+		/// <summary>
+		/// Adds one vertex with the PDOP and HDOP it was recorded with; the state before is kept as
+		/// an undo step.
+		/// </summary>
+		public void AddPoint(DVector3 position, double pdop, double hdop)
+		{
+			main.UndoRedoManager.AddUndo(new GpsFeatureUndoRedoOperation(this));
+			mapPoints.Add(position);
+			pdops.Add(pdop);
+			hdops.Add(hdop);
+			updateShapeElement();
+		}
+		
 		private void SetCommandStatus()
 		{
 			if (Started)

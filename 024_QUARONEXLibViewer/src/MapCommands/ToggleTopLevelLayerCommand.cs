@@ -20,7 +20,7 @@ namespace QUARONEX.LibViewer.MapCommands
             for (int i = 0; i < ToggleTopLevelLayer.Length; i++)
                 ToggleTopLevelLayer[i] = new SpecialKeyControl(this.main.SpecialKeyControls,
                     ResLibViewerStrings.Toggle_Top_Level_Layer + ": " + (i + 1).ToString(), ResLibViewerStrings.Toggle_Top_Level_Layer,
-                    ResLibViewerImages.keyboard_command, "QUARONEX.LibViewer.SpecialKeyControls.ToggleTopLevelLayer" + i.ToString(), ExtensionRequirement);
+                    ResLibViewerImages.keyboard_command, "QUARONEX.LibViewer.SpecialKeyControls.ToggleTopLevelLayer" + i.ToString(), Keys.None, Keys.None, ExtensionRequirement);
         }
 
         public override void AddGuiElements(object parent) { }

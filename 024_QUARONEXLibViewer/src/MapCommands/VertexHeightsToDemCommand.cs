@@ -65,7 +65,7 @@ namespace QUARONEX.LibViewer.MapCommands
                 main.FinishFeatureEditSketch();
 
                 using (ProcessInfo.Create(out ProcessInfo _s, Text,
-                    canceled: true, logger: null, null, LogLevel.Trace, null))
+                    true, null, null, LogLevel.Trace, null))
                 {
                     using (var bar = _s.Pbc?.Create(Text, ProgressStyle.Marquee))
                     {

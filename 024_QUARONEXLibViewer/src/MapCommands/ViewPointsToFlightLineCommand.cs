@@ -34,7 +34,7 @@ namespace QUARONEX.LibViewer.MapCommands
             SelectAndSortLayersForm form = new SelectAndSortLayersForm(Text, main, 
                  main.GraphicsGroup,new Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(
                     l => l is ViewPointLayer),
-                SelectionMode.MultiSimple, GetType().FullName);
+                2, GetType().FullName);
 
             if (form.ShowDialogEx() == DialogResult.OK)
             {

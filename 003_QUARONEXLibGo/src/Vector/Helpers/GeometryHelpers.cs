@@ -772,7 +772,7 @@ public static partial class GeometryHelpers
 
     /// <summary>Checks if the GeoKernelGeometrie.IMultiPart is true and the path count is greater then 1. Returns false if it's a single path and no MultiPath.</summary>
     /// <returns>true if it's a MultiPath, otherwise false</returns>
-    public static bool IsMultiPart(this DGeometry geometry)
+    public static bool IsMultiPart(DGeometry geometry)
     {
         if (geometry == null) return false;
         if (geometry is DMultiPolygon poly) return poly.Polygons.Length > 1;
@@ -786,7 +786,7 @@ public static partial class GeometryHelpers
     /// <param name="geometry"></param>
     /// <returns>a list of geometries. if this geometry is not multipart, the result contains the single input polygon or polyline.
     /// if it is multipart, the result contains each polygon or polyline</returns>
-    public static List<DGeometry> ExplodeMultiPart(this DGeometry geometry)
+    public static List<DGeometry> ExplodeMultiPart(DGeometry geometry)
     {
         var result = new List<DGeometry>();
         if (geometry == null) return result;
