@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.ViewerForms;
 
 namespace QUARONEX.LibViewer.MapCommands

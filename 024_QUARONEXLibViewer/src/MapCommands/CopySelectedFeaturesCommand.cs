@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Collections;
 using System;
 using System.Windows.Forms;

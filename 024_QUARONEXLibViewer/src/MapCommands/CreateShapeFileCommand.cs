@@ -36,7 +36,7 @@ namespace QUARONEX.LibViewer.MapCommands
                 var frm = new CreateShapefileForm(GeometryType.Polygon, false, main);
                 if (frm.ShowDialogEx() == DialogResult.OK)
                 {
-                    var layer = FeatureLayer.CreateFromTable(frm.FeatureTable, main);
+                    var layer = FeatureLayer.CreateFromTable(frm.FeatureTable, main, frm.FeatureTable.TableName);
                     main.AddLayers(layer);
 
                     // The new layer becomes the edited layer only when no other layer is being

@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.WinForms;
 using System;
 using System.Data;
 using QUARONEX.LibGo;

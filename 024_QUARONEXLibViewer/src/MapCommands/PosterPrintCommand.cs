@@ -54,7 +54,7 @@ public class PosterPrintCommand : ButtonBaseCommand {
          if (pn1 > pn2) {
             pd.DefaultPageSettings.Landscape = true;
          }
-         IDocumentPrinter dp = new NormalDocumentPrinter(DrawMapSettings.CreateDefault(layoutViewerForm.MapControl, false),
+         IDocumentPrinter dp = new NormalDocumentPrinter(DrawMapSettings.CreateDefault(layoutViewerForm.MapControl, false, null),
              new PosterPrintSettings(pageWidth, pageHeight, 15), pd, layoutViewerForm.LayoutLayer.PageExtent, -1, layoutViewerForm.LayoutLayer.RasterizeAll, layoutViewerForm.LayoutLayer.RasterizeMapControlLayer);
          try {
             using var pi = ProcessInfo.Create(out ProcessInfo objStatus, ResLibViewerStrings.Printing, true);

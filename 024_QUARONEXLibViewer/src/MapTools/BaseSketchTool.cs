@@ -400,7 +400,7 @@ namespace QUARONEX.LibViewer.MapTools
 						// clicks.
 						if (ring != null && ring.PointCount > 3)
 						{
-							geometry = GeometryOperator.CleanGeometry(new DMultiPolygon(new DSinglePolygon(new DRing(ring))), true)?.GetPolygonComponents();
+							geometry = GeometryOperator.CleanGeometry(new DMultiPolygon(new DSinglePolygon(new DRing(ring.Points, ring.PointHeights, ring.SpatRef))), true)?.GetPolygonComponents();
 						}
 						break;
 				}

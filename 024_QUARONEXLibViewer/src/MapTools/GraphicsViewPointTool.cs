@@ -46,7 +46,7 @@ public class GraphicsViewPointTool : BaseSketchTool
                     // A point picked in 3D carries an absolute Z. A point from a 2D map is
                     // relative to ground.
                     viewPointLayer.RelativeHeights = false;
-                    FlightPoint? cockpit = main.View3dExtension!.GetCurrentCockpit();
+                    FlightPoint? cockpit = main.View3dExtension!.GetCurrentCockpit(0);
                     if (cockpit != null)
                     {
                         // The cockpit's pitch is negated and its yaw turned by 180°. Example: a

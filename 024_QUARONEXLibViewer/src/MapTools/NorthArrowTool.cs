@@ -73,7 +73,7 @@ namespace QUARONEX.LibViewer.MapTools
 				else if (arrows.Count == 1)
 					f2 = ((ImagePointSymbol)((MultiPointSymbol)arrows[0])[0]).Image.FilePath;
 				else
-					f2 = GuiHelpers.BrowseFile(ImageLoader.Default.SupportedFormatsFilter, FileLocations.ReadFiles,
+					f2 = GuiHelpers.BrowseFile(ImageLoader.Default.SupportedFormatsFilter, 1,
 						main.OtherSettings.DefaultDataDirectory, @"NorthArrows");
 
 				if (f2 != null)
