@@ -216,64 +216,6 @@ public static class SpatRefHelpers
 		return Math.Atan2(dir.X, dir.Y) * 180.0 / Math.PI * -1.0;
 	}
 
-	/// <summary>
-	/// Direction from 'from' to 'to' in degrees clockwise from geographic north (0 to 360, due east
-	/// gives 90): the grid azimuth plus the meridian convergence at 'from'.
-	/// </summary>
-	public static double GetAngleToGeographicNorth(DVector2 from, DVector2 to, ISpatRef spatRef)
-	{
-		double angle = QUARONEX.LibGo.Vector.Helpers.GeometryHelpers.GetAzimuth(to - from) + GetMeridianConvergence(new DPoint(from, spatRef));
-		return (angle % 360 + 360) % 360;
-	}
-
-	/// <summary>
-	/// A length in metres with its unit; Automatic shows kilometres from 1000 m on, metres below.
-	/// </summary>
-	public static string GetMetricLengthString(double lengthM, MetricLengthUnit unit = MetricLengthUnit.Automatic)
-	{
-		if (unit == MetricLengthUnit.Kilometer || (unit == MetricLengthUnit.Automatic && Math.Abs(lengthM) >= 1000))
-			return UnitHelpers.GetLengthString(lengthM, UnitLengthAbbr.km) + " km";
-		return UnitHelpers.GetLengthString(lengthM, UnitLengthAbbr.m) + " m";
-	}
-
-	/// <summary>
-	/// The metric length of the geometry (see GetMetricMeasures) as the length string above, or null
-	/// when it has none.
-	/// </summary>
-	public static string GetMetricLengthString(this DGeometry geometry, MetricLengthUnit unit = MetricLengthUnit.Automatic, bool zAware = false)
-		=> GetMetricMeasures(geometry, out _, out double? lengthM, zAware) && lengthM.HasValue ? GetMetricLengthString(lengthM.Value, unit) : null;
-
-	/// <summary>
-	/// An area in square metres with its unit; Automatic shows km² from 1 km² on, hectares from
-	/// 1 ha on, m² below.
-	/// </summary>
-	public static string GetMetricAreaString(double areaM2, MetricAreaUnit unit = MetricAreaUnit.Automatic)
-	{
-		if (unit == MetricAreaUnit.SqareKilometer || (unit == MetricAreaUnit.Automatic && Math.Abs(areaM2) >= 1000000))
-			return UnitHelpers.GetAreaString(areaM2, UnitAreaAbbr.km2) + " km²";
-		if (unit == MetricAreaUnit.Hectare || (unit == MetricAreaUnit.Automatic && Math.Abs(areaM2) >= 10000))
-			return UnitHelpers.GetAreaString(areaM2, UnitAreaAbbr.ha) + " ha";
-		return UnitHelpers.GetAreaString(areaM2, UnitAreaAbbr.m2) + " m²";
-	}
-
-	/// <summary>
-	/// The metric area of the geometry (see GetMetricMeasures) as the area string above, or null when
-	/// it has none.
-	/// </summary>
-	public static string GetMetricAreaString(this DGeometry geometry, MetricAreaUnit unit = MetricAreaUnit.Automatic)
-		=> GetMetricMeasures(geometry, out double? areaM2, out _) && areaM2.HasValue ? GetMetricAreaString(areaM2.Value, unit) : null;
-
-	/// <summary>
-	/// "width x height" of the envelope, each measured along its lower and left side.
-	/// </summary>
-	public static string GetMetricWidthHeightString(DEnvelope envelope, MetricLengthUnit unit = MetricLengthUnit.Automatic)
-	{
-		Extent e = envelope.Extent;
-		var width = new DLine(System.Collections.Immutable.ImmutableArray.Create(e.Min, new DVector2(e.Max.X, e.Min.Y)), envelope.SpatRef);
-		var height = new DLine(System.Collections.Immutable.ImmutableArray.Create(e.Min, new DVector2(e.Min.X, e.Max.Y)), envelope.SpatRef);
-		return GetMetricLengthString(width, unit) + " x " + GetMetricLengthString(height, unit);
-	}
-
 	public static bool GetMetricMeasures(DGeometry geometry, out double? areaM2, out double? lengthM)
 	{
 		return GetMetricMeasures(geometry, out areaM2, out lengthM, false, true, out _);
@@ -363,5 +305,63 @@ public static class SpatRefHelpers
 		if (hasLength)
 			lengthM = length * unitScale;
 		return hasArea || hasLength;
+	}
+
+	/// <summary>
+	/// Direction from 'from' to 'to' in degrees clockwise from geographic north (0 to 360, due east
+	/// gives 90): the grid azimuth plus the meridian convergence at 'from'.
+	/// </summary>
+	public static double GetAngleToGeographicNorth(DVector2 from, DVector2 to, ISpatRef spatRef)
+	{
+		double angle = QUARONEX.LibGo.Vector.Helpers.GeometryHelpers.GetAzimuth(to - from) + GetMeridianConvergence(new DPoint(from, spatRef));
+		return (angle % 360 + 360) % 360;
+	}
+
+	/// <summary>
+	/// A length in metres with its unit; Automatic shows kilometres from 1000 m on, metres below.
+	/// </summary>
+	public static string GetMetricLengthString(double lengthM, MetricLengthUnit unit = MetricLengthUnit.Automatic)
+	{
+		if (unit == MetricLengthUnit.Kilometer || (unit == MetricLengthUnit.Automatic && Math.Abs(lengthM) >= 1000))
+			return UnitHelpers.GetLengthString(lengthM, UnitLengthAbbr.km) + " km";
+		return UnitHelpers.GetLengthString(lengthM, UnitLengthAbbr.m) + " m";
+	}
+
+	/// <summary>
+	/// The metric length of the geometry (see GetMetricMeasures) as the length string above, or null
+	/// when it has none.
+	/// </summary>
+	public static string GetMetricLengthString(this DGeometry geometry, MetricLengthUnit unit = MetricLengthUnit.Automatic, bool zAware = false)
+		=> GetMetricMeasures(geometry, out _, out double? lengthM, zAware) && lengthM.HasValue ? GetMetricLengthString(lengthM.Value, unit) : null;
+
+	/// <summary>
+	/// An area in square metres with its unit; Automatic shows km² from 1 km² on, hectares from
+	/// 1 ha on, m² below.
+	/// </summary>
+	public static string GetMetricAreaString(double areaM2, MetricAreaUnit unit = MetricAreaUnit.Automatic)
+	{
+		if (unit == MetricAreaUnit.SqareKilometer || (unit == MetricAreaUnit.Automatic && Math.Abs(areaM2) >= 1000000))
+			return UnitHelpers.GetAreaString(areaM2, UnitAreaAbbr.km2) + " km²";
+		if (unit == MetricAreaUnit.Hectare || (unit == MetricAreaUnit.Automatic && Math.Abs(areaM2) >= 10000))
+			return UnitHelpers.GetAreaString(areaM2, UnitAreaAbbr.ha) + " ha";
+		return UnitHelpers.GetAreaString(areaM2, UnitAreaAbbr.m2) + " m²";
+	}
+
+	/// <summary>
+	/// The metric area of the geometry (see GetMetricMeasures) as the area string above, or null when
+	/// it has none.
+	/// </summary>
+	public static string GetMetricAreaString(this DGeometry geometry, MetricAreaUnit unit = MetricAreaUnit.Automatic)
+		=> GetMetricMeasures(geometry, out double? areaM2, out _) && areaM2.HasValue ? GetMetricAreaString(areaM2.Value, unit) : null;
+
+	/// <summary>
+	/// "width x height" of the envelope, each measured along its lower and left side.
+	/// </summary>
+	public static string GetMetricWidthHeightString(DEnvelope envelope, MetricLengthUnit unit = MetricLengthUnit.Automatic)
+	{
+		Extent e = envelope.Extent;
+		var width = new DLine(System.Collections.Immutable.ImmutableArray.Create(e.Min, new DVector2(e.Max.X, e.Min.Y)), envelope.SpatRef);
+		var height = new DLine(System.Collections.Immutable.ImmutableArray.Create(e.Min, new DVector2(e.Min.X, e.Max.Y)), envelope.SpatRef);
+		return GetMetricLengthString(width, unit) + " x " + GetMetricLengthString(height, unit);
 	}
 }

@@ -215,7 +215,7 @@ namespace QUARONEX.LibViewer.MapTools
                 for (var i = 0; i < lines.Count; i++)
                 {
                     var nf = editFeature.Layer.CreateAndAttachNewFeature(true);
-                    FeatureTableHelpers.CopyAttributes(editFeature.Feature, nf, null, null);
+                    FeatureTableHelpers.CopyAttributes(editFeature.Feature, nf);
                     newFeatures.Add(nf);
                 }
                 // The first part goes through the normal edit write-back (StopObjectEditing with
@@ -446,7 +446,7 @@ namespace QUARONEX.LibViewer.MapTools
                             var newFeature = featureLayer.CreateNewFeature(false);
                             if (newFeature != null)
                             {
-                                FeatureTableHelpers.CopyAttributes(f, newFeature, null, null);
+                                FeatureTableHelpers.CopyAttributes(f, newFeature);
                                 newFeature.Geometry = part;
                                 newFeatures.Add(newFeature);
                             }

@@ -80,7 +80,7 @@ namespace QUARONEX.LibViewer.MapTools
 				}
 
 				// Rebuilt after every click so the preview follows both additions and removals.
-				centerLineElement.geometry = GetCenterLine(sketch.ConstructLine(false, main.SpatialReference), false);
+				centerLineElement.geometry = GetCenterLine(sketch.ConstructLine(false, main.SpatialReference, SketchZAware), false);
 
 				main.RefreshMaps(MapRefresh.Graphics);
 			}

@@ -294,7 +294,7 @@ namespace QUARONEX.LibViewer.MapTools
                                             {
                                                 var newFeature = layer.CreateAndAttachNewFeature(false);
                                                 newFeature.Geometry = intersectGeometry;
-                                                FeatureTableHelpers.CopyAttributes(f, newFeature, null, null);
+                                                FeatureTableHelpers.CopyAttributes(f, newFeature);
                                                 layer.ApplyPredefinedAttributes(newFeature);
                                                 layer.SetFeatureSelection(false, false, newFeature);
                                             }
@@ -380,7 +380,7 @@ namespace QUARONEX.LibViewer.MapTools
                                         {
                                             var newFeature = layer.CreateNewFeature(false);
                                             newFeature.Geometry = geoms[partIndex];
-                                            FeatureTableHelpers.CopyAttributes(f, newFeature, null, null);
+                                            FeatureTableHelpers.CopyAttributes(f, newFeature);
                                             features.Add(newFeature);
                                         }
                                         layer.DeleteFeatures(f);
@@ -429,7 +429,7 @@ namespace QUARONEX.LibViewer.MapTools
                                             {
                                                 var newFeature = layer.CreateNewFeature(false);
                                                 newFeature.Geometry = lines[partIndex];
-                                                FeatureTableHelpers.CopyAttributes(f, newFeature, null, null);
+                                                FeatureTableHelpers.CopyAttributes(f, newFeature);
                                                 features.Add(newFeature);
                                             }
                                             layer.DeleteFeatures(f);
