@@ -84,7 +84,7 @@ namespace QUARONEX.LibViewer.MapCommands
 					{
 						Dictionary<string, DissolvedFeatureGroup> dissolvedFeaturesDictionary = new Dictionary<string, DissolvedFeatureGroup>();
 
-						using (ProcessBar pb = processInfo.Pbc?.Create(processInfo.ProcessTitle))
+						using (IProgressBar pb = processInfo.Pbc?.Create(processInfo.ProcessTitle))
 						{
 							foreach (FeatureRow f in inputFeatures)
 							{

@@ -4,6 +4,8 @@ using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using System;
+using System.Collections.Immutable;
+using System.Linq;
 using LibGoModule = QUARONEX.LibGo;
 using System.Windows.Forms;
 
@@ -109,6 +111,119 @@ namespace QUARONEX.LibViewer.MapTools
             }
 
             return (null, null);
+        }
+
+        /// <summary>
+        /// Trims or extends the edited layer's line nearest pos (within dist) at targetLine. When the
+        /// line crosses targetLine, the piece holding pos between the crossings around it (or a line
+        /// end) is cut away; with nothing left the geometry is null, so the caller deletes the
+        /// feature. Otherwise the line end nearer to pos is extended along its end segment to the
+        /// first crossing with targetLine in front of it. Returns (null, null) when no line is near
+        /// pos or nothing can be done. The preview and the click get the same result; the caller
+        /// applies it.
+        /// </summary>
+        private (LibGoModule.Data.Feature.FeatureRow feature, DGeometry geom) getNewGeometry(DLine targetLine, DVector2 pos, double dist, bool preview)
+        {
+            if (this.layer?.FeatureTable == null)
+            {
+                return (null, null);
+            }
+            var hitExtent = new Extent(new DVector2(pos.X - dist, pos.Y - dist), new DVector2(pos.X + dist, pos.Y + dist));
+            foreach (LibGoModule.Data.Feature.FeatureRow feature in this.layer.FeatureTable.GetFeatures(hitExtent))
+            {
+                if (feature.Geometry is not DPolyline polyline)
+                {
+                    continue;
+                }
+                SegmentId? id = polyline.getNearestSegment(pos, dist, out _, out _, out double factor);
+                if (!id.HasValue)
+                {
+                    continue;
+                }
+                DLine line = polyline.Lines[id.Value.exteriorId];
+                if (line.Points.SequenceEqual(targetLine.Points))
+                {
+                    continue;
+                }
+
+                var lineSplits = new SplitInfo(line);
+                SplitInfo.ComputeIntersections(lineSplits, new SplitInfo(targetLine));
+                var pieces = new System.Collections.Generic.List<DLine>();
+                if (lineSplits.SplitCount > 0)
+                {
+                    // Trim: positions along the line are segment index plus the factor on it.
+                    double click = id.Value.segmentId + factor;
+                    double lower = 0, upper = line.PointCount - 1;
+                    foreach (SplitInfo.SecInfo sec in lineSplits.Intersections)
+                    {
+                        double at = sec.idx + sec.s;
+                        if (at < click && at > lower)
+                            lower = at;
+                        else if (at > click && at < upper)
+                            upper = at;
+                    }
+                    addPiece(pieces, line, 0, lower);
+                    addPiece(pieces, line, upper, line.PointCount - 1);
+                }
+                else
+                {
+                    // Extend the end nearer to pos along its end segment.
+                    bool atStart = (line.StartPoint - pos).Length() < (line.EndPoint - pos).Length();
+                    DVector2 end = atStart ? line.StartPoint : line.EndPoint;
+                    DVector2 before = atStart ? line.Points[1] : line.Points[line.PointCount - 2];
+                    DVector2 dir = DVector2.Normalize(end - before);
+                    double reach = targetLine.Extent.getCorners().Max(c => (c - end).Length()) + 1;
+                    var ray = new DLine(System.Collections.Immutable.ImmutableArray.Create(end, end + dir * reach), line.SpatRef);
+                    var raySplits = new SplitInfo(ray);
+                    SplitInfo.ComputeIntersections(raySplits, new SplitInfo(targetLine));
+                    if (!tryGetFirstSplit(raySplits, true, out SplitInfo.SecInfo hit))
+                    {
+                        return (null, null);
+                    }
+                    var points = atStart ? line.Points.Insert(0, hit.pos) : line.Points.Add(hit.pos);
+                    pieces.Add(new DLine(points, line.SpatRef));
+                }
+
+                var lines = new System.Collections.Generic.List<DLine>();
+                for (int i = 0; i < polyline.Lines.Length; i++)
+                {
+                    if (i == id.Value.exteriorId)
+                        lines.AddRange(pieces);
+                    else
+                        lines.Add(polyline.Lines[i]);
+                }
+                return (feature, lines.Count == 0 ? null : DPolyline.Create(lines.ToImmutableArray()));
+            }
+            return (null, null);
+        }
+
+        /// <summary>
+        /// Adds the part of line between the positions from and to (segment index plus factor), when
+        /// it is longer than a point.
+        /// </summary>
+        private static void addPiece(System.Collections.Generic.List<DLine> pieces, DLine line, double from, double to)
+        {
+            if (to - from <= 0)
+            {
+                return;
+            }
+            var points = System.Collections.Immutable.ImmutableArray.CreateBuilder<DVector2>();
+            points.Add(pointAt(line, from));
+            for (int i = (int)Math.Floor(from) + 1; i < to; i++)
+            {
+                points.Add(line.Points[i]);
+            }
+            points.Add(pointAt(line, to));
+            if (points[0] != points[points.Count - 1] || points.Count > 2)
+            {
+                pieces.Add(new DLine(points.ToImmutable(), line.SpatRef));
+            }
+        }
+
+        private static DVector2 pointAt(DLine line, double at)
+        {
+            int segment = Math.Min((int)at, line.PointCount - 2);
+            return line.Points[segment] + (line.Points[segment + 1] - line.Points[segment]) * (at - segment);
         }
 
         public override void OnMouseDown(MapControl mapControl, MouseEventArgs e)
