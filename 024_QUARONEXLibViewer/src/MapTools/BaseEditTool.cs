@@ -992,7 +992,7 @@ namespace QUARONEX.LibViewer.MapTools
 				vertexElement.geometry = new DMultiPoint( points.MoveOrCopyToImmutable(), env.SpatRef );
 
 				if ( labelElement != null ) {
-					labelElement.Text = SpatRefHelpers.GetMetricWidthHeightString( env, lengthUnit );
+					labelElement.Text = SpatRefHelpers.GetMetricLengthString( new DLine( ImmutableArray.Create( env.Extent.Min, env.Extent.LowerRight ), env.SpatRef ), lengthUnit ) + " x " + SpatRefHelpers.GetMetricLengthString( new DLine( ImmutableArray.Create( env.Extent.Min, env.Extent.UpperLeft ), env.SpatRef ), lengthUnit );
 					labelElement.points = new DMultiPoint( env.LabelPoints.ToArray().ToImmutableArray(), env.SpatRef );
 				}
 				if ( endPointElement != null ) {
