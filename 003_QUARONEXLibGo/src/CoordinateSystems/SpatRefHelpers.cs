@@ -306,4 +306,14 @@ public static class SpatRefHelpers
 			lengthM = length * unitScale;
 		return hasArea || hasLength;
 	}
+
+	/// <summary>
+	/// Direction from 'from' to 'to' in degrees clockwise from geographic north (0 to 360, due east
+	/// gives 90): the grid azimuth plus the meridian convergence at 'from'.
+	/// </summary>
+	public static double GetAngleToGeographicNorth(DVector2 from, DVector2 to, ISpatRef spatRef)
+	{
+		double angle = QUARONEX.LibGo.Vector.Helpers.GeometryHelpers.GetAzimuth(to - from) + GetMeridianConvergence(new DPoint(from, spatRef));
+		return (angle % 360 + 360) % 360;
+	}
 }

@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.Collections;
 using System;
 using System.Windows.Forms;
@@ -103,7 +104,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
                                 // Gap or overlay handling applies only when the dialog gave a
                                 // choice and both layers are polygons.
-                                if (insertIntoGaps != null && main.EditedFeatureLayer.ShapeType == GeometryType.Multipolygon
+                                if (insertIntoGaps != null && main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon
                                    && feat.Geometry is DMultiPolygon)
                                 {
                                     if (insertIntoGaps.Value)
@@ -112,7 +113,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                         foreach (FeatureRow feature in main.EditedFeatureLayer)
                                         {
                                             if (GeometryOperator.Overlaps(newGeometry, feature.Geometry,
-                                                                     GeoOpCheckMode.GuaranteeCorrectness))
+                                                                     GeoOpCheckMode.Default))
                                             {
                                                 // Each overlapping existing feature is cut out of
                                                 // the new shape in turn; once nothing is left, the
@@ -135,7 +136,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                         foreach (FeatureRow feature in main.EditedFeatureLayer)
                                         {
                                             if (GeometryOperator.Overlaps(feature.Geometry, newGeometry,
-                                                                     GeoOpCheckMode.GuaranteeCorrectness))
+                                                                     GeoOpCheckMode.Default))
                                             {
                                                 // Overlay mode cuts the new shape out of the
                                                 // existing features; a feature that vanishes fully

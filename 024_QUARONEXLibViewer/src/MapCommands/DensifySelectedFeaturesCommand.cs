@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.WinForms;
 using System;
 using System.Data;
 using QUARONEX.LibGo;
@@ -29,7 +30,7 @@ namespace QUARONEX.LibViewer.MapCommands
         {
             base.GetStatus(out licensed, out available, out visible, out enabled);
             enabled &= main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing &&
-                        (main.EditedFeatureLayer.ShapeType == GeometryType.PolyLine || main.EditedFeatureLayer.ShapeType == GeometryType.Polygon);
+                        (main.EditedFeatureLayer.ShapeType == GeometryType.Polyline || main.EditedFeatureLayer.ShapeType == GeometryType.Polygon);
         }
 
         public override void OnClick(object sender, EventArgs e)
@@ -65,7 +66,7 @@ namespace QUARONEX.LibViewer.MapCommands
             // The distance is entered in meters; in geographic coordinates it is turned into
             // degrees using the length of one degree at the equator.
             if (main.SpatialReference != null && main.SpatialReference.IsGeographic())
-                dist = dist / GeodeticCalculator.LENGTH_1_DEG_ON_EQUATOR;
+                dist = dist / 111319.49079327358;
 
             var cancel = false;
             // The order is suspend drawing, start the undo operation, then begin the update; the

@@ -27,7 +27,7 @@ namespace QUARONEX.LibViewer.MapCommands
             enabled = enabled && main.EditedFeatureLayer != null && main.EditedFeatureLayer.Editing
                 && !main.EditedFeatureLayer.ZAware && main.EditedFeatureLayer.AllowDeleteFeatures
                 && !main.EditedFeatureLayer.IsWorkLayer
-                && (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon || main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolyline);
+                && (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon || main.EditedFeatureLayer.ShapeType == GeometryType.Polyline);
         }
 
         /// <summary> clicked on from menu</summary>
@@ -66,7 +66,7 @@ namespace QUARONEX.LibViewer.MapCommands
                         // Each union is cast back to the layer shape type so the result stays
                         // storable.
                         resultGeo = DGeometry.ToGeometryType(layer.ShapeType, 
-                            GeometryOperator.ComputeUnion(resultGeo, feature.Geometry), generateValidShape: true);
+                            GeometryOperator.ComputeUnion(resultGeo, feature.Geometry), false, false);
                         layer.DeleteFeatures(new []{feature});
                     }
                 }

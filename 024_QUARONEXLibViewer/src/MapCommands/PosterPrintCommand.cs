@@ -54,10 +54,10 @@ public class PosterPrintCommand : ButtonBaseCommand {
          if (pn1 > pn2) {
             pd.DefaultPageSettings.Landscape = true;
          }
-         IDocumentPrinter dp = new NormalDocumentPrinter(DrawMapSettings.CreateDefault(layoutViewerForm.MapControl, false),
+         IDocumentPrinter dp = new NormalDocumentPrinter(DrawMapSettings.CreateDefault(layoutViewerForm.MapControl, false, null),
              new PosterPrintSettings(pageWidth, pageHeight, 15), pd, layoutViewerForm.LayoutLayer.PageExtent, -1, layoutViewerForm.LayoutLayer.RasterizeAll, layoutViewerForm.LayoutLayer.RasterizeMapControlLayer);
          try {
-            using ProcessInfo pi = ProcessInfo.Create(out ProcessInfo objStatus, ResLibViewerStrings.Printing, true);
+            using var pi = ProcessInfo.Create(out ProcessInfo objStatus, ResLibViewerStrings.Printing, true);
             dp.Print(objStatus);
          }
          catch (Exception ex) {

@@ -150,7 +150,7 @@ namespace QUARONEX.LibViewer.MapCommands
 
                     List<Exception> exceptions = new List<Exception>();
 
-                    using (ProcessInfo processInformation = ProcessInfo.Create(out ProcessInfo pi, ResLibViewerStrings.Feature_Search))
+                    using (var processInformation = ProcessInfo.Create(out ProcessInfo pi, ResLibViewerStrings.Feature_Search))
                     {
                         using (pi.Pbc?.Create(ResLibViewerStrings.Searching___, ProgressStyle.Marquee))
                         { 
@@ -270,7 +270,7 @@ namespace QUARONEX.LibViewer.MapCommands
                         {
                             DockableIdentifyForm form = this.main.GetOrCreateIdentifyForm();
                             form.Show(this.main.DockPanel, this.main.Form);
-                            form.UserControl.Fill(layers);
+                            form.UserControl.Fill(layers, null);
                         }
                         else
                         {

@@ -13,9 +13,16 @@ namespace QUARONEX.LibViewer.MapTools
     {
         public AddMultiProfileLegendTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem) :
             base(_main, ResLibViewerStrings.AddLegend, ResLibViewerImages.legend_add, arrangeable, _button, _menuItem, false, GeometryType.Point, false, false, false,
-                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed)
+                 SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null)
         {
             Category = ResLibViewerStrings.Graphics;
+        }
+
+        /// <summary>
+        /// The sketched point is not used: the tool adds no behaviour of its own.
+        /// </summary>
+        protected override void GeometrySketched(DGeometry geometry)
+        {
         }
     }
 }

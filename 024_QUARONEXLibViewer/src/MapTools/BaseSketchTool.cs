@@ -124,13 +124,13 @@ namespace QUARONEX.LibViewer.MapTools
 			switch (oldType)
 			{
 				case GeometryType.Line:
-				case GeometryType.PolyLine:
+				case GeometryType.Polyline:
 				case GeometryType.SinglePolygon:
 				case GeometryType.Polygon:
 					switch (newType)
 					{
 						case GeometryType.Line:
-						case GeometryType.PolyLine:
+						case GeometryType.Polyline:
 						case GeometryType.SinglePolygon:
 						case GeometryType.Polygon:
 							return true;
@@ -343,7 +343,7 @@ namespace QUARONEX.LibViewer.MapTools
 			}
 			// Mode None means the first position gave nothing to edit, so the click is ignored and
 			// the sketch stays empty.
-			if (this.CurrentMode == SketchToolMode.None)
+			if (this.CurrentMode == SketchToolMode.Disabled)
 				return;
 
 			// Point tools never collect steps: every click is handed on at once as a finished
@@ -386,7 +386,7 @@ namespace QUARONEX.LibViewer.MapTools
 					case GeometryType.MultiPoint:
 						geometry = this.sketch.ConstructMultiPoint(main.SpatialReference, ZAware);
 						break;
-					case GeometryType.PolyLine:
+					case GeometryType.Polyline:
 						DLine line = this.sketch.ConstructLine(false, main.SpatialReference, ZAware);
 						if (line != null)
 						{
@@ -400,7 +400,7 @@ namespace QUARONEX.LibViewer.MapTools
 						// clicks.
 						if (ring != null && ring.PointCount > 3)
 						{
-							geometry = GeometryOperator.CleanGeometry(new DMultiPolygon(new DSinglePolygon(new DRing(ring))), true)?.GetPolygonComponents();
+							geometry = GeometryOperator.CleanGeometry(new DMultiPolygon(new DSinglePolygon(new DRing(ring.Points, ring.PointHeights, ring.SpatRef))), true)?.GetPolygonComponents();
 						}
 						break;
 				}
@@ -491,7 +491,7 @@ namespace QUARONEX.LibViewer.MapTools
 				}
 
 			}
-			else if (ShapeType == GeometryType.PolyLine && sketch.StepCount > 0)
+			else if (ShapeType == GeometryType.Polyline && sketch.StepCount > 0)
 			{
 				if (sketch.StepCount > 1)
 				{
@@ -583,7 +583,7 @@ namespace QUARONEX.LibViewer.MapTools
 			{
 				switch (this.ShapeType)
 				{
-					case GeometryType.PolyLine:
+					case GeometryType.Polyline:
 					case GeometryType.Polygon:
 						return true;
 					default:
@@ -684,6 +684,52 @@ namespace QUARONEX.LibViewer.MapTools
 				main.ResumeDrawing();
 			}
 		}
+		/// <summary>
+		/// Previews the next step at the cursor: the position is snapped as a click would snap it
+		/// (see OnMouseDown), the snap is shown, and the rubber band is drawn to it once the sketch
+		/// has a step. redrawDone tells whether the shape was redrawn.
+		/// </summary>
+		protected virtual void CheckMouseMove(MapControl mapControl, DVector2 mousePos, out bool redrawDone)
+		{
+			lastMouseMovePos = mousePos;
+			redrawDone = false;
+			DVector3 point = new DVector3(mousePos, SketchZAware ? GetPointHeight(mousePos) : 0d);
+
+			SketchStep step;
+			if (!mapControl.Main.SpecialKeyControls.TemporaryDisableSnapping.IsAvailable || !CurrentKeyState.IsPressed(mapControl.Main.SpecialKeyControls.TemporaryDisableSnapping))
+			{
+				var addSnapGeometries = (currentConstraint as AddPointAngleConstraint)?.GetAdditionalSnapGeometries(mapControl.MapInfo, sketch);
+				bool tracing = currentConstraint == null && isTracingEnabled && isTracingAllowed &&
+						(!mapControl.Main.SpecialKeyControls.TemporaryDisableTracing.IsAvailable || !CurrentKeyState.IsPressed(mapControl.Main.SpecialKeyControls.TemporaryDisableTracing));
+				step = SketchStepManager.DetermineSketchStep(mapControl, point, sketch.Steps, sketch.SketchSnapInfo, tracing,
+					main.FeatureEditingSettings.SnapSketch,
+					IsSnappingEnabled(allowVertexSnap),
+					IsSnappingEnabled(allowEdgeSnap),
+					true,
+					IsSnappingEnabled(allowHelpLineSnap),
+					IsSnappingEnabled(allowHelpLineSnap),
+					true,
+					addSnapGeometries,
+					this.SketchZAware, GetPointHeight, out _, out ISnapInfo best, out Snapped bestGeomSnapped, out _, out _,
+					GetSnappingHelper()
+				);
+				snapElementsHelper.UpdatePointSnap(mapControl, best, bestGeomSnapped, step.BestSnapPosition.getVec2());
+			}
+			else
+			{
+				step = new SketchStep(point, SketchSource.Viewer2D);
+				snapElementsHelper.ResetSnap();
+			}
+			currentConstraint?.ApplyConstraint(mapControl.MapInfo, this.SketchZAware ? GetPointHeight : null, sketch, ref step);
+
+			if (this.ShapeType != GeometryType.Point && this.sketch.StepCount > 0)
+			{
+				AddTemporaryMouseMovePoint(mapControl.MapInfo, step);
+				redrawDone = true;
+			}
+			RefreshGraphics();
+		}
+
 		/// <summary>
 		/// Shows the rubber-band segment to the cursor: the step is added only long enough to
 		/// rebuild the graphics, then removed, so the stored sketch never keeps it.

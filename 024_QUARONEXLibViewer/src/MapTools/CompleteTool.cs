@@ -90,7 +90,7 @@ public class CompleteTool : BaseSketchTool
 					// spatial indexes see all lines that can close an area with the sketch.
 					extent.Include(currentExtent);
 
-					geometries.Add(geom.ToPolyline());
+					geometries.Add(geom.ToPolyline(false, false));
 				}
 
 				try
@@ -123,7 +123,7 @@ public class CompleteTool : BaseSketchTool
 									// Each candidate area is cut by every existing feature in
 									// turn; an unchanged result is kept as is, otherwise only
 									// pieces still touching the sketched line survive.
-									DMultiPolygon res = DGeometry.GetPolygonComponents(ComputeDifference(mp, feature.Geometry));
+									DMultiPolygon res = DGeometry.GetPolygonComponents(GeometryOperator.ComputeDifference(mp, feature.Geometry));
 									if (ReferenceEquals(res, mp))
 										newPolygons.Add(mp);
 									else if (res != null)

@@ -22,7 +22,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsFlightLineTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.AddFlightLine, ResLibViewerImages.FlightLine, arrangeable, _button, _menuItem, true,
-                  GeometryType.PolyLine2, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
+                  GeometryType.Polyline, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
         }
@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.MapTools
                 // The highest vertex is read before CreateAdjusted so the ground sample uses the
                 // sketched heights; a null sketch gives 0.
                 var maxHeight = geometry?.MaxHeight ?? 0;
-                geometry = geometry?.CreateAdjusted(geometry?.SpatRef);
+                geometry = geometry?.CreateAdjusted(geometry?.SpatRef, ZAware);
 
                 string mapName = ResLibViewerStrings.FlightLine;
                 mapName = main.SuggestLayerName(mapName);
@@ -96,7 +96,7 @@ namespace QUARONEX.LibViewer.MapTools
             if (e.KeyCode == Keys.Delete)
             {
                 e.Handled = true;
-                main.LayerSelection.RemoveSelected();
+                main.LayerSelection.RemoveSelected(true);
             }
             else
             {

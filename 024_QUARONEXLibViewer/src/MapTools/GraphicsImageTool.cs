@@ -21,7 +21,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsImageTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.AddImage, ResLibViewerImages.ImageAdd, arrangeable, _button, _menuItem, true,
-                  SimpleGeometryType.Polygon, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology,
+                  5, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, _main.FeatureEditingSettings.CombinedSketchSymbology,
                   false, false, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
@@ -35,7 +35,7 @@ namespace QUARONEX.LibViewer.MapTools
             try
             {
                 // A null result means the file dialog was cancelled, and then no layer is added.
-                string filename = GuiHelpers.BrowseFile(ImageLoader.Default.SupportedFormatsFilter, Functions.FileFunctions.FileOp.Open, main.OtherSettings.DefaultDataDirectory, "Images");
+                string filename = GuiHelpers.BrowseFile(ImageLoader.Default.SupportedFormatsFilter, 1, main.OtherSettings.DefaultDataDirectory, "Images");
 
                 if (filename != null)
                 {
@@ -67,7 +67,7 @@ namespace QUARONEX.LibViewer.MapTools
             if (e.KeyCode == Keys.Delete)
             {
                 e.Handled = true;
-                main.LayerSelection.RemoveSelected();
+                main.LayerSelection.RemoveSelected(true);
             }
             else
             {

@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.View3D.Drawables.Components;
 using System;
 using System.IO;
 using System.Windows.Forms;
-using static QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
+using QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel;
 using Vortice.Mathematics;
 using Matrix4x4 = System.Numerics.Matrix4x4;
 
@@ -34,7 +34,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsLoadModelTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.add_model, ResLibViewerImages.add_model, arrangeable, _button, _menuItem, true,
-                  GeometryType.Point2, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
+                  GeometryType.Point, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
         }
@@ -49,7 +49,7 @@ namespace QUARONEX.LibViewer.MapTools
                 // files of tiled models.
                 string filename = GuiHelpers.BrowseFile(
                     "3D Model|*.b3dm;*.gltf;*.glb;*.dae;*.ply;*.zip;tiles.xml;tileset.json;*.tmdl|Tiled 3D Model|tiles.xml;*.zip;*.tmdl",
-                    Functions.FileFunctions.FileOp.Open, main.OtherSettings.DefaultDataDirectory,
+                    1, main.OtherSettings.DefaultDataDirectory,
                     GuiHelpers.DataFilesRestoreKey);
 
                 // A null result means the dialog was cancelled.
@@ -106,7 +106,7 @@ namespace QUARONEX.LibViewer.MapTools
             if (e.KeyCode == Keys.Delete)
             {
                 e.Handled = true;
-                main.LayerSelection.RemoveSelected();
+                main.LayerSelection.RemoveSelected(true);
             }
             else
             {

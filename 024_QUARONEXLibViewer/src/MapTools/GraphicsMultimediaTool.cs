@@ -24,7 +24,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsMultimediaTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.add_multimedia, ResLibViewerImages.multimedia, arrangeable, _button, _menuItem, true,
-                  GeometryType.Point2, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
+                  GeometryType.Point, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
         }
@@ -50,7 +50,7 @@ namespace QUARONEX.LibViewer.MapTools
                     {
                         url = Path.GetFileName(url);
                     }
-                    var layer = new MultimediaLayer(main, url, dialog.MultiLineText.Replace("\r\n", ";"),geometry as DPoint);
+                    var layer = new MultimediaLayer(main, url, dialog.MultiLineText.Replace("\r\n", ";"),geometry as DPoint, main.GraphicsSymbology.MultimediaSymbology.Create());
                     // In the 3D viewer the sketched Z becomes an absolute height, and the layer is
                     // checked there.
                     if (main.GetActiveMapControl() is ViewerControl)
@@ -75,7 +75,7 @@ namespace QUARONEX.LibViewer.MapTools
             if (e.KeyCode == Keys.Delete)
             {
                 e.Handled = true;
-                main.LayerSelection.RemoveSelected();
+                main.LayerSelection.RemoveSelected(true);
             }
             else
             {

@@ -22,7 +22,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsReferencePointTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.Add_Reference_Point, ResLibViewerImages.DrawReferencePoint, arrangeable, _button, _menuItem, true,
-                  GeometryType.Point2, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
+                  GeometryType.Point, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
         }
@@ -65,7 +65,7 @@ namespace QUARONEX.LibViewer.MapTools
                             // absolute height from the DEM.
                             if (CurrentKeyState.IsControlPressed() && main.HasDemLayersLoaded)
                             {
-                                var height = main.GetPointHeight(geom.Vec2);
+                                var height = main.GetPointHeight(geom.Vec2, -32768);
                                 // -32768 marks a height that could not be found, so the point
                                 // falls back to height 0 relative to the surface.
                                 if (height != -32768)
@@ -103,7 +103,7 @@ namespace QUARONEX.LibViewer.MapTools
             if (e.KeyCode == Keys.Delete)
             {
                 e.Handled = true;
-                main.LayerSelection.RemoveSelected();
+                main.LayerSelection.RemoveSelected(true);
             }
             else
             {

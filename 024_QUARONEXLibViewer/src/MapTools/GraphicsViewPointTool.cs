@@ -25,7 +25,7 @@ public class GraphicsViewPointTool : BaseSketchTool
 
     public GraphicsViewPointTool(MapViewerManager _main, bool arrangeable, ToolStripItem? _button, ToolStripMenuItem? _menuItem, params string[]? requiredExtensions)
         : base(_main, ResLibViewerStrings.Add_View_Point, ResLibViewerImages.GraphicsViewPointTool, arrangeable, _button,
-            _menuItem, true, GeometryType.Point, requiredExtensions: requiredExtensions)
+            _menuItem, true, GeometryType.Point, true, true, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions: requiredExtensions)
     {
         Category = ResLibViewerStrings.Graphics;
     }
@@ -46,7 +46,7 @@ public class GraphicsViewPointTool : BaseSketchTool
                     // A point picked in 3D carries an absolute Z. A point from a 2D map is
                     // relative to ground.
                     viewPointLayer.RelativeHeights = false;
-                    FlightPoint? cockpit = main.View3dExtension!.GetCurrentCockpit();
+                    FlightPoint? cockpit = main.View3dExtension!.GetCurrentCockpit(0);
                     if (cockpit != null)
                     {
                         // The cockpit's pitch is negated and its yaw turned by 180°. Example: a

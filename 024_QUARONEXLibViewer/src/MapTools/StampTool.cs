@@ -1,3 +1,4 @@
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
@@ -43,7 +44,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// </summary>
         public static bool IsGeometryTypeSupported(GeometryType geometryType)
         {
-            if (geometryType == GeometryType.Multipoint || geometryType == GeometryType.Multipolygon)
+            if (geometryType == GeometryType.MultiPoint || geometryType == GeometryType.MultiPolygon)
             {
                 return true;
             }
@@ -167,7 +168,7 @@ namespace QUARONEX.LibViewer.MapTools
                 try
                 {
                     //Erase by geometry
-                    if (main.EditedFeatureLayer.ShapeType == GeometryType.Multipolygon && CurrentKeyState.IsAltPressed())
+                    if (main.EditedFeatureLayer.ShapeType == GeometryType.MultiPolygon && CurrentKeyState.IsAltPressed())
                     {
                         IEnumerable<FeatureRow> features;
                         // With no selection the eraser acts on every feature of the layer,
@@ -187,7 +188,7 @@ namespace QUARONEX.LibViewer.MapTools
                         List<FeatureRow> featureToBeDeletedList = new List<FeatureRow>();
                         foreach (FeatureRow featureRow in features)
                         {
-                            if (GeometryOperator.Overlaps(featureRow.Geometry, eraserGeometry, GeoOpCheckMode.UseGPC))
+                            if (GeometryOperator.Overlaps(featureRow.Geometry, eraserGeometry, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 DMultiPolygon polys = DGeometry.GetPolygonComponents(GeometryOperator.ComputeDifference(featureRow.Geometry, eraserGeometry));
                                 // Features the eraser covers completely leave no polygon part and
@@ -262,6 +263,21 @@ namespace QUARONEX.LibViewer.MapTools
             }
         }
 
+
+        /// <summary>
+        /// The picked geometry as it will be stamped: scaled around the grab position fromPoint,
+        /// moved from there to toPoint and rotated around toPoint.
+        /// </summary>
+        private DGeometry GetTranformedGeometry()
+        {
+            if (geometry == null)
+                return null;
+            using var transform = new CombinedCoordTransform(
+                new OffsetScaleTransform(-fromPoint, new DVector2(scale, scale)),
+                new OffsetTransform(toPoint),
+                new RotationTransform(toPoint, rotation));
+            return geometry.CreateTransformed(transform);
+        }
 
         public override void OnKeyDown(MapControl mapControl, KeyEventArgs e)
         {
