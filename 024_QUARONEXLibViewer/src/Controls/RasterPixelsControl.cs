@@ -125,7 +125,7 @@ namespace QUARONEX.LibViewer.Controls
                                     val = RasterLevelsItem.ValueAdjustments.AdjustValue(band, val);
                                 // Float32 rasters are printed through float so the text has float
                                 // precision and no spurious double digits.
-                                if (RasterInfo.PixelType == RasterPixelType.Float32)
+                                if (RasterInfo.PixelType == RasterPixelType.PT_FLOAT)
                                     cells[r2] = "" + (float)val;
                                 else
                                     cells[r2] = "" + val;

@@ -56,7 +56,7 @@ public class AddFieldForm : Form
             }
             else if (comboBox_type.SelectedValue == null)
                 errorText = ResLibViewerStrings.You_have_to_select_a_fieldtype;
-            else if (fft == FeatureFieldType.Memo)
+            else if (fft == FeatureFieldType.String)
             {
                 bool ok = int.TryParse(textBox_length.Text, out length);
                 // Values below -1 are rejected; -1, 0 and larger pass.
@@ -92,8 +92,8 @@ public class AddFieldForm : Form
 
         // The length controls are shown only for Memo, matching the only case in which the length
         // is read.
-        label_Length.Visible = fft == FeatureFieldType.Memo;
-        textBox_length.Visible = fft == FeatureFieldType.Memo;
+        label_Length.Visible = fft == FeatureFieldType.String;
+        textBox_length.Visible = fft == FeatureFieldType.String;
     }
     
     private void button_cancel_Click(object sender, EventArgs e)

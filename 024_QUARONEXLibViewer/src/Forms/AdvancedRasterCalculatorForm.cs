@@ -808,7 +808,7 @@ namespace QUARONEX.LibViewer.Forms
 
 		private void button_Save_Click(object sender, EventArgs e)
 		{
-			string filePath = GuiHelpers.BrowseSaveFile("RasterCalculatorExpression|*.rce", "rce", null, "RasterCalculatorExpressions");
+			string filePath = GuiHelpers.BrowseSaveFile("RasterCalculatorExpression|*.rce", "rce", null, "RasterCalculatorExpressions", null);
 			if (!string.IsNullOrEmpty(filePath))
 			{
 				var sw = new System.IO.StreamWriter(filePath);

@@ -430,7 +430,7 @@ namespace QUARONEX.LibViewer.Forms
 					creator.Origin = new Setting<DVector2>(resultingRasterInfo.Origin);
 					creator.CellSize = new Setting<DVector2>(resultingRasterInfo.CellSize);
 					creator.Size = new Setting<Size>(new Size(resultingRasterInfo.Width, resultingRasterInfo.Height));
-					creator.PixelType = new Setting<RasterPixelType>(RasterPixelType.Float32);
+					creator.PixelType = new Setting<RasterPixelType>(RasterPixelType.PT_FLOAT);
 					creator.NoDataValue = new Setting<double?>(float.MinValue);
 					creator.SpatRef = new Setting<ISpatRef>(resultingRasterInfo.SpatRef);
 					string operatorCode;

@@ -325,7 +325,7 @@ namespace QUARONEX.LibViewer.Forms
                         // Commit the edits before the table is wrapped in a layer.
                         tbl.StopEditing(ProcessInfo.NoDialog, true);
 
-                        var layer = FeatureLayer.CreateFromTable(tbl, main);
+                        var layer = FeatureLayer.CreateFromTable(tbl, main, tbl.TableName);
                         main.AddLayers(new BaseLayer[] { layer });
                     }
                 }

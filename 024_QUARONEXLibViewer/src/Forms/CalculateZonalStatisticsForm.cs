@@ -136,7 +136,7 @@ namespace QUARONEX.LibViewer.Forms
                 // the size is not 0.
                 if (bufferSize <= 0)
                 {
-                    if (featLayer.ShapeType == GeometryType.Point || featLayer.ShapeType == GeometryType.Multipolygon)
+                    if (featLayer.ShapeType == GeometryType.Point || featLayer.ShapeType == GeometryType.MultiPolygon)
                     {
                         MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
                         return;
@@ -571,7 +571,7 @@ namespace QUARONEX.LibViewer.Forms
               new PredicateLayerClassifier(
                 (INode l) =>
                 l is FeatureLayer editLayer && editLayer.IsEditSessionPossible &&
-                (editLayer.ShapeType == GeometryType.Polygon || editLayer.ShapeType == GeometryType.Multipolygon || editLayer.ShapeType == GeometryType.Point)
+                (editLayer.ShapeType == GeometryType.Polygon || editLayer.ShapeType == GeometryType.MultiPolygon || editLayer.ShapeType == GeometryType.Point)
               ),
               null);
 

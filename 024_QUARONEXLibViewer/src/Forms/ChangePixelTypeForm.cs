@@ -114,7 +114,7 @@ namespace QUARONEX.LibViewer.Forms
             StretchType stretch = (StretchType)comboBox_StretchType.SelectedValue;
 
             // A layer without stretch functions falls back to a per-band min/max stretch.
-            if (stretch == StretchType.StretchFunctions && rasterLayer.StretchFunctions == null)
+            if (stretch == StretchType.Custom && rasterLayer.StretchFunctions == null)
             {
                 stretch = StretchType.MinMax;
                 sameStretch = false;
@@ -123,7 +123,7 @@ namespace QUARONEX.LibViewer.Forms
             // Default sigma factor. The text box is parsed only for the standard deviation
             // stretch.
             double f = 2;
-            if (stretch == StretchType.StdDev && !double.TryParse(textBox_stddev_factor.Text, out f))
+            if (stretch == StretchType.StandardDeviation && !double.TryParse(textBox_stddev_factor.Text, out f))
             {
                 MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_,
                     Text, icon: MessageBoxExIcon.Error);
@@ -183,7 +183,7 @@ namespace QUARONEX.LibViewer.Forms
                     // bands, so one range can cover all bands when the stretch is shared.
                     double fromValue = double.MaxValue, toValue = double.MinValue;
                     double outFromValue = 0, outToValue = 0;
-                    if (stretch != StretchType.NoStretch)
+                    if (stretch != StretchType.None)
                     {
                         if (checkBox_sameStretch.Checked)
                         {
@@ -206,7 +206,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         Action<RasterCalculatorFunction> action;
 
-                        if (stretch == StretchType.NoStretch)
+                        if (stretch == StretchType.None)
                         {
                             action =
                                 func =>
@@ -216,7 +216,7 @@ namespace QUARONEX.LibViewer.Forms
                                     func.output[0] = func.ClampToPixelType( (double) func.input[0] );
                                 };
                         }
-                        else if (stretch == StretchType.StretchFunctions)
+                        else if (stretch == StretchType.Custom)
                         {
                             // Uses the layer's transfer function at the same band index, so
                             // Transfers needs at least as many entries as the raster has bands.
@@ -382,11 +382,11 @@ namespace QUARONEX.LibViewer.Forms
         private void comboBox_StretchType_SelectedIndexChanged(object sender, EventArgs e)
         {
             textBox_stddev_factor.Visible = label_sigma.Visible =
-                ((StretchType)comboBox_StretchType.SelectedValue) == StretchType.StdDev;
+                ((StretchType)comboBox_StretchType.SelectedValue) == StretchType.StandardDeviation;
             // The shared-stretch option is hidden for stretch functions, which are applied per
             // band.
             this.checkBox_sameStretch.Visible = 
-            !(((StretchType)comboBox_StretchType.SelectedValue) == StretchType.StretchFunctions);
+            !(((StretchType)comboBox_StretchType.SelectedValue) == StretchType.Custom);
         }
 
         protected override void Dispose(bool disposing)

@@ -361,7 +361,7 @@ namespace QUARONEX.LibViewer.Forms
 			RootWrappedObjectNode layers = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup,
 				new WrappedLayerClassifiers.TypedFeatureLayerClassifier(new List<GeometryType>
 				{
-					GeometryType.Polygon, GeometryType.Line, GeometryType.Point, GeometryType.Multipoint
+					GeometryType.Polygon, GeometryType.Line, GeometryType.Point, GeometryType.MultiPoint
 				}));
 			using SelectFromTreeForm form =
 				new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, layers, SelectFromTreeMode.Multi, 1, int.MaxValue,

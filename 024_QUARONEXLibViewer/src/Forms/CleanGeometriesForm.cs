@@ -291,7 +291,7 @@ public partial class CleanGeometriesForm : Form
   {
     // The picker offers only feature layers that can enter an edit session and have one of the
     // listed shape types.
-    RootWrappedObjectNode wrappedLayersRoot = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer) this.main.LayerGroup, (IWrappedNodeClassifier) new PredicateLayerClassifier((Predicate<INode>) (l => l is FeatureLayer featureLayer && featureLayer.IsEditSessionPossible && (featureLayer.ShapeType == GeometryType.MultiPatch || featureLayer.ShapeType == GeometryType.Polyline || featureLayer.ShapeType == GeometryType.Point || featureLayer.ShapeType == GeometryType.Multipoint))), (Func<BaseLayer, IIconDrawer>) null);
+    RootWrappedObjectNode wrappedLayersRoot = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer) this.main.LayerGroup, (IWrappedNodeClassifier) new PredicateLayerClassifier((Predicate<INode>) (l => l is FeatureLayer featureLayer && featureLayer.IsEditSessionPossible && (featureLayer.ShapeType == GeometryType.MultiPatch || featureLayer.ShapeType == GeometryType.Polyline || featureLayer.ShapeType == GeometryType.Point || featureLayer.ShapeType == GeometryType.MultiPoint))), (Func<BaseLayer, IIconDrawer>) null);
     // At least one layer must be chosen, and the current selection is preselected.
     SelectFromTreeForm selectFromTreeForm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, (IWrappedObjectNode) wrappedLayersRoot, SelectFromTreeMode.MultiSelect, 1, int.MaxValue, this.featLayer);
     if (GuiHelpers.ShowDialogEx((Form) selectFromTreeForm) != DialogResult.OK)

@@ -455,7 +455,7 @@ namespace QUARONEX.LibViewer.Forms
                     if (resultShapeType == GeometryType.Polygon)
                         result = result?.GetPolygonComponents();
                     else if (resultShapeType == GeometryType.Polyline)
-                        result = result?.GetLineComponents()?.GetValidPolyline();
+                        result = result?.GetLineComponents()?.GetValidPolyline(null);
                     else if (resultShapeType == GeometryType.Point || resultShapeType == GeometryType.MultiPoint)
                         result = result?.GetPointComponents();
                         

@@ -309,7 +309,7 @@ public partial class ColumnHelpersForm : Form, IProperties
                 // Example: a string column with MaxLength 50 shows the localized type text
                 // followed by "(50)"; an unset MaxLength is -1 and shows "(-1)". Types mapped to
                 // OTHER show the CLR type name instead.
-                string fieldTypeValue = featureFieldType == FeatureFieldType.OTHER ? Column.DataType.Name : localizedFieldTypes.GetText(featureFieldType);
+                string fieldTypeValue = featureFieldType == FeatureFieldType.Other ? Column.DataType.Name : localizedFieldTypes.GetText(featureFieldType);
                 string length = Column.DataType == typeof(string) ? "(" + Column.MaxLength.ToString() + ")" : "";
                 return fieldTypeValue + length;
             }

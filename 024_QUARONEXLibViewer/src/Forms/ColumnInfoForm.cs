@@ -591,7 +591,7 @@ namespace QUARONEX.LibViewer.Forms
 
                     string result;
 
-                    if (fieldType == FeatureFieldType.OtherObject)
+                    if (fieldType == FeatureFieldType.Other)
                     {
                         result = this.Column.DataType.Name;
                     }

@@ -219,10 +219,10 @@ namespace QUARONEX.LibViewer.Forms
 								// layer's; every loop below follows that pairing.
 								ProcessGeometriesGroup<ItemWithGeometry<FeatureRow>> group2 = allGroups.Add(ProcessGeometriesHelper.CreateGroupFromFeatures(features1, false));
 								ProcessGeometriesGroup<ItemWithGeometry<FeatureRow>> group1 = allGroups.Add(ProcessGeometriesHelper.CreateGroupFromFeatures(features2, !geoAll));
-								GeoOpCheckMode check = GeometryOperator.GetOutputGeoCheckMode(GeoOpCheckMode.ValidateOutput);
+								GeoOpCheckMode check = GeometryOperator.GetOutputGeoCheckMode(GeoOpCheckMode.OutputValidate);
 								// Inputs are prepared with the output table's identical-point
 								// tolerance, the precision the results are written with.
-								allGroups.FinishAndValidate(processInfo, null, GeoOpCheckMode.ValidateOutput, ref spatialIndexOptions, featureClass.CoordinatePrecision.PointsIdenticalTol);
+								allGroups.FinishAndValidate(processInfo, null, GeoOpCheckMode.OutputValidate, ref spatialIndexOptions, featureClass.CoordinatePrecision.PointsIdenticalTol);
 								processInfo.ThrowIfCancellationRequested();
 								// Each first-layer feature counts as two steps and, with geoAll,
 								// each second-layer feature as one. With 10 and 5 features that is
@@ -340,7 +340,7 @@ namespace QUARONEX.LibViewer.Forms
 		private void button_SelectLayer1_Click(object sender, EventArgs e)
 		{
 			RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, new PredicateLayerClassifier(
-				l => (l is FeatureLayer c) && ((c.ShapeType == GeometryType.LineString) || (c.ShapeType == GeometryType.MultiPoint) ||
+				l => (l is FeatureLayer c) && ((c.ShapeType == GeometryType.Polyline) || (c.ShapeType == GeometryType.MultiPoint) ||
 				 (c.ShapeType == GeometryType.Polygon))));
 			SelectFromTreeForm form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, this.featLayer1);
 			if (form.ShowDialogEx() == DialogResult.OK)
@@ -361,7 +361,7 @@ namespace QUARONEX.LibViewer.Forms
 			if (this.featLayer1 != null)
 				classifier = new PredicateLayerClassifier(l => (l is FeatureLayer c) && (c.ShapeType.ToDimension() == this.featLayer1.ShapeType.ToDimension()));
 			else
-				classifier = new PredicateLayerClassifier(l => (l is FeatureLayer c) && ((c.ShapeType == GeometryType.LineString) || (c.ShapeType == GeometryType.MultiPoint) ||
+				classifier = new PredicateLayerClassifier(l => (l is FeatureLayer c) && ((c.ShapeType == GeometryType.Polyline) || (c.ShapeType == GeometryType.MultiPoint) ||
 				(c.ShapeType == GeometryType.Polygon)));
 			RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, classifier);
 			SelectFromTreeForm form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, this.featLayer2);

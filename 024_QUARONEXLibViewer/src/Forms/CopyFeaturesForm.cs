@@ -391,7 +391,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void button_Save_Click(object sender, EventArgs e)
         {
-            var filename = GuiHelpers.BrowseSaveFile("FieldMapping|*.fma", ".fma", null, "FieldMappings");
+            var filename = GuiHelpers.BrowseSaveFile("FieldMapping|*.fma", ".fma", null, "FieldMappings", null);
             if (!string.IsNullOrEmpty(filename))
             {
                 var mapping = GetColumnMapping();

@@ -152,7 +152,7 @@ public class CreateDensityRasterForm : Form
                 int height = Math.Max(1, (int)(extent.Height / cell_size + .99));
 
                 // uint.MaxValue is reserved as the null value, so the counts live below it.
-                RasterInformation rinfo = new(width, height, RasterPixelType.UInt32,
+                RasterInformation rinfo = new(width, height, RasterPixelType.PT_ULONG,
                     nullValue: uint.MaxValue, nBands: 1, extent.Min,
                     new DVector2(cell_size, cell_size),
                     main.SpatialReference);
@@ -293,7 +293,7 @@ public class CreateDensityRasterForm : Form
                 // The new layer shows the counts with the green-red ramp, stretched from minimum
                 // to maximum.
                 rlay.ColorRamp = ColorRampManager.Default.CheckColorRampName("green-red");
-                rlay.StretchType = StretchType.RangeMinMax;
+                rlay.StretchType = StretchType.MinMax;
                 rlay.UpdatePropertyVisibility();
                 main.AddLayers(rlay);
             }

@@ -58,7 +58,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectWayPoints_Click(object sender, EventArgs e)
         {
             // Only point layers are offered for waypoints.
-            var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new() { GeometryType.esriGeometryPoint }));
+            var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new() { GeometryType.Point }));
 
             var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, wayPointsLayer);
 
@@ -77,7 +77,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void button_SelectTracks_Click(object sender, EventArgs e)
         {
-            var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new() { GeometryType.esriGeometryPolyline }));
+            var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new() { GeometryType.Polyline }));
 
             var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, tracksLayer);
 
@@ -96,7 +96,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // Routes and tracks offer the same polyline layers, so one layer can be chosen for
             // both.
-            var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new() { GeometryType.esriGeometryPolyline }));
+            var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new() { GeometryType.Polyline }));
 
             var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, routesLayer);
 

@@ -205,7 +205,7 @@ namespace QUARONEX.LibViewer.Forms
                 // finest size on each axis wins, e.g. X sizes 0.5 and 2 give 0.5.
                 var cellSize = new DVector2(double.MaxValue, double.MaxValue);
                 Extent extent = Extent.Empty;
-                RasterPixelType pixelType = RasterPixelType.Unknown;
+                RasterPixelType pixelType = RasterPixelType.PT_UNKNOWN;
 	            RasterInformation firstRasterInformation = selectAndSortLayersUserControl1.Layers.Cast<RasterLayer>().First().RasterInfo;
                 foreach (var layer in selectAndSortLayersUserControl1.Layers.Cast<RasterLayer>())
                 {

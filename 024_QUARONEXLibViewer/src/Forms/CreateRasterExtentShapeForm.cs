@@ -211,7 +211,7 @@ namespace QUARONEX.LibViewer.Forms
                         cols.Add(DataTableHelpers.CreateColumn("Height", typeof(int), null, true));
                         cols.Add(DataTableHelpers.CreateColumn(
                             SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Shape, 
-                           SpecialColumn.Length), typeof(double),null, true));
+                           SpecialColumn.Polyline_Length), typeof(double),null, true));
 
                         // The output reference may be null if no raster supplied one.
                         rasterCatalog =

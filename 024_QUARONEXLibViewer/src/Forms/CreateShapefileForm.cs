@@ -30,15 +30,15 @@ namespace QUARONEX.LibViewer.Forms
         /// </summary>
         private static readonly FeatureFieldType[] allowedFieldTypes = [
             FeatureFieldType.String,
-            FeatureFieldType.Int32,
+            FeatureFieldType.Integer,
             FeatureFieldType.Double,
             FeatureFieldType.Float,
             FeatureFieldType.Boolean,
             FeatureFieldType.DateTime, // DateOnly, TimeOnly
-            FeatureFieldType.Byte, FeatureFieldType.SByte,
-            FeatureFieldType.Int16, FeatureFieldType.UInt16,
-            FeatureFieldType.Int64, FeatureFieldType.UInt64,
-            FeatureFieldType.UInt32,
+            FeatureFieldType.ShortInteger, FeatureFieldType.ShortInteger,
+            FeatureFieldType.ShortInteger, FeatureFieldType.Integer,
+            FeatureFieldType.LongInteger, FeatureFieldType.LongInteger,
+            FeatureFieldType.LongInteger,
         ];
 
         private void dataGridView1_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
@@ -239,14 +239,14 @@ namespace QUARONEX.LibViewer.Forms
 
             switch ((GeometryType)cbShapeType.SelectedValue)
             {
-                case GeometryType.PolyMesh:
+                case GeometryType.MultiPatch:
 
                     chkZAware.Enabled = false;
                     chkCreateGeoInfoFields.Enabled = false;
 
                     break;
 
-                case GeometryType.Undefined:
+                case GeometryType.None:
                     if (!String.IsNullOrWhiteSpace(txtFile.Text))
                     {
                         if (txtFile.Text.EndsWith(".shp", StringComparison.InvariantCultureIgnoreCase))

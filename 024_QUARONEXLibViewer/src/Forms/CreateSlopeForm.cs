@@ -174,13 +174,13 @@ namespace QUARONEX.LibViewer.Forms
                         {
                             // The returned raster is disposed so the file is closed before it is
                             // reopened as a layer below.
-                            RasterCreator.CreateSlopePerc(processInfo, input, filename, extent, RasterPixelType.Float32).Dispose();
+                            RasterCreator.CreateSlopePerc(processInfo, input, filename, extent, RasterPixelType.PT_FLOAT).Dispose();
                         }
                         else
                         {
                             // Slope in degrees never exceeds 90, so UInt8 holds it. Percent slope
                             // has no upper bound and is written as Float32.
-                            RasterCreator.CreateSlopeDegree(processInfo, input, filename, extent, RasterPixelType.UInt8).Dispose();
+                            RasterCreator.CreateSlopeDegree(processInfo, input, filename, extent, RasterPixelType.PT_UCHAR).Dispose();
                         }
                     }
                     finally

@@ -278,7 +278,7 @@ namespace QUARONEX.LibViewer.Forms
 					var info = new RasterInformation(
 						width: (int)Math.Ceiling(extent.Width / cellSize),
 						height: rasterHeight,
-						pixelType: RasterPixelType.UnsignedByte,
+						pixelType: RasterPixelType.PT_UCHAR,
 						noDataValue: null,
 						bands: 1,
 						origin: extent.Min,

@@ -44,7 +44,7 @@ namespace QUARONEX.LibViewer.Forms
 			GuiHelpers.FixDpiScalingIssues(this);
 			this.layer = layer;
 			// Layers of type NullShape have no geometry to limit, so the extent cannot be edited.
-			if (this.layer.ShapeType == GeometryType.NullShape)
+			if (this.layer.ShapeType == GeometryType.None)
 				extentControl1.Enabled = false;
 			extentControl1.Initialize(this.layer.Main, null, null, null);
 

@@ -190,9 +190,9 @@ namespace QUARONEX.LibViewer.Forms
                         {
                             outputGeometryType = GeometryType.MultiPoint;
                         }
-                        else if(outputGeometryType == GeometryType.LineString)
+                        else if(outputGeometryType == GeometryType.Polyline)
                         {
-                            outputGeometryType = GeometryType.MultiLineString;
+                            outputGeometryType = GeometryType.Polyline;
                         }
                         else if(outputGeometryType == GeometryType.Polygon)
                         {
@@ -349,7 +349,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectLayer_Click(object sender, EventArgs e)
         {
             // The picker allows None-type layers, which are attribute tables without geometry.
-            RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.MultiLineString, GeometryType.LineString, GeometryType.Point, GeometryType.MultiPoint, GeometryType.None }));
+            RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.Polyline, GeometryType.Polyline, GeometryType.Point, GeometryType.MultiPoint, GeometryType.None }));
             SelectFromTreeForm frm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, this.featLayer);
             if(frm.ShowDialogEx() == DialogResult.OK)
             {

@@ -50,7 +50,7 @@ namespace QUARONEX.LibViewer.Forms
             extentTool = new ExtentTool(main, toolStripButton_dragRect);
             extentTool.ExtentChanged += extentTool_ExtentChanged;
 
-            polygonTool = new GeometrySketchTool(main,toolStripButton_drawPoly,null,false, GeometryType.MultiPoly);
+            polygonTool = new GeometrySketchTool(main,toolStripButton_drawPoly,null,false, GeometryType.MultiPolygon);
             polygonTool.GeometrySketchedEvent += polygonTool_GeometrySketchedEvent;
 
             // An empty starting extent falls back to the layer's full map extent.

@@ -636,7 +636,7 @@ namespace QUARONEX.LibViewer.Forms
             {
                 // MBTiles takes only 1-, 3- or 4-band byte data. Any other raster must be exported
                 // as rendered colours, so the renderer option is forced on and locked.
-                if ((layer.RasterLevels.FullRasterInfo.BandCount != 1 && layer.RasterLevels.FullRasterInfo.BandCount != 3 && layer.RasterLevels.FullRasterInfo.BandCount != 4) || layer.RasterLevels.FullRasterInfo.PixelType != RasterPixelType.Byte)
+                if ((layer.RasterLevels.FullRasterInfo.BandCount != 1 && layer.RasterLevels.FullRasterInfo.BandCount != 3 && layer.RasterLevels.FullRasterInfo.BandCount != 4) || layer.RasterLevels.FullRasterInfo.PixelType != RasterPixelType.PT_UCHAR)
                 {
                     chkApplyRenderer.Checked = true;
                     chkApplyRenderer.Enabled = false;

@@ -237,7 +237,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             var layers = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>()
             {
-                GeometryType.LineString,
+                GeometryType.Polyline,
                 GeometryType.MultiPoint,
                 GeometryType.MultiPolygon,
                 GeometryType.Point

@@ -330,7 +330,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void buttonSave_Click(object sender, EventArgs e)
         {
-            var fileName = GuiHelpers.BrowseSaveFile("Filter Kernel| *.krnl", ".krnl", null, "FilterKernels");
+            var fileName = GuiHelpers.BrowseSaveFile("Filter Kernel| *.krnl", ".krnl", null, "FilterKernels", null);
             if (string.IsNullOrEmpty(fileName))
                 return;
             try

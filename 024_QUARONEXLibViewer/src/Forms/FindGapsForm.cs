@@ -139,7 +139,7 @@ namespace QUARONEX.LibViewer.Forms
                             // if no frame were set.
                             if (polys.Count > 0)
                             {
-                                extentProcessHull = GeometryOperator.ComputeUnionCascaded(polys, GeoOpCheckMode.NoCheck);
+                                extentProcessHull = GeometryOperator.ComputeUnionCascaded(polys, GeoOpCheckMode.Nothing);
                                 updateExtent = extentProcessHull.Extent;
                             }
                         }
@@ -176,7 +176,7 @@ namespace QUARONEX.LibViewer.Forms
                         }
                     }
                     // A null union leaves gaps empty, which reports "no gaps" instead of failing.
-                    DMultiPolygon result = GeometryOperator.ComputeUnionCascaded(polys2, GeoOpCheckMode.NoCheck);
+                    DMultiPolygon result = GeometryOperator.ComputeUnionCascaded(polys2, GeoOpCheckMode.Nothing);
 
                     List<DMultiPolygon> gaps = [];
 

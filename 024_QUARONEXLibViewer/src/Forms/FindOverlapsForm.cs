@@ -225,13 +225,13 @@ namespace QUARONEX.LibViewer.Forms
 
 						// setFeatureLayer ensures all layers share this type, so the first layer
 						// decides the output geometry and whether Area or Length is added.
-						if (this.featLayers[0].ShapeType == GeometryType.DMultiPolygon)
+						if (this.featLayers[0].ShapeType == GeometryType.MultiPolygon)
 						{
-							columns.Add(DataTableHelpers.CreateColumn(SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Shapefile, SpecialColumn.Area), typeof(double), null, true));
+							columns.Add(DataTableHelpers.CreateColumn(SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Shapefile, SpecialColumn.Polygon_Area), typeof(double), null, true));
 						}
 						else
 						{
-							columns.Add(DataTableHelpers.CreateColumn(SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Shapefile, SpecialColumn.Length), typeof(double), null, true));
+							columns.Add(DataTableHelpers.CreateColumn(SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Shapefile, SpecialColumn.Polyline_Length), typeof(double), null, true));
 						}
 
 						// The output uses the map's data layer reference, which is why layers in
@@ -360,7 +360,7 @@ namespace QUARONEX.LibViewer.Forms
 		{
 			RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(
 				this.main.LayerGroup,
-				new PredicateLayerClassifier(l => l is FeatureLayer fl && (fl.ShapeType == GeometryType.DMultiPolygon || fl.ShapeType == GeometryType.DPolyline)));
+				new PredicateLayerClassifier(l => l is FeatureLayer fl && (fl.ShapeType == GeometryType.MultiPolygon || fl.ShapeType == GeometryType.Polyline)));
 
 			// Preselects the current layers. The tree offers only polygon and line layers.
 			SelectFromTreeForm f = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, SelectFromTreeMode.SelectLeaves, 1, 100, this.featLayers.ToArray());

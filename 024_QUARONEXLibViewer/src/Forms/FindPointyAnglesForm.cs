@@ -234,7 +234,7 @@ namespace QUARONEX.LibViewer.Forms
                 // Editing is stopped with saving before the layer is created from the table.
                 table.StopEditing(ProcessInfo.NoDialog, true);
 
-                var layer = FeatureLayer.CreateFromTable(table, main);
+                var layer = FeatureLayer.CreateFromTable(table, main, table.TableName);
                 main.AddLayers(layer);
 
                 if (main.OtherSettings.CloseToolWindowsOnSuccess)
@@ -262,7 +262,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectLayer1_Click(object sender, EventArgs e)
         {
             var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup,
-                new PredicateLayerClassifier(l => l is FeatureLayer f && (f.ShapeType == GeometryType.Multipolygon || f.ShapeType == GeometryType.Polyline)));
+                new PredicateLayerClassifier(l => l is FeatureLayer f && (f.ShapeType == GeometryType.MultiPolygon || f.ShapeType == GeometryType.Polyline)));
 
 
             var dialog = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, SelectFromTreeMode.SingleNode, 1, int.MaxValue, featLayers?.ToArray());

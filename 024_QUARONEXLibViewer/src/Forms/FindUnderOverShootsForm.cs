@@ -121,7 +121,7 @@ namespace QUARONEX.LibViewer.Forms
 
 				outTable.StopEditing(ProcessInfo.NoDialog, true);
 
-				FeatureLayer fLayer = FeatureLayer.CreateFromTable(outTable, main);
+				FeatureLayer fLayer = FeatureLayer.CreateFromTable(outTable, main, outTable.TableName);
 				main.AddLayers(fLayer);
 
 				// Otherwise the dialog stays open so the check can be run again.

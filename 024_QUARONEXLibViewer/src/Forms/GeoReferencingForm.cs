@@ -559,7 +559,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             try
             {
-                string path = GuiHelpers.BrowseSaveFile("XML|*.xml", "xml", layer.Main.OtherSettings.DefaultDataDirectory, "RasterTransformationXmls");
+                string path = GuiHelpers.BrowseSaveFile("XML|*.xml", "xml", layer.Main.OtherSettings.DefaultDataDirectory, "RasterTransformationXmls", null);
                 if (!string.IsNullOrEmpty(path))
                 {
                     var exportImportSettings = new ExportImportSettings(System.IO.Path.GetDirectoryName(path));

@@ -83,7 +83,7 @@ namespace QUARONEX.LibViewer.Forms
                                 newFeature["File"] = System.IO.Path.GetFileName(path);
                             }
 
-                            newFeature.Geometry = ext.polygon?.GetValidMultiPolygon();
+                            newFeature.Geometry = ext.polygon?.GetValidMultiPolygon(null);
 
                             var extent = ext.extent;
                             // Empty extents still produce a row, with geometry but no coordinate
@@ -99,7 +99,7 @@ namespace QUARONEX.LibViewer.Forms
                     }
                     featureTable.StopEditing();
 
-                    var featureLayer = FeatureLayer.CreateFromTable(featureTable, main);
+                    var featureLayer = FeatureLayer.CreateFromTable(featureTable, main, featureTable.TableName);
                     main.AddLayers(featureLayer);
                 }
                 else

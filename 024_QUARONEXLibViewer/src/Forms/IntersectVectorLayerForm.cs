@@ -151,7 +151,7 @@ namespace QUARONEX.LibViewer.Forms
             geoTypes.AddRange(LocalizedEnums.Default.GetEnumLocalization<GeometryType>().GetSomeLocVals(GeometryType.Point));
             if (geometryType.ToDimension() > 0)
             {
-                geoTypes.AddRange(LocalizedEnums.Default.GetEnumLocalization<GeometryType>().GetSomeLocVals(GeometryType.MultiPolyline));
+                geoTypes.AddRange(LocalizedEnums.Default.GetEnumLocalization<GeometryType>().GetSomeLocVals(GeometryType.Polyline));
             }
             if (geometryType.ToDimension() > 1)
             {
@@ -391,7 +391,7 @@ namespace QUARONEX.LibViewer.Forms
                                                                     {
                                                                         intersection = intersection?.GetPolygonComponents();
                                                                     }
-                                                                    if (output.ShapeType == GeometryType.MultiPolyline)
+                                                                    if (output.ShapeType == GeometryType.Polyline)
                                                                     {
                                                                         intersection = intersection?.GetLineComponents();
                                                                     }
@@ -462,7 +462,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // Only polygon, line and point layers are offered. The dimension logic relies on this.
             RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup,
-              new PredicateLayerClassifier(l => l is FeatureLayer c && (c.ShapeType == GeometryType.MultiPolygon || c.ShapeType == GeometryType.MultiPolyline || c.ShapeType == GeometryType.Point)));
+              new PredicateLayerClassifier(l => l is FeatureLayer c && (c.ShapeType == GeometryType.MultiPolygon || c.ShapeType == GeometryType.Polyline || c.ShapeType == GeometryType.Point)));
             SelectFromTreeForm form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, featLayer1);
             if (form.ShowDialogEx() == DialogResult.OK)
             {
@@ -482,7 +482,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectLayer2_Click(object sender, EventArgs e)
         {
             RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup,
-              new PredicateLayerClassifier(l => l is FeatureLayer c && (c.ShapeType == GeometryType.MultiPolygon || c.ShapeType == GeometryType.MultiPolyline || c.ShapeType == GeometryType.Point)));
+              new PredicateLayerClassifier(l => l is FeatureLayer c && (c.ShapeType == GeometryType.MultiPolygon || c.ShapeType == GeometryType.Polyline || c.ShapeType == GeometryType.Point)));
             SelectFromTreeForm form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, featLayer2);
             if (form.ShowDialogEx() == DialogResult.OK)
             {

@@ -219,8 +219,8 @@ namespace QUARONEX.LibViewer.Forms
                         // declared as WGS84 and opened in the map's spatial reference.
                         SpecialColumnNames sColumnsExisting = new SpecialColumnNamesCreator(SpecialColumnNamesDefaultsType.AllColumnsExceptGeometryRowIdAndReferences)
                             {
-                                [SpecialColumn.Longitude] = "lng",
-                                [SpecialColumn.Latitude] = "lat",
+                                [SpecialColumn.Point_X] = "lng",
+                                [SpecialColumn.Point_Y] = "lat",
                             }
                             .Create();
                         // The new layer is named after the output file without its extension.

@@ -187,7 +187,7 @@ namespace QUARONEX.LibViewer.Forms
 							// so every file's values fit.
 							if (!uniqueNoDataValue)
 							{
-								pixelType = RasterPixelType.Float64;
+								pixelType = RasterPixelType.PT_DOUBLE;
 								noDataValue = RasterHelpers.GetDefaultNoDataValue(pixelType);
 							}
 						}

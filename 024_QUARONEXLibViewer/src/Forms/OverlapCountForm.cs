@@ -90,7 +90,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // Only line layers that can enter an edit session are offered as the target.
             var wrapped = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new PredicateLayerClassifier(l =>
-        l is FeatureLayer f && f.IsEditSessionPossible && f.ShapeType == GeometryType.LineString), null);
+        l is FeatureLayer f && f.IsEditSessionPossible && f.ShapeType == GeometryType.Polyline), null);
 
             var dlg = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrapped, featureLayer);
             if (dlg.ShowDialogEx() == DialogResult.OK)

@@ -200,7 +200,7 @@ namespace QUARONEX.LibViewer.Forms
                                     DVector2[] points = groups.Select(p => p.Item1).ToArray();
                                     DGeometry[] geos = GeometryOperator.ComputeVoronoiDiagram(new DMultiPoint(points.ToImmutableArray(), ft.DestSpatRef)).Geometries.ToArray();
 
-                                    var mps = geos.Select(g => g.GetPolygonComponents().GetValidMultiPolygon()).ToArray();
+                                    var mps = geos.Select(g => g.GetPolygonComponents().GetValidMultiPolygon(null)).ToArray();
                                     // Cell i is paired with groups[i], which assumes the diagram
                                     // returns its cells in the same order as the input points.
                                     for (int i = 0; i < mps.Length; i++)
@@ -221,7 +221,7 @@ namespace QUARONEX.LibViewer.Forms
                                         .ToImmutableArray(), ft.DestSpatRef, ft.ZAware));
                                     // Triangles whose polygon components come back null are
                                     // dropped instead of being written.
-                                    var mps = geos?.Geometries.Select(g => g.GetPolygonComponents()?.GetValidMultiPolygon()).Where(p => p != null).ToArray();
+                                    var mps = geos?.Geometries.Select(g => g.GetPolygonComponents()?.GetValidMultiPolygon(null)).Where(p => p != null).ToArray();
                                     if (mps != null)
                                         foreach (DMultiPolygon mp in mps)
                                         {
@@ -236,7 +236,7 @@ namespace QUARONEX.LibViewer.Forms
                                     // Repair mode is passed to the hull. A null result writes
                                     // nothing for this group.
                                     var mp = GeometryOperator.ComputeConvexHull(new DMultiPoint(groups.Select(p => p.Item1).ToImmutableArray(), ft.DestSpatRef), GeoOpCheckMode.Repair)
-                                        ?.GetPolygonComponents()?.GetValidMultiPolygon();
+                                        ?.GetPolygonComponents()?.GetValidMultiPolygon(null);
 
                                     if (mp != null)
                                     {

@@ -172,7 +172,7 @@ namespace QUARONEX.LibViewer.Forms {
                     if (dbfColNameCollisions.Count > 0)
                         MessageBoxEx.Show(string.Join(Environment.NewLine, dbfColNameCollisions), Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warn);
 
-                    FeatureLayer newLayer = FeatureLayer.CreateFromTable(destTable, main);
+                    FeatureLayer newLayer = FeatureLayer.CreateFromTable(destTable, main, destTable.TableName);
                     main.AddLayers(newLayer);
 
                     if (main.OtherSettings.CloseToolWindowsOnSuccess)

@@ -191,7 +191,7 @@ public partial class PolygonToPointForm : Form
                         MessageBoxEx.Show(string.Join(Environment.NewLine, resultFields), Text, icon: MessageBoxExIcon.Check);
                     }
 
-                    var resultLayer = FeatureLayer.CreateFromTable(outTable, main);
+                    var resultLayer = FeatureLayer.CreateFromTable(outTable, main, outTable.TableName);
 
                     main.AddLayers(resultLayer);
 

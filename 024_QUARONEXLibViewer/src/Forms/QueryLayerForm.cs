@@ -87,10 +87,10 @@ namespace QUARONEX.LibViewer.Forms
       // is checked.
       if (comboBox_type.SelectedItem is PointCoordinatesConverterEntry)
       {
-        snc[SpecialColumn.X] = comboBox_1.SelectedItem.ToString();
-        snc[SpecialColumn.Y] = comboBox_2.SelectedItem.ToString();
+        snc[SpecialColumn.Point_X] = comboBox_1.SelectedItem.ToString();
+        snc[SpecialColumn.Point_Y] = comboBox_2.SelectedItem.ToString();
         if (checkBox_zaware.Checked)
-          snc[SpecialColumn.Height] = comboBox_3.SelectedItem.ToString();
+          snc[SpecialColumn.Point_Z] = comboBox_3.SelectedItem.ToString();
 
       }
       else
@@ -105,42 +105,42 @@ namespace QUARONEX.LibViewer.Forms
         if (radioButton_Line.Checked)
         {
           if (comboBox_shapeLength.SelectedItem != null)
-            snc[SpecialColumn.ShapeLength] = comboBox_shapeLength.SelectedItem.ToString();
+            snc[SpecialColumn.Polyline_Length] = comboBox_shapeLength.SelectedItem.ToString();
           if (comboBox_shapeLengthM.SelectedItem != null)
-            snc[SpecialColumn.ShapeLengthMeter] = comboBox_shapeLengthM.SelectedItem.ToString();
+            snc[SpecialColumn.Metric_LengthM] = comboBox_shapeLengthM.SelectedItem.ToString();
           if (comboBox_shapeLengthKm.SelectedItem != null)
-            snc[SpecialColumn.ShapeLengthKilometer] = comboBox_shapeLengthKm.SelectedItem.ToString();
+            snc[SpecialColumn.Metric_LengthKm] = comboBox_shapeLengthKm.SelectedItem.ToString();
 
           if (comboBox_shapeLineCount.SelectedItem != null)
-            snc[SpecialColumn.ShapeLineCount] = comboBox_shapeLineCount.SelectedItem.ToString();
+            snc[SpecialColumn.Polyline_PartCount] = comboBox_shapeLineCount.SelectedItem.ToString();
         }
         if (radioButton_Polygon.Checked)
         {
           // For polygons, the plain length combo maps to the circumference column. The metre and
           // kilometre combos map to the same length columns as for lines.
           if (comboBox_shapeLength.SelectedItem != null)
-            snc[SpecialColumn.ShapeCircumference] = comboBox_shapeLength.SelectedItem.ToString();
+            snc[SpecialColumn.Polygon_Perimeter] = comboBox_shapeLength.SelectedItem.ToString();
           if (comboBox_shapeLengthM.SelectedItem != null)
-            snc[SpecialColumn.ShapeLengthMeter] = comboBox_shapeLengthM.SelectedItem.ToString();
+            snc[SpecialColumn.Metric_LengthM] = comboBox_shapeLengthM.SelectedItem.ToString();
           if (comboBox_shapeLengthKm.SelectedItem != null)
-            snc[SpecialColumn.ShapeLengthKilometer] = comboBox_shapeLengthKm.SelectedItem.ToString();
+            snc[SpecialColumn.Metric_LengthKm] = comboBox_shapeLengthKm.SelectedItem.ToString();
 
           if (comboBox_shapeArea.SelectedItem != null)
-            snc[SpecialColumn.ShapeArea] = comboBox_shapeArea.SelectedItem.ToString();
+            snc[SpecialColumn.Polygon_Area] = comboBox_shapeArea.SelectedItem.ToString();
           if (comboBox_shapeAreaM2.SelectedItem != null)
-            snc[SpecialColumn.ShapeAreaSquareMeter] = comboBox_shapeAreaM2.SelectedItem.ToString();
+            snc[SpecialColumn.Metric_AreaM2] = comboBox_shapeAreaM2.SelectedItem.ToString();
           if (comboBox_shapeAreaHa.SelectedItem != null)
-            snc[SpecialColumn.ShapeAreaHectare] = comboBox_shapeAreaHa.SelectedItem.ToString();
+            snc[SpecialColumn.Metric_AreaHa] = comboBox_shapeAreaHa.SelectedItem.ToString();
           if (comboBox_shapeAreaKm2.SelectedItem != null)
-            snc[SpecialColumn.ShapeAreaSquareKilometer] = comboBox_shapeAreaKm2.SelectedItem.ToString();
+            snc[SpecialColumn.Metric_AreaKm2] = comboBox_shapeAreaKm2.SelectedItem.ToString();
 
           if (comboBox_shapeOutRingCount.SelectedItem != null)
-            snc[SpecialColumn.ShapeRingCount] = comboBox_shapeOutRingCount.SelectedItem.ToString();
+            snc[SpecialColumn.Polygon_OuterRingCount] = comboBox_shapeOutRingCount.SelectedItem.ToString();
           if (comboBox_shapeInRingCount.SelectedItem != null)
-            snc[SpecialColumn.ShapeInteriorRingCount] = comboBox_shapeInRingCount.SelectedItem.ToString();
+            snc[SpecialColumn.Polygon_InnerRingCount] = comboBox_shapeInRingCount.SelectedItem.ToString();
 
           if (comboBox_shapeVertexCount.SelectedItem != null)
-            snc[SpecialColumn.ShapeVertexCount] = comboBox_shapeVertexCount.SelectedItem.ToString();
+            snc[SpecialColumn.Geometry_VertexCount] = comboBox_shapeVertexCount.SelectedItem.ToString();
         }
       }
 

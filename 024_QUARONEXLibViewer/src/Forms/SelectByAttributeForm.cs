@@ -124,7 +124,7 @@ namespace QUARONEX.LibViewer.Forms
                 // control save dialog
                 if (Control.ModifierKeys == Keys.Control)
                 {
-                    var fileName = GuiHelpers.BrowseSaveFile("WhereClause|*.WhereClause", "WhereClause", null, @"WhereClauses");
+                    var fileName = GuiHelpers.BrowseSaveFile("WhereClause|*.WhereClause", "WhereClause", null, @"WhereClauses", null);
                     if (!string.IsNullOrEmpty(fileName))
                     {
                         var stream = new StreamWriter(fileName);

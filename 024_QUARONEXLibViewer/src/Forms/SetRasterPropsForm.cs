@@ -298,7 +298,7 @@ public class SetRasterPropsForm : DockableWindow
 		{
 			this.layers.ForEach(l =>
 								{
-									if (l.StretchType == StretchType.NoStretch)
+									if (l.StretchType == StretchType.None)
 									{
 										l.StretchType = StretchType.StandardDeviation;
 									}

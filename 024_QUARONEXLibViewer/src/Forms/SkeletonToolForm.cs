@@ -172,17 +172,17 @@ namespace QUARONEX.LibViewer.Forms
                     outputSkeletonFeatTable = skeletonLoader.CreateNew(GeometryType.Polyline, false, new List<System.Data.DataColumn>()
                     {
                         DataTableHelpers.CreateColumn("SourceID", typeof(string), null, true)
-                    }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true));
+                    }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true, null, null));
                     outputRidgelineFeatTable = rigdelineLoader.CreateNew(GeometryType.Polyline, false, new List<System.Data.DataColumn>()
                     {
                         DataTableHelpers.CreateColumn("SourceID", typeof(string), null, true)
-                    }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true));
+                    }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true, null, null));
                     if (this.checkBoxSplitInput.Checked)
                     {
                         outputSplittedPolygons = FeatureTableLoader.CreateLoader(this.textBoxOutputFile.Text, "SplittedPolygons").CreateNew(GeometryType.Polygon, false, new List<System.Data.DataColumn>()
                         {
                             DataTableHelpers.CreateColumn("SourceID", typeof(string), null, true)
-                        }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true));
+                        }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true, null, null));
                     }
                     if (this.checkBoxDoWidthCheck.Checked)
                     {
@@ -191,19 +191,19 @@ namespace QUARONEX.LibViewer.Forms
                             DataTableHelpers.CreateColumn("Checked", typeof(string), null, true),
                             DataTableHelpers.CreateColumn("MinWidth", typeof(double), null, true),
                             DataTableHelpers.CreateColumn("SourceID", typeof(string), null, true)
-                        }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true));
+                        }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true, null, null));
                     }
                     // The minimum-line table exists only for the Polygon marker mode. The marker
                     // table exists whenever the width check is on.
                     if (this.checkBoxDoWidthCheck.Checked && markerIndex == 2)
                     {
-                        outputOutputMinLineFeatTable = FeatureTableLoader.CreateLoader(this.textBoxOutputFile.Text, "Min Violation Lines").CreateNew(GeometryType.MultiLineString, false, new List<System.Data.DataColumn>()
+                        outputOutputMinLineFeatTable = FeatureTableLoader.CreateLoader(this.textBoxOutputFile.Text, "Min Violation Lines").CreateNew(GeometryType.Polyline, false, new List<System.Data.DataColumn>()
                         {
                             DataTableHelpers.CreateColumn("Checked", typeof(string), null, true),
                             DataTableHelpers.CreateColumn("MinWidth", typeof(double), null, true),
                             DataTableHelpers.CreateColumn("SourceID", typeof(string), null, true),
                             DataTableHelpers.CreateColumn("SHAPE_LEN", typeof(double), null, true)
-                        }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true));
+                        }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true, null, null));
                     }
                     var hasFailed = false;
                     var failedIds = "For the following source ID no result could be generated:\n";

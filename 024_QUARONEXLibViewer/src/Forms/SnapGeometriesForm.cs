@@ -31,7 +31,7 @@ public partial class SnapGeometriesForm : Form
 
         // Only editable feature layers with line or polygon geometry are offered.
         this.selectAndSortLayersUserControl1.Initialize(this.main, this.main.LayerGroup, new QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(l => l is FeatureLayer && ((FeatureLayer)l).IsEditSessionPossible &&
-            (((FeatureLayer)l).ShapeType == GeometryType.MultiPolygon || ((FeatureLayer)l).ShapeType == GeometryType.MultiLineString || ((FeatureLayer)l).ShapeType == GeometryType.Polygon || ((FeatureLayer)l).ShapeType == GeometryType.LineString)), false);
+            (((FeatureLayer)l).ShapeType == GeometryType.MultiPolygon || ((FeatureLayer)l).ShapeType == GeometryType.Polyline || ((FeatureLayer)l).ShapeType == GeometryType.Polygon || ((FeatureLayer)l).ShapeType == GeometryType.Polyline)), false);
         HelpTopicProvider.ActiveHelp.InitHelpButton(this.btnShowHelp, this.GetType());
     }
 
@@ -103,7 +103,7 @@ public partial class SnapGeometriesForm : Form
             {
                 visited.Add(l.FeatureTable);
                 containsPolygonLayer |= l.ShapeType == GeometryType.MultiPolygon;
-                containsLineLayer |= l.ShapeType == GeometryType.MultiLineString;
+                containsLineLayer |= l.ShapeType == GeometryType.Polyline;
             }
         }
         // The groups stay alive until the method ends, because the apply step below reads their

@@ -92,7 +92,7 @@ namespace QUARONEX.LibViewer.Forms
             GeometryType sourceShapeType = inputLayer.ShapeType;
             if (useSourceOutlines)
             {
-                sourceShapeType = GeometryType.MultiLineString;
+                sourceShapeType = GeometryType.Polyline;
             }
             // Only a positive buffer switches processing to polygons. A negative buffer keeps the
             // previous type, yet the getters below still buffer whenever buffer != 0.
@@ -105,7 +105,7 @@ namespace QUARONEX.LibViewer.Forms
             GeometryType locationShapeType = joinLayer.ShapeType;
             if (useLocationOutlines)
             {
-                locationShapeType = GeometryType.MultiLineString;
+                locationShapeType = GeometryType.Polyline;
             }
 
             // The using block disposes the groups on every exit, including the early return when
@@ -353,7 +353,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void button_SelectInput_Click(object sender, EventArgs e)
         {
-            var rn = BaseLayer.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.MultiLineString, GeometryType.LineString, GeometryType.Point, GeometryType.MultiPoint }));
+            var rn = BaseLayer.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.Polyline, GeometryType.Polyline, GeometryType.Point, GeometryType.MultiPoint }));
             SelectFromTreeForm treeForm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rn, inputLayer);
             if (treeForm.ShowDialogEx() == DialogResult.OK)
             {
@@ -392,7 +392,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void button_selectJoinLayer_Click(object sender, EventArgs e)
         {
-            var rn = BaseLayer.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.MultiLineString, GeometryType.LineString, GeometryType.Point, GeometryType.MultiPoint }));
+            var rn = BaseLayer.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.Polyline, GeometryType.Polyline, GeometryType.Point, GeometryType.MultiPoint }));
             SelectFromTreeForm treeForm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rn, joinLayer);
             if (treeForm.ShowDialogEx() == DialogResult.OK)
             {

@@ -206,15 +206,15 @@ namespace QUARONEX.LibViewer.Forms
         {
             switch (symbologyPart)
             {
-                case SymbologyPart.FillSymbol: return ResLibViewerStrings.Fill_Symbol;
-                case SymbologyPart.LineSymbol: return ResLibViewerStrings.Line_Symbol;
+                case SymbologyPart.FillBrush: return ResLibViewerStrings.Fill_Symbol;
+                case SymbologyPart.LinePen: return ResLibViewerStrings.Line_Symbol;
                 case SymbologyPart.PointSymbol: return ResLibViewerStrings.Point_Symbol;
-                case SymbologyPart.LabelSymbol: return ResLibViewerStrings.Label_Symbol;
-                case SymbologyPart.PointSymbol3d: return ResLibViewerStrings.Point_Symbol_3D;
-                case SymbologyPart.LabelSymbol3d: return ResLibViewerStrings.Label_Style_3D;
-                case SymbologyPart.SurfaceTopFactory: return ResLibViewerStrings.Top_Material_3D;
-                case SymbologyPart.SurfaceSideFactory: return ResLibViewerStrings.Side_Material_3D;
-                case SymbologyPart.LineSymbol3d: return ResLibViewerStrings.Line_Symbol_3D;
+                case SymbologyPart.Labeling: return ResLibViewerStrings.Label_Symbol;
+                case SymbologyPart.PointSymbol3D: return ResLibViewerStrings.Point_Symbol_3D;
+                case SymbologyPart.LabelPlacement3D: return ResLibViewerStrings.Label_Style_3D;
+                case SymbologyPart.TopMaterial3D: return ResLibViewerStrings.Top_Material_3D;
+                case SymbologyPart.SideMaterial3D: return ResLibViewerStrings.Side_Material_3D;
+                case SymbologyPart.LineSymbol3D: return ResLibViewerStrings.Line_Symbol_3D;
             }
             // Parts not listed above get the generic header.
             return ResLibViewerStrings.Symbol;
@@ -329,13 +329,13 @@ namespace QUARONEX.LibViewer.Forms
         SymbologyPart getSymbologyPart(int columnIndex)
         {
             // Column layout: 0 is Value, 1 is Name, and symbol columns start at 2 in
-            // symbologyColumns order. Any index outside that range maps to SymbologyPart.Invalid.
+            // symbologyColumns order. Any index outside that range maps to SymbologyPart.None.
             columnIndex -= 2;
             if (columnIndex >= 0 && columnIndex < symbologyColumns.Length)
             {
                 return symbologyColumns[columnIndex].SymbologyPart;
             }
-            return SymbologyPart.Invalid;
+            return SymbologyPart.None;
         }
 
         public void SymbolsChanged(EditSymbologyHelper helper)

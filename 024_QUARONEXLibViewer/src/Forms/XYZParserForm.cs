@@ -415,7 +415,7 @@ namespace QUARONEX.LibViewer.Forms
                     // band of this raster.
                     using (DataRaster r2 = RasterCreator.CreateTmpRaster(
                         new RasterInformation(
-                            raster, RasterPixelType.Float32, 0, rasterInfo.BandCount)))
+                            raster, RasterPixelType.PT_FLOAT, 0, rasterInfo.BandCount)))
                     {
                         int ib = 0;
                         int zB = 0, cB = 0, rB = 0, gB = 0, bB = 0;
@@ -535,7 +535,7 @@ namespace QUARONEX.LibViewer.Forms
             return new RasterInformation(
                 width2,
                 height2,
-                RasterPixelType.Float32,
+                RasterPixelType.PT_FLOAT,
                 noDataValue,
                 bandCount,
                 topLeft,
@@ -561,7 +561,7 @@ namespace QUARONEX.LibViewer.Forms
                 {
                     using (DataRaster r2 = RasterCreator.CreateTmpRaster(
                         new RasterInformation(
-                            raster, RasterPixelType.Float32, 0, rasterInfo.BandCount)))
+                            raster, RasterPixelType.PT_FLOAT, 0, rasterInfo.BandCount)))
                     {
                         if (useZ)
                         {

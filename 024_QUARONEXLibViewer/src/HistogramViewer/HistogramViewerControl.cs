@@ -231,7 +231,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 		public void Init(HistogramViewerManager manager)
 		{
 			histogramViewerManager = manager;
-			mapControl1.Init(manager, null, null, null, null, "MapViewer");
+			mapControl1.Init(manager, null, null, null, null, "MapViewer", 0);
 			manager.AddMapControl(this);
 			HistogramLayer = new PolygonLayer(manager, "histogram", null, Symbology.GetDefaultPolygonSymbology("histogram", Color.LightBlue, Color.LightBlue));
 			manager.AddGraphicsLayers(false, HistogramLayer);

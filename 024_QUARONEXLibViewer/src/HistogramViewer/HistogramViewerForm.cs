@@ -231,21 +231,21 @@ namespace QUARONEX.LibViewer.HistogramViewer
 
 		private void InitToolsAndLayerStates()
 		{
-			var panTool = new PanTool(manager, false, toolStripButton_Pan);
+			var panTool = new PanTool(manager, false, toolStripButton_Pan, null);
 			manager.SetOtherTool(panTool, manager.SpecialKeyControls.InstantPan);
-			new ZoomInTool(manager, false, toolStripButton_ZoomIn);
-			new ZoomOutTool(manager, false, toolStripButton_ZoomOut);
+			new ZoomInTool(manager, false, toolStripButton_ZoomIn, null);
+			new ZoomOutTool(manager, false, toolStripButton_ZoomOut, null);
 
-			LastExtentCommand = new MapCommands.LastExtentCommand(manager, false, toolStripButton_lastExtent);
-			NextExtentCommand = new MapCommands.NextExtentCommand(manager, false, toolStripButton_nextExtent);
-			ZoomToFullExtentCommand = new MapCommands.ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent);
+			LastExtentCommand = new MapCommands.LastExtentCommand(manager, false, toolStripButton_lastExtent, null);
+			NextExtentCommand = new MapCommands.NextExtentCommand(manager, false, toolStripButton_nextExtent, null);
+			ZoomToFullExtentCommand = new MapCommands.ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent, null);
 			if (TransferFunctions != null)
 			{
 				// When curves are editable, the edit tool starts active. Otherwise the pan tool
 				// does, and the editing controls are hidden.
 				var graphicsEditTool = new TransferFunctionTool(manager, toolStripButton_EditFunction, null, manager.TargetRange, manager.TargetMin);
 				graphicsEditTool.Activate();
-				new TransferFunctionThresholdTool(manager, toolStripButtonThreshold);
+				new TransferFunctionThresholdTool(manager, toolStripButtonThreshold, null);
 
 				// Restores the session's grid choice. CheckedChanged fires only if this differs
 				// from the designer value.

@@ -76,7 +76,7 @@ public class TopoCheckViewerForm : Form
 
     this.CheckFormIconAndTabOrder(TabOrderManager.TabScheme.AcrossFirst);
 
-    mapControl.Init(this.manager, _tree, _nodeCheckBox, _nodeStateIcon, _nodeTextBox, "MapViewer");
+    mapControl.Init(this.manager, _tree, _nodeCheckBox, _nodeStateIcon, _nodeTextBox, "MapViewer", 0);
     this.manager.AddMapControl(mapControl);
 
     InitTools();
@@ -113,13 +113,13 @@ public class TopoCheckViewerForm : Form
 
   private void InitTools()
   {
-    manager.SetOtherTool(new PanTool(manager, false, toolStripButton_Pan), manager.SpecialKeyControls.InstantPan);
-    new ZoomInTool(manager, false, toolStripButton_ZoomIn);
-    new ZoomOutTool(manager, false, toolStripButton_ZoomOut);
-    lastExtentCommand = new LastExtentCommand(manager, false, toolStripButton_lastExtent);
-    nextExtentCommand = new NextExtentCommand(manager, false, toolStripButton_nextExtent);
-    zoomToFullExtentCommand = new ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent);
-    LayerSelectTool tool = new LayerSelectTool(manager, false, toolStripButton_LayerSelect);
+    manager.SetOtherTool(new PanTool(manager, false, toolStripButton_Pan, null), manager.SpecialKeyControls.InstantPan);
+    new ZoomInTool(manager, false, toolStripButton_ZoomIn, null);
+    new ZoomOutTool(manager, false, toolStripButton_ZoomOut, null);
+    lastExtentCommand = new LastExtentCommand(manager, false, toolStripButton_lastExtent, null);
+    nextExtentCommand = new NextExtentCommand(manager, false, toolStripButton_nextExtent, null);
+    zoomToFullExtentCommand = new ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent, null);
+    LayerSelectTool tool = new LayerSelectTool(manager, false, toolStripButton_LayerSelect, null);
     // Layer selection is the active tool when the dialog opens.
     tool.Activate();
 

@@ -92,34 +92,34 @@ namespace QUARONEX.LibViewer.ViewerForms
         private void InitTools()
         {
             // initiate tools
-            PanTool pt = new PanTool(manager, false, toolStripButton_Pan);
+            PanTool pt = new PanTool(manager, false, toolStripButton_Pan, null);
             // Pan is also bound to the InstantPan special key, so it can be used without selecting
             // its button.
             mapControl.Main.SetOtherTool(pt, manager.SpecialKeyControls.InstantPan);
             // Only the manager and button are passed in; no reference to the tool is kept here.
-            new ZoomInTool(manager, false, toolStripButton_ZoomIn);
-            new ZoomOutTool(manager, false, toolStripButton_ZoomOut);
-            lastExtentCommand = new LastExtentCommand(manager, false, toolStripButton_lastExtent);
-            nextExtentCommand = new NextExtentCommand(manager, false, toolStripButton_nextExtent);
-            zoomToFullExtentCommand = new ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent);
-            new IdentifyTool(manager, false, toolStripButton_Identify);
+            new ZoomInTool(manager, false, toolStripButton_ZoomIn, null);
+            new ZoomOutTool(manager, false, toolStripButton_ZoomOut, null);
+            lastExtentCommand = new LastExtentCommand(manager, false, toolStripButton_lastExtent, null);
+            nextExtentCommand = new NextExtentCommand(manager, false, toolStripButton_nextExtent, null);
+            zoomToFullExtentCommand = new ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent, null);
+            new IdentifyTool(manager, false, toolStripButton_Identify, null);
 
             // save diagram 
             new ExportMapCommand(manager,
-                ResLibViewerStrings.ExportDiagram, false, toolStripButton_ExportDiagram);
+                ResLibViewerStrings.ExportDiagram, false, toolStripButton_ExportDiagram, null);
 
             #region Initiate Graphic Tools
-            new GraphicsEditTool(manager, false, toolStripButton_EditGraphicsTool);
-            new GraphicsPointTool(manager, false, toolStripButton_DrawPoint);
-            new GraphicsLineTool(manager, false, toolStripButton_DrawLine);
-            new GraphicsRectangleTool(manager, false, toolStripButton_DrawRectangle);
-            new GraphicsPolygonTool(manager, false, toolStripButton_DrawPolygon);
-            new GraphicsEllipseTool(manager, false, toolStripButton_DrawCircle);
-            new GraphicsLabelTool(manager, false, toolStripButton_AddTextLabel);
-            new GraphicsImageTool(manager, false, toolStripButton_AddImage);
-            new ShowGraphicsSymbologyPropertiesCommand(manager, false, toolStripButton_GraphicsSymbology);
-            undoCommand = new UndoCommand(manager, false, toolStripButton_Undo);
-            redoCommand = new RedoCommand(manager, false, toolStripButton_Redo);
+            new GraphicsEditTool(manager, false, toolStripButton_EditGraphicsTool, null);
+            new GraphicsPointTool(manager, false, toolStripButton_DrawPoint, null);
+            new GraphicsLineTool(manager, false, toolStripButton_DrawLine, null);
+            new GraphicsRectangleTool(manager, false, toolStripButton_DrawRectangle, null);
+            new GraphicsPolygonTool(manager, false, toolStripButton_DrawPolygon, null);
+            new GraphicsEllipseTool(manager, false, toolStripButton_DrawCircle, null);
+            new GraphicsLabelTool(manager, false, toolStripButton_AddTextLabel, null);
+            new GraphicsImageTool(manager, false, toolStripButton_AddImage, null);
+            new ShowGraphicsSymbologyPropertiesCommand(manager, false, toolStripButton_GraphicsSymbology, null);
+            undoCommand = new UndoCommand(manager, false, toolStripButton_Undo, null);
+            redoCommand = new RedoCommand(manager, false, toolStripButton_Redo, null);
             #endregion
 
             // Both strips are registered after every tool and command has been bound to its

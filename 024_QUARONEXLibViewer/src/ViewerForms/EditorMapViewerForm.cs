@@ -51,7 +51,7 @@ namespace QUARONEX.LibViewer.ViewerForms
             GuiHelpers.CheckFormIconAndTabOrder(this, TabOrderManager.TabScheme.ColumnWise);
             // The control is bound to the tree and its node controls before being registered with
             // the manager.
-            mapControl.Init(this.manager, _tree, _nodeCheckBox, _nodeStateIcon, _nodeTextBox, "MapViewer");
+            mapControl.Init(this.manager, _tree, _nodeCheckBox, _nodeStateIcon, _nodeTextBox, "MapViewer", 0);
             this.manager.AddMapControl(mapControl);
             this.InitTools();
             // Runs after the control and tools are set up, so the extent history starts from the
@@ -92,33 +92,33 @@ namespace QUARONEX.LibViewer.ViewerForms
         private void InitTools()
         {
             // Pan is registered through SetOtherTool together with the InstantPan key control.
-            manager.SetOtherTool(new MapTools.PanTool(manager, false, toolStripButton_Pan), manager.SpecialKeyControls.InstantPan);
-            var zIn = new MapTools.ZoomInTool(manager, false, toolStripButton_ZoomIn);
-            var zOut = new MapTools.ZoomOutTool(manager, false, toolStripButton_ZoomOut);
-            lastExtentCommand = new MapCommands.LastExtentCommand(manager, false, toolStripButton_lastExtent);
-            nextExtentCommand = new MapCommands.NextExtentCommand(manager, false, toolStripButton_nextExtent);
-            zoomToFullExtentCommand = new MapCommands.ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent);
+            manager.SetOtherTool(new MapTools.PanTool(manager, false, toolStripButton_Pan, null), manager.SpecialKeyControls.InstantPan);
+            var zIn = new MapTools.ZoomInTool(manager, false, toolStripButton_ZoomIn, null);
+            var zOut = new MapTools.ZoomOutTool(manager, false, toolStripButton_ZoomOut, null);
+            lastExtentCommand = new MapCommands.LastExtentCommand(manager, false, toolStripButton_lastExtent, null);
+            nextExtentCommand = new MapCommands.NextExtentCommand(manager, false, toolStripButton_nextExtent, null);
+            zoomToFullExtentCommand = new MapCommands.ZoomToFullExtentCommand(manager, false, toolStripButton_FullExtent, null);
 
-            undoCommand = new MapCommands.UndoCommand(manager, false, toolStripButton_Undo);
-            redoCommand = new MapCommands.RedoCommand(manager, false, toolStripButton_Redo);
-            var id = new MapTools.IdentifyTool(manager, false, toolStripButton_Identify);
-            var export = new MapCommands.ExportMapCommand(manager, ResLibViewerStrings.Export_Map, false, toolStripButton_ExportMap);
+            undoCommand = new MapCommands.UndoCommand(manager, false, toolStripButton_Undo, null);
+            redoCommand = new MapCommands.RedoCommand(manager, false, toolStripButton_Redo, null);
+            var id = new MapTools.IdentifyTool(manager, false, toolStripButton_Identify, null);
+            var export = new MapCommands.ExportMapCommand(manager, ResLibViewerStrings.Export_Map, false, toolStripButton_ExportMap, null);
 
-            var showAttributes = new MapCommands.ShowSelectedFeaturesAttributesCommand(manager, false, toolStripButton_ShowAttributes);
-            var selectFeatures = new MapTools.FeatureSelectTool(manager, false, toolStripButton_Select);
-            var clearSelection = new MapCommands.ClearFeatureSelectionCommand(manager, false, toolStripButton_ClearSelection);
-            var zoomToFeatureSelection = new MapCommands.ZoomToFeatureSelectionCommand(manager, false, toolStripButton_zoomtoselection);
-            var startEditing = new MapCommands.StartFeatureEditingCommand(manager, false, toolStripButton_StartEditing);
-            var stopEditing = new MapCommands.StopFeatureEditingCommand(manager, false, toolStripButton_StopEditing);
+            var showAttributes = new MapCommands.ShowSelectedFeaturesAttributesCommand(manager, false, toolStripButton_ShowAttributes, null);
+            var selectFeatures = new MapTools.FeatureSelectTool(manager, false, toolStripButton_Select, null);
+            var clearSelection = new MapCommands.ClearFeatureSelectionCommand(manager, false, toolStripButton_ClearSelection, null);
+            var zoomToFeatureSelection = new MapCommands.ZoomToFeatureSelectionCommand(manager, false, toolStripButton_zoomtoselection, null);
+            var startEditing = new MapCommands.StartFeatureEditingCommand(manager, false, toolStripButton_StartEditing, null);
+            var stopEditing = new MapCommands.StopFeatureEditingCommand(manager, false, toolStripButton_StopEditing, null);
             var editedLayer = new MapCommands.EditedLayerCommand(manager, false, editedLayerToolStripDropDownButton1);
 
-            var featureSketchTool = new MapTools.FeatureSketchTool(manager, false, toolStripButton_SketchTool);
-            var featureEditTool = new MapTools.FeatureEditTool(manager, false, toolStripButton_EditTool);
+            var featureSketchTool = new MapTools.FeatureSketchTool(manager, false, toolStripButton_SketchTool, null);
+            var featureEditTool = new MapTools.FeatureEditTool(manager, false, toolStripButton_EditTool, null);
 
-            var copySelFeatures = new MapCommands.CopySelectedFeaturesCommand(manager, false, toolStripButton_CopySelectedFeatures);
-            var cutFeatures = new MapTools.CutTool(manager, false, toolStripButton_CutTool);
-            var addArea = new MapTools.AddAreaTool(manager, false, toolStripButton_AddArea);
-            var smooth = new MapCommands.SmoothSelectedFeaturesCommand(manager, false, toolStripButton_Smooth);
+            var copySelFeatures = new MapCommands.CopySelectedFeaturesCommand(manager, false, toolStripButton_CopySelectedFeatures, null);
+            var cutFeatures = new MapTools.CutTool(manager, false, toolStripButton_CutTool, null);
+            var addArea = new MapTools.AddAreaTool(manager, false, toolStripButton_AddArea, null);
+            var smooth = new MapCommands.SmoothSelectedFeaturesCommand(manager, false, toolStripButton_Smooth, null);
 
             this.manager.SepVisManager.AddToolStrip(this.myToolStrip1);
             this.manager.SepVisManager.AddToolStrip(this.myToolStrip_Feature);

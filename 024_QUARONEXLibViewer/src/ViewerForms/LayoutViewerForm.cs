@@ -49,7 +49,7 @@ public partial class LayoutViewerForm : Form
 			
 		GuiHelpers.CheckFormIconAndTabOrder(this, TabOrderManager.TabScheme.RightDown);
 
-		this.mapControl.Init(this.manager, this._tree, this._nodeCheckBox, this._nodeStateIcon, this._nodeTextBox, "LayoutViewer");
+		this.mapControl.Init(this.manager, this._tree, this._nodeCheckBox, this._nodeStateIcon, this._nodeTextBox, "LayoutViewer", 0);
 
 		manager.AddMapControl(this.mapControl);
 
@@ -122,49 +122,49 @@ public partial class LayoutViewerForm : Form
 		this.toolStripButton_Save.Visible = this.manager.AppConfig.IsExtensionEnabled("AddData");
 		this.toolStripButton_SaveAs.Visible = this.manager.AppConfig.IsExtensionEnabled("AddData");
 			
-		var instantPanTool = new PanTool(this.manager, false, this.toolStripButton_Pan);
+		var instantPanTool = new PanTool(this.manager, false, this.toolStripButton_Pan, null);
 		// The same pan tool is also bound to the instant-pan special key, so panning works while
 		// another tool is active.
 		this.mapControl.Main.SetOtherTool(instantPanTool, this.manager.SpecialKeyControls.InstantPan);
 
-		new ZoomInTool(this.manager, false, this.toolStripButton_ZoomIn);
-		new ZoomOutTool(this.manager, false, this.toolStripButton_ZoomOut);
-		this.lastExtentCommand = new LastExtentCommand(this.manager, false, this.toolStripButton_lastExtent);
-		this.nextExtentCommand = new NextExtentCommand(this.manager, false, this.toolStripButton_nextExtent);
-		this.zoomToFullExtentCommand = new ZoomToFullExtentCommand(this.manager, false, this.toolStripButton_FullExtent);
+		new ZoomInTool(this.manager, false, this.toolStripButton_ZoomIn, null);
+		new ZoomOutTool(this.manager, false, this.toolStripButton_ZoomOut, null);
+		this.lastExtentCommand = new LastExtentCommand(this.manager, false, this.toolStripButton_lastExtent, null);
+		this.nextExtentCommand = new NextExtentCommand(this.manager, false, this.toolStripButton_nextExtent, null);
+		this.zoomToFullExtentCommand = new ZoomToFullExtentCommand(this.manager, false, this.toolStripButton_FullExtent, null);
 
-		new MapControlLayerPanTool(this.manager, false, this.toolStripButton_MapControlLayer);
-		new MapControlLayerZoomInTool(this.manager, false, this.toolStripButton_ZoomInMapControlLayer);
-		new MapControlLayerZoomOutTool(this.manager, false, this.toolStripButton_ZoomOutMapControlLayer);
+		new MapControlLayerPanTool(this.manager, false, this.toolStripButton_MapControlLayer, null);
+		new MapControlLayerZoomInTool(this.manager, false, this.toolStripButton_ZoomInMapControlLayer, null);
+		new MapControlLayerZoomOutTool(this.manager, false, this.toolStripButton_ZoomOutMapControlLayer, null);
 
-		new GraphicsEditTool(this.manager, false, this.toolStripButton_EditGraphicsTool);
-		new GraphicsRotationTool(this.manager, false, this.toolStripButton_rotate);
-		new GraphicsPointTool(this.manager, false, this.toolStripButton_DrawPoint);
-		new GraphicsLineTool(this.manager, false, this.toolStripButton_DrawLine);
-		new GraphicsRectangleTool(this.manager, false, this.toolStripButton_DrawRectangle);
-		new GraphicsPolygonTool(this.manager, false, this.toolStripButton_DrawPolygon);
+		new GraphicsEditTool(this.manager, false, this.toolStripButton_EditGraphicsTool, null);
+		new GraphicsRotationTool(this.manager, false, this.toolStripButton_rotate, null);
+		new GraphicsPointTool(this.manager, false, this.toolStripButton_DrawPoint, null);
+		new GraphicsLineTool(this.manager, false, this.toolStripButton_DrawLine, null);
+		new GraphicsRectangleTool(this.manager, false, this.toolStripButton_DrawRectangle, null);
+		new GraphicsPolygonTool(this.manager, false, this.toolStripButton_DrawPolygon, null);
 
-		new GraphicsEllipseTool(this.manager, false, this.toolStripButton_DrawCircle);
-		new GraphicsLabelTool(this.manager, false, this.toolStripButton_AddTextLabel);
-		new GraphicsTextBlockTool(this.manager, false, this.toolStripButton_AddTextBlock);
-		new GraphicsImageTool(this.manager, false, this.toolStripButton_AddImage);
-		new AddMapControlLayerTool(this.manager, false, this.toolStripButton_AddMap);
-		new AddLegendLayerTool(this.manager, false, this.toolStripButton_AddLegend);
+		new GraphicsEllipseTool(this.manager, false, this.toolStripButton_DrawCircle, null);
+		new GraphicsLabelTool(this.manager, false, this.toolStripButton_AddTextLabel, null);
+		new GraphicsTextBlockTool(this.manager, false, this.toolStripButton_AddTextBlock, null);
+		new GraphicsImageTool(this.manager, false, this.toolStripButton_AddImage, null);
+		new AddMapControlLayerTool(this.manager, false, this.toolStripButton_AddMap, null);
+		new AddLegendLayerTool(this.manager, false, this.toolStripButton_AddLegend, null);
 		new AddGridCommand(this.manager, false, this.toolStripButton_AddGrid, null, 0.01);
 		new GraphicsFeatureAttributeTool(this.manager, false, this.toolStripButton_AddFeatureAttributeLayer, null, "AddData");
 		new GraphicsFeatureAttributeBlockTool(this.manager, false, this.toolStripButton_AddFeatureAttributeBlock, null, "AddData");
-		new NorthArrowTool(this.manager, false, this.toolStripButton_AddNorthArrow);
+		new NorthArrowTool(this.manager, false, this.toolStripButton_AddNorthArrow, null);
 			
-		new ShowGraphicsSymbologyPropertiesCommand(this.manager, false, this.toolStripButton_GraphicsSymbology);
+		new ShowGraphicsSymbologyPropertiesCommand(this.manager, false, this.toolStripButton_GraphicsSymbology, null);
 
-		this.undoCommand = new UndoCommand(this.manager, false, this.toolStripButton_Undo);
-		this.redoCommand = new RedoCommand(this.manager, false, this.toolStripButton_Redo);
+		this.undoCommand = new UndoCommand(this.manager, false, this.toolStripButton_Undo, null);
+		this.redoCommand = new RedoCommand(this.manager, false, this.toolStripButton_Redo, null);
 		new FeatureSelectInLayoutTool(this.manager, false, this.toolStripButtonSelectFeatures, null, "AddData");
 		new ClearFeatureSelectionInLayoutCommand(this.manager, false, this.toolStripButtonClearFeatureSelection, null, "AddData");
 
-		new PrintCommand(this, false, this.toolStripButton_Print);
-		new PrintToFileCommand(this, false, this.toolStripButton_ExportPrint);
-		new PosterPrintCommand(this, false, this.toolStripButton_PosterPrint);
+		new PrintCommand(this, false, this.toolStripButton_Print, null);
+		new PrintToFileCommand(this, false, this.toolStripButton_ExportPrint, null);
+		new PosterPrintCommand(this, false, this.toolStripButton_PosterPrint, null);
 		new BatchPrintCommand(this, false, this.toolStripButton_BatchPrintFeatureClass, null, "AddData");
 		new BatchPrintLayersCommand(this, false, this.toolStripMenuItemBatchPrintLayers, null, "AddData");
 
