@@ -4,7 +4,7 @@ namespace QUARONEX.LibGo.CoordinateSystems
 {
     public static class UnitHelpers
     {
-        public static bool IsMetricMeasure(UnitLengthAbbr unit)
+        public static bool IsMetricMeasure(this UnitLengthAbbr unit)
         {
             switch (unit)
             {
@@ -22,7 +22,7 @@ namespace QUARONEX.LibGo.CoordinateSystems
             }
         }
 
-        public static bool IsMetricMeasure(UnitAreaAbbr unit)
+        public static bool IsMetricMeasure(this UnitAreaAbbr unit)
         {
             switch (unit)
             {

@@ -41,7 +41,7 @@ namespace QUARONEX.LibViewer.Controls
          this.DoubleBuffered = true;
 
          vertexSymbology = new Symbology() { LinePen = MultiPen.Create("Simple Red Dashed", null, SimpleSinglePen.Create(Color.Red, 1f, [3, 2])) };
-         labelSymbology = new Symbology() { Labeling = Labeling.Create("slope", string.Empty, vertexSymbology.Labeling.Font, Color.Red, ContentAlignment.TopCenter, 0f, 0f, TextAlignment.WrapParagraph, false, Color.White, Color.Black, false, true, Color.White, 2, 0) };
+         labelSymbology = new Symbology() { Labeling = Labeling.Create("slope", string.Empty, vertexSymbology.Labeling.Font, Color.Red, ContentAlignment.TopCenter, 0f, 0f, TextAlignment.Center, false, Color.White, Color.Black, false, true, Color.White, 2, 0) };
 
          mouseRect = new ShapeElement("Mouse Height", null, null);
       }
@@ -198,7 +198,7 @@ namespace QUARONEX.LibViewer.Controls
             {
                for (int j = i; j < mapPoints.Length; j++)
                {
-                  var ml = new DLine([mapPoints[i - 1], mapPoints[i], mapPoints[j]]);
+                  var ml = new DLine([mapPoints[i - 1], mapPoints[i], mapPoints[j]], this.origSpatRef);
                   var profil = this.main.GetProfileLine(ml, this.origSpatRef);
                   // Requires the profile to have at least two vertices.
                   var firstVertXdiff = Math.Abs(profil.VertexX[1] - profil.VertexX[0]);
@@ -220,7 +220,7 @@ namespace QUARONEX.LibViewer.Controls
 
                         // Depends on mapInfo set by the preceding DrawProfile call, so labels must
                         // only be requested while painting.
-                        divideBy10 = length / (50 * mapInfo.PixelPerMapUnitX);
+                        divideBy10 = length / (50 / mapInfo.CellSize.X);
                         if (dvx > dx * divideBy10) // minimum dx for measuring. Otherwise too noisy 
                         {
                            slopes.Add(dvy / dvx * 100);
@@ -237,12 +237,12 @@ namespace QUARONEX.LibViewer.Controls
                         const int k = 10;
                         // The smallest and largest values are trimmed before averaging, then the
                         // mean is scaled by the first step relative to half the line width.
-                        var slope = MathHelper.Average(slopes
+                        var slope = QUARONEX.LibGo.Helpers.MathEx.Mean(slopes
                                                            .SkipWhile((x, i) => ((i < k && x < 0) || (i - 1 > slopes.Count - k)))
-                                                           .TakeWhile((x, i) => ((i < slopes.Count - k && x > 0) || (i - 1 < k)))) * firstVertXdiff / (ml.Extent.Width / 2);
+                                                           .TakeWhile((x, i) => ((i < slopes.Count - k && x > 0) || (i - 1 < k))).ToArray()) * firstVertXdiff / (ml.Extent.Width / 2);
 
                         var pos = profil.Geometry.Center();
-                        yield return new LabelElement("label slope", tmpMapPoints => new LabelElementPoint(pos, (float)slope, slope >= 0d, 3, 1, 0), labelSymbology);
+                        yield return new LabelElement("label slope", slope.ToString("0.#") + " %", new DPoint(pos, null), labelSymbology);
                      }
                   }
                }
@@ -273,6 +273,38 @@ namespace QUARONEX.LibViewer.Controls
             lastX = e.X;
             lastY = e.Y;
             this.contextMenuStrip.Show(this, e.X, e.Y);
+         }
+      }
+
+      /// <summary>
+      /// Adds a graphics point on the map where the line passes the profile position at which the
+      /// menu was opened.
+      /// </summary>
+      private void toolStripMenuItem_AddPoint_Click(object sender, System.EventArgs e)
+      {
+         if (profileShape == null || mapInfo == null || mapPoints.Length < 2)
+         {
+            return;
+         }
+         var extent = profileShape.geometry.Extent;
+         mapInfo.PixelToMap(lastX, lastY, out double profileX, out _);
+         // The profile position as a share of the line's length, walked along its segments.
+         double distance = Math.Clamp((profileX - extent.Min.X) / extent.Width, 0, 1) * length;
+         DVector2 point = mapPoints[^1];
+         for (int i = 1; i < mapPoints.Length; i++)
+         {
+            double segmentLength = (mapPoints[i] - mapPoints[i - 1]).Length();
+            if (distance <= segmentLength && segmentLength > 0)
+            {
+               point = mapPoints[i - 1] + (mapPoints[i] - mapPoints[i - 1]) * (distance / segmentLength);
+               break;
+            }
+            distance -= segmentLength;
+         }
+         string name = main.SuggestLayerName(ResLibViewerStrings.Point);
+         if (!string.IsNullOrEmpty(name))
+         {
+            main.AddGraphicsLayers(new QUARONEX.LibViewer.Layer.PointLayer(main, name, new DPoint(point, origSpatRef), main.GraphicsSymbology.PointSymbology.Create()));
          }
       }
 

@@ -334,7 +334,7 @@ namespace QUARONEX.LibViewer.Forms {
             // type.
             var layersRoot = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(
                  main.LayerGroup,
-                new WrappedLayerClassifiers.PredicateLayerClassifier(
+                new Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(
                     l => l is FeatureLayer fLy && fLy.IsEditSessionPossible &&
                          fLy.ShapeType == GeometryType.DMultiPolygon),
                 null);

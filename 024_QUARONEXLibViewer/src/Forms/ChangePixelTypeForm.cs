@@ -287,7 +287,7 @@ namespace QUARONEX.LibViewer.Forms
 
                     using (RasterCalculator rc = new RasterCalculator(ric, functions))
                     {
-                        createdRaster = rc.ComputeRaster(info, createdFilePath);
+                        createdRaster = rc.ComputeRaster(info, createdFilePath, RasterCreationOptions.Default);
                     }
                 }
                 finally

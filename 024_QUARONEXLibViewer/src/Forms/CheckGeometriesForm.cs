@@ -359,7 +359,7 @@ namespace QUARONEX.LibViewer.Forms
 		private void button_SelectLayer_Click(object sender, EventArgs e)
 		{
 			RootWrappedObjectNode layers = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup,
-				new WrappedLayerClassifiers.TypedFeatureLayerClassifier(new List<GeometryType>
+				new Helpers.WrappedLayerClassifiers.TypedFeatureLayerClassifier(new List<GeometryType>
 				{
 					GeometryType.Polygon, GeometryType.Line, GeometryType.Point, GeometryType.MultiPoint
 				}));

@@ -420,7 +420,7 @@ namespace QUARONEX.LibViewer.Forms
                 {
                     resultList.Clear();
 
-                    foreach (var item2 in filtererGroup2.GetPreparedIntersecting(geom1, ref spatialIndexOptions))
+                    foreach (var item2 in filtererGroup2.GetPreparedIntersecting(geom1, in spatialIndexOptions))
                     {
                         resultList.Add(item2.Geometry);
                     }

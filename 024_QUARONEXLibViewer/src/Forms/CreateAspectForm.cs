@@ -204,7 +204,7 @@ namespace QUARONEX.LibViewer.Forms
 
                 // Both arguments are passed by ref, so the raster's Extent must be a field or a
                 // variable, not a property.
-                if( !Extent.Intersects( ref extent, ref fullRaster.Extent ) )
+                if( !Extent.Intersects( in extent, in fullRaster.Extent ) )
                 {
                     MessageBoxEx.Show( ResLibViewerStrings.Selected_Extent_does_not_intersect_the_DEM,
                                        this.Text,
@@ -226,7 +226,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         // The returned raster is disposed at once; the layer is reopened from the
                         // written file below.
-                        RasterCreator.CreateAspect(process, fullRaster, file, extent).Dispose();
+                        RasterCreator.CreateAspect(process, fullRaster, file, extent, RasterCreationOptions.Default).Dispose();
                     }
                     finally
                     {
@@ -263,7 +263,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectLayer_Click( object sender, EventArgs e )
         {
             LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.RootWrappedObjectNode root = LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot( this.main.LayerGroup,
-                                                                                                                                                                                    new WrappedLayerClassifiers.SingleBandRasterClassifier( ),
+                                                                                                                                                                                    new Helpers.WrappedLayerClassifiers.SingleBandRasterClassifier( ),
                                                                                                                                                                                     null );
 
             var form = new QUARONEX.LibGo.WinForms.TreeViewAdv.SelectFromTreeForm( ResLibViewerStrings.Select_Layer,

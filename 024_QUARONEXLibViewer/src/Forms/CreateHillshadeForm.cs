@@ -335,7 +335,7 @@ public class CreateHillshadeForm : Form, IProperties
     private void button_SelectLayer_Click(object sender, EventArgs e)
     {
         // The tree lists only single-band rasters. The current layer is preselected.
-        var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new WrappedLayerClassifiers.SingleBandRasterClassifier());
+        var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new Helpers.WrappedLayerClassifiers.SingleBandRasterClassifier());
         var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, rasterLayer);
         if (form.ShowDialogEx() == DialogResult.OK)
         {

@@ -177,7 +177,7 @@ namespace QUARONEX.LibViewer.Forms
 				return;
 			}
 
-			if (!Extent.Intersects(ref extent, ref rasterLayer.RasterLevels.FullRasterInfo.Extent))
+			if (!Extent.Intersects(in extent, in rasterLayer.RasterLevels.FullRasterInfo.Extent))
 			{
 				MessageBoxEx.Show(ResLibViewerStrings.Selected_Extent_does_not_intersect_the_DEM, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
 				return;

@@ -116,7 +116,7 @@ namespace QUARONEX.LibViewer.Forms
 
                 // create special column names object
 
-                var specialColumnNames = SpecialColumns.SpecialColumnNames.CreateDefault(SpecialColumns.SpecialColumnNamesDefaultsType.GeoPackage);
+                var specialColumnNames = LibGo.Data.Feature.SpecialColumns.SpecialColumnNames.CreateDefault(LibGo.Data.Feature.SpecialColumns.SpecialColumnNamesDefaultsType.GeoPackage);
 
                 // set up the field descriptions
 

@@ -154,7 +154,7 @@ namespace QUARONEX.LibViewer.Forms
 
                 DataRaster input = this.rasterLayer.RasterLevels.GetFullRaster();
 
-                if (!Extent.Intersects(ref extent, ref input.Extent))
+                if (!Extent.Intersects(in extent, in input.Extent))
                 {
                     MessageBoxEx.Show(ResLibViewerStrings.Selected_Extent_does_not_intersect_the_DEM, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Information);
                     return;
@@ -174,13 +174,13 @@ namespace QUARONEX.LibViewer.Forms
                         {
                             // The returned raster is disposed so the file is closed before it is
                             // reopened as a layer below.
-                            RasterCreator.CreateSlopePerc(processInfo, input, filename, extent, RasterPixelType.PT_FLOAT).Dispose();
+                            RasterCreator.CreateSlopePerc(processInfo, input, filename, extent, RasterPixelType.PT_FLOAT, RasterCreationOptions.Default).Dispose();
                         }
                         else
                         {
                             // Slope in degrees never exceeds 90, so UInt8 holds it. Percent slope
                             // has no upper bound and is written as Float32.
-                            RasterCreator.CreateSlopeDegree(processInfo, input, filename, extent, RasterPixelType.PT_UCHAR).Dispose();
+                            RasterCreator.CreateSlopeDegree(processInfo, input, filename, extent, RasterPixelType.PT_UCHAR, RasterCreationOptions.Default).Dispose();
                         }
                     }
                     finally

@@ -20,6 +20,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using D_Geom = QUARONEX.LibGo.Vector.GeometryType;
 
 namespace QUARONEX.LibViewer.Forms
 {
@@ -98,7 +99,7 @@ namespace QUARONEX.LibViewer.Forms
           attributes.Add(layer.FeatureTable.Columns[attribute]);
 
         // do intersection checks
-        if (layer.ShapeType.ToDimension() == D_Dim.Two)
+        if (layer.ShapeType.ToDimension() == 2)
         {
           // The checked items must be cast to the same enum type that setLayer bound for this
           // layer's dimension, or the cast throws.
@@ -377,7 +378,7 @@ namespace QUARONEX.LibViewer.Forms
               && !ignores.Contains(c.ColumnName.ToLower()));
         }
 
-        if (this.layer.ShapeType.ToDimension() == D_Dim.Two)
+        if (this.layer.ShapeType.ToDimension() == 2)
         {
           // The contact kinds offered depend on the layer's dimension. Only Line starts checked
           // for polygons, and only EndToStart for lines.

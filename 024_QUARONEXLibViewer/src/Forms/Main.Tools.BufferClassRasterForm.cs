@@ -88,7 +88,7 @@ public class BufferClassRasterForm : Form
 
 			using (ProcessInfo.Create(out var pi, this.Text))
 			{
-				var rasterImage = RasterCreator.CreateBufferedVersion(pi, dataRaster, this.textBox_output.Text, null, win, wsize);
+				var rasterImage = RasterCreator.CreateBufferedVersion(pi, dataRaster, this.textBox_output.Text, null, win, wsize, RasterCreationOptions.Default);
 				// Only the written file is needed; the layer is opened again from the output path
 				// below.
 				rasterImage.Dispose();

@@ -41,12 +41,12 @@ namespace QUARONEX.LibViewer.Forms
         {
             InitializeComponent();
             this.FixDpiScalingIssues();
-            this.comboBox_lenUnit.DisplayMember = nameof(LocalizedEnumDescription.Name);
-            this.comboBox_lenUnit.ValueMember = nameof(LocalizedEnumDescription.Value);
-            this.comboBox_arUnit.DisplayMember = nameof(LocalizedEnumDescription.Name);
-            this.comboBox_arUnit.ValueMember = nameof(LocalizedEnumDescription.Value);
-            this.comboBox_periUnit.DisplayMember = nameof(LocalizedEnumDescription.Name);
-            this.comboBox_periUnit.ValueMember = nameof(LocalizedEnumDescription.Value);
+            this.comboBox_lenUnit.DisplayMember = nameof(LocVal<object>.Name);
+            this.comboBox_lenUnit.ValueMember = nameof(LocVal<object>.Value);
+            this.comboBox_arUnit.DisplayMember = nameof(LocVal<object>.Name);
+            this.comboBox_arUnit.ValueMember = nameof(LocVal<object>.Value);
+            this.comboBox_periUnit.DisplayMember = nameof(LocVal<object>.Name);
+            this.comboBox_periUnit.ValueMember = nameof(LocVal<object>.Value);
 
             this.measureTool = measureTool;
             this.main = measureTool.Main;

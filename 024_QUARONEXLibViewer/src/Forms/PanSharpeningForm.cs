@@ -58,7 +58,7 @@ namespace QUARONEX.LibViewer.Forms
 
       // Extents are compared in raw coordinates, which is only meaningful after the spatial
       // reference check.
-      if (!Extent.Intersects(ref this.rasterLayer.RasterInfo.Extent, ref this.colorRasterLayer.RasterInfo.Extent)) {
+      if (!Extent.Intersects(in this.rasterLayer.RasterInfo.Extent, in this.colorRasterLayer.RasterInfo.Extent)) {
         MessageBoxEx.Show(ResLibViewerStrings.No_overlaps_found_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
         return;
       }

@@ -306,7 +306,7 @@ namespace QUARONEX.LibViewer.Forms
                             Extent geomExtent = geom.Extent;
                             // Features that do not overlap the raster are skipped without touching
                             // any band.
-                            Extent extent = Extent.Intersect(ref geomExtent, ref outputRaster.Extent);
+                            Extent extent = Extent.Intersect(in geomExtent, in outputRaster.Extent);
                             if (!extent.isEmpty)
                             {
                                 for (int b = 0; b < outputRaster.BandCount; b++)

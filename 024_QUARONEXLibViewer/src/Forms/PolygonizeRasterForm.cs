@@ -124,7 +124,7 @@ namespace QUARONEX.LibViewer.Forms {
       main.SuspendDrawing();
       main.EnterLock();
       try {
-        if (!Extent.Intersects(ref extent, ref rasterLayer.RasterLevels.FullRasterInfo.Extent)) {
+        if (!Extent.Intersects(in extent, in rasterLayer.RasterLevels.FullRasterInfo.Extent)) {
           MessageBoxEx.Show(ResLibViewerStrings.Specified_extent_does_not_intersect_raster_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
           return;
         }

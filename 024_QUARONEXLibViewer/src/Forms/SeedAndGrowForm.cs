@@ -438,7 +438,7 @@ namespace QUARONEX.LibViewer.Forms
                 // both flags and searches the full raster extent.
                 if ((preview || viewExtent) && main.GetActiveOrFirstMapControl() != null)
                 {
-                    limit = Extent.Intersect(ref main.GetActiveOrFirstMapControl().MapInfo.Extent, ref raster.Extent);
+                    limit = Extent.Intersect(in main.GetActiveOrFirstMapControl().MapInfo.Extent, in raster.Extent);
                 }
                 else
                 {

@@ -177,7 +177,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectLayer_Click(object sender, EventArgs e)
         {
             RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup,
-                new WrappedLayerClassifiers.RasterLayerClassifier(null));
+                new Helpers.WrappedLayerClassifiers.RasterLayerClassifier(null));
             SelectFromTreeForm form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer,
                 root, rasterLayer);
             if (GuiHelpers.ShowDialogEx(form) == DialogResult.OK)

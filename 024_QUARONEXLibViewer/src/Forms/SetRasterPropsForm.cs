@@ -224,7 +224,7 @@ public class SetRasterPropsForm : DockableWindow
 
 	private void button_SelectLayer_Click(object? sender, EventArgs e)
 	{
-		var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, new WrappedLayerClassifiers.RasterLayerClassifier());
+		var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, new Helpers.WrappedLayerClassifiers.RasterLayerClassifier());
 		var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, SelectFromTreeMode.MultiSelect, 0, int.MaxValue, this.layers);
 		// ReSharper disable once ConvertIfStatementToSwitchStatement
 		if (GuiHelpers.ShowDialogEx(form) == DialogResult.OK)

@@ -100,7 +100,7 @@ namespace QUARONEX.LibViewer.Forms
         }
         private void button_SelectRaster_Click(object sender, EventArgs e)
         {
-            var list = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new WrappedLayerClassifiers.RasterLayerClassifier(rl => rl.BandCount > 1));
+            var list = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new Helpers.WrappedLayerClassifiers.RasterLayerClassifier(rl => rl.BandCount > 1));
             var f = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, list, rasterLayer);
             if (GuiHelpers.ShowDialogEx(f) == DialogResult.OK)
                 SetRaster(f.SelectedObject as RasterLayer);

@@ -276,7 +276,7 @@ namespace QUARONEX.LibViewer.Forms
                             vecs,
                             zValues,
                             rasterInformation,
-                            this.textBox_output.Text);
+                            this.textBox_output.Text, RasterCreationOptions.Default);
                     }
                     else
                     {

@@ -150,7 +150,7 @@ public static class TopologyCheck
 			var altraster = new List<RasterLayer>();
 			foreach (var l in layer.Main.RasterLayers)
 			{
-				if (Extent.Intersects(ref l.ProjectedLevels.FullRasterInfo.Extent, ref checkExtent2))
+				if (Extent.Intersects(in l.ProjectedLevels.FullRasterInfo.Extent, in checkExtent2))
 				{
 					altraster.Add(l);
 				}

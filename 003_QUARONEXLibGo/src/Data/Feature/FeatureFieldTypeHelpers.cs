@@ -5,7 +5,7 @@ namespace QUARONEX.LibGo.Data.Feature
 		/// <summary>
 		/// Maps a field type to its .NET column type; unknown kinds map to object.
 		/// </summary>
-		public static Type GetDataType(FeatureFieldType fieldType)
+		public static Type GetDataType(this FeatureFieldType fieldType)
 		{
 			switch (fieldType)
 			{
@@ -36,7 +36,7 @@ namespace QUARONEX.LibGo.Data.Feature
 		/// Inverse of GetDataType for the listed types; any other type, including object, maps to
 		/// Other, so the round trip is not exact.
 		/// </summary>
-		public static FeatureFieldType GetFieldType(Type dataType)
+		public static FeatureFieldType GetFieldType(this Type dataType)
 		{
 			if (dataType == typeof(bool))
 				return FeatureFieldType.Boolean;
