@@ -515,7 +515,7 @@ namespace QUARONEX.LibGo.WinForms
         }
 
         /// <summary>checks the handle of the form if the icon is the default one (and if so) replaces it with the LibGo Window icon, also checks the TAB order</summary>
-        public static void CheckFormIconAndTabOrder(Form form, TabOrderManager.TabScheme tabScheme = TabOrderManager.TabScheme.AcrossFirst)
+        public static void CheckFormIconAndTabOrder(this Form form, TabOrderManager.TabScheme tabScheme = TabOrderManager.TabScheme.AcrossFirst)
         {
             if (defaultFormIcon != null)
             {
@@ -541,7 +541,7 @@ namespace QUARONEX.LibGo.WinForms
         public static bool HideSizeGripForAuto = true;
 
         /// <summary>sets the TAB order of form</summary>
-        public static void CheckTabOrder(Control container, TabOrderManager.TabScheme tabScheme = TabOrderManager.TabScheme.AcrossFirst)
+        public static void CheckTabOrder(this Control container, TabOrderManager.TabScheme tabScheme = TabOrderManager.TabScheme.AcrossFirst)
         {
             try
             {

@@ -7,7 +7,7 @@ namespace QUARONEX.LibGo.Collections;
 /// returns how many items were added or removed and raises <see cref="SelectionChanged"/> when
 /// that count is above zero.
 /// </summary>
-public class Selection<T> : IEnumerable<T>
+public class Selection<T> : IReadOnlyCollection<T>
 {
     public readonly OrderedUniqueLinkedList<T> InternalList = new OrderedUniqueLinkedList<T>();
 

@@ -185,7 +185,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
             return HasHelpTopic(relatedType.FullName, subTopic);
         }
 
-        public bool HasHelpTopic(string mainTopic, string subTopic)
+        public bool HasHelpTopic(string mainTopic, string subTopic = null)
         {
             // A null main topic would produce a null key, which Dictionary.ContainsKey rejects
             // with an exception.
@@ -219,7 +219,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
             ShowHelpTopic(parentForm, relatedType.FullName, subTopic);
         }
 
-        public void ShowHelpTopic(Form parentForm, string mainTopic, string subTopic)
+        public void ShowHelpTopic(Form parentForm, string mainTopic, string subTopic = null)
         {
             if (mainTopic == null)
                 return;

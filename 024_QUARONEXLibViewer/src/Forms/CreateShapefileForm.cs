@@ -202,7 +202,7 @@ namespace QUARONEX.LibViewer.Forms
                 {
                     // add in the spatial columns if asked
 
-                    var missing = specialColumnNames.GetMissingGeometryColumns(columns, shapeType, zAware);
+                    var missing = specialColumnNames.GetMissingGeometryColumns(columns, shapeType, zAware, true);
                     if ((missing != null) && (missing.Count > 0))
                     {
                         columns.AddRange(missing);

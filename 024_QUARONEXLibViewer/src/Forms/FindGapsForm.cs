@@ -226,7 +226,7 @@ namespace QUARONEX.LibViewer.Forms
                     var dataColumns = new List<DataColumn>();
                     // Both attribute columns are created, but the loop below sets only geometry.
                     dataColumns.Add(DataTableHelpers.CreateColumn("Checked", typeof(string), null, true, 50));
-                    dataColumns.Add(DataTableHelpers.CreateColumn(LibGo.Data.Feature.SpecialColumns.SpecialColumnNames.GetDefault(LibGo.Data.Feature.SpecialColumns.SpecialColumnNamesDefaultsType.Area), typeof(double), null, true));
+                    dataColumns.Add(DataTableHelpers.CreateColumn(LibGo.Data.Feature.SpecialColumns.SpecialColumnNames.GetDefault(LibGo.Data.Feature.SpecialColumns.SpecialColumnNamesDefaultsType.Shapefile, LibGo.Data.Feature.SpecialColumns.SpecialColumn.Polygon_Area), typeof(double), null, true));
                     var table = FeatureTableLoader.CreateLoader(textBox_file.Text)
                                                 .CreateNew(GeometryType.Polygon, false, dataColumns,
                                                     this.main.DataLayerSpatialReference,

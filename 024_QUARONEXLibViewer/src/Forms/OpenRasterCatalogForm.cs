@@ -208,7 +208,7 @@ namespace QUARONEX.LibViewer.Forms
 
 						main.AddLayers(rasterCatalog);
 
-						foreach (var control in main.MapControls.OfType<QUARONEX.LibViewer.Forms.MapControl>())
+						foreach (var control in main.MapControls.OfType<QUARONEX.LibViewer.MapControl>())
 						{
 							control.SetExpanded(rasterCatalog, true);
 						}

@@ -34,8 +34,8 @@ namespace QUARONEX.LibViewer.Forms
 
             this.main = main;
 
-            comboBoxRelation.DisplayMember = nameof(LocalizedEnumValue.Name);
-            comboBoxRelation.ValueMember = nameof(LocalizedEnumValue.Value);
+            comboBoxRelation.DisplayMember = nameof(LocVal<object>.Name);
+            comboBoxRelation.ValueMember = nameof(LocVal<object>.Value);
             comboBoxRelation.DataSource = LocalizedEnums.Default.GetEnumLocalization<GeometryRelation>().GetLocVals();
 
             HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());

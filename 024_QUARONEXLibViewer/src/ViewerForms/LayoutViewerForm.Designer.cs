@@ -95,7 +95,7 @@ partial class LayoutViewerForm
 		this.toolStripButton_Help = new System.Windows.Forms.ToolStripButton();
 		this.toolStripPanel_Top = new System.Windows.Forms.ToolStripPanel();
 		this.toolStripPanel_Bottom = new System.Windows.Forms.ToolStripPanel();
-		this.mapControl = new QUARONEX.LibViewer.ViewerForms.MapControl();
+		this.mapControl = new QUARONEX.LibViewer.MapControl();
 		this.statusStrip1 = new System.Windows.Forms.StatusStrip();
 		this.toolStripStatusLabelXY = new System.Windows.Forms.ToolStripStatusLabel();
 		this.toolStripStatusLabelPageInfo = new System.Windows.Forms.ToolStripStatusLabel();
