@@ -143,7 +143,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 				pictureBox_ramp.Visible = true;
 				pictureBox_ramp.Image = new Bitmap(pictureBox_ramp.Width, pictureBox_ramp.Height, PixelFormat.Format32bppArgb);
 				var g = Graphics.FromImage(pictureBox_ramp.Image);
-				g.FillRectangle(Helpers.DrawingHelpers.TranspBrush, 0, 0, pictureBox_ramp.Image.Width, pictureBox_ramp.Image.Height);
+				g.FillRectangle(LibGo.WinForms.Helpers.DrawingHelpers.TranspBrush, 0, 0, pictureBox_ramp.Image.Width, pictureBox_ramp.Image.Height);
 				Span<double> cols = stackalloc double[4];
 				for (int i = 0; i < pictureBox_ramp.Height; i++)
 				{
@@ -263,7 +263,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 			{
 				pictureBox_preview.Image = new Bitmap(pictureBox_preview.Width, pictureBox_preview.Height, PixelFormat.Format32bppArgb);
 				var g = Graphics.FromImage(pictureBox_preview.Image);
-				g.FillRectangle(Helpers.DrawingHelpers.TranspBrush, 0, 0, pictureBox_preview.Image.Width, pictureBox_preview.Image.Height);
+				g.FillRectangle(LibGo.WinForms.Helpers.DrawingHelpers.TranspBrush, 0, 0, pictureBox_preview.Image.Width, pictureBox_preview.Image.Height);
 				var bandFun = TransferFunction.Create();
 				// There is one color per preview column across the visible X extent, so the
 				// preview lines up with the histogram axis.
@@ -278,7 +278,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 				g.Dispose();
 				pictureBox_ramp.Image = new Bitmap(pictureBox_ramp.Width, pictureBox_ramp.Height, PixelFormat.Format32bppArgb);
 				g = Graphics.FromImage(pictureBox_ramp.Image);
-				g.FillRectangle(Helpers.DrawingHelpers.TranspBrush, 0, 0, pictureBox_ramp.Image.Width, pictureBox_ramp.Image.Height);
+				g.FillRectangle(LibGo.WinForms.Helpers.DrawingHelpers.TranspBrush, 0, 0, pictureBox_ramp.Image.Width, pictureBox_ramp.Image.Height);
 				// diff is map units per ramp row, and row yy shows value Max.Y - yy*diff. An
 				// extent height of 1 over 100 rows gives 0.01 per row.
 				diff = mapControl1.MapInfo.Extent.Height / pictureBox_ramp.Height;
