@@ -148,7 +148,7 @@ public static class RasterHelpers
     }
 
 
-    public static double GetDefaultNoDataValue(RasterPixelType pixelType)
+    public static double GetDefaultNoDataValue(this RasterPixelType pixelType)
     {
         switch (pixelType)
         {
@@ -580,7 +580,7 @@ public static class RasterHelpers
         }
     }
 
-    public static UniqueList<Index2> GetPixelsAlongLine(RasterInformation rasterInfo, DPolyline line)
+    public static UniqueList<Index2> GetPixelsAlongLine(this RasterInformation rasterInfo, DPolyline line)
     {
         // A line that cannot be reprojected into the raster's reference system, or that does not
         // reproject to a polyline, gives an empty result. Shared segment endpoints are

@@ -466,17 +466,17 @@ namespace QUARONEX.LibGo.Vector
 
         public abstract DPoint ToPoint(bool multiSingleOnly, bool throwException);
 
-        public abstract DMultiPoint ToMultiPoint(bool multiSingleOnly, bool throwException);
+        public abstract DMultiPoint ToMultiPoint(bool multiSingleOnly, bool throwException = false);
 
         public abstract DLine ToLine(bool multiSingleOnly, bool throwException);
 
-        public abstract DPolyline ToPolyline(bool multiSingleOnly, bool throwException);
+        public abstract DPolyline ToPolyline(bool multiSingleOnly = false, bool throwException = false);
 
         public abstract DRing ToRing(bool multiSingleOnly, bool throwException);
 
         public abstract DSinglePolygon ToSinglePolygon(bool multiSingleOnly, bool throwException);
 
-        public abstract DMultiPolygon ToMultiPolygon(bool multiSingleOnly, bool throwException);
+        public abstract DMultiPolygon ToMultiPolygon(bool multiSingleOnly, bool throwException = false);
 
         public abstract DEnvelope ToEnvelope(bool multiSingleOnly, bool throwException);
 

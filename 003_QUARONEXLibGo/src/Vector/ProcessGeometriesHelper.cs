@@ -76,7 +76,7 @@ public static partial class ProcessGeometriesHelper
     /// was passed to this argument.</param>
     /// <returns>Created group.</returns>
     public static ProcessGeometriesGroup<TI> CreateGroupEx<T, TI>(
-        IReadOnlyCollection<T> items, Func<T, TI> getItem,
+        this IReadOnlyCollection<T> items, Func<T, TI> getItem,
         bool onlyProcessIntersectingWithOtherGroup = false, bool addMissingVerticesWithinGroup = true, bool checkIntersectionsWithLaterGroups = true)
         where TI : ItemGeometry
     {

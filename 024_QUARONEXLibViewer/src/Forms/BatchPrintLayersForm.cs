@@ -51,7 +51,7 @@ namespace QUARONEX.LibViewer.Forms
         // ReSharper disable once UnusedParameter.Local
         private void button_SelectLayer_Click(object sender, System.EventArgs e)
         {
-            var rootNode = parentManager.LayerGroup.getWrappedLayersRoot(new LayerClassifier());
+            var rootNode = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(parentManager.LayerGroup, new LayerClassifier());
             var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.PredicateMultiple, 2, 1000, layers);
             // The earlier choice is passed in above as the preselection and then cleared here, so
             // cancelling the picker leaves no layers and OK will then refuse with a warning.
@@ -173,7 +173,7 @@ namespace QUARONEX.LibViewer.Forms
         private void buttonSelectLayerLabels_Click(object sender, System.EventArgs e)
         {
             // This compares exact types, so subclasses of TextLayer are not offered.
-            var rootNode = layoutMapViewerManager.GraphicsGroup.getWrappedLayersRoot(new PredicateLayerClassifier(l => l.GetType() == typeof(TextLayer)));
+            var rootNode = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(layoutMapViewerManager.GraphicsGroup, new PredicateLayerClassifier(l => l.GetType() == typeof(TextLayer)));
             var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.PredicateMultiple, 0, 1000, labelLayers);
             // Cancelling the picker leaves labelLayers null, and it is passed to BatchPrintLayers
             // like that.

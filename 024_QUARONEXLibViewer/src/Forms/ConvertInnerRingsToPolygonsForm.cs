@@ -170,7 +170,7 @@ namespace QUARONEX.LibViewer.Forms
                 }
                 if (counter > 0)
                 {
-                    var layer = FeatureLayer.CreateFromTable(dest, main);
+                    var layer = FeatureLayer.CreateFromTable(dest, main, dest.TableName);
                     main.AddLayers(layer);
                     MessageBoxEx.Show(string.Format(ResLibViewerStrings._0__features_created_, counter), Text, MessageBoxExButtons.OK, MessageBoxExIcon.Info);
                 }

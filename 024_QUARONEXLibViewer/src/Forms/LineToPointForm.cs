@@ -212,7 +212,7 @@ namespace QUARONEX.LibViewer.Forms
 						MessageBoxEx.Show(string.Join(Environment.NewLine, problems), this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
 					}
 
-					var newLayer = FeatureLayer.CreateFromTable(newTable, main);
+					var newLayer = FeatureLayer.CreateFromTable(newTable, main, newTable.TableName);
 					main.AddLayers(newLayer);
 
 					// Without this setting, the dialog stays open for another run.

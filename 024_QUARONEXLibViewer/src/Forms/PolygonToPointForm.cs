@@ -219,7 +219,7 @@ public partial class PolygonToPointForm : Form
     private void button_SelectLayer_Click(object sender, EventArgs e)
     {
         // The classifier limits the choice to polygon feature layers.
-        RootWrappedObjectNode cs = this.main.LayerGroup.getWrappedLayersRoot(new PolygonFeatureLayerClassifier(), null);
+        RootWrappedObjectNode cs = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, new PolygonFeatureLayerClassifier(), null);
 
         var shell = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, cs, featLayer);
 

@@ -353,7 +353,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void button_SelectInput_Click(object sender, EventArgs e)
         {
-            var rn = BaseLayer.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.Polyline, GeometryType.Polyline, GeometryType.Point, GeometryType.MultiPoint }));
+            var rn = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.Polyline, GeometryType.Polyline, GeometryType.Point, GeometryType.MultiPoint }));
             SelectFromTreeForm treeForm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rn, inputLayer);
             if (treeForm.ShowDialogEx() == DialogResult.OK)
             {
@@ -392,7 +392,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void button_selectJoinLayer_Click(object sender, EventArgs e)
         {
-            var rn = BaseLayer.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.Polyline, GeometryType.Polyline, GeometryType.Point, GeometryType.MultiPoint }));
+            var rn = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>() { GeometryType.MultiPolygon, GeometryType.Polygon, GeometryType.Polyline, GeometryType.Polyline, GeometryType.Point, GeometryType.MultiPoint }));
             SelectFromTreeForm treeForm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rn, joinLayer);
             if (treeForm.ShowDialogEx() == DialogResult.OK)
             {

@@ -331,7 +331,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void button_SelectLayer1_Click(object sender, EventArgs e)
         {
-            var wrappedLayers = BaseLayer.getWrappedLayersRoot(this.main.LayerGroup,
+            var wrappedLayers = LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup,
                new Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(l => l is FeatureLayer fl && (fl.ShapeType == LibGo.Vector.GeometryType.MultiPolygon || fl.ShapeType == LibGo.Vector.GeometryType.Polyline)));
             var form = new LibGo.WinForms.TreeViewAdv.SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrappedLayers, this.featLayer);
             if (form.ShowDialogEx() == DialogResult.OK)
@@ -367,7 +367,7 @@ namespace QUARONEX.LibViewer.Forms
                 filter = new Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(l => l is FeatureLayer fl && (fl.ShapeType == LibGo.Vector.GeometryType.Polyline || fl.ShapeType == LibGo.Vector.GeometryType.Point || fl.ShapeType == LibGo.Vector.GeometryType.MultiPolygon));
             }
 
-            var wrappedLayers = BaseLayer.getWrappedLayersRoot(this.main.LayerGroup,
+            var wrappedLayers = LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup,
                 filter);
             var form = new LibGo.WinForms.TreeViewAdv.SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrappedLayers, LibGo.WinForms.TreeViewAdv.SelectFromTreeMode.Multiple
                 , 1, int.MaxValue, this.splitLayers);

@@ -348,7 +348,7 @@ namespace QUARONEX.LibGo.Data.Feature
         /// Keeps only mappings whose source column was renamed, keyed by the new name; other
         /// mappings are dropped, and two renames to the same name make Add throw.
         /// </summary>
-        public static Dictionary<string, string> GetAdjustedColumnMappings(Dictionary<string, string> columnMappings, Dictionary<string, string> columnRenames)
+        public static Dictionary<string, string> GetAdjustedColumnMappings(this Dictionary<string, string> columnMappings, Dictionary<string, string> columnRenames)
         {
             var result = new Dictionary<string, string>();
             foreach (var kvp in columnMappings)

@@ -564,12 +564,12 @@ namespace QUARONEX.LibGo.Data.Feature
         }
 
 
-        public static List<FeatureRow> InsertFeature(FeatureTable targetFeatureTable, DGeometry geometry, bool singleParts, params Tuple<FeatureRow, Dictionary<string, string>>[] attibutes)
+        public static List<FeatureRow> InsertFeature(this FeatureTable targetFeatureTable, DGeometry geometry, bool singleParts, params Tuple<FeatureRow, Dictionary<string, string>>[] attibutes)
         {
             return InsertFeature(targetFeatureTable, geometry, singleParts, null, attibutes, null);
         }
 
-        public static List<FeatureRow> InsertFeature(FeatureTable targetFeatureTable, DGeometry geometry, bool singleParts, UniqueList<string> problems, params Tuple<FeatureRow, Dictionary<string, string>>[] attibutes)
+        public static List<FeatureRow> InsertFeature(this FeatureTable targetFeatureTable, DGeometry geometry, bool singleParts, UniqueList<string> problems, params Tuple<FeatureRow, Dictionary<string, string>>[] attibutes)
         {
             return InsertFeature(targetFeatureTable, geometry, singleParts, problems, attibutes, null);
         }
@@ -581,7 +581,7 @@ namespace QUARONEX.LibGo.Data.Feature
         /// again and reported, and the remaining rows are still inserted. Returns only the rows
         /// that were kept.
         /// </summary>
-        public static List<FeatureRow> InsertFeature(FeatureTable targetFeatureTable, DGeometry geometry, bool singleParts, UniqueList<string> problems, Tuple<FeatureRow, Dictionary<string, string>>[] attibutes, Action<FeatureRow> applyAdditionalAttributesAction = null)
+        public static List<FeatureRow> InsertFeature(this FeatureTable targetFeatureTable, DGeometry geometry, bool singleParts, UniqueList<string> problems, Tuple<FeatureRow, Dictionary<string, string>>[] attibutes, Action<FeatureRow> applyAdditionalAttributesAction = null)
         {
             List<FeatureRow> result = new List<FeatureRow>();
 
@@ -933,12 +933,12 @@ namespace QUARONEX.LibGo.Data.Feature
             return FeatureTableLoader.CreateLoader(filepath).CreateNew(input.ShapeType, input.ZAware, outputColumns, input.DestSpatRef, null);
         }
 
-        public static FeatureTable CreateEmptyFeatureTableCopy(FeatureTable featClass, string filepath, GeometryType geometryType, bool zAware, ISpatRef srcSpatRef, ISpatRef destSpatRef, IEnumerable<DataColumn> usedColumns, ref UniqueList<string> problems, out DataColumnMapping[] columnMapping, bool keepPk = false)
+        public static FeatureTable CreateEmptyFeatureTableCopy(this FeatureTable featClass, string filepath, GeometryType geometryType, bool zAware, ISpatRef srcSpatRef, ISpatRef destSpatRef, IEnumerable<DataColumn> usedColumns, ref UniqueList<string> problems, out DataColumnMapping[] columnMapping, bool keepPk = false)
         {
             return CreateEmptyFeatureTableCopy(featClass, filepath, null, geometryType, zAware, srcSpatRef, destSpatRef, usedColumns, ref problems, out columnMapping, keepPk);
         }
 
-        public static FeatureTable CreateEmptyFeatureTableCopy(FeatureTable featClass, string filepath, string tablename, GeometryType geometryType, bool zAware, ISpatRef srcSpatRef, ISpatRef destSpatRef, IEnumerable<DataColumn> usedColumns, ref UniqueList<string> problems, out DataColumnMapping[] columnMapping, bool keepPk = false, FeatureTableCreationOptions creationOptions = null)
+        public static FeatureTable CreateEmptyFeatureTableCopy(this FeatureTable featClass, string filepath, string tablename, GeometryType geometryType, bool zAware, ISpatRef srcSpatRef, ISpatRef destSpatRef, IEnumerable<DataColumn> usedColumns, ref UniqueList<string> problems, out DataColumnMapping[] columnMapping, bool keepPk = false, FeatureTableCreationOptions creationOptions = null)
         {
             if (usedColumns == null)
             {

@@ -314,7 +314,7 @@ public static partial class GeometryHelpers
         return true;
     }
 
-    public static Extent ProjectAtLeastPartOfExtent(Extent extent, ISpatRef fromSpatRef, ISpatRef toSpatRef, int extraStepCount)
+    public static Extent ProjectAtLeastPartOfExtent(this Extent extent, ISpatRef fromSpatRef, ISpatRef toSpatRef, int extraStepCount)
     {
         if (!SpatRefHelpers.IsEqualOrCannotTransform(fromSpatRef, toSpatRef))
         {
