@@ -283,14 +283,14 @@ public partial class FileTreeUserControl : UserControl
 				{
 					// Folders are added before files, so they list first.
 					var entries = FS.GetEntriesEx(Path, filter, false, true);
-					foreach (var entry in entries.Where(p => p.isDirectory))
+					foreach (var entry in entries.Where(p => p.isFolder))
 					{
 						SubNodes.Add(new DirectoryNode(entry.path, filter, directoriesOnly, getPathIconFunc));
 					}
 
 					if (!directoriesOnly)
 					{
-						foreach (var entry in entries.Where(p => !p.isDirectory))
+						foreach (var entry in entries.Where(p => !p.isFolder))
 						{
 							SubNodes.Add(new FileNode(entry.path, getPathIconFunc));
 						}

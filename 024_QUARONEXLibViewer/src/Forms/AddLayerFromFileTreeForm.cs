@@ -150,7 +150,7 @@ namespace QUARONEX.LibViewer.Forms {
 
 		private void addAllLayersFromFolderToolStripMenuItem_Click(object sender, EventArgs e) {
 			var selected = fileTreeUserControl1.GetSelected();
-			if (selected.Count == 1 && selected[0].isDir) {
+			if (selected.Count == 1 && selected[0].isDirectory) {
 				// The scan uses the tree's effective filter, so it adds the same kinds of files
 				// the tree shows.
 				var paths = FS.GetEntriesEx(selected[0].path, fileTreeUserControl1.Filter, true, true).Where(AllowAddAsLayer).Select(p => p.path).ToArray();

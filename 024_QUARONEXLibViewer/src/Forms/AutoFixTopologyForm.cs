@@ -336,7 +336,7 @@ namespace QUARONEX.LibViewer.Forms {
                  main.LayerGroup,
                 new Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(
                     l => l is FeatureLayer fLy && fLy.IsEditSessionPossible &&
-                         fLy.ShapeType == GeometryType.DMultiPolygon),
+                         fLy.ShapeType == GeometryType.MultiPolygon),
                 null);
             SelectFromTreeForm dlg = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer,
                  layersRoot, SelectFromTreeMode.MultiSelectCheck, 1, 100, featLayers.ToArray());

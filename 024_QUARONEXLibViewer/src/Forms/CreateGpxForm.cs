@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.Forms
 
             this.main = main;
 
-            ActiveHelp.InitHelpButton(btnShowHelp, GetType());
+            LibGo.WinForms.Helpers.HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
         }
 
         private void button_SelectWayPoints_Click(object sender, EventArgs e)

@@ -225,7 +225,7 @@ namespace QUARONEX.LibViewer.Forms
 				if (radioButtonExpression.Checked)
 				{
 					var openFile = GuiHelpers.BrowseFile(
-						"FieldCalculatorExpression|*.fce", FilterIndex.Undefined,
+						"FieldCalculatorExpression|*.fce", 0,
 						null, "FieldCalculatorExpressions", null);
 					if (!string.IsNullOrEmpty(openFile))
 						textBox_query.Text = File.ReadAllText(openFile);
@@ -235,7 +235,7 @@ namespace QUARONEX.LibViewer.Forms
 					if (ModifierKeys == Keys.Alt)
 					{
 						var openFile = GuiHelpers.BrowseFile(
-							"WhereClause|*.WhereClause", FilterIndex.Undefined,
+							"WhereClause|*.WhereClause", 0,
 							null, "WhereClauses", null);
 						if (!string.IsNullOrEmpty(openFile))
 							textBox_query.Text = File.ReadAllText(openFile);

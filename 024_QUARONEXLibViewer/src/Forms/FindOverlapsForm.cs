@@ -167,7 +167,7 @@ namespace QUARONEX.LibViewer.Forms
 						// outer List has an item for every group of layers checked together, inner List contains the actual geometries
 						List<List<FeatureRow>> rowGroups = new List<List<FeatureRow>>();
 
-						OrderedUniqueList<FeatureRow> rows = new OrderedUniqueList<FeatureRow>();
+						OrderedUniqueLinkedList<FeatureRow> rows = new OrderedUniqueLinkedList<FeatureRow>();
 						foreach (FeatureLayer fl in this.featLayers)
 						{
 							// Several layers may share one table. The label comes from the first
@@ -209,7 +209,7 @@ namespace QUARONEX.LibViewer.Forms
 							if (this.checkBoxLayerIndividually.Checked)
 							{
 								rowGroups.Add(rows.ToList());
-								rows = new OrderedUniqueList<FeatureRow>();
+								rows = new OrderedUniqueLinkedList<FeatureRow>();
 							}
 						}
 
