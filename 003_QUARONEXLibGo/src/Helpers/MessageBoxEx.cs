@@ -40,7 +40,7 @@ namespace QUARONEX.LibGo.Helpers
 		}
 
 		[Localizable(true)]
-		public static MessageBoxExResult Show(string text, string caption, MessageBoxExButtons buttons = MessageBoxExButtons.OK, MessageBoxExIcon icon = MessageBoxExIcon.None)
+		public static MessageBoxExResult Show(this string text, string caption, MessageBoxExButtons buttons = MessageBoxExButtons.OK, MessageBoxExIcon icon = MessageBoxExIcon.None)
 		{
 			return Show(null, text, caption, buttons, icon);
 		}
