@@ -238,7 +238,7 @@ namespace QUARONEX.LibGo.Helpers
         /// </summary>
         public static void LogWarning(string message, bool silentLogWriter) { (silentLogWriter ? BgLogger : Logger).LogWarning(message); }
 
-        public static void LogError(this Exception exc) { Logger.LogError(exc); }
+        public static void LogError(Exception exc) { Logger.LogError(exc); }
         public static void LogError(Exception exc, string message) { Logger.LogError(exc, message); }
         public static void LogError(string message) { Logger.LogError(message); }
     }
