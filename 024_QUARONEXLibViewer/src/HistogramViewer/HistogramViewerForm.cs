@@ -673,7 +673,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 			var filename = GuiHelpers.BrowseSaveFile("TransferFunctions (*.trf)|*.trf", "trf", null, "TransferFunctions", name);
 			if (filename != null)
 			{
-				ExportImportSettings settings = new ExportImportSettings();
+				ExportImportSettings settings = new ExportImportSettings(System.IO.Path.GetDirectoryName(filename));
 				var doc = XmlHelper.CreateEmptyDoc();
 				XmlHelper.exportValue(settings, doc, doc, "TransferFunctions", TransferFunctions.Create());
 				doc.Save(filename);
