@@ -150,7 +150,7 @@ namespace QUARONEX.LibViewer.Forms
 			if (parentLayerNode == null)
 				return;
 
-			XmlNodeList layers = null;
+			List<XmlNode> layers = null;
 
             layers = XmlHelper.GetChildNodes(parentLayerNode, "Layer");
 			foreach (XmlNode n in layers)

@@ -257,7 +257,7 @@ namespace QUARONEX.LibViewer.Forms
 			List<DVector3> list = new List<DVector3>();
 			foreach (DVector3 allPoint3D in densifiedLine.AllPoints3D)
 			{
-				DVector2? nearestVertex = originalLine.getNearestVertex(allPoint3D.getVec2(), maxDist, out DVector2 _, out double dist);
+				int? nearestVertex = originalLine.getNearestVertex(allPoint3D.getVec2(), maxDist, out DVector2 _, out double dist);
 				if ((nearestVertex.HasValue && dist < maxDist / 2.0) || allPoint3D.Z < this.main.GetPointHeight(allPoint3D.getVec2(), this.main.FeatureEditingSettings.DefaultHeight))
 				{
 					list.Add(allPoint3D);
