@@ -462,7 +462,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             try
             {
-                var fileName = GuiHelpers.BrowseFile("Batch Print Settings XML (*.xml)|*.xml", GuiHelpers.FileSelectType.File, null, "BatchPrintSettings", null);
+                var fileName = GuiHelpers.BrowseFile("Batch Print Settings XML (*.xml)|*.xml", 1, null, "BatchPrintSettings", null);
                 if (!string.IsNullOrEmpty(fileName))
                 {
                     var ser = new XmlSerializer(typeof(BatchPrintSerialzableSettings));

@@ -453,7 +453,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void buttonImport_Click(object sender, EventArgs e)
         {
-            string fileName = GuiHelpers.BrowseFile("(*.xml)|*.xml", GuiHelpers.BrowseFileType.Xml, null, "LayerSymbologies");
+            string fileName = GuiHelpers.BrowseFile("(*.xml)|*.xml", 1, null, "LayerSymbologies");
             if (!string.IsNullOrEmpty(fileName))
             {
                 var importErrorLogger = new ImportErrorLogger();

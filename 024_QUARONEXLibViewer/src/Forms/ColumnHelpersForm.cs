@@ -241,7 +241,7 @@ public partial class ColumnHelpersForm : Form, IProperties
         try
         {
             string filename = GuiHelpers.BrowseFile(ResLibViewerStrings.Attribute_Edit_Help + "|*.prop;*.xml",
-                FileDialogType.Open, layer.Main.OtherSettings.DefaultDataDirectory, "EditHelpXMLs");
+                1, layer.Main.OtherSettings.DefaultDataDirectory, "EditHelpXMLs");
 
             if (!string.IsNullOrEmpty(filename))
             {

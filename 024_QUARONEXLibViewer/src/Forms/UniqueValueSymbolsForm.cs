@@ -562,7 +562,7 @@ namespace QUARONEX.LibViewer.Forms
 
         private void buttonImport_Click(object sender, EventArgs e)
         {
-            var fileName = GuiHelpers.BrowseFile("(*.xml)|*.xml", BrowseFileMode.Open, null, "LayerSymbologies");
+            var fileName = GuiHelpers.BrowseFile("(*.xml)|*.xml", 1, null, "LayerSymbologies");
             if (!string.IsNullOrEmpty(fileName))
             {
                 ImportErrorLogger logger = new ImportErrorLogger();
