@@ -181,7 +181,7 @@ namespace QUARONEX.LibViewer.Forms
             defaultFile = Path.GetFileNameWithoutExtension(this.rasterLayer.Name.CleanFileName(true)) + ".csv";
          }
 
-         var file = GuiHelpers.BrowseSaveFile("CSV|*.csv", "csv", this.main.OtherSettings.DefaultDataDirectory, "CSVExport", defaultFile, overwritePrompt: true);
+         var file = GuiHelpers.BrowseSaveFile("CSV|*.csv", "csv", this.main.OtherSettings.DefaultDataDirectory, "CSVExport", defaultFile, overWritePrompt: true);
          if (file != null)
          {
             this.textBox_file.Text = file;
