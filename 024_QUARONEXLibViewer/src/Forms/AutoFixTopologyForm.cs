@@ -334,9 +334,9 @@ namespace QUARONEX.LibViewer.Forms {
             // type.
             var layersRoot = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(
                  main.LayerGroup,
-                new WrappedLayerClassifiers.PredicateLayerClassifier(
+                new Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(
                     l => l is FeatureLayer fLy && fLy.IsEditSessionPossible &&
-                         fLy.ShapeType == GeometryType.DMultiPolygon),
+                         fLy.ShapeType == GeometryType.MultiPolygon),
                 null);
             SelectFromTreeForm dlg = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer,
                  layersRoot, SelectFromTreeMode.MultiSelectCheck, 1, 100, featLayers.ToArray());

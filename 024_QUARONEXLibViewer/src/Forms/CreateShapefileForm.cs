@@ -30,15 +30,15 @@ namespace QUARONEX.LibViewer.Forms
         /// </summary>
         private static readonly FeatureFieldType[] allowedFieldTypes = [
             FeatureFieldType.String,
-            FeatureFieldType.Int32,
+            FeatureFieldType.Integer,
             FeatureFieldType.Double,
             FeatureFieldType.Float,
             FeatureFieldType.Boolean,
             FeatureFieldType.DateTime, // DateOnly, TimeOnly
-            FeatureFieldType.Byte, FeatureFieldType.SByte,
-            FeatureFieldType.Int16, FeatureFieldType.UInt16,
-            FeatureFieldType.Int64, FeatureFieldType.UInt64,
-            FeatureFieldType.UInt32,
+            FeatureFieldType.ShortInteger, FeatureFieldType.ShortInteger,
+            FeatureFieldType.ShortInteger, FeatureFieldType.Integer,
+            FeatureFieldType.LongInteger, FeatureFieldType.LongInteger,
+            FeatureFieldType.LongInteger,
         ];
 
         private void dataGridView1_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
@@ -116,7 +116,7 @@ namespace QUARONEX.LibViewer.Forms
 
                 // create special column names object
 
-                var specialColumnNames = SpecialColumns.SpecialColumnNames.CreateDefault(SpecialColumns.SpecialColumnNamesDefaultsType.GeoPackage);
+                var specialColumnNames = LibGo.Data.Feature.SpecialColumns.SpecialColumnNames.CreateDefault(LibGo.Data.Feature.SpecialColumns.SpecialColumnNamesDefaultsType.GeoPackage);
 
                 // set up the field descriptions
 
@@ -202,7 +202,7 @@ namespace QUARONEX.LibViewer.Forms
                 {
                     // add in the spatial columns if asked
 
-                    var missing = specialColumnNames.GetMissingGeometryColumns(columns, shapeType, zAware);
+                    var missing = specialColumnNames.GetMissingGeometryColumns(columns, shapeType, zAware, true);
                     if ((missing != null) && (missing.Count > 0))
                     {
                         columns.AddRange(missing);
@@ -239,14 +239,14 @@ namespace QUARONEX.LibViewer.Forms
 
             switch ((GeometryType)cbShapeType.SelectedValue)
             {
-                case GeometryType.PolyMesh:
+                case GeometryType.MultiPatch:
 
                     chkZAware.Enabled = false;
                     chkCreateGeoInfoFields.Enabled = false;
 
                     break;
 
-                case GeometryType.Undefined:
+                case GeometryType.None:
                     if (!String.IsNullOrWhiteSpace(txtFile.Text))
                     {
                         if (txtFile.Text.EndsWith(".shp", StringComparison.InvariantCultureIgnoreCase))

@@ -139,7 +139,7 @@ namespace QUARONEX.LibViewer.Forms
                             // if no frame were set.
                             if (polys.Count > 0)
                             {
-                                extentProcessHull = GeometryOperator.ComputeUnionCascaded(polys, GeoOpCheckMode.NoCheck);
+                                extentProcessHull = GeometryOperator.ComputeUnionCascaded(polys, GeoOpCheckMode.Nothing);
                                 updateExtent = extentProcessHull.Extent;
                             }
                         }
@@ -176,7 +176,7 @@ namespace QUARONEX.LibViewer.Forms
                         }
                     }
                     // A null union leaves gaps empty, which reports "no gaps" instead of failing.
-                    DMultiPolygon result = GeometryOperator.ComputeUnionCascaded(polys2, GeoOpCheckMode.NoCheck);
+                    DMultiPolygon result = GeometryOperator.ComputeUnionCascaded(polys2, GeoOpCheckMode.Nothing);
 
                     List<DMultiPolygon> gaps = [];
 
@@ -226,7 +226,7 @@ namespace QUARONEX.LibViewer.Forms
                     var dataColumns = new List<DataColumn>();
                     // Both attribute columns are created, but the loop below sets only geometry.
                     dataColumns.Add(DataTableHelpers.CreateColumn("Checked", typeof(string), null, true, 50));
-                    dataColumns.Add(DataTableHelpers.CreateColumn(SpecialColumns.SpecialColumnNames.GetDefault(SpecialColumns.SpecialColumnNamesDefaultsType.Area), typeof(double), null, true));
+                    dataColumns.Add(DataTableHelpers.CreateColumn(LibGo.Data.Feature.SpecialColumns.SpecialColumnNames.GetDefault(LibGo.Data.Feature.SpecialColumns.SpecialColumnNamesDefaultsType.Shapefile, LibGo.Data.Feature.SpecialColumns.SpecialColumn.Polygon_Area), typeof(double), null, true));
                     var table = FeatureTableLoader.CreateLoader(textBox_file.Text)
                                                 .CreateNew(GeometryType.Polygon, false, dataColumns,
                                                     this.main.DataLayerSpatialReference,

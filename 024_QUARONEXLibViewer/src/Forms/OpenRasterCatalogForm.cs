@@ -187,7 +187,7 @@ namespace QUARONEX.LibViewer.Forms
 							// so every file's values fit.
 							if (!uniqueNoDataValue)
 							{
-								pixelType = RasterPixelType.Float64;
+								pixelType = RasterPixelType.PT_DOUBLE;
 								noDataValue = RasterHelpers.GetDefaultNoDataValue(pixelType);
 							}
 						}
@@ -208,7 +208,7 @@ namespace QUARONEX.LibViewer.Forms
 
 						main.AddLayers(rasterCatalog);
 
-						foreach (var control in main.MapControls.OfType<QUARONEX.LibViewer.Forms.MapControl>())
+						foreach (var control in main.MapControls.OfType<QUARONEX.LibViewer.MapControl>())
 						{
 							control.SetExpanded(rasterCatalog, true);
 						}
