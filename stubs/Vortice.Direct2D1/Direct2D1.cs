@@ -45,13 +45,26 @@ public class ID2D1Resource : IDisposable
     }
 }
 
+public enum DeviceContextOptions
+{
+    None = 0,
+}
+
+public static class D2D1
+{
+    public static T D2D1CreateFactory<T>() where T : ID2D1Factory, new() => new();
+}
+
 public class ID2D1Factory : ID2D1Resource
 {
     public ID2D1PathGeometry CreatePathGeometry() => new();
+
+    public ID2D1Device CreateDevice(IDXGIDevice dxgiDevice) => new();
 }
 
 public class ID2D1Device : ID2D1Resource
 {
+    public ID2D1DeviceContext CreateDeviceContext(DeviceContextOptions options) => new();
 }
 
 public class ID2D1Image : ID2D1Resource

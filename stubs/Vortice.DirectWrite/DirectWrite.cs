@@ -36,6 +36,11 @@ public enum ParagraphAlignment
     Center = 2,
 }
 
+public static class DWrite
+{
+    public static T DWriteCreateFactory<T>() where T : IDWriteFactory, new() => new();
+}
+
 public class IDWriteFactory : IDisposable
 {
     public IDWriteTextFormat CreateTextFormat(string fontFamilyName, FontWeight fontWeight, FontStyle fontStyle, FontStretch fontStretch, float fontSize)

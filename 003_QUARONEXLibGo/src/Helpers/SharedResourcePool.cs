@@ -243,7 +243,7 @@ public class SharedResourcePool<TK, T>
 	/// </summary>
 	/// <param name="getKeyFunc">A function that returns a unique key for a specified resource. A return value of "null" means that no key was determined.</param>
 	/// <param name="equalityComparer">The equality comparer used to find resources in the resource pool.</param>
-	public SharedResourcePool(Func<T, TK?> getKeyFunc, IEqualityComparer<TK> equalityComparer)
+	public SharedResourcePool(Func<T, TK?> getKeyFunc, IEqualityComparer<TK> equalityComparer = null)
 	{
 		this.getKeyFunc = getKeyFunc;
 		this.loadedResources = new(equalityComparer);

@@ -22,6 +22,8 @@ namespace QUARONEX.LibViewer.View3D.Forms
     {
         private readonly MapViewerManager main;
 
+        public MapViewerManager Main => main;
+
         /// <summary>
         /// will be set to the data display on construction
         /// </summary>

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers;
+using UserInput = QUARONEX.LibViewer.View3D.Helpers.UserInput;
 
 namespace QUARONEX.LibViewer.View3D.Forms;
 

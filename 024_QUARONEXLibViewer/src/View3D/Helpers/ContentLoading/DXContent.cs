@@ -3,6 +3,7 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Data.DirectXTex;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Vector;
+using QUARONEX.LibGo.Drawing.Vector.UI;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Vector;
@@ -159,6 +160,189 @@ public sealed class DXContent : IDisposable
     public readonly DepthSampleReading DepthSampleReading;
 
     public readonly SharedLabelTexturesPool LabelTexturesPool;
+
+    /// <summary>
+    /// Builds everything that is shared between the sessions and previews of one device: the
+    /// Direct2D/DirectWrite objects on the same device, the shader parameters and effects, the
+    /// unit meshes and default textures, the depth states and the resource caches.
+    /// </summary>
+    public DXContent(DeviceCreator creator, AdapterWrap usedAdapter, ID3D11Device device)
+    {
+        Creator = creator;
+        Config = creator.Config;
+        DxgiFactory = creator.DxgiFactory;
+        UsedAdapter = usedAdapter;
+        Device = device;
+
+        using (var dxgiDevice = device.QueryInterface<IDXGIDevice>())
+        {
+            D2dFactory = D2D1.D2D1CreateFactory<ID2D1Factory>();
+            D2dDevice = D2dFactory.CreateDevice(dxgiDevice);
+        }
+        D2dContext = D2dDevice.CreateDeviceContext(DeviceContextOptions.None);
+        DwFactory = DWrite.DWriteCreateFactory<IDWriteFactory>();
+
+        SharedShaderParameters = new SharedShaderParameters(device, Config);
+        var ssp = SharedShaderParameters;
+        EffectCopyTexture = new CopyTextureEffect(device, ssp);
+        EffectStereoCombine = new StereoCombineEffect(device, ssp);
+        EffectSurface = new SurfaceEffect(device, ssp);
+
+        EffectBorehole = new BoreholeEffect(device, ssp);
+        EffectBoreholeTop = new BoreholeTopEffect(device, ssp);
+        EffectSeismic = new SeismicEffect(device, ssp);
+        EffectDirectVolume = new DirectVolumeEffect(device, ssp);
+        EffectIsoSurface = new IsoSurfaceEffect(device, ssp);
+        EffectPointNLines = new PointNLinesEffect(device, ssp);
+        EffectSkyDome = new SkyDomeEffect(device, ssp);
+
+        EffectPosition = new PositionEffect(device, ssp);
+        EffectPositionTexture = new PositionTextureEffect(device, ssp);
+        EffectPositionColor = new PositionColorEffect(device, ssp);
+        EffectPositionNormal = new PositionNormalEffect(device, ssp);
+        EffectPositionNormalTexture = new PositionNormalTextureEffect(device, ssp);
+        EffectPositionNormalColor = new PositionNormalColorEffect(device, ssp);
+
+        EffectInstancedPosition = new PositionInstancedEffect(device, ssp);
+        EffectInstancedPositionTexture = new PositionTextureInstancedEffect(device, ssp);
+        EffectInstancedPositionColor = new PositionColorInstancedEffect(device, ssp);
+        EffectInstancedPositionNormal = new PositionNormalInstancedEffect(device, ssp);
+        EffectInstancedPositionNormalTexture = new PositionNormalTextureInstancedEffect(device, ssp);
+        EffectInstancedPositionNormalColor = new PositionNormalColorInstancedEffect(device, ssp);
+
+        EffectSimpleInstancedPosition = new SimplePositionInstancedEffect(device, ssp);
+        EffectSimpleInstancedPositionNormal = new SimplePositionNormalInstancedEffect(device, ssp);
+
+        EffectEyeDomeLighting = new EyeDomeLightingEffect(device, ssp);
+        EffectModelUnlit = new ModelUnlitEffect(device, ssp);
+        EffectModelUnlitColTex = new ModelUnlitColTexEffect(device, ssp);
+        EffectModelLit = new ModelLitEffect(device, ssp);
+        EffectModelLitColTex = new ModelLitColTexEffect(device, ssp);
+        EffectModelLitColTexOrmTex = new ModelLitColTexOrmTexEffect(device, ssp);
+        EffectModelLitColTexOrmTexNormTexObjectSpace = new ModelLitColTexOrmTexNormTexObjectSpaceEffect(device, ssp);
+        EffectModelLitColTexOrmTexNormTexTangent = new ModelLitColTexOrmTexNormTexTangentEffect(device, ssp);
+        EffectModelLitColTexOrmTexNormTexTDD = new ModelLitColTexOrmTexNormTexTDDEffect(device, ssp);
+        EffectModelUnlitVertColor = new ModelUnlitVertColorEffect(device, ssp);
+        EffectModelUnlitColTexVertColor = new ModelUnlitColTexVertColorEffect(device, ssp);
+        EffectModelLitVertColor = new ModelLitVertColorEffect(device, ssp);
+        EffectModelLitColTexVertColor = new ModelLitColTexVertColorEffect(device, ssp);
+        EffectModelLitColTexOrmTexVertColor = new ModelLitColTexOrmTexVertColorEffect(device, ssp);
+        EffectModelLitColTexOrmTexNormTexObjectSpaceVertColor = new ModelLitColTexOrmTexNormTexObjectSpaceVertColorEffect(device, ssp);
+        EffectModelLitColTexOrmTexNormTexTangentVertColor = new ModelLitColTexOrmTexNormTexTangentVertColorEffect(device, ssp);
+        EffectModelLitColTexOrmTexNormTexTDDVertColor = new ModelLitColTexOrmTexNormTexTDDVertColorEffect(device, ssp);
+
+        BrdfLutTexture = createBrdfLutTexture(device, 32);
+
+        // Reversed depth: the depth buffer is cleared to 0 and nearer fragments have larger values.
+        EnabledDepthState = device.CreateDepthStencilState(new DepthStencilDescription(true, DepthWriteMask.All, ComparisonFunction.GreaterEqual));
+        AlwaysWriteDepthState = device.CreateDepthStencilState(new DepthStencilDescription(true, DepthWriteMask.All, ComparisonFunction.Always));
+        DisabledDepthState = device.CreateDepthStencilState(new DepthStencilDescription(false, DepthWriteMask.Zero, ComparisonFunction.Always));
+
+        DepthSampleReading = new DepthSampleReading(device);
+        LabelTexturesPool = new SharedLabelTexturesPool(device);
+
+        // One grid of vertex indices serves every surface tile; the index buffers pick the used part.
+        var tileSize = SurfaceTile.TILE_RENDER_SIZE;
+        var tileVertices = new VertexIndex[tileSize * tileSize];
+        for (int y = 0; y < tileSize; y++)
+            for (int x = 0; x < tileSize; x++)
+                tileVertices[x + y * tileSize] = new VertexIndex(x, y);
+        VbSurfaceTile = VertexBuffer.New(device, tileVertices);
+
+        MeshCreation.CreateCubeMesh(device, out VbBox);
+        MeshCreation.CreateCubeMesh(device, Vector3.Zero, Vector3.One, out VbBox01);
+        MeshCreation.CreateCubeLines(device, Vector3.Zero, Vector3.One, out VbBoxLines01);
+        MeshCreation.CreateCubeLinesColored(device, Vector3.Zero, Vector3.One,
+            new Color4(1, 0, 0, 1), new Color4(0, 1, 0, 1), new Color4(0, 0, 1, 1), out VbBoxLines01Colored);
+        VbCrossVerts = VertexBuffer.New(device, new[]
+        {
+            new VertexPosition(-1, 0, 0), new VertexPosition(1, 0, 0),
+            new VertexPosition(0, -1, 0), new VertexPosition(0, 1, 0),
+            new VertexPosition(0, 0, -1), new VertexPosition(0, 0, 1)
+        });
+        VbZeroPoint = VertexBuffer.New(device, new[] { new VertexPosition(0, 0, 0) });
+        // A unit line along -Z (the pointing direction of the VR controllers), scaled by the caller.
+        LineMeshSimple = DrawableMeshHelpers.Create(EffectPosition, PrimitiveTopology.LineList, EffectMode.None,
+            new[] { new VertexPosition(0, 0, 0), new VertexPosition(0, 0, -1) });
+        VbVerticalLine = VertexBuffer.New(device, new[] { new VertexPosition(0, 0, -1), new VertexPosition(0, 0, 1) });
+
+        MeshPyramid = MeshCreation.CreatePyramidMesh();
+        MeshSphere = MeshCreation.CreateSphereMesh(24, 12, Vector3.Zero, 1);
+        MeshCylinder = MeshCreation.CreateCylinderMesh(1, 2, 24);
+        MeshCone = MeshCreation.CreateConeMesh(1, 2, 24);
+        MeshPyramid.LoadBuffers(device);
+        MeshSphere.LoadBuffers(device);
+        MeshCylinder.LoadBuffers(device);
+        MeshCone.LoadBuffers(device);
+
+        FallbackTexture = TextureHelpers.createConstantTexture2D(device, new RGBA(System.Drawing.Color.Magenta), 1, 1);
+        WhiteTexture = TextureHelpers.createConstantTexture2D(device, new RGBA(System.Drawing.Color.White), 1, 1);
+        BlackTexture = TextureHelpers.createConstantTexture2D(device, new RGBA(System.Drawing.Color.Black), 1, 1);
+
+        NormalResourceCache = new ResourceCache(this, false);
+        StreamedResourceCache = new ResourceCache(this, true);
+
+        Symbol3DPreviewer = new MultiPointSymbol3DPreviewer(null, this, MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewWidth,
+            MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewHeight, MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewSampleCount,
+            MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewDpiScaling, true, IntPtr.Zero);
+        Material3DPreviewer = new Material3DPreviewer(null, this, MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewWidth,
+            MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewHeight, MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewSampleCount,
+            MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewDpiScaling, IntPtr.Zero);
+        LineSymbol3DPreviewer = new LineSymbol3DPreviewer(null, this, MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewWidth,
+            MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewHeight, MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewSampleCount,
+            MultiPointSymbol3DPreview.PointSymbol3DSmallPreviewDpiScaling, IntPtr.Zero);
+    }
+
+    /// <summary>
+    /// The split-sum lookup table of the image based lighting: for each (N.V, roughness) the scale
+    /// and bias applied to F0 in the specular term, integrated with GGX importance sampling.
+    /// </summary>
+    static ShaderResourceView<ID3D11Texture2D> createBrdfLutTexture(ID3D11Device device, int size)
+    {
+        const int sampleCount = 64;
+        var lut = new Vector2[size * size];
+        for (int y = 0; y < size; y++)
+        {
+            float roughness = (y + 0.5f) / size;
+            float a = roughness * roughness;
+            float k = a / 2;
+            for (int x = 0; x < size; x++)
+            {
+                float nDotV = (x + 0.5f) / size;
+                var v = new Vector3(MathF.Sqrt(1 - nDotV * nDotV), 0, nDotV);
+                float scale = 0, bias = 0;
+                for (int i = 0; i < sampleCount; i++)
+                {
+                    // Hammersley point set
+                    uint bits = (uint)i;
+                    bits = (bits << 16) | (bits >> 16);
+                    bits = ((bits & 0x55555555u) << 1) | ((bits & 0xAAAAAAAAu) >> 1);
+                    bits = ((bits & 0x33333333u) << 2) | ((bits & 0xCCCCCCCCu) >> 2);
+                    bits = ((bits & 0x0F0F0F0Fu) << 4) | ((bits & 0xF0F0F0F0u) >> 4);
+                    bits = ((bits & 0x00FF00FFu) << 8) | ((bits & 0xFF00FF00u) >> 8);
+                    float u1 = (float)i / sampleCount, u2 = bits * 2.3283064365386963e-10f;
+
+                    float phi = 2 * MathF.PI * u1;
+                    float cosTheta = MathF.Sqrt((1 - u2) / (1 + (a * a - 1) * u2));
+                    float sinTheta = MathF.Sqrt(1 - cosTheta * cosTheta);
+                    var h = new Vector3(sinTheta * MathF.Cos(phi), sinTheta * MathF.Sin(phi), cosTheta);
+                    var l = 2 * Vector3.Dot(v, h) * h - v;
+                    float nDotL = Math.Max(l.Z, 0);
+                    if (nDotL <= 0)
+                        continue;
+                    float nDotH = Math.Max(h.Z, 0);
+                    float vDotH = Math.Max(Vector3.Dot(v, h), 0);
+                    float g = nDotV / (nDotV * (1 - k) + k) * (nDotL / (nDotL * (1 - k) + k));
+                    float gVis = g * vDotH / (nDotH * nDotV);
+                    float fc = MathF.Pow(1 - vDotH, 5);
+                    scale += (1 - fc) * gVis;
+                    bias += fc * gVis;
+                }
+                lut[x + y * size] = new Vector2(scale / sampleCount, bias / sampleCount);
+            }
+        }
+        return TextureHelpers.createTexture2D(device, lut.AsSpan(), size, size, Format.R32G32_Float, TextureOptions.Simple, out _);
+    }
 
     public readonly struct IBType(int sizeX, int sizeY, int qual)
     {
