@@ -54,7 +54,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
             return keys;
         }
 
-        public static Keys GetPressedKeyCode(KeyEventArgs e)
+        public static Keys GetPressedKeyCode(this KeyEventArgs e)
         {
             var modifiers = e.Modifiers;
             // A lone modifier key is turned into its modifier flag so that pressing Alt alone
@@ -110,7 +110,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
             return true;
         }
 
-        public static bool WasPressed(IKeyControl keyControl, Keys keyData)
+        public static bool WasPressed(this IKeyControl keyControl, Keys keyData)
         {
             // None never matches, so unassigned Key1 or Key2 slots cannot count as a hit.
             if(keyData == Keys.None)

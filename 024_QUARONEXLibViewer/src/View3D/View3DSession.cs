@@ -116,7 +116,7 @@ namespace QUARONEX.LibViewer.View3D
     {
       // View-dependent streaming is turned off whenever content must be present beyond the current
       // view: VR output, shadow maps, viewsheds and the viewshed tool.
-      useViewDependentStreaming = !IsVR(RenderOutput.StereoTechnique) && !Prop.Shadows && !Prop.Viewshed &&
+      useViewDependentStreaming = !VRSystemHelpers.IsVR(RenderOutput.StereoTechnique) && !Prop.Shadows && !Prop.Viewshed &&
         !(Main.ActiveTool is GraphicsViewShedTool);
     }
 
@@ -335,7 +335,7 @@ namespace QUARONEX.LibViewer.View3D
         RenderOutput.SetRenderOutput(Viewer.ClientSize.Width, Viewer.ClientSize.Height,
           (int) Config.MultiSample, SwapChainWrap.RenderTargetFormat, StereoTechnique.Disabled, SwapChainWrap);
 
-        Prop.RenderOptions.IsVR = IsVR(RenderOutput.StereoTechnique);
+        Prop.RenderOptions.IsVR = VRSystemHelpers.IsVR(RenderOutput.StereoTechnique);
 
         Streaming = new DXContentStreamer(this);
         ShadowMaps = new ShadowMaps(Content, Transform, Prop.RenderOptions);
@@ -615,7 +615,7 @@ namespace QUARONEX.LibViewer.View3D
           var frameLimit = 0;
           // VR headsets set their own frame pace, so the frame limit is applied only for non-VR
           // output.
-          if (Config.FrameLimit > 0 && !IsVR(Prop.StereoTechnique))
+          if (Config.FrameLimit > 0 && !VRSystemHelpers.IsVR(Prop.StereoTechnique))
             frameLimit = Config.FrameLimit;
 
           if (Prop.Fullscreen)
@@ -732,7 +732,7 @@ namespace QUARONEX.LibViewer.View3D
 
     public void ResizeRenderTarget(int backBufferWidth, int backBufferHeight, Format renderTargetFormat, bool resizeSwapChain, bool handleException)
     {
-      if (IsVR(Prop.StereoTechnique))
+      if (VRSystemHelpers.IsVR(Prop.StereoTechnique))
       {
         // Switching to a different headset API requires a new helper instance.
         if (Prop.StereoTechnique != vrSystemType && vrSystem != null)
@@ -770,9 +770,9 @@ namespace QUARONEX.LibViewer.View3D
 
       RenderOutput.SetRenderOutput(backBufferWidth, backBufferHeight,
         (int) Config.MultiSample, renderTargetFormat, Prop.StereoTechnique, resizeSwapChain ? SwapChainWrap : null);
-      Prop.RenderOptions.IsVR = IsVR(RenderOutput.StereoTechnique);
+      Prop.RenderOptions.IsVR = VRSystemHelpers.IsVR(RenderOutput.StereoTechnique);
       // The VR system can only be initialized after the render target size is known.
-      if (IsVR(RenderOutput.StereoTechnique))
+      if (VRSystemHelpers.IsVR(RenderOutput.StereoTechnique))
       {
         vrSystem.Initialize(D3dDevice, RenderOutput.RenderTargetWidth, RenderOutput.RenderTargetHeight);
         Views[3].FieldOfView = vrSystem.FieldOfView;

@@ -74,8 +74,8 @@ namespace QUARONEX.LibViewer.View3D.Forms
       cmbOvrMirrorMode.Items.Add(OvrMirrorMode.SingleEye);
       cmbOvrMirrorMode.Items.Add(OvrMirrorMode.WarpedBothEyes);
 
-      comboBoxDefaultDemCulling.DisplayMember = nameof(ObjectWithString.Name);
-      comboBoxDefaultDemCulling.ValueMember = nameof(ObjectWithString.Value);
+      comboBoxDefaultDemCulling.DisplayMember = nameof(LocVal<CullModeEx>.Name);
+      comboBoxDefaultDemCulling.ValueMember = nameof(LocVal<CullModeEx>.Value);
       comboBoxDefaultDemCulling.DataSource = LocalizedEnums.Default.GetEnumLocalization<CullModeEx>().GetSomeLocVals(
         CullModeEx.DoubleSided, CullModeEx.OneSided, CullModeEx.DoubleSidedInconsistent);
 
@@ -306,9 +306,9 @@ namespace QUARONEX.LibViewer.View3D.Forms
               Format = Vortice.DXGI.Format.B8G8R8A8_UNorm_SRgb,
               ArraySize = 1,
               MipLevels = 1,
-              Width = tex2dWidth,
-              Height = tex2dHeight,
-              SampleDescription = new Vortice.DXGI.SampleDescription(sampleCount, 0),
+              Width = (uint)tex2dWidth,
+              Height = (uint)tex2dHeight,
+              SampleDescription = new Vortice.DXGI.SampleDescription((uint)sampleCount, 0),
               Usage = Vortice.Direct3D11.ResourceUsage.Default,
               BindFlags = Vortice.Direct3D11.BindFlags.RenderTarget,
               CPUAccessFlags = Vortice.Direct3D11.CpuAccessFlags.None,
@@ -321,9 +321,9 @@ namespace QUARONEX.LibViewer.View3D.Forms
               Format = Vortice.DXGI.Format.D32_Float,
               ArraySize = 1,
               MipLevels = 1,
-              Width = tex2dWidth,
-              Height = tex2dHeight,
-              SampleDescription = new Vortice.DXGI.SampleDescription(sampleCount, 0),
+              Width = (uint)tex2dWidth,
+              Height = (uint)tex2dHeight,
+              SampleDescription = new Vortice.DXGI.SampleDescription((uint)sampleCount, 0),
               Usage = Vortice.Direct3D11.ResourceUsage.Default,
               BindFlags = Vortice.Direct3D11.BindFlags.DepthStencil,
               CPUAccessFlags = Vortice.Direct3D11.CpuAccessFlags.None,

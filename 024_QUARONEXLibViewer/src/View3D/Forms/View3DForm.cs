@@ -176,7 +176,6 @@ namespace QUARONEX.LibViewer.View3D.Forms
             var current = session?.Prop.StereoTechnique ?? StereoTechnique.Disabled;
             foreach (ToolStripMenuItem item in toolStripDropDownButton_Stereo.DropDownItems)
                 item.Checked = (StereoTechnique)item.Tag == current;
-            toolStripDropDownButton_Stereo.Checked = current != StereoTechnique.Disabled;
         }
 
         public void SetFirstPersonButton()

@@ -204,12 +204,12 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 					// resolve MSAA render target
 					var resolvedRenderTargetDesc = new Texture2DDescription
 					{
-						Width = width,
-						Height = height,
+						Width = (uint)width,
+						Height = (uint)height,
 						ArraySize = 1,
 						MipLevels = 1,
 						Format = session.Config.RenderTargetFormat,
-						SampleDescription = new SampleDescription(sampleCount, 0),
+						SampleDescription = new SampleDescription((uint)sampleCount, 0),
 						Usage = ResourceUsage.Default,
 						CPUAccessFlags = CpuAccessFlags.None,
 						BindFlags = BindFlags.ShaderResource | BindFlags.RenderTarget,
@@ -274,7 +274,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 					Format = session.Config.RenderTargetFormat,
 					Texture2D = new Texture2DShaderResourceView()
 					{
-						MipLevels = -1,
+						MipLevels = uint.MaxValue,
 						MostDetailedMip = 0,
 					},
 				};

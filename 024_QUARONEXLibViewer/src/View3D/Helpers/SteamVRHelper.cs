@@ -134,8 +134,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 {
                     Format = sampleCount > 1 ? this.session.Config.RenderTargetTypelessFormat : this.session.Config.RenderTargetFormat,
                     ArraySize = 1,
-                    Width = bufferWidth,
-                    Height = bufferHeight,
+                    Width = (uint)bufferWidth,
+                    Height = (uint)bufferHeight,
                     MipLevels = 1,
                     SampleDescription = new SampleDescription(1, 0),
                     CPUAccessFlags = CpuAccessFlags.None,

@@ -228,9 +228,9 @@ public static class TextureHelpers
 		var sysMemSlicePitch = sysMemPitch * height;
 		var description = new Texture3DDescription
 		{
-			Width = width,
-			Height = height,
-			Depth = depth,
+			Width = (uint)width,
+			Height = (uint)height,
+			Depth = (uint)depth,
 			Format = format,
 			MipLevels = 1,
 			BindFlags = BindFlags.ShaderResource,
@@ -241,7 +241,7 @@ public static class TextureHelpers
 		fixed (T* data = bdata)
 		{
 			using var deviceLock = DeviceLocker.GetDeviceLock();
-			using var texture = device.CreateTexture3D(description, new SubresourceData(data, sysMemPitch, sysMemSlicePitch));
+			using var texture = device.CreateTexture3D(description, new SubresourceData((nint)data, (uint)sysMemPitch, (uint)sysMemSlicePitch));
 			return new ShaderResourceView<ID3D11Texture3D>(device, texture);
 		}
 	}

@@ -39,6 +39,29 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 
         protected readonly View3DSession session;
 
+        /// <summary>
+        /// Sets up what all runtimes share: the tools of the left hand (none, 2D map, compass, the
+        /// layer pages), the arrow and scale label renderers and their places in the mirror view.
+        /// </summary>
+        protected VirtualRealitySystem(View3DSession session)
+        {
+            this.session = session;
+            controllerHintMaterial = new QUARONEX.LibViewer.View3D.Effects.MaterialShaderData(Color3Ex.White3);
+            vrArrowRenderer = new VRArrowRenderer(session, new Color4(1, 1, 0, 1), new Color4(0, 0, 0, 1));
+            vrScaleLabel = new VRScaleLabel(session);
+
+            // The mirror's top view spans 120 units around its centre: the heading arrow in the
+            // upper half, the scale label below it.
+            mirrorArrowMatrix = Matrix4x4.CreateScale(25) * Matrix4x4.CreateTranslation(0, 15, 0);
+            InstanceMatrix.Create(Matrix4x4.CreateTranslation(0, -40, 0), out mirrorScaleLabelMatrix);
+
+            vrTools.Add(new VRNoTool());
+            vrTools.Add(new VRMap2D(session, vrArrowRenderer));
+            vrTools.Add(new VRCompassTool(session));
+            vrTools.Add(new VRPageManager(session, new VRPages.VRTocPage(session)));
+            SetActiveTool(vrTools[0]);
+        }
+
         public Vector3 PreviousRawHeadPosition => previousFrameInfo.RawTracking.HeadPosition;
 
         public float FieldOfView

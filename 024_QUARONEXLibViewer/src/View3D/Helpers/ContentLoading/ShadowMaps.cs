@@ -172,10 +172,10 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
             depthTextureArray = content.Device.CreateTexture2D(new D3D11.Texture2DDescription()
             {
                 Format = DXGI.Format.R24G8_Typeless,
-                ArraySize = CascadeCount,
+                ArraySize = (uint)CascadeCount,
                 MipLevels = 1,
-                Width = size,
-                Height = size,
+                Width = (uint)size,
+                Height = (uint)size,
                 SampleDescription = new DXGI.SampleDescription(1, 0),
                 Usage = D3D11.ResourceUsage.Default,
                 BindFlags = D3D11.BindFlags.DepthStencil | D3D11.BindFlags.ShaderResource,
@@ -190,7 +190,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                     {
                         ViewDimension = D3D11.DepthStencilViewDimension.Texture2DArray,
                         Format = DXGI.Format.D24_UNorm_S8_UInt,
-                        Texture2DArray = new D3D11.Texture2DArrayDepthStencilView() { ArraySize = 1, FirstArraySlice = i, MipSlice = 0 }
+                        Texture2DArray = new D3D11.Texture2DArrayDepthStencilView() { ArraySize = 1, FirstArraySlice = (uint)i, MipSlice = 0 }
                     });
             }
             depthResourceView = new ShaderResourceView<D3D11.ID3D11Texture2D>(content.Device, depthTextureArray,
@@ -198,7 +198,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                 {
                     ViewDimension = D3D.ShaderResourceViewDimension.Texture2DArray,
                     Format = DXGI.Format.R24_UNorm_X8_Typeless,
-                    Texture2DArray = new D3D11.Texture2DArrayShaderResourceView() { MipLevels = 1, MostDetailedMip = 0, ArraySize = CascadeCount, FirstArraySlice = 0 }
+                    Texture2DArray = new D3D11.Texture2DArrayShaderResourceView() { MipLevels = 1, MostDetailedMip = 0, ArraySize = (uint)CascadeCount, FirstArraySlice = 0 }
                 });
             invalid = true;
         }

@@ -182,10 +182,10 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                     depthTextureArray = content.Device.CreateTexture2D(new D3D11.Texture2DDescription()
                     {
                         Format = DXGI.Format.R24G8_Typeless,
-                        ArraySize = texCount,
+                        ArraySize = (uint)texCount,
                         MipLevels = 1,
-                        Width = texSize,
-                        Height = texSize,
+                        Width = (uint)texSize,
+                        Height = (uint)texSize,
                         SampleDescription = new DXGI.SampleDescription(1, 0),
                         Usage = D3D11.ResourceUsage.Default,
                         BindFlags = D3D11.BindFlags.DepthStencil | D3D11.BindFlags.ShaderResource,
@@ -210,7 +210,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                                 Texture2DArray = new D3D11.Texture2DArrayDepthStencilView()
                                 {
                                     ArraySize = 1,
-                                    FirstArraySlice = i,
+                                    FirstArraySlice = (uint)i,
                                     MipSlice = 0
                                 }
                             });
@@ -226,7 +226,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                             {
                                 MipLevels = 1,
                                 MostDetailedMip = 0,
-                                ArraySize = texCount,
+                                ArraySize = (uint)texCount,
                                 FirstArraySlice = 0
                             }
                         });

@@ -34,12 +34,12 @@ public sealed class CombinedRenderTarget : IDisposable
         // can sample what was drawn here.
         var renderTargetTextureDesc = new Texture2DDescription()
         {
-            Width = bufferWidth,
-            Height = bufferHeight,
+            Width = (uint)bufferWidth,
+            Height = (uint)bufferHeight,
             ArraySize = 1,
             MipLevels = 1,
             Format = session.Config.RenderTargetFormat,
-            SampleDescription = new SampleDescription(sampleCount, 0),
+            SampleDescription = new SampleDescription((uint)sampleCount, 0),
             Usage = ResourceUsage.Default,
             CPUAccessFlags = CpuAccessFlags.None,
             BindFlags = BindFlags.RenderTarget | BindFlags.ShaderResource,
@@ -72,11 +72,11 @@ public sealed class CombinedRenderTarget : IDisposable
             var depthStencilTextureDesc = new Texture2DDescription()
             {
                 Format = Format.D32_Float,
-                Width = bufferWidth,
-                Height = bufferHeight,
+                Width = (uint)bufferWidth,
+                Height = (uint)bufferHeight,
                 ArraySize = 1,
                 MipLevels = 1,
-                SampleDescription = new SampleDescription(sampleCount, 0),
+                SampleDescription = new SampleDescription((uint)sampleCount, 0),
                 Usage = ResourceUsage.Default,
                 BindFlags = BindFlags.DepthStencil,
                 CPUAccessFlags = CpuAccessFlags.None,
@@ -94,9 +94,9 @@ public sealed class CombinedRenderTarget : IDisposable
                 Format = Format.R32_Typeless,
                 ArraySize = 1,
                 MipLevels = 1,
-                Width = bufferWidth,
-                Height = bufferHeight,
-                SampleDescription = new SampleDescription(sampleCount, 0),
+                Width = (uint)bufferWidth,
+                Height = (uint)bufferHeight,
+                SampleDescription = new SampleDescription((uint)sampleCount, 0),
                 Usage = ResourceUsage.Default,
                 BindFlags = BindFlags.DepthStencil | BindFlags.ShaderResource,
                 CPUAccessFlags = CpuAccessFlags.None,

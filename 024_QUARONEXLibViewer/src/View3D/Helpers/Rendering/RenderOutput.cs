@@ -97,8 +97,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
           Format = RenderTargetFormat,
           ArraySize = 1,
           MipLevels = 1,
-          Width = 2 * RenderTargetWidth,
-          Height = RenderTargetHeight,
+          Width = (uint)(2 * RenderTargetWidth),
+          Height = (uint)RenderTargetHeight,
           SampleDescription = new SampleDescription(1, 0),
           Usage = ResourceUsage.Default,
           BindFlags = BindFlags.ShaderResource, //will be copied later
@@ -124,8 +124,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
               Format = RenderTargetFormat,
               ArraySize = 1,
               MipLevels = 1,
-              Width = RenderTargetWidth,
-              Height = RenderTargetHeight,
+              Width = (uint)RenderTargetWidth,
+              Height = (uint)RenderTargetHeight,
               SampleDescription = new SampleDescription(1, 0),  //No Multisampling, since copy
               Usage = ResourceUsage.Default,
               BindFlags = BindFlags.None,
@@ -184,14 +184,14 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
       {
         // Resizes the swap chain to the render-target size so that a whole-subresource copy fits.
         // The format is kept (Unknown) and the buffer count is kept.
-        swapChain.SwapChain.ResizeBuffers(swapChain.SwapChainBufferCount, RenderTargetWidth, RenderTargetHeight, Format.Unknown, 0);
+        swapChain.SwapChain.ResizeBuffers((uint)swapChain.SwapChainBufferCount, (uint)RenderTargetWidth, (uint)RenderTargetHeight, Format.Unknown, 0);
         // The buffer reference must be released before the next ResizeBuffers, which
         // DisposeResources does at the start of this method.
         swapChainBuffer = swapChain.SwapChain.GetBuffer<ID3D11Texture2D>(0);
         swapChainFormat = swapChain.SwapChainFormat;
       }
 
-      SampleDescription sampleDescription = new SampleDescription(sampleCount, 0);
+      SampleDescription sampleDescription = new SampleDescription((uint)sampleCount, 0);
 
       //Render-Target:
       RenderTargetBuffer = device.CreateTexture2D(
@@ -200,8 +200,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
         Format = RenderTargetFormat,
         ArraySize = 1,
         MipLevels = 1,
-        Width = RenderTargetWidth,
-        Height = RenderTargetHeight,
+        Width = (uint)RenderTargetWidth,
+        Height = (uint)RenderTargetHeight,
         SampleDescription = sampleDescription,
         Usage = ResourceUsage.Default,
         BindFlags = BindFlags.RenderTarget,
@@ -228,8 +228,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                Format = Format.D32_Float,
                ArraySize = 1,
                MipLevels = 1,
-               Width = RenderTargetWidth,
-               Height = RenderTargetHeight,
+               Width = (uint)RenderTargetWidth,
+               Height = (uint)RenderTargetHeight,
                SampleDescription = sampleDescription,
                Usage = ResourceUsage.Default,
                BindFlags = BindFlags.DepthStencil,
@@ -250,8 +250,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                Format = Format.R32_Typeless,
                ArraySize = 1,
                MipLevels = 1,
-               Width = RenderTargetWidth,
-               Height = RenderTargetHeight,
+               Width = (uint)RenderTargetWidth,
+               Height = (uint)RenderTargetHeight,
                SampleDescription = sampleDescription,
                Usage = ResourceUsage.Default,
                BindFlags = BindFlags.DepthStencil | BindFlags.ShaderResource,
@@ -403,8 +403,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
             Format = Format.B8G8R8A8_UNorm_SRgb,
             ArraySize = 1,
             MipLevels = 1,
-            Width = width,
-            Height = height,
+            Width = (uint)width,
+            Height = (uint)height,
             SampleDescription = new SampleDescription(1, 0),
             Usage = ResourceUsage.Staging,
             BindFlags = BindFlags.None,
@@ -466,7 +466,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
           {
             // One block copy is only valid when both row pitches are equal, because padding is
             // then laid out the same on both sides.
-            UnsafeDataCopier.CopyBytes(data.Scan0.ToPointer(), box.Box.DataPointer.ToPointer(), box.Box.RowPitch * height);
+            UnsafeDataCopier.CopyBytes(data.Scan0.ToPointer(), box.Box.DataPointer.ToPointer(), (int)box.Box.RowPitch * height);
           }
           else
           {
@@ -476,7 +476,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
 
             for (int y = 0; y < height; y++)
             {
-              UnsafeDataCopier.CopyBytes((data.Scan0 + y * data.Stride).ToPointer(), (box.Box.DataPointer + y * box.Box.RowPitch).ToPointer(), rowLength);
+              UnsafeDataCopier.CopyBytes((data.Scan0 + y * data.Stride).ToPointer(), (box.Box.DataPointer + y * (int)box.Box.RowPitch).ToPointer(), rowLength);
             }
           }
         }

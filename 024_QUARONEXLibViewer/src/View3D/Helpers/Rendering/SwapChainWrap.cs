@@ -47,13 +47,13 @@ public sealed class SwapChainWrap : IDisposable
         Stereo = stereo,
         SampleDescription = new SampleDescription(1, 0),
         BufferUsage = Usage.RenderTargetOutput,
-        BufferCount = SwapChainBufferCount,
+        BufferCount = (uint)SwapChainBufferCount,
         Scaling = Scaling.None,
         SwapEffect = SwapEffect.FlipSequential,
         AlphaMode = AlphaMode.Unspecified,
         Flags = SwapChainFlags.None,
-        Width = backBufferWidth,
-        Height = backBufferHeight,
+        Width = (uint)backBufferWidth,
+        Height = (uint)backBufferHeight,
       };
 
       SwapChain = swapChain1 = Content.DxgiFactory.CreateSwapChainForHwnd(
@@ -97,11 +97,11 @@ public sealed class SwapChainWrap : IDisposable
     if (swapChain1 != null)
     {
       // Only an interval of One gives vsync. Every other value presents immediately.
-      swapChain1.Present(present == PresentInterval.One ? 1 : 0, PresentFlags.None, presentParameters);
+      swapChain1.Present1(present == PresentInterval.One ? 1u : 0u, PresentFlags.None, presentParameters);
     }
     else
     {
-      SwapChain.Present(present == PresentInterval.One ? 1 : 0, PresentFlags.None);
+      SwapChain.Present(present == PresentInterval.One ? 1u : 0u, PresentFlags.None);
     }
   }
 }

@@ -551,7 +551,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
             }
 
             // Fog is only enabled together with the gradient background.
-            if (prop.BackgroundMode == BackgpoundMode.blackgroundGradient)
+            if (prop.BackgroundMode == BackgroundMode.ColorGradient)
             {
                 if (prop.UseFog)
                 {
@@ -628,7 +628,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                 case VPType.vpY:
                     return viewportMode == ViewportMode.smallViewports || viewportMode == ViewportMode.bigViewports;
                 case VPType.vpZ:
-                    return viewportMode != ViewportMode.onlyViewport3D;
+                    return viewportMode != ViewportMode.only3D;
                 case VPType.vp3D:
                     return viewportMode != ViewportMode.onlyZViewport;
                 default:
@@ -832,6 +832,20 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
         //
         // Projections.
         //
+        /// <summary>
+        /// Clip range of a perspective view: the far plane just behind the farthest point of the
+        /// scene box as seen from the eye, the near plane a small fraction of it (the reversed
+        /// depth buffer keeps its precision over such ranges).
+        /// </summary>
+        public void DeterminePerspectiveZNearZFar(out float zNear, out float zFar)
+        {
+            var bbox = Transform.GetTotalWorldBBox();
+            var eyeToCenter = Transform.getLocalFromWorldVector(bbox.getCenter() - GetWorldEyePosition()).Length();
+            var radius = Transform.getLocalFromWorldVector(bbox.getDiag()).Length() * 0.5f;
+            zFar = Math.Max((eyeToCenter + radius) * 1.01f, 1f);
+            zNear = Math.Max(zFar * 1e-5f, 1e-3f);
+        }
+
         public void DetermineOrthoZNearZFar(out float zNear, out float zFar)
         {
             var bbox = Transform.GetTotalWorldBBox();

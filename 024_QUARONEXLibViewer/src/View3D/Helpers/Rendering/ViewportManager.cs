@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Numerics;
 using System.Windows.Forms;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers.CoordTransformation;
 
@@ -297,6 +300,77 @@ public sealed partial class ViewportManager : IDisposable
         // The next/previous buttons are not updated here; they change on the next save.
         lastView = null;
     }
+
+    /// <summary>
+    /// Moves the view triangle of the 3D camera on the 2D maps: the eye and two points along the
+    /// left and right border of the field of view, a tenth of the loaded extent away.
+    /// </summary>
+    private void updateEyeElement(DVector3 origin)
+    {
+        var v = view[3];
+        var t = session.Transform;
+        var element = session.Extension.View3DElement;
+        element.vEye = t.getWorldFromLocal(in origin, in v.vEye);
+
+        // The camera looks along -vLook; only its direction on the ground counts.
+        var dir = new Vector2(-v.vLook.X, -v.vLook.Y);
+        if (dir.LengthSquared() < 1e-12f)
+            dir = new Vector2(v.vUp.X, v.vUp.Y);
+        dir = dir.LengthSquared() < 1e-12f ? Vector2.UnitY : Vector2.Normalize(dir);
+        var halfAngle = GeometryHelpers.DegreeToRadian(v.FieldOfView) * 0.5f;
+        var len = t.LoadedLocalExtentMaxLen * 0.1f;
+        var left = Vector2.Transform(dir, Matrix3x2.CreateRotation(halfAngle)) * len;
+        var right = Vector2.Transform(dir, Matrix3x2.CreateRotation(-halfAngle)) * len;
+        element.vEyeLeft = t.getWorldFromLocal(in origin, v.vEye + new Vector3(left, 0));
+        element.vEyeRight = t.getWorldFromLocal(in origin, v.vEye + new Vector3(right, 0));
+
+        session.Main.RefreshMaps(MapRefresh.Graphics);
+    }
+
+    /// <summary>
+    /// Start views of the four viewports: the axis views look at the centre of the scene box from
+    /// +X, -Y and above; the perspective view looks from the south at 30 degrees down onto the
+    /// whole box. The box is the full scene with fullExtent, else the loaded part.
+    /// </summary>
+    private ViewSettingsData[] getDefaultViewData(bool fullExtent)
+    {
+        var t = session.Transform;
+        var box = fullExtent ? t.FullWorldBBox : t.LoadedWorldBBox;
+        var center = box.getCenter();
+
+        var result = new ViewSettingsData[4];
+        result[0] = axisView(center, Vector3.UnitX, Vector3.UnitZ);
+        result[1] = axisView(center, -Vector3.UnitY, Vector3.UnitZ);
+        result[2] = axisView(center, Vector3.UnitZ, Vector3.UnitY);
+
+        const float fieldOfView = 45f;
+        var localSize = t.getLocalFromWorldVector(box.getDiag());
+        float extent = Math.Max(Math.Max(localSize.X, localSize.Y), 1e-3f);
+        float distance = extent / (2 * MathF.Tan(GeometryHelpers.DegreeToRadian(fieldOfView) / 2)) + localSize.Z / 2;
+        float pitch = GeometryHelpers.DegreeToRadian(30f);
+        var look = new Vector3(0, -MathF.Cos(pitch), MathF.Sin(pitch));
+        var right = Vector3.UnitX;
+        result[3] = new ViewSettingsData
+        {
+            vOrigin = center + t.getWorldFromLocalVector(look * distance),
+            vLook = look,
+            vRight = right,
+            vUp = Vector3.Cross(look, right),
+            viewportScale = 1,
+            fieldOfView = fieldOfView,
+        };
+        return result;
+    }
+
+    private static ViewSettingsData axisView(DVector3 center, Vector3 look, Vector3 up) => new()
+    {
+        vOrigin = center,
+        vLook = look,
+        vRight = Vector3.Cross(up, look),
+        vUp = up,
+        viewportScale = 1,
+        fieldOfView = 45f,
+    };
 
     public void Dispose()
     {

@@ -1145,6 +1145,34 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 			return getObjectAt(iSecMode, ray, out closestii);
 		}
 
+		/// <summary>
+		/// The nearest object the world ray hits: the surfaces of the DEM mosaic and every rendered
+		/// layer are tested, the hit with the smallest distance wins.
+		/// </summary>
+		public BaseLayer getObjectAt(IntersectMode iSecMode, in DRay ray, out IntersectInformation closestii)
+		{
+			var v = view[activeVp];
+			BaseLayer closest = null;
+			closestii = IntersectInformation.NoIntersection;
+			if (session.DemMosaic.Intersect(v, ray, iSecMode, out var demInfo) is BaseLayer dem)
+			{
+				closest = dem;
+				closestii = demInfo;
+			}
+			foreach (var node in session.HiddenRoot.SubNodes)
+			{
+				if (!node.IsRendered(session.LayerNodeStates))
+					continue;
+				var hit = node.Intersect(v, ray, iSecMode, out var info);
+				if (hit != null && (closest == null || info.Dist < closestii.Dist))
+				{
+					closest = hit;
+					closestii = info;
+				}
+			}
+			return closest;
+		}
+
 		public UniqueList<IManagedRasterLevelsItem> getRasterItemsAt(IntersectMode iSecMode, in DRay origRay, out DPoint pnt)
 		{
 			if (getObjectAt(iSecMode, origRay, out var info) != null)
