@@ -6,6 +6,7 @@ using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 
+using QUARONEX.LibGo.Numerics;
 namespace QUARONEX.LibViewer.View3D.Animation {
 	/// <summary>
 	/// Flies the 3D view's camera along a flight line: the viewer calls UpdateWorld with the time

@@ -394,9 +394,9 @@ public class Gltf2Loader : GltfLoader
                     var aoSource = textureSources.Get(aoTexture.Source.Value);
 
                     source = new CombinedTextureSource([
-                        new CombinedTextureComponent(aoSource, TextureChannel.R),
-                        new CombinedTextureComponent(mrSource, TextureChannel.G),
-                        new CombinedTextureComponent(mrSource, TextureChannel.B)
+                        new CombinedTextureComponent(aoSource, TextureChannel.Red),
+                        new CombinedTextureComponent(mrSource, TextureChannel.Green),
+                        new CombinedTextureComponent(mrSource, TextureChannel.Blue)
                         ]);
                 }
                 ocroSampler = mrTexture.Sampler != null ? samplers[(int)mrTexture.Sampler] : DefaultSampler;
@@ -409,8 +409,8 @@ public class Gltf2Loader : GltfLoader
 
                 source = new CombinedTextureSource([
                     new CombinedTextureComponent(1.0),
-                    new CombinedTextureComponent(mrSource, TextureChannel.G),
-                    new CombinedTextureComponent(mrSource, TextureChannel.B)
+                    new CombinedTextureComponent(mrSource, TextureChannel.Green),
+                    new CombinedTextureComponent(mrSource, TextureChannel.Blue)
                     ]);
                 ocroSampler = mrTexture.Sampler != null ? samplers[(int)mrTexture.Sampler] : DefaultSampler;
             }
@@ -421,7 +421,7 @@ public class Gltf2Loader : GltfLoader
                 var aoSource = textureSources.Get(aoTexture.Source.Value);
 
                 source = new CombinedTextureSource([
-                    new CombinedTextureComponent(aoSource, TextureChannel.R),
+                    new CombinedTextureComponent(aoSource, TextureChannel.Red),
                     new CombinedTextureComponent(1.0),
                     new CombinedTextureComponent(1.0)
                     ]);

@@ -12,6 +12,7 @@ using Vortice.Direct3D11;
 using Vortice.DXGI;
 using D3D11 = Vortice.Direct3D11.D3D11;
 
+using Image = DirectXTexNet.Image;
 namespace QUARONEX.LibViewer.View3D.Helpers;
 
 public static class TextureHelpers

@@ -23,5 +23,17 @@ public static class Vector3Extensions
 
     public static Vector3 ReplacedZ(this Vector3 vector, float z) => new(vector.X, vector.Y, z);
 
+    /// <summary>The unit vector in the same direction.</summary>
+    public static Vector3 Normalized(this Vector3 vector) => Vector3.Normalize(vector);
+
+    public static Vector3 AddedZ(this Vector3 vector, float dz) => new(vector.X, vector.Y, vector.Z + dz);
+
+    /// <summary>The point transformed by the matrix, with the perspective divide.</summary>
+    public static Vector3 TransformCoordinate(this Vector3 coordinate, ref Matrix4x4 transform)
+        => QUARONEX.LibViewer.View3D.Helpers.Vector3Ex.TransformCoordinate(in coordinate, in transform);
+
+    public static void TransformCoordinate(this Vector3 coordinate, ref Matrix4x4 transform, ref Vector3 result)
+        => result = QUARONEX.LibViewer.View3D.Helpers.Vector3Ex.TransformCoordinate(in coordinate, in transform);
+
     public static float GetMaxComponent(this Vector3 vector) => MathF.Max(vector.X, MathF.Max(vector.Y, vector.Z));
 }

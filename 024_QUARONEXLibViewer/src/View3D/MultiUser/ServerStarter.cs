@@ -49,8 +49,8 @@ namespace QUARONEX.LibViewer.View3D.MultiUser
 
             // Options are turned back into command-line text so the server can parse them with the
             // same option definitions.
-            CommandLine.UnParser unParser = new CommandLine.UnParser();
-            string arguments = unParser.FormatCommandLine(options);
+            CommandLine.Parser unParser = CommandLine.Parser.Default;
+            string arguments = CommandLine.UnParserExtensions.FormatCommandLine(unParser, options);
 
             // Only the most recent process is tracked. Starting another server replaces the
             // reference without stopping the earlier one.

@@ -18,6 +18,7 @@ using Vortice.Direct3D11;
 using Vortice.Mathematics;
 using QUARONEX.LibViewer;
 
+using Color = System.Drawing.Color;
 namespace QUARONEX.LibViewer.View3D.MultiUser
 {
     public sealed class User : IDisposable

@@ -97,6 +97,68 @@ namespace QUARONEX.LibViewer.View3D.MultiUser
             }
         }
 
+        /// <summary>
+        /// Draws the part at its pose (scaled with the user's scale; Z as well with the ratio of
+        /// the exaggerations), with its pointing direction if asked. Nothing is drawn without a
+        /// valid pose, and with autoHide neither while the camera is inside the model (e.g. when
+        /// looking from that user's position). Returns whether the part was drawn.
+        /// </summary>
+        public bool Render(ViewSettings view, ID3D11DeviceContext context, in UserState state, in UserObjectState obj, bool showDirection, bool autoHide, Vector3 scale)
+        {
+            if ((obj.Flags & UserObjectFlags.Pose) == 0)
+                return false;
+            if (model == null && !string.IsNullOrEmpty(modelName))
+                loadModel(view.Content.NormalResourceCache);
+
+            var lpos = view.Transform.getLocalFromWorld(view.vOrigin, obj.Position);
+            if (autoHide && (lpos - view.vEye).Length() < Math.Max(ModelRadius, 1e-3f) * scale.X)
+                return false;
+
+            var rotation = Matrix4x4.CreateFromQuaternion(obj.Orientation);
+            var translation = Matrix4x4.CreateTranslation(lpos);
+            var effectMode = view.EffectMode.NoShadowOrViewshed();
+            if (model != null)
+            {
+                InstanceMatrix.Create(modelMatrix * rotation * Matrix4x4.CreateScale(scale) * translation, out var world);
+                model.Resource.Draw(view, context, effectMode.Inverse(modelMatrixIsMirror), in world);
+            }
+            else
+            {
+                // Without a model the part is shown as a small sphere.
+                view.Content.DrawPoint(view, context, PointType.Sphere, effectMode, lpos, 0.1f * scale.X, lineMaterial);
+            }
+
+            if (showDirection)
+            {
+                // The unit line of DrawLineSimple points along -Z, the pointing direction of the part.
+                InstanceMatrix.Create(rotation * Matrix4x4.CreateScale(view.zFar) * translation, out var lineMatrix);
+                view.Content.DrawLineSimple(view, context, in lineMatrix, in lineMaterial);
+            }
+            return true;
+        }
+
+        private void loadModel(ResourceCache cache)
+        {
+            try
+            {
+                model = ModelLoader.LoadShared(SharedModelsPool.Default, GetXglFileName(type, modelName));
+                model.Resource.CreateResources(cache, new QUARONEX.LibGo.Xml.ImportErrorLogger());
+                modelMatrix = Matrix4x4.Identity;
+                modelMatrixIsMirror = EffectMode.None;
+                var bbox = model.Resource.BBox;
+                ModelRadius = (float)(bbox.getDiag().Length() / 2);
+                ModelRadiusUpper = (float)Math.Max(bbox.Max.Z, 0);
+            }
+            catch (Exception e)
+            {
+                GlobalLog.LogWarning(e, "Could not load the multi-user model '" + modelName + "'");
+                // The name is cleared, so the load is not tried again every frame; Initialize
+                // with a model name tries again.
+                model = null;
+                modelName = null;
+            }
+        }
+
         public void Dispose()
         {
             // The model's GPU resources are released before the shared usage itself. Setting model

@@ -1269,7 +1269,7 @@ public sealed class DXContent : IDisposable
     }
 
     public void DrawLabel(SymbolCacheInstance cacheInstance, ViewSettings view, EffectMode effectMode, ID3D11DeviceContext context,
-        LabelTextureKey labelTextureKey, LabelTexture labelTexture, Vector3 localPos, float labelHeightFactor, float labelOffset, Vector3 offsetDirection, HorAlign align, bool alignToMonitor, bool drawHandle)
+        LabelTextureKey labelTextureKey, LabelTexture labelTexture, Vector3 localPos, float labelHeightFactor, float labelOffset, Vector3 offsetDirection, HorAlign align = HorAlign.Center, bool alignToMonitor = true, bool drawHandle = false)
     {
         if (DetermineLabelAlignment(view, localPos, labelOffset, offsetDirection, alignToMonitor, out var lPos, out var vRight, out var vUp))
         {

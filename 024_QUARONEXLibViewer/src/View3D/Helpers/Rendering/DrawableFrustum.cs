@@ -14,6 +14,7 @@ using Vortice.Direct3D;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 
+using QUARONEX.LibGo.Numerics;
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering;
 /// <summary>
 /// A camera frustum drawn as four triangles from the eye to the four corners of its viewport, which

@@ -19,6 +19,7 @@ using Vortice.Direct3D;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 
+using QUARONEX.LibGo.Numerics;
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering;
 /// <summary>
 /// Render settings shared by all views: lighting, sky and background, fog, clip planes and the
@@ -175,7 +176,7 @@ public sealed class GlobalRenderOptions
                 SkyTopColor = skyEffect.ColorGradientTop;
                 SkyBottomColor = skyEffect.ColorGradientBottom;
             }
-            else if (currentMode == BackgroundMode.Color)
+            else if (currentMode == BackgroundMode.ConstantColor)
             {
                 SkyMiddleColor = SkyTopColor = SkyBottomColor = currentBgColor;
             }

@@ -15,6 +15,7 @@ using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibGo.WinForms.Helpers;
 
+using FontStyle = Vortice.DirectWrite.FontStyle;
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
 {
     public sealed class HeadsUpDisplay : IDisposable

@@ -166,13 +166,13 @@ public class MaterialResource : IDisposableEx
                     var albedoSource = new FileTextureSource(material.AlbedoTexture);
                     // Reusing the albedo file directly avoids a combine step only when opacity
                     // already sits in that same file's alpha channel.
-                    if (material.OpacityTexture == material.AlbedoTexture && material.OpacityChannel == TextureChannel.A)
+                    if (material.OpacityTexture == material.AlbedoTexture && material.OpacityChannel == TextureChannel.Alpha)
                         imageSource = albedoSource;
                     else
                         imageSource = new CombinedTextureSource(
-                            new CombinedTextureComponent(albedoSource, TextureChannel.R),
-                            new CombinedTextureComponent(albedoSource, TextureChannel.G),
-                            new CombinedTextureComponent(albedoSource, TextureChannel.B),
+                            new CombinedTextureComponent(albedoSource, TextureChannel.Red),
+                            new CombinedTextureComponent(albedoSource, TextureChannel.Green),
+                            new CombinedTextureComponent(albedoSource, TextureChannel.Blue),
                             new CombinedTextureComponent(opacitySource, material.OpacityChannel)
                         );
                 }
@@ -194,9 +194,9 @@ public class MaterialResource : IDisposableEx
                     imageSource = albedoSource;
                 else
                     imageSource = new CombinedTextureSource(
-                        new CombinedTextureComponent(albedoSource, TextureChannel.R),
-                        new CombinedTextureComponent(albedoSource, TextureChannel.G),
-                        new CombinedTextureComponent(albedoSource, TextureChannel.B),
+                        new CombinedTextureComponent(albedoSource, TextureChannel.Red),
+                        new CombinedTextureComponent(albedoSource, TextureChannel.Green),
+                        new CombinedTextureComponent(albedoSource, TextureChannel.Blue),
                         new CombinedTextureComponent(1)
                     );
             }
@@ -240,7 +240,7 @@ public class MaterialResource : IDisposableEx
             // Only the exact single-file layout of occlusion in R, roughness in G and metallic in
             // B can be loaded directly; any other layout is repacked into that order.
             if (material.OcclusionTexture == material.RoughnessTexture && material.OcclusionTexture == material.MetallicTexture &&
-                material.OcclusionChannel == TextureChannel.R && material.RoughnessChannel == TextureChannel.G && material.MetallicChannel == TextureChannel.B)
+                material.OcclusionChannel == TextureChannel.Red && material.RoughnessChannel == TextureChannel.Green && material.MetallicChannel == TextureChannel.Blue)
             {
                 ocRoMeTexture = new ModelImage(new FileTextureSource(material.OcclusionTexture!), options);
             }

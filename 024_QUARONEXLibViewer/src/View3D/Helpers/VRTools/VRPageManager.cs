@@ -18,6 +18,7 @@ using QUARONEX.LibViewer.View3D.Helpers.VRPages;
 using QUARONEX.LibViewer.View3D.Mathematics;
 using Size = System.Drawing.Size;
 
+using Color = System.Drawing.Color;
 namespace QUARONEX.LibViewer.View3D.Helpers.VRTools
 {
     /// <summary>
