@@ -355,7 +355,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             }
             else if(showControllerDirection)
             { // terrain "picking"
-                if(currentFrameInfo.PointerButton != VRPointerButtonMode.Inactive && currentFrameInfo.RightHandTracked)
+                if(currentFrameInfo.PointerButton != VRPointerButtonMode.None && currentFrameInfo.RightHandTracked)
                 {
                     // The pick ray starts at the right hand and is zFar long along the hand
                     // direction.
@@ -431,7 +431,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             // if we want to optimize this, we could call it "per eye" (by adding another index to viewsVr) instead of for all eyes...
             // But first check if Oculus really needs 2048x1024 per eye or if only performs DrawPrep once instead of twice and 2048x2048 would be fine too.
             for (int a = 1; a < viewsVr.Length; a++)
-                viewsVr[a].SetValuesFrom(viewVr);
+                viewsVr[a].SetValuesFrom(viewVr, true);
         }
 
 

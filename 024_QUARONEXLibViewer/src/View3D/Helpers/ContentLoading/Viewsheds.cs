@@ -312,7 +312,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                     this.Views = new ViewSettings[texCount];
                     for (int i = 0; i < Views.Length; i++)
                     {
-                        Views[i] = new ViewSettings(parent.content, parent.transform, VPType.vpShadowMap, true, parent.renderOptions);
+                        Views[i] = new ViewSettings(parent.content, parent.transform, VPType.vpShadowMap, true, parent.renderOptions, null);
                     }
                 }
             }

@@ -362,7 +362,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 			}
 		}
 
-		public void MainButtonDown(in DRay ray, in Point? mousePos)
+		public void MainButtonDown(in DRay ray, in Point? mousePos = null)
 		{
 			// Cleared before the tool call so that a button-up arriving while the tool handles the
 			// down is ignored; it is set only after the tool returns.
@@ -396,12 +396,12 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 			}
 		}
 
-		public void MainButtonHeld(in DRay ray, in Point? mousePos)
+		public void MainButtonHeld(in DRay ray, in Point? mousePos = null)
 		{
 			session.Main.ActiveTool?.OnMainButtonHeld(viewer, ray, mousePos);
 		}
 
-		public void MainButtonUp(in DRay ray, in Point? mousePos)
+		public void MainButtonUp(in DRay ray, in Point? mousePos = null)
 		{
 			// Ignores an up with no completed down through this class, such as a down raised from
 			// another class.
