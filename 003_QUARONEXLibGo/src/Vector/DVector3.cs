@@ -107,6 +107,11 @@ namespace QUARONEX.LibGo.Vector
 			return new DVector3(left.X * right.X, left.Y * right.Y, left.Z * right.Z);
 		}
 
+		public static DVector3 operator *(in DVector3 left, double right)
+		{
+			return new DVector3(left.X * right, left.Y * right, left.Z * right);
+		}
+
 		public static DVector3 operator /(in DVector3 left, in DVector3 right)
 		{
 			// Component-wise; a zero component in right gives an infinite or NaN result on that axis.

@@ -6,7 +6,7 @@ namespace QUARONEX.LibViewer.View3D;
 /// A graphics adapter with its description and monitors, as offered for selection; it is chosen
 /// again by its name, which the configuration stores.
 /// </summary>
-public sealed class AdapterWrap
+public sealed class AdapterWrap : IDisposable
 {
     public IDXGIAdapter1 Adapter { get; }
 
@@ -55,4 +55,13 @@ public sealed class AdapterWrap
     }
 
     public override string ToString() => AdapterName;
+
+    /// <summary>Releases the monitors and the adapter.</summary>
+    public void Dispose()
+    {
+        foreach (var output in Outputs)
+            output.Dispose();
+        Outputs.Clear();
+        Adapter.Dispose();
+    }
 }

@@ -92,6 +92,27 @@ public static partial class MeshCreation
         CreateCubeLines(in bbox, nonIndexedCube, ref i);
     }
 
+    /// <summary>
+    /// Writes the 12 edges (CubeLineVertexCount entries) of the oriented box from index i and moves
+    /// i past them. Corner k of GetCorners has the signs of the half axes A, B, C in its bits 2, 1
+    /// and 0, so the edges join the corners that differ in one bit.
+    /// </summary>
+    public static void CreateCubeLines(in DOrientedBoundingBox bbox,
+         Span<VertexPosition> nonIndexedCube, ref int i) {
+        Span<DVector3> corners = stackalloc DVector3[DOrientedBoundingBox.CornerCount];
+        bbox.GetCorners(corners);
+        for (int k = 0; k < DOrientedBoundingBox.CornerCount; k++) {
+            for (int bit = 1; bit < DOrientedBoundingBox.CornerCount; bit <<= 1) {
+                if ((k & bit) == 0) {
+                    ref var a = ref corners[k];
+                    ref var b = ref corners[k | bit];
+                    nonIndexedCube[i++] = new VertexPosition((float)a.X, (float)a.Y, (float)a.Z);
+                    nonIndexedCube[i++] = new VertexPosition((float)b.X, (float)b.Y, (float)b.Z);
+                }
+            }
+        }
+    }
+
     public static void CreateCubeLines(Vortice.Direct3D11.ID3D11Device device,
         Vector3 low, Vector3 high, out VertexBuffer<VertexPosition> vbBox)
     {
@@ -247,6 +268,65 @@ public static partial class MeshCreation
     public static void CreateCubeMesh(Vortice.Direct3D11.ID3D11Device device, out VertexBuffer<VertexPositionNormal> vbBox) {
         // This overload builds the cube from -1 to 1 on every axis.
         CreateCubeMesh(device, new Vector3(-1f, -1f, -1f), new Vector3(1f, 1f, 1f), out vbBox);
+    }
+
+    #endregion
+
+
+    #region LineTubes
+
+    /// <summary>Sides of the tube drawn around a line.</summary>
+    public const int LineTubeSides = 6;
+
+    /// <summary>
+    /// A tube around the polyline as one triangle strip: the positions lie on the line and the
+    /// normals point radially outwards with unit length, so the tube gets its radius by moving each
+    /// vertex along its normal (the PointNLines shader does so with its radius, callers with a fixed
+    /// radius add it themselves). The strip runs along the line once per side of the tube,
+    /// numPointsInOne vertices each, joined by two degenerate vertices.
+    /// </summary>
+    public static void CreateLineTubeVertices(VertexPosition[] points, out VertexPositionNormal[] tubeVertices, out int numPointsInOne)
+    {
+        int n = points.Length;
+        numPointsInOne = 2 * n;
+        if (n < 2)
+        {
+            tubeVertices = [];
+            return;
+        }
+
+        // A frame perpendicular to the line at each point; the direction is the mean of the
+        // neighbouring segments.
+        var u = new Vector3[n];
+        var v = new Vector3[n];
+        for (int i = 0; i < n; i++)
+        {
+            var prev = points[Math.Max(i - 1, 0)].Position;
+            var next = points[Math.Min(i + 1, n - 1)].Position;
+            var dir = (next - prev).NormalizedSafe();
+            if (dir == Vector3.Zero)
+                dir = Vector3.UnitX;
+            var reference = Math.Abs(dir.Z) > 0.9f ? Vector3.UnitX : Vector3.UnitZ;
+            u[i] = Vector3.Cross(dir, reference).NormalizedSafe();
+            v[i] = Vector3.Cross(dir, u[i]);
+        }
+
+        var result = new List<VertexPositionNormal>(LineTubeSides * (numPointsInOne + 2));
+        for (int side = 0; side < LineTubeSides; side++)
+        {
+            float a0 = 2 * MathF.PI * side / LineTubeSides;
+            float a1 = 2 * MathF.PI * (side + 1) / LineTubeSides;
+            if (side > 0)
+                result.Add(new VertexPositionNormal(points[0].Position, MathF.Cos(a0) * u[0] + MathF.Sin(a0) * v[0]));
+            for (int i = 0; i < n; i++)
+            {
+                result.Add(new VertexPositionNormal(points[i].Position, MathF.Cos(a0) * u[i] + MathF.Sin(a0) * v[i]));
+                result.Add(new VertexPositionNormal(points[i].Position, MathF.Cos(a1) * u[i] + MathF.Sin(a1) * v[i]));
+            }
+            if (side < LineTubeSides - 1)
+                result.Add(result[^1]);
+        }
+        tubeVertices = result.ToArray();
     }
 
     #endregion

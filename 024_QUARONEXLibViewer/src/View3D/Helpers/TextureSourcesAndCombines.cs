@@ -131,7 +131,7 @@ public sealed class FileTextureSource : TextureSource
 		FilePath = filePath;
 		// Equality and hashing use the full path in upper case, so different spellings of the same
 		// file count as one source.
-		Identifier = filePath.GetFullPathSafe().ToUpper();
+		Identifier = FileHelpers.GetFullPathSafe(filePath).ToUpper();
 	}
 
 	public override bool Equals(object obj)
@@ -154,12 +154,12 @@ public sealed class FileTextureSource : TextureSource
 		dispose = true;
 		// Paths that are not plain files on disk are opened as a stream, and the format is then
 		// inferred from the path.
-		if (FilePath.IsExistingNormalFile())
+		if (FS.IsExistingNormalFile(FilePath))
 		{
 			return TexHelper.Instance.LoadFromFile(FilePath);
 		}
 
-		using var iStreamHandler = FilePath.OpenFile();
+		using var iStreamHandler = FS.OpenFile(FilePath);
 		return TexHelper.Instance.LoadFromMemory(iStreamHandler.Stream, TexHelper.Instance.DetermineFormat(FilePath));
 	}
 }

@@ -517,7 +517,7 @@ public sealed class DXContent : IDisposable
     {
         try
         {
-            Symbol3DPreviewer.RenderPreview(context, resource, false, false);
+            Symbol3DPreviewer.RenderPreview(context, resource, false, false, null);
             Bitmap previewImg = null;
             Symbol3DPreviewer.SaveToBitmap(context, ref previewImg);
             resource.MultiPointSymbol.PreviewDpiScaling = Symbol3DPreviewer.DpiScaling;

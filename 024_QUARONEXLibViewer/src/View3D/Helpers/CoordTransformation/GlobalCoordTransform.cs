@@ -9,6 +9,8 @@ using QUARONEX.LibGo.Numerics;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.CoordTransformation
 {
+    using VectorConversion = QUARONEX.LibGo.Helpers.VectorConversion;
+
     public partial class GlobalCoordTransform
     {
         /// <summary>

@@ -43,6 +43,10 @@ public partial class TexCoordTransform
         return new DBoundingBox(ref minWorld, ref maxWorld);
     }
 
+    public DVector3 getWorldFromTex(in Vector3 tpos) => new DVector3(tpos.X * wDiagonal.X + wOrigin.X, tpos.Y * wDiagonal.Y + wOrigin.Y, tpos.Z * wDiagonal.Z + wOrigin.Z);
+
+    public Vector3 getTexFromWorld(in DVector3 wpos) => new Vector3((float)((wpos.X - wOrigin.X) / wDiagonal.X), (float)((wpos.Y - wOrigin.Y) / wDiagonal.Y), (float)((wpos.Z - wOrigin.Z) / wDiagonal.Z));
+
     public double getWorldFromTexZ(float texz) => texz * wDiagonal.Z + wOrigin.Z;
 
     /// <summary>
