@@ -16,7 +16,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">a angle in degree</param>
     /// <returns></returns>
-    public static float DegreeToRadian(float angle)
+    public static float DegreeToRadian(this float angle)
     {
         return MathF.PI * angle / 180f;
     }
@@ -25,7 +25,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">a angle in degree</param>
     /// <returns></returns>
-    public static double DegreeToRadian(double angle)
+    public static double DegreeToRadian(this double angle)
     {
         return Math.PI * angle / 180.0;
     }

@@ -28,12 +28,12 @@ public class NewMultimediaSymbology : NewGraphicsSymbology {
         PointSymbol = MultiPointSymbol.CreateSimpleImageSymbol("MultimediaSymbol", "General", MiscHelpers.ProgramFolder +"\\Icons\\multimedia.png"),
 
         ShowLabel = true,
-		Labeling = Labeling.Create( "Link", "General", new Font("Arial", 9, FontStyle.Underline),Color.Blue, ContentAlignment.BottomRight, 0, 0, TextAlignment.None),
+		Labeling = Labeling.Create( "Link", "General", new Font("Arial", 9, FontStyle.Underline),Color.Blue, ContentAlignment.BottomRight, 0, 0, TextAlignment.Auto),
 
         PointSymbol3D = MultiPointSymbol3D.Empty,
 
         ShowLabel3D = true,
-        LabelPlacement3D = LabelPlacement3D.Create("Multimedia", "General", LabelType.VariableText, SizeUnit.Pixels, 40, 20, 10, HorizontalAlignment.Right, LabelMonitorAlignment.None, SizeUnit.Pixels, 2, 1, 0.5f, RestrictLabelSizeFlags.None, 0.1f, 2, 0, 0, true, Color.Black, Color.White, true, true)
+        LabelPlacement3D = LabelPlacement3D.Create("Multimedia", "General", LabelType.VariableText, SizeUnit.Pixel, 40, 20, 10, HorizontalAlignment.Right, LabelMonitorAlignment.False, SizeUnit.Pixel, 2, 1, 0.5f, RestrictLabelSizeFlags.None, 0.1f, 2, 0, 0, true, Color.Black, Color.White, true, true)
     };
 
     /// <summary>

@@ -228,7 +228,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 				hudColor = value;
 				// The brush is disposed through a ref, which leaves the field null so that
 				// getHudBrush creates it again.
-				hudBrush.Dispose(ref hudBrush);
+				MiscHelpers.Dispose(ref hudBrush);
 			}
         }
         [Category(CategoryKeyHUDVisualHints), PropGrid, NumberEditorInfo(0.5, 3, decimals: 1), DefaultValue(1f)]
@@ -844,7 +844,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             DisposeHorizontalPlaneMaterialModel();
 
             RenderOptions.DisposeResources();
-			hudBrush?.Dispose(ref hudBrush);
+			MiscHelpers.Dispose(ref hudBrush);
         }
     }
 }

@@ -174,10 +174,10 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             propBag["UseCustomTransfer"].Browsable = isSurface && colorMode == SurfaceColorMode.ColorRamp;
             propBag["TransferFunction"].Browsable = isSurface && useCustomTransfer && colorMode == SurfaceColorMode.ColorRamp;
             propBag["IsolineMode"].Browsable = isSurface;
-            propBag["IsoColor"].Browsable = isSurface && isolineMode != IsolineMode.None;
-            propBag["IsoValue"].Browsable = isSurface && isolineMode != IsolineMode.None && isolineMode == IsolineMode.SingleLine;
-            propBag["IsoStep"].Browsable = isSurface && isolineMode != IsolineMode.None && isolineMode == IsolineMode.MultipleLines;
-            propBag["IsoWidth"].Browsable = isSurface && isolineMode != IsolineMode.None;
+            propBag["IsoColor"].Browsable = isSurface && isolineMode != IsolineMode.Disabled;
+            propBag["IsoValue"].Browsable = isSurface && isolineMode != IsolineMode.Disabled && isolineMode == IsolineMode.SingleLine;
+            propBag["IsoStep"].Browsable = isSurface && isolineMode != IsolineMode.Disabled && isolineMode == IsolineMode.MultipleLines;
+            propBag["IsoWidth"].Browsable = isSurface && isolineMode != IsolineMode.Disabled;
 
             // Rendering
             propBag["SurfaceTransparency"].Browsable = has3D;
@@ -442,7 +442,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             // and isolines have enough resolution.
             int colorCount = Math.Max ( crEntry.ColorCount, config.MinColorRampSize );
 
-            var isolines = this.isolineMode != IsolineMode.None;
+            var isolines = this.isolineMode != IsolineMode.Disabled;
             if ( isolines )
                 colorCount = Math.Max ( colorCount, config.MinColorRampSizeIso );
             else if ( this.colorMode == SurfaceColorMode.ConstantColor )
@@ -515,7 +515,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 double fInc = 0;
                 int iVal = 0;
                 int iRng = 0;
-                if ( isolineMode != IsolineMode.None )
+                if ( isolineMode != IsolineMode.Disabled )
                 {
                     if ( isolineMode == IsolineMode.MultipleLines )
                         isoValue = (int)( zMin / isoStep ) * isoStep;
@@ -549,7 +549,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 pC [ 3 ] = 255;
                 for ( int i = 0; i < dstWidth; i++ )
                 {
-                    if ( isolineMode != IsolineMode.None )
+                    if ( isolineMode != IsolineMode.Disabled )
                     {
                         // Once the texel is past the current band, move on to the next line. Only
                         // one step per texel is taken, so bands closer than one texel apart are

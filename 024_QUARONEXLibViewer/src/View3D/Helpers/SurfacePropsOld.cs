@@ -117,9 +117,9 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         /// </summary>
         public void CopyLocalValueToSurfaceProps()
         {
-            // Any local mode other than GlobalColorRamp maps to CustomColor, so extra
+            // Any local mode other than GlobalColorRamp maps to ConstantColor, so extra
             // DrawableColorMode values collapse into one surface mode.
-            SurfaceProps.ColorMode = colorMode == DrawableColorMode.GlobalColorRamp ? SurfaceColorMode.GlobalColorRamp : SurfaceColorMode.CustomColor;
+            SurfaceProps.ColorMode = colorMode == DrawableColorMode.GlobalColorRamp ? SurfaceColorMode.ColorRamp : SurfaceColorMode.ConstantColor;
             SurfaceProps.Color = this.Color;
             SurfaceProps.SurfaceColorRamp = this.ColorRamp;
             SurfaceProps.UseCustomTransfer = this.UseCustomTransfer;
@@ -234,9 +234,9 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         {
             get => SurfaceProps.CullModeEx.Convert();
             // The plain cull mode cannot express every CullModeEx value, so setting it passes
-            // CullModeEx.ReverseOut to Convert; reading back goes through Convert and may not show
+            // CullModeEx.None to Convert; reading back goes through Convert and may not show
             // the extended value exactly.
-            set => SurfaceProps.CullModeEx = value.Convert(CullModeEx.ReverseOut);
+            set => SurfaceProps.CullModeEx = value.Convert(CullModeEx.None);
         }
 
 

@@ -51,5 +51,14 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         {
             return new DVector3(vec.X, vec.Y, vec.Z);
         }
+    
+        /// <summary>
+        /// Converts a <see cref="DBoundingBox"/> to a single precision box (for boxes in local or
+        /// model coordinates).
+        /// </summary>
+        public static Vortice.Mathematics.BoundingBox ToFloat(this in DBoundingBox box)
+        {
+            return new Vortice.Mathematics.BoundingBox(box.Min.ToVecF(), box.Max.ToVecF());
+        }
     }
 }

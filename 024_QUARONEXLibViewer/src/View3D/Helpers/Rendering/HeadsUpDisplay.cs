@@ -509,7 +509,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
         public void renderCrosshair(ViewSettings view, Vortice.Direct2D1.ID2D1RenderTarget d2dTarget, float dist)
         {
             
-            if (session.Prop.ShowCrosshair == CrosshairStyle.None)
+            if (session.Prop.ShowCrosshair == CrosshairStyle.Disabled)
                 return;
             var x = view.viewport.X + view.viewport.Width / 2 + 0.5f;
             var y = view.viewport.Y + view.viewport.Height / 2 + 0.5f;

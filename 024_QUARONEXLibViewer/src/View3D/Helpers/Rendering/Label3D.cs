@@ -175,13 +175,13 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                     return false;
                 }
             }
-            labelMonitorAlign = placementCopy.MonitorAligned == LabelMonitorAlignment.Yes || (placementCopy.MonitorAligned == LabelMonitorAlignment.Auto && !view.RenderOptions.IsVR);
+            labelMonitorAlign = placementCopy.MonitorAligned == LabelMonitorAlignment.True || (placementCopy.MonitorAligned == LabelMonitorAlignment.Automatic && !view.RenderOptions.IsVR);
 
             if (placementCopy.OffsetUnit == SizeUnit.Meter)
             {
                 loffset = placementCopy.OffsetMeter * view.RenderOptions.Exaggeration;
             }
-            else if (placementCopy.OffsetUnit == SizeUnit.LocalScene)
+            else if (placementCopy.OffsetUnit == SizeUnit.Scene)
             {
                 loffset = placementCopy.OffsetScene * view.Transform.LoadedLocalExtentMaxLenThousands;
             }

@@ -102,7 +102,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
             TextureOptions textureOptions;
             if (key.HasTransparencies)
                 // Use premultiplied alpha:
-                textureOptions = new TextureOptions(0, TextureFlags.FlipY | TextureFlags.UseSRGB | TextureFlags.PremultiplyAlpha, alphaThreshold: -1); // -1 is important to sample alpha=1 on +0.5
+                textureOptions = new TextureOptions(0, TextureFlags.FlipY | TextureFlags.UseSRGB | TextureFlags.PremultiplyAlpha, compressionAlphaThreshold: -1); // -1 is important to sample alpha=1 on +0.5
             else
                 // No need for premultiplied alpha:
                 textureOptions = new TextureOptions(0, TextureFlags.FlipY | TextureFlags.UseSRGB, 0f);

@@ -101,7 +101,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
       var effectMode = EffectModeHelpers.NoShadowOrViewshed(EffectModeHelpers.NoLight(view.EffectMode)); //No Shadow and Viewshed
 
       VertexPosition[] points;
-      using (IDrawableMesh mesh = view.Content.CreateLineDrawableMesh(view.Transform, startPoint, myPath, renderPointsToo: true, out points))
+      using (IDrawableMesh mesh = view.Content.CreateLineDrawableMesh(view.Transform, startPoint, myPath, useSimpleLine: true, out points))
       {
         mesh.SetShaders(context, effectMode);
         mesh.Draw(context);

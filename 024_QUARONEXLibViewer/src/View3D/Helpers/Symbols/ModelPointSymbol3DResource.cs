@@ -47,7 +47,7 @@ public sealed class ModelPointSymbol3DResource : PointSymbol3DResource
         FinishInit(modelPointSymbol3D, bBox.ToFloat(), 1, modelUsage.Resource.ModelUpAxis,
             modelUsage.Resource.HasHalfTransparencies,
             modelPointSymbol3D.Shading, modelPointSymbol3D.CastAndReceiveShadows &&
-                                        modelPointSymbol3D.ScaleUnit == SizeUnit.World); //shadow only for world units
+                                        modelPointSymbol3D.ScaleUnit == SizeUnit.Meter); //shadow only for world units
     }
 
     public override void RenderInternal(ViewSettings view, ID3D11DeviceContext context,

@@ -226,7 +226,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Symbols
                 view.initViewport(ViewportMode.only3D, renderOutput.RenderTargetWidth, renderOutput.RenderTargetHeight,
                     0f, 0f, .1f * sphere.Radius, 6 * sphere.Radius, -1);
 
-                view.setActive(context, null);
+                view.setActive(context, null, null);
 
                 content.SharedShaderParameters.PixelShaderSkyBoxTexture.SetResource(context, view.RenderOptions.SkyTextureView);
 
@@ -393,7 +393,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Symbols
             {
                 string helperShader = selectedSymbolResource.ScaleUnit switch
                 {
-                    SizeUnit.MeterPerThousand => "‰",
+                    SizeUnit.Scene => "‰",
                     SizeUnit.Pixel => "px",
                     _ => "m"
                 };

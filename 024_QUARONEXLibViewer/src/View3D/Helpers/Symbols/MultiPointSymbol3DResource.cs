@@ -76,7 +76,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Symbols
                     case SizeUnit.Meter:
                         symbolSize.SizeMeter = Math.Max(symbolSize.SizeMeter, pointSymbolResource.MaxDistanceToOrigin);
                         break;
-                    case SizeUnit.MeterPerThousand:
+                    case SizeUnit.Scene:
                         symbolSize.SizeScene = Math.Max(symbolSize.SizeScene, pointSymbolResource.MaxDistanceToOrigin);
                         break;
                     case SizeUnit.Pixel:

@@ -122,21 +122,81 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Symbols
 				Matrix4x4.CreateRotationZ(-PointSymbol.Rotation.Z.DegreeToRadian());
 		}
 
+		/// <summary>
+		/// Called by the derived constructors once the geometry is known: the base matrix takes the
+		/// geometry (box bbox in model units, scaled by sizeFactor, turned from its up axis to Z) to
+		/// the symbol: stretched, sized for its unit (metres, thousandths of the scene or pixels),
+		/// rotated and offset. The boxes, the bounding sphere and the farthest distance from the
+		/// symbol origin follow from it; the effect filter drops light and shadows as asked.
+		/// </summary>
+		protected void FinishInit<T>(in T pointSymbol, in BoundingBox bbox, float sizeFactor, QUARONEX.LibViewer.Layer.ModelUpAxis upAxis,
+			bool hasHalfTransparencies, bool shading, bool castAndReceiveShadows) where T : PointSymbol3D
+		{
+			ScaleUnit = pointSymbol.ScaleUnit;
+			float size = ScaleUnit switch
+			{
+				SizeUnit.Pixel => pointSymbol.SizePixel,
+				SizeUnit.Scene => pointSymbol.SizeScene,
+				_ => pointSymbol.ScaleMeter,
+			};
+			var scale = pointSymbol.Stretch * (sizeFactor * size);
+			var upMatrix = QUARONEX.LibViewer.View3D.Drawables.Components.BaseModelInstance.GetInherentModelMatrix(upAxis);
+			var beforeRotation = upMatrix * Matrix4x4.CreateScale(scale);
+			var matrix = beforeRotation * GetRotationMatrix() * Matrix4x4.CreateTranslation(pointSymbol.Offset);
+			InstanceMatrix.Create(in matrix, out BaseMatrix);
+			MatrixIsMirror = DXHelpers.MatrixIsMirror(in matrix);
+
+			BBoxOrig = bbox;
+			OrigCenter = (bbox.Min + bbox.Max) * 0.5f;
+			BoundingBoxEx.TransformNonUniform(in bbox, in beforeRotation, out BBoxBeforeRotation);
+			BoundingBoxEx.TransformNonUniform(in bbox, in matrix, out BoundingBox);
+			MaxDistanceToOrigin = 0;
+			foreach (var corner in BoundingBox.GetCorners())
+				MaxDistanceToOrigin = Math.Max(MaxDistanceToOrigin, corner.Length());
+			BoundingSphere = new BoundingSphere((BoundingBox.Min + BoundingBox.Max) * 0.5f, (BoundingBox.Max - BoundingBox.Min).Length() * 0.5f);
+
+			HasHalfTransparencies = hasHalfTransparencies;
+			EffectModeFilter = EffectMode.Everything;
+			if (!shading)
+				EffectModeFilter &= ~EffectMode.LightFlag;
+			if (!castAndReceiveShadows)
+				EffectModeFilter &= ~(EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag);
+		}
+
+		/// <summary>
+		/// The matrix of this instance: the base matrix, the resulting scale (Z also with the
+		/// exaggeration), the instance rotation and the translation to its position; with
+		/// DetermineBBox also the box of the instance.
+		/// </summary>
+		protected void ComputeFinalMatrix(in SymbolRenderOptions symbolRenderOptions, ref SymbolRenderData symbolRenderData)
+		{
+			var scale = symbolRenderData.TempResultingScale;
+			scale.Z *= symbolRenderData.TempExaggeration;
+			var instance = Matrix4x4.CreateScale(scale);
+			if (symbolRenderOptions.HasRotation)
+				instance *= symbolRenderOptions.RotationMatrix.Matrix;
+			instance *= symbolRenderOptions.TranslationMatrix;
+			var final = BaseMatrix.Matrix * instance;
+			InstanceMatrix.Create(in final, out symbolRenderData.TempFinalMatrix);
+			if (symbolRenderOptions.DetermineBBox)
+				BoundingBoxEx.TransformNonUniform(in BoundingBox, in instance, out symbolRenderData.TempBoundingBox);
+		}
+
 		protected void SetResultingScaleAndExaggeration(ViewSettings view, in SymbolRenderOptions symbolRenderOptions, ref SymbolRenderData symbolRenderData)
 		{
-			if (ScaleUnit == SizeUnit.Pixels)
+			if (ScaleUnit == SizeUnit.Pixel)
 			{
 				// Pixel size depends on the symbol position, and exaggeration is fixed at 1 so
 				// screen-sized symbols are not stretched.
 				symbolRenderData.TempResultingScale = symbolRenderOptions.AdditionalScale*view.GetToPixelFactor(symbolRenderOptions.Position);
 				symbolRenderData.TempExaggeration = 1f;
 			}
-			else if (ScaleUnit == SizeUnit.MapUnit)
+			else if (ScaleUnit == SizeUnit.Scene)
 			{
 				symbolRenderData.TempResultingScale = symbolRenderOptions.AdditionalScale * symbolRenderOptions.LoadedLocalExtentMaxLenThousands;
 				symbolRenderData.TempExaggeration = view.RenderOptions.Exaggeration;
 			}
-			else if (ScaleUnit == SizeUnit.Meters)
+			else if (ScaleUnit == SizeUnit.Meter)
 			{
 				symbolRenderData.TempResultingScale = symbolRenderOptions.AdditionalScale;
 				symbolRenderData.TempExaggeration = view.RenderOptions.Exaggeration;

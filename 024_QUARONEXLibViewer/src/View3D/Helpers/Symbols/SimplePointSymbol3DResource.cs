@@ -51,7 +51,7 @@ public sealed class SimplePointSymbol3DResource : PointSymbol3DResource
             ModelUpAxis.Z,
             instanceRenderer.HasHalfTransparencies,
             simplePointSymbol3D.Shading && SimplePointSymbol3D.IsPointTypeRelevantForShadows(type),
-            simplePointSymbol3D.CastAndReceiveShadows && simplePointSymbol3D.ScaleUnit == SizeUnit.Unbound && SimplePointSymbol3D.IsPointTypeRelevantForShadows(type)
+            simplePointSymbol3D.CastAndReceiveShadows && simplePointSymbol3D.ScaleUnit == SizeUnit.Meter && SimplePointSymbol3D.IsPointTypeRelevantForShadows(type)
         );
     }
 

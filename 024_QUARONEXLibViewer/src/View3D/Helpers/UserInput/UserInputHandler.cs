@@ -421,7 +421,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 
 			List<IManagedRasterLevelsItem> allRasters = new List<IManagedRasterLevelsItem>();
 
-			allRasters.AddRange(map.GetRasters(rl));
+			allRasters.AddRange(map.GetRasters(rl, null));
 
 			if (pickInfo.pickedPart is SurfaceDrawable surfDrw)
 			{
@@ -432,7 +432,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 						// A raster texture adds its layer's rasters only when it has no RPC
 						// parameters or its layer uses RPC.
 						if (rd.RpcParameters == null || rd.RasterLayer.UseRpc)
-							allRasters.AddRange(map.GetRasters(rd.RasterLayer));
+							allRasters.AddRange(map.GetRasters(rd.RasterLayer, null));
 					}
 					else if (txDrw is RenderedTextureDrawable rtd)
 					{

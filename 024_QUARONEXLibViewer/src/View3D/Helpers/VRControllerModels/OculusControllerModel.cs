@@ -122,7 +122,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.VRControllerModels
                     // The model comes from a shared pool, so GPU resources are created here and
                     // released again in Dispose.
                     Model = ModelLoader.LoadShared(SharedModelsPool.Default, fileName);
-                    Model.Resource.CreateResources(session.Content.NormalResourceCache);
+                    Model.Resource.CreateResources(session.Content.NormalResourceCache, new QUARONEX.LibGo.Xml.ImportErrorLogger());
                 }
             }
 

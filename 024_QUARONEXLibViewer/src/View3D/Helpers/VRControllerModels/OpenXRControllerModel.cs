@@ -75,7 +75,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.VRControllerModels
                 // Second call fills a buffer of exactly the size reported by the first call.
                 OpenXRHelper.Check(msftControllerModelExt.LoadControllerModelMsft(xr_session, modelKeyState.ModelKey, &count, glbData));
                 
-                model = GltfLoader.LoadModel(null, glbData);
+                model = GltfLoader.LoadModel(null, glbData, null);
 
                 ImportErrorLogger loader = new ImportErrorLogger();
                 try
