@@ -548,7 +548,7 @@ namespace QUARONEX.LibViewer.View3D
 			return mapControlSettings;
 		}
 
-		public FlightPoint GetCurrentCockpit(double time)
+		public FlightPoint GetCurrentCockpit(double time = 0)
 		{
 			return this.session?.Viewer?.GetCurrentCockpit(time);
 		}

@@ -122,6 +122,40 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         private bool hasTextures;
         private bool hasMultipleRpcTextures;
 
+        /// <summary>
+        /// Start settings of a surface: dynamic level of detail, automatic texture resolution,
+        /// shading with the default colour ramp, no isolines, culling as configured.
+        /// isSeparateSurface is set for the surface of a single raster layer (not the DEM mosaic);
+        /// it has no texture settings of its own.
+        /// </summary>
+        public SurfaceProps ( View3DSessionConfig config, bool isSeparateSurface )
+        {
+            this.isSeparateSurface = isSeparateSurface;
+            this.tfAttr = new RasterTransferFunctionsAttribute ( );
+            this.preferredLevelOfDetail = this.levelOfDetail = int.MinValue;
+            this.contrast = 1f;
+            this.roughness = 0.35f;
+            this.metallic = 0.10f;
+            this.autoTextureResolution = true;
+            this.textureResolution = 1f;
+            this.symbolScale = 1f;
+            this.drawSelections = true;
+            this.colorMode = SurfaceColorMode.ColorRamp;
+            this.color = Color.LightGray;
+            this.SurfaceColorRamp = DEFAULT_COLORRAMP;
+            this.isolineMode = IsolineMode.Disabled;
+            this.isoColor = Color.Black;
+            this.isoStep = 10;
+            this.isoWidth = 1;
+            this.rpcTopThresh = 45;
+            this.simplifyMeshTolerance = 1f;
+            this.simplifyMeshToleranceExponent = 1f;
+            this.autoSimplifyMeshTolerance = true;
+            this.Shading = true;
+            this.CastAndReceiveShadows = true;
+            this.CullModeEx = config?.DefaultDemCullMode ?? CullModeEx.OneSided;
+        }
+
         #region Public Methods
         /// <summary>
         /// Must run before the grid is shown, so the transfer editor, cull mode list and level

@@ -62,7 +62,7 @@ public static class TextureHelpers
 		return new ShaderResourceView<ID3D11Texture1D>(device, texture);
 	}
 
-	public static ShaderResourceView<ID3D11Texture2D> createTransparentTexture2D(ID3D11Device device, int width, int height)
+	public static ShaderResourceView<ID3D11Texture2D> createTransparentTexture2D(ID3D11Device device, int width = 1, int height = 1)
 	{
 		return createConstantTexture2D(device, new RGBA(0, 0, 0, 0), width, height);
 	}
