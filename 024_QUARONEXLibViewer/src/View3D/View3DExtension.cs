@@ -468,10 +468,10 @@ namespace QUARONEX.LibViewer.View3D
 				{
 					XmlNode settings3DNode = mapViewerDemNode.SelectSingleNode("Settings3D");
 					bool settings3DChecked = false;
-					if (settings3DNode != null && XmlHelper.importOptionalAttribute(importSettings, settings3DNode, "Checked", ref settings3DChecked) && settings3DChecked)
+					if (settings3DNode != null && XmlHelper.importOptionalAttribute(importSettings, settings3DNode, "Checked", ref settings3DChecked, errorLogger) && settings3DChecked)
 					{
 						int mapViewerID = 0;
-						if (XmlHelper.importOptionalAttribute(importSettings, mapViewerDemNode, "ID", ref mapViewerID))
+						if (XmlHelper.importOptionalAttribute(importSettings, mapViewerDemNode, "ID", ref mapViewerID, errorLogger))
 						{
 							MapControl mapControl = this.main.MapControls.OfType<MapControl>().FirstOrDefault(m => m.MapControlIndex == mapViewerID);
 
@@ -506,10 +506,10 @@ namespace QUARONEX.LibViewer.View3D
                 {
                     XmlNode settings3DNode = rasterTextureNode.SelectSingleNode("Settings3D");
                     bool settings3DChecked = false;
-                    if (settings3DNode != null && XmlHelper.importOptionalAttribute(importSettings, settings3DNode, "Checked", ref settings3DChecked) && settings3DChecked)
+                    if (settings3DNode != null && XmlHelper.importOptionalAttribute(importSettings, settings3DNode, "Checked", ref settings3DChecked, errorLogger) && settings3DChecked)
                     {
                         string layerName = null;
-                        if (XmlHelper.importOptionalAttribute(importSettings, rasterTextureNode, "LayerName", ref layerName))
+                        if (XmlHelper.importOptionalAttribute(importSettings, rasterTextureNode, "LayerName", ref layerName, errorLogger))
                         {
                             RasterLayer rasterLayer = this.main.RasterLayers.FirstOrDefault(l => l.Name == layerName);
 							if (rasterLayer != null)

@@ -23,7 +23,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.VRPages
                 redraw = false;
                 closeDialog = false;
 
-                newDialog = new VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.MultiPointSymbol3D>(QUARONEX.LibGo.Drawing.Vector.UI.SymbologyPart.MultiPointSymbol,
+                newDialog = new VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.MultiPointSymbol3D>(QUARONEX.LibGo.Drawing.Vector.UI.SymbologyPart.PointSymbol3D,
                     session.Main.SymbolLists.MultiPointSymbols3D, QUARONEX.LibGo.WinForms.GuiHelpers.GetDpiScaledSize(32, 32), userControl.Symbol3D,
                                                 userControl.SetSymbol3D);
             }
@@ -32,7 +32,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.VRPages
                 redraw = false;
                 closeDialog = false;
 
-                newDialog = new VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.MultiPointSymbol>(QUARONEX.LibGo.Drawing.Vector.UI.SymbologyPart.Icon,
+                newDialog = new VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.MultiPointSymbol>(QUARONEX.LibGo.Drawing.Vector.UI.SymbologyPart.PointSymbol,
                     session.Main.SymbolLists.MultiPointSymbols, QUARONEX.LibGo.WinForms.GuiHelpers.GetDpiScaledSize(32, 32), userControl.CustomSymbol,
                     (part, symbol) =>
                     {
@@ -54,7 +54,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.VRPages
 
                 // Placement icons use a wider 64 by 48 preview than the 32 by 32 used for symbols,
                 // icons and labelings.
-                VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.LabelPlacement3D> p = new VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.LabelPlacement3D>(QUARONEX.LibGo.Drawing.Vector.UI.SymbologyPart.LabelPlacement,
+                VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.LabelPlacement3D> p = new VRSelectSymbolPage<QUARONEX.LibGo.Drawing.Vector.LabelPlacement3D>(QUARONEX.LibGo.Drawing.Vector.UI.SymbologyPart.LabelPlacement3D,
                     session.Main.SymbolLists.LabelPlacements3D, QUARONEX.LibGo.WinForms.GuiHelpers.GetDpiScaledSize(64, 48), userControl.LabelPlacement, userControl.SetLabelPlacement);
 
                 // Symbol and labeling are read once here, so the placement previews show the
