@@ -206,7 +206,7 @@ public class SteamVRRenderModelComponent
             matrix.Matrix = SteamVRHelper.ConvertSteamVRMatrixToMatrix4(componentState.mTrackingToComponentRenderModel);
             // The runtime matrix is transposed to fit this engine's row-vector convention. The
             // inverse transpose is recomputed for the normals.
-            matrix.Matrix = Matrix4x4.Transpose(matrix.Matrix);
+            matrix.Matrix = System.Numerics.Matrix4x4.Transpose(matrix.Matrix);
             matrix.ComputeInverseTranspose();
             // A mirrored matrix reverses triangle winding, so Draw flips the effect mode to keep
             // one-sided culling correct.
