@@ -253,7 +253,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             // The range changed, so a cached ramp built for the old range is dropped.
             this.releaseColorTrans();
 
-            this.tfAttr.Stats = new RasterStatsProvider(fullRaster);
+            this.tfAttr.Stats = new RasterStatsProvider(fullRaster, null);
 
             this.hasTextures = false;
             this.hasMultipleRpcTextures = false;

@@ -60,5 +60,13 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         {
             return new Vortice.Mathematics.BoundingBox(box.Min.ToVecF(), box.Max.ToVecF());
         }
+
+        /// <summary>
+        /// Converts a single precision ray to a <see cref="DRay"/>.
+        /// </summary>
+        public static DRay ToDouble(this in Vortice.Mathematics.Ray ray)
+        {
+            return new DRay(ray.Position.ToVecD(), ray.Direction.ToVecD());
+        }
     }
 }
