@@ -100,7 +100,7 @@ public sealed class SteamVRRenderModelLoader : IDisposable
                 var vertexBuffer = new VertexBuffer<VertexPositionNormalTexture>(session.D3dDevice, pModel->rVertexData, (int)pModel->unVertexCount);
                 // Each triangle has three 16-bit indices, so a count of 100 triangles gives 300
                 // indices.
-                var indexBuffer = new IndexBuffer<ushort>(session.D3dDevice, pModel->rIndexData, (int)pModel->unTriangleCount * 3, 2, Format.R16_UInt);
+                var indexBuffer = new IndexBuffer<ushort>(session.D3dDevice, pModel->rIndexData, (int)pModel->unTriangleCount * 3);
                 var mesh = new StandardEffectIndexedDrawableMesh<VertexPositionNormalTexture, ushort>(session.Content.EffectPositionNormalTexture, PrimitiveTopology.TriangleList, EffectMode.OneSided, vertexBuffer, indexBuffer);
 
                 var material = new river.MaterialShaderData(Color3Ex.White3);
@@ -137,7 +137,7 @@ public sealed class SteamVRRenderModelLoader : IDisposable
                 // The runtime supplies BGRA8 pixel data. When the config setting is enabled, BC
                 // compression is requested.
                 texture = TextureHelpers.createTexture2D(session.D3dDevice, pTexture->rubTextureMapData, (int)pTexture->unWidth, (int)pTexture->unHeight, Format.B8G8R8A8_UNorm, (long)-1,
-                    new TextureOptions(0, TextureFlags.NONE | (session.Config.CompressModelTextures ? TextureFlags.BC_UNIFORM : 0), 0.0f), out var _);
+                    new TextureOptions(0, TextureFlags.Nothing | (session.Config.CompressModelTextures ? TextureFlags.CompressionAllowed | TextureFlags.Uniform : 0), 0.0f), out var _);
                 // Freeing the runtime buffer is safe at this point because createTexture2D has
                 // already copied the pixels to the GPU.
                 api.FreeTexture(p);
