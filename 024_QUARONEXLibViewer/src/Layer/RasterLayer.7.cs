@@ -32,14 +32,11 @@ using System.Numerics;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 using WeifenLuo.WinFormsUI.Docking;
-using Buffer = QUARONEX.LibViewer.View3D.Helpers.Geometry.Buffer;
 using Color = System.Drawing.Color;
 using Math = System.Math;
 using Matrix4x4 = System.Numerics.Matrix4x4;
-using Rotator = QUARONEX.LibViewer.View3D.Helpers.Geometry.Rotator;
 using Vector3 = System.Numerics.Vector3;
 using Size = System.Drawing.Size;
-using Appearance = QUARONEX.LibViewer.View3D.Helpers.Geometry.Appearance;
 using IBand = QUARONEX.LibGo.Data.Raster.IBand;
 
 namespace QUARONEX.LibViewer.Layer
