@@ -20,7 +20,10 @@ using QUARONEX.LibGo.Xml;
 using QUARONEX.LibGo.Vector.Helpers;
 using static QUARONEX.LibGo.Helpers.VectorConversion;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Drawing;
+using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Drawing.Vector.UITypeEditors;
+using QUARONEX.LibGo.PropertyBag.Localization;
 using System.Drawing.Design;
 using QUARONEX.LibViewer.View3D.Helpers.Symbols;
 using QUARONEX.LibViewer.Layer;
@@ -225,7 +228,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 				hudColor = value;
 				// The brush is disposed through a ref, which leaves the field null so that
 				// getHudBrush creates it again.
-				hudBrush.Dispose(ref hudBrush);
+				MiscHelpers.Dispose(ref hudBrush);
 			}
         }
         [Category(CategoryKeyHUDVisualHints), PropGrid, NumberEditorInfo(0.5, 3, decimals: 1), DefaultValue(1f)]
@@ -841,7 +844,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             DisposeHorizontalPlaneMaterialModel();
 
             RenderOptions.DisposeResources();
-			hudBrush?.Dispose(ref hudBrush);
+			MiscHelpers.Dispose(ref hudBrush);
         }
     }
 }

@@ -122,6 +122,40 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         private bool hasTextures;
         private bool hasMultipleRpcTextures;
 
+        /// <summary>
+        /// Start settings of a surface: dynamic level of detail, automatic texture resolution,
+        /// shading with the default colour ramp, no isolines, culling as configured.
+        /// isSeparateSurface is set for the surface of a single raster layer (not the DEM mosaic);
+        /// it has no texture settings of its own.
+        /// </summary>
+        public SurfaceProps ( View3DSessionConfig config, bool isSeparateSurface )
+        {
+            this.isSeparateSurface = isSeparateSurface;
+            this.tfAttr = new RasterTransferFunctionsAttribute ( );
+            this.preferredLevelOfDetail = this.levelOfDetail = int.MinValue;
+            this.contrast = 1f;
+            this.roughness = 0.35f;
+            this.metallic = 0.10f;
+            this.autoTextureResolution = true;
+            this.textureResolution = 1f;
+            this.symbolScale = 1f;
+            this.drawSelections = true;
+            this.colorMode = SurfaceColorMode.ColorRamp;
+            this.color = Color.LightGray;
+            this.SurfaceColorRamp = DEFAULT_COLORRAMP;
+            this.isolineMode = IsolineMode.Disabled;
+            this.isoColor = Color.Black;
+            this.isoStep = 10;
+            this.isoWidth = 1;
+            this.rpcTopThresh = 45;
+            this.simplifyMeshTolerance = 1f;
+            this.simplifyMeshToleranceExponent = 1f;
+            this.autoSimplifyMeshTolerance = true;
+            this.Shading = true;
+            this.CastAndReceiveShadows = true;
+            this.CullModeEx = config?.DefaultDemCullMode ?? CullModeEx.OneSided;
+        }
+
         #region Public Methods
         /// <summary>
         /// Must run before the grid is shown, so the transfer editor, cull mode list and level
@@ -174,10 +208,10 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             propBag["UseCustomTransfer"].Browsable = isSurface && colorMode == SurfaceColorMode.ColorRamp;
             propBag["TransferFunction"].Browsable = isSurface && useCustomTransfer && colorMode == SurfaceColorMode.ColorRamp;
             propBag["IsolineMode"].Browsable = isSurface;
-            propBag["IsoColor"].Browsable = isSurface && isolineMode != IsolineMode.None;
-            propBag["IsoValue"].Browsable = isSurface && isolineMode != IsolineMode.None && isolineMode == IsolineMode.SingleLine;
-            propBag["IsoStep"].Browsable = isSurface && isolineMode != IsolineMode.None && isolineMode == IsolineMode.MultipleLines;
-            propBag["IsoWidth"].Browsable = isSurface && isolineMode != IsolineMode.None;
+            propBag["IsoColor"].Browsable = isSurface && isolineMode != IsolineMode.Disabled;
+            propBag["IsoValue"].Browsable = isSurface && isolineMode != IsolineMode.Disabled && isolineMode == IsolineMode.SingleLine;
+            propBag["IsoStep"].Browsable = isSurface && isolineMode != IsolineMode.Disabled && isolineMode == IsolineMode.MultipleLines;
+            propBag["IsoWidth"].Browsable = isSurface && isolineMode != IsolineMode.Disabled;
 
             // Rendering
             propBag["SurfaceTransparency"].Browsable = has3D;
@@ -219,7 +253,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             // The range changed, so a cached ramp built for the old range is dropped.
             this.releaseColorTrans();
 
-            this.tfAttr.Stats = new RasterStatsProvider(fullRaster);
+            this.tfAttr.Stats = new RasterStatsProvider(fullRaster, null);
 
             this.hasTextures = false;
             this.hasMultipleRpcTextures = false;
@@ -442,7 +476,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             // and isolines have enough resolution.
             int colorCount = Math.Max ( crEntry.ColorCount, config.MinColorRampSize );
 
-            var isolines = this.isolineMode != IsolineMode.None;
+            var isolines = this.isolineMode != IsolineMode.Disabled;
             if ( isolines )
                 colorCount = Math.Max ( colorCount, config.MinColorRampSizeIso );
             else if ( this.colorMode == SurfaceColorMode.ConstantColor )
@@ -515,7 +549,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 double fInc = 0;
                 int iVal = 0;
                 int iRng = 0;
-                if ( isolineMode != IsolineMode.None )
+                if ( isolineMode != IsolineMode.Disabled )
                 {
                     if ( isolineMode == IsolineMode.MultipleLines )
                         isoValue = (int)( zMin / isoStep ) * isoStep;
@@ -549,7 +583,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 pC [ 3 ] = 255;
                 for ( int i = 0; i < dstWidth; i++ )
                 {
-                    if ( isolineMode != IsolineMode.None )
+                    if ( isolineMode != IsolineMode.Disabled )
                     {
                         // Once the texel is past the current band, move on to the next line. Only
                         // one step per texel is taken, so bands closer than one texel apart are

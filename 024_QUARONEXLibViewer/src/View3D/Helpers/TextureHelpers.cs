@@ -12,6 +12,7 @@ using Vortice.Direct3D11;
 using Vortice.DXGI;
 using D3D11 = Vortice.Direct3D11.D3D11;
 
+using Image = DirectXTexNet.Image;
 namespace QUARONEX.LibViewer.View3D.Helpers;
 
 public static class TextureHelpers
@@ -61,7 +62,7 @@ public static class TextureHelpers
 		return new ShaderResourceView<ID3D11Texture1D>(device, texture);
 	}
 
-	public static ShaderResourceView<ID3D11Texture2D> createTransparentTexture2D(ID3D11Device device, int width, int height)
+	public static ShaderResourceView<ID3D11Texture2D> createTransparentTexture2D(ID3D11Device device, int width = 1, int height = 1)
 	{
 		return createConstantTexture2D(device, new RGBA(0, 0, 0, 0), width, height);
 	}
@@ -228,9 +229,9 @@ public static class TextureHelpers
 		var sysMemSlicePitch = sysMemPitch * height;
 		var description = new Texture3DDescription
 		{
-			Width = width,
-			Height = height,
-			Depth = depth,
+			Width = (uint)width,
+			Height = (uint)height,
+			Depth = (uint)depth,
 			Format = format,
 			MipLevels = 1,
 			BindFlags = BindFlags.ShaderResource,
@@ -241,7 +242,7 @@ public static class TextureHelpers
 		fixed (T* data = bdata)
 		{
 			using var deviceLock = DeviceLocker.GetDeviceLock();
-			using var texture = device.CreateTexture3D(description, new SubresourceData(data, sysMemPitch, sysMemSlicePitch));
+			using var texture = device.CreateTexture3D(description, new SubresourceData((nint)data, (uint)sysMemPitch, (uint)sysMemSlicePitch));
 			return new ShaderResourceView<ID3D11Texture3D>(device, texture);
 		}
 	}

@@ -15,6 +15,7 @@ using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibGo.WinForms.Helpers;
 
+using FontStyle = Vortice.DirectWrite.FontStyle;
 namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
 {
     public sealed class HeadsUpDisplay : IDisposable
@@ -508,7 +509,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
         public void renderCrosshair(ViewSettings view, Vortice.Direct2D1.ID2D1RenderTarget d2dTarget, float dist)
         {
             
-            if (session.Prop.ShowCrosshair == CrosshairStyle.None)
+            if (session.Prop.ShowCrosshair == CrosshairStyle.Disabled)
                 return;
             var x = view.viewport.X + view.viewport.Width / 2 + 0.5f;
             var y = view.viewport.Y + view.viewport.Height / 2 + 0.5f;

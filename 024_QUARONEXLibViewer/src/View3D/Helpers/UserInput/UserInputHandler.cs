@@ -362,7 +362,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 			}
 		}
 
-		public void MainButtonDown(in DRay ray, in Point? mousePos)
+		public void MainButtonDown(in DRay ray, in Point? mousePos = null)
 		{
 			// Cleared before the tool call so that a button-up arriving while the tool handles the
 			// down is ignored; it is set only after the tool returns.
@@ -396,12 +396,12 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 			}
 		}
 
-		public void MainButtonHeld(in DRay ray, in Point? mousePos)
+		public void MainButtonHeld(in DRay ray, in Point? mousePos = null)
 		{
 			session.Main.ActiveTool?.OnMainButtonHeld(viewer, ray, mousePos);
 		}
 
-		public void MainButtonUp(in DRay ray, in Point? mousePos)
+		public void MainButtonUp(in DRay ray, in Point? mousePos = null)
 		{
 			// Ignores an up with no completed down through this class, such as a down raised from
 			// another class.
@@ -421,7 +421,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 
 			List<IManagedRasterLevelsItem> allRasters = new List<IManagedRasterLevelsItem>();
 
-			allRasters.AddRange(map.GetRasters(rl));
+			allRasters.AddRange(map.GetRasters(rl, null));
 
 			if (pickInfo.pickedPart is SurfaceDrawable surfDrw)
 			{
@@ -432,7 +432,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 						// A raster texture adds its layer's rasters only when it has no RPC
 						// parameters or its layer uses RPC.
 						if (rd.RpcParameters == null || rd.RasterLayer.UseRpc)
-							allRasters.AddRange(map.GetRasters(rd.RasterLayer));
+							allRasters.AddRange(map.GetRasters(rd.RasterLayer, null));
 					}
 					else if (txDrw is RenderedTextureDrawable rtd)
 					{
@@ -1143,6 +1143,34 @@ namespace QUARONEX.LibViewer.View3D.Helpers.UserInput
 		{
 			ray = getRay(pt);
 			return getObjectAt(iSecMode, ray, out closestii);
+		}
+
+		/// <summary>
+		/// The nearest object the world ray hits: the surfaces of the DEM mosaic and every rendered
+		/// layer are tested, the hit with the smallest distance wins.
+		/// </summary>
+		public BaseLayer getObjectAt(IntersectMode iSecMode, in DRay ray, out IntersectInformation closestii)
+		{
+			var v = view[activeVp];
+			BaseLayer closest = null;
+			closestii = IntersectInformation.NoIntersection;
+			if (session.DemMosaic.Intersect(v, ray, iSecMode, out var demInfo) is BaseLayer dem)
+			{
+				closest = dem;
+				closestii = demInfo;
+			}
+			foreach (var node in session.HiddenRoot.SubNodes)
+			{
+				if (!node.IsRendered(session.LayerNodeStates))
+					continue;
+				var hit = node.Intersect(v, ray, iSecMode, out var info);
+				if (hit != null && (closest == null || info.Dist < closestii.Dist))
+				{
+					closest = hit;
+					closestii = info;
+				}
+			}
+			return closest;
 		}
 
 		public UniqueList<IManagedRasterLevelsItem> getRasterItemsAt(IntersectMode iSecMode, in DRay origRay, out DPoint pnt)
