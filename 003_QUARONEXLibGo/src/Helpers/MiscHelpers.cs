@@ -131,9 +131,19 @@ namespace QUARONEX.LibGo.Helpers
         public static bool IsPowerOfTwo(ulong value) => BitOperations.IsPow2(value);
 
         /// <summary>
+        /// The smallest power of two that is at least value, e.g. 1000 gives 1024 and 1024 gives 1024.
+        /// </summary>
+        public static T GetNextBiggerOrEqualPowerOfTwo<T>(this T value) where T : IBinaryInteger<T>
+        {
+            T p = T.One;
+            while (p < value) p <<= 1;
+            return p;
+        }
+
+        /// <summary>
         /// The integer base-2 logarithm, e.g. 32 gives 5 and 33 gives 5.
         /// </summary>
-        public static int Log2(int value) => BitOperations.Log2((uint)value);
+        public static int Log2(this int value) => BitOperations.Log2((uint)value);
 
         /// <summary>
         /// The number of pairs of n items, n(n-1)/2.

@@ -28,6 +28,7 @@ using Vortice.Direct3D;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 using Bool = SharpGen.Runtime.RawBool;
+using SurfaceTextures = QUARONEX.LibViewer.View3D.Drawables.Components.SurfaceTextures;
 
 namespace QUARONEX.LibViewer.View3D.Drawables
 {

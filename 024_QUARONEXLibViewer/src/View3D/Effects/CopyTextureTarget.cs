@@ -26,9 +26,9 @@ namespace QUARONEX.LibViewer.View3D.Effects
             {
                 Format = format,
                 ArraySize = 1,
-                MipLevels = mipLevels,
-                Width = width,
-                Height = height,
+                MipLevels = (uint)mipLevels,
+                Width = (uint)width,
+                Height = (uint)height,
                 SampleDescription = new SampleDescription(1, 0),
                 Usage = ResourceUsage.Default,
                 BindFlags = BindFlags.RenderTarget | BindFlags.ShaderResource,

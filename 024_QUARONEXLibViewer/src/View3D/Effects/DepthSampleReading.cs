@@ -22,9 +22,9 @@ namespace QUARONEX.LibViewer.View3D.Effects
             {
                 Format = Format,
                 ArraySize = 1,
-                MipLevels = MipLevels,
-                Width = Width,
-                Height = Height,
+                MipLevels = (uint)MipLevels,
+                Width = (uint)Width,
+                Height = (uint)Height,
                 SampleDescription = new SampleDescription(1, 0),
                 Usage = ResourceUsage.Staging,
                 BindFlags = BindFlags.None,

@@ -16,6 +16,17 @@ public abstract class EffectBase<TV> : IDisposable
 
     #endregion
 
+    #region Constructor
+
+    protected EffectBase(ID3D11Device device, SharedShaderParameters sharedParameters)
+    {
+        Device = device;
+        SharedParameters = sharedParameters;
+        InputElements = TV.VertexElements;
+    }
+
+    #endregion
+
     #region Implementation
 
     /// <summary>

@@ -173,8 +173,8 @@ public class EyeDomeLightingEffect : EffectBase<VertexPositionTexture>
                 Format = Format.R32_Typeless,
                 ArraySize = 1,
                 MipLevels = 1,
-                Width = width,
-                Height = height,
+                Width = (uint)width,
+                Height = (uint)height,
                 SampleDescription = new SampleDescription(1, 0),
                 Usage = ResourceUsage.Default,
                 BindFlags = BindFlags.DepthStencil | BindFlags.ShaderResource,
@@ -196,8 +196,8 @@ public class EyeDomeLightingEffect : EffectBase<VertexPositionTexture>
 
             var config = view.Content.Config;
             Texture2DDescription desc;
-            desc.Width = width;
-            desc.Height = height;
+            desc.Width = (uint)width;
+            desc.Height = (uint)height;
             desc.ArraySize = 1;
             desc.MipLevels = 1;
             // The color copy uses the render target's format, so the final pass reads the same

@@ -106,20 +106,20 @@ namespace QUARONEX.LibViewer.View3D.Effects
 
                     // The last constructor argument is the aligned byte offset; index++ gives each
                     // element a distinct offset value.
-                    inputElementDescriptions[index] = new InputElementDescription(primitives.Positions.Semantic.Value, 0, primitives.Positions.Accessor.Format, 0, index++);
+                    inputElementDescriptions[index] = new InputElementDescription(primitives.Positions.Semantic.Value, 0, primitives.Positions.Accessor.Format, 0, (uint)index++);
 
                     if (primitives.Colors != null)
                     {
-                        inputElementDescriptions[index] = new InputElementDescription(primitives.Colors.Semantic.Value, 0, primitives.Colors.Accessor.Format, 0, index++);
+                        inputElementDescriptions[index] = new InputElementDescription(primitives.Colors.Semantic.Value, 0, primitives.Colors.Accessor.Format, 0, (uint)index++);
                     }
 
                     if (primitives.Normals != null)
                     {
-                        inputElementDescriptions[index] = new InputElementDescription(primitives.Normals.Semantic.Value, 0, primitives.Normals.Accessor.Format, 0, index++);
+                        inputElementDescriptions[index] = new InputElementDescription(primitives.Normals.Semantic.Value, 0, primitives.Normals.Accessor.Format, 0, (uint)index++);
 
                         if (primitives.Tangents != null)
                         {
-                            inputElementDescriptions[index] = new InputElementDescription(primitives.Tangents.Semantic.Value, 0, primitives.Tangents.Accessor.Format, 0, index++);
+                            inputElementDescriptions[index] = new InputElementDescription(primitives.Tangents.Semantic.Value, 0, primitives.Tangents.Accessor.Format, 0, (uint)index++);
                         }
                     }
 
@@ -131,7 +131,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
                     {
                         if (primitives.Material.AlbedoTexture != null || primitives.Material.EmissiveTexture != null)
                         {
-                            inputElementDescriptions[index] = new InputElementDescription(primitives.ColorTexCoords.Semantic.Value, texCoordSlot, primitives.ColorTexCoords.Accessor.Format, 0, index++);
+                            inputElementDescriptions[index] = new InputElementDescription(primitives.ColorTexCoords.Semantic.Value, (uint)texCoordSlot, primitives.ColorTexCoords.Accessor.Format, 0, (uint)index++);
                             texCoordSlot++;
                         }
                     }
@@ -140,7 +140,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
                     {
                         for (int i = texCoordSlot; i < 2; i++)
                         {
-                            inputElementDescriptions[index] = new InputElementDescription(primitives.OcRoMeTexCoords.Semantic.Value, texCoordSlot, primitives.OcRoMeTexCoords.Accessor.Format, 0, index++);
+                            inputElementDescriptions[index] = new InputElementDescription(primitives.OcRoMeTexCoords.Semantic.Value, (uint)texCoordSlot, primitives.OcRoMeTexCoords.Accessor.Format, 0, (uint)index++);
                             texCoordSlot++;
                         }
                     }
@@ -149,7 +149,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
                     {
                         for (int i = texCoordSlot; i < 3; i++)
                         {
-                            inputElementDescriptions[index] = new InputElementDescription(primitives.NormalTexCoords.Semantic.Value, texCoordSlot, primitives.NormalTexCoords.Accessor.Format, 0, index++);
+                            inputElementDescriptions[index] = new InputElementDescription(primitives.NormalTexCoords.Semantic.Value, (uint)texCoordSlot, primitives.NormalTexCoords.Accessor.Format, 0, (uint)index++);
                             texCoordSlot++;
                         }
                     }
@@ -160,9 +160,9 @@ namespace QUARONEX.LibViewer.View3D.Effects
                     if (isInstanced)
                     {
                         for (int m = 0; m < 4; m++)
-                            inputElementDescriptions[index + m] = new InputElementDescription("INSTANCEMATRIX", m, Format.R32G32B32A32_Float, -1, index) { Classification = InputClassification.PerInstanceData, InstanceDataStepRate = 1 };
+                            inputElementDescriptions[index + m] = new InputElementDescription("INSTANCEMATRIX", (uint)m, Format.R32G32B32A32_Float, unchecked((uint)-1), (uint)index) { Classification = InputClassification.PerInstanceData, InstanceDataStepRate = 1 };
                         for (int m = 0; m < 3; m++)
-                            inputElementDescriptions[index + 4 + m] = new InputElementDescription("INSTANCEINVMATRIX", m, Format.R32G32B32A32_Float, -1, index) { Classification = InputClassification.PerInstanceData, InstanceDataStepRate = 1 };
+                            inputElementDescriptions[index + 4 + m] = new InputElementDescription("INSTANCEINVMATRIX", (uint)m, Format.R32G32B32A32_Float, unchecked((uint)-1), (uint)index) { Classification = InputClassification.PerInstanceData, InstanceDataStepRate = 1 };
                     }
 
                     // Creation fails if the element set does not match the input signature of the

@@ -17,6 +17,12 @@ public abstract class InstancedEffectBase<TV, TI> : IDisposable
     public readonly InputElementDescription[] InputElements;
     #endregion
 
+    protected InstancedEffectBase(ID3D11Device device)
+    {
+        Device = device;
+        InputElements = [.. TV.VertexElements, .. TI.InstanceElements];
+    }
+
     protected abstract void Dispose(bool disposing);
 
     public void DrawUserPrimitivesInstanced(ID3D11DeviceContext context, ReadOnlySpan<TI> instanceData, ReadOnlySpan<TV> data)

@@ -86,7 +86,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
             resource.ColorTexCoordsBinding.SetBinding(ref numVbSlots, vertexBufs, strides, offsets);
             resource.OcRoMeTexCoordsBinding.SetBinding(ref numVbSlots, vertexBufs, strides, offsets);
             resource.NormalTexCoordsBinding.SetBinding(ref numVbSlots, vertexBufs, strides, offsets);
-            context.IASetVertexBuffers(0, numVbSlots, vertexBufs, strides, offsets);
+            context.IASetVertexBuffers(0, (uint)numVbSlots, vertexBufs, System.Runtime.InteropServices.MemoryMarshal.Cast<int, uint>(strides), System.Runtime.InteropServices.MemoryMarshal.Cast<int, uint>(offsets));
         }
 
         public void Draw(ViewSettings view, ID3D11DeviceContext context, DrawableModel.ModelPrimitivesResource resource, EffectMode effectMode)
@@ -104,7 +104,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
             // Draw
             if (resource.IndexCount > 0)
             {
-                context.IASetIndexBuffer(resource.IndexBinding.Buffer, resource.IndexBinding.Format, resource.IndexBinding.ByteOffset);
+                context.IASetIndexBuffer(resource.IndexBinding.Buffer, resource.IndexBinding.Format, (uint)resource.IndexBinding.ByteOffset);
                 context.DrawIndexed((int)resource.IndexCount, 0, 0);
             }
             else
@@ -128,7 +128,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
             // Draw
             if (resource.IndexCount > 0)
             {
-                context.IASetIndexBuffer(resource.IndexBinding.Buffer, resource.IndexBinding.Format, resource.IndexBinding.ByteOffset);
+                context.IASetIndexBuffer(resource.IndexBinding.Buffer, resource.IndexBinding.Format, (uint)resource.IndexBinding.ByteOffset);
                 context.DrawIndexedInstanced((int)resource.IndexCount, vib.ElementCount, 0, 0, 0);
             }
             else

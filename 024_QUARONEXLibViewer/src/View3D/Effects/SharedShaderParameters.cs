@@ -5,6 +5,7 @@ using Vortice.Direct3D;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 using QUARONEX.LibViewer.View3D.Drawables.Components;
+using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
@@ -116,7 +117,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
       MipLODBias = num3,
-      MaxAnisotropy = maxAnisotropy,
+      MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
     });
@@ -129,7 +130,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
       MipLODBias = num3,
-      MaxAnisotropy = maxAnisotropy,
+      MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
     });
@@ -143,7 +144,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
       MipLODBias = num3,
-      MaxAnisotropy = maxAnisotropy,
+      MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
     });
@@ -157,7 +158,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
       MipLODBias = num3,
-      MaxAnisotropy = maxAnisotropy,
+      MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
     });
@@ -186,7 +187,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
       MipLODBias = num3,
-      MaxAnisotropy = maxAnisotropy,
+      MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
     });
@@ -323,14 +324,14 @@ public sealed partial class SharedShaderParameters : IDisposable
 
   public void SetConstantBufferBindings(ID3D11DeviceContext context)
   {
-    context.VSSetConstantBuffers(0, constantsBinding.Length, constantsBinding);
-    context.PSSetConstantBuffers(0, constantsBinding.Length, constantsBinding);
+    context.VSSetConstantBuffers(0, (uint)constantsBinding.Length, constantsBinding);
+    context.PSSetConstantBuffers(0, (uint)constantsBinding.Length, constantsBinding);
   }
 
   public void SetSamplers(ID3D11DeviceContext context)
   {
-    context.VSSetSamplers(0, this.SamplerBindingVs.Length, this.SamplerBindingVs);
-    context.PSSetSamplers(0, this.SamplerBindingPs.Length, this.SamplerBindingPs);
+    context.VSSetSamplers(0, (uint)this.SamplerBindingVs.Length, this.SamplerBindingVs);
+    context.PSSetSamplers(0, (uint)this.SamplerBindingPs.Length, this.SamplerBindingPs);
   }
 
   /// <summary>
@@ -382,7 +383,7 @@ public sealed partial class SharedShaderParameters : IDisposable
 
     // Fog applies only when the sky background is drawn; otherwise zero density turns fog off in
     // the shader.
-    if (renderOptions.BackgroundMode == BackgroundMode.RenderSky && renderOptions.FogEnabled)
+    if (renderOptions.BackgroundMode == BackgroundMode.SkyBoxTextures && renderOptions.FogEnabled)
     {
       float skyFogStart = 0.0f;
 

@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.View3D.Effects {
          /// pixel constants for the chosen variant.
          /// </summary>
          public void BindPsConstantBuffers(ID3D11DeviceContext context) {
-            context.PSSetConstantBuffers(5, psConstantsBinding.Length, psConstantsBinding);
+            context.PSSetConstantBuffers(5, (uint)psConstantsBinding.Length, psConstantsBinding);
          }
 
          /// <summary>
@@ -100,7 +100,7 @@ namespace QUARONEX.LibViewer.View3D.Effects {
          vsConstantsBinding = new ID3D11Buffer[] { SurfaceData, TileData };
          // The array index equals the overlay count, so psGroups[n] and psParameters[n] must stay
          // in that order.
-         psGroups = new[] {
+         psGroups = new PixelShaderGroup<EffectMode>[] {
                         SharedParameters.ShaderGroups.SurfacePs,
                         SharedParameters.ShaderGroups.SurfacePsRpc1,
                         SharedParameters.ShaderGroups.SurfacePsRpc2,
@@ -132,7 +132,7 @@ namespace QUARONEX.LibViewer.View3D.Effects {
          psGroups[rpcTextureCount].BindShader(context, mode & psValidMask);
          // Vertex constants also start at slot 5, matching the pixel-side layout for surface and
          // tile data.
-         context.VSSetConstantBuffers(5, vsConstantsBinding.Length, vsConstantsBinding);
+         context.VSSetConstantBuffers(5, (uint)vsConstantsBinding.Length, vsConstantsBinding);
          psParameters[rpcTextureCount].BindPsConstantBuffers(context);
       }
 

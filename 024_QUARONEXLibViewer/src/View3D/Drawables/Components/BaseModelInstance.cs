@@ -199,6 +199,82 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
 
         public virtual string? GetCopyright() { return null; }
 
+        /// <summary>
+        /// Reloads the reference (through GetUpdatedModelReferenceFunc when set) and rebuilds the
+        /// model matrix: inherent up-axis rotation, model scaling in meters, roll/tilt/heading, the
+        /// meter to spatial reference unit scaling at the location, then the location itself.
+        /// </summary>
+        protected virtual void updateModelReference()
+        {
+            modelReferenceNeedsUpdate = false;
+            var updated = GetUpdatedModelReferenceFunc?.Invoke();
+            if (updated != null) reference = updated;
+
+            translation = reference.GetAdjustedLocation();
+            reference.GetAdjustedRotation(out double heading, out double tilt, out double roll);
+            var spatRef = reference.Location.SpatRef;
+            spatRefScaling = new DVector3(1, 1, 1);
+            if (spatRef != null)
+            {
+                if (spatRef.IsGeographic())
+                {
+                    // Degrees per meter on the ellipsoid's equator, X shrunk by the latitude.
+                    double degPerMeter = 180.0 / (Math.PI * spatRef.GetSemiMajor());
+                    spatRefScaling = new DVector3(degPerMeter / Math.Cos(translation.Y * Math.PI / 180.0), degPerMeter, 1);
+                }
+                else
+                {
+                    double unitsPerMeter = 1.0 / spatRef.GetLinearUnits();
+                    spatRefScaling = new DVector3(unitsPerMeter, unitsPerMeter, unitsPerMeter);
+                }
+            }
+
+            var scale = reference.Scaling * new DVector3(MeterScale, MeterScale, MeterScale);
+            var rotation = Matrix4X4.CreateRotationY(roll * Math.PI / 180.0) * Matrix4X4.CreateRotationX(tilt * Math.PI / 180.0)
+                           * Matrix4X4.CreateRotationZ(heading * Math.PI / 180.0);
+            var matrix = InherentMatrix * Matrix4X4.CreateScale(scale.X, scale.Y, scale.Z) * rotation
+                         * Matrix4X4.CreateScale(spatRefScaling.X, spatRefScaling.Y, spatRefScaling.Z)
+                         * Matrix4X4.CreateTranslation(translation.ToVec3D());
+
+            modelMatrix = new MatrixTransform3D(matrix);
+            Matrix4X4.Invert(matrix, out var inverse);
+            invModelMatrix = new MatrixTransform3D(inverse);
+            // An odd number of negative scalings mirrors the model, which flips the triangle winding.
+            modelMatrixIsMirror = matrix.GetDeterminant() < 0 ? EffectMode.InversedFacing : EffectMode.None;
+
+            iBBox = origBBox.ToAABB();
+            var wBBox = origBBox.TransformedAABB(modelMatrix);
+            wEnvel = new DEnvelope(wBBox.Min, wBBox.Max, spatRef);
+        }
+
+        /// <summary>
+        /// The model matrix into the local space of localBBox, the world box (WorldBBox) as seen
+        /// from the view: the world box is mapped onto the local box axis by axis.
+        /// </summary>
+        protected void getWorldMatrix(in DBoundingBox localBBox, out DInstanceMatrix worldMatrix)
+        {
+            var matrix = ModelMatrix.Matrix * getWorldToLocal(localBBox);
+            DInstanceMatrix.Create(matrix, out worldMatrix);
+        }
+
+        protected void getInverseWorldMatrix(in DBoundingBox localBBox, out Matrix4X4<double> invWorldMatrix)
+        {
+            Matrix4X4.Invert(ModelMatrix.Matrix * getWorldToLocal(localBBox), out invWorldMatrix);
+        }
+
+        private Matrix4X4<double> getWorldToLocal(in DBoundingBox localBBox)
+        {
+            var wBBox = WorldBBox;
+            var wSize = wBBox.Max - wBBox.Min;
+            var lSize = localBBox.Max - localBBox.Min;
+            // An axis where the box is flat takes the scale of X (or Y) instead.
+            double sx = wSize.X != 0 ? lSize.X / wSize.X : wSize.Y != 0 ? lSize.Y / wSize.Y : 1;
+            double sy = wSize.Y != 0 ? lSize.Y / wSize.Y : sx;
+            double sz = wSize.Z != 0 ? lSize.Z / wSize.Z : sx;
+            return Matrix4X4.CreateTranslation((-wBBox.Min).ToVec3D()) * Matrix4X4.CreateScale(sx, sy, sz)
+                   * Matrix4X4.CreateTranslation(localBBox.Min.ToVec3D());
+        }
+
 
 
     }

@@ -11,6 +11,7 @@ using System.Linq;
 using Vortice.Direct3D11;
 using Vortice.DXGI;
 using static System.Net.Mime.MediaTypeNames;
+using PinnedSpan = QUARONEX.LibGo.Helpers.PinnedSpan;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.Components
 {

@@ -59,6 +59,12 @@ public abstract partial class SurfaceTile : IDXResource {
   /// </summary>
   public const int TRI_PER_TILE = 2 * (VERTS_PER_ROW - 1) * (VERTS_PER_ROW - 1);
   public const int TRI_PER_SIMPL_TILE = 8000;
+  /// <summary>
+  /// Tiles start TILE_SIZE cells apart and are TILE_RENDER_SIZE vertices wide, so neighbours share
+  /// their edge row: 240 and 241.
+  /// </summary>
+  public const int TILE_SIZE = VERTS_PER_ROW - 1;
+  public const int TILE_RENDER_SIZE = VERTS_PER_ROW;
 
 
 
@@ -877,6 +883,69 @@ public abstract partial class SurfaceTile : IDXResource {
 
   DXResourcePriority IDXResource.ComputePriority(in DVector3 origin, in BoundingFrustumEx viewFrustum, bool isDrawn, bool addAlreadyLoadedBonus) {
     return this.ComputePriority(in origin, in viewFrustum, isDrawn, addAlreadyLoadedBonus);
+  }
+
+  /// <summary>
+  /// Lower is more urgent: the metric distance from the eye to the tile in cells of this level,
+  /// so coarse and near tiles come first; a loaded tile gets a bonus so that it is kept. Only a
+  /// tile in the frustum is drawn.
+  /// </summary>
+  public DXResourcePriority ComputePriority(in DVector3 origin, in BoundingFrustumEx viewFrustum, bool isDrawn, bool addAlreadyLoadedBonus) {
+    BoundingBox local = session.Transform.getLocalFromWorld(origin, wbbox);
+    Vector3 closest = Vector3.Clamp(Vector3.Zero, local.Min, local.Max);
+    float distance = session.Transform.getMetricFromLocalVector(closest).Length();
+    float cellSize = Math.Max(session.Transform.getMetricFromWorldXYLen(LevelData.Resolution), 1e-6f);
+    float priority = distance / cellSize;
+    if (addAlreadyLoadedBonus && bytesLoaded > 0) {
+      priority *= 0.5f;
+    }
+    bool visible = Collision.FrustumContainsBox(in viewFrustum, in local) != ContainmentType.Disjoint;
+    return new DXResourcePriority(this, isDrawn && visible, false, priority);
+  }
+
+  /// <summary>
+  /// Creates the external textures of this tile: the satellite picture, or one texture per RPC
+  /// texture with its tile info; the textures kept from before are replaced.
+  /// </summary>
+  protected void CreateExtTex() {
+    ExtTextures newTextures;
+    TextureDrawable? satPic = LevelData.Surface.CurrentSatPic;
+    if (satPic != null) {
+      var texture = CreateStandardTexture(satPic, out Vector2 texOffset, out Vector2 texScale);
+      newTextures = new NormalExtTexture(texture!, texOffset, texScale);
+    } else {
+      var rpcTextures = LevelData.Surface.RpcTextures;
+      var textures = new ShaderResourceView<ID3D11Texture2D>[rpcTextures.Count];
+      var tileInfos = new SurfaceRpcTileInfo[rpcTextures.Count];
+      // Maps the tile's texture coordinates (0..1 over the height texture) to world X and Y.
+      Vector4 toWorldX = new Vector4((float)WorldTextureExtent.Width, 0f, (float)WorldTextureExtent.Min.X, 0f);
+      Vector4 toWorldY = new Vector4(0f, -(float)WorldTextureExtent.Height, (float)WorldTextureExtent.Max.Y, 0f);
+      for (int i = 0; i < textures.Length; i++) {
+        textures[i] = CreateStandardTexture(rpcTextures[i], out Vector2 texOffset, out Vector2 texScale)!;
+        tileInfos[i] = new SurfaceRpcTileInfo() {
+          texTrans = new Vector4(texOffset, texScale.X, texScale.Y),
+          toWorldTransX = toWorldX,
+          toWorldTransY = toWorldY
+        };
+      }
+      newTextures = new RpcExtTextures(textures, tileInfos);
+    }
+
+    if (KeepOutdatedTextures) {
+      Monitor.Enter(this);
+    }
+    try {
+      extTextures?.Dispose();
+      extTextures = newTextures;
+    } finally {
+      if (KeepOutdatedTextures) {
+        Monitor.Exit(this);
+      }
+    }
+    extTexturesBytes = sizeExtTex;
+    bytesLoaded += extTexturesBytes;
+    session.Streaming.AddResourceLoadedBytes(extTexturesBytes);
+    IsReady = true;
   }
 
   public bool IsVisible(in DVector3 origin, in BoundingFrustumEx frustum) {
