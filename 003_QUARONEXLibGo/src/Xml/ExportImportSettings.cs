@@ -19,6 +19,14 @@ public class ExportImportSettings
 
     public virtual bool PackResource => false;
 
+    /// <summary>
+    /// Settings with no folder, for XML that only moves between objects in memory.
+    /// </summary>
+    public ExportImportSettings()
+        : this((string)null)
+    {
+    }
+
     public ExportImportSettings(string folder)
         : this(folder, false, true)
     {

@@ -48,6 +48,7 @@ using DGeometry=QUARONEX.LibGo.Vector.DGeometry;
 using DMath=System.Math;
 using DVector2=QUARONEX.LibGo.Vector.DVector2;
 using DVector3=QUARONEX.LibGo.Vector.DVector3;
+using CoordTransformation=QUARONEX.LibViewer.View3D.Helpers.CoordTransformation;
 
 namespace QUARONEX.LibViewer.Layer;
 
@@ -335,16 +336,16 @@ public partial class VolumeLayer: DataLayer, IRenderItem
       }
 
       // A volume already in binary storage is copied as is; other volumes are written fresh with
-      // LZ77 compression.
+      // Deflate (LZ77) compression.
       if (VolumeData is BinStorageDataVolume s2)
         using (s2.GetDatasetObject(out DataVolumeDatasetObject d))
           d.CreateCopy(storageUsage.Resource, dataName);
       else
-        DataVolumeDatasetObject.Create(storageUsage.Resource, dataName, CompressionType.LZ77,
-          CompressionType.LZ77, VolumeData);
+        DataVolumeDatasetObject.Create(storageUsage.Resource, dataName, CompressionType.DeflateOptimal,
+          CompressionType.DeflateOptimal, VolumeData);
 
       exportSettings.exportAttribute(XmlDoc, xLayer, "File",
-        exportSettings.GetRelativePath(exportSettings.Folder.Combine(relDataName)));
+        exportSettings.GetRelativePath(Path.Combine(exportSettings.Folder, relDataName)));
     }
     else
     {
@@ -698,9 +699,9 @@ public partial class VolumeLayer: DataLayer, IRenderItem
     // type throws before the session gets the texture.
     Format dtype = VolumeData.PixelType switch
     {
-      RasterPixelType.UInt8 => Format.R8_UNorm,
-      RasterPixelType.UInt16 => Format.R16_UNorm,
-      RasterPixelType.Float32 => Format.R32_Float,
+      RasterPixelType.PT_UCHAR => Format.R8_UNorm,
+      RasterPixelType.PT_USHORT => Format.R16_UNorm,
+      RasterPixelType.PT_FLOAT => Format.R32_Float,
       _ => throw new Exception($"Datatype {VolumeData.PixelType} is not supported.")
     };
 

@@ -45,6 +45,13 @@ namespace QUARONEX.LibViewer.View3D.Helpers {
             this.pickedPart = pickedPart;
         }
 
+        /// <summary>
+        /// The hit dist along the ray (0 at its start, 1 at its end).
+        /// </summary>
+        public IntersectInformation(in DRay ray, double dist, object pickedPart = null)
+            : this(ray.Position + ray.Direction * new DVector3(dist, dist, dist), dist, pickedPart) {
+        }
+
         public static readonly IntersectInformation NoIntersection = new IntersectInformation(DVector3.Zero, 1.0, null);
     }
 
