@@ -96,7 +96,32 @@ public enum PointType
     /// <summary>
     ///   Display the point as 3D cone.
     /// </summary>
-    Cone
+    Cone,
+
+    /// <summary>
+    ///   Point clouds: each point a size in pixels, whatever its distance.
+    /// </summary>
+    IFace,
+
+    /// <summary>
+    ///   Point cloud display type (drawn by the 3D viewer's point renderer).
+    /// </summary>
+    SphereInstances,
+
+    /// <summary>
+    ///   Point cloud display type; the only one eye-dome lighting applies to.
+    /// </summary>
+    DX,
+
+    /// <summary>
+    ///   Point cloud display type (drawn by the 3D viewer's point renderer).
+    /// </summary>
+    BasicPoints,
+
+    /// <summary>
+    ///   Point cloud display type (drawn by the 3D viewer's point renderer).
+    /// </summary>
+    DX_Points
 }
 
 /// <summary>

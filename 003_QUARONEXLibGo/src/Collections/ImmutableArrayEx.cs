@@ -7,6 +7,13 @@ public static class ImmutableArrayEx
 {
 	public static bool IsNotDefault<T>(this ImmutableArray<T> array) => !array.IsDefault;
 
+	/// <summary>
+	/// The builder's items without a copy when it is exactly full (the builder is then empty),
+	/// otherwise a copy.
+	/// </summary>
+	public static ImmutableArray<T> MoveOrCopyToImmutable<T>(this ImmutableArray<T>.Builder builder)
+		=> builder.Count == builder.Capacity ? builder.MoveToImmutable() : builder.ToImmutable();
+
 	public static ImmutableArray<T> CreateRepeated<T>(int count, T value)
 	{
 		var items = new T[count];

@@ -216,6 +216,21 @@ public static class SpatRefHelpers
 		return Math.Atan2(dir.X, dir.Y) * 180.0 / Math.PI * -1.0;
 	}
 
+	/// <summary>
+	/// Degrees to add to a heading given in modelSpatRef to get it in the location's spatial reference:
+	/// the meridian convergence at the location in its own reference minus that in modelSpatRef.
+	/// </summary>
+	public static double GetMeridianRotation(DPoint location, ISpatRef modelSpatRef)
+	{
+		double rotation = GetMeridianConvergence(location);
+		if (modelSpatRef != null && location?.SpatRef != null && !modelSpatRef.IsGeographic())
+		{
+			using IReprojectionTransform toModel = GetReprojectionTransform(location.SpatRef, modelSpatRef);
+			rotation -= GetMeridianConvergence(new DPoint(location.CreateTransformedPoint(toModel).Vec3, modelSpatRef));
+		}
+		return rotation;
+	}
+
 	public static bool GetMetricMeasures(DGeometry geometry, out double? areaM2, out double? lengthM)
 	{
 		return GetMetricMeasures(geometry, out areaM2, out lengthM, false, true, out _);

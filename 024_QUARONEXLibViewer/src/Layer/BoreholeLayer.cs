@@ -695,7 +695,7 @@ namespace QUARONEX.LibViewer.Layer
             {
                 pos = session.Transform.getLocalFromWorld(borePoint, TransformedBoreline.getV3(i));
 
-                if (leftData[i] != BoreholeData.NodataValue)
+                if (leftData[i] != DataBorehole.DEFAULT_NO_DATA_VAL)
                 {
                     r = (leftData[i] - leftMin) / leftRange;
                 }
@@ -706,7 +706,7 @@ namespace QUARONEX.LibViewer.Layer
 
 
                 if (rightData == leftData) l = r;
-                else if (rightData[i] != BoreholeData.NodataValue)
+                else if (rightData[i] != DataBorehole.DEFAULT_NO_DATA_VAL)
                 {
                     l = (rightData[i] - rightMin) / rightRange;
                 }
@@ -780,6 +780,45 @@ namespace QUARONEX.LibViewer.Layer
             vb = VertexBuffer.New(session.D3dDevice, this.verts);
 
         }
+        /// <summary>
+        /// The box of the bore line widened by Radius on each side; with includeTop it also holds
+        /// the top marker TopHeight above the bore point.
+        /// </summary>
+        private DBoundingBox computeBoundingBox(bool includeTop)
+        {
+            DBoundingBox box = TransformedBoreline.GetBoundingBox();
+            box.Min.X -= Radius;
+            box.Min.Y -= Radius;
+            box.Max.X += Radius;
+            box.Max.Y += Radius;
+            if (includeTop)
+            {
+                box.Max.Z = Math.Max(box.Max.Z, TransformedBorepoint.Vec3.Z + TopHeight);
+            }
+            return box;
+        }
+
+        /// <summary>
+        /// The 1D texture the borehole shader colours the column with: the values of the texture
+        /// column scaled to 0..1 over its (global or own) range, no data as -1.
+        /// </summary>
+        private void createDataTexture()
+        {
+            MiscHelpers.Dispose(ref dataTexture);
+            if (string.IsNullOrEmpty(texture) || BoreholeData.Data == null || !BoreholeData.Data.ContainsKey(texture))
+                return;
+
+            var values = getBorderData(texture, out float min, out float range);
+            var scaled = new float[values.Length];
+            for (int i = 0; i < values.Length; i++)
+            {
+                scaled[i] = values[i] == DataBorehole.DEFAULT_NO_DATA_VAL ? -1f : range > 0 ? (values[i] - min) / range : 0f;
+            }
+            View3DSession session = Main.View3dExtension.Session;
+            dataTexture = TextureHelpers.createTexture1D(session.D3dDevice, scaled, scaled.Length, Vortice.DXGI.Format.R32_Float,
+                QUARONEX.LibGo.Data.DirectXTex.TextureOptions.Simple, out _);
+        }
+
         private Vector3 getVec(VertexBorehole vert, Vector3 vRight)
         {
             var pos = vert.Position;

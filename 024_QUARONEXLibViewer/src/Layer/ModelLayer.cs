@@ -434,7 +434,7 @@ namespace QUARONEX.LibViewer.Layer
         /// it installs the delegate and reads these fields through GetUpdatedModelGeoReference.
         /// </summary>
         public ModelLayer(MapViewerManager main, string name, string modelFile, BaseModelInstance? modelInstance, ModelReference modelReference)
-            : base(main, name, modelReference.Location.CreateAdjustedPoint(modelReference.Location.SpatRef, fast: false), new Symbology())
+            : base(main, name, modelReference.Location.CreateAdjustedPoint(modelReference.Location.SpatRef, modelReference.Location.IsZAware), new Symbology())
         {
             IsZAware = true;
 
@@ -468,7 +468,7 @@ namespace QUARONEX.LibViewer.Layer
             DrawWireFrame = this.modelInstance is { SupportsDrawing2D: true } && this.modelInstance.GetPrimitiveCount2D() < 50000;
 
             if (Main.View3dExtension != null)
-                Main.View3dExtension.Layer3DNodeStates.SetChecked(this);
+                Main.View3dExtension.Layer3DNodeStates.SetChecked(this, true);
 
             UpdateLayerIcon();
         }
@@ -698,7 +698,7 @@ namespace QUARONEX.LibViewer.Layer
 
         public override DGeometry GetHitTestGeometry(DrawMapInfo mapInfo)
         {
-            var res = new DGeometryCollectionBuilder(Geometry.SpatRef, fast: false);
+            var res = new DGeometryCollectionBuilder(Geometry.SpatRef, Geometry.IsZAware);
             res.Geometries.Add(Geometry.CreateBuilder());
             if (modelInstance != null)
                 res.Geometries.Add(modelInstance.Envelope.CreateBuilder());
@@ -720,7 +720,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 // GZip is the default. Only tiled models can opt out through the layer's Compress
                 // setting.
-                CompressionType comp = CompressionType.GZip;
+                CompressionType comp = CompressionType.GZipOptimal;
                 if (ModelInstance.IsTiled)
                 {
                     var pngsl = packAndGoSettings.GetPackAndGoLayerSettings(this);
@@ -837,7 +837,7 @@ namespace QUARONEX.LibViewer.Layer
                 altitudeMode = "absolute";
 
             XmlHelper.exportValue(kmlExport.ExportSettings, kmlExport.xmlDoc, modelNode, "altitudeMode", kmlExport.KmlNs, altitudeMode);
-            KmlExport.ExportLatLonLocation(kmlExport.ExportSettings, kmlExport.xmlDoc, modelNode, kmlExportGeometry, zCoordinate, kmlExport.KmlNs);
+            KmlExport.ExportLatLonLocation(kmlExport.ExportSettings, kmlExport.xmlDoc, modelNode, kmlExportGeometry, zCoordinate, kmlExport.KmlNs, true);
 
             var orientationNode = kmlExport.xmlDoc.CreateElement("Orientation", kmlExport.KmlNs);
             modelNode.AppendChild(orientationNode);

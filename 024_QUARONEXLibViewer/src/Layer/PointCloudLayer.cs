@@ -43,6 +43,7 @@ using QUARONEX.LibGo.Data.Helpers;
 using System.IO;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
+using WrappedLayerClassifiers = QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 
 namespace QUARONEX.LibViewer.Layer;
 
@@ -63,7 +64,7 @@ public class PointCloudLayer : DataLayer
     public override decimal SortIndex => 75m;
 
     public PointCloudLayer(CloudDataset cloudDataset, MapViewerManager main, string name)
-      : base(main, name, addInPropBag: false)
+      : base(main, name, false)
     {
         this.CloudDataset = cloudDataset;
         this.envelope = cloudDataset.Envelope;
@@ -89,8 +90,8 @@ public class PointCloudLayer : DataLayer
         pointTypeList.Add(PointType.DX);
         pointTypeList.Add(PointType.BasicPoints);
         pointTypeList.Add(PointType.DX_Points);
-        this.propbag["PointType"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<PointType>().GetRestrictedList((IList<PointType>)pointTypeList));
-        this.propbag["SizeUnit"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<SizeUnit>().GetRestrictedList([SizeUnit.Meter, SizeUnit.SceneDependent]));
+        this.propbag["PointType"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<PointType>().GetRestrictedList(pointTypeList));
+        this.propbag["SizeUnit"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<SizeUnit>().GetRestrictedList(SizeUnit.Meter, SizeUnit.Scene));
         this.propbag["TransferFunction"].SetAttribute([(Attribute)this.tfAttr]);
         this.propbag["TransferFunction"].DefaultValue = (object)this.transfer;
         ColorRampEntry colorRamp = ColorRampManager.Default.getColorRamp("rainbow");
@@ -159,7 +160,7 @@ public class PointCloudLayer : DataLayer
             LayerExportImportSettings importSettings = new LayerExportImportSettings(this.Main, new ExportImportSettings((string)null), true);
             // The current properties are exported once and applied to every other point cloud
             // layer; errors are gathered and shown together.
-            this.ApplyPropertiesTo(new WrappedLayerClassifiers.PredicateLayerClassifier(l => (object)l != (object)this && l is PointCloudLayer), this.CreatePropertiesXmlNode(helperSettings, (ProgressStyle?)null), importSettings, (ImportErrorLogger)errorLogger);
+            this.ApplyPropertiesTo(new WrappedLayerClassifiers.PredicateLayerClassifier(l => (object)l != (object)this && l is PointCloudLayer), this.CreatePropertiesXmlNode(helperSettings), importSettings, (ImportErrorLogger)errorLogger);
         }
         catch (Exception ex)
         {
@@ -213,7 +214,7 @@ public class PointCloudLayer : DataLayer
             this.propbag["ColorMode"].Browsable = is3dOpen;
             this.propbag["ShowRenderInfo"].Browsable = is3dOpen;
             this.propbag["SizeUnit"].Browsable = is3dOpen && sizeRelevant;
-            this.propbag["SizeScene"].Browsable = is3dOpen && sizeRelevant && this.SizeUnit == SizeUnit.SceneDependent;
+            this.propbag["SizeScene"].Browsable = is3dOpen && sizeRelevant && this.SizeUnit == SizeUnit.Scene;
             this.propbag["SizeMeter"].Browsable = is3dOpen && sizeRelevant && this.SizeUnit == SizeUnit.Meter;
             this.propbag["InstanceStepSizeFactor"].Browsable = is3dOpen && sizeRelevant && this.LodFactor > 0f;
             // Shading and shadows share one visibility rule and are shown only for point types
@@ -447,7 +448,7 @@ public class PointCloudLayer : DataLayer
                         }
                     }
                     // The constructor call writes the dataset to storage; its object is not kept.
-                    new PointCloudDatasetObject(packSettings.ProcessInfo, sharedUsage.Resource, fileName, CompressionType.FpZIP, CompressionType.FpZIP, dEnvelope, positions, this.CloudDataset.Stats);
+                    new PointCloudDatasetObject(packSettings.ProcessInfo, sharedUsage.Resource, fileName, CompressionType.BrotliOptimal, CompressionType.BrotliOptimal, dEnvelope, positions, this.CloudDataset.Stats);
                     XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "File", (object)exportSettings.GetRelativePath(PathEx.Combine(exportSettings.Folder, str), true));
                     XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "PointCloudFormat", (object)PointCloudFormat.NativePointCloud);
                 }
@@ -533,7 +534,7 @@ public class PointCloudLayer : DataLayer
         {
             try
             {
-                return ((DGeometry)this.CloudDataset.Envelope).XMin;
+                return this.CloudDataset.Envelope.XMin;
             }
             catch
             {
@@ -551,7 +552,7 @@ public class PointCloudLayer : DataLayer
         {
             try
             {
-                return ((DGeometry)this.CloudDataset.Envelope).YMin;
+                return this.CloudDataset.Envelope.YMin;
             }
             catch
             {
@@ -569,7 +570,7 @@ public class PointCloudLayer : DataLayer
         {
             try
             {
-                return ((DGeometry)this.CloudDataset.Envelope).XMax;
+                return this.CloudDataset.Envelope.XMax;
             }
             catch
             {
@@ -587,7 +588,7 @@ public class PointCloudLayer : DataLayer
         {
             try
             {
-                return ((DGeometry)this.CloudDataset.Envelope).YMax;
+                return this.CloudDataset.Envelope.YMax;
             }
             catch
             {
@@ -936,7 +937,7 @@ public class PointCloudLayer : DataLayer
                     size = 0.5f * this.sizeMeter;
                     break;
                 }
-                if (this.sizeUnit == SizeUnit.SceneDependent)
+                if (this.sizeUnit == SizeUnit.Scene)
                 {
                     // Scene-dependent size scales with the loaded extent length in thousands, so
                     // the same value looks alike in small and large scenes.
@@ -1035,7 +1036,7 @@ public class PointCloudLayer : DataLayer
 
                                 switch (this.colorMode)
                                 {
-                                    case PointCloudColorMode.Rgb:
+                                    case PointCloudColorMode.SourceColor:
                                         byteVector4 = cloudPoint.Color.ToColor4();
                                         break;
                                     case PointCloudColorMode.HeightColormap:

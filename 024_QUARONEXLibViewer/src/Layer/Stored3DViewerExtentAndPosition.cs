@@ -28,6 +28,29 @@ namespace QUARONEX.LibViewer.Layer
 
       #endregion
 
+      /// <summary>
+      /// Re-projects the location into newSpatRef; the direction follows as the re-projected step
+      /// from the location to a point a little way along it, kept at its length.
+      /// </summary>
+      public void SetSpatRef(ISpatRef newSpatRef)
+      {
+         using (var transform = SpatRefHelpers.GetReprojectionTransform(this.Location.SpatRef, newSpatRef))
+         {
+            double length = this.Direction.Length();
+            DVector3 location = transform.Transform3D(this.Location.Vec3);
+            if (length > 0)
+            {
+               double step = 1e-3 / length;
+               DVector3 ahead = transform.Transform3D(this.Location.Vec3 + this.Direction * new DVector3(step, step, step));
+               DVector3 direction = ahead - location;
+               double newLength = direction.Length();
+               if (newLength > 0)
+                  this.Direction = direction * new DVector3(length / newLength, length / newLength, length / newLength);
+            }
+            this.Location = new DPoint(location, newSpatRef);
+         }
+      }
+
       #region Export/Import XML methods
 
       /// <summary>

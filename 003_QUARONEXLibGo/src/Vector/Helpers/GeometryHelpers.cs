@@ -43,7 +43,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">angle in degrees</param>
     /// <returns></returns>
-    public static double NormalizeAngle(double angle)
+    public static double NormalizeAngle(this double angle)
     {
         angle = angle % 360.0;
         if (angle < 0.0)

@@ -24,4 +24,14 @@ public static class Vector3Extensions
     public static Vector3 ReplacedZ(this Vector3 vector, float z) => new(vector.X, vector.Y, z);
 
     public static float GetMaxComponent(this Vector3 vector) => MathF.Max(vector.X, MathF.Max(vector.Y, vector.Z));
+
+    /// <summary>The vector with d added to each component.</summary>
+    public static Vector3 Added(this Vector3 vector, float d) => vector + new Vector3(d);
+
+    /// <summary>The vector with d subtracted from each component.</summary>
+    public static Vector3 Subtracted(this Vector3 vector, float d) => vector - new Vector3(d);
+
+    public static Vector3 AddedZ(this Vector3 vector, float z) => new(vector.X, vector.Y, vector.Z + z);
+
+    public static Vector3 SubtractedZ(this Vector3 vector, float z) => new(vector.X, vector.Y, vector.Z - z);
 }

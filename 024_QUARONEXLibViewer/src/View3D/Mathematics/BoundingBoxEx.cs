@@ -27,4 +27,19 @@ public static class BoundingBoxEx
 
         result = new BoundingBox(min, max);
     }
+
+    /// <summary>The box grown by size on every side.</summary>
+    public static BoundingBox Expanded(this BoundingBox box, in Vector3 size) => new(box.Min - size, box.Max + size);
+
+    /// <summary>The box moved by translation.</summary>
+    public static BoundingBox Added(this BoundingBox box, in Vector3 translation) => new(box.Min + translation, box.Max + translation);
+
+    public static Vector3 GetCenter(this BoundingBox box) => 0.5f * (box.Min + box.Max);
+
+    /// <summary>True for a box with a maximum below its minimum on any axis, such as <see cref="Empty"/>.</summary>
+    public static bool IsEmpty(this BoundingBox box) => box.Max.X < box.Min.X || box.Max.Y < box.Min.Y || box.Max.Z < box.Min.Z;
+
+    /// <summary>The box in single precision.</summary>
+    public static BoundingBox ToFloat(this in QUARONEX.LibGo.Vector.DBoundingBox box) =>
+        new(new Vector3((float)box.Min.X, (float)box.Min.Y, (float)box.Min.Z), new Vector3((float)box.Max.X, (float)box.Max.Y, (float)box.Max.Z));
 }
