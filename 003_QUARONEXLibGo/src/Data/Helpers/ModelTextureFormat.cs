@@ -7,7 +7,9 @@ namespace QUARONEX.LibGo.Data.Helpers {
 		None = 0,
 		Jpeg = 1,
 		Png = 2,
-		DDS = 3
+		DDS = 3,
+		/// <summary>Draco-compressed meshes (their textures are left as they are).</summary>
+		Draco = 4
 	}
 
 	public enum RasterStoredObjectDataFormat {

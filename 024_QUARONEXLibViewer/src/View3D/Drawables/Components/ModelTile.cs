@@ -1,4 +1,5 @@
 using System.Numerics;
+using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.View3D.Enums;

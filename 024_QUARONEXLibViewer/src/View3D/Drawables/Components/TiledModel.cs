@@ -632,6 +632,63 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
         }
 
 
+        /// <summary>
+        /// Sets the world box of the tile and of all tiles below it from the current model matrix.
+        /// </summary>
+        public void updateTileBoxesRecursive(ModelTile tile)
+        {
+            tile.WorldBBox = tile.OrigBBox.TransformedAABB(ModelMatrix);
+            if (tile.SubTiles != null)
+            {
+                foreach (var subTile in tile.SubTiles)
+                {
+                    updateTileBoxesRecursive(subTile);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies a tile's own transform (3D Tiles: column-major 4x4, applied before its parent's):
+        /// both the node and the model transform to the root become the tile's transform followed by
+        /// the incoming one; a tile without a transform leaves them as they are.
+        /// </summary>
+        public static void GetCombinedTransform(ref BoxedDInstanceMatrix? nodeToRootTransform, ref BoxedDInstanceMatrix? modelToRootTransform, Tile tile)
+        {
+            var t = tile.Transform;
+            if (t == null)
+                return;
+            var tileMatrix = new Matrix4X4<double>(t[0], t[1], t[2], t[3], t[4], t[5], t[6], t[7],
+                t[8], t[9], t[10], t[11], t[12], t[13], t[14], t[15]);
+            var node = nodeToRootTransform;
+            var model = modelToRootTransform;
+            nodeToRootTransform = new BoxedDInstanceMatrix(DInstanceMatrix.Create(node != null ? tileMatrix * node.Value.Matrix : tileMatrix));
+            modelToRootTransform = new BoxedDInstanceMatrix(DInstanceMatrix.Create(model != null ? tileMatrix * model.Value.Matrix : tileMatrix));
+        }
+
+        /// <summary>
+        /// With per-level tile lists: the siblings of each tile become the tiles of its level whose
+        /// boxes touch its own, so that neighbours across parents are streamed together.
+        /// </summary>
+        private static void computeNeighborTiles(TiledModel tiledModel)
+        {
+            foreach (var levelTiles in tiledModel.TileLevels)
+            {
+                var boxes = new DBoundingBox[levelTiles.Count];
+                for (int i = 0; i < boxes.Length; i++)
+                    boxes[i] = levelTiles[i].OrigBBox.ToAABB();
+                for (int i = 0; i < boxes.Length; i++)
+                {
+                    var neighbours = new List<ModelTile>();
+                    for (int j = 0; j < boxes.Length; j++)
+                    {
+                        if (!DBoundingBox.Intersect(boxes[i], boxes[j]).isEmpty)
+                            neighbours.Add(levelTiles[j]);
+                    }
+                    levelTiles[i].Siblings = neighbours;
+                }
+            }
+        }
+
         private void updateTileBoxes()
         {
             foreach (var tile in RootTiles)
@@ -811,7 +868,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                 {
                     using var binStorageUsage = packAndGoSettings.GetBinaryStorageUsageOffer().Take();
                     var newTmdl = new TiledModelStoredObject(binStorageUsage.Resource, destPath, tiledModelStoredObject,
-                        CompressionType.GZip, compressionType, tiledModelCompressionType);
+                        CompressionType.GZipOptimal, compressionType, tiledModelCompressionType);
                 }
                 else
                 {
@@ -819,7 +876,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
 
                     using var binStorageUsage = BinStoragePool.Default.OpenStorage(binPath, true);
                     var newTmdl = new TiledModelStoredObject(binStorageUsage.Resource, "TiledModel.tmdl", tiledModelStoredObject,
-                        CompressionType.GZip, compressionType, tiledModelCompressionType);
+                        CompressionType.GZipOptimal, compressionType, tiledModelCompressionType);
                 }
                 
                 return destPath;

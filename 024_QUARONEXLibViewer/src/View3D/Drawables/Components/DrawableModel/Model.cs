@@ -345,6 +345,19 @@ public class ModelAccessor
 	{
 		BufferView!.DisposeResource();
 	}
+
+	/// <summary>
+	/// A copy with the elements packed tightly (stride = element size) in a new buffer view.
+	/// </summary>
+	public ModelAccessor CreateCompactCopy( IDisposablesList disposables )
+	{
+		var view = disposables.RegisterDisposable( new ModelBufferView( ElementSizeInBytes * Count, ElementSizeInBytes ) );
+		var source = GetSpan();
+		var target = view.GetSpan();
+		for ( int i = 0; i < Count; i++ )
+			source.Slice( i * ByteStride, ElementSizeInBytes ).CopyTo( target.Slice( i * ElementSizeInBytes ) );
+		return new ModelAccessor( view, 0, Format, Count, ElementSizeInBytes );
+	}
 }
 public struct ModelAccessorSpan<T> : IDisposable
 	where T : unmanaged
@@ -372,6 +385,19 @@ public struct ModelAccessorSpan<T> : IDisposable
 		// Count.
 		if ( (uint)index >= (uint)Count )
 			ThrowHelper.ThrowIndexOutOfRangeException();
+	}
+
+	/// <summary>
+	/// The element at index, read and written in place (elements lie byteStride apart).
+	/// </summary>
+	public readonly unsafe ref T this[ int index ]
+	{
+		[MethodImpl( MethodImplOptions.AggressiveInlining )]
+		get
+		{
+			testIndex( index );
+			return ref *(T*)(ptr + (long)index * byteStride);
+		}
 	}
 
 	public void Dispose()
@@ -472,7 +498,7 @@ public sealed class ModelBufferView : IDisposableResource
 /// <para>This is done KISS style, using only an ordinary List instead of some complicated custom structure.</para>
 /// <para>When using Usages, the benefit of this solution is that there exists only a single Usage for the entire model, instead of many dozens of them.</para>
 /// </summary>
-public class SimpleDisposablesList : List<IDisposable>, IDisposablesList
+public class SimpleDisposablesList : List<IDisposable>, IDisposablesList, IDisposable
 {
 	public T RegisterDisposable<T>( T disposable ) where T : class, IDisposable
 	{

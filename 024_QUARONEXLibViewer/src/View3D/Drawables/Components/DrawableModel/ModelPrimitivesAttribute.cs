@@ -45,5 +45,21 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
                 return new ModelPrimitivesIndicesSpan(Accessor.Count);
             }
         }
+
+        /// <summary>
+        /// The attribute without indices: each indexed element copied in index order into a new,
+        /// tightly packed buffer view.
+        /// </summary>
+        public ModelPrimitivesAttribute CreateStraightCopy(IDisposablesList disposables)
+        {
+            using var indices = CreatePinnedIndicesSpan();
+            int size = Accessor.ElementSizeInBytes;
+            var view = disposables.RegisterDisposable(new ModelBufferView(size * indices.Count, size));
+            var source = Accessor.GetSpan();
+            var target = view.GetSpan();
+            for (int i = 0; i < indices.Count; i++)
+                source.Slice(indices[i] * Accessor.ByteStride, size).CopyTo(target.Slice(i * size, size));
+            return new ModelPrimitivesAttribute(new ModelAccessor(view, 0, Accessor.Format, indices.Count, size), Semantic, null);
+        }
     }
 }

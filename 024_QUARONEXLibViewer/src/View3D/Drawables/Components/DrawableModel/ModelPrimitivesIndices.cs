@@ -95,6 +95,21 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
                                         Accessor.ByteStride, Accessor.Count);
         }
 
+        /// <summary>
+        /// The indices widened from 8 to 16 bits, which Direct3D 11 index buffers need.
+        /// </summary>
+        public ModelPrimitivesIndices Convert8BitTo16Bit(IDisposablesList disposables)
+        {
+            var result = Create16bitIndices(disposables, Accessor.Count);
+            var target = System.Runtime.InteropServices.MemoryMarshal.Cast<byte, ushort>(result.Accessor.GetSpan());
+            using (var source = CreatePinnedSpan())
+            {
+                for (int i = 0; i < source.Count; i++)
+                    target[i] = (ushort)source[i];
+            }
+            return result;
+        }
+
         public ModelPrimitivesIndices CreateCompactCopy(IDisposablesList disposables)
         {
             return new ModelPrimitivesIndices(Accessor.CreateCompactCopy(disposables));

@@ -324,7 +324,7 @@ public sealed class ModelPrimitivesResource:
             }
             else
             {
-                PrimitiveTopology = primitives.PrimitiveType;
+                PrimitiveTopology = (Vortice.Direct3D.PrimitiveTopology)primitives.PrimitiveType;
             }
             // Each binding uploads its attribute and adds its size to bufferBytesLoaded; a null
             // attribute produces an empty binding.
