@@ -252,7 +252,7 @@ public static class FS
     /// Any failure, including no handler for the path, reports a size of 0. That cannot be told
     /// apart from an empty file.
     /// </summary>
-    public static long GetFileSizeSafe(string path)
+    public static long GetFileSizeSafe(this string path)
     {
         try
         {

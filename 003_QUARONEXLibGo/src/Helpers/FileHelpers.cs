@@ -42,12 +42,12 @@ namespace QUARONEX.LibGo.Helpers
 
         public static string GetFileNameWithoutExtension(string path) => Path.GetFileNameWithoutExtension(path);
 
-        public static string GetFullPath(string path) => Path.GetFullPath(path);
+        public static string GetFullPath(this string path) => Path.GetFullPath(path);
 
         /// <summary>
         /// The full path, or path itself if it cannot be made full (null, empty or invalid).
         /// </summary>
-        public static string GetFullPathSafe(string path)
+        public static string GetFullPathSafe(this string path)
         {
             try
             {

@@ -1,5 +1,6 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
+using Silk.NET.Maths;
 using Vortice.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Helpers;
@@ -17,4 +18,14 @@ public readonly struct DRay
     }
 
     public Ray ToFloat() => new (Position.ToVector(), Direction.ToVector());
+
+    /// <summary>
+    /// The ray under the matrix: its start as a point, its direction as a vector (no translation),
+    /// so distances along it keep their meaning as fractions of the direction.
+    /// </summary>
+    public static void Transform(in DRay ray, in Matrix4X4<double> matrix, out DRay result)
+    {
+        var direction = Vector3D.TransformNormal(ray.Direction.ToVec3D(), matrix);
+        result = new DRay(DVector3.TransformCoordinate(in ray.Position, in matrix), new DVector3(direction.X, direction.Y, direction.Z));
+    }
 }

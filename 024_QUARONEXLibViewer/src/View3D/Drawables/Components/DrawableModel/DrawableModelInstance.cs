@@ -149,7 +149,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
         public override void Draw2D(DrawMapInfo mapInfo, Renderer renderer, Symbology symbology)
         {
             var mapExtent = this.WorldBBox.getExtent();
-            if (!Extent.Intersects(ref mapInfo.Extent, ref mapExtent))
+            if (!Extent.Intersects(in mapInfo.Extent, in mapExtent))
                 return;
 
             var minPoint = mapInfo.MapToDPixel(mapExtent.Min);

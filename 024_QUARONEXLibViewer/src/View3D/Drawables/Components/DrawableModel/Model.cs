@@ -150,7 +150,7 @@ public sealed class Model : IInstanceRenderer, IDisposableEx
 	#region Intersection and Culling
 
 	public bool Intersects( in Matrix4x4d invWorld, in DRay ray, ref float closestDist )
-		=> Root.Intersects( in invWorld, in ray, ref closestDist );
+		=> Root.Intersects( invWorld, in ray, ref closestDist );
 	public bool IntersectsFrustum( in BoundingFrustumEx frustum, in Ray centerRay, in Matrix4x4d world )
 		=> Root.IntersectsFrustum( in frustum, in centerRay, in world );
 
@@ -297,7 +297,7 @@ public class ModelAccessor
 		BufferView = bufferView;
 		ByteOffset = byteOffset;
 		Format = format;
-		ElementSizeInBytes = FormatHelper.GetBitsPerPixel( format ) / 8;
+		ElementSizeInBytes = (int)FormatHelper.GetBitsPerPixel( format ) / 8;
 		Count = count;
 
 		// Stride priority is the explicit argument, then the buffer view's stride if it is not
@@ -460,7 +460,7 @@ public sealed class ModelBufferView : IDisposableResource
 			{
 				using var deviceLock = DeviceLocker.GetDeviceLock();
 				resource = device.CreateBuffer(
-					new BufferDescription( ByteLength, BindFlags, ResourceUsage.Immutable ),
+					new BufferDescription( (uint)ByteLength, BindFlags, ResourceUsage.Immutable ),
 					(nint)ptr );
 			}
 			bufferBytesLoaded += ByteLength;

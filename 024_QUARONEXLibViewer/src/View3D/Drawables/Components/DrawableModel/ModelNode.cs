@@ -79,7 +79,7 @@ public class ModelNode
     {
         computeBBox();
         DBoundingBox result = default;
-        DBoundingBox.TransformNonUniform(cachedBBox.Value, matrix.Matrix, ref result);
+        DBoundingBox.TransformNonUniform(cachedBBox.Value, matrix.Matrix, out result);
         return result;
     }
 

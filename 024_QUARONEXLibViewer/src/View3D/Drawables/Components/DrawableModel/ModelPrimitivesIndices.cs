@@ -36,7 +36,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
 
         public static ModelPrimitivesIndices CreateIndices(IDisposablesList disposables, int count, Format format)
         {
-            int bitsPerPixel = FormatHelper.GetBitsPerPixel(format);
+            int bitsPerPixel = (int)FormatHelper.GetBitsPerPixel(format);
             int bytesPerIndex = bitsPerPixel / 8;
 
             // For example, 1000 indices in R16_UInt take 2000 bytes. The buffer is registered with
