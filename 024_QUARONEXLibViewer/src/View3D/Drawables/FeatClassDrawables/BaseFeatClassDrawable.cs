@@ -283,7 +283,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
         protected void invalidatePointSymbolSize()
         {
             cachedSymbolSize = null;
-            if (featureLayer.ScalingMode != AdditionalScalingMode.No)
+            if (featureLayer.ScalingMode != AdditionalScalingMode.Off)
             {
                 invalidateMaxScale();
             }
@@ -490,7 +490,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
             if (columns == null)
             {
                 heightChanged = featureLayer.ZValueMode == ZValueModeEnum.AttributeValues && featureLayer.heightExpression != null;
-                scaleChanged = (DrawPoints != DrawSymbolMode.Off || DrawLines != DrawSymbolMode.Off) && featureLayer.ScalingMode != AdditionalScalingMode.No;
+                scaleChanged = (DrawPoints != DrawSymbolMode.Off || DrawLines != DrawSymbolMode.Off) && featureLayer.ScalingMode != AdditionalScalingMode.Off;
             }
             else
             {

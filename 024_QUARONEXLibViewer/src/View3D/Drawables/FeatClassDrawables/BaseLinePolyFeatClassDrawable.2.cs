@@ -62,9 +62,9 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
                 {
                     size = featureLayer.SizeMeter;
                 }
-                else if (featureLayer.SizeUnit == SizeUnit.View)
+                else if (featureLayer.SizeUnit == SizeUnit.Scene)
                 {
-                    // A view-relative size scales with the loaded extent's longest side, in
+                    // A scene-relative size scales with the loaded extent's longest side, in
                     // thousandths.
                     size = featureLayer.SizeScene * session.Transform.LoadedLocalExtentMaxLenThousands;
                 }

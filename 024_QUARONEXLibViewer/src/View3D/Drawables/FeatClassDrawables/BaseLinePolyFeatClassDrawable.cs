@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
             // A null column list counts as "any column", so every active expression is treated as
             // affected. Line scaling matters only while lines are drawn.
             return featureLayer.ZValueMode == ZValueModeEnum.AttributeValues && featureLayer.heightExpression is not null && (columns is null || featureLayer.heightExpression.ReferencesColumn(columns)) ||
-                   featureLayer.ZValueMode == ZValueModeEnum.RespectValueZ && featureLayer.heightOffsetExpression is not null && (columns is null || featureLayer.heightOffsetExpression.ReferencesColumn(columns)) ||
+                   featureLayer.ZValueMode == ZValueModeEnum.ZAware && featureLayer.heightOffsetExpression is not null && (columns is null || featureLayer.heightOffsetExpression.ReferencesColumn(columns)) ||
                    featureLayer.ZValueModeExtrusion == ExtrusionHeightMode.AttributeValues && featureLayer.extrusionHeightExpression is not null && (columns is null || featureLayer.extrusionHeightExpression.ReferencesColumn(columns)) ||
                    DrawLines != 0 && featureLayer.LineScalingMode == AdditionalLineScalingMode.Scale && featureLayer.scaleLineExpression is not null && (columns is null || featureLayer.scaleLineExpression.ReferencesColumn(columns));
         }
@@ -184,7 +184,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
         protected virtual void PrepareFeatureEntryGeneration(ref bool expressionError)
         {
             baseHeightExpression = featureLayer.ZValueMode == ZValueModeEnum.AttributeValues ? featureLayer.heightExpression?.GetExpression(ref expressionError) : null;
-            heightOffsetExpression = featureLayer.ZValueMode == ZValueModeEnum.RespectValueZ ? featureLayer.heightOffsetExpression?.GetExpression(ref expressionError) : null;
+            heightOffsetExpression = featureLayer.ZValueMode == ZValueModeEnum.ZAware ? featureLayer.heightOffsetExpression?.GetExpression(ref expressionError) : null;
             extrusionHeightExpression = featureLayer.ZValueModeExtrusion == ExtrusionHeightMode.AttributeValues ? featureLayer.extrusionHeightExpression?.GetExpression(ref expressionError) : null;
             lineScaleExpression = DrawLines != 0 && featureLayer.LineScalingMode == AdditionalLineScalingMode.Scale ? featureLayer.scaleLineExpression?.GetExpression(ref expressionError) : null;
         }
@@ -298,7 +298,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
             // In RespectValueZ mode the geometry already carries its own Z values, so the base
             // height stays 0 and only the offset applies. Other modes use DefaultHeight unless a
             // later branch overrides it.
-            useBaseHeight = featureLayer.ZValueMode != ZValueModeEnum.RespectValueZ;
+            useBaseHeight = featureLayer.ZValueMode != ZValueModeEnum.ZAware;
             baseHeight = useBaseHeight ? featureLayer.DefaultHeight : 0;
 
             if (featureLayer.ZValueMode == ZValueModeEnum.AttributeValues)
@@ -641,7 +641,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
                                 // In RespectValueZ mode the label height follows the path's own Z
                                 // at the label position. An existing segment and parameter are
                                 // used when given, otherwise the nearest segment is looked up.
-                                if (labelInfo.path is not null && featureLayer.ZValueMode == ZValueModeEnum.RespectValueZ)
+                                if (labelInfo.path is not null && featureLayer.ZValueMode == ZValueModeEnum.ZAware)
                                 {
                                     int segidx;
                                     double segOffRel;
@@ -866,7 +866,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
 
             // zIsRealZ follows the same mode as useBaseHeight: base height is applied only when
             // the geometry's own Z is not respected.
-            bool zIsRealZ = featureLayer.ZValueMode != ZValueModeEnum.RespectValueZ;
+            bool zIsRealZ = featureLayer.ZValueMode != ZValueModeEnum.ZAware;
             DrawSymbolMode drawlines = DrawLines;
             DrawSymbolMode drawPoints = DrawPoints;
 

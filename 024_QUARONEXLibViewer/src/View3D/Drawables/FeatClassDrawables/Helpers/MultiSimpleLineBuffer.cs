@@ -16,6 +16,9 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
     /// </summary>
     public class MultiSimpleLineBuffer : SimpleBaseLineBuffer
 	{
+        public readonly VertexPos[][] Vertices;
+        public readonly VertexBuffer<VertexPos>[] VertexBuffers;
+
         public MultiSimpleLineBuffer(DXContent content, DVertexPos origin, VertexPos[][] vertices, DrawSymbolMode drawSymbolMode, float extrusionHeight, in Color4 color)
             : base(content, origin, drawSymbolMode, extrusionHeight, color)
         {

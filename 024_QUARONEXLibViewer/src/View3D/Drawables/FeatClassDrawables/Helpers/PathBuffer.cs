@@ -1,4 +1,5 @@
 using System;
+using System.Numerics;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.View3D.Helpers;
 

@@ -17,6 +17,9 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
 	*/
 	public class SimpleLineBuffer : SimpleBaseLineBuffer
     {
+        public readonly VertexPos[] Vertices;
+        public readonly VertexBuffer<VertexPos> VertexBuffer;
+
         /// <summary>
         /// Draws one polyline as a single line strip held in one vertex buffer.
         /// </summary>
