@@ -143,6 +143,17 @@ namespace QUARONEX.LibGo.Indices
 			End.Y = Math.Max(End.Y, other.End.Y);
 		}
 
+		/// <summary>
+		/// Grows this extent to cover the index (x, y) as well; Empty becomes that single index.
+		/// </summary>
+		public void Include(int x, int y)
+		{
+			Start.X = Math.Min(Start.X, x);
+			Start.Y = Math.Min(Start.Y, y);
+			End.X = Math.Max(End.X, x);
+			End.Y = Math.Max(End.Y, y);
+		}
+
 		[Pure]
 		public readonly bool Equals(IndexExtent other) => Start.Equals(other.Start) && End.Equals(other.End);
 

@@ -27,6 +27,7 @@ using System.Numerics;
 using Vortice.Direct3D;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
+using QUARONEX.LibViewer.Rendering;
 using Bool = SharpGen.Runtime.RawBool;
 using SurfaceTextures = QUARONEX.LibViewer.View3D.Drawables.Components.SurfaceTextures;
 
@@ -535,7 +536,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables
             {
                 Vector3 vCenter;
                 vCenter = view.Transform.getLocalFromWorld(in view.vOrigin, WorldBBox.getCenter());
-                view.AddTransparentObject(this, in vCenter, view.EffectMode);
+                view.AddTransparentObject(this, vCenter, view.EffectMode);
             }
             else
             {
@@ -652,7 +653,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables
             
             CullModeExHelper.Apply(this.Props.CullModeEx, ref effectMode3);
             
-            shaderParameter.Material.SetValue<MaterialShaderData>(context, in materialShaderData);
+            shaderParameter.Material.SetValue(context, in materialShaderData);
             shaderParameter.SetWorldMatrixToIdentity(context);
 
             sdata.hOffset = (float)view.vOrigin.Z;

@@ -192,7 +192,7 @@ public class RasterTextureDrawable : TextureDrawable
         // When no image is produced, for example with no data for the tile, a transparent texture
         // is returned so the tile still renders.
         return scratchImage == null
-            ? TextureHelpers.createTransparentTexture2D(session.D3dDevice)
+            ? TextureHelpers.createTransparentTexture2D(session.D3dDevice, 1, 1)
             : TextureHelpers.createTexture2D(session.D3dDevice, scratchImage,
                 new(
                     texMipMapLevels,
@@ -212,7 +212,7 @@ public class RasterTextureDrawable : TextureDrawable
                 3, false, level, out texTrans);
 
         return scratchImage == null
-            ? TextureHelpers.createTransparentTexture2D(session.D3dDevice) 
+            ? TextureHelpers.createTransparentTexture2D(session.D3dDevice, 1, 1) 
             : TextureHelpers.createTexture2D(session.D3dDevice, scratchImage,
                 new(
                     session.Config.CreateMipMaps ? 0 : 1,

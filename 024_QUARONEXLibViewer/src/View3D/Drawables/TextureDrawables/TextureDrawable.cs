@@ -7,6 +7,7 @@ using QUARONEX.LibViewer.View3D.Drawables.Components;
 using QUARONEX.LibViewer.View3D.Helpers;
 using Vortice.Direct3D11;
 using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Raster;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.TextureDrawables
 {
@@ -95,6 +96,19 @@ namespace QUARONEX.LibViewer.View3D.Drawables.TextureDrawables
         }
 
         public abstract int determineTexLevelOffset(int level);
+
+        /// <summary>
+        /// The raster the tile's texture is made on: the tile's texture extent in RGBA pixels,
+        /// DATA_TEX_SIZE wide, doubled or halved per step of determineTexLevelOffset (8 to 2048).
+        /// </summary>
+        protected RasterInformation getTileTextureInfo(SurfaceTile tile)
+        {
+            int levelOffset = MiscHelpers.Clamp(determineTexLevelOffset(tile.LevelData.Level), -5, 3);
+            int size = levelOffset >= 0 ? SurfaceTile.DATA_TEX_SIZE << levelOffset : SurfaceTile.DATA_TEX_SIZE >> -levelOffset;
+            var extent = tile.WorldTextureExtent;
+            return new RasterInformation(size, size, RasterPixelType.PT_UCHAR, null, 4, extent.Min,
+                new QUARONEX.LibGo.Vector.DVector2(extent.Width / size, extent.Height / size), surface.ActualFullLevelInfo.SpatRef);
+        }
         public abstract bool Equals(TextureDrawable? other);
 
         /// <summary>
