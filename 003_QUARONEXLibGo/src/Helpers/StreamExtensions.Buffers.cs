@@ -1,3 +1,5 @@
+using System.Buffers;
+
 namespace QUARONEX.LibGo.Helpers;
 
 public static partial class StreamExtensions
@@ -19,5 +21,16 @@ public static partial class StreamExtensions
 				return;
 			chunk = 81920;
 		}
+	}
+
+	/// <summary>
+	/// Reads from the current position to the end into memory taken from allocator, cut to the
+	/// bytes read; the caller disposes it.
+	/// </summary>
+	public static IMemoryOwner<byte> ReadRestOfStream(this Stream stream, IBufferAllocator<byte> allocator)
+	{
+		using var buffer = BufferHandler.Create(allocator);
+		stream.ReadRestOfStream(buffer);
+		return buffer.ReleaseMemoryOwner();
 	}
 }
