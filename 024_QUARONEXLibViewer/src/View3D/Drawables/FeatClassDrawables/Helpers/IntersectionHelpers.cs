@@ -113,7 +113,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
                 {
                     // With simpleLines, the tolerance is re-derived per segment at c2, so thin
                     // lines stay about two pixels wide on screen at any depth.
-                    sizeInPixel = 2 * view.GetToPixelFactor(in c2);
+                    sizeInPixel = 2 * view.GetToPixelFactor(c2);
                 }
                 if (distance < sizeInPixel)
                 {
@@ -200,7 +200,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
                 {
                     // The pixel-based radius is computed once at the first segment's c2 and then
                     // kept for the rest of the path, because the parameter itself is overwritten.
-                    tubeRadiusLocal = 2 * view.GetToPixelFactor(in c2);
+                    tubeRadiusLocal = 2 * view.GetToPixelFactor(c2);
                 }
 
                 if (distance <= tubeRadiusLocal)
@@ -255,7 +255,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
                 {
                     // As in the overload above, the 1.5-pixel radius is fixed from the first
                     // segment and reused for all later segments.
-                    tubeRadiusLocal = 1.5f * view.GetToPixelFactor(in c2);
+                    tubeRadiusLocal = 1.5f * view.GetToPixelFactor(c2);
                 }
 
                 if (resDistance <= tubeRadiusLocal)
@@ -330,7 +330,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
                 {
                     // This overwrites the parameter, so the pre-test above has already used the
                     // caller's value rather than the pixel size.
-                    bboxOffset = new Vector3(halfSizeInPixels * view.GetToPixelFactor(in localPoint));
+                    bboxOffset = new Vector3(halfSizeInPixels * view.GetToPixelFactor(localPoint));
                 }
 
                 var bbox = new BoundingBox(localPoint - bboxOffset, localPoint + bboxOffset);
@@ -384,7 +384,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
                 var localPoint = transform.getLocalFromWorld(view.vOrigin, in point);
                 if (halfSizeLocal <= 0)
                 {
-                    offset = new Vector3(3 * view.GetToPixelFactor(in localPoint));
+                    offset = new Vector3(3 * view.GetToPixelFactor(localPoint));
                 }
 
                 var bbox = new BoundingBox(localPoint - offset, localPoint + offset);

@@ -134,7 +134,7 @@ public class PolygonBuffer : PolyBuffer<DMultiPolygon>
 			}
 			foreach (var part in parts)
 			{
-				foreach (var (pos, _, _) in part.Geometry.EnumerateLabelPoints(onlyOne))
+				foreach (var (pos, _, _) in part.Geometry.EnumerateLabelPoints(onlyOne, 0))
 				{
 					// Interior label points carry no segment, so -1 marks segment id and factor,
 					// and the path is null.

@@ -117,11 +117,11 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
                 }
                 foreach (var part in itParts)
                 {
-                    foreach (var lPos in part.Geometry.EnumerateLabelPoints(onlyOne))
+                    foreach (var lPos in part.Geometry.EnumerateLabelPoints(onlyOne, 0))
                     {
                         // Segment id and factor are -1 because these positions are not tied to a
                         // path segment.
-                        yield return (lPos.pos, -1, -1, part, part.Geometry);
+                        yield return (lPos.Item1, -1, -1, part, part.Geometry);
                     }
                 }
             }
