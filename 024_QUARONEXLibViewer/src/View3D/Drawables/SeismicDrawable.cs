@@ -289,7 +289,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables
             SeismicEffect.SeismicData.SetValue(context, seismicConsts);
 
             effectMode = effectMode
-                .WithLight(layer.Shading != Lighting.None)
+                .WithLight(layer.Shading != SeismicShading.Disabled)
                 .AsDoubleSided()
                 .NoShadowOrViewshed()
                 .AddAlphaBlending(layer.IsTransparent);
