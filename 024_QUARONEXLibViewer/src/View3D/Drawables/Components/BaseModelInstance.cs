@@ -119,6 +119,8 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                 BestResolution = bestResolution;
             else
                 BestResolution = null;
+            // The matrices, boxes and envelope are built from the reference on first use.
+            modelReferenceNeedsUpdate = true;
         }
 
         /// <summary>
