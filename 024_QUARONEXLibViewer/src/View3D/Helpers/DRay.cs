@@ -1,5 +1,6 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
+using Silk.NET.Maths;
 using Vortice.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Helpers;

@@ -36,4 +36,12 @@ public static class Vector3Extensions
         => result = QUARONEX.LibViewer.View3D.Helpers.Vector3Ex.TransformCoordinate(in coordinate, in transform);
 
     public static float GetMaxComponent(this Vector3 vector) => MathF.Max(vector.X, MathF.Max(vector.Y, vector.Z));
+
+    /// <summary>The vector with d added to each component.</summary>
+    public static Vector3 Added(this Vector3 vector, float d) => vector + new Vector3(d);
+
+    /// <summary>The vector with d subtracted from each component.</summary>
+    public static Vector3 Subtracted(this Vector3 vector, float d) => vector - new Vector3(d);
+
+    public static Vector3 SubtractedZ(this Vector3 vector, float z) => new(vector.X, vector.Y, vector.Z - z);
 }

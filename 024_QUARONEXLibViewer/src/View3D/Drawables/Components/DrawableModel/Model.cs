@@ -150,7 +150,7 @@ public sealed class Model : IInstanceRenderer, IDisposableEx
 	#region Intersection and Culling
 
 	public bool Intersects( in Matrix4x4d invWorld, in DRay ray, ref float closestDist )
-		=> Root.Intersects( in invWorld, in ray, ref closestDist );
+		=> Root.Intersects( invWorld, in ray, ref closestDist );
 	public bool IntersectsFrustum( in BoundingFrustumEx frustum, in Ray centerRay, in Matrix4x4d world )
 		=> Root.IntersectsFrustum( in frustum, in centerRay, in world );
 
@@ -297,7 +297,7 @@ public class ModelAccessor
 		BufferView = bufferView;
 		ByteOffset = byteOffset;
 		Format = format;
-		ElementSizeInBytes = FormatHelper.GetBitsPerPixel( format ) / 8;
+		ElementSizeInBytes = (int)FormatHelper.GetBitsPerPixel( format ) / 8;
 		Count = count;
 
 		// Stride priority is the explicit argument, then the buffer view's stride if it is not
@@ -345,6 +345,19 @@ public class ModelAccessor
 	{
 		BufferView!.DisposeResource();
 	}
+
+	/// <summary>
+	/// A copy with the elements packed tightly (stride = element size) in a new buffer view.
+	/// </summary>
+	public ModelAccessor CreateCompactCopy( IDisposablesList disposables )
+	{
+		var view = disposables.RegisterDisposable( new ModelBufferView( ElementSizeInBytes * Count, ElementSizeInBytes ) );
+		var source = GetSpan();
+		var target = view.GetSpan();
+		for ( int i = 0; i < Count; i++ )
+			source.Slice( i * ByteStride, ElementSizeInBytes ).CopyTo( target.Slice( i * ElementSizeInBytes ) );
+		return new ModelAccessor( view, 0, Format, Count, ElementSizeInBytes );
+	}
 }
 public struct ModelAccessorSpan<T> : IDisposable
 	where T : unmanaged
@@ -372,6 +385,19 @@ public struct ModelAccessorSpan<T> : IDisposable
 		// Count.
 		if ( (uint)index >= (uint)Count )
 			ThrowHelper.ThrowIndexOutOfRangeException();
+	}
+
+	/// <summary>
+	/// The element at index, read and written in place (elements lie byteStride apart).
+	/// </summary>
+	public readonly unsafe ref T this[ int index ]
+	{
+		[MethodImpl( MethodImplOptions.AggressiveInlining )]
+		get
+		{
+			testIndex( index );
+			return ref *(T*)(ptr + (long)index * byteStride);
+		}
 	}
 
 	public void Dispose()
@@ -434,7 +460,7 @@ public sealed class ModelBufferView : IDisposableResource
 			{
 				using var deviceLock = DeviceLocker.GetDeviceLock();
 				resource = device.CreateBuffer(
-					new BufferDescription( ByteLength, BindFlags, ResourceUsage.Immutable ),
+					new BufferDescription( (uint)ByteLength, BindFlags, ResourceUsage.Immutable ),
 					(nint)ptr );
 			}
 			bufferBytesLoaded += ByteLength;
@@ -472,7 +498,7 @@ public sealed class ModelBufferView : IDisposableResource
 /// <para>This is done KISS style, using only an ordinary List instead of some complicated custom structure.</para>
 /// <para>When using Usages, the benefit of this solution is that there exists only a single Usage for the entire model, instead of many dozens of them.</para>
 /// </summary>
-public class SimpleDisposablesList : List<IDisposable>, IDisposablesList
+public class SimpleDisposablesList : List<IDisposable>, IDisposablesList, IDisposable
 {
 	public T RegisterDisposable<T>( T disposable ) where T : class, IDisposable
 	{

@@ -36,7 +36,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
 
         public static ModelPrimitivesIndices CreateIndices(IDisposablesList disposables, int count, Format format)
         {
-            int bitsPerPixel = FormatHelper.GetBitsPerPixel(format);
+            int bitsPerPixel = (int)FormatHelper.GetBitsPerPixel(format);
             int bytesPerIndex = bitsPerPixel / 8;
 
             // For example, 1000 indices in R16_UInt take 2000 bytes. The buffer is registered with
@@ -93,6 +93,21 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
             return new ModelPrimitivesIndicesSpan(Accessor.GetMemory(),
                                         Accessor.ElementSizeInBytes == 4 ? IndicesSpanDataType.Ind32Bit : Accessor.ElementSizeInBytes == 2 ? IndicesSpanDataType.Ind16Bit : IndicesSpanDataType.Ind8Bit,
                                         Accessor.ByteStride, Accessor.Count);
+        }
+
+        /// <summary>
+        /// The indices widened from 8 to 16 bits, which Direct3D 11 index buffers need.
+        /// </summary>
+        public ModelPrimitivesIndices Convert8BitTo16Bit(IDisposablesList disposables)
+        {
+            var result = Create16bitIndices(disposables, Accessor.Count);
+            var target = System.Runtime.InteropServices.MemoryMarshal.Cast<byte, ushort>(result.Accessor.GetSpan());
+            using (var source = CreatePinnedSpan())
+            {
+                for (int i = 0; i < source.Count; i++)
+                    target[i] = (ushort)source[i];
+            }
+            return result;
         }
 
         public ModelPrimitivesIndices CreateCompactCopy(IDisposablesList disposables)
