@@ -103,6 +103,88 @@ public enum GeoOpCheckMode
 	/// of this version make the geometry valid (GetValid) rather than throw, so it is <see cref="FullCheck"/>.
 	/// </summary>
 	FullCheckExceptionOnInvalid = FullCheck,
+
+	// The names callers of other versions use for the checks above (the forms that clean, check and snap geometries
+	// pass them to GeometryCleaner.CleanGeometriesGroups, whose built caller uses ModOrganizePolygons | InputFilter,
+	// then InputCheckMissingVertices | ModIncludeSelfIntersection for missing vertices, then ModSnapToFirst).
+	/// <summary>No check, the fastest: <see cref="Nothing"/>.</summary>
+	Fast = Nothing,
+	/// <summary>No check: <see cref="Nothing"/>.</summary>
+	FAST_GEOMETRY_OP_CHECK = Nothing,
+	/// <summary>No check, the result is used as it comes: <see cref="Nothing"/>.</summary>
+	Immediately = Nothing,
+	/// <summary>Validation only, no conversion: <see cref="DefaultValidateOnly"/>.</summary>
+	FastWithExact = DefaultValidateOnly,
+	/// <summary>Validation only, no conversion: <see cref="DefaultValidateOnly"/>.</summary>
+	Simple = DefaultValidateOnly,
+	/// <summary>The configured default checks: <see cref="Default"/>.</summary>
+	Checked = Default,
+	/// <summary>The fullest check: <see cref="FullCheck"/>.</summary>
+	Full = FullCheck,
+	/// <summary>The fullest check: <see cref="FullCheck"/>.</summary>
+	Detailed = FullCheck,
+	/// <summary>The fullest check: <see cref="FullCheck"/>.</summary>
+	HandleAll = FullCheck,
+	/// <summary>Validates and filters, which makes the geometry valid: <see cref="ValidateAndFilter"/>.</summary>
+	MAKE_GEOMETRY_VALID = ValidateAndFilter,
+	/// <summary>Validates and filters, which makes the geometry valid: <see cref="ValidateAndFilter"/>.</summary>
+	Repair = ValidateAndFilter,
+	/// <summary>Input is filtered as if invalid: <see cref="InputFilter"/>.</summary>
+	AssumeInvalid = InputFilter,
+	/// <summary>The input pairs are validated and filtered: <see cref="InputFilter"/>.</summary>
+	PrepareInputPairs = InputFilter,
+	/// <summary>The outputs are validated: <see cref="OutputValidate"/>.</summary>
+	PrepareOutputs = OutputValidate,
+	/// <summary>The output is validated after the GEOS operation: <see cref="OutputValidate"/>.</summary>
+	GeosCheckAfter = OutputValidate,
+	/// <summary>The input is validated before the GEOS operation: <see cref="InputValidate"/>.</summary>
+	GeosFailOnCollectionTypeMismatch = InputValidate,
+	/// <summary><see cref="InputValidate"/>.</summary>
+	IsSelfIntersecting = InputValidate,
+	/// <summary><see cref="InputValidate"/>.</summary>
+	CheckSelfIntersections = InputValidate,
+	/// <summary><see cref="ModOrganizePolygons"/>.</summary>
+	IntersectionMatrix = ModOrganizePolygons,
+	/// <summary><see cref="ModOrganizePolygons"/>.</summary>
+	FixRingOrientation = ModOrganizePolygons,
+	/// <summary><see cref="ModOrganizePolygons"/>.</summary>
+	AdjustDirection = ModOrganizePolygons,
+	/// <summary><see cref="InputFilter"/>.</summary>
+	ConsecutiveVertexFilter = InputFilter,
+	/// <summary><see cref="InputFilter"/>.</summary>
+	CheckForAreaZeroIsMax = InputFilter,
+	/// <summary><see cref="InputFilter"/>.</summary>
+	RejectIfEmptyAreaPathsExist = InputFilter,
+	/// <summary><see cref="InputFilter"/>.</summary>
+	ConvertInconsistentGeometries = InputFilter,
+	/// <summary><see cref="InputFilter"/>.</summary>
+	SimplifyInconsistentGeometry = InputFilter,
+	/// <summary><see cref="InputFilter"/>.</summary>
+	RemoveVerticesBelowThreshold = InputFilter,
+	/// <summary><see cref="InputCheckMissingVertices"/>.</summary>
+	MissingVertices = InputCheckMissingVertices,
+	/// <summary><see cref="InputCheckMissingVertices"/>.</summary>
+	NullGeometryLocation = InputCheckMissingVertices,
+	/// <summary><see cref="InputCheckMissingVertices"/>.</summary>
+	SnapVertexToGeometry = InputCheckMissingVertices,
+	/// <summary><see cref="InputCheckMissingVertices"/>.</summary>
+	FixMissingPointsInSelfTouches = InputCheckMissingVertices,
+	/// <summary><see cref="InputCheckMissingVertices"/>.</summary>
+	RejectIfMissingPointsCantBeFixed = InputCheckMissingVertices,
+	/// <summary><see cref="InputCheckMissingVertices"/>.</summary>
+	ValidityCheck = InputCheckMissingVertices,
+	/// <summary><see cref="ModIncludeSelfIntersection"/>.</summary>
+	CollapseGeometryAfterSnapping = ModIncludeSelfIntersection,
+	/// <summary><see cref="ModIncludeSelfIntersection"/>.</summary>
+	FixSinglePointLoops = ModIncludeSelfIntersection,
+	/// <summary><see cref="ModIncludeSelfIntersection"/>.</summary>
+	ApplyAreaPredicate = ModIncludeSelfIntersection,
+	/// <summary><see cref="ModSnapToFirst"/>.</summary>
+	IgnoreSnapPriorityForIdenticalTol = ModSnapToFirst,
+	/// <summary><see cref="ModSnapToFirst"/>.</summary>
+	CreateSnapRingsFirst = ModSnapToFirst,
+	/// <summary><see cref="ModSnapToFirst"/>.</summary>
+	StrictSnap = ModSnapToFirst,
 }
 
 /// <summary>

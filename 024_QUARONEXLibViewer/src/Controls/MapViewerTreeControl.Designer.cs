@@ -89,7 +89,7 @@ namespace QUARONEX.LibViewer.Controls
             _nodeStateIcon.DataPropertyName = "NodeIcon";
             _nodeStateIcon.LeftMargin = 1;
             _nodeStateIcon.ParentColumn = treeColumnDescr;
-            _nodeStateIcon.ScaleMode = QUARONEX.LibGo.WinForms.TreeViewAdv.ImageScaleMode.ResizeAlways;
+            _nodeStateIcon.ScaleMode = QUARONEX.LibGo.WinForms.TreeViewAdv.ImageScaleMode.AlwaysScale;
             // 
             // _nodeTextBox
             // 

@@ -366,7 +366,7 @@ namespace QUARONEX.LibViewer.Forms
 					BasicRasterCalculator.Operation operation = BasicRasterCalculator.Operation.Add;
 					if (this.radioButton_Substract.Checked)
 					{
-						operation = BasicRasterCalculator.Operation.Subtract;
+						operation = BasicRasterCalculator.Operation.Substract;
 					}
 					if (this.radioButton_Multiply.Checked)
 					{
@@ -378,11 +378,11 @@ namespace QUARONEX.LibViewer.Forms
 					}
 					if (this.radioButton_set.Checked)
 					{
-						operation = BasicRasterCalculator.Operation.Set;
+						operation = BasicRasterCalculator.Operation.SetTo;
 					}
 					// No branch matches the "Not" entry, so it keeps this default, which produces
 					// "a != value".
-					BasicRasterCalculator.Condition condition1 = BasicRasterCalculator.Condition.BiggerOrSmallerThan;
+					BasicRasterCalculator.Condition condition1 = BasicRasterCalculator.Condition.Not;
 					if (this.comboBox_condition.Text == ResLibViewerStrings.Equals_)
 					{
 						condition1 = BasicRasterCalculator.Condition.Equals;
@@ -450,7 +450,7 @@ namespace QUARONEX.LibViewer.Forms
 						case BasicRasterCalculator.Operation.Add:
 							operatorCode = "output = a + " + secondVariable + ";";
 							break;
-						case BasicRasterCalculator.Operation.Subtract:
+						case BasicRasterCalculator.Operation.Substract:
 							operatorCode = "output = a - " + secondVariable + ";";
 							break;
 						case BasicRasterCalculator.Operation.Divide:
@@ -459,7 +459,7 @@ namespace QUARONEX.LibViewer.Forms
 						case BasicRasterCalculator.Operation.Multiply:
 							operatorCode = "output = a * " + secondVariable + ";";
 							break;
-						case BasicRasterCalculator.Operation.Set:
+						case BasicRasterCalculator.Operation.SetTo:
 							// Set ignores a; choosing Set switches the dialog to constant mode.
 							operatorCode = "output = " + secondVariable + ";";
 							break;
@@ -486,7 +486,7 @@ namespace QUARONEX.LibViewer.Forms
 							case BasicRasterCalculator.Condition.EqualOrSmallerThan:
 								conditionCode = "a <= " + condition.Value.ToString("R", CultureInfo.InvariantCulture);
 								break;
-							case BasicRasterCalculator.Condition.BiggerOrSmallerThan:
+							case BasicRasterCalculator.Condition.Not:
 								conditionCode = "a != " + condition.Value.ToString("R", CultureInfo.InvariantCulture);
 								break;
 							case BasicRasterCalculator.Condition.IsNoData:

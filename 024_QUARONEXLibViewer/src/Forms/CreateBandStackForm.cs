@@ -179,7 +179,7 @@ namespace QUARONEX.LibViewer.Forms
 						return;
 					}
 					// A VRT can only reference rasters that are read through GDAL.
-					if (isVrt && layer.RasterLevels.RasterReaderWriter.ReaderType != RasterReaderType.GdalReader)
+					if (isVrt && layer.RasterLevels.RasterReaderWriter.ReaderType != RasterReaderType.GDAL)
 					{
 						MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_create_VRT_with__0__, layer.Name), Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
 						return;

@@ -59,7 +59,7 @@ namespace QUARONEX.LibViewer.Forms
 			// load resampling types.
             comboBox_resamplingType.Items.Add(ResamplingTypes.NearestNeighbour);
             comboBox_resamplingType.Items.Add(ResamplingTypes.Cubic);
-            comboBox_resamplingType.Items.Add(ResamplingTypes.CubicSpline);
+            comboBox_resamplingType.Items.Add(ResamplingTypes.Bicubic);
 			comboBox_resamplingType.SelectedIndex = 0;
 
 			// init help
@@ -264,7 +264,7 @@ namespace QUARONEX.LibViewer.Forms
 							MessageBoxEx.Show(ResLibViewerStrings.Cannot_use_rasters_with_confidential_connection_information_within_virtual_rasters_, Text, icon: MessageBoxExIcon.Error);
 							return;
 						}
-						else if (isVrt && layer.RasterLevels.RasterReaderWriter.ReaderType != RasterReaderType.GdalFile)
+						else if (isVrt && layer.RasterLevels.RasterReaderWriter.ReaderType != RasterReaderType.GDAL)
 						{
 							MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_create_VRT_with__0__, layer.Name), Text, icon: MessageBoxExIcon.Error);
 							return;

@@ -210,7 +210,7 @@ namespace QUARONEX.LibViewer.Forms
                         cols.Add(DataTableHelpers.CreateColumn("Width", typeof(int), null, true));
                         cols.Add(DataTableHelpers.CreateColumn("Height", typeof(int), null, true));
                         cols.Add(DataTableHelpers.CreateColumn(
-                            SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Shape, 
+                            SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Shapefile, 
                            SpecialColumn.Polyline_Length), typeof(double),null, true));
 
                         // The output reference may be null if no raster supplied one.

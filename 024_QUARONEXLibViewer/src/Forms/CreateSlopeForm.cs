@@ -192,7 +192,7 @@ namespace QUARONEX.LibViewer.Forms
 
                 var outputLayer = RasterLayer.CreateRasterLayer(filename, this.main);
 
-                outputLayer.RendererType = RendererType.ClassBreaks;
+                outputLayer.RendererType = RendererType.Classified;
 
                 if (this.radioButtonPercent.Checked)
                 {

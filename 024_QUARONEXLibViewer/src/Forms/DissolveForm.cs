@@ -36,8 +36,8 @@ namespace QUARONEX.LibViewer.Forms
             // The original text is kept because multipolygon layers change the label, and it must
             // be restored when another layer is chosen.
             this.origCheckBoxText = this.checkBox_PreventMultiParts.Text;
-            this.Column_Operation.Items.Add(new LocVal<DissolveStatsOperation>(DissolveStatsOperation.None, ResLibViewerStrings._Empty_));
-            this.Column_Operation.Items.Add(new LocVal<DissolveStatsOperation>(DissolveStatsOperation.First, ResLibViewerStrings.First_Set));
+            this.Column_Operation.Items.Add(new LocVal<DissolveStatsOperation>(DissolveStatsOperation.Empty, ResLibViewerStrings._Empty_));
+            this.Column_Operation.Items.Add(new LocVal<DissolveStatsOperation>(DissolveStatsOperation.FirstSet, ResLibViewerStrings.First_Set));
             this.Column_Operation.Items.Add(new LocVal<DissolveStatsOperation>(DissolveStatsOperation.Concatenate, ResLibViewerStrings.Concatenate));
             this.Column_Operation.ValueMember = "Value";
             this.Column_Operation.DisplayMember = "Name";
@@ -370,7 +370,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         // Each new row starts at None. Its combo cell gets the numeric operations
                         // only when the field type is a number.
-                        int index = this.dataGridViewStatsFields.Rows.Add([item.ColumnName, DissolveStatsOperation.None]);
+                        int index = this.dataGridViewStatsFields.Rows.Add([item.ColumnName, DissolveStatsOperation.Empty]);
                         var cmd = (DataGridViewComboBoxCell)this.dataGridViewStatsFields.Rows[index].Cells[1];
 
                         if(item.DataType.IsNumber())

@@ -49,7 +49,7 @@ namespace QUARONEX.LibViewer.Forms
             cbFilterType.DataSource = LocalizedEnums.Default.GetEnumLocalization<FilterType>().GetSomeLocVals(
                 FilterType.Minimum,
                 FilterType.Maximum,
-                FilterType.Mean,
+                FilterType.Box,
                 FilterType.MeanExcludingCenter,
                 FilterType.Median,
                 FilterType.Mode,
@@ -60,7 +60,7 @@ namespace QUARONEX.LibViewer.Forms
                 FilterType.MeanShift,
                 FilterType.Outliers3x3,
                 FilterType.Outliers5x5,
-                FilterType.CustomKernel
+                FilterType.Custom
                 );
 
             comboBox_PixelType.DisplayMember = "Name";
@@ -150,7 +150,7 @@ namespace QUARONEX.LibViewer.Forms
                 FilterKernel kernel = getKernel(out filterType);
                 // Normalization applies only to custom kernels and fails before any output is
                 // written.
-                if (filterType == FilterType.CustomKernel && checkBoxNormalize.Checked)
+                if (filterType == FilterType.Custom && checkBoxNormalize.Checked)
                 {
                     try
                     {
@@ -246,7 +246,7 @@ namespace QUARONEX.LibViewer.Forms
 
             filterType = (FilterType)cbFilterType.SelectedValue;
             FilterKernel kernel;
-            if (filterType == FilterType.CustomKernel)
+            if (filterType == FilterType.Custom)
             {
                 // The weights must hold exactly filterSize squared values. A size change discards
                 // any edited or loaded weights and starts again from all zeros.
@@ -296,12 +296,12 @@ namespace QUARONEX.LibViewer.Forms
                 }
                 dataTable.Rows.Add(row);
             }
-            using (var myForm = new DataGridViewForm(Text, dataTable, false, filterType == FilterType.CustomKernel, false))
+            using (var myForm = new DataGridViewForm(Text, dataTable, false, filterType == FilterType.Custom, false))
             {
                 myForm.ShowDialogEx(this);
                 // Only custom kernels take values back from the grid; built-in kernels are shown
                 // read-only.
-                if (filterType == FilterType.CustomKernel)
+                if (filterType == FilterType.Custom)
                 {
                     nr = 0;
                     {
@@ -372,7 +372,7 @@ namespace QUARONEX.LibViewer.Forms
             var selectedKernel = ((LocVal<FilterType>)cbFilterType.SelectedItem).Value;
             // Normalizing and loading apply only to custom kernels.
             checkBoxNormalize.Enabled = buttonOpen.Enabled =
-                (selectedKernel == FilterType.CustomKernel);
+                (selectedKernel == FilterType.Custom);
 
             // Filters with a fixed size ignore the size box, so it is disabled for them.
             FilterKernel.GetFilterParameters(selectedKernel, out var hasVariableSize);

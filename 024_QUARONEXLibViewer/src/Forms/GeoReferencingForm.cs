@@ -59,7 +59,7 @@ namespace QUARONEX.LibViewer.Forms
                 pointCoordTansformTypes.Add(val.Value, val);
             }
             // Until the first rebuild, only Invalid is offered.
-            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Invalid]);
+            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Automatic]);
             QUARONEX.LibGo.WinForms.Helpers.HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
         }
 
@@ -155,30 +155,30 @@ namespace QUARONEX.LibViewer.Forms
             LocVal<PointCoordTansformType> sel = (LocVal<PointCoordTansformType>)comboBox_transformationType.SelectedItem;
 
             comboBox_transformationType.Items.Clear();
-            comboBox_transformationType.Items.Add(this.pointCoordTansformTypes[PointCoordTansformType.Invalid]);
+            comboBox_transformationType.Items.Add(this.pointCoordTansformTypes[PointCoordTansformType.Automatic]);
 
             if (this.CustomTransformationSettings.EnteredFromPoints.Count == 2)
             {
-                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Translate]);
-                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.TranslateAndScale]);
+                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Rotation]);
+                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.OffsetScale]);
             }
 
             if (this.CustomTransformationSettings.EnteredFromPoints.Count > 3)
             {
                 comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Affine]);
-                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Plane]);
+                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Bilinear]);
             }
             if (this.CustomTransformationSettings.EnteredFromPoints.Count > 4)
             {
-                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Projective]);
+                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.FivePointTransform]);
             }
             if (this.CustomTransformationSettings.EnteredFromPoints.Count > 5)
             {
-                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Quadratic]);
+                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.SixPointTransform]);
             }
             if (this.CustomTransformationSettings.EnteredFromPoints.Count > 3)
             {
-                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Polynominal]);
+                comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.All]);
             }
             if (sel != null)
             {
@@ -188,7 +188,7 @@ namespace QUARONEX.LibViewer.Forms
                 }
                 else
                 {
-                    comboBox_transformationType.SelectedItem = pointCoordTansformTypes[PointCoordTansformType.Invalid];
+                    comboBox_transformationType.SelectedItem = pointCoordTansformTypes[PointCoordTansformType.Automatic];
                 }
             }
         }
@@ -334,7 +334,7 @@ namespace QUARONEX.LibViewer.Forms
 
                 // The fit goes straight to the layer as a four-corner mapping with type Invalid.
                 // The settings lists stay empty, so the grid shows no points.
-                layer.SetEnteredCustomTransformation(new CustomTransformation(null, null, fileCorners, mapCorners, false, this.main.SpatialReference, PointCoordTansformType.Invalid));
+                layer.SetEnteredCustomTransformation(new CustomTransformation(null, null, fileCorners, mapCorners, false, this.main.SpatialReference, PointCoordTansformType.Automatic));
                 main.RefreshMaps(layer.UsedDrawPhasesEx);
             }
             finally
@@ -465,10 +465,10 @@ namespace QUARONEX.LibViewer.Forms
         {
             // The Residual column is hidden for Invalid, Translate, TranslateAndScale and
             // Polynominal.
-            this.Residual.Visible = comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.Invalid] &&
-                                    comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.Translate] &&
-                                    comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.TranslateAndScale] &&
-                                   comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.Polynominal];
+            this.Residual.Visible = comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.Automatic] &&
+                                    comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.Rotation] &&
+                                    comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.OffsetScale] &&
+                                   comboBox_transformationType.SelectedItem != this.pointCoordTansformTypes[PointCoordTansformType.All];
             // Act only when the chosen type differs from the settings. Code that sets SelectedItem
             // to the current type then causes no further reset.
             if (comboBox_transformationType.SelectedItem != null &&

@@ -209,7 +209,7 @@ namespace QUARONEX.LibViewer.Forms
                                     pi.LogWarning(ResLibViewerStrings.Some_features_have_invalid_geometries_or_values_);
                             }
 
-                            if ((InterpolationMethod)comboBoxMethod.SelectedValue == InterpolationMethod.InverseDistanceWeighted)
+                            if ((InterpolationMethod)comboBoxMethod.SelectedValue == InterpolationMethod.IDW)
                             {
                                 // The quadrant minimum is passed only for IDW, while the exponent
                                 // is always set.
@@ -334,7 +334,7 @@ namespace QUARONEX.LibViewer.Forms
             // The exponent and quadrant inputs apply only to IDW, so they are hidden for the other
             // methods.
             labelQuadrantPoints.Visible = textBoxMinQuadrantPoints.Visible = labelExponent.Visible = textBoxExponent.Visible =
-                       (InterpolationMethod)comboBoxMethod.SelectedValue == InterpolationMethod.InverseDistanceWeighted;
+                       (InterpolationMethod)comboBoxMethod.SelectedValue == InterpolationMethod.IDW;
         }
 
         /// <summary>

@@ -419,7 +419,7 @@ namespace QUARONEX.LibViewer.Forms
                                 }
                                 return Nothing.Value;
                             }
-                        }, CancellationValue.Supported
+                        }, CancellationValue.CreateAllowed()
                         );
                         // Insert problems are gathered during the run and shown once at the end.
                         // The layer is still added.

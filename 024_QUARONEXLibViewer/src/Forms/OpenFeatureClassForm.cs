@@ -204,8 +204,8 @@ public partial class OpenFeatureClassForm : Form
 			if (form.ConnectionString != null)
 			{
 				this.txtConnection.ReadOnly = true;
-				this.txtConnection.Text = form.ConnectionString.Value.ConnectionString;
-				this.connectionStringEntry = form.ConnectionString.Value.ConnectionStringEntry;
+				this.txtConnection.Text = form.ConnectionString.Value.connName;
+				this.connectionStringEntry = form.ConnectionString.Value.connString;
 				this.button_Open.Visible = false;
 				this.buttonReset.Visible = true;
 				this.buttonSaveConnection.Enabled = false;

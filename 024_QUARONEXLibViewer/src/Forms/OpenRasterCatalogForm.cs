@@ -202,7 +202,7 @@ namespace QUARONEX.LibViewer.Forms
 
 						if (uvColor != null)
 						{
-							rasterCatalog.RendererType = QUARONEX.LibGo.Drawing.Raster.Helpers.RendererType.UniqueValues;
+							rasterCatalog.RendererType = QUARONEX.LibGo.Drawing.Raster.Helpers.RendererType.UniqueValue;
 							rasterCatalog.UniqueValueColors = uvColor;
 						}
 

@@ -116,7 +116,7 @@ namespace QUARONEX.LibViewer.Forms
                 // The pattern is upper-cased with spaces removed, so "t f* 01" becomes "TF*01". It
                 // is validated only for DE_9IM.
                 string pattern = textBox_DE9IM.Text?.ToUpper()?.Replace(" ", string.Empty)!;
-                if (relation == GeometryRelation.DE_9IM && !GeometryHelpers.IsValidDe9ImPattern(pattern, out var err))
+                if (relation == GeometryRelation.RelateDE9IM && !GeometryHelpers.IsValidDe9ImPattern(pattern, out var err))
                 {
                     MessageBoxEx.Show(err, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
                     return;
@@ -457,7 +457,7 @@ namespace QUARONEX.LibViewer.Forms
         private void comboBoxRelation_SelectedIndexChanged(object sender, EventArgs e)
         {
             // The pattern controls are shown only for the DE_9IM relation.
-            bool visible = comboBoxRelation.SelectedValue is GeometryRelation r && r == GeometryRelation.DE_9IM;
+            bool visible = comboBoxRelation.SelectedValue is GeometryRelation r && r == GeometryRelation.RelateDE9IM;
             label_Pattern.Visible = textBox_DE9IM.Visible = buttonAdjustDe9imPattern.Visible = visible;
         }
 

@@ -273,11 +273,11 @@ namespace QUARONEX.LibViewer.Forms
             // SetColumns while the field is still null, and the field is only assigned after all
             // radio changes, so the final SetColumns call sees the new info.
             QueryTableInfo info = new QueryTableInfo(tableInfo);
-            if (info.Info.GeometryType == GeometryType.Points)
+            if (info.Info.GeometryType == GeometryType.MultiPoint)
               radioButton_Point.Checked = true;
-            else if (info.Info.GeometryType == GeometryType.LineStrings || info.Info.GeometryType == GeometryType.LineString)
+            else if (info.Info.GeometryType == GeometryType.Polyline || info.Info.GeometryType == GeometryType.Line)
               radioButton_Line.Checked = true;
-            else if (info.Info.GeometryType == GeometryType.Polygon || info.Info.GeometryType == GeometryType.Polygons)
+            else if (info.Info.GeometryType == GeometryType.Polygon || info.Info.GeometryType == GeometryType.MultiPolygon)
               radioButton_Polygon.Checked = true;
             else if (info.Info.GeometryType == GeometryType.Unknown)
               radioButton_unknown.Checked = true;
@@ -329,8 +329,8 @@ namespace QUARONEX.LibViewer.Forms
         // type also accepts its single form) or when the source type is unknown.
         if (info != null)
           if (geometryType == info.Info.GeometryType ||
-              (geometryType == GeometryType.LineStrings && info.Info.GeometryType == GeometryType.LineString) ||
-              (geometryType == GeometryType.Polygons && info.Info.GeometryType == GeometryType.Polygon) ||
+              (geometryType == GeometryType.Polyline && info.Info.GeometryType == GeometryType.Line) ||
+              (geometryType == GeometryType.MultiPolygon && info.Info.GeometryType == GeometryType.Polygon) ||
               info.Info.GeometryType == GeometryType.Unknown
               )
             dataSource.Add(new NativeGeometryConverterEntry());
@@ -350,7 +350,7 @@ namespace QUARONEX.LibViewer.Forms
           comboBox_type.SelectedItem = comboBox_type.Items[0];
 
         // Points have no length or area, so special-field mapping is switched off.
-        if (geometryType == GeometryType.Points)
+        if (geometryType == GeometryType.MultiPoint)
           checkBox_specialFields.Checked = false;
       }
       else
@@ -363,7 +363,7 @@ namespace QUARONEX.LibViewer.Forms
 
       // getGeometryType only returns the multi forms, so these two values cover the line and
       // polygon choices.
-      panel_specialFields.Enabled = geometryType == GeometryType.Polygons || geometryType == GeometryType.LineStrings;
+      panel_specialFields.Enabled = geometryType == GeometryType.MultiPolygon || geometryType == GeometryType.Polyline;
       SpecialFieldsChanged();
     }
 
@@ -590,11 +590,11 @@ namespace QUARONEX.LibViewer.Forms
     {
       GeometryType geomType = GeometryType.None;
       if (radioButton_Point.Checked)
-        geomType = GeometryType.Points;
+        geomType = GeometryType.MultiPoint;
       else if (radioButton_Line.Checked)
-        geomType = GeometryType.LineStrings;
+        geomType = GeometryType.Polyline;
       else if (radioButton_Polygon.Checked)
-        geomType = GeometryType.Polygons;
+        geomType = GeometryType.MultiPolygon;
       else if (radioButton_unknown.Checked)
         geomType = GeometryType.Unknown;
       return geomType;
@@ -799,7 +799,7 @@ namespace QUARONEX.LibViewer.Forms
         {
           FeatureFieldType type = column.DataType.GetFieldType();
           string typeStr;
-          if (type == FeatureFieldType.Unknown)
+          if (type == FeatureFieldType.Other)
             typeStr = column.DataType.Name;
           else
             typeStr = localizedFieldTypes.GetText(type);

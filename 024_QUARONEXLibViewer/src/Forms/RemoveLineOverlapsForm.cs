@@ -237,7 +237,7 @@ namespace QUARONEX.LibViewer.Forms
         private void button_SelectLayer_Click(object sender, EventArgs e)
         {
             // Only layers that can be edited and hold multi-line geometry are offered.
-            RootWrappedObjectNode wr = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new PredicateLayerClassifier(l => l is FeatureLayer fl && fl.IsEditSessionPossible && fl.ShapeType == GeometryType.MultiLine));
+            RootWrappedObjectNode wr = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new PredicateLayerClassifier(l => l is FeatureLayer fl && fl.IsEditSessionPossible && fl.ShapeType == GeometryType.Polyline));
 
             // Between 1 and 100 layers can be chosen, and the current selection is preselected.
             SelectFromTreeForm stf = new SelectFromTreeForm(

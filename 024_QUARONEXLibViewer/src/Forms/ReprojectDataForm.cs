@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.Forms
 
             this.comboBox_resampling.Items.Add(ResamplingTypes.Bilinear);
             this.comboBox_resampling.Items.Add(ResamplingTypes.NearestNeighbour);
-            this.comboBox_resampling.Items.Add(ResamplingTypes.NearestNeighbourLastNeighbour);
+            this.comboBox_resampling.Items.Add(ResamplingTypes.NearestNeighbor);
 
             this.comboBox_resampling.SelectedItem = ResamplingTypes.NearestNeighbour;
 

@@ -35,7 +35,7 @@ namespace QUARONEX.LibViewer.Forms
                 propBag = new PropBag();
                 // Only properties marked with PropGrid are added, so a new setting without that
                 // attribute will not appear in the grid.
-                propBag.addProperties(this, null, new Attribute[] { new PropGrid() }, false, false);
+                propBag.addProperties(this, null, new Attribute[] { new PropGridAttribute() }, false, false);
                 // Display names come from the extractor's localization table, so these property
                 // names must have entries there.
                 propBag.Localize(SimpleRegionGrowingPolygonExtractor.Localization);

@@ -491,11 +491,11 @@ namespace QUARONEX.LibViewer.Forms
                 polygonExtractor.OnlyConnected = !simpleSeedAndGrowSettings.Seed;
 
                 // Global is the fallback, and it is also used when neither grow option is ticked.
-                polygonExtractor.GrowToleranceMode = GrowToleranceMode.Global;
+                polygonExtractor.GrowToleranceMode = GrowToleranceMode.GlobalTolerance;
                 if (simpleSeedAndGrowSettings.GrowGlobal && simpleSeedAndGrowSettings.GrowLocal)
-                    polygonExtractor.GrowToleranceMode = GrowToleranceMode.LocalAndGlobal;
+                    polygonExtractor.GrowToleranceMode = GrowToleranceMode.GlobalAndLocalTolerance;
                 else if (simpleSeedAndGrowSettings.GrowLocal)
-                    polygonExtractor.GrowToleranceMode = GrowToleranceMode.Local;
+                    polygonExtractor.GrowToleranceMode = GrowToleranceMode.LocalTolerance;
 
                 polygonExtractor.WeedPolygons = simpleSeedAndGrowSettings.WeedPolygons;
 

@@ -85,7 +85,7 @@ namespace QUARONEX.LibViewer.Forms
             // The pattern is upper-cased and stripped of spaces before it is validated, so "t*f
             // **f ***" and "T*F**F***" are the same. Empty text gives null.
             String de9imPattern = this.textBox_DE9IM.Text?.ToUpper()?.Replace(" ", String.Empty);
-            if (relation == GeometryRelation.De9IM && !GeometryHelpers.IsValidDe9ImPattern(de9imPattern, out String valueError))
+            if (relation == GeometryRelation.RelateDE9IM && !GeometryHelpers.IsValidDe9ImPattern(de9imPattern, out String valueError))
             {
                 MessageBoxEx.Show(valueError, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
                 return;
@@ -442,7 +442,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // The value is type-tested because SelectedValue may not hold a relation while the
             // data source is being bound.
-            var showDe9IM = this.comboBoxRelation.SelectedValue is GeometryRelation relation && relation == GeometryRelation.De9IM;
+            var showDe9IM = this.comboBoxRelation.SelectedValue is GeometryRelation relation && relation == GeometryRelation.RelateDE9IM;
             this.textBox_DE9IM.Visible = showDe9IM;
             this.buttonAdjustDe9imPattern.Visible = showDe9IM;
         }

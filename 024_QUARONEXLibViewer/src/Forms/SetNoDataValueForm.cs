@@ -111,7 +111,7 @@ namespace QUARONEX.LibViewer.Forms
             // both sides are null.
             if (rasterLayer!.RasterLevels.FullRasterInfo.NullableNoDataValue == newNoDataValue)
             {
-                MessageBoxEx.Show(ResLibViewerStrings.Nothing_to_do_, Text, icon: MessageBoxExIcon.Exclamation2);
+                MessageBoxEx.Show(ResLibViewerStrings.Nothing_to_do_, Text, icon: MessageBoxExIcon.Exclamation);
                 if (main.OtherSettings.CloseToolWindowsOnSuccess)
                     Close();
                 return;

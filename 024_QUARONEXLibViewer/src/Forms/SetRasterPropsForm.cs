@@ -302,7 +302,7 @@ public class SetRasterPropsForm : DockableWindow
 									{
 										l.StretchType = StretchType.StandardDeviation;
 									}
-									l.StretchStatsType = this.checkBoxAreaOfView.Checked ? StretchStatsType.AreaOfView : StretchStatsType.Layer;
+									l.StretchStatsType = this.checkBoxAreaOfView.Checked ? StretchStatsType.AreaOfView : StretchStatsType.Dataset;
 								});
 			this.UpdateRaster();
 		}

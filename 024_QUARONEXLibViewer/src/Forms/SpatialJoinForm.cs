@@ -81,7 +81,7 @@ namespace QUARONEX.LibViewer.Forms
             // The pattern is upper-cased and has its spaces removed before validation. It is
             // validated only for the De9im relation.
             string de9imPattern = textBox_DE9IM.Text?.ToUpper()?.Replace(" ", string.Empty);
-            if (rel == GeometryRelation.De9im && !GeometryHelpers.IsValidDe9ImPattern(de9imPattern, out string error))
+            if (rel == GeometryRelation.RelateDE9IM && !GeometryHelpers.IsValidDe9ImPattern(de9imPattern, out string error))
             {
                 MessageBoxEx.Show(error, Text, boxIcon: MessageBoxExIcon.Info);
                 return;
@@ -431,7 +431,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // The type check also covers a null or non-enum SelectedValue while the data source is
             // being bound.
-            if (comboBoxRelation.SelectedValue is GeometryRelation geoRel && geoRel == GeometryRelation.De9im)
+            if (comboBoxRelation.SelectedValue is GeometryRelation geoRel && geoRel == GeometryRelation.RelateDE9IM)
             {
                 textBox_DE9IM.Visible = true;
                 buttonAdjustDe9imPattern.Visible = true;

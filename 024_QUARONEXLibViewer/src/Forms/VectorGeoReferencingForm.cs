@@ -72,7 +72,7 @@ public partial class VectorGeoReferencingForm : Form, IGeoReferencingForm
             pointCoordTansformTypes.Add(val.Value, val);
         }
          // Only Default is offered until points exist. updateTransformationTypes adds the others.
-         comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Default]);
+         comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Automatic]);
 
         HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
     }
@@ -158,24 +158,24 @@ public partial class VectorGeoReferencingForm : Form, IGeoReferencingForm
     {
         object selType = comboBox_transformationType.SelectedItem;
         comboBox_transformationType.Items.Clear();
-        comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Default]);
+        comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Automatic]);
         // The types offered depend on the number of pairs. With 2 pairs: Linear2 and Linear3. With
         // 4: Affine, AddPerspective and All. With 5, AddNonLinearRadial is added, and with 6,
         // AddTangential. With 0, 1 or 3 pairs only Default is offered.
         if (CustomTransformationSettings.EnteredFromPoints.Count == 2)
         {
-            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Linear2]);
-            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Linear3]);
+            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Rotation]);
+            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.OffsetScale]);
         }
         if (CustomTransformationSettings.EnteredFromPoints.Count > 3)
         {
             comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Affine]);
-            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.AddPerspective]);
+            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.Bilinear]);
         }
         if (CustomTransformationSettings.EnteredFromPoints.Count > 4)
-            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.AddNonLinearRadial]);
+            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.FivePointTransform]);
         if (CustomTransformationSettings.EnteredFromPoints.Count > 5)
-            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.AddTangential]);
+            comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.SixPointTransform]);
         if (CustomTransformationSettings.EnteredFromPoints.Count > 3)
             comboBox_transformationType.Items.Add(pointCoordTansformTypes[PointCoordTansformType.All]);
         // If the earlier type is no longer offered, Default is selected, and the change handler
@@ -188,7 +188,7 @@ public partial class VectorGeoReferencingForm : Form, IGeoReferencingForm
             }
             else
             {
-                comboBox_transformationType.SelectedItem = pointCoordTansformTypes[PointCoordTansformType.Default];
+                comboBox_transformationType.SelectedItem = pointCoordTansformTypes[PointCoordTansformType.Automatic];
             }
         }
     }
@@ -350,9 +350,9 @@ public partial class VectorGeoReferencingForm : Form, IGeoReferencingForm
     {
         // Items are compared by reference. This works because every combo item is the single
         // instance stored in pointCoordTansformTypes.
-        Residual.Visible = comboBox_transformationType.SelectedItem != pointCoordTansformTypes[PointCoordTansformType.Default]
-                        && comboBox_transformationType.SelectedItem != pointCoordTansformTypes[PointCoordTansformType.Linear2]
-                        && comboBox_transformationType.SelectedItem != pointCoordTansformTypes[PointCoordTansformType.Linear3]
+        Residual.Visible = comboBox_transformationType.SelectedItem != pointCoordTansformTypes[PointCoordTansformType.Automatic]
+                        && comboBox_transformationType.SelectedItem != pointCoordTansformTypes[PointCoordTansformType.Rotation]
+                        && comboBox_transformationType.SelectedItem != pointCoordTansformTypes[PointCoordTansformType.OffsetScale]
                         && comboBox_transformationType.SelectedItem != pointCoordTansformTypes[PointCoordTansformType.All];
         // Acts only on a real change. Programmatic selection of the stored type in loadRows
         // therefore does not start another reset.

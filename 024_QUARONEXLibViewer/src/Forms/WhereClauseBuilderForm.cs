@@ -257,7 +257,7 @@ public partial class WhereClauseBuilderForm : Form
 							{
 								if (DateTime.TryParse(row.Cells[2].Value.ToString(), out var dt))
 								{
-									var dbFormat = column.ExtendedProperties[ExtendedColumnProperty.DbDateTimeFormat] as string;
+									var dbFormat = column.ExtendedProperties[ExtendedColumnProperty.DateTimeFormat] as string;
 									if (string.IsNullOrWhiteSpace(dbFormat))
 									{
 										// FFF drops trailing zero fractions, so a whole second
@@ -390,7 +390,7 @@ public partial class WhereClauseBuilderForm : Form
 			}
 			else
 			{
-				var dbFormatString = column.ExtendedProperties[ExtendedColumnProperty.DbDateTimeFormat] as string;
+				var dbFormatString = column.ExtendedProperties[ExtendedColumnProperty.DateTimeFormat] as string;
 				var list = new UniqueList<object>();
 				foreach (var feature in layer.FeatureTable.ValidFeatures)
 				{
