@@ -236,6 +236,25 @@ namespace QUARONEX.LibViewer.Forms
             Close();
         }
 
+        /// <summary>
+        /// A shapefile holds one geometry type, so a layer of unknown or mixed geometry exported to one picks the
+        /// type in the combo; otherwise the combo is off and the layer's own type is written.
+        /// </summary>
+        private void setGeometryType()
+        {
+            bool choose = !noGeometry
+                && (layer.ShapeType == GeometryType.Unknown || layer.ShapeType == GeometryType.GeometryCollection)
+                && textBox_file.Text.EndsWith(".shp", StringComparison.InvariantCultureIgnoreCase);
+            if (choose && comboBox_ShapeType.DataSource == null)
+            {
+                comboBox_ShapeType.DisplayMember = "Name";
+                comboBox_ShapeType.ValueMember = "Value";
+                comboBox_ShapeType.DataSource = QUARONEX.LibGo.PropertyBag.Localization.LocalizedEnums.Default.GetEnumLocalization<GeometryType>()
+                    .GetSomeLocVals(GeometryType.Point, GeometryType.MultiPoint, GeometryType.Polyline, GeometryType.MultiPolygon);
+            }
+            comboBox_ShapeType.Enabled = choose;
+        }
+
         private void textBox_file_Leave(object sender, EventArgs e)
         {
             setGeometryType();

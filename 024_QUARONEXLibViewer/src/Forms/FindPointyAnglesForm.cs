@@ -81,7 +81,7 @@ namespace QUARONEX.LibViewer.Forms
                         }
                     }
 
-                    var features = !checkBox_selected.Checked ? fLayer : fLayer.SelectedFeatures;
+                    IEnumerable<FeatureRow> features = !checkBox_selected.Checked ? fLayer : fLayer.SelectedFeatures;
                     foreach (var fRow in features)
                     {
                         // Geometries that are neither multipolygons nor polylines are ignored.
@@ -244,6 +244,32 @@ namespace QUARONEX.LibViewer.Forms
             {
                 GlobalLog.LogError(ecx);
             }
+        }
+
+        /// <summary>
+        /// Adds a point at p1 when the angle there between the legs to p0 and p2 is below maxAngle (degrees); a leg
+        /// of length zero gives no angle. Feature1/Feature2 name layer and key of the one or two paths, Checked tells
+        /// a vertex of one path from a crossing of two, ShortSide is the shorter leg. Returns whether it was added.
+        /// </summary>
+        private static bool addPoint(double maxAngle, DVector2 p0, DVector2 p1, DVector2 p2, FeatureTable points,
+            string layer1, string id1, string layer2, string id2, bool isVertex)
+        {
+            DVector2 a = p0 - p1, b = p2 - p1;
+            double lenA = a.Length(), lenB = b.Length();
+            if (lenA == 0 || lenB == 0)
+                return false;
+            double angle = Math.Acos(Math.Clamp(DVector2.Dot(a, b) / (lenA * lenB), -1, 1)) * 180 / Math.PI;
+            if (angle >= maxAngle)
+                return false;
+
+            var row = points.CreateAndAttachNewFeature();
+            row.Geometry = new DPoint(p1, points.DestSpatRef);
+            row["Checked"] = isVertex ? "Vertex" : "Crossing";
+            row["Feature1"] = layer1 + ": " + id1;
+            row["Feature2"] = string.IsNullOrEmpty(layer2) ? "" : layer2 + ": " + id2;
+            row["Angle"] = angle;
+            row["ShortSide"] = Math.Min(lenA, lenB);
+            return true;
         }
 
         private static void addPoints(double maxAngle, DPath path, FeatureTable points, string layer, string id, bool startEndCheckedLater)

@@ -142,6 +142,100 @@ namespace QUARONEX.LibViewer.Forms
 			}
 		}
 
+		/// <summary>
+		/// Checks the start (atStart) or end of line. An end within PointsIdenticalTol of another line (of this
+		/// feature or of any other selected feature) is connected and fine. Otherwise a crossing with another line
+		/// (or with the line itself) at most maxSnapDistance from the end along the line is an overshoot, else
+		/// another line within maxSnapDistance of the end is an undershoot; either adds a point at the end.
+		/// </summary>
+		private static void CheckLine(bool atStart, DLine line, IEnumerable<DLine> ownOtherLines, (FeatureRow Feature, FeatureLayer Layer) current,
+			SplitInfo splitInfo, double maxSnapDistance, List<(FeatureRow Feature, FeatureLayer Layer)> allFeatures,
+			CoordinatePrecision precision, FeatureTable outTable)
+		{
+			DVector2 end = atStart ? line.StartPoint : line.EndPoint;
+			double tol = precision.PointsIdenticalTol;
+
+			var others = new List<(DLine Line, (FeatureRow Feature, FeatureLayer Layer) Owner)>();
+			others.AddRange(ownOtherLines.Select(l => (l, current)));
+			foreach (var other in allFeatures)
+			{
+				if (other.Feature != current.Feature && other.Feature.Geometry is DPolyline otherPolyline)
+				{
+					others.AddRange(otherPolyline.Lines.Select(l => (l, other)));
+				}
+			}
+			if (others.Any(o => o.Line.getDistanceToPath(end) <= tol))
+			{
+				return;
+			}
+
+			// Distance along the line from the checked end to a crossing (segment idx, fraction s).
+			double lineLength = line.Length;
+			double fromEnd(SplitInfo.SecInfo sec)
+			{
+				double along = 0;
+				for (int i = 0; i < sec.idx; i++)
+				{
+					along += (line.Points[i + 1] - line.Points[i]).Length();
+				}
+				along += sec.s * (line.Points[sec.idx + 1] - line.Points[sec.idx]).Length();
+				return atStart ? along : lineLength - along;
+			}
+
+			double best = double.MaxValue;
+			(FeatureRow Feature, FeatureLayer Layer)? bestOwner = null;
+			foreach (SplitInfo.SecInfo sec in splitInfo.Intersections)
+			{
+				double d = fromEnd(sec);
+				if (d > tol && d < best)
+				{
+					best = d;
+					bestOwner = current;
+				}
+			}
+			foreach (var other in others)
+			{
+				var lineSplit = new SplitInfo(line);
+				SplitInfo.ComputeIntersections(lineSplit, new SplitInfo(other.Line));
+				foreach (SplitInfo.SecInfo sec in lineSplit.Intersections)
+				{
+					double d = fromEnd(sec);
+					if (d > tol && d < best)
+					{
+						best = d;
+						bestOwner = other.Owner;
+					}
+				}
+			}
+			string kind = "Overshoot";
+			if (best > maxSnapDistance)
+			{
+				kind = "Undershoot";
+				best = double.MaxValue;
+				bestOwner = null;
+				foreach (var other in others)
+				{
+					double d = other.Line.getDistanceToPath(end);
+					if (d < best)
+					{
+						best = d;
+						bestOwner = other.Owner;
+					}
+				}
+				if (best > maxSnapDistance)
+				{
+					return;
+				}
+			}
+
+			var row = outTable.CreateAndAttachNewFeature();
+			row.Geometry = new DPoint(end, outTable.DestSpatRef);
+			row["Checked"] = kind;
+			row["Feature1"] = current.Layer.Name + ": " + current.Feature.GetFeatureKey();
+			row["Feature2"] = bestOwner.Value.Layer.Name + ": " + bestOwner.Value.Feature.GetFeatureKey();
+			row["Distance_m"] = best;
+		}
+
 		private void button_SelectLayer1_Click(object sender, EventArgs e)
 		{
 			RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new TypedFeatureLayerClassifier([GeometryType.Polyline]));

@@ -220,7 +220,7 @@ namespace QUARONEX.LibViewer.Forms
                         {
                             // With "Selected features only" checked, only each layer's current
                             // selection is processed.
-                            foreach (var feat in (checkBoxSelectedFeatures.Checked ? layer.SelectedFeatures : layer))
+                            foreach (var feat in (checkBoxSelectedFeatures.Checked ? layer.SelectedFeatures : (IEnumerable<FeatureRow>)layer))
                             {
                                 // Only DMultiPolygon geometries are processed; features with any
                                 // other geometry are skipped without notice.
