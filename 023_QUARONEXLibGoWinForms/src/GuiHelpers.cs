@@ -1360,7 +1360,7 @@ namespace QUARONEX.LibGo.WinForms
         }
 
         /// <summary>adapts the drop down width of a combobox to the maximum text with plus an offset (so usually the scroll bar's width)</summary>
-        public static void AdjustComboBoxDropDownWidth(object sender, int offset = 0)
+        public static void AdjustComboBoxDropDownWidth(this object sender, int offset = 0)
         {// see http://stackoverflow.com/questions/1024112/how-to-align-the-left-border-of-a-dropped-combo-box-to-the-left-border-of-the-c
          //and http://stackoverflow.com/questions/5983976/scroll-on-a-combo-box-windows-forms-control/5984101#5984101
 

@@ -231,12 +231,12 @@ public static class SpatRefHelpers
 		return rotation;
 	}
 
-	public static bool GetMetricMeasures(DGeometry geometry, out double? areaM2, out double? lengthM)
+	public static bool GetMetricMeasures(this DGeometry geometry, out double? areaM2, out double? lengthM)
 	{
 		return GetMetricMeasures(geometry, out areaM2, out lengthM, false, true, out _);
 	}
 
-	public static bool GetMetricMeasures(DGeometry geometry, out double? areaM2, out double? lengthM, bool zAware)
+	public static bool GetMetricMeasures(this DGeometry geometry, out double? areaM2, out double? lengthM, bool zAware)
 	{
 		return GetMetricMeasures(geometry, out areaM2, out lengthM, zAware, true, out _);
 	}

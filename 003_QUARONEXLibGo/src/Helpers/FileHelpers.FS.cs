@@ -12,12 +12,12 @@ namespace QUARONEX.LibGo.Helpers
         /// <summary>
         /// Deletes the shapefile with all its parts (.shx, .dbf, .prj ...).
         /// </summary>
-        public static void DeleteShapeFile(string filePath) => FS.DeleteShapeFile(filePath);
+        public static void DeleteShapeFile(this string filePath) => FS.DeleteShapeFile(filePath);
 
         /// <summary>
         /// Deletes the raster with its world, statistics and pyramid files.
         /// </summary>
-        public static void DeleteRasterFiles(string filePath) => FS.DeleteRasterFiles(filePath);
+        public static void DeleteRasterFiles(this string filePath) => FS.DeleteRasterFiles(filePath);
 
         public static IEnumerable<string> GetRasterPyramidFiles(string filePath) => FS.GetRasterPyramidFiles(filePath);
 

@@ -621,7 +621,7 @@ namespace QUARONEX.LibGo.Helpers
             return null;
         }
 
-        public static string? RelativePathTo(string? fromDirectory, string? toPath)
+        public static string? RelativePathTo(this string? fromDirectory, string? toPath)
         {
             if (string.IsNullOrEmpty(fromDirectory) || string.IsNullOrEmpty(toPath)) return toPath;
 

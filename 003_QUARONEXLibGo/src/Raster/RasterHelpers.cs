@@ -98,7 +98,7 @@ public static class RasterHelpers
     #endregion
 
 
-    public static string? GetDtedName(string filePath)
+    public static string? GetDtedName(this string filePath)
     {
         string? ret = null;
         if (!(filePath.EndsWith(".dt0", StringComparison.InvariantCultureIgnoreCase) ||

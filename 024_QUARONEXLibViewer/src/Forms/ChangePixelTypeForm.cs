@@ -322,7 +322,7 @@ namespace QUARONEX.LibViewer.Forms
             catch (OperationCanceledException) { }
             catch (Exception ex)
             {
-                ex.LogError(ResLibViewerStrings.An_error_occured_creating_the_file_);
+                GlobalLog.LogError(ex, ResLibViewerStrings.An_error_occured_creating_the_file_);
             }
             finally
             {

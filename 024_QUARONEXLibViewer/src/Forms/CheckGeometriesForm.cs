@@ -278,7 +278,7 @@ namespace QUARONEX.LibViewer.Forms
 				{
 					int result = main.Run(progressBarTitle, processInfo =>
 						GeometryCleaner.CleanGeometriesGroups(processInfo, progressBarTitle,
-							groups, geoOpCheckMode, ref SpatialIndexOptions.Default, precision.PointsIdenticalTol,
+							groups, geoOpCheckMode, in SpatialIndexOptions.Default, precision.PointsIdenticalTol,
 							cleanNodes: null,
 							useStrictSnapPriority ? groups.Count : 0,
 							collectProblems, reportNullGeometriesAsProblems,

@@ -161,7 +161,7 @@ public partial class CleanGeometriesForm : Form
 
         this.main.Run<int>(
             ResLibViewerStrings.Clean_Geometries,
-            processInfo => GeometryCleaner.CleanGeometriesGroups<FeatureRow>(processInfo, (string) null, groups, geoOpCheckMode1, ref QUARONEX.LibGo.Vector.Helpers.SpatialIndexOptions.Default, precision.PointsIdenticalTol, (VertexCleaner) null, useStrictSnapPriority ? groups.Count : 0, collectProblems, reportNullGeometriesAsProblems, computeLoops, computeDifferences),
+            processInfo => GeometryCleaner.CleanGeometriesGroups<FeatureRow>(processInfo, (string) null, groups, geoOpCheckMode1, in QUARONEX.LibGo.Vector.SpatialIndexOptions.Default, precision.PointsIdenticalTol, (VertexCleaner) null, useStrictSnapPriority ? groups.Count : 0, collectProblems, reportNullGeometriesAsProblems, computeLoops, computeDifferences),
             true, null, false);
 
         if (collectProblems)

@@ -217,7 +217,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         cellSize.Y = layer.RasterInfo.CellSize.Y;
                     }
-                    extent.Union(ref layer.RasterInfo.Extent);
+                    extent.Union(in layer.RasterInfo.Extent);
 
                     // The widest pixel type is kept, based on the enum order, so every input fits
                     // in the output.

@@ -174,7 +174,7 @@ namespace QUARONEX.LibViewer.Forms
 				UserControl.Dock = DockStyle.Fill;
 				Controls.Add(UserControl);
 
-				this.CheckTabOrder(TabScheme.AcrossThenTopDown);
+				this.CheckTabOrder(TabScheme.AcrossFirst);
 			}
 		}
 

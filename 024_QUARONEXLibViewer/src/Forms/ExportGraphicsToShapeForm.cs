@@ -115,7 +115,7 @@ namespace QUARONEX.LibViewer.Forms
                             !this.checkBox_checkedLayers.Checked ||
                             this.layerNodeStates.IsChecked(lay))
                         {
-                            existingFiles.Add(gc.GetPathAndTableFilePath(lay).path);
+                            existingFiles.Add(gc.GetPathAndTableFilePath(lay).folderOrFilePath);
                         }
                     }
                 }

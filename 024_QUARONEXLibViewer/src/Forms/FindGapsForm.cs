@@ -89,7 +89,7 @@ namespace QUARONEX.LibViewer.Forms
             }
             catch
             {
-                MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, textBox_file.Text), this.Text, MessageBoxExIcon.Warning);
+                MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, textBox_file.Text), this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
                 return;
             }
 

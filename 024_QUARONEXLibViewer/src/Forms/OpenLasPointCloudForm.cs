@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.Forms
 				this.textBoxFile.Text = fileName;
 
 				var fileInfo = LasCloudDataset.GetInfo(fileName);
-				this.HasColor = fileInfo.hasColor;
+				this.HasColor = fileInfo.isColored;
 				// A file without a spatial reference keeps the one already chosen.
 				if(fileInfo.spatRef != null)
 				{

@@ -119,7 +119,7 @@ namespace QUARONEX.LibViewer.Forms
 			fileTreeUserControl.Directory = directory;
 			// Builds one pattern per readable extension; for example, ".x" and ".y" give
 			// "*.x;*.y".
-			fileTreeUserControl.Filter = string.Join(';', main.ReadableProjectExtensions.Select(p => "*" + p.extension));
+			fileTreeUserControl.Filter = string.Join(';', main.ReadableProjectExtensions.Select(p => "*" + p.Item1));
 			fileTreeUserControl.GetPathIconFunc = GetIconDrawer;
 			try
 			{

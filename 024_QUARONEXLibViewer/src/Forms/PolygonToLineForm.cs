@@ -76,7 +76,7 @@ namespace QUARONEX.LibViewer.Forms {
             main.BeginUpdate();
             try {
                 using (ProcessInfo.Create(out ProcessInfo info, Text))
-                using (info?.Pbc?.Create(Text, ProgressStyle.Marquee)) {
+                using (info.Pbc?.Create(Text, ProgressStyle.Marquee)) {
                     UniqueList<string> dbfColNameCollisions = new UniqueList<string>();
 
                     FeatureTable destTable;

@@ -188,7 +188,7 @@ public partial class PolygonToPointForm : Form
 
                     if (resultFields.Count > 0)
                     {
-                        MessageBoxEx.Show(string.Join(Environment.NewLine, resultFields), Text, icon: MessageBoxExIcon.Check);
+                        MessageBoxEx.Show(string.Join(Environment.NewLine, resultFields), Text, icon: MessageBoxExIcon.Information);
                     }
 
                     var resultLayer = FeatureLayer.CreateFromTable(outTable, main, outTable.TableName);
@@ -213,7 +213,7 @@ public partial class PolygonToPointForm : Form
             Cursor = Cursors.Default;
         }
 
-        if (!string.IsNullOrWhiteSpace(errorList)) MessageBoxEx.Show(errorList, ResLibViewerStrings.An_error_occured_, icon: MessageBoxExIcon.Check);
+        if (!string.IsNullOrWhiteSpace(errorList)) MessageBoxEx.Show(errorList, ResLibViewerStrings.An_error_occured_, icon: MessageBoxExIcon.Information);
     }
 
     private void button_SelectLayer_Click(object sender, EventArgs e)

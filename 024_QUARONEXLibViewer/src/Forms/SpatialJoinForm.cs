@@ -45,7 +45,7 @@ namespace QUARONEX.LibViewer.Forms
             // Both layers and an output path are required before any processing starts.
             if (inputLayer == null || joinLayer == null || string.IsNullOrEmpty(textBox_output.Text))
             {
-                MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, boxIcon: MessageBoxExIcon.Info);
+                MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, icon: MessageBoxExIcon.Info);
                 return;
             }
 
@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.Forms
             {
                 if (!double.TryParse(textBox_buffersize.Text, out buffer))
                 {
-                    MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, boxIcon: MessageBoxExIcon.Info);
+                    MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, icon: MessageBoxExIcon.Info);
                     return;
                 }
 
@@ -83,7 +83,7 @@ namespace QUARONEX.LibViewer.Forms
             string de9imPattern = textBox_DE9IM.Text?.ToUpper()?.Replace(" ", string.Empty);
             if (rel == GeometryRelation.RelateDE9IM && !GeometryHelpers.IsValidDe9ImPattern(de9imPattern, out string error))
             {
-                MessageBoxEx.Show(error, Text, boxIcon: MessageBoxExIcon.Info);
+                MessageBoxEx.Show(error, Text, icon: MessageBoxExIcon.Info);
                 return;
             }
 
@@ -160,7 +160,7 @@ namespace QUARONEX.LibViewer.Forms
                 // processing types.
                 if (!groups.AddRelateGroup(rel, de9imPattern, joinedGroup, locationShapeType))
                 {
-                    MessageBoxEx.Show(ResLibViewerStrings.This_relation_not_applicable_for_the_chosen_geometry_types_, Text, boxIcon: MessageBoxExIcon.Info);
+                    MessageBoxEx.Show(ResLibViewerStrings.This_relation_not_applicable_for_the_chosen_geometry_types_, Text, icon: MessageBoxExIcon.Info);
                     return;
                 }
 
@@ -311,7 +311,7 @@ namespace QUARONEX.LibViewer.Forms
                     // UniqueList shows each distinct copy problem once.
                     if (problems.Count != 0)
                     {
-                        MessageBoxEx.Show(string.Join(Environment.NewLine, problems), Text, boxIcon: MessageBoxExIcon.Info);
+                        MessageBoxEx.Show(string.Join(Environment.NewLine, problems), Text, icon: MessageBoxExIcon.Info);
                     }
 
                     if (MessageBoxEx.Show(ResLibViewerStrings.Add_new_Layer_to_Map, Text, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes)

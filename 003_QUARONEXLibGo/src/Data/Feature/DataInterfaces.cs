@@ -222,7 +222,7 @@ namespace QUARONEX.LibGo.Data.Feature
         /// Example: a string column "NAME" with MaxLength 50 gives "NAME [&lt;localized text
         /// type&gt;(50)]".
         /// </summary>
-        public static string GetColumnNameAndType(DataColumn column)
+        public static string GetColumnNameAndType(this DataColumn column)
         {
             var localizedTypes = LocalizedEnums.Default.GetEnumLocalization<FeatureFieldType>();
 

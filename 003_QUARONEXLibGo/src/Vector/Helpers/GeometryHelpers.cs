@@ -786,7 +786,7 @@ public static partial class GeometryHelpers
     /// <param name="geometry"></param>
     /// <returns>a list of geometries. if this geometry is not multipart, the result contains the single input polygon or polyline.
     /// if it is multipart, the result contains each polygon or polyline</returns>
-    public static List<DGeometry> ExplodeMultiPart(DGeometry geometry)
+    public static List<DGeometry> ExplodeMultiPart(this DGeometry geometry)
     {
         var result = new List<DGeometry>();
         if (geometry == null) return result;
