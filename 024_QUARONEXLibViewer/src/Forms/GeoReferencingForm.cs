@@ -18,6 +18,7 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapTools;
+using MetaData = QUARONEX.LibGo.Data.Raster.MetaData;
 
 namespace QUARONEX.LibViewer.Forms
 {
@@ -111,6 +112,62 @@ namespace QUARONEX.LibViewer.Forms
             loadRows();
             this.layer.SetEnteredCustomTransformation(CustomTransformationSettings.GetTransformation(this.layer));
             this.main.RefreshMaps(this.layer.UsedDrawPhasesEx);
+        }
+
+        /// <summary>
+        /// Brings the grid to one row per entered pair (rows beyond are left to the RowsRemoved handler) and fills in
+        /// the coordinates and the residual (distance of the transformed from-point to the to-point; empty while the
+        /// chosen type cannot be fitted), and redraws the to-points on the map.
+        /// </summary>
+        private void updateRows()
+        {
+            var settings = CustomTransformationSettings;
+            ICoordTransform forward = null;
+            try
+            {
+                forward = settings.GetTransformation(layer)?.CreateForwardTransform();
+            }
+            catch (ArgumentException)
+            {
+                // Too few pairs for the chosen type: no residuals.
+            }
+            while (dataGridView1.RowCount < settings.EnteredFromPoints.Count)
+            {
+                dataGridView1.Rows.Add();
+            }
+            mapPoints.Elements.Clear();
+            for (int i = 0; i < settings.EnteredFromPoints.Count; i++)
+            {
+                DVector2 from = settings.EnteredFromPoints[i], to = settings.EnteredToPoints[i];
+                DataGridViewRow row = dataGridView1.Rows[i];
+                row.Cells[fromX.Index].Value = from.X;
+                row.Cells[fromY.Index].Value = from.Y;
+                row.Cells[toX.Index].Value = to.X;
+                row.Cells[toY.Index].Value = to.Y;
+                row.Cells[Residual.Index].Value = forward != null && forward.TryTransform(from, out DVector2 transformed)
+                    ? (transformed - to).Length() : null;
+                mapPoints.Elements.Add(new ShapeElement((i + 1).ToString(), new DPoint(to, main.SpatialReference), main.ViewingSettings.SmallCrossSymbology));
+            }
+        }
+
+        /// <summary>
+        /// An edited coordinate replaces that coordinate of the pair; text that is no number is put back by the update.
+        /// </summary>
+        private void dataGridView1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+        {
+            var settings = CustomTransformationSettings;
+            if (e.RowIndex >= 0 && e.RowIndex < settings.EnteredFromPoints.Count
+                && double.TryParse(Convert.ToString(dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value), out double value))
+            {
+                DVector2 from = settings.EnteredFromPoints[e.RowIndex], to = settings.EnteredToPoints[e.RowIndex];
+                if (e.ColumnIndex == fromX.Index) from.X = value;
+                else if (e.ColumnIndex == fromY.Index) from.Y = value;
+                else if (e.ColumnIndex == toX.Index) to.X = value;
+                else if (e.ColumnIndex == toY.Index) to.Y = value;
+                settings.EnteredFromPoints[e.RowIndex] = from;
+                settings.EnteredToPoints[e.RowIndex] = to;
+            }
+            UpdateTransformation();
         }
 
         void loadRows()

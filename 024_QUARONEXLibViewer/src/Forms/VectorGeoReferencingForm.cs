@@ -128,6 +128,106 @@ public partial class VectorGeoReferencingForm : Form, IGeoReferencingForm
         main.RefreshMaps(layer.UsedDrawPhasesEx);
     }
 
+    /// <summary>
+    /// Brings the grid to one row per entered pair (rows beyond are left to the RowsRemoved handler) and fills in
+    /// the coordinates and the residual (distance of the transformed from-point to the to-point; empty while the
+    /// chosen type cannot be fitted), and redraws the to-points on the map.
+    /// </summary>
+    private void updateRows()
+    {
+        var settings = CustomTransformationSettings;
+        ICoordTransform forward = null;
+        try
+        {
+            forward = settings.GetTransformation(layer.FeatureTable.TransToDest)?.CreateForwardTransform();
+        }
+        catch (ArgumentException)
+        {
+            // Too few pairs for the chosen type: no residuals.
+        }
+        while (dataGridView1.RowCount < settings.EnteredFromPoints.Count)
+        {
+            dataGridView1.Rows.Add();
+        }
+        mapPoints.Elements.Clear();
+        for (int i = 0; i < settings.EnteredFromPoints.Count; i++)
+        {
+            DVector2 from = settings.EnteredFromPoints[i], to = settings.EnteredToPoints[i];
+            DataGridViewRow row = dataGridView1.Rows[i];
+            row.Cells[fromX.Index].Value = from.X;
+            row.Cells[fromY.Index].Value = from.Y;
+            row.Cells[toX.Index].Value = to.X;
+            row.Cells[toY.Index].Value = to.Y;
+            row.Cells[Residual.Index].Value = forward != null && forward.TryTransform(from, out DVector2 transformed)
+                ? (transformed - to).Length() : null;
+            mapPoints.Elements.Add(new ShapeElement((i + 1).ToString(), new DPoint(to, main.SpatialReference), main.ViewingSettings.SmallCrossSymbology));
+        }
+    }
+
+    /// <summary>
+    /// An edited coordinate replaces that coordinate of the pair; text that is no number is put back by the update.
+    /// </summary>
+    private void dataGridView1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+    {
+        var settings = CustomTransformationSettings;
+        if (e.RowIndex >= 0 && e.RowIndex < settings.EnteredFromPoints.Count
+            && double.TryParse(Convert.ToString(dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value), out double value))
+        {
+            DVector2 from = settings.EnteredFromPoints[e.RowIndex], to = settings.EnteredToPoints[e.RowIndex];
+            if (e.ColumnIndex == fromX.Index) from.X = value;
+            else if (e.ColumnIndex == fromY.Index) from.Y = value;
+            else if (e.ColumnIndex == toX.Index) to.X = value;
+            else if (e.ColumnIndex == toY.Index) to.Y = value;
+            settings.EnteredFromPoints[e.RowIndex] = from;
+            settings.EnteredToPoints[e.RowIndex] = to;
+        }
+        UpdateTransformation();
+    }
+
+    /// <summary>
+    /// Drops the entered pairs (after asking when there are some) and places the layer, scaled alike in both axes,
+    /// into 90 % of the active map's display, centred, as a four-corner mapping.
+    /// </summary>
+    public void FitToDisplay()
+    {
+        if (CustomTransformationSettings.EnteredFromPoints.Count != 0 &&
+            MessageBoxEx.Show(string.Format(QUARONEX.LibGo.ResLibGoStrings.Delete__0___, QUARONEX.LibGo.ResLibGoStrings.Points), QUARONEX.LibGo.ResLibGoStrings.Delete, MessageBoxExButtons.YesNo, MessageBoxExIcon.Warning) == MessageBoxExResult.No)
+        {
+            return;
+        }
+        MapControl mc = main.GetActiveOrFirstLinkedMapControl();
+        Extent layerExt = layer.FeatureTable.FullExtent;
+        if (mc == null || layerExt.Width <= 0 || layerExt.Height <= 0)
+        {
+            return;
+        }
+        main.SuspendDrawing();
+        try
+        {
+            CustomTransformationSettings.Clear();
+            loadRows();
+            var displayExt = ((QUARONEX.LibGo.Raster.RasterInformation)mc.MapInfo).Extent;
+            displayExt.Expand(0.9, 0.9, true);
+            double scale = Math.Min(displayExt.Width / layerExt.Width, displayExt.Height / layerExt.Height);
+            Extent mapExt = layerExt;
+            mapExt.Min.X = displayExt.Center.X - layerExt.Width * .5 * scale;
+            mapExt.Max.X = displayExt.Center.X + layerExt.Width * .5 * scale;
+            mapExt.Min.Y = displayExt.Center.Y - layerExt.Height * .5 * scale;
+            mapExt.Max.Y = displayExt.Center.Y + layerExt.Height * .5 * scale;
+            var fromCorners = layerExt.getCorners();
+            if (layer.FeatureTable.TransToSrc != null)
+            {
+                fromCorners = fromCorners.Select(layer.FeatureTable.TransToSrc.Transform).ToArray();
+            }
+            layer.SetEnteredCustomTransformation(new CustomTransformation(null, null, fromCorners, mapExt.getCorners(), true, main.SpatialReference, PointCoordTansformType.Automatic));
+            main.RefreshMaps(layer.UsedDrawPhasesEx);
+        }
+        finally
+        {
+            main.ResumeDrawing();
+        }
+    }
+
     private void loadRows()
     {
         int origRows = dataGridView1.RowCount;
