@@ -97,7 +97,7 @@ public static class SpatRefHelpers
 		return CreateFromWkt(text);
 	}
 
-	public static bool IsEqual(ISpatRef a, ISpatRef b)
+	public static bool IsEqual(this ISpatRef a, ISpatRef b)
 	{
 		if (ReferenceEquals(a, b))
 			return true;

@@ -279,7 +279,7 @@ namespace QUARONEX.LibViewer.Forms
 					int result = main.Run(progressBarTitle, processInfo =>
 						GeometryCleaner.CleanGeometriesGroups(processInfo, progressBarTitle,
 							groups, geoOpCheckMode, in SpatialIndexOptions.Default, precision.PointsIdenticalTol,
-							cleanNodes: null,
+							vertexCleaner: null,
 							useStrictSnapPriority ? groups.Count : 0,
 							collectProblems, reportNullGeometriesAsProblems,
 							computeLoops, computeDifferences), true);

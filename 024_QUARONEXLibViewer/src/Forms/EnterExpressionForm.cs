@@ -188,7 +188,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             try
             {
-                var path = fileBrowseObject.BrowseSaveFile();
+                var path = GuiHelpers.BrowseSaveFile(fileBrowseObject);
 
                 if (!string.IsNullOrEmpty(path))
                 {
@@ -209,7 +209,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             try
             {
-                var path = fileBrowseObject.BrowseFile();
+                var path = GuiHelpers.BrowseFile(fileBrowseObject);
 
                 if (!string.IsNullOrEmpty(path))
                 {

@@ -69,7 +69,7 @@ namespace QUARONEX.LibViewer.Forms
 
         protected override void buttonLoad_Click(object sender, EventArgs e)
         {
-            var filenameLoad = GuiHelpers.BrowseFile("XML File|*.xml", initialFile: this.EditedItem.Path);
+            var filenameLoad = GuiHelpers.BrowseFile("XML File|*.xml", 1, null, initalFile: this.EditedItem.Path);
             if (!string.IsNullOrEmpty(filenameLoad))
             {
                 LoadPropBag(new EventualXml<T>(filenameLoad));

@@ -173,11 +173,11 @@ namespace QUARONEX.LibViewer.Forms
 									// multi-part feature gives several. For example, two parts
 									// with "start and end" gives four rows: both starts, then both
 									// ends.
-									thePoints.AddRange(featLayerFeature.Geometry.ToPolyline(autoConvert: true).Lines.Select(l => new DPoint(l.StartPoint3D.X, l.StartPoint3D.Y, l.StartPoint3D.Z, featLayerFeature.Geometry.SpatRef, sourceIsZAware)));
+									thePoints.AddRange(featLayerFeature.Geometry.ToPolyline(false, true).Lines.Select(l => new DPoint(l.StartPoint3D.X, l.StartPoint3D.Y, l.StartPoint3D.Z, featLayerFeature.Geometry.SpatRef, sourceIsZAware)));
 								}
 								if (generateEndPoints)
 								{
-									thePoints.AddRange(featLayerFeature.Geometry.ToPolyline(autoConvert: true).Lines.Select(l => new DPoint(l.EndPoint3D.X, l.EndPoint3D.Y, l.EndPoint3D.Z, featLayerFeature.Geometry.SpatRef, sourceIsZAware)));
+									thePoints.AddRange(featLayerFeature.Geometry.ToPolyline(false, true).Lines.Select(l => new DPoint(l.EndPoint3D.X, l.EndPoint3D.Y, l.EndPoint3D.Z, featLayerFeature.Geometry.SpatRef, sourceIsZAware)));
 								}
 								points = thePoints;
 

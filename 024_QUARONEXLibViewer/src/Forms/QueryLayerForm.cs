@@ -717,7 +717,7 @@ namespace QUARONEX.LibViewer.Forms
 
     private void button_browse_Click(object sender, EventArgs e)
     {
-      string connStr = GuiHelpers.BrowseFile(restoreKey: GuiHelpers.VectorInputRestoreKey, initialDirectory: main.OtherSettings.DefaultDataDirectory);
+      string connStr = GuiHelpers.BrowseFile(filter: null, filterIndex: 1, restoreKey: GuiHelpers.VectorInputRestoreKey, initialDirectory: main.OtherSettings.DefaultDataDirectory);
       if (connStr != null)
       {
         string newConn;
@@ -765,7 +765,7 @@ namespace QUARONEX.LibViewer.Forms
       if (info != null)
       {
 
-        WhereClauseBuilderForm form = new WhereClauseBuilderForm(info.Info.GetColumns(), false, filter: textBox_filter.Text);
+        WhereClauseBuilderForm form = new WhereClauseBuilderForm(info.Info.GetColumns(), false, oldWhereClause: textBox_filter.Text);
         if (GuiHelpers.ShowDialogEx(form, this) == DialogResult.OK)
           textBox_filter.Text = form.WhereClause;
       }

@@ -135,7 +135,7 @@ public partial class SnapGeometriesForm : Form
                 if (selection.Count > 0)
                 {
                     groups.Add(selection.CreateGroupEx(f => new CheckGeometryEntry<FeatureRow>(f, f.Geometry), false, true,
-                        layerWith3d: true));
+                        true));
                 }
             }
             VertexCleaner? vertexFilter;
@@ -158,8 +158,8 @@ public partial class SnapGeometriesForm : Form
             }
             _ = main.Run(ResLibViewerStrings.Snap_Geometries, (processInfo) =>
                 GeometryCleaner.CleanGeometriesGroups(processInfo, ResLibViewerStrings.Snap_Geometries, groups,
-               geoOpCheckMode, spatialIndexOptions: SpatialIndexOptions.Default, tolerance: tolerance, vertexFilter: vertexFilter, batch: useStrictSnapPriority ? groups.Count : 0,
-               collectProblems: collectProblems, reportNullGeometriesAsProblems: reportNullGeometriesAsProblems, computeLoops: computeLoops,
+               geoOpCheckMode, spatialIndexOptions: SpatialIndexOptions.Default, pointCheckTolerance: tolerance, vertexCleaner: vertexFilter, strictSnapPriorityGroupCount: useStrictSnapPriority ? groups.Count : 0,
+               collectProblems: collectProblems, addNullGeometriesAsProblems: reportNullGeometriesAsProblems, addLoopsAsProblems: computeLoops,
                computeDifferences: computeDifferences));
             if (collectProblems)
             {

@@ -121,11 +121,11 @@ namespace QUARONEX.LibViewer.Forms
                 IReadOnlyCollection<FeatureRow> fromFeatures = checkBox_OnlySelected.Checked ? (selectedItems = inputLayer.SelectedFeatures) : (selectedItems = inputLayer);
                 if (useSourceOutlines && buffer != 0)
                 {
-                    geoGetter = f => DGeometry.GetPolygonComponents(f.Geometry == null ? null : GeometryOperator.ComputeBuffered(f.Geometry.ToPolyline(keepZ: false, keepM: false), buffer));	//Note out of operator for buffered polyline is polygon again here
+                    geoGetter = f => DGeometry.GetPolygonComponents(f.Geometry == null ? null : GeometryOperator.ComputeBuffered(f.Geometry.ToPolyline(false, false), buffer));	//Note out of operator for buffered polyline is polygon again here
                 }
                 else if (useSourceOutlines)
                 {
-                    geoGetter = f => f.Geometry?.ToPolyline(keepZ: false, keepM: false);
+                    geoGetter = f => f.Geometry?.ToPolyline(false, false);
                 }
                 else if (buffer != 0)
                 {
@@ -152,7 +152,7 @@ namespace QUARONEX.LibViewer.Forms
                 {
                     IReadOnlyCollection<FeatureRow> joinedItems = checkBox_joinselected.Checked ? (selectedItems = joinLayer.SelectedFeatures) : (selectedItems = joinLayer);
                     // The join side is never buffered, only optionally reduced to outlines.
-                    Func<FeatureRow, DGeometry> joinedGeoGetter = useLocationOutlines ? f => f.Geometry?.ToPolyline(keepZ: false, keepM: false) : f => f.Geometry;
+                    Func<FeatureRow, DGeometry> joinedGeoGetter = useLocationOutlines ? f => f.Geometry?.ToPolyline(false, false) : f => f.Geometry;
                     joinedGroup = ProcessGeometriesHelper.CreateGroup(joinedItems, joinedGeoGetter);
                 }
 
