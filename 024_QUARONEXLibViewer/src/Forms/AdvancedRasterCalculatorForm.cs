@@ -372,6 +372,20 @@ namespace QUARONEX.LibViewer.Forms
 			}
 		}
 
+		/// <summary>
+		/// Makes spatRef the result's spatial reference (the extent control projects its extent into it) and shows
+		/// it; null (a cancelled selection, a raster without one) leaves the current one.
+		/// </summary>
+		private void setSpatRef(ISpatRef spatRef)
+		{
+			if (spatRef == null)
+			{
+				return;
+			}
+			extentControl1.SpatialReference = spatRef;
+			textBox_SpatRef.Text = SpatRefHelpers.GetSpatRefWkt(spatRef);
+		}
+
 		private void button_selSpatRef_Click(object sender, EventArgs e)
 		{
 			var result = SelectSpatialReferenceForm.SelectSpatialReference(extentControl1.SpatialReference, main);

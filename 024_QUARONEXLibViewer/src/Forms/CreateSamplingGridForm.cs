@@ -210,7 +210,7 @@ namespace QUARONEX.LibViewer.Forms
 										geometries.AddRange(((DMultiPolygon) line.Geometry).Polygons);
 
 								DMultiPolygon union;
-								using (ProcessInfo.Create(out var processInfo, Text, cancellationValue: true))
+								using (ProcessInfo.Create(out var processInfo, Text, cancellation: true))
 								using (processInfo.Pbc?.Create(ResLibViewerStrings.Computing_Union_Geometries___ , ProgressStyle.Indeterminate))
 									union = GeometryOperator.ComputeUnaryUnion(processInfo, geometries, GeoOpCheckMode.Full)?.GetPolygonComponents();
 
@@ -293,7 +293,7 @@ namespace QUARONEX.LibViewer.Forms
 						// kacheln in abhaengigkeit der geometrie und der extents erzeugen
 						using (FeatureTableEditHelpers.Edit(fset, true))
 						{
-							using (ProcessInfo.Create(out var processInfo, Text, cancellationValue: true))
+							using (ProcessInfo.Create(out var processInfo, Text, cancellation: true))
 							using (var pb = processInfo.Pbc?.Create(this.Text, ProgressStyle.Normal))
 							{
 								foreach (var ext in extents)

@@ -495,6 +495,35 @@ namespace QUARONEX.LibViewer.Forms
             main.SpatialReferenceChangedEvent -= Main_SpatialReferenceChangedEvent;
         }
 
+        /// <summary>
+        /// Makes spatRef the export's target; null (a cancelled selection) and the current target change nothing.
+        /// The extent in the boxes is projected from the old target into the new one, the transforms are rebuilt
+        /// and the extent is set again.
+        /// </summary>
+        private void setSpatRef(ISpatRef? spatRef)
+        {
+            if (spatRef == null || SpatRefHelpers.IsEqual(targetSpatRef, spatRef))
+            {
+                return;
+            }
+            Extent extent = GetExtent();
+            if (targetSpatRef != null)
+            {
+                try
+                {
+                    extent = GeometryHelpers.ProjectExtent(extent, targetSpatRef, spatRef);
+                }
+                catch (Exception ex)
+                {
+                    main.ShowMessage(ex.Message, 2000);
+                }
+            }
+            targetSpatRef = spatRef;
+            textBox_SpatRef.Text = SpatRefHelpers.GetSpatRefWkt(spatRef);
+            initTransforms();
+            setExtent(ref extent);
+        }
+
         private void button_selSpatRef_Click(object sender, EventArgs e)
         {
             var spatRef = SelectSpatialReferenceForm.SelectSpatialReference(targetSpatRef, layer.Main);

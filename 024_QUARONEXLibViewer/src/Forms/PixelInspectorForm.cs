@@ -224,6 +224,33 @@ namespace QUARONEX.LibViewer.Forms
             }
         }
 
+        /// <summary>
+        /// Layers were added, removed or reordered: the pixels are read again.
+        /// </summary>
+        private void main_TreeChangedEvent(MapViewerManager manager)
+        {
+            if (point != null && rasterLevelsItems != null)
+            {
+                refresh();
+            }
+        }
+
+        /// <summary>
+        /// Moves the inspected point by the given number of cells (x to the right, y up) of the first raster and
+        /// shows the pixels there.
+        /// </summary>
+        private void offset(DVector2 cells)
+        {
+            var item = rasterLevelsItems?.FirstOrDefault(i => i != null);
+            if (point == null || item == null)
+            {
+                return;
+            }
+            DVector2 cellSize = item.RasterInfo.CellSize;
+            point = new DPoint(new DVector2(point.X + cells.X * cellSize.X, point.Y + cells.Y * cellSize.Y), point.SpatRef);
+            refresh();
+        }
+
         private void button_refresh_Click(object sender, EventArgs e)
         {
             refresh();

@@ -198,7 +198,7 @@ namespace QUARONEX.LibViewer.Forms
                                 if (radioButtonVoronoi.Checked)
                                 {
                                     DVector2[] points = groups.Select(p => p.Item1).ToArray();
-                                    DGeometry[] geos = GeometryOperator.ComputeVoronoiDiagram(new DMultiPoint(points.ToImmutableArray(), ft.DestSpatRef)).Geometries.ToArray();
+                                    DGeometry[] geos = GeometryOperator.ComputeVoronoiDiagram(new DMultiPoint(points.ToImmutableArray(), ft.DestSpatRef), null, 0).Geometries.ToArray();
 
                                     var mps = geos.Select(g => g.GetPolygonComponents().GetValidMultiPolygon(null)).ToArray();
                                     // Cell i is paired with groups[i], which assumes the diagram
@@ -218,7 +218,7 @@ namespace QUARONEX.LibViewer.Forms
                                 {
                                     var geos = GeometryOperator.ComputeDelaunayTriangulation(
                                         new DMultiPoint(groups.Select(p => new DVector3(p.Key, p.Item2.Sum(z => z.Item1.Z) / p.Item2.Length))
-                                        .ToImmutableArray(), ft.DestSpatRef, ft.ZAware));
+                                        .ToImmutableArray(), ft.DestSpatRef, ft.ZAware), 0);
                                     // Triangles whose polygon components come back null are
                                     // dropped instead of being written.
                                     var mps = geos?.Geometries.Select(g => g.GetPolygonComponents()?.GetValidMultiPolygon(null)).Where(p => p != null).ToArray();

@@ -210,7 +210,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         // Copy
                         rasterLayer.RasterLevels.GetFullRaster().CreateDirectCopy(ProcessInfo.NoDialog, outfile, RasterCreationOptions.Default);
-                        outputRaster = RasterCreator.OpenRasterFromFile(outfile);
+                        outputRaster = RasterCreator.OpenRasterFromFile(outfile, true);
                     }
 
                     if (outputRaster != null)

@@ -381,7 +381,7 @@ public class ReclassifyPixelsForm : Form
 
     private void cbType_SelectedIndexChanged(object sender, EventArgs e)
     {
-        using (ProcessInfo processInfo = ProcessInfo.Create(Text))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, Text))
         {
             try
             {
@@ -529,7 +529,7 @@ public class ReclassifyPixelsForm : Form
 
     private void numClassNum_ValueChanged(object sender, EventArgs e)
     {
-        using (ProcessInfo processInfo = ProcessInfo.Create(Text))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, Text))
         {
             try
             {
@@ -549,7 +549,7 @@ public class ReclassifyPixelsForm : Form
 
     private void checkBoxQuantile_CheckedChanged(object sender, EventArgs e)
     {
-        using (ProcessInfo processInfo = ProcessInfo.Create(Text))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, Text))
         {
             try
             {

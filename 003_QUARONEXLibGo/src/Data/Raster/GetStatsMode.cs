@@ -17,4 +17,10 @@ public enum GetStatsMode : byte {
 	Full_Without_Hist = Full,
 	Exact = Full,
 	FromUnusedRasterLevel = Approximate,
+	// The names callers of another version use: stored statistics of any kind (what TryGetStats reads anyway),
+	// stored ones or else approximate ones computed, and exact ones.
+	CacheOnly = Approximate,
+	StretchComparison = Approximate,
+	UseOrCreateCache = ApproxIfEmpty,
+	OnlyIfCanComputeDirectly = Full,
 }
