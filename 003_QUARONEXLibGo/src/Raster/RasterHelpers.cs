@@ -921,7 +921,7 @@ public static class RasterHelpers
     /// Example: we assume that the output has 4 bands:
     /// 0, 1, 2, 3
     /// </summary>
-    public static int[] GetDefaultMapping(int bandCount)
+    public static int[] GetDefaultMapping(this int bandCount)
     {
         var defMapping = new int[bandCount];
         for (int i = 0; i < defMapping.Length; i++)
@@ -1037,7 +1037,7 @@ public static class RasterHelpers
         return ret;
     }
 
-    public static double FindClosestLevelCellSize(double cellSizeLevel0, double cellSize, out int level)
+    public static double FindClosestLevelCellSize(this double cellSizeLevel0, double cellSize, out int level)
     {
         double ret = cellSizeLevel0;
         double diffs = double.MaxValue;

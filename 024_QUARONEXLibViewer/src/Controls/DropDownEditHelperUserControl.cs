@@ -123,7 +123,7 @@ namespace QUARONEX.LibViewer.Controls
                     throw new InvalidDataException();
                 }
 
-                DropDownHelper helper = (DropDownHelper)lookUpEditHelperProvider.CreateNewEditHelper(column);
+                BaseLookUpEditHelper helper = (BaseLookUpEditHelper)lookUpEditHelperProvider.CreateNewEditHelper(column);
                 Dictionary<object, LookUpEntry> lookUp = helper.LookUp;
                 foreach (DataGridViewRow row in dataGridView_Picklist.Rows)
                 {

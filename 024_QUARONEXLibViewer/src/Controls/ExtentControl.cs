@@ -101,7 +101,7 @@ public class ExtentControl : UserControl
 			Extent? prevExtent = GetExtent();
 			if (prevExtent.HasValue)
 			{
-				prevExtent = prevExtent.Value.ProjectAtLeastPartOfExtent(spatialReference, value);
+				prevExtent = prevExtent.Value.ProjectAtLeastPartOfExtent(spatialReference, value, 21);
 			}
 			if (defaultExtent.HasValue)
 			{
@@ -150,7 +150,7 @@ public class ExtentControl : UserControl
 		}
 		DefaultExtent = defaultExtent;
 		this.snapFunc = snapFunc;
-		extentTool = new ExtentTool(main, toolStripButton1, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, main.ViewingSettings.DragRectangleSymbology);
+		extentTool = new ExtentTool(main, toolStripButton1, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, main.ViewingSettings.DragRectangleSymbology, null);
 		extentTool.ExtentChanged += extentTool_ExtentChanged;
 		extentElement = new ShapeElement("Extent", null, main.FeatureEditingSettings.SketchLineSymbology);
 		this.main.GraphicElements.Add(extentElement);

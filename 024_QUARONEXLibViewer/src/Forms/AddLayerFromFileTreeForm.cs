@@ -181,7 +181,7 @@ namespace QUARONEX.LibViewer.Forms {
 							result.WriteLine($"    Z-Aware={tableInfo.ZAware}");
 							result.WriteLine($"    SpatRef=" + (tableInfo.SpatialReference?.Name ?? "None") + " ");
 							if (showEntireInfo) {
-								using (var reader = FeatureTableLoader.CreateLoader(layerInfo.path, name).OpenExisting()) {
+								using (var reader = FeatureTableLoader.CreateLoader(layerInfo.path, name).OpenExisting(ProcessInfo.NoDialog, null, null, null)) {
 									result.WriteLine($"    FeatureCount={reader.FeatureCount}");
 								}
 							}

@@ -79,7 +79,7 @@ public class CreateHillshadeForm : Form, IProperties
         this.FixDpiScalingIssues();
         this.main = main;
 
-        extentControl1.Initialize(main, spatialReference: null, snapExtent: null, ExtentChanged);
+        extentControl1.Initialize(main, spatialReference: null, defaultExtent: null, ExtentChanged);
         
         // PropertyGrid Setup
         propBag = new PropBag();

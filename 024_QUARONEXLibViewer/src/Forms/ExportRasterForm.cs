@@ -106,7 +106,7 @@ namespace QUARONEX.LibViewer.Forms
                 main.SpatialReferenceChangedEvent += Main_SpatialReferenceChangedEvent;
 
                 ExtentElement = new ShapeElement("Extent", null, main.FeatureEditingSettings.SketchLineSymbology);
-                extentTool = new ExtentTool(main, toolStripButton1, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, main.ViewingSettings.DragRectangleSymbology);
+                extentTool = new ExtentTool(main, toolStripButton1, null, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, main.ViewingSettings.DragRectangleSymbology, null);
                 extentTool.ExtentChanged += extentTool_ExtentChanged;
                 main.GraphicElements.Add(ExtentElement);
                 comboBox_resampling.Items.Add(ResamplingTypes.NEAREST);
@@ -162,7 +162,7 @@ namespace QUARONEX.LibViewer.Forms
                 cellsizeLevel0 = this.layer.RasterLevels.FullRasterInfo.CellSize.X;
                 setSpatRef(extent.SpatRef);
                 checkBox_UseNoDataValue.Checked = this.layer.RasterLevels.FullRasterInfo.HasNoDataVal;
-                double? n = layer.RasterLevels.GetFullRaster().GetTransformedNoDataValue();
+                double? n = DataRaster.GetTransformedNoDataValue(layer.RasterLevels.GetFullRaster());
                 // Falls back to the pixel type's default when the raster defines no no-data value.
                 // The checkbox above still decides whether it is used.
                 if (!n.HasValue) { n = layer.RasterLevels.FullRasterInfo.PixelType.GetDefaultNoDataValue(); }

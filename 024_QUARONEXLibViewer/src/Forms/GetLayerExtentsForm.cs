@@ -97,7 +97,7 @@ namespace QUARONEX.LibViewer.Forms
                             }
                         }
                     }
-                    featureTable.StopEditing();
+                    featureTable.StopEditing(ProcessInfo.NoDialog, true);
 
                     var featureLayer = FeatureLayer.CreateFromTable(featureTable, main, featureTable.TableName);
                     main.AddLayers(featureLayer);
@@ -154,7 +154,7 @@ namespace QUARONEX.LibViewer.Forms
                 || (!checkBoxSelectedFeatures.Checked && (!this.checkBoxFeatureExtents.Enabled || !this.checkBoxFeatureExtents.Checked)))
             {
                 var extent = layer.GetMapExtent();
-                yield return (layer.Name, extent, DMultiPolygon.Create(extent, main.SpatialReference));
+                yield return (layer.Name, extent, new DMultiPolygon(extent, main.SpatialReference));
             }
             else
             {
@@ -200,7 +200,7 @@ namespace QUARONEX.LibViewer.Forms
                         }
                         else
                         {
-                            polygon = DMultiPolygon.Create(feature.Geometry.Extent, main.SpatialReference);
+                            polygon = new DMultiPolygon(feature.Geometry.Extent, main.SpatialReference);
                         }
 
                         yield return (layer.Name + ", " + feature.GetFeatureKey(), extent, polygon);
@@ -219,7 +219,7 @@ namespace QUARONEX.LibViewer.Forms
                             extent.Include(ref itemExtent);
                         }
                     }
-                    yield return (layer.Name, extent, DMultiPolygon.Create(extent, main.SpatialReference));
+                    yield return (layer.Name, extent, new DMultiPolygon(extent, main.SpatialReference));
                 }
             }
         }

@@ -221,7 +221,7 @@ namespace QUARONEX.LibGo.Data.Feature
             }
         }
 
-        public static DataColumn CreateColumnCopy(DataColumn column, List<string> existingNames, bool skipPk, bool onlyUsePartAfterDot, List<DataColumn> geometryColumns, params FeatureTable[] inputTables)
+        public static DataColumn CreateColumnCopy(this DataColumn column, List<string> existingNames, bool skipPk, bool onlyUsePartAfterDot, List<DataColumn> geometryColumns, params FeatureTable[] inputTables)
         {
             // Returns null for columns that must not be exported: a skipped primary key, an
             // unsupported type, or a geometry column. Callers treat null as "not copied".
