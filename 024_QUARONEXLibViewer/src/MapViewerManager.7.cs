@@ -247,6 +247,31 @@ namespace QUARONEX.LibViewer
 
         public virtual DockPanel DockPanel => null;
 
+        /// <summary>
+        /// The pool the feature layers share their opened tables through.
+        /// </summary>
+        public OpenedFeatureTablesCache OpenedFeatureTablesCache => OpenedFeatureTablesCache.Default;
+
+        /// <summary>
+        /// The service addresses and layer folders entered during this session, offered again by
+        /// the connect and add-layer forms.
+        /// </summary>
+        public UniqueList<string> WmsUrls { get; } = new UniqueList<string>();
+
+        public UniqueList<string> WfsUrls { get; } = new UniqueList<string>();
+
+        public UniqueList<string> WmtsUrls { get; } = new UniqueList<string>();
+
+        public UniqueList<string> LayerDirectories { get; } = new UniqueList<string>();
+
+        /// <summary>
+        /// Starts a process with its progress dialog; disposing the result ends it.
+        /// </summary>
+        public IDisposable AddProcess(string title, out ProcessInfo processInfo)
+        {
+            return ProcessInfo.Create(out processInfo, title);
+        }
+
         
 
         public virtual List<ToolStripPanel> GetToolStripPanels()

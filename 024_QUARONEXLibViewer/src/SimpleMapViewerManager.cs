@@ -8,6 +8,7 @@ using QUARONEX.LibViewer.Project;
 using QUARONEX.LibViewer.Settings;
 using QUARONEX.LibViewer.ViewerForms;
 using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.Rendering;
 
 namespace QUARONEX.LibViewer
 {

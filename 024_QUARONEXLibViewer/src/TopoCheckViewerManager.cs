@@ -10,6 +10,7 @@ using QUARONEX.LibViewer.Settings;
 using System.Collections.Generic;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.TopoCheck;
+using QUARONEX.LibViewer.Rendering;
 
 namespace QUARONEX.LibViewer
 {

@@ -157,6 +157,28 @@ namespace QUARONEX.LibGo.Vector
         }
 
         /// <summary>
+        /// True when the geometry holds more than one part.
+        /// </summary>
+        public bool IsMultiPart() => GeometryCount > 1;
+
+        /// <summary>
+        /// The parts, each as a single-part geometry of this geometry's kind (a polygon part as a
+        /// multipolygon, a line as a polyline).
+        /// </summary>
+        public IEnumerable<DGeometry> ExplodeMultiPart()
+        {
+            foreach (DGeometry part in EnumerateParts())
+            {
+                if (part is DSinglePolygon polygon)
+                    yield return new DMultiPolygon(polygon);
+                else if (part is DLine line && this is DPolyline)
+                    yield return new DPolyline(line);
+                else
+                    yield return part;
+            }
+        }
+
+        /// <summary>
         /// A sequential series of points describing the engineering extent of this geometry. A point is counted for every 3D-vertex in the geometry representation.
         /// </summary>
         public abstract IEnumerable<DVector2> AllPoints { get; }

@@ -9,6 +9,7 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
+using WrappedLayerClassifiers = QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {

@@ -8,6 +8,8 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
+using WrappedObjectNodes = QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
+using WrappedLayerClassifiers = QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 
 namespace QUARONEX.LibViewer.FeatureEditConstraints;
 

@@ -180,7 +180,7 @@ namespace QUARONEX.LibViewer.Helpers
             return BrowseSaveVector(filter, defaultExt, main, restoreKey, outTypeName, Array.Empty<string>());
         }
 
-        public static string BrowseSaveVector(MapViewerManager main, string restoreKey, string outTypeName, params BaseLayer[] inputLayers)
+        public static string BrowseSaveVector(this MapViewerManager main, string restoreKey, string outTypeName, params BaseLayer[] inputLayers)
         {
             return BrowseSaveVector(main, restoreKey, outTypeName, null, inputLayers);
         }
@@ -201,7 +201,7 @@ namespace QUARONEX.LibViewer.Helpers
                 inputLayers);
         }
 
-        public static string BrowseFolder(MapViewerManager main, string restoreKey, bool showNewFolderButton = false, string description = null)
+        public static string BrowseFolder(this MapViewerManager main, string restoreKey, bool showNewFolderButton = false, string description = null)
         {
             return GuiHelpers.BrowseDirectory(main?.OtherSettings?.DefaultDataDirectory, restoreKey, showNewFolderButton, description);
         }

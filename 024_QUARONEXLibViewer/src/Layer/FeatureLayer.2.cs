@@ -545,7 +545,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 try
                 {
-                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.False))
+                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.NotAllowed))
                         table = importLoader.OpenExistingShared(processInfo, main.OpenedFeatureTablesCache, main.SpatialReference,
                             transform, inverseTransform);
 
@@ -585,7 +585,7 @@ namespace QUARONEX.LibViewer.Layer
                             return null;
                     if (orignalLoader == importLoader)
                         throw;
-                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.False))
+                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.NotAllowed))
                         table = importLoader.OpenExistingShared(processInfo, main.OpenedFeatureTablesCache, main.SpatialReference,
                             transform, inverseTransform);
                 }

@@ -111,21 +111,21 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	{
 		try
 		{
-			heightOffsetExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			heightExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			sizeXExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			sizeYExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			sizeZExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleXExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleYExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleZExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			rotateXExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			rotateYExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			rotateZExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleLineExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			extrusionHeightExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			extrusionWidthExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			topMaterialRotationExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
+			heightOffsetExpression = ExpressionManager.CreateExpression(true, true);
+			heightExpression = ExpressionManager.CreateExpression(true, true);
+			sizeXExpression = ExpressionManager.CreateExpression(true, true);
+			sizeYExpression = ExpressionManager.CreateExpression(true, true);
+			sizeZExpression = ExpressionManager.CreateExpression(true, true);
+			scaleXExpression = ExpressionManager.CreateExpression(true, true);
+			scaleYExpression = ExpressionManager.CreateExpression(true, true);
+			scaleZExpression = ExpressionManager.CreateExpression(true, true);
+			rotateXExpression = ExpressionManager.CreateExpression(true, true);
+			rotateYExpression = ExpressionManager.CreateExpression(true, true);
+			rotateZExpression = ExpressionManager.CreateExpression(true, true);
+			scaleLineExpression = ExpressionManager.CreateExpression(true, true);
+			extrusionHeightExpression = ExpressionManager.CreateExpression(true, true);
+			extrusionWidthExpression = ExpressionManager.CreateExpression(true, true);
+			topMaterialRotationExpression = ExpressionManager.CreateExpression(true, true);
 			UseForTimeLine = false;
 			TimeStampType = TimeStampType.Layer;
 			TimeStamp = new DateTime(2000, 01, 01, 0, 0, 0, DateTimeKind.Utc);
@@ -556,7 +556,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 		{
 			featureTable.SetAutoValueExpressionCreator(null);
 			ChangeHandler!.UnwireFeatureTableEvents();
-			ExpressionManager.ClearCache();
+			ExpressionManager.ClearCache(null);
 			clearMapExtentCache();
 			disposeFeatureViewInternal();
 			selection.InternalList.Clear();

@@ -282,7 +282,7 @@ namespace QUARONEX.LibViewer.Layer
       /// </summary>
       public override void ReloadData()
       {
-         using (ProcessInfo process_info = ProcessInfo.Create(ResLibViewerStrings.Reload_Data))
+         using (ProcessInfo.Create(out ProcessInfo process_info, ResLibViewerStrings.Reload_Data))
          { try {
             if (this.AllowReloadData)
                using (MapViewerManagerSuspension suspension = this.Main.Suspension())

@@ -308,7 +308,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 					{
 						if (definitionQuery.IsExpression)
 						{
-							GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn> expression = GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn>.CreateExpression(definitionQuery.WhereClause, this, tryEvaluateNow: true);
+							GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn> expression = GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn>.CreateExpression(definitionQuery.WhereClause, this, true);
 							Func<FeatureRow, bool> prevFunc = filterFunc;
 							if (prevFunc != null)
 							{

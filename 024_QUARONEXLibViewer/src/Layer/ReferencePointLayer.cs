@@ -9,6 +9,7 @@ using System.Numerics;
 using System.Windows.Forms;
 using System.Xml;
 using ResLibGoStrings = QUARONEX.LibGo.ResLibGoStrings;
+using QUARONEX.LibViewer.Rendering;
 
 namespace QUARONEX.LibViewer.Layer
 {

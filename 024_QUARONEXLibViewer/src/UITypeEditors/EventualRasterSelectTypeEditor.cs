@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
+using WrappedObjectNodes = QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 
 namespace QUARONEX.LibViewer.UITypeEditors
 {

@@ -7,6 +7,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
+using WrappedObjectNodes = QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 
 namespace QUARONEX.LibViewer.UITypeEditors
 {

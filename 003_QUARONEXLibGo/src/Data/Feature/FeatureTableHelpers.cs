@@ -379,7 +379,7 @@ namespace QUARONEX.LibGo.Data.Feature
             return result.ToArray();
         }
 
-        public static Extent ComputeExtent(IEnumerable<FeatureRow> features)
+        public static Extent ComputeExtent(this IEnumerable<FeatureRow> features)
         {
             // Rows without geometry are ignored. With no geometry at all, Extent.Empty is
             // returned.
@@ -394,7 +394,7 @@ namespace QUARONEX.LibGo.Data.Feature
             return result;
         }
 
-        public static void ComputeZMinMax(IEnumerable<FeatureRow> features, bool zAware, out double minH, out double maxH)
+        public static void ComputeZMinMax(this IEnumerable<FeatureRow> features, bool zAware, out double minH, out double maxH)
         {
             // If zAware is false or no row has geometry, minH stays double.MaxValue and maxH stays
             // double.MinValue. Callers must check for this inverted range.
