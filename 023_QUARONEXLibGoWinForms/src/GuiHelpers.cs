@@ -348,7 +348,7 @@ namespace QUARONEX.LibGo.WinForms
         }
 
         /// <summary>Call this method after instantiating the designer components (e.g. after InitializeComponent()) to fix issues with resizing of forms done by DPI scaling.</summary>
-        public static void FixDpiScalingIssues(Form control)
+        public static void FixDpiScalingIssues(this Form control)
         {
             if (DpiScaling == 1)
                 return;
@@ -359,7 +359,7 @@ namespace QUARONEX.LibGo.WinForms
             control.ResumeLayout(false);
         }
         /// <summary>Call this method after instantiating the designer components (e.g. after InitializeComponent()) to fix issues with resizing of forms done by DPI scaling.</summary>
-        public static void FixDpiScalingIssues(UserControl control)
+        public static void FixDpiScalingIssues(this UserControl control)
         {
             if (DpiScaling == 1)
                 return;

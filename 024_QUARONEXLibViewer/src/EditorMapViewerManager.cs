@@ -89,7 +89,7 @@ public class EditorMapViewerManager : GuiMapViewerManager
         if (res && !CloseWithoutAsking && Project != null && !ProjectSaved)
         {
             // The project is saved without asking, and the save result becomes the return value.
-            res = SaveProject();
+            res = SaveProject(false);
         }
         return res;
     }

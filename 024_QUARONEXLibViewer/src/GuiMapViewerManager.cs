@@ -3,6 +3,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.ArrangeableCommands;
+using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibViewer.Settings;
 using System.Windows.Forms;
 

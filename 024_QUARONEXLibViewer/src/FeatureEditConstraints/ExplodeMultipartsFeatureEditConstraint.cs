@@ -50,7 +50,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
         /// </summary>
         public static bool IsGeometryTypeSupported(GeometryType geometryType,bool zAware)
         {
-            return geometryType == GeometryType.Polygon || geometryType == GeometryType.ComplexPolygon;
+            return geometryType == GeometryType.Polygon || geometryType == GeometryType.SinglePolygon;
         }
     }
 }

@@ -111,7 +111,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
                     {
                         //An error will occurr of the underlying feature edit operation raises an error.
                         //In this case log the error and return so that the form is not closed (shows error).
-                        ex.LogError();
+                        GlobalLog.LogError(ex);
                         // Returning before DialogResult is set keeps the dialog open and leaves
                         // FeatureEdit unchanged.
                         return;

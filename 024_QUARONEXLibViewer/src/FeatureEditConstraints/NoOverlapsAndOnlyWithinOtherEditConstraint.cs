@@ -85,7 +85,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             ConsistencyChecked = false;
 
             bool canceled;
-            using (ProcessInfo.Create(out var prossess, ToString(), canCancel: true))
+            using (ProcessInfo.Create(out var prossess, ToString(), cancellation: true))
             {
                 result = NoOverlapsEditConstraint.CheckOverlaps(prossess, this.featureClass);
                 if (result.GetValueOrDefault())

@@ -32,7 +32,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             if (featureEdit?.GetType() == typeof(NoOverlapsAndOnlyWithinOtherEditConstraint))
             {
                 this.featureEdit = (NoOverlapsAndOnlyWithinOtherEditConstraint) featureEdit;
-                this.featureEdit.Initialize(packageMode: true);//otherLayer is needed here
+                this.featureEdit.Initialize(true);//otherLayer is needed here
                 // If the other layer cannot be resolved, otherLayer stays null. The text box then
                 // stays empty, and GetFeatureEdit throws until a layer is picked.
                 try

@@ -9,6 +9,7 @@ using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibViewer.TopoCheck;
 using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.Layer;
 
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {
@@ -158,7 +159,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
 
             ConsistencyChecked = false;
 
-            using (ProcessInfo.Create(out var prossess, ToString(), canCancel: true))
+            using (ProcessInfo.Create(out var prossess, ToString(), cancellation: true))
             {
                 var result = NoOverlapsEditConstraint.CheckOverlaps(prossess, featureClass);
                 if (result.GetValueOrDefault())
@@ -196,7 +197,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
                             FeatureRow f2 = (FeatureRow) featureClass.Rows[j];
                             // A pair counts only when the intersection has a polygon part, so
                             // shared edges or points are not overlaps.
-                            if (f2.IsValid() && GeometryOperator.Overlaps(f1.Geometry, f2.Geometry, GeoOpCheckMode.Detailed) && DGeometry.GetPolygonComponents(GeometryOperator.ComputeIntersection(f1.Geometry, f2.Geometry))!=null)
+                            if (f2.IsValid() && GeometryOperator.Overlaps(f1.Geometry, f2.Geometry, GeoOpCheckMode.FullCheck) && DGeometry.GetPolygonComponents(GeometryOperator.ComputeIntersection(f1.Geometry, f2.Geometry))!=null)
                             {
                                 if (MessageBoxEx.Show(ResLibViewerStrings.This_layer_already_contains_overlapping_features__Use_the__Create_Overlaps__tool_to_find_the_overlaps_ + Environment.NewLine + ResLibViewerStrings.Start_the_edit_session_anyway_, ResLibViewerStrings.StartEditing, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes)
                                     return null;

@@ -38,8 +38,8 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
                 {
                     // Polygons are tested with Overlaps and all other shape types with Intersects.
                     // CheckFeature must use the same split.
-                    if ((featureClass.ShapeType == GeometryType.Polygon && GeometryOperator.Overlaps(geometry, otherFeature.Geometry, GeoOpCheckMode.FAST_GEOMETRY_OP_CHECK)) ||
-                        (featureClass.ShapeType != GeometryType.Polygon && GeometryOperator.Intersects(geometry, otherFeature.Geometry, GeoOpCheckMode.FAST_GEOMETRY_OP_CHECK)))
+                    if ((featureClass.ShapeType == GeometryType.Polygon && GeometryOperator.Overlaps(geometry, otherFeature.Geometry, GeoOpCheckMode.Default)) ||
+                        (featureClass.ShapeType != GeometryType.Polygon && GeometryOperator.Intersects(geometry, otherFeature.Geometry, GeoOpCheckMode.Default)))
                     {
                         change = true;
                         // Each overlapping feature cuts the result of the previous cut, so later
@@ -97,9 +97,9 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
                     // && binds tighter than ||, so this groups the same way as the parenthesised
                     // test in FixGeometryIfNeeded.
                     if (featureClass.ShapeType == GeometryType.Polygon &&
-                        GeometryOperator.Overlaps(geometry, otherFeature.Geometry, GeoOpCheckMode.FAST_GEOMETRY_OP_CHECK) ||
+                        GeometryOperator.Overlaps(geometry, otherFeature.Geometry, GeoOpCheckMode.Default) ||
                         featureClass.ShapeType != GeometryType.Polygon &&
-                        GeometryOperator.Intersects(geometry, otherFeature.Geometry, GeoOpCheckMode.FAST_GEOMETRY_OP_CHECK))
+                        GeometryOperator.Intersects(geometry, otherFeature.Geometry, GeoOpCheckMode.Default))
                     {
                         return true;
                     }

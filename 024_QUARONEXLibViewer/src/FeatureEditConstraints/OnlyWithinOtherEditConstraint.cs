@@ -123,7 +123,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             // polygons to the union.
             otherLayerPolygon = GeometryOperator.ComputeUnionCascaded(
                 GetOtherLayer(true).SelectMany(f => (f.Geometry as DMultiPolygon)?.Polygons ?? Enumerable.Empty<DSinglePolygon>()).ToList(),
-                GeoOpCheckMode.IgnoringCoincidence);
+                GeoOpCheckMode.Default);
         }
 
         protected override void PrepareGeometryChangedCheck(FeatureRow changedFeature, DGeometry oldGeometry)
@@ -143,7 +143,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
                         Extent e2 = changedFeature.Geometry.Extent;
                         return Extent.Intersects(ref e1, ref e2);
                     }).ToList(),
-                    GeoOpCheckMode.IgnoringCoincidence);
+                    GeoOpCheckMode.Default);
             }
 
         }

@@ -41,7 +41,7 @@ public class OnlyWithinOtherEditConstraintUserControl : UserControl, IFeatureEdi
         if (featureEdit?.GetType() == typeof(OnlyWithinOtherEditConstraint))
         {
             this.featureEdit = (OnlyWithinOtherEditConstraint)featureEdit;
-            this.featureEdit.Initialize(forceReInitialize: true);
+            this.featureEdit.Initialize(true);
             // If the other layer cannot be resolved, it stays null, the text box stays empty, and
             // GetFeatureEdit throws until a layer is picked.
             try

@@ -140,7 +140,7 @@ public class SplitAndOnlyWithinOtherEditConstraint : OnlyWithinOtherEditConstrai
         // touches the changed line. Item2 holds the path end points when only those should split.
         var exceptionGeometries = exceptionExpressions.SelectMany(e =>
             e.layer.Where(f =>
-                    f.Geometry != null && extent.IntersectsWithTolerance(f.Geometry.Extent, precision) &&
+                    f.Geometry != null && Extent.IntersectsWithTolerance(extent, f.Geometry.Extent, precision) &&
                     e.exception.GetValue(f) is true)
                 .Select(f => ((DGeometry)f.Geometry, e.splitAtStartEnd && f.Geometry is DPolyline polyline
                     ? (DGeometry?)new DMultiPoint(
@@ -155,7 +155,7 @@ public class SplitAndOnlyWithinOtherEditConstraint : OnlyWithinOtherEditConstrai
         {
             if (otherFeature != changedFeature && otherFeature.Geometry != null && ShouldSplit(otherFeature))
             {
-                if (extent.IntersectsWithTolerance(otherFeature.Geometry.Extent, precision))
+                if (Extent.IntersectsWithTolerance(extent, otherFeature.Geometry.Extent, precision))
                 {
                     // The cast assumes every feature that passed ShouldSplit in this table holds a
                     // polyline; IsGeometryTypeSupported limits the rule to non-Z polylines.

@@ -144,7 +144,7 @@ namespace QUARONEX.LibViewer.GPS
                         FeatureRow iF = GpsLogLayer.CreateAndAttachNewFeature(false);
                         // The position is converted from the map's spatial reference into the log
                         // layer's reference.
-                        iF.Geometry = gpsPosition.Point.Transform(GpsLogLayer.SpatialReference);
+                        iF.Geometry = gpsPosition.Point.Reproject(GpsLogLayer.SpatialReference);
                         // Indices 1 to 8 line up, in order, with the eight columns created in
                         // StartGps; changing one side means changing both.
                         iF[1] = gps_signal.DateTime;

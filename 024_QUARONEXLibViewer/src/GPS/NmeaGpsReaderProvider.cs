@@ -12,7 +12,7 @@ namespace QUARONEX.LibViewer.GPS
         {
             switch (gpsSettings.ProviderType)
             {
-                case GpsProvider.RS232:
+                case LocationProviderType.ComPort:
                     {
                         return new NmeaGpsReaderTest(gpsSettings);
                     }
@@ -25,7 +25,7 @@ namespace QUARONEX.LibViewer.GPS
         {
             switch (gpsSettings.ProviderType)
             {
-                case GpsProvider.RS232:
+                case LocationProviderType.ComPort:
                     {
                         string nmeaLogFile = null;
 

@@ -121,6 +121,23 @@ namespace QUARONEX.LibViewer.GPS
                 textBox_info.Text = "X: " + dw.Value.X + "\r\nY: " + dw.Value.Y + "\r\nPDOP: " + MaxPdop;
         }
 
+        /// <summary>
+        /// The mean of the accepted positions; null while none was accepted.
+        /// </summary>
+        private DVector3? Aggregate()
+        {
+            if (positions.Count == 0)
+                return null;
+            double x = 0, y = 0, z = 0;
+            foreach (DVector3 p in positions)
+            {
+                x += p.X;
+                y += p.Y;
+                z += p.Z;
+            }
+            return new DVector3(x / positions.Count, y / positions.Count, z / positions.Count);
+        }
+
         private void button_cancel_Click(object sender, EventArgs e)
         {
             stopAggregation();

@@ -25,13 +25,13 @@ namespace QUARONEX.LibViewer.Helpers
 		public IColumnHelper GetColumnHelper(DataColumn column,
 			FeatureLayer featureLayer, UserControl userControl)
 		{
-			return new AlwaysNotNullColumnHelper(column);
+			return new AlwaysNotNullColumnHelper(column, false);
 		}
 
 		public UserControl GetUserControl(DataColumn column,
 			FeatureLayer featureLayer)
 		{
-			return new HelpButtonUserControl(nameof(ColumnHelperNotNullHelpTopic));
+			return new HelpButtonUserControl("ColumnHelperNotNullHelpTopic");
 		}
 	}
 }

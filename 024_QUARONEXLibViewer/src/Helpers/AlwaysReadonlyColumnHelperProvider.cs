@@ -26,13 +26,13 @@ namespace QUARONEX.LibViewer.Helpers
 			FeatureLayer featureLayer, UserControl userControl)
 		{
 			// A fresh helper with no state, so the passed user control is ignored.
-			return new AlwaysReadonlyColumnHelper();
+			return new AlwaysReadonlyColumnHelper(false);
 		}
 
 		public UserControl GetUserControl(DataColumn column,
 			FeatureLayer featureLayer)
 		{
-			return new HelpButtonUserControl(nameof(ColumnHelperReadOnlyHelpTopic));
+			return new HelpButtonUserControl("ColumnHelperReadOnlyHelpTopic");
 		}
 	}
 }

@@ -51,7 +51,7 @@ namespace QUARONEX.LibViewer.Helpers
         /// </summary>
         public static bool CheckLicenseValid(AppConfig appConfig, Encryption enc)
         {
-            if (appConfig.LicenseKeyMode == LicenseKeyMode.NoLicense)
+            if (appConfig.LicenseKeyMode == LicenseKeyMode.NotRequired)
             {
                 return true;
             }
@@ -147,15 +147,15 @@ namespace QUARONEX.LibViewer.Helpers
             string dir;
             switch (appConfig.LicenseKeyMode)
             {
-                case LicenseKeyMode.LicensePerUserAppData:
+                case LicenseKeyMode.PerDomainUser:
                     dir = appConfig.UserFolderPath;
                     identifier = Environment.UserDomainName + "|" + Environment.UserName;
                     break;
-                case LicenseKeyMode.LicensePerComputerAppData:
+                case LicenseKeyMode.PerMachine:
                     dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), appConfig.InternalName);
                     identifier = Environment.MachineName;
                     break;
-                case LicenseKeyMode.LicensePerUserLocalAppData:
+                case LicenseKeyMode.PerMachineAndUser:
                     dir = appConfig.LocalUserFolderPath;
                     identifier = Environment.MachineName + "|" + Environment.UserName;
                     break;

@@ -30,7 +30,7 @@ namespace QUARONEX.LibViewer.Helpers
 
 		public IColumnHelper CreateNewEditHelper(DataColumn column)
 		{
-			return new ConditionalNotNullColumnHelper(column);
+			return new ConditionalNotNullColumnHelper(column, false);
 		}
 
 		public UserControl GetUserControl(
@@ -40,7 +40,7 @@ namespace QUARONEX.LibViewer.Helpers
 			// otherwise it starts empty.
 			return new ConditionalColumnHelperUserControl(
 				column, featureLayer, featureLayer.FeatureTable.GetColumnHelper(column)?.NotNullColumnHelper as ConditionalColumnHelper,
-				nameof(ColumnHelperNotNullHelpTopic));
+				"ColumnHelperNotNullHelpTopic");
 		}
 	}
 }

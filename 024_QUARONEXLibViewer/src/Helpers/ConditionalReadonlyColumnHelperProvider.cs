@@ -30,7 +30,7 @@ namespace QUARONEX.LibViewer.Helpers
 
 		public IColumnHelper CreateNewEditHelper(DataColumn column)
 		{
-			return new ConditionalReadonlyColumnHelper(column);
+			return new ConditionalReadonlyColumnHelper(column, false);
 		}
 
 		public UserControl GetUserControl(
@@ -40,7 +40,7 @@ namespace QUARONEX.LibViewer.Helpers
 			// otherwise null is passed and the editor starts empty.
 			return new ConditionalColumnHelperUserControl(
 				column, featureLayer, featureLayer.FeatureTable.GetColumnHelper(column)?.ReadonlyColumnHelper as ConditionalColumnHelper,
-				nameof(ColumnHelperReadOnlyHelpTopic));
+				"ColumnHelperReadOnlyHelpTopic");
 		}
 	}
 }

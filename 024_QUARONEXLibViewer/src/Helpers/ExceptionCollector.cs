@@ -134,7 +134,7 @@ public sealed class ExceptionCollector<TEx> : ILogger where TEx : Exception
         // a string column.
         var dataColumns = exportList.Select(expr => new DataColumn(expr.Member.Name, expr.Type)).ToList();
         var result = FeatureTableLoader.CreateLoader(path)
-                                       .CreateNew(QUARONEX.LibGo.Vector.GeometryType.Unspecified, false, dataColumns,
+                                       .CreateNew(QUARONEX.LibGo.Vector.GeometryType.Unknown, false, dataColumns,
                                                   mainManager.SpatialReference);
         return result;
     }

@@ -71,7 +71,7 @@ namespace QUARONEX.LibViewer.Helpers
                             var geom = feats[0].Geometry;
                             // A null first geometry skips the item; the overlap check is called on
                             // the first geometry only.
-                            if (geom != null && geom.Overlaps(feats[1].Geometry, GeoOpCheckMode.Checked))
+                            if (geom != null && geom.Overlaps(feats[1].Geometry, GeoOpCheckMode.DefaultValidateOnly))
                             {
                                 cms.Items.Add(ResLibViewerStrings.Create_Intersection, ResLibViewerImages.intersect,
                                           this.OnCreateIntersection);

@@ -199,7 +199,7 @@ namespace QUARONEX.LibViewer.Helpers
                columns.Add(DataTableHelpers.CreateColumn("FilePath", typeof(string), null, true, 254));
 
                var (folderOrFilePath, tableFileNameOrPath) = GetPathAndTableFilePath(layer);
-               images = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.MultiPolygonZ, false, columns,
+               images = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.Polygon, true, columns,
                   imageLayer.Main.SpatialReference, null, out _, new FeatureTableCreationOptions(true));
                images.StartEditing();
             }
@@ -241,7 +241,7 @@ namespace QUARONEX.LibViewer.Helpers
                columns.Add(DataTableHelpers.CreateColumn("Name", typeof(string), null, true, 254));
 
                var (folderOrFilePath, tableFileNameOrPath) = GetPathAndTableFilePath(layer);
-               ellipses = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.MultiPolygonZ, false, columns,
+               ellipses = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.Polygon, true, columns,
                   layer.Main.SpatialReference, null, out _, new FeatureTableCreationOptions(true));
                ellipses.StartEditing();
             }
@@ -259,7 +259,7 @@ namespace QUARONEX.LibViewer.Helpers
                columns.Add(DataTableHelpers.CreateColumn("Name", typeof(string), null, true, 254));
 
                var (folderOrFilePath, tableFileNameOrPath) = GetPathAndTableFilePath(layer);
-               polygons = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.MultiPolygonZ, false, columns,
+               polygons = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.Polygon, true, columns,
                   layer.Main.SpatialReference, null, out _, new FeatureTableCreationOptions(true));
                polygons.StartEditing();
             }
@@ -278,7 +278,7 @@ namespace QUARONEX.LibViewer.Helpers
                columns.Add(DataTableHelpers.CreateColumn("Name", typeof(string), null, true, 254));
 
                var (folderOrFilePath, tableFileNameOrPath) = GetPathAndTableFilePath(layer);
-               polylines = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.PolylineZ, false, columns,
+               polylines = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.Polyline, true, columns,
                   layer.Main.SpatialReference, null, out _, new FeatureTableCreationOptions(true));
                polylines.StartEditing();
             }
@@ -297,7 +297,7 @@ namespace QUARONEX.LibViewer.Helpers
                columns.Add(DataTableHelpers.CreateColumn("Name", typeof(string), null, true, 254));
 
                var (folderOrFilePath, tableFileNameOrPath) = GetPathAndTableFilePath(layer);
-               aois = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.MultiPolygonZ, false, columns,
+               aois = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.Polygon, true, columns,
                   layer.Main.SpatialReference, null, out _, new FeatureTableCreationOptions(true));
                aois.StartEditing();
             }
@@ -315,7 +315,7 @@ namespace QUARONEX.LibViewer.Helpers
                columns.Add(DataTableHelpers.CreateColumn("Name", typeof(string), null, true, 254));
 
                var (folderOrFilePath, tableFileNameOrPath) = GetPathAndTableFilePath(layer);
-               rectangles = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.MultiPolygonZ, false, columns,
+               rectangles = FeatureTableLoader.CreateLoader(folderOrFilePath, tableFileNameOrPath).CreateNew(GeometryType.Polygon, true, columns,
                   layer.Main.SpatialReference, null, out _, new FeatureTableCreationOptions(true));
                rectangles.StartEditing();
             }

@@ -339,12 +339,12 @@ public class SnapElementsHelper
 	{
 		switch (snapped)
 		{
-			case Snapped.Vertex:
+			case Snapped.VertexSnap:
 				this.snapElement.Symbology = this.main.FeatureEditingSettings.VertexSnapSymbology;
 				this.snapElement.geometry = new DPoint(snapPos, this.main.SpatialReference);
 				this.intersectionElement.geometry = null;
 				break;
-			case Snapped.LineInterior:
+			case Snapped.LineSnap:
 				this.snapElement.Symbology = this.main.FeatureEditingSettings.LineSnapSymbology;
 				this.snapElement.geometry = new DPoint(snapPos, this.main.SpatialReference);
 				this.intersectionElement.geometry = null;
@@ -355,7 +355,7 @@ public class SnapElementsHelper
 				// line snap symbol at the same place.
 				this.intersectionElement.geometry = (this.snapElement.geometry = new DPoint(snapPos, this.main.SpatialReference));
 				break;
-			case Snapped.VertexIntersection:
+			case Snapped.VertexSnap | Snapped.Intersection:
 				this.snapElement.Symbology = this.main.FeatureEditingSettings.VertexSnapSymbology;
 				this.intersectionElement.geometry = (this.snapElement.geometry = new DPoint(snapPos, this.main.SpatialReference));
 				break;

@@ -123,7 +123,7 @@ namespace QUARONEX.LibViewer.Layer
             Symbology.CreateSymbolWithColor(ColorHelpers.getRandomColor(), null, GetPrimarySymbologyParts(), false);
 
             // hollow fill for points and lines seems to be a sensible default. Feature types with hollow fill brush by default:
-            if (ShapeType == GeometryType.MultiPolyline || ShapeType == GeometryType.Polyline ||
+            if (ShapeType == GeometryType.Line || ShapeType == GeometryType.Polyline ||
                 ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint)
             {
                 Symbology.FillBrush = FillBrush.Hollow;
@@ -1401,12 +1401,11 @@ namespace QUARONEX.LibViewer.Layer
             switch (ShapeType)
             {
                 case GeometryType.Polygon:
-                case GeometryType.MultiPolygon:
                     bitmap = Symbology.GetPolygonIcon(cacheInstance);
                     break;
                 case GeometryType.Polyline:
-                case GeometryType.MultiPolyline:
-                case GeometryType.Geometry:
+                case GeometryType.Line:
+                case GeometryType.GeometryCollection:
                     bitmap = Symbology.GetPolylineIcon(cacheInstance);
                     break;
                 case GeometryType.Point:
@@ -1542,7 +1541,7 @@ namespace QUARONEX.LibViewer.Layer
                 propbag[nameof(MaxScale)].Browsable = alwaysBrowsable && UseScaleRange;
 
                 propbag[nameof(AdditionalRotation)].Browsable = alwaysBrowsable && (ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint);
-                propbag[nameof(AdditionalScaling)].Browsable = alwaysBrowsable && (ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint || ShapeType == GeometryType.Polyline || ShapeType == GeometryType.MultiPolyline);
+                propbag[nameof(AdditionalScaling)].Browsable = alwaysBrowsable && (ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint || ShapeType == GeometryType.Polyline || ShapeType == GeometryType.Line);
 
                 bool l2d = alwaysBrowsable && Symbology.ShowLabel;
                 bool l3d = alwaysBrowsable && UseSymbology3D && Symbology.ShowLabel3D;

@@ -37,19 +37,17 @@ namespace QUARONEX.LibViewer.Layer
             {
                 case GeometryType.MultiPoint:
                 case GeometryType.Point:
-                case GeometryType.PointM:
                     return SymbologyPropertyType.Point;
 
                 case GeometryType.MultiPolygon:
-                case GeometryType.Polygon:
-                case GeometryType.PolygonM:
+                case GeometryType.SinglePolygon:
                     return SymbologyPropertyType.Polygon;
 
-                case GeometryType.MultiLineString:
-                case GeometryType.LineString:
+                case GeometryType.Polyline:
+                case GeometryType.Line:
                     return SymbologyPropertyType.LineString;
 
-                case GeometryType.NULL:
+                case GeometryType.None:
                     return SymbologyPropertyType.Null;
 
                 default:
@@ -87,7 +85,7 @@ namespace QUARONEX.LibViewer.Layer
         /// <summary>
         /// A layer with NULL geometry has nothing to draw, so it shows no visibility checkbox.
         /// </summary>
-        public override bool UseCheckBox => ShapeType != GeometryType.NULL;
+        public override bool UseCheckBox => ShapeType != GeometryType.None;
 
         #endregion
 
@@ -254,7 +252,7 @@ namespace QUARONEX.LibViewer.Layer
 
             // Duplication is offered only for layers with a real geometry kind, when the layer
             // allows it and the AddData extension is enabled.
-            if (ShapeType != GeometryType.NULL && CanDuplicateLayer && 
+            if (ShapeType != GeometryType.None && CanDuplicateLayer && 
                 Main.AppConfig.IsExtensionEnabled("AddData"))
             {
                 menu.Items.Add(new ToolStripSeparator());
@@ -274,7 +272,7 @@ namespace QUARONEX.LibViewer.Layer
                 menu.Items.Add(ResLibViewerStrings.Apply_Properties_to, null, OnApplyPropertiesTo);
 
                 // symbology
-                if (ShapeType != GeometryType.NULL)
+                if (ShapeType != GeometryType.None)
                 {
                     menu.Items.Add(new ToolStripSeparator());
                     menu.Items.Add(ResLibViewerStrings.Export_Symbology, null, OnExportSymbology);

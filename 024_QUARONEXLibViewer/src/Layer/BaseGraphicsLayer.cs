@@ -66,24 +66,23 @@ namespace QUARONEX.LibViewer.Layer
                     newLayer = new MultiPointLayer(main, layerName, geometry.ToMultiPoint().CreateAdjustedMultiPoint(geometry.SpatRef), symbology) { Text = label };
                     break;
                 case GeometryType.Line:
-                case GeometryType.LineString:
+                case GeometryType.Polyline:
                     newLayer = new PolylineLayer(main, layerName, geometry.ToPolyline().CreateAdjustedPolyline(geometry.SpatRef), symbology) { Text = label };
                     break;
                 case GeometryType.Polygon:
-                case GeometryType.MultiPolygon:
                     newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon().CreateAdjustedMultiPolygon(geometry.SpatRef), symbology) { Text = label };
                     break;
                 case GeometryType.Envelope:
                     newLayer = new RectangleLayer(main, layerName, geometry.ToEnvelope().CreateAdjustedEnvelope(geometry.SpatRef), symbology) { Text = label };
                     break;
-                case GeometryType.LinearRing:
+                case GeometryType.Ring:
                 case GeometryType.Unknown:
                     // LinearRing and Unknown are forced into a polygon layer via
                     // ToMultiPolygon(false), and unlike the other cases no label is applied, so
                     // the layer keeps its default text.
                     newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon(false).CreateAdjustedMultiPolygon(geometry.SpatRef), symbology);
                     break;
-                case GeometryType.GeometryGroup:
+                case GeometryType.GeometryCollection:
                     // Collections recurse into a group layer; the label argument is not passed on
                     // here, so members of a nested collection fall back to the default
                     // "[LayerName]" label.

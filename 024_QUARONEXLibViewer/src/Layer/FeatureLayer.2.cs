@@ -367,7 +367,7 @@ namespace QUARONEX.LibViewer.Layer
             // tables and tables whose geometry was converted.
             if (packAndGoLayerSettings.Extent.HasValue && packAndGoLayerSettings.ClipFeatures && !ZAware && !FeatureTable.GeometryWasConverted)
             {
-                if (ShapeType == GeometryType.LineString || ShapeType == GeometryType.MultiLineString || ShapeType == GeometryType.MultiPolygon)
+                if (ShapeType == GeometryType.Line || ShapeType == GeometryType.Polyline || ShapeType == GeometryType.MultiPolygon)
                 {
                     clipPolygon = new DSinglePolygon(packAndGoLayerSettings.Extent.Value, Main.SpatialReference);
                 }

@@ -158,7 +158,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 			}
 			// Polyhedra take base height from B_MIN and extrusion from H_MAX; other shapes take
 			// height from Height. A column is used only if it is numeric.
-			if (ShapeType == GeometryType.Polyhedron)
+			if (ShapeType == GeometryType.MultiPatch)
 			{
 				if (DataTableHelpers.TryFindColumn(featureTable.Columns, "B_MIN", out var heightColumn) && DataTableHelpers.IsNumericType(heightColumn.DataType))
 					HeightExpression = $"[{heightColumn.ColumnName}]";

@@ -144,7 +144,7 @@ namespace QUARONEX.LibViewer.Layer
             }
          }
 
-         if (this.ShapeType == GeometryType.Track && featureTable.FindTextColumn("RelPath") != null && Main.AppConfig.IsExtensionEnabled("AddData"))
+         if (this.ShapeType == GeometryType.Polyline && featureTable.FindTextColumn("RelPath") != null && Main.AppConfig.IsExtensionEnabled("AddData"))
          {
             menu.Items.Add(new ToolStripSeparator());
             // With a selection, only the selected features' file paths are loaded. Without one,

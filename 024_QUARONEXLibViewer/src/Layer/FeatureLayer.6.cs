@@ -406,7 +406,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
                 case GeometryType.MultiPoint:
                     this.drawable = new MultiPointFeatClassDrawable(session, this, this.view3DExtent.Value);
                     break;
-                case GeometryType.LineString:
+                case GeometryType.Polyline:
                     this.drawable = new LineFeatClassDrawable(session, this, this.view3DExtent.Value);
                     break;
                 case GeometryType.Polygon:

@@ -101,7 +101,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 		{
 			return ShapeType switch
 			{
-				GeometryType.Point or GeometryType.LineString or GeometryType.Polygon or GeometryType.MultiPolygon => true, 
+				GeometryType.Point or GeometryType.Polyline or GeometryType.Polygon or GeometryType.MultiPolygon => true, 
 				_ => false, 
 			};
 		}

@@ -290,7 +290,7 @@ namespace QUARONEX.LibViewer.Layer
         /// The table is registered in the opened-tables cache as shared, and a share is offered to
         /// the new layer. Disposing the local usage leaves the layer's share as the one that stays.
         /// </summary>
-        public static FeatureLayer CreateFromTable(FeatureTable fcData, MapViewerManager main, string name)
+        public static FeatureLayer CreateFromTable(FeatureTable fcData, MapViewerManager main, string name = null)
         {
             using (QUARONEX.LibGo.Helpers.SharedUsage<FeatureTable> usage = main.OpenedFeatureTablesCache.MakeShared(fcData))
             {

@@ -304,6 +304,10 @@ namespace QUARONEX.LibGo.Data.Feature
             col.AllowDBNull = isNullable;
             return col;
         }
+        public static DataColumn CreateColumn(this string _Name, Type _Type, object _DefaultValue)
+        {
+            return CreateColumn(_Name, _Type, _DefaultValue, true, -1);
+        }
         public static DataColumn CreateColumn(this string _Name, Type _Type, object _DefaultValue, bool _Editable)
         {
             return CreateColumn(_Name, _Type, _DefaultValue, _Editable, -1);

@@ -6,7 +6,7 @@ public class FeatureTableCreationOptions
   public readonly StringOptions? DataSourceOptions;
   public readonly StringOptions? LayerOptions;
 
-  public FeatureTableCreationOptions(bool tryAddToExistingDataSource, StringOptions? dataSourceOptions, StringOptions? layerOptions)
+  public FeatureTableCreationOptions(bool tryAddToExistingDataSource, StringOptions? dataSourceOptions = null, StringOptions? layerOptions = null)
   {
     TryAddToExistingDataSource = tryAddToExistingDataSource;
     DataSourceOptions = dataSourceOptions;

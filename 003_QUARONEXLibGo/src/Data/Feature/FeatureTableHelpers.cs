@@ -442,7 +442,7 @@ namespace QUARONEX.LibGo.Data.Feature
             return false;
         }
 
-        public static void CopyAttributes(FeatureRow fromFeature, FeatureRow toFeature, Dictionary<string, string> columnMapping = null, UniqueList<string> problems = null)
+        public static void CopyAttributes(this FeatureRow fromFeature, FeatureRow toFeature, Dictionary<string, string> columnMapping = null, UniqueList<string> problems = null)
         {
             List<DataColumnMapping> mappings = new List<DataColumnMapping>(columnMapping?.Count ?? toFeature.Table.Columns.Count);
             foreach (DataColumn column in toFeature.Table.Columns)

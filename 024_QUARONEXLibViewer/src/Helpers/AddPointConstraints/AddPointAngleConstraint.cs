@@ -10,7 +10,7 @@ public partial class AddPointAngleConstraint : IAddPointConstraint, QUARONEX.Lib
 
     public string GetSnapLabelText(QUARONEX.LibGo.Vector.Helpers.Snapped snapped)
     {
-        return QUARONEX.LibGo.Vector.Helpers.SimpleSnapInfo.GetSimpleSnapLabelText(ResLibViewerStrings.Constraint, snapped);
+        return QUARONEX.LibGo.Vector.SimpleSnapInfo.GetSimpleSnapLabelText(ResLibViewerStrings.Constraint, snapped);
     }
 
     public AddPointAngleConstraint(double angle, bool relative)
