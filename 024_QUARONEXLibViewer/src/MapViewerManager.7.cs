@@ -28,6 +28,7 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Feature;
 using System.Security.Policy;
 using QUARONEX.LibGo.Data;
+using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
@@ -263,6 +264,24 @@ namespace QUARONEX.LibViewer
         public UniqueList<string> WmtsUrls { get; } = new UniqueList<string>();
 
         public UniqueList<string> LayerDirectories { get; } = new UniqueList<string>();
+
+        /// <summary>
+        /// The classes slope rasters are drawn with: degrees from flat (green) to steep (red).
+        /// </summary>
+        public ClassBreakColors SlopeClassBreakColors { get; set; } = new ClassBreakColors(0, 90, null,
+            new double[] { 5, 10, 15, 20, 30, 45, 90 },
+            new[] { new ARGB(System.Drawing.Color.DarkGreen), new ARGB(System.Drawing.Color.LimeGreen), new ARGB(System.Drawing.Color.YellowGreen), new ARGB(System.Drawing.Color.Yellow),
+                new ARGB(System.Drawing.Color.Orange), new ARGB(System.Drawing.Color.OrangeRed), new ARGB(System.Drawing.Color.DarkRed) },
+            null, true, false);
+
+        /// <summary>
+        /// The height levels (metres) contour rasters are drawn with.
+        /// </summary>
+        public ClassBreakColors ContourClassBreakColors { get; set; } = new ClassBreakColors(0, 4000, null,
+            new double[] { 0, 100, 200, 500, 1000, 2000, 4000 },
+            new[] { new ARGB(System.Drawing.Color.DarkBlue), new ARGB(System.Drawing.Color.Blue), new ARGB(System.Drawing.Color.Green), new ARGB(System.Drawing.Color.YellowGreen),
+                new ARGB(System.Drawing.Color.Goldenrod), new ARGB(System.Drawing.Color.SaddleBrown), new ARGB(System.Drawing.Color.White) },
+            null, true, false);
 
         /// <summary>
         /// Starts a process with its progress dialog; disposing the result ends it.

@@ -270,4 +270,42 @@ public class FlightPoint
             main.ExitLock();
         }
     }
+
+    /// <summary>
+    /// The length of the flight path through the points, each axis multiplied by its factor of
+    /// <paramref name="distScale" />.
+    /// </summary>
+    public static double GetTotalLength(FlightPoint[] flightPoints, DVector3 distScale)
+    {
+        double length = 0;
+        for (int i = 1; i < flightPoints.Length; i++)
+            length += ((flightPoints[i].Position - flightPoints[i - 1].Position) * distScale).Length();
+        return length;
+    }
+
+    /// <summary>
+    /// Spreads <paramref name="totalTime" /> over the points in proportion to the scaled distance
+    /// flown, so the flight keeps one speed; the first point gets time 0.
+    /// </summary>
+    public static void ComputeTimes(FlightPoint[] flightPoints, DVector3 distScale, double totalTime)
+    {
+        double totalLength = GetTotalLength(flightPoints, distScale);
+        double length = 0;
+        for (int i = 0; i < flightPoints.Length; i++)
+        {
+            if (i > 0)
+                length += ((flightPoints[i].Position - flightPoints[i - 1].Position) * distScale).Length();
+            // Points that do not move (zero total length) are spread evenly over the time.
+            flightPoints[i].Time = totalLength > 0 ? totalTime * length / totalLength
+                : flightPoints.Length > 1 ? totalTime * i / (flightPoints.Length - 1) : 0;
+        }
+    }
+
+    /// <summary>
+    /// Sets the times so the flight runs at <paramref name="speed" /> (scaled length per second).
+    /// </summary>
+    public static void SetConstantSpeed(FlightPoint[] flightPoints, DVector3 distScale, double speed)
+    {
+        ComputeTimes(flightPoints, distScale, GetTotalLength(flightPoints, distScale) / speed);
+    }
 }

@@ -1282,5 +1282,26 @@ namespace QUARONEX.LibViewer.Layer
         protected virtual void disposeResources()
         {
         }
+
+        /// <summary>
+        /// The wrapper tree of the layers below <paramref name="hiddenRootToWrap" /> that the
+        /// classifier admits, for the layer selection trees of the forms.
+        /// </summary>
+        public static QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.RootWrappedObjectNode getWrappedLayersRoot(BaseLayer hiddenRootToWrap,
+            QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.IWrappedNodeClassifier classifier,
+            Func<BaseLayer, QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing.IIconDrawer> createIconDrawer = null)
+        {
+            return QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(hiddenRootToWrap, classifier, createIconDrawer);
+        }
+
+        /// <summary>
+        /// The wrapper tree of the layers below this one that the classifier admits.
+        /// </summary>
+        public QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.RootWrappedObjectNode getWrappedLayersRoot(
+            QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes.IWrappedNodeClassifier classifier,
+            Func<BaseLayer, QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing.IIconDrawer> createIconDrawer = null)
+        {
+            return getWrappedLayersRoot(this, classifier, createIconDrawer);
+        }
     }
 }

@@ -95,6 +95,13 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	[NotExportable]
 	[System.ComponentModel.Browsable(false)]
 	[System.ComponentModel.Category("Symbology3D")]
+	public float SizePixel { get; set; } = 3f;
+
+	[Obsolete]
+	[PropGrid]
+	[NotExportable]
+	[System.ComponentModel.Browsable(false)]
+	[System.ComponentModel.Category("Symbology3D")]
 	public bool Shading { get; set; } = true;
 
 	[Obsolete]

@@ -207,6 +207,15 @@ namespace QUARONEX.LibViewer.Layer
             return extent;
         }
 
+        /// <summary>
+        /// The URL when the map position lies on this layer's label; otherwise null.
+        /// </summary>
+        public string GetUrlAtPoint(QUARONEX.LibGo.Vector.DVector2 mapPos, DrawMapInfo mapInfo)
+        {
+            QUARONEX.LibGo.Vector.Extent extent = GetLabelBoundings(mapInfo);
+            return extent.isPointInside(mapPos) ? url : null;
+        }
+
         #region Export
 
         public override XmlNode ExportGraphicsToKml(KmlExport kmlExport)

@@ -542,6 +542,68 @@ namespace QUARONEX.LibViewer.Layer
             }
         }
 
+        /// <summary>
+        /// Moves the symbols of the points apart: each point gets a leader line from its anchor to
+        /// a new symbol position in a row above or below, a column left or right of the group, or
+        /// on a circle around it. All changes form one undo operation.
+        /// </summary>
+        public static void DisentangleLayers(IEnumerable<PointLayer> layers, DisentangleType type, IMapControl mapControl)
+        {
+            var points = layers.Where(l => l.AllowDisentangle && l.Point != null).ToList();
+            if (points.Count == 0)
+                return;
+            var main = mapControl.Main;
+            Extent extent = Extent.Empty;
+            foreach (var p in points)
+                extent.Include(p.Point.Vec2);
+            // Symbols are set 40 pixels apart, or spread over the group's own size without a map.
+            double step = mapControl is MapControl mc ? 40 * mc.MapInfo.CellSize.X : Math.Max(Math.Max(extent.Width, extent.Height) / points.Count, 1);
+            DVector2 center = extent.Center;
+            switch (type)
+            {
+                case DisentangleType.Top:
+                case DisentangleType.Bottom:
+                    points.Sort((a, b) => a.Point.X.CompareTo(b.Point.X));
+                    break;
+                case DisentangleType.Left:
+                case DisentangleType.Right:
+                    points.Sort((a, b) => b.Point.Y.CompareTo(a.Point.Y));
+                    break;
+                default:
+                    points.Sort((a, b) => Math.Atan2(a.Point.Y - center.Y, a.Point.X - center.X).CompareTo(Math.Atan2(b.Point.Y - center.Y, b.Point.X - center.X)));
+                    break;
+            }
+            double radius = Math.Max(Math.Max(extent.Width, extent.Height) / 2, step * points.Count / (2 * Math.PI)) + 2 * step;
+            main.UndoRedoManager.StartOperation();
+            try
+            {
+                for (int i = 0; i < points.Count; i++)
+                {
+                    var layer = points[i];
+                    DVector2 anchor = layer.Point.Vec2;
+                    double offset = (i - (points.Count - 1) / 2.0) * step;
+                    DVector2 target = type switch
+                    {
+                        DisentangleType.Top => new DVector2(center.X + offset, extent.Max.Y + 2 * step),
+                        DisentangleType.Bottom => new DVector2(center.X + offset, extent.Min.Y - 2 * step),
+                        DisentangleType.Left => new DVector2(extent.Min.X - 2 * step, center.Y - offset),
+                        DisentangleType.Right => new DVector2(extent.Max.X + 2 * step, center.Y - offset),
+                        _ => new DVector2(center.X + radius * Math.Cos(2 * Math.PI * i / points.Count), center.Y + radius * Math.Sin(2 * Math.PI * i / points.Count)),
+                    };
+                    DGeometry oldGeometry = layer.Geometry;
+                    layer.Geometry = new DPolyline(System.Collections.Immutable.ImmutableArray.Create(anchor, target), layer.Geometry.SpatRef);
+                    layer.disentangle = true;
+                    main.UndoRedoManager.AddUndo(new QUARONEX.LibGo.UndoRedo.GeometryChangeOperation(layer, layer.Geometry, oldGeometry));
+                    layer.UpdatePropertyVisibility();
+                }
+            }
+            finally
+            {
+                main.UndoRedoManager.StopOperation();
+            }
+            main.RefreshMaps(MapRefresh.Selection | MapRefresh.Foreground);
+        }
+
         private void OnDisentangleOff(object sender, EventArgs e)
         {
             // The change goes through the undo system by property name, so the string must match a

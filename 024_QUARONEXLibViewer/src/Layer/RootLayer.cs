@@ -210,7 +210,37 @@ namespace QUARONEX.LibViewer.Layer
 			{
 				return parentManager.RootLayer.GetLightSettings();
 			}
-			return QUARONEX.LibGo.Drawing.LightSettings.CreateDefaults();
+			return lightSettings;
+		}
+
+		private QUARONEX.LibGo.Drawing.LightSettings lightSettings = QUARONEX.LibGo.Drawing.LightSettings.CreateDefaults();
+
+		/// <summary>
+		/// The sun angles are computed from <see cref="LightDirectionDate" /> instead of taken from
+		/// azimuth and elevation.
+		/// </summary>
+		public bool LightDirectionFromDateTime
+		{
+			get => lightSettings.fromDate;
+			set => lightSettings.fromDate = value;
+		}
+
+		public DateTime LightDirectionDate
+		{
+			get => lightSettings.date;
+			set => lightSettings.date = value;
+		}
+
+		public double LightDirectionAzimuth
+		{
+			get => lightSettings.azimuth;
+			set => lightSettings.azimuth = value;
+		}
+
+		public double LightDirectionElevation
+		{
+			get => lightSettings.elevation;
+			set => lightSettings.elevation = value;
 		}
 
 	}
