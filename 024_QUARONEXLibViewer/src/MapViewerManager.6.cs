@@ -876,7 +876,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                     }
 
                     RasterInformation mosaicInfo = RasterCreator.GetMosaicInformation(virtualItems, 1,
-                        RasterPixelType.Float32, cachePool.Resource.CatalogNoDataValue, targetSpatRef,
+                        RasterPixelType.PT_FLOAT, cachePool.Resource.CatalogNoDataValue, targetSpatRef,
                         out List<RasterCatalogRectangle> catalogRectangles);
 
                     ManagedRasterLevels mosaicLevels = ManagedRasterLevels.Create(MosaicRasterReader.CreateMosaicRasterReader(

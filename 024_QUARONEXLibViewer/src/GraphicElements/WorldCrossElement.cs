@@ -53,7 +53,7 @@ namespace QUARONEX.LibViewer.GraphicElements
                 // 0.2 give 1.0.
                 var factor = 0.5f * size * view.GetToPixelFactor(xPoint);
                 var msd = new MaterialShaderData(Symbology.LinePen.GetMainColor().ToColor4());
-                view.Content.DrawPoint(view, context, PointType.vCross,
+                view.Content.DrawPoint(view, context, PointType.Cross,
                     view.EffectMode.NoShadowOrViewshed(), xPoint, factor, in msd);
             }
         }

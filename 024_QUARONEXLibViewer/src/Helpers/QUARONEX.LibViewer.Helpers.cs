@@ -189,6 +189,35 @@ public sealed class SketchStepManager
 	}
 
 	/// <summary>
+	/// The line through the steps, following each step's traced LinePart where it has one; with
+	/// closed the first point is repeated at the end (three clicks give four points). Null with
+	/// fewer than two points.
+	/// </summary>
+	public DLine? ConstructLine(bool closed, ISpatRef spatRef, bool zAware)
+	{
+		List<DVector3> points = new List<DVector3>();
+		foreach (SketchStep step in this.Steps)
+		{
+			if (step.LinePart != null)
+			{
+				// The part starts at the previous step's position, which is already in the list.
+				int first = points.Count > 0 ? 1 : 0;
+				for (int i = first; i < step.LinePart.PointCount; i++)
+					points.Add(step.LinePart.getV3(i));
+			}
+			else
+			{
+				points.Add(step.BestSnapPosition);
+			}
+		}
+		if (points.Count < 2)
+			return null;
+		if (closed)
+			points.Add(points[0]);
+		return new DLine(points, spatRef, zAware);
+	}
+
+	/// <summary>
 	/// A step with a LinePart contributes both ends of that part. A step without one contributes
 	/// its own snap position only if the next step has no LinePart either, since that next part
 	/// would start at this point anyway.

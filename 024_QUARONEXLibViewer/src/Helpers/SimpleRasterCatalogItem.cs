@@ -541,7 +541,7 @@ public class SimpleRasterCatalogItem : RasterCatalogItem, IProperties, ICanUndoR
 		int bandCount = -1;
 		_ = XmlHelper.importOptionalAttribute(importSettings, xmlNode, "BandCount", ref bandCount, errorLogger);
 
-		RasterPixelType pixelType = RasterPixelType.None;
+		RasterPixelType pixelType = RasterPixelType.PT_UNKNOWN;
 		_ = XmlHelper.importOptionalAttribute(importSettings, xmlNode, "PixelType", ref pixelType, errorLogger);
 		double? noDataValue = null;
 		double noDataVal = 0;
@@ -554,7 +554,7 @@ public class SimpleRasterCatalogItem : RasterCatalogItem, IProperties, ICanUndoR
 		// Raster info is rebuilt from the file only if every description field is present and
 		// valid; otherwise both it and the band stats stay null and the item is built from the
 		// file path alone.
-		if (extent != null && width > 0 && height > 0 && bandCount > 0 && pixelType != RasterPixelType.None)
+		if (extent != null && width > 0 && height > 0 && bandCount > 0 && pixelType != RasterPixelType.PT_UNKNOWN)
 		{
 			bandStats = RasterInfoAndStats.ImportBandStats(importSettings, xmlNode, bandCount, errorLogger);
 			rasterInfo = new(width, height, pixelType, noDataValue, bandCount, extent.Extent, extent.SpatRef);

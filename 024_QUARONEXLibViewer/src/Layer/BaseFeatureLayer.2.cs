@@ -170,7 +170,7 @@ namespace QUARONEX.LibViewer.Layer
             propbag[nameof(ShowLabel3D)].Category = "Labeling3D";
             propbag[nameof(LabelPlacement3D)].Category = "Labeling3D";
             propbag[nameof(LabelExpression)].setAttribute(new FeatureLayerColumnsAttribute(this));
-            var rl = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.Off, PathDirectionComputationMode.ParallelWhenReversed, PathDirectionComputationMode.OnlyParallelStrokeWithoutName);
+            var rl = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.None, PathDirectionComputationMode.ParallelWhenReversed, PathDirectionComputationMode.OnlyParallelStrokeWithoutName);
             propbag[nameof(RotateLabelsMode)].setListConverter(rl);
 
             propbag[nameof(UniqueValueSymbols)].SetAttribute(new UniqueValueSymbolsComputerAttribute(this));
@@ -187,8 +187,8 @@ namespace QUARONEX.LibViewer.Layer
             }
             propbag[nameof(RendererType)].setListConverter(LocalizedEnums.Default.GetEnumLocalization<FeatureRendererType>().GetRestrictedList(renderertypes));
             var placementMods = new List<LabelPlacementMode>();
-            placementMods.Add(LabelPlacementMode.Normal);
-            if (ShapeType.ToDimension() >= 2) placementMods.Add(LabelPlacementMode.FitPolygon);
+            placementMods.Add(LabelPlacementMode.Default);
+            if (ShapeType.ToDimension() >= 2) placementMods.Add(LabelPlacementMode.RotatedInsidePolygon);
             if (ShapeType.ToDimension() >= 1) placementMods.Add(LabelPlacementMode.AlongLines);
             propbag[nameof(LabelPlacementMode)].setListConverter(LocalizedEnums.Default.GetEnumLocalization<LabelPlacementMode>().GetRestrictedList(placementMods));
             propbag[nameof(VectorLine)].SetAttribute(new SymbologyListsAttribute(Main.SymbolLists));
@@ -480,7 +480,7 @@ namespace QUARONEX.LibViewer.Layer
                     return true;
             }
 
-            if (AdditionalScaling != AdditionalScalingType.NoScaling)
+            if (AdditionalScaling != AdditionalScalingType.Off)
             {
                 var expr = additionalScalingField.GetExpression();
                 if (expr != null && expr.ReferencesColumn(dataColumn))
@@ -1021,7 +1021,7 @@ namespace QUARONEX.LibViewer.Layer
                                 // FitPolygon placement is passed as a flag. Any other mode uses
                                 // normal placement, including the alignment chosen per feature
                                 // type in the constructor.
-                                labelManager.TryAddLabel(geom, OneLabelPerFeature, true, true, AllowLabelShifting, LabelPlacementMode == LabelPlacementMode.FitPolygon, FitInsidePolygonMode, text, sym.Labeling, dpifactor, transparency);
+                                labelManager.TryAddLabel(geom, OneLabelPerFeature, true, true, AllowLabelShifting, LabelPlacementMode == LabelPlacementMode.RotatedInsidePolygon, FitInsidePolygonMode, text, sym.Labeling, dpifactor, transparency);
                             }
                         }
                     }
@@ -1366,7 +1366,7 @@ namespace QUARONEX.LibViewer.Layer
             // Alt while double-clicking a point layer edits the map symbol part directly.
             if (symbPropType == SymbologyPropertyType.PointMapSymbol && CurrentKeyState.IsAltPressed())
             {
-                symbolPart = interact3D ? SymbologyPart.PointMapSymbol3D : SymbologyPart.PointMapSymbol;
+                symbolPart = interact3D ? SymbologyPart.PointSymbol3D : SymbologyPart.PointSymbol;
             }
             else
             {
@@ -1567,7 +1567,7 @@ namespace QUARONEX.LibViewer.Layer
                 propbag[nameof(ClassBreakSymbols)].Browsable = alwaysBrowsable && rendererType == FeatureRendererType.ClassBreaks && !string.IsNullOrEmpty(classBreakRendererField);
 
                 propbag[nameof(AdditionalRotationField)].Browsable = alwaysBrowsable && AdditionalRotation;
-                propbag[nameof(AdditionalScalingField)].Browsable = alwaysBrowsable && AdditionalScaling != AdditionalScalingType.NoScaling;
+                propbag[nameof(AdditionalScalingField)].Browsable = alwaysBrowsable && AdditionalScaling != AdditionalScalingType.Off;
 
                 propbag[nameof(ShiftVectorXField)].Browsable = propbag[nameof(ShiftVectorYField)].Browsable = alwaysBrowsable && rendererType == FeatureRendererType.ShiftVector;
                 propbag[nameof(EllipseXAxisField)].Browsable = propbag[nameof(EllipseYAxisField)].Browsable = propbag[nameof(EllipseRotationField)].Browsable = alwaysBrowsable && rendererType == FeatureRendererType.Ellipse;
@@ -2245,7 +2245,7 @@ namespace QUARONEX.LibViewer.Layer
             {
                 // Placement modes that need more dimensions than the geometry has are ignored.
                 // FitPolygon needs areas, AlongLines needs lines or areas.
-                if ((value == LabelPlacementMode.FitPolygon && ShapeType.ToDimension() < 2) || (value == LabelPlacementMode.AlongLines && ShapeType.ToDimension() < 1))
+                if ((value == LabelPlacementMode.RotatedInsidePolygon && ShapeType.ToDimension() < 2) || (value == LabelPlacementMode.AlongLines && ShapeType.ToDimension() < 1))
                     return;
                 labelPlacementMode = value;
             }
@@ -2259,7 +2259,7 @@ namespace QUARONEX.LibViewer.Layer
         public bool DrawLabelsAlongLines
         {
             get { return labelPlacementMode == LabelPlacementMode.AlongLines; }
-            set { labelPlacementMode = value ? LabelPlacementMode.AlongLines : LabelPlacementMode.Normal; }
+            set { labelPlacementMode = value ? LabelPlacementMode.AlongLines : LabelPlacementMode.Default; }
         }
 
         [PropGrid]
@@ -2269,9 +2269,9 @@ namespace QUARONEX.LibViewer.Layer
         [Obsolete("Old Property")]
         public bool TryFitLabelIntoPolygon
         {
-            get { return labelPlacementMode == LabelPlacementMode.FitPolygon; }
+            get { return labelPlacementMode == LabelPlacementMode.RotatedInsidePolygon; }
             // Setting false leaves the current mode untouched. Only true changes it.
-            set { if (value) labelPlacementMode = LabelPlacementMode.FitPolygon; }
+            set { if (value) labelPlacementMode = LabelPlacementMode.RotatedInsidePolygon; }
         }
 
         [PropGrid]
@@ -2281,8 +2281,8 @@ namespace QUARONEX.LibViewer.Layer
         [Obsolete("Old Property")]
         public bool TryFitLabelIntoPolygonOnlyIfWithin
         {
-            get { return (FitInsidePolygonMode & FitLabelMode.OnlyIfWithinPolygon) != 0; }
-            set { FitInsidePolygonMode = value ? FitLabelMode.OnlyIfWithinPolygon : FitLabelMode.Normal; }
+            get { return (FitInsidePolygonMode & FitLabelMode.CheckContainment) != 0; }
+            set { FitInsidePolygonMode = value ? FitLabelMode.CheckContainment : FitLabelMode.Off; }
         }
 
         /// <summary>The distance between a point/label</summary>
@@ -2306,7 +2306,7 @@ namespace QUARONEX.LibViewer.Layer
 
         [PropGrid]
         [Category("Labeling")]
-        public FitLabelMode FitInsidePolygonMode { get; set; } = FitLabelMode.OnlyIfWithinPolygon;
+        public FitLabelMode FitInsidePolygonMode { get; set; } = FitLabelMode.CheckContainment;
 
         [PropGrid]
         [Category("Labeling")]

@@ -580,7 +580,7 @@ namespace QUARONEX.LibViewer.Layer
             var rt = projectedResampleType;
             // Direct pixel value mode must show real values, so resampling is forced to nearest
             // neighbour.
-            if (this.RendererType == QUARONEX.LibGo.Drawing.Raster.Helpers.RendererType.DirectPixValueMode)
+            if (this.RendererType == QUARONEX.LibGo.Drawing.Raster.Helpers.RendererType.Direct)
                 rt = ResamplingTypes.NearestNeighbor;
             currentProjectedResampleType = rt;
 

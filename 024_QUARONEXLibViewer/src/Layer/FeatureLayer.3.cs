@@ -67,7 +67,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	[NotExportable]
 	[System.ComponentModel.Browsable(false)]
 	[System.ComponentModel.Category("Symbology3D")]
-	public PointType PointType { get; set; } = PointType.Cube;
+	public PointType PointType { get; set; } = PointType.Box;
 
 	[Obsolete]
 	[PropGrid]
@@ -676,12 +676,12 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	{
 		// Only one top-right overlay is drawn; converted geometry takes precedence over Z-aware.
 		if (featureTable.GeometryWasConverted)
-			icon.DrawOverlayIcon(ResLibViewerImages.overlay3D, OverlayIconPosition.TopRigth, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+			icon.DrawOverlayIcon(ResLibViewerImages.overlay3D, OverlayIconPosition.TopRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 		else if (ZAware)
-			icon.DrawOverlayIcon(ResLibViewerImages.overlayZAware, OverlayIconPosition.TopRigth, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+			icon.DrawOverlayIcon(ResLibViewerImages.overlayZAware, OverlayIconPosition.TopRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 
 		if (Editing)
-			icon.DrawOverlayIcon(ResLibViewerImages.EditingStarted, OverlayIconPosition.BottomRigth, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+			icon.DrawOverlayIcon(ResLibViewerImages.EditingStarted, OverlayIconPosition.BottomRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 		if (IsCurrentlyFiltered)
 			icon.DrawOverlayIcon(ResLibViewerImages.Filter_11x, OverlayIconPosition.TopLeft, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 	}

@@ -59,8 +59,8 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
     {
         // Kept for older settings. Any mode other than NotVisible reads as true, so a round trip
         // through this bool turns every visible mode into ExactlyMatch.
-        get => DrawLinesMode != DrawSymbolMode.NotVisible;
-        set => DrawLinesMode = value ? DrawSymbolMode.ExactlyMatch : DrawSymbolMode.NotVisible;
+        get => DrawLinesMode != DrawSymbolMode.Off;
+        set => DrawLinesMode = value ? DrawSymbolMode.On : DrawSymbolMode.Off;
     }
 
     [PropGridAttribute]
@@ -86,8 +86,8 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
     {
         // Kept for older settings. Any mode other than NotVisible reads as true, so setting true
         // always stores ExactlyMatch and drops any other visible mode.
-        get => DrawPointsMode != DrawSymbolMode.NotVisible;
-        set => DrawPointsMode = value ? DrawSymbolMode.ExactlyMatch : DrawSymbolMode.NotVisible;
+        get => DrawPointsMode != DrawSymbolMode.Off;
+        set => DrawPointsMode = value ? DrawSymbolMode.On : DrawSymbolMode.Off;
     }
 
     [PropGridAttribute]

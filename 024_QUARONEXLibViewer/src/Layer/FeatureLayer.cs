@@ -181,17 +181,17 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 
 	public override IEnumerable<SymbologyPart> GetClassBreakSymbologyParts()
 	{
-		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.NoDrawing, DrawLinesMode > DrawSymbolMode.NoDrawing, ZValueModeExtrusion > ExtrusionHeightMode.NoHeight, ExtrusionWidthMode != 0);
+		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.Off, DrawLinesMode > DrawSymbolMode.Off, ZValueModeExtrusion > ExtrusionHeightMode.Off, ExtrusionWidthMode != 0);
 	}
 
 	public override IEnumerable<SymbologyPart> GetUniqueValueSymbologyParts()
 	{
-		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.NoDrawing, DrawLinesMode > DrawSymbolMode.NoDrawing, ZValueModeExtrusion > ExtrusionHeightMode.NoHeight, ExtrusionWidthMode != 0);
+		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.Off, DrawLinesMode > DrawSymbolMode.Off, ZValueModeExtrusion > ExtrusionHeightMode.Off, ExtrusionWidthMode != 0);
 	}
 
 	public override IEnumerable<SymbologyPart> GetSymbologyParts()
 	{
-		return Symbology.GetSymbologyParts(symbPropType, Symbology.ShowLabel, UseSymbology3D, Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.NoDrawing, DrawLinesMode > DrawSymbolMode.NoDrawing, ZValueModeExtrusion > ExtrusionHeightMode.NoHeight, ExtrusionWidthMode != 0);
+		return Symbology.GetSymbologyParts(symbPropType, Symbology.ShowLabel, UseSymbology3D, Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.Off, DrawLinesMode > DrawSymbolMode.Off, ZValueModeExtrusion > ExtrusionHeightMode.Off, ExtrusionWidthMode != 0);
 	}
 
 	protected FeatureTable featureTable => featureTableUsage?.Resource;

@@ -528,11 +528,11 @@ namespace QUARONEX.LibViewer.Layer
                 // disabled.
                 if (Main.HasProperMapScale && Main.AppConfig.IsExtensionEnabled("AddData") == false)
                 {
-                    BitmapHelpers.DrawOverlayIcon(icon, ResLibViewerImages.asterisk, OverlayIconPosition.LowerRight, GuiHelpers.DpiScaling);
+                    BitmapHelpers.DrawOverlayIcon(icon, ResLibViewerImages.asterisk, OverlayIconPosition.BottomRight, GuiHelpers.DpiScaling);
                 }
                 if (this is GraphicsElementLayer layer && layer.Selectable == false)
                 {
-                    BitmapHelpers.DrawOverlayIcon(icon, ResLibViewerImages.NotSelectable , OverlayIconPosition.UpperLeft, GuiHelpers.DpiScaling);
+                    BitmapHelpers.DrawOverlayIcon(icon, ResLibViewerImages.NotSelectable , OverlayIconPosition.TopLeft, GuiHelpers.DpiScaling);
                 }
             }
         }

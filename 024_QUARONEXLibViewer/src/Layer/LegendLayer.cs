@@ -282,9 +282,9 @@ public sealed class LegendLayer : GraphicsElementLayer
 		if (selectFromTreeForm.ShowDialogEx() == DialogResult.OK)
 		{
 			List<BaseLayer> list = selectFromTreeForm.SelectedObjects.Cast<BaseLayer>().ToList();
-			if (list.Any((BaseLayer l) => l is RasterLayer rasterLayer && rasterLayer.RendererType == RendererType.MultibandColorRendering && rasterLayer.StretchStatsType == StretchStatsType.MinMaxFromVisibleArea))
+			if (list.Any((BaseLayer l) => l is RasterLayer rasterLayer && rasterLayer.RendererType == RendererType.Direct && rasterLayer.StretchStatsType == StretchStatsType.AreaOfView))
 			{
-				MessageBoxEx.Show(ResLayerProperties.StretchType_DisplayName + " = " + LocalizedEnums.Default.GetText(StretchStatsType.MinMaxFromVisibleArea) + ": " + ResLibViewerStrings.Not_supported_, ResLibViewerStrings.Not_supported_, MessageBoxExButtons.OK, MessageBoxExIcon.Exclamation);
+				MessageBoxEx.Show(ResLayerProperties.StretchType_DisplayName + " = " + LocalizedEnums.Default.GetText(StretchStatsType.AreaOfView) + ": " + ResLibViewerStrings.Not_supported_, ResLibViewerStrings.Not_supported_, MessageBoxExButtons.OK, MessageBoxExIcon.Exclamation);
 			}
 			return list;
 		}
@@ -340,17 +340,17 @@ public sealed class LegendLayer : GraphicsElementLayer
 				{
 					continue;
 				}
-				if (rasterLayer.RendererType == RendererType.Colorized || rasterLayer.RendererType == RendererType.Contour || rasterLayer.RendererType == RendererType.Slope)
+				if (rasterLayer.RendererType == RendererType.Classified || rasterLayer.RendererType == RendererType.ContourLevels || rasterLayer.RendererType == RendererType.SlopeLevels)
 				{
-					ClassBreakColors classBreakColors = ((rasterLayer.RendererType == RendererType.Contour) ? layer.Main.ContourClassBreakColors : ((rasterLayer.RendererType != RendererType.Slope) ? rasterLayer.ClassBreakColors : layer.Main.SlopeClassBreakColors));
+					ClassBreakColors classBreakColors = ((rasterLayer.RendererType == RendererType.ContourLevels) ? layer.Main.ContourClassBreakColors : ((rasterLayer.RendererType != RendererType.SlopeLevels) ? rasterLayer.ClassBreakColors : layer.Main.SlopeClassBreakColors));
 					num += (double)classBreakColors.ClassCount;
 				}
-				else if (rasterLayer.RendererType == RendererType.UniqueValues)
+				else if (rasterLayer.RendererType == RendererType.UniqueValue)
 				{
 					UniqueValueColors uniqueValueColors = rasterLayer.UniqueValueColors;
 					num += (double)uniqueValueColors.ColorCount;
 				}
-				else if (rasterLayer.RendererType == RendererType.MultibandColorRendering && rasterLayer.StretchStatsType == StretchStatsType.MinMaxFromFullyLoadedRaster)
+				else if (rasterLayer.RendererType == RendererType.Direct && rasterLayer.StretchStatsType == StretchStatsType.Dataset)
 				{
 					num += (double)ColorRampStepCount;
 				}
@@ -533,9 +533,9 @@ public sealed class LegendLayer : GraphicsElementLayer
 						num4++;
 						num5 = 0;
 					}
-					if (rasterLayer.RendererType == RendererType.Colorized || rasterLayer.RendererType == RendererType.Contour || rasterLayer.RendererType == RendererType.Slope)
+					if (rasterLayer.RendererType == RendererType.Classified || rasterLayer.RendererType == RendererType.ContourLevels || rasterLayer.RendererType == RendererType.SlopeLevels)
 					{
-						ClassBreakColors classBreakColors = ((rasterLayer.RendererType == RendererType.Contour) ? layer.Main.ContourClassBreakColors : ((rasterLayer.RendererType != RendererType.Slope) ? rasterLayer.ClassBreakColors : layer.Main.SlopeClassBreakColors));
+						ClassBreakColors classBreakColors = ((rasterLayer.RendererType == RendererType.ContourLevels) ? layer.Main.ContourClassBreakColors : ((rasterLayer.RendererType != RendererType.SlopeLevels) ? rasterLayer.ClassBreakColors : layer.Main.SlopeClassBreakColors));
 						List<ClassBreakColor> classBreaks = classBreakColors.GetClassBreaks();
 						for (int j = 0; j < classBreaks.Count; j++)
 						{
@@ -561,7 +561,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 						}
 						continue;
 					}
-					if (rasterLayer.RendererType == RendererType.UniqueValues)
+					if (rasterLayer.RendererType == RendererType.UniqueValue)
 					{
 						foreach (KeyValuePair<double, ColorWithName> item2 in rasterLayer.UniqueValueColors.EnumerateSorted())
 						{
@@ -587,7 +587,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 					// Multiband rasters get a colour ramp only when their stretch comes from the
 					// fully loaded raster. Any other raster renderer lists just the layer name,
 					// which matches what getRowCount counts.
-					if (rasterLayer.RendererType != RendererType.MultibandColorRendering || rasterLayer.StretchStatsType != StretchStatsType.MinMaxFromFullyLoadedRaster)
+					if (rasterLayer.RendererType != RendererType.Direct || rasterLayer.StretchStatsType != StretchStatsType.Dataset)
 					{
 						continue;
 					}
@@ -879,9 +879,9 @@ public sealed class LegendLayer : GraphicsElementLayer
 						num4++;
 						num5 = 0;
 					}
-					if (rasterLayer.RendererType == RendererType.Colorized || rasterLayer.RendererType == RendererType.Contour || rasterLayer.RendererType == RendererType.Slope)
+					if (rasterLayer.RendererType == RendererType.Classified || rasterLayer.RendererType == RendererType.ContourLevels || rasterLayer.RendererType == RendererType.SlopeLevels)
 					{
-						ClassBreakColors classBreakColors = ((rasterLayer.RendererType == RendererType.Contour) ? layer.Main.ContourClassBreakColors : ((rasterLayer.RendererType != RendererType.Slope) ? rasterLayer.ClassBreakColors : layer.Main.SlopeClassBreakColors));
+						ClassBreakColors classBreakColors = ((rasterLayer.RendererType == RendererType.ContourLevels) ? layer.Main.ContourClassBreakColors : ((rasterLayer.RendererType != RendererType.SlopeLevels) ? rasterLayer.ClassBreakColors : layer.Main.SlopeClassBreakColors));
 						List<ClassBreakColor> classBreaks = classBreakColors.GetClassBreaks();
 						for (int j = 0; j < classBreaks.Count; j++)
 						{
@@ -898,7 +898,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 						}
 					}
 					}
-					else if (rasterLayer.RendererType == RendererType.UniqueValues)
+					else if (rasterLayer.RendererType == RendererType.UniqueValue)
 					{
 						foreach (KeyValuePair<double, ColorWithName> item2 in rasterLayer.UniqueValueColors.EnumerateSorted())
 						{
@@ -914,7 +914,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 							}
 						}
 					}
-					else if (rasterLayer.RendererType == RendererType.MultibandColorRendering && rasterLayer.StretchStatsType == StretchStatsType.MinMaxFromFullyLoadedRaster)
+					else if (rasterLayer.RendererType == RendererType.Direct && rasterLayer.StretchStatsType == StretchStatsType.Dataset)
 					{
 						using BaseRasterRender baseRasterRender = rasterLayer.CreateRasterRenderer(rasterLayer.ProjectedLevels.GetFullRaster(), rasterLayer.ProjectedLevels, rasterLayer.NoDataColorValue, returnUnchangedIfNoNoDataValue: false);
 						MinMax? usedMinMax = baseRasterRender.GetUsedMinMax();

@@ -642,11 +642,11 @@ namespace QUARONEX.LibViewer.Layer
             {
                 // The viewshed overlay takes precedence over the Z-aware overlay. View-point
                 // layers never get the Z-aware overlay.
-                icon.DrawOverlayIcon(ResLibViewerImages.ViewShedLayerIcon, OverlayIconPosition.LowerRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+                icon.DrawOverlayIcon(ResLibViewerImages.ViewShedLayerIcon, OverlayIconPosition.BottomRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
             }
             else if (isZAware && !(this is ViewPointLayer))
             {
-                icon.DrawOverlayIcon(ResLibViewerImages.overlayZAware, OverlayIconPosition.UpperLeft, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+                icon.DrawOverlayIcon(ResLibViewerImages.overlayZAware, OverlayIconPosition.TopLeft, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
             }
             this.AddOverlayIcon(icon);
             this.NodeIcon = new QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing.ImageIconDrawer(icon);

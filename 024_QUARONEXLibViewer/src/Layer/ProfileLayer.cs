@@ -369,7 +369,7 @@ namespace QUARONEX.LibViewer.Layer
                 // A local value range is offered only for single-band rasters that are not
                 // Float64. When it is not allowed, localRange is forced off here, and the
                 // LocalRange setter then ignores every later assignment.
-                allowLocalRange = !isColored && ProfileData.Raster.PixelType != RasterPixelType.Float64;
+                allowLocalRange = !isColored && ProfileData.Raster.PixelType != RasterPixelType.PT_DOUBLE;
                 if (!allowLocalRange)
                     localRange = false;
 

@@ -103,8 +103,8 @@ namespace QUARONEX.LibViewer.Layer
                         // the 0 to 255 range and the default four-band mapping. A source that is
                         // already a BinaryStorageImage is always re-rendered in this branch.
                         if (RasterInfo.PixelType != Raster.RasterPixelType.RGB
-                            || rendererType != RendererType.BaseImage
-                            || stretchType != Data.Raster.Algorithms.StretchType.NoStretching
+                            || rendererType != RendererType.Direct
+                            || stretchType != Data.Raster.Algorithms.StretchType.None
                             || backGroundTolerance > 0
                             || (((backGroundValue >= 0 && backGroundValue <= 255)) || !QUARONEX.LibGo.Raster.RasterHelpers.IsDefaultMapping(BandMapping, 4))
                             || RasterLevels.RasterReaderWriter.ReaderType == Data.Raster.RasterReaderType.BinaryStorageImage
@@ -150,8 +150,8 @@ namespace QUARONEX.LibViewer.Layer
                                 {
                                     switch (RasterInfo.PixelType)
                                     {
-                                        case RasterPixelType.Float32:
-                                        case RasterPixelType.Float64:
+                                        case RasterPixelType.PT_FLOAT:
+                                        case RasterPixelType.PT_DOUBLE:
                                             {
                                                 // For float data the stored ZFP settings must meet
                                                 // or beat the requested tolerance in every band.
@@ -189,7 +189,7 @@ namespace QUARONEX.LibViewer.Layer
                                         // when compression is on. Other data formats are always
                                         // copied uncompressed.
                                         var sf = bi.DataFormat == RasterStoredObjectDataFormat.TileMemory as RasterStoredObjectDataFormat?
-                                                                ? (packAndGoLayerSettings.Compress ? CompressionType.Deflate : CompressionType.None) as CompressionType?
+                                                                ? (packAndGoLayerSettings.Compress ? CompressionType.DeflateOptimal : CompressionType.None) as CompressionType?
                                                                 : CompressionType.None
                                                                 ;
                                         // The constructor writes the copy into the target storage
@@ -244,7 +244,7 @@ namespace QUARONEX.LibViewer.Layer
                                 , exportRpcParameters
                                 , packAndGoSettings.GetBinaryStorageUsageOffer()
                                 , newName
-                                , CompressionType.Deflate
+                                , CompressionType.DeflateOptimal
                                 , imageTileEncoder
                                 );
                 }
@@ -283,7 +283,7 @@ namespace QUARONEX.LibViewer.Layer
                                 object[] creationOptions = null;
                                 if (packAndGoLayerSettings.Compress)
                                 {
-                                    if (inRaster.PixelType == RasterPixelType.Float32 || inRaster.PixelType == RasterPixelType.Float64)
+                                    if (inRaster.PixelType == RasterPixelType.PT_FLOAT || inRaster.PixelType == RasterPixelType.PT_DOUBLE)
                                     {
                                         if (packAndGoLayerSettings.ZfpTolerance > 0)
                                         {
@@ -297,7 +297,7 @@ namespace QUARONEX.LibViewer.Layer
 
                                 // Deflate is passed by its enum name. An empty string means no
                                 // compression.
-                                options = new Data.Raster.RasterCreationOptions(packAndGoLayerSettings.Compress ? CompressionType.Deflate.ToString() : "", true, creationOptions);
+                                options = new Data.Raster.RasterCreationOptions(packAndGoLayerSettings.Compress ? CompressionType.DeflateOptimal.ToString() : "", true, creationOptions);
                             }
                             else
                                 options = new Data.Raster.RasterCreationOptions("", true, new object[] { });
@@ -386,7 +386,7 @@ namespace QUARONEX.LibViewer.Layer
                                 }
                                 else if (packAndGoSettings.IsBinaryStorage)
                                 {
-                                    outRaster.RasterReaderWriter.CreatePyramid(packAndGoSettings.ProcessInfo, new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NearestNeighbor : Data.Raster.PyramidResampleType.Average, "", editable: false, useHierarchicalApproach: false));
+                                    outRaster.RasterReaderWriter.CreatePyramid(packAndGoSettings.ProcessInfo, new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NEAREST : Data.Raster.PyramidResampleType.AVERAGE, "", editable: false, useHierarchicalApproach: false));
                                 }
                             }
                         }
@@ -402,7 +402,7 @@ namespace QUARONEX.LibViewer.Layer
                     if (!packAndGoSettings.IsBinaryStorage)
                     {
                         // make self computed stats of all bands
-                        using (var newReader = Data.Raster.RasterCreator.OpenRasterReader(newFileName, false, new Data.Raster.AlwaysCreatePyramid(new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NearestNeighbor : Data.Raster.PyramidResampleType.Average, "", editable: false, useHierarchicalApproach: false))))
+                        using (var newReader = Data.Raster.RasterCreator.OpenRasterReader(newFileName, false, new Data.Raster.AlwaysCreatePyramid(new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NEAREST : Data.Raster.PyramidResampleType.AVERAGE, "", editable: false, useHierarchicalApproach: false))))
                         {
                             for (int i = 0; i < newReader.Info.BandCount; i++)
                                 newReader.TryGetBandStats(packAndGoSettings.ProcessInfo, i, true, true, Data.Raster.GetStatsMode.BlockStats);
@@ -425,8 +425,8 @@ namespace QUARONEX.LibViewer.Layer
                     // with a straight band mapping.
                     backGroundValue = -99999;
                     backGroundTolerance = 0;
-                    rendererType = RendererType.BaseImage;
-                    stretchType = Data.Raster.Algorithms.StretchType.NoStretching;
+                    rendererType = RendererType.Direct;
+                    stretchType = Data.Raster.Algorithms.StretchType.None;
                     stretchFunctions = new Data.Raster.Algorithms.Helpers.RasterTransferFunctions(Enumerable.Range(0, bandCountForPacking)
                             .Select(p => new Data.Raster.Algorithms.Helpers.BandTransferFunction(new QUARONEX.LibGo.Vector.DVector2(0, 0), new QUARONEX.LibGo.Vector.DVector2(255, 1))).ToArray()
                             );
@@ -435,17 +435,17 @@ namespace QUARONEX.LibViewer.Layer
                     BandMapping[2] = 2;
                     BandMapping[3] = 3;
                 }
-                else if (!orthoRectifyModified && stretchStatsType == StretchStatsType.ImageFirst)
+                else if (!orthoRectifyModified && stretchStatsType == StretchStatsType.Dataset)
                 {
-                    if (stretchType == Data.Raster.Algorithms.StretchType.StandardDeviationStretch
-                            || stretchType == Data.Raster.Algorithms.StretchType.MinMaxStretch)
+                    if (stretchType == Data.Raster.Algorithms.StretchType.StandardDeviation
+                            || stretchType == Data.Raster.Algorithms.StretchType.MinMax)
                     {
                         // starch fuctions have to be saved explizitly
                         var bandFunctionSettings = new BandTransferFunction[BandCount];
                         for (int i = 0; i < BandCount; i++)
                         {
                             double min, max;
-                            if (stretchType == Data.Raster.Algorithms.StretchType.StandardDeviationStretch)
+                            if (stretchType == Data.Raster.Algorithms.StretchType.StandardDeviation)
                             {
                                 var stats = adjustedStatsHelper.GetAdjustedStats(packAndGoSettings.ProcessInfo, backGroundValue, backGroundTolerance,
                                     ProjectedLevels, i);
@@ -464,7 +464,7 @@ namespace QUARONEX.LibViewer.Layer
                                 (StretchHelpers.GetTransferFunction(min, max, Gamma).ToArray())).Create();
                         }
                         stretchFunctions = new Data.Raster.Algorithms.Helpers.RasterTransferFunctions(bandFunctionSettings);
-                        stretchType = Data.Raster.Algorithms.StretchType.TransferFunction;
+                        stretchType = Data.Raster.Algorithms.StretchType.FixedUserFunction;
                     }
                 }
 

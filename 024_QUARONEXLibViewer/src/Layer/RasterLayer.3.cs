@@ -85,7 +85,7 @@ namespace QUARONEX.LibViewer.Layer
             try
             {
                 //set uniqueValueColors to null, to prevent recursing with ExportedLayerCollectionRefs.AddLayer, since UniqueValueColors is part of PropBag as well
-                if (rendererType != RendererType.UniqueValues) uniqueValueColors = null;
+                if (rendererType != RendererType.UniqueValue) uniqueValueColors = null;
 
                 if (!exportSettings.MightBeDifferentLayer && uniqueValueColorsFromSource)
                 {
@@ -245,7 +245,7 @@ namespace QUARONEX.LibViewer.Layer
             BandMapping[1] = Math.Min(1, rasterLevels.FullRasterInfo.BandCount - 1);
             BandMapping[2] = Math.Min(2, rasterLevels.FullRasterInfo.BandCount - 1);
             BandMapping[3] = -1;
-            if (rasterLevels.FullRasterInfo.PixelType == RasterPixelType.UInt8 && rasterLevels.FullRasterInfo.BandCount == 4)
+            if (rasterLevels.FullRasterInfo.PixelType == RasterPixelType.PT_UCHAR && rasterLevels.FullRasterInfo.BandCount == 4)
             {
                if (rasterLevels.RasterReaderWriter.ReaderType == RasterReaderType.BitmapSourceWic || (rasterLevels.FilePath != null &&
                   (rasterLevels.FilePath.EndsWith(".png", StringComparison.InvariantCultureIgnoreCase) || rasterLevels.FilePath.EndsWith(".pdf", StringComparison.InvariantCultureIgnoreCase)
@@ -257,7 +257,7 @@ namespace QUARONEX.LibViewer.Layer
                }
             }
               //Handling png-files with gray and alpha channel
-              if (rasterLevels.FullRasterInfo.PixelType == RasterPixelType.UInt8 && rasterLevels.FullRasterInfo.BandCount == 2)
+              if (rasterLevels.FullRasterInfo.PixelType == RasterPixelType.PT_UCHAR && rasterLevels.FullRasterInfo.BandCount == 2)
               {
                   if (rasterLevels.RasterReaderWriter.ReaderType == RasterReaderType.BitmapSourceWic ||
                       (rasterLevels.FilePath != null && rasterLevels.FilePath.EndsWith(".png", StringComparison.InvariantCultureIgnoreCase)))
@@ -270,7 +270,7 @@ namespace QUARONEX.LibViewer.Layer
               }
 
             SelectionSymbology = Main.ViewingSettings.SelectedSymbology.CreateCopy(); // create own copy
-            DiagramSymbology = Symbology.GetRandomSymbology(SymbologyPart.Polygon);
+            DiagramSymbology = Symbology.GetRandomSymbology(SymbologyPart.FillBrush);
 
             metaDataProvider = new RasterLayerMetaDataProvider(this, !(this is BaseRasterCatalogLayer));
 
@@ -311,17 +311,17 @@ namespace QUARONEX.LibViewer.Layer
                var uvColors = rasterLevels.GetUniqueValueColors(0);
                if (uvColors != null)
                {
-                  rendererType = RendererType.UniqueValues;
+                  rendererType = RendererType.UniqueValue;
                   uniqueValueColors = uvColors;
                   uniqueValueColorsFromSource = true;
                }
                else 
                {
-                  rendererType = RendererType.SingleBand;
+                  rendererType = RendererType.ColorRamp;
                   refreshColorRamp();
                }
             }
-            if (rasterLevels.FullRasterInfo.PixelType == RasterPixelType.UInt8)
+            if (rasterLevels.FullRasterInfo.PixelType == RasterPixelType.PT_UCHAR)
             { 
                stretchType = StretchType.None; 
             }
@@ -387,7 +387,7 @@ namespace QUARONEX.LibViewer.Layer
 
         protected virtual void OnSubNodeMoved(BaseLayer movedNode)
         {
-            if (rendererType == RendererType.UniqueValues && uniqueValueColors!=null && movedNode is DummyLayerNode)
+            if (rendererType == RendererType.UniqueValue && uniqueValueColors!=null && movedNode is DummyLayerNode)
             {
                 uniqueValueColorsFromSource = false;
                 uniqueValueColors = uniqueValueColors.CreateSorted(SubNodes.OfType<RasterUniqueValueNode>().Select(n => n.UniqueValue));
@@ -426,9 +426,9 @@ namespace QUARONEX.LibViewer.Layer
          {
             UseForTimeLine = true;
             propbag["TimeStampType"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<RasterTimeStampType>().GetRestrictedList(RasterTimeStampType.Layer, RasterTimeStampType.Band, RasterTimeStampType.Source));
-            if (timeStampType == RasterTimeStampType.Band && rendererType == RendererType.IndexColors)
+            if (timeStampType == RasterTimeStampType.Band && rendererType == RendererType.UniqueValue)
             {
-               rendererType = RendererType.SingleBand;
+               rendererType = RendererType.ColorRamp;
             }
          }
          else

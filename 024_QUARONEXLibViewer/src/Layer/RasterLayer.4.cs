@@ -212,7 +212,7 @@ namespace QUARONEX.LibViewer.Layer
             {
                 if (Main.AppConfig.IsExtensionEnabled("AddData"))
                 {
-                    if (FilePath != null && BandCount == 1 && PixelType == RasterPixelType.Int16 && !editMode)
+                    if (FilePath != null && BandCount == 1 && PixelType == RasterPixelType.PT_SHORT && !editMode)
                     {
                         menu.Items.Add(new ToolStripSeparator());
                         menu.Items.Add(ResLibViewerStrings.Create_Attribute_Table, ResLibViewerImages.table, CreateAttributeTable);
@@ -510,7 +510,7 @@ namespace QUARONEX.LibViewer.Layer
                     // outside 0..BandCount-1, such as -1 for an unmapped channel, are skipped.
                     if (BandCount > 20)
                     {
-                        if (RendererType == RendererType.MultiBand)
+                        if (RendererType == RendererType.Direct)
                         {
                             foreach (int index in this.BandMapping)
                                 if (index > -1 && index < BandCount)

@@ -637,7 +637,7 @@ namespace QUARONEX.LibViewer.Layer
         double pixelArea = 0;
         long numPixels = 0;
         BandStats stats = null;
-        if (heightMap.StatsMode != HeightMapStatsMode.None)
+        if (heightMap.StatsMode != HeightMapStatsMode.NotNeeded)
         {
           using (ProcessInfo.Create(out ProcessInfo pi, ResLibGoStrings.Computing_Band_Statistics))
           {

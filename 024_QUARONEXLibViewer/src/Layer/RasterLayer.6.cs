@@ -123,7 +123,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
     /// </summary>
     public ReadOnlySpan<int> GetUsedBands() {
         ReadOnlySpan<int> usedBands = default;
-        if (RendererType == RendererType.MultiBandFalseColor) {
+        if (RendererType == RendererType.Direct) {
             List<int> uniqueBands = new List<int>(4);
             foreach (int band in BandMapping) {
                 if (band >= 0 && !uniqueBands.Contains(band)) uniqueBands.Add(band);
@@ -149,7 +149,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
     void ILayerWithSubLayers.ReCreateSubLayersInternal() {
         List<BaseLayer> newSubLayers = new List<BaseLayer>();
         colorRampNode = null;
-        if (_rasterLevels is not null && rendererType == RendererType.MultiBandFalseColor && BandCount > 1) {
+        if (_rasterLevels is not null && rendererType == RendererType.Direct && BandCount > 1) {
             newSubLayers.Add(new SimplePixelColorNode(Main, ResLibGoStrings.Band + " " + Band1, new ARGB(Color.Red)));
             newSubLayers.Add(new SimplePixelColorNode(Main, ResLibGoStrings.Band + " " + Band2, new ARGB(Color.Green)));
             newSubLayers.Add(new SimplePixelColorNode(Main, ResLibGoStrings.Band + " " + Band3, new ARGB(Color.Blue)));
@@ -157,7 +157,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
             if (BandMapping[3] != -1) {
                 newSubLayers.Add(new SimplePixelColorNode(Main, ResLibGoStrings.Band + " " + Band4, new ARGB(Color.Transparent)));
             }
-        } else if (rendererType == RendererType.ColorPaletteSingleBand) {
+        } else if (rendererType == RendererType.ColorRamp) {
             colorRampNode = new ColorRampNode(Main, "",
                 ((Image)ColorRampManager.Default.getColorRamp(this.colorRamp).Bitmap)?.Clone() as Bitmap);
             newSubLayers.Add(colorRampNode);
@@ -171,7 +171,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
                     string strMin, strMax;
                     // Float32 values are cast back to float so the label does not show the extra
                     // digits that double adds.
-                    if (PixelType == RasterPixelType.Float32) {
+                    if (PixelType == RasterPixelType.PT_FLOAT) {
                         strMin = ((float)bandStats.min).ToString();
                         strMax = ((float)bandStats.max).ToString();
                     } else {
@@ -196,7 +196,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
                         uniqueValueColors.ColorCount.ToString() + " " + ResLibViewerStrings.unique_values));
                 }
             }
-        } else if (rendererType == RendererType.ClassBreakColors) {
+        } else if (rendererType == RendererType.Classified) {
             ClassBreakColors? usedColors = this.classBreakColors;
             if (usedColors is not null) {
                 for (int i = 0; i < usedColors.ClassCount; i++) {
@@ -204,7 +204,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
                         usedColors.GetBreak(i), usedColors.GetColorByIndex(i), usedColors.GetClassLabel(i)));
                 }
             }
-        } else if (rendererType == RendererType.ContourRenderer) {
+        } else if (rendererType == RendererType.ContourLevels) {
             ClassBreakColors usedColors = Main.ContourClassBreakColors!;
             if (usedColors is not null) {
                 for (int i = 0; i < usedColors.ClassCount; i++) {
@@ -212,7 +212,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
                         usedColors.GetBreak(i), usedColors.GetColorByIndex(i), usedColors.GetClassLabel(i)));
                 }
             }
-        } else if (rendererType == RendererType.SlopeRenderer) {
+        } else if (rendererType == RendererType.SlopeLevels) {
             ClassBreakColors usedColors = Main.SlopeClassBreakColors!;
             if (usedColors is not null) {
                 for (int i = 0; i < usedColors.ClassCount; i++) {
@@ -294,7 +294,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
         // Class breaks are created lazily with 5 classes between the band minimum and maximum; if
         // they already exist, only their minimum and maximum are refreshed once they are out of
         // date.
-        if (rendererType == RendererType.ClassBreakColors) {
+        if (rendererType == RendererType.Classified) {
             if (classBreakColors is null || !classBreakColors.MinMaxUpToDate) {
                 // The main lock covers the statistics run and the assignment to classBreakColors,
                 // because drawing of the render items may run in parallel.
@@ -424,16 +424,16 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
         IndexExtent fullIndexExtent, int transparency, ColorValue noDataColorValue, bool allowAreaOfViewStretch) {
         PrepareDrawing();
         ClassBreakColors? usedClassBreakColors = null;
-        if (rendererType == RendererType.ContourRenderer)
+        if (rendererType == RendererType.ContourLevels)
             usedClassBreakColors = Main.ContourClassBreakColors;
-        else if (rendererType == RendererType.SlopeRenderer)
+        else if (rendererType == RendererType.SlopeLevels)
             usedClassBreakColors = Main.SlopeClassBreakColors;
-        else if (rendererType == RendererType.ClassBreakColors)
+        else if (rendererType == RendererType.Classified)
             usedClassBreakColors = this.classBreakColors;
 
         return RasterRenderCreator.CreateRasterRender(usedLevels, usedRaster, fullIndexExtent,
             this.rendererType, this.stretchType, stretchFunctions, standardDeviationFactor, gamma,
-            allowAreaOfViewStretch ? stretchStatsType : StretchStatsType.Global,
+            allowAreaOfViewStretch ? stretchStatsType : StretchStatsType.Dataset,
             adjustedStatsHelper,
             tfAttr.ColorRamp, BandMapping, uniqueValueColors, usedClassBreakColors,
             1.0 - transparency / 100.0, backGroundValue, backGroundTolerance, noDataColorValue);
@@ -556,7 +556,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
             }
             // In single-timestamp mode, incremental playback keeps the layer visible from its
             // timestamp onward; otherwise it is only visible on an exact match.
-            if (TimeStampType == RasterTimeStampType.SourceSingleValue || timeStampType == RasterTimeStampType.Source && bandTimes.Count == 0) {
+            if (TimeStampType == RasterTimeStampType.Layer || timeStampType == RasterTimeStampType.Source && bandTimes.Count == 0) {
                 if (incremental) mapControl.SetChecked(this, TimeStamp <= timeStamp);
                 else mapControl.SetChecked(this, TimeStamp.Equals(timeStamp));
             } else {

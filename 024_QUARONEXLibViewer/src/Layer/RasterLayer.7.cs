@@ -271,7 +271,7 @@ namespace QUARONEX.LibViewer.Layer
                 currentProjectedResampleType = projectedResampleType;
                 // Classified rasters hold category codes, which must not be blended by resampling,
                 // so resampling is forced to none.
-                if (rendererType == RendererType.Classified)
+                if (rendererType == RendererType.UniqueValue)
                     currentProjectedResampleType = ResamplingTypes.None;
                 if (customTransformation != null)
                 {
@@ -374,13 +374,13 @@ namespace QUARONEX.LibViewer.Layer
                     IWmsRasterReader wmsRasterReader = _rasterLevels.RasterReaderWriter as IWmsRasterReader;
                     if (wmsRasterReader != null &&
                         wmsRasterReader.WmsConfig.CanMakeCustomRequests &&
-                        _rasterLevels.FullRasterInfo.PixelType == RasterPixelType.UnsignedInt8
+                        _rasterLevels.FullRasterInfo.PixelType == RasterPixelType.PT_UCHAR
                         )
                     {
                         if (
                             (_rasterLevels.FullRasterInfo.BandCount == 3 || _rasterLevels.FullRasterInfo.BandCount == 4) &&
                             _rasterLevels.FullRasterInfo.HasNoDataVal == false &&
-                            rendererType == RendererType.RGB &&
+                            rendererType == RendererType.Direct &&
                             stretchType == StretchType.None &&
                             backGroundValue < 0 &&
                             backGroundTolerance == 0 &&
@@ -524,15 +524,15 @@ namespace QUARONEX.LibViewer.Layer
                 base.UpdatePropertyVisibility();
                 propbag["FilePath"].Browsable = Main.AppConfig.IsExtensionEnabled("AddData");
                 bool bIs3DOpen = Main.Is3dViewerOpen;
-                bool bIsStdRenderer = (rendererType == RendererType.BlackAndWhite || rendererType == RendererType.RGB);
+                bool bIsStdRenderer = (rendererType == RendererType.ColorRamp || rendererType == RendererType.Direct);
                 propbag["StretchType"].Browsable = bIsStdRenderer;
                 propbag["StretchFunctions"].Browsable = bIsStdRenderer && stretchType == StretchType.Custom;
-                propbag["StandardDeviationFactor"].Browsable = bIsStdRenderer && stretchType == StretchType.StdDev;
-                propbag["Gamma"].Browsable = bIsStdRenderer && (stretchType == StretchType.Gamma || stretchType == StretchType.StdDev);
-                propbag["StretchStatsType"].Browsable = bIsStdRenderer && (stretchType == StretchType.Gamma || stretchType == StretchType.StdDev);
-                propbag["ColorRamp"].Browsable = rendererType == RendererType.BlackAndWhite;
-                propbag["UniqueValueColors"].Browsable = rendererType == RendererType.Classified;
-                propbag["ClassBreakColors"].Browsable = rendererType == RendererType.PseudoFalseColor;
+                propbag["StandardDeviationFactor"].Browsable = bIsStdRenderer && stretchType == StretchType.StandardDeviation;
+                propbag["Gamma"].Browsable = bIsStdRenderer && (stretchType == StretchType.Gamma || stretchType == StretchType.StandardDeviation);
+                propbag["StretchStatsType"].Browsable = bIsStdRenderer && (stretchType == StretchType.Gamma || stretchType == StretchType.StandardDeviation);
+                propbag["ColorRamp"].Browsable = rendererType == RendererType.ColorRamp;
+                propbag["UniqueValueColors"].Browsable = rendererType == RendererType.UniqueValue;
+                propbag["ClassBreakColors"].Browsable = rendererType == RendererType.Classified;
                 propbag["UseAsDem"].Browsable = RasterLevels.FullRasterInfo.BandCount == 1;
                 propbag["UseAsSurface"].Browsable = bIs3DOpen && RasterLevels.FullRasterInfo.BandCount == 1 && !useAsDem;
                 propbag["PreferDirectWmsMode"].Browsable = RasterLevels.RasterReaderWriter as IWmsRasterReader != null && ((IWmsRasterReader)RasterLevels.RasterReaderWriter).WmsConfig.CanMakeCustomRequests;
@@ -540,7 +540,7 @@ namespace QUARONEX.LibViewer.Layer
                 // editable only when the direct mode conditions currently hold.
                 propbag["PreferDirectWmsMode"].IsUserReadOnly = wmsBitmapCache == null;
                 propbag["Band1"].Browsable = RasterLevels.FullRasterInfo.BandCount > 1;
-                bool showRgbBands = rendererType == RendererType.RGB && RasterLevels.FullRasterInfo.BandCount > 1; ;
+                bool showRgbBands = rendererType == RendererType.Direct && RasterLevels.FullRasterInfo.BandCount > 1; ;
                 if (showRgbBands)
                 {
                     propbag["Band1"].DisplayName = ResLibViewerStrings.Red_Channel;

@@ -419,7 +419,7 @@ namespace QUARONEX.LibViewer.Layer
 			set
 			{
 				classBreakColors = value;
-				if (rendererType == RendererType.ClassBreak)
+				if (rendererType == RendererType.Classified)
 				{
 					this.ReCreateSubLayers();
 				}
@@ -1017,13 +1017,13 @@ namespace QUARONEX.LibViewer.Layer
 				if (value == Math.Round(value))
 				{
 					bandTimesInterval = (int)Math.Round(value);
-					bandTimesIntervalUnit = TimeIntervalUnit.Hours;
+					bandTimesIntervalUnit = TimeIntervalUnit.Hour;
 					setBandTimes();
 				}
 				else
 				{
 					bandTimesInterval = (int)Math.Round(value * 3600000.0);
-					bandTimesIntervalUnit = TimeIntervalUnit.Milliseconds;
+					bandTimesIntervalUnit = TimeIntervalUnit.MilliSecond;
 					setBandTimes();
 				}
 			}
