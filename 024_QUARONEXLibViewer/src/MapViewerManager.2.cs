@@ -140,7 +140,7 @@ namespace QUARONEX.LibViewer
 
             // The tree view is refreshed only when the selection changed and a selected-feature
             // count column is shown; otherwise no visible tree content depends on the selection.
-            if (foundImportantChange && OtherSettings.SelectedFeaturesCountColumn != FeatureCountType.None) // count displayed in treeView -> refresh treeview
+            if (foundImportantChange && OtherSettings.SelectedFeaturesCountColumn != ViewerSettingEnum.Disabled) // count displayed in treeView -> refresh treeview
             {
                 RefreshTreeViews();
             }

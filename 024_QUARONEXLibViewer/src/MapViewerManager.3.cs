@@ -486,7 +486,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
    public void FeatureSelectionChanged(BaseLayer layer)
    {
       FeatureSelectionChangedEvent?.Invoke(this, [layer]);
-      if (OtherSettings.SelectedFeaturesCountColumn != SelectionCountColumn.None)
+      if (OtherSettings.SelectedFeaturesCountColumn != ViewerSettingEnum.Disabled)
       {
          RefreshTreeViews();
       }
@@ -564,7 +564,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
             {
                switch (LinkType)
                {
-                  case LinkType.Panning:
+                  case LinkType.Extent:
                      otherMapControl.SetMapExtent(mapControl.MapInfo);
                      break;
                   case LinkType.Center:
@@ -638,7 +638,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
             }
             if (canZoomTo3d)
             {
-               bbox3d = bbox3d.Union(box);
+               bbox3d.Union(box);
             }
             else
             {
@@ -704,7 +704,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                      break;
                   }
                }
-               bbox3d = bbox3d.Union(box);
+               bbox3d.Union(box);
             }
          }
          if (canZoomTo3d)
@@ -761,9 +761,19 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
       }
    }
 
+   /// <summary>
+   /// Shows the box's 2D extent in the given map control, or in the first 2D map when the control
+   /// is no 2D map.
+   /// </summary>
+   public void ZoomTo(in DBoundingBox bbox, IMapControl? mapControl = null)
+   {
+      Extent extent = bbox.getExtent();
+      SetMapExtent(in extent, (mapControl ?? GetActiveMapControl()) as MapControl);
+   }
+
    public void ZoomTo(in Extent extent, IMapControl? mapControl = null)
    {
-      DBoundingBox bb = new(extent);
+      DBoundingBox bb = new(extent, 0, 0);
       ZoomTo(in bb, mapControl);
    }
 

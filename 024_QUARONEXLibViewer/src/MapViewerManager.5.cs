@@ -351,14 +351,14 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
             if (!cancelNextYesNo && layer is RasterLayer tempRasterLayer && tempRasterLayer.RasterLevels.IsTempRaster && tempRasterLayer.AskSaveTempRaster && AppConfig.IsExtensionEnabled("DataExport"))
             {
                 // save temporary rasters in a dedicated dialog
-                MessageBoxExResult res = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Save_Temp_Raster_0, tempRasterLayer.Name), ResLibViewerStrings.Save, MessageBoxExButtons.YesNoSkip, MessageBoxExIcon.Question);
+                MessageBoxExResult res = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Save_Temp_Raster_0, tempRasterLayer.Name), ResLibViewerStrings.Save, MessageBoxExButtons.YesNoNoAll, MessageBoxExIcon.Question);
                 if (res == MessageBoxExResult.Yes)
                 {
                     // save temp raster here!
                     GuiHelpers.ShowDialogEx(new ExportRasterForm(tempRasterLayer, false));
                 }
                 // Skip suppresses the raster question for the remaining layers of this call only.
-                if (res == MessageBoxExResult.Skip)
+                if (res == MessageBoxExResult.NoAll)
                     cancelNextYesNo = true;
             }
         }
@@ -737,7 +737,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                     if (!skipAsking)
                     {
                         // save temporary rasters in a dedicated dialog when DataExport is available
-                        res = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Save_Temp_Raster_0, tempRasterLayer.Name), ResLibViewerStrings.Save, MessageBoxExButtons.YesNoSkip, MessageBoxExIcon.Question);
+                        res = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Save_Temp_Raster_0, tempRasterLayer.Name), ResLibViewerStrings.Save, MessageBoxExButtons.YesNoNoAll, MessageBoxExIcon.Question);
                         Application.DoEvents();
                     }
 
@@ -753,7 +753,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                         this.RemoveLayers(tempRasterLayer);
 
                         // stop asking for the other temporary rasters, just remove them
-                        if (res == MessageBoxExResult.Skip)
+                        if (res == MessageBoxExResult.NoAll)
                             skipAsking = true;
                     }
                 }
@@ -856,7 +856,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
             MessageBoxExResult res = MessageBoxExResult.No;
             if (!skipAsking)
             {
-                res = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Save_Temp_Raster_0, tempRasterLayer.Name), ResLibViewerStrings.Save, MessageBoxExButtons.YesNoCancelSkip, MessageBoxExIcon.Question);
+                res = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Save_Temp_Raster_0, tempRasterLayer.Name), ResLibViewerStrings.Save, MessageBoxExButtons.YesNoNoAllCancel, MessageBoxExIcon.Question);
                 Application.DoEvents();
             }
 
@@ -873,7 +873,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                 this.RemoveLayers(tempRasterLayer);
 
                 // stop asking for the other temporary rasters, just remove them
-                if (res == MessageBoxExResult.Skip)
+                if (res == MessageBoxExResult.NoAll)
                     skipAsking = true;
             }
         }

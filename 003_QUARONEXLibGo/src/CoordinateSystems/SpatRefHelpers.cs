@@ -216,6 +216,42 @@ public static class SpatRefHelpers
 		return Math.Atan2(dir.X, dir.Y) * 180.0 / Math.PI * -1.0;
 	}
 
+	/// <summary>
+	/// The metric length of the geometry as text with its unit; empty when it has none.
+	/// </summary>
+	public static string GetMetricLengthString(this DGeometry geometry, MetricLengthUnit unit = MetricLengthUnit.Automatic, bool zAware = true)
+	{
+		return GetMetricMeasures(geometry, out _, out double? lengthM, zAware) && lengthM.HasValue ? GetMetricLengthString(lengthM.Value, unit) : string.Empty;
+	}
+
+	/// <summary>
+	/// A length in metres as text, in kilometres from 1000 m on when the unit is automatic.
+	/// </summary>
+	public static string GetMetricLengthString(double meters, MetricLengthUnit unit = MetricLengthUnit.Automatic)
+	{
+		return unit == MetricLengthUnit.Kilometer || unit == MetricLengthUnit.Automatic && Math.Abs(meters) >= 1000
+			? UnitHelpers.GetLengthString(meters, UnitLengthAbbr.km) + " km"
+			: UnitHelpers.GetLengthString(meters, UnitLengthAbbr.m) + " m";
+	}
+
+	/// <summary>
+	/// The metric area of the geometry as text with its unit (automatic: m², ha from 1 ha, km² from
+	/// 1 km²); empty when it has none.
+	/// </summary>
+	public static string GetMetricAreaString(this DGeometry geometry, MetricAreaUnit unit = MetricAreaUnit.Automatic)
+	{
+		if (!GetMetricMeasures(geometry, out double? areaM2, out _) || !areaM2.HasValue)
+			return string.Empty;
+		UnitAreaAbbr abbr = unit switch
+		{
+			MetricAreaUnit.SqareMeter => UnitAreaAbbr.m2,
+			MetricAreaUnit.Hectare => UnitAreaAbbr.ha,
+			MetricAreaUnit.SqareKilometer => UnitAreaAbbr.km2,
+			_ => Math.Abs(areaM2.Value) >= 1e6 ? UnitAreaAbbr.km2 : Math.Abs(areaM2.Value) >= 1e4 ? UnitAreaAbbr.ha : UnitAreaAbbr.m2,
+		};
+		return UnitHelpers.GetAreaString(areaM2.Value, abbr) + (abbr == UnitAreaAbbr.m2 ? " m²" : abbr == UnitAreaAbbr.ha ? " ha" : " km²");
+	}
+
 	public static bool GetMetricMeasures(DGeometry geometry, out double? areaM2, out double? lengthM)
 	{
 		return GetMetricMeasures(geometry, out areaM2, out lengthM, false, true, out _);

@@ -32,6 +32,7 @@ using System.Xml;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 using BoundingBox = Vortice.Mathematics.BoundingBox;
+using Color = System.Drawing.Color;
 using DPolyline = QUARONEX.LibGo.Vector.DPolyline;
 using DLine = QUARONEX.LibGo.Vector.DLine;
 
@@ -412,7 +413,7 @@ namespace QUARONEX.LibViewer.Layer
 			get { return false; }
 			// Setting true selects simple lines and setting false selects scene units. The getter
 			// always returns false, so this acts only as an import and setter hook.
-			set { SizeUnit = value ? QUARONEX.LibGo.Drawing.Vector.SizeUnit.SimpleLine : QUARONEX.LibGo.Drawing.Vector.SizeUnit.SceneUnit; }
+			set { SizeUnit = value ? QUARONEX.LibGo.Drawing.Vector.SizeUnit.Pixel : QUARONEX.LibGo.Drawing.Vector.SizeUnit.Scene; }
 		}
 
 		[PropGrid, Category("Symbology3D")]
@@ -431,7 +432,7 @@ namespace QUARONEX.LibViewer.Layer
 				}
 			}
 		}
-		public SizeUnit sizeUnit = QUARONEX.LibGo.Drawing.Vector.SizeUnit.SimpleLine;
+		public SizeUnit sizeUnit = QUARONEX.LibGo.Drawing.Vector.SizeUnit.Pixel;
 
 		[PropGrid, NumberEditorInfo(0, 1000, 2), Category("Symbology3D")]
 		public float SizeMeter
@@ -469,9 +470,9 @@ namespace QUARONEX.LibViewer.Layer
 			base.UpdatePropertyVisibilityInternal();
 			var viewOpen = Main.Is3dViewerOpen;
 			propBag["SizeUnit"].Browsable = viewOpen;
-			propBag["SizeMeter"].Browsable = viewOpen && SizeUnit == SizeUnit.MeterUnit;
-			propBag["SizeScene"].Browsable = viewOpen && SizeUnit == SizeUnit.SceneUnit;
-			propBag["Shading"].Browsable = viewOpen && SizeUnit != SizeUnit.SimpleLine;
+			propBag["SizeMeter"].Browsable = viewOpen && SizeUnit == SizeUnit.Meter;
+			propBag["SizeScene"].Browsable = viewOpen && SizeUnit == SizeUnit.Scene;
+			propBag["Shading"].Browsable = viewOpen && SizeUnit != SizeUnit.Pixel;
 		}
 
 		/// <summary>
@@ -487,9 +488,9 @@ namespace QUARONEX.LibViewer.Layer
 			{
 				var localBBox = view.Transform.getLocalFromWorld(view.vOrigin, WorldBBox);
 				float size = 0;
-				if (sizeUnit == SizeUnit.MeterUnit)
+				if (sizeUnit == SizeUnit.Meter)
 					size = sizeMeter;
-				else if (sizeUnit == SizeUnit.SceneUnit)
+				else if (sizeUnit == SizeUnit.Scene)
 					size = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
 				var expansion = new Vector3(0.5f * size);
 				localBBox = localBBox.Expanded(expansion);
@@ -590,8 +591,8 @@ namespace QUARONEX.LibViewer.Layer
 				view.Content.SharedShaderParameters.Material.SetValue(context, material);
 
 				if (cachedVb == null)
-					cachedVb = view.Content.CreateLineDrawableMesh(view.Transform, origin, line, sizeUnit == SizeUnit.SimpleLine, out var vertices);
-				if (sizeUnit == SizeUnit.SimpleLine)
+					cachedVb = view.Content.CreateLineDrawableMesh(view.Transform, origin, line, sizeUnit == SizeUnit.Pixel, out var vertices);
+				if (sizeUnit == SizeUnit.Pixel)
 				{
 					cachedVb.SetShaders(context, view.EffectMode.NoLight().NoShadowOrViewshed());
 					cachedVb.Draw(context);
@@ -599,9 +600,9 @@ namespace QUARONEX.LibViewer.Layer
 				else
 				{
 					float radius = 0;
-					if (sizeUnit == SizeUnit.MeterUnit)
+					if (sizeUnit == SizeUnit.Meter)
 						radius = sizeMeter;
-					else if (sizeUnit == SizeUnit.SceneUnit)
+					else if (sizeUnit == SizeUnit.Scene)
 						radius = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
 					view.Content.EffectPointNLines.Data.SetValue(context, new PointNLinesShaderData() { Radius = 0.5f * radius });
 					cachedVb.SetShaders(context, view.EffectMode.WithLight(shading).NoShadowOrViewshed().AsDoubleSidedInconsistent());
@@ -621,20 +622,20 @@ namespace QUARONEX.LibViewer.Layer
 			this.GetLineParts(out var visible, out var notVisible, out var both);
 			closestii = IntersectInformation.NoIntersection;
 			float lineWidth;
-			if (sizeUnit == SizeUnit.MeterUnit)
+			if (sizeUnit == SizeUnit.Meter)
 				lineWidth = sizeMeter;
-			else if (sizeUnit == SizeUnit.SceneUnit)
+			else if (sizeUnit == SizeUnit.Scene)
 				lineWidth = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
 			else
 				lineWidth = 2 * view.GetToPixelFactor(localBBox);
 			// The visible part is tested first. A hit on either part returns this layer, with
 			// closestii filled by the tube test.
 			if ((visible != null) && IntersectionHelpers.IntersectPathTube(view,
-				view.Transform, visible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.SimpleLine, false, 0,
+				view.Transform, visible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.Pixel, false, 0,
 				ref closestii, null, out _))
 				return this;
 			if ((notVisible != null) && IntersectionHelpers.IntersectPathTube(view,
-				view.Transform, notVisible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.SimpleLine, false, 0,
+				view.Transform, notVisible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.Pixel, false, 0,
 				ref closestii, null, out _))
 				return this;
 			return BaseLayer.NoIntersection(out closestii);

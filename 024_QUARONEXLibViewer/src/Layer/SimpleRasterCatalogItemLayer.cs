@@ -54,7 +54,7 @@ namespace QUARONEX.LibViewer.Layer
         protected override LargeIconContextMenuStrip createContextMenu(IMapControl mapControl)
         {
             LargeIconContextMenuStrip cm = new LargeIconContextMenuStrip();
-            ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Zoom_To_Layer, ResLibViewerImages.zoom_layer, (s, e) =>
+            ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Zoom_To_Layer, ResLibViewerImages.zoom_layer, (s, e) =>
             {
                 Main.ZoomTo(this, mapControl);
                 if (mapControl != null) mapControl.Focus();
@@ -62,7 +62,7 @@ namespace QUARONEX.LibViewer.Layer
 
             if (RasterCatalogItem.RasterItem.ClipPolygon != null)
             {
-                ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Zoom_to_Cut_Line, ResLibViewerImages.zoom_region, (s, e) => OnZoomToCutLine(mapControl));
+                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Zoom_to_Cut_Line, ResLibViewerImages.zoom_region, (s, e) => OnZoomToCutLine(mapControl));
 
                 // The cut line feature entry is only offered when the catalog is a
                 // SimpleRasterCatalogLayer that has a cut line layer.
@@ -71,7 +71,7 @@ namespace QUARONEX.LibViewer.Layer
                     FeatureLayer cutLineLayer = srcl.GetCutLineLayer();
                     if (cutLineLayer != null)
                     {
-                        ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Select_Cut_Line_Feature, ResLibViewerImages.SelectFeature, (s, e) =>
+                        ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Select_Cut_Line_Feature, ResLibViewerImages.SelectFeature, (s, e) =>
                            cutLineLayer.SetFeatureSelection(false, false, srcl.GetCutFeature(cutLineLayer, this.RasterCatalogItem)));
                     }
                 }
@@ -79,9 +79,9 @@ namespace QUARONEX.LibViewer.Layer
 
             if (Main.AppConfig.IsExtensionEnabled("AddData"))
             {
-                ((LargeIconContextMenuStripBase)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Add_raster_as_separate_layer, ResLibViewerImages.plus, (s, e) => OnAddAsLayer(mapControl));
-                ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Remove_raster_from_catalog, ResLibViewerImages.Minus, OnRemove);
+                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
+                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Add_raster_as_separate_layer, ResLibViewerImages.plus, (s, e) => OnAddAsLayer(mapControl));
+                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Remove_raster_from_catalog, ResLibViewerImages.Minus, OnRemove);
             }
 
             // Copying stretch settings and the standard-deviation stretch both need a
@@ -89,21 +89,21 @@ namespace QUARONEX.LibViewer.Layer
             // catalog.
             if (Main.AppConfig.IsExtensionEnabled("AddData") && RasterCatalogItem.CatalogLayer is SimpleRasterCatalogLayer)
             {
-                ((LargeIconContextMenuStripBase)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Apply_Properties_to, null, OnApplySymbologyTo);
-                ((LargeIconContextMenuStripBase)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.SetStandardDeviationStretch, null, OnSetStandardDeviationStretch);
+                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
+                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Apply_Properties_to, null, OnApplySymbologyTo);
+                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
+                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.SetStandardDeviationStretch, null, OnSetStandardDeviationStretch);
             }
 
             // Radiometric calibration needs both its own extension and AddData to be enabled.
             if (Main.AppConfig.IsExtensionEnabled("MosaicLayerRadiometricCalibration") && Main.AppConfig.IsExtensionEnabled("AddData"))
             {
-                ((LargeIconContextMenuStripBase)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Radiometric_Calibration, null, OnRadiometricCalibration);
+                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
+                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Radiometric_Calibration, null, OnRadiometricCalibration);
             }
 
-            ((LargeIconContextMenuStripBase)cm).Items.Add(new ToolStripSeparator());
-            ((LargeIconContextMenuStripBase)cm).Items.Add(ResLibViewerStrings.Properties, ResLibViewerImages.layer_settings, OnShowProperties);
+            ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
+            ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Properties, ResLibViewerImages.layer_settings, OnShowProperties);
             return cm;
         }
 

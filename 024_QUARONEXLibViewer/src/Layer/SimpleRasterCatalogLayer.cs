@@ -161,7 +161,7 @@ namespace QUARONEX.LibViewer.Layer
                     string name = ResLibGoStrings.unnamed;
                     XmlHelper.importAttribute(importSettings, xmlNode, "Name", ref name, errorLogger);
                     int bandCount = 1;
-                    RasterPixelType pixelType = RasterPixelType.DoublePrecisionFloatingPoint;
+                    RasterPixelType pixelType = RasterPixelType.PT_DOUBLE;
                     XmlHelper.importValue(importSettings, xmlNode, "BandCount", ref bandCount, errorLogger);
                     XmlHelper.importValue(importSettings, xmlNode, "PixelType", ref pixelType, errorLogger);
 
@@ -493,7 +493,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 // Pushing the stretch down to items is only offered while the layer itself uses a
                 // custom transfer function.
-                if (StretchType == StretchType.CustomTransferFunction)
+                if (StretchType == StretchType.Custom)
                 {
                     menu.Items.Add(
                         "Apply layer custom stretch to items", 
@@ -644,7 +644,7 @@ namespace QUARONEX.LibViewer.Layer
                             if (featheringPixels > 0)
                             {
                                 rowPoly = rowPoly
-                                    .ComputeBuffered(-featheringPixels * Math.Max(CellSizeX, CellSizeY), checkMode: GeoOpCheckMode.Immediately).GetPolygonComponents();
+                                    .ComputeBuffered(-featheringPixels * Math.Max(CellSizeX, CellSizeY), checkMode: GeoOpCheckMode.Default).GetPolygonComponents();
                             }
 
                             if (rowPoly != null)
@@ -810,7 +810,7 @@ namespace QUARONEX.LibViewer.Layer
                                                     itemBuffer /= 111319.49079327358;
                                                 }
 
-                                                poly = poly.ComputeBuffered(itemBuffer, checkMode: GeoOpCheckMode.Immediately).GetPolygonComponents();
+                                                poly = poly.ComputeBuffered(itemBuffer, checkMode: GeoOpCheckMode.Default).GetPolygonComponents();
                                             }
 
                                             // Raises the simplification tolerance by one cell size

@@ -39,7 +39,7 @@ public static class DrawMapHelpers
 			if (hasProperMapScale)
 				resultRasterInfo = drawMapInfo;
 			else
-				resultRasterInfo = new RasterInformation(drawMapInfo.Width, drawMapInfo.Height, RasterPixelType.UCHAR, null, drawMapInfo.BandCount);
+				resultRasterInfo = new RasterInformation(drawMapInfo.Width, drawMapInfo.Height, RasterPixelType.PT_UCHAR, null, drawMapInfo.BandCount);
 
 		FileHelpers.DeleteRasterFiles(filePath);
 		string originalFilePath = filePath;
@@ -51,7 +51,7 @@ public static class DrawMapHelpers
 
 		// The output has 3 bands, or 4 with alpha, and takes georeferencing from resultRasterInfo;
 		// without a proper map scale that info has no origin or spatial reference.
-		var newRasterInfo = new RasterInformation(drawMapInfo.Width, drawMapInfo.Height, RasterPixelType.UCHAR, null, withAlpha ? 4 : 3, resultRasterInfo.Origin, resultRasterInfo.CellSize, resultRasterInfo.Skew, resultRasterInfo.RpcParameters,
+		var newRasterInfo = new RasterInformation(drawMapInfo.Width, drawMapInfo.Height, RasterPixelType.PT_UCHAR, null, withAlpha ? 4 : 3, resultRasterInfo.Origin, resultRasterInfo.CellSize, resultRasterInfo.Skew, resultRasterInfo.RpcParameters,
 			resultRasterInfo.SpatRef);
 		var raster = RasterCreator.CreateRaster(originalFilePath, newRasterInfo, creationOptions);
 		if (Path.GetExtension(filePath).ToLower() == ".jpg")
@@ -97,7 +97,7 @@ public static class DrawMapHelpers
 							raster = RasterCreator.OpenRasterFromFile(originalFilePath);
 						}
 
-						raster.RasterReaderWriter.CreatePyramid(ProcessInfo.NoDialog, new PyramidOptions(PyramidResampleType.Nearest));
+						raster.RasterReaderWriter.CreatePyramid(ProcessInfo.NoDialog, new PyramidOptions(PyramidResampleType.NEAREST));
 						raster.RasterReaderWriter.MakePyramidEditable();
 						for (int level = 1; level <= overviewsCount; level++)
 						{
@@ -155,7 +155,7 @@ public static class DrawMapHelpers
 		// exactly these bands.
 		if (dataRaster.BandCount != 3 && dataRaster.BandCount != 4)
 			throw new Exception("Target raster must have 3 bands.");
-		if (dataRaster.PixelType != RasterPixelType.UCHAR)
+		if (dataRaster.PixelType != RasterPixelType.PT_UCHAR)
 			throw new Exception("Target raster must have pixeltype UCHAR.");
 		if (drawMapInfo.Width != dataRaster.Width || drawMapInfo.Height != dataRaster.Height)
 			throw new Exception("Target raster must have same dimensions as the draw map info.");
@@ -303,7 +303,7 @@ public static class DrawMapHelpers
 
 	private static DataRaster<byte> createViewShed(ProcessInfo processInfo, List<ViewShedPoint> viewShedPoints, SharedUsageOffer<ManagedRasterLevels> demOffer, DrawMapSettings mapSettings, DrawMapInfo drawInfo)
 	{
-		var viewShedRaster = (DataRaster<byte>)RasterCreator.CreateRaster(null, new RasterInformation(drawInfo, RasterPixelType.BIT, 0, 1), RasterCreationOptions.Optimal);
+		var viewShedRaster = (DataRaster<byte>)RasterCreator.CreateRaster(null, new RasterInformation(drawInfo, RasterPixelType.PT_U1, 0, 1), RasterCreationOptions.Optimal);
 		if (demOffer != null)
 			foreach (var viewShedPoint in viewShedPoints)
 				ViewShed.CalculateWithBorder(processInfo, viewShedPoint, mapSettings.ViewShedTargetHeight, demOffer, viewShedRaster, mapSettings.ViewshedQuality);
@@ -529,8 +529,8 @@ public static class DrawMapHelpers
 	public static OnScreenInfo GetOnScreenInfo(MapLayer mapLayer, DrawMapInfo mapInfo, Func<BaseLayer, bool> predicate)
 	{
 		string infoText = string.Empty;
-		OrderedUniqueList<ImageResource> logos = new OrderedUniqueList<ImageResource>();
-		var infoLines = new OrderedUniqueList<string>();
+		OrderedUniqueLinkedList<ImageResource> logos = new OrderedUniqueLinkedList<ImageResource>();
+		var infoLines = new OrderedUniqueLinkedList<string>();
 		// Info lines and logos go into ordered unique lists, so repeated texts or logos appear
 		// once, in layer order.
 		foreach (var layer in mapLayer.NodeAndSubNodes.Where(predicate))

@@ -63,5 +63,35 @@ namespace QUARONEX.LibGo.Data.GDI
             stream.Position = 0;
             return new Bitmap(stream);
         }
+
+        /// <summary>
+        /// Draws a small overlay image into a corner of the icon; the overlay keeps its own size
+        /// times the DPI scaling, at most the icon's size.
+        /// </summary>
+        public static void DrawOverlayIcon(this Bitmap icon, Image overlay, OverlayIconPosition position, float dpiScaling)
+        {
+            int width = Math.Min(icon.Width, (int)Math.Round(overlay.Width * dpiScaling));
+            int height = Math.Min(icon.Height, (int)Math.Round(overlay.Height * dpiScaling));
+            int x = position is OverlayIconPosition.TopRight or OverlayIconPosition.BottomRight ? icon.Width - width : 0;
+            int y = position is OverlayIconPosition.BottomLeft or OverlayIconPosition.BottomRight ? icon.Height - height : 0;
+            using (var g = Graphics.FromImage(icon))
+            {
+                g.DrawImage(overlay, new Rectangle(x, y, width, height));
+            }
+        }
+
+        /// <summary>
+        /// A new bitmap of the given size holding the image stretched to it.
+        /// </summary>
+        public static Bitmap ResizeImage(Image image, Size size)
+        {
+            var bitmap = new Bitmap(size.Width, size.Height);
+            using (var g = Graphics.FromImage(bitmap))
+            {
+                g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                g.DrawImage(image, 0, 0, size.Width, size.Height);
+            }
+            return bitmap;
+        }
     }
 }
