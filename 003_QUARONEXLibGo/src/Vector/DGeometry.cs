@@ -486,25 +486,25 @@ namespace QUARONEX.LibGo.Vector
 
         public abstract void WriteWkbBytes(WriteBuffer writeBuffer, WkbStyle style, int srid);
 
-        public abstract DPoint ToPoint(bool multiSingleOnly, bool throwException);
+        public abstract DPoint ToPoint(bool multiSingleOnly = false, bool throwException = true);
 
-        public abstract DMultiPoint ToMultiPoint(bool multiSingleOnly, bool throwException);
+        public abstract DMultiPoint ToMultiPoint(bool multiSingleOnly = false, bool throwException = true);
 
         public abstract DLine ToLine(bool multiSingleOnly, bool throwException);
 
-        public abstract DPolyline ToPolyline(bool multiSingleOnly, bool throwException);
+        public abstract DPolyline ToPolyline(bool multiSingleOnly = false, bool throwException = true);
 
         public abstract DRing ToRing(bool multiSingleOnly, bool throwException);
 
         public abstract DSinglePolygon ToSinglePolygon(bool multiSingleOnly, bool throwException);
 
-        public abstract DMultiPolygon ToMultiPolygon(bool multiSingleOnly, bool throwException);
+        public abstract DMultiPolygon ToMultiPolygon(bool multiSingleOnly = false, bool throwException = true);
 
-        public abstract DEnvelope ToEnvelope(bool multiSingleOnly, bool throwException);
+        public abstract DEnvelope ToEnvelope(bool multiSingleOnly = false, bool throwException = true);
 
         public abstract DMultiPatch ToMultiPatch(bool multiSingleOnly, bool throwException);
 
-        public abstract DGeometryCollection ToGeometryCollection(bool multiSingleOnly, bool throwException);
+        public abstract DGeometryCollection ToGeometryCollection(bool multiSingleOnly = false, bool throwException = true);
 
         public static GeometryType GetGeometryType(Type geometryType)
         {

@@ -1309,7 +1309,7 @@ public static class XmlHelper
     /// <param name="parent">The parent.</param>
     /// <param name="name">The name.</param>
     /// <returns></returns>
-    public static XmlNode createNode(XmlDocument doc, XmlNode parent, string name)
+    public static XmlNode createNode(this XmlDocument doc, XmlNode parent, string name)
     {
         var xmlNodeParent = doc.CreateElement(name);
         parent.AppendChild(xmlNodeParent);

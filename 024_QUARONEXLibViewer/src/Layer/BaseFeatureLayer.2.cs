@@ -162,15 +162,15 @@ namespace QUARONEX.LibViewer.Layer
 
         protected virtual void InitPropBag()
         {
-            propbag.InitSymbologyPropertyBag(this, Symbology, symbPropType, Main.SymbolLists);
+            SymbologyPropertyBagHelpers.InitSymbologyPropertyBag(propbag, this, Symbology, symbPropType, Main.SymbolLists);
             propbag.addProperties(this, "General", new Attribute[] { new PropGridAttribute() }, false, false);
 
-            propbag[nameof(ShowLabel)].Category = "Labeling";
+            propbag[nameof(Symbology.ShowLabel)].Category = "Labeling";
             propbag[nameof(Labeling)].Category = "Labeling";
-            propbag[nameof(ShowLabel3D)].Category = "Labeling3D";
+            propbag[nameof(Symbology.ShowLabel3D)].Category = "Labeling3D";
             propbag[nameof(LabelPlacement3D)].Category = "Labeling3D";
             propbag[nameof(LabelExpression)].setAttribute(new FeatureLayerColumnsAttribute(this));
-            var rl = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.None, PathDirectionComputationMode.ParallelWhenReversed, PathDirectionComputationMode.OnlyParallelStrokeWithoutName);
+            var rl = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.None, PathDirectionComputationMode.SimpleUpright, PathDirectionComputationMode.Simple);
             propbag[nameof(RotateLabelsMode)].setListConverter(rl);
 
             propbag[nameof(UniqueValueSymbols)].SetAttribute(new UniqueValueSymbolsComputerAttribute(this));
@@ -1488,13 +1488,13 @@ namespace QUARONEX.LibViewer.Layer
                 }
 
                 var ml = MapRefresh.DelayedDrawing | UsedDrawPhases;
-                if (spec == null || spec.Name == nameof(ShowLabel))
+                if (spec == null || spec.Name == nameof(Symbology.ShowLabel))
                     ml |= MapRefresh.Labels;
                 RefreshMapsIfNeeded(ml);
                 setLayerIcon();
                 // Legend icons depend on symbol scale, so class sub-layers are rebuilt when it
                 // changes.
-                if (spec != null && spec.Name == nameof(SymbolScale))
+                if (spec != null && spec.Name == nameof(Symbology.SymbolScale))
                 {
                     if (rendererType == FeatureRendererType.ClassBreaks || rendererType == FeatureRendererType.UniqueValue)
                         ReCreateSubLayers();
@@ -1531,7 +1531,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 SymbologyPropertyBagHelpers.UpdatePropertyVisibility(propbag, symbPropType, UseSymbology3D, part);
 
-                propbag[nameof(Transparency)].Browsable = false;
+                propbag[nameof(Symbology.Transparency)].Browsable = false;
                 bool alwaysBrowsable = symbPropType != SymbologyPropertyType.NoSymbologyProperty;
                 propbag[nameof(RendererType)].Browsable = alwaysBrowsable;
                 propbag[nameof(LayerTransparency)].Browsable = alwaysBrowsable;
@@ -1587,16 +1587,16 @@ namespace QUARONEX.LibViewer.Layer
                     propbag[nameof(FillBrush)].Description = ResLayerProperties.Other_FillBrush_Description;
                     propbag[nameof(PointSymbol)].DisplayName = ResLayerProperties.Other_PointSymbol_DisplayName;
                     propbag[nameof(PointSymbol)].Description = ResLayerProperties.Other_PointSymbol_Description;
-                    propbag[nameof(LinePen)].DisplayName = ResLayerProperties.Other_LinePen_DisplayName;
-                    propbag[nameof(LinePen)].Description = ResLayerProperties.Other_LinePen_Description;
+                    propbag[nameof(Symbology.LinePen)].DisplayName = ResLayerProperties.Other_LinePen_DisplayName;
+                    propbag[nameof(Symbology.LinePen)].Description = ResLayerProperties.Other_LinePen_Description;
                     propbag[nameof(PointSymbol3D)].DisplayName = ResLayerProperties.Other_PointSymbol3D_DisplayName;
                     propbag[nameof(PointSymbol3D)].Description = ResLayerProperties.Other_PointSymbol3D_Description;
                     propbag[nameof(LineSymbol3D)].DisplayName = ResLayerProperties.Other_LineSymbol3D_DisplayName;
                     propbag[nameof(LineSymbol3D)].Description = ResLayerProperties.Other_LineSymbol3D_Description;
-                    propbag[nameof(TopMaterial3D)].DisplayName = ResLayerProperties.Other_TopMaterial3D_DisplayName;
-                    propbag[nameof(TopMaterial3D)].Description = ResLayerProperties.Other_TopMaterial3D_Description;
-                    propbag[nameof(SideMaterial3D)].DisplayName = ResLayerProperties.Other_SideMaterial3D_DisplayName;
-                    propbag[nameof(SideMaterial3D)].Description = ResLayerProperties.Other_SideMaterial3D_Description;
+                    propbag[nameof(Symbology.TopMaterial3D)].DisplayName = ResLayerProperties.Other_TopMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.TopMaterial3D)].Description = ResLayerProperties.Other_TopMaterial3D_Description;
+                    propbag[nameof(Symbology.SideMaterial3D)].DisplayName = ResLayerProperties.Other_SideMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.SideMaterial3D)].Description = ResLayerProperties.Other_SideMaterial3D_Description;
                     if (LabelPerClass)
                     {
                         propbag[nameof(Labeling)].DisplayName = ResLayerProperties.Other_Labeling_DisplayName;
@@ -1618,18 +1618,18 @@ namespace QUARONEX.LibViewer.Layer
                     propbag[nameof(FillBrush)].Description = ResLayerProperties.FillBrush_Description;
                     propbag[nameof(PointSymbol)].DisplayName = ResLayerProperties.PointSymbol_DisplayName;
                     propbag[nameof(PointSymbol)].Description = ResLayerProperties.PointSymbol_Description;
-                    propbag[nameof(LinePen)].DisplayName = ResLayerProperties.LinePen_DisplayName;
-                    propbag[nameof(LinePen)].Description = ResLayerProperties.LinePen_Description;
+                    propbag[nameof(Symbology.LinePen)].DisplayName = ResLayerProperties.LinePen_DisplayName;
+                    propbag[nameof(Symbology.LinePen)].Description = ResLayerProperties.LinePen_Description;
                     propbag[nameof(Labeling)].DisplayName = ResLayerProperties.Labeling_DisplayName;
                     propbag[nameof(Labeling)].Description = ResLayerProperties.Labeling_Description;
                     propbag[nameof(PointSymbol3D)].DisplayName = ResLayerProperties.PointSymbol3D_DisplayName;
                     propbag[nameof(PointSymbol3D)].Description = ResLayerProperties.PointSymbol3D_Description;
                     propbag[nameof(LineSymbol3D)].DisplayName = ResLayerProperties.LineSymbol3D_DisplayName;
                     propbag[nameof(LineSymbol3D)].Description = ResLayerProperties.LineSymbol3D_Description;
-                    propbag[nameof(TopMaterial3D)].DisplayName = ResLayerProperties.TopMaterial3D_DisplayName;
-                    propbag[nameof(TopMaterial3D)].Description = ResLayerProperties.TopMaterial3D_Description;
-                    propbag[nameof(SideMaterial3D)].DisplayName = ResLayerProperties.SideMaterial3D_DisplayName;
-                    propbag[nameof(SideMaterial3D)].Description = ResLayerProperties.SideMaterial3D_Description;
+                    propbag[nameof(Symbology.TopMaterial3D)].DisplayName = ResLayerProperties.TopMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.TopMaterial3D)].Description = ResLayerProperties.TopMaterial3D_Description;
+                    propbag[nameof(Symbology.SideMaterial3D)].DisplayName = ResLayerProperties.SideMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.SideMaterial3D)].Description = ResLayerProperties.SideMaterial3D_Description;
                     propbag[nameof(LabelPlacement3D)].DisplayName = ResLayerProperties.LabelPlacement3D_DisplayName;
                     propbag[nameof(LabelPlacement3D)].Description = ResLayerProperties.LabelPlacement3D_Description;
                 }
@@ -2298,7 +2298,7 @@ namespace QUARONEX.LibViewer.Layer
 
         [PropGrid]
         [Category("Labeling")]
-        public PathDirectionComputationMode RotateLabelsMode { get; set; } = PathDirectionComputationMode.ParallelWhenReversed;
+        public PathDirectionComputationMode RotateLabelsMode { get; set; } = PathDirectionComputationMode.SimpleUpright;
 
         [PropGrid]
         [Category("Labeling")]

@@ -60,33 +60,33 @@ namespace QUARONEX.LibViewer.Layer
                 case GeometryType.Point:
                     // Every geometry is adjusted to its own spatial reference before the layer is
                     // built, so layers receive coordinates already converted by CreateAdjusted*.
-                    newLayer = new PointLayer(main, layerName, geometry.ToPoint().CreateAdjustedPoint(geometry.SpatRef), symbology) { Text = label };
+                    newLayer = new PointLayer(main, layerName, geometry.ToPoint().CreateAdjustedPoint(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.MultiPoint:
-                    newLayer = new MultiPointLayer(main, layerName, geometry.ToMultiPoint().CreateAdjustedMultiPoint(geometry.SpatRef), symbology) { Text = label };
+                    newLayer = new MultiPointLayer(main, layerName, geometry.ToMultiPoint().CreateAdjustedMultiPoint(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.Line:
                 case GeometryType.Polyline:
-                    newLayer = new PolylineLayer(main, layerName, geometry.ToPolyline().CreateAdjustedPolyline(geometry.SpatRef), symbology) { Text = label };
+                    newLayer = new PolylineLayer(main, layerName, geometry.ToPolyline().CreateAdjustedPolyline(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.Polygon:
-                    newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon().CreateAdjustedMultiPolygon(geometry.SpatRef), symbology) { Text = label };
+                    newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon().CreateAdjustedMultiPolygon(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.Envelope:
-                    newLayer = new RectangleLayer(main, layerName, geometry.ToEnvelope().CreateAdjustedEnvelope(geometry.SpatRef), symbology) { Text = label };
+                    newLayer = new RectangleLayer(main, layerName, geometry.ToEnvelope().CreateAdjustedEnvelope(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.Ring:
                 case GeometryType.Unknown:
                     // LinearRing and Unknown are forced into a polygon layer via
                     // ToMultiPolygon(false), and unlike the other cases no label is applied, so
                     // the layer keeps its default text.
-                    newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon(false).CreateAdjustedMultiPolygon(geometry.SpatRef), symbology);
+                    newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon(false).CreateAdjustedMultiPolygon(geometry.SpatRef, geometry.IsZAware), symbology);
                     break;
                 case GeometryType.GeometryCollection:
                     // Collections recurse into a group layer; the label argument is not passed on
                     // here, so members of a nested collection fall back to the default
                     // "[LayerName]" label.
-                    return CreateGraphicsGroupLayer(main, symbology, layerName, geometry.ToGeometryCollection().CreateAdjustedGeometryCollection(geometry.SpatRef));
+                    return CreateGraphicsGroupLayer(main, symbology, layerName, geometry.ToGeometryCollection().CreateAdjustedGeometryCollection(geometry.SpatRef, geometry.IsZAware));
                 case GeometryType.None:
                 default:
                     return null;

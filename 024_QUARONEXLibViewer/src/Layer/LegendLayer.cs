@@ -204,7 +204,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 
 
 	public LegendLayer(MapViewerManager main, string name, DEnvelope envelope, List<BaseLayer> layers)
-		: base(main, name, envelope, invertYAxis: false)
+		: base(main, name, envelope, false)
 	{
 		this.layers = layers;
 		symbology = new Symbology();
@@ -422,10 +422,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 						// a symbol below the row top, so it lines up with the middle of the symbol
 						// square. Each new element is inserted at index 0, so the group ends up in
 						// reverse order of creation.
-						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-						{
-							SpatRef = null
-						}, symbology));
+						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology));
 						num5++;
 						if (num5 == rowCount)
 						{
@@ -444,10 +441,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 								labelingSettings = LabelingSettings.Create(symbology.Labeling);
 								labelingSettings.Alignment = ContentAlignment.MiddleRight;
 								symbology.Labeling = labelingSettings.GetLabeling();
-								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(symbologyWithName.Name) ? item : symbologyWithName.Name, new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-								{
-									SpatRef = null
-								}, symbology));
+								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(symbologyWithName.Name) ? item : symbologyWithName.Name, new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology));
 								num5++;
 								if (num5 == rowCount)
 								{
@@ -464,10 +458,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 						LabelingSettings labelingSettings2 = LabelingSettings.Create(symbology2.Labeling);
 						labelingSettings2.Alignment = ContentAlignment.MiddleRight;
 						symbology2.Labeling = labelingSettings2.GetLabeling();
-						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-						{
-							SpatRef = null
-						}, symbology2));
+						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology2));
 						num5++;
 						if (num5 == rowCount)
 						{
@@ -486,10 +477,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 								labelingSettings2 = LabelingSettings.Create(symbology2.Labeling);
 								labelingSettings2.Alignment = ContentAlignment.MiddleRight;
 								symbology2.Labeling = labelingSettings2.GetLabeling();
-								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakSymbols.GetClassLabel(i), new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-								{
-									SpatRef = null
-								}, symbology2));
+								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakSymbols.GetClassLabel(i), new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology2));
 								num5++;
 								if (num5 == rowCount)
 								{
@@ -506,10 +494,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 					LabelingSettings labelingSettings3 = LabelingSettings.Create(symbology3.Labeling);
 					labelingSettings3.Alignment = ContentAlignment.MiddleRight;
 					symbology3.Labeling = labelingSettings3.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-					{
-						SpatRef = null
-					}, symbology3));
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology3));
 					num5++;
 					if (num5 == rowCount)
 					{
@@ -523,10 +508,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 					LabelingSettings labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 					labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 					symbology4.Labeling = labelingSettings4.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-					{
-						SpatRef = null
-					}, symbology4));
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology4));
 					num5++;
 					if (num5 == rowCount)
 					{
@@ -541,17 +523,14 @@ public sealed class LegendLayer : GraphicsElementLayer
 						{
 							ClassBreakColor classBreakColor = classBreaks[j];
 							Extent rectangle = new Extent(upperLeft.X + (double)num4 * num3, upperLeft.Y - (double)num5 * num - num2, upperLeft.X + (double)num4 * num3 + num2, upperLeft.Y - (double)num5 * num);
-							RectangleLayer rectangleLayer = new RectangleLayer(base.Main, classBreakColor.ClassBreak.ToString() + "_Symbol", new DEnvelope(rectangle), Symbology.GetDefaultPolygonSymbology(null, classBreakColor.Color.ToColor()));
+							RectangleLayer rectangleLayer = new RectangleLayer(base.Main, classBreakColor.ClassBreak.ToString() + "_Symbol", new DEnvelope(rectangle, null), Symbology.GetDefaultPolygonSymbology(null, classBreakColor.Color.ToColor()));
 							rectangleLayer.Symbology.ShowLabel = false;
 							graphicsGroupLayer.SubNodes.Insert(0, rectangleLayer);
 							symbology4 = this.symbology.CreateCopy();
 							labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 							labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 							symbology4.Labeling = labelingSettings4.GetLabeling();
-							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakColors.GetClassLabel(j), new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-							{
-								SpatRef = null
-							}, symbology4));
+							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakColors.GetClassLabel(j), new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology4));
 							num5++;
 							if (num5 == rowCount)
 							{
@@ -566,15 +545,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 						foreach (KeyValuePair<double, ColorWithName> item2 in rasterLayer.UniqueValueColors.EnumerateSorted())
 						{
 							Extent rectangle2 = new Extent(upperLeft.X + (double)num4 * num3, upperLeft.Y - (double)num5 * num - num2, upperLeft.X + (double)num4 * num3 + num2, upperLeft.Y - (double)num5 * num);
-							graphicsGroupLayer.SubNodes.Insert(0, new RectangleLayer(base.Main, item2.Key.ToString() + "_Symbol", new DEnvelope(rectangle2), Symbology.GetDefaultPolygonSymbology(null, item2.Value.Color.ToColor())));
+							graphicsGroupLayer.SubNodes.Insert(0, new RectangleLayer(base.Main, item2.Key.ToString() + "_Symbol", new DEnvelope(rectangle2, null), Symbology.GetDefaultPolygonSymbology(null, item2.Value.Color.ToColor())));
 							symbology4 = this.symbology.CreateCopy();
 							labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 							labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 							symbology4.Labeling = labelingSettings4.GetLabeling();
-							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(item2.Value.Name) ? item2.Key.ToString() : item2.Value.Name, new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-							{
-								SpatRef = null
-							}, symbology4));
+							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(item2.Value.Name) ? item2.Key.ToString() : item2.Value.Name, new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology4));
 							num5++;
 							if (num5 == rowCount)
 							{
@@ -591,7 +567,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 					{
 						continue;
 					}
-					using BaseRasterRender baseRasterRender = rasterLayer.CreateRasterRenderer(rasterLayer.ProjectedLevels.GetFullRaster(), rasterLayer.ProjectedLevels, rasterLayer.NoDataColorValue, returnUnchangedIfNoNoDataValue: false);
+					using BaseRasterRender baseRasterRender = rasterLayer.CreateRasterRenderer(rasterLayer.ProjectedLevels.GetFullRaster(), rasterLayer.ProjectedLevels, rasterLayer.NoDataColorValue, false);
 					MinMax? usedMinMax = baseRasterRender.GetUsedMinMax();
 					// Without a min/max no ramp rows are made, even though getRowCount reserved
 					// ColorRampStepCount rows for it.
@@ -615,16 +591,13 @@ public sealed class LegendLayer : GraphicsElementLayer
 							double num9 = Math.Min(num7 + (double)k * num8, usedMinMax.Value.Max);
 							ColorValue color = baseRasterRender.GetColor(num9);
 							Extent rectangle3 = new Extent(upperLeft.X + (double)num4 * num3, upperLeft.Y - (double)num5 * num - num2, upperLeft.X + (double)num4 * num3 + num2, upperLeft.Y - (double)num5 * num);
-							RectangleLayer layer2 = new RectangleLayer(base.Main, num9.ToString(), new DEnvelope(rectangle3), Symbology.GetDefaultPolygonSymbology(null, color.ToColor()));
+							RectangleLayer layer2 = new RectangleLayer(base.Main, num9.ToString(), new DEnvelope(rectangle3, null), Symbology.GetDefaultPolygonSymbology(null, color.ToColor()));
 							graphicsGroupLayer.SubNodes.Insert(0, layer2);
 							symbology4 = this.symbology.CreateCopy();
 							labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 							labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 							symbology4.Labeling = labelingSettings4.GetLabeling();
-							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, num9.ToString(), new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-							{
-								SpatRef = null
-							}, symbology4));
+							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, num9.ToString(), new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology4));
 							num5++;
 							if (num5 == rowCount)
 							{
@@ -639,18 +612,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 					Extent rect4 = new Extent(upperLeft.X + (double)num4 * num3, upperLeft.Y - (double)num5 * num - num2, upperLeft.X + (double)num4 * num3 + num2, upperLeft.Y - (double)num5 * num);
 					Symbology symbology5 = Symbology.GetDefaultPointSymbology(layer.Name + "_Symbol", Color.Black, 5f);
 					symbology5.PointSymbol = MultiPointSymbol.Create(layer.Name + "_Symbol", "General", ImagePointSymbol.Create(ImageResource.Create(MiscHelpers.ProgramFolder + "\\Icons\\SightLine.png"), RowHeight, RowHeight, 0.5f, 0.5f));
-					graphicsGroupLayer.SubNodes.Insert(0, new PointLayer(base.Main, layer.Name + "_Symbol", new DPoint(rect4.Center)
-					{
-						SpatRef = null
-					}, symbology5));
+					graphicsGroupLayer.SubNodes.Insert(0, new PointLayer(base.Main, layer.Name + "_Symbol", new DPoint(rect4.Center, null), symbology5));
 					Symbology symbology6 = this.symbology.CreateCopy();
 					LabelingSettings labelingSettings5 = LabelingSettings.Create(symbology6.Labeling);
 					labelingSettings5.Alignment = ContentAlignment.MiddleRight;
 					symbology6.Labeling = labelingSettings5.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-					{
-						SpatRef = null
-					}, symbology6));
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology6));
 					num5++;
 					if (num5 == rowCount)
 					{
@@ -663,17 +630,14 @@ public sealed class LegendLayer : GraphicsElementLayer
 					Extent rect5 = new Extent(upperLeft.X + (double)num4 * num3, upperLeft.Y - (double)num5 * num - num2, upperLeft.X + (double)num4 * num3 + num2, upperLeft.Y - (double)num5 * num);
 					// The ellipse copies the source layer's symbology and takes 0.75 of the symbol
 					// square, keeping its aspect ratio.
-					EllipseLayer ellipseLayer2 = new EllipseLayer(base.Main, layer.Name + "_Symbol", new DEnvelope(rect5.GetExpanded(0.75, 0.75, keepRatio: true)), ellipseLayer.Symbology.CreateCopy());
+					EllipseLayer ellipseLayer2 = new EllipseLayer(base.Main, layer.Name + "_Symbol", new DEnvelope(rect5.GetExpanded(0.75, 0.75, asRatio: true), null), ellipseLayer.Symbology.CreateCopy());
 					ellipseLayer2.Symbology.ShowLabel = false;
 					graphicsGroupLayer.SubNodes.Insert(0, ellipseLayer2);
 					Symbology symbology7 = this.symbology.CreateCopy();
 					LabelingSettings labelingSettings6 = LabelingSettings.Create(symbology7.Labeling);
 					labelingSettings6.Alignment = ContentAlignment.MiddleRight;
 					symbology7.Labeling = labelingSettings6.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-					{
-						SpatRef = null
-					}, symbology7));
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology7));
 					num5++;
 					if (num5 == rowCount)
 					{
@@ -697,10 +661,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 					LabelingSettings labelingSettings7 = LabelingSettings.Create(symbology8.Labeling);
 					labelingSettings7.Alignment = ContentAlignment.MiddleRight;
 					symbology8.Labeling = labelingSettings7.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2))
-					{
-						SpatRef = null
-					}, symbology8));
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2((double)num4 * num3 + upperLeft.X + num, upperLeft.Y - (double)num5 * num - 0.5 * num2), null), symbology8));
 					num5++;
 					if (num5 == rowCount)
 					{
@@ -711,7 +672,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 			}
 			// The group takes this legend's place in the tree, and only then is the legend
 			// removed.
-			base.Main.AddLayersToParent(base.ParentNode, base.NodeIndex, insertOrderChecked: true, graphicsGroupLayer);
+			base.Main.AddLayersToParent(base.ParentNode, base.NodeIndex, true, graphicsGroupLayer);
 			base.Main.RemoveLayers(this);
 		}
 		finally
@@ -732,7 +693,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 		{
 			if (polyAsRect)
 			{
-				RectangleLayer rectangleLayer = new RectangleLayer(base.Main, name, new DEnvelope(rect.GetExpanded(0.6, 0.6, keepRatio: true)), symbology.CreateCopy());
+				RectangleLayer rectangleLayer = new RectangleLayer(base.Main, name, new DEnvelope(rect.GetExpanded(0.6, 0.6, asRatio: true), null), symbology.CreateCopy());
 				rectangleLayer.Symbology.ShowLabel = false;
 				return rectangleLayer;
 			}
@@ -745,24 +706,18 @@ public sealed class LegendLayer : GraphicsElementLayer
 			span[3] = new DVector2(rect.Min.X + 0.125 * rect.Width, rect.Max.Y - 0.5 * rect.Height);
 			span[4] = new DVector2(rect.Min.X + 0.25 * rect.Width, rect.Max.Y - 0.20000000298023224 * rect.Height);
 			System.Collections.Immutable.ImmutableArray<DVector2> vertices = System.Collections.Immutable.ImmutableArray.Create(span);
-			PolygonLayer polygonLayer = new PolygonLayer(base.Main, name, new DMultiPolygon(vertices), symbology.CreateCopy());
+			PolygonLayer polygonLayer = new PolygonLayer(base.Main, name, new DMultiPolygon(vertices, null), symbology.CreateCopy());
 			polygonLayer.Symbology.ShowLabel = false;
 			return polygonLayer;
 		}
 		if (symbPropType == SymbologyPropertyType.PolylineSymbol)
 		{
 			System.Collections.Immutable.ImmutableArray<DVector2> value = System.Collections.Immutable.ImmutableArray.Create(new DVector2(rect.Min.X, rect.Center.Y), new DVector2(rect.Max.X, rect.Center.Y));
-			PolylineLayer polylineLayer = new PolylineLayer(base.Main, name, new DPolyline(new DLine(value))
-			{
-				SpatRef = null
-			}, symbology.CreateCopy());
+			PolylineLayer polylineLayer = new PolylineLayer(base.Main, name, new DPolyline(new DLine(value, null)), symbology.CreateCopy());
 			polylineLayer.Symbology.ShowLabel = false;
 			return polylineLayer;
 		}
-		PointLayer pointLayer = new PointLayer(base.Main, name, new DPoint(rect.Center)
-		{
-			SpatRef = null
-		}, symbology.CreateCopy());
+		PointLayer pointLayer = new PointLayer(base.Main, name, new DPoint(rect.Center, null), symbology.CreateCopy());
 		pointLayer.Symbology.ShowLabel = false;
 		return pointLayer;
 	}
@@ -916,7 +871,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 					}
 					else if (rasterLayer.RendererType == RendererType.Direct && rasterLayer.StretchStatsType == StretchStatsType.Dataset)
 					{
-						using BaseRasterRender baseRasterRender = rasterLayer.CreateRasterRenderer(rasterLayer.ProjectedLevels.GetFullRaster(), rasterLayer.ProjectedLevels, rasterLayer.NoDataColorValue, returnUnchangedIfNoNoDataValue: false);
+						using BaseRasterRender baseRasterRender = rasterLayer.CreateRasterRenderer(rasterLayer.ProjectedLevels.GetFullRaster(), rasterLayer.ProjectedLevels, rasterLayer.NoDataColorValue, false);
 						MinMax? usedMinMax = baseRasterRender.GetUsedMinMax();
 						if (usedMinMax.HasValue)
 						{

@@ -177,11 +177,11 @@ namespace QUARONEX.LibViewer.Rendering
             {
                 directionComputer = new SimpleDirectionComputer();
             }
-            else if (rotationMode == PathDirectionComputationMode.Upright)
+            else if (rotationMode == PathDirectionComputationMode.SimpleUpright)
             {
                 directionComputer = new UprightDirectionComputer(new SimpleDirectionComputer());
             }
-            else if (rotationMode == PathDirectionComputationMode.Curved || rotationMode == PathDirectionComputationMode.CurvedUpright)
+            else if (rotationMode == PathDirectionComputationMode.Advanced || rotationMode == PathDirectionComputationMode.AdvancedUpright)
             {
                 RectangleF rect;
                 if (labeling.Rotation == 0)
@@ -197,7 +197,7 @@ namespace QUARONEX.LibViewer.Rendering
                 // rotation.
                 directionComputer = new AdvancedDirectionComputer((double)rect.Width * sampleDistance);
 
-                if (rotationMode == PathDirectionComputationMode.CurvedUpright)
+                if (rotationMode == PathDirectionComputationMode.AdvancedUpright)
                 {
                     directionComputer = new UprightDirectionComputer(directionComputer);
                 }
@@ -221,7 +221,7 @@ namespace QUARONEX.LibViewer.Rendering
                     foreach (var (pos, dist) in path.EnumeratePointsAndDistToEndAlongPath(alongPathClip, alongPathClip, true))
                     {
                         //do not search for possibly many endings
-                        if (alongPathClip < path.Length / 2 && dist < ringComputer.size.Width * sampleDistance && rotationMode != PathDirectionComputationMode.Horizontal)
+                        if (alongPathClip < path.Length / 2 && dist < ringComputer.size.Width * sampleDistance && rotationMode != PathDirectionComputationMode.None)
                         {
                             var extraOffset = 0f;
                             switch (gdiLabeling.Alignment)
@@ -240,7 +240,7 @@ namespace QUARONEX.LibViewer.Rendering
 
                             // Upright mode flips text on right-to-left segments, so the space
                             // needed now lies on the other side of the anchor.
-                            if ((rotationMode == PathDirectionComputationMode.Upright || rotationMode == PathDirectionComputationMode.CurvedUpright) && path.Points[pos.SegmentId].X > path.Points[pos.SegmentId + 1].X)
+                            if ((rotationMode == PathDirectionComputationMode.SimpleUpright || rotationMode == PathDirectionComputationMode.AdvancedUpright) && path.Points[pos.SegmentId].X > path.Points[pos.SegmentId + 1].X)
                             {
                                 extraOffset = 1 - extraOffset;
                             }
@@ -381,7 +381,7 @@ namespace QUARONEX.LibViewer.Rendering
             var size = gdiLabeling.MeasureString(text, false);
             DVector2 minSizeMap = default;
 
-            if (stayInsidePoly != null && (fitInsideMode & FitLabelMode.ForbidOverlapping) == FitLabelMode.ForbidOverlapping)
+            if (stayInsidePoly != null && (fitInsideMode & FitLabelMode.CheckContainment) == FitLabelMode.CheckContainment)
             {
                 var d = Math.Min(MapInfo.CellSize.X, MapInfo.CellSize.Y);
                 minSizeMap = new DVector2(size.Width * d, size.Height * d);
@@ -390,7 +390,7 @@ namespace QUARONEX.LibViewer.Rendering
                 // label.
                 if (stayInsidePoly.Extent.Diag.LengthSq() < MiscHelpers.Square(Math.Max(minSizeMap.X, minSizeMap.Y)))
                     return false;
-                if ((fitInsideMode & (FitLabelMode.ForbidOverlapping | FitLabelMode.FitOptimalSize)) == (FitLabelMode.ForbidOverlapping | FitLabelMode.FitOptimalSize))
+                if ((fitInsideMode & (FitLabelMode.CheckContainment | FitLabelMode.CheckExtentSize)) == (FitLabelMode.CheckContainment | FitLabelMode.CheckExtentSize))
                     alignment = ContentAlignment.MiddleCenter;
             }
 

@@ -77,7 +77,7 @@ namespace QUARONEX.LibViewer.Helpers.Expressions
             {
                 // Only expressions still uncompiled are compiled, so each failure is reported once
                 // until they are cleared.
-                if (exp.ExpressionState == ExpressionState.NotCompiled)
+                if (exp.ExpressionState == ExpressionState.Uncompiled)
                 {
                     exp.GetExpression(ref joinLayersChanged);
                     if (showMessage && exp.ExpressionState == ExpressionState.Invalid)

@@ -38,6 +38,14 @@ public class SpecialKeyControl : BaseKeyControl
 	{
 	}
 
+	/// <summary>
+	/// The key (with its modifiers) is one of the two keys set for this control.
+	/// </summary>
+	public bool WasPressed(Keys key)
+	{
+		return key != Keys.None && (key == Key1 || key == Key2);
+	}
+
 	protected override void Dispose(bool disposing)
 	{
 		// Unregisters only on explicit disposal.
