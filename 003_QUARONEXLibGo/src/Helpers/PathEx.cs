@@ -621,7 +621,7 @@ namespace QUARONEX.LibGo.Helpers
             return null;
         }
 
-        public static string? RelativePathTo(string? fromDirectory, string? toPath)
+        public static string? RelativePathTo(this string? fromDirectory, string? toPath)
         {
             if (string.IsNullOrEmpty(fromDirectory) || string.IsNullOrEmpty(toPath)) return toPath;
 
@@ -780,7 +780,7 @@ namespace QUARONEX.LibGo.Helpers
             return Normalize(sb.ToString());
         }
 
-        public static string ChangeExtension(string? path, string? extension)
+        public static string ChangeExtension(this string? path, string? extension)
         {
             // Null input returns null despite the non-nullable return type.
             if (path == null)

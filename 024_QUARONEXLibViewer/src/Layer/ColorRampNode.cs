@@ -53,7 +53,7 @@ public class ColorRampNode : DummyLayerNode, IconDrawing.IIconDrawer {
     /// </summary>
     protected readonly Dictionary<TreeViewAdv, MinMax> minMaxDict = new();
 
-    public ColorRampNode(MapViewerManager main, string name, Bitmap colorRamp) : base(main, name) {
+    public ColorRampNode(MapViewerManager main, string name, Bitmap colorRamp) : base(main, name, false) {
         ColorRamp = colorRamp;
         // The half-pixel offset makes the ramp's edge pixels sample their own centres instead of
         // blending with the outside when scaled.

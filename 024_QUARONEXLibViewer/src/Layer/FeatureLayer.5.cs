@@ -188,7 +188,7 @@ namespace QUARONEX.LibViewer.Layer
         public DataColumn[] GetSearchColumns()
         {
             if (searchColumnsCache is not null)
-                return (DataColumn[])searchColumnsCache;
+                return searchColumnsCache.Value;
 
             List<DataColumn> columns = new List<DataColumn>();
 
@@ -212,7 +212,7 @@ namespace QUARONEX.LibViewer.Layer
             // Normalizes the stored text to the columns that actually exist, joined with "; ". For
             // example "Name;Missing; Id" becomes "Name; Id", and null becomes an empty string.
             searchFields = string.Join("; ", columns.Select(c => c.ColumnName));
-            return (DataColumn[])searchColumnsCache;
+            return searchColumnsCache.Value;
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ public class GraphicsGroupLayer : BaseGraphicsLayer, IDXResourceContainerParent
     public override bool IsIn3DExtent => true;
 
     public GraphicsGroupLayer(MapViewerManager main, string name)
-        : base(main, name, topLevel:true)
+        : base(main, name, true)
     {
         NodeIcon = new ImageIconDrawer(ResLibViewerImages.GraphicsGroupLayer, Symbology.GetDefaultIconSize());
 
@@ -189,8 +189,8 @@ public class GraphicsGroupLayer : BaseGraphicsLayer, IDXResourceContainerParent
     {
         try
         {
-            string s = GuiHelpers.GetUserString(name,
-                                                multiline: true,
+            string s = GuiHelpers.GetUserString(name, null,
+                                                multiLine: true,
                                                 helpTopic: HelpTopicImportGeometryFromString);
             // Blank input is ignored without error; conversion or validation failures are only
             // logged.

@@ -9,7 +9,7 @@ public abstract partial class PixelColorNode : DummyLayerNode, IconDrawing.IIcon
     /// </summary>
     protected readonly ARGB Color;
 
-    protected PixelColorNode(MapViewerManager main, string name, ARGB color) : base(main, name) {
+    protected PixelColorNode(MapViewerManager main, string name, ARGB color) : base(main, name, false) {
         Color = color;
         NodeIcon = this;
     }

@@ -1088,7 +1088,7 @@ namespace QUARONEX.LibViewer.Layer
         {
             // A viewshed origin cannot be hit by the viewshed tool, so it does not block its own
             // placement.
-            if (useForViewShed && (isecMode & IntersectMode.ViewShedTool) != IntersectMode.None)
+            if (useForViewShed && (isecMode & IntersectMode.ViewShedTool) != IntersectMode.Normal)
             {
                 return NoIntersection(out closestii);
             }
@@ -1102,7 +1102,7 @@ namespace QUARONEX.LibViewer.Layer
 
             float dist;
             Label3D label = null;
-            if (Symbology.ShowLabel3D && (isecMode & IntersectMode.Labels) != IntersectMode.None)
+            if (Symbology.ShowLabel3D && (isecMode & IntersectMode.Labels) != IntersectMode.Normal)
             {
                 if (labelCache == null)
                 {
@@ -1114,7 +1114,7 @@ namespace QUARONEX.LibViewer.Layer
                 label = labelCache.GetLabel();
             }
 
-            bool approximative = (isecMode & IntersectMode.Approx) != IntersectMode.None;
+            bool approximative = (isecMode & IntersectMode.Approx) != IntersectMode.Normal;
 
             var renderSettings = new QUARONEX.LibViewer.View3D.Helpers.Symbols.SymbolRenderOptions
             {

@@ -3,7 +3,7 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv;
 namespace QUARONEX.LibViewer.Layer;
 
 public class SimpleLabelNode : DummyLayerNode, IconDrawing.IIconDrawer {
-    public SimpleLabelNode(MapViewerManager main, string name) : base(main, name) {
+    public SimpleLabelNode(MapViewerManager main, string name) : base(main, name, false) {
         NodeIcon = this;
     }
 
