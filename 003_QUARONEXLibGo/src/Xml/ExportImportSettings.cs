@@ -19,6 +19,14 @@ public class ExportImportSettings
 
     public virtual bool PackResource => false;
 
+    /// <summary>
+    /// Settings without a folder that relative paths refer to.
+    /// </summary>
+    public ExportImportSettings()
+        : this((string)null)
+    {
+    }
+
     public ExportImportSettings(string folder)
         : this(folder, false, true)
     {

@@ -7,6 +7,7 @@ using System.Xml;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.ColumnInfos;
+using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
@@ -231,6 +232,33 @@ namespace QUARONEX.LibViewer.Layer
         }
 
         #endregion
+
+        /// <summary>
+        /// The feature's unique-value class is switched on; features of no class count as on.
+        /// </summary>
+        private bool UniqueValueIsEnabled(FeatureRow feature)
+        {
+            if (rendererType != FeatureRendererType.UniqueValue || uniqueValues == null || getUniqueValueFields() == null)
+                return true;
+            string key = getUniqueValueKey(feature);
+            return string.IsNullOrEmpty(key) || !uniqueValues.TryGetValue(key, out SymbologyWithName symbology) || symbology.Enabled;
+        }
+
+        /// <summary>
+        /// The feature's class-break class (found as the renderer finds it) is switched on; features
+        /// without a value count as on.
+        /// </summary>
+        private bool ClassBreakIsEnabled(FeatureRow feature)
+        {
+            if (rendererType != FeatureRendererType.ClassBreaks || classBreaks == null || classBreaks.symbols.Length == 0)
+                return true;
+            DataColumn column = getClassBreakRendererField();
+            if (column == null || !TryGetFeatureValue(feature, column, out object value) || value == null || value is DBNull)
+                return true;
+            double number = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            ClassBreakSymbol classSymbol = classBreaks.symbols.FirstOrDefault(s => number <= s.ClassBreak) ?? classBreaks.symbols[^1];
+            return classSymbol.Enabled;
+        }
 
         #region transformation
 

@@ -16,7 +16,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">a angle in degree</param>
     /// <returns></returns>
-    public static float DegreeToRadian(float angle)
+    public static float DegreeToRadian(this float angle)
     {
         return MathF.PI * angle / 180f;
     }
@@ -25,7 +25,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">a angle in degree</param>
     /// <returns></returns>
-    public static double DegreeToRadian(double angle)
+    public static double DegreeToRadian(this double angle)
     {
         return Math.PI * angle / 180.0;
     }
@@ -43,7 +43,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">angle in degrees</param>
     /// <returns></returns>
-    public static double NormalizeAngle(double angle)
+    public static double NormalizeAngle(this double angle)
     {
         angle = angle % 360.0;
         if (angle < 0.0)
@@ -55,7 +55,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">angle in degrees</param>
     /// <returns></returns>
-    public static float NormalizeAngle(float angle)
+    public static float NormalizeAngle(this float angle)
     {
         angle = angle % 360.0f;
         if (angle < 0.0f)
