@@ -184,7 +184,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 				ShiftVectorYField = "[" + ycolumn.ColumnName + "]";
 			}
 			// Z-aware geometry takes the first Z value; otherwise features sit at the base height.
-			ZValueMode = ZAware ? ZValueModeEnum.First : ZValueModeEnum.BaseHeight;
+			ZValueMode = ZAware ? ZValueModeEnum.ZAware : ZValueModeEnum.Defaults;
 			InitPropBag();
 			FinishInit();
 		}
@@ -261,7 +261,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 		{
 			ExpressionManager.ClearCompiledExpressions();
 			clearWorking = true;
-			if (scalingMode != ScalingMode.Fixed)
+			if (scalingMode != AdditionalScalingMode.Off)
 				invalidateMaxScale();
 			clearUsedColumnsCache();
 			GetSearchColumns();
@@ -353,7 +353,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 					// The renderer classes are rebuilt only when auto update is on, a renderer is
 					// set and an edited value is actually rendered; saveCache then triggers
 					// ReCreateSubLayers.
-					if (Main.FeatureEditingSettings.AutoUpdateRenderer && RendererType != RendererTypeEnum.None
+					if (Main.FeatureEditingSettings.AutoUpdateRenderer && RendererType != FeatureRendererType.Normal
 						&& RenderedValueEdited(changes.ChangedFeatures))
 					{
 						clearWorking = true;

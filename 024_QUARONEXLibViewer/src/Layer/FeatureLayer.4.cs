@@ -490,10 +490,8 @@ namespace QUARONEX.LibViewer.Layer
             LayerExportImportSettings settings_import =
                new LayerExportImportSettings(this.Main, new ExportImportSettings(null), true);
 
-            // The export is a Task and is handed on as it is; ApplyPropertiesFrom receives the
-            // task itself, not a finished XML node.
-            Task<System.Xml.XmlNode> xml_node = this.CreatePropertiesXmlNode(settings_export_default);
-            new_layer.ApplyPropertiesFrom(settings_import, xml_node, new ImportErrorLogger());
+            System.Xml.XmlNode xml_node = this.CreatePropertiesXmlNode(settings_export_default);
+            new_layer.ApplyPropertiesFrom(settings_import, xml_node, new ImportErrorLogger(), null);
 
             this.Main.AddLayersToParent(this.ParentNode, this.NodeIndex + 1, true, new[] { new_layer });
 

@@ -449,7 +449,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
         {
             return this.drawable.GetFeatureWorldBBox(feature);
         }
-        return feature.Geometry == null ? DBoundingBox.Empty : new DBoundingBox(feature.Geometry.Extent);
+        return feature.Geometry == null ? DBoundingBox.Empty : feature.Geometry.GetBoundingBox();
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -25,6 +25,8 @@ namespace QUARONEX.LibViewer.Layer
     {
         private readonly Dictionary<string, ColumnInfo> columnInfos = new Dictionary<string, ColumnInfo>(StringComparer.OrdinalIgnoreCase);
 
+        private DateTime timeStamp;
+
         public event FilterChangedEventHandler FilterChanged;
 
         public event FilterChangedEventHandler SelectionChanged;
@@ -258,6 +260,27 @@ namespace QUARONEX.LibViewer.Layer
             double number = Convert.ToDouble(value, CultureInfo.InvariantCulture);
             ClassBreakSymbol classSymbol = classBreaks.symbols.FirstOrDefault(s => number <= s.ClassBreak) ?? classBreaks.symbols[^1];
             return classSymbol.Enabled;
+        }
+
+        /// <summary>
+        /// An edited feature carries a rendered value the renderer has no class for yet: a new
+        /// unique value, or a class-break value outside the classes' range.
+        /// </summary>
+        private bool RenderedValueEdited(IEnumerable<FeatureRow> changedFeatures)
+        {
+            if (changedFeatures == null)
+                return false;
+            if (rendererType == FeatureRendererType.UniqueValue && uniqueValues != null && getUniqueValueFields() != null)
+            {
+                return changedFeatures.Any(f => f.IsValid() && getUniqueValueKey(f) is string key && !string.IsNullOrEmpty(key) && !uniqueValues.TryGetValue(key, out _));
+            }
+            if (rendererType == FeatureRendererType.ClassBreaks && classBreaks != null)
+            {
+                DataColumn column = getClassBreakRendererField();
+                return column != null && changedFeatures.Any(f => f.IsValid() && TryGetFeatureValue(f, column, out object value) && value != null && value is not DBNull
+                    && (Convert.ToDouble(value, CultureInfo.InvariantCulture) < classBreaks.Min || Convert.ToDouble(value, CultureInfo.InvariantCulture) > classBreaks.Max));
+            }
+            return false;
         }
 
         #region transformation

@@ -66,7 +66,7 @@ namespace QUARONEX.LibViewer.Layer
         // Properties are written with the normal settings and read back with the copy settings, so
         // the duplicate is not mistaken for the same layer.
         LayerExportImportSettings settingsCopy = new LayerExportImportSettings(Main, new ExportImportSettings(), true);
-        newLayer.ApplyPropertiesFrom(settingsCopy, CreatePropertiesXmlNode(settingsNormal), new ImportErrorLogger());
+        newLayer.ApplyPropertiesFrom(settingsCopy, CreatePropertiesXmlNode(settingsNormal), new ImportErrorLogger(), null);
         // This flag is only carried over when set; it is not taken from the property XML.
         if (uniqueValueColorsFromSource)
           newLayer.uniqueValueColorsFromSource = true;

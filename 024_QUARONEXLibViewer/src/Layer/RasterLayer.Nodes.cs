@@ -1,4 +1,7 @@
 using QUARONEX.LibGo.Drawing;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibGo.WinForms.ColorPicker;
 
 namespace QUARONEX.LibViewer.Layer;
 

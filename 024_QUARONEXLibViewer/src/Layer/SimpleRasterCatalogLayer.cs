@@ -644,7 +644,7 @@ namespace QUARONEX.LibViewer.Layer
                             if (featheringPixels > 0)
                             {
                                 rowPoly = rowPoly
-                                    .ComputeBuffered(-featheringPixels * Math.Max(CellSizeX, CellSizeY), checkMode: GeoOpCheckMode.Default).GetPolygonComponents();
+                                    .ComputeBuffered(-featheringPixels * Math.Max(CellSizeX, CellSizeY), geoCheck: GeoOpCheckMode.Default).GetPolygonComponents();
                             }
 
                             if (rowPoly != null)
@@ -810,7 +810,7 @@ namespace QUARONEX.LibViewer.Layer
                                                     itemBuffer /= 111319.49079327358;
                                                 }
 
-                                                poly = poly.ComputeBuffered(itemBuffer, checkMode: GeoOpCheckMode.Default).GetPolygonComponents();
+                                                poly = poly.ComputeBuffered(itemBuffer, geoCheck: GeoOpCheckMode.Default).GetPolygonComponents();
                                             }
 
                                             // Raises the simplification tolerance by one cell size
