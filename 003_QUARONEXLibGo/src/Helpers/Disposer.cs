@@ -11,6 +11,17 @@ public sealed class Disposer : IDisposable
 	public static Disposer Create() => new();
 
 	/// <summary>
+	/// A disposer holding the given objects.
+	/// </summary>
+	public static Disposer Create(params IDisposable[] disposables)
+	{
+		var disposer = new Disposer();
+		foreach (var disposable in disposables)
+			disposer.Register(disposable);
+		return disposer;
+	}
+
+	/// <summary>
 	/// Returns the object given, so a call can wrap its creation.
 	/// </summary>
 	public T Register<T>(T disposable) where T : IDisposable

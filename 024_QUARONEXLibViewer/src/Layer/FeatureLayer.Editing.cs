@@ -416,6 +416,25 @@ namespace QUARONEX.LibViewer.Layer
             return dockableAttributeTableForm;
         }
 
+        private void OnExportFeatureTable(object sender, EventArgs e) => showExportForm(false);
+
+        private void OnExportTable(object sender, EventArgs e) => showExportForm(true);
+
+        /// <summary>
+        /// Exports the layer's features, or only their attributes as a table.
+        /// </summary>
+        private void showExportForm(bool noGeometry)
+        {
+            try
+            {
+                GuiHelpers.ShowDialogEx(new ExportFeatureClassForm(this, noGeometry));
+            }
+            catch (Exception ex)
+            {
+                GlobalLog.LogError(ex);
+            }
+        }
+
         public void ShowAttributesForm(FeatureRow feature)
         {
             var form = GetOrCreateFeatureAttributesForm(dockableAttributesForm?.PersistString ?? Guid.NewGuid().ToString());

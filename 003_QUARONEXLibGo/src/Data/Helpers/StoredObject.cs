@@ -94,7 +94,7 @@ public abstract class StoredObject : IBinaryExportable
     {
     }
 
-    public void Write(ReadOnlySpan<byte> data, long initialUncompressedCount, CompressionType useCompression)
+    public void Write(ReadOnlySpan<byte> data, long initialUncompressedCount, CompressionType useCompression = CompressionType.None)
     {
         // Data that does not compress is stored as is; TryCompress reports the compression
         // actually applied.
