@@ -64,7 +64,7 @@ namespace QUARONEX.LibViewer.Project
                 }
                 else
                 {
-                    main.CurrentSettingsGroup.LoadSettingsFromNode(importSettings, settingsNode, errorLogger, true, LoadPropFlag.Default);
+                    main.CurrentSettingsGroup.LoadSettingsFromNode(importSettings, settingsNode, errorLogger, true, LoadPropFlag.None);
                 }
             }
             else

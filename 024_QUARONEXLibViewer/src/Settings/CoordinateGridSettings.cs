@@ -213,7 +213,7 @@ public abstract class CoordinateGridSettings
 			propBag.SuspendPropBagChanges();
 			try
 			{
-				propBag.UpdatePropertyVisibility(Symbology, SymbologyPropertyType.Line, false);
+				SymbologyPropertyBagHelpers.UpdatePropertyVisibility(propBag, Symbology, SymbologyPropertyType.Line, false);
 				propBag["LinePen"].Browsable = showGrid;
 				propBag["ShowLabel"].Browsable = showGrid;
 				propBag["Labeling"].Browsable = showGrid && Symbology.ShowLabel;

@@ -51,7 +51,7 @@ public class MapControlCoordinateGridSettings : CoordinateGridSettings, IPropert
     }
 
     public void UpdatePropertyVisibility() {
-        UpdatePropertyVisibility(PropBag, true, allowPixelSize: true, mapControl.Main.SpatialReference);
+        UpdatePropertyVisibility(PropBag, true, true, mapControl.Main.SpatialReference);
     }
 
     /// <summary>

@@ -309,7 +309,7 @@ namespace QUARONEX.LibViewer.Settings
                 if (value != proxyUseCredentials)
                 {
                     proxyUseCredentials = value;
-                    proxyCredentials = value ? ProxyCredentials.Custom : ProxyCredentials.Default;
+                    proxyCredentials = value ? ProxyCredentials.Custom : ProxyCredentials.None;
                     SettingsChanged = true;
                 }
             }
@@ -536,7 +536,7 @@ namespace QUARONEX.LibViewer.Settings
             PropBag["PreferredComputeDevice"].setListConverter(l);
         }
 
-        private ProxyCredentials proxyCredentials = ProxyCredentials.Default;
+        private ProxyCredentials proxyCredentials = ProxyCredentials.None;
         private bool proxyBypassOnLocal = true;
 
         public void ApplySettings(ThreadSafeCacheManager cacheManager)
@@ -560,13 +560,13 @@ namespace QUARONEX.LibViewer.Settings
                 {
                     string proxyAddress = null, proxyCredentials = null;
                     bool proxyBypassOnLocal = true;
-                    if (proxyUsage == ProxyUsage.Custom)
+                    if (proxyUsage == ProxyUsage.CustomProxy)
                     {
                         proxyAddress = this.proxyAddress;
                         proxyBypassOnLocal = this.proxyBypassOnLocal;
                     }
 
-                    if (proxyUsage != ProxyUsage.NoProxy && this.proxyCredentials == ProxyCredentials.Custom)
+                    if (proxyUsage != ProxyUsage.Disabled && this.proxyCredentials == ProxyCredentials.Custom)
                     {
                         string curProxyPw = string.Empty;
                         if (string.IsNullOrEmpty(proxyPassword)) curProxyPw = string.Empty;
@@ -595,11 +595,11 @@ namespace QUARONEX.LibViewer.Settings
             try
             {
                 PropBag["CheckForUpdate"].Browsable = appConfig != null && appConfig.AutoUpdaterMode != AutoUpdaterMode.Disabled && appConfig.AllowDisablingUpdater;
-                PropBag["ProxyAddress"].Browsable = proxyUsage == ProxyUsage.Custom;
-                PropBag["ProxyBypassOnLocal"].Browsable = proxyUsage == ProxyUsage.Custom;
-                PropBag["ProxyCredentials"].Browsable = proxyUsage != ProxyUsage.NoProxy;
-                PropBag["ProxyUserName"].Browsable = proxyUsage != ProxyUsage.NoProxy && proxyCredentials == ProxyCredentials.Custom;
-                PropBag["ProxyPassword"].Browsable = proxyUsage != ProxyUsage.NoProxy && proxyCredentials == ProxyCredentials.Custom;
+                PropBag["ProxyAddress"].Browsable = proxyUsage == ProxyUsage.CustomProxy;
+                PropBag["ProxyBypassOnLocal"].Browsable = proxyUsage == ProxyUsage.CustomProxy;
+                PropBag["ProxyCredentials"].Browsable = proxyUsage != ProxyUsage.Disabled;
+                PropBag["ProxyUserName"].Browsable = proxyUsage != ProxyUsage.Disabled && proxyCredentials == ProxyCredentials.Custom;
+                PropBag["ProxyPassword"].Browsable = proxyUsage != ProxyUsage.Disabled && proxyCredentials == ProxyCredentials.Custom;
 
                 var iS64Bit = Environment.Is64BitProcess;
                 PropBag["RasterCacheMBx86"].Browsable = !iS64Bit;

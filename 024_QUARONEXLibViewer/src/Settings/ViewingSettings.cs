@@ -465,7 +465,7 @@ public class ViewingSettings : BaseSettings
 
     [PropGrid]
     [Category(CategoryKeyViewsheds)]
-    public ViewshedQuality ViewshedQuality { get; set; } = ViewshedQuality.Medium;
+    public ViewshedQuality ViewshedQuality { get; set; } = ViewshedQuality.Normal;
 
 
     [Category(CategoryKeyViewsheds)]

@@ -61,7 +61,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 							catch (Exception ex)
 							{
 								done = false;
-								ex.LogError();
+								GlobalLog.LogError(ex);
 							}
 						}
 
