@@ -265,6 +265,8 @@ namespace QUARONEX.LibViewer.Layer
                 get { return Layer.GetFeatureGeometry(Feat); }
             }
 
+            public DBoundingBox WorldBBox => Geometry?.GetBoundingBox() ?? DBoundingBox.Empty;
+
             public readonly object this[IFeatureColumn column]
             {
                 get { return Layer.GetFeatureValue(Feat, ((FeatureColumn)column).Column); }

@@ -93,6 +93,11 @@ namespace QUARONEX.LibViewer.Layer {
 
 		DGeometry Geometry { get; }
 
+		/// <summary>
+		/// The 3D box of the feature's geometry; empty without geometry.
+		/// </summary>
+		DBoundingBox WorldBBox { get; }
+
 		object this[IFeatureColumn column] { get; }
 	}
 
