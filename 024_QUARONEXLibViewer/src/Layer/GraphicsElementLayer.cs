@@ -568,7 +568,7 @@ namespace QUARONEX.LibViewer.Layer
         protected virtual PropBag createPropBag()
         {
             var pb = SymbologyPropertyBagHelpers.CreateSymbologyPropertyBag(this, symbology, SymbPropType, Main.SymbolLists);
-            pb.addProperties(this, "Symbology", new Attribute[] { new PropGrid() });
+            pb.addProperties(this, "Symbology", new Attribute[] { new PropGridAttribute() });
             pb.Localize(LocalizedLayerProperties);
             return pb;
         }

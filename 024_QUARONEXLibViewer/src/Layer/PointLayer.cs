@@ -1232,7 +1232,7 @@ namespace QUARONEX.LibViewer.Layer
                     Symbology.ShowLabel3D = false;
                     // A disabled label still needs a valid type for the placement built below, so
                     // screen-symbol placement is used with the label hidden.
-                    props.LabelType = LabelType.ScreenSymbol;
+                    props.LabelType = LabelType.Icon;
                 }
                 else
                 {
@@ -1316,7 +1316,7 @@ namespace QUARONEX.LibViewer.Layer
             [PropGrid, Browsable(false), NotExportable, Obsolete("Old Property")]
             public bool LabelBoard { get; set; } = true;
             [PropGrid, Browsable(false), NotExportable, Obsolete("Old Property")] 
-            public LabelMonitorAlignment LabelMonitorAligned { get; set; } = LabelMonitorAlignment.XY;
+            public LabelMonitorAlignment LabelMonitorAligned { get; set; } = LabelMonitorAlignment.Automatic;
             [Obsolete("Old Property")]
             private Color labelBorderColor = Color.Black;
             

@@ -74,7 +74,7 @@ namespace QUARONEX.LibViewer.Layer
                     cachedDemWBBox = DBoundingBox.Empty;
                 }
             }
-            return cachedDemWBBox;
+            return cachedDemWBBox.Value;
         }
 
 

@@ -127,6 +127,43 @@ namespace QUARONEX.LibViewer.Layer
 		}
 
 		/// <summary>
+		/// Follows the sight ray from the observer at <paramref name="start" /> to the target at
+		/// <paramref name="end" /> over the terrain of the map (heights relative to the terrain
+		/// where asked) in at most <paramref name="maxSamples" /> steps of about one map unit. The
+		/// visible part runs up to where the terrain first rises above the ray, the hidden part from
+		/// there to the target (null when the target is seen).
+		/// </summary>
+		public static void GetSightLine(DVector2 start, DVector2 end, QUARONEX.LibGo.CoordinateSystems.ISpatRef spatRef,
+			double startHeight, double endHeight, bool startRelative, bool endRelative,
+			MapViewerManager main, int maxSamples, out DLine visible, out DLine notVisible)
+		{
+			double z0 = startHeight, z1 = endHeight;
+			if (startRelative && main.TryGetPointHeight(start, out double startDem))
+				z0 += startDem;
+			if (endRelative && main.TryGetPointHeight(end, out double endDem))
+				z1 += endDem;
+			double dx = end.X - start.X, dy = end.Y - start.Y;
+			int steps = (int)Math.Max(2, Math.Min(maxSamples, Math.Ceiling(Math.Sqrt(dx * dx + dy * dy))));
+			DVector3 from = new DVector3(start.X, start.Y, z0);
+			DVector3 to = new DVector3(end.X, end.Y, z1);
+			for (int i = 1; i < steps; i++)
+			{
+				double t = (double)i / steps;
+				var p = new DVector2(start.X + dx * t, start.Y + dy * t);
+				double rayZ = z0 + (z1 - z0) * t;
+				if (main.TryGetPointHeight(p, out double terrain) && terrain > rayZ)
+				{
+					var blocked = new DVector3(p.X, p.Y, rayZ);
+					visible = new DLine(new List<DVector3> { from, blocked }, spatRef, true);
+					notVisible = new DLine(new List<DVector3> { blocked, to }, spatRef, true);
+					return;
+				}
+			}
+			visible = new DLine(new List<DVector3> { from, to }, spatRef, true);
+			notVisible = null;
+		}
+
+		/// <summary>
 		/// Lazily computes the visible and hidden parts of the sight line and caches them until
 		/// resetLineParts clears the cache. Either part can be null, and both then holds only the
 		/// parts that are not null.
