@@ -378,6 +378,31 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
         }
     }
 
+    /// <summary>
+    /// Passes the move to the tool that has the mouse (the other tool while it is active), then to
+    /// the viewer's own handling.
+    /// </summary>
+    public void OnMapMouseMoveWrapped(MapControl mapControl, MouseEventArgs e)
+    {
+        SuspendDrawing();
+        try
+        {
+            if (otherToolActive && otherTool is not null)
+            {
+                otherTool.OnMouseMove(mapControl, e);
+            }
+            else
+            {
+                ActiveTool?.OnMouseMove(mapControl, e);
+            }
+            OnMapMouseMove(mapControl, e);
+        }
+        finally
+        {
+            ResumeDrawing();
+        }
+    }
+
     public void OnMapMouseUp(MapControl mapControl, MouseEventArgs e)
     {
         SuspendDrawing();
