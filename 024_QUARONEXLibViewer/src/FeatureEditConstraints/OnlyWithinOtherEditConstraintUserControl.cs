@@ -8,6 +8,8 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
+using WrappedObjectNodes = QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
+using WrappedLayerClassifiers = QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 
 namespace QUARONEX.LibViewer.FeatureEditConstraints;
 
@@ -39,7 +41,7 @@ public class OnlyWithinOtherEditConstraintUserControl : UserControl, IFeatureEdi
         if (featureEdit?.GetType() == typeof(OnlyWithinOtherEditConstraint))
         {
             this.featureEdit = (OnlyWithinOtherEditConstraint)featureEdit;
-            this.featureEdit.Initialize(forceReInitialize: true);
+            this.featureEdit.Initialize(true);
             // If the other layer cannot be resolved, it stays null, the text box stays empty, and
             // GetFeatureEdit throws until a layer is picked.
             try

@@ -144,7 +144,7 @@ namespace QUARONEX.LibViewer.Layer
             }
          }
 
-         if (this.ShapeType == GeometryType.Track && featureTable.FindTextColumn("RelPath") != null && Main.AppConfig.IsExtensionEnabled("AddData"))
+         if (this.ShapeType == GeometryType.Polyline && featureTable.FindTextColumn("RelPath") != null && Main.AppConfig.IsExtensionEnabled("AddData"))
          {
             menu.Items.Add(new ToolStripSeparator());
             // With a selection, only the selected features' file paths are loaded. Without one,
@@ -282,7 +282,7 @@ namespace QUARONEX.LibViewer.Layer
       /// </summary>
       public override void ReloadData()
       {
-         using (ProcessInfo process_info = ProcessInfo.Create(ResLibViewerStrings.Reload_Data))
+         using (ProcessInfo.Create(out ProcessInfo process_info, ResLibViewerStrings.Reload_Data))
          { try {
             if (this.AllowReloadData)
                using (MapViewerManagerSuspension suspension = this.Main.Suspension())
@@ -490,10 +490,8 @@ namespace QUARONEX.LibViewer.Layer
             LayerExportImportSettings settings_import =
                new LayerExportImportSettings(this.Main, new ExportImportSettings(null), true);
 
-            // The export is a Task and is handed on as it is; ApplyPropertiesFrom receives the
-            // task itself, not a finished XML node.
-            Task<System.Xml.XmlNode> xml_node = this.CreatePropertiesXmlNode(settings_export_default);
-            new_layer.ApplyPropertiesFrom(settings_import, xml_node, new ImportErrorLogger());
+            System.Xml.XmlNode xml_node = this.CreatePropertiesXmlNode(settings_export_default);
+            new_layer.ApplyPropertiesFrom(settings_import, xml_node, new ImportErrorLogger(), null);
 
             this.Main.AddLayersToParent(this.ParentNode, this.NodeIndex + 1, true, new[] { new_layer });
 

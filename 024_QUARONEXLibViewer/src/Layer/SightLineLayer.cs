@@ -32,6 +32,7 @@ using System.Xml;
 using Vortice.Direct3D11;
 using Vortice.Mathematics;
 using BoundingBox = Vortice.Mathematics.BoundingBox;
+using Color = System.Drawing.Color;
 using DPolyline = QUARONEX.LibGo.Vector.DPolyline;
 using DLine = QUARONEX.LibGo.Vector.DLine;
 
@@ -123,6 +124,43 @@ namespace QUARONEX.LibViewer.Layer
 		{
 			visibleLine = notVisibleLine = null;
 			bothLines = null;
+		}
+
+		/// <summary>
+		/// Follows the sight ray from the observer at <paramref name="start" /> to the target at
+		/// <paramref name="end" /> over the terrain of the map (heights relative to the terrain
+		/// where asked) in at most <paramref name="maxSamples" /> steps of about one map unit. The
+		/// visible part runs up to where the terrain first rises above the ray, the hidden part from
+		/// there to the target (null when the target is seen).
+		/// </summary>
+		public static void GetSightLine(DVector2 start, DVector2 end, QUARONEX.LibGo.CoordinateSystems.ISpatRef spatRef,
+			double startHeight, double endHeight, bool startRelative, bool endRelative,
+			MapViewerManager main, int maxSamples, out DLine visible, out DLine notVisible)
+		{
+			double z0 = startHeight, z1 = endHeight;
+			if (startRelative && main.TryGetPointHeight(start, out double startDem))
+				z0 += startDem;
+			if (endRelative && main.TryGetPointHeight(end, out double endDem))
+				z1 += endDem;
+			double dx = end.X - start.X, dy = end.Y - start.Y;
+			int steps = (int)Math.Max(2, Math.Min(maxSamples, Math.Ceiling(Math.Sqrt(dx * dx + dy * dy))));
+			DVector3 from = new DVector3(start.X, start.Y, z0);
+			DVector3 to = new DVector3(end.X, end.Y, z1);
+			for (int i = 1; i < steps; i++)
+			{
+				double t = (double)i / steps;
+				var p = new DVector2(start.X + dx * t, start.Y + dy * t);
+				double rayZ = z0 + (z1 - z0) * t;
+				if (main.TryGetPointHeight(p, out double terrain) && terrain > rayZ)
+				{
+					var blocked = new DVector3(p.X, p.Y, rayZ);
+					visible = new DLine(new List<DVector3> { from, blocked }, spatRef, true);
+					notVisible = new DLine(new List<DVector3> { blocked, to }, spatRef, true);
+					return;
+				}
+			}
+			visible = new DLine(new List<DVector3> { from, to }, spatRef, true);
+			notVisible = null;
 		}
 
 		/// <summary>
@@ -412,7 +450,7 @@ namespace QUARONEX.LibViewer.Layer
 			get { return false; }
 			// Setting true selects simple lines and setting false selects scene units. The getter
 			// always returns false, so this acts only as an import and setter hook.
-			set { SizeUnit = value ? QUARONEX.LibGo.Drawing.Vector.SizeUnit.SimpleLine : QUARONEX.LibGo.Drawing.Vector.SizeUnit.SceneUnit; }
+			set { SizeUnit = value ? QUARONEX.LibGo.Drawing.Vector.SizeUnit.Pixel : QUARONEX.LibGo.Drawing.Vector.SizeUnit.Scene; }
 		}
 
 		[PropGrid, Category("Symbology3D")]
@@ -431,7 +469,7 @@ namespace QUARONEX.LibViewer.Layer
 				}
 			}
 		}
-		public SizeUnit sizeUnit = QUARONEX.LibGo.Drawing.Vector.SizeUnit.SimpleLine;
+		public SizeUnit sizeUnit = QUARONEX.LibGo.Drawing.Vector.SizeUnit.Pixel;
 
 		[PropGrid, NumberEditorInfo(0, 1000, 2), Category("Symbology3D")]
 		public float SizeMeter
@@ -469,9 +507,9 @@ namespace QUARONEX.LibViewer.Layer
 			base.UpdatePropertyVisibilityInternal();
 			var viewOpen = Main.Is3dViewerOpen;
 			propBag["SizeUnit"].Browsable = viewOpen;
-			propBag["SizeMeter"].Browsable = viewOpen && SizeUnit == SizeUnit.MeterUnit;
-			propBag["SizeScene"].Browsable = viewOpen && SizeUnit == SizeUnit.SceneUnit;
-			propBag["Shading"].Browsable = viewOpen && SizeUnit != SizeUnit.SimpleLine;
+			propBag["SizeMeter"].Browsable = viewOpen && SizeUnit == SizeUnit.Meter;
+			propBag["SizeScene"].Browsable = viewOpen && SizeUnit == SizeUnit.Scene;
+			propBag["Shading"].Browsable = viewOpen && SizeUnit != SizeUnit.Pixel;
 		}
 
 		/// <summary>
@@ -487,9 +525,9 @@ namespace QUARONEX.LibViewer.Layer
 			{
 				var localBBox = view.Transform.getLocalFromWorld(view.vOrigin, WorldBBox);
 				float size = 0;
-				if (sizeUnit == SizeUnit.MeterUnit)
+				if (sizeUnit == SizeUnit.Meter)
 					size = sizeMeter;
-				else if (sizeUnit == SizeUnit.SceneUnit)
+				else if (sizeUnit == SizeUnit.Scene)
 					size = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
 				var expansion = new Vector3(0.5f * size);
 				localBBox = localBBox.Expanded(expansion);
@@ -590,8 +628,8 @@ namespace QUARONEX.LibViewer.Layer
 				view.Content.SharedShaderParameters.Material.SetValue(context, material);
 
 				if (cachedVb == null)
-					cachedVb = view.Content.CreateLineDrawableMesh(view.Transform, origin, line, sizeUnit == SizeUnit.SimpleLine, out var vertices);
-				if (sizeUnit == SizeUnit.SimpleLine)
+					cachedVb = view.Content.CreateLineDrawableMesh(view.Transform, origin, line, sizeUnit == SizeUnit.Pixel, out var vertices);
+				if (sizeUnit == SizeUnit.Pixel)
 				{
 					cachedVb.SetShaders(context, view.EffectMode.NoLight().NoShadowOrViewshed());
 					cachedVb.Draw(context);
@@ -599,9 +637,9 @@ namespace QUARONEX.LibViewer.Layer
 				else
 				{
 					float radius = 0;
-					if (sizeUnit == SizeUnit.MeterUnit)
+					if (sizeUnit == SizeUnit.Meter)
 						radius = sizeMeter;
-					else if (sizeUnit == SizeUnit.SceneUnit)
+					else if (sizeUnit == SizeUnit.Scene)
 						radius = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
 					view.Content.EffectPointNLines.Data.SetValue(context, new PointNLinesShaderData() { Radius = 0.5f * radius });
 					cachedVb.SetShaders(context, view.EffectMode.WithLight(shading).NoShadowOrViewshed().AsDoubleSidedInconsistent());
@@ -621,20 +659,20 @@ namespace QUARONEX.LibViewer.Layer
 			this.GetLineParts(out var visible, out var notVisible, out var both);
 			closestii = IntersectInformation.NoIntersection;
 			float lineWidth;
-			if (sizeUnit == SizeUnit.MeterUnit)
+			if (sizeUnit == SizeUnit.Meter)
 				lineWidth = sizeMeter;
-			else if (sizeUnit == SizeUnit.SceneUnit)
+			else if (sizeUnit == SizeUnit.Scene)
 				lineWidth = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
 			else
 				lineWidth = 2 * view.GetToPixelFactor(localBBox);
 			// The visible part is tested first. A hit on either part returns this layer, with
 			// closestii filled by the tube test.
 			if ((visible != null) && IntersectionHelpers.IntersectPathTube(view,
-				view.Transform, visible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.SimpleLine, false, 0,
+				view.Transform, visible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.Pixel, false, 0,
 				ref closestii, null, out _))
 				return this;
 			if ((notVisible != null) && IntersectionHelpers.IntersectPathTube(view,
-				view.Transform, notVisible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.SimpleLine, false, 0,
+				view.Transform, notVisible, localRay, 0.5f * lineWidth, sizeUnit == SizeUnit.Pixel, false, 0,
 				ref closestii, null, out _))
 				return this;
 			return BaseLayer.NoIntersection(out closestii);
