@@ -8,6 +8,7 @@ using QUARONEX.LibViewer.Project;
 using QUARONEX.LibViewer.Settings;
 using QUARONEX.LibViewer.ViewerForms;
 using Microsoft.Extensions.Logging;
+using QUARONEX.LibViewer.Rendering;
 
 namespace QUARONEX.LibViewer;
 
@@ -88,7 +89,7 @@ public class EditorMapViewerManager : GuiMapViewerManager
         if (res && !CloseWithoutAsking && Project != null && !ProjectSaved)
         {
             // The project is saved without asking, and the save result becomes the return value.
-            res = SaveProject();
+            res = SaveProject(false);
         }
         return res;
     }

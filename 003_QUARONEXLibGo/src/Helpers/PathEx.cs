@@ -780,7 +780,7 @@ namespace QUARONEX.LibGo.Helpers
             return Normalize(sb.ToString());
         }
 
-        public static string ChangeExtension(string? path, string? extension)
+        public static string ChangeExtension(this string? path, string? extension)
         {
             // Null input returns null despite the non-nullable return type.
             if (path == null)

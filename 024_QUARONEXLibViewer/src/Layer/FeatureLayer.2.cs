@@ -367,7 +367,7 @@ namespace QUARONEX.LibViewer.Layer
             // tables and tables whose geometry was converted.
             if (packAndGoLayerSettings.Extent.HasValue && packAndGoLayerSettings.ClipFeatures && !ZAware && !FeatureTable.GeometryWasConverted)
             {
-                if (ShapeType == GeometryType.LineString || ShapeType == GeometryType.MultiLineString || ShapeType == GeometryType.MultiPolygon)
+                if (ShapeType == GeometryType.Line || ShapeType == GeometryType.Polyline || ShapeType == GeometryType.MultiPolygon)
                 {
                     clipPolygon = new DSinglePolygon(packAndGoLayerSettings.Extent.Value, Main.SpatialReference);
                 }
@@ -545,7 +545,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 try
                 {
-                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.False))
+                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.NotAllowed))
                         table = importLoader.OpenExistingShared(processInfo, main.OpenedFeatureTablesCache, main.SpatialReference,
                             transform, inverseTransform);
 
@@ -585,7 +585,7 @@ namespace QUARONEX.LibViewer.Layer
                             return null;
                     if (orignalLoader == importLoader)
                         throw;
-                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.False))
+                    using (ProcessInfo.Create(out var processInfo, ResLibGoDataStrings.Loading_Data___, CancellationValue.NotAllowed))
                         table = importLoader.OpenExistingShared(processInfo, main.OpenedFeatureTablesCache, main.SpatialReference,
                             transform, inverseTransform);
                 }

@@ -67,7 +67,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	[NotExportable]
 	[System.ComponentModel.Browsable(false)]
 	[System.ComponentModel.Category("Symbology3D")]
-	public PointType PointType { get; set; } = PointType.Cube;
+	public PointType PointType { get; set; } = PointType.Box;
 
 	[Obsolete]
 	[PropGrid]
@@ -95,6 +95,13 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	[NotExportable]
 	[System.ComponentModel.Browsable(false)]
 	[System.ComponentModel.Category("Symbology3D")]
+	public float SizePixel { get; set; } = 3f;
+
+	[Obsolete]
+	[PropGrid]
+	[NotExportable]
+	[System.ComponentModel.Browsable(false)]
+	[System.ComponentModel.Category("Symbology3D")]
 	public bool Shading { get; set; } = true;
 
 	[Obsolete]
@@ -111,21 +118,21 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	{
 		try
 		{
-			heightOffsetExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			heightExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			sizeXExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			sizeYExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			sizeZExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleXExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleYExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleZExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			rotateXExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			rotateYExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			rotateZExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			scaleLineExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			extrusionHeightExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			extrusionWidthExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
-			topMaterialRotationExpression = ExpressionManager.CreateExpression(useVariables: true, canUseCache: true);
+			heightOffsetExpression = ExpressionManager.CreateExpression(true, true);
+			heightExpression = ExpressionManager.CreateExpression(true, true);
+			sizeXExpression = ExpressionManager.CreateExpression(true, true);
+			sizeYExpression = ExpressionManager.CreateExpression(true, true);
+			sizeZExpression = ExpressionManager.CreateExpression(true, true);
+			scaleXExpression = ExpressionManager.CreateExpression(true, true);
+			scaleYExpression = ExpressionManager.CreateExpression(true, true);
+			scaleZExpression = ExpressionManager.CreateExpression(true, true);
+			rotateXExpression = ExpressionManager.CreateExpression(true, true);
+			rotateYExpression = ExpressionManager.CreateExpression(true, true);
+			rotateZExpression = ExpressionManager.CreateExpression(true, true);
+			scaleLineExpression = ExpressionManager.CreateExpression(true, true);
+			extrusionHeightExpression = ExpressionManager.CreateExpression(true, true);
+			extrusionWidthExpression = ExpressionManager.CreateExpression(true, true);
+			topMaterialRotationExpression = ExpressionManager.CreateExpression(true, true);
 			UseForTimeLine = false;
 			TimeStampType = TimeStampType.Layer;
 			TimeStamp = new DateTime(2000, 01, 01, 0, 0, 0, DateTimeKind.Utc);
@@ -158,7 +165,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 			}
 			// Polyhedra take base height from B_MIN and extrusion from H_MAX; other shapes take
 			// height from Height. A column is used only if it is numeric.
-			if (ShapeType == GeometryType.Polyhedron)
+			if (ShapeType == GeometryType.MultiPatch)
 			{
 				if (DataTableHelpers.TryFindColumn(featureTable.Columns, "B_MIN", out var heightColumn) && DataTableHelpers.IsNumericType(heightColumn.DataType))
 					HeightExpression = $"[{heightColumn.ColumnName}]";
@@ -177,7 +184,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 				ShiftVectorYField = "[" + ycolumn.ColumnName + "]";
 			}
 			// Z-aware geometry takes the first Z value; otherwise features sit at the base height.
-			ZValueMode = ZAware ? ZValueModeEnum.First : ZValueModeEnum.BaseHeight;
+			ZValueMode = ZAware ? ZValueModeEnum.ZAware : ZValueModeEnum.Defaults;
 			InitPropBag();
 			FinishInit();
 		}
@@ -254,7 +261,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 		{
 			ExpressionManager.ClearCompiledExpressions();
 			clearWorking = true;
-			if (scalingMode != ScalingMode.Fixed)
+			if (scalingMode != AdditionalScalingMode.Off)
 				invalidateMaxScale();
 			clearUsedColumnsCache();
 			GetSearchColumns();
@@ -346,7 +353,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 					// The renderer classes are rebuilt only when auto update is on, a renderer is
 					// set and an edited value is actually rendered; saveCache then triggers
 					// ReCreateSubLayers.
-					if (Main.FeatureEditingSettings.AutoUpdateRenderer && RendererType != RendererTypeEnum.None
+					if (Main.FeatureEditingSettings.AutoUpdateRenderer && RendererType != FeatureRendererType.Normal
 						&& RenderedValueEdited(changes.ChangedFeatures))
 					{
 						clearWorking = true;
@@ -556,7 +563,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 		{
 			featureTable.SetAutoValueExpressionCreator(null);
 			ChangeHandler!.UnwireFeatureTableEvents();
-			ExpressionManager.ClearCache();
+			ExpressionManager.ClearCache(null);
 			clearMapExtentCache();
 			disposeFeatureViewInternal();
 			selection.InternalList.Clear();
@@ -669,12 +676,12 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Sys
 	{
 		// Only one top-right overlay is drawn; converted geometry takes precedence over Z-aware.
 		if (featureTable.GeometryWasConverted)
-			icon.DrawOverlayIcon(ResLibViewerImages.overlay3D, OverlayIconPosition.TopRigth, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+			icon.DrawOverlayIcon(ResLibViewerImages.overlay3D, OverlayIconPosition.TopRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 		else if (ZAware)
-			icon.DrawOverlayIcon(ResLibViewerImages.overlayZAware, OverlayIconPosition.TopRigth, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+			icon.DrawOverlayIcon(ResLibViewerImages.overlayZAware, OverlayIconPosition.TopRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 
 		if (Editing)
-			icon.DrawOverlayIcon(ResLibViewerImages.EditingStarted, OverlayIconPosition.BottomRigth, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
+			icon.DrawOverlayIcon(ResLibViewerImages.EditingStarted, OverlayIconPosition.BottomRight, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 		if (IsCurrentlyFiltered)
 			icon.DrawOverlayIcon(ResLibViewerImages.Filter_11x, OverlayIconPosition.TopLeft, QUARONEX.LibGo.WinForms.GuiHelpers.DpiScaling);
 	}

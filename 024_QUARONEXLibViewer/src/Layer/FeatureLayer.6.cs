@@ -59,8 +59,8 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
     {
         // Kept for older settings. Any mode other than NotVisible reads as true, so a round trip
         // through this bool turns every visible mode into ExactlyMatch.
-        get => DrawLinesMode != DrawSymbolMode.NotVisible;
-        set => DrawLinesMode = value ? DrawSymbolMode.ExactlyMatch : DrawSymbolMode.NotVisible;
+        get => DrawLinesMode != DrawSymbolMode.Off;
+        set => DrawLinesMode = value ? DrawSymbolMode.On : DrawSymbolMode.Off;
     }
 
     [PropGridAttribute]
@@ -86,8 +86,8 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
     {
         // Kept for older settings. Any mode other than NotVisible reads as true, so setting true
         // always stores ExactlyMatch and drops any other visible mode.
-        get => DrawPointsMode != DrawSymbolMode.NotVisible;
-        set => DrawPointsMode = value ? DrawSymbolMode.ExactlyMatch : DrawSymbolMode.NotVisible;
+        get => DrawPointsMode != DrawSymbolMode.Off;
+        set => DrawPointsMode = value ? DrawSymbolMode.On : DrawSymbolMode.Off;
     }
 
     [PropGridAttribute]
@@ -406,7 +406,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
                 case GeometryType.MultiPoint:
                     this.drawable = new MultiPointFeatClassDrawable(session, this, this.view3DExtent.Value);
                     break;
-                case GeometryType.LineString:
+                case GeometryType.Polyline:
                     this.drawable = new LineFeatClassDrawable(session, this, this.view3DExtent.Value);
                     break;
                 case GeometryType.Polygon:
@@ -449,7 +449,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
         {
             return this.drawable.GetFeatureWorldBBox(feature);
         }
-        return feature.Geometry == null ? DBoundingBox.Empty : new DBoundingBox(feature.Geometry.Extent);
+        return feature.Geometry == null ? DBoundingBox.Empty : feature.Geometry.GetBoundingBox();
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -55,7 +55,7 @@ public static partial class GeometryHelpers
     /// </summary>
     /// <param name="angle">angle in degrees</param>
     /// <returns></returns>
-    public static float NormalizeAngle(float angle)
+    public static float NormalizeAngle(this float angle)
     {
         angle = angle % 360.0f;
         if (angle < 0.0f)
