@@ -82,6 +82,7 @@ public class ResLibViewerStrings
 	public static string CloseAttributeTable => ResourceManager.GetString("CloseAttributeTable", resourceCulture);
 	public static string Collapse_all => ResourceManager.GetString("Collapse_all", resourceCulture);
 	public static string Common => ResourceManager.GetString("Common", resourceCulture);
+	public static string Contour_Levels => ResourceManager.GetString("Contour_Levels", resourceCulture);
 	public static string Convert_to_FlightLine => ResourceManager.GetString("Convert_to_FlightLine", resourceCulture);
 	public static string Convert_to_Graphics => ResourceManager.GetString("Convert_to_Graphics", resourceCulture);
 	public static string Coordinate_Axis => ResourceManager.GetString("Coordinate_Axis", resourceCulture);
@@ -100,6 +101,7 @@ public class ResLibViewerStrings
 	public static string Create_Raster_Subset => ResourceManager.GetString("Create_Raster_Subset", resourceCulture);
 	public static string Create_Slope_Raster => ResourceManager.GetString("Create_Slope_Raster", resourceCulture);
 	public static string Create_Used_Areas_Layer => ResourceManager.GetString("Create_Used_Areas_Layer", resourceCulture);
+	public static string Credentials => ResourceManager.GetString("Credentials", resourceCulture);
 	public static string Custom_Transformation => ResourceManager.GetString("Custom_Transformation", resourceCulture);
 	public static string Database_Connection => ResourceManager.GetString("Database_Connection", resourceCulture);
 	public static string Deactivate_all => ResourceManager.GetString("Deactivate_all", resourceCulture);
@@ -135,6 +137,7 @@ public class ResLibViewerStrings
 	public static string FromGMLGeometryString => ResourceManager.GetString("FromGMLGeometryString", resourceCulture);
 	public static string FromJSONGeometryString => ResourceManager.GetString("FromJSONGeometryString", resourceCulture);
 	public static string FromWKTGeometryString => ResourceManager.GetString("FromWKTGeometryString", resourceCulture);
+	public static string GPS => ResourceManager.GetString("GPS", resourceCulture);
 	public static string Gathering_Catalog_Info => ResourceManager.GetString("Gathering_Catalog_Info", resourceCulture);
 	public static string GeoReferencing => ResourceManager.GetString("GeoReferencing", resourceCulture);
 	public static string Graphics => ResourceManager.GetString("Graphics", resourceCulture);
@@ -271,6 +274,7 @@ public class ResLibViewerStrings
 	public static string Show_Settings => ResourceManager.GetString("Show_Settings", resourceCulture);
 	public static string Show_list_of_loose_ends => ResourceManager.GetString("Show_list_of_loose_ends", resourceCulture);
 	public static string Show_list_of_unconnected_line_segments => ResourceManager.GetString("Show_list_of_unconnected_line_segments", resourceCulture);
+	public static string Slope_Levels => ResourceManager.GetString("Slope_Levels", resourceCulture);
 	public static string Smoothing_is_not_considered_for_create_the_profile_line => ResourceManager.GetString("Smoothing_is_not_considered_for_create_the_profile_line", resourceCulture);
 	public static string Sort_Layers => ResourceManager.GetString("Sort_Layers", resourceCulture);
 	public static string Start_3D_Viewer => ResourceManager.GetString("Start_3D_Viewer", resourceCulture);
@@ -311,6 +315,7 @@ public class ResLibViewerStrings
 	public static string Use_the_Definition_Query => ResourceManager.GetString("Use_the_Definition_Query", resourceCulture);
 	public static string Vertical_Offset => ResourceManager.GetString("Vertical_Offset", resourceCulture);
 	public static string View_from_Point => ResourceManager.GetString("View_from_Point", resourceCulture);
+	public static string Viewing => ResourceManager.GetString("Viewing", resourceCulture);
 	public static string WhereClause => ResourceManager.GetString("WhereClause", resourceCulture);
 	public static string XGL_file => ResourceManager.GetString("XGL_file", resourceCulture);
 	public static string X_Max => ResourceManager.GetString("X_Max", resourceCulture);

@@ -1,0 +1,100 @@
+using System;
+using System.Windows.Forms;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.PropertyBag;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibGo.WinForms.Controls;
+using QUARONEX.LibGo.WinForms.Helpers;
+using QUARONEX.LibViewer.Settings;
+
+namespace QUARONEX.LibViewer.Forms
+{
+    /// <summary>
+    /// The settings of a map viewer, one page per group: each settings group in a property grid (the edits go
+    /// straight into the settings), the slope and contour class colours (taken over when the form closes) and the
+    /// stored credentials. Opens at the page asked for; a page this version does not hold (Layers,
+    /// DemClassification, Shortcut, Toolbar) opens the first one.
+    /// </summary>
+    public partial class SettingsForm : Form
+    {
+        public enum TabPage
+        {
+            Other,
+            Layers,
+            Viewing,
+            Edit,
+            Editing = Edit,
+            Gps,
+            GpsDevice = Gps,
+            SearchLayers,
+            SlopeLevels,
+            ContourLevels,
+            DemClassification,
+            Shortcut,
+            Toolbar,
+            Credentials
+        }
+
+        private readonly MapViewerManager main;
+        private readonly ClassBreakColorsSetting slopeLevels;
+        private readonly ClassBreakColorsSetting contourLevels;
+
+        public SettingsForm(MapViewerManager main) : this(main, TabPage.Other)
+        {
+        }
+
+        public SettingsForm(MapViewerManager main, TabPage tab)
+        {
+            InitializeComponent();
+            GuiHelpers.FixDpiScalingIssues(this);
+            Text = ResLibViewerStrings.Settings;
+            this.main = main;
+            slopeLevels = new ClassBreakColorsSetting(nameof(TabPage.SlopeLevels), main.SlopeClassBreakColors);
+            contourLevels = new ClassBreakColorsSetting(nameof(TabPage.ContourLevels), main.ContourClassBreakColors);
+
+            addPage(TabPage.Other, ResLibViewerStrings.Other, main.OtherSettings.PropBag);
+            addPage(TabPage.Viewing, ResLibViewerStrings.Viewing, main.ViewingSettings.PropBag);
+            addPage(TabPage.Edit, ResLibViewerStrings.Editing, main.FeatureEditingSettings.PropBag);
+            addPage(TabPage.Gps, ResLibViewerStrings.GPS, main.GpsSettings.PropBag);
+            addPage(TabPage.SearchLayers, ResLibViewerStrings.Search, main.SearchSettings.PropBag);
+            addPage(TabPage.SlopeLevels, ResLibViewerStrings.Slope_Levels, slopeLevels.PropBag);
+            addPage(TabPage.ContourLevels, ResLibViewerStrings.Contour_Levels, contourLevels.PropBag);
+            addPage(TabPage.Credentials, ResLibViewerStrings.Credentials,
+                new ManageCredentialsControl { CredentialStore = CredentialStore.Instance, Dock = DockStyle.Fill });
+
+            foreach (System.Windows.Forms.TabPage page in tabControl.TabPages)
+            {
+                if (Equals(page.Tag, tab))
+                {
+                    tabControl.SelectedTab = page;
+                }
+            }
+            HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType(), tab.ToString());
+        }
+
+        private void addPage(TabPage tab, string text, PropBag propBag)
+        {
+            addPage(tab, text, new PropertyGrid { SelectedObject = propBag, ToolbarVisible = false, Dock = DockStyle.Fill });
+        }
+
+        private void addPage(TabPage tab, string text, Control control)
+        {
+            var page = new System.Windows.Forms.TabPage(text) { Tag = tab };
+            page.Controls.Add(control);
+            tabControl.TabPages.Add(page);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            main.SlopeClassBreakColors = slopeLevels.ClassBreakColors;
+            main.ContourClassBreakColors = contourLevels.ClassBreakColors;
+            base.OnFormClosed(e);
+        }
+
+        private void button_close_Click(object sender, EventArgs e)
+        {
+            DialogResult = DialogResult.OK;
+            Close();
+        }
+    }
+}
