@@ -153,13 +153,13 @@ public class CreateDensityRasterForm : Form
 
                 // uint.MaxValue is reserved as the null value, so the counts live below it.
                 RasterInformation rinfo = new(width, height, RasterPixelType.PT_ULONG,
-                    nullValue: uint.MaxValue, nBands: 1, extent.Min,
+                    uint.MaxValue, 1, extent.Min,
                     new DVector2(cell_size, cell_size),
                     main.SpatialReference);
                 // Declared inside the using block, so the raster and its pixels are disposed
                 // before the file is reopened as a layer below.
                 using var raster = RasterCreator.CreateRaster(filename, rinfo);
-                raster[0].SetAllTo(processInfo.NoProgressBars());
+                raster[0].SetAllTo(processInfo.NoProgressBars(), 0);
 
                 // Create image pixels
                 using var dat = ((IBand<uint>)raster[0]).GetPixels();

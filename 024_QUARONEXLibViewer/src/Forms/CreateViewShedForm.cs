@@ -231,11 +231,11 @@ namespace QUARONEX.LibViewer.Forms
 			try
 			{
 				using (ProcessInfo.Create(out var pInfo,
-					title: ResLibGoStrings.Creating_ViewShed_Raster,
-					cancellableByUser: true))
+					ResLibGoStrings.Creating_ViewShed_Raster,
+					cancellation: true))
 				using (var outerPbc = (pointLayers.Length > 1) ? pInfo.Pbc?.Create(
-					title: ResLibGoStrings.Creating_ViewShed_Raster,
-					progressStyle: ProgressStyle.Normal) : null)
+					ResLibGoStrings.Creating_ViewShed_Raster,
+					ProgressStyle.Normal) : null)
 				{
 					// Terrain heights are read here only to log each observer's height above
 					// ground. The raster layer's pixels are sampled for raster input; otherwise
@@ -276,14 +276,14 @@ namespace QUARONEX.LibViewer.Forms
 					// 101 columns, the same size the dialog shows.
 					int rasterHeight = (int)Math.Ceiling(extent.Height / cellSize);
 					var info = new RasterInformation(
-						width: (int)Math.Ceiling(extent.Width / cellSize),
-						height: rasterHeight,
-						pixelType: RasterPixelType.PT_UCHAR,
-						noDataValue: null,
-						bands: 1,
-						origin: extent.Min,
-						cellSize: new DVector2(cellSize, cellSize),
-						spatRef: main.SpatialReference);
+						(int)Math.Ceiling(extent.Width / cellSize),
+						rasterHeight,
+						RasterPixelType.PT_UCHAR,
+						null,
+						1,
+						extent.Min,
+						new DVector2(cellSize, cellSize),
+						main.SpatialReference);
 
 					foreach (var pointLayer in pointLayers)
 					{
@@ -343,8 +343,8 @@ namespace QUARONEX.LibViewer.Forms
 					if (pointLayers.Length > 1)
 					{
 						using (var pbcCombine = pInfo.Pbc?.Create(
-							title: ResLibGoStrings.Creating_ViewShed_Raster,
-							progressStyle: ProgressStyle.Normal))
+							ResLibGoStrings.Creating_ViewShed_Raster,
+							ProgressStyle.Normal))
 						using (var finalRaster = RasterCreator.CreateRaster(textBox_file.Text, info))
 						using (var final = finalRaster[0].GetPixels())
 						{

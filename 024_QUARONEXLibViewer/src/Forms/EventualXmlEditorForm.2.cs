@@ -78,8 +78,7 @@ namespace QUARONEX.LibViewer.Forms
 
         protected override void buttonSave_Click(object sender, EventArgs e)
         {
-            var filenameSave = GuiHelpers.BrowseSaveFile("XML File|*.xml", "xml", initialFile: this.EditedItem.Path, settingName: null,
-                checkFileExists: true, autoAddExtension: true, context: null);
+            var filenameSave = GuiHelpers.BrowseSaveFile("XML File|*.xml", "xml", null, null, this.EditedItem.Path);
             if (!string.IsNullOrEmpty(filenameSave))
             {
                 XmlHelper.SaveAsXML(this.internalItem, filenameSave);

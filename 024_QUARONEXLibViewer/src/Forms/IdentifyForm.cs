@@ -18,6 +18,7 @@ namespace QUARONEX.LibViewer.Forms
     using QUARONEX.LibViewer.Helpers;
     using QUARONEX.LibViewer.Layer;
     using QUARONEX.LibViewer.MapTools;
+    using QUARONEX.LibViewer.Rendering;
     using System;
     using System.Collections.Generic;
     using System.Collections.Immutable;
@@ -337,7 +338,7 @@ namespace QUARONEX.LibViewer.Forms
             public readonly BaseLayer Layer;
             public readonly PropBagObject PropBagObject;
             private readonly FeatureIconCache iconCache;
-            private ImageIconDrawer cachedIconDrawer;
+            private IIconDrawer cachedIconDrawer;
 
             /// <summary>
             /// These switches are static and shared by all nodes of this kind. With AutoCache off,
@@ -429,7 +430,7 @@ namespace QUARONEX.LibViewer.Forms
             public readonly BaseLayer Layer;
             public readonly FeatureLayer FeatureLayer;
             private readonly FeatureIconCache iconCache;
-            private ImageIconDrawer cachedIconDrawer;
+            private IIconDrawer cachedIconDrawer;
 
             public static bool UseIconCaching = true;
             public static bool AutoCache = false;

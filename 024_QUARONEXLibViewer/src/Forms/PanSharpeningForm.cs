@@ -98,7 +98,7 @@ namespace QUARONEX.LibViewer.Forms
             // below.
             app.Run(processInfo).Dispose();
             return true;
-          }, throwingExceptions: true);
+          });
           // Reached only if the run did not throw, so a cancelled or failed run adds no layer.
           var pSharpenedLayer = RasterLayer.CreateRasterLayer(path, main);
           this.main.AddLayers(pSharpenedLayer);

@@ -185,7 +185,7 @@ namespace QUARONEX.LibViewer.Forms
           IFeatureTableInfoSource newTableSource = FeatureTableLoader.GetFeatureTableInfoSource(conn_text);
           if (newTableSource != null)
           {
-            string[] tables = newTableSource.GetTableNames().GetSortedCopy();
+            string[] tables = newTableSource.GetTableNames().Order().ToArray();
             // && binds tighter than ||: a source without query support always goes to table mode,
             // and one with query support goes to table mode only if it lists at least one table;
             // otherwise query mode is chosen.

@@ -699,7 +699,7 @@ namespace QUARONEX.LibViewer.Forms
                             double[] toWgs = this.userControl_TOWGS84_Source.GetToWgs84Parameter();
                             EcefTransformation trans = new EcefTransformation(sourceGcs.GetSemiMajor(),
                                 sourceGcs.GetInvFlattening());
-                            fwSourceTransform = new HelmertDatumTransform(toWgs, trans);
+                            fwSourceTransform = new HelmertDatumTransform(toWgs, trans, false);
                             bwSourceTransform = new HelmertDatumTransform(toWgs, trans, true);
                         }
                         else
@@ -708,10 +708,10 @@ namespace QUARONEX.LibViewer.Forms
                             this.userControl_TOWGS84_Source.GetLAS(out string las, out int lasi);
                             fwSourceTransform = GridShiftTransformation.CreateLosLasGridShiftTransformation(
                                 sourceSpatRef, SpatRefHelpers.GcsWgs84,
-                                los, losi, las, lasi);
+                                los, losi, las, lasi, true);
                             bwSourceTransform = GridShiftTransformation.CreateLosLasGridShiftTransformation(
                                 SpatRefHelpers.GcsWgs84, sourceSpatRef,
-                                los, losi, las, lasi, true);
+                                los, losi, las, lasi, false);
                         }
                     }
                     else
@@ -737,20 +737,20 @@ namespace QUARONEX.LibViewer.Forms
                             // uses the inverse Helmert, and the backward step uses the plain one.
                             // The source side at 612 uses the opposite pairing.
                             fwTargetTransform = new HelmertDatumTransform(toWgs, trans, true);
-                            bwTargetTransform = new HelmertDatumTransform(toWgs, trans);
+                            bwTargetTransform = new HelmertDatumTransform(toWgs, trans, false);
                         }
                         else
                         {
                             this.userControl_TOWGS84_Target.GetLOS(out string los, out int losi);
                             this.userControl_TOWGS84_Target.GetLAS(out string las, out int lasi);
-                            // For grid shifts the trailing true marks the inverse direction, which
-                            // here is WGS84 to target forward and WGS84 to source backward.
+                            // For grid shifts the trailing flag is false for the inverse direction
+                            // (from WGS84), which here is WGS84 to target forward.
                             fwTargetTransform = GridShiftTransformation.CreateLosLasGridShiftTransformation(
                                 SpatRefHelpers.GcsWgs84, targetSpatRef,
-                                los, losi, las, lasi, true);
+                                los, losi, las, lasi, false);
                             bwTargetTransform = GridShiftTransformation.CreateLosLasGridShiftTransformation(
                                 targetSpatRef, SpatRefHelpers.GcsWgs84,
-                                los, losi, las, lasi);
+                                los, losi, las, lasi, true);
                         }
                     }
                     else

@@ -886,7 +886,7 @@ namespace QUARONEX.LibViewer.Forms
                 ExportImportSettings info;
                 var node = (XmlHelper.LoadFromFile(((Tuple<string, string>)comboBox_preset.SelectedItem).Item2, out info)).SelectSingleNode("Settings");
                 var errors = new ImportErrorLogger();
-                var res = simpleSeedAndGrowSettings.GetPropBag().ImportPropertiesFromXml(info, node, errors);
+                simpleSeedAndGrowSettings.GetPropBag().ImportPropertiesFromXml(info, node, errors);
                 ApplyGuiSettings(); //set gui items by settings
             }
             catch (Exception ex)

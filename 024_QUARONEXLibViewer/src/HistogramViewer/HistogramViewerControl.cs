@@ -134,7 +134,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 			// Stats are read once here, so numberFormat and the labels exist before Init.
 			using (ProcessInfo.Create(out processInfo, Text))
 			{
-				SetBandStats(BandStatsProvider.GetStats(processInfo));
+				SetBandStats(BandStatsProvider.GetStats(processInfo, true, GetStatsMode.UseOrCreateCache));
 			}
 			this.colorRamp = colorRamp;
 			if (TransferFunction != null)

@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 
             MapLayer layer = new MapLayer(this);
             layer.SetName("Histogram");
-            this.InitializeRootLayers(layer, new MainGraphicsGroup(this));
+            this.InitializeRootLayers(layer, new MainGraphicsGroup(this), null);
         }
 
         public List<HistogramViewerControl> HistogramViewerControls

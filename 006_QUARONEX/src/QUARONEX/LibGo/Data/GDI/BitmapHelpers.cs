@@ -9,6 +9,15 @@ namespace QUARONEX.LibGo.Data.GDI
     public static class BitmapHelpers
     {
         /// <summary>
+        /// Draws the image with its top left at (x, y) one image pixel per target pixel, whatever the resolutions
+        /// of image and target (DrawImageUnscaled scales by their ratio).
+        /// </summary>
+        public static void DrawImageUnscaledPixels(this Graphics graphics, Image image, int x, int y)
+        {
+            graphics.DrawImage(image, new Rectangle(x, y, image.Width, image.Height));
+        }
+
+        /// <summary>
         /// The installed encoder for a MIME type such as "image/jpeg", or null when there is none.
         /// </summary>
         public static ImageCodecInfo GetEncoderInfo(string mimeType)
