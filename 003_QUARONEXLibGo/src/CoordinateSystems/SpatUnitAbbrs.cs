@@ -38,7 +38,8 @@ public enum UnitLengthAbbr
 	km,
 	DD,
 	DM,
-	DMS
+	DMS,
+	cm
 }
 
 /// <summary>

@@ -15,6 +15,7 @@ namespace QUARONEX.LibGo.CoordinateSystems
                 case UnitLengthAbbr.DMS:
                     return false;
                 case UnitLengthAbbr.mm:
+                case UnitLengthAbbr.cm:
                 case UnitLengthAbbr.m:
                 case UnitLengthAbbr.km:
                 default:
@@ -46,6 +47,8 @@ namespace QUARONEX.LibGo.CoordinateSystems
             {
                 case UnitLengthAbbr.mm:
                     return (value / 0.001).ToString("0.###");
+                case UnitLengthAbbr.cm:
+                    return (value / 0.01).ToString("0.##");
                 case UnitLengthAbbr.m:
                     return value.ToString("0.##");
                 case UnitLengthAbbr.km:

@@ -98,7 +98,7 @@ public partial class CustomTransformCoordinatesForm : Form
         this.transferFunction.Clear();
         pts.ForEach(p => this.transferFunction.AddPoint(p.p));
 
-        this.histogramViewerControl.UpdateFunction(resetTransformationParameters:true);
+        this.histogramViewerControl.UpdateFunction(true);
     }
 
     private void buttonOK_Click(object sender, EventArgs e)
@@ -149,7 +149,7 @@ public partial class CustomTransformCoordinatesForm : Form
                 pts.Add((row.DataBoundItem as CTPoint).p);
             }
 
-            this.selectedPoints.geometry = new DMultiPoint(pts.ToImmutableArray());
+            this.selectedPoints.geometry = new DMultiPoint(pts.ToImmutableArray(), null);
         }
 
         this.histogramViewerControl.MapControl.RefreshMap(MapRefresh.Graphics);

@@ -240,7 +240,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 				StretchedHistogramLayer = new PolygonLayer(manager, "stretchedHistogram", null, 
 					Symbology.GetDefaultPolygonSymbology("stretchedHistogram", Color.FromArgb(130, Color.IndianRed), Color.FromArgb(130, Color.IndianRed)));
 				manager.AddGraphicsLayers(false, StretchedHistogramLayer);
-				StretchFunctionLayer = new StretchFunctionLayer(manager, "TransferFunction", TransferFunction, BandStats.min, BandStats.max);
+				StretchFunctionLayer = new StretchFunctionLayer(manager, "TransferFunction", TransferFunction, BandStats.min, BandStats.max, null);
 				manager.AddGraphicsLayers(false, StretchFunctionLayer);
 			}
 			// The previews follow pans and zooms of the histogram view.
