@@ -794,7 +794,7 @@ namespace QUARONEX.LibViewer.Forms
 		private void button_browse_Click(object sender, EventArgs e)
 		{
 			KnownFileExtension[] knownExts = { new KnownFileExtension(".vcrf", "Virtual Calculated Raster File", true) };
-			var path = BrowseHelpers.BrowseSaveRaster(main, GuiHelpers.RasterOutputRestoreKey, "CalculationResult", knownExts);
+			var path = BrowseHelpers.BrowseSaveRaster(main, GuiHelpers.RasterOutputRestoreKey, "CalculationResult", knownExts, Array.Empty<string>());
 			if (!string.IsNullOrEmpty(path))
 				textBox_file.Text = path;
 		}

@@ -189,7 +189,7 @@ namespace QUARONEX.LibViewer.Forms
                 // or cancelled export leaves no old file behind.
                 fileName.DeleteRasterFiles();
 
-                DrawMapSettings drawMapSettings = DrawMapSettings.CreateDefault(mapControl, checkBoxDrawSelections.Checked);
+                DrawMapSettings drawMapSettings = DrawMapSettings.CreateDefault(mapControl, checkBoxDrawSelections.Checked, null);
 
                 // A ticked transparency box is ignored while it is disabled, which is the case for
                 // .jpg targets.
@@ -213,7 +213,7 @@ namespace QUARONEX.LibViewer.Forms
                     symbolScaling * 96f
                 );
 
-                DrawMapHelpers.DrawMapToFile(processProvider, drawMapSettings, drawMapInfo, fileName, RasterCreationOptions.Default,  mapControl.Main.HasProperMapScale, createOverview : createOverview, createTransparentBackground: drawTransparent);
+                DrawMapHelpers.DrawMapToFile(processProvider, drawMapSettings, drawMapInfo, fileName, RasterCreationOptions.Default,  mapControl.Main.HasProperMapScale, renderOverviewsIfPossible: createOverview, withAlpha: drawTransparent);
 
                 saveFileBrowseHelper.StoreDirectory();
                 // Closing happens inside the try block, so the finally block still releases the

@@ -64,7 +64,7 @@ namespace QUARONEX.LibViewer.Forms
                 // Keys are compared by their ToString() text, so values of different column types
                 // can still match: 5 and "5" match.
                 var valueHashSet = new UniqueList<string>();
-                var joinedFields = joinedLayers.SelectMany(p => checkBoxSelectedJoinFeatures.Checked ? p.SelectedFeatures : p);
+                var joinedFields = joinedLayers.SelectMany(p => checkBoxSelectedJoinFeatures.Checked ? p.SelectedFeatures : (IEnumerable<FeatureRow>)p);
                 foreach (var joinedFeature in joinedFields)
                     valueHashSet.Add(joinedFeature[(string)comboBoxJoinedLayersJoinField.SelectedItem].ToString());
 

@@ -238,7 +238,7 @@ public partial class LayoutViewerForm : Form
 
 	private void toolStripButton_OpenPrintTemplate_Click(object sender, EventArgs e)
 	{
-		((MapViewerManager)this.manager).OpenRecentProject(true);
+		((MapViewerManager)this.manager).OpenRecentProject(true, (int)((MapViewerManager)this.manager).OtherSettings.OpenProjectsTab);
 	}
 
 	private void toolStripButton_Help_Click(object sender, EventArgs e)
@@ -263,7 +263,7 @@ public partial class LayoutViewerForm : Form
 
 		IDocumentPrinter printer = null;
 
-		var settings = DrawMapSettings.CreateDefault(this.mapControl);
+		var settings = DrawMapSettings.CreateDefault(this.mapControl, false, null);
 
 		// With file settings no print dialog is shown and the paper size comes from the layout
 		// layer.
