@@ -122,13 +122,13 @@ namespace QUARONEX.LibViewer.Forms
                             else if (!current.extent.isEmpty)
                             {
                                 // Unlike the file output, empty extents are skipped here.
-                                graphicsLayers.Add(new AoiLayer(main, current.layerName, new DEnvelope(current.extent, main.SpatialReference)));
+                                graphicsLayers.Add(new AoiLayer(main, current.layerName, new DEnvelope(current.extent, main.SpatialReference), main.GraphicsSymbology.PolygonSymbology.Create()));
                             }
                         }
                     }
                     if (checkBoxCombinedAoi.Checked && !extent.isEmpty)
                     {
-                        graphicsLayers.Add(new AoiLayer(main, "AOI", new DEnvelope(extent, main.SpatialReference)));
+                        graphicsLayers.Add(new AoiLayer(main, "AOI", new DEnvelope(extent, main.SpatialReference), main.GraphicsSymbology.PolygonSymbology.Create()));
                     }
                     main.AddGraphicsLayers(graphicsLayers.ToArray());
                 }
