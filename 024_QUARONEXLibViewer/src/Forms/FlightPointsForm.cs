@@ -243,6 +243,48 @@ namespace QUARONEX.LibViewer.Forms
             Refresh();
         }
 
+        /// <summary>
+        /// Like setConstantSpeedToolStripMenuItem_Click for the stretch from the first to the last selected point:
+        /// the first keeps its time, the points up to the last get the times of the speed asked, and the points
+        /// after it move by the change of the stretch's duration.
+        /// </summary>
+        private void toolStripMenuItemConstandSpeedSelected_Click(object sender, EventArgs e)
+        {
+            dataGridView1.EndEdit();
+            var indices = dataGridView1.SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index).ToList();
+            if (indices.Count < 2)
+            {
+                return;
+            }
+            int first = indices.Min(), last = indices.Max();
+
+            FlightPoint.SetHeightsAboveGround(main, flightPoints);
+
+            FlightPoint[] stretch = flightPoints[first..(last + 1)];
+            double startTime = stretch[0].Time, oldEndTime = stretch[^1].Time;
+            double speed = FlightPoint.GetTotalLength(stretch, flightLineLayer.DistScale) / (oldEndTime - startTime);
+
+            GetNumberForm form = new GetNumberForm(toolStripMenuItemConstandSpeedSelected.Text, ResLibViewerStrings.Flight_Speed, speed, null);
+            if (form.ShowDialogEx() != DialogResult.OK)
+            {
+                return;
+            }
+
+            FlightPoint.SetConstantSpeed(stretch, flightLineLayer.DistScale, form.number);
+            foreach (FlightPoint point in stretch)
+            {
+                point.Time += startTime;
+            }
+            double shift = stretch[^1].Time - oldEndTime;
+            for (int i = last + 1; i < flightPoints.Length; i++)
+            {
+                flightPoints[i].Time += shift;
+            }
+            flightLineLayer.OnFlightPointsChanged(false);
+            flightLineLayer.Main.RefreshMaps(flightLineLayer.UsedDrawPhases);
+            Refresh();
+        }
+
         private void checkBox_linearInterpolation_CheckedChanged(object sender, EventArgs e)
         {
             flightLineLayer.LinearInterpolation = checkBox_linearInterpolation.Checked;
