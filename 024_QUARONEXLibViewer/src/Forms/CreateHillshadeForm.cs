@@ -246,8 +246,7 @@ public class CreateHillshadeForm : Form, IProperties
                 return;
             }
 
-            var cacheMgr = rasterLayer.RasterLevels.GetCacheManager();
-            var src = rasterLayer.RasterLevels.GetFullRasterCached(cacheMgr);
+            var src = rasterLayer.RasterLevels.GetFullRaster();
             // Checked against the cached full raster's extent, so an area wholly outside the DEM
             // is refused before any processing starts.
             if (!Extent.Intersects(extent, src.Extent))

@@ -226,7 +226,7 @@ namespace QUARONEX.LibViewer.Forms
                                 var file = p.connection;
                                 try
                                 {
-                                    using (var rp = RasterCreator.OpenRasterLevels(file, ResamplingTypes.Average, null))
+                                    using (var rp = RasterCreator.OpenRasterLevels(file, ResamplingTypes.Average, null, NeverCreatePyramid.Instance, false))
                                     {
                                         // An RPC raster takes its footprint from the RPC extent
                                         // rather than from the grid extent.
@@ -333,7 +333,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         // Exact tracing without islands keeps only the outer rings of the data
                         // area.
-                        polygon = DataMasks.ComputeOuterDataRings(rp.GetFullRaster()[band], nd);
+                        polygon = DataMasks.ComputeOuterDataRings(rp.GetFullRaster()[band], nd, 1.0);
                     }
                     else
                     {
