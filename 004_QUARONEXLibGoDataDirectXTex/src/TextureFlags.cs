@@ -19,6 +19,12 @@ namespace QUARONEX.LibGo.Data.DirectXTex
         UseDirectComputeBC7 = 0x40,
         QuickCompress = 0x80,
         DitherCompression = 0x100,
-        SrgbInCompression = 0x200
+        SrgbInCompression = 0x200,
+        /// <summary>The texture is created with unordered access, so compute shaders may write it.</summary>
+        AllowUnorderedAccess = 0x400,
+        /// <summary>The texture is created shareable with other devices (D3D11 misc flag SHARED).</summary>
+        Shared = 0x800,
+        /// <summary>The alpha of the source is straight and must not be treated as premultiplied.</summary>
+        ForceNonPreMultipliedAlpha = 0x1000
     }
 }

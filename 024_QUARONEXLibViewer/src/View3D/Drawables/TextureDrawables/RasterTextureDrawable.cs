@@ -198,10 +198,10 @@ public class RasterTextureDrawable : TextureDrawable
                     texMipMapLevels,
                     QUARONEX.LibGo.Data.DirectXTex.TextureFlags.AllowUnorderedAccess |
                     (session.Config.CompressSurfaceTextures
-                        ? QUARONEX.LibGo.Data.DirectXTex.TextureFlags.XboxXDecompressContextOverrideDefaultBehavior |
-                          QUARONEX.LibGo.Data.DirectXTex.TextureFlags.SrgbIn
-                        : QUARONEX.LibGo.Data.DirectXTex.TextureFlags.None),
-                    LoadFilterFlags: 0.1f), out _, out _, out _);
+                        ? QUARONEX.LibGo.Data.DirectXTex.TextureFlags.CompressionAllowed |
+                          QUARONEX.LibGo.Data.DirectXTex.TextureFlags.SrgbInCompression
+                        : QUARONEX.LibGo.Data.DirectXTex.TextureFlags.Nothing),
+                    compressionAlphaThreshold: 0.1f), out _, out _, out _);
     }
 
     public ShaderResourceView<ID3D11Texture2D> CreateRpcTexture(IndexExtent indexExtent, int level, out Vector4 texTrans)
@@ -218,10 +218,10 @@ public class RasterTextureDrawable : TextureDrawable
                     session.Config.CreateMipMaps ? 0 : 1,
                     QUARONEX.LibGo.Data.DirectXTex.TextureFlags.AllowUnorderedAccess |
                     (session.Config.CompressSurfaceTextures
-                        ? QUARONEX.LibGo.Data.DirectXTex.TextureFlags.XboxXDecompressContextOverrideDefaultBehavior |
-                          QUARONEX.LibGo.Data.DirectXTex.TextureFlags.SrgbIn
-                        : QUARONEX.LibGo.Data.DirectXTex.TextureFlags.None),
-                    LoadFilterFlags: 0.1f), out _, out _, out _);
+                        ? QUARONEX.LibGo.Data.DirectXTex.TextureFlags.CompressionAllowed |
+                          QUARONEX.LibGo.Data.DirectXTex.TextureFlags.SrgbInCompression
+                        : QUARONEX.LibGo.Data.DirectXTex.TextureFlags.Nothing),
+                    compressionAlphaThreshold: 0.1f), out _, out _, out _);
     }
 
     public override bool IsTopRpc => RasterLayer.IsTopRpc;

@@ -146,7 +146,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.TextureDrawables
                 new TextureOptions(
                     texMipMapLevels,
                     TextureFlags.Shared
-                    | (surface.Session.Config.CompressSurfaceTextures ? TextureFlags.EnableCompression : TextureFlags.None),
+                    | (surface.Session.Config.CompressSurfaceTextures ? TextureFlags.CompressionAllowed : TextureFlags.Nothing),
                     0.1f),
                 out _);
         }

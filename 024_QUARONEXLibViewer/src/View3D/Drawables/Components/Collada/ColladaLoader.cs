@@ -507,9 +507,9 @@ public static partial class ColladaLoader
 
         // The diffuse texture is read as sRGB and the emission texture without a color override.
         return new ModelMaterial(materialData, true, EffectMode.FlipTexcY | EffectMode.AlphaClip,
-            diffuseImage != null ? modelData.CreateModelImage(modelData.CreateFileTextureSource(diffuseImage.FilePath), new QUARONEX.LibGo.Data.DirectXTex.TextureOptions(PreMultAlpha: false, ColorOverride: QUARONEX.LibGo.Data.DirectXTex.TextureFlags.SRGB, AlphaClip: materialData.AlphaClipOff)) : null,
+            diffuseImage != null ? modelData.CreateModelImage(modelData.CreateFileTextureSource(diffuseImage.FilePath), new QUARONEX.LibGo.Data.DirectXTex.TextureOptions(0, QUARONEX.LibGo.Data.DirectXTex.TextureFlags.ForceNonPreMultipliedAlpha | QUARONEX.LibGo.Data.DirectXTex.TextureFlags.ForceSRGB, materialData.AlphaClipOff)) : null,
             diffuseImage != null ? ModelSampler.Default : null,
-            emissionImage != null ? modelData.CreateModelImage(modelData.CreateFileTextureSource(emissionImage.FilePath), new QUARONEX.LibGo.Data.DirectXTex.TextureOptions(PreMultAlpha: false, ColorOverride: QUARONEX.LibGo.Data.DirectXTex.TextureFlags.None, AlphaClip: materialData.AlphaClipOff)) : null,
+            emissionImage != null ? modelData.CreateModelImage(modelData.CreateFileTextureSource(emissionImage.FilePath), new QUARONEX.LibGo.Data.DirectXTex.TextureOptions(0, QUARONEX.LibGo.Data.DirectXTex.TextureFlags.ForceNonPreMultipliedAlpha, materialData.AlphaClipOff)) : null,
             emissionImage != null ? ModelSampler.Default : null);
     }
 
