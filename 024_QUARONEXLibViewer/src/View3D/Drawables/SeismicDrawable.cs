@@ -98,6 +98,27 @@ namespace QUARONEX.LibViewer.View3D.Drawables
             mainTile = seismicBBoxList.bboxs[0];
         }
 
+        /// <summary>
+        /// Sets the clip plane to the vertical plane through the first and last shot point; the
+        /// kept side is left of the line, or right of it with InvertClip.
+        /// </summary>
+        public void computeClipPlane()
+        {
+            var points = layer.TransformedShotPoints.Path.Points;
+            DVector2 start = points[0];
+            DVector2 end = points[points.Length - 1];
+            double dx = end.X - start.X;
+            double dy = end.Y - start.Y;
+            double len = Math.Sqrt(dx * dx + dy * dy);
+            if (len <= 0)
+                len = 1;
+            var normal = new DVector3(-dy / len, dx / len, 0);
+            if (layer.InvertClip)
+                normal = new DVector3(dy / len, -dx / len, 0);
+            clipPlane.Plane = new DPlane(new DVector3(start.X, start.Y, 0), normal);
+            clipPlane.Enabled = true;
+        }
+
         public void computeBoundingBox()
         {
             bool isChecked = session.LayerNodeStates.IsChecked(layer);

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
 using QUARONEX.LibGo.Data.Raster;
@@ -48,6 +49,55 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
         }
 
         public VertexBuffer<VertexPositionNormalTexture> VertexBuffer { get; private set; }
+
+        /// <summary>
+        /// Builds the strip for the traces posX .. posX + sizeX - 1 from the layer's transformed
+        /// shot points. Positions are normalised to the column extent in X and Y (1 at the top, 0
+        /// at the bottom in Z), so each tile places the shared strip through its own box. The
+        /// texture coordinate maps trace t to (t - posX) / sizeX, as IsValueSet reads it back, and
+        /// runs from 0 at the top to 1 at the bottom.
+        /// </summary>
+        public SeismicColumn(SeismicDrawable drble, DataRasterSeismic data, int posX, int sizeX)
+        {
+            this.drble = drble;
+            this.data = data;
+            this.posX = posX;
+            this.sizeX = sizeX;
+            endX = posX + sizeX - 1;
+
+            var shotPoints = drble.layer.TransformedShotPoints.GetShotPoints(posX, endX, out _, out _);
+            shotPointCnt = shotPoints.Length;
+            var points = System.Collections.Immutable.ImmutableArray.CreateBuilder<DVector2>(shotPointCnt);
+            foreach (var sp in shotPoints)
+                points.Add(sp.Position);
+            linePath = new DLine(points.MoveToImmutable(), drble.layer.TransformedShotPoints.SpatialReference);
+            extent = linePath.Extent;
+
+            // A flat extent keeps a length of 1, as TexCoordTransform does for the tile box.
+            double width = extent.Width > 0 ? extent.Width : 1.0;
+            double height = extent.Height > 0 ? extent.Height : 1.0;
+            verts = new VertexPositionNormalTexture[2 * shotPointCnt];
+            for (int i = 0; i < shotPointCnt; i++)
+            {
+                // The normal is horizontal and across the line, from the neighbouring shot points.
+                var prev = shotPoints[Math.Max(i - 1, 0)].Position;
+                var next = shotPoints[Math.Min(i + 1, shotPointCnt - 1)].Position;
+                var dir = next - prev;
+                var normal = Vector3.Normalize(new Vector3((float)-dir.Y, (float)dir.X, 0.0f));
+                if (float.IsNaN(normal.X))
+                    normal = Vector3.UnitX;
+
+                float x = (float)((shotPoints[i].X - extent.Min.X) / width);
+                float y = (float)((shotPoints[i].Y - extent.Min.Y) / height);
+                float u = (float)(shotPoints[i].trace - posX) / sizeX;
+                verts[2 * i] = new VertexPositionNormalTexture(new Vector3(x, y, 1.0f), normal, new Vector2(u, 0.0f));
+                verts[2 * i + 1] = new VertexPositionNormalTexture(new Vector3(x, y, 0.0f), normal, new Vector2(u, 1.0f));
+            }
+
+            TriCnt = 2 * (shotPointCnt - 1);
+            TotalBytesRequired = verts.Length * System.Runtime.CompilerServices.Unsafe.SizeOf<VertexPositionNormalTexture>()
+                                 + shotPointCnt * System.Runtime.CompilerServices.Unsafe.SizeOf<VertexPosition>();
+        }
 
         /// <summary>
         /// Creates the GPU buffers once and adds TotalBytesRequired to the session's loaded-byte

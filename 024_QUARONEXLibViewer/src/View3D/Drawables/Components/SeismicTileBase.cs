@@ -147,7 +147,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
             wbbox = subTiles[0].WorldBBox;
 
             foreach (var t in subTiles)
-                wbbox.Include(in t.WorldBBox);
+                wbbox.Include(t.WorldBBox);
         }
     }
 
@@ -198,7 +198,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
         {
             int bytesPerPixel;
 
-            if (column.data.Raster.PixelType == RasterPixelType.RGB)
+            if (column.data.Raster.PixelType == RasterPixelType.PT_UCHAR)
             {
                 if (column.data.Raster.BandCount == 3 || column.data.Raster.BandCount == 4)
                     bytesPerPixel = 4;
@@ -223,7 +223,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                 double srcPosX = posX + texCoord.X * sizeX;
                 double srcPosY = posY + texCoord.Y * sizeY;
 
-                if (data.PixelType == RasterPixelType.RGB
+                if (data.PixelType == RasterPixelType.PT_UCHAR
                     && (data.BandCount == 3 || data.BandCount == 4))
                 {
                     if (srcPosX < 0 || srcPosX >= data.Width || srcPosY < 0 || srcPosY >= data.Height)
@@ -350,7 +350,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
 
                     return TextureHelpers.createTexture2D(session.D3dDevice, bitmapData, SIZE, SIZE,
                         Vortice.DXGI.Format.A8_UNorm,
-                        new DirectXTex.TextureOptions(session.Config.CreateMipMaps ? DATA_TEX_MIPMAP_LEVELS : 1, DirectXTex.TextureFlags.None, 0.0f),
+                        new DirectXTex.TextureOptions(session.Config.CreateMipMaps ? DATA_TEX_MIPMAP_LEVELS : 1, DirectXTex.TextureFlags.Nothing, 0.0f),
                         out int byteSize);
                 }
             }
@@ -364,8 +364,8 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
         {
             var data = column.data.Raster;
             var tmpDataTextute = (ShaderResourceView<ID3D11Texture2D>)null;
-            if (data.PixelType == RasterPixelType.RGB)
-                tmpDataTextute = Generics.Call(createTextureFromByteDataGenHelper<DummyBandData<byte>>, data.GetBandDataType());
+            if (data.PixelType == RasterPixelType.PT_UCHAR)
+                tmpDataTextute = (ShaderResourceView<ID3D11Texture2D>)Generics.Call(createTextureFromByteDataGenHelper<DummyBandData<byte>>, data.GetBandDataType());
             else
             {
                 int srcPosX, srcPosY;
@@ -420,7 +420,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
 
                         tmpDataTextute = TextureHelpers.createTexture2D(session.D3dDevice, data_rgbaSpan, SIZE, SIZE,
                             Vortice.DXGI.Format.R16_UNorm,
-                            new DirectXTex.TextureOptions(session.Config.CreateMipMaps ? DATA_TEX_MIPMAP_LEVELS : 1, DirectXTex.TextureFlags.None, 0.0f),
+                            new DirectXTex.TextureOptions(session.Config.CreateMipMaps ? DATA_TEX_MIPMAP_LEVELS : 1, DirectXTex.TextureFlags.Nothing, 0.0f),
                             out int byteSize);
                     }
                 }
