@@ -12,6 +12,11 @@ public static class Atomic
         return apply<double, AddDouble, CompareExchangeDouble>(ref target, value);
     }
 
+    public static int Max(ref int target, int value)
+    {
+        return apply<int, MaxInt, CompareExchangeInt>(ref target, value);
+    }
+
     private static T apply<T, TOperation, TCompareExchange>(ref T target, T value)
         where T : unmanaged
         where TOperation : struct, IAtomicOperation<T>

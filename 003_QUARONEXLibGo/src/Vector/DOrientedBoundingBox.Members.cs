@@ -1,8 +1,36 @@
+using QUARONEX.LibGo.CoordinateSystems;
+
 namespace QUARONEX.LibGo.Vector
 {
 	public readonly partial struct DOrientedBoundingBox
 	{
 		private static DVector3 mul(in DVector3 v, double f) => new DVector3(v.X * f, v.Y * f, v.Z * f);
+
+		/// <summary>
+		/// The box moved through <paramref name="transform"/>: the axes follow the transformed half axes, and the half
+		/// lengths are widened so that the box holds all 8 transformed corners (the transform need not be linear).
+		/// </summary>
+		public DOrientedBoundingBox Transformed<TTransform>(TTransform transform) where TTransform : ICoordTransform3D
+		{
+			var center = transform.Transform3D(Center);
+			var box = Create(center,
+				transform.Transform3D(Center + mul(VectorA, HalfLengthA)) - center,
+				transform.Transform3D(Center + mul(VectorB, HalfLengthB)) - center,
+				transform.Transform3D(Center + mul(VectorC, HalfLengthC)) - center);
+
+			Span<DVector3> corners = stackalloc DVector3[CornerCount];
+			GetCorners(corners);
+			DVector3.TransformCoordinates(corners, transform, corners);
+			double halfA = box.HalfLengthA, halfB = box.HalfLengthB, halfC = box.HalfLengthC;
+			foreach (var corner in corners)
+			{
+				var d = corner - box.Center;
+				halfA = Math.Max(halfA, Math.Abs(DVector3.Dot(d, box.VectorA)));
+				halfB = Math.Max(halfB, Math.Abs(DVector3.Dot(d, box.VectorB)));
+				halfC = Math.Max(halfC, Math.Abs(DVector3.Dot(d, box.VectorC)));
+			}
+			return Create(box.Center, mul(box.VectorA, halfA), mul(box.VectorB, halfB), mul(box.VectorC, halfC));
+		}
 
 		/// <summary>Writes the 8 corners (center ± each half axis) to <paramref name="corners"/>.</summary>
 		public void GetCorners(Span<DVector3> corners)

@@ -332,7 +332,7 @@ public abstract class CesiumModelLoaderHelper : IModelLoaderHelper
 			using var subTilesetContents = DownloadFile(
 				uri!,
 				BufferAllocator<byte>.DefaultTempBufferAllocator,
-				CompressionType.DecompressBrotli);
+				CompressionType.BrotliOptimal);
 			using var subTilesetStream = new FixedLengthMemoryStream(
 				subTilesetContents.Memory);
 			var subTileset = Tileset.Deserialize(subTilesetStream);
@@ -503,7 +503,7 @@ public abstract class CesiumModelLoaderHelper : IModelLoaderHelper
 				using var subTilesetContents = DownloadFile(
 					subTreeUri,
 					BufferAllocator<byte>.DefaultTempBufferAllocator,
-					CompressionType.DecompressBrotli);
+					CompressionType.BrotliOptimal);
 				using var subTilesetStream = new FixedLengthMemoryStream(
 					subTilesetContents.Memory);
 				var tileset = Tileset.Deserialize(subTilesetStream);

@@ -20,7 +20,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables;
 /// </summary>
 public class BaseLinePolyFeatClassDrawableBak
 {
-	private SizeUnit sizeUnit = SizeUnit.pixel;
+	private SizeUnit sizeUnit = SizeUnit.Pixel;
 
 	protected float sizePixel = 3f;
 
@@ -150,7 +150,7 @@ public class BaseLinePolyFeatClassDrawableBak
 			// Only true has an effect: it switches to meter. False keeps the current unit.
 			if (value)
 			{
-				SizeUnit = SizeUnit.meter;
+				SizeUnit = SizeUnit.Meter;
 			}
 		}
 	}
@@ -275,9 +275,9 @@ public class BaseLinePolyFeatClassDrawableBak
 		{
 			// Once the unit is meter it stays meter; otherwise true picks meter and false picks
 			// pixel. UseSimpleLines can set meter first, and AutoSize then leaves it alone.
-			if (sizeUnit != SizeUnit.meter)
+			if (sizeUnit != SizeUnit.Meter)
 			{
-				sizeUnit = ((!value) ? SizeUnit.pixel : SizeUnit.meter);
+				sizeUnit = ((!value) ? SizeUnit.Pixel : SizeUnit.Meter);
 			}
 		}
 	}
@@ -308,7 +308,7 @@ public class BaseLinePolyFeatClassDrawableBak
 		// Missing elements are ignored, so settings absent from the XML keep the field defaults
 		// (pixel, 3, 2.5, null, 0). Old-name setters run during this import and rewrite the
 		// current fields.
-		propBag.ImportPropertiesFromXml(importSettings, node, errorLogger, ignoreMissingElements: true);
+		propBag.ImportPropertiesFromXml(importSettings, node, errorLogger);
 		// Only the values below reach the layer; this object is just a holder for the import.
 		featureLayer.SizeUnit = SizeUnit;
 		featureLayer.SizeScene = SizeScene;

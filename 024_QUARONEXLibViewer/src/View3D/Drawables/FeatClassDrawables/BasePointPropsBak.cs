@@ -29,7 +29,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
 	public class BasePointPropsBak
 	{
 		[Obsolete("Old Property")]
-		protected PointType pointType = PointType.Cylander;
+		protected PointType pointType = PointType.Cylinder;
 
 		[Obsolete("Old Property")]
 		public SizeUnit sizeUnit = SizeUnit.Scene;
@@ -849,7 +849,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
 						// of (50, 50, 10).
 						scave = new Vector3(sizeScene2, sizeScene2, (float)DefaultExtrusionHeight);
 					}
-					simplePointSymbol3D = SimplePointSymbol3D.Create(new Vector3(0f, 0f, 1f), scave, Vector3.Zero, SizeUnit.Meter, scaleToSize, 10f, 10f, 0f, 0f, Shading, castShadow: true, PointType.SquarePyramid, featureLayer.Symbology.PointSymbol.GetMainColor(), Roughness, Metallic);
+					simplePointSymbol3D = SimplePointSymbol3D.Create(new Vector3(0f, 0f, 1f), scave, Vector3.Zero, SizeUnit.Meter, scaleToSize, 10f, 10f, 0f, 0f, Shading, castShadow: true, PointType.Pyramid, featureLayer.Symbology.PointSymbol.GetMainColor(), Roughness, Metallic);
 				}
 				else if (PointType == PointType.None)
 				{

@@ -75,7 +75,7 @@ public sealed class Model : IInstanceRenderer, IDisposableEx
 
 	#region Construction and Loading
 
-	public Model( ModelData data, ModelNode root, ModelUpAxis modelUpAxis, double meterScale, string name, string filePath, Boxed<DBoundingBox>? cachedBBox, bool checkOrder = false, string[]? copyrights = null )
+	public Model( ModelData data, ModelNode root, ModelUpAxis modelUpAxis, double meterScale, string name, string filePath = null, Boxed<DBoundingBox>? cachedBBox = null, bool checkOrder = false, string[]? copyrights = null )
 	{
 		this.data = data;
 		Root = root;
@@ -433,7 +433,7 @@ public sealed class ModelBufferView : IDisposableResource
 
 	private ID3D11Buffer resource;
 
-	public ModelBufferView( int byteLength, int byteStride )
+	public ModelBufferView( int byteLength, int byteStride = -1 )
 	{
 		data = AlignedManagedMemoryBufferAllocator<byte>.Align16.Allocate( byteLength );
 
@@ -559,6 +559,8 @@ public sealed class ModelData : IDisposable, IDisposablesList
 		Images.Add( modelImage );
 		return modelImage;
 	}
+	public ModelAccessor CreateFromManaged<T>( T[] arr, Format format ) where T : unmanaged
+		=> ModelAccessor.CreateFromManaged( this, arr, format );
 	public FileTextureSource CreateFileTextureSource( string filePath )
 	{
 		ExternalResources.Add( filePath );

@@ -7,7 +7,9 @@ using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers;
 using QUARONEX.LibViewer.View3D.Helpers.ContentLoading;
 using QUARONEX.LibViewer.View3D.Mathematics;
+using QUARONEX.LibViewer.View3D.Helpers.Rendering;
 using Silk.NET.Maths;
+using Vortice.Direct3D11;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -83,7 +85,7 @@ public class ModelNode
         return result;
     }
 
-    public ModelNode(ModelMesh mesh, List<ModelNode> children, Boxed<DBoundingBox> cachedBBox)
+    public ModelNode(ModelMesh mesh, List<ModelNode> children = null, Boxed<DBoundingBox> cachedBBox = null)
     {
         this.children = children;
         Mesh = mesh;
@@ -264,6 +266,51 @@ public class ModelNode
             }
         }
         return false;
+    }
+
+    /// <summary>
+    /// Draws the subtree: this node's matrix is applied before the parent's (as in
+    /// IntersectsFrustum), set as the world matrix for the mesh, and passed on to the children; a
+    /// mirroring matrix flips the facing.
+    /// </summary>
+    public void Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in DInstanceMatrix world)
+    {
+        DInstanceMatrix.Multiply(in matrix, in world, out var worldMatrix);
+        var mode = effectMode.Inverse(matrixIsMirror);
+        if (Mesh != null)
+        {
+            view.Content.SharedShaderParameters.WorldMatrix.SetValue(context, worldMatrix.ToFloat());
+            foreach (var primitives in Mesh)
+                primitives.Draw(view, context, mode);
+        }
+
+        if (children != null)
+        {
+            foreach (var child in children)
+                child.Draw(view, context, mode, in worldMatrix);
+        }
+    }
+
+    /// <summary>
+    /// As Draw, with one instance per matrix in vib; the node's composed matrix is the world
+    /// matrix the instance matrices are combined with.
+    /// </summary>
+    public void DrawInstanced(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in DInstanceMatrix world, VertexBuffer<InstanceMatrix> vib)
+    {
+        DInstanceMatrix.Multiply(in matrix, in world, out var worldMatrix);
+        var mode = effectMode.Inverse(matrixIsMirror);
+        if (Mesh != null)
+        {
+            view.Content.SharedShaderParameters.WorldMatrix.SetValue(context, worldMatrix.ToFloat());
+            foreach (var primitives in Mesh)
+                primitives.DrawInstanced(view, context, mode, vib);
+        }
+
+        if (children != null)
+        {
+            foreach (var child in children)
+                child.DrawInstanced(view, context, mode, in worldMatrix, vib);
+        }
     }
 
     public int GetPrimitiveCount()
