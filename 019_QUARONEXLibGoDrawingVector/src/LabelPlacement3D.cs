@@ -162,6 +162,19 @@ namespace QUARONEX.LibGo.Drawing.Vector
             }
         }
 
+        /// <summary>
+        /// The sign of the offset in its unit: 1 above, -1 below, 0 without offset.
+        /// </summary>
+        public int GetOffsetSign()
+        {
+            return Math.Sign(OffsetUnit switch
+            {
+                SizeUnit.Meter => OffsetMeter,
+                SizeUnit.Scene => OffsetScene,
+                _ => OffsetPixel
+            });
+        }
+
         public override string ToString()
         {
             return string.IsNullOrEmpty(Name) ? base.ToString() : Name;

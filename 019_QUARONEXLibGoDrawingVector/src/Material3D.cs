@@ -179,6 +179,84 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 material.ScaleUnitY, material.ScaleMeterY, material.ScaleObjectY, material.Rotation);
         }
 
+        /// <summary>True for a material that draws nothing: no texture and a fully transparent colour.</summary>
+        public bool IsEmpty => !HasTextures && (Opacity <= 0f || AlbedoColor.A == 0);
+
+        /// <summary>True for a plain colour material without any texture.</summary>
+        public bool IsSimple => !HasTextures;
+
+        private bool HasTextures => AlbedoTexture != null || OpacityTexture != null || EmissiveTexture != null
+                                    || OcclusionTexture != null || RoughnessTexture != null || MetallicTexture != null
+                                    || NormalMapTexture != null;
+
+        /// <summary>
+        /// Planar texture coordinates: each position is taken to the plane by <paramref name="toPlane"/>
+        /// (in metres), then mapped as in <see cref="ComputeTexCoords(float, float, System.Numerics.Vector2[])"/>.
+        /// </summary>
+        public void ComputeTexCoords<T>(T[] positions, Func<T, System.Numerics.Vector2> toPlane, float rotationRad, float texRatio, System.Numerics.Vector2[] texCoords)
+        {
+            for (int i = 0; i < positions.Length; i++)
+                texCoords[i] = toPlane(positions[i]);
+            ComputeTexCoords(rotationRad, texRatio, texCoords);
+        }
+
+        /// <summary>
+        /// Turns coordinates in metres into texture coordinates in place: rotated by
+        /// <paramref name="rotationRad"/>, then divided by the size of one texture repeat per axis,
+        /// which is ScaleMeter metres, the object's extent divided by ScaleObject, or (KeepAspectRatio)
+        /// the other axis' size times the texture's width/height <paramref name="texRatio"/>.
+        /// </summary>
+        public void ComputeTexCoords(float rotationRad, float texRatio, System.Numerics.Vector2[] texCoords)
+        {
+            float cos = MathF.Cos(rotationRad), sin = MathF.Sin(rotationRad);
+            var min = new System.Numerics.Vector2(float.MaxValue);
+            var max = new System.Numerics.Vector2(float.MinValue);
+            for (int i = 0; i < texCoords.Length; i++)
+            {
+                var p = texCoords[i];
+                texCoords[i] = new System.Numerics.Vector2(p.X * cos - p.Y * sin, p.X * sin + p.Y * cos);
+                min = System.Numerics.Vector2.Min(min, texCoords[i]);
+                max = System.Numerics.Vector2.Max(max, texCoords[i]);
+            }
+            var size = texCoords.Length > 0 ? max - min : System.Numerics.Vector2.One;
+
+            float scaleX = repeatSize(ScaleUnitX, ScaleMeterX, ScaleObjectX, size.X);
+            float scaleY = repeatSize(ScaleUnitY, ScaleMeterY, ScaleObjectY, size.Y);
+            if (ScaleUnitX == TextureScaleUnit.KeepAspectRatio && ScaleUnitY != TextureScaleUnit.KeepAspectRatio)
+                scaleX = scaleY * texRatio;
+            else if (ScaleUnitY == TextureScaleUnit.KeepAspectRatio && ScaleUnitX != TextureScaleUnit.KeepAspectRatio)
+                scaleY = scaleX / texRatio;
+            var scale = new System.Numerics.Vector2(scaleX > 0 ? scaleX : 1f, scaleY > 0 ? scaleY : 1f);
+            for (int i = 0; i < texCoords.Length; i++)
+                texCoords[i] /= scale;
+        }
+
+        private static float repeatSize(TextureScaleUnit unit, float scaleMeter, float scaleObject, float objectSize)
+        {
+            return unit == TextureScaleUnit.Object && scaleObject > 0 ? objectSize / scaleObject : scaleMeter;
+        }
+
+        /// <summary>
+        /// Tangents (direction of increasing u, w = 1) for surfaces with the given normals: the
+        /// direction across <paramref name="up"/> in the surface, turned by
+        /// <paramref name="rotationRad"/> about the normal, as ComputeTexCoords turns the coordinates.
+        /// </summary>
+        public void ComputeTangents(System.Numerics.Vector3[] normals, System.Numerics.Vector3 up, float rotationRad, System.Numerics.Vector4[] tangents)
+        {
+            float cos = MathF.Cos(rotationRad), sin = MathF.Sin(rotationRad);
+            for (int i = 0; i < normals.Length; i++)
+            {
+                var n = normals[i];
+                var t = System.Numerics.Vector3.Cross(up, n);
+                if (t.LengthSquared() < 1e-12f)
+                    t = System.Numerics.Vector3.Cross(System.Numerics.Vector3.UnitY, n);
+                t = System.Numerics.Vector3.Normalize(t);
+                // Turning back by the texture rotation gives the direction in which u grows.
+                t = t * cos + System.Numerics.Vector3.Cross(n, t) * -sin;
+                tangents[i] = new System.Numerics.Vector4(t, 1f);
+            }
+        }
+
         protected override void DrawSimplePreview(Graphics graphics, Rectangle rectangle, float transparency)
         {
             Color color = Color.FromArgb((int)(Math.Clamp(Opacity, 0f, 1f) * 255), AlbedoColor);

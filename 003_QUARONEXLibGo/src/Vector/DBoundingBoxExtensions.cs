@@ -86,6 +86,15 @@ namespace QUARONEX.LibGo.Vector
 		}
 
 		/// <summary>
+		/// Expand the DBoundingBox by size.X, size.Y and size.Z on each side of the matching axis
+		/// </summary>
+		public static void Expand(ref this DBoundingBox _this, in DVector3 size)
+		{
+			_this.Min -= size;
+			_this.Max += size;
+		}
+
+		/// <summary>
 		/// Expand the DBoundingBox with a value of length in all directions
 		/// </summary>
 		public static void Expand(ref this DBoundingBox _this, double length)

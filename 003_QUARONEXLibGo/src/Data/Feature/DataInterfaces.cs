@@ -54,7 +54,7 @@ namespace QUARONEX.LibGo.Data.Feature
             }
             return false;
         }
-        public static bool TryFindColumn(DataColumnCollection columns, string columnName, out DataColumn foundColumn)
+        public static bool TryFindColumn(this DataColumnCollection columns, string columnName, out DataColumn foundColumn)
         {
             return TryFindColumn(columns.Cast<DataColumn>(), columnName, out foundColumn);
         }

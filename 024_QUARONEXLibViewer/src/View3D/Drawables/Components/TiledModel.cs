@@ -343,6 +343,45 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
             }
         }
 
+        /// <summary>
+        /// Builds the tile tree of a Cesium tileset into tiledModel and places it: the tiles are in
+        /// ECEF, so the model's inherent matrix moves them into the east-north-up frame at the
+        /// origin (longitude, latitude, ellipsoidal height in WGS84 degrees), which becomes the
+        /// model's location. Without an origin the centre of the tiles' box is used.
+        /// </summary>
+        public static void LoadTiledCesiumModel(TiledModel tiledModel, Tileset tileset, DVector3? ddOrigin)
+        {
+            var bestResolution = float.MaxValue;
+            List<ModelTile> siblings = null;
+            tiledModel.MaxTileLevel = LoadTiles(tiledModel, 0, null, ref siblings, tileset.Root, null, null, 0, ref bestResolution);
+            var bbox = computeBBox(tiledModel);
+
+            var ecef = EcefTransformation.Wgs84EcefTransformation;
+            var origin = ddOrigin ?? ecef.FromEcef(bbox.Center);
+            var o = ecef.ToEcef(origin);
+            double lon = origin.X * Math.PI / 180.0;
+            double lat = origin.Y * Math.PI / 180.0;
+            var east = new DVector3(-Math.Sin(lon), Math.Cos(lon), 0);
+            var north = new DVector3(-Math.Sin(lat) * Math.Cos(lon), -Math.Sin(lat) * Math.Sin(lon), Math.Cos(lat));
+            var up = new DVector3(Math.Cos(lat) * Math.Cos(lon), Math.Cos(lat) * Math.Sin(lon), Math.Sin(lat));
+            // Row vectors, as the tile transforms: first the origin is moved to 0, then the axes
+            // are turned onto east, north and up.
+            var toOrigin = Matrix4X4<double>.Identity;
+            toOrigin.M41 = -o.X;
+            toOrigin.M42 = -o.Y;
+            toOrigin.M43 = -o.Z;
+            var toEnu = new Matrix4X4<double>(
+                east.X, north.X, up.X, 0,
+                east.Y, north.Y, up.Y, 0,
+                east.Z, north.Z, up.Z, 0,
+                0, 0, 0, 1);
+
+            var reference = new ModelReference(new DPoint(origin, SpatRefHelpers.GcsWgs84), HeightConversion.ToEllipsoidal, false, 0,
+                new DVector3(1, 1, 1), 0, 0, 0);
+            tiledModel.ModelLoaderHelper?.CheckBestResolution(ref bestResolution);
+            tiledModel.Initialize(reference, ModelUpAxis.Z, toOrigin * toEnu, bbox, 1.0, bestResolution);
+        }
+
         private static DOrientedBoundingBox computeBBox(TiledModel tiledModel)
         {
             var modelTiles = tiledModel.RootTiles;

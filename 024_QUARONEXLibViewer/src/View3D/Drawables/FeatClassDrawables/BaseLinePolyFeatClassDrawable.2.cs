@@ -4,6 +4,7 @@ using QUARONEX.LibGo.Vector;
 using System.Numerics;
 using Vortice.Mathematics;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
+using QUARONEX.LibViewer.View3D.Mathematics;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
 {

@@ -616,7 +616,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
                 Vector3 posLocal;
 
                 bool oneLabelPerFeature = featureLayer.OneLabelPerFeature;
-                bool chkDist = featureLayer.LabelPlacementMode == LabelPlacementMode.AlongThroughVertices;
+                bool chkDist = featureLayer.LabelPlacementMode == LabelPlacementMode.AlongLines;
                 double labelDist = 0;
                 if (chkDist)
                 {

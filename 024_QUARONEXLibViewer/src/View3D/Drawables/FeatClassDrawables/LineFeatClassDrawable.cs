@@ -15,8 +15,8 @@ public class LineFeatClassDrawable : BaseLinePolyFeatClassDrawable<
     /// a flat, unwidened line is always drawn, since otherwise nothing would show.
     /// </summary>
     public override Enums.DrawSymbolMode DrawLines =>
-        featureLayer.ZValueModeExtrusion != Enums.ZValueModeExtrusion.None ||
-        featureLayer.ExtrusionWidthMode != Enums.ExtrusionWidthMode.None
+        featureLayer.ZValueModeExtrusion != Enums.ExtrusionHeightMode.Off ||
+        featureLayer.ExtrusionWidthMode != Enums.ExtrusionWidthMode.Off
             ? featureLayer.DrawLinesMode
             : Enums.DrawSymbolMode.On;
 

@@ -21,6 +21,7 @@ using QUARONEX.LibGo.Numerics;
 using Vortice.Mathematics;
 using QUARONEX.LibGo.Data;
 using Point = System.Drawing.Point;
+using Color = System.Drawing.Color;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.TextureDrawables
 {
@@ -125,9 +126,8 @@ namespace QUARONEX.LibViewer.View3D.Drawables.TextureDrawables
                 // not depend on which tile is created first.
                 var fullRenderedTextureInfo = getRenderedTextureInfo();
                 this.labelManager = labelManager = new LabelManager(renderer.CacheInstance, fullRenderedTextureInfo, renderer.Flags,
-                    session.Main.ViewingSettings.PreventLabelOverlaps
-                    ? LabelManagerMode.OptimizeInLayer
-                    : LabelManagerMode.Fuzzy);
+                    session.Main.ViewingSettings.GetLabelManagerMode(), session.Main.ViewingSettings.LabelShiftStepSize,
+                    session.Main.ViewingSettings.GetPossibleLabelShifts());
 
                 session.Main.RootLayer.PlaceLabels(wrappedLayerTextureStates, labelManager);
             }

@@ -8,7 +8,7 @@ public static class ModelNodeSorting
     /// <summary>
     /// True only when every bit of AlphaBlending is present in the material's additional flags.
     /// </summary>
-    internal static bool NeedsAlphaBlending(ModelPrimitives primitives)
+    internal static bool NeedsAlphaBlending(this ModelPrimitives primitives)
     {
         return (primitives.Material.AdditionalEffectFlags & EffectMode.AlphaBlending) == EffectMode.AlphaBlending;
     }

@@ -94,7 +94,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
         }
 
         public ModelPrimitives(PrimitiveType primitiveType, PolyInfo polyInfo, ModelPrimitivesAttribute positions, ModelPrimitivesAttribute colorTexCoords, ModelPrimitivesAttribute ocRoMeTexCoords, ModelPrimitivesAttribute normalTexCoords,
-            ModelPrimitivesAttribute colors, ModelPrimitivesAttribute normals, ModelPrimitivesAttribute tangents, bool? hasSameIndices, ModelMaterial material, Boxed<BoundingBox> cachedBBox)
+            ModelPrimitivesAttribute colors, ModelPrimitivesAttribute normals, ModelPrimitivesAttribute tangents, bool? hasSameIndices, ModelMaterial material, Boxed<BoundingBox> cachedBBox = null)
         {
             this.PrimitiveType = primitiveType;
             this.PolyInfo = polyInfo;

@@ -15,7 +15,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
         public readonly ModelSemantic Semantic;
         public readonly ModelPrimitivesIndices Indices;
 
-        public ModelPrimitivesAttribute(ModelAccessor accessor, ModelSemantic semantic, ModelPrimitivesIndices indices)
+        public ModelPrimitivesAttribute(ModelAccessor accessor, ModelSemantic semantic, ModelPrimitivesIndices indices = null)
         {
             this.Accessor = accessor;
             this.Semantic = semantic;

@@ -87,6 +87,110 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
 		}
 
 		/// <summary>
+		/// Builds the triangulated top (triangle list, normals up) at the vertex heights or, without
+		/// them, at <paramref name="localHeight"/>. Texture coordinates follow the material's
+		/// rotation plus <paramref name="additionalRotation"/> (degrees) and, with
+		/// <paramref name="alignMaterial"/>, the direction of the longest exterior edge. Returns null
+		/// for an empty material or nothing to triangulate.
+		/// </summary>
+		public static ModelPrimitives CreateTopPrimitives(DXContent content, IDisposablesList disposablesList, DMultiPolygon polygon, bool useVertexZ,
+			OffsetScaleTransform transform2D, float localHeight, OffsetScaleTransform3D transform3D, Material3D material, bool alignMaterial, float additionalRotation)
+		{
+			if (material.IsEmpty)
+			{
+				return null;
+			}
+
+			Vector3[] vertices;
+			int[] indices;
+			if (useVertexZ && polygon.IsZAware)
+			{
+				var triangulator = QUARONEX.LibGo.Vector.Triangulation.Triangulator3D.GetTriangulator();
+				triangulator.ClearTriangulation();
+				try
+				{
+					triangulator.TriangulatePolygon(polygon);
+					indices = triangulator.Indices.ToArray();
+					vertices = triangulator.Vertices.Select(v => transform3D.Transform3D(v).ToVector()).ToArray();
+				}
+				finally
+				{
+					triangulator.ClearTriangulation();
+				}
+			}
+			else
+			{
+				QUARONEX.LibGo.Vector.Triangulation.Triangulator2D.Triangulate(polygon, out var vertices2D, out indices);
+				vertices = vertices2D.Select(v => new Vector3(transform2D.Transform(v).ToVector(), localHeight)).ToArray();
+			}
+			if (indices.Length < 3)
+			{
+				return null;
+			}
+
+			var materialRes = disposablesList.RegisterDisposable(content.GetMaterialResource(material));
+			var modelMaterial = materialRes.Resource.ModelMaterial;
+			int matWidth = materialRes.Resource.Width;
+			int matHeight = materialRes.Resource.Height;
+
+			var positions = new Vector3[indices.Length];
+			for (int i = 0; i < indices.Length; i++)
+			{
+				positions[i] = vertices[indices[i]];
+			}
+			var normals = Enumerable.Repeat(Vector3.UnitZ, positions.Length).ToArray();
+			Vector2[] texc = null;
+			Vector4[] tangents = null;
+			if (matWidth > 0)
+			{
+				float rotation = (material.Rotation + additionalRotation).DegreeToRadian();
+				if (alignMaterial)
+				{
+					rotation += longestEdgeAngle(polygon);
+				}
+				texc = new Vector2[positions.Length];
+				material.ComputeTexCoords(positions, p => new Vector2(p.X, p.Y), rotation, (float)matWidth / matHeight, texc);
+				if (modelMaterial.NormalTexture != null)
+				{
+					tangents = new Vector4[positions.Length];
+					material.ComputeTangents(normals, Vector3.UnitY, rotation, tangents);
+				}
+			}
+
+			var modelAccPos = ModelAccessor.CreateFromManaged(disposablesList, positions, Vortice.DXGI.Format.R32G32B32_Float);
+			var modelAccNormal = ModelAccessor.CreateFromManaged(disposablesList, normals, Vortice.DXGI.Format.R32G32B32_Float);
+			ModelPrimitivesAttribute modelAccTexc = texc == null ? null
+				: new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(disposablesList, texc, Vortice.DXGI.Format.R32G32_Float), ModelSemantic.TexCoord);
+			ModelPrimitivesAttribute modelAccTangents = tangents == null ? null
+				: new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(disposablesList, tangents, Vortice.DXGI.Format.R32G32B32A32_Float), ModelSemantic.Tangent);
+
+			var primitives = new ModelPrimitives(PrimitiveType.TriangleList, null, new ModelPrimitivesAttribute(modelAccPos, ModelSemantic.Position), (modelMaterial.AlbedoTexture != null || modelMaterial.EmissiveTexture != null) ? modelAccTexc : null, (modelMaterial.OcRoMeTexture != null) ? modelAccTexc : null, (modelMaterial.NormalTexture != null) ? modelAccTexc : null, null, new ModelPrimitivesAttribute(modelAccNormal, ModelSemantic.Normal), modelAccTangents, true, modelMaterial);
+			return LoadPrimitivesResources(primitives, content.NormalResourceCache);
+		}
+
+		/// <summary>The angle (radians) of the longest exterior-ring edge, against the X axis.</summary>
+		private static float longestEdgeAngle(DMultiPolygon polygon)
+		{
+			double best = 0;
+			float angle = 0;
+			foreach (var part in polygon.Polygons)
+			{
+				var points = part.ExRing.Points;
+				for (int i = 1; i < points.Length; i++)
+				{
+					var d = points[i] - points[i - 1];
+					double len = d.X * d.X + d.Y * d.Y;
+					if (len > best)
+					{
+						best = len;
+						angle = (float)Math.Atan2(d.Y, d.X);
+					}
+				}
+			}
+			return angle;
+		}
+
+		/// <summary>
 		/// Creates GPU resources for the primitives. A failure is logged rather than thrown, and
 		/// the primitives are still returned.
 		/// </summary>
@@ -113,7 +217,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
 		/// Turns a line into a polygon buffer of the given local width and builds it like a
 		/// polygon. A size of zero or less builds only a wall along the line itself.
 		/// </summary>
-		public static PolyMeshBuffer CreateBufferedPolylineModelNode(in DVector3 origin, DXContent content, IDisposablesList disposables, DLine line, bool useVertexZ, OffsetScaleTransform transform2D, OffsetScaleTransform3D transform3D, float localBufferSize, float localExtrusionHeight, float localHeightToMeter, Symbology symbology, bool alignTopMaterial, float additionalTopMaterialRotation)
+		public static PolyMeshBuffer CreateBufferedPolylineModelNode(in DVector3 origin, DXContent content, IDisposablesList disposables, DLine line, bool useVertexZ, OffsetScaleTransform transform2D, OffsetScaleTransform3D transform3D, float localBufferSize, float localExtrusionHeight, float localHeightToMeter, Symbology symbology, bool alignTopMaterial = false, float additionalTopMaterialRotation = 0)
 		{
 			if (localBufferSize > 0)
 			{
@@ -140,7 +244,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
 				// the nearest source vertex.
 				if (useVertexZ && line.IsZAware)
 				{
-					var multiPolygonBuilder = new DMultiPolygonBuilder(line.ComputeBuffered(locBufferSize, GeoOpCheckMode.Repair).ToMultiPolygon(true, true).CreateAdjustedMultiPolygon());
+					var multiPolygonBuilder = new DMultiPolygonBuilder(line.ComputeBuffered(locBufferSize, GeoOpCheckMode.Default).ToMultiPolygon(true, true).CreateAdjustedMultiPolygon(line.SpatRef, true));
 					foreach (var polygonBuilder in multiPolygonBuilder.Polygons)
 					{
 						setHeightsToNearestVertices(polygonBuilder.ExRing, line);
@@ -154,7 +258,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
 				}
 				else
 				{
-					ext = line.ComputeBuffered(locBufferSize, GeoOpCheckMode.Repair).GetPolygonComponents();
+					ext = line.ComputeBuffered(locBufferSize, GeoOpCheckMode.Default).GetPolygonComponents();
 				}
 
 				return CreatePolygonModelNode(in origin, content, disposables, ext, useVertexZ, transform2D, transform3D, localExtrusionHeight, localHeightToMeter, symbology, alignTopMaterial, additionalTopMaterialRotation);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Numerics;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Enums;
