@@ -65,7 +65,7 @@ public partial class SurfaceDrawableMosaic : IDXResourceContainer, IDisposable
                 try
                 {
                     Extent projRasterExtent = rasterLayer.RpcExtent.ProjectExtent(rasterLayer.Main.FromWgs84Transform);
-                    Extent intersection = Extent.Intersect(ref projRasterExtent, ref surfaceExtent);
+                    Extent intersection = Extent.Intersect(ref projRasterExtent, in surfaceExtent);
                     // A zero-width or zero-height overlap, where rasters only touch, does not
                     // count as relevant.
                     if (intersection.Width > 0 && intersection.Height > 0)
@@ -81,7 +81,7 @@ public partial class SurfaceDrawableMosaic : IDXResourceContainer, IDisposable
             else
             {
                 Extent projRasterExtent = rasterLayer.ProjectedLevels.FullRasterInfo.Extent;
-                Extent intersection = Extent.Intersect(ref projRasterExtent, ref surfaceExtent);
+                Extent intersection = Extent.Intersect(ref projRasterExtent, in surfaceExtent);
                 if (intersection.Width > 0 && intersection.Height > 0)
                 {
                     otherLayers.Add(rasterLayer);
@@ -91,7 +91,7 @@ public partial class SurfaceDrawableMosaic : IDXResourceContainer, IDisposable
         else
         {
             Extent layerMapExtent = layer.GetMapExtent(checkStates);
-            Extent intersection = Extent.Intersect(ref layerMapExtent, ref surfaceExtent);
+            Extent intersection = Extent.Intersect(ref layerMapExtent, in surfaceExtent);
 
             if (!intersection.isEmpty)
             {
@@ -134,6 +134,30 @@ public partial class SurfaceDrawableMosaic : IDXResourceContainer, IDisposable
         }
 
         return false;
+    }
+
+    /// <summary>
+    /// New texture drawables for the surface from the layers checked for textures that overlap
+    /// it: one per RPC raster, in tree order, then one rendered texture for all other layers when
+    /// there are any.
+    /// </summary>
+    private List<TextureDrawable> getNewTextureDrawables(SurfaceDrawable surface)
+    {
+        var states = Main.View3dExtension.Session.TextureNodeStates;
+        var rpcRasterLayers = new List<RasterLayer>();
+        var otherLayers = new List<BaseLayer>();
+        GetLayersRelevantForSurfaceTexture(Main.RootLayer, states, surface.ActualFullLevelInfo.Extent, rpcRasterLayers, otherLayers);
+
+        var textures = new List<TextureDrawable>(rpcRasterLayers.Count + 1);
+        foreach (var rasterLayer in rpcRasterLayers)
+        {
+            textures.Add(new RasterTextureDrawable(surface, rasterLayer));
+        }
+        if (otherLayers.Count > 0)
+        {
+            textures.Add(new RenderedTextureDrawable(surface, states, surface.GetWorldResolution()));
+        }
+        return textures;
     }
 
     public SurfaceDrawableMosaic(MapViewerManager main)
@@ -219,7 +243,7 @@ public partial class SurfaceDrawableMosaic : IDXResourceContainer, IDisposable
                             if (session.Transform.ClipWithLoadedWorldExtent)
                             {
                                 clippedRasterIndexExtent = usedDems[0].ProjectedLevels.FullRasterInfo
-                                    .getClampedIndexExtent(session.Transform.LoadedWorldExtent);
+                                    .getIndexExtent(session.Transform.LoadedWorldExtent);
                             }
 
                             demSurface = new SurfaceDrawable(session, usedDems[0].GetProjectedLevelsUsageOffer(),
@@ -234,29 +258,29 @@ public partial class SurfaceDrawableMosaic : IDXResourceContainer, IDisposable
                             // float.MinValue marks no-data in the mosaic, so holes in one DEM can
                             // be filled from another.
                             rasterCache.Resource.CatalogNoDataValue = float.MinValue;
-                            rasterCache.Resource.OnTheFlyResampleType = ResamplingTypes.InterpolationSpatial; 
-                                // InterpolationSpatial is default. But mosaic requires this to be specified!
+                            rasterCache.Resource.OnTheFlyResampleType = ResamplingTypes.Default; 
+                                // Default is the default. But mosaic requires this to be specified!
 
                             var vrList = new List<VirtualRasterItem>(usedDems.Count);
                             foreach (var demLayer in usedDems)
                             {
                                 var vr = new VirtualRasterItem(rasterCache.Resource, demLayer.Name,
-                                    demLayer.DataSource);
+                                    demLayer.DataSource, null, null);
                                 vr.SetRasterLevels(demLayer.GetProjectedLevelsUsageOffer());
                                 vrList.Add(vr);
                             }
 
                             var mosaicInfo = RasterCreator.GetMosaicInformation(vrList, 1,
-                                RasterPixelType.Float32, rasterCache.Resource.CatalogNoDataValue, Main.SpatialReference,
+                                RasterPixelType.PT_FLOAT, rasterCache.Resource.CatalogNoDataValue, Main.SpatialReference,
                                 out var vrs, true);
 
                             var reader = MosaicRasterReader.CreateMosaicRasterReader(
-                                "DEMMosaic", mosaicInfo, rasterCache.OfferShare(), vrs, overviews: true);
+                                "DEMMosaic", mosaicInfo, rasterCache.OfferShare(), vrs);
 
                             // Overviews are preferred only when the mosaic produced virtual raster
                             // items.
                             var demLevels = ManagedRasterLevels.Create(reader
-                                , otLevell_PreferOvr: vrs.Count > 0, rasterCache.Resource.OnTheFlyResampleType);
+                                , vrs.Count > 0, rasterCache.Resource.OnTheFlyResampleType, null);
 
                             // The local usage is released at the end of the scope. The surface
                             // keeps its own share through OfferShare.
@@ -267,7 +291,7 @@ public partial class SurfaceDrawableMosaic : IDXResourceContainer, IDisposable
                             if (session.Transform.ClipWithLoadedWorldExtent)
                             {
                                 clippedRasterIndexExtent = demLevelsUsage.Resource.FullRasterInfo
-                                    .getClampedIndexExtent(session.Transform.LoadedWorldExtent);
+                                    .getIndexExtent(session.Transform.LoadedWorldExtent);
                             }
 
                             demSurface = new SurfaceDrawable(session, demLevelsUsage.OfferShare(),

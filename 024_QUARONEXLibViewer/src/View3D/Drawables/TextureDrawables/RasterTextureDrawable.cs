@@ -33,7 +33,7 @@ public class RasterTextureDrawable : TextureDrawable
         RasterLayer = rasterLayer;
 
         // check whether RPC is present
-        RasterLayer.CheckRpcDem();
+        RasterLayer.CheckRpcDem(null);
 
         RasterLayer.LayerCacheRemovedEvent += rasterLayer_LayerCacheRemovedEvent;
 
