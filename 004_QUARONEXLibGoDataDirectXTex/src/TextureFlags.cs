@@ -7,7 +7,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
     /// combined with OR.
     /// </summary>
     [Flags]
-    public enum TextureFlags : ushort
+    public enum TextureFlags : uint
     {
         Nothing = 0x0,
         ForceSRGB = 0x1,
@@ -25,6 +25,14 @@ namespace QUARONEX.LibGo.Data.DirectXTex
         /// <summary>The texture is created shareable with other devices (D3D11 misc flag SHARED).</summary>
         Shared = 0x800,
         /// <summary>The alpha of the source is straight and must not be treated as premultiplied.</summary>
-        ForceNonPreMultipliedAlpha = 0x1000
+        ForceNonPreMultipliedAlpha = 0x1000,
+        /// <summary>The alpha of the source is straight and is premultiplied on load.</summary>
+        PremultiplyAlpha = 0x2000,
+        /// <summary>The rows of the source are stored bottom-up and are flipped on load.</summary>
+        FlipY = 0x4000,
+        /// <summary>The source is converted to 8-bit RGBA on load, whatever its own format.</summary>
+        ForceRGBA = 0x8000,
+        /// <summary>The alpha of the source is not used; the texture is opaque.</summary>
+        IgnoreAlpha = 0x10000
     }
 }

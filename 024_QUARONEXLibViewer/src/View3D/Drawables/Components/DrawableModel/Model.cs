@@ -255,6 +255,25 @@ public class ModelAccessor
 	public static ModelAccessor CreateFromManaged<T>( IDisposablesList disposables, T[] arr, Format format )
 		where T : unmanaged
 		=> CreateFromManaged( disposables, arr, format, arr.Length );
+	/// <summary>
+	/// The format follows the element type: float, Vector2, Vector3 and Vector4 as 32-bit floats,
+	/// ushort and uint as unsigned integers (index data).
+	/// </summary>
+	public static ModelAccessor CreateFromManaged<T>( IDisposablesList disposables, T[] arr )
+		where T : unmanaged
+	{
+		Format format = arr switch
+		{
+			float[] => Format.R32_Float,
+			System.Numerics.Vector2[] => Format.R32G32_Float,
+			System.Numerics.Vector3[] => Format.R32G32B32_Float,
+			System.Numerics.Vector4[] => Format.R32G32B32A32_Float,
+			ushort[] => Format.R16_UInt,
+			uint[] => Format.R32_UInt,
+			_ => throw new ArgumentException( $"No format for elements of type {typeof( T ).Name}." )
+		};
+		return CreateFromManaged( disposables, arr, format, arr.Length );
+	}
 	public static ModelAccessor CreateFromManaged<T>( IDisposablesList disposables, T[] arr, Format format, int count )
 		where T : unmanaged
 	{

@@ -95,7 +95,7 @@ public class ModelNode
         this.cachedBBox = cachedBBox;
     }
 
-    public ModelNode(ModelMesh mesh, List<ModelNode> children, in DInstanceMatrix matrix, in Matrix4X4<double> inverseMatrix, Boxed<DBoundingBox> cachedBBox)
+    public ModelNode(ModelMesh mesh, List<ModelNode> children, in DInstanceMatrix matrix, in Matrix4X4<double> inverseMatrix, Boxed<DBoundingBox> cachedBBox = null)
     {
         this.children = children;
         Mesh = mesh;
