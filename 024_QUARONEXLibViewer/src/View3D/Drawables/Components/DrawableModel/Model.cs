@@ -75,7 +75,7 @@ public sealed class Model : IInstanceRenderer, IDisposableEx
 
 	#region Construction and Loading
 
-	public Model( ModelData data, ModelNode root, ModelUpAxis modelUpAxis, double meterScale, string name, string filePath, Boxed<DBoundingBox>? cachedBBox, bool checkOrder = false, string[]? copyrights = null )
+	public Model( ModelData data, ModelNode root, ModelUpAxis modelUpAxis, double meterScale, string name, string filePath = null, Boxed<DBoundingBox>? cachedBBox = null, bool checkOrder = false, string[]? copyrights = null )
 	{
 		this.data = data;
 		Root = root;
@@ -255,6 +255,25 @@ public class ModelAccessor
 	public static ModelAccessor CreateFromManaged<T>( IDisposablesList disposables, T[] arr, Format format )
 		where T : unmanaged
 		=> CreateFromManaged( disposables, arr, format, arr.Length );
+	/// <summary>
+	/// The format follows the element type: float, Vector2, Vector3 and Vector4 as 32-bit floats,
+	/// ushort and uint as unsigned integers (index data).
+	/// </summary>
+	public static ModelAccessor CreateFromManaged<T>( IDisposablesList disposables, T[] arr )
+		where T : unmanaged
+	{
+		Format format = arr switch
+		{
+			float[] => Format.R32_Float,
+			System.Numerics.Vector2[] => Format.R32G32_Float,
+			System.Numerics.Vector3[] => Format.R32G32B32_Float,
+			System.Numerics.Vector4[] => Format.R32G32B32A32_Float,
+			ushort[] => Format.R16_UInt,
+			uint[] => Format.R32_UInt,
+			_ => throw new ArgumentException( $"No format for elements of type {typeof( T ).Name}." )
+		};
+		return CreateFromManaged( disposables, arr, format, arr.Length );
+	}
 	public static ModelAccessor CreateFromManaged<T>( IDisposablesList disposables, T[] arr, Format format, int count )
 		where T : unmanaged
 	{
@@ -433,7 +452,7 @@ public sealed class ModelBufferView : IDisposableResource
 
 	private ID3D11Buffer resource;
 
-	public ModelBufferView( int byteLength, int byteStride )
+	public ModelBufferView( int byteLength, int byteStride = -1 )
 	{
 		data = AlignedManagedMemoryBufferAllocator<byte>.Align16.Allocate( byteLength );
 
@@ -559,6 +578,8 @@ public sealed class ModelData : IDisposable, IDisposablesList
 		Images.Add( modelImage );
 		return modelImage;
 	}
+	public ModelAccessor CreateFromManaged<T>( T[] arr, Format format ) where T : unmanaged
+		=> ModelAccessor.CreateFromManaged( this, arr, format );
 	public FileTextureSource CreateFileTextureSource( string filePath )
 	{
 		ExternalResources.Add( filePath );
