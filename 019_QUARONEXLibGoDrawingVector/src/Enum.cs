@@ -23,7 +23,27 @@ public enum LabelType
     /// <summary>
     ///   Display icons and text.
     /// </summary>
-    IconAndText
+    IconAndText,
+
+    /// <summary>
+    ///   Display a text that changes from object to object (e.g. a link).
+    /// </summary>
+    VariableText,
+
+    /// <summary>
+    ///   Display shaded text.
+    /// </summary>
+    Shaded,
+
+    /// <summary>
+    ///   Display text placed along lines.
+    /// </summary>
+    AtLine,
+
+    /// <summary>
+    ///   Display text placed in polygons.
+    /// </summary>
+    AtPolygon
 }
 /// <summary>
 ///   Enumerations used for different display types of the labelMonitor.
@@ -121,7 +141,32 @@ public enum PointType
     /// <summary>
     ///   Point cloud display type (drawn by the 3D viewer's point renderer).
     /// </summary>
-    DX_Points
+    DX_Points,
+
+    /// <summary>
+    ///   Display the point as a single pixel dot.
+    /// </summary>
+    Dot,
+
+    /// <summary>
+    ///   Display the point as a filled circle facing the viewer.
+    /// </summary>
+    FilledCircle,
+
+    /// <summary>
+    ///   Display the point as a rectangle of constant screen size facing the viewer.
+    /// </summary>
+    ConstantRectangle,
+
+    /// <summary>
+    ///   Display the point with the full layer symbol.
+    /// </summary>
+    FullLayers,
+
+    /// <summary>
+    ///   Display the point as a multipatch.
+    /// </summary>
+    Multipatch
 }
 
 /// <summary>
@@ -394,6 +439,11 @@ public enum TextureChannel
 [Flags]
 public enum TextureAlphaMode
 {
+    /// <summary>
+    ///   The <see cref="TextureAlphaMode" /> ignores your alpha-value.
+    /// </summary>
+    Off = 0,
+
     /// <summary>
     ///   The <see cref="TextureAlphaMode" /> will clip off your alpha-value.
     /// </summary>

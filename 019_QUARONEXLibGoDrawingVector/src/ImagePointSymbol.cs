@@ -21,7 +21,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             Height = height;
         }
 
-        public static ImagePointSymbol Create(ImageResource image, float width, float height, float hotSpotX, float hotSpotY, int rotation = 0)
+        public static ImagePointSymbol Create(ImageResource image, float width, float height, float hotSpotX = .5f, float hotSpotY = .5f, int rotation = 0)
         {
             return new ImagePointSymbol(image, width, height, hotSpotX, hotSpotY, rotation);
         }

@@ -95,6 +95,14 @@ namespace QUARONEX.LibGo.Drawing.Vector
             return new GdiMultiPointSymbol(gdiSymbols);
         }
 
+        /// <summary>
+        /// The preview without transparency.
+        /// </summary>
+        public void DrawPreview(SymbolCacheInstance cacheInstance, Graphics graphics, Rectangle rectangle, float dpi)
+        {
+            DrawPreview(cacheInstance, graphics, rectangle, dpi, 0f);
+        }
+
         public override void DrawPreview(SymbolCacheInstance cacheInstance, Graphics graphics, Rectangle rectangle, float dpi, float transparency)
         {
             DrawPreview(cacheInstance, graphics, rectangle, dpi, transparency, false);

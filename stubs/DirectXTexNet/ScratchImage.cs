@@ -244,6 +244,52 @@ namespace DirectXTexNet
             return new OwningStream(pointer, bytes.Length);
         }
 
+        /// <summary>
+        /// Creates a Direct3D 11 texture (1D, 2D or 3D as the metadata says) on the device with all
+        /// images as its initial data; the caller owns the returned texture pointer.
+        /// </summary>
+        public IntPtr CreateTextureEx(IntPtr pDevice, D3D11_USAGE usage, D3D11_BIND_FLAG bindFlags, D3D11_CPU_ACCESS_FLAG cpuAccessFlags, TEX_MISC_FLAG miscFlags, CREATETEX_FLAGS flags)
+        {
+            Marshal.AddRef(pDevice);
+            using var device = new Vortice.Direct3D11.ID3D11Device(pDevice);
+            var format = (Vortice.DXGI.Format) metadata.Format;
+            var resourceUsage = (Vortice.Direct3D11.ResourceUsage) usage;
+            var bind = (Vortice.Direct3D11.BindFlags) bindFlags;
+            var cpuAccess = (Vortice.Direct3D11.CpuAccessFlags) cpuAccessFlags;
+            var options = (Vortice.Direct3D11.ResourceOptionFlags) miscFlags;
+            bool is3D = metadata.Dimension == TEX_DIMENSION.TEXTURE3D;
+            var data = new Vortice.Direct3D11.SubresourceData[is3D ? metadata.MipLevels : metadata.MipLevels * metadata.ArraySize];
+            for (var item = 0; item < (is3D ? 1 : metadata.ArraySize); item++)
+            {
+                for (var mip = 0; mip < metadata.MipLevels; mip++)
+                {
+                    var image = GetImage(mip, item, 0);
+                    data[item * metadata.MipLevels + mip] = new Vortice.Direct3D11.SubresourceData(image.Pixels, (uint) image.RowPitch, (uint) image.SlicePitch);
+                }
+            }
+            switch (metadata.Dimension)
+            {
+                case TEX_DIMENSION.TEXTURE1D:
+                    return device.CreateTexture1D(new Vortice.Direct3D11.Texture1DDescription
+                    {
+                        Width = (uint) metadata.Width, MipLevels = (uint) metadata.MipLevels, ArraySize = (uint) metadata.ArraySize, Format = format,
+                        Usage = resourceUsage, BindFlags = bind, CPUAccessFlags = cpuAccess, MiscFlags = options
+                    }, data).NativePointer;
+                case TEX_DIMENSION.TEXTURE3D:
+                    return device.CreateTexture3D(new Vortice.Direct3D11.Texture3DDescription
+                    {
+                        Width = (uint) metadata.Width, Height = (uint) metadata.Height, Depth = (uint) metadata.Depth, MipLevels = (uint) metadata.MipLevels, Format = format,
+                        Usage = resourceUsage, BindFlags = bind, CPUAccessFlags = cpuAccess, MiscFlags = options
+                    }, data).NativePointer;
+                default:
+                    return device.CreateTexture2D(new Vortice.Direct3D11.Texture2DDescription
+                    {
+                        Width = (uint) metadata.Width, Height = (uint) metadata.Height, MipLevels = (uint) metadata.MipLevels, ArraySize = (uint) metadata.ArraySize, Format = format,
+                        SampleDescription = new Vortice.DXGI.SampleDescription(1, 0), Usage = resourceUsage, BindFlags = bind, CPUAccessFlags = cpuAccess, MiscFlags = options
+                    }, data).NativePointer;
+            }
+        }
+
         public void Dispose()
         {
             Dispose(true);

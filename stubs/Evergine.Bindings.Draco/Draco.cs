@@ -23,6 +23,7 @@ public static class Draco
 
     public struct Attribute
     {
+        public int numComponents;
     }
 
     public struct Data

@@ -69,6 +69,7 @@ public static class OVR
 	public struct HmdDesc
 	{
 		public HmdType Type;
+		public string ProductName;
 		public Eye<FovPort> DefaultEyeFovPorts;
 		public Eye<FovPort> MaxEyeFovPorts;
 		public Sizei Resolution;

@@ -253,6 +253,10 @@ public sealed class CVRSystem
 	{
 	}
 
+	public void ResetSeatedZeroPose()
+	{
+	}
+
 	public uint GetTrackedDeviceIndexForControllerRole(ETrackedControllerRole role) => uint.MaxValue;
 
 	public bool GetControllerState(uint deviceIndex, ref VRControllerState_t state, uint size) => false;

@@ -5,7 +5,7 @@ namespace QUARONEX.LibGo.Helpers
     public static class JsonHelper
     {
         public static T
-        DeserializeFromStream<T>(System.IO.Stream stream)
+        DeserializeFromStream<T>(this System.IO.Stream stream)
         {
             // Disposing the reader also disposes the passed stream, so callers cannot reuse it
             // afterwards.

@@ -73,6 +73,17 @@ namespace QUARONEX.LibGo.Indices
 		}
 
 		/// <summary>
+		/// Widens the extent by <paramref name="border"/> cells on each side.
+		/// </summary>
+		public void Expand(int border)
+		{
+			Start.X -= border;
+			Start.Y -= border;
+			End.X += border;
+			End.Y += border;
+		}
+
+		/// <summary>
 		/// Adds startOffset to Start and endOffset to End, e.g. a filter's extent (-1,-1)..(1,1)
 		/// widens the extent by one pixel on each side.
 		/// </summary>

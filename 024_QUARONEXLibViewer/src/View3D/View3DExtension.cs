@@ -307,7 +307,7 @@ namespace QUARONEX.LibViewer.View3D
 			propBagOld.ImportPropertiesFromXml(importSettings, settings3DNode, errorLogger, true);
 			// Only the Local and LocalColorRamp color modes carry a local value that has to be
 			// copied into the current surface properties.
-			if (surfacePropsOld.ColorMode == DrawableColorMode.Local || surfacePropsOld.ColorMode == DrawableColorMode.LocalColorRamp)
+			if (surfacePropsOld.ColorMode == DrawableColorMode.ConstantColor || surfacePropsOld.ColorMode == DrawableColorMode.LocalColorRamp)
 			{
 				surfacePropsOld.CopyLocalValueToSurfaceProps();
 			}

@@ -321,7 +321,7 @@ namespace QUARONEX.LibViewer.View3D.Controls
         checkName = true;
       }
       // Name and position are placeholders; setProperties fills them from the inputs.
-      this.pointLayer = new PointLayer(this.session.Main, ResLibViewerStrings._3D_Point, new DPoint(0, 0), new Symbology());
+      this.pointLayer = new PointLayer(this.session.Main, ResLibViewerStrings._3D_Point, new DPoint(0, 0, null), new Symbology());
       // The previous layer holds the current name, so a new unique name is suggested for this one.
       if (checkName)
         this.checkUniqueLayerName();

@@ -54,10 +54,8 @@ namespace QUARONEX.LibViewer.View3D.Forms
             DockableView3DTreeForm = new DockableView3DTreeForm(this);
             // The close button is shown only when the "AddData" extension is enabled.
             CloseButton = CloseButtonVisible = main.AppConfig.IsExtensionEnabled("AddData");
-            DockHandler.ControlBoxAlwaysVisible = true;
-            // Hiding the dock content goes through the same map-closing check as closing the form,
-            // so a handler can cancel either one through the event args.
-            DockHandler.HideRequested += new System.ComponentModel.CancelEventHandler(DockHandler_OnHideRequested);
+            // DockPanelSuite 3.1.1 has no ControlBoxAlwaysVisible/HideRequested: the user can only
+            // close the dock content, which goes through the map-closing check in OnFormClosing.
         }
 
         protected override void processDockStateChange()

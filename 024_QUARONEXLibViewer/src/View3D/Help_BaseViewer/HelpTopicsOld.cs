@@ -1,5 +1,6 @@
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.View3D.Forms;
+using QUARONEX.LibViewer.View3D.MapCommands;
 using System.Collections.Generic;
 using System.IO;
 

@@ -1,6 +1,7 @@
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.View3D.Forms;
+using QUARONEX.LibViewer.View3D.MapCommands;
 using System.Collections.Generic;
 using System.IO;
 

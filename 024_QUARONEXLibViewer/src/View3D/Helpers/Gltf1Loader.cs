@@ -142,7 +142,7 @@ public class Gltf1Loader : GltfLoader {
       JObject jObject = (JObject)item;
       string bufferViewKey = jObject["bufferView"].Value<string>();
       string mimeType = jObject["mimeType"].Value<string>();
-      DxTexFormat sourceFormat = DxTexFormat.BitMap; // https://docs.microsoft.com/en-us/windows/win32/wic/-wic-guids-clsids
+      DxTexFormat sourceFormat = DxTexFormat.WIC; // https://docs.microsoft.com/en-us/windows/win32/wic/-wic-guids-clsids
       // Only DDS is picked out by MIME type, and every other embedded type is decoded as a bitmap.
       if (mimeType == MIMEDDS) {
         sourceFormat = DxTexFormat.DDS;
@@ -291,7 +291,7 @@ public class Gltf1Loader : GltfLoader {
     // Non-transparent materials still clip alpha below 0.1, matching the 0.1 threshold passed with
     // the textures.
     if (transparent) {
-      mode = EffectMode.AlphaBlend;
+      mode = EffectMode.AlphaBlending;
     }
     else {
       mode = EffectMode.AlphaClip;

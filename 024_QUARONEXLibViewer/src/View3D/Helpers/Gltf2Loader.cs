@@ -147,12 +147,12 @@ public class Gltf2Loader : GltfLoader
         {
             // Only JPEG is named explicitly; every other MIME type, PNG included, is left as
             // Unknown for the decoder to detect.
-            var format = DxTexFormat.Unknown;
+            var format = DxTexFormat.WIC;
             if (imageDef.MimeType != null)
             {
                 if(imageDef.MimeType.Value == Image.MimeTypeEnum.image_jpeg)
                 {
-                    format = DxTexFormat.Jpeg;
+                    format = DxTexFormat.JPG;
                 }
             }
             // Embedded images are preferred over a URI when both are given.

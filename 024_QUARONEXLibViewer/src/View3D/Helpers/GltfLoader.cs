@@ -247,7 +247,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 string? base64StrData = null;
                 // PNG and JPEG are decoded through WIC as RGB; DDS keeps its own format, hence
                 // UNKNOWN.
-                var texFormat = DxTexFormat.WIC_FORMAT_FORCE_RGB;
+                var texFormat = DxTexFormat.WIC;
                 if (uri.StartsWith(EMBEDDEDPNG))
                 {
                     base64StrData = uri.Substring(EMBEDDEDPNG.Length);
@@ -259,7 +259,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 else if (uri.StartsWith(EMBEDDEDDDS))
                 {
                     base64StrData = uri.Substring(EMBEDDEDDDS.Length);
-                    texFormat = DxTexFormat.DXGI_FORMAT_UNKNOWN;
+                    texFormat = DxTexFormat.DDS;
                 }
 
                 if (base64StrData != null)

@@ -29,7 +29,7 @@ public class NewViewshedPointSymbology : NewGraphicsSymbology {
     private static Symbology defaultSymbology = new Symbology {
         PointSymbol = MultiPointSymbol.Create("ViewshedPoint", null,
             [
-             SimplePointSymbol.Create(SimplePointSymbolType.Circle, 7, 3, Color.DodgerBlue, Color.Black, 1, 0.5f, 0.5f, AppearanceFlags.None)
+             SimplePointSymbol.Create(SimplePointSymbolType.Circle, 7, 3, Color.DodgerBlue, Color.Black, 1, 0.5f, 0.5f, 0)
         ]),
         LabelPlacement3D = LabelPlacement3D.Default,
         PointSymbol3D = MultiPointSymbol3D.Create("ViewshedPoint", "General", 30, 30,

@@ -356,7 +356,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 
 				layers = new Layers(layerEyeFov);
 
-				combinedRenderTarget = new CombinedRenderTarget(session.Content, width, height);
+				combinedRenderTarget = CombinedRenderTarget.Create(session, width, height, sampleCount);
 
 				try
 				{

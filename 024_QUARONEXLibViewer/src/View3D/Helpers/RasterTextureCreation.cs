@@ -1,5 +1,6 @@
 using System.Numerics;
 using DirectXTexNet;
+using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Data.DirectXTex;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Indices;
@@ -149,5 +150,39 @@ public static partial class RasterTextureCreation
 		// The level and extent come from projectedLevels, but CreateTexture is given
 		// originalLevels.
 		return CreateTexture(rasterLayer, dataRaster, originalLevels, indexExtent, clamp);
+	}
+
+	/// <summary>
+	/// Draws the index extent of the raster with the layer's renderer into a BGRA texture. Cells
+	/// past the raster edge take the nearest edge cell with clamp, else they stay transparent.
+	/// </summary>
+	private static ScratchImage CreateTexture(RasterLayer rasterLayer, DataRaster raster, ManagedRasterLevels levels, IndexExtent indexExtent, bool clamp)
+	{
+		var image = TexHelper.Instance.Initialize2D(DXGI_FORMAT.B8G8R8A8_UNORM, indexExtent.Width, indexExtent.Height, 1, 1);
+		var span = image.GetImage(0).GetPinnedSpan2D<ARGB>();
+		var inside = indexExtent;
+		raster.ClampIndexExtent(ref inside);
+		if (inside.isEmpty)
+			return image;
+		var insideInTexture = inside;
+		insideInTexture.Offset(-indexExtent.Start.X, -indexExtent.Start.Y);
+		using (var render = rasterLayer.CreateRasterRenderer(raster, levels, rasterLayer.NoDataColorValue))
+		{
+			render.Render(span.GetSpan2D(insideInTexture), inside, Environment.ProcessorCount, out _);
+		}
+		if (clamp)
+		{
+			for (int y = 0; y < indexExtent.Height; y++)
+			{
+				int sy = Math.Clamp(y, insideInTexture.Start.Y, insideInTexture.End.Y);
+				for (int x = 0; x < indexExtent.Width; x++)
+				{
+					int sx = Math.Clamp(x, insideInTexture.Start.X, insideInTexture.End.X);
+					if (sx != x || sy != y)
+						span[x, y] = span[sx, sy];
+				}
+			}
+		}
+		return image;
 	}
 }

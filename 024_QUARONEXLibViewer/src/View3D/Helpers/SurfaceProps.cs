@@ -407,7 +407,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         /// The angle is limited to 0..90 degrees. The vector is recomputed only when the value
         /// changes, so rpcTopThreshVec always matches rpcTopThresh after a set.
         /// </summary>
-        [PropGrid, Browsable ( false ), NumberEditorInfo(0.0, 90.0, 2), Category(CategoryKeyDemTexture)] public double RpcTopThresh { get { return this.rpcTopThresh; } set { if ( value != this.rpcTopThresh ) { this.rpcTopThresh = value; this.rpcTopThreshVec = VectorConversion.ToVector(GeometryHelpers.AnglesToVector2 ( 1, 90 - this.rpcTopThresh )); } } }
+        [PropGrid, Browsable ( false ), NumberEditorInfo(0.0, 90.0, 2), Category(CategoryKeyDemTexture)] public double RpcTopThresh { get { return this.rpcTopThresh; } set { if ( value != this.rpcTopThresh ) { this.rpcTopThresh = value; this.rpcTopThreshVec = VectorConversion.ToVecF(GeometryHelpers.AnglesToVector2 ( 1, 90 - this.rpcTopThresh, 0 )); } } }
         [PropGrid, Browsable ( false ), Editor ( typeof ( ColorPickerEditor ), typeof ( System.Drawing.Design.UITypeEditor ) ), TypeConverter ( typeof ( ColorPickerConverter ) ) ] public Color IsoColor { get { return this.isoColor; } set { this.isoColor = value; this.releaseColorTrans ( ); } }
         [PropGrid, Browsable ( false ) ] public double IsoValue { get { return this.isoValue; } set { this.isoValue = value; this.releaseColorTrans ( ); } }
         [PropGrid, Browsable ( false ) ] public double IsoStep { get { return this.isoStep; } set { this.isoStep = value; this.releaseColorTrans ( ); } }

@@ -940,7 +940,7 @@ public sealed class DXContent : IDisposable
             effect.SetShaders(context, PrimitiveTopology.TriangleList, effectMode.AsDoubleSided());
             effect.Draw(context, VbBox);
         }
-        else if (pointType == PointType.Point)
+        else if (pointType is PointType.Point or PointType.FilledCircle or PointType.ConstantRectangle)
         {
             var effect = EffectPosition;
             effect.SetShaders(context, PrimitiveTopology.TriangleList, effectMode.AsDoubleSided());
@@ -992,7 +992,7 @@ public sealed class DXContent : IDisposable
             effect.SetShadersInstanced(context, PrimitiveTopology.TriangleList, effectMode.AsDoubleSided());
             effect.DrawInstanced(context, vib, VbBox);
         }
-        else if (pointType == PointType.Point)
+        else if (pointType is PointType.Point or PointType.FilledCircle or PointType.ConstantRectangle)
         {
             var effect = EffectInstancedPosition;
             effect.SetShadersInstanced(context, PrimitiveTopology.TriangleList, effectMode.AsDoubleSided());
@@ -1091,7 +1091,7 @@ public sealed class DXContent : IDisposable
             effect.SetShadersInstanced(context, PrimitiveTopology.TriangleList, effectMode.AsOneSided());
             effect.DrawInstanced(context, instanceBuffers, VbBox);
         }
-        else if (pointType == PointType.Point)
+        else if (pointType is PointType.Point or PointType.FilledCircle or PointType.ConstantRectangle)
         {
             var effect = EffectSimpleInstancedPosition;
             effect.Data.SetValue(context, data);
@@ -1159,7 +1159,7 @@ public sealed class DXContent : IDisposable
                 effect.SetShadersInstanced(context, PrimitiveTopology.TriangleList, effectMode.AsOneSided());
                 effect.DrawInstanced(context, buffers, VbBox, baseSize, instanceStepSizeFactor);
             }
-            else if (pointType == PointType.Point)
+            else if (pointType is PointType.Point or PointType.FilledCircle or PointType.ConstantRectangle)
             {
                 var effect = EffectSimpleInstancedPosition;
                 effect.SetShadersInstanced(context, PrimitiveTopology.TriangleList, effectMode.AsDoubleSided());

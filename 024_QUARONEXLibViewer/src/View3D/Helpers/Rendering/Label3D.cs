@@ -231,22 +231,22 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                     var toPixelFactor = view.GetToPixelFactor(lpos);
                     // The hide flag also enables the limit check. Only the hide flag makes the
                     // method return false, while the plain flag clamps the size.
-                    if ((placementCopy.RestrictSize & (RestrictLabelSizeFlags.Min | RestrictLabelSizeFlags.MinHide)) != 0)
+                    if ((placementCopy.RestrictSize & (RestrictLabelSizeFlags.RestrictMin | RestrictLabelSizeFlags.HideWhenSmaller)) != 0)
                     {
                         var minSize = placementCopy.MinPixelFactor * toPixelFactor;
                         if (labelSizeScale < minSize)
                         {
-                            if ((placementCopy.RestrictSize & RestrictLabelSizeFlags.MinHide) != 0)
+                            if ((placementCopy.RestrictSize & RestrictLabelSizeFlags.HideWhenSmaller) != 0)
                                 return false;
                             labelSizeScale = minSize;
                         }
                     }
-                    if ((placementCopy.RestrictSize & (RestrictLabelSizeFlags.Max | RestrictLabelSizeFlags.MaxHide)) != 0)
+                    if ((placementCopy.RestrictSize & (RestrictLabelSizeFlags.RestrictMax | RestrictLabelSizeFlags.HideWhenLarger)) != 0)
                     {
                         var maxSize = placementCopy.MaxPixelFactor * toPixelFactor;
                         if (labelSizeScale > maxSize)
                         {
-                            if ((placementCopy.RestrictSize & RestrictLabelSizeFlags.MaxHide) != 0)
+                            if ((placementCopy.RestrictSize & RestrictLabelSizeFlags.HideWhenLarger) != 0)
                                 return false;
                             labelSizeScale = maxSize;
                         }

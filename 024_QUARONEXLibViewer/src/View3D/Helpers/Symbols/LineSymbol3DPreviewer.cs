@@ -129,7 +129,7 @@ public sealed class LineSymbol3DPreviewer : ILineSymbol3DPreviewer, IDisposable
         view.vRight = Vector3.TransformNormal(new Vector3(1.0f, 0.0f, 0.0f), matrix);
         // The eye sits one diagonal from the center along vLook, and near and far are set to 0.05
         // and 3 times the diagonal, so the whole cube stays inside the depth range.
-        view.vEye = QUARONEX.LibViewer.View3D.Mathematics.BoundingBoxExtensions.GetCenter(in bBox) + (1f * diag * view.vLook);
+        view.vEye = QUARONEX.LibViewer.View3D.Mathematics.BoundingBoxEx.GetCenter(bBox) + (1f * diag * view.vLook);
         view.vHead = view.vEye;
 
         CombinedRenderTarget frameRenderTarget = renderOutput.BeginFrameDefault(context);

@@ -193,7 +193,7 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
                     // aspect, e.g. ScaleObjectY 1, width 4, ratio 2 gives 2.
                     planeHeight = (materialSettings.ScaleObjectY * planeWidth) / imgRatio;
                 }
-                else if (materialSettings.ScaleUnitY == TextureScaleUnit.Image)
+                else if (materialSettings.ScaleUnitY == TextureScaleUnit.KeepAspectRatio)
                 {
                     planeHeight = planeWidth / imgRatio;
                 }
@@ -213,13 +213,13 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
                     planeWidth = (materialSettings.ScaleObjectX * 100);
                     planeHeight = (materialSettings.ScaleObjectY * 100) / imgRatio;
                 }
-                else if (materialSettings.ScaleUnitY == TextureScaleUnit.Image)
+                else if (materialSettings.ScaleUnitY == TextureScaleUnit.KeepAspectRatio)
                 {
                     planeWidth = 100;
                     planeHeight = planeWidth / imgRatio;
                 }
             }
-            else if (materialSettings.ScaleUnitX == TextureScaleUnit.Image)
+            else if (materialSettings.ScaleUnitX == TextureScaleUnit.KeepAspectRatio)
             {
                 if (materialSettings.ScaleUnitY == TextureScaleUnit.Meter)
                 {
@@ -233,7 +233,7 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
                     planeHeight = 100;
                     planeWidth = planeHeight * imgRatio;
                 }
-                else if (materialSettings.ScaleUnitY == TextureScaleUnit.Image)
+                else if (materialSettings.ScaleUnitY == TextureScaleUnit.KeepAspectRatio)
                 {
                     planeHeight = 100;
                     planeWidth = planeHeight * imgRatio;

@@ -116,7 +116,7 @@ public class MaterialResource : IDisposableEx
         materialData.EmissiveFactor = String.IsNullOrEmpty(material.EmissiveTexture) ? material.EmissiveColor.ToColor3() : material.EmissiveFactor.ToColor3();
         // Without an opacity texture or without the AlphaClip flag the threshold falls back to
         // 0.02, so nearly invisible pixels are still discarded.
-        materialData.AlphaClipOff = String.IsNullOrEmpty(material.OpacityTexture) || (material.AlphaMode & TextureAlphaMode.AlphaClip) == 0 ? 0.02f : material.AlphaClipOff;
+        materialData.AlphaClipOff = String.IsNullOrEmpty(material.OpacityTexture) || (material.AlphaMode & TextureAlphaMode.ClipOff) == 0 ? 0.02f : material.AlphaClipOff;
 
         // A factor of 1 leaves occlusion and normal strength unchanged when no texture supplies
         // them.
@@ -126,7 +126,7 @@ public class MaterialResource : IDisposableEx
 
         materialData.NormalMapScale = String.IsNullOrEmpty(material.NormalMapTexture) ? 1 : material.NormalMapScale;
 
-        var effectMode = material.NormalMapConvention == NormalMapConvention.DirectX ? EffectMode.NormalMapDirectX : EffectMode.Default;
+        var effectMode = material.NormalMapConvention == NormalMapConvention.DirectX ? EffectMode.DirectXNormalMap : EffectMode.None;
 
         ModelImage? albedoTexture = null, emissiveTexture = null, normalMap = null, ocRoMeTexture = null;
         ModelSampler? albedoSampler = null, emissiveSampler = null, normalMapSampler = null, ocRoMeSampler = null;
@@ -147,13 +147,13 @@ public class MaterialResource : IDisposableEx
                 {
                     case TextureAlphaMode.Off:
                         break;
-                    case TextureAlphaMode.AlphaClip:
+                    case TextureAlphaMode.ClipOff:
                         effectMode |= EffectMode.AlphaClip;
                         alphaClipOff = material.AlphaClipOff;
                         textureFlags |= TextureFlags.BitMaskAlpha;
                         break;
-                    case TextureAlphaMode.AlphaBlending:
-                    case TextureAlphaMode.Combined:
+                    case TextureAlphaMode.Blend:
+                    case TextureAlphaMode.BlendAndClipOff:
                         effectMode |= EffectMode.AlphaClip | EffectMode.AlphaBlending;
                         alphaClipOff = 0;
                         textureFlags |= TextureFlags.Alpha868;
