@@ -118,6 +118,78 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
         model.DisposeResources();
     }
 
+    /// <summary>
+    /// Draws the preview model of the material into the render output, seen from the material's
+    /// preview azimuth and elevation at one diagonal of the model's box from its center.
+    /// </summary>
+    public void RenderPreview(ID3D11DeviceContext context, Material3D material, Model model, bool showSky)
+    {
+        DBoundingBox dBox = model.BBox;
+        Vortice.Mathematics.BoundingBox bBox = dBox.ToFloat();
+        float diag = (bBox.Max - bBox.Min).Length();
+
+        view.Transform.SetSceneBBox(dBox, dBox, false, 1f);
+
+        // Elevation tilts about X first, then azimuth turns about Z, as in the line previewer.
+        Matrix4x4 matrix = Matrix4x4.CreateRotationX(GeometryHelpers.DegreeToRadian(material.PreviewElevation)) * Matrix4x4.CreateRotationZ(GeometryHelpers.DegreeToRadian(-material.PreviewAzimuth));
+
+        view.vLook = Vector3.TransformNormal(new Vector3(0.0f, 1.0f, 0.0f), matrix);
+        view.vUp = Vector3.TransformNormal(new Vector3(0.0f, 0.0f, 1.0f), matrix);
+        view.vRight = Vector3.TransformNormal(new Vector3(1.0f, 0.0f, 0.0f), matrix);
+        view.vEye = QUARONEX.LibViewer.View3D.Mathematics.BoundingBoxEx.GetCenter(bBox) + (diag * view.vLook);
+        view.vHead = view.vEye;
+
+        CombinedRenderTarget frameRenderTarget = renderOutput.BeginFrameDefault(context);
+
+        view.SetRenderTarget(frameRenderTarget);
+        view.RenderTarget.ClearRenderTarget(context, Color4Ex.Transparent4);
+        // Reversed depth: cleared to 0.
+        view.RenderTarget.ClearDepthStencil(context, DepthStencilClearFlags.Depth | DepthStencilClearFlags.Stencil, 0, 0);
+        view.RenderOptions.CheckSkySettings();
+
+        try
+        {
+            view.initViewport(ViewportMode.only3D, renderOutput.RenderTargetWidth, renderOutput.RenderTargetHeight, 0, 0, 0.05f * diag, 3 * diag, -1);
+            view.setActive(context, null, null);
+
+            content.SharedShaderParameters.PixelShaderSkyBoxTexture.SetResource(context, view.RenderOptions.SkyTextureView);
+
+            if (showSky)
+            {
+                context.OMSetDepthStencilState(content.DisabledDepthState, 0);
+                try
+                {
+                    content.EffectSkyDome.DrawSkyBox(view, context);
+                }
+                finally
+                {
+                    context.OMSetDepthStencilState(content.EnabledDepthState, 0);
+                }
+            }
+
+            content.SharedShaderParameters.PixelShaderBrdfLutTexture.SetResource(context, content.BrdfLutTexture);
+
+            try
+            {
+                model.Draw(view, context, view.EffectMode, in QUARONEX.LibViewer.View3D.Effects.InstanceMatrix.Identity);
+                view.FinishRendering(SymbolCacheInstance.DefaultSymbolCacheInstance, context);
+            }
+            catch
+            {
+                view.ClearCollectedObjects();
+                throw;
+            }
+            finally
+            {
+                content.SharedShaderParameters.PixelShaderSkyBoxTexture.SetResource(context, null);
+            }
+        }
+        finally
+        {
+            view.SetRenderTarget(null);
+        }
+    }
+
     public void SaveToBitmap(ID3D11DeviceContext context, ref Bitmap bitmap)
     {
         if (bitmap == null || bitmap.Width != renderOutput.RenderTargetWidth || bitmap.Height != renderOutput.RenderTargetHeight)
