@@ -6,6 +6,7 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Video.VideoRecording;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibViewer.GraphicElements;
@@ -253,7 +254,19 @@ namespace QUARONEX.LibViewer.View3D.Controls
                 RequestRenderFromOtherThread();
                 return;
             }
-            var context = contextLock.Context;
+            bool resourcesRequested = drawFrame(session, contextLock.Context, true);
+            session.SwapChainWrap.Present(PresentInterval.One);
+
+            if (resourcesRequested || IsAnimating || session.Streaming.IsStreaming)
+                RequestRender();
+        }
+
+        /// <summary>
+        /// Draws the viewports of the session into its render output (and with toSwapChain on to
+        /// the swap chain); returns whether resources were requested for a later frame.
+        /// </summary>
+        private bool drawFrame(View3DSession session, ID3D11DeviceContext context, bool toSwapChain)
+        {
             var main3DView = session.Views[3];
 
             bool resourcesRequested;
@@ -286,13 +299,68 @@ namespace QUARONEX.LibViewer.View3D.Controls
                     RenderObjects(view, context);
                     view.FinishRendering(SymbolCacheInstance.DefaultSymbolCacheInstance, context);
                 }
-                session.RenderOutput.CopyToSwapChain(context);
+                if (toSwapChain)
+                    session.RenderOutput.CopyToSwapChain(context);
                 resourcesRequested = session.Streaming.FrameRenderEnded();
             }
-            session.SwapChainWrap.Present(PresentInterval.One);
+            return resourcesRequested;
+        }
 
-            if (resourcesRequested || IsAnimating || session.Streaming.IsStreaming)
+        /// <summary>
+        /// Records the animation from its start into a video file of width x height at frameRate
+        /// frames per second (bit rates in bit/s): the render output is set to the video size,
+        /// each frame is drawn (again while streamed resources still arrive, at most 50 times),
+        /// read back and appended, and the animation is stepped by one frame period. The session
+        /// draws with performanceRating meanwhile; window size, rating and drawing are restored
+        /// afterwards.
+        /// </summary>
+        public void CreateVideo(string fileName, int width, int height, int frameRate, VideoRecording.VideoFormat format, bool mp4Vbr, int mp4Quality, int mp4Bitrate,
+            bool wmvVbr, int wmvQuality, int wmvMaxBitrate, bool aviCompress, IAnimator animation, int performanceRating)
+        {
+            var session = Session;
+            IVideoRecorder recorder = format switch
+            {
+                VideoRecording.VideoFormat.MP4 => new MFVideoRecorder(fileName, width, height, VideoInputPixelFormat.Format32bppArgb, frameRate, mp4Vbr, mp4Quality, mp4Bitrate),
+                VideoRecording.VideoFormat.WMF => WmvVideoRecorder.Create(fileName, width, height, VideoInputPixelFormat.Format32bppArgb, frameRate, wmvVbr, wmvQuality, wmvMaxBitrate),
+                _ => new AviWriter(fileName, width, height, frameRate, aviCompress),
+            };
+            paintSuspended = "";
+            session.SetUsedPerformanceRating(performanceRating);
+            try
+            {
+                session.ResizeRenderTarget(width, height, session.SwapChainWrap.RenderTargetFormat, false, false);
+                animation.StartAnimation();
+                int frameCount = (int)Math.Ceiling(animation.GetTotalAnimationTime() * frameRate) + 1;
+                for (int i = 0; i < frameCount; i++)
+                {
+                    ImmediateContextLock? contextLock;
+                    while ((contextLock = session.Content.TryGetImmediateContext()) == null)
+                        Thread.Sleep(10);
+                    using (contextLock)
+                    {
+                        var context = contextLock.Context;
+                        for (int pass = 0; drawFrame(session, context, false) || session.Streaming.IsStreaming; pass++)
+                        {
+                            if (pass == 50)
+                                break;
+                            Thread.Sleep(20);
+                        }
+                        using var data = session.RenderOutput.GetRenderTargetData(context);
+                        recorder.AppendNewFrame(i * 1000L / frameRate, 1000 / frameRate, data.Box.DataPointer, (int)data.Box.RowPitch);
+                    }
+                    animation.UpdateWorld(1.0 / frameRate);
+                }
+            }
+            finally
+            {
+                recorder.Close();
+                if (ActiveAnimator == animation)
+                    animation.StopAnimation();
+                paintSuspended = null;
+                session.ResetUsedPerformanceRating();
+                session.ResizeRenderTarget(true);
                 RequestRender();
+            }
         }
 
         protected override void OnResize(EventArgs e)

@@ -7,7 +7,8 @@ namespace QUARONEX.LibGo.Video.VideoRecording
     /// Writes H.264 video through the Media Foundation sink writer, in the container the file's
     /// extension names (.mp4). Frames are handed over as RGB32, top row first; the sink writer
     /// converts them for the encoder. With vbr the encoder keeps the quality (0..100), else it
-    /// keeps a bit rate that grows with size, frame rate and quality.
+    /// keeps the given bit rate (bit/s), or without one a bit rate that grows with size, frame rate
+    /// and quality.
     /// </summary>
     public unsafe class MFVideoRecorder : IVideoRecorder
     {
@@ -35,12 +36,12 @@ namespace QUARONEX.LibGo.Video.VideoRecording
         private IntPtr sinkWriter;
         private uint streamIndex;
 
-        public MFVideoRecorder(string fileName, int width, int height, VideoInputPixelFormat pixelFormat, int frameRate, bool vbr, int quality)
-            : this(fileName, width, height, pixelFormat, frameRate, vbr, quality, MFVideoFormat_H264)
+        public MFVideoRecorder(string fileName, int width, int height, VideoInputPixelFormat pixelFormat, int frameRate, bool vbr, int quality, int bitrate = 0)
+            : this(fileName, width, height, pixelFormat, frameRate, vbr, quality, MFVideoFormat_H264, bitrate)
         {
         }
 
-        protected MFVideoRecorder(string fileName, int width, int height, VideoInputPixelFormat pixelFormat, double frameRate, bool vbr, int quality, Guid outputSubtype)
+        protected MFVideoRecorder(string fileName, int width, int height, VideoInputPixelFormat pixelFormat, double frameRate, bool vbr, int quality, Guid outputSubtype, int bitrate = 0)
         {
             this.width = width;
             this.height = height;
@@ -55,7 +56,7 @@ namespace QUARONEX.LibGo.Video.VideoRecording
                 check(MFCreateMediaType(out outputType));
                 setGuid(outputType, MF_MT_MAJOR_TYPE, MFMediaType_Video);
                 setGuid(outputType, MF_MT_SUBTYPE, outputSubtype);
-                setUInt32(outputType, MF_MT_AVG_BITRATE, (uint)Math.Max(100000, width * (double)height * frameRate * 0.25 * Math.Clamp(quality, 1, 100) / 100));
+                setUInt32(outputType, MF_MT_AVG_BITRATE, bitrate > 0 ? (uint)bitrate : (uint)Math.Max(100000, width * (double)height * frameRate * 0.25 * Math.Clamp(quality, 1, 100) / 100));
                 setUInt32(outputType, MF_MT_INTERLACE_MODE, MFVideoInterlace_Progressive);
                 setUInt64(outputType, MF_MT_FRAME_SIZE, size);
                 setUInt64(outputType, MF_MT_FRAME_RATE, rate);
