@@ -338,7 +338,7 @@ public class Gltf2Loader : GltfLoader
         {
             // The base colour is sRGB; blended materials ignore texture alpha, while masked ones
             // keep alpha through the mip chain and get the cutoff for alpha-aware mip generation.
-            TextureFlags flag = TextureFlags.SRgb | TextureFlags.ForceNonPreMul;
+            TextureFlags flag = TextureFlags.ForceSRGB | TextureFlags.ForceNonPreMultipliedAlpha;
             float alphaClipOff = 0;
             if (materialDef.AlphaMode == Material.AlphaModeEnum.BLEND)
             {
@@ -346,7 +346,7 @@ public class Gltf2Loader : GltfLoader
             }
             else if (materialDef.AlphaMode == Material.AlphaModeEnum.MASK)
             {
-                flag |= TextureFlags.AllowMipOnAlpha;
+                flag |= TextureFlags.AlphaClip;
                 alphaClipOff = materialData.AlphaClipOff;
             }
             var texture = gltf.Textures[baseColorIndex];
@@ -364,7 +364,7 @@ public class Gltf2Loader : GltfLoader
                 || texCoordIndices.EmissiveTexCoordIndex == texCoordIndices.AlbedoTexCoordIndex)
             {
                 var texture = gltf.Textures[emissiveIndex];
-                emissive = textures.Get(textureSources.Get(texture.Source.Value), new TextureOptions(0, TextureFlags.SRgb | TextureFlags.ForceNonPreMul, 0));
+                emissive = textures.Get(textureSources.Get(texture.Source.Value), new TextureOptions(0, TextureFlags.ForceSRGB | TextureFlags.ForceNonPreMultipliedAlpha, 0));
                 emissiveSampler = texture.Sampler != null ? samplers[(int)texture.Sampler] : DefaultSampler;
             }
         }
@@ -429,14 +429,14 @@ public class Gltf2Loader : GltfLoader
             }
 
             // The packed map holds linear data, so no sRGB flag is set.
-            ocroMemap = textures.Get(source, new TextureOptions(0, TextureFlags.ForceNonPreMul | TextureFlags.LinearFallback, 0));
+            ocroMemap = textures.Get(source, new TextureOptions(0, TextureFlags.ForceNonPreMultipliedAlpha | TextureFlags.LinearFallback, 0));
         }
         ModelImage normal = null;
         ModelSampler normalSampler = null;
         if (normalIndex >= 0)
         {
             var texture = gltf.Textures[normalIndex];
-            normal = textures.Get(textureSources.Get(texture.Source.Value), new TextureOptions(0, TextureFlags.ForceNonPreMul | TextureFlags.NormalMap, 0));
+            normal = textures.Get(textureSources.Get(texture.Source.Value), new TextureOptions(0, TextureFlags.ForceNonPreMultipliedAlpha | TextureFlags.NormalMap, 0));
             normalSampler = texture.Sampler != null ? samplers[(int)texture.Sampler] : DefaultSampler;
         }
 

@@ -191,7 +191,7 @@ public static class TextureHelpers
 				scratchImage2 = scratchImage3 ?? scratchImage2;
 			}
 
-			if ((textureOptions.Flags & TexturePerformanceFlags.CompressToBCChannelFormat) != 0)
+			if ((textureOptions.Flags & TextureFlags.CompressionAllowed) != 0)
 			{
 				scratchImage4 = scratchImage2.CompressIfPossible(textureOptions, device.NativePointer);
 				scratchImage2 = scratchImage4 ?? scratchImage2;

@@ -655,7 +655,7 @@ public sealed class DXContent : IDisposable
             imgFiles[i] = Path.Combine(skyBoxRootFolder, skyBoxName, imgNames[i] + imgType);
         }
 
-        return TextureHelpers.createTextureCube(device, imgFiles, new TextureOptions(0, TextureFlags.D3D11_RESOURCE_MISC_TEXTURECUBE, 0), out _);
+        return TextureHelpers.createTextureCube(device, imgFiles, new TextureOptions(0, TextureFlags.Nothing, 0), out _);
 
     }
 

@@ -102,10 +102,10 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
             TextureOptions textureOptions;
             if (key.HasTransparencies)
                 // Use premultiplied alpha:
-                textureOptions = new TextureOptions(0, TextureFlags.FlipY | TextureFlags.UseSRGB | TextureFlags.PremultiplyAlpha, compressionAlphaThreshold: -1); // -1 is important to sample alpha=1 on +0.5
+                textureOptions = new TextureOptions(0, TextureFlags.FlipY | TextureFlags.ForceSRGB | TextureFlags.PremultiplyAlpha, compressionAlphaThreshold: -1); // -1 is important to sample alpha=1 on +0.5
             else
                 // No need for premultiplied alpha:
-                textureOptions = new TextureOptions(0, TextureFlags.FlipY | TextureFlags.UseSRGB, 0f);
+                textureOptions = new TextureOptions(0, TextureFlags.FlipY | TextureFlags.ForceSRGB, 0f);
 
             var texture2 = TextureHelpers.createTexture2D(device, labelImage, textureOptions, out _);
             return MakeShared(new LabelTexture(key, texture2));

@@ -134,7 +134,7 @@ public class MaterialResource : IDisposableEx
         //opacity
         if (!String.IsNullOrEmpty(material.AlbedoTexture) || !String.IsNullOrEmpty(material.OpacityTexture))
         {
-            var textureFlags = TextureFlags.DeduceAnything;
+            var textureFlags = TextureFlags.Nothing;
 
             // Stays 0 unless AlphaClip mode sets it, and blending modes reset it to 0 so no pixels
             // are clipped before blending.
@@ -150,13 +150,13 @@ public class MaterialResource : IDisposableEx
                     case TextureAlphaMode.ClipOff:
                         effectMode |= EffectMode.AlphaClip;
                         alphaClipOff = material.AlphaClipOff;
-                        textureFlags |= TextureFlags.BitMaskAlpha;
+                        textureFlags |= TextureFlags.AlphaClip;
                         break;
                     case TextureAlphaMode.Blend:
                     case TextureAlphaMode.BlendAndClipOff:
                         effectMode |= EffectMode.AlphaClip | EffectMode.AlphaBlending;
                         alphaClipOff = 0;
-                        textureFlags |= TextureFlags.Alpha868;
+                        textureFlags |= TextureFlags.AlphaFull;
                         break;
                 }
 
@@ -215,7 +215,7 @@ public class MaterialResource : IDisposableEx
         //emissive
         if (!String.IsNullOrEmpty(material.EmissiveTexture))
         {
-            var options = new TextureOptions(0, TextureFlags.DeduceAnything);
+            var options = new TextureOptions(0, TextureFlags.Nothing);
             emissiveTexture = new ModelImage(new FileTextureSource(material.EmissiveTexture), options);
 
             emissiveSampler = ModelSampler.Default;
@@ -224,7 +224,7 @@ public class MaterialResource : IDisposableEx
         //normal map
         if (material.Shading && !String.IsNullOrEmpty(material.NormalMapTexture))
         {
-            var options = new TextureOptions(0, TextureFlags.DeduceBumpMap);
+            var options = new TextureOptions(0, TextureFlags.NormalMap);
             normalMap = new ModelImage(new FileTextureSource(material.NormalMapTexture), options);
 
             normalMapSampler = ModelSampler.Default;
@@ -235,7 +235,7 @@ public class MaterialResource : IDisposableEx
             (!String.IsNullOrEmpty(material.OcclusionTexture) || !String.IsNullOrEmpty(material.RoughnessTexture) ||
              !String.IsNullOrEmpty(material.MetallicTexture)))
         {
-            var options = new TextureOptions(0, TextureFlags.DeduceRoughnessMetallicOcclusion);
+            var options = new TextureOptions(0, TextureFlags.Uniform);
 
             // Only the exact single-file layout of occlusion in R, roughness in G and metallic in
             // B can be loaded directly; any other layout is repacked into that order.
