@@ -444,7 +444,7 @@ public class Gltf1Loader : GltfLoader {
         dInstanceMatrix.MatrixInverseTranspose = Matrix3X3.Transpose(new Matrix3X3<double>(matrixInverse));
       }
 
-      return new DrawableModel.ModelNode(instance, chList, in dInstanceMatrix, in matrixInverse) { Name = node.Name };
+      return new DrawableModel.ModelNode(instance, chList, in dInstanceMatrix, in matrixInverse, null) { Name = node.Name };
     }
     return null;
   }
@@ -479,7 +479,7 @@ public class Gltf1Loader : GltfLoader {
             DVector3 center = new DVector3(centerNode[0].Value<double>(), centerNode[1].Value<double>(), centerNode[2].Value<double>());
             DInstanceMatrix.Translation(center, out var translation);
             Silk.NET.Maths.Matrix4X4<double> matrixInverse = Silk.NET.Maths.Matrix4X4.CreateTranslation(-center.ToVec3D());
-            return new DrawableModel.ModelNode(null, chList, in translation, in matrixInverse) { Name = scene.Name };
+            return new DrawableModel.ModelNode(null, chList, in translation, in matrixInverse, null) { Name = scene.Name };
           }
           catch (Exception e) {
             GlobalLog.LogWarning(e, "Could not load CESIUM_RTC.");

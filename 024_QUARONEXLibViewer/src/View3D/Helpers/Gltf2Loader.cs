@@ -732,7 +732,7 @@ public class Gltf2Loader : GltfLoader
                 modelTransform.MatrixInverseTranspose = Matrix3X3.Transpose(transform3x3);
             }
             
-            var node = new ModelNode(mesh, children, in modelTransform, in inverseTransform)
+            var node = new ModelNode(mesh, children, in modelTransform, in inverseTransform, null)
             {
                 Name = nodeDef.Name
             };

@@ -345,9 +345,9 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
         // Tangents are always computed but only attached when a normal texture exists.
         materialSettings.ComputeTangents(normals, upVec, planeRotationRad, tangents);
 
-        var positionAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, vertices), ModelSemantic.Position);
+        var positionAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, vertices, Format.R32G32B32_Float), ModelSemantic.Position);
 
-        var normalAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, normals), ModelSemantic.Normal);
+        var normalAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, normals, Format.R32G32B32_Float), ModelSemantic.Normal);
 
         ModelPrimitivesAttribute textureCoordinates = null;
 
@@ -361,14 +361,14 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
             // in.
             materialSettings.ComputeTexCoords(vertices, v => v.ToVector2(), planeRotationRad, imgRatio, texCoords);
 
-            textureCoordinates = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, texCoords), ModelSemantic.TexCoord);
+            textureCoordinates = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, texCoords, Format.R32G32_Float), ModelSemantic.TexCoord);
         }
 
         ModelPrimitivesAttribute tangentsAttr = null;
 
         if (modelMaterial.NormalTexture is not null)
         {
-            tangentsAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, tangents), ModelSemantic.Tangent);
+            tangentsAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, tangents, Format.R32G32B32A32_Float), ModelSemantic.Tangent);
         }
 
         var meshPart = new ModelPrimitives(PrimitiveType.TriangleStrip,
