@@ -295,7 +295,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
           using (var device = DeviceCreator.CreateGraphicsDevice(selectedAdapter))
           using (var bitmap = new Bitmap(1024, 1024, PixelFormat.Format32bppArgb))
           using (var texture = TextureHelpers.createTexture2D(device, bitmap,
-            new TextureOptions(1, flags: TextureFlags.ForceRGB), out int textureSizeInBytes))
+            new TextureOptions(1, flags: TextureFlags.ForceRGBA), out int textureSizeInBytes))
           using (var vertexBuf = VertexBuffer.New(device, vcs))
           using (var indexBuffer = IndexBuffer.New(device, indices))
           using (var uberCommon = new SharedShaderParameters(device, config))

@@ -429,7 +429,7 @@ public class Gltf2Loader : GltfLoader
             }
 
             // The packed map holds linear data, so no sRGB flag is set.
-            ocroMemap = textures.Get(source, new TextureOptions(0, TextureFlags.ForceNonPreMultipliedAlpha | TextureFlags.LinearFallback, 0));
+            ocroMemap = textures.Get(source, new TextureOptions(0, TextureFlags.ForceNonPreMultipliedAlpha, 0));
         }
         ModelImage normal = null;
         ModelSampler normalSampler = null;

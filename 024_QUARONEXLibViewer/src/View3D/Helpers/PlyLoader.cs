@@ -238,7 +238,7 @@ public static class PlyLoader
         {
             var  relativeTexture  = ply.TextureFiles[texIndex];
             var  absoluteTexture  = Path.Combine(folder, relativeTexture);
-            var  tdim        = new TextureOptions(0, TextureFlags.ForceSRGB | TextureFlags.GenerateMipMap | TextureFlags.ForceRGBA, materialData.AlphaClipOff);
+            var  tdim        = new TextureOptions(0, TextureFlags.ForceSRGB | TextureFlags.ForceRGBA, materialData.AlphaClipOff);
             texColor = modelData.CreateModelImage(modelData.CreateFileTextureSource(absoluteTexture), tdim);
         }
 

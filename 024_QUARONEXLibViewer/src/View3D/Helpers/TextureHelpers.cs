@@ -180,8 +180,12 @@ public static class TextureHelpers
 		var scratchImage2 = scratchImage;
 		ScratchImage scratchImage3 = null;
 		ScratchImage scratchImage4 = null;
+		ScratchImage scratchImage5 = null;
 		try
 		{
+			scratchImage5 = applyLoadFlags(scratchImage2, textureOptions.Flags);
+			scratchImage2 = scratchImage5 ?? scratchImage2;
+
 			if (textureOptions.MipMapLevels != 1)
 			{
 				// Each step may return null when it does not apply, and the previous image is then
@@ -219,7 +223,57 @@ public static class TextureHelpers
 		{
 			scratchImage3?.Dispose();
 			scratchImage4?.Dispose();
+			scratchImage5?.Dispose();
 		}
+	}
+
+	/// <summary>
+	/// Applies the load flags to a copy of the image: ForceRGBA converts other formats to 8-bit
+	/// RGBA, then on 8-bit RGBA/BGRA images IgnoreAlpha makes every pixel opaque, PremultiplyAlpha
+	/// multiplies the colour by the alpha and FlipY reverses the rows. Returns null when nothing
+	/// applies; the caller's image is never changed.
+	/// </summary>
+	private static unsafe ScratchImage applyLoadFlags(ScratchImage scratchImage, TextureFlags flags)
+	{
+		if ((flags & (TextureFlags.FlipY | TextureFlags.PremultiplyAlpha | TextureFlags.IgnoreAlpha | TextureFlags.ForceRGBA)) == 0)
+			return null;
+		var format = scratchImage.GetMetadata().Format;
+		bool is8BitRgba = format is DXGI_FORMAT.R8G8B8A8_UNORM or DXGI_FORMAT.R8G8B8A8_UNORM_SRGB or DXGI_FORMAT.B8G8R8A8_UNORM or DXGI_FORMAT.B8G8R8A8_UNORM_SRGB;
+		if (!is8BitRgba && (flags & TextureFlags.ForceRGBA) == 0)
+			return null;
+		var result = scratchImage.Convert(is8BitRgba ? format : DXGI_FORMAT.R8G8B8A8_UNORM, TEX_FILTER_FLAGS.DEFAULT, 0.5f);
+		for (int i = 0; i < result.GetImageCount(); i++)
+		{
+			var image = result.GetImage(i);
+			for (int y = 0; y < image.Height; y++)
+			{
+				// Alpha is the fourth byte in both RGBA and BGRA.
+				var row = (byte*)image.Pixels + y * image.RowPitch;
+				for (int x = 0; x < image.Width; x++)
+				{
+					var pixel = row + 4 * x;
+					if ((flags & TextureFlags.IgnoreAlpha) != 0)
+						pixel[3] = 255;
+					else if ((flags & TextureFlags.PremultiplyAlpha) != 0)
+					{
+						for (int c = 0; c < 3; c++)
+							pixel[c] = (byte)((pixel[c] * pixel[3] + 127) / 255);
+					}
+				}
+			}
+			if ((flags & TextureFlags.FlipY) != 0)
+			{
+				int rowLength = image.Width * 4;
+				for (int y = 0; y < image.Height / 2; y++)
+				{
+					var top = new Span<byte>((byte*)image.Pixels + y * image.RowPitch, rowLength);
+					var bottom = new Span<byte>((byte*)image.Pixels + (image.Height - 1 - y) * image.RowPitch, rowLength);
+					for (int b = 0; b < rowLength; b++)
+						(top[b], bottom[b]) = (bottom[b], top[b]);
+				}
+			}
+		}
+		return result;
 	}
 
 	public static unsafe ShaderResourceView<ID3D11Texture3D> createTexture3D<T>(ID3D11Device device, Span<T> bdata, int width, int height, int depth, Format format) where T : unmanaged
