@@ -186,7 +186,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                                     // is drawn, so at most one is held at a time.
                                     bmp?.Dispose();
                                     bmp = null;
-                                    DrawMapSettings settings = DrawMapSettings.CreateDefault(mapControl, true);
+                                    DrawMapSettings settings = DrawMapSettings.CreateDefault(mapControl, true, null);
                                     DrawMapInfo info = new DrawMapInfo(width, height, pos, cellSize, main.SpatialReference, dpi);
                                     bmp = DrawMapHelpers.DrawMapToBitmap(settings, info, false, true);
 
@@ -197,7 +197,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                                         Symbology highlightSym = main.ViewingSettings.HighlightSymbology.CreateCopy();
                                         LabelingSettings l = LabelingSettings.Create(highlightSym.Labeling);
 
-                                        Renderer rr = bmp.StartRendering(settings.CacheInstance);
+                                        Renderer rr = bmp.StartRendering(settings.CacheInstance, RendererFlag.Default);
                                         float x = 0;
                                         float y = 0;
                                         // The anchor sits on the chosen edge or corner, and the

@@ -95,7 +95,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
         {
             base.DeactivateInternal();
             this.snapElementsHelper.RemoveElements();
-            this.main.RefreshMaps(MapRefresh.Full);
+            this.main.RefreshMaps(MapRefresh.Everything);
         }
 
         public override bool AllowKeyShortCut => false;
@@ -118,8 +118,8 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     // The snapped result replaces the raw cursor position, so the label and the
                     // sampled values sit on the snapped vertex or line. Existing shape elements
                     // are offered as snap targets too.
-                    SnapPosition(mapControl, position, SnappingOption.OwnFlagPolygonVertexAndLineLevel, SnappingOption.OwnFlagPolygonVertexAndLineLevel,
-                        SnappingOption.OwnFlagLineLevel, SnappingOption.OwnFlagLineLevel, true, snapElementsHelper, out var result,
+                    SnapPosition(mapControl, position, SnappingOption.Always, SnappingOption.Always,
+                        SnappingOption.OnlyWhenShiftPressed, SnappingOption.OnlyWhenShiftPressed, true, snapElementsHelper, out var result,
                         mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name))));
                     // The point is built with the height either way. The last flag records whether
                     // the height lookup succeeded.
@@ -144,8 +144,8 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             base.OnMouseMove(mapControl, e);
             DVector2 position = mapControl.MapInfo.PixelToMap(e.X, e.Y);
             // Snaps on move only to give snapping feedback; the result is discarded.
-            SnapPosition(mapControl, position, SnappingOption.OwnFlagPolygonVertexAndLineLevel, SnappingOption.OwnFlagPolygonVertexAndLineLevel,
-                        SnappingOption.OwnFlagLineLevel, SnappingOption.OwnFlagLineLevel, true, snapElementsHelper, out var _,
+            SnapPosition(mapControl, position, SnappingOption.Always, SnappingOption.Always,
+                        SnappingOption.OnlyWhenShiftPressed, SnappingOption.OnlyWhenShiftPressed, true, snapElementsHelper, out var _,
                         mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name))));
         }
 
@@ -174,7 +174,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                         // Rasters stamped by filename each contribute one value per date, so
                         // together they form one combined series named after the group layer. All
                         // other layers each get their own series.
-                        if (layer is RasterLayer rasterLayer && rasterLayer.TimeStampType == RasterTimeStampType.Filename)
+                        if (layer is RasterLayer rasterLayer && rasterLayer.TimeStampType == RasterTimeStampType.Source)
                         {
                             rasterLayerValues.Add((layer.Name, dt, item.value));
                         }
@@ -198,7 +198,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                 // single value, no diagram is made.
                 if (rasterLayerValues.Count > 1)
                 {
-                    diagrams.Add((this.groupLayer.Name + " " + ResLibViewerExtTimeLineStrings.TimeLine, Symbology.GetRandomSymbology(SymbologyPart.StrokePen), rasterLayerValues));
+                    diagrams.Add((this.groupLayer.Name + " " + ResLibViewerExtTimeLineStrings.TimeLine, Symbology.GetRandomSymbology(SymbologyPart.LinePen), rasterLayerValues));
                 }
 
                 foreach (var kvp in values.Where(p => p.Value.Count > 1))
@@ -209,7 +209,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                         points2.Add((kvp.Key.Name, item.time, item.Item2));
                     }
 
-                    diagrams.Add((kvp.Key.Name, kvp.Key is RasterLayer rasterLayer2 && rasterLayer2.UseDiagramLine ? rasterLayer2.DiagramSymbology : Symbology.GetRandomSymbology(SymbologyPart.StrokePen), points2));
+                    diagrams.Add((kvp.Key.Name, kvp.Key is RasterLayer rasterLayer2 && rasterLayer2.UseDiagramLine ? rasterLayer2.DiagramSymbology : Symbology.GetRandomSymbology(SymbologyPart.LinePen), points2));
                 }
 
                 // Returns before any window is created, so forms and shapeElementDictionary stay
@@ -337,7 +337,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     mapControl.GraphicElements.Add(result);
                     shapeElementDictionary[mapControl as IMapControl].Add(result);
 
-                    this.main.RefreshMaps(MapRefresh.Full);
+                    this.main.RefreshMaps(MapRefresh.Everything);
 
                     // Focusing the form and then the map brings the chart window forward while
                     // keyboard focus stays on the map.
@@ -391,7 +391,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     this.shapeElementDictionary.Remove(mapControl);
                 }
             }
-            this.main.RefreshMaps(MapRefresh.Full);
+            this.main.RefreshMaps(MapRefresh.Everything);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             // after removal to clear them from the maps.
             snapElementsHelper.RemoveElements();
 
-            main.RefreshMaps(MapRefresh.Minimal);
+            main.RefreshMaps(MapRefresh.Graphics);
         }
 
         #region commands code
@@ -117,10 +117,10 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     SnapPosition(
                      mapControl, // map control
                      clickPt, // current position
-                     SnappingOption.Vertex, // snapping options
-                     SnappingOption.Vertex, // snapping options
-                     SnappingOption.Element, // snapping options
-                     SnappingOption.Element, // snapping options
+                     SnappingOption.Always, // snapping options
+                     SnappingOption.Always, // snapping options
+                     SnappingOption.OnlyWhenShiftPressed, // snapping options
+                     SnappingOption.OnlyWhenShiftPressed, // snapping options
                      true, // draw snap indicator
                      snapElementsHelper, // list of elements to exclude
                      out DVector2 clickPos,
@@ -151,10 +151,10 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             SnapPosition(
                 mapControl, // map control
                 clickPt, // current position
-                SnappingOption.Vertex, // snapping options
-                SnappingOption.Vertex, // snapping options
-                SnappingOption.Element, // snapping options
-                SnappingOption.Element, // snapping options
+                SnappingOption.Always, // snapping options
+                SnappingOption.Always, // snapping options
+                SnappingOption.OnlyWhenShiftPressed, // snapping options
+                SnappingOption.OnlyWhenShiftPressed, // snapping options
                 true, // draw snap indicator
                 snapElementsHelper, // list of elements to exclude
                 out DVector2 clickPos,
@@ -170,7 +170,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
 
             lastClickedMapControl = mapControl;
 
-            main.RefreshMaps(MapRefresh.TrackersOnly);
+            main.RefreshMaps(MapRefresh.Graphics);
 
             // A window is created and shown only on the first click in a map; later clicks reuse
             // and refill it.
@@ -193,7 +193,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             }
 
             promptForm.Point = point;
-            mapControl.RefreshMap(MapRefresh.Minimal);
+            mapControl.RefreshMap(MapRefresh.Graphics);
 
             // Rows are rebuilt on every click. With N dates and M values per date there are N*M
             // rows, for example 3 dates and 2 layers give 6 rows.
@@ -256,7 +256,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                 {
                     clickedPointElement.geometry = null;
                     lastClickedMapControl = null;
-                    main.RefreshMaps(MapRefresh.TrackersOnly);
+                    main.RefreshMaps(MapRefresh.Graphics);
                 }
                 forms.Remove(mapControl);
             }

@@ -210,7 +210,7 @@ namespace QUARONEX.CyraVel.Forms
             // offered.
             menuItem_GPS_Connect.Enabled = !enabled;
             menuItem_GPS_Disconnect.Enabled = enabled;
-            if (this.manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.Gps)
+            if (this.manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.GPS)
             {
                 // "Enabled" without a signal update yet means the device runs but has no fix,
                 // hence "No signal" rather than "offline".
@@ -220,7 +220,7 @@ namespace QUARONEX.CyraVel.Forms
 
         public void OnGpsSignalUpdated(bool valid, QUARONEX.LibViewer.GPS.GpsSignal signal, QUARONEX.LibGo.Vector.DVector3 projectedPos)
         {
-            if (this.manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.Gps)
+            if (this.manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.GPS)
             {
                 if (valid)
                 {
@@ -451,7 +451,7 @@ namespace QUARONEX.CyraVel.Forms
             // Toolbars are arranged and maps refreshed before drawing resumes, so the maps repaint
             // once at the final size.
             ArrangeToolbarsBecauseWindowChanged();
-            manager.RefreshMaps(MapRefresh.CheckLayerCacheState);
+            manager.RefreshMaps(MapRefresh.MapExtent);
             manager.ResumeDrawing();
             base.OnResizeEnd(e);
             manager.ProjectWasChanged(); //saving window size

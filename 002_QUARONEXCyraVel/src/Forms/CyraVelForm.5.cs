@@ -197,7 +197,7 @@ namespace QUARONEX.CyraVel.Forms
                     // Only tables are loaded from the database. spatRef starts as the data layer
                     // spatial reference and is passed by ref. A cancel returns silently, and a
                     // null layer produces a warning titled with the file name.
-                    var baseLayer = manager.LoadFeatureLayers(fileName, QUARONEX.LibViewer.MapViewerManager.LoadSubDatasetsMode.Table, null, null, null, ref spatRef,out cancel);//Table only!!!
+                    var baseLayer = manager.LoadFeatureLayers(fileName, QUARONEX.LibViewer.MapViewerManager.LoadSubDatasetsMode.AskIfMultiple, null, null, null, ref spatRef,out cancel);//Table only!!!
                     if (cancel)
                     {
                         return;
@@ -239,7 +239,7 @@ namespace QUARONEX.CyraVel.Forms
                     var cancel = false;
                     // Same flow as the file database variant, with the chosen directory as the
                     // source.
-                    var baseLayer = manager.LoadFeatureLayers(directory, QUARONEX.LibViewer.MapViewerManager.LoadSubDatasetsMode.Table, null, null, null, ref spatRef,out cancel);//Table only!!!
+                    var baseLayer = manager.LoadFeatureLayers(directory, QUARONEX.LibViewer.MapViewerManager.LoadSubDatasetsMode.AskIfMultiple, null, null, null, ref spatRef,out cancel);//Table only!!!
                     if (cancel)
                     {
                         return;

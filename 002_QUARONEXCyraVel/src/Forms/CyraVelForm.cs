@@ -292,7 +292,7 @@ namespace QUARONEX.CyraVel.Forms
         /// </summary>
         private void SetAdditionalStatusbarInfo()
         {
-            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.NONE)
+            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.Disabled)
             {
                 toolStripStatusLabelAdditionalInfo.Visible = false;
                 return;
@@ -300,16 +300,16 @@ namespace QUARONEX.CyraVel.Forms
 
             toolStripStatusLabelAdditionalInfo.Visible = true;
 
-            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.GpsStatus)
+            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.GPS)
             {
                 // A missing GPS device counts as inactive.
                 OnGpsStatusUpdated(manager.GpsDevice?.IsActive ?? false);
             }
-            else if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.SelectedLayerCount)
+            else if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.SelectedLayersCount)
             {
                 SetSelectedLayerCountInfo();
             }
-            else if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.FeatureMeasurement)
+            else if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.SelectedFeatureMeasurement)
             {
                 SetSelectedFeatureMeasurementInfo();
             }
@@ -321,7 +321,7 @@ namespace QUARONEX.CyraVel.Forms
         /// </summary>
         public void SetSelectedLayerCountInfo()
         {
-            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.SelectedLayerCount)
+            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.SelectedLayersCount)
             {
                 toolStripStatusLabelAdditionalInfo.Text = string.Format(ResLibViewerStrings._0__layer_s__selected,
                     manager.LayerSelection.Count(l => !(l is GroupLayer) && !(l is GraphicsGroupLayer) && !(l is DummyLayerNode)));
@@ -343,7 +343,7 @@ namespace QUARONEX.CyraVel.Forms
             // single measurable feature is selected.
             MeasurementFeature = null;
 
-            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.FeatureMeasurement)
+            if (manager.OtherSettings.AdditionalStatusBarInfo == AdditionalStatusBarInfoEnum.SelectedFeatureMeasurement)
             {
                 string strMessage = "---";
 

@@ -267,6 +267,16 @@ public static class SpatRefHelpers
 		return UnitHelpers.GetAreaString(areaM2.Value, abbr) + (abbr == UnitAreaAbbr.m2 ? " m²" : abbr == UnitAreaAbbr.ha ? " ha" : " km²");
 	}
 
+	/// <summary>
+	/// The metric area and length of the geometry as text with their units, the area first; either
+	/// is left out when the geometry has none.
+	/// </summary>
+	public static string GetMetricMeasureString(this DGeometry geometry, MetricLengthUnit lengthUnit, MetricAreaUnit areaUnit)
+	{
+		string area = geometry.GetMetricAreaString(areaUnit), length = geometry.GetMetricLengthString(lengthUnit);
+		return area.Length == 0 ? length : length.Length == 0 ? area : area + ", " + length;
+	}
+
 	public static bool GetMetricMeasures(DGeometry geometry, out double? areaM2, out double? lengthM)
 	{
 		return GetMetricMeasures(geometry, out areaM2, out lengthM, false, true, out _);

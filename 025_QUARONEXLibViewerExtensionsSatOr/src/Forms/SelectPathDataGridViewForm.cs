@@ -125,7 +125,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Forms
             main.GraphicElements.Remove(selectPathsElement);
 
             // Selection layers are redrawn only if something was selected.
-            main.RefreshMaps(MapRefresh.WithoutSelection | MapRefresh.GraphicElements | (selection?.Count > 0 ? MapRefresh.SelectionLayers : MapRefresh.None));      // Force redraw of selection layers
+            main.RefreshMaps(MapRefresh.Graphics | (selection?.Count > 0 ? MapRefresh.Selection : MapRefresh.Nothing));      // Force redraw of selection layers
             selectTool.Deactivate();
 
             // Unsubscribed before disposal so no late event touches the removed element.
@@ -239,7 +239,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Forms
             {
                 selectPathsElement.geometry = null;
             }
-            main.RefreshMaps(MapRefresh.WithoutSelection);
+            main.RefreshMaps(MapRefresh.Graphics);
         }
 
         private void button_cancel_Click(object sender, System.EventArgs e)

@@ -113,9 +113,9 @@ public partial class SopLayerAttributeTableForm : UserControl
         main.GraphicElements.Remove(highlightedPointsShapeElement);
         // selection is null if LoadItems never ran. The selection refresh is only requested when a
         // selection existed.
-        main.RefreshMaps(MapRefresh.LayerListChanged | 
-                         MapRefresh.GraphicElementListChanged | 
-                         ((selection?.Count > 0) ? MapRefresh.SelectionChanged : 0));
+        main.RefreshMaps(MapRefresh.MapComposition | 
+                         MapRefresh.Graphics | 
+                         ((selection?.Count > 0) ? MapRefresh.Selection : 0));
 
         selectTool.Deactivate();
 
@@ -142,7 +142,7 @@ public partial class SopLayerAttributeTableForm : UserControl
             }
             highlightedPointsShapeElement.geometry = selectionGeometry;
         
-            main.RefreshMaps(doSelectionMapRefresh ? MapRefresh.GraphicElementListChanged | MapRefresh.SelectionChanged : MapRefresh.GraphicElementListChanged);
+            main.RefreshMaps(doSelectionMapRefresh ? MapRefresh.Graphics | MapRefresh.Selection : MapRefresh.Graphics);
 
             if (radioButtonShowAll.Checked)
             {

@@ -251,7 +251,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             DateTimeUtc = timeStamp;
 
             //new special MapRefresh behavior for extension
-            Main.RefreshMaps(MapRefresh.RenderingValuesChanged | this.UsedDrawPhases);
+            Main.RefreshMaps(MapRefresh.Graphics | this.UsedDrawPhases);
             Main.RefreshSelectedLayersPropertiesForm();
         }
 
@@ -265,7 +265,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
                 DateTimeUtc = this.storedDateTime;
 
                 //new special MapRefresh behavior for extension
-                Main.RefreshMaps(MapRefresh.RenderingValuesChanged | this.UsedDrawPhases);
+                Main.RefreshMaps(MapRefresh.Graphics | this.UsedDrawPhases);
                 Main.RefreshSelectedLayersPropertiesForm();
             }
         }

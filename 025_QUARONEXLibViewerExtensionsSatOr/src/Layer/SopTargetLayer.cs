@@ -229,7 +229,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       // Only the map refresh depends on flag1. The earlier steps have already run by this point.
       if (!flag1)
         return;
-      this.Main.RefreshMapsIfNeeded((BaseLayer) this, MapRefresh.UnknownNothing | this.UsedDrawPhasesEx);
+      this.Main.RefreshMapsIfNeeded((BaseLayer) this, MapRefresh.Nothing | this.UsedDrawPhasesEx);
     }
 
     /// <summary>
@@ -262,7 +262,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       this.symbology = Symbology.GetDefaultPointSymbology((string) null, randomColor, 9f);
       this.symbology.PointSymbol3D = MultiPointSymbol3D.Create((string) null, (string) null, 30, 30, (ImageResource) null, 2f, (IEnumerable<PointSymbol3D>) new SimplePointSymbol3D[1]
       {
-        SimplePointSymbol3D.Create(new Vector3(0.0f, 0.0f, -1f), new Vector3(1f, 1f, -1f), Vector3.Zero, SizeUnit.Kilometer, 1f, 10f, 20f, 0.0f, 0.0f, true, false, PointType.Circle, randomColor, 0.35f, 0.0f)
+        SimplePointSymbol3D.Create(new Vector3(0.0f, 0.0f, -1f), new Vector3(1f, 1f, -1f), Vector3.Zero, SizeUnit.Pixel, 1f, 10f, 20f, 0.0f, 0.0f, true, false, PointType.Sphere, randomColor, 0.35f, 0.0f)
       });
       // Height's setter calls OnGeometryChanged, which queues an invalidation. The Satellites
       // setter below does the same, so both land in one change batch when suspended.
@@ -296,7 +296,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       }
       if (this.paths == null)
       {
-        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibViewerExtSatOrbPropStrings.Generating_Orbits, CancellationValue.Cancelable, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibViewerExtSatOrbPropStrings.Generating_Orbits, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
         {
           // The target is converted to WGS84 when the map uses another reference system, because
           // the observer position is built from geographic coordinates.
@@ -450,7 +450,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       get
       {
-        return MapRefresh.EditSymbolizationNothing | MapRefresh.JustNavigating;
+        return MapRefresh.Selection | MapRefresh.Background;
       }
     }
 
@@ -573,7 +573,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         {
           ("Custom", (isl, 6378137.0 + isl, 6378137.0 + isl))
         }, minElevation, minElevations, file);
-        this.Main.AddLayersFromFile(MapViewerManager.LoadLayerMode.ASKIFBIG, new string[1]
+        this.Main.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, new string[1]
         {
           file
         });
@@ -633,7 +633,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
         CreateStationVisibility(new ObserverPosition(dvector3), radii, minElevation, minElevationAngles, file);
 
-        this.Main.AddLayersFromFile(MapViewerManager.LoadLayerMode.ASKIFBIG, new string[1] { file });
+        this.Main.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, new string[1] { file });
       }
       catch (OperationCanceledException ex)
       {
@@ -2063,14 +2063,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       BaseLayer baseLayer = (BaseLayer) null;
       float distance = 0.0f;
       Label3D label = (Label3D) null;
-      bool flag1 = (isecMode & IntersectMode.Label) != 0;
+      bool flag1 = (isecMode & IntersectMode.Labels) != 0;
       if (this.Symbology.ShowLabel3D && flag1)
       {
         if (this.labelCache == null)
           this.labelCache = new SingleLabelCache(view.Content, _ => this.GetReplacedText(), _ => this.LabelPriority3D, _ => this.Symbology);
         label = this.labelCache.GetLabel();
       }
-      bool isSelection = (isecMode & IntersectMode.Selection) != 0;
+      bool isSelection = (isecMode & IntersectMode.Approx) != 0;
       SymbolRenderOptions symbolRenderOptions = new SymbolRenderOptions
       {
         DistanceCheck = true,
@@ -2116,7 +2116,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       if (this.minElevationAngles == null)
       {
-        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_minimal_elevation_angles, CancellationValue.Cancelable, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_minimal_elevation_angles, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
           this.minElevationAngles = this.CalculateMinElevationAngles(processInfo);
       }
       return this.minElevationAngles;
@@ -2306,7 +2306,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       if (this.dops == null)
       {
-        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, CancellationValue.Cancelable, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
           this.dops = DOPHelpers.CalculateDopValuesForVisibleSatellites(processInfo, ((IEnumerable<List<SopLayerPath>>) this.GetPaths().Values).SelectMany<List<SopLayerPath>, SopLayerPoint>((Func<List<SopLayerPath>, IEnumerable<SopLayerPoint>>) (p => p.SelectMany<SopLayerPath, SopLayerPoint>((Func<SopLayerPath, IEnumerable<SopLayerPoint>>) (t => t.Points)))).Select<SopLayerPoint, SopPoint>((Func<SopLayerPoint, SopPoint>) (p => p.SopPoint)), this.GetMinElevationAngles());
       }
       return this.dops;
@@ -2428,7 +2428,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       bool exportCoverageArea,
       bool exportPotentialSwathLeftRight)
     {
-      using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, CancellationValue.Cancelable, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
+      using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
       {
         using (processInfo.Pbc?.Create(ResLibViewerStrings.Export, ProgressStyle.GeneralProgress))
         {

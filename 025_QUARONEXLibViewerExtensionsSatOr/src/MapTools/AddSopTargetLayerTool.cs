@@ -21,7 +21,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.MapTools
         public AddSopTargetLayerTool(MapViewerManager _main, bool arrangeable, System.Windows.Forms.ToolStripItem _button, System.Windows.Forms.ToolStripMenuItem _menuItem)
             : base(_main, ResLibViewerExtSatOrbPropStrings.Add_SOP_Target_Layer, ResLibViewerExtSatOrbPropImages.SOP_Target, 
                   arrangeable, _button, _menuItem, true, GeometryType.Point, true,
-                  true, false, SnappingOption.Off, SnappingOption.Off, SnappingOption.Standard,
+                  true, false, SnappingOption.Never, SnappingOption.Never, SnappingOption.OnlyWhenShiftPressed,
                   null, new string[] { "SatOrbProp", "AddData" })
         {
             Category = ResLibViewerExtSatOrbPropStrings.Satellite_Orbit_Propagation;
@@ -52,9 +52,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.MapTools
                         SopTargetLayer sopTargetLayer = new SopTargetLayer(main, layerName, geometry as DPoint,
                             satForm.SelectedObjects.Cast<SopLayerSatelliteInformation>().ToArray());
                         // Points clicked on the map get no height of their own, so the target sits
-                        // at zero height relative to the ground; a location file keeps its own
+                        // at zero height relative to the ground; a point picked in 3D keeps its own
                         // height.
-                        if (sketchSource != QUARONEX.LibViewer.Helpers.SketchSource.WithLocationFile)
+                        if (sketchSource != QUARONEX.LibViewer.Helpers.SketchSource.Viewer3D)
                         {
                             sopTargetLayer.RelativeHeights = true;
                             sopTargetLayer.Height = 0;
