@@ -371,6 +371,49 @@ public static class ViewShed
     }
 
     /// <summary>
+    /// Smallest elevation angle (radians above the horizontal plane at the observer) at which a
+    /// target in direction azimuthRad (from north, clockwise) clears the terrain of the DSM (in
+    /// WGS 84 degrees) within maxDistance metres: the greatest elevation angle to a DSM sample along
+    /// that great circle. The observer's up direction is that of its rectangular (earth-centred)
+    /// position; the samples start one DSM cell / oversampling apart, and the step doubles after
+    /// every segmentPixelCount samples. Outside the DSM or on no-data the samples are skipped.
+    /// </summary>
+    public static double CalculateMinElevation(double azimuthRad, DVector3 observerRectangular, DVector3 observerLonLatHeight,
+        SharedUsageOffer<ManagedRasterLevels> dsm, double maxDistance, int segmentPixelCount, double oversampling)
+    {
+        const double radius = 6378137d;
+        var info = dsm.Resource.FullRasterInfo;
+        var ecef = EcefTransformation.Wgs84EcefTransformation;
+        DVector3 up = observerRectangular.Normalized();
+        DVector3 observer = ecef.ToEcef(observerLonLatHeight);
+        double lat1 = observerLonLatHeight.Y * Math.PI / 180, lon1 = observerLonLatHeight.X * Math.PI / 180;
+        double step = info.MinCellSize * observerLonLatHeight.Y.GetMeterDegreeScale().Y / oversampling;
+        double maxElevation = -Math.PI / 2;
+        using IBandPixels pixels = dsm.Resource.GetFullRaster()[0].GetPixels();
+        int count = 0;
+        for (double distance = step; distance <= maxDistance; distance += step)
+        {
+            double d = distance / radius;
+            double lat2 = Math.Asin(Math.Sin(lat1) * Math.Cos(d) + Math.Cos(lat1) * Math.Sin(d) * Math.Cos(azimuthRad));
+            double lon2 = lon1 + Math.Atan2(Math.Sin(azimuthRad) * Math.Sin(d) * Math.Cos(lat1), Math.Cos(d) - Math.Sin(lat1) * Math.Sin(lat2));
+            DVector2 lonLat = new DVector2(lon2 * 180 / Math.PI, lat2 * 180 / Math.PI);
+            if (info.Extent.isPointInside(lonLat))
+            {
+                DVector2 pixel = info.MapToDPixel(lonLat);
+                double height = pixels.GetSafeBilinear(pixel.X, pixel.Y);
+                if (height != info.DoubleNoDataValue && !double.IsNaN(height))
+                {
+                    DVector3 toTarget = (ecef.ToEcef(new DVector3(lonLat.X, lonLat.Y, height)) - observer).Normalized();
+                    maxElevation = Math.Max(maxElevation, Math.Asin(Math.Clamp(DVector3.Dot(toTarget, up), -1, 1)));
+                }
+            }
+            if (++count % segmentPixelCount == 0)
+                step *= 2;
+        }
+        return maxElevation;
+    }
+
+    /// <summary>
     /// Greatest surface distance in metres at which terrain can still be seen, as the sum of two
     /// horizon arcs on a sphere of radius 6378137 m: acos(R/(R+h)) is the angle to the horizon for
     /// a height h above minHeight. Example: height 100, minHeight 0, maxHeight 0 gives
