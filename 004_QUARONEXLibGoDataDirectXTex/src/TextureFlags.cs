@@ -33,6 +33,8 @@ namespace QUARONEX.LibGo.Data.DirectXTex
         /// <summary>The source is converted to 8-bit RGBA on load, whatever its own format.</summary>
         ForceRGBA = 0x8000,
         /// <summary>The alpha of the source is not used; the texture is opaque.</summary>
-        IgnoreAlpha = 0x10000
+        IgnoreAlpha = 0x10000,
+        /// <summary>The texture is created as a 2D texture array even with a single slice.</summary>
+        TreatAs2DTextureArray = 0x20000
     }
 }

@@ -43,7 +43,17 @@ public enum LabelType
     /// <summary>
     ///   Display text placed in polygons.
     /// </summary>
-    AtPolygon
+    AtPolygon,
+
+    /// <summary>
+    ///   Display text above the point (older saved 3D settings).
+    /// </summary>
+    Above,
+
+    /// <summary>
+    ///   Display text centred on the point (older saved 3D settings).
+    /// </summary>
+    Center
 }
 /// <summary>
 ///   Enumerations used for different display types of the labelMonitor.
@@ -647,6 +657,11 @@ public enum RendererFlag
     ///  <see cref="MapImage.ConvertTextToGraphicsEnabled" />.
     /// </summary>
     ConvertTextToGraphics = 512,
+
+    /// <summary>
+    ///  Renders onto a raster target (e.g. the map texture of the 3D view), vector drawing mixed with rasterized images.
+    /// </summary>
+    RenderHybrid = 1024,
 
     // names callers use
     None = Default,

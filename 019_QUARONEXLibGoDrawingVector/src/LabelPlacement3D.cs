@@ -130,7 +130,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             float factor = dpi / 96f;
             var point = new PointF(rectangle.X + rectangle.Width / 2f, rectangle.Y + rectangle.Height * 0.75f);
             bool showIcon = Type is LabelType.Icon or LabelType.IconAndText && pointSymbol != null;
-            bool showText = Type is LabelType.Text or LabelType.IconAndText or LabelType.VariableText or LabelType.Shaded or LabelType.AtLine or LabelType.AtPolygon && labeling != null && !labeling.IsEmpty;
+            bool showText = Type is LabelType.Text or LabelType.IconAndText or LabelType.VariableText or LabelType.Shaded or LabelType.AtLine or LabelType.AtPolygon or LabelType.Above or LabelType.Center && labeling != null && !labeling.IsEmpty;
 
             float offset = Math.Min(OffsetPixel * factor, rectangle.Height / 2f);
             float side = Alignment switch { HorizontalAlignment.Left => -1, HorizontalAlignment.Right => 1, _ => 0 };

@@ -47,4 +47,6 @@ public readonly struct RendererFlags
     public bool DoNotAntiAlias => IsFlagSet(RendererFlag.DoNotAntiAlias);
 
     public bool ConvertTextToGraphics => IsFlagSet(RendererFlag.ConvertTextToGraphics);
+
+    public bool RenderHybrid => IsFlagSet(RendererFlag.RenderHybrid);
 }

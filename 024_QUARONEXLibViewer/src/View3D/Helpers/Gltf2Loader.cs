@@ -881,7 +881,7 @@ public class Gltf2Loader : GltfLoader
             }
 
             // glTF is Y-up, with a unit scale of 1.
-            return new Model(modelData, scene, ModelUpAxis.Y, 1, Path.GetFileNameWithoutExtension(filePath), filePath, null, menuCheckable:true, copyrights:copyrights);
+            return new Model(modelData, scene, ModelUpAxis.Y, 1, Path.GetFileNameWithoutExtension(filePath), filePath, null, checkOrder:true, copyrights:copyrights);
         }
         finally
         {

@@ -38,8 +38,4 @@ public static class BoundingBoxEx
 
     /// <summary>True for a box with a maximum below its minimum on any axis, such as <see cref="Empty"/>.</summary>
     public static bool IsEmpty(this BoundingBox box) => box.Max.X < box.Min.X || box.Max.Y < box.Min.Y || box.Max.Z < box.Min.Z;
-
-    /// <summary>The box in single precision.</summary>
-    public static BoundingBox ToFloat(this in QUARONEX.LibGo.Vector.DBoundingBox box) =>
-        new(new Vector3((float)box.Min.X, (float)box.Min.Y, (float)box.Min.Z), new Vector3((float)box.Max.X, (float)box.Max.Y, (float)box.Max.Z));
 }

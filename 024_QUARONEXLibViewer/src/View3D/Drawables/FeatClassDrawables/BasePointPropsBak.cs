@@ -613,7 +613,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
 				LabelType = (value ? LabelType.Above : LabelType.None);
 				if (value)
 				{
-					LabelMonitorAligned = LabelMonitorAlignment.Fixed;
+					LabelMonitorAligned = LabelMonitorAlignment.True;
 				}
 			}
 		}

@@ -30,4 +30,14 @@ public class MultiPointFeatClassDrawable : BasePointFeatClassDrawable<MultiPoint
             }
         }
     }
+
+    /// <summary>
+    /// The entry of one feature's multipoint at the given height (NaN: the points' own z); none for
+    /// a feature without a multipoint.
+    /// </summary>
+    private IEnumerable<MultiPointFeatureEntry> GenerateFeatureEntries(LibGo.Data.Feature.FeatureRow feature, LibGo.Vector.DMultiPoint multiPoint, double height = double.NaN)
+    {
+        if (multiPoint != null)
+            yield return new MultiPointFeatureEntry(feature, multiPoint, height);
+    }
 }

@@ -4,7 +4,7 @@ using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
 {
-    public readonly struct PointFeatureEntry :
+    public readonly partial struct PointFeatureEntry :
         IPointFeatureEntry
     {
         private readonly FeatureRow m_feature;

@@ -720,6 +720,13 @@ public static class ModelLoader
 		else
 			return ColladaLoader.LoadModel( filePath );
 	}
+
+	/// <summary>
+	/// The georeference a single model file brings with it. None of the formats loaded here (PLY,
+	/// glTF/b3dm, Collada) is read for one, so there is none (null) and the instance is not
+	/// georeferenced; tiled sets read theirs in TiledModel.
+	/// </summary>
+	public static ModelReference? GetModelReference( string filePath ) => null;
 }
 public class SharedModelsPool : SharedResourcePool<Model>
 {
