@@ -63,7 +63,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables
                 MaxSimplifyMeshTolerance = 0;
             }
 
-            BandStats stats = fullRaster[0].TryGetStats(GetStatsMode.Approx);
+            BandStats stats = fullRaster[0].TryGetStats(GetStatsMode.Approx) ?? fullRaster[0].ComputeStats(ProcessInfo.NoDialog, GetStatsMode.Approx);
             OrigWorldBBox = new DBoundingBox(ActualFullLevelInfo.Extent, stats.min, stats.max);
             worldBBox = OrigWorldBBox;
             props.SetDemInfo(this, stats, fullRaster);
@@ -94,7 +94,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables
 
         /// <summary>
         /// Builds the level pyramid: surface level i shows raster level i - ActualDemLevelOffset (negative
-        /// raster levels are the refined ones under textures), from the finest up to the first level
+        /// raster levels are the refined ones under textures, resampled here where the raster levels stop), from the finest up to the first level
         /// that fits in one tile or the raster's coarsest level. Then the level-of-detail choice is
         /// kept within the levels and the list for the props is set.
         /// </summary>
@@ -104,9 +104,15 @@ namespace QUARONEX.LibViewer.View3D.Drawables
             for (int lvl = 0; ; lvl++)
             {
                 int rasterLevel = lvl - ActualDemLevelOffset;
-                DataRaster raster = RasterLevels.GetLevelRaster(rasterLevel);
+                // Refined levels the raster levels do not reach are resampled from the full level
+                // here and owned by their level data.
+                bool ownRaster = rasterLevel < RasterLevels.MinLevel;
+                DataRaster raster = ownRaster
+                    ? ResampledRasterReader.CreateResampledReader(RasterInformation.GetLevelRasterInfo(RasterLevels.FullRasterInfo, rasterLevel),
+                        RasterLevels.GetFullRasterOffer(), RasterLevels.OnTheFlyResampleType).GetRaster(false)
+                    : RasterLevels.GetLevelRaster(rasterLevel);
                 RasterInformation levelInfo = getClippedLevelInfo(raster, rasterLevel, out Index2 dataOffset);
-                levels.Add(SurfaceLevelData.Create(session, this, raster, false, lvl, (float)levelInfo.CellSize.X, levelInfo, dataOffset, -1, -1));
+                levels.Add(SurfaceLevelData.Create(session, this, raster, ownRaster, lvl, (float)levelInfo.CellSize.X, levelInfo, dataOffset, -1, -1));
                 if (rasterLevel >= RasterLevels.MaxLevel || (levelInfo.Width <= SurfaceTile.TILE_RENDER_SIZE && levelInfo.Height <= SurfaceTile.TILE_RENDER_SIZE))
                     break;
             }
