@@ -23,7 +23,37 @@ public enum LabelType
     /// <summary>
     ///   Display icons and text.
     /// </summary>
-    IconAndText
+    IconAndText,
+
+    /// <summary>
+    ///   Display a text that changes from object to object (e.g. a link).
+    /// </summary>
+    VariableText,
+
+    /// <summary>
+    ///   Display shaded text.
+    /// </summary>
+    Shaded,
+
+    /// <summary>
+    ///   Display text placed along lines.
+    /// </summary>
+    AtLine,
+
+    /// <summary>
+    ///   Display text placed in polygons.
+    /// </summary>
+    AtPolygon,
+
+    /// <summary>
+    ///   Display text above the point (older saved 3D settings).
+    /// </summary>
+    Above,
+
+    /// <summary>
+    ///   Display text centred on the point (older saved 3D settings).
+    /// </summary>
+    Center
 }
 /// <summary>
 ///   Enumerations used for different display types of the labelMonitor.
@@ -121,7 +151,32 @@ public enum PointType
     /// <summary>
     ///   Point cloud display type (drawn by the 3D viewer's point renderer).
     /// </summary>
-    DX_Points
+    DX_Points,
+
+    /// <summary>
+    ///   Display the point as a single pixel dot.
+    /// </summary>
+    Dot,
+
+    /// <summary>
+    ///   Display the point as a filled circle facing the viewer.
+    /// </summary>
+    FilledCircle,
+
+    /// <summary>
+    ///   Display the point as a rectangle of constant screen size facing the viewer.
+    /// </summary>
+    ConstantRectangle,
+
+    /// <summary>
+    ///   Display the point with the full layer symbol.
+    /// </summary>
+    FullLayers,
+
+    /// <summary>
+    ///   Display the point as a multipatch.
+    /// </summary>
+    Multipatch
 }
 
 /// <summary>
@@ -395,6 +450,11 @@ public enum TextureChannel
 public enum TextureAlphaMode
 {
     /// <summary>
+    ///   The <see cref="TextureAlphaMode" /> ignores your alpha-value.
+    /// </summary>
+    Off = 0,
+
+    /// <summary>
     ///   The <see cref="TextureAlphaMode" /> will clip off your alpha-value.
     /// </summary>
     ClipOff = 1,
@@ -597,6 +657,11 @@ public enum RendererFlag
     ///  <see cref="MapImage.ConvertTextToGraphicsEnabled" />.
     /// </summary>
     ConvertTextToGraphics = 512,
+
+    /// <summary>
+    ///  Renders onto a raster target (e.g. the map texture of the 3D view), vector drawing mixed with rasterized images.
+    /// </summary>
+    RenderHybrid = 1024,
 
     // names callers use
     None = Default,

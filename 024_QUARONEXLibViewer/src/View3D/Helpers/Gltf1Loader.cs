@@ -142,7 +142,7 @@ public class Gltf1Loader : GltfLoader {
       JObject jObject = (JObject)item;
       string bufferViewKey = jObject["bufferView"].Value<string>();
       string mimeType = jObject["mimeType"].Value<string>();
-      DxTexFormat sourceFormat = DxTexFormat.BitMap; // https://docs.microsoft.com/en-us/windows/win32/wic/-wic-guids-clsids
+      DxTexFormat sourceFormat = DxTexFormat.WIC; // https://docs.microsoft.com/en-us/windows/win32/wic/-wic-guids-clsids
       // Only DDS is picked out by MIME type, and every other embedded type is decoded as a bitmap.
       if (mimeType == MIMEDDS) {
         sourceFormat = DxTexFormat.DDS;
@@ -291,7 +291,7 @@ public class Gltf1Loader : GltfLoader {
     // Non-transparent materials still clip alpha below 0.1, matching the 0.1 threshold passed with
     // the textures.
     if (transparent) {
-      mode = EffectMode.AlphaBlend;
+      mode = EffectMode.AlphaBlending;
     }
     else {
       mode = EffectMode.AlphaClip;
@@ -444,7 +444,7 @@ public class Gltf1Loader : GltfLoader {
         dInstanceMatrix.MatrixInverseTranspose = Matrix3X3.Transpose(new Matrix3X3<double>(matrixInverse));
       }
 
-      return new DrawableModel.ModelNode(instance, chList, in dInstanceMatrix, in matrixInverse) { Name = node.Name };
+      return new DrawableModel.ModelNode(instance, chList, in dInstanceMatrix, in matrixInverse, null) { Name = node.Name };
     }
     return null;
   }
@@ -479,7 +479,7 @@ public class Gltf1Loader : GltfLoader {
             DVector3 center = new DVector3(centerNode[0].Value<double>(), centerNode[1].Value<double>(), centerNode[2].Value<double>());
             DInstanceMatrix.Translation(center, out var translation);
             Silk.NET.Maths.Matrix4X4<double> matrixInverse = Silk.NET.Maths.Matrix4X4.CreateTranslation(-center.ToVec3D());
-            return new DrawableModel.ModelNode(null, chList, in translation, in matrixInverse) { Name = scene.Name };
+            return new DrawableModel.ModelNode(null, chList, in translation, in matrixInverse, null) { Name = scene.Name };
           }
           catch (Exception e) {
             GlobalLog.LogWarning(e, "Could not load CESIUM_RTC.");

@@ -116,7 +116,7 @@ public class MaterialResource : IDisposableEx
         materialData.EmissiveFactor = String.IsNullOrEmpty(material.EmissiveTexture) ? material.EmissiveColor.ToColor3() : material.EmissiveFactor.ToColor3();
         // Without an opacity texture or without the AlphaClip flag the threshold falls back to
         // 0.02, so nearly invisible pixels are still discarded.
-        materialData.AlphaClipOff = String.IsNullOrEmpty(material.OpacityTexture) || (material.AlphaMode & TextureAlphaMode.AlphaClip) == 0 ? 0.02f : material.AlphaClipOff;
+        materialData.AlphaClipOff = String.IsNullOrEmpty(material.OpacityTexture) || (material.AlphaMode & TextureAlphaMode.ClipOff) == 0 ? 0.02f : material.AlphaClipOff;
 
         // A factor of 1 leaves occlusion and normal strength unchanged when no texture supplies
         // them.
@@ -126,7 +126,7 @@ public class MaterialResource : IDisposableEx
 
         materialData.NormalMapScale = String.IsNullOrEmpty(material.NormalMapTexture) ? 1 : material.NormalMapScale;
 
-        var effectMode = material.NormalMapConvention == NormalMapConvention.DirectX ? EffectMode.NormalMapDirectX : EffectMode.Default;
+        var effectMode = material.NormalMapConvention == NormalMapConvention.DirectX ? EffectMode.DirectXNormalMap : EffectMode.None;
 
         ModelImage? albedoTexture = null, emissiveTexture = null, normalMap = null, ocRoMeTexture = null;
         ModelSampler? albedoSampler = null, emissiveSampler = null, normalMapSampler = null, ocRoMeSampler = null;
@@ -134,7 +134,7 @@ public class MaterialResource : IDisposableEx
         //opacity
         if (!String.IsNullOrEmpty(material.AlbedoTexture) || !String.IsNullOrEmpty(material.OpacityTexture))
         {
-            var textureFlags = TextureFlags.DeduceAnything;
+            var textureFlags = TextureFlags.Nothing;
 
             // Stays 0 unless AlphaClip mode sets it, and blending modes reset it to 0 so no pixels
             // are clipped before blending.
@@ -147,16 +147,16 @@ public class MaterialResource : IDisposableEx
                 {
                     case TextureAlphaMode.Off:
                         break;
-                    case TextureAlphaMode.AlphaClip:
+                    case TextureAlphaMode.ClipOff:
                         effectMode |= EffectMode.AlphaClip;
                         alphaClipOff = material.AlphaClipOff;
-                        textureFlags |= TextureFlags.BitMaskAlpha;
+                        textureFlags |= TextureFlags.AlphaClip;
                         break;
-                    case TextureAlphaMode.AlphaBlending:
-                    case TextureAlphaMode.Combined:
+                    case TextureAlphaMode.Blend:
+                    case TextureAlphaMode.BlendAndClipOff:
                         effectMode |= EffectMode.AlphaClip | EffectMode.AlphaBlending;
                         alphaClipOff = 0;
-                        textureFlags |= TextureFlags.Alpha868;
+                        textureFlags |= TextureFlags.AlphaFull;
                         break;
                 }
 
@@ -215,7 +215,7 @@ public class MaterialResource : IDisposableEx
         //emissive
         if (!String.IsNullOrEmpty(material.EmissiveTexture))
         {
-            var options = new TextureOptions(0, TextureFlags.DeduceAnything);
+            var options = new TextureOptions(0, TextureFlags.Nothing);
             emissiveTexture = new ModelImage(new FileTextureSource(material.EmissiveTexture), options);
 
             emissiveSampler = ModelSampler.Default;
@@ -224,7 +224,7 @@ public class MaterialResource : IDisposableEx
         //normal map
         if (material.Shading && !String.IsNullOrEmpty(material.NormalMapTexture))
         {
-            var options = new TextureOptions(0, TextureFlags.DeduceBumpMap);
+            var options = new TextureOptions(0, TextureFlags.NormalMap);
             normalMap = new ModelImage(new FileTextureSource(material.NormalMapTexture), options);
 
             normalMapSampler = ModelSampler.Default;
@@ -235,7 +235,7 @@ public class MaterialResource : IDisposableEx
             (!String.IsNullOrEmpty(material.OcclusionTexture) || !String.IsNullOrEmpty(material.RoughnessTexture) ||
              !String.IsNullOrEmpty(material.MetallicTexture)))
         {
-            var options = new TextureOptions(0, TextureFlags.DeduceRoughnessMetallicOcclusion);
+            var options = new TextureOptions(0, TextureFlags.Uniform);
 
             // Only the exact single-file layout of occlusion in R, roughness in G and metallic in
             // B can be loaded directly; any other layout is repacked into that order.
