@@ -1020,6 +1020,7 @@ public class ResLibViewerStrings
 	public static string _0__overlaps_found_ => ResourceManager.GetString("_0__overlaps_found_", resourceCulture);
 	public static string _0__will_expire_in__1__days_ => ResourceManager.GetString("_0__will_expire_in__1__days_", resourceCulture);
 	public static string _0_before_adjustment => ResourceManager.GetString("_0_before_adjustment", resourceCulture);
+	public static string _3D_Label => ResourceManager.GetString("_3D_Label", resourceCulture);
 	public static string _3D_Point => ResourceManager.GetString("_3D_Point", resourceCulture);
 	public static string _3D_Viewer => ResourceManager.GetString("_3D_Viewer", resourceCulture);
 	public static string _Empty_ => ResourceManager.GetString("_Empty_", resourceCulture);

@@ -228,6 +228,134 @@ public sealed class SketchStepManager
 		}
 		return this.Steps[this.Steps.Count - 2].BestSnapPosition;
 	}
+
+	/// <summary>
+	/// The step a click at point adds to the sketch made of steps. The point snaps, within the snap
+	/// distance, to the nearest vertex (of the snappable layers, of the sketch itself with
+	/// snapSketch, of the additional geometries), else to an intersection of two snapped lines,
+	/// else to a line, else to the vertical/horizontal help lines through the vertices in view and
+	/// the sketch's steps. With tracing, a step snapped onto a traceable line gets the route along
+	/// the lines from the last step as its LinePart. The outs tell what was snapped to (bestSnapped
+	/// None and bestSnapInfo null when nothing was).
+	/// </summary>
+	public static SketchStep DetermineSketchStep(MapControl mapControl, DVector3 point, List<SketchStep> steps, ISnapInfo sketchSnapInfo, bool tracing,
+		bool snapSketch, bool vertexSnap, bool edgeSnap, bool intersectionSnap, bool xHelpLineSnap, bool yHelpLineSnap, bool additionalGeometrySnap,
+		List<DGeometry>? additionalSnapGeometries, bool zAware, Func<DVector2, double> getHeightFunc,
+		out SnapPosition? bestSnapPosition, out ISnapInfo? bestSnapInfo, out Snapped bestSnapped, out double? helpLineSnapX, out double? helpLineSnapY,
+		SnappingHelper snappingHelper)
+	{
+		MapViewerManager main = mapControl.Main;
+		DVector2 pos = point.getVec2();
+		double maxSnapDist = main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize;
+		bestSnapPosition = null;
+		bestSnapInfo = null;
+		bestSnapped = Snapped.None;
+		helpLineSnapX = null;
+		helpLineSnapY = null;
+
+		List<SnapPosition> candidates = new List<SnapPosition>();
+		if (vertexSnap || edgeSnap)
+		{
+			snappingHelper.AddSnapPositions(mapControl, pos, maxSnapDist, edgeSnap, candidates);
+		}
+		if (snapSketch && steps.Count > 0)
+		{
+			List<DVector3> sketchPoints = steps.ConvertAll(s => s.BestSnapPosition);
+			DGeometry sketchGeometry = sketchPoints.Count > 1 ? new DLine(sketchPoints, main.SpatialReference, zAware) : new DMultiPoint(sketchPoints, main.SpatialReference, zAware);
+			sketchGeometry.AddSnapPositions(pos, maxSnapDist, edgeSnap, false, sketchSnapInfo, candidates);
+		}
+		if (additionalGeometrySnap && additionalSnapGeometries != null)
+		{
+			foreach (DGeometry geometry in additionalSnapGeometries)
+			{
+				geometry.AddSnapPositions(pos, maxSnapDist, true, false, sketchSnapInfo, candidates);
+			}
+		}
+		candidates.RemoveAll(c => c.Distance > maxSnapDist || ((c.Snapped & Snapped.VertexSnap) != 0 ? !vertexSnap && c.SnapInfo != sketchSnapInfo : !edgeSnap && !additionalGeometrySnap));
+
+		SnapPosition? best = null;
+		foreach (SnapPosition candidate in candidates)
+		{
+			bool isVertex = (candidate.Snapped & Snapped.VertexSnap) != 0;
+			bool bestIsVertex = best != null && (best.Snapped & Snapped.VertexSnap) != 0;
+			if (best == null || (isVertex && !bestIsVertex) || (isVertex == bestIsVertex && candidate.Distance < best.Distance))
+			{
+				best = candidate;
+			}
+		}
+		DVector2 snapPos = pos;
+		if (best != null && (best.Snapped & Snapped.VertexSnap) != 0)
+		{
+			snapPos = best.Position;
+			bestSnapped = best.Snapped;
+		}
+		else if (best != null)
+		{
+			snapPos = best.Position;
+			bestSnapped = best.Snapped;
+			if (intersectionSnap)
+			{
+				// The crossing of the two nearest snapped segments wins over the plain line snap.
+				double bestDist = maxSnapDist;
+				foreach (SnapPosition a in candidates)
+				{
+					foreach (SnapPosition b in candidates)
+					{
+						if (a == b || (a.Geometry == b.Geometry && a.SegmentId == b.SegmentId) || a.Geometry is not DPointCollection pa || b.Geometry is not DPointCollection pb
+							|| a.SegmentId + 1 >= pa.Points.Length || b.SegmentId + 1 >= pb.Points.Length)
+						{
+							continue;
+						}
+						if (GeometryHelpers.LineSegmentIntersect(pa.Points[a.SegmentId], pa.Points[a.SegmentId + 1], pb.Points[b.SegmentId], pb.Points[b.SegmentId + 1], pa.Precision, out DVector2 isec)
+							&& (isec - pos).Length() <= bestDist)
+						{
+							bestDist = (isec - pos).Length();
+							snapPos = isec;
+							bestSnapped = Snapped.Intersection;
+						}
+					}
+				}
+			}
+		}
+		else if (xHelpLineSnap || yHelpLineSnap)
+		{
+			Extent extent = mapControl.MapInfo.Extent;
+			List<SnapPosition> vertices = new List<SnapPosition>();
+			snappingHelper.AddSnapPositions(mapControl, pos, Math.Max(extent.Width, extent.Height), false, vertices);
+			SnapPositions2D helpLines = new SnapPositions2D();
+			foreach (SnapPosition vertex in vertices)
+			{
+				if (extent.isPointInside(vertex.Position))
+				{
+					helpLines.AddSnap(vertex.Position);
+				}
+			}
+			foreach (SketchStep step in steps)
+			{
+				helpLines.AddSnap(step.BestSnapPosition.getVec2());
+			}
+			helpLineSnapX = xHelpLineSnap ? helpLines.XSnaps.TryToSnap(pos.X, 0, maxSnapDist, out _, out _) : null;
+			helpLineSnapY = yHelpLineSnap ? helpLines.YSnaps.TryToSnap(pos.Y, 0, maxSnapDist, out _, out _) : null;
+			if (helpLineSnapX.HasValue || helpLineSnapY.HasValue)
+			{
+				snapPos = new DVector2(helpLineSnapX ?? pos.X, helpLineSnapY ?? pos.Y);
+				bestSnapped = Snapped.HelpLineSnap;
+			}
+		}
+		if (best != null && bestSnapped != Snapped.HelpLineSnap)
+		{
+			bestSnapPosition = best;
+			bestSnapInfo = best.SnapInfo;
+		}
+
+		DVector3 stepPos = new DVector3(snapPos, zAware && bestSnapped != Snapped.None ? getHeightFunc(snapPos) : point.Z);
+		DLine? linePart = null;
+		if (tracing && steps.Count > 0 && best != null && best.AllowTracing && bestSnapped != Snapped.HelpLineSnap)
+		{
+			linePart = snappingHelper.TraceLine(mapControl, steps[steps.Count - 1].BestSnapPosition.getVec2(), snapPos, zAware, null, getHeightFunc);
+		}
+		return new SketchStep(stepPos, candidates, linePart, SketchSource.Viewer2D);
+	}
 }
 /// <summary>
 /// Work layer built for tracing, with the extent, check states and line count it was built for.

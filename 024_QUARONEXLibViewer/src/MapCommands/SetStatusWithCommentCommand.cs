@@ -65,7 +65,6 @@ public class SetStatusWithCommentCommand : ButtonBaseCommand
                approvedCommands,
                approvedCommands.IndexOf(lastUsed),
                exclusive
-               ,_button1: null
                );
             // A cancelled or empty entry adds no feature and keeps the remembered comment.
             if (!string.IsNullOrEmpty(usedApprovedCommand))
@@ -76,6 +75,6 @@ public class SetStatusWithCommentCommand : ButtonBaseCommand
          }
       }
       else
-         MessageBoxEx.Show(ResLibViewerStrings.No_Status_Layer_found_, ResLibViewerStrings.Status_Layer, Icon: QUARONEX.LibGo.Helpers.MessageBoxExIcon.Information);
+         MessageBoxEx.Show(ResLibViewerStrings.No_Status_Layer_found_, ResLibViewerStrings.Status_Layer, icon: QUARONEX.LibGo.Helpers.MessageBoxExIcon.Information);
    }
 }

@@ -23,7 +23,7 @@ namespace QUARONEX.LibViewer.MapCommands
                new CoordinatesForm(main, feature.Geometry, false, $"{layer.Name}: {feature}").ShowOnTopOf(main.Form);
             }
             else
-               MessageBoxEx.Show(ResLibViewerStrings.One_feature_has_to_be_selected_, Text, Icon: MessageBoxExIcon.Exclamation);
+               MessageBoxEx.Show(ResLibViewerStrings.One_feature_has_to_be_selected_, Text, icon: MessageBoxExIcon.Exclamation);
          }
          catch (Exception ex)
          {

@@ -219,6 +219,29 @@ namespace QUARONEX.LibViewer.MapTools
 			}
 		}
 
+		/// <summary>
+		/// The centre line from the first to the last point of the sketch through the selected
+		/// polygons (joined into one), or null without such a line. The preview (final false) is
+		/// densified more coarsely than the line that is created.
+		/// </summary>
+		private DPolyline? GetCenterLine(DLine? sketchLine, bool final)
+		{
+			if (sketchLine == null || sketchLine.PointCount < 2 || selectedFeatures.Count == 0)
+			{
+				return null;
+			}
+			List<DMultiPolygon> polygons = selectedFeatures.Select(s => s.Item2.Geometry).OfType<DMultiPolygon>().ToList();
+			DMultiPolygon? union = polygons.Count == 1 ? polygons[0] : GeometryOperator.ComputeUnionCascaded(polygons);
+			DSinglePolygon? polygon = union?.Polygons.FirstOrDefault(p => p.IsInsideSimple(sketchLine.StartPoint)) ?? union?.Polygons.FirstOrDefault();
+			if (polygon == null)
+			{
+				return null;
+			}
+			double maxL = polygon.ExRing.Length / (final ? 1000 : 100);
+			DLine? line = QUARONEX.LibGo.Vector.Helpers.CenterLine.Create(polygon.ExRing, sketchLine.StartPoint, sketchLine.EndPoint, maxL);
+			return line == null ? null : DPolyline.Create(line);
+		}
+
 		public override void GetStatus(out bool licensed, out bool available, out bool visible, out bool enabled)
 		{
 			base.GetStatus(out licensed, out available, out visible, out enabled);

@@ -114,13 +114,13 @@ namespace QUARONEX.LibViewer.MapTools
                     // so one line never sets several features at once.
                     if (main.EditedFeatureLayer.SelectedFeatures.Count == 0)
                     {
-                        MessageBoxEx.Show(ResLibViewerStrings.No_features_selected_, Text, messageBoxIcon: MessageBoxExIcon.Warning);
+                        MessageBoxEx.Show(ResLibViewerStrings.No_features_selected_, Text, icon: MessageBoxExIcon.Warning);
                         return;
                     }
 
                     if (main.EditedFeatureLayer.SelectedFeatures.Count > 1)
                     {
-                        MessageBoxEx.Show(ResLibViewerStrings.Too_many_features_selected_, Text, messageBoxIcon: MessageBoxExIcon.Warning);
+                        MessageBoxEx.Show(ResLibViewerStrings.Too_many_features_selected_, Text, icon: MessageBoxExIcon.Warning);
                         return;
                     }
 

@@ -59,7 +59,7 @@ namespace QUARONEX.LibViewer.MapTools
             // spatial indexes and precision come from that constraint.
             if (l == null || c == null)
             {
-                MessageBoxEx.Show(ResLibViewerStrings.No_WorkLayer_found, ResLibGoStrings.Error, messageBoxIcon: MessageBoxExIcon.Error);
+                MessageBoxEx.Show(ResLibViewerStrings.No_WorkLayer_found, ResLibGoStrings.Error, icon: MessageBoxExIcon.Error);
                 return;
             }
             try
@@ -118,7 +118,7 @@ namespace QUARONEX.LibViewer.MapTools
                 }
                 else
                 {
-                    MessageBoxEx.Show(ResLibViewerStrings.Worklayer_not_closed, ResLibViewerStrings.Fill_WorkLayer, messageBoxIcon: MessageBoxExIcon.Information);
+                    MessageBoxEx.Show(ResLibViewerStrings.Worklayer_not_closed, ResLibViewerStrings.Fill_WorkLayer, icon: MessageBoxExIcon.Information);
                 }
             }
             catch (Exception ex)

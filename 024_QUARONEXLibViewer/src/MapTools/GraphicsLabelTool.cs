@@ -34,7 +34,7 @@ namespace QUARONEX.LibViewer.MapTools
         protected override void GeometrySketched(DGeometry geometry)
         {
             // A null result means the prompt was cancelled, and then no label is created.
-            string text = GuiHelpers.GetUserString(ResLibViewerStrings.Text);
+            string text = GuiHelpers.GetUserString(ResLibViewerStrings.Text, "");
             if (text != null)
             {
                 try

@@ -122,12 +122,12 @@ public sealed class RemoveInnerRingsByClickTool : BaseTool
                 {
                     MessageBoxEx.Show(
                         ResLibViewerStrings.No_selected_feature_has_an_inner_ring_at_the_position_, Text,
-                        MessageBoxExIcon.Information);
+                        icon: MessageBoxExIcon.Information);
                 }
                 else
                 {
                     MessageBoxEx.Show(ResLibViewerStrings.No_feature_has_an_inner_ring_at_the_position_, Text,
-                        MessageBoxExIcon.Information);
+                        icon: MessageBoxExIcon.Information);
                 }
             }
             else

@@ -71,7 +71,7 @@ public class ReshapeTool : BaseSketchTool
                 if (layer.SelectedFeatures.Count == 0)
                 {
                     MessageBoxEx.Show(ResLibViewerStrings.No_features_found, Text,
-                        MessageBoxExIcon.Warning);
+                        icon: MessageBoxExIcon.Warning);
                     return;
                 }
 
@@ -80,7 +80,7 @@ public class ReshapeTool : BaseSketchTool
                 if (layer.SelectedFeatures.Count > 1)
                 {
                     MessageBoxEx.Show(ResLibViewerStrings.Too_many_features_selected_, Text,
-                        MessageBoxExIcon.Warning);
+                        icon: MessageBoxExIcon.Warning);
                     return;
                 }
 
@@ -154,7 +154,7 @@ public class ReshapeTool : BaseSketchTool
         DLine? reshapeLine = geometry is DPolyline polyline ? polyline.Lines[0] : null;
         if (reshapeLine == null)
         {
-            MessageBoxEx.Show(ResLibViewerStrings.Edited_geometry_is_not_valid, Text, MessageBoxExIcon.Warning);
+            MessageBoxEx.Show(ResLibViewerStrings.Edited_geometry_is_not_valid, Text, icon: MessageBoxExIcon.Warning);
             return;
         }
 
@@ -162,7 +162,7 @@ public class ReshapeTool : BaseSketchTool
         var reshapedGeometry = selectedFeature.Geometry.ReshapeGeometry(layer!.ShapeType, reshapeLine);
         if (reshapedGeometry == null)
         {
-            MessageBoxEx.Show(ResLibViewerStrings.Edited_geometry_is_not_valid, Text, MessageBoxExIcon.Warning);
+            MessageBoxEx.Show(ResLibViewerStrings.Edited_geometry_is_not_valid, Text, icon: MessageBoxExIcon.Warning);
             return;
         }
 

@@ -3,6 +3,7 @@ using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.View3D.Help_BaseViewer;
 using QUARONEX.LibViewer.View3D.MapCommands;
+using QUARONEX.LibViewer.View3D.MapTools;
 using QUARONEX.LibViewer.View3D.MultiUser;
 using Microsoft.Extensions.Logging;
 using Vortice.Direct3D11;

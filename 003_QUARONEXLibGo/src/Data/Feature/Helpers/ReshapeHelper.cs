@@ -101,5 +101,90 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
             }
             return false;
         }
+
+        /// <summary>
+        /// The geometry with its first ring (polygon layers) or line (line layers) that reshapeLine
+        /// crosses at least twice reshaped by it; null when no part can be reshaped or the layer
+        /// holds neither polygons nor lines.
+        /// </summary>
+        public static DGeometry ReshapeGeometry(this DGeometry geometry, GeometryType shapeType, DLine reshapeLine)
+        {
+            if (geometry == null || reshapeLine == null)
+                return null;
+            if (shapeType == GeometryType.Polygon)
+            {
+                DMultiPolygon multiPolygon = geometry.ToMultiPolygon(false, false);
+                if (multiPolygon == null)
+                    return null;
+                for (int i = 0; i < multiPolygon.Polygons.Length; i++)
+                {
+                    DSinglePolygon polygon = multiPolygon.Polygons[i];
+                    DSinglePolygon reshaped = null;
+                    if (TryReshapeRing(polygon.ExRing, geometry.Precision, reshapeLine, out DRing exRing))
+                        reshaped = new DSinglePolygon(exRing, polygon.InRings);
+                    else
+                        for (int r = 0; r < polygon.InRings.Length && reshaped == null; r++)
+                            if (TryReshapeRing(polygon.InRings[r], geometry.Precision, reshapeLine, out DRing inRing))
+                                reshaped = new DSinglePolygon(polygon.ExRing, polygon.InRings.SetItem(r, inRing));
+                    if (reshaped != null)
+                        return new DMultiPolygon(multiPolygon.Polygons.SetItem(i, reshaped), multiPolygon.SpatRef, multiPolygon.IsZAware);
+                }
+            }
+            else if (shapeType == GeometryType.Polyline)
+            {
+                DPolyline polyline = geometry.ToPolyline(false, false);
+                if (polyline == null)
+                    return null;
+                for (int i = 0; i < polyline.Lines.Length; i++)
+                    if (TryReshapeLine(polyline.Lines[i], geometry.Precision, reshapeLine, out DLine line))
+                        return new DPolyline(polyline.Lines.SetItem(i, line), polyline.SpatRef, polyline.IsZAware);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Replaces the part of the line between the first and last crossings of reshapeLine with the
+        /// stretch of reshapeLine between them; false with fewer than two crossings.
+        /// </summary>
+        private static bool TryReshapeLine(DLine line, CoordinatePrecision precision, DLine reshapeLine, out DLine reshapedLine)
+        {
+            reshapedLine = null;
+            var spl1 = new SplitInfo(line);
+            var spl2 = new SplitInfo(reshapeLine);
+            SplitInfo.ComputeIntersections(spl1, spl2, false);
+            if (spl2.SplitCount < 2)
+                return false;
+            var sec1 = spl2.getSecInfo(0);
+            var sec2 = spl2.getSecInfo(spl2.SplitCount - 1);
+            DLine middle = reshapeLine.TryGetLineFromTo(sec1.idx, sec1.s, sec2.idx, sec2.s, false);
+            if (middle == null)
+                return false;
+            int? startIdx = line.getNearestSegment(middle.StartPoint, precision.PointsIdenticalTol, out _, out _, out double startFactor);
+            int? endIdx = line.getNearestSegment(middle.EndPoint, precision.PointsIdenticalTol, out _, out _, out double endFactor);
+            if (startIdx == null || endIdx == null)
+                return false;
+            // The middle runs along the line's direction; one crossing after the other reverses it.
+            if (startIdx.Value > endIdx.Value || (startIdx.Value == endIdx.Value && startFactor > endFactor))
+            {
+                middle = middle.CreateReversedLine();
+                (startIdx, endIdx, startFactor, endFactor) = (endIdx, startIdx, endFactor, startFactor);
+            }
+            DLine head = line.TryGetLineFromTo(0, 0, startIdx.Value, startFactor, false);
+            DLine tail = line.TryGetLineFromTo(endIdx.Value, endFactor, line.PointCount - 2, 1, false);
+            var builder = new DLineBuilder(line.SpatRef, line.IsZAware, line.PointCount + middle.PointCount);
+            if (head != null)
+            {
+                builder.AddRange(head.Points, head.PointHeights);
+                builder.RemoveAt(builder.PointCount - 1);
+            }
+            builder.AddRange(middle.Points, middle.PointHeights);
+            if (tail != null)
+            {
+                builder.RemoveAt(builder.PointCount - 1);
+                builder.AddRange(tail.Points, tail.PointHeights);
+            }
+            reshapedLine = builder.BuildLine();
+            return reshapedLine != null;
+        }
     }
 }
