@@ -8,6 +8,7 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
+using QUARONEX.LibViewer.Forms;
 
 namespace QUARONEX.LibViewer.MapCommands
 {

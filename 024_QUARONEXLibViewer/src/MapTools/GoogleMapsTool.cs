@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.WinForms.GoogleMaps;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Layer;
