@@ -157,6 +157,28 @@ namespace QUARONEX.LibGo.Vector
         }
 
         /// <summary>
+        /// True when the geometry holds more than one part.
+        /// </summary>
+        public bool IsMultiPart() => GeometryCount > 1;
+
+        /// <summary>
+        /// The parts, each as a single-part geometry of this geometry's kind (a polygon part as a
+        /// multipolygon, a line as a polyline).
+        /// </summary>
+        public IEnumerable<DGeometry> ExplodeMultiPart()
+        {
+            foreach (DGeometry part in EnumerateParts())
+            {
+                if (part is DSinglePolygon polygon)
+                    yield return new DMultiPolygon(polygon);
+                else if (part is DLine line && this is DPolyline)
+                    yield return new DPolyline(line);
+                else
+                    yield return part;
+            }
+        }
+
+        /// <summary>
         /// A sequential series of points describing the engineering extent of this geometry. A point is counted for every 3D-vertex in the geometry representation.
         /// </summary>
         public abstract IEnumerable<DVector2> AllPoints { get; }
@@ -464,7 +486,7 @@ namespace QUARONEX.LibGo.Vector
 
         public abstract void WriteWkbBytes(WriteBuffer writeBuffer, WkbStyle style, int srid);
 
-        public abstract DPoint ToPoint(bool multiSingleOnly, bool throwException);
+        public abstract DPoint ToPoint(bool multiSingleOnly = false, bool throwException = true);
 
         public abstract DMultiPoint ToMultiPoint(bool multiSingleOnly, bool throwException = false);
 
@@ -478,11 +500,11 @@ namespace QUARONEX.LibGo.Vector
 
         public abstract DMultiPolygon ToMultiPolygon(bool multiSingleOnly, bool throwException = false);
 
-        public abstract DEnvelope ToEnvelope(bool multiSingleOnly, bool throwException);
+        public abstract DEnvelope ToEnvelope(bool multiSingleOnly = false, bool throwException = true);
 
         public abstract DMultiPatch ToMultiPatch(bool multiSingleOnly, bool throwException);
 
-        public abstract DGeometryCollection ToGeometryCollection(bool multiSingleOnly, bool throwException);
+        public abstract DGeometryCollection ToGeometryCollection(bool multiSingleOnly = false, bool throwException = true);
 
         public static GeometryType GetGeometryType(Type geometryType)
         {

@@ -9,6 +9,7 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
+using WrappedLayerClassifiers = QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 
 namespace QUARONEX.LibViewer.FeatureEditConstraints
 {
@@ -31,7 +32,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             if (featureEdit?.GetType() == typeof(NoOverlapsAndOnlyWithinOtherEditConstraint))
             {
                 this.featureEdit = (NoOverlapsAndOnlyWithinOtherEditConstraint) featureEdit;
-                this.featureEdit.Initialize(packageMode: true);//otherLayer is needed here
+                this.featureEdit.Initialize(true);//otherLayer is needed here
                 // If the other layer cannot be resolved, otherLayer stays null. The text box then
                 // stays empty, and GetFeatureEdit throws until a layer is picked.
                 try

@@ -123,7 +123,7 @@ namespace QUARONEX.LibViewer.Layer
             Symbology.CreateSymbolWithColor(ColorHelpers.getRandomColor(), null, GetPrimarySymbologyParts(), false);
 
             // hollow fill for points and lines seems to be a sensible default. Feature types with hollow fill brush by default:
-            if (ShapeType == GeometryType.MultiPolyline || ShapeType == GeometryType.Polyline ||
+            if (ShapeType == GeometryType.Line || ShapeType == GeometryType.Polyline ||
                 ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint)
             {
                 Symbology.FillBrush = FillBrush.Hollow;
@@ -162,15 +162,15 @@ namespace QUARONEX.LibViewer.Layer
 
         protected virtual void InitPropBag()
         {
-            propbag.InitSymbologyPropertyBag(this, Symbology, symbPropType, Main.SymbolLists);
+            SymbologyPropertyBagHelpers.InitSymbologyPropertyBag(propbag, this, Symbology, symbPropType, Main.SymbolLists);
             propbag.addProperties(this, "General", new Attribute[] { new PropGridAttribute() }, false, false);
 
-            propbag[nameof(ShowLabel)].Category = "Labeling";
+            propbag[nameof(Symbology.ShowLabel)].Category = "Labeling";
             propbag[nameof(Labeling)].Category = "Labeling";
-            propbag[nameof(ShowLabel3D)].Category = "Labeling3D";
+            propbag[nameof(Symbology.ShowLabel3D)].Category = "Labeling3D";
             propbag[nameof(LabelPlacement3D)].Category = "Labeling3D";
             propbag[nameof(LabelExpression)].setAttribute(new FeatureLayerColumnsAttribute(this));
-            var rl = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.Off, PathDirectionComputationMode.ParallelWhenReversed, PathDirectionComputationMode.OnlyParallelStrokeWithoutName);
+            var rl = LocalizedEnums.Default.GetEnumLocalization<PathDirectionComputationMode>().GetRestrictedList(PathDirectionComputationMode.None, PathDirectionComputationMode.SimpleUpright, PathDirectionComputationMode.Simple);
             propbag[nameof(RotateLabelsMode)].setListConverter(rl);
 
             propbag[nameof(UniqueValueSymbols)].SetAttribute(new UniqueValueSymbolsComputerAttribute(this));
@@ -187,8 +187,8 @@ namespace QUARONEX.LibViewer.Layer
             }
             propbag[nameof(RendererType)].setListConverter(LocalizedEnums.Default.GetEnumLocalization<FeatureRendererType>().GetRestrictedList(renderertypes));
             var placementMods = new List<LabelPlacementMode>();
-            placementMods.Add(LabelPlacementMode.Normal);
-            if (ShapeType.ToDimension() >= 2) placementMods.Add(LabelPlacementMode.FitPolygon);
+            placementMods.Add(LabelPlacementMode.Default);
+            if (ShapeType.ToDimension() >= 2) placementMods.Add(LabelPlacementMode.RotatedInsidePolygon);
             if (ShapeType.ToDimension() >= 1) placementMods.Add(LabelPlacementMode.AlongLines);
             propbag[nameof(LabelPlacementMode)].setListConverter(LocalizedEnums.Default.GetEnumLocalization<LabelPlacementMode>().GetRestrictedList(placementMods));
             propbag[nameof(VectorLine)].SetAttribute(new SymbologyListsAttribute(Main.SymbolLists));
@@ -264,6 +264,8 @@ namespace QUARONEX.LibViewer.Layer
             {
                 get { return Layer.GetFeatureGeometry(Feat); }
             }
+
+            public DBoundingBox WorldBBox => Geometry?.GetBoundingBox() ?? DBoundingBox.Empty;
 
             public readonly object this[IFeatureColumn column]
             {
@@ -480,7 +482,7 @@ namespace QUARONEX.LibViewer.Layer
                     return true;
             }
 
-            if (AdditionalScaling != AdditionalScalingType.NoScaling)
+            if (AdditionalScaling != AdditionalScalingType.Off)
             {
                 var expr = additionalScalingField.GetExpression();
                 if (expr != null && expr.ReferencesColumn(dataColumn))
@@ -1021,7 +1023,7 @@ namespace QUARONEX.LibViewer.Layer
                                 // FitPolygon placement is passed as a flag. Any other mode uses
                                 // normal placement, including the alignment chosen per feature
                                 // type in the constructor.
-                                labelManager.TryAddLabel(geom, OneLabelPerFeature, true, true, AllowLabelShifting, LabelPlacementMode == LabelPlacementMode.FitPolygon, FitInsidePolygonMode, text, sym.Labeling, dpifactor, transparency);
+                                labelManager.TryAddLabel(geom, OneLabelPerFeature, true, true, AllowLabelShifting, LabelPlacementMode == LabelPlacementMode.RotatedInsidePolygon, FitInsidePolygonMode, text, sym.Labeling, dpifactor, transparency);
                             }
                         }
                     }
@@ -1366,7 +1368,7 @@ namespace QUARONEX.LibViewer.Layer
             // Alt while double-clicking a point layer edits the map symbol part directly.
             if (symbPropType == SymbologyPropertyType.PointMapSymbol && CurrentKeyState.IsAltPressed())
             {
-                symbolPart = interact3D ? SymbologyPart.PointMapSymbol3D : SymbologyPart.PointMapSymbol;
+                symbolPart = interact3D ? SymbologyPart.PointSymbol3D : SymbologyPart.PointSymbol;
             }
             else
             {
@@ -1401,12 +1403,11 @@ namespace QUARONEX.LibViewer.Layer
             switch (ShapeType)
             {
                 case GeometryType.Polygon:
-                case GeometryType.MultiPolygon:
                     bitmap = Symbology.GetPolygonIcon(cacheInstance);
                     break;
                 case GeometryType.Polyline:
-                case GeometryType.MultiPolyline:
-                case GeometryType.Geometry:
+                case GeometryType.Line:
+                case GeometryType.GeometryCollection:
                     bitmap = Symbology.GetPolylineIcon(cacheInstance);
                     break;
                 case GeometryType.Point:
@@ -1489,13 +1490,13 @@ namespace QUARONEX.LibViewer.Layer
                 }
 
                 var ml = MapRefresh.DelayedDrawing | UsedDrawPhases;
-                if (spec == null || spec.Name == nameof(ShowLabel))
+                if (spec == null || spec.Name == nameof(Symbology.ShowLabel))
                     ml |= MapRefresh.Labels;
                 RefreshMapsIfNeeded(ml);
                 setLayerIcon();
                 // Legend icons depend on symbol scale, so class sub-layers are rebuilt when it
                 // changes.
-                if (spec != null && spec.Name == nameof(SymbolScale))
+                if (spec != null && spec.Name == nameof(Symbology.SymbolScale))
                 {
                     if (rendererType == FeatureRendererType.ClassBreaks || rendererType == FeatureRendererType.UniqueValue)
                         ReCreateSubLayers();
@@ -1532,7 +1533,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 SymbologyPropertyBagHelpers.UpdatePropertyVisibility(propbag, symbPropType, UseSymbology3D, part);
 
-                propbag[nameof(Transparency)].Browsable = false;
+                propbag[nameof(Symbology.Transparency)].Browsable = false;
                 bool alwaysBrowsable = symbPropType != SymbologyPropertyType.NoSymbologyProperty;
                 propbag[nameof(RendererType)].Browsable = alwaysBrowsable;
                 propbag[nameof(LayerTransparency)].Browsable = alwaysBrowsable;
@@ -1542,7 +1543,7 @@ namespace QUARONEX.LibViewer.Layer
                 propbag[nameof(MaxScale)].Browsable = alwaysBrowsable && UseScaleRange;
 
                 propbag[nameof(AdditionalRotation)].Browsable = alwaysBrowsable && (ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint);
-                propbag[nameof(AdditionalScaling)].Browsable = alwaysBrowsable && (ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint || ShapeType == GeometryType.Polyline || ShapeType == GeometryType.MultiPolyline);
+                propbag[nameof(AdditionalScaling)].Browsable = alwaysBrowsable && (ShapeType == GeometryType.Point || ShapeType == GeometryType.MultiPoint || ShapeType == GeometryType.Polyline || ShapeType == GeometryType.Line);
 
                 bool l2d = alwaysBrowsable && Symbology.ShowLabel;
                 bool l3d = alwaysBrowsable && UseSymbology3D && Symbology.ShowLabel3D;
@@ -1568,7 +1569,7 @@ namespace QUARONEX.LibViewer.Layer
                 propbag[nameof(ClassBreakSymbols)].Browsable = alwaysBrowsable && rendererType == FeatureRendererType.ClassBreaks && !string.IsNullOrEmpty(classBreakRendererField);
 
                 propbag[nameof(AdditionalRotationField)].Browsable = alwaysBrowsable && AdditionalRotation;
-                propbag[nameof(AdditionalScalingField)].Browsable = alwaysBrowsable && AdditionalScaling != AdditionalScalingType.NoScaling;
+                propbag[nameof(AdditionalScalingField)].Browsable = alwaysBrowsable && AdditionalScaling != AdditionalScalingType.Off;
 
                 propbag[nameof(ShiftVectorXField)].Browsable = propbag[nameof(ShiftVectorYField)].Browsable = alwaysBrowsable && rendererType == FeatureRendererType.ShiftVector;
                 propbag[nameof(EllipseXAxisField)].Browsable = propbag[nameof(EllipseYAxisField)].Browsable = propbag[nameof(EllipseRotationField)].Browsable = alwaysBrowsable && rendererType == FeatureRendererType.Ellipse;
@@ -1588,16 +1589,16 @@ namespace QUARONEX.LibViewer.Layer
                     propbag[nameof(FillBrush)].Description = ResLayerProperties.Other_FillBrush_Description;
                     propbag[nameof(PointSymbol)].DisplayName = ResLayerProperties.Other_PointSymbol_DisplayName;
                     propbag[nameof(PointSymbol)].Description = ResLayerProperties.Other_PointSymbol_Description;
-                    propbag[nameof(LinePen)].DisplayName = ResLayerProperties.Other_LinePen_DisplayName;
-                    propbag[nameof(LinePen)].Description = ResLayerProperties.Other_LinePen_Description;
+                    propbag[nameof(Symbology.LinePen)].DisplayName = ResLayerProperties.Other_LinePen_DisplayName;
+                    propbag[nameof(Symbology.LinePen)].Description = ResLayerProperties.Other_LinePen_Description;
                     propbag[nameof(PointSymbol3D)].DisplayName = ResLayerProperties.Other_PointSymbol3D_DisplayName;
                     propbag[nameof(PointSymbol3D)].Description = ResLayerProperties.Other_PointSymbol3D_Description;
                     propbag[nameof(LineSymbol3D)].DisplayName = ResLayerProperties.Other_LineSymbol3D_DisplayName;
                     propbag[nameof(LineSymbol3D)].Description = ResLayerProperties.Other_LineSymbol3D_Description;
-                    propbag[nameof(TopMaterial3D)].DisplayName = ResLayerProperties.Other_TopMaterial3D_DisplayName;
-                    propbag[nameof(TopMaterial3D)].Description = ResLayerProperties.Other_TopMaterial3D_Description;
-                    propbag[nameof(SideMaterial3D)].DisplayName = ResLayerProperties.Other_SideMaterial3D_DisplayName;
-                    propbag[nameof(SideMaterial3D)].Description = ResLayerProperties.Other_SideMaterial3D_Description;
+                    propbag[nameof(Symbology.TopMaterial3D)].DisplayName = ResLayerProperties.Other_TopMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.TopMaterial3D)].Description = ResLayerProperties.Other_TopMaterial3D_Description;
+                    propbag[nameof(Symbology.SideMaterial3D)].DisplayName = ResLayerProperties.Other_SideMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.SideMaterial3D)].Description = ResLayerProperties.Other_SideMaterial3D_Description;
                     if (LabelPerClass)
                     {
                         propbag[nameof(Labeling)].DisplayName = ResLayerProperties.Other_Labeling_DisplayName;
@@ -1619,18 +1620,18 @@ namespace QUARONEX.LibViewer.Layer
                     propbag[nameof(FillBrush)].Description = ResLayerProperties.FillBrush_Description;
                     propbag[nameof(PointSymbol)].DisplayName = ResLayerProperties.PointSymbol_DisplayName;
                     propbag[nameof(PointSymbol)].Description = ResLayerProperties.PointSymbol_Description;
-                    propbag[nameof(LinePen)].DisplayName = ResLayerProperties.LinePen_DisplayName;
-                    propbag[nameof(LinePen)].Description = ResLayerProperties.LinePen_Description;
+                    propbag[nameof(Symbology.LinePen)].DisplayName = ResLayerProperties.LinePen_DisplayName;
+                    propbag[nameof(Symbology.LinePen)].Description = ResLayerProperties.LinePen_Description;
                     propbag[nameof(Labeling)].DisplayName = ResLayerProperties.Labeling_DisplayName;
                     propbag[nameof(Labeling)].Description = ResLayerProperties.Labeling_Description;
                     propbag[nameof(PointSymbol3D)].DisplayName = ResLayerProperties.PointSymbol3D_DisplayName;
                     propbag[nameof(PointSymbol3D)].Description = ResLayerProperties.PointSymbol3D_Description;
                     propbag[nameof(LineSymbol3D)].DisplayName = ResLayerProperties.LineSymbol3D_DisplayName;
                     propbag[nameof(LineSymbol3D)].Description = ResLayerProperties.LineSymbol3D_Description;
-                    propbag[nameof(TopMaterial3D)].DisplayName = ResLayerProperties.TopMaterial3D_DisplayName;
-                    propbag[nameof(TopMaterial3D)].Description = ResLayerProperties.TopMaterial3D_Description;
-                    propbag[nameof(SideMaterial3D)].DisplayName = ResLayerProperties.SideMaterial3D_DisplayName;
-                    propbag[nameof(SideMaterial3D)].Description = ResLayerProperties.SideMaterial3D_Description;
+                    propbag[nameof(Symbology.TopMaterial3D)].DisplayName = ResLayerProperties.TopMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.TopMaterial3D)].Description = ResLayerProperties.TopMaterial3D_Description;
+                    propbag[nameof(Symbology.SideMaterial3D)].DisplayName = ResLayerProperties.SideMaterial3D_DisplayName;
+                    propbag[nameof(Symbology.SideMaterial3D)].Description = ResLayerProperties.SideMaterial3D_Description;
                     propbag[nameof(LabelPlacement3D)].DisplayName = ResLayerProperties.LabelPlacement3D_DisplayName;
                     propbag[nameof(LabelPlacement3D)].Description = ResLayerProperties.LabelPlacement3D_Description;
                 }
@@ -2246,7 +2247,7 @@ namespace QUARONEX.LibViewer.Layer
             {
                 // Placement modes that need more dimensions than the geometry has are ignored.
                 // FitPolygon needs areas, AlongLines needs lines or areas.
-                if ((value == LabelPlacementMode.FitPolygon && ShapeType.ToDimension() < 2) || (value == LabelPlacementMode.AlongLines && ShapeType.ToDimension() < 1))
+                if ((value == LabelPlacementMode.RotatedInsidePolygon && ShapeType.ToDimension() < 2) || (value == LabelPlacementMode.AlongLines && ShapeType.ToDimension() < 1))
                     return;
                 labelPlacementMode = value;
             }
@@ -2260,7 +2261,7 @@ namespace QUARONEX.LibViewer.Layer
         public bool DrawLabelsAlongLines
         {
             get { return labelPlacementMode == LabelPlacementMode.AlongLines; }
-            set { labelPlacementMode = value ? LabelPlacementMode.AlongLines : LabelPlacementMode.Normal; }
+            set { labelPlacementMode = value ? LabelPlacementMode.AlongLines : LabelPlacementMode.Default; }
         }
 
         [PropGrid]
@@ -2270,9 +2271,9 @@ namespace QUARONEX.LibViewer.Layer
         [Obsolete("Old Property")]
         public bool TryFitLabelIntoPolygon
         {
-            get { return labelPlacementMode == LabelPlacementMode.FitPolygon; }
+            get { return labelPlacementMode == LabelPlacementMode.RotatedInsidePolygon; }
             // Setting false leaves the current mode untouched. Only true changes it.
-            set { if (value) labelPlacementMode = LabelPlacementMode.FitPolygon; }
+            set { if (value) labelPlacementMode = LabelPlacementMode.RotatedInsidePolygon; }
         }
 
         [PropGrid]
@@ -2282,8 +2283,8 @@ namespace QUARONEX.LibViewer.Layer
         [Obsolete("Old Property")]
         public bool TryFitLabelIntoPolygonOnlyIfWithin
         {
-            get { return (FitInsidePolygonMode & FitLabelMode.OnlyIfWithinPolygon) != 0; }
-            set { FitInsidePolygonMode = value ? FitLabelMode.OnlyIfWithinPolygon : FitLabelMode.Normal; }
+            get { return (FitInsidePolygonMode & FitLabelMode.CheckContainment) != 0; }
+            set { FitInsidePolygonMode = value ? FitLabelMode.CheckContainment : FitLabelMode.Off; }
         }
 
         /// <summary>The distance between a point/label</summary>
@@ -2299,7 +2300,7 @@ namespace QUARONEX.LibViewer.Layer
 
         [PropGrid]
         [Category("Labeling")]
-        public PathDirectionComputationMode RotateLabelsMode { get; set; } = PathDirectionComputationMode.ParallelWhenReversed;
+        public PathDirectionComputationMode RotateLabelsMode { get; set; } = PathDirectionComputationMode.SimpleUpright;
 
         [PropGrid]
         [Category("Labeling")]
@@ -2307,7 +2308,7 @@ namespace QUARONEX.LibViewer.Layer
 
         [PropGrid]
         [Category("Labeling")]
-        public FitLabelMode FitInsidePolygonMode { get; set; } = FitLabelMode.OnlyIfWithinPolygon;
+        public FitLabelMode FitInsidePolygonMode { get; set; } = FitLabelMode.CheckContainment;
 
         [PropGrid]
         [Category("Labeling")]

@@ -101,7 +101,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 		{
 			return ShapeType switch
 			{
-				GeometryType.Point or GeometryType.LineString or GeometryType.Polygon or GeometryType.MultiPolygon => true, 
+				GeometryType.Point or GeometryType.Polyline or GeometryType.Polygon or GeometryType.MultiPolygon => true, 
 				_ => false, 
 			};
 		}
@@ -181,17 +181,17 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 
 	public override IEnumerable<SymbologyPart> GetClassBreakSymbologyParts()
 	{
-		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.NoDrawing, DrawLinesMode > DrawSymbolMode.NoDrawing, ZValueModeExtrusion > ExtrusionHeightMode.NoHeight, ExtrusionWidthMode != 0);
+		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.Off, DrawLinesMode > DrawSymbolMode.Off, ZValueModeExtrusion > ExtrusionHeightMode.Off, ExtrusionWidthMode != 0);
 	}
 
 	public override IEnumerable<SymbologyPart> GetUniqueValueSymbologyParts()
 	{
-		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.NoDrawing, DrawLinesMode > DrawSymbolMode.NoDrawing, ZValueModeExtrusion > ExtrusionHeightMode.NoHeight, ExtrusionWidthMode != 0);
+		return Symbology.GetSymbologyParts(symbPropType, LabelPerClass && Symbology.ShowLabel, UseSymbology3D, LabelPerClass && Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.Off, DrawLinesMode > DrawSymbolMode.Off, ZValueModeExtrusion > ExtrusionHeightMode.Off, ExtrusionWidthMode != 0);
 	}
 
 	public override IEnumerable<SymbologyPart> GetSymbologyParts()
 	{
-		return Symbology.GetSymbologyParts(symbPropType, Symbology.ShowLabel, UseSymbology3D, Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.NoDrawing, DrawLinesMode > DrawSymbolMode.NoDrawing, ZValueModeExtrusion > ExtrusionHeightMode.NoHeight, ExtrusionWidthMode != 0);
+		return Symbology.GetSymbologyParts(symbPropType, Symbology.ShowLabel, UseSymbology3D, Symbology.ShowLabel3D, DrawPointsMode > DrawSymbolMode.Off, DrawLinesMode > DrawSymbolMode.Off, ZValueModeExtrusion > ExtrusionHeightMode.Off, ExtrusionWidthMode != 0);
 	}
 
 	protected FeatureTable featureTable => featureTableUsage?.Resource;
@@ -308,7 +308,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 					{
 						if (definitionQuery.IsExpression)
 						{
-							GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn> expression = GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn>.CreateExpression(definitionQuery.WhereClause, this, tryEvaluateNow: true);
+							GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn> expression = GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn>.CreateExpression(definitionQuery.WhereClause, this, true);
 							Func<FeatureRow, bool> prevFunc = filterFunc;
 							if (prevFunc != null)
 							{
