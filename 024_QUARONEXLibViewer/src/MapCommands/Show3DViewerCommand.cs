@@ -14,7 +14,7 @@ namespace QUARONEX.LibViewer.MapCommands;
 /// </summary>
 public class RelevantFor3DViewerExtent : Helpers.ILayerCheckStateProvider
 {
-   public static Extent GetRelevantMapExtent(MapViewerManager main, bool useActiveMapControlExtent)
+   public static Extent GetRelevantMapExtent(MapViewerManager main, bool useActiveMapControlExtent = false)
    {
       MapControl? mc = main.GetActiveOrFirstLinkedMapControl() ?? main.GetActiveOrFirstMapControl();
 

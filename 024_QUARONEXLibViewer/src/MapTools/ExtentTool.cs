@@ -26,7 +26,7 @@ namespace QUARONEX.LibViewer.MapTools
         public ExtentTool(MapViewerManager _main,
           ToolStripItem _button,
           ToolStripMenuItem _menuItem, SnappingOption allowVertexSnap, SnappingOption allowEdgeSnap, SnappingOption allowHelpLineSnap, Symbology rectangelElementSymbology,
-          bool? overrideShowMeasurement)
+          bool? overrideShowMeasurement = null)
           : base(_main, null, null, false, _button, _menuItem, true, 5, allowVertexSnap, allowEdgeSnap, allowHelpLineSnap, rectangelElementSymbology,
             overrideShowMeasurement, false)
         {

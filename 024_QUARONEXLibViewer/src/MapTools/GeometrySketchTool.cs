@@ -25,8 +25,8 @@ namespace QUARONEX.LibViewer.MapTools
         public event GeometrySketchedEventHandler GeometrySketchedEvent;
 
         public GeometrySketchTool(MapViewerManager _main, ToolStripItem _button, ToolStripMenuItem _menuItem,
-            bool alsoWorksIn3D, GeometryType shapeType, bool zAware, bool sketchZAware, bool useFilledPolygon,
-            SnappingOption allowVertexSnap, SnappingOption allowEdgeSnap, SnappingOption allowHelpLineSnap, bool? overrideShowMeasurement, bool? overrideSetHeightsToDem = null) :
+            bool alsoWorksIn3D, GeometryType shapeType, bool zAware = false, bool sketchZAware = false, bool useFilledPolygon = false,
+            SnappingOption allowVertexSnap = SnappingOption.Always, SnappingOption allowEdgeSnap = SnappingOption.Always, SnappingOption allowHelpLineSnap = SnappingOption.OnlyWhenShiftPressed, bool? overrideShowMeasurement = null, bool? overrideSetHeightsToDem = null) :
             base(_main, null, null, false, _button, _menuItem, alsoWorksIn3D, shapeType, zAware, sketchZAware, useFilledPolygon, allowVertexSnap, allowEdgeSnap, allowHelpLineSnap, overrideShowMeasurement)
         {
             this.overrideSetHeightsToDem = overrideSetHeightsToDem;
