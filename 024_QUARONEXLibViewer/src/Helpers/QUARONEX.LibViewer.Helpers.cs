@@ -418,6 +418,58 @@ public class CachedWorkLayer
 			this.WorkLayerContraint = null;
 		}
 	}
+
+	/// <summary>
+	/// The work layer of the traceable lines in the map extent (and the additional geometries),
+	/// split where they cross, so routes can be traced along them. It is reused while the manager,
+	/// extent, check states and line count stay the same and no additional geometries are given.
+	/// Null (lineCount giving the count found) when there are more than maxLineCount lines.
+	/// </summary>
+	public BaseWorkLayerEditConstraint? GetWorkLayer(MapViewerManager main, QUARONEX.LibGo.Drawing.Vector.DrawMapInfo mapInfo, ILayerCheckStateProvider checkStates, List<DGeometry>? additionalTraceGeometries, int maxLineCount, out int lineCount)
+	{
+		List<DPolyline> lines = new List<DPolyline>();
+		main.RootLayer.AddTraceLines(checkStates, mapInfo, lines);
+		if (additionalTraceGeometries != null)
+		{
+			foreach (DGeometry geometry in additionalTraceGeometries)
+			{
+				DPolyline? polyline = geometry?.ToPolyline(false, false);
+				if (polyline != null)
+				{
+					lines.Add(polyline);
+				}
+			}
+		}
+		lineCount = 0;
+		foreach (DPolyline line in lines)
+		{
+			lineCount += line.Lines.Length;
+		}
+		if (lineCount > maxLineCount)
+		{
+			return null;
+		}
+		if (this.main == main && this.Extent == mapInfo.Extent && this.CheckStates == checkStates && this.lineCount == lineCount
+			&& additionalTraceGeometries == null && this.WorkLayerContraint != null)
+		{
+			return this.WorkLayerContraint;
+		}
+
+		this.Clear();
+		bool zAware = lines.Exists(l => l.IsZAware);
+		FeatureTable featureTable = new TempFeatureTableLoader(GeometryType.Polyline, zAware, main.SpatialReference).OpenExisting(ProcessInfo.NoDialog);
+		featureTable.StartEditing();
+		BaseWorkLayerEditConstraint workLayer = new BaseWorkLayerEditConstraint(featureTable);
+		workLayer.FillLines(ProcessInfo.NoDialog, lines, true);
+
+		this.main = main;
+		this.Extent = mapInfo.Extent;
+		this.CheckStates = checkStates;
+		this.lineCount = lineCount;
+		this.FeatureTable = featureTable;
+		this.WorkLayerContraint = workLayer;
+		return workLayer;
+	}
 }
 /// <summary>
 /// Owns the graphic elements that show vertex, line and intersection snaps, the snap hint label and
