@@ -7,7 +7,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
     /// combined with OR.
     /// </summary>
     [Flags]
-    public enum TextureFlags : ushort
+    public enum TextureFlags : uint
     {
         Nothing = 0x0,
         ForceSRGB = 0x1,
@@ -19,6 +19,20 @@ namespace QUARONEX.LibGo.Data.DirectXTex
         UseDirectComputeBC7 = 0x40,
         QuickCompress = 0x80,
         DitherCompression = 0x100,
-        SrgbInCompression = 0x200
+        SrgbInCompression = 0x200,
+        /// <summary>The texture is created with unordered access, so compute shaders may write it.</summary>
+        AllowUnorderedAccess = 0x400,
+        /// <summary>The texture is created shareable with other devices (D3D11 misc flag SHARED).</summary>
+        Shared = 0x800,
+        /// <summary>The alpha of the source is straight and must not be treated as premultiplied.</summary>
+        ForceNonPreMultipliedAlpha = 0x1000,
+        /// <summary>The alpha of the source is straight and is premultiplied on load.</summary>
+        PremultiplyAlpha = 0x2000,
+        /// <summary>The rows of the source are stored bottom-up and are flipped on load.</summary>
+        FlipY = 0x4000,
+        /// <summary>The source is converted to 8-bit RGBA on load, whatever its own format.</summary>
+        ForceRGBA = 0x8000,
+        /// <summary>The alpha of the source is not used; the texture is opaque.</summary>
+        IgnoreAlpha = 0x10000
     }
 }

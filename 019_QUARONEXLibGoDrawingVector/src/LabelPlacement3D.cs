@@ -130,7 +130,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             float factor = dpi / 96f;
             var point = new PointF(rectangle.X + rectangle.Width / 2f, rectangle.Y + rectangle.Height * 0.75f);
             bool showIcon = Type is LabelType.Icon or LabelType.IconAndText && pointSymbol != null;
-            bool showText = Type is LabelType.Text or LabelType.IconAndText && labeling != null && !labeling.IsEmpty;
+            bool showText = Type is LabelType.Text or LabelType.IconAndText or LabelType.VariableText or LabelType.Shaded or LabelType.AtLine or LabelType.AtPolygon && labeling != null && !labeling.IsEmpty;
 
             float offset = Math.Min(OffsetPixel * factor, rectangle.Height / 2f);
             float side = Alignment switch { HorizontalAlignment.Left => -1, HorizontalAlignment.Right => 1, _ => 0 };
@@ -160,6 +160,19 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 var iconRect = new Rectangle((int)(point.X - iconSize / 2f), (int)(point.Y - iconSize / 2f), iconSize, iconSize);
                 pointSymbol.DrawPreview(cacheInstance, graphics, iconRect, dpi, transparency, centerAndScale);
             }
+        }
+
+        /// <summary>
+        /// The sign of the offset in its unit: 1 above, -1 below, 0 without offset.
+        /// </summary>
+        public int GetOffsetSign()
+        {
+            return Math.Sign(OffsetUnit switch
+            {
+                SizeUnit.Meter => OffsetMeter,
+                SizeUnit.Scene => OffsetScene,
+                _ => OffsetPixel
+            });
         }
 
         public override string ToString()

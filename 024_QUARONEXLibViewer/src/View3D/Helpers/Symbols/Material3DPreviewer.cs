@@ -118,6 +118,78 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
         model.DisposeResources();
     }
 
+    /// <summary>
+    /// Draws the preview model of the material into the render output, seen from the material's
+    /// preview azimuth and elevation at one diagonal of the model's box from its center.
+    /// </summary>
+    public void RenderPreview(ID3D11DeviceContext context, Material3D material, Model model, bool showSky)
+    {
+        DBoundingBox dBox = model.BBox;
+        Vortice.Mathematics.BoundingBox bBox = dBox.ToFloat();
+        float diag = (bBox.Max - bBox.Min).Length();
+
+        view.Transform.SetSceneBBox(dBox, dBox, false, 1f);
+
+        // Elevation tilts about X first, then azimuth turns about Z, as in the line previewer.
+        Matrix4x4 matrix = Matrix4x4.CreateRotationX(GeometryHelpers.DegreeToRadian(material.PreviewElevation)) * Matrix4x4.CreateRotationZ(GeometryHelpers.DegreeToRadian(-material.PreviewAzimuth));
+
+        view.vLook = Vector3.TransformNormal(new Vector3(0.0f, 1.0f, 0.0f), matrix);
+        view.vUp = Vector3.TransformNormal(new Vector3(0.0f, 0.0f, 1.0f), matrix);
+        view.vRight = Vector3.TransformNormal(new Vector3(1.0f, 0.0f, 0.0f), matrix);
+        view.vEye = QUARONEX.LibViewer.View3D.Mathematics.BoundingBoxEx.GetCenter(bBox) + (diag * view.vLook);
+        view.vHead = view.vEye;
+
+        CombinedRenderTarget frameRenderTarget = renderOutput.BeginFrameDefault(context);
+
+        view.SetRenderTarget(frameRenderTarget);
+        view.RenderTarget.ClearRenderTarget(context, Color4Ex.Transparent4);
+        // Reversed depth: cleared to 0.
+        view.RenderTarget.ClearDepthStencil(context, DepthStencilClearFlags.Depth | DepthStencilClearFlags.Stencil, 0, 0);
+        view.RenderOptions.CheckSkySettings();
+
+        try
+        {
+            view.initViewport(ViewportMode.only3D, renderOutput.RenderTargetWidth, renderOutput.RenderTargetHeight, 0, 0, 0.05f * diag, 3 * diag, -1);
+            view.setActive(context, null, null);
+
+            content.SharedShaderParameters.PixelShaderSkyBoxTexture.SetResource(context, view.RenderOptions.SkyTextureView);
+
+            if (showSky)
+            {
+                context.OMSetDepthStencilState(content.DisabledDepthState, 0);
+                try
+                {
+                    content.EffectSkyDome.DrawSkyBox(view, context);
+                }
+                finally
+                {
+                    context.OMSetDepthStencilState(content.EnabledDepthState, 0);
+                }
+            }
+
+            content.SharedShaderParameters.PixelShaderBrdfLutTexture.SetResource(context, content.BrdfLutTexture);
+
+            try
+            {
+                model.Draw(view, context, view.EffectMode, in QUARONEX.LibViewer.View3D.Effects.InstanceMatrix.Identity);
+                view.FinishRendering(SymbolCacheInstance.DefaultSymbolCacheInstance, context);
+            }
+            catch
+            {
+                view.ClearCollectedObjects();
+                throw;
+            }
+            finally
+            {
+                content.SharedShaderParameters.PixelShaderSkyBoxTexture.SetResource(context, null);
+            }
+        }
+        finally
+        {
+            view.SetRenderTarget(null);
+        }
+    }
+
     public void SaveToBitmap(ID3D11DeviceContext context, ref Bitmap bitmap)
     {
         if (bitmap == null || bitmap.Width != renderOutput.RenderTargetWidth || bitmap.Height != renderOutput.RenderTargetHeight)
@@ -193,7 +265,7 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
                     // aspect, e.g. ScaleObjectY 1, width 4, ratio 2 gives 2.
                     planeHeight = (materialSettings.ScaleObjectY * planeWidth) / imgRatio;
                 }
-                else if (materialSettings.ScaleUnitY == TextureScaleUnit.Image)
+                else if (materialSettings.ScaleUnitY == TextureScaleUnit.KeepAspectRatio)
                 {
                     planeHeight = planeWidth / imgRatio;
                 }
@@ -213,13 +285,13 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
                     planeWidth = (materialSettings.ScaleObjectX * 100);
                     planeHeight = (materialSettings.ScaleObjectY * 100) / imgRatio;
                 }
-                else if (materialSettings.ScaleUnitY == TextureScaleUnit.Image)
+                else if (materialSettings.ScaleUnitY == TextureScaleUnit.KeepAspectRatio)
                 {
                     planeWidth = 100;
                     planeHeight = planeWidth / imgRatio;
                 }
             }
-            else if (materialSettings.ScaleUnitX == TextureScaleUnit.Image)
+            else if (materialSettings.ScaleUnitX == TextureScaleUnit.KeepAspectRatio)
             {
                 if (materialSettings.ScaleUnitY == TextureScaleUnit.Meter)
                 {
@@ -233,7 +305,7 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
                     planeHeight = 100;
                     planeWidth = planeHeight * imgRatio;
                 }
-                else if (materialSettings.ScaleUnitY == TextureScaleUnit.Image)
+                else if (materialSettings.ScaleUnitY == TextureScaleUnit.KeepAspectRatio)
                 {
                     planeHeight = 100;
                     planeWidth = planeHeight * imgRatio;
@@ -273,9 +345,9 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
         // Tangents are always computed but only attached when a normal texture exists.
         materialSettings.ComputeTangents(normals, upVec, planeRotationRad, tangents);
 
-        var positionAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, vertices), ModelSemantic.Position);
+        var positionAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, vertices, Format.R32G32B32_Float), ModelSemantic.Position);
 
-        var normalAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, normals), ModelSemantic.Normal);
+        var normalAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, normals, Format.R32G32B32_Float), ModelSemantic.Normal);
 
         ModelPrimitivesAttribute textureCoordinates = null;
 
@@ -289,14 +361,14 @@ public sealed partial class Material3DPreviewer : IMaterial3DPreviewer, IDisposa
             // in.
             materialSettings.ComputeTexCoords(vertices, v => v.ToVector2(), planeRotationRad, imgRatio, texCoords);
 
-            textureCoordinates = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, texCoords), ModelSemantic.TexCoord);
+            textureCoordinates = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, texCoords, Format.R32G32_Float), ModelSemantic.TexCoord);
         }
 
         ModelPrimitivesAttribute tangentsAttr = null;
 
         if (modelMaterial.NormalTexture is not null)
         {
-            tangentsAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, tangents), ModelSemantic.Tangent);
+            tangentsAttr = new ModelPrimitivesAttribute(ModelAccessor.CreateFromManaged(modelData, tangents, Format.R32G32B32A32_Float), ModelSemantic.Tangent);
         }
 
         var meshPart = new ModelPrimitives(PrimitiveType.TriangleStrip,
