@@ -598,6 +598,11 @@ public enum RendererFlag
     /// </summary>
     ConvertTextToGraphics = 512,
 
+    /// <summary>
+    ///   The target keeps a transparent background, so what is drawn can be laid over other images.
+    /// </summary>
+    BackgroundTransparent = 1024,
+
     // names callers use
     None = Default,
     DisableSymbolCaching = DoNotCache,

@@ -977,6 +977,122 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
     }
 
     /// <summary>
+    /// Brings MapImage up to date with the pending refresh requests. The layers are drawn into four
+    /// cached images (background, foreground, labels, selections) and only those the request
+    /// touches are redrawn; the height buffer is filled when heights or shading need it, and the
+    /// hill shading is rebuilt on post-processing. The composition puts background colour,
+    /// background, shading, foreground, labels, selections and the coordinate grid together.
+    /// A new control size redraws everything.
+    /// </summary>
+    private void drawMap()
+    {
+        DrawMapInfo mapInfo = MapInfo;
+        int width = Math.Max(1, mapInfo.Width), height = Math.Max(1, mapInfo.Height);
+        MapRefresh refresh = nextMapRefresh & ~MapRefresh.DelayedDrawing;
+        if (MapImage.Width != width || MapImage.Height != height)
+        {
+            refresh |= MapRefresh.MapExtent;
+            foreach (RenderingTarget old in new[] { bgBitmap, fgBitmap, lbBitmap, slBitmap, MapImage })
+            {
+                old.Dispose();
+            }
+            bgBitmap = Main.RenderingCore.CreateRenderingTarget(width, height, mapInfo.DPI, PixelFormat.Format32bppPArgb, false);
+            fgBitmap = Main.RenderingCore.CreateRenderingTarget(width, height, mapInfo.DPI, PixelFormat.Format32bppPArgb, true);
+            lbBitmap = Main.RenderingCore.CreateRenderingTarget(width, height, mapInfo.DPI, PixelFormat.Format32bppPArgb, true);
+            slBitmap = Main.RenderingCore.CreateRenderingTarget(width, height, mapInfo.DPI, PixelFormat.Format32bppPArgb, true);
+            MapImage = Main.RenderingCore.CreateRenderingTarget(width, height, mapInfo.DPI, PixelFormat.Format32bppPArgb, false);
+        }
+        nextMapRefresh = MapRefresh.Nothing;
+        thisMapRefresh.SetThisMapRefresh(refresh, false);
+        if (!thisMapRefresh[MapRefresh.MapComposition])
+        {
+            return;
+        }
+
+        var symbolCache = QUARONEX.LibGo.Drawing.Vector.SymbolCacheInstance.DefaultSymbolCacheInstance;
+        RendererFlag flags = getRendererFlags();
+        RootLayer rootLayer = Main.RootLayer;
+        Cursor oldCursor = Cursor;
+        MapViewerManager.CurrentlyDrawingMap = true;
+        stopwatch.Restart();
+        try
+        {
+            if (useWaitCursorWhenDrawing)
+            {
+                Cursor = Cursors.WaitCursor;
+            }
+            if (thisMapRefresh[MapRefresh.Background])
+            {
+                using Renderer renderer = bgBitmap.StartRendering(symbolCache, flags);
+                renderer.Clear(Color.Transparent);
+                rootLayer.DrawBgGraphicsWrapped(LayerNodeStates, mapInfo, renderer);
+            }
+            if (thisMapRefresh[MapRefresh.Foreground])
+            {
+                using Renderer renderer = fgBitmap.StartRendering(symbolCache, flags | RendererFlag.BackgroundTransparent);
+                renderer.Clear(Color.Transparent);
+                rootLayer.DrawFgGraphicsWrapped(LayerNodeStates, mapInfo, renderer);
+            }
+            if (thisMapRefresh[MapRefresh.Labels])
+            {
+                var labelManager = new LabelManager(symbolCache, mapInfo, new RendererFlags(flags), ViewingSettings.GetLabelManagerMode(), ViewingSettings.LabelShiftStepSize, ViewingSettings.GetPossibleLabelShifts());
+                rootLayer.PlaceLabels(LayerNodeStates, labelManager);
+                using Renderer renderer = lbBitmap.StartRendering(symbolCache, flags | RendererFlag.BackgroundTransparent);
+                renderer.Clear(Color.Transparent);
+                labelManager.DrawLabels(mapInfo, renderer);
+            }
+            if (thisMapRefresh[MapRefresh.Selection])
+            {
+                using Renderer renderer = slBitmap.StartRendering(symbolCache, flags | RendererFlag.BackgroundTransparent);
+                renderer.Clear(Color.Transparent);
+                rootLayer.DrawSelections(LayerNodeStates, mapInfo, renderer);
+            }
+            if (thisMapRefresh[MapRefresh.HeightBuffer] || (shading && !heightMapIsUpToDate))
+            {
+                // Setting Info resizes and resets the buffer.
+                heightMap.Info = mapInfo;
+                rootLayer.FillHeightBuffer(LayerNodeStates, heightMap);
+                heightMapIsUpToDate = true;
+            }
+            if (thisMapRefresh[MapRefresh.PostProcessing])
+            {
+                shadedMap?.Dispose();
+                shadedMap = null;
+                if (shading && heightMap.WasHeightSet)
+                {
+                    using var render = new ShadedMapRender(mapInfo, heightMap, rootLayer.GetLightSettings());
+                    shadedMap = Main.RenderingCore.CreateRenderedBitmap(render, new IndexExtent(0, 0, heightMap.Width - 1, heightMap.Height - 1), ApplicationInfo.WorkerThreadCount);
+                }
+            }
+
+            using (Renderer renderer = MapImage.StartRendering(symbolCache, flags))
+            {
+                renderer.Clear(Main.GetRenderingBackGroundColor());
+                bgBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
+                shadedMap?.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
+                fgBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
+                lbBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
+                slBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
+                if (showGrid)
+                {
+                    renderer.DrawGrid(mapInfo, mapInfo.Extent, CoordinateGridSettings, true);
+                }
+            }
+            mapImageSize = new Size(width, height);
+        }
+        catch (Exception ex)
+        {
+            GlobalLog.LogError(ex);
+        }
+        finally
+        {
+            MapViewerManager.CurrentlyDrawingMap = false;
+            Cursor = oldCursor;
+            stopwatch.Stop();
+        }
+    }
+
+    /// <summary>
     /// Renders the current map and its graphics into a new 24-bit image. The caller owns the image
     /// and must dispose it, as StopPanning does with panImage.
     /// </summary>
@@ -1178,7 +1294,7 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
                 }
                 if (length > 0)
                 {
-                    DrawMapHelpers.DrawScalebar(renderer, drawMapInfo, length, scalebarExtent: scalebarExtent, scalebarSymbology: Main.ViewingSettings.ScalebarSymbology, scalebarLineStyle: Main.ViewingSettings.ScalebarLineStyle, scalebarBackColor: Main.ViewingSettings.ScalebarBackgroundColor);
+                    DrawMapHelpers.DrawScalebar(renderer, drawMapInfo, length, null, scalebarExtent, Main.ViewingSettings.ScalebarSymbology, Main.ViewingSettings.ScalebarLineStyle, Main.ViewingSettings.ScalebarBackgroundColor);
                 }
             }
             catch { }

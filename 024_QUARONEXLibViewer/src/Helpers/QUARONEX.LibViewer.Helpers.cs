@@ -236,6 +236,159 @@ public sealed class SketchStepManager
 	}
 
 	/// <summary>
+	/// The step a click (or a mouse move preview) at point makes: the position snaps to the nearest
+	/// vertex (before any edge or intersection) of the snappable layers, of the sketch itself (with
+	/// snapToSketch) and of additionalSnapGeometries within the snap distance, else to the help
+	/// lines through the vertices in view (with helpLinesFromSketch also through the sketch's own
+	/// steps). With tracing, a snap on a traceable geometry after a step on one is reached along
+	/// the route the snapping helper traces; that route becomes the step's LinePart.
+	/// </summary>
+	public static SketchStep DetermineSketchStep(MapControl mapControl, DVector3 point, List<SketchStep> steps, ISnapInfo sketchSnapInfo, bool tracing,
+		bool snapToSketch, bool vertexSnap, bool edgeSnap, bool intersectionSnap, bool xHelpLineSnap, bool yHelpLineSnap, bool helpLinesFromSketch,
+		List<DGeometry>? additionalSnapGeometries, bool zAware, Func<DVector2, double> getHeightFunc,
+		out List<SnapPosition> snapPositions, out ISnapInfo? bestSnapInfo, out Snapped bestSnapped, out double? helpLineSnapX, out double? helpLineSnapY,
+		SnappingHelper? snappingHelper = null)
+	{
+		MapViewerManager main = mapControl.Main;
+		snappingHelper ??= new AllLayersSnappingHelper(main);
+		double maxSnapDist = main.FeatureEditingSettings.SnapDistPixel * mapControl.MapInfo.MinCellSize;
+		DVector2 pos = point.getVec2();
+		snapPositions = new List<SnapPosition>();
+		bestSnapInfo = null;
+		bestSnapped = Snapped.None;
+		helpLineSnapX = null;
+		helpLineSnapY = null;
+
+		DGeometry? sketchGeometry = null;
+		if (steps.Count > 0)
+		{
+			var sketchPoints = new List<DVector3>(steps.Count);
+			foreach (SketchStep step in steps)
+			{
+				sketchPoints.Add(step.BestSnapPosition);
+			}
+			sketchGeometry = sketchPoints.Count > 1 ? new DLine(sketchPoints, main.SpatialReference, zAware) : new DPoint(sketchPoints[0], main.SpatialReference, zAware);
+		}
+
+		SnapPosition? best = null;
+		DVector2 snapPos = pos;
+		if (vertexSnap || edgeSnap)
+		{
+			snappingHelper.AddSnapPositions(mapControl, pos, maxSnapDist, edgeSnap || intersectionSnap, snapPositions);
+			if (snapToSketch)
+			{
+				sketchGeometry?.AddSnapPositions(pos, maxSnapDist, edgeSnap || intersectionSnap, false, sketchSnapInfo, snapPositions);
+			}
+			if (additionalSnapGeometries != null)
+			{
+				foreach (DGeometry geometry in additionalSnapGeometries)
+				{
+					geometry.AddSnapPositions(pos, maxSnapDist, edgeSnap || intersectionSnap, false, sketchSnapInfo, snapPositions);
+				}
+			}
+			foreach (SnapPosition candidate in snapPositions)
+			{
+				bool isVertex = (candidate.Snapped & Snapped.VertexSnap) != 0;
+				if (candidate.Distance > maxSnapDist || (isVertex ? !vertexSnap : !edgeSnap))
+				{
+					continue;
+				}
+				bool bestIsVertex = best != null && (best.Snapped & Snapped.VertexSnap) != 0;
+				if (best == null || (isVertex && !bestIsVertex) || (isVertex == bestIsVertex && candidate.Distance < best.Distance))
+				{
+					best = candidate;
+				}
+			}
+			if (best != null)
+			{
+				snapPos = best.Position;
+				bestSnapInfo = best.SnapInfo;
+				bestSnapped = best.Snapped;
+			}
+			// Two edges crossing near the cursor give an intersection snap, which beats a plain edge
+			// snap but not a vertex.
+			if (intersectionSnap && (best == null || (best.Snapped & Snapped.VertexSnap) == 0))
+			{
+				double bestDist = double.MaxValue;
+				for (int i = 0; i < snapPositions.Count; i++)
+				{
+					for (int j = i + 1; j < snapPositions.Count; j++)
+					{
+						if (snapPositions[i].Snapped == Snapped.LineSnap && snapPositions[j].Snapped == Snapped.LineSnap &&
+							TryGetSegment(snapPositions[i], out DVector2 a, out DVector2 c) && TryGetSegment(snapPositions[j], out DVector2 b, out DVector2 d) &&
+							GeometryHelpers.LineSegmentIntersect(a, c, b, d, main.SpatialReference?.CoordinatePrecision ?? CoordinatePrecision.DefaultUnknownPrecision, out DVector2 isec))
+						{
+							double dist = (isec - pos).Length();
+							if (dist <= maxSnapDist && dist < bestDist)
+							{
+								bestDist = dist;
+								snapPos = isec;
+								bestSnapInfo = snapPositions[i].SnapInfo;
+								bestSnapped = Snapped.Intersection;
+							}
+						}
+					}
+				}
+			}
+		}
+
+		if (bestSnapped == Snapped.None && (xHelpLineSnap || yHelpLineSnap))
+		{
+			Extent extent = mapControl.MapInfo.Extent;
+			var vertices = new List<SnapPosition>();
+			snappingHelper.AddSnapPositions(mapControl, pos, Math.Max(extent.Width, extent.Height), false, vertices);
+			var helpLines = new SnapPositions2D();
+			foreach (SnapPosition vertex in vertices)
+			{
+				if (extent.isPointInside(vertex.Position))
+				{
+					helpLines.AddSnap(vertex.Position);
+				}
+			}
+			if (helpLinesFromSketch)
+			{
+				foreach (SketchStep step in steps)
+				{
+					helpLines.AddSnap(step.BestSnapPosition.getVec2());
+				}
+			}
+			helpLineSnapX = xHelpLineSnap ? helpLines.XSnaps.TryToSnap(pos.X, 0, maxSnapDist, out _, out _) : null;
+			helpLineSnapY = yHelpLineSnap ? helpLines.YSnaps.TryToSnap(pos.Y, 0, maxSnapDist, out _, out _) : null;
+			if (helpLineSnapX.HasValue || helpLineSnapY.HasValue)
+			{
+				snapPos = new DVector2(helpLineSnapX ?? pos.X, helpLineSnapY ?? pos.Y);
+				bestSnapped = Snapped.HelpLineSnap;
+			}
+		}
+
+		double z = bestSnapped == Snapped.None ? point.Z : (zAware ? getHeightFunc(snapPos) : 0d);
+		var snapped = new DVector3(snapPos, z);
+
+		// A route is traced only between two snaps on traceable geometries.
+		DLine? linePart = null;
+		if (tracing && best != null && best.AllowTracing && bestSnapped != Snapped.HelpLineSnap && steps.Count > 0 && steps[^1].SnapPositions.Exists(p => p.AllowTracing))
+		{
+			linePart = snappingHelper.TraceLine(mapControl, steps[^1].BestSnapPosition.getVec2(), snapPos, zAware, additionalSnapGeometries, getHeightFunc);
+		}
+		return new SketchStep(snapped, snapPositions, linePart, SketchSource.Viewer2D);
+	}
+
+	/// <summary>
+	/// The segment a line snap lies on, for geometries made of point lists.
+	/// </summary>
+	private static bool TryGetSegment(SnapPosition snapPosition, out DVector2 start, out DVector2 end)
+	{
+		if (snapPosition.Geometry is DPointCollection collection && snapPosition.SegmentId >= 0 && snapPosition.SegmentId + 1 < collection.Points.Length)
+		{
+			start = collection.Points[snapPosition.SegmentId];
+			end = collection.Points[snapPosition.SegmentId + 1];
+			return true;
+		}
+		start = end = default;
+		return false;
+	}
+
+	/// <summary>
 	/// Throws when there are no steps.
 	/// </summary>
 	public DVector3 GetLastPosition()

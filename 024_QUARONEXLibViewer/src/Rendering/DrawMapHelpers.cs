@@ -244,6 +244,35 @@ public static class DrawMapHelpers
 		return DrawMapToBitmap(mapSettings, mapInfo, rendererFlag, labelManager, false);
 	}
 
+	/// <summary>
+	/// Draws the map with the labels already placed in labelManager into a new 32-bit target the
+	/// caller owns: the background colour (left transparent with transparentBackground), inside the
+	/// clip shape when there is one, with hill shading over the whole map when the settings ask.
+	/// </summary>
+	public static RenderingTarget DrawMapToBitmap(DrawMapSettings mapSettings, DrawMapInfo mapInfo, RendererFlag rendererFlag, LabelManager labelManager, bool transparentBackground)
+	{
+		var target = mapSettings.RenderingCore.CreateRenderingTarget(mapInfo.Width, mapInfo.Height, mapInfo.DPI, PixelFormat.Format32bppPArgb, transparentBackground);
+		try
+		{
+			using var renderer = target.StartRendering(mapSettings.CacheInstance, transparentBackground ? rendererFlag | RendererFlag.BackgroundTransparent : rendererFlag);
+			renderer.Clear(transparentBackground ? Color.Transparent : mapSettings.BackGroundColor);
+			if (mapSettings.ClipShape != null && mapSettings.ClipShape.Polygons.Length > 0)
+			{
+				using Region clip = GeometryDrawing.getRegion(mapSettings.ClipShape, mapInfo);
+				renderer.IntersectClip(clip);
+			}
+			DrawMapToRenderer(mapSettings, mapInfo, renderer, labelManager);
+			if (mapSettings.Shading)
+				DrawShading(ProcessInfo.NoDialog, mapSettings, mapInfo, renderer);
+		}
+		catch
+		{
+			target.Dispose();
+			throw;
+		}
+		return target;
+	}
+
 	public static void DrawMapToRenderer(DrawMapSettings mapSettings, DrawMapInfo drawInfo, Renderer renderer, LabelManager labelManager)
 	{
 		mapSettings.MapLayer.DrawBgGraphicsWrapped(mapSettings.NodeStates, drawInfo, renderer);

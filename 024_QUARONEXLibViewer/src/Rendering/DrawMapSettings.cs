@@ -61,7 +61,7 @@ public sealed class DrawMapSettings
     /// selections and the clip shape come from the caller.
     /// </summary>
     public static DrawMapSettings CreateDefault(MapControl mapControl, bool drawSelections,
-        DMultiPolygon clipShape)
+        DMultiPolygon clipShape = null)
     {
         var main = mapControl.Main;
         return new DrawMapSettings(

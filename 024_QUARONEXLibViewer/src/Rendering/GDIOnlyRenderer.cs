@@ -13,6 +13,22 @@ namespace QUARONEX.LibViewer.Rendering
         private readonly bool disposeGraphics;
         private GraphicsState? oldState;
 
+        /// <summary>
+        /// A borrowed Graphics (disposeGraphics false) has its state saved, to be restored in
+        /// Dispose. Smoothing follows the DoNotAntiAlias flag.
+        /// </summary>
+        public GDIOnlyRenderer(RenderingCore core, SymbolCacheInstance cacheInstance, Graphics graphics, bool disposeGraphics, RendererFlag flags)
+            : base(core, cacheInstance, flags)
+        {
+            this.graphics = graphics;
+            this.disposeGraphics = disposeGraphics;
+            if (!disposeGraphics)
+            {
+                oldState = graphics.Save();
+            }
+            graphics.SmoothingMode = (flags & RendererFlag.DoNotAntiAlias) != 0 ? SmoothingMode.None : SmoothingMode.AntiAlias;
+        }
+
         public override SmoothingMode SmoothingMode { get => graphics.SmoothingMode; set => graphics.SmoothingMode = value; }
 
         /// <summary>

@@ -3,6 +3,9 @@ using System.Drawing.Drawing2D;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Helpers;
 using System.Drawing;
+using System.Collections.Immutable;
+using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibViewer.Rendering {
 	/// <summary>
@@ -281,6 +284,135 @@ namespace QUARONEX.LibViewer.Rendering {
 			var g = UseGDI();
 			GdiSymbology gdiSymbology = symbology.GetGdiSymbology(GetSymbolSettings(dpiFactor * mapInfo.DPI));
 			gdiSymbology.Labeling.DrawLabel(g, x, y, str, alignment, rotation, false);
+		}
+
+		/// <summary>
+		/// Draws a scale bar for mapWidth metres into targetExtent (see DrawMapHelpers.DrawScalebar);
+		/// a null stepSize lets the step be chosen from the width.
+		/// </summary>
+		public void DrawScalebar(DrawMapInfo mapInfo, double mapWidth, int? stepSize, Extent targetExtent, Symbology symbology, bool lineStyle, Color backColor) {
+			DrawMapHelpers.DrawScalebar(this, mapInfo, mapWidth, stepSize, targetExtent, symbology, lineStyle, backColor);
+		}
+
+		/// <summary>
+		/// Draws the coordinate grid over extent: whole lines, crosses at the crossings (Ticks) or
+		/// ticks where the lines meet the edges (OnEdge). In a grid spatial reference other than the
+		/// map's each line follows the projection. With drawLabels and a labelled symbology the
+		/// coordinates are written at the edges the settings choose.
+		/// </summary>
+		public void DrawGrid(DrawMapInfo mapInfo, Extent extent, QUARONEX.LibViewer.Settings.CoordinateGridSettings gridSettings, bool drawLabels) {
+			ISpatRef? gridSpatRef = gridSettings.UseMapSpatialReference ? mapInfo.SpatRef : gridSettings.SpatRef;
+			ICoordTransform? toGrid = null, toMap = null;
+			if (gridSpatRef != null && mapInfo.SpatRef != null && !SpatRefHelpers.IsEqualOrCannotTransform(mapInfo.SpatRef, gridSpatRef)) {
+				toGrid = SpatRefHelpers.GetReprojectionTransform(mapInfo.SpatRef, gridSpatRef);
+				toMap = SpatRefHelpers.GetReprojectionTransform(gridSpatRef, mapInfo.SpatRef);
+			}
+			try {
+				Extent gridExtent = toGrid != null ? GeometryHelpers.ProjectAtLeastPartOfExtent(extent, toGrid, 10) : extent;
+				if (gridExtent.isEmpty || gridExtent.Width <= 0 || gridExtent.Height <= 0)
+					return;
+				double stepX = gridSettings.AutomaticStepSize ? QUARONEX.LibViewer.Settings.CoordinateGridSettings.GetGridStepSize(gridExtent) : gridSettings.StepSizeX;
+				double stepY = gridSettings.AutomaticStepSize ? stepX : gridSettings.StepSizeY;
+				// Too dense a grid would only cover the map.
+				if (gridExtent.Width / stepX > 500 || gridExtent.Height / stepY > 500)
+					return;
+				Symbology symbology = gridSettings.Symbology;
+				bool labels = drawLabels && symbology.ShowLabel;
+				bool geographic = gridSpatRef != null && gridSpatRef.IsGeographic();
+				var xValues = new List<double>();
+				for (double x = Math.Ceiling(gridExtent.Min.X / stepX) * stepX; x <= gridExtent.Max.X; x += stepX)
+					xValues.Add(x);
+				var yValues = new List<double>();
+				for (double y = Math.Ceiling(gridExtent.Min.Y / stepY) * stepY; y <= gridExtent.Max.Y; y += stepY)
+					yValues.Add(y);
+
+				if (gridSettings.GridMode == QUARONEX.LibViewer.Settings.GridMode.Ticks) {
+					foreach (double x in xValues) {
+						foreach (double y in yValues) {
+							var p = new DVector2(x, y);
+							if ((toMap == null || toMap.TryTransform(p, out p)) && extent.isPointInside(p))
+								DrawCross(new DPoint(p, mapInfo.SpatRef), mapInfo, symbology, gridSettings.TickSize);
+						}
+					}
+				}
+				// Vertical lines run bottom to top, horizontal ones left to right.
+				for (int axis = 0; axis < 2; axis++) {
+					foreach (double value in axis == 0 ? xValues : yValues) {
+						var points = new List<DVector2>(21);
+						for (int i = 0; i <= 20; i++) {
+							var p = axis == 0
+								? new DVector2(value, gridExtent.Min.Y + gridExtent.Height * i / 20)
+								: new DVector2(gridExtent.Min.X + gridExtent.Width * i / 20, value);
+							if (toMap == null || toMap.TryTransform(p, out p))
+								points.Add(p);
+						}
+						if (points.Count < 2)
+							continue;
+						if (gridSettings.GridMode == QUARONEX.LibViewer.Settings.GridMode.Lines)
+							DrawGeometry(new DLine(ImmutableArray.CreateRange(points), mapInfo.SpatRef), mapInfo, symbology);
+						DVector2? start = findEdgeCrossing(points, extent, axis == 0, true);
+						DVector2? end = findEdgeCrossing(points, extent, axis == 0, false);
+						foreach (DVector2? edge in new[] { start, end }) {
+							if (edge == null)
+								continue;
+							if (gridSettings.GridMode == QUARONEX.LibViewer.Settings.GridMode.OnEdge) {
+								if (axis == 0)
+									DrawVerticalTick(new DPoint(edge.Value, mapInfo.SpatRef), mapInfo, symbology, gridSettings.TickSize);
+								else
+									DrawHorizontalTick(new DPoint(edge.Value, mapInfo.SpatRef), mapInfo, symbology, gridSettings.TickSize);
+							}
+							if (!labels)
+								continue;
+							bool atStart = edge == start;
+							if (axis == 0 && (gridSettings.LabelsOnXAxis == QUARONEX.LibViewer.Settings.LabelsOnXAxisMode.Both || (gridSettings.LabelsOnXAxis == QUARONEX.LibViewer.Settings.LabelsOnXAxisMode.Bottom) == atStart)) {
+								DrawLabel(formatGridValue(value, geographic, true, gridSettings.CoordinateDisplayFormat), mapInfo.MapToPixelX(edge.Value.X), mapInfo.MapToPixelY(edge.Value.Y), mapInfo, symbology,
+									gridSettings.VerticalLabeling ? -90f : 0f, atStart ? ContentAlignment.BottomCenter : ContentAlignment.TopCenter);
+							} else if (axis == 1 && (gridSettings.LabelsOnYAxis == QUARONEX.LibViewer.Settings.LabelsOnYAxisMode.Both || (gridSettings.LabelsOnYAxis == QUARONEX.LibViewer.Settings.LabelsOnYAxisMode.Left) == atStart)) {
+								DrawLabel(formatGridValue(value, geographic, false, gridSettings.CoordinateDisplayFormat), mapInfo.MapToPixelX(edge.Value.X), mapInfo.MapToPixelY(edge.Value.Y), mapInfo, symbology,
+									0f, atStart ? ContentAlignment.MiddleLeft : ContentAlignment.MiddleRight);
+							}
+						}
+					}
+				}
+			} finally {
+				toGrid?.Dispose();
+				toMap?.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// Where the line first (fromStart) or last crosses the bottom/top edges (vertical lines) or
+		/// the left/right edges (horizontal lines) of extent; null when it does not.
+		/// </summary>
+		private static DVector2? findEdgeCrossing(List<DVector2> points, Extent extent, bool vertical, bool fromStart) {
+			for (int n = 0; n < points.Count - 1; n++) {
+				int i = fromStart ? n : points.Count - 2 - n;
+				DVector2 a = points[i], b = points[i + 1];
+				foreach (double edge in vertical ? new[] { extent.Min.Y, extent.Max.Y } : new[] { extent.Min.X, extent.Max.X }) {
+					double av = vertical ? a.Y : a.X, bv = vertical ? b.Y : b.X;
+					if (av == bv || (av - edge) * (bv - edge) > 0)
+						continue;
+					DVector2 p = a + (b - a) * ((edge - av) / (bv - av));
+					double across = vertical ? p.X : p.Y;
+					if (across >= (vertical ? extent.Min.X : extent.Min.Y) && across <= (vertical ? extent.Max.X : extent.Max.Y))
+						return p;
+				}
+			}
+			return null;
+		}
+
+		private static string formatGridValue(double value, bool geographic, bool isX, QUARONEX.LibViewer.Settings.GeographicCoordinateDisplayFormat format) {
+			if (!geographic)
+				return value.ToString("0.###");
+			string hem = isX ? (value < 0 ? ResLibViewerStrings.AbbrWest : ResLibViewerStrings.AbbrEast) : (value < 0 ? ResLibViewerStrings.AbbrSouth : ResLibViewerStrings.AbbrNorth);
+			switch (format) {
+				case QUARONEX.LibViewer.Settings.GeographicCoordinateDisplayFormat.DegreeMinute:
+					return MiscViewerHelpers.GetDm(value, 0, hem);
+				case QUARONEX.LibViewer.Settings.GeographicCoordinateDisplayFormat.DegreeMinuteSecond:
+					return MiscViewerHelpers.GetDms(value, 0, hem);
+				default:
+					return Math.Abs(value).ToString("0.######") + "°" + hem;
+			}
 		}
 
 		/// <summary>

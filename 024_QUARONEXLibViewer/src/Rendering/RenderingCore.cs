@@ -17,7 +17,7 @@ namespace QUARONEX.LibViewer.Rendering
 		/// When disposeGraphics is true the renderer takes ownership of the Graphics and disposes
 		/// it.
 		/// </summary>
-		public Renderer StartRendering(SymbolCacheInstance cacheInstance, Graphics graphics, bool disposeGraphics, RendererFlag flags)
+		public Renderer StartRendering(SymbolCacheInstance cacheInstance, Graphics graphics, bool disposeGraphics = true, RendererFlag flags = RendererFlag.None)
 		{
 			return new GDIOnlyRenderer(this, cacheInstance, graphics, disposeGraphics, flags);
 		}

@@ -36,7 +36,7 @@ namespace QUARONEX.LibViewer.Rendering {
 		/// <summary>
 		/// Begin the rendering process.
 		/// </summary>
-		public abstract Renderer StartRendering(SymbolCacheInstance cacheInstance, RendererFlag rendererFlags);
+		public abstract Renderer StartRendering(SymbolCacheInstance cacheInstance, RendererFlag rendererFlags = RendererFlag.None);
 
 		/// <summary>
 		/// This is called with true from Dispose. Subclasses release their bitmap and surface

@@ -2033,9 +2033,9 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
         {
             var retS = Raster.Stats.GetBandStats(BandIndex);
 
-            // Stats are computed and recorded only for unedited bands that have none yet; edited
-            // bands return what is stored, which may be null.
-            if (!WasEdited && retS == null)
+            // Stats are computed and recorded only for unedited bands that have none yet (and not
+            // with GetStatsMode.None); edited bands return what is stored, which may be null.
+            if (!WasEdited && retS == null && (statsMode & GetStatsMode.None) == 0)
             {
                 return dataClass.ComputeStatistics(processInfo, BandIndex, DataBandIndex, allowCachedStats: true,
                     forceComputation: false, Raster.getFullIndexExtent(), withHist: false, statsMode);

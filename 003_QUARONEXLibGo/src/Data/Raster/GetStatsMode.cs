@@ -13,8 +13,16 @@ public enum GetStatsMode : byte {
 	Full,
 	ApproxIfEmpty,
 	ComputeHistogram = 4,
+	/// <summary>
+	/// Only statistics already at hand are returned; nothing is computed.
+	/// </summary>
+	None = 8,
 	Approx = Approximate,
 	Full_Without_Hist = Full,
 	Exact = Full,
 	FromUnusedRasterLevel = Approximate,
+	Any = Approximate,
+	Bulk = Approximate,
+	FullScan = Full,
+	BlockStats = Full,
 }
