@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using QUARONEX.LibGo;
 using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
@@ -579,6 +580,41 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
         // project template should not yet linked to the current project!
         if (filepath.ContainsNoCase("ProjectTemplates"))
             this.Project = null;
+    }
+
+    private SettingsGroup? currentSettingsGroup;
+
+    /// <summary>
+    /// The settings a project may take over, each beside the user's own values; viewers opened
+    /// from another manager share its group, as they share its settings.
+    /// </summary>
+    public SettingsGroup CurrentSettingsGroup => this.ParentManager?.CurrentSettingsGroup ?? (this.currentSettingsGroup ??= new SettingsGroup(new (BaseSettings, BaseSettings)[]
+    {
+        (this.OtherSettings, new OtherSettings(this.AppConfig)),
+        (this.ViewingSettings, new ViewingSettings(this.AppConfig, this.SymbolLists)),
+        (this.SearchSettings, new SearchSettings(this.AppConfig)),
+        (this.FeatureEditingSettings, new FeatureEditingSettings(this.AppConfig)),
+        (this.GpsSettings, new GpsSettings()),
+    }));
+
+    /// <summary>
+    /// Writes the user's settings (not those a project holds) to Settings.xml in the product's
+    /// user folder. A failure is logged and never thrown.
+    /// </summary>
+    public void SaveSettings()
+    {
+        try
+        {
+            var exportSettings = new ExportImportSettings(this.AppConfig.UserFolderPath);
+            XmlDocument doc = XmlHelper.CreateEmptyDoc();
+            XmlNode root = XmlHelper.createNode(doc, doc, "Settings");
+            this.CurrentSettingsGroup.SaveUserSettingsToNode(exportSettings, doc, root);
+            doc.Save(Path.Combine(this.AppConfig.GetProductSpecificUserFolderPath(true, out _), "Settings.xml"));
+        }
+        catch (Exception ex)
+        {
+            GlobalLog.LogError(ex, "Could not save Settings.xml");
+        }
     }
 
     public void ResetProject(bool clearProjectWindowLayout = true)

@@ -82,6 +82,26 @@ namespace QUARONEX.LibViewer {
 		/// explicitly, e.g. Everything | DelayedDrawing gives 0x3FF.
 		/// </summary>
 		DelayedDrawing = 1 << 9,
+
+		// names callers use
+		None = Nothing,
+		Full = Everything,
+		Minimal = Graphics,
+		TrackersOnly = Graphics,
+		GraphicElements = Graphics,
+		GraphicElementListChanged = Graphics,
+		SelectionChanged = Selection,
+		SelectionLayers = Selection,
+		LayerListChanged = Labels | Foreground | Background | HeightBuffer,
+		WithoutSelection = Graphics | PostProcessing | Labels | Foreground | Background | HeightBuffer,
+		UnknownNothing = Nothing,
+		EditSymbolizationNothing = Nothing,
+		JustNavigating = Nothing,
+		RenderingValuesChanged = Nothing,
+		/// <summary>
+		/// Recomposes the map; a map control whose size changed redraws all its layers then.
+		/// </summary>
+		CheckLayerCacheState = MapComposition,
 	}
 
 	public delegate void MapRefreshedEventHandler(MapControl sender, MapRefresh mapRefresh);

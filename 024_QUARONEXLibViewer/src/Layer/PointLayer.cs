@@ -228,7 +228,7 @@ namespace QUARONEX.LibViewer.Layer
         }
 
         [PropGrid]
-        public bool Disentangle => disentangle;
+        public bool Disentangle { get => disentangle; set => disentangle = value; }
 
         [PropGrid]
         public bool IntermediateDisentanglePoint

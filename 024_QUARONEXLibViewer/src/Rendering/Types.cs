@@ -77,6 +77,10 @@ namespace QUARONEX.LibViewer.Rendering {
 		AllowClipGeometry = 1 << 2,
 		AllowLabelSubtract = 1 << 3,
 		AllowSpatialIndex = 1 << 4,
+
+		// names callers use
+		OptimizeInLayer = PreventOverlaps,
+		Fuzzy = Nothing,
 	}
 }
 
