@@ -64,8 +64,8 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
 
         public static Labeling Create(string name, string category, Font font, Color fontColor, ContentAlignment alignment,
-            float offsetX, float offsetY, TextAlignment textAlignment, bool useBox, Color boxColor, Color boxBorderColor,
-            bool useHandle, bool useHalo, Color haloColor, float haloWidth, float rotation)
+            float offsetX, float offsetY, TextAlignment textAlignment, bool useBox = false, Color boxColor = default, Color boxBorderColor = default,
+            bool useHandle = false, bool useHalo = false, Color haloColor = default, float haloWidth = 0, float rotation = 0)
         {
             return new Labeling(name, category, font, fontColor, alignment, offsetX, offsetY, textAlignment, useBox, boxColor,
                 boxBorderColor, useHandle, useHalo, haloColor, haloWidth, rotation);

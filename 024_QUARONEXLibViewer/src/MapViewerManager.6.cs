@@ -732,6 +732,66 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
     }
 
     /// <summary>
+    /// The height profile of line (in spatRef) over the DEM layers: the line is sampled at 512
+    /// even steps plus its vertices, distances are measured along the line in its units. Null
+    /// when no DEM gives a height there.
+    /// </summary>
+    public ProfileLine? GetProfileLine(DLine line, ISpatRef spatRef)
+    {
+        const int sampleCount = 512;
+        double length = line.Length;
+        var distances = new List<double>();
+        var points = new List<DVector2>();
+        var vertexX = new double[line.Points.Length];
+        var vertexIndex = new int[line.Points.Length];
+        double distance = 0;
+        for (int i = 0; i < line.Points.Length; i++)
+        {
+            if (i > 0)
+            {
+                DVector2 from = line.Points[i - 1], to = line.Points[i];
+                double segmentLength = (to - from).Length();
+                int steps = length > 0 ? (int)Math.Ceiling(sampleCount * segmentLength / length) : 0;
+                for (int s = 1; s < steps; s++)
+                {
+                    distances.Add(distance + segmentLength * s / steps);
+                    points.Add(from + (to - from) * ((double)s / steps));
+                }
+                distance += segmentLength;
+            }
+            vertexX[i] = distance;
+            vertexIndex[i] = points.Count;
+            distances.Add(distance);
+            points.Add(line.Points[i]);
+        }
+        var mapPoints = points.ToImmutableArray();
+        if (!SpatRefHelpers.IsEqualOrCannotTransform(spatRef, this.SpatialReference))
+        {
+            using var transform = SpatRefHelpers.GetReprojectionTransform(spatRef, this.SpatialReference);
+            mapPoints = QUARONEX.LibGo.Vector.Helpers.GeometryHelpers.TransformPoints(mapPoints, transform, double.NaN);
+        }
+        ImmutableArray<double> heights = GetPointHeights(mapPoints, double.NaN);
+        var profilePoints = new List<DVector2>(heights.Length);
+        for (int i = 0; i < heights.Length; i++)
+        {
+            if (!double.IsNaN(heights[i]))
+            {
+                profilePoints.Add(new DVector2(distances[i], heights[i]));
+            }
+        }
+        var vertexY = new double[vertexX.Length];
+        for (int i = 0; i < vertexY.Length; i++)
+        {
+            vertexY[i] = heights[vertexIndex[i]];
+        }
+        if (profilePoints.Count < 2)
+        {
+            return null;
+        }
+        return new ProfileLine(new DLine(profilePoints.ToImmutableArray(), null), vertexX, vertexY);
+    }
+
+    /// <summary>
     /// Gets the height for a point in the DEM's that have heights.
     /// </summary>
     public ImmutableArray<double> GetPointHeights(ImmutableArray<DVector2> points, double defaultHeight)

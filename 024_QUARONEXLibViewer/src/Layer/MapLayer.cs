@@ -461,7 +461,7 @@ namespace QUARONEX.LibViewer.Layer
                 LinePen = MultiPen.Default,
                 FillBrush = FillBrush.Hollow,
                 Labeling = Labeling.Create(CategoryKeyOnScreenInfo, null, new Font("Arial", 11.25f), Color.Red, ContentAlignment.BottomRight,
-                0, 0, TextAlignment.TopLeft, false, Color.Transparent,
+                0, 0, TextAlignment.Left, false, Color.Transparent,
                 Color.Transparent, false, true, Color.White, 2),
                 ShowLabel = true
             };
@@ -735,8 +735,8 @@ namespace QUARONEX.LibViewer.Layer
                             sceneProps.HorizontalPlaneColor.A / 255f, TextureAlphaMode.Blend, 0.5f, null,
                             Material3D.DefaultEmissiveFactor, Material3D.DefaultEmissiveColor, false, true, null, 0, 1,
                             null, 0, 1,
-                            0.35f, null, 0, 1, 0f, null, NormalMapConvention.RightHanded, 1,
-                            TextureScaleUnit.Percent_100, 10, 1,
+                            0.35f, null, 0, 1, 0f, null, NormalMapConvention.OpenGL, 1,
+                            TextureScaleUnit.Object, 10, 1,
                             default(TextureScaleUnit), 10, 1, 0f);
                     }
                     else if (sceneProps.HorizontalPlaneStyle == HorizontalPlaneStyle.Water)
@@ -751,8 +751,8 @@ namespace QUARONEX.LibViewer.Layer
                             Material3D.DefaultEmissiveFactor, Material3D.DefaultEmissiveColor, true, true, null, 0, 1,
                             null, 0, 1,
                             0f, null, 0, 1,
-                            1, normalTextureImageFile, NormalMapConvention.LeftHanded, 0.05f,
-                            TextureScaleUnit.Percent_100, 10, 1,
+                            1, normalTextureImageFile, NormalMapConvention.DirectX, 0.05f,
+                            TextureScaleUnit.Object, 10, 1,
                             default(TextureScaleUnit), -200f / sceneProps.HorizontalPlaneRepeats, 1,
                             0f);
                     }

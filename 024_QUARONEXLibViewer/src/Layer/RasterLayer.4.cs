@@ -97,7 +97,7 @@ namespace QUARONEX.LibViewer.Layer
                             menu.Items.Add(String.Format(ResLibViewerStrings.Zoom_to_actual_Pixels_Current_Level, level), ResLibViewerImages.zoom_pyramid, (object s, EventArgs e) =>
                             {
                                 OnZoomToActualPixelsCurrentLevel(mapControl2);
-                            }).Enabled = pyramidLevelBias != PyramidLevelBias.Sharpest;
+                            }).Enabled = pyramidLevelBias != PyramidLevelBias.High;
 
                         // When the lowest level in use is already the coarsest one, there is no
                         // other pyramid level left to choose.
@@ -105,7 +105,7 @@ namespace QUARONEX.LibViewer.Layer
                             menu.Items.Add(ResLibViewerStrings.ZoomToSpecifiedPyramidLevel, ResLibViewerImages.zoom_specific, (object s, EventArgs e) =>
                             {
                                 OnZoomToSpecifiedLevel(mapControl2);
-                            }).Enabled = pyramidLevelBias != PyramidLevelBias.Sharpest;
+                            }).Enabled = pyramidLevelBias != PyramidLevelBias.High;
                     }
                 }
                 if (Main.AppConfig.IsExtensionEnabled("DataExport"))

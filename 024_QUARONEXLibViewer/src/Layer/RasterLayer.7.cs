@@ -277,7 +277,7 @@ namespace QUARONEX.LibViewer.Layer
                         fwTransform = customTransformation.CreateForwardTransform();
                         bwTransform = customTransformation.CreateBackwardTransform();
                         _projectedLevelsUsage =
-                            SharedRasterLevelsPool.Default.MakeShared(ManagedRasterLevels.CreateTransformedLevels(GetRasterLevelsUsageOffer(), 0, Main.SpatialReference, fwTransform, bwTransform, ProjectionQuality.Default, currentProjectedResampleType, null, useDynamicLevelOffset));
+                            SharedRasterLevelsPool.Default.MakeShared(ManagedRasterLevels.CreateTransformedLevels(GetRasterLevelsUsageOffer(), 0, Main.SpatialReference, fwTransform, bwTransform, ProjectionQuality.Medium, currentProjectedResampleType, null, useDynamicLevelOffset));
                     }
                     catch
                     {

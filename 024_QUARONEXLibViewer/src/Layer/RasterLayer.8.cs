@@ -581,13 +581,13 @@ namespace QUARONEX.LibViewer.Layer
 			{
 				if (value != this.pyramidLevelBias)
 				{
-					// The bias enum maps to a factor: High 1.99, Middle 1.7, Low 1.01, Lowest 0.6.
+					// The bias enum maps to a factor: High 1.99, Normal 1.7, Low 1.01, VeryLow 0.6.
 					// Any other enum value keeps the previous factor but is still stored.
 					if (value == PyramidLevelBias.High)
 					{
 						pyramidLevelBiasValue = 1.99;
 					}
-					else if (value == PyramidLevelBias.Middle)
+					else if (value == PyramidLevelBias.Normal)
 					{
 						pyramidLevelBiasValue = 1.7;
 					}
@@ -595,7 +595,7 @@ namespace QUARONEX.LibViewer.Layer
 					{
 						pyramidLevelBiasValue = 1.01;
 					}
-					else if (value == PyramidLevelBias.Lowest)
+					else if (value == PyramidLevelBias.VeryLow)
 					{
 						pyramidLevelBiasValue = 0.6;
 					}

@@ -31,7 +31,7 @@ namespace QUARONEX.LibViewer.Layer
 
         public static readonly LabelPlacement3D DefaultLabelPlacement3D =
             LabelPlacement3D.Create("ReferencePoint", "General", LabelType.Text, SizeUnit.Pixel, 40, 20, 10,
-                HorizontalAlignment.Right, LabelMonitorAlignment.None, SizeUnit.Pixel, 2, 1f, 0.5f, RestrictLabelSizeFlags.None, 0.1f, 2.0f, 0, 0, true, Color.Black, Color.White, true, true);
+                HorizontalAlignment.Right, LabelMonitorAlignment.False, SizeUnit.Pixel, 2, 1f, 0.5f, RestrictLabelSizeFlags.None, 0.1f, 2.0f, 0, 0, true, Color.Black, Color.White, true, true);
         /// <summary>
         /// Height is taken from the point's Z, so the point argument must not be null here.
         /// </summary>

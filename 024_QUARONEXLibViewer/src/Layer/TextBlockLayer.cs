@@ -156,7 +156,7 @@ namespace QUARONEX.LibViewer.Layer
                 // and text alignment are reset to fixed values, and halo and rotation are not
                 // carried over.
                 symbology.Labeling = Labeling.Create("TextBlockFont", null, value, symbology.Labeling.FontColor,
-                    ContentAlignment.BottomRight, 0f, 0f, TextAlignment.Default);
+                    ContentAlignment.BottomRight, 0f, 0f, TextAlignment.Auto);
             }
         }
 
@@ -173,7 +173,7 @@ namespace QUARONEX.LibViewer.Layer
                 // Same rebuild as Font, keeping the current font and applying the new colour.
                 symbology.Labeling = Labeling.Create("TextBlockFont", null, symbology.Labeling.Font, value,
                     ContentAlignment.BottomRight, 0f, 0f,
-                    TextAlignment.Default);
+                    TextAlignment.Auto);
             }
         }
 

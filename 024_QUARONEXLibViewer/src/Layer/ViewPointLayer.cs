@@ -65,7 +65,7 @@ namespace QUARONEX.LibViewer.Layer
 				// frustum uses.
 				pb["SizeUnit"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<SizeUnit>().GetRestrictedList(
 				SizeUnit.Meter,
-				SizeUnit.SceneScale
+				SizeUnit.Scene
 			));
 			}
 			return pb;
@@ -305,7 +305,7 @@ namespace QUARONEX.LibViewer.Layer
 			propBag[nameof(UseForViewShed)].Browsable = false;
 
 			propBag[nameof(SizeMeter)].Browsable = SizeUnit == SizeUnit.Meter;
-			propBag[nameof(SizeScene)].Browsable = SizeUnit == SizeUnit.SceneScale;
+			propBag[nameof(SizeScene)].Browsable = SizeUnit == SizeUnit.Scene;
 			propBag[nameof(CastAndReceiveShadows)].Browsable = false;
 			propBag[nameof(FieldOfView)].Browsable = !UsePixelFieldOfView;
 			propBag[nameof(PixelFieldOfView)].Browsable = UsePixelFieldOfView;
@@ -313,7 +313,7 @@ namespace QUARONEX.LibViewer.Layer
 
 		public override bool IsSendable => true;
 
-		public SizeUnit sizeUnit = SizeUnit.SceneScale;
+		public SizeUnit sizeUnit = SizeUnit.Scene;
 		[PropGrid]
 		[Category("Symbology3D")]
 		public SizeUnit SizeUnit
@@ -477,7 +477,7 @@ namespace QUARONEX.LibViewer.Layer
 			// In Meter mode the size is used directly; in SceneScale mode it is scaled by the
 			// loaded extent, e.g. SizeScene 20 with a factor of 5 gives 100.
 			if (sizeUnit == SizeUnit.Meter) size = sizeMeter;
-			else if (sizeUnit == SizeUnit.SceneScale) size = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
+			else if (sizeUnit == SizeUnit.Scene) size = sizeScene * view.Transform.LoadedLocalExtentMaxLenThousands;
 
 			if (this.drawableFrustum == null)
 			{

@@ -123,6 +123,8 @@ namespace QUARONEX.LibGo.Data.Raster
         // names the GDAL reader and its callers give it
         GDALRaw = GDAL,
         Gdal = GDAL,
+        BinaryStorageImage = BinStorage,
+        GPUBinaryStorageImage = ImageTileBinStorage,
     };
 
     public enum ReaderStatsAction
