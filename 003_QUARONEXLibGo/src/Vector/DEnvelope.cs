@@ -177,7 +177,7 @@ namespace QUARONEX.LibGo.Vector
 			return new DEnvelope(extent, minZ, maxZ, spatRef, isZAware);
 		}
 
-		public DEnvelope(Extent extent, ISpatRef spatRef)
+		public DEnvelope(Extent extent, ISpatRef spatRef = null)
 			: base(spatRef, zAware: false)
 		{
 			if (extent.isEmpty)

@@ -22,7 +22,7 @@ namespace QUARONEX.LibGo.Vector
 
         #region constructors
 
-        public DPoint(DVector2 _wpos, ISpatRef spatRef) : base(spatRef, false)
+        public DPoint(DVector2 _wpos, ISpatRef spatRef = null) : base(spatRef, false)
         {
             this.X = _wpos.X;
             this.Y = _wpos.Y;

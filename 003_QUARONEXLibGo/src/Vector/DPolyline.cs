@@ -369,7 +369,7 @@ namespace QUARONEX.LibGo.Vector
         /// <summary>
         /// A polyline built from bare points is never Z aware.
         /// </summary>
-        public DPolyline(ImmutableArray<DVector2> _points, CoordinateSystems.ISpatRef spatRef)
+        public DPolyline(ImmutableArray<DVector2> _points, CoordinateSystems.ISpatRef spatRef = null)
             : base(spatRef, false)
         {
             Lines = ImmutableArray.Create(new DLine(_points, spatRef));

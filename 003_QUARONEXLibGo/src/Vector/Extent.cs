@@ -287,6 +287,8 @@ public partial struct Extent : IEquatable<Extent>
 		&& Math.Max(box1.Min.Y, box2.Min.Y) <=
 		Math.Min(box1.Max.Y, box2.Max.Y);
 
+	public bool Intersects(in Extent other) => Intersects(this, other);
+
 	public static bool IntersectsWithTolerance(in Extent box1, in Extent box2, CoordinatePrecision precision) => IntersectsWithTolerance(box1, box2, precision.PointsIdenticalTol);
  
 	public static bool IntersectsWithTolerance(in Extent box1, in Extent box2,double tolerance) =>

@@ -248,7 +248,7 @@ namespace QUARONEX.LibViewer.Layer
                         {
                             // With no check-state provider, the map-extent test is skipped and
                             // snaps are added for every non-empty geometry.
-                            if (nodeStates == null || Extent.Intersects(ref extent, ref mapInfo.Extent))
+                            if (nodeStates == null || Extent.Intersects(in extent, in mapInfo.Extent))
                             {
                                 // Adds snap targets from the geometry's extent and its centre.
                                 snapPositions.AddSnap(hitTestGeometry.Extent);

@@ -159,7 +159,7 @@ public sealed class GraphicsImageLayer : RectangleLayer
       if (mapInfo != null && nodeStates.IsChecked(this) && Envelope != null)
       {
         Extent envelopeExtent = Envelope.Extent;
-        if (Extent.Intersects(ref mapInfo.Extent, ref envelopeExtent))
+        if (Extent.Intersects(in mapInfo.Extent, in envelopeExtent))
         {
           if (IsInScaleRange(mapInfo.MapScale))
           {

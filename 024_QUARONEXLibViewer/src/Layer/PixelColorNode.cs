@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.Drawing;
+using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 
 namespace QUARONEX.LibViewer.Layer;

@@ -55,7 +55,7 @@ namespace QUARONEX.LibViewer.Layer
                             if (v3dSession.Transform.ClipWithLoadedWorldExtent)
                             {
                                 var loadedWorldExtent = v3dSession.Transform.LoadedWorldExtent;
-                                extent = Extent.Intersect(ref ProjectedLevels.FullRasterInfo.Extent, ref loadedWorldExtent);
+                                extent = Extent.Intersect(in ProjectedLevels.FullRasterInfo.Extent, in loadedWorldExtent);
                             }
                             else
                             {

@@ -505,7 +505,7 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
     public override void GetLayers(ILayerCheckStateProvider? nodeStates, DrawMapInfo mapInfo,
         Extent extent, bool includeBgLayers, LayerCollection layers) {
         if (includeBgLayers && (nodeStates is null || nodeStates.IsFullyChecked(this))
-            && Extent.Intersects(ref ProjectedLevels.FullRasterInfo.Extent, ref extent)) {
+            && Extent.Intersects(in ProjectedLevels.FullRasterInfo.Extent, in extent)) {
             layers.Add(this);
         }
     }

@@ -1339,7 +1339,7 @@ namespace QUARONEX.LibViewer.Layer
                 {
                     Extent itemExtent = rasterCatalogItem.ProjectedExtent;
 
-                    if (Extent.Intersects(ref itemExtent, ref mapControl.MapInfo.Extent))
+                    if (Extent.Intersects(in itemExtent, in mapControl.MapInfo.Extent))
                     {
                         intersctingItems.Add(rasterCatalogItem);
                     }

@@ -97,7 +97,7 @@ namespace QUARONEX.LibViewer.Layer
                     Extent e = Envelope.Extent;
                     // Skips drawing when the block is outside the current view or outside the
                     // layer's scale range.
-                    if ((Extent.Intersects(ref e, ref mapInfo.Extent)) && IsInScaleRange(mapInfo.MapScale))
+                    if ((Extent.Intersects(in e, in mapInfo.Extent)) && IsInScaleRange(mapInfo.MapScale))
                     {
                         renderer.DrawTextBlock(Text,
                             GeometryDrawing.GetRectangle(Envelope.Extent, mapInfo), mapInfo, symbology,

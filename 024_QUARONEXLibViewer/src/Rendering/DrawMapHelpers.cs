@@ -295,7 +295,7 @@ public static class DrawMapHelpers
 		if (mapSettings.DrawScalebar)
 		{
 			var scalebarExtent = GetScalebarExtent(drawInfo);
-			if (Extent.Intersects(ref scalebarExtent, ref drawInfo.Extent))
+			if (Extent.Intersects(in scalebarExtent, in drawInfo.Extent))
 			{
 				double widthInMeters = scalebarExtent.Width;
 				if (drawInfo.SpatRef != null && drawInfo.SpatRef.IsGeographic())
