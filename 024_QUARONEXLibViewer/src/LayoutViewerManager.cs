@@ -210,7 +210,7 @@ namespace QUARONEX.LibViewer
             LibViewer.Rendering.Printing.MapPrintHelpers.ApplySelectedFeatureAttributes(this);
             // Projects loaded from a path containing PrintTemplates, in any case, are reset so the
             // template counts as unchanged.
-            if (StringExtensions.ContainsNoCase(filepath, "PrintTemplates"))
+            if (MixedHelpers.ContainsNoCase(filepath, "PrintTemplates"))
             {
                 ResetProject(true);
             }

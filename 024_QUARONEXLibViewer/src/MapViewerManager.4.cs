@@ -611,7 +611,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                 SuspendDrawing();
                 try
                 {
-                    this.FeatureLayers.Where(l => l.ShapeType != ShapeType.Null).ForEach(l => this.MapControls.Where(m => m is MapControl).ForEach(m => m.SetChecked(l, ToggleDrawFeatureLayers)));
+                    this.FeatureLayers.Where(l => l.ShapeType != GeometryType.None).ForEach(l => this.MapControls.Where(m => m is MapControl).ForEach(m => m.SetChecked(l, ToggleDrawFeatureLayers)));
                 }
                 finally
                 {

@@ -368,7 +368,7 @@ namespace QUARONEX.LibViewer
 
         #region specialized layer dialogs
 
-        public virtual IAskToCreatePyramid GetAskToCreatePyramid(bool multiRasters)
+        public virtual IAskToCreatePyramid GetAskToCreatePyramid(bool multiRasters = false)
         {
             return null;
         }

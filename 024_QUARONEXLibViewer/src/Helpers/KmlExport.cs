@@ -277,7 +277,7 @@ namespace QUARONEX.LibViewer.Helpers
 			return exportGeometry;
 		}
 
-		public static void ExportGeometry(LayerExportImportSettings exportSettings, XmlDocument XmlDoc, XmlNode parentNode, DGeometry exportGeometry, string xmlNS, bool transformToDefaultSpatRef)
+		public static void ExportGeometry(LayerExportImportSettings exportSettings, XmlDocument XmlDoc, XmlNode parentNode, DGeometry exportGeometry, string xmlNS, bool transformToDefaultSpatRef = false)
 		{
 			if(exportGeometry is null)
 			{

@@ -101,7 +101,7 @@ namespace QUARONEX.LibViewer.Helpers
         /// A null collection is treated as empty, so with add=false and removeIfSelected=false it
         /// clears the whole selection.
         /// </summary>
-        public void AddToSelection(LayerCollection layers, bool add, bool removeIfSelected)
+        public void AddToSelection(LayerCollection layers, bool add = false, bool removeIfSelected = false)
         {
             int addedCount = 0;
             var refresh = MapRefresh.Nothing;

@@ -63,14 +63,14 @@ namespace QUARONEX.LibViewer.Layer
                     newLayer = new PointLayer(main, layerName, geometry.ToPoint().CreateAdjustedPoint(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.MultiPoint:
-                    newLayer = new MultiPointLayer(main, layerName, geometry.ToMultiPoint().CreateAdjustedMultiPoint(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
+                    newLayer = new MultiPointLayer(main, layerName, geometry.ToMultiPoint(false).CreateAdjustedMultiPoint(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.Line:
                 case GeometryType.Polyline:
                     newLayer = new PolylineLayer(main, layerName, geometry.ToPolyline().CreateAdjustedPolyline(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.Polygon:
-                    newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon().CreateAdjustedMultiPolygon(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
+                    newLayer = new PolygonLayer(main, layerName, geometry.ToMultiPolygon(false).CreateAdjustedMultiPolygon(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };
                     break;
                 case GeometryType.Envelope:
                     newLayer = new RectangleLayer(main, layerName, geometry.ToEnvelope().CreateAdjustedEnvelope(geometry.SpatRef, geometry.IsZAware), symbology) { Text = label };

@@ -604,7 +604,7 @@ namespace QUARONEX.LibViewer.Layer
         }
 
         public virtual XmlNode ExportLayerToXml(LayerExportImportSettings exportSettings, XmlDocument XmlDoc,
-            int layerID)
+            int layerID = -1)
         {
             return baseExportToXml(exportSettings, XmlDoc, layerID);
         }

@@ -37,7 +37,7 @@ public class GridLayer : GraphicsElementLayer
   public double SpacingY { get; set; } = -1;
 
   public GridLayer(MapViewerManager main, string name, double spacing, Symbology symbology) 
-    : base(main, name)
+    : base(main, name, null)
   {
     if (symbology == null)
       symbology = Symbology.GetDefaultLineSymbology("Gray", System.Drawing.Color.Gray);

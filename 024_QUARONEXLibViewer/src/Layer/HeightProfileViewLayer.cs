@@ -9,6 +9,10 @@ public class HeightProfileViewLayer : RootLayer
     private QUARONEX.LibViewer.Settings.MultiProfileSettings multiProfileSettings;
     private QUARONEX.LibGo.Drawing.Vector.Symbology vertexSymbology;
 
+    public HeightProfileViewLayer(MapViewerManager main, string name) : base(main, name)
+    {
+    }
+
     public void SetMultiProfileSettings(QUARONEX.LibViewer.Settings.MultiProfileSettings multiProfileSettings)
     {
         this.multiProfileSettings = multiProfileSettings;

@@ -1,4 +1,5 @@
 using QUARONEX.LibGo.Drawing.Vector;
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
 using QUARONEX.LibGo.Xml;

@@ -140,7 +140,7 @@ namespace QUARONEX.LibViewer.Layer
 					{
 						// The selection is replaced by the matches rather than added to, and this
 						// happens inside BeginUpdate so the tree repaints once.
-						Main.LayerSelection.AddToSelection(items, isShiftBehavior: false, isAddItems: false);
+						Main.LayerSelection.AddToSelection(items, false, false);
 						foreach (BaseLayer layer in items)
 						{
 							foundNode = mapControl.TreeViewAdv.FindNodeByTag(layer);

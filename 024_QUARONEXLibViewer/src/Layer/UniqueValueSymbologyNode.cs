@@ -1,5 +1,6 @@
 using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Drawing.Vector.UI;
+using QUARONEX.LibGo.WinForms.Helpers;
 namespace QUARONEX.LibViewer.Layer;
 
 /// <summary>

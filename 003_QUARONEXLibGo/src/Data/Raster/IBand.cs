@@ -144,12 +144,16 @@ public interface IBand {
 
 	public BandStats ComputeStats(ProcessInfo processInfo, GetStatsMode statsMode);
 	public BandStats ComputeStats(ProcessInfo processInfo, bool withHist, GetStatsMode statsMode);
+	/// <summary>
+	/// Full statistics.
+	/// </summary>
+	public BandStats ComputeStats(ProcessInfo processInfo, bool withHist = false) => ComputeStats(processInfo, withHist, GetStatsMode.Full);
 
 	public BandStats ComputeStatistics(ProcessInfo processInfo, bool forceComputation, in IndexExtent indexExtent, bool withHist, GetStatsMode statsMode);
 	/// <summary>
 	/// indexExtent is passed by ref, so the method may change the extent it actually used.
 	/// </summary>
-	public BandStats ComputeApproxPartStatistics(ProcessInfo processInfo, bool forceComputation, ref IndexExtent indexExtent, bool withHist, GetStatsMode statsMode);
+	public BandStats ComputeApproxPartStatistics(ProcessInfo processInfo, bool forceComputation, ref IndexExtent indexExtent, bool withHist = false, GetStatsMode statsMode = GetStatsMode.Approximate);
 
 	public Dictionary<double, UniqueValueInfo> ComputeUniqueValueCounts(ProcessInfo processInfo, bool removeNoDataCount);
 }
@@ -379,6 +383,6 @@ public interface IBandStatsProvider {
 		get;
 	}
 
-	BandStats TryGetStats(bool withHist, GetStatsMode statsMode);
-	BandStats GetStats(ProcessInfo processInfo, bool withHist, GetStatsMode statsMode);
+	BandStats TryGetStats(bool withHist = false, GetStatsMode statsMode = GetStatsMode.Full);
+	BandStats GetStats(ProcessInfo processInfo, bool withHist = false, GetStatsMode statsMode = GetStatsMode.Full);
 }
