@@ -47,7 +47,7 @@ namespace QUARONEX.LibViewer
         private int highPrioWaitingCounter = 0;
         private const int MinWaitMs = 25;
         public readonly RenderingCore RenderingCore;
-        public readonly LayerSelection LayerSelection = new LayerSelection();
+        public readonly LayerSelection LayerSelection;
         public readonly GpsDevice GpsDevice;
         private bool showMultiCursor;
         public readonly MouseCursorElement MultiCursor;
@@ -62,7 +62,7 @@ namespace QUARONEX.LibViewer
         private SpecialKeyControl otherToolKey;
         private bool otherToolActive;
 
-        private readonly CombinedLayerCheckStateProvider combinedLayerCheckStates = new CombinedLayerCheckStateProvider();
+        private readonly CombinedLayerCheckStateProvider combinedLayerCheckStates;
         public bool CloseWithoutAsking;
         private SharedUsage<ManagedRasterLevels> demMosaicUsage;
 
@@ -538,7 +538,7 @@ namespace QUARONEX.LibViewer
                 {
                     // Float windows saved on a screen that is no longer attached are moved to the
                     // top-left of the primary screen's working area, keeping their size.
-                    if (!fw.Bounds.IsOnScreen())
+                    if (!GuiHelpers.IsOnScreen(fw.Bounds))
                         fw.Bounds = new Rectangle(Screen.PrimaryScreen.WorkingArea.Location, fw.Size);
                 }
 

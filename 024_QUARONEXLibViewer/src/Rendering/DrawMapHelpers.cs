@@ -621,7 +621,7 @@ public static class DrawMapHelpers
 		{
 			// Shrinking the full extent by two cells on each side keeps the text block off the map
 			// edge.
-			var expandedExtent = drawMapInfo.FullExtent.GetExpanded(-2 * drawMapInfo.CellSize.X, -2 * drawMapInfo.CellSize.Y); //Giant hack to go around the labels.
+			var expandedExtent = drawMapInfo.FullExtent.GetExpanded(-2 * drawMapInfo.CellSize.X, -2 * drawMapInfo.CellSize.Y, false); //Giant hack to go around the labels.
 			if (!expandedExtent.isEmpty)
 			{
 				var rectangle = GeometryDrawing.GetRectangle(expandedExtent, drawMapInfo);

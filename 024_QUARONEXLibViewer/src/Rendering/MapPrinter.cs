@@ -210,7 +210,7 @@ namespace QUARONEX.LibViewer.Rendering
 			var printobj = MapPrintHelpers.CreateFilePrinter(drawSettings, null, true, layoutLayer.PageExtent, dpi, 
 				layoutLayer.RasterizeAll, layoutLayer.RasterizeMapControlLayer, layoutLayer.GetPaperSize(), 
 				layoutLayer.Landscape, outputFilePath, Path.GetExtension(outputFilePath),
-				RasterCreationOptions.Default);
+				RasterCreationOptions.Default, null);
 			printobj.Print(processInfo);
 		}
 

@@ -13,7 +13,7 @@ namespace QUARONEX.LibViewer.Settings
 		/// The parameter order (project, layer, node) differs from the field order, so callers must
 		/// pass the arguments by position carefully.
 		/// </summary>
-		public MapViewerManagerDropSettings (bool allowDropProject, bool allowDropLayer, bool allowDropNode)
+		public MapViewerManagerDropSettings (bool allowDropProject = false, bool allowDropLayer = false, bool allowDropNode = false)
 		{
 			AllowDropProject = allowDropProject;
 			AllowDropLayer = allowDropLayer;

@@ -8,7 +8,7 @@ public sealed class ThreadLock : IDisposable
     private readonly object lockObject;
     private bool disposed;
 
-    internal ThreadLock(object lockObject)
+    public ThreadLock(object lockObject)
     {
         this.lockObject = lockObject;
         // The monitor is entered on the constructing thread, so the instance must be disposed on
