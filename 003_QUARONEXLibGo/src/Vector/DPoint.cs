@@ -52,7 +52,7 @@ namespace QUARONEX.LibGo.Vector
             this.Z = z;
         }
 
-        public DPoint(double x, double y, ISpatRef spatRef) : base(spatRef, false)
+        public DPoint(double x, double y, ISpatRef spatRef = null) : base(spatRef, false)
         {
             this.X = x;
             this.Y = y;

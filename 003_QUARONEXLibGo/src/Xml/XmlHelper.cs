@@ -257,7 +257,7 @@ public static class XmlHelper
     /// <param name="value">The value.</param>
     /// <param name="errorLogger">The error logger.</param>
     /// <returns></returns>
-    public static bool importOptionalAttribute<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger)
+    public static bool importOptionalAttribute<T>(this ExportImportSettings importSettings, XmlNode parent, string name, ref T value, ImportErrorLogger errorLogger = null)
     {
         var attr = parent.Attributes.GetNamedItem(name);
         return attr != null && TryGetValueFromXml(importSettings, attr, ref value, errorLogger);

@@ -10,7 +10,7 @@ namespace QUARONEX.LibViewer.Layer {
 	/// checked, moved, renamed or removed, with no menu and no undo.
 	/// </summary>
 	public abstract class DummyLayerNode : BaseLayer {
-		protected DummyLayerNode(MapViewerManager main, String name, Boolean isGroupLayer)
+		protected DummyLayerNode(MapViewerManager main, String name, Boolean isGroupLayer = false)
 			: base(main, name, isGroupLayer) {
 		}
 

@@ -461,7 +461,7 @@ namespace QUARONEX.LibViewer.Layer
                 processInfo.LogWarning(message);
             if (packAndGoSettings.IsBinaryStorage)
             {
-                byte* memFileBuffer = Singleton<IGdalHelpers>.Instance.GetMemFileBuffer(path2, out long length);
+                byte* memFileBuffer = Singleton<IGdalHelpers>.Instance.GetMemFileBuffer(path2, out long length, false);
                 // The blob write takes an int-sized span, so a buffer of int.MaxValue bytes or
                 // more cannot be written.
                 if (length >= int.MaxValue)

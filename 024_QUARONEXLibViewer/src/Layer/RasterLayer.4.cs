@@ -381,7 +381,7 @@ namespace QUARONEX.LibViewer.Layer
                             featureRow["Count"] = count;
                         }
                     }
-                    table.StopEditing();
+                    table.StopEditing(processInfo);
                     FeatureLayer layer = FeatureLayer.CreateFromTable(table, Main, System.IO.Path.GetFileNameWithoutExtension(Name));
                     Main.AddLayersToParent(ParentNode, NodeIndex, true, layer);
                     layer.ShowAttributeTable();

@@ -66,7 +66,7 @@ namespace QUARONEX.LibViewer.Layer
 
         public override void UpdateLayerIcon()
         {
-            var bmp = symbology.GetPointIcon();
+            var bmp = symbology.GetPointIcon(SymbolCacheInstance.DefaultSymbolCacheInstance);
             var graphics = Graphics.FromImage(bmp);
 
             // Stamps an "R" over the point icon so reference points stand apart from plain points

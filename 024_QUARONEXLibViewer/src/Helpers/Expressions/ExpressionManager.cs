@@ -46,7 +46,7 @@ namespace QUARONEX.LibViewer.Helpers.Expressions
         /// <summary>
         /// Effacez cache pour une colum particulière ou pour tous.
         /// </summary>
-        public void ClearCache(TC colum)
+        public void ClearCache(TC colum = null)
         {
             ExpressionCache.ClearCache(colum);
             // A null column reaches every expression; otherwise only those referencing it.
