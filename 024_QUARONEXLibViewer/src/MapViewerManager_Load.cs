@@ -238,7 +238,7 @@ public partial class MapViewerManager : QUARONEX.LibViewer.Settings.MapViewerMan
             userCanceledOrErrorOnAll = false;
             return null;
         }
-        string[] tableNames = info.GetTableNames().GetSortedCopy();
+        string[] tableNames = info.GetTableNames().Order().ToArray();
         // The null check must come first. The null-conditional on Length only guards the second
         // part of the expression.
         if (tableNames == null || (tableNames?.Length == 0))
@@ -535,7 +535,7 @@ public partial class MapViewerManager : QUARONEX.LibViewer.Settings.MapViewerMan
                 // is logged through the catch.
                 foreach (XmlNode layerXml in xmlLayers.ChildNodes)
                 {
-                    BaseProject.ImportLayersAndSubLayers(settings, layerXml, layers, null, errors: errors);
+                    BaseProject.ImportLayersAndSubLayers(settings, layerXml, layers, null, null, null, errors);
                 }
                 // Importing can settle the target reference, for example from the first imported
                 // layer, so it is copied back to the caller.
@@ -599,7 +599,7 @@ public partial class MapViewerManager : QUARONEX.LibViewer.Settings.MapViewerMan
             {
                 layerXml = root;
             }
-            BaseProject.ImportLayersAndSubLayers(settings, layerXml, layers, null, errors: errors);
+            BaseProject.ImportLayersAndSubLayers(settings, layerXml, layers, null, null, null, errors);
             targetSpatRef = settings.TargetSpatRef;
             if (layers.Count == 1)
             {

@@ -135,6 +135,25 @@ public class PackAndGoLayerSettings : IProperties {
 	public readonly PropBag PropBag;
 	public readonly BaseLayer Layer;
 
+	/// <summary>
+	/// Starts checked, packing the layer's data as it is: renderer not applied, lossless quality
+	/// (100), pyramids exported, a raster at its finest cell size.
+	/// </summary>
+	public PackAndGoLayerSettings(BaseLayer layer, PackOptions packOptions) {
+		Layer = layer;
+		PackOptions = packOptions;
+		isChecked = true;
+		ExportPyramids = true;
+		CompressionQuality = 100;
+		if (layer is RasterLayer raster && raster.ProjectedLevels != null) {
+			MaxResolution = raster.ProjectedLevels.FullRasterInfo.MinCellSize;
+		}
+		PropBag = new PropBag();
+		PropBag.addProperties(this, null, new Attribute[] { new PropGridAttribute() }, true, false);
+		PropBag.Localize(Localization);
+		Update();
+	}
+
 	private bool isChecked;
 	public bool Checked {
 		get {
