@@ -428,6 +428,52 @@ public class CachedWorkLayer
 
 	public BaseWorkLayerEditConstraint? WorkLayerContraint;
 
+	/// <summary>
+	/// The work layer of the lines traceable in the view plus those of additionalTraceGeometries, kept while the
+	/// extent and check states stay the same (rebuilt whenever additional geometries are given). Null when there
+	/// are more than maxLineCount lines; lineCount tells how many there are.
+	/// </summary>
+	public BaseWorkLayerEditConstraint? GetWorkLayer(MapViewerManager main, QUARONEX.LibGo.Drawing.Vector.DrawMapInfo mapInfo, ILayerCheckStateProvider checkStates,
+		List<DGeometry>? additionalTraceGeometries, int maxLineCount, out int lineCount)
+	{
+		if (this.main == main && this.CheckStates == checkStates && this.Extent.Equals(mapInfo.Extent) && additionalTraceGeometries == null)
+		{
+			lineCount = this.lineCount;
+			return this.WorkLayerContraint;
+		}
+		this.Clear();
+		var lines = new List<DPolyline>();
+		main.RootLayer.AddTraceLines(checkStates, mapInfo, lines);
+		if (additionalTraceGeometries != null)
+		{
+			foreach (DGeometry geometry in additionalTraceGeometries)
+			{
+				if (geometry is DPolyline polyline)
+					lines.Add(polyline);
+				else if (geometry is DLine line)
+					lines.Add(new DPolyline(line));
+			}
+		}
+		lineCount = 0;
+		foreach (DPolyline polyline in lines)
+		{
+			lineCount += polyline.Lines.Length;
+		}
+		this.main = main;
+		this.Extent = mapInfo.Extent;
+		this.CheckStates = checkStates;
+		this.lineCount = lineCount;
+		if (lineCount > maxLineCount)
+		{
+			return null;
+		}
+		this.FeatureTable = new TempFeatureTableLoader(GeometryType.Polyline, false, main.SpatialReference).OpenExisting(ProcessInfo.NoDialog, main.SpatialReference, null, null);
+		this.FeatureTable.StartEditing();
+		this.WorkLayerContraint = new BaseWorkLayerEditConstraint(this.FeatureTable);
+		this.WorkLayerContraint.FillLines(ProcessInfo.NoDialog, lines, true);
+		return this.WorkLayerContraint;
+	}
+
 	public void Clear()
 	{
 		// A null main marks the cache as empty, so Clear does nothing then and the feature table
