@@ -237,6 +237,60 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
 
         /// <summary>
+        /// The text box of <paramref name="text"/> relative to the label point, in pixels.
+        /// </summary>
+        public RectangleF GetBounds(string text)
+        {
+            SizeF size = MeasureString(text, true);
+            return new RectangleF(DetermineOffset(size, Alignment), size);
+        }
+
+        /// <summary>
+        /// Writes <paramref name="text"/> into the box placed earlier (<paramref name="size"/> at the offset from the
+        /// label point x, y), with the box unless <paramref name="withoutBox"/>; <paramref name="withHandle"/> first
+        /// draws the handle to (handleX, handleY).
+        /// </summary>
+        public void drawString(Graphics graphics, float x, float y, float offsetX, float offsetY, string text, SizeF size,
+            bool withHandle, bool withoutBox, float handleX, float handleY)
+        {
+            if (ReferenceEquals(this, Empty) || string.IsNullOrEmpty(text))
+                return;
+            if (withHandle)
+                drawHandle(graphics, x, y, offsetX, offsetY, text, size, handleX, handleY);
+            var box = new RectangleF(x + offsetX, y + offsetY, size.Width, size.Height);
+            if (BoxBrush != null && !withoutBox)
+            {
+                graphics.FillRectangle(BoxBrush, box);
+                graphics.DrawRectangle(BoxPen, box.X, box.Y, box.Width, box.Height);
+                box.Inflate(-boxMargin, -boxMargin);
+            }
+            drawText(graphics, box, stringFormat, text);
+        }
+
+        /// <summary>
+        /// The handle wedge from (origX, origY) to the box placed earlier at the label point x, y; nothing when the
+        /// labeling has no handle or the box covers that point.
+        /// </summary>
+        public void drawHandle(Graphics graphics, float x, float y, float offsetX, float offsetY, string text, SizeF size, float origX, float origY)
+        {
+            if (BoxHandleBrush == null || string.IsNullOrEmpty(text))
+                return;
+            var box = new RectangleF(x + offsetX - origX, y + offsetY - origY, size.Width, size.Height);
+            if (box.Contains(0, 0))
+                return;
+            GraphicsState state = graphics.Save();
+            try
+            {
+                graphics.TranslateTransform(origX, origY);
+                drawHandle(graphics, box);
+            }
+            finally
+            {
+                graphics.Restore(state);
+            }
+        }
+
+        /// <summary>
         /// A wedge from the label point (the origin) to the middle of the box.
         /// </summary>
         private void drawHandle(Graphics graphics, RectangleF box)

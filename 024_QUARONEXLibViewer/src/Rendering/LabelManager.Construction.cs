@@ -11,7 +11,7 @@ namespace QUARONEX.LibViewer.Rendering
         /// possibleShifts the shift table (see CreatePossibleShifts) tried when a label overlaps.
         /// </summary>
         public LabelManager(SymbolCacheInstance cacheInstance, DrawMapInfo mapInfo, RendererFlags rendererFlags,
-            LabelManagerMode mode, int shiftStepSize, Index3[] possibleShifts)
+            LabelManagerMode mode, int shiftStepSize = 0, Index3[]? possibleShifts = null)
         {
             CacheInstance = cacheInstance;
             MapInfo = mapInfo;
@@ -23,7 +23,7 @@ namespace QUARONEX.LibViewer.Rendering
             labelExtent = mapInfo.FullExtent;
             labelEnvelope = new DEnvelope(labelExtent, mapInfo.SpatRef);
             shiftStepSizePixel = shiftStepSize;
-            possibleLabelPointShifts = possibleShifts;
+            possibleLabelPointShifts = possibleShifts ?? System.Array.Empty<Index3>();
         }
     }
 }

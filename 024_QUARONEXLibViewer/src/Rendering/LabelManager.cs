@@ -8,6 +8,7 @@ using QUARONEX.LibGo.Vector.Helpers;
 using QUARONEX.LibGo.WinForms.Helpers;
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
@@ -489,6 +490,53 @@ namespace QUARONEX.LibViewer.Rendering
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Places the label (its ring, relative to the anchor in map units) at labelPoint, or with
+        /// allowShifting and AllowShiftLabels at the nearest shift (shift table times the step size)
+        /// where it overlaps no placed label while overlaps are prevented, and lies inside
+        /// stayInsidePoly when containment is checked. A shifted label gets its handle to the
+        /// anchor when allowHandle. False when no position fits.
+        /// </summary>
+        private bool tryAddLabel(DVector2 labelPoint, bool allowShifting, DSinglePolygon? stayInsidePoly, FitLabelMode fitInsideMode,
+            DVector2 minSizeMap, bool allowHandle, DVector2[]? ring, string text, GdiLabeling gdiLabeling, float dpi, float transparency,
+            SizeF size, PointF offset, float rotation)
+        {
+            if (ring == null || string.IsNullOrEmpty(text))
+                return false;
+            bool checkContainment = stayInsidePoly != null && (fitInsideMode & FitLabelMode.CheckContainment) == FitLabelMode.CheckContainment;
+            int shiftCount = allowShifting && (Mode & LabelManagerMode.AllowShiftLabels) != 0 ? possibleLabelPointShifts.Length : 0;
+            var overlapping = new UniqueList<PlacedLabel>();
+            // -1 is the unshifted position.
+            for (int i = -1; i < shiftCount; i++)
+            {
+                DVector2 point = i < 0 ? labelPoint : labelPoint + scaleWith(dpiScaledCellSize * shiftStepSizePixel, possibleLabelPointShifts[i]);
+                var points = ImmutableArray.CreateBuilder<DVector2>(ring.Length);
+                foreach (DVector2 p in ring)
+                    points.Add(p + point);
+                var polygon = new DSinglePolygon(points.MoveToImmutable(), MapInfo.SpatRef);
+                if (!Extent.Intersects(polygon.Extent, labelExtent))
+                    continue;
+                if (checkContainment && !polygon.ExRing.Points.All(p => stayInsidePoly!.IsPointInsideSimple(p)))
+                    continue;
+                if (PreventOverlaps && OverlapsAlreadyPlacedLabel(polygon, overlapping))
+                    continue;
+                var placed = new PlacedLabel(point, allowHandle && i >= 0, labelPoint, text, gdiLabeling, dpi, transparency, size, offset, rotation, polygon);
+                PlacedLabels.Add(placed);
+                if (useSpatialIndex > 0)
+                    placedLabelsSpatialIndex.AddEntry(placed, polygon.Extent);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The placed labels meeting extent, in the order they were placed.
+        /// </summary>
+        private IEnumerable<PlacedLabel> EnumerateOverlappingLabelsEx(Extent extent)
+        {
+            return PlacedLabels.Where(l => Extent.Intersects(l.Polygon.Extent, extent));
         }
 
         private static DVector2 scaleWith(in DVector2 vec, in Index3 index)
