@@ -245,6 +245,21 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
     }
 
     /// <summary>
+    /// Draws the pixels relevantIndexExtent of raster (a level of the projected levels) through the
+    /// layer's render, with its transparency, stretched over their place in mapInfo.
+    /// </summary>
+    private void drawRaster(DataRaster raster, int level, IndexExtent relevantIndexExtent, DrawMapInfo mapInfo, Renderer renderer) {
+        IndexExtent fullIndexExtent = new IndexExtent(0, 0, raster.Width - 1, raster.Height - 1);
+        using BaseRasterRender render = createRasterRenderer(raster, ProjectedLevels, fullIndexExtent, transparency, NoDataColorValue, true);
+        using IDrawableBitmap bitmap = renderer.Core.CreateRenderedBitmap(render, relevantIndexExtent, ApplicationInfo.WorkerThreadCount);
+        Extent pixelsExtent = raster.getExtent(relevantIndexExtent);
+        DVector2 topLeft = mapInfo.MapToDPixel(new DVector2(pixelsExtent.Min.X, pixelsExtent.Max.Y));
+        DVector2 bottomRight = mapInfo.MapToDPixel(new DVector2(pixelsExtent.Max.X, pixelsExtent.Min.Y));
+        // Pixel centres lie on whole numbers, so the edges are half a pixel before them.
+        bitmap.DrawImage(renderer, new RectangleF((float)topLeft.X - 0.5f, (float)topLeft.Y - 0.5f,
+            (float)(bottomRight.X - topLeft.X), (float)(bottomRight.Y - topLeft.Y)), interpolationMode);
+    }
+    /// <summary>
     /// Create a raster render like it is used to draw the layer data. This method is useful for operations that work exactly
     /// on the drawn pixels (e.g. save current area, compute statistics of visible area).
     /// </summary>
