@@ -392,7 +392,7 @@ public class SimpleRasterCatalogItem : RasterCatalogItem, IProperties, ICanUndoR
 			{
 				var allHaveStatsAndAreValid = true;
 
-				using (ProcessInfo.Create(out var processInfo, ResLibViewerStrings.Custom_Transformation, CancellationValue.Enabled))
+				using (ProcessInfo.Create(out var processInfo, ResLibViewerStrings.Custom_Transformation, CancellationValue.CreateAllowed()))
 				{
 					try
 					{
