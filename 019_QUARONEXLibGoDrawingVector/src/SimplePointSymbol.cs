@@ -36,10 +36,11 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
 
         /// <summary>
-        /// A symbol as wide as high, solid-filled and outlined with one simple pen.
+        /// A symbol as wide as high, solid-filled and outlined with one simple pen; the hot spot
+        /// defaults to the centre.
         /// </summary>
         public static SimplePointSymbol Create(SimplePointSymbolType symbolType, float size, int vertexCount,
-            Color fillColor, Color outlineColor, float outlineWidth, float hotSpotX, float hotSpotY, int rotation)
+            Color fillColor, Color outlineColor, float outlineWidth, float hotSpotX = .5f, float hotSpotY = .5f, int rotation = 0)
         {
             return Create(symbolType, size, size, vertexCount, FillBrush.CreateSolid(null, null, fillColor),
                 MultiPen.CreateSimplePen(null, null, outlineColor, outlineWidth), hotSpotX, hotSpotY, rotation);

@@ -34,4 +34,19 @@ public sealed class PixelShader
 
         this.V.Normalize();
     }
+
+    /// <summary>
+    /// The shade of a surface with the unit normal N as a premultiplied overlay: black with the
+    /// alpha the light misses (ambient plus diffuse light), plus the white Phong highlight seen
+    /// along the view vector.
+    /// </summary>
+    public ColorValue ShadePixel(DVector3 N)
+    {
+        double diffuse = Math.Max(0, DVector3.Dot(N, L));
+        double light = ambient + (1 - ambient) * diffuse;
+        DVector3 R = N * (2 * DVector3.Dot(N, L)) - L;
+        double highlight = diffuse > 0 ? ColorValue.CropBoth(specular * Math.Pow(Math.Max(0, DVector3.Dot(R, -V)), shininess)) : 0;
+        double alpha = ColorValue.CropBoth(255 * (1 - light));
+        return new ColorValue(highlight, highlight, highlight, Math.Max(alpha, highlight));
+    }
 }
