@@ -24,7 +24,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 					string value = GuiHelpers.GetUserString(title, obj?.ToString());
 
 					// A cancelled prompt returns null, which clears a nullable number.
-					return value == null ? null : value.ChangeType(itemType);
+					return value == null ? null : value.ChangeTypeEx(itemType);
 				};
 			}
 			else

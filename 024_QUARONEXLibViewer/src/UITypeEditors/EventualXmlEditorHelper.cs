@@ -43,7 +43,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 		{
 			// Closes the generic overload over the runtime type, so T must be a class with a
 			// parameterless constructor.
-			return Generics.Call<string, Func<object, object>>(GetEditorFunc<object>, displayName, new[] { type });
+			return (Func<object, object>)Generics.Call<string, Func<object, object>>(GetEditorFunc<object>, displayName, new[] { type });
 		}
 
 
