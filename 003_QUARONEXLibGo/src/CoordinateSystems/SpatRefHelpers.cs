@@ -267,6 +267,38 @@ public static class SpatRefHelpers
 		return UnitHelpers.GetAreaString(areaM2.Value, abbr) + (abbr == UnitAreaAbbr.m2 ? " m²" : abbr == UnitAreaAbbr.ha ? " ha" : " km²");
 	}
 
+	/// <summary>
+	/// The geodesic length in metres along the line's vertices on the WGS 84 ellipsoid; 0 when the
+	/// line has no spatial reference or cannot be brought to WGS 84.
+	/// </summary>
+	public static double GetGreatCircleDistance(DLine line)
+	{
+		if (line.SpatRef == null)
+			return 0;
+		ICoordTransform transform = IsEqualOrCannotTransform(line.SpatRef, GcsWgs84) ? null : GetReprojectionTransform(line.SpatRef, GcsWgs84);
+		try
+		{
+			if (transform == null && !line.SpatRef.IsGeographic())
+				return 0;
+			double distance = 0;
+			DVector2 previous = default;
+			for (int i = 0; i < line.Points.Length; i++)
+			{
+				DVector2 point = line.Points[i];
+				if (transform != null && !transform.TryTransform(point, out point))
+					return 0;
+				if (i > 0)
+					distance += EllipsoidalMeasurements.ComputeDistance(previous, point);
+				previous = point;
+			}
+			return distance;
+		}
+		finally
+		{
+			transform?.Dispose();
+		}
+	}
+
 	public static bool GetMetricMeasures(DGeometry geometry, out double? areaM2, out double? lengthM)
 	{
 		return GetMetricMeasures(geometry, out areaM2, out lengthM, false, true, out _);

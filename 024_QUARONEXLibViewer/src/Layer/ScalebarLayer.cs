@@ -489,7 +489,7 @@ namespace QUARONEX.LibViewer.Layer
 		{
 			// Without a linked frame, the label shows "Undefined" instead of failing.
 			if (MapControlLayer == null) return "Undefined";
-			return Helpers.MapScale.ScaleToString(MapControlLayer.MapScale);
+			return Rendering.MapScale.ScaleToString(MapControlLayer.MapScale);
 		}
 
 		#region Drawing

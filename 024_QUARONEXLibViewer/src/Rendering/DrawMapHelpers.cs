@@ -347,7 +347,7 @@ public static class DrawMapHelpers
 			var indexExtent = new IndexExtent(X, Y, X + drawInfo.Width - 1, Y + drawInfo.Height - 1);
 			var viewShedBand = viewShedRaster[0];
 			BlockIndexExtentParts restrictedParts = viewShedBand.GetRelevantBlocks(ref indexExtent);
-			var span = new PinnedSpan.PinnedSpan2D<ARGB>((ARGB*)targetImageData.DataPointer, new Index2(targetImageData.Width, targetImageData.Height), new LongIndex2(1, targetImageData.Stride / sizeof(ARGB)));
+			var span = new QUARONEX.LibGo.Helpers.PinnedSpan.PinnedSpan2D<ARGB>((ARGB*)targetImageData.DataPointer, new Index2(targetImageData.Width, targetImageData.Height), new LongIndex2(1, targetImageData.Stride / sizeof(ARGB)));
 			restrictedParts.RunForBlocks(ProcessInfo.NoDialog,
 				targetBlock =>
 				{
