@@ -663,6 +663,11 @@ public enum RendererFlag
     /// </summary>
     RenderHybrid = 1024,
 
+    /// <summary>
+    ///   The target keeps a transparent background, so what is drawn can be laid over other images.
+    /// </summary>
+    BackgroundTransparent = 2048,
+
     // names callers use
     None = Default,
     DisableSymbolCaching = DoNotCache,

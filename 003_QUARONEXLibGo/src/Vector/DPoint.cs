@@ -22,7 +22,7 @@ namespace QUARONEX.LibGo.Vector
 
         #region constructors
 
-        public DPoint(DVector2 _wpos, ISpatRef spatRef) : base(spatRef, false)
+        public DPoint(DVector2 _wpos, ISpatRef spatRef = null) : base(spatRef, false)
         {
             this.X = _wpos.X;
             this.Y = _wpos.Y;
@@ -52,7 +52,7 @@ namespace QUARONEX.LibGo.Vector
             this.Z = z;
         }
 
-        public DPoint(double x, double y, ISpatRef spatRef) : base(spatRef, false)
+        public DPoint(double x, double y, ISpatRef spatRef = null) : base(spatRef, false)
         {
             this.X = x;
             this.Y = y;

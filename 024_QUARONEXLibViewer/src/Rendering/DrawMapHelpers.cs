@@ -244,6 +244,35 @@ public static class DrawMapHelpers
 		return DrawMapToBitmap(mapSettings, mapInfo, rendererFlag, labelManager, false);
 	}
 
+	/// <summary>
+	/// Draws the map with the labels already placed in labelManager into a new 32-bit target the
+	/// caller owns: the background colour (left transparent with transparentBackground), inside the
+	/// clip shape when there is one, with hill shading over the whole map when the settings ask.
+	/// </summary>
+	public static RenderingTarget DrawMapToBitmap(DrawMapSettings mapSettings, DrawMapInfo mapInfo, RendererFlag rendererFlag, LabelManager labelManager, bool transparentBackground)
+	{
+		var target = mapSettings.RenderingCore.CreateRenderingTarget(mapInfo.Width, mapInfo.Height, mapInfo.DPI, PixelFormat.Format32bppPArgb, transparentBackground);
+		try
+		{
+			using var renderer = target.StartRendering(mapSettings.CacheInstance, transparentBackground ? rendererFlag | RendererFlag.BackgroundTransparent : rendererFlag);
+			renderer.Clear(transparentBackground ? Color.Transparent : mapSettings.BackGroundColor);
+			if (mapSettings.ClipShape != null && mapSettings.ClipShape.Polygons.Length > 0)
+			{
+				using Region clip = GeometryDrawing.getRegion(mapSettings.ClipShape, mapInfo);
+				renderer.IntersectClip(clip);
+			}
+			DrawMapToRenderer(mapSettings, mapInfo, renderer, labelManager);
+			if (mapSettings.Shading)
+				DrawShading(ProcessInfo.NoDialog, mapSettings, mapInfo, renderer);
+		}
+		catch
+		{
+			target.Dispose();
+			throw;
+		}
+		return target;
+	}
+
 	public static void DrawMapToRenderer(DrawMapSettings mapSettings, DrawMapInfo drawInfo, Renderer renderer, LabelManager labelManager)
 	{
 		mapSettings.MapLayer.DrawBgGraphicsWrapped(mapSettings.NodeStates, drawInfo, renderer);
@@ -266,7 +295,7 @@ public static class DrawMapHelpers
 		if (mapSettings.DrawScalebar)
 		{
 			var scalebarExtent = GetScalebarExtent(drawInfo);
-			if (Extent.Intersects(ref scalebarExtent, ref drawInfo.Extent))
+			if (Extent.Intersects(in scalebarExtent, in drawInfo.Extent))
 			{
 				double widthInMeters = scalebarExtent.Width;
 				if (drawInfo.SpatRef != null && drawInfo.SpatRef.IsGeographic())
@@ -318,7 +347,7 @@ public static class DrawMapHelpers
 			var indexExtent = new IndexExtent(X, Y, X + drawInfo.Width - 1, Y + drawInfo.Height - 1);
 			var viewShedBand = viewShedRaster[0];
 			BlockIndexExtentParts restrictedParts = viewShedBand.GetRelevantBlocks(ref indexExtent);
-			var span = new PinnedSpan.PinnedSpan2D<ARGB>((ARGB*)targetImageData.DataPointer, new Index2(targetImageData.Width, targetImageData.Height), new LongIndex2(1, targetImageData.Stride / sizeof(ARGB)));
+			var span = new QUARONEX.LibGo.Helpers.PinnedSpan.PinnedSpan2D<ARGB>((ARGB*)targetImageData.DataPointer, new Index2(targetImageData.Width, targetImageData.Height), new LongIndex2(1, targetImageData.Stride / sizeof(ARGB)));
 			restrictedParts.RunForBlocks(ProcessInfo.NoDialog,
 				targetBlock =>
 				{
@@ -592,7 +621,7 @@ public static class DrawMapHelpers
 		{
 			// Shrinking the full extent by two cells on each side keeps the text block off the map
 			// edge.
-			var expandedExtent = drawMapInfo.FullExtent.GetExpanded(-2 * drawMapInfo.CellSize.X, -2 * drawMapInfo.CellSize.Y); //Giant hack to go around the labels.
+			var expandedExtent = drawMapInfo.FullExtent.GetExpanded(-2 * drawMapInfo.CellSize.X, -2 * drawMapInfo.CellSize.Y, false); //Giant hack to go around the labels.
 			if (!expandedExtent.isEmpty)
 			{
 				var rectangle = GeometryDrawing.GetRectangle(expandedExtent, drawMapInfo);

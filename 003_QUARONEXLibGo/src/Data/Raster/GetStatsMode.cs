@@ -13,6 +13,10 @@ public enum GetStatsMode : byte {
 	Full,
 	ApproxIfEmpty,
 	ComputeHistogram = 4,
+	/// <summary>
+	/// Only statistics already at hand are returned; nothing is computed.
+	/// </summary>
+	None = 8,
 	Approx = Approximate,
 	Full_Without_Hist = Full,
 	Exact = Full,
@@ -23,4 +27,8 @@ public enum GetStatsMode : byte {
 	StretchComparison = Approximate,
 	UseOrCreateCache = ApproxIfEmpty,
 	OnlyIfCanComputeDirectly = Full,
+	Any = Approximate,
+	Bulk = Approximate,
+	FullScan = Full,
+	BlockStats = Full,
 }
