@@ -131,7 +131,7 @@ namespace QUARONEX.LibViewer.Forms
                     var requiredGeoGroup = ProcessGeometriesHelper.CreateGroupFromFeatures(features1, false, true);
                     // The overlapping layer is the main side and the target features are the
                     // related side. Each main item adds one to every target feature it relates to.
-                    relateGroup.SetMainGroup(requiredGeoGroup, overlappingFeatureLayer.ShapeType, tol: tol);
+                    relateGroup.SetMainGroup(requiredGeoGroup, overlappingFeatureLayer.ShapeType, minPointDistance: tol);
 
                     IProcessGeometriesGroup<ItemWithGeometry<FeatureRow>> group;
                     // When both sides are the same layer with the same selection filter, the main
