@@ -8,5 +8,7 @@ namespace QUARONEX.LibGo.Helpers
         Package,
         Module,
         Extension,
+        Optional,
+        NonEditable,
     }
 }

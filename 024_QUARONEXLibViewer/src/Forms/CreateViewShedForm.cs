@@ -322,10 +322,10 @@ namespace QUARONEX.LibViewer.Forms
 							resultFilePath = FileHelpers.getFreeFilePath(Path.GetDirectoryName(this.textBox_file.Text), fileNamePart, Path.GetExtension(this.textBox_file.Text), false);
 						}
 
-						var viewShedPoint = new ViewShedPoint(point: new DPoint(point3D, main.SpatialReference),
-							minViewShedAngle: minAngle,
-							maxViewShedAngle: maxAngle,
-							maxRadius: maxRadius);
+						var viewShedPoint = new ViewShedPoint(pos: new DPoint(point3D, main.SpatialReference),
+							minAngle: minAngle,
+							maxAngle: maxAngle,
+							maxViewDistance: maxRadius);
 						var viewShedRaster = (DataRaster<byte>)RasterCreator.CreateRaster(resultFilePath, info);
 						viewshedFiles.Add(viewShedRaster);
 
