@@ -192,7 +192,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         using (processInfo.Pbc?.Create(ResLibViewerStrings.Computing_Union_Geometries___, ProgressStyle.Marquee))
                         {
-                            return processInfo.ComputeUnaryUnion(geomList);
+                            return GeometryOperator.ComputeUnaryUnion(processInfo, geomList);
                         }
                     });
                     otherRows.Clear();
