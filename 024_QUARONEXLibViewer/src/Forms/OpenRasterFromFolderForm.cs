@@ -10,6 +10,7 @@ using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 
