@@ -271,8 +271,8 @@ namespace QUARONEX.LibViewer.Forms
                                 // The export is done by this call. The returned object is only
                                 // disposed, so the using body stays empty.
                                 using (FeatureTableHelpers.ExportFeatureTable(process, textBox_targetfile.Text, null,
-                                    f.FeatureTable, f, spatRefIn, f.ShapeType, calculateEnvelope: true,
-                                    coordinateTransform: ct))
+                                    f.FeatureTable, f, spatRefIn, f.ShapeType, zAware: true,
+                                    coordTransform3D: ct))
                                 {
                                 }
                             }
