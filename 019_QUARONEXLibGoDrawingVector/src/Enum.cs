@@ -668,6 +668,36 @@ public enum RendererFlag
     /// </summary>
     BackgroundTransparent = 2048,
 
+    /// <summary>
+    ///   Stops drawing a layer when its data is not in the cache yet (printing waits for no tiles).
+    /// </summary>
+    StopWhenCacheMissing = 4096,
+
+    /// <summary>
+    ///   Prepares the shapes (geometry and symbols) before they are drawn.
+    /// </summary>
+    PrepareShapeDrawing = 8192,
+
+    /// <summary>
+    ///   Draws the prepared shapes.
+    /// </summary>
+    PrepareAndDrawShapes = 16384,
+
+    /// <summary>
+    ///   The normal rendering pass (everything that is not a shape or text pass).
+    /// </summary>
+    NormalRendering = 32768,
+
+    /// <summary>
+    ///   Prepares the texts (labels) before they are drawn.
+    /// </summary>
+    PrepareTextDrawing = 65536,
+
+    /// <summary>
+    ///   Draws the prepared texts.
+    /// </summary>
+    PrepareAndDrawText = 131072,
+
     // names callers use
     None = Default,
     DisableSymbolCaching = DoNotCache,

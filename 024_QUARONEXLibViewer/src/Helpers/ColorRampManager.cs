@@ -184,7 +184,7 @@ namespace QUARONEX.LibViewer.Helpers
 				if (Directory.Exists(colorRampFolder))
 				{
 					// Only *.png files directly in the folder are read; subfolders are ignored.
-					var files = colorRampFolder.GetFiles("*.png", SearchOption.TopDirectoryOnly);
+					var files = Directory.GetFiles(colorRampFolder, "*.png", SearchOption.TopDirectoryOnly);
 					foreach (var name in files)
 					{
 						try

@@ -198,7 +198,7 @@ namespace QUARONEX.LibViewer.Layer
                     {
                         // Outlines are drawn only when their extent touches the adjusted selection
                         // extent, so large catalogs do not draw every entry.
-                        var selectionExtent = SelectionSymbology.GetAdjustedExtent(renderer.CacheInstance, mapInfo, takeFeatureSize: false);
+                        var selectionExtent = SelectionSymbology.GetAdjustedExtent(renderer.CacheInstance, mapInfo, 1f, symbolMode: false);
                         foreach (var rrrItem in activeRasterCatalogItems)
                         {
                             var vectorpolygon = rrrItem.ProjectedExtentPolygon;
@@ -541,7 +541,7 @@ namespace QUARONEX.LibViewer.Layer
         protected static ManagedRasterLevels CreateMosaic(SharedUsageOffer<RasterCatalogCache> catalogCache, List<VirtualRasterItem> items, ISpatRef spatRef, double? cellsizeOverride, double? anchorOverride, int catalogBandCount, RasterPixelType catalogPixelType, int featheringPixels)
         {
             List<VirtualRasterItem> outItems;
-            RasterInformation info = RasterCreator.GetMosaicInformation(items, catalogBandCount, catalogPixelType, nodataValue: catalogCache.Resource.CatalogNoDataValue, spatRef, out outItems);
+            RasterInformation info = RasterCreator.GetMosaicInformation(items, catalogBandCount, catalogPixelType, catalogCache.Resource.CatalogNoDataValue, spatRef, out outItems, true);
 
             if (cellsizeOverride.HasValue || anchorOverride.HasValue)
             {
@@ -558,7 +558,7 @@ namespace QUARONEX.LibViewer.Layer
                 var xSize = (int)Math.Ceiling(ext.Width / cellsize.X);
                 var ySize = (int)Math.Ceiling(ext.Height / cellsize.Y);
 
-                info = new RasterInformation(xSize, ySize, info.PixelType, info.NullableNoDataValue, info.BandCount, anchor: ext.Min, cellsize: cellsize, info.SpatRef);
+                info = new RasterInformation(xSize, ySize, info.PixelType, info.NullableNoDataValue, info.BandCount, ext.Min, cellsize, info.SpatRef);
             }
 
             // The list is reversed before the reader is created, so item order in the mosaic is

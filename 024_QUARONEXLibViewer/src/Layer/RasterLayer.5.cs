@@ -486,7 +486,7 @@ namespace QUARONEX.LibViewer.Layer
         if (spatRefOverride == null)
           _rasterLevelsUsage = editMode
             ? SharedRasterLevelsPool.Default.MakeShared(RasterCreator.OpenRasterLevels(
-                DataSource, rt, (ThreadSafeCacheManager)null, NeverCreatePyramid.Instance, editMode, OpenOptions))
+                DataSource, rt, (QUARONEX.LibGo.Data.Raster.ThreadSafeCacheManager)null, NeverCreatePyramid.Instance, editMode, OpenOptions))
             : RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Shared, DataSource,
                 OpenOptions, rt, NeverCreatePyramid.Instance);
         else
@@ -495,7 +495,7 @@ namespace QUARONEX.LibViewer.Layer
             .OpenRasterReader(DataSource, editMode, OpenOptions, NeverCreatePyramid.Instance);
           reader.SetSpatRefOverride(new Setting<ISpatRef>(spatRefOverride));
           _rasterLevelsUsage = SharedRasterLevelsPool.Default
-            .MakeShared(ManagedRasterLevels.Create(reader, true, rt));
+            .MakeShared(ManagedRasterLevels.Create(reader, true, rt, null));
         }
       }
       finally

@@ -2,6 +2,7 @@ using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.ColorPicker;
+using QUARONEX.LibViewer.Forms;
 
 namespace QUARONEX.LibViewer.Layer;
 

@@ -103,7 +103,7 @@ namespace QUARONEX.LibViewer.Layer
 
             // The mosaic is created with an empty virtual item list. The real items are attached
             // through the constructor, which calls Init on each of them.
-            using (var levelsUsage = SharedRasterLevelsPool.Default.MakeShared(CreateMosaic(catalogCache, new List<VirtualRasterItem>(), spatRef, null, null, bandCount, pixelType)))
+            using (var levelsUsage = SharedRasterLevelsPool.Default.MakeShared(CreateMosaic(catalogCache, new List<VirtualRasterItem>(), spatRef, null, null, bandCount, pixelType, 0)))
             {
                 return new SimpleRasterCatalogLayer(levelsUsage.OfferShare(), main, name, catalogCache, rasterCatalogItems);
             }
@@ -1051,7 +1051,7 @@ namespace QUARONEX.LibViewer.Layer
                                 new DVector2(stats.max, ((stats.max * catalogItem.ValueScaleFactor + catalogItem.ValueOffset) - targetMin) / targetRange)]);
                         }
 
-                        DLine src = new DLine(originalTf.points.ToImmutableArray());
+                        DLine src = new DLine(originalTf.points.ToImmutableArray(), null);
 
                         var xs = originalTf.points.Select(p => p.X).ToList();
                         

@@ -35,7 +35,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 			// No layers beyond the root, or Ctrl held, switches to browsing for files.
 			if (root.NodeAndSubNodesRecursive.All((WrappedObjectNode n) => (object)n == root || CurrentKeyState.IsControlPressed()))
 			{
-				string[] files = GuiHelpers.BrowseFiles(FileFilterHelper.GetFileFilter("<RASTER>", false) + "|Raster (*.*)|*.*", FileDialogMode.OpenFile, null, "RasterInput");
+				string[] files = GuiHelpers.BrowseFiles(FileFilterHelper.GetFileFilter("<RASTER>", false) + "|Raster (*.*)|*.*", 0, null, "RasterInput");
 				if (files == null)
 				{
 					// A cancelled dialog clears the value to null.

@@ -36,7 +36,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 			// held, which forces the file dialog even when layers exist.
 			if (root.NodeAndSubNodesRecursive.All((WrappedObjectNode n) => (object)n == root || CurrentKeyState.IsControlPressed()))
 			{
-				string file = GuiHelpers.BrowseFile(FileFilterHelper.GetFileFilter("<RASTER>", false) + "|Raster (*.*)|*.*", FileDialogMode.OpenFile, null, "RasterInput");
+				string file = GuiHelpers.BrowseFile(FileFilterHelper.GetFileFilter("<RASTER>", false) + "|Raster (*.*)|*.*", 0, null, "RasterInput");
 				if (string.IsNullOrEmpty(file))
 				{
 					// A cancelled file dialog clears the value to null rather than keeping the old

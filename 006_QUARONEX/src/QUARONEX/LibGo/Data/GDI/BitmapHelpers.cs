@@ -102,5 +102,42 @@ namespace QUARONEX.LibGo.Data.GDI
             }
             return bitmap;
         }
+
+        /// <summary>
+        /// The ramp as a bitmap one pixel high, one pixel per colour (the ramp stores blue, green, red, alpha
+        /// like a 32 bpp ARGB bitmap row).
+        /// </summary>
+        public static Bitmap toBitmap(this QUARONEX.LibGo.Drawing.ColorRamp ramp)
+        {
+            var bitmap = new Bitmap(Math.Max(1, ramp.ColorCount), 1, PixelFormat.Format32bppArgb);
+            var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, 1), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                System.Runtime.InteropServices.Marshal.Copy(ramp.Data, 0, data.Scan0, Math.Min(ramp.Data.Length, 4 * bitmap.Width));
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+            return bitmap;
+        }
+
+        /// <summary>
+        /// The colours of the bitmap's first row as blue, green, red, alpha bytes (the ramp layout).
+        /// </summary>
+        public static byte[] getBitmapData(this Bitmap bitmap)
+        {
+            var result = new byte[4 * bitmap.Width];
+            var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, 1), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                System.Runtime.InteropServices.Marshal.Copy(data.Scan0, result, 0, result.Length);
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+            return result;
+        }
     }
 }
