@@ -260,7 +260,7 @@ namespace QUARONEX.LibViewer.Layer
                             double? noDataValue;
                             if (applyRenderer)
                             {
-                                inRaster = new Drawing.Raster.RenderedRasterReader(CreateRasterRenderer(usedLevel, exportRpcParameters == null, NoDataColorValue, false)).GetRaster();
+                                inRaster = new Drawing.Raster.RenderedRasterReader(CreateRasterRenderer(usedLevel, exportRpcParameters == null, NoDataColorValue, false), true, null, true).GetRaster(true);
                                 // Rendered output has no no-data value. Raw output keeps the
                                 // source's no-data value.
                                 noDataValue = null;
@@ -275,7 +275,7 @@ namespace QUARONEX.LibViewer.Layer
 
                             // The output covers only the part of the pack extent that lies inside
                             // the input raster.
-                            IndexExtent indexExtent = inRaster.getClampedIndexExtent(extent);
+                            IndexExtent indexExtent = inRaster.getRelevantPixelRange(extent);
 
                             Data.Raster.RasterCreationOptions options;
                             if (packAndGoSettings.IsBinaryStorage)
@@ -304,7 +304,7 @@ namespace QUARONEX.LibViewer.Layer
                             // Creating empty raster
                             using (var outRaster = Data.Raster.RasterCreator.CreateRaster(newFileName
                                 , new QUARONEX.LibGo.Raster.RasterInformation(indexExtent.Width, indexExtent.Height, inRaster.PixelType, noDataValue, inRaster.BandCount
-                                    , inRaster.getExtent(indexExtent).Min, inRaster.CellSize, null, rpcParameters: exportRpcParameters, spatialReference: inRaster.SpatRef)
+                                    , inRaster.getExtent(indexExtent).Min, inRaster.CellSize, null, exportRpcParameters, inRaster.SpatRef)
                                 , options
                                 ))
                             {
@@ -317,7 +317,7 @@ namespace QUARONEX.LibViewer.Layer
                                     outRaster.EnableComputeBlockHistWhenUnloadingBlock();
                                 }
 
-                                outRaster.InsertData(packAndGoSettings.ProcessInfo, inRaster, null, true, new QUARONEX.LibGo.Indices.Index2(0, 0), indexExtent, useCenter: true);
+                                outRaster.InsertData(packAndGoSettings.ProcessInfo, inRaster, null, true, new QUARONEX.LibGo.Indices.Index2(0, 0), indexExtent, false);
                                 if (packAndGoSettings.IsBinaryStorage) outRaster.GetBandArray().ForEach(p => p.ComputeStats(packAndGoSettings.ProcessInfo, true, Data.Raster.GetStatsMode.BlockStats));
 
                                 if (packAndGoLayerSettings.ExportPyramids)
@@ -329,7 +329,7 @@ namespace QUARONEX.LibViewer.Layer
                                         // editable. Each level is then filled from the source's
                                         // own matching level, which avoids downsampling an already
                                         // reduced image.
-                                        outRaster.RasterReaderWriter.CreatePyramid(QUARONEX.LibGo.Helpers.ProcessInfo.NoDialog, new QUARONEX.LibGo.Data.Raster.PyramidOptions(default(Data.Raster.PyramidResampleType), "", editable: false, useHierarchicalApproach: false));
+                                        outRaster.RasterReaderWriter.CreatePyramid(QUARONEX.LibGo.Helpers.ProcessInfo.NoDialog, new QUARONEX.LibGo.Data.Raster.PyramidOptions(default(Data.Raster.PyramidResampleType), ""));
                                         outRaster.RasterReaderWriter.MakePyramidEditable(true);
 
                                         for (int level = 1; level <= maxLevel; level++)
@@ -343,13 +343,13 @@ namespace QUARONEX.LibViewer.Layer
                                             Data.Raster.DataRaster inPyramidRaster;
                                             if (applyRenderer)
                                             {
-                                                inPyramidRaster = new Drawing.Raster.RenderedRasterReader(CreateRasterRenderer(pyramidLevel, exportRpcParameters == null, NoDataColorValue, false)).GetRaster();
+                                                inPyramidRaster = new Drawing.Raster.RenderedRasterReader(CreateRasterRenderer(pyramidLevel, exportRpcParameters == null, NoDataColorValue, false), true, null, true).GetRaster(true);
                                             }
                                             else
                                             { inPyramidRaster = (exportRpcParameters != null ? RasterLevels.GetLevelRaster(pyramidLevel) : ProjectedLevels.GetLevelRaster(pyramidLevel)); }
                                             try
                                             {
-                                                using (var outPyramidRaster = outRaster.RasterReaderWriter.GetRasterReaderForLevel(level, ResamplingTypes.Bilinear).GetRaster())
+                                                using (var outPyramidRaster = outRaster.RasterReaderWriter.GetRasterReaderForLevel(level, ResamplingTypes.Bilinear).GetRaster(true))
                                                 {
                                                     // When cell size and cell borders match, pixels are
                                                     // copied 1:1. Otherwise, if the data is not
@@ -358,7 +358,7 @@ namespace QUARONEX.LibViewer.Layer
                                                     if (!isDem && !QUARONEX.LibGo.Raster.RasterHelpers.HasIdenticalCellSizeAndCellBorders(inPyramidRaster, outPyramidRaster))
                                                     {
                                                         outPyramidRaster.InsertResampled(packAndGoSettings.ProcessInfo
-                                                                         , inPyramidRaster, null, ResamplingTypes.NearestNeighbor, 0, false, outPyramidRaster.getFullIndexExtent());
+                                                                         , inPyramidRaster, null, ResamplingTypes.NearestNeighbor, 0, false, outPyramidRaster.getFullIndexExtent(), false);
                                                     }
                                                     else
                                                     {
@@ -386,7 +386,7 @@ namespace QUARONEX.LibViewer.Layer
                                 }
                                 else if (packAndGoSettings.IsBinaryStorage)
                                 {
-                                    outRaster.RasterReaderWriter.CreatePyramid(packAndGoSettings.ProcessInfo, new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NEAREST : Data.Raster.PyramidResampleType.AVERAGE, "", editable: false, useHierarchicalApproach: false));
+                                    outRaster.RasterReaderWriter.CreatePyramid(packAndGoSettings.ProcessInfo, new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NEAREST : Data.Raster.PyramidResampleType.AVERAGE, ""));
                                 }
                             }
                         }
@@ -402,7 +402,7 @@ namespace QUARONEX.LibViewer.Layer
                     if (!packAndGoSettings.IsBinaryStorage)
                     {
                         // make self computed stats of all bands
-                        using (var newReader = Data.Raster.RasterCreator.OpenRasterReader(newFileName, false, new Data.Raster.AlwaysCreatePyramid(new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NEAREST : Data.Raster.PyramidResampleType.AVERAGE, "", editable: false, useHierarchicalApproach: false))))
+                        using (var newReader = Data.Raster.RasterCreator.OpenRasterReader(newFileName, false, new Data.Raster.AlwaysCreatePyramid(new Data.Raster.PyramidOptions(isDem ? Data.Raster.PyramidResampleType.NEAREST : Data.Raster.PyramidResampleType.AVERAGE, ""))))
                         {
                             for (int i = 0; i < newReader.Info.BandCount; i++)
                                 newReader.TryGetBandStats(packAndGoSettings.ProcessInfo, i, true, true, Data.Raster.GetStatsMode.BlockStats);
@@ -614,7 +614,7 @@ namespace QUARONEX.LibViewer.Layer
                     IndexExtent? indexExtentOfLoadedWorldExtentForThisRasterLayer = null;
                     // When clipping is on, the surface is limited to the loaded world extent,
                     // clamped to the raster's index range.
-                    if (session.Transform.ClipWithLoadedWorldExtent) indexExtentOfLoadedWorldExtentForThisRasterLayer = ProjectedLevels.FullRasterInfo.getClampedIndexExtent(session.Transform.LoadedWorldExtent);
+                    if (session.Transform.ClipWithLoadedWorldExtent) indexExtentOfLoadedWorldExtentForThisRasterLayer = ProjectedLevels.FullRasterInfo.getRelevantPixelRange(session.Transform.LoadedWorldExtent);
                     cachedSurface = new SurfaceDrawable(session, GetProjectedLevelsUsageOffer(), indexExtentOfLoadedWorldExtentForThisRasterLayer, surfaceProps, Name);
 
                     UpdateSurfaceLevelOfDetails(true);

@@ -147,7 +147,7 @@ namespace QUARONEX.LibViewer.Layer
                         // overwritten, so inserting it back later reverses this step.
                         RasterCreator.CreateChip(ProcessInfo.NoDialog, RasterLevels.GetFullRaster(), newUndoFilePath, undoExtent, RasterCreationOptions.Optimal).Dispose();
                     }
-                    RasterLevels.GetFullRaster().InsertData(ProcessInfo.NoDialog, undoRaster, null, true, undoExtent.Start);
+                    RasterLevels.GetFullRaster().InsertData(ProcessInfo.NoDialog, undoRaster, null, true, undoExtent.Start, false);
                 }
                 finally
                 {

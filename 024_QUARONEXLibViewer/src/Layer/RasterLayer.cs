@@ -505,7 +505,7 @@ namespace QUARONEX.LibViewer.Layer
             // projected level.
             if (rpcParameters != null && !packAndGoLayerSettings.OrthoRectify)
             {
-                indExt = RasterInfo.getClampedIndexExtent(extent);
+                indExt = RasterInfo.getRelevantPixelRange(extent);
             }
             else
             {
@@ -513,7 +513,7 @@ namespace QUARONEX.LibViewer.Layer
                 // tolerance factor, so the estimate follows the pixel count that will actually be
                 // written for that level.
                 int level = ProjectedLevels.GetSuggestedLevel(packAndGoLayerSettings.MaxResolution, 1.7);
-                indExt = ProjectedLevels.GetLevelRaster(level).getClampedIndexExtent(extent);
+                indExt = ProjectedLevels.GetLevelRaster(level).getRelevantPixelRange(extent);
             }
             int bpp;
             // A rendered output is stored as 4 bytes per pixel whatever the source type. Without

@@ -67,7 +67,7 @@ namespace QUARONEX.LibViewer.Layer
             using (SharedUsage<RasterCatalogCache> catalogCache = new SharedResourcePool<RasterCatalogCache>().MakeShared(new RasterCatalogCache()))
             {
                 catalogCache.Resource.CatalogNoDataValue = noDataValue;
-                catalogCache.Resource.OnTheFlyResampleType = ResamplingTypes.CharacterizingNearestNeighbor;
+                catalogCache.Resource.OnTheFlyResampleType = ResamplingTypes.NearestNeighbor;
 
                 List<SimpleRasterCatalogItem> rasterCatalogItems = new List<SimpleRasterCatalogItem>();
 
@@ -229,7 +229,7 @@ namespace QUARONEX.LibViewer.Layer
             // The cache values are set after the items are imported, so item import never sees the
             // stored no-data value.
             catalogCache.CatalogNoDataValue = noDataValue;
-            catalogCache.OnTheFlyResampleType = ResamplingTypes.CharacterizingNearestNeighbor;
+            catalogCache.OnTheFlyResampleType = ResamplingTypes.NearestNeighbor;
 
             return rasterCatalogItems;
         }
@@ -585,7 +585,7 @@ namespace QUARONEX.LibViewer.Layer
                     // With a cut-line layer, the output copies its schema, so cut attributes can
                     // be copied row by row. Without one, a new table is made with just a RelPath
                     // column.
-                    destTable = cutLineLayer.FeatureTable.CreateEmptyCopy(fileName);
+                    destTable = FeatureTableHelpers.CreateEmptyCopy(cutLineLayer.FeatureTable, fileName);
                 }
                 else
                 {
@@ -629,7 +629,7 @@ namespace QUARONEX.LibViewer.Layer
 
                             if (cutFeature != null)
                             {
-                                FeatureTableHelpers.CopyAttributes(cutFeature, newFeature, null, null);
+                                FeatureTableHelpers.CopyAttributes(cutFeature, newFeature, (Dictionary<string, string>)null, null);
                             }
 
                             // RelPath is stored relative to the output file's folder, the form
@@ -735,7 +735,7 @@ namespace QUARONEX.LibViewer.Layer
                                                 // The catalog value counts only when clamping leaves
                                                 // it unchanged. For example -9999 fails for an
                                                 // unsigned byte raster, because clamping changes it.
-                                                if (rasterLevels.FullRasterInfo.ClampToPixelType(CatalogNoDataValue.Value) == CatalogNoDataValue.Value)
+                                                if (RasterHelpers.ClampToPixelType(rasterLevels.FullRasterInfo, CatalogNoDataValue.Value) == CatalogNoDataValue.Value)
                                                 {
                                                     noDataValue = CatalogNoDataValue.Value;
                                                 }
@@ -1045,7 +1045,7 @@ namespace QUARONEX.LibViewer.Layer
                         }
                         else
                         {
-                            var stats = catalogItem.RasterItem.TryGetBandStats(ProcessInfo.NoDialog, i, calculateIfNotAvailable: true, ensureNotApproximated: false);
+                            var stats = catalogItem.RasterItem.TryGetBandStats(ProcessInfo.NoDialog, i, true, false, GetStatsMode.Approximate);
                             originalTf = new BandTransferFunction([
                                 new DVector2(stats.min, ((stats.min * catalogItem.ValueScaleFactor + catalogItem.ValueOffset) - targetMin) / targetRange),
                                 new DVector2(stats.max, ((stats.max * catalogItem.ValueScaleFactor + catalogItem.ValueOffset) - targetMin) / targetRange)]);
@@ -1084,7 +1084,7 @@ namespace QUARONEX.LibViewer.Layer
                 undoGroup.Add(CreatePropertyChangeUndo(nameof(TargetMin)));
                 undoGroup.Add(CreatePropertyChangeUndo(nameof(TargetMax)));
 
-                StretchType = StretchType.Default;
+                StretchType = StretchType.None;
                 TargetMin = 0;
                 TargetMax = 255;
 
@@ -1118,11 +1118,12 @@ namespace QUARONEX.LibViewer.Layer
         private bool CalibrateBest(ProcessInfo processInfo, List<SimpleRasterCatalogItemLayer> list, List<SimpleRasterCatalogItemLayer> doneLayers, RadiometricCalibrationType radiometricCalibrationType, bool clipOfList, bool clipOfDone, UndoRedoOperationGroup undoGroup)
         {
             UniqueList<SimpleRasterCatalogItemLayer> badLayers = [];
+            Tuple<SimpleRasterCatalogItemLayer, SimpleRasterCatalogItemLayer> equalSize;
 
             while (true)
             {
                 double equalSizeArea = 0;
-                Tuple<SimpleRasterCatalogItemLayer, SimpleRasterCatalogItemLayer> equalSize = null;
+                equalSize = null;
 
                 foreach (var layer in list.Where(l => !badLayers.Contains(l)))
                 {
@@ -1453,7 +1454,7 @@ namespace QUARONEX.LibViewer.Layer
                         catalogItems.Add(item);
                     }
                     catalogCache.Resource.CatalogNoDataValue = CatalogNoDataValue;
-                    catalogCache.Resource.OnTheFlyResampleType = ResamplingTypes.CharacterizingNearestNeighbor;
+                    catalogCache.Resource.OnTheFlyResampleType = ResamplingTypes.NearestNeighbor;
 
                     var layer = CreateRasterCatalogLayer(catalogCache.OfferShare(), catalogItems, CatalogBandCount, CatalogPixelType, Main, Name);
                     LayerExportImportSettings exportSettings = new LayerExportImportSettings(Main, new ExportImportSettings(), false);

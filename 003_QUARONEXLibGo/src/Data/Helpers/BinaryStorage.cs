@@ -50,6 +50,20 @@ public sealed class BinaryStorage : IDisposable
     public bool Editable => editable;
 
     /// <summary>
+    /// How many files the storage is split into (1 when it is not split).
+    /// </summary>
+    public int ChopCount => splitSize <= 0 ? 1 : (int)Math.Max(1, (endOffset + splitSize - 1) / splitSize);
+
+    /// <summary>
+    /// Raised after each blob is written, with the compressed and the uncompressed byte counts
+    /// written so far.
+    /// </summary>
+    public event EventHandler<(long, long)>? DataWritten;
+
+    private long writtenCompressed;
+    private long writtenUncompressed;
+
+    /// <summary>
     /// Opens the storage, creating it when opened for editing and the file does not exist. The blob
     /// and split sizes apply to a new file; an existing file keeps its own.
     /// </summary>
@@ -121,6 +135,15 @@ public sealed class BinaryStorage : IDisposable
     {
         lock (objects)
             return objects.Any(predicate);
+    }
+
+    /// <summary>
+    /// Whether an object is stored under the name (either slash, any case).
+    /// </summary>
+    public bool HasObjectWithName(string name)
+    {
+        lock (objects)
+            return objectsByName.ContainsKey(name.Replace('\\', '/'));
     }
 
     /// <summary>
@@ -255,7 +278,9 @@ public sealed class BinaryStorage : IDisposable
     internal Blob WriteUnsafe(ReadOnlySpan<byte> data, CompressionType usedCompression, int uncompressedCount, long initialUncompressedCount)
     {
         SetModified();
-        return new Blob(WriteChain(data, true), data.Length, uncompressedCount, usedCompression);
+        var blob = new Blob(WriteChain(data, true), data.Length, uncompressedCount, usedCompression);
+        DataWritten?.Invoke(this, (Interlocked.Add(ref writtenCompressed, data.Length), Interlocked.Add(ref writtenUncompressed, uncompressedCount)));
+        return blob;
     }
 
     /// <summary>
