@@ -15,6 +15,11 @@ public static class RasterHelpers
 {
     public const int ShowStatsComputationProgressMinSize = 3602;
 
+    /// <summary>
+    /// The band mapping entry of a target channel that takes no source band.
+    /// </summary>
+    public const int NotMapped = -1;
+
     public const long DefaultLongNoDataVal = -9223372036854775808;
     public const ulong DefaultULongNoDataVal = 0;
     public const double DefaultDoubleNoDataVal = double.MinValue;

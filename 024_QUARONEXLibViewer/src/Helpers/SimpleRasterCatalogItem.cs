@@ -439,7 +439,7 @@ public class SimpleRasterCatalogItem : RasterCatalogItem, IProperties, ICanUndoR
 				}
 				else
 				{
-					ResLibGoStrings.Could_not_compute_statistics.ShowMessageBox(ResLibGoStrings.Statistics, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
+					ResLibGoStrings.Could_not_compute_statistics.Show(ResLibGoStrings.Statistics, MessageBoxExButtons.OK, MessageBoxExIcon.Error);
 					return;
 				}
 			}

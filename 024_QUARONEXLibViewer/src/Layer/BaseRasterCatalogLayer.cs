@@ -565,7 +565,7 @@ namespace QUARONEX.LibViewer.Layer
             // the opposite of the catalog order.
             outItems.Reverse();
 
-            return ManagedRasterLevels.Create(MosaicRasterReader.CreateMosaicRasterReader("RasterCatalog", info, catalogCache, outItems, null, "RasterCatalog", featheringPixels, true), outItems.Count > 0, catalogCache.Resource.OnTheFlyResampleType);
+            return ManagedRasterLevels.Create(MosaicRasterReader.CreateMosaicRasterReader("RasterCatalog", info, catalogCache, outItems, null, "RasterCatalog", featheringPixels, true), outItems.Count > 0, catalogCache.Resource.OnTheFlyResampleType, null);
         }
 
         protected override void setUseDynamicPyramidLevelOffset()

@@ -248,7 +248,7 @@ namespace QUARONEX.LibViewer.Layer
         {
             String dir = Main.OtherSettings.DefaultDataDirectory;
 
-            String fileName = GuiHelpers.BrowseFile(ResLibViewerStrings.Symbology_file + " (*.demsym)|*.demsym", 1, dir, FileType.LayerSymbologies, null);
+            String fileName = GuiHelpers.BrowseFile(ResLibViewerStrings.Symbology_file + " (*.demsym)|*.demsym", 1, dir, "LayerSymbologies", null);
             ImportErrorLogger problems = new ImportErrorLogger();
             try
             {
@@ -320,7 +320,7 @@ namespace QUARONEX.LibViewer.Layer
         {
             String dir = Main.OtherSettings.DefaultDataDirectory;
             String name = FileHelpers.CleanFileName(Name, false);
-            string type = FileType.LayerSymbologies;
+            string type = "LayerSymbologies";
 
             string fileName = GuiHelpers.BrowseSaveFile(ResLibViewerStrings.Symbology_file + " (*.demsym)|*.demsym", "demsym", dir, type, name);
 

@@ -194,7 +194,7 @@ namespace QUARONEX.LibViewer.Layer
                         // true-north azimuth into a grid-north azimuth for the map reference
                         // system. If this fails, a warning is logged and the uncorrected azimuth
                         // is used.
-                        azimuth += SpatRefHelpers.GetMeridianConvergence(RpcExtent.Center, Main.SpatialReference);
+                        azimuth += SpatRefHelpers.GetMeridianConvergence(new DPoint(RpcExtent.Center, Main.SpatialReference));
                     }
                     catch (Exception e)
                     {

@@ -94,14 +94,14 @@ public static class DrawMapHelpers
 							!originalFilePath.EndsWith(".rstr", StringComparison.InvariantCultureIgnoreCase))
 						{
 							raster.Dispose();
-							raster = RasterCreator.OpenRasterFromFile(originalFilePath);
+							raster = RasterCreator.OpenRasterFromFile(originalFilePath, true);
 						}
 
 						raster.RasterReaderWriter.CreatePyramid(ProcessInfo.NoDialog, new PyramidOptions(PyramidResampleType.NEAREST));
-						raster.RasterReaderWriter.MakePyramidEditable();
+						raster.RasterReaderWriter.MakePyramidEditable(true);
 						for (int level = 1; level <= overviewsCount; level++)
 						{
-							var overview = raster.RasterReaderWriter.GetRasterReaderForLevel(level).GetRaster();
+							var overview = raster.RasterReaderWriter.GetRasterReaderForLevel(level, ResamplingTypes.NearestNeighbor).GetRaster(true);
 							// Only levels that can be written are rendered; others are left as the
 							// pyramid step produced them.
 							if (overview.EditMode)

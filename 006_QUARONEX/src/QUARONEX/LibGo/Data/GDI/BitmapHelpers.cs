@@ -139,5 +139,16 @@ namespace QUARONEX.LibGo.Data.GDI
             }
             return result;
         }
+
+        /// <summary>
+        /// Loads the image file into a bitmap that does not keep the file open (GDI+ locks a file it
+        /// was loaded from until the bitmap is disposed).
+        /// </summary>
+        public static Bitmap LoadBitmapFromFileWithoutLock(this string filePath)
+        {
+            using var stream = new MemoryStream(File.ReadAllBytes(filePath));
+            using var image = Image.FromStream(stream);
+            return new Bitmap(image);
+        }
     }
 }
