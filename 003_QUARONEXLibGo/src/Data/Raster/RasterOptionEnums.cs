@@ -120,6 +120,7 @@ namespace QUARONEX.LibGo.Data.Raster
         WMS,
         BinStorage,
         ImageTileBinStorage,
+        BitmapSourceWic, // image decoded through a WIC bitmap source (png and other images with alpha)
         // names the GDAL reader and its callers give it
         GDALRaw = GDAL,
         Gdal = GDAL,
