@@ -28,6 +28,16 @@ namespace QUARONEX.LibViewer.Forms
 		/// </summary>
 		private static readonly char[] paramChars = new char[] { 'a','b','c','d','e','f','g','h', 'k','m','n','p','q','r','s','t','u','v','w' };
 		private readonly MapViewerManager main;
+		public AdvancedRasterCalculatorForm(MapViewerManager main)
+		{
+			InitializeComponent();
+			GuiHelpers.FixDpiScalingIssues(this);
+			this.main = main;
+			comboBox_PixelType.DisplayMember = "Name";
+			comboBox_PixelType.ValueMember = "Value";
+			comboBox_PixelType.DataSource = QUARONEX.LibGo.PropertyBag.Localization.LocalizedEnums.Default.GetEnumLocalization<RasterPixelType>().GetSomeLocVals(DataRaster.SupportedPixelTypes);
+			QUARONEX.LibGo.WinForms.Helpers.HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
+		}
 		private int paramIndex = -1;
 		/// <summary>
 		/// Example: the 20th call (index 19) returns "input0".

@@ -43,6 +43,23 @@ namespace QUARONEX.LibViewer.Forms
         private System.Windows.Forms.CheckBox checkBox_sameStretch;
         private System.Windows.Forms.Label label_sigma;
 
+        public ChangePixelTypeForm(MapViewerManager main)
+        {
+            InitializeComponent();
+            GuiHelpers.FixDpiScalingIssues(this);
+
+            this.main = main;
+            comboBox_PixelType.DisplayMember = "Name";
+            comboBox_PixelType.ValueMember = "Value";
+            comboBox_PixelType.DataSource = QUARONEX.LibGo.PropertyBag.Localization.LocalizedEnums.Default.GetEnumLocalization<RasterPixelType>().GetSomeLocVals(DataRaster.SupportedPixelTypes);
+            comboBox_StretchType.DisplayMember = "Name";
+            comboBox_StretchType.ValueMember = "Value";
+            comboBox_StretchType.DataSource = QUARONEX.LibGo.PropertyBag.Localization.LocalizedEnums.Default.GetEnumLocalization<StretchType>().GetLocVals();
+            // The dialog starts with the first raster layer, if any.
+            setRasterLayer(main.GetFirstLayer<RasterLayer>());
+            QUARONEX.LibGo.WinForms.Helpers.HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
+        }
+
         private void setRasterLayer(RasterLayer layer)
         {
             rasterLayer = layer;

@@ -97,6 +97,19 @@ namespace QUARONEX.LibViewer.Forms
             this.main = main;
         }
 
+        /// <summary>
+        /// Starts with the given geometry type and Z setting chosen.
+        /// </summary>
+        public CreateShapefileForm(GeometryType shapeType, bool zAware, MapViewerManager main) : this(main)
+        {
+            cbShapeType.DisplayMember = "Name";
+            cbShapeType.ValueMember = "Value";
+            cbShapeType.DataSource = QUARONEX.LibGo.PropertyBag.Localization.LocalizedEnums.Default.GetEnumLocalization<GeometryType>()
+                .GetSomeLocVals(GeometryType.Point, GeometryType.MultiPoint, GeometryType.Polyline, GeometryType.Polygon);
+            cbShapeType.SelectedValue = shapeType;
+            chkZAware.Checked = zAware;
+        }
+
         private void btnOk_Click(object sender, EventArgs e)
         {
             try
