@@ -234,6 +234,21 @@ namespace QUARONEX.LibViewer.Forms
             this.textBox_azimuth.Text = azimuth;
         }
 
+        /// <summary>
+        /// Shows the azimuth (degrees clockwise from north) of the line's last segment; no line
+        /// or one without a segment clears it.
+        /// </summary>
+        public void SetAzimuthLine(DLine? azimuthLine)
+        {
+            if (azimuthLine == null || azimuthLine.PointCount < 2)
+            {
+                this.SetAzimuth("");
+                return;
+            }
+            DVector2 direction = azimuthLine.Points[azimuthLine.PointCount - 1] - azimuthLine.Points[azimuthLine.PointCount - 2];
+            this.SetAzimuth(QUARONEX.LibGo.Vector.Helpers.GeometryHelpers.GetAzimuth(direction).ToString("0.0") + "°");
+        }
+
         private void SetAreaAndPerimeter(double area, double perimeter, string utmZone)
         {
             this.label_utmZone.Text = utmZone;
