@@ -1,0 +1,244 @@
+using Microsoft.Extensions.Logging;
+using System;
+using System.Collections.Generic;
+using System.Collections.Immutable;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibGo.WinForms.Helpers;
+using QUARONEX.LibGo.WinForms.TreeViewAdv;
+using QUARONEX.LibGo.WinForms.TreeViewAdv.IconDrawing;
+using QUARONEX.LibGo.WinForms.TreeViewAdv.WrappedObjectNodes;
+using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
+
+namespace QUARONEX.LibViewer.Forms
+{
+    public partial class UnionPolygonsForm : Form
+    {
+        private readonly MapViewerManager main;
+
+        public UnionPolygonsForm(MapViewerManager main)
+        {
+            InitializeComponent();
+            GuiHelpers.FixDpiScalingIssues(this);
+
+            this.main = main;
+            HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, this.GetType());
+        }
+
+        private FeatureLayer featLayer;
+        private void setFeatureLayer(FeatureLayer layer)
+        {
+            featLayer = layer;
+
+            if (layer != null)
+            {
+                textBox_SelectedLayer.Text = layer.NameInTOC;
+
+                List<DataColumn> columns = new List<DataColumn>();
+                // Primary-key columns are left out of the grouping choices.
+                foreach (DataColumn col in featLayer.FeatureTable.Columns)
+                    if (!featLayer.FeatureTable.IsPrimaryKey(col.Ordinal))
+                        columns.Add(col);
+
+                comboBox_GroupField.DataSource = columns;
+                comboBox_GroupField.DisplayMember = "ColumnName";
+                if (columns.Count > 0)
+                    comboBox_GroupField.SelectedIndex = 0;
+            }
+            else
+            {
+                textBox_SelectedLayer.Text = null;
+            }
+        }
+
+        private void button_browse_Click(object sender, EventArgs e)
+        {
+            string fp = Helpers.BrowseHelpers.BrowseSaveVector(main, GuiHelpers.VectorOutputRestoreKey, "Union", featLayer);
+            if (!string.IsNullOrEmpty(fp))
+                textBox_file.Text = fp;
+        }
+
+        private void button_start_Click(object sender, EventArgs e)
+        {
+            if (featLayer == null)
+            {
+                MessageBoxEx.Show(ResLibViewerStrings.Select_features_first, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.WARNING);
+                return;
+            }
+            if (string.IsNullOrEmpty(textBox_file.Text))
+            {
+                MessageBoxEx.Show(ResLibViewerStrings.No_file_path_specified, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.WARNING);
+                return;
+            }
+            try
+            {
+                // Any existing output is removed before work starts. If removal fails, the run
+                // stops before anything is written.
+                FileHelpers.DeleteShapeFile(textBox_file.Text);
+            }
+            catch
+            {
+                MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, textBox_file.Text), this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.INFORMATION);
+                return;
+            }
+
+            DataColumn groupCol = null;
+            if (checkBox_Group.Checked)
+            {
+                groupCol = comboBox_GroupField.SelectedItem as DataColumn;
+                if (groupCol == null)
+                {
+                    MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.WARNING);
+                    return;
+                }
+            }
+
+            Cursor = Cursors.WaitCursor;
+            // Drawing stays suspended for the whole run. It is resumed in the finally block on
+            // every exit, including the early returns.
+            main.SuspendDrawing();
+
+            try
+            {
+                using (ProcessInfo.Create(out ProcessInfo status, this.Text, true, null, null, LogLevel.Trace, null))
+                using (status.Pbc?.Create(this.Text, ProgressStyle.Determinate))
+                {
+                    var valuesAndPolygons = new Dictionary<object, List<DMultiPolygon>>();
+
+                    IEnumerable<FeatureRow> features;
+                    if (checkBox_selected.Checked)
+                        features = featLayer.SelectedFeatures;
+                    else
+                        features = featLayer;
+
+                    foreach (FeatureRow fr in features)
+                    {
+                        if (fr.Geometry is DMultiPolygon p)
+                        {
+                            object obj = featLayer.Name;
+                            if (groupCol != null)
+                                obj = fr[groupCol];
+                            // A null value cannot be a dictionary key, so it is stored under "".
+                            if (obj == null)
+                                obj = "";
+
+                            // Polygons are bucketed by group value, in first-seen order. Without a
+                            // group field, every polygon falls into the single bucket named after
+                            // the layer.
+                            if (!valuesAndPolygons.TryGetValue(obj, out List<DMultiPolygon> polygons))
+                            {
+                                polygons = new List<DMultiPolygon>();
+                                valuesAndPolygons.Add(obj, polygons);
+                            }
+                            polygons.Add(p);
+                        }
+
+                        // Cancelling here returns before any output table exists.
+                        if (status.Canceled)
+                            return;
+                    }
+
+                    // With no polygon geometries, nothing is created.
+                    if (valuesAndPolygons.Count == 0)
+                        return;
+
+                    var columns = new List<DataColumn>();
+                    if (groupCol != null)
+                        columns.Add(DataTableHelpers.CreateColumnCopy(groupCol));
+
+                    // Without a group column, this Name column is the only attribute. It is
+                    // never filled.
+                    if (columns.Count == 0)
+                        columns.Add(DataTableHelpers.CreateColumn("Name", typeof(string), null, true, 255));
+
+                    FeatureTableLoader loader = FeatureTableLoader.CreateLoader(textBox_file.Text);
+                    FeatureTable ft = loader.CreateNew(GeometryType.Polygon, false,
+                        columns, main.SpatialReference, null, out Dictionary<string, string> colMap);
+                    ft.StartEditing();
+
+                    try
+                    {
+                        foreach (KeyValuePair<object, List<DMultiPolygon>> kv in valuesAndPolygons)
+                        {
+                            // The polygons of a group become one feature; a null union writes
+                            // nothing for this group.
+                            DMultiPolygon union = GeometryOperator.ComputeUnaryUnionPolygon(status, kv.Value);
+                            if (union != null)
+                            {
+                                FeatureRow fr = ft.CreateAndAttachNewFeature();
+                                if (groupCol != null)
+                                    fr[colMap[groupCol.ColumnName]] = kv.Key;
+                                fr.Geometry = union;
+                            }
+
+                            // Cancel is checked after each group. Edits are discarded and the
+                            // partly written file is deleted, so no incomplete layer is left.
+                            if (status.Canceled)
+                            {
+                                ft.StopEditing(ProcessInfo.NoDialog, false);
+                                ft.Dispose();
+                                FileHelpers.DeleteShapeFile(textBox_file.Text);
+                                return;
+                            }
+                        }
+
+                        ft.StopEditing(ProcessInfo.NoDialog, true);
+
+                        FeatureLayer fl = FeatureLayer.CreateFromTable(ft, main, null);
+                        main.AddLayers(fl);
+                        // The dialog stays open after success unless that setting is on.
+                        if (main.OtherSettings.CloseToolWindowsOnSuccess)
+                            Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        // Any failure while writing gets the same cleanup as cancel before it is
+                        // logged.
+                        ft.StopEditing(ProcessInfo.NoDialog, false);
+                        ft.Dispose();
+                        FileHelpers.DeleteShapeFile(textBox_file.Text);
+                        GlobalLog.LogError(ex);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // Errors from setup, such as creating the table, are only logged.
+                GlobalLog.LogError(ex);
+            }
+            finally
+            {
+                main.ResumeDrawing();
+                Cursor = Cursors.Default;
+            }
+        }
+
+        private void button_SelectLayer_Click(object sender, EventArgs e)
+        {
+            // The classifier limits the tree to polygon feature layers.
+            RootWrappedObjectNode wrapNode = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new PolygonFeatureLayerClassifier(), null);
+            SelectFromTreeForm form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrapNode, featLayer);
+            if (GuiHelpers.ShowDialogEx(form) == DialogResult.OK)
+                setFeatureLayer(form.SelectedObject as FeatureLayer);
+        }
+
+        private void button_cancel_Click(object sender, EventArgs e)
+        {
+            this.DialogResult = DialogResult.Cancel;
+            this.Close();
+        }
+
+        private void checkBox_Group_CheckedChanged(object sender, EventArgs e)
+        {
+            comboBox_GroupField.Enabled = checkBox_Group.Checked;
+        }
+    }
+}
