@@ -35,6 +35,12 @@ namespace QUARONEX.LibGo.Data.DirectXTex
         /// <summary>The alpha of the source is not used; the texture is opaque.</summary>
         IgnoreAlpha = 0x10000,
         /// <summary>The texture is created as a 2D texture array even with a single slice.</summary>
-        TreatAs2DTextureArray = 0x20000
+        TreatAs2DTextureArray = 0x20000,
+        /// <summary>The alpha of the source is kept in a channel of its own (legacy glTF 1 materials).</summary>
+        SeparateAlphaChannel = 0x40000,
+        /// <summary>A PNG source holds premultiplied alpha.</summary>
+        PreMultipliedAlphaPNG = 0x80000,
+        /// <summary>A DDS source holds premultiplied alpha.</summary>
+        PreMultipliedAlphaDDS = 0x100000
     }
 }

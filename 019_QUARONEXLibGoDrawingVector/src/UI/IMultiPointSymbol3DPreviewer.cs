@@ -87,6 +87,31 @@ public enum SymbologyPart
     ///   Represents a SideMaterial3D.
     /// </summary>
     SideMaterial3D = 1 << 8,
+
+    /// <summary>
+    ///   Represents the texture of a 3D symbology.
+    /// </summary>
+    Texture = 1 << 9,
+
+    /// <summary>
+    ///   Represents the second, optional part of a symbology.
+    /// </summary>
+    Option2 = 1 << 10,
+
+    /// <summary>
+    ///   Represents the third, optional part of a symbology.
+    /// </summary>
+    Option3 = 1 << 11,
+
+    /// <summary>
+    ///   The outline of a polygon: its <see cref="LinePen" />.
+    /// </summary>
+    OutlineLine = LinePen, OutlineColorProperty = LinePen,
+
+    /// <summary>
+    ///   The 3D outline of a polygon: its <see cref="LineSymbol3D" />.
+    /// </summary>
+    _3dOutline = LineSymbol3D,
 }
 
 /// <summary>

@@ -28,7 +28,7 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using QUARONEX.LibGo.Xml;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.Vector;
-using Grendgine_Collada;
+using Grendgine.Collada;
 using WeifenLuo.WinFormsUI.Docking;
 using ResLibViewerStrings = QUARONEX.LibViewer.ResLibViewerStrings;
 using Vortice.DXGI;

@@ -18,7 +18,7 @@ using Image = System.Drawing.Image;
 using Bitmap = System.Drawing.Bitmap;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 using System.Xml;
-using Grendgine_Collada;
+using Grendgine.Collada;
 
 namespace QUARONEX.LibViewer.Layer;
 
