@@ -24,6 +24,39 @@ namespace QUARONEX.LibGo.Helpers
             return invalidPathChars;
         }
 
+        /// <summary>
+        /// The path with each existing part spelled as it is stored on disk (a file system that
+        /// ignores case accepts any spelling). Parts that do not exist are kept as given.
+        /// </summary>
+        public static string GetProperFilePathCapitalization(this string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return path;
+            string? parent = Path.GetDirectoryName(path);
+            string name = Path.GetFileName(path);
+            if (string.IsNullOrEmpty(parent) || string.IsNullOrEmpty(name))
+                return path;
+            parent = GetProperFilePathCapitalization(parent);
+            try
+            {
+                if (Directory.Exists(parent))
+                {
+                    string? stored = Directory.EnumerateFileSystemEntries(parent)
+                        .Select(Path.GetFileName)
+                        .FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+                    if (stored != null)
+                        name = stored;
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+            return Path.Combine(parent, name);
+        }
+
         private static bool IsValidDriveChar(char value)
         {
             return value is >= 'A' and <= 'Z' or >= 'a' and <= 'z';

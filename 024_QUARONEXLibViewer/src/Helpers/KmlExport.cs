@@ -30,7 +30,7 @@ namespace QUARONEX.LibViewer.Helpers
 			Directory = System.IO.Path.GetDirectoryName(filePath);
 			// The target system is null so no system is written for the whole file; geometries are
 			// either reprojected to DefaultSpatRef or carry their own SpatialReference.
-			ExportSettings = new LayerExportImportSettings(mapViewerManager, Directory, writeDirect: false, true, false)
+			ExportSettings = new LayerExportImportSettings(mapViewerManager, Directory, false, true, false)
 			{
 				DefaultSpatRef = defaultSpatRef,
 				TargetSpatRef = null

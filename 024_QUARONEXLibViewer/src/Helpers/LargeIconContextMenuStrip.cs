@@ -1,3 +1,4 @@
+using System.Collections;
 using System.ComponentModel;
 
 using QUARONEX.LibGo.Drawing.Vector;
@@ -8,7 +9,7 @@ namespace QUARONEX.LibViewer.Helpers
     /// Context menu whose item images are scaled to the symbology icon size instead of the default
     /// small size.
     /// </summary>
-    public class LargeIconContextMenuStrip : ContextMenuStrip
+    public class LargeIconContextMenuStrip : ContextMenuStrip, IEnumerable
     {
         public LargeIconContextMenuStrip()
         {
@@ -21,6 +22,19 @@ namespace QUARONEX.LibViewer.Helpers
         public LargeIconContextMenuStrip(IContainer container) : base(container)
         {
             ImageScalingSize = new Size(Symbology.DefaultIconSize, Symbology.DefaultIconSize);
+        }
+
+        /// <summary>
+        /// Adds an item, so the menu can be written with a collection initializer.
+        /// </summary>
+        public ToolStripItem Add(string text, Image image, EventHandler onClick)
+        {
+            return Items.Add(text, image, onClick);
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return Items.GetEnumerator();
         }
     }
 }

@@ -49,6 +49,18 @@ public sealed class BinaryStorage : IDisposable
 
     public bool Editable => editable;
 
+    /// <summary>The number of files the storage is split into.</summary>
+    public int ChopCount => splitSize <= 0 ? 1 : (int)((endOffset - 1) / splitSize) + 1;
+
+    /// <summary>
+    /// Raised after each blob written, with the totals written so far since opening: the stored
+    /// (compressed) bytes and the uncompressed bytes.
+    /// </summary>
+    public event EventHandler<(long, long)>? DataWritten;
+
+    private long writtenCompressed;
+    private long writtenUncompressed;
+
     /// <summary>
     /// Opens the storage, creating it when opened for editing and the file does not exist. The blob
     /// and split sizes apply to a new file; an existing file keeps its own.
@@ -115,6 +127,15 @@ public sealed class BinaryStorage : IDisposable
     public List<T> GetObjects<T>() where T : StoredObject
     {
         return GetObjects(o => o is T).Cast<T>().ToList();
+    }
+
+    /// <summary>
+    /// Whether an object is stored under the name (either slash, any case).
+    /// </summary>
+    public bool HasObjectWithName(string name)
+    {
+        lock (objects)
+            return objectsByName.ContainsKey(name.Replace('\\', '/'));
     }
 
     public bool HasObjects(Func<StoredObject, bool> predicate)
@@ -255,7 +276,11 @@ public sealed class BinaryStorage : IDisposable
     internal Blob WriteUnsafe(ReadOnlySpan<byte> data, CompressionType usedCompression, int uncompressedCount, long initialUncompressedCount)
     {
         SetModified();
-        return new Blob(WriteChain(data, true), data.Length, uncompressedCount, usedCompression);
+        var blob = new Blob(WriteChain(data, true), data.Length, uncompressedCount, usedCompression);
+        writtenCompressed += data.Length;
+        writtenUncompressed += uncompressedCount;
+        DataWritten?.Invoke(this, (writtenCompressed, writtenUncompressed));
+        return blob;
     }
 
     /// <summary>

@@ -67,7 +67,7 @@ namespace QUARONEX.LibViewer.Helpers.ArrangeableCommands
 
         private void OnAddIcon(object sender, EventArgs e)
         {
-            var fileName = GuiHelpers.BrowseFile("PNG Image|*.png", FileDialogType.OpenFile, null, "ToolbarIcons");
+            var fileName = GuiHelpers.BrowseFile("PNG Image|*.png", 1, null, "ToolbarIcons");
             if (!string.IsNullOrEmpty(fileName))
             {
                 try
@@ -541,7 +541,7 @@ namespace QUARONEX.LibViewer.Helpers.ArrangeableCommands
         {
             // Separator visibility is settled before measuring, so the width counts only the
             // separators that will show.
-            toolStrip.UpdateSeparatorVisibilities();
+            SeparatorVisibilityManager.UpdateSeparatorVisibilities(toolStrip);
             var width = 0;
             foreach (ToolStripItem item in toolStrip.Items)
             {

@@ -97,7 +97,7 @@ public class HiddenArrangeableRootNode : BaseArrangeableNode
         hadCommandsMissing = false;
         try
         {
-            LayerExportImportSettings importSettings = new LayerExportImportSettings(main, null);
+            LayerExportImportSettings importSettings = new LayerExportImportSettings(main, (string)null);
             ImportErrorLogger errorLogger = new ImportErrorLogger();
 
             // If this path is absent, rootNode is null and the import below throws. The catch then

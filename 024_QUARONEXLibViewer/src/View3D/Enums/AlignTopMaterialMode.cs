@@ -7,6 +7,12 @@ namespace QUARONEX.LibViewer.View3D.Enums
 		Off,
 		AttributeValues,
 		FirstSegment,
-		FirstSegmentAndAttribute
+		FirstSegmentAndAttribute,
+		/// <summary>The material of older projects is kept the right side up, placed from the polygon's origin.</summary>
+		AlwaysAlignedTopOrigin,
+		/// <summary>The material of older projects is kept the right side up, placed from the polygon's centre.</summary>
+		AlwaysAlignedTopCentered,
+		/// <summary>Older projects' name of <see cref="Off"/>.</summary>
+		Original = Off
 	}
 }
