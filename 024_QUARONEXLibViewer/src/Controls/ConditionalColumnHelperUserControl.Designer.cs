@@ -31,7 +31,7 @@ namespace QUARONEX.LibViewer.Controls
             // 
             this.textBoxCondition.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            | System.Windows.Forms.AnchorStyles.Right));
             this.textBoxCondition.Location = new System.Drawing.Point(6, 25);
             this.textBoxCondition.Multiline = true;
             this.textBoxCondition.Name = "textBoxCondition";
