@@ -32,6 +32,14 @@ namespace QUARONEX.LibGo.Drawing.Vector
         }
 
         /// <summary>
+        /// The image file at <paramref name="path"/>, which may be relative to the import folder.
+        /// </summary>
+        public static ImageResource Load(ExportImportSettings importSettings, string path)
+        {
+            return Create(importSettings.GetAbsolutePath(path));
+        }
+
+        /// <summary>
         /// An image held in memory: <paramref name="image"/>, or else the PNG data in
         /// <paramref name="base64"/>, decoded on first use.
         /// </summary>

@@ -291,7 +291,7 @@ public static class FixedColors
     /// <summary>
     ///   Returns the named color registered for the ARGB value, or the plain ARGB color if there is none.
     /// </summary>
-    public static Color GetNamedColorIfPossible(int argb) =>
+    public static Color GetNamedColorIfPossible(this int argb) =>
         ColorNames.TryGetValue(argb, out string? name) && NamedColors.TryGetValue(name, out var color)
             ? color
             : Color.FromArgb(argb);

@@ -139,6 +139,12 @@ namespace QUARONEX.LibGo.Helpers
         public static double SqrtSafe(this double value) => value > 0 ? Math.Sqrt(value) : 0;
 
         /// <summary>
+        /// Whether the value is 1 within float rounding (1e-6), e.g. a unit vector's component
+        /// when the vector lies on that axis.
+        /// </summary>
+        public static bool IsNearOne(this float value) => Math.Abs(value - 1f) < 1e-6f;
+
+        /// <summary>
         /// Acos of value clamped to [-1, 1], so rounding errors of a dot product give no NaN.
         /// </summary>
         public static T AcosSafe<T>(this T value) where T : IFloatingPointIeee754<T> => T.Acos(T.Clamp(value, -T.One, T.One));

@@ -403,7 +403,8 @@ public sealed partial class PropBag : ICustomTypeDescriptor
     }
 
     public void ImportPropertiesFromXml(ExportImportSettings importSettings, XmlNode myRoot, ImportErrorLogger? errorLogger, 
-                bool hasParentNode = true, Predicate<APropSpec>? filter = null, LoadPropFlag flags = LoadPropFlag.None)
+                bool hasParentNode = true, Predicate<APropSpec>? filter = null, LoadPropFlag flags = LoadPropFlag.None,
+                bool allowNoAttribute = false)
     {
         if (myRoot == null)
             return;
@@ -412,7 +413,8 @@ public sealed partial class PropBag : ICustomTypeDescriptor
         XmlNode loadNode = myRoot;
         bool oldFormat = false;
         // If no Properties child exists, the data is read from myRoot itself as the older layout.
-        // In that layout only generic Property elements with a Name attribute are accepted.
+        // In that layout only generic Property elements with a Name attribute are accepted, unless
+        // allowNoAttribute also lets elements named after the property in.
         if (hasParentNode)
         {
             loadNode = myRoot.SelectSingleNode(PropertiesNodeName)!;
@@ -435,7 +437,7 @@ public sealed partial class PropBag : ICustomTypeDescriptor
                     if (!XmlHelper.importAttribute(importSettings, node, "Name", ref key, errorLogger))
                         continue;
                 }
-                else if (oldFormat)
+                else if (oldFormat && !allowNoAttribute)
                     continue;
 
                 //Get Propertety Spec

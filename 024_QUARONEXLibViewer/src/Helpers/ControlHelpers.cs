@@ -12,8 +12,8 @@ namespace QUARONEX.LibViewer.Helpers
 		public static void FillByLocalizedEnum<T>(this ComboBox comboBox)
 			where T : struct, IComparable, IFormattable, IConvertible
 		{
-			comboBox.DisplayMember = nameof(LocalizedEnumValue.Name);
-			comboBox.ValueMember = nameof(LocalizedEnumValue.Value);
+			comboBox.DisplayMember = nameof(LocVal<T>.Name);
+			comboBox.ValueMember = nameof(LocVal<T>.Value);
 			// DataSource is set last so the already chosen display and value members apply to the
 			// bound items.
 			comboBox.DataSource = LocalizedEnums.Default.GetEnumLocalization<T>().GetLocVals();

@@ -98,7 +98,7 @@ public sealed class ExceptionCollector<TEx> : ILogger where TEx : Exception
         lock (lockObject)
         {
             #region block edit
-            using var edit = new FeatureLayerEdit(result);
+            using var edit = new FeatureTableEdit(result.FeatureTable);
             try
             {
                 this.AddData(table);

@@ -101,7 +101,7 @@ namespace QUARONEX.LibViewer.Helpers
 				Image image = new Bitmap(size, size);
 				var gfx = Graphics.FromImage(image);
 				gfx.Clear(Color.Transparent);
-				Symbology.PointSymbol.DrawPreview(symbolCacheInstance, gfx, new Rectangle(0, 0, size, size), 96, 0f, useFillTexture: false);
+				Symbology.PointSymbol.DrawPreview(symbolCacheInstance, gfx, new Rectangle(0, 0, size, size), 96, 0f);
 				gfx.Dispose();
 				image.Save(iconDirectory + @"\" + id + ".png", ImageFormat.Png);
 

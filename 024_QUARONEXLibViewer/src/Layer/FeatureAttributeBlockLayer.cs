@@ -140,7 +140,7 @@ namespace QUARONEX.LibViewer.Layer
                 // Each selected feature yields one line of text. The expression is rebuilt against
                 // each feature's own layer, so features from different layers with different
                 // fields can share one block. Example: three selected rows give three lines.
-                text = string.Join(Environment.NewLine, newFeatures.Select(p => GenericFieldCalculatorExpression.CreateExpression(LabelExpression, p.layer).GetValueAsString(p.feature)));
+                text = string.Join(Environment.NewLine, newFeatures.Select(p => GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn>.CreateExpression(LabelExpression, p.layer).GetValueAsString(p.feature)));
                
                 features = newFeatures;
             }

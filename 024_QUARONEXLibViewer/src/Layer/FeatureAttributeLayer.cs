@@ -154,7 +154,7 @@ namespace QUARONEX.LibViewer.Layer
                 // One output line per selected feature, each evaluated with an expression built
                 // for that feature's own layer. Example: two features from one layer and one from
                 // another give three lines.
-                text = string.Join(Environment.NewLine, newFeatures.Select(p => GenericFieldCalculatorExpression.CreateExpression(LabelExpression, p.layer).GetValueAsString(p.feature)));
+                text = string.Join(Environment.NewLine, newFeatures.Select(p => GenericFieldCalculatorExpression<FeatureRow, FeatureRow, DataColumn>.CreateExpression(LabelExpression, p.layer).GetValueAsString(p.feature)));
                 features = newFeatures;
             }
             catch 

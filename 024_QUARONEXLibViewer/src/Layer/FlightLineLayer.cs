@@ -239,7 +239,7 @@ namespace QUARONEX.LibViewer.Layer {
                         if (LinearInterpolation)
                             path.AddSnapPositions(pos, maxSnapDist, checkLines && Main.GraphicsGroup.SnapLines, Main.GraphicsGroup.Tracing, this, snapPositions);
                         else
-                            new DMultiPoint(path).AddSnapPositions(pos, maxSnapDist, checkLines: false, false, this, snapPositions);
+                            new DMultiPoint(path).AddSnapPositions(pos, maxSnapDist, allowLineSnaps: false, false, this, snapPositions);
                     }
                 }
             }
@@ -692,7 +692,7 @@ namespace QUARONEX.LibViewer.Layer {
                         int i = 0;
                         // i counts label positions in order, so the per-label visibility state
                         // stays aligned across frames.
-                        foreach ((var pos, _, _) in InterpolatedPath.EnumerateLabelPoints(true)) {
+                        foreach ((var pos, _, _) in InterpolatedPath.EnumerateLabelPoints(true, 0)) {
                             if (view.ProcessAllLabels || label3D.GetState(i)) {
                                 var offsetSign = label3D.Placement.GetOffsetSign();
                                 var posH = InterpolatedPath.getNearestSegment(pos, double.MaxValue, out _, out _, out double posT);

@@ -1194,7 +1194,7 @@ namespace QUARONEX.LibViewer.Layer
                 FieldOfView = view.FieldOfView,
                 PixelFieldOfView = ViewSettings.DefaultPixelFieldOfView
             };
-            var line = new FlightLineInterpolation(points);
+            var line = new FlightLineInterpolation(points, true);
             FlightAnimator anim = new FlightAnimator(session, new FlightAnimationSettings(), null, line);
             anim.StartAnimation();
             if (render)

@@ -24,6 +24,23 @@ namespace QUARONEX.LibViewer.Helpers.Expressions
             return null;
         }
 
+        /// <summary>
+        /// Whether the expression, as a condition, is true for the feature; a value that is not a
+        /// bool or an evaluation error counts as false. The compiled expression reads the feature,
+        /// so row (the feature's own row for a feature layer) adds nothing.
+        /// </summary>
+        public bool EvaluateExpressionFromFeatureAndRow(T feature, TK row)
+        {
+            try
+            {
+                return GetValue(feature) is bool value && value;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
         public void Initialize(BaseFeatureLayer<T, TK, TC> layer, UniqueList<TC> referencedColumns, UniqueList<TC> referencedValues)
         {
             this.layer = layer;

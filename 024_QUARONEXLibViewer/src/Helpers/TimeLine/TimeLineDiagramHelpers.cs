@@ -65,7 +65,7 @@ public static partial class TimeLineDiagramHelpers
                 // Inserting at 0 puts later layers above earlier ones, so the final order is
                 // smoothed line, raw line, points.
                 groupLayer.SubNodes.Insert(0, pointGroupLayer);
-                var polyLine = new PolylineLayer(diagramViewerManager, setting.Name, new(new(points.ToImmutableArray())), Symbology.GetDefaultLineSymbology("Line", setting.GetColor()));
+                var polyLine = new PolylineLayer(diagramViewerManager, setting.Name, new(new DLine(points.ToImmutableArray(), null)), Symbology.GetDefaultLineSymbology("Line", setting.GetColor()));
                 groupLayer.SubNodes.Insert(0, polyLine);
                 if (setting.Smoothing)
                 {
@@ -90,7 +90,7 @@ public static partial class TimeLineDiagramHelpers
                         // output must match the input length.
                         list2[n] = new DVector2(pointsSource[n].X, tmp[n]);
                     }
-                    var addData = new PolylineLayer(diagramViewerManager, setting.Name + " Smoothed", new(new(list2.ToImmutableArray())), Symbology.GetDefaultLineSymbology("Line", setting.GetColor(), 2));
+                    var addData = new PolylineLayer(diagramViewerManager, setting.Name + " Smoothed", new(new DLine(list2.ToImmutableArray(), null)), Symbology.GetDefaultLineSymbology("Line", setting.GetColor(), 2));
                     groupLayer.SubNodes.Insert(0, addData);
                 }
                 diagramViewerManager.MapControl.SetExpanded(pointGroupLayer, false);
@@ -161,5 +161,30 @@ public static partial class TimeLineDiagramHelpers
         {
             diagramViewerManager.EndTreeUpdate();
         }
+    }
+
+    /// <summary>
+    /// The points with linearly interpolated points added into every gap along X longer than
+    /// maxDistance, so that no two neighbours are further apart than that.
+    /// </summary>
+    private static List<DVector2> DensifyPoints(List<DVector2> points, double maxDistance)
+    {
+        var result = new List<DVector2>(points.Count);
+        for (int i = 0; i < points.Count; i++)
+        {
+            if (i > 0)
+            {
+                DVector2 from = points[i - 1];
+                DVector2 to = points[i];
+                int steps = (int)Math.Ceiling((to.X - from.X) / maxDistance);
+                for (int n = 1; n < steps; n++)
+                {
+                    double amount = (double)n / steps;
+                    result.Add(new DVector2(from.X + (to.X - from.X) * amount, from.Y + (to.Y - from.Y) * amount));
+                }
+            }
+            result.Add(points[i]);
+        }
+        return result;
     }
 }
