@@ -15,6 +15,9 @@ namespace QUARONEX.LibGo.Drawing.Vector
     {
         public readonly Guid Id;
         public readonly string FilePath;
+
+        /// <summary>The file name without extension; null for an image held in memory.</summary>
+        public string Name => Path.GetFileNameWithoutExtension(FilePath);
         private string base64;
         private Image image;
 

@@ -356,7 +356,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                 if (res == MessageBoxExResult.Yes)
                 {
                     // save temp raster here!
-                    GuiHelpers.ShowDialogEx(new ExportRasterForm(tempRasterLayer, false));
+                    GuiHelpers.ShowDialogEx(new ExportRasterForm(tempRasterLayer, false, null));
                 }
                 // Skip suppresses the raster question for the remaining layers of this call only.
                 if (res == MessageBoxExResult.NoAll)
@@ -779,7 +779,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
 
                     if (res == MessageBoxExResult.Yes)
                     {
-                        GuiHelpers.ShowDialogEx(new ExportRasterForm(tempRasterLayer, true));
+                        GuiHelpers.ShowDialogEx(new ExportRasterForm(tempRasterLayer, true, null));
                     }
                     else
                     {
@@ -901,7 +901,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
 
             if (res == MessageBoxExResult.Yes)
             {
-                GuiHelpers.ShowDialogEx(new ExportRasterForm(tempRasterLayer, true));
+                GuiHelpers.ShowDialogEx(new ExportRasterForm(tempRasterLayer, true, null));
             }
             else
             {

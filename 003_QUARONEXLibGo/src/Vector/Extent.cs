@@ -186,6 +186,14 @@ public partial struct Extent : IEquatable<Extent>
 	public bool isYInside(double y) => y >= Min.Y && y <= Max.Y;
 
 	public bool isPointInsideWithTolerance(in DVector2 vec, CoordinatePrecision precision) => vec.X >= Min.X - precision.PointsIdenticalTol && vec.X <= Max.X + precision.PointsIdenticalTol && vec.Y >= Min.Y - precision.PointsIdenticalTol && vec.Y <= Max.Y + precision.PointsIdenticalTol;
+	/// <summary>The distance from the point to the nearest point of the extent; 0 inside.</summary>
+	public double getDistanceToPoint(ref DVector2 point)
+	{
+		double dx = Math.Max(0, Math.Max(Min.X - point.X, point.X - Max.X));
+		double dy = Math.Max(0, Math.Max(Min.Y - point.Y, point.Y - Max.Y));
+		return Math.Sqrt(dx * dx + dy * dy);
+	}
+
 	public double getMinDistanceToExtent(in Extent extent2)
 	{
 		// Overlap length on each axis; zero when the boxes only touch or are apart.

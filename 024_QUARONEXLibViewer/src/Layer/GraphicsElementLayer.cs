@@ -441,7 +441,7 @@ namespace QUARONEX.LibViewer.Layer
 
         void OnExportToShape(object sender, EventArgs e)
         {
-            new ExportGraphicsToShapeForm(Main, new[] { this }, null, QUARONEX.LibGo.Helpers.FileHelpers.CleanFileName(Name, false)).ShowDialogEx();
+            new ExportGraphicsToShapeForm(Main, new[] { this }, null, QUARONEX.LibGo.Helpers.FileHelpers.CleanFileName(Name, false), false).ShowDialogEx();
         }
 
         void OnExportToGpkg(object sender, EventArgs e)
@@ -484,7 +484,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 if (string.IsNullOrEmpty(fileName) == false)
                 {
-                    var kmlExport = new KmlExport(Name, fileName, Main, QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GcsWgs84, withXml:true);
+                    var kmlExport = new KmlExport(Name, fileName, Main, QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GcsWgs84, exportApplicationAndVersion: true);
                     var node = ExportGraphicsToKml(kmlExport);
 
                     kmlExport.docNode.AppendChild(node);

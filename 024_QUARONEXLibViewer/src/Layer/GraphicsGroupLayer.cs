@@ -195,7 +195,7 @@ public class GraphicsGroupLayer : BaseGraphicsLayer, IDXResourceContainerParent
             // Blank input is ignored without error; conversion or validation failures are only
             // logged.
             if (!string.IsNullOrWhiteSpace(s))
-                AddGraphicsLayer(geometryConverter.FromSource(s, Main.SpatialReference, Main.SpatialReference).GetValid(), name);
+                AddGraphicsLayer(geometryConverter.FromSource(s, Main.SpatialReference, Main.SpatialReference, null, null).GetValid(), name);
         }
         catch (Exception exc)
         {
@@ -265,7 +265,7 @@ public class GraphicsGroupLayer : BaseGraphicsLayer, IDXResourceContainerParent
                                                                        .Where(p => p.AllowGpkgShapeExport)
                                                                        .Reverse(),
                                                               mapControl?.LayerNodeStates,
-                                                              FileHelpers.CleanFileName(Name, false)));
+                                                              FileHelpers.CleanFileName(Name, false), false));
     }
 
     public void OnExportToGpkg(IMapControl? mapControl)

@@ -640,7 +640,7 @@ namespace QUARONEX.LibViewer.Layer
             // refused before the layer picker opens.
             if (Main.IsCurrentlyFeatureEditing)
             {
-                MessageBoxEx.Show(ResLibViewerStrings.Cannot_change_SpatialReference_while_editing, icon: MessageBoxExIcon.Error);
+                MessageBoxEx.Show(ResLibViewerStrings.Cannot_change_SpatialReference_while_editing, null, icon: MessageBoxExIcon.Error);
                 return;
             }
             // Only data layers that have a spatial reference are offered in the picker.

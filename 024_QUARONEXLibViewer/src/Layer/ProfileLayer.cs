@@ -732,7 +732,7 @@ namespace QUARONEX.LibViewer.Layer
 
         public static ProfileLayer CreateProfileLayer(string filepath, double baseHeight, double depth, ISpatRef spatRef, ShotPoint[] shotPoints, MapViewerManager main)
         {
-            return CreateProfileLayer(filepath, null, baseHeight, depth, spatRef, shotPoints, main);
+            return CreateProfileLayer(filepath, (string)null, baseHeight, depth, spatRef, shotPoints, main);
         }
 
         public static ProfileLayer CreateProfileLayer(string filepath, string name, double baseHeight, double depth, ISpatRef spatRef, ShotPoint[] shotPoints, MapViewerManager main)
