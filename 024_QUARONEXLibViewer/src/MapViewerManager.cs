@@ -547,7 +547,7 @@ namespace QUARONEX.LibViewer
                 contentsAtPaneActiveIndex.Where(p => p.Value != null)
                     .ForEach(p =>
                     {
-                        DockPanel.UpdateDockWindowZOrder(p.Key.DockState, true);
+                        DockPanel.UpdateDockWindowZOrder(ToDockStyle(p.Key.DockState), true);
                         DockPanel.ActiveContent.DockHandler.Activate();
                     });
                 ReturnFocusToMap();
@@ -696,5 +696,27 @@ namespace QUARONEX.LibViewer
         public bool MapControlsLinked { get; private set; }
 
         public MapTools.BaseTool ActiveTool { get; private set; }
+
+        /// <summary>The panel edge a dock state (shown or auto-hidden) stands at; Fill for the others.</summary>
+        private static DockStyle ToDockStyle(DockState dockState)
+        {
+            switch (dockState)
+            {
+                case DockState.DockLeft:
+                case DockState.DockLeftAutoHide:
+                    return DockStyle.Left;
+                case DockState.DockRight:
+                case DockState.DockRightAutoHide:
+                    return DockStyle.Right;
+                case DockState.DockTop:
+                case DockState.DockTopAutoHide:
+                    return DockStyle.Top;
+                case DockState.DockBottom:
+                case DockState.DockBottomAutoHide:
+                    return DockStyle.Bottom;
+                default:
+                    return DockStyle.Fill;
+            }
+        }
     }
 }
