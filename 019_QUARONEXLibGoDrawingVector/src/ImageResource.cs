@@ -15,6 +15,9 @@ namespace QUARONEX.LibGo.Drawing.Vector
     {
         public readonly Guid Id;
         public readonly string FilePath;
+
+        /// <summary>The file name without extension; null for an image held in memory.</summary>
+        public string Name => Path.GetFileNameWithoutExtension(FilePath);
         private string base64;
         private Image image;
 
@@ -29,6 +32,14 @@ namespace QUARONEX.LibGo.Drawing.Vector
         public static ImageResource Create(string filePath)
         {
             return new ImageResource(Guid.Empty, filePath, null, null);
+        }
+
+        /// <summary>
+        /// The image file at <paramref name="path"/>, which may be relative to the import folder.
+        /// </summary>
+        public static ImageResource Load(ExportImportSettings importSettings, string path)
+        {
+            return Create(importSettings.GetAbsolutePath(path));
         }
 
         /// <summary>

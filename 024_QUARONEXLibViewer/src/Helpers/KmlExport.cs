@@ -30,7 +30,7 @@ namespace QUARONEX.LibViewer.Helpers
 			Directory = System.IO.Path.GetDirectoryName(filePath);
 			// The target system is null so no system is written for the whole file; geometries are
 			// either reprojected to DefaultSpatRef or carry their own SpatialReference.
-			ExportSettings = new LayerExportImportSettings(mapViewerManager, Directory, writeDirect: false, true, false)
+			ExportSettings = new LayerExportImportSettings(mapViewerManager, Directory, false, true, false)
 			{
 				DefaultSpatRef = defaultSpatRef,
 				TargetSpatRef = null
@@ -101,7 +101,7 @@ namespace QUARONEX.LibViewer.Helpers
 				Image image = new Bitmap(size, size);
 				var gfx = Graphics.FromImage(image);
 				gfx.Clear(Color.Transparent);
-				Symbology.PointSymbol.DrawPreview(symbolCacheInstance, gfx, new Rectangle(0, 0, size, size), 96, 0f, useFillTexture: false);
+				Symbology.PointSymbol.DrawPreview(symbolCacheInstance, gfx, new Rectangle(0, 0, size, size), 96, 0f);
 				gfx.Dispose();
 				image.Save(iconDirectory + @"\" + id + ".png", ImageFormat.Png);
 
