@@ -67,4 +67,46 @@ public class SetToValueAppTests
             folder.Delete(true);
         }
     }
+
+    // A shapefile of one ordinary polygon: GDAL's reader gives it as a single polygon, not a multipolygon, and the
+    // pixels outside of it get the value.
+    [Fact]
+    public void SetToValue_ShapefilePolygon_SetsThePixelsOutside()
+    {
+        var folder = Directory.CreateTempSubdirectory("settovalue");
+        try
+        {
+            var input = Path.Combine(folder.FullName, "in.rale");
+            var output = Path.Combine(folder.FullName, "out.rale");
+            var polygons = Path.Combine(folder.FullName, "poly.shp");
+            using (var raster = RasterCreator.CreateRaster(input, new RasterInformation(10, 10, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(0, 0), new DVector2(1, 1), null), RasterCreationOptions.Optimal))
+                raster[0].SetAllTo(ProcessInfo.NoDialog, 1.0, true);
+            using (var driver = Gdal.GdalGetDriverByName("ESRI Shapefile"))
+            using (var created = driver.Create(polygons, 0, 0, 0, GDALDataType.GDT_Unknown, null))
+            {
+                var layer = created.CreateLayer("poly", null, OGRwkbGeometryType.wkbPolygon, null);
+                using (var field = new FieldDefn("name", OGRFieldType.OFTString))
+                    layer.CreateField(field, 1);
+                using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt("POLYGON ((2 2, 2 5, 5 5, 5 2, 2 2))"));
+                layer.CreateFeature(feature);
+            }
+
+            using var disposables = new Disposables();
+            var writer = new StringWriter();
+            Assert.True(AppParser.ParseCommandLine(["--run", "SetToValue", "--input", input, "--output", output, "--polygons", polygons, "--value", "7"],
+                true, writer, disposables, out var app), writer.ToString());
+            using (app)
+            using (var result = app.RunBase(ProcessInfo.NoDialog))
+            using (var p = ((RasterAppResult)result).Raster.Get()[0].GetPixels())
+            {
+                Assert.Equal(1, p.GetDouble(3, 6));
+                Assert.Equal(7, p.GetDouble(8, 1));
+            }
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
 }

@@ -64,8 +64,8 @@ public class SetToValueApp : RasterCreationApp<RasterAppResult>
 
         // merge all polygons into one merged polygon
         var inputPolygons =
-            this.Polygons.Get().Features.Where(f => f.Geometry is vec.DMultiPolygon)
-                .SelectMany(f => ((vec.DMultiPolygon)f.Geometry).Polygons).ToImmutableArray();
+            this.Polygons.Get().Features.Where(f => f.Geometry is vec.DMultiPolygon or vec.DSinglePolygon)
+                .SelectMany(f => f.Geometry.ToMultiPolygon(true).Polygons).ToImmutableArray();
         // Non-polygon features are dropped; all polygons become one multipolygon so each band is
         // cut in a single pass.
         var polygon = new vec.DMultiPolygon(inputPolygons);
