@@ -1,4 +1,12 @@
+using QUARONEX.LibGo.AppRunner;
+using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Data.AppRunner;
+using QUARONEX.LibGo.Data.GDAL;
+using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Skia;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Raster;
+using QUARONEX.LibGo.Vector;
 using SkiaSharp;
 
 namespace QUARONEX.LibGo.Data.Providers.Tests;
@@ -30,5 +38,36 @@ public class SkiaTests
         Assert.Equal(new byte[] { 200, 100, 50, 255 }, new[] { Band(0), Band(1), Band(2), Band(3) });
         long nextRow = image.PixelStride.Y + 1 * image.PixelStride.X;
         Assert.Equal(0, p[nextRow + decoder.GetBandMapping(0)]);
+    }
+
+    // The app is run by name as the console start runs it; it opens the global DEM that ships in the program folder
+    // (Coordinate Systems/Global DEM/GlobalDEM.tif) and writes the quicklook 10 cells wide.
+    [Fact]
+    public void CreateQuicklook_ByName_WritesTheResampledRaster()
+    {
+        Assert.True(GDALInitializer.InitializeDefault());
+        AppParser.AddDefaultTypesFromAssembly(typeof(CreateQuicklookApp).Assembly);
+        var folder = Directory.CreateTempSubdirectory("quicklook");
+        try
+        {
+            var input = Path.Combine(folder.FullName, "in.tif");
+            var output = Path.Combine(folder.FullName, "out.tif");
+            using (var raster = RasterCreator.CreateRaster(input, new RasterInformation(20, 20, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(10, 10), SpatRefHelpers.CreateFromEpsg(32633)), RasterCreationOptions.Optimal))
+                raster[0].SetAllTo(ProcessInfo.NoDialog, 100.0, true);
+
+            using var disposables = new Disposables();
+            var writer = new StringWriter();
+            Assert.True(AppParser.ParseCommandLine(["--run", "CreateQuicklook", "--input", input, "--output", output, "--width", "10"],
+                true, writer, disposables, out var app), writer.ToString());
+            using (app)
+            using (app.RunBase(ProcessInfo.NoDialog)) { }
+            using var quicklook = RasterCreator.OpenRasterFromFile(output, false);
+            Assert.Equal(10, quicklook.Width);
+            Assert.Equal(20, quicklook.CellSize.X);
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
     }
 }
