@@ -180,11 +180,11 @@ namespace QUARONEX.LibGo.Processing.Correlator {
                         processInfo.LogInfo("RMSE x: " + corrRMSEX.ToString() + " RMSE y: " + corrRMSEY.ToString() + " RMSE r: " + groundControlRMSER.ToString());
                         WriteToTable(ResultTable?.Get(), "rmsei", groundControlRMSER);
                         rGCPs = new List<CorrelInfoGroundControlPoint>();
+                        // Without an RPC refinement config (the non-RPC path) the points take
+                        // the config's default errors.
+                        var gcpErrors = rpcConfig ?? new RpcRefinementConfig();
                         foreach (var correlation in correlations) {
-                            // This reads rpcConfig even when no RPC refinement config was
-                            // supplied. It also runs on the non-RPC path, because this branch is
-                            // entered whenever rpcTransform is null.
-                            rGCPs.Add(CorrelInfoGroundControlPoint.Create(correlation, controlTransform, rpcConfig.ErrImagePointX, rpcConfig.ErrImagePointY, rpcConfig.ErrPhi));
+                            rGCPs.Add(CorrelInfoGroundControlPoint.Create(correlation, controlTransform, gcpErrors.ErrImagePointX, gcpErrors.ErrImagePointY, gcpErrors.ErrPhi));
                         }
                     }
 

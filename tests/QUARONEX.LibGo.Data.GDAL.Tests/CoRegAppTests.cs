@@ -33,7 +33,8 @@ public class CoRegAppTests
     }
 
     // The reference is the input moved by 3 cells east and 2 cells south (10 m cells): the reference
-    // correlation finds that shift at every point, and CoRegApp reports it as its RMSE.
+    // correlation finds that shift at every point, and CoRegApp reports it as its RMSE. No RPC refinement config is
+    // given (the option is not required): the ground control points take its default errors.
     [Fact]
     public void CoReg_ReportsTheShiftOfTheReference()
     {
@@ -77,8 +78,6 @@ public class CoRegAppTests
                 ReferenceTable = new EventualTable(references),
                 DEM = new EventualRasterLevels(dem),
                 CoRegConfig = new EventualXml<CoRegConfig>(null, new CoRegConfig { RefRMSEThresh = 1000, ReprojToRefBelowThresh = false, MinGcp = 4 }),
-                // the ground control points take their image errors from it, RPCs or not
-                RpcRefinementConfig = new EventualXml<RpcRefinementConfig>(null, new RpcRefinementConfig { StdDevA0 = 1, StdDevB0 = 1 }),
                 RefCorrelConfig = correlConfig,
                 CheckCorrelConfig = correlConfig,
             };
