@@ -336,7 +336,7 @@ namespace QUARONEX.LibViewer.Layer
                             Extent tmpFilterExtent =
                                 ((DGeometry) definitionQuery.Envelope.GetTransformed(Main.SpatialReference))
                                 .Extent;
-                            source = source.Where(row => row.DGeometry.Extent.Intersects(tmpFilterExtent));
+                            source = source.Where(row => row.Geometry.Extent.Intersects(tmpFilterExtent));
                         }
                     }
                 }
@@ -346,10 +346,9 @@ namespace QUARONEX.LibViewer.Layer
                 }
             }
 
-            // For a layer with a known shape type, rows whose geometry is not an AComponent are
-            // left out.
+            // For a layer with a known shape type, rows without a geometry are left out.
             return (ShapeType != GeometryType.Unknown
-                ? source.Where(row => row.Geometry is AComponent)
+                ? source.Where(row => row.Geometry is DGeometry)
                 : source).ToList<FeatureRow>();
         }
 

@@ -137,6 +137,48 @@ public partial class HeightProfileLayer : GraphicsElementLayer, ILayerWithSubLay
 		setGeometry();
 	}
 
+	/// <summary>
+	/// Samples the DEM along ProfilePath at 512 even steps plus its vertices (as the map's
+	/// GetProfileLine does): X is the distance along the path in its units, Y the height, or
+	/// double.MinValue where the DEM has no data.
+	/// </summary>
+	private void CreateProfileLine(QUARONEX.LibGo.Data.Raster.IManagedRasterLevelsItem dem)
+	{
+		const int sampleCount = 512;
+		var points = new List<QUARONEX.LibGo.Vector.DVector2>();
+		using (var usage = dem.GetSharedUsage())
+		{
+			QUARONEX.LibGo.Data.Raster.DataRaster raster = usage.Resource.GetFullRaster();
+			using (QUARONEX.LibGo.Data.Raster.IBandPixels bandPixels = raster[0].GetPixels())
+			{
+				double noData = raster[0].Info.DoubleNoDataValue;
+				double distance = 0;
+				ImmutableArray<QUARONEX.LibGo.Vector.DVector2> pathPoints = ProfilePath.Points;
+				for (int i = 0; i < pathPoints.Length; i++)
+				{
+					int steps = 1;
+					double segmentLength = 0;
+					if (i > 0)
+					{
+						segmentLength = (pathPoints[i] - pathPoints[i - 1]).Length();
+						steps = Math.Max(1, (int)Math.Ceiling(sampleCount * segmentLength / ProfilePath.Length));
+					}
+					for (int s = i > 0 ? 1 : steps; s <= steps; s++)
+					{
+						QUARONEX.LibGo.Vector.DVector2 p = i > 0 ? pathPoints[i - 1] + (pathPoints[i] - pathPoints[i - 1]) * ((double)s / steps) : pathPoints[i];
+						if (dem.BwTransform != null)
+							p = dem.BwTransform.Transform(p);
+						p = raster.MapToDPixel(p);
+						double h = bandPixels.GetBilinear(p.X, p.Y);
+						points.Add(new QUARONEX.LibGo.Vector.DVector2(distance + segmentLength * s / steps, h == noData || double.IsNaN(h) ? double.MinValue : h));
+					}
+					distance += segmentLength;
+				}
+			}
+		}
+		SetProfileLine(points.ToArray());
+	}
+
 	[QUARONEX.LibGo.PropertyBag.Helpers.PropGridAttribute()]
 	public double VerticalOffset
 	{

@@ -958,7 +958,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 		}
 		else
 		{
-			symbology.DrawPreview(cacheInstance, symbologyType, graphics, rectangle, dpi, symbology.Transparency);
+			symbology.DrawPreview(cacheInstance, symbologyType, graphics, rectangle, dpi, symbology.Transparency, false, true);
 		}
 	}
 

@@ -371,7 +371,7 @@ namespace QUARONEX.LibViewer.Rendering
         /// </summary>
         public bool TryAddLabel(
             DVector2 labelPoint, bool allowShifting, DSinglePolygon? stayInsidePoly, FitLabelMode fitInsideMode,
-            string text, Labeling labeling, ContentAlignment alignment, float rotation, float dpiFactor = 1, float transparency = 0)
+            string text, Labeling labeling, ContentAlignment alignment, float rotation, float dpiFactor = 1, float transparency = 0, bool allowHandle = false)
         {
             var dpi = dpiFactor * MapInfo.DPI;
 
@@ -400,7 +400,50 @@ namespace QUARONEX.LibViewer.Rendering
             DVector2[]? ring = null;
             determineRing(new RectangleF(offset, size), rotation, MapInfo.CellSize, ref ring);
 
-            return tryAddLabel(labelPoint, allowShifting, stayInsidePoly, fitInsideMode, minSizeMap, default, ring, text, gdiLabeling, dpi, transparency, size, offset, rotation);
+            return tryAddLabel(labelPoint, allowShifting, stayInsidePoly, fitInsideMode, minSizeMap, allowHandle, ring, text, gdiLabeling, dpi, transparency, size, offset, rotation);
+        }
+
+        /// <summary>
+        /// Places the label of a geometry at its label points: one for the whole geometry with
+        /// onlyOne, else one per part. With skipSmallParts, parts whose extent diagonal is shorter
+        /// than the label's longer side get none. With rotateInsidePolygon, polygon parts take
+        /// their rotated label point and the label is centred and turned to its angle; otherwise
+        /// the labeling's own alignment and rotation apply. Polygon parts are handed on as the
+        /// polygon to stay inside under fitInsideMode. A shifted label gets a handle to its
+        /// anchor with allowHandle. Returns true if at least one label was placed.
+        /// </summary>
+        public bool TryAddLabel(DGeometry geometry, bool onlyOne, bool skipSmallParts, bool allowHandle, bool allowShifting, bool rotateInsidePolygon,
+            FitLabelMode fitInsideMode, string text, Labeling labeling, float dpiFactor, float transparency)
+        {
+            double minExtentDiagLenSq = 0;
+            if (skipSmallParts)
+            {
+                var gdiLabeling = labeling.GetGdiLabeling(new SymbolSettings(CacheInstance, dpiFactor * MapInfo.DPI, RendererFlags), transparency);
+                if (gdiLabeling == GdiLabeling.Empty)
+                    return false;
+                var size = gdiLabeling.MeasureString(text, false);
+                var d = Math.Min(MapInfo.CellSize.X, MapInfo.CellSize.Y);
+                minExtentDiagLenSq = MiscHelpers.Square(Math.Max(size.Width, size.Height) * d);
+            }
+
+            bool result = false;
+            if (rotateInsidePolygon)
+            {
+                foreach (var (point, angle, area, _) in geometry.EnumerateRotatedLabelPoints(onlyOne, minExtentDiagLenSq))
+                {
+                    result |= area != null
+                        ? TryAddLabel(point, allowShifting, area, fitInsideMode, text, labeling, ContentAlignment.MiddleCenter, angle, dpiFactor, transparency, allowHandle)
+                        : TryAddLabel(point, allowShifting, null, fitInsideMode, text, labeling, labeling.Alignment, labeling.Rotation, dpiFactor, transparency, allowHandle);
+                }
+            }
+            else
+            {
+                foreach (var (point, ring, _) in geometry.EnumerateLabelPoints(onlyOne, minExtentDiagLenSq))
+                {
+                    result |= TryAddLabel(point, allowShifting, ring, fitInsideMode, text, labeling, labeling.Alignment, labeling.Rotation, dpiFactor, transparency, allowHandle);
+                }
+            }
+            return result;
         }
 
         public void DrawLabels(DrawMapInfo mapInfo, Renderer renderer)
