@@ -23,7 +23,7 @@ public static class BinStorageTileImageRasterCreator
     /// </summary>
     public static void Create(ProcessInfo processInfo, Func<int, BaseRasterRender> createRasterRenderFunc, int maxLevel,
         Extent? fileExtent, RpcParameters? rpcParameters, SharedUsageOffer<BinaryStorage> storageOffer, string name,
-        CompressionType headerCompression, ImageTileEncoder encoder, int tileSizeX, int tileSizeY)
+        CompressionType headerCompression, ImageTileEncoder encoder, int tileSizeX = 256, int tileSizeY = 256)
     {
         using var pb = processInfo.Pbc?.Create(string.Format(ResLibGoDataStrings.Writing__0_, name),
             ProgressStyle.ProgressBar);

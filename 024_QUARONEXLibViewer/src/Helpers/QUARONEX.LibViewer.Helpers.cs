@@ -850,6 +850,28 @@ public class WmsBitmapCache
 		this.baseUrl = wmsConfig.GetMapRequestUrls(spatref)[0];
 	}
 
+	/// <summary>
+	/// The GetMap image of extent at width x height pixels; the last one is kept and handed out
+	/// again while the same extent and size are asked for. The cache owns the bitmap.
+	/// </summary>
+	public IDrawableBitmap GetDrawableBitmap(Extent extent, int width, int height)
+	{
+		if (this.bmp != null && this.extent == extent && this.width == width && this.height == height)
+		{
+			return this.bmp;
+		}
+		this.ClearCache();
+		using (var response = this.wmsConfig.GetMapWebRequest(this.baseUrl, extent, width, height).GetResponse())
+		using (var responseStream = response.GetResponseStream())
+		{
+			this.bmp = new GDIDrawableBitmap(System.Drawing.Image.FromStream(responseStream), true, true);
+		}
+		this.extent = extent;
+		this.width = width;
+		this.height = height;
+		return this.bmp;
+	}
+
 	public void ClearCache()
 	{
 		// A width of -1 marks the cache as invalid, so no cached bitmap can match a real request

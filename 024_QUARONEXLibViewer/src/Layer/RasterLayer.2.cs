@@ -102,7 +102,7 @@ namespace QUARONEX.LibViewer.Layer
                         // image with no stretch, no background tolerance, no background value in
                         // the 0 to 255 range and the default four-band mapping. A source that is
                         // already a BinaryStorageImage is always re-rendered in this branch.
-                        if (RasterInfo.PixelType != Raster.RasterPixelType.RGB
+                        if (RasterInfo.PixelType != Raster.RasterPixelType.PT_UCHAR
                             || rendererType != RendererType.Direct
                             || stretchType != Data.Raster.Algorithms.StretchType.None
                             || backGroundTolerance > 0
@@ -188,7 +188,7 @@ namespace QUARONEX.LibViewer.Layer
                                         // Only tile-memory objects are recompressed with Deflate
                                         // when compression is on. Other data formats are always
                                         // copied uncompressed.
-                                        var sf = bi.DataFormat == RasterStoredObjectDataFormat.TileMemory as RasterStoredObjectDataFormat?
+                                        var sf = bi.DataFormat == RasterStoredObjectDataFormat.RawSeparateBands as RasterStoredObjectDataFormat?
                                                                 ? (packAndGoLayerSettings.Compress ? CompressionType.DeflateOptimal : CompressionType.None) as CompressionType?
                                                                 : CompressionType.None
                                                                 ;

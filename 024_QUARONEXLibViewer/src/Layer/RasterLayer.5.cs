@@ -131,6 +131,25 @@ namespace QUARONEX.LibViewer.Layer
       Main.ShowMessage(ResLibViewerStrings.Zoomed_to_actual_pixels, 2000);
     }
 
+    /// <summary>
+    /// Zooms the map around its centre so that one cell of ri fills one screen pixel. With
+    /// alignToPixels the view is also moved so that its edges fall on cell borders of ri.
+    /// </summary>
+    private static void zoomToActualPixels(MapControl mapControl, RasterInformation ri, bool alignToPixels)
+    {
+      DrawMapInfo mapInfo = mapControl.MapInfo;
+      double cellX = Math.Abs(ri.CellSize.X);
+      double cellY = Math.Abs(ri.CellSize.Y);
+      DVector2 center = mapInfo.Extent.Center;
+      DVector2 min = new DVector2(center.X - 0.5 * mapInfo.Width * cellX, center.Y - 0.5 * mapInfo.Height * cellY);
+      if (alignToPixels)
+      {
+        min = new DVector2(ri.Extent.Min.X + Math.Round((min.X - ri.Extent.Min.X) / cellX) * cellX,
+                           ri.Extent.Min.Y + Math.Round((min.Y - ri.Extent.Min.Y) / cellY) * cellY);
+      }
+      mapControl.SetMapExtent(new Extent(min, new DVector2(min.X + mapInfo.Width * cellX, min.Y + mapInfo.Height * cellY)));
+    }
+
     private void OnZoomToActualPixelsCurrentLevel(MapControl mapControl)
     {
       // Starts from the pyramid level that the current map scale would draw, with the layer's bias
@@ -403,7 +422,7 @@ namespace QUARONEX.LibViewer.Layer
       }
       else if (spec.Name == nameof(UseAsDem) || (useAsDem && spec.Name == nameof(InterpolationMode)))
         mapRefresh |= MapRefresh.HeightBuffer;
-      if (useAsDem && spec != null && spec.Name == nameof(Shading))
+      if (useAsDem && spec != null && spec.Name == nameof(View3D.Helpers.SurfaceProps.Shading))
         Main.View3dExtension?.Session?.View3DForm.OnMainStatesChanged();
       // With an open 3D viewer, the DEM refresh is forced; otherwise the layer refreshes only when
       // needed.

@@ -535,6 +535,26 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
         }
     }
 
+    /// <summary>
+    /// For a WMS layer, the GetFeatureInfo request for pos in the map view, in the form the
+    /// identify form opens: "user:password|url" when the service has a user, else the url. The
+    /// request is the view's GetMap request with the pixel of pos (X/Y for WMS 1.1, I/J later)
+    /// and HTML as info format. Null for other rasters.
+    /// </summary>
+    private string? GetFeatureInfo(DrawMapInfo mapInfo, DVector2 pos) {
+        if (RasterLevels.RasterReaderWriter is not IWmsRasterReader wmsReader || !wmsReader.WmsConfig.IsWms)
+            return null;
+        WmsConfig config = wmsReader.WmsConfig;
+        string url = string.Format(System.Globalization.CultureInfo.InvariantCulture,
+            config.GetMapRequestUrls(IsReprojected ? Main.SpatialReference : null)[0],
+            mapInfo.Extent.Min.X, mapInfo.Extent.Min.Y, mapInfo.Extent.Max.X, mapInfo.Extent.Max.Y, mapInfo.Width, mapInfo.Height);
+        url = MiscHelpers.ReplaceString(url, "REQUEST=GetMap", "REQUEST=GetFeatureInfo", StringComparison.InvariantCultureIgnoreCase);
+        Index2 pixel = mapInfo.MapToPixel(pos);
+        url += "&QUERY_LAYERS=" + config.Service!.Layers + "&INFO_FORMAT=text/html"
+            + (config.IsVersion11 ? "&X=" : "&I=") + pixel.X + (config.IsVersion11 ? "&Y=" : "&J=") + pixel.Y;
+        return config.UserPwd != null && config.UserPwd.Contains(':') ? config.UserPwd + "|" + url : url;
+    }
+
     public override void AddSnapPositions(ILayerCheckStateProvider? nodeStates, DrawMapInfo mapInfo,
         DVector2 pos, double maxSnapDist, bool checkLines, List<SnapPosition> snapPositions) {
         if (nodeStates is null || nodeStates.IsFullyChecked(this)) {

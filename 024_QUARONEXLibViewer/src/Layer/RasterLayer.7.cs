@@ -525,8 +525,8 @@ namespace QUARONEX.LibViewer.Layer
                 propbag["StretchType"].Browsable = bIsStdRenderer;
                 propbag["StretchFunctions"].Browsable = bIsStdRenderer && stretchType == StretchType.Custom;
                 propbag["StandardDeviationFactor"].Browsable = bIsStdRenderer && stretchType == StretchType.StandardDeviation;
-                propbag["Gamma"].Browsable = bIsStdRenderer && (stretchType == StretchType.Gamma || stretchType == StretchType.StandardDeviation);
-                propbag["StretchStatsType"].Browsable = bIsStdRenderer && (stretchType == StretchType.Gamma || stretchType == StretchType.StandardDeviation);
+                propbag["Gamma"].Browsable = bIsStdRenderer && (stretchType == StretchType.MinMax || stretchType == StretchType.StandardDeviation);
+                propbag["StretchStatsType"].Browsable = bIsStdRenderer && (stretchType == StretchType.MinMax || stretchType == StretchType.StandardDeviation);
                 propbag["ColorRamp"].Browsable = rendererType == RendererType.ColorRamp;
                 propbag["UniqueValueColors"].Browsable = rendererType == RendererType.UniqueValue;
                 propbag["ClassBreakColors"].Browsable = rendererType == RendererType.Classified;

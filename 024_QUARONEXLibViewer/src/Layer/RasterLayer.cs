@@ -487,6 +487,34 @@ namespace QUARONEX.LibViewer.Layer
         }
 
 
+        /// <summary>
+        /// The part of the raster to pack: its extent cut to the pack extent (the whole extent
+        /// without one); empty when nothing lies inside. A raster with RPC parameters that is not
+        /// ortho-rectified for the pack keeps its sensor geometry: its RPC parameters are handed
+        /// out and the extent is in the raster's own coordinates (the pack extent taken there
+        /// through BwTransform). Otherwise the extent is in map coordinates of the projected
+        /// levels and rpcParameters is null. unchanged is true when the stored raster stands for
+        /// the result as it is: not reprojected for the pack and wholly inside the pack extent.
+        /// </summary>
+        private Extent GetPackExtent(Extent? packExtent, bool orthoRectify, out RpcParameters rpcParameters, out bool unchanged)
+        {
+            bool keepSensorGeometry = RasterInfo.RpcParameters != null && !(UseRpc && orthoRectify);
+            rpcParameters = keepSensorGeometry ? RasterInfo.RpcParameters : null;
+
+            Extent fullExtent = keepSensorGeometry ? RasterInfo.Extent : ProjectedLevels.FullRasterInfo.Extent;
+            Extent extent = fullExtent;
+            if (packExtent.HasValue)
+            {
+                Extent cut = packExtent.Value;
+                if (keepSensorGeometry && BwTransform != null)
+                    cut = cut.ProjectExtent(BwTransform);
+                extent = Extent.Intersect(fullExtent, cut);
+            }
+
+            unchanged = !extent.isEmpty && (!packExtent.HasValue || extent.Contains(fullExtent)) && (keepSensorGeometry || !IsReprojected);
+            return extent;
+        }
+
         public override long GetPackSize(PackAndGoLayerSettings packAndGoLayerSettings, UniqueList<string> packedFiles)
         {
             // When only the connection settings are packed, no raster data is copied, so the size
