@@ -28,7 +28,73 @@ namespace QUARONEX.LibGo.Helpers
             Laplacian3,
             Laplacian3Diag,
             Laplacian3Iso,
-            Custom
+            Custom,
+            // Rank and neighbourhood filters: NeighbourhoodValue computes them from the window's values.
+            Minimum, Maximum, MeanExcludingCenter, Median, Mode, StandardDeviation, Pepper, Salt, Kuwahara, MeanShift, Outliers3x3, Outliers5x5
+        }
+
+        public static bool IsNeighbourhoodFilter(FilterType type) => type >= FilterType.Minimum;
+
+        /// <summary>
+        /// One pixel of a rank or neighbourhood filter: window holds the size x size values around
+        /// it row by row, NaN where undefined; null (no data) when the centre is undefined. Pepper
+        /// and Salt lift a centre below all its neighbours to their minimum, or lower one above all
+        /// to their maximum; the outlier filters replace a centre more than two standard deviations
+        /// from its neighbours' mean by their median; Kuwahara gives the mean of the least varying
+        /// of the four corner quadrants; MeanShift moves from the centre value to the mean of the
+        /// values within one standard deviation of it until it settles.
+        /// </summary>
+        public static double? NeighbourhoodValue(FilterType type, double[] window, int size)
+        {
+            double centre = window[window.Length / 2];
+            if (double.IsNaN(centre))
+                return null;
+            var all = window.Where(v => !double.IsNaN(v)).ToArray();
+            var others = window.Where((v, i) => i != window.Length / 2 && !double.IsNaN(v)).ToArray();
+            switch (type)
+            {
+                case FilterType.Minimum: return all.Min();
+                case FilterType.Maximum: return all.Max();
+                case FilterType.MeanExcludingCenter: return others.Length > 0 ? others.Average() : null;
+                case FilterType.Median: return median(all);
+                case FilterType.Mode: return all.GroupBy(v => v).OrderByDescending(g => g.Count()).ThenBy(g => g.Key).First().Key;
+                case FilterType.StandardDeviation: return standardDeviation(all);
+                case FilterType.Pepper: return others.Length > 0 && centre < others.Min() ? others.Min() : centre;
+                case FilterType.Salt: return others.Length > 0 && centre > others.Max() ? others.Max() : centre;
+                case FilterType.Outliers3x3:
+                case FilterType.Outliers5x5:
+                    return others.Length > 1 && Math.Abs(centre - others.Average()) > 2 * standardDeviation(others) ? median(others) : centre;
+                case FilterType.Kuwahara:
+                    int r = size / 2;
+                    return new[] { 0, r }.SelectMany(qy => new[] { 0, r }.Select(qx => Enumerable.Range(0, (r + 1) * (r + 1))
+                        .Select(k => window[(qy + k / (r + 1)) * size + qx + k % (r + 1)]).Where(v => !double.IsNaN(v)).ToArray()))
+                        .OrderBy(standardDeviation).First().Average();
+                case FilterType.MeanShift:
+                    double h = standardDeviation(all), m = centre;
+                    for (int i = 0; i < 20; i++)
+                    {
+                        double next = all.Where(v => Math.Abs(v - m) <= h).Average();
+                        if (next == m)
+                            break;
+                        m = next;
+                    }
+                    return m;
+                default:
+                    throw new NotSupportedException();
+            }
+        }
+
+        private static double median(double[] values)
+        {
+            Array.Sort(values);
+            int n = values.Length;
+            return n % 2 == 1 ? values[n / 2] : (values[n / 2 - 1] + values[n / 2]) / 2;
+        }
+
+        private static double standardDeviation(double[] values)
+        {
+            double mean = values.Average();
+            return Math.Sqrt(values.Sum(v => (v - mean) * (v - mean)) / values.Length);
         }
 
         /// <summary>

@@ -25,6 +25,10 @@ public class FilterKernel
     public readonly Index2 FilterSize; // size of the filter extent.
     public readonly Index2 FilterCenter; // Center index of the filter kernel. It has a range of (0,0) to (FilterSize.X - 1, FilterSize.Y - 1)
     public readonly double[] Kernel2D;
+    /// <summary>
+    /// A rank or neighbourhood filter computed from the values under the kernel instead of its weights; null for a weighted kernel.
+    /// </summary>
+    public DataFilter.FilterType? NeighbourhoodFilter;
 
     /// <summary>
     /// hasSize is false for the fixed 3x3 edge kernels, which ignore filterSize; every other type
@@ -41,6 +45,8 @@ public class FilterKernel
             case DataFilter.FilterType.Laplacian3:
             case DataFilter.FilterType.Laplacian3Diag:
             case DataFilter.FilterType.Laplacian3Iso:
+            case DataFilter.FilterType.Outliers3x3:
+            case DataFilter.FilterType.Outliers5x5:
                 hasSize = false;
                 break;
             default:
@@ -57,6 +63,13 @@ public class FilterKernel
     {
         if (p_normalizeSum)
             return Create(type, filterSize, invDistExp, lat, gaussSigma, centerPixelMustBeDefined).CreateNormalizedKernel();
+        if (DataFilter.IsNeighbourhoodFilter(type))
+        {
+            // The box gives the window; the band computes the filter from the window's values.
+            var window = CreateBox(type == DataFilter.FilterType.Outliers3x3 ? 3 : type == DataFilter.FilterType.Outliers5x5 ? 5 : filterSize, centerPixelMustBeDefined);
+            window.NeighbourhoodFilter = type;
+            return window;
+        }
         switch (type)
         {
             case DataFilter.FilterType.Prewitt3X:

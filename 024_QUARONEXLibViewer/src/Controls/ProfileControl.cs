@@ -241,7 +241,7 @@ namespace QUARONEX.LibViewer.Controls
                                                            .SkipWhile((x, i) => ((i < k && x < 0) || (i - 1 > slopes.Count - k)))
                                                            .TakeWhile((x, i) => ((i < slopes.Count - k && x > 0) || (i - 1 < k))).ToArray()) * firstVertXdiff / (ml.Extent.Width / 2);
 
-                        var pos = profil.Geometry.Center();
+                        var pos = QUARONEX.LibGo.Helpers.GeometryEx.Center(profil.Geometry);
                         yield return new LabelElement("label slope", slope.ToString("0.#") + " %", new DPoint(pos, null), labelSymbology);
                      }
                   }

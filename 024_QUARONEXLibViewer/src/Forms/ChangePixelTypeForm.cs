@@ -191,10 +191,10 @@ namespace QUARONEX.LibViewer.Forms
                 try
                 {
                     RasterInformation newInfo = new RasterInformation(
-                        info: rasterLayer.RasterLevels.FullRasterInfo,
-                        pixelType: newPixelType,
-                        noDataValue: newNoDataVal,
-                        bandCount: rasterLayer.RasterLevels.FullRasterInfo.BandCount);
+                        other: rasterLayer.RasterLevels.FullRasterInfo,
+                        PixelType: newPixelType,
+                        noDataVal: newNoDataVal,
+                        BandCount: rasterLayer.RasterLevels.FullRasterInfo.BandCount);
 
                     // The range starts inverted (from above to) and is passed by ref across the
                     // bands, so one range can cover all bands when the stretch is shared.
@@ -299,7 +299,7 @@ namespace QUARONEX.LibViewer.Forms
                         // index advances in band order, so functions line up with the output
                         // bands.
                         functions[index++] = new ActionRasterCalculatorFunctionCreator(
-                                ric.CreateInputs(new IBand[] { band }), 1, action);
+                                ric.CreateInputs(new IBand[] { band }, ResamplingTypes.NearestNeighbor), 1, action);
                     }
 
                     using (RasterCalculator rc = new RasterCalculator(ric, functions))

@@ -445,7 +445,7 @@ namespace QUARONEX.LibViewer.Forms
             try
             {
 
-                string path = GuiHelpers.BrowseFile(ResLibViewerStrings.Attribute_Edit_Help + " XML|*.xml", ExistingFileCheck.CheckFileExistsIfNotEmpty, this.layer.Main.OtherSettings.DefaultDataDirectory, "EditHelpXMLs", null);
+                string path = GuiHelpers.BrowseFile(ResLibViewerStrings.Attribute_Edit_Help + " XML|*.xml", 0, this.layer.Main.OtherSettings.DefaultDataDirectory, "EditHelpXMLs", null);
 
                 if (!string.IsNullOrEmpty(path))
                 {

@@ -244,7 +244,7 @@ namespace QUARONEX.LibViewer.Forms
 								// On an identical grid, the band is copied at the pixel offset of
 								// its upper-left corner. Otherwise it is resampled over the full
 								// output extent.
-								if (newRaster.HasIdenticalCellSizeAndCellBorders(layers[i].RasterLayer.RasterLevels.FullRasterInfo))
+								if (RasterHelpers.HasIdenticalCellSizeAndCellBorders(newRaster, layers[i].RasterLayer.RasterLevels.FullRasterInfo))
 								{
 									newRaster[i].InsertData(ProcessInfo.NoDialog, layers[i].RasterLayer.RasterLevels.GetFullRaster()[layers[i].Band],
 										false, newRaster.MapToPixel(layers[i].RasterLayer.RasterLevels.FullRasterInfo.Extent.UpperLeft), false);

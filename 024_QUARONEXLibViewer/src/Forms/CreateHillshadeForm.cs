@@ -278,14 +278,16 @@ public class CreateHillshadeForm : Form, IProperties
                         // The result handle is disposed as soon as creation returns, so the file
                         // is closed before it is reopened below as a new layer.
                         using var _ = RasterCreator.CreateHillShade(pi, src, path, cr, -1, 
-                            schadingContrast: this.ShadingContrast, 
+                            exaggeration: this.ShadingContrast, 
                             azimuth: this.Azimuth,
-                            elevation: this.Elevation,
-                            sourceIndexExtent: indexExtent,
+                            altitude: this.Elevation,
+                            V: new DVector3(0, 0, -1),
                             ambient: this.Ambient,       
                             specular: this.Specular,     
                             shininess: this.Shininess,
-                            standardDeviationFactor: this.ColorRampStretch);
+                            stdDevFac: this.ColorRampStretch,
+                            creationOptions: RasterCreationOptions.Default,
+                            indexExtent: indexExtent);
                     }
                     finally
                     {

@@ -327,7 +327,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         // Approximate tracing of the given band. The exact paths below are used
                         // when the exact option is checked.
-                        polygon = rp.GetApproximateDataExtent(nd, 1000,band);
+                        polygon = RasterAlgorithms.GetApproximateDataExtent(rp, nd, 1000,band);
                     }
                     else if (!this.checkBoxWithIslands.Checked)
                     {

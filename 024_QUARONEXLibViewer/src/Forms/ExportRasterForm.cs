@@ -77,7 +77,7 @@ namespace QUARONEX.LibViewer.Forms
                     return;
                 }
 
-                projectedRasterInfo = ProjectedRasterReader.GetProjectedRasterInfoIfNeededAndPossible(layer.RasterLevels.FullRasterInfo, null, this.targetSpatRef, layer.UseRpc, layer.GetRpcDem(), true, layer.RpcDemIsGeoidal, reversedTransformNeeded: true, out raster2targetTransform, out target2rasterTransform, out _);
+                projectedRasterInfo = ProjectedRasterReader.GetProjectedRasterInfoIfNeededAndPossible(layer.RasterLevels.FullRasterInfo, null, this.targetSpatRef, layer.UseRpc, layer.GetRpcDem(), true, layer.RpcDemIsGeoidal, noDataIfDemNoData: true, out raster2targetTransform, out target2rasterTransform, out _);
                 // No reprojection is needed or possible, so both raster transforms stay null. The
                 // export then copies in the raster's own grid, and setExtent may snap to it.
                 if (projectedRasterInfo == null)
@@ -167,7 +167,7 @@ namespace QUARONEX.LibViewer.Forms
                 // The checkbox above still decides whether it is used.
                 if (!n.HasValue) { n = layer.RasterLevels.FullRasterInfo.PixelType.GetDefaultNoDataValue(); }
                 textBox_NoDataValue.Text = n.Value.ToString("R");
-                textBoxBands.Text = layer.RasterLevels.FullRasterInfo.BandCount.GetDefaultMapping().GetBandMappingString();
+                textBoxBands.Text = RasterHelpers.GetBandMappingString(layer.RasterLevels.FullRasterInfo.BandCount.GetDefaultMapping());
                 try
                 {
                     string? areaOrPoint = layer.RasterLevels.RasterReaderWriter.GetMetaDataItem("AREA_OR_POINT", null);
@@ -373,7 +373,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         usedRaster.SetNoDataVal(newRaster.DoubleNoDataValue);
                     }
-                    newRaster.InsertTransformed(processInfo, target2rasterTransform, usedRaster, bandMapping, projectionQuality, resamplingType, useNoData: false, indexRange: newRaster.getFullIndexExtent(), requestImmediateWrite: requestImmediateWrite);
+                    newRaster.InsertTransformed(processInfo, target2rasterTransform, usedRaster, bandMapping, projectionQuality, resamplingType, 0, insertNoData: false, targetIndexExtent: newRaster.getFullIndexExtent(), requestImmediateWrite: requestImmediateWrite);
                     processInfo.ThrowIfCancellationRequested();
                 }
                 finally
@@ -395,7 +395,7 @@ namespace QUARONEX.LibViewer.Forms
                         {
                             usedRaster.SetNoDataVal(newRaster.DoubleNoDataValue);
                         }
-                        newRaster.InsertResampled(processInfo, usedRaster, bandMapping, resamplingType, useNoData: false, indexRange: newRaster.getFullIndexExtent(), requestImmediateWrite: requestImmediateWrite);
+                        newRaster.InsertResampled(processInfo, usedRaster, bandMapping, resamplingType, 0, insertNoData: false, targetIndexExtent: newRaster.getFullIndexExtent(), requestImmediateWrite: requestImmediateWrite);
                         processInfo.ThrowIfCancellationRequested();
                     }
                     finally
@@ -419,7 +419,7 @@ namespace QUARONEX.LibViewer.Forms
                     var srcRange = usedRaster.getRelevantPixelRange(overlap);
                     var dstRange = newRaster.getRelevantPixelRange(overlap);
 
-                    newRaster.InsertData(processInfo, usedRaster, bandMapping, true, dstRange.Start, srcRange, useNoData: false);
+                    newRaster.InsertData(processInfo, usedRaster, bandMapping, false, dstRange.Start, srcRange, requestImmediateWrite);
                     processInfo.ThrowIfCancellationRequested();
                 }
             }

@@ -312,7 +312,7 @@ namespace QUARONEX.LibViewer.Forms
             if (!string.IsNullOrWhiteSpace(layer.SwitchFeatureCondition))
             {
                 additionalConditionalFeatures = new Selection<FeatureRow>();
-                additionalConditionalFeatures.SetSelection(false, false, layer.Select(layer.SwitchFeatureCondition, false));
+                additionalConditionalFeatures.SetSelection(false, false, layer.FeatureTable.GetFeatures(layer.SwitchFeatureCondition));
             }
             else if (layer.SelectedFeatures.Count > 1 ||
                     (layer.SelectedFeatures.Count > 0 && !layer.SelectedFeatures.Contains(Feature)))

@@ -426,7 +426,7 @@ namespace QUARONEX.LibViewer.Forms
             {
                 using (ProcessInfo.Create(out ProcessInfo process2, this.toolStripButton_permanent.Text, (CancellationValue)true))
                 {
-                    DataRaster tdr = QUARONEX.LibGo.Data.Raster.RasterCreator.CreateCopy(process2, layer.ProjectedLevels.GetFullRaster(), httpFilePath);
+                    DataRaster tdr = QUARONEX.LibGo.Data.Raster.RasterCreator.CreateCopy(process2, layer.ProjectedLevels.GetFullRaster(), httpFilePath, RasterCreationOptions.Default);
                     // On cancel, the partial copy is discarded and its files are deleted before
                     // returning.
                     if (process2.Canceled)

@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.Forms
                         DataTableHelpers.CreateColumn("ymin", typeof(double), null, true),
                         DataTableHelpers.CreateColumn("xmax", typeof(double), null, true),
                         DataTableHelpers.CreateColumn("ymax", typeof(double), null, true),
-                        DataTableHelpers.CreateColumn(SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.All, SpecialColumn.ProcessingArea), typeof(double), null, true)
+                        DataTableHelpers.CreateColumn(SpecialColumnNames.GetDefault(SpecialColumnNamesDefaultsType.Simple, SpecialColumn.Polygon_Area), typeof(double), null, true)
                         }, main.SpatialReference, main.SpatialReference);
                     featureTable.StartEditing();
                     foreach (var baseLayer in layers)

@@ -339,7 +339,7 @@ namespace QUARONEX.LibViewer.Forms
                                     }
 
                                     // Both join columns are null when the join field is unchecked.
-                                    JoinedFeatureGroups groups = new JoinedFeatureGroups(featuresFromOne, joinCol1, featuresFromTwo, joinCol2);
+                                    JoinedFeatureGroups groups = new JoinedFeatureGroups(featuresFromOne, joinCol1, featuresFromTwo, joinCol2, false, false);
 
                                     SpatialIndexOptions spatialIndexOptions = SpatialIndexOptions.Default;
                                     double eps = output.CoordinatePrecision.PointsIdenticalTol;

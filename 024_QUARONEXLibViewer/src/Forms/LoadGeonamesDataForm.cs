@@ -217,7 +217,7 @@ namespace QUARONEX.LibViewer.Forms
                         }
                         // The JSON fields "lng" and "lat" supply the point geometry. The source is
                         // declared as WGS84 and opened in the map's spatial reference.
-                        SpecialColumnNames sColumnsExisting = new SpecialColumnNamesCreator(SpecialColumnNamesDefaultsType.AllColumnsExceptGeometryRowIdAndReferences)
+                        SpecialColumnNames sColumnsExisting = new SpecialColumnNamesCreator(SpecialColumnNamesDefaultsType.Undefined)
                             {
                                 [SpecialColumn.Point_X] = "lng",
                                 [SpecialColumn.Point_Y] = "lat",

@@ -315,7 +315,7 @@ namespace QUARONEX.LibViewer.Forms
 						{
 							projectProtectionBytes = PackAndGoSettings.GetProjectProtectionBytes(text2);
 						}
-						string path = packAndGoSettings.SaveProject(approxUncompressedSize, container: false, checkBoxIncludeSavedWindowLayouts.Checked, projectProtectionBytes);
+						string path = packAndGoSettings.SaveProject(approxUncompressedSize, print: false, checkBoxIncludeSavedWindowLayouts.Checked, projectProtectionBytes);
 						if (mapViewerManager != null)
 						{
 							PackOptions printPackOptions = new PackOptions(null, container: true);
@@ -325,7 +325,7 @@ namespace QUARONEX.LibViewer.Forms
 							// This runs after the main SaveProject, so the layout pack receives
 							// that save's settings once it has finished.
 							layoutPackAndGoSettings.InheritPackedFiles(packAndGoSettings);
-							layoutPackAndGoSettings.SaveProject(approxUncompressedSize, container: true);
+							layoutPackAndGoSettings.SaveProject(approxUncompressedSize, print: true, savedWindowLayouts: false, protectionBytes: null);
 						}
 						main.AddToRecent(path);
 						if (main.OtherSettings.CloseToolWindowsOnSuccess)

@@ -98,8 +98,10 @@ namespace QUARONEX.LibViewer.Forms {
                             QUARONEX.LibGo.Vector.GeometryType.Polyline,
                             featLayer.ZAware,
                             main.SpatialReference,
-                            dbfColNameCollisions: ref dbfColNameCollisions,
-                            mappings: out mappings
+                            null,
+                            null,
+                            ref dbfColNameCollisions,
+                            out mappings
                             );
                     }
 
@@ -123,7 +125,7 @@ namespace QUARONEX.LibViewer.Forms {
 
                     try {
                         if (workConstraint != null) {
-                            workConstraint.FillLines(info, polygons: rows.Select(f => f.Geometry?.ToPolyline(false, false)).ToList(), dispose: true);
+                            workConstraint.FillLines(info, polylines: rows.Select(f => f.Geometry?.ToPolyline(false, false)).ToList(), connect: true);
                         }
                         else {
                             foreach (FeatureRow feat in rows) {

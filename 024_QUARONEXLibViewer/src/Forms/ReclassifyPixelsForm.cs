@@ -343,7 +343,7 @@ public class ReclassifyPixelsForm : Form
                 // The new layer is added only when Run returned true, meaning the run was not
                 // canceled.
                 RasterLayer rl = RasterLayer.CreateRasterLayer(filename, main);
-                rl.RendererType = RendererType.SingleColor;
+                rl.RendererType = QUARONEX.LibGo.Drawing.Raster.Helpers.RendererType.Direct;
                 rl.UpdatePropertyVisibility();
                 main.AddLayers(rl);
 
@@ -397,8 +397,7 @@ public class ReclassifyPixelsForm : Form
                     var colors = new UniqueValueColors();
                     try
                     {
-                        bool nanValues;
-                        rasterLayer.ComputeUniqueValues(processInfo, colors, out nanValues);
+                        rasterLayer.ComputeUniqueValues(processInfo, colors, out _, false, out _);
                     }
                     finally
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibGo.Data.Feature;
@@ -55,7 +56,7 @@ namespace QUARONEX.LibViewer.Forms
             {
                 // The query runs before either event is raised. A query that throws is logged, and
                 // neither event fires.
-                var result = this.layer.Select(this.textBox_query.Text, checkBox_fromSelection.Checked);
+                var result = this.layer.FeatureTable.GetFeatures(this.textBox_query.Text).Where(f => !checkBox_fromSelection.Checked || this.layer.SelectedFeatures.Contains(f)).ToArray();
 
                 if (SelectionChanging != null)
                     SelectionChanging(this);

@@ -118,7 +118,7 @@ namespace QUARONEX.LibViewer.Forms
               {
                 foreach (var p in mpg.Polygons)
                 {
-                  p.GetMetricMeasures(out var a, out var _, adjustForExtent: false);
+                  p.GetMetricMeasures(out var a, out var _);
                   // The absolute value makes the test independent of the sign the area carries.
                   // The comparison is strict, so a value equal to the limit does not match.
                   matchAtt = Math.Abs(a.Value) < min;
@@ -135,7 +135,7 @@ namespace QUARONEX.LibViewer.Forms
                   // this criterion.
                   foreach (var ir in p.InRings)
                   {
-                    ir.GetMetricMeasures(out var a, out var _, adjustForExtent: false);
+                    ir.GetMetricMeasures(out var a, out var _);
                     matchAtt = Math.Abs(a.Value) < min_inring;
 
                     if (matchAtt)
@@ -150,7 +150,7 @@ namespace QUARONEX.LibViewer.Forms
               {
                 foreach (var ra in mpg.EnumeratePaths())
                 {
-                  ra.GetMetricMeasures(out var _, out var b, adjustForExtent: false);
+                  ra.GetMetricMeasures(out var _, out var b);
                   matchAtt = b.Value < min_ring;
 
                   if (matchAtt)
@@ -161,7 +161,7 @@ namespace QUARONEX.LibViewer.Forms
               {
                 foreach (var la in mpg.EnumeratePaths().SelectMany(p => p.GetSegmentsAsLines()))
                 {
-                  la.GetMetricMeasures(out var _, out var b, adjustForExtent: false);
+                  la.GetMetricMeasures(out var _, out var b);
                   matchAtt = b.Value < min_seg;
 
                   if (matchAtt)
@@ -256,7 +256,7 @@ namespace QUARONEX.LibViewer.Forms
             var zone = ext.Center.GetDefaultUtmZone(out var _);
             if (!utmCache.TryGetValue(zone, out var tos))
             {
-              tos = (main.SpatialReference!.GetReprojectionTransform(zone.GetUtmSpatialReference(true)),
+              tos = (main.SpatialReference!.GetReprojectionTransform(ext.Center.GetDefaultUtmZone()),
                 default);
               tos.UtmtoWgs = tos.WgstoUtm.TargetSpatRef.GetReprojectionTransform(main.SpatialReference);
               utmCache.Add(zone, tos);

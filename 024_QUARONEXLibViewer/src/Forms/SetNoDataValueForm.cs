@@ -130,12 +130,12 @@ namespace QUARONEX.LibViewer.Forms
                         rasterLayer.RasterLevels.FullRasterInfo.PixelType,
                         newNoDataValue,
                         rasterLayer.RasterLevels.FullRasterInfo.BandCount),
-                        rasterCreationOptions: RasterCreationOptions.Default);
+                        creationOptions: RasterCreationOptions.Default);
                     try
                     {
                         // The final flag is true only when the no-data text box was left empty, so
                         // an output with no no-data value is written differently.
-                        dataRaster.InsertData(info, rasterLayer.RasterLevels.GetFullRaster(), null, !newNoDataValue.HasValue);
+                        dataRaster.InsertData(info, rasterLayer.RasterLevels.GetFullRaster(), null, !newNoDataValue.HasValue, new QUARONEX.LibGo.Indices.Index2(0, 0), false);
                     }
                     finally
                     {

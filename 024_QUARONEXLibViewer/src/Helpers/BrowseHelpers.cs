@@ -42,8 +42,7 @@ namespace QUARONEX.LibViewer.Helpers
                 defaultExt,
                 initialDirectory,
                 restoreKey,
-                suggestedFileName: idString,
-                saveAsDialog: true);
+                initalFile: idString);
 
             return file;
         }

@@ -305,4 +305,14 @@ public partial class FlightLineInterpolation
         else if (pitch > 89.9) pitch = 89.9;
         fieldOfView = result[5];
     }
+
+    /// <summary>
+    /// As above; lookVector is the flight direction of the segment holding t, from its first to its
+    /// second point (zero where they coincide, as at the ends).
+    /// </summary>
+    public void GetDataForTime(double t, out DVector3 position, out double yaw, out double pitch, out DVector3 lookVector, out double fieldOfView)
+    {
+        GetDataForTime(t, out position, out yaw, out pitch, out fieldOfView);
+        lookVector = new DVector3(data[0][timeIdx] - data[0][timeIdx - 1], data[1][timeIdx] - data[1][timeIdx - 1], data[2][timeIdx] - data[2][timeIdx - 1]);
+    }
 }

@@ -279,9 +279,9 @@ public class PackAndGoLayerSettings : IProperties {
 		// Quality is offered only when the renderer is applied, which makes it the counterpart of
 		// the Compress option above.
 		PropBag["CompressionQuality"].Browsable = PackOptions.Container && !ConnectionInfoOnly && raster != null && ApplyRenderer;
-		// Float tolerance applies only to compressed, container-packed rasters whose pixels are
-		// Float32 vectors of 3 or 4 components, and only when the renderer is not baked in.
-		PropBag["ZfpTolerance"].Browsable = PackOptions.Container && !ConnectionInfoOnly && !ApplyRenderer && Compress && raster != null && raster.PixelType is RasterPixelType.Float32Vector3 or RasterPixelType.Float32Vector4;
+		// Float tolerance applies only to compressed, container-packed rasters of float or double
+		// pixels (the ones packed with ZFP), and only when the renderer is not baked in.
+		PropBag["ZfpTolerance"].Browsable = PackOptions.Container && !ConnectionInfoOnly && !ApplyRenderer && Compress && raster != null && raster.PixelType is RasterPixelType.PT_FLOAT or RasterPixelType.PT_DOUBLE;
 		FeatureLayer featureLayer = Layer as FeatureLayer;
 		// Only polygon, polyline and multipoint shapes are clipped, and only when an effective
 		// extent remains after IgnoreExtent.

@@ -34,9 +34,7 @@ public class SimpleRasterCatalogItem : RasterCatalogItem, IProperties, ICanUndoR
 			string.IsNullOrEmpty(name) ? RasterHelpers.GetDtedName(filePath) : name,
 			filePath,
 			rasterInfo,
-			bandStats,
-			undefinedUseFit: -1,
-			modesForStats: GetStatsMode.Auto);
+			bandStats);
 
 		return new SimpleRasterCatalogItem(rasterItem);
 	}

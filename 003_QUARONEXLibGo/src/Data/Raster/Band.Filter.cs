@@ -20,11 +20,12 @@ public sealed partial class Band<TPixelType, TBandData>
         using var source = GetPixels();
         using var dest = target.GetPixels();
         double noData = dest.NoDataInfo.DoubleNoDataValue;
+        double[]? window = filterKernel.NeighbourhoodFilter == null ? null : new double[filterKernel.Kernel2D.Length];
         for (int y = indexExtent.Start.Y; y <= indexExtent.End.Y; y++)
         {
             for (int x = indexExtent.Start.X; x <= indexExtent.End.X; x++)
             {
-                if (source.TryGetInterpolatedValue(filterKernel, x, y, out double value))
+                if (window == null ? source.TryGetInterpolatedValue(filterKernel, x, y, out double value) : tryGetNeighbourhoodValue(source, filterKernel, window, x, y, out value))
                     dest.SetDoubleClamped(x, y, value);
                 else
                     dest.SetDouble(x, y, noData);
@@ -33,5 +34,20 @@ public sealed partial class Band<TPixelType, TBandData>
             if (processInfo.Canceled)
                 break;
         }
+    }
+
+    /// <summary>
+    /// Reads the window around (x, y), NaN outside the raster and for no-data, and computes the
+    /// kernel's neighbourhood filter from it.
+    /// </summary>
+    private static bool tryGetNeighbourhoodValue(BandPixels<TPixelType, TBandData> source, FilterKernel kernel, double[] window, int x, int y, out double value)
+    {
+        int q = 0;
+        for (int wy = y + kernel.FilterExtent.Start.Y; wy <= y + kernel.FilterExtent.End.Y; wy++)
+            for (int wx = x + kernel.FilterExtent.Start.X; wx <= x + kernel.FilterExtent.End.X; wx++)
+                window[q++] = wx >= 0 && wy >= 0 && wx < source.Size.X && wy < source.Size.Y && source.TryGetValidDoubleUnsafe(wx, wy, out double v) ? v : double.NaN;
+        double? result = DataFilter.NeighbourhoodValue(kernel.NeighbourhoodFilter!.Value, window, kernel.FilterSize.X);
+        value = result ?? 0;
+        return result.HasValue;
     }
 }
