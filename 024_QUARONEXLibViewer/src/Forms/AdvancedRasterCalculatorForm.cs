@@ -849,6 +849,59 @@ namespace QUARONEX.LibViewer.Forms
 				loadVCRF(filePath);
 		}
 
+		/// <summary>
+		/// Fills the form from a .vcrf definition, the reverse of generateRasterCalculatorCreator:
+		/// its rasters as parameter rows, the output settings that are set, and the expressions,
+		/// one tab each; the path becomes the output file.
+		/// </summary>
+		private void loadVCRF(string filePath)
+		{
+			try
+			{
+				var creator = RasterCalculatorCreator.LoadFromFilePath(filePath, out _);
+				var expressions = creator.Expressions;
+				var parameters = expressions.SelectMany(x => x.Parameters ?? new List<RasterCalculatorParameter>()).Distinct().ToList();
+				dataGridView_variables.Rows.Clear();
+				resetParameterNames();
+				checkBox_BandSpecific.Checked = creator.BandSpecificExpressions;
+				checkBox_NamedInput.Checked = expressions.Count > 0 && expressions[0].ProcessAllBands;
+				simpleBandCount = 0;
+				foreach (var parameter in parameters)
+				{
+					var entry = new RasterEntry(parameter.FilePath);
+					simpleBandCount = Math.Max(simpleBandCount, entry.BandCount);
+					setBandIndexOptions(dataGridView_variables.Rows[dataGridView_variables.Rows.Add(parameter.ParameterName ?? GetNextParameterName(), entry, parameter.BandIndex, parameter.ResamplingType)]);
+				}
+				if (creator.SpatRef.IsSet)
+					setSpatRef(creator.SpatRef.Value);
+				if (creator.CellSize.IsSet)
+					textBox_cellsize.Text = creator.CellSize.Value.X.ToString("R");
+				if (creator.Origin.IsSet && creator.CellSize.IsSet && creator.Size.IsSet)
+					extentControl1.SetExtent(new Extent(creator.Origin.Value.X, creator.Origin.Value.Y, creator.Origin.Value.X + creator.CellSize.Value.X * creator.Size.Value.Width, creator.Origin.Value.Y + creator.CellSize.Value.Y * creator.Size.Value.Height));
+				if (creator.PixelType.IsSet)
+					comboBox_PixelType.SelectedValue = creator.PixelType.Value;
+				if (creator.NoDataValue.IsSet)
+				{
+					checkBox_UseNoDataValue.Checked = creator.NoDataValue.Value.HasValue;
+					if (creator.NoDataValue.Value.HasValue)
+						textBox_NoDataValue.Text = creator.NoDataValue.Value.Value.ToString("R");
+				}
+				// Several expressions are one per band; one expression giving several bands is the
+				// single expression of all bands.
+				checkBox_SeparateExpr.Checked = expressions.Count > 1;
+				setAdvancedBandCount(expressions.Count > 1 ? expressions.Count : (expressions.Count == 1 ? expressions[0].OutputBandCount : 1), false);
+				setExpressionTabs();
+				for (int i = 0; i < expressions.Count && i < tabControl1.TabCount; i++)
+					tabControl1.TabPages[i].Controls[0].Text = expressions[i].Expression;
+				textBox_BandCount.Text = (checkBox_BandSpecific.Checked ? advancedBandCount : simpleBandCount).ToString();
+				textBox_file.Text = filePath;
+			}
+			catch (Exception ex)
+			{
+				GlobalLog.LogError(ex);
+			}
+		}
+
 		private void button_mapSpatRef_Click(object sender, EventArgs e)
 		{
 			if (main.SpatialReference != null)

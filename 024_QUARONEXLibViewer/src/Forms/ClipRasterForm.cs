@@ -1,6 +1,10 @@
 using QUARONEX.LibGo;
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Raster;
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Helpers;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
@@ -9,7 +13,9 @@ using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers;
 using QUARONEX.LibViewer.Layer;
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -145,6 +151,79 @@ namespace QUARONEX.LibViewer.Forms
             if (!string.IsNullOrWhiteSpace(folder))
             {
                 textBox_folder.Text = folder;
+            }
+        }
+
+        /// <summary>
+        /// Writes for each (selected) polygon the part of the raster under it, grown by the buffer,
+        /// to the folder as .tif or .img named after the name field. With surrounding pixels set,
+        /// pixels whose centres lie outside the buffered polygon get no data or the custom value.
+        /// </summary>
+        private void button_start_Click(object sender, EventArgs e)
+        {
+            double buffer;
+            double? noData = null;
+            double? surroundingValue = null;
+            try
+            {
+                if (featLayer == null || rasterLayer == null || string.IsNullOrWhiteSpace(textBox_folder.Text))
+                    throw new FormatException();
+                buffer = string.IsNullOrWhiteSpace(textBox_Buffer.Text) ? 0 : double.Parse(textBox_Buffer.Text);
+                if (checkBox_NoData.Checked)
+                    noData = double.Parse(textBox_NoData.Text);
+                if (checkBoxSetSurroundingPixels.Checked)
+                    surroundingValue = radioButtonSetToValue.Checked ? double.Parse(textBoxCustomValue.Text) : noData ?? throw new FormatException();
+            }
+            catch
+            {
+                MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
+                return;
+            }
+            var nameColumn = comboBox_NameField.SelectedItem as DataColumn;
+            string folder = textBox_folder.Text, extension = radioButton_img.Checked ? ".img" : ".tif", rasterName = rasterLayer.Name;
+            var features = (checkBox_selected.Checked ? (IEnumerable<FeatureRow>)featLayer.SelectedFeatures : featLayer).Where(f => f.Geometry != null).ToList();
+            var raster = rasterLayer.RasterLevels.GetFullRaster();
+            try
+            {
+                main.Run(Text, processInfo =>
+                {
+                    using var progress = processInfo.Pbc?.Create(Text);
+                    foreach (var feature in features)
+                    {
+                        processInfo.ThrowIfCancellationRequested();
+                        var polygon = feature.Geometry.ToMultiPolygon(false);
+                        using (var transform = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(polygon.SpatRef, raster.SpatRef))
+                            if (transform != null)
+                                polygon = polygon.CreateTransformed(transform).ToMultiPolygon(false);
+                        if (buffer != 0)
+                            polygon = polygon.ComputeBuffered(buffer).ToMultiPolygon(false);
+                        var range = raster.getRelevantPixelRange(polygon.Extent);
+                        if (range.isEmpty)
+                            continue;
+                        string name = nameColumn == null ? null : feature[nameColumn]?.ToString();
+                        string path = FileHelpers.getFreeFilePath(folder, FileHelpers.CleanFileName(string.IsNullOrWhiteSpace(name) ? rasterName : name, true), extension, false);
+                        using var clipped = RasterCreator.CreateRaster(path, new RasterInformation(range.Width, range.Height, raster.PixelType, noData, raster.BandCount, raster.getExtent(range), raster.SpatRef), RasterCreationOptions.Default);
+                        clipped.InsertData(processInfo, raster, null, true, new QUARONEX.LibGo.Indices.Index2(0, 0), range, false);
+                        if (surroundingValue.HasValue)
+                            using (var pixels = clipped.GetPixels())
+                                for (int y = 0; y < clipped.Height; y++)
+                                    for (int x = 0; x < clipped.Width; x++)
+                                        if (!polygon.IsInside(clipped.PixelToMap(x, y), true))
+                                            for (int b = 0; b < clipped.BandCount; b++)
+                                                pixels[b].SetDouble(x, y, surroundingValue.Value);
+                        progress?.IncrementProgress(1.0 / features.Count);
+                    }
+                    return true;
+                });
+                if (main.OtherSettings.CloseToolWindowsOnSuccess)
+                    Close();
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            catch (Exception ex)
+            {
+                GlobalLog.LogError(ex);
             }
         }
 

@@ -725,6 +725,129 @@ namespace QUARONEX.LibViewer.Forms
             }
         }
 
+        /// <summary>
+        /// Writes the extent in the boxes at the cell size to the file: the level nearest the cell
+        /// size (level 0 with the full level box), rendered as RGB, RGBA or gray (the first band
+        /// of the rendering) or as raw values of the chosen bands, copied through copyToRaster.
+        /// </summary>
+        private void button_start_Click(object sender, EventArgs e)
+        {
+            string filePath = textBox_file.Text;
+            Extent extent;
+            double cellSize;
+            double? noDataValue;
+            int[]? bandMapping;
+            try
+            {
+                extent = GetExtent();
+                cellSize = double.Parse(textBox_cellsize.Text);
+                noDataValue = GetNoDataValue();
+                if (string.IsNullOrWhiteSpace(filePath) || extent.isEmpty || !(cellSize > 0) || !RasterHelpers.TryParseBandMapping(textBoxBands.Text, out bandMapping))
+                    throw new FormatException();
+            }
+            catch
+            {
+                MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
+                return;
+            }
+            bool applyRenderer = chkApplyRenderer.Checked;
+            int rendererBands = comboBoxRendererBands.SelectedIndex;
+            bool? setAsPoint = comboBoxCellDefinition.Enabled ? comboBoxCellDefinition.SelectedIndex == 1 : null;
+            var resamplingType = (ResamplingTypes)comboBox_resampling.SelectedItem;
+            var projectionQuality = checkBox_rigorousReprojection.Checked ? ProjectionQuality.Full : ProjectionQuality.Medium;
+            bool createOverviews = chkCreateOverviews.Checked;
+            int level = checkBox_FullLevel.Checked ? 0 : layer.RasterLevels.GetSuggestedLevel(cellSize, 1.7);
+            try
+            {
+                bool written = main.Run(Text, processInfo =>
+                {
+                    DataRaster source = applyRenderer
+                        ? new QUARONEX.LibGo.Drawing.Raster.RenderedRasterReader(layer.CreateRasterRenderer(level, false, layer.NoDataColorValue, false), rendererBands == 1, null, true).GetRaster(true)
+                        : layer.RasterLevels.GetLevelRaster(level);
+                    try
+                    {
+                        int[] mapping = applyRenderer ? (rendererBands == 2 ? new[] { 0 } : source.BandCount.GetDefaultMapping()) : bandMapping ?? source.BandCount.GetDefaultMapping();
+                        var info = new RasterInformation((int)((extent.Width / cellSize) + 0.5), (int)((extent.Height / cellSize) + 0.5), applyRenderer ? RasterPixelType.PT_UCHAR : source.PixelType,
+                            applyRenderer ? null : noDataValue, mapping.Length, extent.Min, new DVector2(cellSize, cellSize), targetSpatRef);
+                        using var newRaster = RasterCreator.CreateRaster(filePath, info, RasterCreationOptions.Default);
+                        copyToRaster(processInfo, newRaster, source, setAsPoint, target2rasterTransform, applyRenderer, mapping, projectionQuality, resamplingType, false);
+                        if (createOverviews && !processInfo.Canceled)
+                            newRaster.RasterReaderWriter.CreatePyramid(processInfo, new PyramidOptions(resamplingType == ResamplingTypes.NEAREST ? PyramidResampleType.NEAREST : PyramidResampleType.AVERAGE, ""));
+                        if (processInfo.Canceled)
+                            newRaster.Discard();
+                        return !processInfo.Canceled;
+                    }
+                    finally
+                    {
+                        // Only the rendered raster is made here; level rasters belong to the layer.
+                        if (applyRenderer)
+                            source.Dispose();
+                    }
+                });
+                if (!written)
+                {
+                    FileHelpers.DeleteRasterFiles(filePath);
+                    return;
+                }
+                if (addNewLayer ?? (MessageBoxEx.Show(ResLibViewerStrings.Add_Layer_to_map, Text, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes))
+                    main.AddLayerFromFile(filePath);
+                if (Modal || main.OtherSettings.CloseToolWindowsOnSuccess)
+                {
+                    DialogResult = DialogResult.OK;
+                    Close();
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                FileHelpers.DeleteRasterFiles(filePath);
+            }
+            catch (Exception ex)
+            {
+                GlobalLog.LogError(ex);
+            }
+        }
+
+        /// <summary>
+        /// Snaps the extent in the boxes to the cell borders of the raster level of the cell size,
+        /// as setExtent does.
+        /// </summary>
+        private void buttonSnapEdge_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Extent extent = GetExtent();
+                setExtent(ref extent);
+            }
+            catch
+            {
+                MessageBoxEx.Show(ResLibViewerStrings.Invalid_Extent_entered, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
+            }
+        }
+
+        /// <summary>
+        /// Snaps the extent to the cell borders like buttonSnapEdge, then moves its borders in by
+        /// half a cell onto the centres of the outer cells. Without a common grid (a reprojecting
+        /// target) nothing is snapped.
+        /// </summary>
+        private void buttonSnapCenter_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Extent extent = GetExtent();
+                setExtent(ref extent);
+                if (target2rasterTransform == null)
+                {
+                    double cellSize = double.Parse(textBox_cellsize.Text);
+                    extent.Expand(-cellSize / 2, -cellSize / 2);
+                    setExtent(ref extent, false);
+                }
+            }
+            catch
+            {
+                MessageBoxEx.Show(ResLibViewerStrings.Invalid_Extent_entered, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
+            }
+        }
+
         private void button_cellsizeUp_Click(object sender, EventArgs e)
         {
             setCellSizeOfNearestLevel(2.0);
