@@ -190,7 +190,7 @@ namespace QUARONEX.CyraVel
                 }
                 else
                 {
-                    appConfig = AppConfigEx.ReadAppConfig(fullAppName, appConfigFileName);
+                    appConfig = AppConfigEx.ReadAppConfig(null, fullAppName, appConfigFileName);
                 }
 
                 // Disabling the auto updater clears the repository, which overrides any value set
@@ -283,7 +283,7 @@ namespace QUARONEX.CyraVel
                         }
                     }
 
-                    if (!AppConfigEx.CheckLicense(appConfig))
+                    if (!AppConfigCheck.CheckLicenseValid(appConfig, null))
                     {
                         return -30;
                     }

@@ -8,20 +8,8 @@ namespace QUARONEX.CyraVel.Helpers
 	/// Resolves the configuration source in fixed priority: explicit file, encrypted package,
 	/// internal template, XML folder.
 	/// </summary>
-	internal static partial class AppConfigEx
+	internal static class AppConfigEx
 	{
-		/// <summary>
-		/// The product's key for its encrypted app config package and its licence keys. The key is
-		/// not part of this code, so there is none: an encrypted package cannot be read and a
-		/// licence key cannot be validated (both fail, the licence check stays in force).
-		/// </summary>
-		private static readonly Encryption productEncryption = null;
-
-		internal static AppConfig ReadAppConfig(string mainPackageName, string appConfigFilePath = null)
-		{
-			return ReadAppConfig(productEncryption, mainPackageName, appConfigFilePath);
-		}
-
 		internal static AppConfig ReadAppConfig(Encryption enc, string mainPackageName, string appConfigFilePath = null)
 		{
 			AppConfig appConfig;
