@@ -733,6 +733,11 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
       ZoomTo(in ext, mapControl);
    }
 
+   /// <summary>
+   /// Offset added to the bounding box of a z-aware geometry zoomed to in a 3D view; null adds none.
+   /// </summary>
+   public DVector3? PivotPointOffset { get; set; }
+
    public void ZoomTo(DGeometry geometry, IMapControl? mapControl = null)
    {
       if (geometry != null)

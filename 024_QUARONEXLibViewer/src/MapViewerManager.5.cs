@@ -593,6 +593,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
         (this.OtherSettings, new OtherSettings(this.AppConfig)),
         (this.ViewingSettings, new ViewingSettings(this.AppConfig, this.SymbolLists)),
         (this.SearchSettings, new SearchSettings(this.AppConfig)),
+        (this.GeocodingSettings, new GeocodingSettings()),
         (this.FeatureEditingSettings, new FeatureEditingSettings(this.AppConfig)),
         (this.GpsSettings, new GpsSettings()),
     }));

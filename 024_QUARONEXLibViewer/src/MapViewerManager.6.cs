@@ -937,12 +937,12 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
 
                     RasterInformation mosaicInfo = RasterCreator.GetMosaicInformation(virtualItems, 1,
                         RasterPixelType.PT_FLOAT, cachePool.Resource.CatalogNoDataValue, targetSpatRef,
-                        out List<RasterCatalogRectangle> catalogRectangles);
+                        out List<VirtualRasterItem> catalogRectangles, true);
 
                     ManagedRasterLevels mosaicLevels = ManagedRasterLevels.Create(MosaicRasterReader.CreateMosaicRasterReader(
                         "DEMMosaic", mosaicInfo, cachePool.OfferShare(),
                         catalogRectangles, null), catalogRectangles.Count > 0,
-                        cachePool.Resource.OnTheFlyResampleType);
+                        cachePool.Resource.OnTheFlyResampleType, null);
 
                     newMosaicUsage = SharedRasterLevelsPool.Default.MakeShared(mosaicLevels);
                 }

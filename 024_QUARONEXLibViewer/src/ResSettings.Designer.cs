@@ -515,6 +515,12 @@ namespace QUARONEX.LibViewer {
             }
         }
         
+        public static string Category_Geocoding {
+            get {
+                return ResourceManager.GetString("Category_Geocoding", resourceCulture);
+            }
+        }
+        
         public static string Category_Search {
             get {
                 return ResourceManager.GetString("Category_Search", resourceCulture);

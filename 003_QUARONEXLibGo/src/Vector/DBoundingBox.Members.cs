@@ -8,6 +8,8 @@ namespace QUARONEX.LibGo.Vector
 		[Pure]
 		public override readonly bool Equals(object obj) => obj is DBoundingBox other && Equals(other);
 
+		public static DBoundingBox operator +(in DBoundingBox box, in DVector3 offset) => new(box.Min + offset, box.Max + offset);
+
 		/// <summary>
 		/// The vector from Min to Max.
 		/// </summary>

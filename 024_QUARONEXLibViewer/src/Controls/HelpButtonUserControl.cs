@@ -13,7 +13,7 @@ namespace QUARONEX.LibViewer.Controls
         {
             InitializeComponent();
 
-            HelpTopicProvider.ActiveHelp.InitHelpButton(this.btnShowHelp, null);
+            HelpTopicProvider.ActiveHelp.InitHelpButton(this.btnShowHelp, (string)null);
         }
 
         public HelpButtonUserControl(string helpTopic)

@@ -27,6 +27,7 @@ namespace QUARONEX.LibViewer.Forms
             Gps,
             GpsDevice = Gps,
             SearchLayers,
+            Geocoding,
             SlopeLevels,
             ContourLevels,
             DemClassification,
@@ -57,6 +58,7 @@ namespace QUARONEX.LibViewer.Forms
             addPage(TabPage.Edit, ResLibViewerStrings.Editing, main.FeatureEditingSettings.PropBag);
             addPage(TabPage.Gps, ResLibViewerStrings.GPS, main.GpsSettings.PropBag);
             addPage(TabPage.SearchLayers, ResLibViewerStrings.Search, main.SearchSettings.PropBag);
+            addPage(TabPage.Geocoding, ResSettings.Category_Geocoding, main.GeocodingSettings.PropBag);
             addPage(TabPage.SlopeLevels, ResLibViewerStrings.Slope_Levels, slopeLevels.PropBag);
             addPage(TabPage.ContourLevels, ResLibViewerStrings.Contour_Levels, contourLevels.PropBag);
             addPage(TabPage.Credentials, ResLibViewerStrings.Credentials,

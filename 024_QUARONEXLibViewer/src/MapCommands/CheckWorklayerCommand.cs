@@ -1,3 +1,5 @@
+using QUARONEX.LibGo.WinForms;
+
 namespace QUARONEX.LibViewer.MapCommands
 {
    /// <summary>

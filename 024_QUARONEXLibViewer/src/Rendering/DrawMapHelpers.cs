@@ -232,6 +232,55 @@ public static class DrawMapHelpers
 		}
 	}
 
+	/// <summary>
+	/// Records the map as an EMF+ (with EMF fallback) file of the image's pixel size, in vector
+	/// form where the renderer can; the caller owns the returned metafile.
+	/// </summary>
+	public static Metafile DrawMapToEmf(ProcessInfo processInfo, DrawMapSettings mapSettings, DrawMapInfo drawMapInfo, string filePath)
+	{
+		Metafile emf;
+		using (var reference = new Bitmap(1, 1))
+		using (var referenceGraphics = Graphics.FromImage(reference))
+		{
+			IntPtr hdc = referenceGraphics.GetHdc();
+			try
+			{
+				emf = new Metafile(filePath, hdc, new RectangleF(0, 0, drawMapInfo.Width, drawMapInfo.Height), MetafileFrameUnit.Pixel, EmfType.EmfPlusDual);
+			}
+			finally
+			{
+				referenceGraphics.ReleaseHdc(hdc);
+			}
+		}
+		try
+		{
+			using (var graphics = Graphics.FromImage(emf))
+				DrawMapToGraphics(mapSettings, drawMapInfo, graphics, RendererFlag.DoNotCache | RendererFlag.PreferVectorGraphics, true);
+			processInfo.ThrowIfCancellationRequested();
+		}
+		catch
+		{
+			emf.Dispose();
+			throw;
+		}
+		return emf;
+	}
+
+	/// <summary>
+	/// Places the labels and draws the map onto graphics (an EMF or a printer page) in the
+	/// pixels of drawMapInfo, on the background colour when withBackground is set.
+	/// </summary>
+	internal static void DrawMapToGraphics(DrawMapSettings mapSettings, DrawMapInfo drawMapInfo, Graphics graphics, RendererFlag rendererFlag, bool withBackground)
+	{
+		var labelManager = new LabelManager(mapSettings.CacheInstance, drawMapInfo, new RendererFlags(rendererFlag), mapSettings.LabelManagerMode, mapSettings.LabelShiftStepSize, mapSettings.PossibleLabelShifts);
+		mapSettings.MapLayer.PlaceLabels(mapSettings.NodeStates, labelManager);
+		using var renderer = mapSettings.RenderingCore.StartRendering(mapSettings.CacheInstance, graphics, false, rendererFlag);
+		if (withBackground)
+			using (var brush = new SolidBrush(mapSettings.BackGroundColor))
+				graphics.FillRectangle(brush, 0, 0, drawMapInfo.Width, drawMapInfo.Height);
+		DrawMapToRenderer(mapSettings, drawMapInfo, renderer, labelManager);
+	}
+
 	public static RenderingTarget DrawMapToBitmap(DrawMapSettings mapSettings, DrawMapInfo mapInfo, bool doNotCache, bool antiAlias)
 	{
 		RendererFlag rendererFlag = RendererFlag.None;

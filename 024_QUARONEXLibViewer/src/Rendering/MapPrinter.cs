@@ -97,7 +97,7 @@ namespace QUARONEX.LibViewer.Rendering
 		public MapPrinter(string projectFilePath, string? printTemplateFilePath, string? setAllDbConnectionsTo, List<FeatureTableLoaderAdjustment>? featureTableLoaderAdjustments,
 			List<RasterConnectionAdjustment>? rasterLayerConnectionAdjustments)
 		{
-			MapViewerManagerSettings setting = new MapViewerManagerSettings(new AppConfig("MapPrinter"));
+			MapViewerManagerSettings setting = new MapViewerManagerSettings(new AppConfig("MapPrinter", true, false));
 			this.MapViewerManager = new MapPrinterMapViewerManager(setting, setAllDbConnectionsTo,
 				featureTableLoaderAdjustments, rasterLayerConnectionAdjustments);
 			// The project must be loaded before the layout viewer is created from it.

@@ -27,6 +27,7 @@ public class MapViewerManagerSettings
 	public readonly OtherSettings OtherSettings;
 	public readonly ViewingSettings ViewingSettings;
 	public readonly SearchSettings SearchSettings;
+	public readonly GeocodingSettings GeocodingSettings;
 	public readonly FeatureEditingSettings FeatureEditingSettings;
 	public readonly GpsSettings GpsSettings;
 	public readonly KeyShortCutManager KeyShortCutManager;
@@ -51,6 +52,7 @@ public class MapViewerManagerSettings
 			OtherSettings = parentManager.OtherSettings;
 			ViewingSettings = parentManager.ViewingSettings;
 			SearchSettings = parentManager.SearchSettings;
+			GeocodingSettings = parentManager.GeocodingSettings;
 			FeatureEditingSettings = parentManager.FeatureEditingSettings;
 			GpsSettings = parentManager.GpsSettings;
 			KeyShortCutManager = parentManager.KeyShortCutManager;
@@ -62,6 +64,7 @@ public class MapViewerManagerSettings
 			OtherSettings = new OtherSettings(appConfig);
 			ViewingSettings = new ViewingSettings(appConfig, SymbolLists);
 			SearchSettings = new SearchSettings(appConfig);
+			GeocodingSettings = new GeocodingSettings();
 			FeatureEditingSettings = new FeatureEditingSettings(appConfig);
 			GpsSettings = new GpsSettings();
 			KeyShortCutManager = new KeyShortCutManager();
@@ -89,6 +92,7 @@ public class MapViewerManagerSettings
 		OtherSettings = settings.OtherSettings;
 		ViewingSettings = settings.ViewingSettings;
 		SearchSettings = settings.SearchSettings;
+		GeocodingSettings = settings.GeocodingSettings;
 		FeatureEditingSettings = settings.FeatureEditingSettings;
 		GpsSettings = settings.GpsSettings;
 		KeyShortCutManager = keyShortCutManager ?? settings.KeyShortCutManager;

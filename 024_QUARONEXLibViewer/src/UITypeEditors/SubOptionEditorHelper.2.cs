@@ -116,7 +116,7 @@ namespace QUARONEX.LibViewer.UITypeEditors {
                   // Single-column properties get a drop-down of columns that allows an empty value
                   // or typed text. A value not among the columns is cleared to null, while an
                   // empty value is kept.
-                  columnPropSpec.setListConverter(allowEmpty: true, allowCustom: true, columns);
+                  columnPropSpec.setListConverter(true, false, columns);
                   var columnPropValue = columnPropSpec.Value as string;
                   if (!string.IsNullOrEmpty(columnPropValue) && !columns.Contains(columnPropValue)) {
                     columnPropSpec.Value = null;
@@ -172,16 +172,16 @@ namespace QUARONEX.LibViewer.UITypeEditors {
         if (prop.PropertyType == typeof(string)) {
           PathPropAttribute pathPropAttr = item.Item1.GetCustomAttribute<PathPropAttribute>();
           if (pathPropAttr != null) {
-            // Both file targets get a file editor. A plain File target opens a save dialog and
+            // Both file targets get a file editor. A plain FileCreate target opens a save dialog and
             // gets a filter built for saving. Any other combination that includes one of these
             // bits opens the selector.
-            const PathType writeable = PathType.File | PathType.ExistingFile;
+            const PathType writeable = PathType.FileCreate | PathType.FileOpen;
             if ((pathPropAttr.Target & writeable) != 0) {
-              if (pathPropAttr.Target == PathType.File)
+              if (pathPropAttr.Target == PathType.FileCreate)
                 prop.SetAttribute(new EditorAttribute(typeof(FileSaveTypeEditor), typeof(UITypeEditor)));
               else
                 prop.SetAttribute(new EditorAttribute(typeof(FileSelectorTypeEditor), typeof(UITypeEditor)));
-              var fileFilter = FileFilterHelper.GetFileFilter(pathPropAttr.FileFilter, pathPropAttr.Target == PathType.File);
+              var fileFilter = FileFilterHelper.GetFileFilter(pathPropAttr.FileFilter, pathPropAttr.Target == PathType.FileCreate);
               if (!string.IsNullOrEmpty(fileFilter))
                 prop.SetAttribute(new FileFilterAttribute(fileFilter));
             } else if (pathPropAttr.Target == PathType.Directory)

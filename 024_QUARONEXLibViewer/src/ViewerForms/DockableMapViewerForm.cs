@@ -46,9 +46,10 @@ namespace QUARONEX.LibViewer.ViewerForms
 
             // The close button is shown only when the AddData extension is enabled.
             CloseButton = CloseButtonVisible = main.AppConfig.IsExtensionEnabled("AddData");
-            DockHandler.ControlBoxAlwaysVisible = true;
-
-            DockHandler.HideRequested += DockHandler_OnHideRequested;
+            // DockPanelSuite 3.1.1 has no ControlBoxAlwaysVisible or HideRequested: with
+            // HideOnClose off the close button closes the form, so OnFormClosing routes it through
+            // the map-closing handler.
+            HideOnClose = false;
         }
 
         /// <summary>

@@ -421,4 +421,144 @@ public static class ViewShed
     /// </summary>
     public static double GetMaxViewDistance(double height, double minHeight, double maxHeight) =>
         (Math.Acos((6378137d) / (6378137d + height - minHeight)) + Math.Acos((6378137d) / (6378137d + maxHeight - minHeight))) * 6378137;
+
+    /// <summary>
+    /// Line-of-sight viewshed of one observer (its Z is the eye height above sea level) into
+    /// viewShedRaster: 1 where a target standing targetHeight above the terrain can be seen, 0
+    /// elsewhere. Rays run from the observer through every border pixel of the raster, sampled
+    /// 1/oversampling pixel apart; the terrain is read from the DEM and lowered by the earth's
+    /// curvature (d² / 2R). A pixel is visible when its target's slope from the eye is not below
+    /// the steepest terrain slope nearer on the ray. Terrain outside the raster blocks the view only
+    /// within border metres of its extent. Pixels outside the observer's sector (degrees clockwise
+    /// from north) or beyond its view distance stay 0. With combine the visible pixels are added to
+    /// the raster's values (several observers in one raster); otherwise every pixel is written.
+    /// </summary>
+    public static void CalculateWithBorder(ProcessInfo processInfo, ViewShedPoint viewShedPoint, double targetHeight,
+        SharedUsageOffer<ManagedRasterLevels> dem, DataRaster<byte> viewShedRaster, ViewshedQualitySetting quality,
+        double border = 10000, bool combine = true)
+    {
+        const double radius = 6378137d;
+        var info = (RasterInformation)viewShedRaster;
+        int width = info.Width, height = info.Height;
+        var demInfo = dem.Resource.FullRasterInfo;
+        DVector2 observer = viewShedPoint.pos.Vec2;
+        if (!SpatRefHelpers.IsEqualOrCannotTransform(viewShedPoint.pos.SpatRef, info.SpatRef))
+            using (var toRaster = SpatRefHelpers.GetReprojectionTransform(viewShedPoint.pos.SpatRef, info.SpatRef))
+                observer = toRaster.Transform(observer);
+        double eyeHeight = viewShedPoint.pos.Z;
+        DVector2 o = info.MapToDPixel(observer);
+
+        // Metres per pixel; degrees are scaled at the observer's latitude.
+        DVector2 meterScale = info.SpatRef != null && info.SpatRef.IsGeographic() ? SpatRefHelpers.GetMeterDegreeScale(observer.Y) : new DVector2(1, 1);
+        double sx = Math.Abs(info.CellSize.X) * meterScale.X, sy = Math.Abs(info.CellSize.Y) * meterScale.Y;
+        double bx = border / sx, by = border / sy;
+        double step = 1d / Math.Max(1f, quality.Oversampling);
+        double sectorWidth = viewShedPoint.maxAngle - viewShedPoint.minAngle;
+
+        var visible = new byte[(long)width * height];
+        var rayTargets = new List<Index2>(2 * (width + height));
+        for (int i = 0; i < width; i++)
+        {
+            rayTargets.Add(new Index2(i, 0));
+            if (height > 1)
+                rayTargets.Add(new Index2(i, height - 1));
+        }
+        for (int j = 1; j < height - 1; j++)
+        {
+            rayTargets.Add(new Index2(0, j));
+            if (width > 1)
+                rayTargets.Add(new Index2(width - 1, j));
+        }
+
+        using ICoordTransform? toDem = SpatRefHelpers.IsEqualOrCannotTransform(info.SpatRef, demInfo.SpatRef) ? null : SpatRefHelpers.GetReprojectionTransform(info.SpatRef, demInfo.SpatRef);
+        using var pb = processInfo.Pbc?.Create(ResLibGoStrings.Creating_ViewShed_Raster, ProgressStyle.Normal);
+        int done = 0;
+        Parallel.For(0, rayTargets.Count,
+            () => (pixels: dem.Resource.GetFullRaster()[0].GetPixels(), transform: toDem?.CreateVersionForOtherThread()),
+            (r, state, local) =>
+            {
+                if (processInfo.Canceled)
+                {
+                    state.Stop();
+                    return local;
+                }
+                DVector2 dir = new DVector2(rayTargets[r].X, rayTargets[r].Y) - o;
+                double length = Math.Sqrt(dir.X * dir.X + dir.Y * dir.Y);
+                if (length < 1e-9)
+                    dir = new DVector2(1, 0);
+                else
+                    dir = new DVector2(dir.X / length, dir.Y / length);
+                // Distances along the ray at which it enters and leaves the raster with and
+                // without the border.
+                if (!rayInterval(o, dir, -0.5 - bx, width - 0.5 + bx, -0.5 - by, height - 0.5 + by, out double borderStart, out _)
+                    || !rayInterval(o, dir, -0.5, width - 0.5, -0.5, height - 0.5, out _, out double rasterEnd))
+                    return local;
+                double metersPerStep = Math.Sqrt(dir.X * sx * dir.X * sx + dir.Y * sy * dir.Y * sy);
+                // Azimuth clockwise from north; pixel rows grow southwards.
+                double azimuth = (Math.Atan2(dir.X * sx, -dir.Y * sy) * 180 / Math.PI + 360) % 360;
+                bool inSector = sectorWidth >= 360 || ((azimuth - viewShedPoint.minAngle) % 360 + 360) % 360 <= sectorWidth;
+                double maxSlope = double.NegativeInfinity;
+                for (double s = Math.Max(step, Math.Floor(Math.Max(0, borderStart) / step) * step); s <= rasterEnd; s += step)
+                {
+                    DVector2 p = new DVector2(o.X + dir.X * s, o.Y + dir.Y * s);
+                    double distance = s * metersPerStep;
+                    if (distance > viewShedPoint.maxViewDistance)
+                        break;
+                    DVector2 mapPos = info.DPixelToMap(p);
+                    if (local.transform != null && !local.transform.TryTransform(mapPos, out mapPos))
+                        continue;
+                    DVector2 demPixel = demInfo.MapToDPixel(mapPos);
+                    double terrain = local.pixels.GetSafeBilinear(demPixel.X, demPixel.Y);
+                    if (terrain == demInfo.DoubleNoDataValue || double.IsNaN(terrain))
+                        continue;
+                    double drop = distance * distance / (2 * radius) + eyeHeight;
+                    int x = (int)Math.Round(p.X), y = (int)Math.Round(p.Y);
+                    if (inSector && x >= 0 && y >= 0 && x < width && y < height
+                        && (terrain + targetHeight - drop) / distance >= maxSlope)
+                        visible[(long)y * width + x] = 1;
+                    maxSlope = Math.Max(maxSlope, (terrain - drop) / distance);
+                }
+                if (Interlocked.Increment(ref done) % 256 == 0)
+                    pb?.SetProgress((double)done / rayTargets.Count);
+                return local;
+            },
+            local =>
+            {
+                local.pixels.Dispose();
+                local.transform?.Dispose();
+            });
+        processInfo.ThrowIfCancellationRequested();
+
+        using var target = viewShedRaster[0].GetPixels();
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+            {
+                byte value = visible[(long)y * width + x];
+                if (!combine || value == 1)
+                    target[x, y] = value;
+            }
+    }
+
+    /// <summary>
+    /// The distances along the ray from o in direction dir at which it lies inside the rectangle;
+    /// false when it misses the rectangle or lies wholly behind o.
+    /// </summary>
+    private static bool rayInterval(DVector2 o, DVector2 dir, double minX, double maxX, double minY, double maxY, out double start, out double end)
+    {
+        start = double.NegativeInfinity;
+        end = double.PositiveInfinity;
+        foreach (var (origin, d, min, max) in new[] { (o.X, dir.X, minX, maxX), (o.Y, dir.Y, minY, maxY) })
+        {
+            if (Math.Abs(d) < 1e-12)
+            {
+                if (origin < min || origin > max)
+                    return false;
+                continue;
+            }
+            double t1 = (min - origin) / d, t2 = (max - origin) / d;
+            start = Math.Max(start, Math.Min(t1, t2));
+            end = Math.Min(end, Math.Max(t1, t2));
+        }
+        return end >= Math.Max(start, 0);
+    }
 }

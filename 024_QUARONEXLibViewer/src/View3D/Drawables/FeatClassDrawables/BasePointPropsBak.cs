@@ -880,9 +880,9 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
 					featureLayer.Symbology.ShowLabel3D = true;
 				}
 				// The point sizeUnit is passed as the offset unit, so label offsets follow the old
-				// point size unit rather than LabelSizeUnit. A background is drawn only when the
-				// border colour is not fully transparent.
-				featureLayer.Symbology.LabelPlacement3D = LabelPlacement3D.Create("OldProject", null, LabelType, sizeUnit, LabelOffsetMeter, LabelOffsetPixel, LabelOffsetScene, LabelAlignment, LabelMonitorAligned, LabelSizeUnit, LabelSizeMeterFactor, LabelSizePixelFactor, LabelSizeSceneFactor, RestrictLabelSizeFlags.None, 0.1f, 2f, 0f, 0f, LabelBoard, labelBorderColor, LabelBgColor, drawBackground: labelBorderColor.A > 0, drawShadow: true);
+				// point size unit rather than LabelSizeUnit. The label's handle is drawn only when
+				// the border colour is not fully transparent, and the label is depth-tested.
+				featureLayer.Symbology.LabelPlacement3D = LabelPlacement3D.Create("OldProject", null, LabelType, sizeUnit, LabelOffsetMeter, LabelOffsetPixel, LabelOffsetScene, LabelAlignment, LabelMonitorAligned, LabelSizeUnit, LabelSizeMeterFactor, LabelSizePixelFactor, LabelSizeSceneFactor, RestrictLabelSizeFlags.None, 0.1f, 2f, 0f, 0f, LabelBoard, labelBorderColor, LabelBgColor, showHandle: labelBorderColor.A > 0, depthTest: true);
 				// Each unique-value or class-break entry gets the layer's new 3D symbol recoloured
 				// with its own 2D main colour. All entries share one LabelPlacement3D instance, so
 				// the layer symbology must be set first.
