@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.PropertyBag.Helpers;
@@ -27,6 +28,17 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
         SymbolListHelper<MultiPen> listHelper;
 
         public ImagedListBox ListBox { get { return this.symbolListControl1.listBox_defaultSymbols; } }
+
+        public LineSymbolControl()
+        {
+            InitializeComponent();
+            propBagManager = new PropBagManager(propertyGrid_LineProperties, null, false, false);
+            // The caps each pen type can store (SimpleSinglePen/PatternPen.GetValidLineCap).
+            LocalizedList<LineCap> lineCaps = LocalizedEnums.Default.GetEnumLocalization<LineCap>();
+            simplePenLineCaps = lineCaps.GetRestrictedList(LineCap.Flat, LineCap.Square, LineCap.Round, LineCap.Triangle, LineCap.NoAnchor,
+                LineCap.SquareAnchor, LineCap.RoundAnchor, LineCap.DiamondAnchor, LineCap.ArrowAnchor);
+            patternPenLineCaps = lineCaps.GetRestrictedList(LineCap.Flat, LineCap.Square, LineCap.Round, LineCap.Triangle);
+        }
 
         private void LineSymbolControl_Load(object sender, EventArgs e)
         {
