@@ -1,0 +1,33 @@
+using System.Windows.Forms;
+using QUARONEX.LibGo.WinForms;
+using QUARONEX.LibGo.WinForms.Forms;
+
+public class WinFormsTests
+{
+    /// <summary>
+    /// GuiHelpers.GetUserStringFromComboBox (the viewer asks for a helper type with it): OK on an empty choice
+    /// keeps the dialog open; OK after picking a value returns it.
+    /// </summary>
+    [Fact]
+    public void SelectFormRefusesAnEmptyChoice()
+    {
+        Ui.Run(() =>
+        {
+            bool openAfterEmptyOk = false;
+            Ui.WhenShown<SelectForm>(form =>
+            {
+                var ok = Ui.Find<Button>(form, "btnOK");
+                ok.PerformClick();
+                openAfterEmptyOk = form.Visible && form.DialogResult == DialogResult.None;
+                Ui.Find<ComboBox>(form, "comboBoxValues").SelectedIndex = 1;
+                ok.PerformClick();
+            });
+
+            string picked = GuiHelpers.GetUserStringFromComboBox("Helper", new List<string> { "Date", "Lookup" });
+            Ui.Rethrow();
+
+            Assert.True(openAfterEmptyOk);
+            Assert.Equal("Lookup", picked);
+        });
+    }
+}
