@@ -37,7 +37,7 @@ public class SymbolEditorTests
             Ui.Rethrow();
 
             Assert.Equal(4f, road.LinePen.Width);
-            Assert.Equal(Color.Red, road.LinePen.GetMainColor());
+            Assert.Equal(Color.Red.ToArgb(), road.LinePen.GetMainColor().ToArgb());
             Assert.Same(road.LinePen, river.LinePen);
         });
     }
