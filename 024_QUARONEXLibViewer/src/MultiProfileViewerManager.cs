@@ -8,6 +8,7 @@ using QUARONEX.LibGo;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data;
 using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
@@ -18,6 +19,7 @@ using QUARONEX.LibViewer.Project;
 using QUARONEX.LibViewer.Settings;
 using QUARONEX.LibViewer.ViewerForms;
 using QUARONEX.LibViewer.GraphicElements;
+using QUARONEX.LibViewer.Rendering;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.Nodes;
 
@@ -78,6 +80,170 @@ namespace QUARONEX.LibViewer
             // Both the original line and the densified line are passed on. The original line is
             // kept as ProfileLine.
             return new MultiProfileViewerManager(mapViewerName, profilePath, densifedProfilePath, null, null, managedRasterLevelsItems.ToArray(), parentManager, names);
+        }
+
+        /// <summary>
+        /// Opens a profile window with one height profile layer per raster, sampled along the
+        /// densified line. The settings and the lock object default to those of the parent
+        /// manager (as the other child viewers take them); names default to the raster names.
+        /// </summary>
+        public MultiProfileViewerManager(string mapViewerName, DLine profileLine, DLine densifiedProfileLine,
+            MapViewerManagerSettings mapViewerManagerSettings, object lockObject,
+            IManagedRasterLevelsItem[] managedRasterLevelsItems, MapViewerManager parentManager, string[] names)
+            : base(mapViewerManagerSettings ?? new MapViewerManagerSettings(parentManager.AppConfig, parentManager, parentManager.LayerCacheManager, false, false, null, true, false, false),
+                lockObject ?? parentManager?.LockObject ?? new object())
+        {
+            ProfileLine = profileLine;
+            // Heights are drawn in the line's units (as HeightProfileLayer does), so a line in
+            // degrees keeps its proportions.
+            unitConversion = 1;
+            if (SpatRefHelpers.GetMetricMeasures(profileLine, out _, out double? lengthMeters, false) && lengthMeters > 0)
+                unitConversion = profileLine.Length / lengthMeters.Value;
+
+            form = new MultiProfileViewerForm { Text = mapViewerName };
+            var rootLayer = new HeightProfileViewLayer(this, ResLibViewerStrings.ProfileView, profileLine);
+            InitializeRootLayers(rootLayer, new MainGraphicsGroup(this), null);
+            form.Init(this);
+
+            multiProfileSettings = new MultiProfileSettings(MapControl, unitConversion);
+            rootLayer.SetMultiProfileSettings(multiProfileSettings);
+
+            verticalCursor = new ShapeElement("Vertical Cursor", null, Symbology.GetDefaultLineSymbology("Vertical Cursor", System.Drawing.Color.Gray));
+            profilePositions = new GroupElement("Profile Positions");
+            GraphicElements.Add(verticalCursor);
+            GraphicElements.Add(profilePositions);
+
+            var layers = new HeightProfileLayer[managedRasterLevelsItems.Length];
+            for (int i = 0; i < layers.Length; i++)
+            {
+                var name = names != null && i < names.Length ? names[i] : managedRasterLevelsItems[i].Name;
+                layers[i] = new HeightProfileLayer(this, name, densifiedProfileLine, managedRasterLevelsItems[i], multiProfileSettings.Exaggeration);
+            }
+            AddGraphicsLayers(false, layers);
+
+            // One row a sample: the distance along the line, its map position and each raster's
+            // height. All layers sample the same line, so their samples share the distances.
+            heightsTable = new DataTable(mapViewerName);
+            heightsTable.Columns.Add(ResLibViewerStrings.Distance, typeof(double));
+            heightsTable.Columns.Add("X", typeof(double));
+            heightsTable.Columns.Add("Y", typeof(double));
+            for (int j = 0; j < layers.Length; j++)
+            {
+                // Rasters of the same name get their number, as column names must be unique.
+                var columnName = heightsTable.Columns.Contains(layers[j].Name) ? layers[j].Name + " (" + (j + 1) + ")" : layers[j].Name;
+                heightsTable.Columns.Add(columnName, typeof(double));
+            }
+            if (layers.Length > 0)
+            {
+                for (int i = 0; i < layers[0].ProfilePoints.Length; i++)
+                {
+                    var row = heightsTable.NewRow();
+                    double x = layers[0].ProfilePoints[i].X;
+                    row[0] = x;
+                    var mapPosition = ProfileToMap(x);
+                    if (mapPosition != null)
+                    {
+                        row[1] = mapPosition.Value.X;
+                        row[2] = mapPosition.Value.Y;
+                    }
+                    for (int j = 0; j < layers.Length; j++)
+                    {
+                        double h = layers[j].ProfilePoints[i].Y;
+                        if (h != double.MinValue)
+                            row[3 + j] = h;
+                    }
+                    heightsTable.Rows.Add(row);
+                }
+            }
+
+            ZoomToFullExtent(MapControl);
+            ResetExtentQueue();
+            UndoRedoManager.ClearUndoRedos();
+        }
+
+        /// <summary>
+        /// The map position at the given distance along the profile line, or null off the line.
+        /// </summary>
+        public DVector2? ProfileToMap(double profilePosition)
+        {
+            var points = ProfileLine.Points;
+            if (profilePosition < 0 || points.Length == 0)
+                return null;
+            double distance = 0;
+            for (int i = 1; i < points.Length; i++)
+            {
+                double segmentLength = (points[i] - points[i - 1]).Length();
+                if (profilePosition <= distance + segmentLength)
+                    return segmentLength > 0 ? points[i - 1] + (points[i] - points[i - 1]) * ((profilePosition - distance) / segmentLength) : points[i - 1];
+                distance += segmentLength;
+            }
+            return profilePosition <= distance ? points[^1] : null;
+        }
+
+        /// <summary>
+        /// The height of a profile at the distance x, linearly between its samples; null off the
+        /// profile or next to a sample without data.
+        /// </summary>
+        private static double? heightAt(DVector2[] profilePoints, double x)
+        {
+            if (profilePoints == null || profilePoints.Length == 0 || x < profilePoints[0].X || x > profilePoints[^1].X)
+                return null;
+            int lo = 0, hi = profilePoints.Length - 1;
+            while (hi - lo > 1)
+            {
+                int mid = (lo + hi) / 2;
+                if (profilePoints[mid].X <= x) lo = mid; else hi = mid;
+            }
+            DVector2 a = profilePoints[lo], b = profilePoints[hi];
+            if (a.Y == double.MinValue || b.Y == double.MinValue)
+                return null;
+            return b.X > a.X ? a.Y + (b.Y - a.Y) * (x - a.X) / (b.X - a.X) : a.Y;
+        }
+
+        /// <summary>
+        /// Shows the map position and the heights under the pointer, moves the vertical cursor and
+        /// the position markers there and tells the listeners (the main map's cross).
+        /// </summary>
+        public override void OnMapMouseMove(MapControl mapControl, MouseEventArgs e)
+        {
+            if (mapControl.IsPanning)
+                return;
+            double x = mapControl.MapInfo.PixelToMapX(e.X);
+            double y = mapControl.MapInfo.PixelToMapY(e.Y);
+            double scale = multiProfileSettings.Exaggeration * unitConversion;
+
+            var mapPosition = ProfileToMap(x);
+            DPoint mapPoint = mapPosition != null ? new DPoint(mapPosition.Value, ProfileLine.SpatRef) : null;
+            form.toolStripStatusLabelXY.Text = mapPoint != null ? MiscViewerHelpers.GetCoordinateString(mapPoint, ViewingSettings.CoordinateDisplayFormat, ViewingSettings.CustomSpatRef) : string.Empty;
+            form.toolStripStatusLabelZ.Text = (y / scale).ToString("0.##");
+
+            var heights = new List<string>();
+            profilePositions.Elements.Clear();
+            foreach (var layer in GraphicsElementLayers.OfType<HeightProfileLayer>())
+            {
+                var h = heightAt(layer.ProfilePoints, x);
+                if (h == null || !MapControl.LayerNodeStates.IsChecked(layer))
+                    continue;
+                heights.Add(layer.Name + ": " + h.Value.ToString("0.##"));
+                profilePositions.Elements.Add(new ShapeElement(layer.Name, new DPoint(x, (h.Value + layer.VerticalOffset) * scale), ViewingSettings.SmallCrossSymbology));
+            }
+            form.toolStripStatusLabelProfileZ.Text = string.Join("  ", heights);
+
+            var extent = mapControl.MapInfo.Extent;
+            verticalCursor.geometry = multiProfileSettings.ShowVerticalCursor
+                ? new DLine(System.Collections.Immutable.ImmutableArray.Create(new DVector2(x, extent.Min.Y), new DVector2(x, extent.Max.Y)), null)
+                : null;
+            RefreshMaps(MapRefresh.Graphics);
+
+            MouseMoveEvent?.Invoke(this, mapPoint);
+        }
+
+        public override void OnMapMouseLeave(MapControl mapControl, EventArgs e)
+        {
+            verticalCursor.geometry = null;
+            profilePositions.Elements.Clear();
+            RefreshMaps(MapRefresh.Graphics);
+            MouseMoveEvent?.Invoke(this, null);
         }
 
         public override MapCommands.LastExtentCommand LastExtentCommand => form.lastExtentCommand;

@@ -9,8 +9,22 @@ public class HeightProfileViewLayer : RootLayer
     private QUARONEX.LibViewer.Settings.MultiProfileSettings multiProfileSettings;
     private QUARONEX.LibGo.Drawing.Vector.Symbology vertexSymbology;
 
-    public HeightProfileViewLayer(MapViewerManager main, string name) : base(main, name)
+    /// <summary>
+    /// The vertex lines stand at the distance of each vertex of the profile path along it, drawn
+    /// red and dashed as in the single profile.
+    /// </summary>
+    public HeightProfileViewLayer(MapViewerManager main, string name, QUARONEX.LibGo.Vector.DLine profilePath) : base(main, name)
     {
+        this.profilePath = profilePath;
+        var points = profilePath.Points;
+        vertXs = new double[points.Length];
+        for (int i = 1; i < points.Length; i++)
+            vertXs[i] = vertXs[i - 1] + (points[i] - points[i - 1]).Length();
+        vertexSymbology = new QUARONEX.LibGo.Drawing.Vector.Symbology()
+        {
+            LinePen = QUARONEX.LibGo.Drawing.Vector.MultiPen.Create("Simple Red Dashed", null,
+                QUARONEX.LibGo.Drawing.Vector.SimpleSinglePen.Create(System.Drawing.Color.Red, 1f, [3, 2]))
+        };
     }
 
     public void SetMultiProfileSettings(QUARONEX.LibViewer.Settings.MultiProfileSettings multiProfileSettings)
