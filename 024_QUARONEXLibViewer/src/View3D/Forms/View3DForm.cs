@@ -59,6 +59,16 @@ namespace QUARONEX.LibViewer.View3D.Forms
 
         public ViewerControl GetViewer() => viewer;
 
+        /// <summary>
+        /// Applies the viewer settings that shape this window: the selected-features count column
+        /// of the tree is shown when the setting includes 3D views (as MapViewerForm.UpdateGui for 2D).
+        /// </summary>
+        public void UpdateGui()
+        {
+            var setting = dockableForm.Main.OtherSettings.SelectedFeaturesCountColumn;
+            view3DTreeControl.SetFeatureCountColumnVisible(setting is LibViewer.Helpers.ViewerSettingEnum.Only3D or LibViewer.Helpers.ViewerSettingEnum.Both);
+        }
+
         /// <summary>Connects the toolbar to the session; called once the session is built.</summary>
         public void Init(View3DSession session)
         {
