@@ -120,7 +120,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     // are offered as snap targets too.
                     SnapPosition(mapControl, position, SnappingOption.Always, SnappingOption.Always,
                         SnappingOption.OnlyWhenShiftPressed, SnappingOption.OnlyWhenShiftPressed, true, snapElementsHelper, out var result,
-                        mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name))));
+                        new GeometriesSnappingHelper(main, mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name)))));
                     // The point is built with the height either way. The last flag records whether
                     // the height lookup succeeded.
                     if (!this.main.TryGetPointHeight(result, out var z))
@@ -146,7 +146,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
             // Snaps on move only to give snapping feedback; the result is discarded.
             SnapPosition(mapControl, position, SnappingOption.Always, SnappingOption.Always,
                         SnappingOption.OnlyWhenShiftPressed, SnappingOption.OnlyWhenShiftPressed, true, snapElementsHelper, out var _,
-                        mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name))));
+                        new GeometriesSnappingHelper(main, mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name)))));
         }
 
         /// <summary>

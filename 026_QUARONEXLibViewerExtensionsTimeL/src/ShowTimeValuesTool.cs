@@ -124,7 +124,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                      true, // draw snap indicator
                      snapElementsHelper, // list of elements to exclude
                      out DVector2 clickPos,
-                     mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name)))
+                     new GeometriesSnappingHelper(main, mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name))))
                     );
 
                     // When no height is found, the flag is passed to the point so it records that
@@ -158,7 +158,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                 true, // draw snap indicator
                 snapElementsHelper, // list of elements to exclude
                 out DVector2 clickPos,
-                mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name)))
+                new GeometriesSnappingHelper(main, mapControl.GraphicElements.OfType<ShapeElement>().Select(p => (p.geometry, true, false, (ISnapInfo)new SimpleSnapInfo(p.Name))))
                 );
         }
 

@@ -1966,7 +1966,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     /// </summary>
     protected override void render(ViewSettings view, ID3D11DeviceContext context)
     {
-      if (view.vpType == VPType.Map2DPartialElevationModel) return;
+      if (view.vpType == VPType.vpShadowMap) return;
 
       GlobalCoordTransform transform = view.Transform;
       ref DVector3 vOrigin = ref view.vOrigin;
@@ -1988,7 +1988,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
       bool showSelection = false;
       Label3D point3dLabel = null;
-      if (view.vpType != VPType.Map2DPartialElevationModel)
+      if (view.vpType != VPType.vpShadowMap)
       {
         showSelection = isSelected;
         if (base.Symbology.ShowLabel3D)
