@@ -22,7 +22,7 @@ for lib in gdal geos_c; do
     case $lib in gdal) so=libgdal.so.32 ;; geos_c) so=libgeos_c.so.1 ;; esac
     (cd "$gen" && winegcc -b x86_64-w64-mingw32 -shared -O2 -I"$here" -o $lib.dll $lib.spec ${lib}_pe.c -lntdll -lkernel32)
     winebuild --builtin "$gen/$lib.dll"
-    gcc -shared -fPIC -O2 -I"$here" -o "$gen/$lib.so" "$gen/${lib}_unix.c" -l:$so
+    gcc -shared -fPIC -O2 -I"$here" -o "$gen/$lib.so" "$gen/${lib}_unix.c" -Wl,--no-as-needed -l:$so
     cp "$gen/$lib.dll" "$out/x86_64-windows/$lib.dll"
     cp "$gen/$lib.so" "$out/x86_64-unix/$lib.so"
 done
