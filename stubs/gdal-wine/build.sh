@@ -6,6 +6,8 @@
 # Needs (installs nothing): wine64-tools libwine-dev gcc-mingw-w64-x86-64 gcc python3 libgdal-dev libgeos-dev.
 set -e
 [ -n "$1" ] || { echo "usage: $0 <outdir>" >&2; exit 2; }
+# x86-64 only: Debian serves no aarch64 mingw compiler for the PE half (GDAL/GEOS stay unavailable under Wine on Arm64).
+if [ "$(uname -m)" != x86_64 ]; then echo "gdal-wine: not built on $(uname -m) (x86-64 only)" >&2; exit 0; fi
 here=$(cd "$(dirname "$0")" && pwd)
 src="$here/../../005_QUARONEX/src"
 mkdir -p "$1/x86_64-windows" "$1/x86_64-unix"
