@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.PropertyBag.Localization;
 using QUARONEX.LibViewer.Layer;
 
 namespace QUARONEX.LibViewer.Forms;
@@ -27,6 +28,18 @@ public class AddFieldForm : Form
     private Button btnShowHelp;
     private Button button_cancel;
     
+    public AddFieldForm(FeatureLayer layer)
+    {
+        InitializeComponent();
+        m_layer = layer;
+        comboBox_type.DisplayMember = nameof(LocVal<FeatureFieldType>.Name);
+        comboBox_type.ValueMember = nameof(LocVal<FeatureFieldType>.Value);
+        comboBox_type.DataSource = LocalizedEnums.Default.GetEnumLocalization<FeatureFieldType>().GetSomeLocVals(
+            FeatureFieldType.Boolean, FeatureFieldType.DateTime, FeatureFieldType.Double, FeatureFieldType.Float,
+            FeatureFieldType.Integer, FeatureFieldType.ShortInteger, FeatureFieldType.LongInteger, FeatureFieldType.String);
+        QUARONEX.LibGo.WinForms.Helpers.HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
+    }
+
     private void button_ok_Click(object sender, EventArgs e)
     {
         try

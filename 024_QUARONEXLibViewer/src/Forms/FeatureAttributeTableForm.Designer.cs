@@ -22,6 +22,10 @@ namespace QUARONEX.LibViewer.Forms
 			this.label_count = new System.Windows.Forms.Label();
 			this.btnShowHelp = new System.Windows.Forms.Button();
 			this.dataGridView1 = new QUARONEX.LibGo.WinForms.Controls.DoubleBufferedDataGridView();
+			this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip();
+			this.toolStripMenuItem_selectByAttribute = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem_addField = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem_fieldCalculator = new System.Windows.Forms.ToolStripMenuItem();
 			((System.ComponentModel.ISupportInitialize)(this.dataGridView1)).BeginInit();
 			this.flowLayoutPanel1.SuspendLayout();
 			this.SuspendLayout();
@@ -49,6 +53,18 @@ namespace QUARONEX.LibViewer.Forms
 			this.dataGridView1.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
 			resources.ApplyResources(this.dataGridView1, "dataGridView1");
 			this.dataGridView1.Name = "dataGridView1";
+			this.dataGridView1.ContextMenuStrip = this.contextMenuStrip1;
+			this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.toolStripMenuItem_selectByAttribute, this.toolStripMenuItem_addField, this.toolStripMenuItem_fieldCalculator });
+			this.contextMenuStrip1.Name = "contextMenuStrip1";
+			this.toolStripMenuItem_selectByAttribute.Name = "toolStripMenuItem_selectByAttribute";
+			this.toolStripMenuItem_selectByAttribute.Text = ResLibViewerStrings.Select_by_Attribute___;
+			this.toolStripMenuItem_selectByAttribute.Click += new System.EventHandler(this.toolStripMenuItem_selectByAttribute_Click);
+			resources.ApplyResources(this.toolStripMenuItem_addField, "toolStripMenuItem_addField");
+			this.toolStripMenuItem_addField.Name = "toolStripMenuItem_addField";
+			this.toolStripMenuItem_addField.Click += new System.EventHandler(this.toolStripMenuItem_addField_Click);
+			resources.ApplyResources(this.toolStripMenuItem_fieldCalculator, "toolStripMenuItem_fieldCalculator");
+			this.toolStripMenuItem_fieldCalculator.Name = "toolStripMenuItem_fieldCalculator";
+			this.toolStripMenuItem_fieldCalculator.Click += new System.EventHandler(this.toolStripMenuItem_fieldCalculator_Click);
 			this.dataGridView1.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(this.dataGridView1_CellFormatting);
 			this.dataGridView1.ColumnWidthChanged += new System.Windows.Forms.DataGridViewColumnEventHandler(this.dataGridView1_ColumnWidthChanged);
 			this.dataGridView1.CurrentCellChanged += new System.EventHandler(this.dataGridView1_CurrentCellChanged);
@@ -72,5 +88,9 @@ namespace QUARONEX.LibViewer.Forms
 		private System.Windows.Forms.Label label_count;
 		private System.Windows.Forms.Button btnShowHelp;
 		private QUARONEX.LibGo.WinForms.Controls.DoubleBufferedDataGridView dataGridView1;
+		private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
+		private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_selectByAttribute;
+		private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_addField;
+		private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_fieldCalculator;
 	}
 }

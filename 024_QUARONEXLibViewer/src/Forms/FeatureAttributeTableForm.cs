@@ -224,6 +224,23 @@ namespace QUARONEX.LibViewer.Forms
 		/// <summary>
 		/// A value the column cannot take is logged instead of the grid's error dialog.
 		/// </summary>
+		private void toolStripMenuItem_selectByAttribute_Click(object sender, EventArgs e)
+		{
+			layer.ShowSelectByAttributeForm();
+		}
+
+		private void toolStripMenuItem_addField_Click(object sender, EventArgs e)
+		{
+			using var form = new AddFieldForm(layer);
+			form.ShowDialogEx(layer.Main.Form);
+		}
+
+		private void toolStripMenuItem_fieldCalculator_Click(object sender, EventArgs e)
+		{
+			using var form = new FieldCalculatorForm(layer);
+			form.ShowDialogEx(layer.Main.Form);
+		}
+
 		private void dataGridView1_DataError(object sender, DataGridViewDataErrorEventArgs e)
 		{
 			if (e.Exception != null)
