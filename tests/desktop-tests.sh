@@ -12,8 +12,10 @@ case "$(uname -m)" in
   *) rid=win-x64 ;;
 esac
 
-export WINEPREFIX=$out/wine WINEDEBUG=-all
+export WINEPREFIX=$out/wine WINEDEBUG=-all WINEDLLPATH=$root/out/gdal-wine
 mkdir -p "$out"
+# GDAL and GEOS under Wine: the bridge to Debian's libgdal/libgeos_c (stubs/gdal-wine; x86-64 only)
+stubs/gdal-wine/build.sh "$WINEDLLPATH" >/dev/null || { echo "desktop tests: GDAL bridge build failed"; echo "0 passed, 1 failed"; exit 1; }
 
 passed=0 failed=0
 # Runs a Windows program under Wine and Xvfb; stops Wine's leftover processes of the prefix afterwards.
@@ -37,6 +39,8 @@ if [[ ! -f $WINEPREFIX/system.reg ]]; then
   run_wine wineboot --init >/dev/null 2>&1
   cp -n /usr/share/wine/fonts/*.ttf "$WINEPREFIX/drive_c/windows/Fonts/" 2>/dev/null
 fi
+# Wine looks for a builtin DLL in WINEDLLPATH only once a copy of it stands in system32
+cp "$WINEDLLPATH"/x86_64-windows/*.dll "$WINEPREFIX/drive_c/windows/system32/" 2>/dev/null
 
 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" 2>&1 | grep -v '^X connection to .* broken' | tee "$out/tests.log"
 rc=${PIPESTATUS[0]}
