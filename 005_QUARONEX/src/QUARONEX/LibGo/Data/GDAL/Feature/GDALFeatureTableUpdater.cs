@@ -110,6 +110,8 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
 
     private void writeChanges(OgrLayer layer)
     {
+        // A table without a geometry field (its geometry read from a column such as GEO_WKT) takes no OGR geometry.
+        bool hasGeometryField = layer.Layer.GetGeomType() != OGRwkbGeometryType.wkbNone;
         foreach (FeatureRow row in featClass.Rows.OfType<FeatureRow>().ToList())
         {
             switch (row.RowState)
@@ -121,7 +123,7 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
                     using (var def = layer.Layer.GetLayerDefn())
                     using (var feature = new OSGeo.OGR.Feature(def))
                     {
-                        writeFeature(feature, row);
+                        writeFeature(feature, row, hasGeometryField);
                         layer.Layer.CreateFeature(feature);
                         row[fidColumn] = feature.GetFID();
                     }
@@ -129,7 +131,7 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
                 case DataRowState.Modified:
                     using (var feature = layer.Layer.GetFeature((long)row[fidColumn]))
                     {
-                        writeFeature(feature, row);
+                        writeFeature(feature, row, hasGeometryField);
                         layer.Layer.SetFeature(feature);
                     }
                     break;
@@ -138,7 +140,7 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
         layer.Layer.SyncToDisk();
     }
 
-    private void writeFeature(OSGeo.OGR.Feature feature, FeatureRow row)
+    private void writeFeature(OSGeo.OGR.Feature feature, FeatureRow row, bool hasGeometryField)
     {
         foreach (var mapping in columnMappings)
         {
@@ -165,6 +167,8 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
                 default: feature.SetFieldString(mapping.FieldIndex, Convert.ToString(value, CultureInfo.InvariantCulture)); break;
             }
         }
+        if (!hasGeometryField)
+            return;
         var geometry = row.Geometry?.CreateTransformed(featClass.TransToSrc);
         feature.SetGeometryDirectlyAndDispose(geometry == null ? null : GDALGeometryConverter.GetGDAL(geometry));
     }
