@@ -1,10 +1,14 @@
 using System.Data.SQLite;
 using System.Windows.Forms;
+using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.MapCommands;
+using QUARONEX.LibViewer.MapTools;
 
 /// <summary>
 /// Viewer jobs 10 to 13 (issue 23) in the running CyraVel: a layer of a SQLite file that the test makes (three
@@ -71,6 +75,40 @@ public class ViewerJobs23Tests(ViewerFixture viewer)
             Ui.Find<Button>(select, "button_ok").PerformClick();
             select.Close();
             Assert.Equal(["a"], layer.SelectedFeatures.Select(f => (string)f["NAME"]));
+        });
+    }
+
+    /// <summary>
+    /// Job 11: the Measure tool's form, in metres and square metres, gives the sketched line (0 0, 30 0, 30 40) a
+    /// length of 70 m, and the sketched 30 x 40 m rectangle an area of 1200 m² and a perimeter of 140 m.
+    /// </summary>
+    [Fact]
+    public void MeasureToolGivesLengthAndAreaOfTheSketch()
+    {
+        viewer.Run(() =>
+        {
+            var tool = viewer.Viewer.ArrangeableCommands.Values.OfType<MeasureTool>().Single();
+            tool.OnClick(null, EventArgs.Empty);
+            var form = Application.OpenForms.OfType<MeasureForm>().Single(f => !f.IsDisposed);
+            var mapInfo = viewer.Viewer.GetActiveOrFirstLinkedMapControl()!.MapInfo;
+            DVector3[] corners = [new(0, 0, 0), new(30, 0, 0), new(30, 40, 0), new(0, 40, 0)];
+
+            Ui.Find<RadioButton>(form, "radioButton_length").Checked = true;
+            Ui.Find<ComboBox>(form, "comboBox_lenUnit").SelectedValue = UnitLengthAbbr.m;
+            foreach (var corner in corners.Take(3))
+                tool.AddPoint(mapInfo, corner, SketchSource.Viewer2D);
+            Assert.Equal(70.0, double.Parse(Ui.Find<TextBox>(form, "textBox_length").Text), 0.1);
+            tool.FinishSketch();
+
+            Ui.Find<RadioButton>(form, "radioButton_area").Checked = true;
+            Ui.Find<ComboBox>(form, "comboBox_arUnit").SelectedValue = UnitAreaAbbr.m2;
+            Ui.Find<ComboBox>(form, "comboBox_periUnit").SelectedValue = UnitLengthAbbr.m;
+            foreach (var corner in corners)
+                tool.AddPoint(mapInfo, corner, SketchSource.Viewer2D);
+            Assert.Equal(1200.0, double.Parse(Ui.Find<TextBox>(form, "textBox_area").Text), 1.0);
+            Assert.Equal(140.0, double.Parse(Ui.Find<TextBox>(form, "textBox_periLength").Text), 0.1);
+            tool.FinishSketch();
+            form.Close();
         });
     }
 
