@@ -15,19 +15,19 @@ namespace QUARONEX.LibViewer.View3D.Effects
         /// Adding a mode means adding both the mode and its matching number in the same entry.
         /// </summary>
         public IsoSurfacePsGroup(ID3D11Device device) : base(device, ResView3DEffects.IsoSurfacePs, [
-            ShaderInfo.Create(EffectMode.None, 604U),
-            ShaderInfo.Create(EffectMode.WithColors, 2912U),
-            ShaderInfo.Create(EffectMode.Fog, 3148U),
-            ShaderInfo.Create(EffectMode.Light, 5892U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag, 6080U),
-            ShaderInfo.Create(EffectMode.Shadow, 3980U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag, 4204U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag, 7052U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag, 7212U),
-            ShaderInfo.Create(EffectMode.ShadowCascades, 5928U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 6152U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 8972U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 9132U),
+            ShaderInfo.Create(EffectMode.None, 384U),
+            ShaderInfo.Create(EffectMode.WithColors, 384U),
+            ShaderInfo.Create(EffectMode.Fog, 384U),
+            ShaderInfo.Create(EffectMode.Light, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag, 384U),
+            ShaderInfo.Create(EffectMode.Shadow, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag, 384U),
+            ShaderInfo.Create(EffectMode.ShadowCascades, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 384U),
         ])
         { }
     }
@@ -39,8 +39,8 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class IsoSurfaceVsGroup : VertexShaderGroup<EffectMode>
     {
         public IsoSurfaceVsGroup(ID3D11Device device) : base(device, ResView3DEffects.IsoSurfaceVs, [
-            ShaderInfo.Create(EffectMode.None, 3028U),
-            ShaderInfo.Create(EffectMode.ClipPlanes6, 3484U),
+            ShaderInfo.Create(EffectMode.None, 3880U),
+            ShaderInfo.Create(EffectMode.ClipPlanes6, 3880U),
         ])
         { }
     }
@@ -52,7 +52,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class PerfTestPsGroup : PixelShaderGroup<EffectMode>
     {
         public PerfTestPsGroup(ID3D11Device device) : base(device, ResView3DEffects.PerfTestPs, [
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.DoubleSided, 3264U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.DoubleSided, 384U),
         ])
         { }
     }
@@ -60,7 +60,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class PerfTestVsGroup : VertexShaderGroup<EffectMode>
     {
         public PerfTestVsGroup(ID3D11Device device) : base(device, ResView3DEffects.PerfTestVs, [
-            ShaderInfo.Create(EffectMode.None, 2720U),
+            ShaderInfo.Create(EffectMode.None, 3880U),
         ])
         { }
     }
@@ -72,8 +72,8 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class PointNLinesVsGroup : VertexShaderGroup<EffectMode>
     {
         public PointNLinesVsGroup(ID3D11Device device) : base(device, ResView3DEffects.PointNLinesVs, [
-            ShaderInfo.Create(EffectMode.None, 2776U),
-            ShaderInfo.Create(EffectMode.ClipPlanes6, 3228U),
+            ShaderInfo.Create(EffectMode.None, 3880U),
+            ShaderInfo.Create(EffectMode.ClipPlanes6, 3880U),
         ])
         { }
     }
@@ -85,11 +85,11 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class SeismicPsGroup : PixelShaderGroup<EffectMode>
     {
         public SeismicPsGroup(ID3D11Device device) : base(device, ResView3DEffects.SeismicPs, [
-            ShaderInfo.Create(EffectMode.None, 604U),
-            ShaderInfo.Create(EffectMode.WithColors, 3760U),
-            ShaderInfo.Create(EffectMode.Fog, 3996U),
-            ShaderInfo.Create(EffectMode.Light, 6740U),
-            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag, 6928U),
+            ShaderInfo.Create(EffectMode.None, 384U),
+            ShaderInfo.Create(EffectMode.WithColors, 384U),
+            ShaderInfo.Create(EffectMode.Fog, 384U),
+            ShaderInfo.Create(EffectMode.Light, 384U),
+            ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag, 384U),
         ])
         { }
     }
@@ -97,8 +97,8 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class SeismicVsGroup : VertexShaderGroup<EffectMode>
     {
         public SeismicVsGroup(ID3D11Device device) : base(device, ResView3DEffects.SeismicVs, [
-            ShaderInfo.Create(EffectMode.None, 3152U),
-            ShaderInfo.Create(EffectMode.ClipPlanes6, 3604U),
+            ShaderInfo.Create(EffectMode.None, 3880U),
+            ShaderInfo.Create(EffectMode.ClipPlanes6, 3880U),
         ])
         { }
     }
@@ -110,8 +110,8 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class SimpleInstVsGroup : VertexShaderGroup<EffectMode>
     {
         public SimpleInstVsGroup(ID3D11Device device) : base(device, ResView3DEffects.SimpleInstVs, [
-            ShaderInfo.Create(EffectMode.None, 2672U),
-            ShaderInfo.Create(EffectMode.ClipPlanes6, 3124U),
+            ShaderInfo.Create(EffectMode.None, 3624U),
+            ShaderInfo.Create(EffectMode.ClipPlanes6, 3624U),
         ])
         { }
     }
@@ -119,8 +119,8 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class SimpleInstVsNormalGroup : VertexShaderGroup<EffectMode>
     {
         public SimpleInstVsNormalGroup(ID3D11Device device) : base(device, ResView3DEffects.SimpleInstVsNormal, [
-            ShaderInfo.Create(EffectMode.None, 2936U),
-            ShaderInfo.Create(EffectMode.ClipPlanes6, 3388U),
+            ShaderInfo.Create(EffectMode.None, 3624U),
+            ShaderInfo.Create(EffectMode.ClipPlanes6, 3624U),
         ])
         { }
     }
@@ -132,7 +132,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class SkyDomePsGroup : PixelShaderGroup<EffectMode>
     {
         public SkyDomePsGroup(ID3D11Device device) : base(device, ResView3DEffects.SkyDomePs, [
-            ShaderInfo.Create(EffectMode.None, 2664U),
+            ShaderInfo.Create(EffectMode.None, 384U),
         ])
         { }
     }
@@ -140,7 +140,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class SkyDomeVsGroup : VertexShaderGroup<EffectMode>
     {
         public SkyDomeVsGroup(ID3D11Device device) : base(device, ResView3DEffects.SkyDomeVs, [
-            ShaderInfo.Create(EffectMode.None, 2280U),
+            ShaderInfo.Create(EffectMode.None, 3200U),
         ])
         { }
     }

@@ -1,6 +1,6 @@
-// Stand-in for the compiled shader blobs: each entry stands where the Brotli-compressed Direct3D bytecode of one shader group was;
-// here it is a Brotli stream of as many zero bytes as the group's ShaderInfo lengths add up to, so BaseShaderGroup reads it
-// through and only the device's shader creation can refuse the blank bytecode.
+// Each entry holds the Brotli-compressed Direct3D bytecode of one shader group: the plain stand-in shaders of Shaders/*.hlsl,
+// compiled by tools/build-shaders.sh (which also sets the lengths the groups list), since the original shaders are not in the
+// first commit.
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;

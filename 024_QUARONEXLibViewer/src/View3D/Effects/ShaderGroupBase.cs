@@ -103,9 +103,9 @@ public class BoreholeMainPsGroup : PixelShaderGroup<QUARONEX.LibViewer.View3D.He
     /// </summary>
     public BoreholeMainPsGroup(ID3D11Device device) : base(device, ResView3DEffects.BoreholeMainPs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 540u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.WithColors, 3580u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.Fog, 3816u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 384u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.WithColors, 384u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.Fog, 384u),
     }) { }
 }
 
@@ -113,8 +113,8 @@ public class BoreholeMainVsGroup : VertexShaderGroup<QUARONEX.LibViewer.View3D.H
 {
     public BoreholeMainVsGroup(ID3D11Device device) : base(device, ResView3DEffects.BoreholeMainVs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3120u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3572u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3880u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3880u),
     }) { }
 }
 
@@ -122,8 +122,8 @@ public class BoreholeTopVsGroup : VertexShaderGroup<QUARONEX.LibViewer.View3D.He
 {
     public BoreholeTopVsGroup(ID3D11Device device) : base(device, ResView3DEffects.BoreholeTopVs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 2956u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3408u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3880u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3880u),
     }) { }
 }
 
@@ -131,7 +131,7 @@ public class CopyTexturePsGroup : PixelShaderGroup<QUARONEX.LibViewer.View3D.Hel
 {
     public CopyTexturePsGroup(ID3D11Device device) : base(device, ResView3DEffects.CopyTexturePs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 596u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 496u),
     }) { }
 }
 
@@ -139,7 +139,7 @@ public class CopyTextureVsGroup : VertexShaderGroup<QUARONEX.LibViewer.View3D.He
 {
     public CopyTextureVsGroup(ID3D11Device device) : base(device, ResView3DEffects.CopyTextureVs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 600u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 1052u),
     }) { }
 }
 
@@ -147,9 +147,9 @@ public class DirectVolumePsGroup : PixelShaderGroup<QUARONEX.LibViewer.View3D.He
 {
     public DirectVolumePsGroup(ID3D11Device device) : base(device, ResView3DEffects.DirectVolumePs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 480u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.WithColors, 2940u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.Fog, 3176u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 384u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.WithColors, 384u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.Fog, 384u),
     }) { }
 }
 
@@ -157,8 +157,8 @@ public class DirectVolumeVsGroup : VertexShaderGroup<QUARONEX.LibViewer.View3D.H
 {
     public DirectVolumeVsGroup(ID3D11Device device) : base(device, ResView3DEffects.DirectVolumeVs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 2604u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3056u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3880u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3880u),
     }) { }
 }
 
@@ -166,9 +166,9 @@ public class EyeDomeLightingPsGroup : PixelShaderGroup<QUARONEX.LibViewer.View3D
 {
     public EyeDomeLightingPsGroup(ID3D11Device device) : base(device, ResView3DEffects.EyeDomeLightingPs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 732u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.WithColors, 3712u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.Fog, 5148u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 496u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.WithColors, 496u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.Fog, 496u),
     }) { }
 }
 
@@ -176,7 +176,7 @@ public class EyeDomeLightingVsGroup : VertexShaderGroup<QUARONEX.LibViewer.View3
 {
     public EyeDomeLightingVsGroup(ID3D11Device device) : base(device, ResView3DEffects.EyeDomeLightingVs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 924u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 716u),
     }) { }
 }
 
@@ -188,10 +188,10 @@ public class InstStandardVsColTexGroup : VertexShaderGroup<QUARONEX.LibViewer.Vi
     /// </summary>
     public InstStandardVsColTexGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTex, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3240u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3692u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3280u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3732u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
     }) { }
 }
 
@@ -199,10 +199,10 @@ public class InstStandardVsColTexOrmTexGroup : VertexShaderGroup<QUARONEX.LibVie
 {
     public InstStandardVsColTexOrmTexGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTex, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3332u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
         ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3412u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3864u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
     }) { }
 }
 
@@ -210,10 +210,10 @@ public class InstStandardVsColTexOrmTexNormTexObjectSpaceGroup : VertexShaderGro
 {
     public InstStandardVsColTexOrmTexNormTexObjectSpaceGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexObjectSpace, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 4544u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 4996u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 4664u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 5116u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
     }) { }
 }
 
@@ -221,10 +221,10 @@ public class InstStandardVsColTexOrmTexNormTexObjectSpaceVertColorGroup : Vertex
 {
     public InstStandardVsColTexOrmTexNormTexObjectSpaceVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexObjectSpaceVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 4576u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 5028u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 4696u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 5148u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
     }) { }
 }
 
@@ -232,10 +232,10 @@ public class InstStandardVsColTexOrmTexNormTexTangentGroup : VertexShaderGroup<Q
 {
     public InstStandardVsColTexOrmTexNormTexTangentGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTangent, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 5080u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 5532u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 5200u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 5652u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
     }) { }
 }
 
@@ -243,10 +243,10 @@ public class InstStandardVsColTexOrmTexNormTexTangentVertColorGroup : VertexShad
 {
     public InstStandardVsColTexOrmTexNormTexTangentVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTangentVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 5108u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 5560u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 5228u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 5680u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
     }) { }
 }
 
@@ -254,10 +254,10 @@ public class InstStandardVsColTexOrmTexNormTexTDDGroup : VertexShaderGroup<QUARO
 {
     public InstStandardVsColTexOrmTexNormTexTDDGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTDD, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3424u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3544u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3996u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
     }) { }
 }
 
@@ -265,10 +265,10 @@ public class InstStandardVsColTexOrmTexNormTexTDDVertColorGroup : VertexShaderGr
 {
     public InstStandardVsColTexOrmTexNormTexTDDVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTDDVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3452u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3904u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3572u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 4024u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
     }) { }
 }
 
@@ -276,10 +276,10 @@ public class InstStandardVsColTexOrmTexVertColorGroup : VertexShaderGroup<QUARON
 {
     public InstStandardVsColTexOrmTexVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3360u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3812u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3440u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3892u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
     }) { }
 }
 
@@ -287,10 +287,10 @@ public class InstStandardVsColTexVertColorGroup : VertexShaderGroup<QUARONEX.Lib
 {
     public InstStandardVsColTexVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3268u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3720u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3308u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3760u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
     }) { }
 }
 
@@ -298,8 +298,8 @@ public class InstStandardVsGroup : VertexShaderGroup<QUARONEX.LibViewer.View3D.H
 {
     public InstStandardVsGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVs, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3140u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3592u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
     }) { }
 }
 
@@ -307,10 +307,10 @@ public class InstStandardVsUnlitColTexGroup : VertexShaderGroup<QUARONEX.LibView
 {
     public InstStandardVsUnlitColTexGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsUnlitColTex, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 2836u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3288u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 2876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3328u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
     }) { }
 }
 
@@ -318,10 +318,10 @@ public class InstStandardVsUnlitColTexVertColorGroup : VertexShaderGroup<QUARONE
 {
     public InstStandardVsUnlitColTexVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsUnlitColTexVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 2868u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3320u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 2908u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3360u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
     }) { }
 }
 
@@ -329,8 +329,8 @@ public class InstStandardVsUnlitGroup : VertexShaderGroup<QUARONEX.LibViewer.Vie
 {
     public InstStandardVsUnlitGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsUnlit, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 2736u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3188u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
     }) { }
 }
 
@@ -338,8 +338,8 @@ public class InstStandardVsUnlitVertColorGroup : VertexShaderGroup<QUARONEX.LibV
 {
     public InstStandardVsUnlitVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsUnlitVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 2764u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3216u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
     }) { }
 }
 
@@ -347,7 +347,7 @@ public class InstStandardVsVertColorGroup : VertexShaderGroup<QUARONEX.LibViewer
 {
     public InstStandardVsVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3168u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3620u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
     }) { }
 }

@@ -20,16 +20,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTex,
                 ShaderInfo.Create(EffectMode.None,
-                    2720u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3172u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    2760u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    3212u
+                    3880u
                 )
                 )
         {

@@ -20,16 +20,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTex,
                 ShaderInfo.Create(EffectMode.None,
-                    2812u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3264u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    2892u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    3344u
+                    3880u
                 )
                 )
         {

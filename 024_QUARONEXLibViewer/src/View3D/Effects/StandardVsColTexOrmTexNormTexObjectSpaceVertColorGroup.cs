@@ -20,16 +20,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTexNormTexObjectSpaceVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    3692u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    4144u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    3812u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    4264u
+                    3972u
                 )
                 )
         {

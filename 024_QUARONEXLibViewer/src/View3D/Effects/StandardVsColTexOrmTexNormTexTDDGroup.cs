@@ -19,16 +19,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTexNormTexTDD,
                 ShaderInfo.Create(EffectMode.None,
-                    2904u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3356u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    3024u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    3476u
+                    3880u
                 )
                 )
         {

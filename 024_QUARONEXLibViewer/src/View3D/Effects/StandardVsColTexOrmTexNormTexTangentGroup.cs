@@ -19,16 +19,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTexNormTexTangent,
                 ShaderInfo.Create(EffectMode.None,
-                    3976u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    4428u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    4096u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    4548u
+                    3880u
                 )
                 )
         {

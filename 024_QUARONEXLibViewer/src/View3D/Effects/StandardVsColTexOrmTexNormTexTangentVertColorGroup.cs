@@ -21,16 +21,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTexNormTexTangentVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    4004u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    4456u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    4124u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    4576u
+                    3972u
                 )
                 )
         {

@@ -19,16 +19,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTexVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    2840u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3292u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    2920u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    3372u
+                    3972u
                 )
                 )
         {

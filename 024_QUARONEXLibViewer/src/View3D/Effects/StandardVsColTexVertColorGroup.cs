@@ -19,16 +19,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    2748u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3200u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    2788u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    3240u
+                    3972u
                 )
                 )
         {

@@ -18,10 +18,10 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVs,
                 ShaderInfo.Create(EffectMode.None,
-                    2616u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3068u
+                    3880u
                 )
                 )
         {

@@ -19,16 +19,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsUnlitColTex,
                 ShaderInfo.Create(EffectMode.None,
-                    2452u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    2904u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    2492u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    2944u
+                    3880u
                 )
                 )
         {

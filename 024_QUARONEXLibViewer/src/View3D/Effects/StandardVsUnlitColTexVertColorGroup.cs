@@ -20,16 +20,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsUnlitColTexVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    2480u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    2932u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    2520u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    2972u
+                    3972u
                 )
                 )
         {

@@ -19,10 +19,10 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsUnlit,
                 ShaderInfo.Create(EffectMode.None,
-                    2352u
+                    3880u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    2804u
+                    3880u
                 )
                 )
         {

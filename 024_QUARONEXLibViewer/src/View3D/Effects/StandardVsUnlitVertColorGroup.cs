@@ -19,10 +19,10 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsUnlitVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    2380u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    2832u
+                    3972u
                 )
                 )
         {

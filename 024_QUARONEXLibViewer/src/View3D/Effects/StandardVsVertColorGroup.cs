@@ -18,10 +18,10 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    2648u
+                    3972u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3100u
+                    3972u
                 )
                 )
         {

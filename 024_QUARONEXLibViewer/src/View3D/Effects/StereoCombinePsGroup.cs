@@ -20,16 +20,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StereoCombinePs,
                 ShaderInfo.Create(StereoColorMode.SideBySide,
-                    596u
+                    496u
                 ),
                 ShaderInfo.Create(StereoColorMode.UnchangedColors,
-                    796u
+                    496u
                 ),
                 ShaderInfo.Create(StereoColorMode.AdjustedColors,
-                    936u
+                    496u
                 ),
                 ShaderInfo.Create(StereoColorMode.GrayScale,
-                    928u
+                    496u
                 )
                 )
         {

@@ -18,7 +18,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StereoCombineVs,
                 ShaderInfo.Create(EffectMode.None,
-                    564u
+                    1164u
                 )
                 )
         {

@@ -25,56 +25,56 @@ namespace QUARONEX.LibViewer.View3D.Effects
             : base(device, ResView3DEffects.SurfacePsRpc3,
                     [
                     //       3pOn           
-                    ShaderInfo.Create(EffectMode.None,                                                                                                               516          ),
+                    ShaderInfo.Create(EffectMode.None,                                                                                                               384          ),
 
-                    ShaderInfo.Create(EffectMode.WithColors,                                                                                                         10140        ), // 10_
-                    ShaderInfo.Create(EffectMode.Fog,                                                                                                                10364        ), // _F_
-                    ShaderInfo.Create(EffectMode.Viewsheds,                                                                                                          11904        ), // __V
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ViewshedsFlag,                                                         12128        ), // WF_ V
+                    ShaderInfo.Create(EffectMode.WithColors,                                                                                                         384        ), // 10_
+                    ShaderInfo.Create(EffectMode.Fog,                                                                                                                384        ), // _F_
+                    ShaderInfo.Create(EffectMode.Viewsheds,                                                                                                          384        ), // __V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ViewshedsFlag,                                                         384        ), // WF_ V
                                 
-                    ShaderInfo.Create(EffectMode.Light,                                                                                                              14328        ), // ___ L_
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag,                                                             14488        ), // WF_ L_
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ViewshedsFlag,                                                       16144        ), // W_ L_V 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ViewshedsFlag,                                   16332        ), // WF_ L_V
+                    ShaderInfo.Create(EffectMode.Light,                                                                                                              384        ), // ___ L_
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag,                                                             384        ), // WF_ L_
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ViewshedsFlag,                                                       384        ), // W_ L_V 
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ViewshedsFlag,                                   384        ), // WF_ L_V
 
-                    ShaderInfo.Create(EffectMode.Incons,                                                                                                             14248        ), // ___ _I_
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag,                                     14408        ), // WF_ L_I_ 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ViewshedsFlag,                                16064        ), // W_ L_I_V 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ViewshedsFlag,            16252        ), // WF_ L_I_V 
+                    ShaderInfo.Create(EffectMode.Incons,                                                                                                             384        ), // ___ _I_
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag,                                     384        ), // WF_ L_I_ 
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ViewshedsFlag,                                384        ), // W_ L_I_V 
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ViewshedsFlag,            384        ), // WF_ L_I_V 
 
-                    ShaderInfo.Create(EffectMode.Shadow,                                                                                                             11196        ), // ___S
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag,                                                           11420        ), // WF__S
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,                                                     12960        ), // W_ _S_V
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,                                 13184        ), // WF_ _S_V
+                    ShaderInfo.Create(EffectMode.Shadow,                                                                                                             384        ), // ___S
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag,                                                           384        ), // WF__S
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,                                                     384        ), // W_ _S_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,                                 384        ), // WF_ _S_V
 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag,                                                         15460        ), // W_ L_S
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag,                                     15620        ), // WF_ L_S
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,                               17300        ), // W_ L_S_V
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,           17460        ), // WF_ L_S_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag,                                                         384        ), // W_ L_S
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag,                                     384        ), // WF_ L_S
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,                               384        ), // W_ L_S_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,           384        ), // WF_ L_S_V
 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag,                                   15380        ), // W_ L_I_S
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag,               15540        ), // WF_ L_I_S
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,         17220        ), // W_ L_I_S_V
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,    17380        ), // WF_ L_I_S_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag,                                   384        ), // W_ L_I_S
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag,               384        ), // WF_ L_I_S
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,         384        ), // W_ L_I_S_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag,    384        ), // WF_ L_I_S_V
 
                     // ShadowCascades
-                    ShaderInfo.Create(EffectMode.ShadowCascades,                                                                                                     13032        ), // ___ _S_C -- iSc_Bits
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,                             13256        ), // WF_ _S_C
+                    ShaderInfo.Create(EffectMode.ShadowCascades,                                                                                                     384        ), // ___ _S_C -- iSc_Bits
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,                             384        ), // WF_ _S_C
 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag,                         14908        ), // W_ _S_C_V
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag,    15132        ), // WF_ _S_C_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag,                         384        ), // W_ _S_C_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag,    384        ), // WF_ _S_C_V
 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,                           17364        ), // W_ L_S_C
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,       17524        ), // WF_ L_S_C
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,                           384        ), // W_ L_S_C
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,       384        ), // WF_ L_S_C
 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 19220        ), // W_ L_S_C_V
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 19380        ), // WF_ L_S_C_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 384        ), // W_ L_S_C_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 384        ), // WF_ L_S_C_V
 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,     17284        ), // W_ L_I_S_C
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 17444        ), // WF_ L_I_S_C
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag,     384        ), // W_ L_I_S_C
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag, 384        ), // WF_ L_I_S_C
 
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 19140 ), // W_ L_I_S_C_V
-                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 19300 ) // WF_ L_I_S_C_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 384 ), // W_ L_I_S_C_V
+                    ShaderInfo.Create(EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag, 384 ) // WF_ L_I_S_C_V
 
                     ]) { }
 
