@@ -1,5 +1,6 @@
 // Plain stand-in (not the original shader): the terrain tile vertex at grid index (VertexIndex) is placed
-// from the tile origin, its cell size (diag.xy) and the height in the data texture (diag.z per height unit);
+// from the tile origin, its cell size (diag.xy) and the height in the data texture (diag.z per height unit;
+// the texture has SurfaceTile.OVERLAP1 = 8 more cells on each side);
 // the pixel shader outputs the surface's material colour.
 cbuffer SurfaceBaseShaderCB : register(b5) // SurfaceBaseShaderData (32 bytes)
 {
@@ -38,7 +39,7 @@ struct VSIn
 PSIn VSMain(VSIn i)
 {
     PSIn o;
-    float h = texData.Load(int3(i.Idx, 0));
+    float h = texData.Load(int3(i.Idx + 8, 0));
     float3 p = origin.xyz + float3(i.Idx * diag.xy, h * diag.z);
     float4 wp = MUL_ROWS(p, World);
     o.Pos = wp.x * ViewProj[0] + wp.y * ViewProj[1] + wp.z * ViewProj[2] + wp.w * ViewProj[3];
