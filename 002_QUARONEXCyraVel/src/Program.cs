@@ -111,7 +111,7 @@ namespace QUARONEX.CyraVel
                 if (testConsistencyOnly)
                 {
                     MessageBoxEx.SetMessageBoxProvider(new DummyMessageBoxProvider());
-                    GlobalLog.RemoveLogger(exceptionLogger);
+                    GlobalLog.SetUiLogger(null);
                     GlobalLog.AddLogger(new ConsoleLogWriter(LogLevel.Trace));
                     ProcessInfo.SetDialogProvider(new ConsoleProcessDialogProvider());
                 }
