@@ -115,7 +115,8 @@ static List<(int Start, int End)> LengthLiterals(string text)
     return res;
 }
 
-// Sets every length literal to length (in its own base), and a binary comment on its line (//0000 0010 0000 0100) to match.
+// Sets every length literal to length (in its own base), and the comment on its line that repeats it (binary, //0000 0010
+// 0000 0100, or "Resource Index: 516") to match.
 static string SetLengths(string text, int length)
 {
     var sb = new StringBuilder(text);
@@ -123,9 +124,12 @@ static string SetLengths(string text, int length)
     {
         int eol = text.IndexOf('\n', end);
         var comment = Regex.Match(text[end..eol], @"//\s*[01]{4} [01]{4} [01]{4} [01]{4}");
+        var index = Regex.Match(text[end..eol], @"(?<=Resource Index:\s*)\d+");
         if (comment.Success)
             sb.Remove(end + comment.Index, comment.Length).Insert(end + comment.Index,
                 "//" + string.Join(' ', Enumerable.Range(0, 4).Select(k => Convert.ToString(length >> (12 - 4 * k) & 15, 2).PadLeft(4, '0'))));
+        else if (index.Success)
+            sb.Remove(end + index.Index, index.Length).Insert(end + index.Index, length.ToString());
         string literal = text[start..end];
         sb.Remove(start, end - start).Insert(start, literal.StartsWith("0x") ? "0x" + length.ToString("x4") : length.ToString());
     }

@@ -12,7 +12,7 @@ namespace QUARONEX.LibViewer.View3D.Effects
     public class StereoCombinePsGroup : PixelShaderGroup<StereoColorMode>
     {
         /// <summary>
-        /// Each number is tied to its StereoColorMode. GrayScale (928) and AdjustedColors (936) are
+        /// Each number is tied to its StereoColorMode. GrayScale and AdjustedColors are
         /// close but not interchangeable.
         /// </summary>
         public StereoCombinePsGroup(ID3D11Device device)
