@@ -41,6 +41,33 @@ public class DockableTimeLineForm: DisposingDockableWindow
       Icon = GuiHelpers.DefaultFormIcon;
 	}
 
+	protected override void createUserControl(bool setFormSize)
+	{
+		if (UserControl == null)
+		{
+			UserControl = new TimeLineForm(main);
+			// The options kept in the fields (or imported from XML) go back onto the new control.
+			UserControl.UtcToLocal = utcToLocal;
+			UserControl.Incremental = incremental;
+			UserControl.Loop = loop;
+			UserControl.EqualTimeSteps = equalTimeSteps;
+			UserControl.SetLighting = setLighting;
+			UserControl.AddCustomTimeSteps = addCustomTimeSteps;
+			UserControl.CustomTimeStepSettings = customTimeStepSettings;
+			Text = ResLibViewerExtTimeLineStrings.TimeLine;
+			if (setFormSize)
+			{
+				ClientSize = UserControl.Size + new Size(2, 2);
+			}
+			UserControl.Dock = DockStyle.Fill;
+			Controls.Add(UserControl);
+			loadLayoutState();
+			UserControl.SetGroupLayer(layer?.GetLayer(main));
+			UserControl.SetCurrentTimeStampIndex(time);
+			this.CheckTabOrder();
+		}
+	}
+
 	protected override void disposeUserControl()
 	{
 		// Options are copied out before the control is disposed, because after that the fields are

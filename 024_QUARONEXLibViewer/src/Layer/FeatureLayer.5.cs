@@ -484,6 +484,66 @@ namespace QUARONEX.LibViewer.Layer
         [NotCombineable]
         public string TimeStampField { get; set; }
 
+        private bool timelineStatusIsSet;
+
+        /// <inheritdoc/>
+        public override void ApplyTimeLineStatus(IMapControl mapControl, DateTime timeStamp, bool incremental)
+        {
+            if (UseForTimeLine)
+            {
+                // As for raster layers: the check state from before the playback is kept once for
+                // ResetTimeLineStatus.
+                if (!timelineStatusIsSet)
+                {
+                    wasCheckedBeforeTimetime = mapControl.IsChecked(this);
+                    timelineStatusIsSet = true;
+                }
+                if (TimeStampType == TimeStampType.Layer)
+                {
+                    mapControl.SetChecked(this, incremental ? TimeStamp <= timeStamp : TimeStamp.Equals(timeStamp));
+                }
+                else if (!string.IsNullOrEmpty(TimeStampField))
+                {
+                    // Only the features whose time stamp matches (or, incremental, lies before) are
+                    // drawn, through a temporary filter that replaces the one of the previous step.
+                    if (timeLineFilterFunc != null)
+                        temporaryFilterFuncs.Remove(timeLineFilterFunc);
+                    string field = TimeStampField;
+                    timeLineFilterFunc = row => row[field] is DateTime t && (incremental ? t <= timeStamp : t.Equals(timeStamp));
+                    AddTemporaryFilterFunc(timeLineFilterFunc);
+                }
+            }
+        }
+
+        /// <inheritdoc/>
+        public override void ResetTimeLineStatus(IMapControl mapControl)
+        {
+            if (timeLineFilterFunc != null)
+            {
+                RemoveTemporaryFilterFunc(timeLineFilterFunc);
+                timeLineFilterFunc = null;
+            }
+            if (timelineStatusIsSet)
+            {
+                mapControl.SetChecked(this, wasCheckedBeforeTimetime);
+                timelineStatusIsSet = false;
+            }
+        }
+
+        /// <inheritdoc/>
+        public override void CollectTimeLineTimes(QUARONEX.LibGo.Collections.UniqueList<DateTime> timeStamps)
+        {
+            if (UseForTimeLine)
+            {
+                if (TimeStampType == TimeStampType.Layer)
+                    timeStamps.Add(TimeStamp);
+                else if (!string.IsNullOrEmpty(TimeStampField) && FeatureTable.Columns.Contains(TimeStampField))
+                    foreach (FeatureRow row in FeatureTable.ValidFeatures)
+                        if (row[TimeStampField] is DateTime t)
+                            timeStamps.Add(t);
+            }
+        }
+
         [PropGrid]
         [Browsable(false)]
         [NotCombineable]
