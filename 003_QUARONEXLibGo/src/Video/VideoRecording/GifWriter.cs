@@ -38,10 +38,13 @@ namespace QUARONEX.LibGo.Video.VideoRecording
         public void AppendNewFrame(long timeStamp, int duration, IntPtr data, int stride)
         {
             byte[] gif;
+            // The frame is reduced to 8-bit indexed colour first: GDI+ on Windows does so itself, Wine's GIF encoder
+            // writes an image without data for any other pixel format.
             using (Bitmap frame = new Bitmap(width, height, stride, pixelFormat, data))
+            using (Bitmap indexed = frame.Clone(new Rectangle(0, 0, width, height), PixelFormat.Format8bppIndexed))
             using (MemoryStream ms = new MemoryStream())
             {
-                frame.Save(ms, ImageFormat.Gif);
+                indexed.Save(ms, ImageFormat.Gif);
                 gif = ms.ToArray();
             }
             int flags = gif[10];

@@ -1,0 +1,167 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibViewer.Extensions.SatOrbProp.Forms;
+using QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers;
+using QUARONEX.LibViewer.Extensions.SatOrbProp.Layer;
+using QUARONEX.LibViewer.Extensions.TimeLine;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.MapCommands;
+
+/// <summary>
+/// Jobs 20 (SatOrbProp) and 21 (TimeLine) of issue 28: the two extensions as the Express app config loads them
+/// into the running CyraVel.
+/// </summary>
+[Collection("Viewer")]
+public sealed class ViewerJobs28Tests(ViewerFixture fixture)
+{
+    // The ISS element set of 2008-09-20 (the example of the TLE format's description).
+    private const string IssLine1 = "1 25544U 98067A   08264.51782528 -.00002182  00000-0 -11606-4 0  2927";
+    private const string IssLine2 = "2 25544  51.6416 247.4627 0006703 130.5360 325.0288 15.72125391563537";
+    private const double StationLon = 11.0, StationLat = 48.0;
+
+    /// <summary>
+    /// A ground station and the ISS TLE the test writes: the target layer the satellite tool would add, its passes
+    /// in the AOS/LOS path table, and the day/night layer of the extension's command. The first AOS is checked
+    /// against the propagator's own position: the satellite's elevation at the station, worked out from its
+    /// earth-fixed position, is just above 0 at AOS and below 0 one second earlier.
+    /// </summary>
+    [Fact]
+    public void SatOrbProp_AosOfTargetLayer_IsWhereThePropagatedSatelliteRisesAboveTheHorizon()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "i28-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string tle = Path.Combine(dir, "iss.tle");
+        File.WriteAllLines(tle, ["ISS (ZARYA)", IssLine1, IssLine2]);
+        var start = new DateTime(2008, 9, 20, 12, 0, 0, DateTimeKind.Utc);
+        fixture.Run(() =>
+        {
+            var main = fixture.Viewer;
+            // the day/night layer through the extension's command
+            var dayNight = main.GetMatchingCommand<AddDayNightLayerCommand>();
+            Assert.NotNull(dayNight);
+            dayNight.OnClick(null, EventArgs.Empty);
+            Assert.Single(main.AllLayers.OfType<DayNightBorderLayer>());
+
+            // the target layer as AddSopTargetLayerTool adds it for a point clicked on the map
+            var satellite = new SopLayerSatelliteInformation { Name = "ISS", SatelliteName = "ISS (ZARYA)", TleUrl = tle };
+            DVector3 station = new(StationLon, StationLat, 0);
+            DVector3 onMap = main.FromWgs84Transform?.Transform3D(station) ?? station;
+            var layer = new SopTargetLayer(main, "Station", new DPoint(onMap.X, onMap.Y, 0, main.SpatialReference, true), [satellite])
+            {
+                RelativeHeights = true,
+                Height = 0,
+                TimeRange = SopTargetLayer.SopTimeRange.Fixed,
+                StartDateUtc = start,
+                EndDateUtc = start.AddDays(1),
+                TimeStepSeconds = 1,
+            };
+            main.AddGraphicsLayers(layer);
+
+            // the cloud cover of each pass comes from OpenWeatherMap, which first asks for its API key: the test gives
+            // none (no outside address), so the forecast stays empty and every pass is kept; the propagation's
+            // end reports the cancelled key prompt in a message box
+            Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.GetPropertiesForm>(dialog => dialog.Close());
+            Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.MessageBoxExForm>(dialog => dialog.Close());
+            var passes = layer.GetPaths()[satellite];
+            Assert.NotEmpty(passes);
+            // a pass that starts after the start of the window and near the horizon begins at AOS (a pass is also
+            // split where the heading turns from ascending to descending)
+            var aos = passes.Select(p => p.Points.First()).Where(p => p.SopPoint.Time > start && p.SatEl < 1)
+                .OrderBy(p => p.SopPoint.Time).First().SopPoint.Time;
+
+            var propagator = new TleEntry("ISS (ZARYA)", IssLine1, IssLine2).GetPropagator();
+            Assert.InRange(ElevationAtStation(propagator, aos), 0.0, 0.2);
+            Assert.True(ElevationAtStation(propagator, aos.AddSeconds(-1)) < 0);
+
+            // the AOS/LOS path table lists each pass from its AOS to its LOS
+            using var table = new SelectPathDataGridViewForm(layer, null);
+            table.Show(main.Form);
+            var rows = Ui.Find<DataGridView>(table, "dataGridView1").Rows.Cast<DataGridViewRow>()
+                .Select(r => (WrappedSopPath)r.DataBoundItem).ToList();
+            Assert.Contains(rows, r => Math.Abs((r.StartTime - aos).TotalSeconds) < 0.5 && r.EndTime > r.StartTime);
+            table.Close();
+            main.RemoveLayers(main.AllLayers.Where(l => l == layer || l is DayNightBorderLayer).ToArray());
+        });
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>Elevation in degrees of the satellite above the station's horizon (geodetic up), from its ECEF position.</summary>
+    private static double ElevationAtStation(QUARONEX.LibGo.Data.Numerics.SatOrbProp.Propagate.PropagatorEx propagator, DateTime time)
+    {
+        var t = TimeJulian.FromDateTime(time);
+        var observer = new ObserverPosition(new DVector3(StationLon, StationLat, 0));
+        DVector3 sat = new SatellitePosition(propagator.ComputeOrbitalState(t), new GreenwichMeanSiderealTime(t), observer, 180, 0).PositionECEF;
+        DVector3 station = observer.RectangularPosition;
+        double lat = StationLat * Math.PI / 180, lon = StationLon * Math.PI / 180;
+        var up = new DVector3(Math.Cos(lat) * Math.Cos(lon), Math.Cos(lat) * Math.Sin(lon), Math.Sin(lat));
+        return Math.Asin(DVector3.Dot(up, (sat - station).Normalized())) * 180 / Math.PI;
+    }
+
+    /// <summary>
+    /// Three points with a time stamp each, loaded as the program's CSV import loads them: the time line the
+    /// control-time-line command opens steps through the three times and the map shows the point of each time
+    /// (with "incremental", every point up to it); the video of the time line has one frame a time.
+    /// </summary>
+    [Fact]
+    public void TimeLine_StepsThroughFeatureTimes_AndWritesOneVideoFramePerTime()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "i28-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string csv = Path.Combine(dir, "times.csv");
+        File.WriteAllText(csv, "NAME;WHEN;X;Y\nA;2024-05-01 10:00:00;1;1\nB;2024-05-01 11:00:00;2;2\nC;2024-05-01 13:00:00;3;3\n");
+        string gif = Path.Combine(dir, "timeline.gif");
+        var t1 = new DateTime(2024, 5, 1, 10, 0, 0);
+        fixture.Run(() =>
+        {
+            var main = fixture.Viewer;
+            var columns = new Dictionary<string, Type> { ["NAME"] = typeof(string), ["WHEN"] = typeof(DateTime), ["X"] = typeof(double), ["Y"] = typeof(double) };
+            var loader = new CsvFeatureTableLoader(csv, ColumnSeparatorString.Semicolon, ".", "X", "Y", "", columns, main.SpatialReference);
+            var layer = FeatureLayer.CreateFromLoader(ProcessInfo.NoDialog, loader, main, "Times");
+            layer.UseForTimeLine = true;
+            layer.TimeStampType = TimeStampType.Attribute;
+            layer.TimeStampField = "WHEN";
+            main.AddLayers(layer);
+
+            var command = main.GetMatchingCommand<ControlTimeLineCommand>();
+            Assert.NotNull(command);
+            command.OnClick(null, EventArgs.Empty);
+            var timeLine = command.GetOrCreateForm().UserControl;
+            timeLine.SetGroupLayer(layer);
+            string[] Shown() => layer.FeatureView.Cast<System.Data.DataRowView>().Select(r => (string)r["NAME"]).ToArray();
+
+            Assert.Equal(t1, timeLine.GetCurrentTimeStamp());
+            Assert.Equal(["A"], Shown());
+            Ui.Find<Button>(timeLine, "button_next").PerformClick();
+            Assert.Equal(t1.AddHours(1), timeLine.GetCurrentTimeStamp());
+            Assert.Equal(["B"], Shown());
+            timeLine.Incremental = true;
+            Ui.Find<Button>(timeLine, "button_next").PerformClick();
+            Assert.Equal(["A", "B", "C"], Shown());
+
+            // the video: the dialog of the time line's save button, to a GIF
+            Ui.WhenShown<CreateTimeLineVideoForm>(dialog =>
+            {
+                Ui.Find<TextBox>(dialog, "txtBoxFile").Text = gif;
+                Ui.Find<Button>(dialog, "btnOk").PerformClick();
+                // the dialog closes itself once the video is written; after a failure it stays open
+                if (!dialog.IsDisposed)
+                    dialog.Close();
+            });
+            Ui.Find<Button>(timeLine, "button_save").PerformClick();
+            Ui.Rethrow();
+            using (var image = Image.FromFile(gif))
+                Assert.Equal(3, image.GetFrameCount(FrameDimension.Time));
+
+            command.GetOrCreateForm().Close();
+            Assert.Equal(["A", "B", "C"], Shown());
+            main.RemoveLayers(layer);
+        });
+        Directory.Delete(dir, true);
+    }
+}
