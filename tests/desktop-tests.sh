@@ -58,9 +58,18 @@ else
 fi
 
 # --- Desktop programs -------------------------------------------------------------------------------------------
-# Place for the programs' own start check once they publish (program-start issue): publish CyraVel and IxneFen
-# into $out, run each with `run_wine <exe> -TestConsistencyOnly`, and count a non-zero exit code as one failure
-# (passed=$((passed + 1)) or failed=$((failed + 1)) per program).
+# The programs' own start check: each initialises everything without dialogs and exits 0 (-TestConsistencyOnly).
+# Debug, as the tests above, so the libraries they built are reused.
+for program in CyraVel IxneFen; do
+  if dotnet publish 028_QUARONEX/src/$program/$program.csproj -c Debug -r "$rid" --self-contained -o "$out/$program" \
+      -v q -nologo >"$out/$program.log" 2>&1 && run_wine "$out/$program/$program.exe" -TestConsistencyOnly >>"$out/$program.log" 2>&1; then
+    echo "$program -TestConsistencyOnly: exit code 0"
+    passed=$((passed + 1))
+  else
+    echo "$program -TestConsistencyOnly failed (publish or exit code; see $out/$program.log)"
+    failed=$((failed + 1))
+  fi
+done
 
 echo "$passed passed, $failed failed"
 [[ $failed -eq 0 ]]

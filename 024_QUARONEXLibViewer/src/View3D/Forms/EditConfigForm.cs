@@ -395,7 +395,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
       }
 
       //determine shadow mapping quality as combination of estimated performance rating and graphics memory
-      long gfxMem = (long)selectedAdapter.Description.DedicatedVideoMemory;
+      long gfxMem = (long)(nuint)selectedAdapter.Description.DedicatedVideoMemory;
       // A 32-bit process that gets no size is treated as having Int32.MaxValue bytes, which is
       // about 2047 MB after conversion.
       if (!Environment.Is64BitProcess && gfxMem <= 0)
@@ -403,7 +403,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
       // 1500 MB is 1,572,864,000 bytes, which still fits in an int expression.
       if (gfxMem < 1500 * 1024 * 1024) //if not at least 1500MB are available, try to add some shared mem
       {
-        var gfxMemSys = (long)selectedAdapter.Description.SharedSystemMemory;
+        var gfxMemSys = (long)(nuint)selectedAdapter.Description.SharedSystemMemory;
         if (!Environment.Is64BitProcess && gfxMemSys <= 0)
           gfxMemSys = Int32.MaxValue;
         gfxMem += gfxMemSys;
