@@ -132,6 +132,11 @@ public partial class MessageBoxExForm : Form
         var screen = Screen.FromPoint(Cursor.Position).WorkingArea;
         var textSize = TextRenderer.MeasureText(Message ?? "", messageBox.Font, new Size(screen.Width / 2, 0), TextFormatFlags.WordBreak);
         messageBox.ClientSize = new Size(Math.Max(textSize.Width + 10, 200), Math.Min(textSize.Height + 10, screen.Height * 2 / 3));
+        // The form is sized here rather than by AutoSize, which left no room for the docked button row (Wine).
+        var buttonsSize = buttonPanel.GetPreferredSize(Size.Empty);
+        var checkBoxHeight = AllowSaveResponse ? saveResponseCheckBox.GetPreferredSize(Size.Empty).Height : 0;
+        AutoSize = false;
+        ClientSize = new Size(Math.Max(messageBox.Right + 12, buttonsSize.Width), messageBox.Bottom + 12 + buttonsSize.Height + checkBoxHeight);
         base.OnLoad(e);
     }
 
