@@ -195,7 +195,7 @@ namespace QUARONEX.CyraVel
 
                 // Disabling the auto updater clears the repository, which overrides any value set
                 // in the branches above.
-                if (UpdateHelper.IsAutoUpdaterDisabled())
+                if (UpdateHelper.IsAutoUpdaterDisabled() || cmdArgList?.Any(p => p.Keyword == CyraVelCommandLineArgs.NoAutoUpdate) == true)
                 {
                     appConfig.DefaultUpdateRepository = null;
                 }
