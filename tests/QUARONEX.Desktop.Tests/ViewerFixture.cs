@@ -34,6 +34,9 @@ using QUARONEX.LibViewer.GPS;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.PointCloud;
+using QUARONEX.LibViewer.View3D;
+using QUARONEX.LibViewer.View3D.Forms;
+using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.CyraVel.Helpers;
 
 /// <summary>
@@ -54,12 +57,16 @@ public sealed class ViewerFixture : IDisposable
     public MapViewerManager Viewer => Manager;
     public AppConfig AppConfig { get; private set; } = null!;
 
+    /// <summary>Closes the 3D viewer's device warning and adapter settings (EditConfigForm) whenever they show.</summary>
+    public bool AnswerDirect3DDialogs { get; set; } = true;
+
     /// <summary>GDAL's initialisation failure (null when GDAL started); the rest of the start goes on without it.</summary>
     public Exception? GdalFailure { get; private set; }
 
     public ViewerFixture()
     {
         var shown = new ManualResetEventSlim();
+        bool projectChosen = false;
         thread = new Thread(() =>
         {
             try
@@ -73,8 +80,22 @@ public sealed class ViewerFixture : IDisposable
                     tabs.SelectedTab = tabs.TabPages["tabPage_templates"];
                     Ui.Find<ListBox>(dialog, "listBoxTemplates").SelectedIndex = 0;
                     Ui.Find<Button>(dialog, "button_OK").PerformClick();
-                    Manager.Form.BeginInvoke(shown.Set);
+                    projectChosen = true;
                 });
+                // Wine's Direct3D 11 has no feature level 12: each 3D device attempt (a project load previews the 3D
+                // point symbol) shows the 3D viewer's warning and its adapter settings; they are answered as a user
+                // without such a device would (OK, Cancel) while AnswerDirect3DDialogs is set
+                var direct3DDialogs = new System.Windows.Forms.Timer { Interval = 50 };
+                direct3DDialogs.Tick += (_, _) =>
+                {
+                    // started once the project is loaded and the main window's own loop runs again (no dialog open)
+                    if (projectChosen && !Application.OpenForms.OfType<Form>().Any(f => f.Visible && f.Modal))
+                        shown.Set();
+                    foreach (var form in Application.OpenForms.OfType<Form>().Where(f => f.Visible && AnswerDirect3DDialogs).ToList())
+                        if (form is EditConfigForm || form is MessageBoxExForm { Caption: var caption } && caption == ResView3DStrings._3D_Viewer)
+                            form.Close();
+                };
+                direct3DDialogs.Start();
                 Application.Run(Manager.Form);
                 Ui.Rethrow();
             }
