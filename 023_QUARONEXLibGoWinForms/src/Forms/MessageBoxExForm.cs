@@ -136,7 +136,7 @@ public partial class MessageBoxExForm : Form
         var buttonsSize = buttonPanel.GetPreferredSize(Size.Empty);
         var checkBoxHeight = AllowSaveResponse ? saveResponseCheckBox.GetPreferredSize(Size.Empty).Height : 0;
         AutoSize = false;
-        ClientSize = new Size(Math.Max(messageBox.Right + 12, buttonsSize.Width), messageBox.Bottom + 12 + buttonsSize.Height + checkBoxHeight);
+        ClientSize = new Size(Math.Max(messageBox.Right, buttonsSize.Width) + Padding.Right, messageBox.Bottom + 12 + buttonsSize.Height + checkBoxHeight);
         base.OnLoad(e);
     }
 
