@@ -1,0 +1,60 @@
+using System.Windows.Forms;
+using PdfSharp.Pdf.IO;
+using QUARONEX.LibViewer;
+using QUARONEX.LibViewer.Forms;
+using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.MapCommands;
+
+/// <summary>Issue 24: printing and export, settings, profiles in the running viewer.</summary>
+[Collection("Viewer")]
+public class ViewerJobs24Tests(ViewerFixture viewer)
+{
+    /// <summary>
+    /// Job 14, print to file: Create Layout (page setup A4 portrait, rasterize all), then the layout viewer's
+    /// Export Print to a .pdf at 100 dpi. Under Wine there is no PDF printer, so PDFsharp writes the rendered
+    /// page: one page of ceil(8.27 * 100) x ceil(11.69 * 100) = 827 x 1169 pixels, i.e. 595.44 x 841.68 points.
+    /// </summary>
+    [Fact]
+    public void PrintToFileWritesOneA4PdfPage()
+    {
+        string pdf = Path.Combine(Path.GetTempPath(), "i24-" + Guid.NewGuid().ToString("N"), "layout.pdf");
+        Directory.CreateDirectory(Path.GetDirectoryName(pdf)!);
+        viewer.Run(() =>
+        {
+            Ui.WhenShown<SelectPaperSizeForm>(form =>
+            {
+                var size = Ui.Find<ComboBox>(form, "comboBox_Size");
+                size.SelectedItem = size.Items.Cast<NamedPaperSize>().Single(p => p.Name == "A4");
+                Ui.Find<CheckBox>(form, "checkBox_rasterizeAll").Checked = true;
+                Ui.Find<Button>(form, "button_OK").PerformClick();
+            });
+            viewer.Manager.ArrangeableCommands.Values.OfType<CreatePrintLayoutCommand>().Single().OnClick(null!, EventArgs.Empty);
+            Ui.Rethrow();
+            var layout = Assert.IsType<LayoutViewerManager>(viewer.Manager.GetLayoutManager());
+
+            Ui.WhenShown<ExportPrintForm>(form =>
+            {
+                Ui.Find<TextBox>(form, "textBox_file").Text = pdf;
+                Ui.Find<TextBox>(form, "textBox_cellsize").Text = "100";
+                Ui.Find<Button>(form, "button_start").PerformClick();
+            });
+            var exportPrint = Controls(layout.Form).OfType<ToolStrip>().SelectMany(Items).Single(i => i.Name == "toolStripButton_ExportPrint");
+            exportPrint.PerformClick();
+            Ui.Rethrow();
+            layout.CloseWithoutAsking = true;
+            layout.Form.Close();
+        });
+
+        using var document = PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
+        Assert.Equal(1, document.PageCount);
+        Assert.Equal(595.44, document.Pages[0].Width.Point, 2);
+        Assert.Equal(841.68, document.Pages[0].Height.Point, 2);
+    }
+
+    private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
+
+    private static IEnumerable<ToolStripItem> Items(ToolStrip strip) => strip.Items.Cast<ToolStripItem>().SelectMany(Items);
+
+    private static IEnumerable<ToolStripItem> Items(ToolStripItem item) =>
+        item is ToolStripDropDownItem dropDown ? dropDown.DropDownItems.Cast<ToolStripItem>().SelectMany(Items).Prepend(item) : [item];
+}
