@@ -1,8 +1,11 @@
+using System.Reflection;
 using System.Windows.Forms;
+using QUARONEX.LibGo.Vector;
 using PdfSharp.Pdf.IO;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 
 /// <summary>Issue 24: printing and export, settings, profiles in the running viewer.</summary>
@@ -49,6 +52,36 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         Assert.Equal(1, document.PageCount);
         Assert.Equal(595.44, document.Pages[0].Width.Point, 2);
         Assert.Equal(841.68, document.Pages[0].Height.Point, 2);
+    }
+
+    /// <summary>
+    /// Job 14, export map: an AOI rectangle (0, 0)-(100, 50) as the AOI tool makes it, its context menu's Export Map
+    /// to a .png at cell size 10: a 10 x 5 image and its world file (cell 10 / -10, first pixel centre 5, 45).
+    /// </summary>
+    [Fact]
+    public void ExportMapWritesAnImageWithAWorldFile()
+    {
+        string png = Path.Combine(Path.GetTempPath(), "i24-" + Guid.NewGuid().ToString("N"), "map.png");
+        Directory.CreateDirectory(Path.GetDirectoryName(png)!);
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            var aoi = new AoiLayer(main, "AOI", new DEnvelope(new Extent(0, 0, 100, 50), main.SpatialReference), main.GraphicsSymbology.PolygonSymbology.Create());
+            main.AddGraphicsLayers(aoi);
+            var menu = (ToolStrip)typeof(AoiLayer).GetMethod("createContextMenu", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(aoi, [main.GetActiveOrFirstMapControl()])!;
+            menu.Items.Cast<ToolStripItem>().Single(i => i.Text == ResLibViewerStrings.Export_Map).PerformClick();
+            var form = Application.OpenForms.OfType<ExportMapForm>().Single();
+            Ui.Find<TextBox>(form, "textBox_file").Text = png;
+            Ui.Find<TextBox>(form, "textBox_cellsize").Text = "10";
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            main.RemoveLayers(aoi);
+        });
+
+        using (var image = System.Drawing.Image.FromFile(png))
+            Assert.Equal((10, 5), (image.Width, image.Height));
+        string worldFile = new[] { ".pgw", ".wld", ".png.wld" }.Select(e => Path.ChangeExtension(png, null) + e).Single(File.Exists);
+        Assert.Equal([10, 0, 0, -10, 5, 45], File.ReadAllLines(worldFile).Where(l => l.Trim().Length > 0).Select(l => double.Parse(l, System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
