@@ -1,9 +1,11 @@
 using System.Reflection;
 using System.Windows.Forms;
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Vector;
 using PdfSharp.Pdf.IO;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
+using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
@@ -82,6 +84,48 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
             Assert.Equal((10, 5), (image.Width, image.Height));
         string worldFile = new[] { ".pgw", ".wld", ".png.wld" }.Select(e => Path.ChangeExtension(png, null) + e).Single(File.Exists);
         Assert.Equal([10, 0, 0, -10, 5, 45], File.ReadAllLines(worldFile).Where(l => l.Trim().Length > 0).Select(l => double.Parse(l, System.Globalization.CultureInfo.InvariantCulture)));
+    }
+
+    /// <summary>
+    /// Job 18, DEM profile: a 3 x 2 DEM (ASCII grid, UTM 33N, cell 10 from (0, 0)) whose heights rise 2 per metre
+    /// eastward (pixel centres x = 5, 15, 25 hold 110, 130, 150), used as DEM; a polyline from (10, 10) to (20, 10)
+    /// and its context menu's Create Height Profile: the profile runs over the 10 m of the line from 120 to 140,
+    /// 130 halfway.
+    /// </summary>
+    [Fact]
+    public void DemProfileFollowsTheDemHeights()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "i24-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string asc = Path.Combine(dir, "dem.asc");
+        File.WriteAllText(asc, "ncols 3\nnrows 2\nxllcorner 0\nyllcorner 0\ncellsize 10\nNODATA_value -9999\n110 130 150\n110 130 150\n");
+        File.WriteAllText(Path.ChangeExtension(asc, ".prj"), SpatRefHelpers.CreateFromEpsg(32633).GetSpatRefWkt());
+        DLine? profile = null;
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            ISpatRef? spatRef = main.SpatialReference;
+            var dem = main.LoadRasterLayer(asc, "dem", null!, ref spatRef);
+            dem.UseAsDem = true;
+            main.AddLayers(dem);
+            var line = new PolylineLayer(main, "line", new DPolyline(new DLine([new DVector2(10, 10), new DVector2(20, 10)], main.SpatialReference)), null!);
+            main.AddGraphicsLayers(line);
+            var menu = (ToolStrip)typeof(PolylineLayer).GetMethod("createContextMenu", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(line, [main.GetActiveOrFirstMapControl()])!;
+            menu.Items.Cast<ToolStripItem>().Single(i => i.Text == ResLibViewerStrings.Create_Height_Profile).PerformClick();
+            var form = Application.OpenForms.OfType<ProfileForm>().Single();
+            var control = Ui.Find<Control>(form, "profileControl1");
+            var shape = (ShapeElement?)control.GetType().GetField("profileShape", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(control);
+            profile = shape?.geometry as DLine;
+            form.Close();
+            main.RemoveLayers(line, dem);
+        });
+
+        Assert.NotNull(profile);
+        Assert.Equal((0, 120), (profile.Points[0].X, Math.Round(profile.Points[0].Y, 6)));
+        Assert.Equal((10, 140), (profile.Points[^1].X, Math.Round(profile.Points[^1].Y, 6)));
+        var middle = profile.Points.Single(p => Math.Abs(p.X - 5) < 1e-9);
+        Assert.Equal(130, middle.Y, 6);
     }
 
     private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
