@@ -46,7 +46,7 @@ namespace QUARONEX.LibViewer.Layer
 
         public bool AskSaveTempRaster;
     
-        protected readonly KeyObject keyObject;
+        protected readonly KeyObject keyObject = new KeyObject();
         protected readonly string dataSource; // must not be null in any case
         protected readonly bool isSecretFilePath;
         protected readonly bool editMode;
@@ -81,7 +81,7 @@ namespace QUARONEX.LibViewer.Layer
         protected bool SuspendSubNodesInsertedEvent;
         private WmsBitmapCache wmsBitmapCache;
         private ColorRampNode colorRampNode;
-        private readonly AdjustedStatsHelper adjustedStatsHelper;
+        private readonly AdjustedStatsHelper adjustedStatsHelper = new AdjustedStatsHelper();
 
         /// <summary>
         /// This is the maximum number of unique values handled, 65535.
@@ -100,7 +100,7 @@ namespace QUARONEX.LibViewer.Layer
         private CustomTransformation customTransformation;
         private ISpatRef spatRefOverride;
 
-        public readonly int[] BandMapping;
+        public readonly int[] BandMapping = new int[4];
 
         private int transparency;
         private RendererType rendererType;
@@ -108,7 +108,7 @@ namespace QUARONEX.LibViewer.Layer
         private double standardDeviationFactor;
         private double gamma;
         private StretchStatsType stretchStatsType;
-        private readonly RasterTransferFunctionsAttribute tfAttr;
+        private readonly RasterTransferFunctionsAttribute tfAttr = new RasterTransferFunctionsAttribute();
         private RasterTransferFunctions stretchFunctions;
         private string colorRamp;
         private bool uniqueValueColorsFromSource;
@@ -141,7 +141,7 @@ namespace QUARONEX.LibViewer.Layer
         /// <summary>
         /// Keys are whole days, so two band times on the same day would clash.
         /// </summary>
-        private Dictionary<DateTime, int> bandTimes;//Band times are in one day resolution
+        private Dictionary<DateTime, int> bandTimes = new Dictionary<DateTime, int>();//Band times are in one day resolution
 
         private SurfaceProps usedSurfaceProps;
         private SurfaceProps surfaceProps;
