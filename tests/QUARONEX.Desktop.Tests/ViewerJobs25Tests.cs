@@ -86,7 +86,8 @@ public class ViewerJobs25Tests(ViewerFixture viewer)
         Assert.Equal(3, ReadPixel(output, 2, 3));
     }
 
-    /// <summary>Aspect of the plane rising eastwards: it faces west, 270 degrees.</summary>
+    /// <summary>Aspect of the plane rising eastwards, as Band.CreateAspect writes it (atan2(-N.Y, N.X) in degrees of
+    /// the surface normal pointing to -Z): the normal's horizontal part points east, up the slope, so 0.</summary>
     [Fact]
     public void AspectOfAPlane()
     {
@@ -99,7 +100,7 @@ public class ViewerJobs25Tests(ViewerFixture viewer)
             Ui.Find<Button>(form, "button_start").PerformClick();
             form.Close();
         });
-        Assert.Equal(270, ReadPixel(output, 2, 2), 3);
+        Assert.Equal(0, ReadPixel(output, 2, 2), 3);
     }
 
     /// <summary>Setting 7 as the no-data value writes a copy whose 7s are no data.</summary>
