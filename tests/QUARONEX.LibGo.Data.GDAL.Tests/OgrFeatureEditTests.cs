@@ -63,4 +63,31 @@ public class OgrFeatureEditTests
             folder.Delete(true);
         }
     }
+
+    // A shapefile created without fields gets a "FID" field from the shapefile driver; it opens
+    // beside the table's own FID column under the next free name.
+    [Fact]
+    public void ShapefileWithoutFields_Opens()
+    {
+        var folder = Directory.CreateTempSubdirectory("gdaltest");
+        try
+        {
+            var path = Path.Combine(folder.FullName, "nofields.shp");
+            using (var driver = Gdal.GdalGetDriverByName("ESRI Shapefile"))
+            using (var created = driver.Create(path, 0, 0, 0, GDALDataType.GDT_Unknown, null))
+            {
+                var layer = created.CreateLayer("nofields", GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference, OGRwkbGeometryType.wkbPoint, null);
+                using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt("POINT (1 2)"));
+                layer.CreateFeature(feature);
+            }
+
+            using var table = FeatureTableLoader.CreateLoader(path, "nofields").OpenExisting(ProcessInfo.NoDialog);
+            Assert.Equal(new DVector2(1, 2), ((DPoint)table.Rows.Cast<FeatureRow>().Single().Geometry).Vec2);
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
 }

@@ -44,6 +44,12 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
         featClass.Columns.Add(fidColumn);
         foreach (var mapping in columnMappings)
         {
+            // An OGR field named like the temporary FID column (the shapefile driver adds "FID" to a
+            // layer created without fields) takes the next free name; the mapping keeps the OGR name.
+            var name = mapping.Column.ColumnName;
+            while (featClass.Columns.Contains(name))
+                MiscHelpers.nextName(ref name, 2);
+            mapping.Column.ColumnName = name;
             featClass.Columns.Add(mapping.Column);
         }
         featClass.PrimaryKey = [fidColumn];
