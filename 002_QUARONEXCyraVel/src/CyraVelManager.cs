@@ -704,6 +704,10 @@ public class CyraVelManager : GuiMapViewerManager
             dockableMapViewerForms.Add( new DockableMapViewerForm( this, dockableMapViewerForms.Count + 1 ) );
         }
 
+        // A closed viewer window is disposed (its HideOnClose is off): its slot gets a new window.
+        if ( dockableMapViewerForms[mapIndex].IsDisposed )
+            dockableMapViewerForms[mapIndex] = new DockableMapViewerForm( this, mapIndex + 1 );
+
         return dockableMapViewerForms[mapIndex];
     }
 

@@ -207,6 +207,8 @@ namespace QUARONEX.LibViewer.ViewerForms
                     BeginInvoke(new Action(() => { DockableMapViewerTreeForm.DockState = DockState.Hidden; }));
 
                 UserControl.MapControl.MapExtentChanged -= mapControl_MapExtentChanged;
+                // the map is reported closed while its control still stands, as the other viewer forms do
+                Main.OnMapClosed(UserControl.MapControl);
 
                 Controls.Remove(UserControl);
                 UserControl.Dispose();
