@@ -47,6 +47,8 @@ public class CustomTransformation : PointCoordTransformInfo, IXmlExportable {
     }
 
     public static CustomTransformation ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger) {
+        // a layer without one is saved as an empty element
+        if (!xmlNode.HasChildNodes) return null;
         bool preferForward = false;
         PointCoordTansformType type = PointCoordTansformType.Automatic;
         string wkt = null;
