@@ -164,4 +164,30 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
             Assert.Equal(25000, mc.MapScale, 1e-3);
         });
     }
+
+    // Job 6 through the GDAL bridge: a shapefile created without attribute fields (the driver adds its own "FID"
+    // field) is added as a layer with its one point.
+    [Fact]
+    public void ShapefileWithoutFieldsIsAdded()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        var folder = Directory.CreateTempSubdirectory("cv22");
+        var path = Path.Combine(folder.FullName, "nofields.shp");
+        using (var driver = OSGeo.GDAL.Gdal.GdalGetDriverByName("ESRI Shapefile"))
+        using (var created = driver.Create(path, 0, 0, 0, OSGeo.GDAL.GDALDataType.GDT_Unknown, null))
+        {
+            var layer = created.CreateLayer("nofields", QUARONEX.LibGo.Data.GDAL.CoordinateSystems.GDALSpatRef.CreateFromEpsg(4326).OsrSpatialReference,
+                OSGeo.OGR.OGRwkbGeometryType.wkbPoint, null);
+            using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+            feature.SetGeometryDirectlyAndDispose(OSGeo.OGR.Ogr.GeometryCreateFromWkt("POINT (11 51)"));
+            layer.CreateFeature(feature);
+        }
+        viewer.Run(() =>
+        {
+            NewProject();
+            viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, path);
+            var row = viewer.Viewer.FeatureLayers.Single().FeatureTable.Rows.Cast<QUARONEX.LibGo.Data.Feature.FeatureRow>().Single();
+            Assert.Equal(new DVector2(11, 51), ((DPoint)row.Geometry).Vec2);
+        });
+    }
 }
