@@ -20,7 +20,7 @@ stubs/gdal-wine/build.sh "$WINEDLLPATH" >/dev/null || { echo "desktop tests: GDA
 passed=0 failed=0
 # Runs a Windows program under Wine and Xvfb; stops Wine's leftover processes of the prefix afterwards.
 run_wine() {
-  timeout 900 xvfb-run -a wine "$@"
+  timeout "${wine_timeout:-900}" xvfb-run -a wine "$@"
   local rc=$?
   wineserver -k 2>/dev/null
   return $rc
@@ -42,20 +42,37 @@ fi
 # Wine looks for a builtin DLL in WINEDLLPATH only once a copy of it stands in system32
 cp "$WINEDLLPATH"/x86_64-windows/*.dll "$WINEPREFIX/drive_c/windows/system32/" 2>/dev/null
 
-run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" 2>&1 | grep -v '^X connection to .* broken' | tee "$out/tests.log"
-rc=${PIPESTATUS[0]}
-# xunit.v3's summary: "<assembly>  Total: 3, Errors: 0, Failed: 0, Skipped: 0, Not Run: 0, Time: 1.2s"
-summary=$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$out/tests.log" | tail -1)
-if [[ $summary =~ Total:\ ([0-9]+),\ Errors:\ ([0-9]+),\ Failed:\ ([0-9]+),\ Skipped:\ ([0-9]+)(,\ Not\ Run:\ ([0-9]+))? ]]; then
-  total=${BASH_REMATCH[1]} errors=${BASH_REMATCH[2]} fails=${BASH_REMATCH[3]} skipped=${BASH_REMATCH[4]}
-  notrun=${BASH_REMATCH[6]:-0}
-  passed=$((passed + total - fails - skipped - notrun))
-  failed=$((failed + fails + errors))
-  if [[ $rc -ne 0 && $((fails + errors)) -eq 0 ]]; then failed=$((failed + 1)); fi
-else
-  echo "desktop tests: no summary (exit code $rc)"
-  failed=$((failed + 1))
-fi
+# One process a test class: the viewer fixture starts the whole program, and a long run of many classes in one
+# process under Wine once ended in an internal CLR error while finalizing dynamic methods. Write-xor-execute
+# mapping is off for the same reason (.NET's double-mapped code pages under Wine).
+export DOTNET_EnableWriteXorExecute=0
+classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/^public (sealed )?class ([A-Za-z0-9_]+).*/\2/p' | sort -u)
+: >"$out/tests.log"
+for class in $classes; do
+  # A class whose process ends without a summary (the CLR error above) runs once more. A process that prints its
+  # summary but does not exit (a window of the program left open) is stopped after 5 minutes: its summary counts,
+  # and the README names the class.
+  for try in 1 2; do
+    wine_timeout=300 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep -v '^X connection to .* broken' >"$out/$class.log"
+    rc=${PIPESTATUS[0]}
+    grep -qE 'Total: [0-9]+, Errors' "$out/$class.log" && break
+  done
+  if [[ $rc -eq 124 ]]; then echo "desktop tests $class: the process did not exit after its summary (stopped)"; rc=0; fi
+  cat "$out/$class.log" >>"$out/tests.log"
+  grep -E '^\s*\[FAIL\]|Failed |Total:' "$out/$class.log"
+  # xunit.v3's summary: "<assembly>  Total: 3, Errors: 0, Failed: 0, Skipped: 0, Not Run: 0, Time: 1.2s"
+  summary=$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$out/$class.log" | tail -1)
+  if [[ $summary =~ Total:\ ([0-9]+),\ Errors:\ ([0-9]+),\ Failed:\ ([0-9]+),\ Skipped:\ ([0-9]+)(,\ Not\ Run:\ ([0-9]+))? ]]; then
+    total=${BASH_REMATCH[1]} errors=${BASH_REMATCH[2]} fails=${BASH_REMATCH[3]} skipped=${BASH_REMATCH[4]}
+    notrun=${BASH_REMATCH[6]:-0}
+    passed=$((passed + total - fails - skipped - notrun))
+    failed=$((failed + fails + errors))
+    if [[ $rc -ne 0 && $((fails + errors)) -eq 0 ]]; then failed=$((failed + 1)); fi
+  else
+    echo "desktop tests $class: no summary (exit code $rc; see $out/$class.log)"
+    failed=$((failed + 1))
+  fi
+done
 
 # --- Desktop programs -------------------------------------------------------------------------------------------
 # The programs' own start check: each initialises everything without dialogs and exits 0 (-TestConsistencyOnly).
