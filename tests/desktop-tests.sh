@@ -50,14 +50,21 @@ classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/
 : >"$out/tests.log"
 for class in $classes; do
   # A class whose process ends without a summary (the CLR error above) runs once more. A process that prints its
-  # summary but does not exit (a window of the program left open) is stopped after 5 minutes: its summary counts,
-  # and the README names the class.
+  # summary but does not exit within 20 seconds (a window of the program left open) is stopped: its summary counts,
+  # and the README names the class. A class gets 10 minutes in all.
   for try in 1 2; do
-    wine_timeout=300 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep -v '^X connection to .* broken' >"$out/$class.log"
-    rc=${PIPESTATUS[0]}
+    wine_timeout=600 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep -v '^X connection to .* broken' >"$out/$class.log" &
+    run=$! stopped=
+    while kill -0 $run 2>/dev/null; do
+      if grep -qE 'Total: [0-9]+, Errors' "$out/$class.log" && ! timeout 20 tail --pid=$run -f /dev/null; then
+        wineserver -k 2>/dev/null; stopped=1
+      fi
+      sleep 2
+    done
+    wait $run; rc=$?
     grep -qE 'Total: [0-9]+, Errors' "$out/$class.log" && break
   done
-  if [[ $rc -eq 124 ]]; then echo "desktop tests $class: the process did not exit after its summary (stopped)"; rc=0; fi
+  if [[ -n $stopped ]]; then echo "desktop tests $class: the process did not exit after its summary (stopped)"; rc=0; fi
   cat "$out/$class.log" >>"$out/tests.log"
   grep -E '^\s*\[FAIL\]|Failed |Total:' "$out/$class.log"
   # xunit.v3's summary: "<assembly>  Total: 3, Errors: 0, Failed: 0, Skipped: 0, Not Run: 0, Time: 1.2s"
