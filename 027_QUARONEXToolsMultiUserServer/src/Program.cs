@@ -31,8 +31,9 @@ namespace QUARONEX.Tools.MultiUserServer
 
                             // The loop only checks for a pressed key, so the server runs until
                             // input arrives and then leaves the using block, which disposes the
-                            // server.
-                            while (!Console.KeyAvailable)
+                            // server. Without a console to read (input redirected, as when started
+                            // in the background) it runs until the process is stopped.
+                            while (Console.IsInputRedirected || !Console.KeyAvailable)
                             {
                                 server.PollEvents();
                                 // Sleeping between polls keeps the loop from spinning a core;

@@ -78,12 +78,12 @@ namespace QUARONEX.LibViewer.View3D.Forms
             UpdateMultiUserButtons();
         }
 
-        /// <summary>Disposes the session; the session disposes this control.</summary>
+        /// <summary>Disposes the session; the session disposes this control (and reads the last camera position from it first).</summary>
         public void DisposeSession()
         {
             var s = session;
-            session = null;
             s?.Dispose();
+            session = null;
         }
 
         #region Layer tree
