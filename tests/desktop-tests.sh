@@ -46,6 +46,12 @@ cp "$WINEDLLPATH"/x86_64-windows/*.dll "$WINEPREFIX/drive_c/windows/system32/" 2
 # process under Wine once ended in an internal CLR error while finalizing dynamic methods. Write-xor-execute
 # mapping is off for the same reason (.NET's double-mapped code pages under Wine).
 export DOTNET_EnableWriteXorExecute=0
+# The multi-user test's server: the Linux 027 server on 127.0.0.1 (its session "Test"), stopped at the end
+dotnet run --project 027_QUARONEXToolsMultiUserServer -v q -- --port 19051 --sessionname Test --disablediscovery \
+  </dev/null >"$out/multiuser-server.log" 2>&1 &
+server_pid=$!
+trap 'kill $server_pid 2>/dev/null' EXIT
+export QUARONEX_MULTIUSER_SERVER=127.0.0.1:19051
 classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/^public (sealed )?class ([A-Za-z0-9_]+).*/\2/p' | sort -u)
 : >"$out/tests.log"
 for class in $classes; do
