@@ -10,6 +10,7 @@ using QUARONEX.LibViewer.Extensions.SatOrbProp.Forms;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Layer;
 using QUARONEX.LibViewer.Extensions.TimeLine;
+using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 
@@ -164,4 +165,62 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
         });
         Directory.Delete(dir, true);
     }
+
+    /// <summary>
+    /// The time line's time values and time diagram tools on a 2 x 2 raster of two bands (ESRI BIL, UTM 33N, cells
+    /// of 10 m from (0, 0)) whose band 1 is 7 and band 2 is 9 everywhere, stamped by band (2024-06-01, one day a
+    /// band): the values tool lists 7 on the first day and 9 on the second for a point clicked on the raster, and
+    /// the diagram tool draws the layer's one series of those two values.
+    /// </summary>
+    [Fact]
+    public void TimeLine_TimeValuesAndTimeDiagram_ShowTheBandOfEachTime()
+    {
+        string dir = Directory.CreateTempSubdirectory("i28-").FullName;
+        string bil = Path.Combine(dir, "series.bil");
+        // band-interleaved by line: row 1 of band 1, row 1 of band 2, row 2 of band 1, row 2 of band 2
+        File.WriteAllBytes(bil, [7, 7, 9, 9, 7, 7, 9, 9]);
+        File.WriteAllText(Path.ChangeExtension(bil, ".hdr"),
+            "nrows 2\nncols 2\nnbands 2\nnbits 8\nbyteorder I\nlayout bil\nulxmap 5\nulymap 15\nxdim 10\nydim 10\n");
+        File.WriteAllText(Path.ChangeExtension(bil, ".prj"), SpatRefHelpers.CreateFromEpsg(32633).GetSpatRefWkt());
+        var day1 = new DateTime(2024, 6, 1, 0, 0, 0, DateTimeKind.Utc);
+        fixture.Run(() =>
+        {
+            var main = fixture.Viewer;
+            ISpatRef? spatRef = main.SpatialReference;
+            var layer = main.LoadRasterLayer(bil, "series", null!, ref spatRef);
+            layer.UseForTimeLine = true;
+            layer.BandTimesInterval = 1;
+            layer.BandTimesIntervalUnit = TimeIntervalUnit.Day;
+            layer.TimeStamp = day1;
+            layer.TimeStampType = RasterTimeStampType.Band;
+            main.AddLayers(layer);
+            var command = main.GetMatchingCommand<ControlTimeLineCommand>();
+            command.OnClick(null, EventArgs.Empty);
+            var timeLine = command.GetOrCreateForm().UserControl;
+            timeLine.SetGroupLayer(layer);
+            var mapControl = main.GetActiveOrFirstMapControl();
+            var clicked = new DPoint(12, 8, 0, main.SpatialReference, false);
+            ToolStripItem Button(string name) => Controls(timeLine).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).Single(i => i.Name == name);
+
+            Button("toolStripButton_Values").PerformClick();
+            ((ShowTimeValuesTool)main.ActiveTool).ShowPixelInfo(clicked, mapControl);
+            var values = Application.OpenForms.OfType<PixelValuesForm>().Single();
+            var rows = values.DataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                .Select(r => ((string)r.Cells[0].Value, Convert.ToDouble(r.Cells[1].Value), (string)r.Cells[2].Value)).ToArray();
+            Assert.Equal([("series", 7.0, "2024-06-01 00:00:00"), ("series", 9.0, "2024-06-02 00:00:00")], rows);
+            values.Close();
+
+            Button("toolStripButton_Diagram").PerformClick();
+            int before = Application.OpenForms.Count;
+            ((ShowTimeDiagramTool)main.ActiveTool).ShowPixelInfo(clicked, mapControl);
+            var diagram = Application.OpenForms.Cast<Form>().Skip(before).Single();
+            Assert.StartsWith("Time line [", diagram.Text);
+            diagram.Close();
+            command.GetOrCreateForm().Close();
+            main.RemoveLayers(layer);
+        });
+        Directory.Delete(dir, true);
+    }
+
+    private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
 }
