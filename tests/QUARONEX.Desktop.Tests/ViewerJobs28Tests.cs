@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
@@ -6,9 +7,12 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Forms;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers;
+using QUARONEX.LibViewer.Extensions.SatOrbProp;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.Layer;
+using QUARONEX.LibViewer.Extensions.SatOrbProp.MapTools;
 using QUARONEX.LibViewer.Extensions.TimeLine;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
@@ -220,6 +224,42 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
             main.RemoveLayers(layer);
         });
         Directory.Delete(dir, true);
+    }
+
+    /// <summary>
+    /// Satellite selection: the target-layer tool, for a point sketched on the map, offers the satellites of the
+    /// list that ships in the program folder (Extensions/SatOrbProp/SatelliteInformation.xml); the user checks all
+    /// and gets a target layer of the ISS, whose TLE (named relative to the list) the extension's cache reads.
+    /// </summary>
+    [Fact]
+    public void SatOrbProp_TargetLayerTool_OffersTheShippedSatellites()
+    {
+        fixture.Run(() =>
+        {
+            var main = fixture.Viewer;
+            var tool = main.GetMatchingCommand<AddSopTargetLayerTool>();
+            Assert.NotNull(tool);
+            string[] offered = [];
+            Ui.WhenShown<MultiSelectFromTreeForm>(dialog =>
+            {
+                // the user highlights every row and checks them
+                foreach (var node in Ui.Find<SelectFromTreeControl>(dialog, "_controlSelectFromTree").AllNodes)
+                    node.IsSelected = true;
+                Ui.Find<Button>(dialog, "button_all").PerformClick();
+                Ui.Find<Button>(dialog, "button_OK").PerformClick();
+                offered = dialog.SelectedObjects.Cast<SopLayerSatelliteInformation>().Select(s => s.Name).ToArray();
+            });
+            typeof(AddSopTargetLayerTool).GetMethod("GeometrySketched", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(tool, [new DPoint(0, 0, 0, main.SpatialReference, true)]);
+            Ui.Rethrow();
+            Assert.Equal(["ISS"], offered);
+            var layer = main.AllLayers.OfType<SopTargetLayer>().Last();
+            var iss = Assert.Single(layer.Satellites);
+            Assert.Equal(Path.Combine(AppContext.BaseDirectory, "Extensions", "SatOrbProp", "iss.tle"), iss.TleUrl, ignoreCase: true);
+            var tle = Assert.Single(SatOrbPropExtensionLoader.TleCache.GeTleData(iss));
+            Assert.Equal(IssLine1, tle.LineOne);
+            main.RemoveLayers(layer);
+        });
     }
 
     private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
