@@ -271,6 +271,8 @@ namespace QUARONEX.LibViewer.View3D.Forms
             var transform = session.Transform;
             var box = new DBoundingBox(ref extent, transform.LoadedWorldBBox.Min.Z, transform.LoadedWorldBBox.Max.Z);
             session.HandleGlobalTransformChanges(transform.SetSceneBBox(box, box, clipWithLoadedExtent, transform.Exaggeration, session.Main.SpatialReference));
+            // The layers work out their 3D extent and resources for the new scene (Dispose stops them again).
+            DrawNodes.View3DStarted(session.HiddenRoot.SubNodes, session);
             transform.InvalidateWorldBBox();
             session.InvalidateShadowMapsAndViewsheds();
 
