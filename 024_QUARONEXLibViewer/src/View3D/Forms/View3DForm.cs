@@ -78,12 +78,12 @@ namespace QUARONEX.LibViewer.View3D.Forms
             UpdateMultiUserButtons();
         }
 
-        /// <summary>Disposes the session; the session disposes this control.</summary>
+        /// <summary>Disposes the session; the session disposes this control (and reads the last camera position from it first).</summary>
         public void DisposeSession()
         {
             var s = session;
-            session = null;
             s?.Dispose();
+            session = null;
         }
 
         #region Layer tree
@@ -271,6 +271,8 @@ namespace QUARONEX.LibViewer.View3D.Forms
             var transform = session.Transform;
             var box = new DBoundingBox(ref extent, transform.LoadedWorldBBox.Min.Z, transform.LoadedWorldBBox.Max.Z);
             session.HandleGlobalTransformChanges(transform.SetSceneBBox(box, box, clipWithLoadedExtent, transform.Exaggeration, session.Main.SpatialReference));
+            // The layers work out their 3D extent and resources for the new scene (Dispose stops them again).
+            DrawNodes.View3DStarted(session.HiddenRoot.SubNodes, session);
             transform.InvalidateWorldBBox();
             session.InvalidateShadowMapsAndViewsheds();
 
