@@ -456,7 +456,15 @@ namespace QUARONEX.LibViewer.View3D
 			// A 3D point symbol preview is generated only when none exists yet.
 			if (this.main.GraphicsSymbology.PointSymbology.Symbology.PointSymbol3D.Preview == null)
 			{
-				this.DeviceCreator.GeneratePreview(this.main.GraphicsSymbology.PointSymbology.Symbology.PointSymbol3D);
+				// without a Direct3D device the symbol keeps no preview and the rest of the project loads
+				try
+				{
+					this.DeviceCreator.GeneratePreview(this.main.GraphicsSymbology.PointSymbology.Symbology.PointSymbol3D);
+				}
+				catch (HardwareException ex)
+				{
+					GlobalLog.LogWarning(ex);
+				}
 			}
 
 			// Settings from older project files: each map viewer or raster texture whose

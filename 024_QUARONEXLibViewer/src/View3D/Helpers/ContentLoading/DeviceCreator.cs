@@ -6,6 +6,7 @@ using System;
 using System.Diagnostics;
 using QUARONEX.LibGo.Helpers;
 using System.IO;
+using QUARONEX.LibViewer.View3D.Exceptions;
 using QUARONEX.LibViewer.View3D.Forms;
 using System.Linq;
 using System.Windows.Forms;
@@ -186,9 +187,10 @@ public sealed class DeviceCreator : MultiPointSymbol3DPreviewerProvider, IDispos
                     Adapters = AdapterWrap.GetAdapters(DxgiFactory);
                 }
 
-                // The result is null when the user cancels the settings dialog, and that null is
-                // passed on to the content.
-                ID3D11Device device = TryCreateGraphicsDevice(Config, Adapters!, out var usedAdapter);
+                // The result is null when the user cancels the settings dialog: no content can be
+                // made without a device, so the caller gets the viewer's hardware error.
+                ID3D11Device device = TryCreateGraphicsDevice(Config, Adapters!, out var usedAdapter)
+                    ?? throw new HardwareException(ResView3DStrings.Could_not_create_Direct3D_device_with_specified_settings_);
                 content = new DXContent(this, usedAdapter, device);
             }
 
