@@ -986,6 +986,8 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
     /// </summary>
     private void drawMap()
     {
+        // a resized control keeps the centre and cell size of its extent at the new pixel size
+        checkMapInfo(MapInfo);
         DrawMapInfo mapInfo = MapInfo;
         int width = Math.Max(1, mapInfo.Width), height = Math.Max(1, mapInfo.Height);
         MapRefresh refresh = nextMapRefresh & ~MapRefresh.DelayedDrawing;
