@@ -11,7 +11,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
     /// An image used by symbols: read from a file on first use, or held in memory under an id
     /// (given as an image or as PNG data in base64, as symbol XML stores it).
     /// </summary>
-    public sealed class ImageResource
+    public sealed class ImageResource : IXmlExportable
     {
         public readonly Guid Id;
         public readonly string FilePath;
@@ -87,14 +87,22 @@ namespace QUARONEX.LibGo.Drawing.Vector
         /// </summary>
         internal void ExportToXml(ExportImportSettings exportSettings, XmlNode parent, string nodeName)
         {
+            ExportToXml(exportSettings, XmlHelper.createNode(parent.OwnerDocument, parent, nodeName));
+        }
+
+        /// <summary>
+        /// Writes the id and the PNG data as attributes of <paramref name="node"/>, as XmlHelper exports a
+        /// property of this type (a layer's on-screen logo).
+        /// </summary>
+        public void ExportToXml(ExportImportSettings exportSettings, XmlNode node)
+        {
             if (base64 == null)
             {
                 using var stream = new MemoryStream();
                 Image.Save(stream, ImageFormat.Png);
                 base64 = Convert.ToBase64String(stream.ToArray());
             }
-            XmlDocument doc = parent.OwnerDocument;
-            XmlNode node = XmlHelper.createNode(doc, parent, nodeName);
+            XmlDocument doc = node.OwnerDocument;
             exportSettings.exportAttribute(doc, node, "Guid", Id);
             exportSettings.exportAttribute(doc, node, "Base64", base64);
         }
@@ -105,8 +113,14 @@ namespace QUARONEX.LibGo.Drawing.Vector
         internal static ImageResource ImportFromXml(ExportImportSettings importSettings, XmlNode parent, string nodeName, ImportErrorLogger errorLogger)
         {
             XmlNode node = parent.SelectSingleNode(nodeName);
-            if (node == null)
-                return null;
+            return node == null ? null : ImportFromXml(importSettings, node, errorLogger);
+        }
+
+        /// <summary>
+        /// Reads what the node form of ExportToXml wrote; null for an empty node (a property without an image).
+        /// </summary>
+        public static ImageResource ImportFromXml(ExportImportSettings importSettings, XmlNode node, ImportErrorLogger errorLogger)
+        {
             Guid id = Guid.Empty;
             string data = null;
             importSettings.importOptionalAttribute(node, "Guid", ref id, errorLogger);

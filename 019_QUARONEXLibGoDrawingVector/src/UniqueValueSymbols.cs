@@ -163,7 +163,7 @@ public class UniqueValueSymbols : IXmlExportable
     public static UniqueValueSymbols ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
     {
         string typeName = null;
-        if (xmlNode == null || !XmlHelper.importAttribute(importSettings, xmlNode, "SymbologyType", ref typeName, errorLogger)
+        if (xmlNode == null || !XmlHelper.importOptionalAttribute(importSettings, xmlNode, "SymbologyType", ref typeName, errorLogger)
             || !Enum.TryParse(typeName, out SymbologyPropertyType symbologyType))
             return null;
         bool sorted = false;
