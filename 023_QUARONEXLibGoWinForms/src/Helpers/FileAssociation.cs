@@ -38,7 +38,7 @@ public static class FileAssociation
 			catch
 			{
 			}
-			using RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Classes", writable: true);
+			using RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Classes");
 			using (RegistryKey registryKey2 = registryKey.CreateSubKey(extension))
 			{
 				registryKey2.SetValue(null, progID);
