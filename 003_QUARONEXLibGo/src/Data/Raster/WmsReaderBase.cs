@@ -243,7 +243,8 @@ public class WebTileRasterReaderInfo
         this.FullExtent = fullInfo.Extent;
         this.TileSize = Blocks.GetSize(fullInfo.PixelType);
 
-        int levelCount = RasterInformation.GetMaxPyramidLevel(fullInfo.Width, fullInfo.Height, this.TileSize.X, this.TileSize.Y);
+        // level 0 and the pyramid levels up to the highest one (a raster within one tile has level 0 only)
+        int levelCount = RasterInformation.GetMaxPyramidLevel(fullInfo.Width, fullInfo.Height, this.TileSize.X, this.TileSize.Y) + 1;
         TileCount = new Index2[levelCount];
         this.LevelOffset = 0;
 
