@@ -69,8 +69,8 @@ public abstract class GeometryConverterEntry
                 { SpecialColumn.Geometry_Json, SpecialColumn.Geometry_JsonStr });
         }
 
-        // Offered only for the Point type.
-        if (geometryType == GeometryType.Point)
+        // Offered for points (the query layer form's point type is MultiPoint).
+        if (geometryType == GeometryType.Point || geometryType == GeometryType.MultiPoint)
         {
             yield return new PointCoordinatesConverterEntry();
         }
