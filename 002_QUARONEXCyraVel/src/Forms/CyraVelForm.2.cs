@@ -31,6 +31,7 @@ namespace QUARONEX.CyraVel.Forms
             // also takes a localized caption and an image from the library resources.
             new AddLayersCommand(manager, ResLibViewerStrings.Add_Layer, ResLibViewerImages.AddLayer, true, null, menuItem_AddData_FromFile);
             new AddRasterLayersCommand(manager, null, menuItem_add_raster);
+            new OpenCsvImportCommand(manager, true, null, null);
 
             // The project commands take their menu items as the last argument. The templates
             // command passes null there, so it has no menu item bound from this method.
