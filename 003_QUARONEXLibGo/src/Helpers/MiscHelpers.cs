@@ -269,10 +269,11 @@ namespace QUARONEX.LibGo.Helpers
 
         /// <summary>
         /// A regex matching the whole text against a wildcard pattern ('*' any run, '?' one
-        /// character).
+        /// character, '/' either path separator: FS.GetEntriesEx matches "*/" + pattern against
+        /// full paths, which are Windows paths on Windows).
         /// </summary>
         public static Regex WildCardToRegex(string pattern, RegexOptions options)
-            => new Regex("^" + Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".") + "$", options);
+            => new Regex("^" + Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".").Replace("/", @"[\\/]") + "$", options);
 
         /// <summary>
         /// Splits a command line into arguments as Windows does: blanks separate, double quotes
