@@ -291,7 +291,7 @@ namespace QUARONEX.LibViewer.Helpers
 				XmlHelper.exportValue(exportSettings, XmlDoc, parentNode, "SpatialReference", exportSpatialReference.GetSpatRefWkt());
 			}
 
-			ExportGeometry(exportSettings, XmlDoc, parentNode, exportGeometry, xmlNS);
+			ExportGeometry((ExportImportSettings)exportSettings, XmlDoc, parentNode, exportGeometry, xmlNS);
 		}
 
 		private static void ExportGeometry(ExportImportSettings exportSettings, XmlDocument XmlDoc, XmlNode xmlNode, DGeometry exportGeometry, string xmlNS)
