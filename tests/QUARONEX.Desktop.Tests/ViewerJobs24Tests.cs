@@ -9,6 +9,7 @@ using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
+using QUARONEX.LibGo.WinForms.Forms;
 
 /// <summary>Issue 24: printing and export, settings, profiles in the running viewer.</summary>
 [Collection("Viewer")]
@@ -127,6 +128,218 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         var middle = profile.Points.Single(p => Math.Abs(p.X - 5) < 1e-9);
         Assert.Equal(130, middle.Y, 6);
     }
+
+    /// <summary>
+    /// Job 14, KML export and import: a polygon graphic (a 2 x 1 degree rectangle) and a polyline graphic written by
+    /// the graphic's Export > to KML (its save dialog's OK path: the KmlExport it makes with the chosen file) and the
+    /// file added again as the map's Add Data does: both come back as graphics with the same vertices.
+    /// </summary>
+    [Fact]
+    public void KmlRoundTripKeepsTheGeometries()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "i24-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string kml = Path.Combine(dir, "shapes.kml");
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            var sr = main.SpatialReference ?? SpatRefHelpers.GcsWgs84;
+            var polygon = new PolygonLayer(main, "area", new DMultiPolygon(new Extent(10, 50, 12, 51), sr), main.GraphicsSymbology.PolygonSymbology.Create());
+            var line = new PolylineLayer(main, "track", new DPolyline(new DLine([new DVector2(10, 50), new DVector2(10.5, 50.25), new DVector2(11, 50)], sr)), null!);
+            main.AddGraphicsLayers(polygon, line);
+            var menu = ContextMenu(polygon, main);
+            Assert.Contains(Items(menu).Select(i => i.Text), t => t == ResLibViewerStrings.to_KML);
+
+            var export = new KmlExport("shapes", kml, main, SpatRefHelpers.GcsWgs84, exportApplicationAndVersion: true);
+            foreach (var layer in new GraphicsElementLayer[] { polygon, line })
+                export.docNode.AppendChild(layer.ExportGraphicsToKml(export));
+            export.Save();
+            main.RemoveLayers(polygon, line);
+
+            var group = Assert.IsType<GraphicsGroupLayer>(main.LoadLayers(MapViewerManager.LoadLayerMode.All, kml));
+            var back = group.SubNodes.OfType<GraphicsElementLayer>().ToList();
+            var ring = Assert.IsType<DMultiPolygon>(back.OfType<PolygonLayer>().Single().Geometry).Polygons.Single().ExRing.Points;
+            AssertPoints([new(10, 50), new(10, 51), new(12, 50), new(12, 51)], ring.Take(4).OrderBy(p => p.X).ThenBy(p => p.Y));
+            var path = Assert.IsType<DPolyline>(back.OfType<PolylineLayer>().Single().Geometry).Lines.Single().Points;
+            AssertPoints([new(10, 50), new(10.5, 50.25), new(11, 50)], path);
+        });
+    }
+
+    /// <summary>
+    /// Job 14, export graphics: a 2 x 1 degree polygon graphic's Export > to Shape writes a shapefile that is added to
+    /// the map as a feature layer with the graphic's extent.
+    /// </summary>
+    [Fact]
+    public void GraphicExportedToShapeComesBackAsAFeatureLayer()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "i24-" + Guid.NewGuid().ToString("N"));
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            var polygon = new PolygonLayer(main, "area", new DMultiPolygon(new Extent(10, 50, 12, 51), main.SpatialReference), main.GraphicsSymbology.PolygonSymbology.Create());
+            main.AddGraphicsLayers(polygon);
+            Ui.WhenShown<ExportGraphicsToShapeForm>(form =>
+            {
+                Ui.Find<TextBox>(form, "textBox_directory").Text = dir;
+                using (AnswerMessageBoxes(yes: true))
+                    Ui.Find<Button>(form, "button_start").PerformClick();
+            });
+            Items(ContextMenu(polygon, main)).Single(i => i.Text == ResLibViewerStrings.to_Shape).PerformClick();
+            Ui.Rethrow();
+            main.RemoveLayers(polygon);
+            var layer = main.FeatureLayers.Single(l => l.FeatureTable.CreationInfo?.Key?.Contains(dir, StringComparison.OrdinalIgnoreCase) == true
+                || l.Name.Contains("area"));
+            Assert.Equal(1, layer.FeatureCount);
+            var extent = layer.First().Geometry!.Extent;
+            Assert.Equal((10, 50, 12, 51), (extent.Min.X, extent.Min.Y, extent.Max.X, extent.Max.Y));
+            main.RemoveLayers(layer);
+        });
+        Assert.Single(Directory.GetFiles(dir, "*.shp"));
+    }
+
+    /// <summary>
+    /// Job 14, export feature class (DataExport): a GeoJSON layer of two polygons with a field, its context menu's
+    /// Export Feature Class to a GeoPackage; the file read back holds both features, their values and areas 2 and 6.
+    /// </summary>
+    [Fact]
+    public void FeatureClassExportedToGeoPackageKeepsFeaturesAndValues()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "i24-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string json = WriteParcels(dir), gpkg = Path.Combine(dir, "parcels_out.gpkg");
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            var layer = Assert.IsAssignableFrom<FeatureLayer>(main.LoadLayers(MapViewerManager.LoadLayerMode.All, json));
+            main.AddLayers(layer);
+            Ui.WhenShown<ExportFeatureClassForm>(form =>
+            {
+                Ui.Find<TextBox>(form, "textBox_file").Text = gpkg;
+                Ui.Find<Button>(form, "button_start").PerformClick();
+            });
+            Items(ContextMenu(layer, main)).Single(i => i.Text == ResLibViewerStrings.Export_FeatureClass).PerformClick();
+            Ui.Rethrow();
+            main.RemoveLayers(layer);
+
+            var back = Assert.IsAssignableFrom<FeatureLayer>(main.LoadLayers(MapViewerManager.LoadLayerMode.All, gpkg));
+            var rows = back.OrderBy(r => Convert.ToInt32(r["VAL"])).ToList();
+            Assert.Equal([5, 15], rows.Select(r => Convert.ToInt32(r["VAL"])));
+            Assert.Equal([2.0, 6.0], rows.Select(r => Math.Round(Math.Abs(r.Geometry is DMultiPolygon m ? m.Area : ((DSinglePolygon)r.Geometry!).Area), 6)));
+
+        });
+    }
+
+    /// <summary>
+    /// Job 14, batch print: the layout's Batch Print of the two-parcel layer, printed to one multi-page PDF: the
+    /// count question says 2 pages and the file holds 2 A4 pages (layout rasterized: Wine offers no PDF printer).
+    /// </summary>
+    [Fact]
+    public void BatchPrintWritesOnePdfPagePerFeature()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "i24-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string json = WriteParcels(dir), pdf = Path.Combine(dir, "batch.pdf");
+        var messages = new List<string>();
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            var layer = Assert.IsAssignableFrom<FeatureLayer>(main.LoadLayers(MapViewerManager.LoadLayerMode.All, json));
+            main.AddLayers(layer);
+            var layout = CreateLayout();
+
+            Items(ToolStrips(layout.Form)).Single(i => i.Name == "toolStripButton_BatchPrintFeatureClass").PerformClick();
+            var form = Application.OpenForms.OfType<BatchPrintForm>().Single();
+            // the layer the Select Layer tree dialog hands back
+            typeof(BatchPrintForm).GetField("layer", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(form, layer);
+            Ui.WhenShown<BatchPrintToFileForm>(toFile =>
+            {
+                var format = Ui.Find<ComboBox>(toFile, "comboBox_Format");
+                format.SelectedItem = format.Items.Cast<object>().Single(f => f.ToString() == "PDF");
+                Ui.Find<RadioButton>(toFile, "radioButton_multipage").Checked = true;
+                Ui.Find<TextBox>(toFile, "textBox_output").Text = pdf;
+                Ui.Find<TextBox>(toFile, "textBox_dpi").Text = "50";
+                Ui.Find<Button>(toFile, "button_start").PerformClick();
+            });
+            using (AnswerMessageBoxes(yes: true, messages))
+                Ui.Find<Button>(form, "button_OK").PerformClick();
+            form.Close();
+            Ui.Rethrow();
+            layout.CloseWithoutAsking = true;
+            layout.Form.Close();
+            main.RemoveLayers(layer);
+        });
+
+        Assert.Contains(messages, m => m.StartsWith("2 " + ResLibViewerStrings.Pages_will_be_printed_));
+        using var document = PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
+        Assert.Equal(2, document.PageCount);
+    }
+
+    private LayoutViewerManager CreateLayout()
+    {
+        Ui.WhenShown<SelectPaperSizeForm>(form =>
+        {
+            var size = Ui.Find<ComboBox>(form, "comboBox_Size");
+            size.SelectedItem = size.Items.Cast<NamedPaperSize>().Single(p => p.Name == "A4");
+            // no PDF printer under Wine: the pages are rendered and written by PDFsharp
+            Ui.Find<CheckBox>(form, "checkBox_rasterizeAll").Checked = true;
+            Ui.Find<Button>(form, "button_OK").PerformClick();
+        });
+        viewer.Manager.ArrangeableCommands.Values.OfType<CreatePrintLayoutCommand>().Single().OnClick(null!, EventArgs.Empty);
+        Ui.Rethrow();
+        return Assert.IsType<LayoutViewerManager>(viewer.Manager.GetLayoutManager());
+    }
+
+    /// <summary>Parcels 1 (2 x 1, VAL 5) and 2 (3 x 2, VAL 15) in WGS 84.</summary>
+    private static string WriteParcels(string dir)
+    {
+        string json = Path.Combine(dir, "parcels.geojson");
+        File.WriteAllText(json, """
+            {"type":"FeatureCollection","features":[
+            {"type":"Feature","properties":{"VAL":5},"geometry":{"type":"Polygon","coordinates":[[[10,50],[12,50],[12,51],[10,51],[10,50]]]}},
+            {"type":"Feature","properties":{"VAL":15},"geometry":{"type":"Polygon","coordinates":[[[13,50],[16,50],[16,52],[13,52],[13,50]]]}}]}
+            """);
+        return json;
+    }
+
+    private static ToolStrip ContextMenu(BaseLayer layer, MapViewerManager main)
+    {
+        for (var type = layer.GetType(); type != null; type = type.BaseType)
+            if (type.GetMethod("createContextMenu", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is { } method)
+                return (ToolStrip)method.Invoke(layer, [main.GetActiveOrFirstMapControl()])!;
+        throw new MissingMethodException(layer.GetType().Name, "createContextMenu");
+    }
+
+    /// <summary>Answers the viewer's next message boxes with Yes/OK (or No/Cancel); collects their messages.</summary>
+    private static IDisposable AnswerMessageBoxes(bool yes, List<string>? messages = null)
+    {
+        var timer = new System.Windows.Forms.Timer { Interval = 30 };
+        timer.Tick += (_, _) =>
+        {
+            foreach (var box in Application.OpenForms.OfType<MessageBoxExForm>().Where(f => f.Visible).ToList())
+            {
+                messages?.Add(box.Message);
+                var button = yes ? box.AcceptButton as Button : box.CancelButton as Button;
+                if (button != null) button.PerformClick(); else box.Close();
+            }
+        };
+        timer.Start();
+        return timer;
+    }
+
+    private static void AssertPoints(DVector2[] expected, IEnumerable<DVector2> actual)
+    {
+        var points = actual.ToArray();
+        Assert.Equal(expected.Length, points.Length);
+        for (int i = 0; i < expected.Length; i++)
+        {
+            Assert.Equal(expected[i].X, points[i].X, 6);
+            Assert.Equal(expected[i].Y, points[i].Y, 6);
+        }
+    }
+
+    private static IEnumerable<ToolStripItem> Items(IEnumerable<ToolStrip> strips) => strips.SelectMany(Items);
+
+    private static IEnumerable<ToolStrip> ToolStrips(Control c) => Controls(c).OfType<ToolStrip>();
 
     private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
 
