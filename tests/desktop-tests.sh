@@ -48,6 +48,10 @@ cp "$WINEDLLPATH"/x86_64-windows/*.dll "$WINEPREFIX/drive_c/windows/system32/" 2
 export DOTNET_EnableWriteXorExecute=0
 classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/^public (sealed )?class ([A-Za-z0-9_]+).*/\2/p' | sort -u)
 : >"$out/tests.log"
+# The web modules' stand-in services (stubs/web-services) on 127.0.0.1; the tests take the address from CV_WEB_SERVICES
+python3 stubs/web-services/server.py 0 >"$out/web-services.port" & web_services=$!
+for _ in {1..20}; do [[ -s $out/web-services.port ]] && break; sleep 0.5; done
+export CV_WEB_SERVICES=http://127.0.0.1:$(head -1 "$out/web-services.port")
 for class in $classes; do
   # A class whose process ends without a summary (the CLR error above) runs once more. A process that prints its
   # summary but does not exit (a window of the program left open) is stopped after 5 minutes: its summary counts,
@@ -73,6 +77,7 @@ for class in $classes; do
     failed=$((failed + 1))
   fi
 done
+kill $web_services
 
 # --- Desktop programs -------------------------------------------------------------------------------------------
 # The programs' own start check: each initialises everything without dialogs and exits 0 (-TestConsistencyOnly).

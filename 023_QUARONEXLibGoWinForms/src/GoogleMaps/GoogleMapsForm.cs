@@ -12,6 +12,9 @@ public partial class GoogleMapsForm : Form
     /// <summary>Open the map in the default web browser instead of this form.</summary>
     public static bool useDefaultWebBrowser;
 
+    /// <summary>The Google Maps page: {0} latitude, {1} longitude, {2} altitude in metres.</summary>
+    public static string UrlFormat = "https://www.google.com/maps/@{0},{1},{2:0}m/data=!3m1!1e3";
+
     /// <summary>The open form, reused by the next showWindow.</summary>
     private static GoogleMapsForm? openForm;
 
@@ -26,7 +29,7 @@ public partial class GoogleMapsForm : Form
     /// </summary>
     public static void showWindow(double lon, double lat, double altitude)
     {
-        string url = string.Format(CultureInfo.InvariantCulture, "https://www.google.com/maps/@{0},{1},{2:0}m/data=!3m1!1e3", lat, lon, altitude);
+        string url = string.Format(CultureInfo.InvariantCulture, UrlFormat, lat, lon, altitude);
         if (useDefaultWebBrowser)
         {
             Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });

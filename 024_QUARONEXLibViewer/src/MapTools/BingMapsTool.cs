@@ -21,6 +21,9 @@ namespace QUARONEX.LibViewer.MapTools
 
 		private readonly ShapeElement clickedPointElement;
 
+		/// <summary>The Bing Maps page opened at the clicked point: {0} latitude, {1} longitude, {2} zoom level.</summary>
+		public static string UrlFormat = "http://bing.com/maps/default.aspx?cp={0}~{1}&lvl={2}&style=h";
+
 		public BingMapsTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem)
 			: base(_main, ResLibViewerStrings.Bing_Maps, ResLibViewerImages.bing, arrangeable, _button, _menuItem, true, "BingMaps")
 		{
@@ -94,7 +97,7 @@ namespace QUARONEX.LibViewer.MapTools
 				int zoomlevel = (int)Math.Round(Math.Log(zoomMeters / cellSize, 2));
 				// Invariant culture keeps a dot as the decimal separator; cp expects latitude
 				// first, so Y comes before X.
-				Process.Start(new ProcessStartInfo(new Uri(string.Format(CultureInfo.InvariantCulture, "http://bing.com/maps/default.aspx?cp={0}~{1}&lvl={2}&style=h", pt.Y, pt.X, zoomlevel)).ToString()) { UseShellExecute = true });
+				Process.Start(new ProcessStartInfo(new Uri(string.Format(CultureInfo.InvariantCulture, UrlFormat, pt.Y, pt.X, zoomlevel)).ToString()) { UseShellExecute = true });
 			}
 			else if (e.Button == MouseButtons.Right)
 			{
