@@ -214,7 +214,8 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
     private DGeometry readGeometry(OSGeo.OGR.Feature feature)
     {
         var geometry = GDALGeometryConverter.FromGDAL(feature.GetGeometryRef(), featClass.SrcSpatRef, OrganizePolygonMode.Skip);
-        return geometry?.CreateTransformed(featClass.TransToDest);
+        // a row holds its table's kind of geometry (an OGR polygon of a polygon layer as the DMultiPolygon its readers take)
+        return DGeometry.ToGeometryType(featClass.ShapeType, geometry?.CreateTransformed(featClass.TransToDest), true, false);
     }
 
     private static object readValue(OSGeo.OGR.Feature feature, GDALColumnMapping mapping)
