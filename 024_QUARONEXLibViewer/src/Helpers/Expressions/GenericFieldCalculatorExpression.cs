@@ -48,6 +48,14 @@ namespace QUARONEX.LibViewer.Helpers.Expressions
             this.referencedValues = referencedValues;
         }
 
+        /// <summary>
+        /// True for a missing field value: null, DBNull or an empty string. The generated expression
+        /// code tests a field's value with it before converting it (IsNullOrEmpty([Name]) in an
+        /// expression reads the unconverted value).
+        /// </summary>
+        public static bool IsNullOrEmpty(object value)
+            => value == null || value is DBNull || value is string { Length: 0 };
+
         public StatisticCalculator GetStatistics(string field)
         {
             // Goes through the layer's shared manager, so all expressions on a layer share one
