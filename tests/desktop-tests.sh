@@ -49,6 +49,7 @@ export DOTNET_EnableWriteXorExecute=0
 classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/^public (sealed )?class ([A-Za-z0-9_]+).*/\2/p' | sort -u)
 : >"$out/tests.log"
 # The web modules' stand-in services (stubs/web-services) on 127.0.0.1; the tests take the address from CV_WEB_SERVICES
+: >"$out/web-services.port"
 python3 stubs/web-services/server.py 0 >"$out/web-services.port" & web_services=$!
 for _ in {1..20}; do [[ -s $out/web-services.port ]] && break; sleep 0.5; done
 export CV_WEB_SERVICES=http://127.0.0.1:$(head -1 "$out/web-services.port")

@@ -71,8 +71,9 @@ public class ViewerJobs26OtherTests(ViewerFixture viewer)
         });
     }
 
-    /// <summary>CyravelMobile (File > Add CyraVel Mobile data, after the folder is chosen): the folder's layer file
-    /// comes in as a group with the parcels, its photo description as a multimedia layer at 11° E 48° N.</summary>
+    /// <summary>CyravelMobile (Add Data > CyraVel Mobile data, a menu that Express leaves out of its File menu; the form
+    /// as the menu item opens it once the folder is chosen): the folder's layer file comes in as a group with the
+    /// parcels, its photo description as a multimedia layer at 11° E 48° N.</summary>
     [Fact]
     public void CyravelMobileDataIsAdded()
     {

@@ -57,7 +57,8 @@ public class ViewerJobs26WebTests(ViewerFixture viewer)
         });
     }
 
-    /// <summary>ReverseGeocoding (File > Add data > GeoNames data): the places within 50 km of 11.45° E 48.75° N are
+    /// <summary>ReverseGeocoding (Add Data > GeoNames data, the menu item's click: Express leaves the Add Data menu out
+    /// of its File menu): the places within 50 km of 11.45° E 48.75° N are
     /// Ingolstadt (2.6 km) and Freising (44 km), not Munich (68 km).</summary>
     [Fact]
     public void PlacesNearAPoint()
