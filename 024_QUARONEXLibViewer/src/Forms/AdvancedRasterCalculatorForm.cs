@@ -36,6 +36,21 @@ namespace QUARONEX.LibViewer.Forms
 			comboBox_PixelType.DisplayMember = "Name";
 			comboBox_PixelType.ValueMember = "Value";
 			comboBox_PixelType.DataSource = QUARONEX.LibGo.PropertyBag.Localization.LocalizedEnums.Default.GetEnumLocalization<RasterPixelType>().GetSomeLocVals(DataRaster.SupportedPixelTypes);
+			extentControl1.Initialize(main);
+			extentControl1.ExtentChanged += ExtentControl1_ExtentChanged;
+			// The output fragment (named: output, one expression for all bands: output[band]) heads the list;
+			// setExpressionTabs switches it between the two.
+			var nl = Environment.NewLine;
+			groups = new Dictionary<string, ListViewGroup>(StringComparer.InvariantCultureIgnoreCase);
+			outputFunctionInfoNamed = new CodeFragment("Output", "output = expression;", nl + "output = ;" + nl, "output_expression", nl.Length + 9);
+			outputFunctionInfoUnnamed = new CodeFragment("Output", "output[band] = expression;", nl + "output[] = ;" + nl, "output_expression", nl.Length + 7);
+			outputItem = createCodeFragmentListViewItem(outputFunctionInfoNamed);
+			var fragments = new CodeFragments();
+			fragments.AddCommonFragments();
+			fragments.AddFieldsOfType(typeof(RasterCalculatorFunction), System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy);
+			fragments.AddMethodsOfType(typeof(RasterCalculatorFunction), System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy);
+			foreach (var fragment in fragments)
+				createCodeFragmentListViewItem(fragment);
 			QUARONEX.LibGo.WinForms.Helpers.HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
 		}
 		private int paramIndex = -1;

@@ -721,7 +721,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                                 if (!rpixels.IsValidValueUnsafe(xIndex - 1, yIndex, out h21))
                                     h21 = h22;
                             }
-                            else if (rpixels.TryGetValidDoubleUnsafe(xIndex - 1, yIndex, out h21))
+                            else if (rpixels.TryGetValidDouble(xIndex - 1, yIndex, out h21))
                             { }
                             else
                             {
@@ -733,7 +733,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                                 if (!rpixels.IsValidValueUnsafe(xIndex + 1, yIndex, out h23))
                                     h23 = h22;
                             }
-                            else if (rpixels.TryGetValidDoubleUnsafe(xIndex + 1, yIndex, out h23))
+                            else if (rpixels.TryGetValidDouble(xIndex + 1, yIndex, out h23))
                             { }
                             else
                             {
@@ -781,7 +781,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                                 h33 = h23;
                             }
 
-                            // the following might happen on block borders (only caused by save rpixels.TryGetValidDoubleUnsafe) - don't handle it great.
+                            // the following might happen on block borders (only caused by save rpixels.TryGetValidDouble) - don't handle it great.
                             if (h12 == noDataVal) h12 = h22;
                             if (h21 == noDataVal) h21 = h22;
                             if (h23 == noDataVal) h23 = h22;
@@ -803,6 +803,11 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                                 // normalising it; Rn appears as a factor in the reflection, and
                                 // the length term divides it out again.
                                 var LSn = RX * L.X + RY * L.Y + NZ * L.Z;
+
+                                // The grey shade the highlight below starts from (read back as val): diffuse
+                                // light, 255 times the cosine between normal and light, 0 facing away.
+                                if (ramp == null && colorChannelCnt == 1)
+                                    ldres.GetByteRef(0, xIndex, yIndex) = (byte)Math.Max(0, 255 * LSn / Math.Sqrt(Rn));
 
                                 // LVec = 2 * D( nVec D lVec) - lVec;
                                 var LVec = new DVector3(2 * RX * LSn - L.X * Rn,
