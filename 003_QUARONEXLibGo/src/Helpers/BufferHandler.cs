@@ -5,14 +5,14 @@ namespace QUARONEX.LibGo.Helpers;
 public static class BufferHandler
 {
     /// <summary>
-    /// A buffer for short use, rented from the shared memory pool and returned on Dispose.
+    /// A buffer for short use, rented from the shared memory pool and returned on Dispose; length items in use
+    /// (the RaLe reader reads its fixed-size WKT field into GetSpan()).
     /// </summary>
-    public static BufferHandler<T> CreateTemp<T>(int initialCapacity = 0)
+    public static BufferHandler<T> CreateTemp<T>(int length = 0)
     {
         var handler = new BufferHandler<T>(PooledBufferAllocator<T>.Instance);
-        if (initialCapacity > 0)
-            handler.SetLength(initialCapacity, false, out _);
-        handler.Reset();
+        if (length > 0)
+            handler.SetLength(length, false, out _);
         return handler;
     }
 
