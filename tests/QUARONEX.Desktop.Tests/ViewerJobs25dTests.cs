@@ -98,7 +98,7 @@ public class ViewerJobs25dTests(ViewerFixture viewer)
         viewer.Run(() =>
         {
             Show(viewer);
-            var points = AddPoints(viewer, Path.Combine(dir, "pts.geojson"),
+            var points = AddPoints(viewer, Path.Combine(dir, "pts.geojson"), false,
                 (0, 500000, 5000000), (40, 500040, 5000000), (0, 500000, 5000040), (40, 500040, 5000040), (20, 500020, 5000020), (10, 500010, 5000030));
             var form = Open<InterpolateRasterForm, InterpolateRasterCommand>(viewer);
             PickInDialog(points);
