@@ -123,6 +123,34 @@ namespace QUARONEX.LibViewer.MapTools
             }
         }
 
+        /// <summary>
+        /// While the left button is held, the radii follow the (snapped) mouse from the pressed centre; forceCircle
+        /// takes the larger for both. The radii are shown beside the ellipse when measurements are shown.
+        /// </summary>
+        public override void OnMouseMove(MapControl mapControl, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left || this.ellipseElement.Center == null)
+                return;
+            var pos = mapControl.MapInfo.PixelToMap(e.X, e.Y);
+            if (this.Snapping && SnapPosition(this.main.GetActiveOrFirstLinkedMapControl(), pos, this.allowVertexSnap, this.allowEdgeSnap, this.allowHelpLineSnap, this.allowHelpLineSnap, true, this.snapElementsHelper, out DVector2 snapPoint))
+                pos = snapPoint;
+            var center = this.ellipseElement.Center.Vec2;
+            double radiusX = Math.Abs(pos.X - center.X), radiusY = Math.Abs(pos.Y - center.Y);
+            if (this.forceCircle)
+                radiusX = radiusY = Math.Max(radiusX, radiusY);
+            this.ellipseElement.RadiusX = radiusX;
+            this.ellipseElement.RadiusY = radiusY;
+            if (this.overrideShowMeasurement == true || (this.overrideShowMeasurement == null && main.FeatureEditingSettings.ShowMeasurement))
+            {
+                var unit = main.FeatureEditingSettings.LengthUnit;
+                this.labelElementRadiusX.Text = QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GetMetricLengthString(new DPolyline(new DLine(new List<DVector3> { new(center, 0), new(center.X + radiusX, center.Y, 0) }, main.SpatialReference, false)), unit);
+                this.labelElementRadiusX.point = new DPoint(new DVector2(center.X + radiusX, center.Y), main.SpatialReference);
+                this.labelElementRadiusY.Text = QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GetMetricLengthString(new DPolyline(new DLine(new List<DVector3> { new(center, 0), new(center.X, center.Y + radiusY, 0) }, main.SpatialReference, false)), unit);
+                this.labelElementRadiusY.point = new DPoint(new DVector2(center.X, center.Y + radiusY), main.SpatialReference);
+            }
+            this.main.RefreshMaps(MapRefresh.Graphics);
+        }
+
         public override void OnMouseUp(MapControl mapControl, MouseEventArgs e)
         {
             base.OnMouseUp(mapControl, e);

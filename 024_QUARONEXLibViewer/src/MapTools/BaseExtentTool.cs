@@ -125,6 +125,32 @@ namespace QUARONEX.LibViewer.MapTools
         }
 
         /// <summary>
+        /// While the button is held, the rectangle follows the (snapped) mouse from the pressed corner; useSquare makes
+        /// it a square. The area is shown beside it when measurements are shown.
+        /// </summary>
+        public override void OnMouseMove(MapControl mapControl, MouseEventArgs e)
+        {
+            if (!this.active)
+                return;
+            this.dragging = true;
+            this.tmp = mapControl.MapInfo.PixelToMap(e.X, e.Y);
+            if (this.Snapping && SnapPosition(mapControl, this.tmp, this.allowVertexSnap, this.allowEdgeSnap, this.allowHelpLineSnap, this.allowHelpLineSnap, true, this.snapElementsHelper, out DVector2 snapPoint))
+                this.tmp = snapPoint;
+            if (this.useSquare)
+            {
+                double side = Math.Max(Math.Abs(this.tmp.X - this.start.X), Math.Abs(this.tmp.Y - this.start.Y));
+                this.tmp = new DVector2(this.start.X + Math.CopySign(side, this.tmp.X - this.start.X), this.start.Y + Math.CopySign(side, this.tmp.Y - this.start.Y));
+            }
+            this.rectangleElement.geometry = new DEnvelope(new Extent(new[] { this.start, this.tmp }), main.SpatialReference);
+            if (this.overrideShowMeasurement == true || (this.overrideShowMeasurement == null && main.FeatureEditingSettings.ShowMeasurement))
+            {
+                this.labelElement.Text = QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GetMetricAreaString(this.rectangleElement.geometry, main.FeatureEditingSettings.AreaUnit);
+                this.labelElement.point = new DPoint(this.tmp, main.SpatialReference);
+            }
+            this.main.RefreshMaps(MapRefresh.Graphics);
+        }
+
+        /// <summary>
         /// Holding Alt asks for a square; subclasses may override this.
         /// </summary>
         protected virtual bool useSquare => CurrentKeyState.IsAltPressed();
