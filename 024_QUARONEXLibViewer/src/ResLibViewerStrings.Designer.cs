@@ -253,6 +253,7 @@ public class ResLibViewerStrings
 	public static string Select_Layer => ResourceManager.GetString("Select_Layer", resourceCulture);
 	public static string Select_Reference_Layer => ResourceManager.GetString("Select_Reference_Layer", resourceCulture);
 	public static string Select_by_Attribute___ => ResourceManager.GetString("Select_by_Attribute___", resourceCulture);
+	public static string Select_duplicate_features => ResourceManager.GetString("Select_duplicate_features", resourceCulture);
 	public static string Select_by_Location___ => ResourceManager.GetString("Select_by_Location___", resourceCulture);
 	public static string Select_target_Layers => ResourceManager.GetString("Select_target_Layers", resourceCulture);
 	public static string Select_with_Expression => ResourceManager.GetString("Select_with_Expression", resourceCulture);

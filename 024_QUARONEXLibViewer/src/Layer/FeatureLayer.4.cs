@@ -35,6 +35,7 @@ namespace QUARONEX.LibViewer.Layer
          if (selectionItem != null)
          {
             selectionItem.DropDownItems.Add(ResLibViewerStrings.Select_by_Attribute___ + "...", null, OnSelectByAttribute);
+            selectionItem.DropDownItems.Add(ResLibViewerStrings.Select_duplicate_features + "...", null, (_, _) => ShowSelectDuplicatesForm());
 
             // Selecting by location needs a geometry, so layers with an unknown shape type do not
             // get this entry.
