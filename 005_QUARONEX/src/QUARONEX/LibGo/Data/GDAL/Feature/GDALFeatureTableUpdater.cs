@@ -214,6 +214,10 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
     private DGeometry readGeometry(OSGeo.OGR.Feature feature)
     {
         var geometry = GDALGeometryConverter.FromGDAL(feature.GetGeometryRef(), featClass.SrcSpatRef, OrganizePolygonMode.Skip);
+        // OGR gives a polygon or line of a multi layer as a single part; the feature table holds its shape type's
+        // collection (DMultiPolygon, DPolyline), which the editing tools cast to
+        if (featClass.ShapeType == GeometryType.MultiPolygon || featClass.ShapeType == GeometryType.Polyline)
+            geometry = DGeometry.GetComponents(featClass.ShapeType, geometry);
         return geometry?.CreateTransformed(featClass.TransToDest);
     }
 
