@@ -81,6 +81,8 @@ public class CyraVelManager : GuiMapViewerManager
         // Saved placement is loaded before the first map viewer is added, so the form has its
         // stored size and position before it is shown.
         LoadFormConfigSettings();
+        // the user's settings and key shortcuts SaveSettings wrote when the program last closed
+        LoadSettings();
 
         AddNewMapViewer();
     }

@@ -10,6 +10,7 @@ using QUARONEX.LibGo.Collections;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.UndoRedo;
 using QUARONEX.LibGo.WinForms;
@@ -611,10 +612,41 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
             XmlNode root = XmlHelper.createNode(doc, doc, "Settings");
             this.CurrentSettingsGroup.SaveUserSettingsToNode(exportSettings, doc, root);
             doc.Save(Path.Combine(this.AppConfig.GetProductSpecificUserFolderPath(true, out _), "Settings.xml"));
+            this.KeyShortCutManager.SaveKeyShortCutsToFile(Path.Combine(this.AppConfig.GetProductSpecificUserFolderPath(true, out _), "KeyShortCuts.xml"));
         }
         catch (Exception ex)
         {
             GlobalLog.LogError(ex, "Could not save Settings.xml");
+        }
+    }
+
+    /// <summary>
+    /// Reads back what SaveSettings wrote: the user's settings and the key shortcuts, which are applied to the
+    /// commands already made. A missing file leaves the defaults; errors are logged.
+    /// </summary>
+    public void LoadSettings()
+    {
+        var folder = this.AppConfig.GetProductSpecificUserFolderPath(false, out _);
+        var errorLogger = new ImportErrorLogger();
+        try
+        {
+            var file = Path.Combine(folder, "Settings.xml");
+            if (File.Exists(file))
+                this.CurrentSettingsGroup.LoadSettingsFromNode(new ExportImportSettings(this.AppConfig.UserFolderPath), XmlHelper.LoadFromFile(file).SelectSingleNode("Settings"), errorLogger, false, LoadPropFlag.None);
+            var shortCuts = Path.Combine(folder, "KeyShortCuts.xml");
+            if (File.Exists(shortCuts))
+            {
+                this.KeyShortCutManager.LoadFromFile(shortCuts);
+                this.SetKeyControlKeys();
+            }
+        }
+        catch (Exception ex)
+        {
+            errorLogger.LogException(ex);
+        }
+        finally
+        {
+            errorLogger.GlobalLogErrorIfAny();
         }
     }
 

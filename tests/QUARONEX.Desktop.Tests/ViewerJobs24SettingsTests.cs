@@ -146,6 +146,43 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>
+    /// Key shortcuts and user settings: Zoom to Full Extent given Ctrl+F9 (as the shortcut settings apply it) and the
+    /// GPS baud rate set to 19200 are written when the program closes (SaveSettings) and read back at its next start
+    /// (LoadSettings, after both were put back to their defaults).
+    /// </summary>
+    [Fact]
+    public void KeyShortcutsAndUserSettingsComeBackAtTheNextStart()
+    {
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            var command = m.ArrangeableCommands.Values.OfType<ZoomToFullExtentCommand>().First();
+            int baudRate = m.GpsSettings.BaudRate;
+            try
+            {
+                command.Key1 = Keys.Control | Keys.F9;
+                m.OnShortCutsChanged();
+                m.GpsSettings.BaudRate = 19200;
+                m.SaveSettings();
+
+                command.Key1 = command.DefaultKey1;
+                m.KeyShortCutManager.RemoveKeyShortCut(command.GetTypeString());
+                m.GpsSettings.BaudRate = 4800;
+                m.LoadSettings();
+                Assert.Equal(Keys.Control | Keys.F9, command.Key1);
+                Assert.Equal(19200, m.GpsSettings.BaudRate);
+            }
+            finally
+            {
+                command.Key1 = command.DefaultKey1;
+                m.OnShortCutsChanged();
+                m.GpsSettings.BaudRate = baudRate;
+                m.SaveSettings();
+            }
+        });
+    }
+
     private void NewProject()
     {
         viewer.Viewer.CloseWithoutAsking = true;
