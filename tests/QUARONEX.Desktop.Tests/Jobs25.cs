@@ -35,12 +35,13 @@ internal static class Jobs25
         return layers;
     }
 
-    /// <summary>A 5 x 5 float raster of 10 m cells from (1000, 2000) (or x0), no-data -9999, without a spatial
-    /// reference; value(band, x, y).</summary>
-    public static string WriteRaster(string path, Func<int, int, int, double> value, int bands = 1, double x0 = 1000)
+    /// <summary>A 5 x 5 float raster of 10 m cells from (1000, 2000) (or x0, y0), no-data -9999, without a spatial
+    /// reference unless given; value(band, x, y).</summary>
+    public static string WriteRaster(string path, Func<int, int, int, double> value, int bands = 1, double x0 = 1000, double y0 = 2000,
+        QUARONEX.LibGo.CoordinateSystems.ISpatRef? spatRef = null)
     {
         using var raster = RasterCreator.CreateRaster(path,
-            new RasterInformation(5, 5, RasterPixelType.PT_FLOAT, -9999, bands, new DVector2(x0, 2000), new DVector2(10, 10), null));
+            new RasterInformation(5, 5, RasterPixelType.PT_FLOAT, -9999, bands, new DVector2(x0, y0), new DVector2(10, 10), spatRef));
         using var pixels = raster.GetPixels();
         for (int b = 0; b < bands; b++)
             for (int y = 0; y < 5; y++)
@@ -62,12 +63,13 @@ internal static class Jobs25
         return AddGeoJson(viewer, path, features.ToArray());
     }
 
-    /// <summary>Points (x, y) with the number field VAL in EPSG:32632, added to the viewer.</summary>
-    public static FeatureLayer AddPoints(ViewerFixture viewer, string path, params (double Val, double X, double Y)[] points)
+    /// <summary>Points (x, y) with the number field VAL in EPSG:32632 (multi-points if multi), added to the viewer.</summary>
+    public static FeatureLayer AddPoints(ViewerFixture viewer, string path, bool multi, params (double Val, double X, double Y)[] points)
     {
         string X(double v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         return AddGeoJson(viewer, path, points.Select(p =>
-            "{\"type\":\"Feature\",\"properties\":{\"VAL\":" + X(p.Val) + "},\"geometry\":{\"type\":\"Point\",\"coordinates\":[" + X(p.X) + "," + X(p.Y) + "]}}").ToArray());
+            "{\"type\":\"Feature\",\"properties\":{\"VAL\":" + X(p.Val) + "},\"geometry\":{\"type\":\"" + (multi ? "MultiPoint" : "Point")
+            + "\",\"coordinates\":" + (multi ? "[[" : "[") + X(p.X) + "," + X(p.Y) + (multi ? "]]" : "]") + "}}").ToArray());
     }
 
     private static FeatureLayer AddGeoJson(ViewerFixture viewer, string path, string[] features)
