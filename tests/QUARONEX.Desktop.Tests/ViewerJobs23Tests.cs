@@ -9,6 +9,8 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
+using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibViewer.GraphicElements;
 
 /// <summary>
 /// Viewer jobs 10 to 13 (issue 23) in the running CyraVel: a layer of a SQLite file that the test makes (three
@@ -112,16 +114,109 @@ public class ViewerJobs23Tests(ViewerFixture viewer)
         });
     }
 
-    private FeatureLayer LoadParcels(string file)
+    /// <summary>
+    /// Job 10 on four parcels (parcel 4, "d", repeats parcel 1's VAL 5): Select with Expression
+    /// "[VAL] &gt; 10 &amp;&amp; [NAME] != "c"" selects b; Select duplicate features on VAL selects a and d. Then the attribute
+    /// table's Add Field makes the Double field V2, the Field calculator copies VAL into it, and the saved file reads
+    /// back 5, 15, 25, 5.
+    /// </summary>
+    [Fact]
+    public void SelectionByExpressionAndDuplicatesAndAddField()
+    {
+        string file = MakeParcels("INSERT INTO parcels VALUES (4, 'd', 5, 'POLYGON ((70 0, 71 0, 71 1, 70 1, 70 0))');");
+        viewer.Run(() =>
+        {
+            var answered = new List<string>();
+            using var answering = AnswerMessageBoxes(answered);
+            NewProject();
+            var layer = LoadParcels(file, 4);
+            string[] Selected() => layer.SelectedFeatures.Select(f => (string)f["NAME"]).Order().ToArray();
+
+            layer.ShowSelectByExpressionForm();
+            var expression = Application.OpenForms.OfType<SelectByExpressionForm>().Single(f => !f.IsDisposed);
+            Ui.Find<TextBox>(expression, "textBox_query").Text = "[VAL] > 10 && [NAME] != \"c\"";
+            Ui.Find<Button>(expression, "button_ok").PerformClick();
+            expression.Close();
+            Assert.Equal(["b"], Selected());
+
+            layer.ClearFeatureSelection();
+            layer.ShowSelectDuplicatesForm();
+            var duplicates = Application.OpenForms.OfType<SelectDuplicateFeaturesForm>().Single(f => !f.IsDisposed);
+            var columns = Ui.Find<CheckedListBox>(duplicates, "clbColumns");
+            columns.SetItemChecked(columns.Items.Cast<System.Data.DataColumn>().ToList().FindIndex(c => c.ColumnName == "VAL"), true);
+            Ui.Find<Button>(duplicates, "button_ok").PerformClick();
+            duplicates.Close();
+            Assert.Equal(["a", "d"], Selected());
+
+            layer.ClearFeatureSelection();
+            layer.ShowAttributeTable();
+            var menu = Ui.Find<DataGridView>(FindControl<FeatureAttributeTableForm>(), "dataGridView1").ContextMenuStrip!;
+            Ui.WhenShown<AddFieldForm>(form =>
+            {
+                Ui.Find<TextBox>(form, "textBox_name").Text = "V2";
+                Ui.Find<ComboBox>(form, "comboBox_type").SelectedValue = FeatureFieldType.Double;
+                Ui.Find<Button>(form, "button_ok").PerformClick();
+            });
+            menu.Items["toolStripMenuItem_addField"]!.PerformClick();
+            Ui.Rethrow();
+            Assert.NotNull(layer.FeatureTable.FindColumn("V2"));
+            Ui.WhenShown<FieldCalculatorForm>(form =>
+            {
+                var field = Ui.Find<ComboBox>(form, "comboBox_field");
+                field.SelectedItem = field.Items.Cast<System.Data.DataColumn>().Single(c => c.ColumnName == "V2");
+                Ui.Find<ComboBox>(form, "comboBox_Operation").SelectedItem = ResLibViewerStrings.Copy_From;
+                Ui.Find<ComboBox>(form, "comboBox_OtherField").Text = "VAL";
+                Ui.Find<Button>(form, "button_ok").PerformClick();
+                form.Close();
+            });
+            menu.Items["toolStripMenuItem_fieldCalculator"]!.PerformClick();
+            Ui.Rethrow();
+            SaveFeatureEditingCommand.SaveEditing(layer);
+            FindControl<FeatureAttributeTableForm>().FindForm()!.Close();
+        });
+        Assert.Equal([5.0, 15.0, 25.0, 5.0], ReadValues(file, "V2"));
+    }
+
+    /// <summary>
+    /// Job 11: the angle tool, as its label on the map shows, gives the sketch (0 10, 0 0, 10 10) 45.0°.
+    /// </summary>
+    [Fact]
+    public void AngleToolMeasuresTheSketchedAngle()
+    {
+        string file = MakeParcels();
+        viewer.Run(() =>
+        {
+            NewProject();
+            LoadParcels(file);
+            var map = viewer.Viewer.GetActiveOrFirstLinkedMapControl()!;
+            viewer.Viewer.SetMapExtent(new Extent(-100, -100, 100, 100), map);
+
+            var angle = viewer.Viewer.ArrangeableCommands.Values.OfType<MeasureAngleTool>().First();
+            angle.OnClick(null, EventArgs.Empty);
+            foreach (var (x, y) in new[] { (0, 10), (0, 0), (10, 10) })
+                angle.AddPoint(map.MapInfo, new DVector3(x, y, 0), SketchSource.Viewer2D);
+            Assert.Contains(viewer.Viewer.GraphicElements.OfType<LabelElement>(), l => l.Text == 45.0.ToString("0.0") + "°");
+            angle.FinishSketch();
+        });
+    }
+
+    private void NewProject()
+    {
+        viewer.Viewer.CloseWithoutAsking = true;
+        try { viewer.Viewer.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
+        finally { viewer.Viewer.CloseWithoutAsking = false; }
+    }
+
+    private FeatureLayer LoadParcels(string file, int count = 3)
     {
         var layer = Assert.IsAssignableFrom<FeatureLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, file));
         viewer.Viewer.AddLayers(layer);
-        Assert.Equal(3, layer.FeatureTable.Rows.Count);
+        Assert.Equal(count, layer.FeatureTable.Rows.Count);
         return layer;
     }
 
     /// <summary>Parcels 1 (10 x 20 m), 2 (30 x 40 m) and 3 (3 x 4 m) with VAL 5, 15, 25.</summary>
-    private static string MakeParcels()
+    private static string MakeParcels(string moreRows = "")
     {
         string dir = Path.Combine(Path.GetTempPath(), "ViewerJobs23", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -133,17 +228,17 @@ public class ViewerJobs23Tests(ViewerFixture viewer)
             "CREATE TABLE parcels (id INTEGER PRIMARY KEY, NAME TEXT, VAL REAL, GEO_WKT TEXT);" +
             "INSERT INTO parcels VALUES (1, 'a', 5, 'POLYGON ((0 0, 10 0, 10 20, 0 20, 0 0))');" +
             "INSERT INTO parcels VALUES (2, 'b', 15, 'POLYGON ((20 0, 50 0, 50 40, 20 40, 20 0))');" +
-            "INSERT INTO parcels VALUES (3, 'c', 25, 'POLYGON ((60 0, 63 0, 63 4, 60 4, 60 0))');";
+            "INSERT INTO parcels VALUES (3, 'c', 25, 'POLYGON ((60 0, 63 0, 63 4, 60 4, 60 0))');" + moreRows;
         command.ExecuteNonQuery();
         return file;
     }
 
-    private static double[] ReadValues(string file)
+    private static double[] ReadValues(string file, string field = "VAL")
     {
         using var connection = new SQLiteConnection("Data Source=" + file);
         connection.Open();
         using var command = connection.CreateCommand();
-        command.CommandText = "SELECT VAL FROM parcels ORDER BY id";
+        command.CommandText = "SELECT " + field + " FROM parcels ORDER BY id";
         using var reader = command.ExecuteReader();
         var values = new List<double>();
         while (reader.Read())

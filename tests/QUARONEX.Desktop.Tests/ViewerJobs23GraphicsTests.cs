@@ -1,0 +1,100 @@
+using System.Windows.Forms;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibGo.WinForms.Forms;
+using QUARONEX.LibViewer;
+using QUARONEX.LibViewer.Forms;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.MapCommands;
+using QUARONEX.LibViewer.MapTools;
+
+/// <summary>
+/// Viewer job 12 (issue 23) and the BasicGraphicsEditTools module of issue 26 in the running CyraVel: the graphics
+/// tools draw on a project whose map is in WGS 84 (a GeoJSON layer the test makes), as the user clicks and drags on
+/// the map: point, line, polygon, view point, flight line, text, rectangle and ellipse layers with the sketched
+/// geometry. (Saving a project holding such graphics does not finish under Wine yet: not tested here.)
+/// </summary>
+[Collection("Viewer")]
+public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
+{
+    private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
+
+    private MapControl Map() => viewer.Viewer.MapControls.OfType<MapControl>().First();
+
+    [Fact]
+    public void GraphicsToolsDrawTheirLayers()
+    {
+        var folder = Directory.CreateTempSubdirectory("cv23g");
+        var json = Path.Combine(folder.FullName, "pts.geojson");
+        File.WriteAllText(json, """
+            {"type":"FeatureCollection","features":[
+            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
+            """);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject();
+            m.OtherSettings.PromptGraphicsLayerName = false;
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+
+            Sketch<GraphicsPointTool>((10.01, 50.01));
+            Sketch<GraphicsLineTool>((10.0, 50.0), (10.03, 50.04));
+            Sketch<GraphicsPolygonTool>((10.0, 50.0), (10.02, 50.0), (10.02, 50.01), (10.0, 50.01));
+            Sketch<GraphicsViewPointTool>((10.05, 50.05));
+            Sketch<GraphicsFlightLineTool>((10.0, 50.06), (10.04, 50.06));
+            Ui.WhenShown<GetStringForm>(form =>
+            {
+                Ui.Find<TextBox>(form, "textBoxString").Text = "Hello";
+                Ui.Find<Button>(form, "btnOK").PerformClick();
+            });
+            Sketch<GraphicsLabelTool>((10.06, 50.0));
+            Ui.Rethrow();
+
+            Drag(Command<GraphicsRectangleTool>(), (20, 20), (60, 50));
+            Drag(Command<GraphicsEllipseTool>(), (100, 100), (130, 120));
+            var drawn = Graphics();
+            Assert.Equal(["EllipseLayer", "FlightLineLayer", "PointLayer", "PolygonLayer", "PolylineLayer", "RectangleLayer", "TextLayer",
+                "ViewPointLayer"], drawn.Select(l => l.GetType().Name).Order());
+            Assert.Equal("Hello", drawn.OfType<TextLayer>().Single().Name);
+            Assert.Equal(0.05, ((DPolyline)drawn.OfType<PolylineLayer>().Single().Geometry).TotalLength, 1e-9);
+            Assert.Equal(0.02 * 0.01, drawn.OfType<PolygonLayer>().Single().Geometry.Area(), 1e-12);
+            Assert.Equal(new DVector2(10.01, 50.01), ((DPoint)drawn.Single(l => l.GetType() == typeof(PointLayer)).Geometry).Vec2);
+            // the dragged rectangle spans the pixels 20..60 x 20..50 of the map
+            var rectangle = drawn.Single(l => l.GetType() == typeof(RectangleLayer)).Geometry.Extent;
+            var mapInfo = Map().MapInfo;
+            Assert.Equal(mapInfo.PixelToMap(20, 20).X, rectangle.xmin, 1e-9);
+            Assert.Equal(mapInfo.PixelToMap(60, 50).X, rectangle.xmax, 1e-9);
+        });
+    }
+
+    private List<GraphicsElementLayer> Graphics() => viewer.Viewer.AllLayers.OfType<GraphicsElementLayer>().ToList();
+
+    private void NewProject()
+    {
+        viewer.Viewer.CloseWithoutAsking = true;
+        try { Command<NewProjectCommand>().OnClick(null, EventArgs.Empty); }
+        finally { viewer.Viewer.CloseWithoutAsking = false; }
+    }
+
+    /// <summary>Clicks the tool's button and the points on the map, then finishes the sketch (a point tool takes the click).</summary>
+    private void Sketch<T>(params (double X, double Y)[] points) where T : BaseSketchTool
+    {
+        var tool = Command<T>();
+        tool.OnClick(null, EventArgs.Empty);
+        foreach (var (x, y) in points)
+            tool.AddPoint(Map().MapInfo, new DVector3(x, y, 0), SketchSource.Viewer2D);
+        if (points.Length > 1)
+            tool.FinishSketch();
+    }
+
+    /// <summary>Clicks the tool's button and drags on the map with the left button from one pixel to another.</summary>
+    private void Drag(BaseTool tool, (int X, int Y) from, (int X, int Y) to)
+    {
+        tool.OnClick(null, EventArgs.Empty);
+        tool.OnMouseDown(Map(), new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
+        tool.OnMouseMove(Map(), new MouseEventArgs(MouseButtons.Left, 0, (from.X + to.X) / 2, (from.Y + to.Y) / 2, 0));
+        tool.OnMouseMove(Map(), new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
+        tool.OnMouseUp(Map(), new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
+    }
+}
