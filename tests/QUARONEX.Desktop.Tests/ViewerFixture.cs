@@ -222,11 +222,21 @@ public sealed class ViewerFixture : IDisposable
             System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(failure);
     }
 
-    /// <summary>Closes the main window as the user would (the form disposes the manager) and ends the UI thread.</summary>
+    /// <summary>
+    /// Closes the main window as the user would (the form disposes the manager) and ends the UI thread. The tests'
+    /// project and their unsaved edits are dropped without the Save Project and Save Edits questions, which no one
+    /// would answer: left open, such a window kept the process from exiting under Wine after the summary.
+    /// </summary>
     public void Dispose()
     {
         if (Manager?.Form is { IsDisposed: false } form)
-            form.BeginInvoke(form.Close);
+            form.BeginInvoke(() =>
+            {
+                foreach (var layer in Manager.FeatureLayers.Where(l => l.Editing))
+                    layer.StopEditing(ProcessInfo.NoDialog, false);
+                Manager.CloseWithoutAsking = true;
+                form.Close();
+            });
         thread.Join(TimeSpan.FromMinutes(1));
     }
 }
