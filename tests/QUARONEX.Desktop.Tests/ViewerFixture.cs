@@ -222,11 +222,12 @@ public sealed class ViewerFixture : IDisposable
             System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(failure);
     }
 
-    /// <summary>Closes the main window as the user would (the form disposes the manager) and ends the UI thread.</summary>
+    /// <summary>Closes the main window as the user would (the form disposes the manager) and ends the UI thread; what
+    /// the last test left is dropped without the "Save Project" question, which would hold the window open.</summary>
     public void Dispose()
     {
         if (Manager?.Form is { IsDisposed: false } form)
-            form.BeginInvoke(form.Close);
+            form.BeginInvoke(() => { Manager.CloseWithoutAsking = true; form.Close(); });
         thread.Join(TimeSpan.FromMinutes(1));
     }
 }

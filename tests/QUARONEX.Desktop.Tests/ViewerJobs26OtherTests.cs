@@ -41,6 +41,7 @@ public class ViewerJobs26OtherTests(ViewerFixture viewer)
             Ui.Find<Button>(form, "button_start").PerformClick();
             form.Close();
             SaveFeatureEditingCommand.SaveEditing(track);
+            track.StopEditing(QUARONEX.LibGo.Helpers.ProcessInfo.NoDialog, false);
         });
         Assert.Contains(string.Format(ResLibViewerStrings.Number_of_deleted_features___0_, 2), messages);
         Assert.Equal([(1.0, 8)], Read(viewer, Path.Combine(dir, "track.shp"),
@@ -123,6 +124,7 @@ public class ViewerJobs26OtherTests(ViewerFixture viewer)
             });
             Ui.Find<DataGridView>(table, "dataGridView1").ContextMenuStrip!.Items["toolStripMenuItem_fieldCalculator"]!.PerformClick();
             SaveFeatureEditingCommand.SaveEditing(parcels);
+            parcels.StopEditing(QUARONEX.LibGo.Helpers.ProcessInfo.NoDialog, false);
         });
         Assert.Equal([11.0, 31.0, 51.0], Read(viewer, file, t => t.Rows.Cast<FeatureRow>().Select(r => Convert.ToDouble(r["VAL"])).Order().ToArray()));
     }
