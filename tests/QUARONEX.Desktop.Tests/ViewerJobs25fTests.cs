@@ -84,6 +84,35 @@ public class ViewerJobs25fTests(ViewerFixture viewer)
         Assert.Equal(22, stats.mean, 6);
     }
 
+    /// <summary>MultiProfile: a line sketched with the multi-profile tool along the middle row of the DEM
+    /// 10 * row + column opens the profile viewer; its height 20 m along the line (x = 1025) is that cell's, 22.</summary>
+    [Fact]
+    public void MultiProfileAlongARow()
+    {
+        string dir = TempDir();
+        double height = 0;
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            var dem = Show(viewer, WriteRaster(Path.Combine(dir, "dem.rale"), (_, x, y) => 10 * y + x))[0];
+            dem.UseAsDem = true;
+            var tool = main.ArrangeableCommands.Values.OfType<MultiProfileTool>().Single();
+            tool.OnClick(null, EventArgs.Empty);
+            var mapInfo = main.GetActiveOrFirstLinkedMapControl()!.MapInfo;
+            tool.AddPoint(mapInfo, new QUARONEX.LibGo.Vector.DVector3(1005, 2025, 0), QUARONEX.LibViewer.Helpers.SketchSource.Viewer2D);
+            tool.AddPoint(mapInfo, new QUARONEX.LibGo.Vector.DVector3(1045, 2025, 0), QUARONEX.LibViewer.Helpers.SketchSource.Viewer2D);
+            tool.FinishSketch();
+            var form = Application.OpenForms.OfType<QUARONEX.LibViewer.ViewerForms.MultiProfileViewerForm>().Single(f => f.Visible);
+            var profile = (MultiProfileViewerManager)form.MapControl.Main;
+            var row = profile.heightsTable.Rows.Cast<System.Data.DataRow>().Single(r => Math.Abs((double)r["X"] - 1025) < 1e-6);
+            height = (double)row[3];
+            form.Close();
+            main.RemoveLayers(main.AllLayers.OfType<QUARONEX.LibViewer.Layer.PolylineLayer>().ToArray());
+            dem.UseAsDem = false;
+        });
+        Assert.Equal(22, height, 6);
+    }
+
     private static IEnumerable<Control> AllControls(Control parent)
         => parent.Controls.Cast<Control>().SelectMany(c => AllControls(c).Prepend(c));
 }
