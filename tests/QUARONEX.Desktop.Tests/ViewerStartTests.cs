@@ -1,11 +1,13 @@
 using System.Windows.Forms;
+using QUARONEX.LibViewer;
 
 [Collection("Viewer")]
 public class ViewerStartTests(ViewerFixture viewer)
 {
     /// <summary>
     /// The Express start reaches the main window: every module and extension loader of the Express app config
-    /// loaded, the form has its menus and the default tool bars are placed in its tool strip panels.
+    /// loaded, the form has its menus, the default tool bars are placed in its tool strip panels and the project's map
+    /// viewer is shown.
     /// </summary>
     [Fact]
     public void ExpressStartReachesTheMainWindow()
@@ -23,6 +25,16 @@ public class ViewerStartTests(ViewerFixture viewer)
             var toolBars = viewer.Manager.GetToolStripPanels().SelectMany(p => p.Controls.OfType<ToolStrip>()).ToList();
             Assert.Contains(toolBars, t => t.Items.Count > 0);
             Assert.NotEmpty(viewer.Viewer.MapControls);
+
+            // the template project's map viewer is shown (the 3D device failing under Wine does not stop the load)
+            // and its map takes the control's new size when the window is resized
+            var map = viewer.Viewer.MapControls.OfType<MapControl>().Single();
+            Assert.True(map.Visible);
+            form.Width += 100;
+            Application.DoEvents();
+            map.Refresh();
+            Assert.Equal(map.Width, map.MapInfo.Width);
+            form.Width -= 100;
         });
     }
 }
