@@ -28,11 +28,11 @@ public class ViewerStartArgsTests(ViewerFixture viewer)
             try { viewer.Viewer.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
             finally { viewer.Viewer.CloseWithoutAsking = false; }
             viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
-        });
 
-        // as Program does for -SameInstance: the joined command line to the running process's main window
-        SendMessageToOtherProcessHelper.SendMessageString(Process.GetCurrentProcess(),
-            "-Select pts \"name = 'B'\" -Center 11 51 -MapScale 25000 -SetPoint Marker 10.5 50.5");
+            // as Program does for -SameInstance: the joined command line to the running process's main window
+            SendMessageToOtherProcessHelper.SendMessageString(Process.GetCurrentProcess(),
+                "-Select pts \"name = 'B'\" -Center 11 51 -MapScale 25000 -SetPoint Marker 10.5 50.5");
+        });
 
         viewer.Run(() =>
         {
