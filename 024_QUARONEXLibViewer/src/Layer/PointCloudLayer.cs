@@ -641,14 +641,14 @@ public class PointCloudLayer : DataLayer
     protected PointType pointType;
     private int maxCountPerBuffer;
     private PointCloudColorMode colorMode;
-    private string colorRamp;
+    private string colorRamp = ColorRampManager.Default.CheckColorRampName("heights2");
     private RasterTransferFunctions? transfer;
     private UniqueValueColors? uniqueValueColors;
     private Extent aoiExtent;
     private bool checkAoiExtent;
     private bool isIn3DExtent;
     private DBoundingBox wbbox;
-    private RasterTransferFunctionsAttribute tfAttr;
+    private RasterTransferFunctionsAttribute tfAttr = new();
     private readonly Color3[] stepColors;
     private MaterialShaderData material;
     private ImmutableArray<TileBuffer> instanceBuffers;
