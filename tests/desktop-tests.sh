@@ -64,7 +64,7 @@ for class in $classes; do
   # summary but does not exit within 20 seconds (a window of the program left open) is stopped: its summary counts,
   # and the README names the class. A class gets 10 minutes in all.
   for try in 1 2; do
-    wine_timeout=600 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep -v '^X connection to .* broken' >"$out/$class.log" &
+    wine_timeout=600 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep --line-buffered -v '^X connection to .* broken' >"$out/$class.log" &
     run=$! stopped=
     while kill -0 $run 2>/dev/null; do
       if grep -qE 'Total: [0-9]+, Errors' "$out/$class.log" && ! timeout 20 tail --pid=$run -f /dev/null; then
