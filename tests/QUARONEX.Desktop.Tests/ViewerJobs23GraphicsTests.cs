@@ -68,6 +68,54 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
         });
     }
 
+    // Job 12: drawn graphics are saved with the project and come back, with their geometry, after File > New and open.
+    [Fact]
+    public void DrawnGraphicsComeBackWithTheSavedProject()
+    {
+        var folder = Directory.CreateTempSubdirectory("cv23s");
+        var json = Path.Combine(folder.FullName, "pts.geojson");
+        File.WriteAllText(json, """
+            {"type":"FeatureCollection","features":[
+            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
+            """);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject();
+            m.OtherSettings.PromptGraphicsLayerName = false;
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+            Sketch<GraphicsPointTool>((10.01, 50.01));
+            Sketch<GraphicsLineTool>((10.0, 50.0), (10.03, 50.04));
+            Sketch<GraphicsPolygonTool>((10.0, 50.0), (10.02, 50.0), (10.02, 50.01), (10.0, 50.01));
+            Sketch<GraphicsViewPointTool>((10.05, 50.05));
+            Sketch<GraphicsFlightLineTool>((10.0, 50.06), (10.04, 50.06));
+            Ui.WhenShown<GetStringForm>(form =>
+            {
+                Ui.Find<TextBox>(form, "textBoxString").Text = "Hello";
+                Ui.Find<Button>(form, "btnOK").PerformClick();
+            });
+            Sketch<GraphicsLabelTool>((10.06, 50.0));
+            Ui.Rethrow();
+            Drag(Command<GraphicsRectangleTool>(), (20, 20), (60, 50));
+            Drag(Command<GraphicsEllipseTool>(), (100, 100), (130, 120));
+            var path = Path.Combine(folder.FullName, "g" + m.ProjectExtension);
+            m.SaveProjectAs(path);
+            Assert.True(File.Exists(path));
+
+            NewProject();
+            Assert.Empty(Graphics());
+            m.LoadProject(path);
+            var back = Graphics();
+            Assert.Equal(["EllipseLayer", "FlightLineLayer", "PointLayer", "PolygonLayer", "PolylineLayer", "RectangleLayer", "TextLayer",
+                "ViewPointLayer"], back.Select(l => l.GetType().Name).Order());
+            Assert.Equal("Hello", back.OfType<TextLayer>().Single().Name);
+            Assert.Equal(new DVector2(10.01, 50.01), ((DPoint)back.Single(l => l.GetType() == typeof(PointLayer)).Geometry).Vec2);
+            Assert.Equal(0.05, ((DPolyline)back.OfType<PolylineLayer>().Single().Geometry).TotalLength, 1e-9);
+            Assert.Equal(0.02 * 0.01, back.OfType<PolygonLayer>().Single().Geometry.Area(), 1e-12);
+        });
+    }
+
     private List<GraphicsElementLayer> Graphics() => viewer.Viewer.AllLayers.OfType<GraphicsElementLayer>().ToList();
 
     private void NewProject()
