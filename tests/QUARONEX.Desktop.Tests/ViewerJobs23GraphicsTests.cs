@@ -12,7 +12,7 @@ using QUARONEX.LibViewer.MapTools;
 /// Viewer job 12 (issue 23) and the BasicGraphicsEditTools module of issue 26 in the running CyraVel: the graphics
 /// tools draw on a project whose map is in WGS 84 (a GeoJSON layer the test makes), as the user clicks and drags on
 /// the map: point, line, polygon, view point, flight line, text, rectangle and ellipse layers with the sketched
-/// geometry. (Saving a project holding such graphics does not finish under Wine yet: not tested here.)
+/// geometry; a project saved with them gives them back with their geometry when opened again.
 /// </summary>
 [Collection("Viewer")]
 public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
