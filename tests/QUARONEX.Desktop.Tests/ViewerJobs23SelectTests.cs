@@ -1,0 +1,239 @@
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using OSGeo.GDAL;
+using OSGeo.OGR;
+using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Vector.Helpers;
+using QUARONEX.LibGo.WinForms.TreeViewAdv;
+using QUARONEX.LibViewer;
+using QUARONEX.LibViewer.Forms;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.MapCommands;
+
+/// <summary>
+/// Viewer jobs 10, 11 and 13 (issue 23), what the last session left: selection by location and by join, the feature
+/// list, the viewer's feature search, distance to selected features, and topology auto-fix (TopologicalChecks), on
+/// polygon shapefiles that the test writes through the GDAL bridge.
+/// </summary>
+[Collection("Viewer")]
+public class ViewerJobs23SelectTests(ViewerFixture viewer)
+{
+    private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
+
+    /// <summary>
+    /// Plots a (x 0-10), b (x 20-30), c (x 40-50). Select by Location (Vector Checks menu): the plots that
+    /// intersect the zone (x 5-25) are a and b. Select by Join: the plots whose NAME a row of the codes layer
+    /// holds ("b", "c") are b and c (first refused while "selected join features" is checked and codes has no
+    /// selection). The feature list shows b and c under plots; a click on c selects c. The search box of the
+    /// tool bar: "A" (any case) selects a.
+    /// </summary>
+    [Fact]
+    public void SelectByLocationJoinAndSearch()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            string plotsShp = MakeShapefile("plots", ("a", "POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))"),
+                ("b", "POLYGON ((20 0, 30 0, 30 10, 20 10, 20 0))"), ("c", "POLYGON ((40 0, 50 0, 50 10, 40 10, 40 0))"));
+            string zoneShp = MakeShapefile("zone", ("z", "POLYGON ((5 -5, 25 -5, 25 5, 5 5, 5 -5))"));
+            string codesShp = MakeShapefile("codes", ("b", "POLYGON ((0 50, 1 50, 1 51, 0 51, 0 50))"), ("c", "POLYGON ((2 50, 3 50, 3 51, 2 51, 2 50))"));
+            var layers = NewProjectWith(plotsShp, zoneShp, codesShp);
+            var (plots, zone, codes) = (layers.Single(l => l.Name.StartsWith("plots")),
+                layers.Single(l => l.Name.StartsWith("zone")), layers.Single(l => l.Name.StartsWith("codes")));
+            string[] Selected() => plots.SelectedFeatures.Select(f => (string)f["NAME"]).Order().ToArray();
+
+            Command<SelectByLocationCommand>().OnClick(null, EventArgs.Empty);
+            var location = Application.OpenForms.OfType<SelectByLocationForm>().Single(f => !f.IsDisposed);
+            PickInDialog(location, "buttonSelectSourceLayer", plots);
+            PickInDialog(location, "button_SelectLayer", zone);
+            Ui.Find<ComboBox>(location, "comboBoxRelation").SelectedValue = GeometryRelation.Intersects;
+            Ui.Find<Button>(location, "button_Select").PerformClick();
+            location.Close();
+            Assert.Equal(["a", "b"], Selected());
+
+            Command<SelectByJoinCommand>().OnClick(null, EventArgs.Empty);
+            var join = Application.OpenForms.OfType<SelectByJoinForm>().Single(f => !f.IsDisposed);
+            PickInDialog(join, "buttonSelectSourceLayer", plots);
+            PickInDialog(join, "button_SelectLayer", codes);
+            Ui.Find<ComboBox>(join, "comboBoxJoinField").SelectedItem = "NAME";
+            Ui.Find<ComboBox>(join, "comboBoxJoinedLayersJoinField").SelectedItem = "NAME";
+            // harmless mistake: "selected join features" (checked at first) with none selected in codes is refused
+            var answered = new List<string>();
+            using (AnswerMessageBoxes(answered))
+                Ui.Find<Button>(join, "button_Select").PerformClick();
+            Assert.Equal([ResLibViewerStrings.Check_your_input_], answered);
+            Assert.Equal(["a", "b"], Selected());
+            Ui.Find<CheckBox>(join, "checkBoxSelectedJoinFeatures").Checked = false;
+            Ui.Find<Button>(join, "button_Select").PerformClick();
+            join.Close();
+            Assert.Equal(["b", "c"], Selected());
+
+            // the feature list (Show Feature List) lists the selection under its layer; a click on c selects only c
+            Command<ShowFeatureListFormCommand>().OnClick(null, EventArgs.Empty);
+            var dock = Application.OpenForms.OfType<DockableFeatureSelectionForm>()
+                .Single(f => f.UserControl != null && f.Text == ResLibViewerStrings.Feature_List);
+            var list = Ui.Find<TreeView>(dock.UserControl, "treeView1");
+            var layerNode = list.Nodes.Cast<TreeNode>().Single();
+            Assert.Same(plots, layerNode.Tag);
+            Assert.Equal(["b", "c"], layerNode.Nodes.Cast<TreeNode>().Select(n => (string)((FeatureRow)n.Tag)["NAME"]));
+            dock.UserControl.SetSelection = true;
+            list.SelectedNode = layerNode.Nodes[1];
+            Assert.Equal(["c"], Selected());
+            dock.Close();
+
+            // the search box selects what it finds (instead of opening the identify window)
+            viewer.Viewer.OtherSettings.OpenIdentifyFromFeatureSearch = false;
+            zone.UseAsSearchLayer = codes.UseAsSearchLayer = false;
+            plots.SearchFields = "NAME";
+            var search = Command<SearchFeaturesCommand>();
+            var box = FindToolStripItems(viewer.Manager.Form).OfType<ToolStripTextBox>().First(t => t.Name == search.Text);
+            box.Text = "A";
+            SendMessage(box.TextBox.Handle, 0x0102 /* WM_CHAR */, '\r', 0);
+            Assert.Equal(["a"], Selected());
+        });
+    }
+
+    /// <summary>
+    /// Job 11: with plots a (x 0-10) and b (x 20-30) selected, the Measure Distance to Selected Features tool
+    /// clicked at (14, 5) lists a at 4 m and b at 6 m.
+    /// </summary>
+    [Fact]
+    public void DistanceToSelectedFeatures()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            string plotsShp = MakeShapefile("plots", ("a", "POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))"),
+                ("b", "POLYGON ((20 0, 30 0, 30 10, 20 10, 20 0))"), ("c", "POLYGON ((40 0, 50 0, 50 10, 40 10, 40 0))"));
+            var plots = NewProjectWith(plotsShp).Single();
+            plots.SetFeatureSelection(false, false, plots.Where(f => (string)f["NAME"] != "c").ToArray());
+            var map = (MapControl)viewer.Viewer.GetActiveOrFirstLinkedMapControl()!;
+            viewer.Viewer.SetMapExtent(new Extent(5, -5, 25, 15), map);
+
+            var tool = Command<QUARONEX.LibViewer.MapTools.MeasureDistanceToSelectedFeaturesTool>();
+            tool.OnClick(null, EventArgs.Empty);
+            var form = Application.OpenForms.OfType<DistancesForm>().Single(f => !f.IsDisposed);
+            var (x, y) = (map.MapInfo.MapToPixelX(14), map.MapInfo.MapToPixelY(5));
+            tool.OnMouseDown(map, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            var rows = Ui.Find<DataGridView>(form, "dataGridView").Rows.Cast<DataGridViewRow>()
+                .Select(r => double.Parse((string)r.Cells[2].Value)).ToArray();
+            Assert.Equal([4.0, 6.0], rows.Select(d => Math.Round(d, 1)));
+            form.Close();
+        });
+    }
+
+    /// <summary>
+    /// Topology auto-fix (Vector Checks menu): plot a (x 0-10) and plot b (x 8-20) overlap by 2 x 10 m; Remove
+    /// overlaps cuts the overlap out of a, the earlier feature (area 100 to 80), and b keeps 120; one geometry
+    /// is reported adjusted. Started first with the size limit on and no size entered, it is refused.
+    /// </summary>
+    [Fact]
+    public void AutoFixTopologyRemovesTheOverlap()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            string plotsShp = MakeShapefile("plots", ("a", "POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))"),
+                ("b", "POLYGON ((8 0, 20 0, 20 10, 8 10, 8 0))"));
+            var plots = NewProjectWith(plotsShp).Single();
+            viewer.Viewer.SetMapExtent(new Extent(-20, -20, 40, 30), viewer.Viewer.GetActiveOrFirstLinkedMapControl());
+            var answered = new List<string>();
+            using var answering = AnswerMessageBoxes(answered);
+
+            Command<AutoFixTopologyCommand>().OnClick(null, EventArgs.Empty);
+            var form = Application.OpenForms.OfType<AutoFixTopologyForm>().Single(f => !f.IsDisposed);
+            PickInDialog(form, "button_SelectLayer", plots);
+            Ui.Find<CheckBox>(form, "checkBox_FillGaps").Checked = false;
+            Ui.Find<CheckBox>(form, "checkBox_RemoveOverlaps").Checked = true;
+            // harmless mistake: the size limit is on (as the form opens) but no size is entered
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            Assert.Equal([ResLibViewerStrings.Check_your_input_], answered);
+            Ui.Find<TextBox>(form, "textBox_maxSize").Text = "25";
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            if (!form.IsDisposed)
+                form.Close();
+            Assert.Contains(answered, m => m.EndsWith("1"));
+            Assert.Equal([("a", 80.0), ("b", 120.0)],
+                plots.Select(f => ((string)f["NAME"], Math.Round(f.Geometry.Area(), 6))).Order());
+            foreach (var edited in viewer.Viewer.FeatureLayers.Where(l => l.Editing))
+                edited.StopEditing(QUARONEX.LibGo.Helpers.ProcessInfo.NoDialog, false);
+        });
+    }
+
+    private FeatureLayer[] NewProjectWith(params string[] files)
+    {
+        viewer.Viewer.CloseWithoutAsking = true;
+        try { Command<NewProjectCommand>().OnClick(null, EventArgs.Empty); }
+        finally { viewer.Viewer.CloseWithoutAsking = false; }
+        viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, files);
+        return viewer.Viewer.FeatureLayers.ToArray();
+    }
+
+    /// <summary>Answers every message box of the viewer with its default button (OK/Yes); returns their messages.</summary>
+    private static IDisposable AnswerMessageBoxes(List<string> messages)
+    {
+        var timer = new System.Windows.Forms.Timer { Interval = 50 };
+        timer.Tick += (_, _) =>
+        {
+            foreach (var box in Application.OpenForms.OfType<QUARONEX.LibGo.WinForms.Forms.MessageBoxExForm>().Where(f => f.Visible).ToList())
+            {
+                messages.Add(box.Message);
+                if (box.AcceptButton is Button ok)
+                    ok.PerformClick();
+                else
+                    box.Close();
+            }
+        };
+        timer.Start();
+        return timer;
+    }
+
+    [DllImport("user32.dll")]
+    private static extern IntPtr SendMessage(IntPtr hWnd, int msg, nint wParam, nint lParam);
+
+    private static IEnumerable<ToolStripItem> FindToolStripItems(Control parent)
+    {
+        foreach (Control control in parent.Controls)
+        {
+            if (control is ToolStrip strip)
+                foreach (ToolStripItem item in strip.Items)
+                    yield return item;
+            foreach (var item in FindToolStripItems(control))
+                yield return item;
+        }
+    }
+
+    /// <summary>Clicks the form's button, and in the layer dialog it opens picks the layer and clicks OK.</summary>
+    private static void PickInDialog(Form form, string button, params object[] layers)
+    {
+        Ui.WhenShown<SelectFromTreeForm>(dialog =>
+        {
+            Ui.Find<SelectFromTreeControl>(dialog, "_controlSelectFromTree").setSelectedObjects(layers);
+            Ui.Find<Button>(dialog, "button_OK").PerformClick();
+        });
+        Ui.Find<Button>(form, button).PerformClick();
+        Ui.Rethrow();
+    }
+
+    /// <summary>A UTM 32N polygon shapefile with a NAME field and the given rows.</summary>
+    private static string MakeShapefile(string name, params (string Name, string Wkt)[] rows)
+    {
+        var folder = Directory.CreateTempSubdirectory("cv23s");
+        var path = Path.Combine(folder.FullName, name + ".shp");
+        using var driver = Gdal.GdalGetDriverByName("ESRI Shapefile");
+        using var created = driver.Create(path, 0, 0, 0, GDALDataType.GDT_Unknown, null);
+        var layer = created.CreateLayer(name, GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference, OGRwkbGeometryType.wkbPolygon, null);
+        using (var field = new FieldDefn("NAME", OGRFieldType.OFTString))
+            layer.CreateField(field, 1);
+        foreach (var (value, wkt) in rows)
+        {
+            using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+            feature.SetFieldString(0, value);
+            feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt(wkt));
+            layer.CreateFeature(feature);
+        }
+        return path;
+    }
+}
