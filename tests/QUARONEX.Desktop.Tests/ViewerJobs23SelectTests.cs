@@ -162,6 +162,45 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>
+    /// Job 13, the status layer (StatusLayer module): Set Approved Status with no status layer is refused (the
+    /// harmless mistake); Create Status Layer makes the GeoPackage chosen in the save dialog; Set Approved Status
+    /// then adds the map's extent as a polygon with Comment "OK", which Save Edits writes to the file.
+    /// </summary>
+    [Fact]
+    public void StatusLayerApprovesTheMapExtent()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            NewProjectWith(MakeShapefile("plots", ("a", "POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))")));
+            var map = viewer.Viewer.GetActiveOrFirstLinkedMapControl()!;
+            viewer.Viewer.SetMapExtent(new Extent(-20, -20, 40, 30), map);
+            var answered = new List<string>();
+            using (AnswerMessageBoxes(answered))
+                Command<SetApprovedStatusCommand>().OnClick(null, EventArgs.Empty);
+            Assert.Equal([ResLibViewerStrings.No_Status_Layer_found_], answered);
+
+            string file = Path.Combine(Directory.CreateTempSubdirectory("cv23st").FullName, "status.gpkg");
+            Jobs25.ChooseFileInDialog(file);
+            Command<CreateStatusLayerCommand>().OnClick(null, EventArgs.Empty);
+            var status = viewer.Viewer.FeatureLayers.Single(l => l.IsStatusLayer);
+            Assert.Equal(file, status.FilePath);
+            Command<SetApprovedStatusCommand>().OnClick(null, EventArgs.Empty);
+            var extent = map.MapInfo.Extent;
+            var approved = status.Single();
+            Assert.Equal("OK", approved["Comment"]);
+            Assert.Equal(extent.Area, approved.Geometry.Area(), 3);
+            using (AnswerMessageBoxes(answered))
+                SaveFeatureEditingCommand.SaveEditing(status);
+            status.StopEditing(QUARONEX.LibGo.Helpers.ProcessInfo.NoDialog, false);
+
+            using var table = FeatureTableLoader.CreateLoader(file).OpenExisting(QUARONEX.LibGo.Helpers.ProcessInfo.NoDialog);
+            var row = table.Rows.Cast<FeatureRow>().Single();
+            Assert.Equal(("OK", Math.Round(extent.Area, 3)), ((string)row["Comment"], Math.Round(row.Geometry.Area(), 3)));
+        });
+    }
+
     private FeatureLayer[] NewProjectWith(params string[] files)
     {
         viewer.Viewer.CloseWithoutAsking = true;

@@ -181,7 +181,7 @@ namespace QUARONEX.LibViewer.Helpers
 
         public static string BrowseSaveVector(this MapViewerManager main, string restoreKey, string outTypeName, params BaseLayer[] inputLayers)
         {
-            return BrowseSaveVector(main, restoreKey, outTypeName, null, inputLayers);
+            return BrowseSaveVector(main, restoreKey, outTypeName, [], inputLayers);
         }
 
         /// <summary>
