@@ -201,6 +201,47 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>
+    /// Job 13, work-layer editing (WorklayerEditing module): a line layer made the work layer (the Worklayer
+    /// constraint chosen in its Feature edit constraint form), its triangle
+    /// (0 0, 10 0, 5 8) closed and the line 30 0 - 40 0 open; Check worklayer consistency lists the two loose
+    /// ends of the open line and selects it.
+    /// </summary>
+    [Fact]
+    public void CheckWorklayerFindsTheLooseEnds()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            var roads = NewProjectWith(MakeShapefile("roads", OGRwkbGeometryType.wkbLineString,
+                ("a", "LINESTRING (0 0, 10 0)"), ("b", "LINESTRING (10 0, 5 8)"), ("c", "LINESTRING (5 8, 0 0)"),
+                ("d", "LINESTRING (30 0, 40 0)"))).Single();
+            // the layer's Feature edit constraint property: its editor's form, Worklayer chosen, OK
+            using (var constraints = new QUARONEX.LibViewer.FeatureEditConstraints.FeatureEditConstraintsForm(roads.FeatureEditConstraint, roads))
+            {
+                Ui.WhenShown<QUARONEX.LibViewer.FeatureEditConstraints.FeatureEditConstraintsForm>(form =>
+                {
+                    var kind = Ui.Find<ComboBox>(form, "comboBoxFeatureEdit");
+                    kind.SelectedIndex = kind.Items.Cast<QUARONEX.LibViewer.FeatureEditConstraints.IFeatureEditUserControl>()
+                        .ToList().FindIndex(c => c.FeatureEditName == ResLibViewerStrings.Worklayer);
+                    Ui.Find<Button>(form, "buttonOK").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, constraints.ShowDialog());
+                Ui.Rethrow();
+                roads.FeatureEditConstraint = constraints.FeatureEdit;
+            }
+            Assert.True(roads.IsWorkLayer);
+            Command<CheckWorklayerCommand>().OnClick(null, EventArgs.Empty);
+            var form = Application.OpenForms.OfType<CheckWorkayerForm>().Single(f => !f.IsDisposed);
+            Assert.Same(roads, Ui.Find<ComboBox>(form, "comboBox_layer").SelectedItem);
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            var looseEnds = Ui.Find<ListBox>(form, "listBox_looseEnds").Items.Cast<string>().ToArray();
+            form.Close();
+            Assert.Equal(["30 / 0", "40 / 0"], looseEnds.Select(e => e[(e.IndexOf(": ") + 2)..]).Order());
+            Assert.Equal(["d"], roads.SelectedFeatures.Select(f => (string)f["NAME"]));
+        });
+    }
+
     private FeatureLayer[] NewProjectWith(params string[] files)
     {
         viewer.Viewer.CloseWithoutAsking = true;
@@ -256,14 +297,17 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
         Ui.Rethrow();
     }
 
-    /// <summary>A UTM 32N polygon shapefile with a NAME field and the given rows.</summary>
+    /// <summary>A UTM 32N polygon (or type) shapefile with a NAME field and the given rows.</summary>
     private static string MakeShapefile(string name, params (string Name, string Wkt)[] rows)
+        => MakeShapefile(name, OGRwkbGeometryType.wkbPolygon, rows);
+
+    private static string MakeShapefile(string name, OGRwkbGeometryType type, params (string Name, string Wkt)[] rows)
     {
         var folder = Directory.CreateTempSubdirectory("cv23s");
         var path = Path.Combine(folder.FullName, name + ".shp");
         using var driver = Gdal.GdalGetDriverByName("ESRI Shapefile");
         using var created = driver.Create(path, 0, 0, 0, GDALDataType.GDT_Unknown, null);
-        var layer = created.CreateLayer(name, GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference, OGRwkbGeometryType.wkbPolygon, null);
+        var layer = created.CreateLayer(name, GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference, type, null);
         using (var field = new FieldDefn("NAME", OGRFieldType.OFTString))
             layer.CreateField(field, 1);
         foreach (var (value, wkt) in rows)
