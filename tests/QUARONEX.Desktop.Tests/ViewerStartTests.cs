@@ -7,7 +7,7 @@ public class ViewerStartTests(ViewerFixture viewer)
     /// <summary>
     /// The Express start reaches the main window: every module and extension loader of the Express app config
     /// loaded, the form has its menus, the default tool bars are placed in its tool strip panels and the project's map
-    /// viewer is shown.
+    /// viewer is shown beside its layer tree.
     /// </summary>
     [Fact]
     public void ExpressStartReachesTheMainWindow()
@@ -30,6 +30,9 @@ public class ViewerStartTests(ViewerFixture viewer)
             // and its map takes the control's new size when the window is resized
             var map = viewer.Viewer.MapControls.OfType<MapControl>().Single();
             Assert.True(map.Visible);
+            // with its layer tree (table of contents) beside it
+            var tree = ((QUARONEX.LibViewer.ViewerForms.DockableMapViewerForm)map.FindForm()).UserControl.TreeViewAdv;
+            Assert.True(tree.Visible && tree.Width > 0 && tree.Height > 0);
             form.Width += 100;
             Application.DoEvents();
             map.Refresh();

@@ -23,10 +23,11 @@ namespace QUARONEX.LibViewer.ViewerForms
 
         private bool tocSeparate;
         internal bool tocSeparateVisible;
-        private bool tocVisible;
-        private int tocSize;
-        private int layerColumnSize;
-        private int selectionCountColumnSize;
+        // A new map window shows its tree with the sizes a project without them takes (MainProject).
+        private bool tocVisible = true;
+        private int tocSize = 182;
+        private int layerColumnSize = 70;
+        private int selectionCountColumnSize = 30;
         public bool CopyStates;
 
         public MapViewerForm UserControl
