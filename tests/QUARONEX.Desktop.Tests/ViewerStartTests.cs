@@ -32,7 +32,8 @@ public class ViewerStartTests(ViewerFixture viewer)
             Assert.True(map.Visible);
             // with its layer tree (table of contents) beside it
             var tree = ((QUARONEX.LibViewer.ViewerForms.DockableMapViewerForm)map.FindForm()).UserControl.TreeViewAdv;
-            Assert.True(tree.Visible && tree.Width > 0 && tree.Height > 0);
+            Assert.True(tree.Visible && tree.Width > 0);
+            Assert.Equal(tree.Parent.ClientSize, tree.Size);
             form.Width += 100;
             Application.DoEvents();
             map.Refresh();
