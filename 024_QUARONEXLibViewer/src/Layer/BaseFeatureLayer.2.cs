@@ -944,6 +944,39 @@ namespace QUARONEX.LibViewer.Layer
             return symbType;
         }
 
+        /// <summary>
+        /// Draws the features in the map extent, each with the symbology its renderer gives it (the layer's
+        /// transparency is in that symbology), in the background phase that UsedDrawPhases names; checked
+        /// layers in their scale range only, as DrawSelections and PlaceLabels.
+        /// </summary>
+        public override void DrawBgGraphics(ILayerCheckStateProvider nodeStates, QUARONEX.LibGo.Drawing.Vector.DrawMapInfo mapInfo, QUARONEX.LibViewer.Rendering.Renderer renderer)
+        {
+            if (ShapeType == GeometryType.Unknown)
+                return;
+            lock (this)
+            {
+                if (!nodeStates.IsChecked(this) || !HasFeatures || !IsInScaleRange(mapInfo.MapScale))
+                    return;
+                float dpifactor = 1f;
+                if (ReferenceScaleRendering && AdditionalScaling != AdditionalScalingType.AbsoluteSize)
+                    dpifactor = (float)(ReferenceScale / mapInfo.MapScale);
+                PrepareDrawing();
+                try
+                {
+                    foreach (var feat in GetRelevantFeatures(renderer.CacheInstance, mapInfo, dpifactor, false, out _, out _))
+                    {
+                        var geom = GetFeatureGeometry(feat);
+                        if (geom != null)
+                            renderer.DrawGeometry(geom, mapInfo, getSymbology(feat), dpifactor);
+                    }
+                }
+                catch (Exception e)
+                {
+                    OnDrawException(e);
+                }
+            }
+        }
+
         /// <summary>Draws the selection within the specified extent onto the specified graphicsObject. The drawing performed by this method should be fast, because it is drawn in the main thread, but uses already rendered map images.</summary>
         public override void DrawSelections(ILayerCheckStateProvider nodeStates, QUARONEX.LibGo.Drawing.Vector.DrawMapInfo mapInfo, QUARONEX.LibViewer.Rendering.Renderer renderer)
         {

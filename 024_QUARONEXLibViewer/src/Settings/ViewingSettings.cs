@@ -273,7 +273,7 @@ public class ViewingSettings : BaseSettings
 
     int labelShiftStepSize;
     int labelMaxShift;
-    Color backGroundColor;
+    Color backGroundColor = Color.White;
 
     [PropGrid]
     [Category("Symbology")]
