@@ -165,6 +165,200 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
         });
     }
 
+    private IEnumerable<BaseCommand> AllCommands() =>
+        (IEnumerable<BaseCommand>)typeof(MapViewerManager).GetField("MapCommands", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(viewer.Viewer)!;
+
+    // Job 5: Save As moves the project to a second file and puts it first in the recent list; Open Recent (the
+    // dialog's recent tab) and a user template (the templates tab) reopen the layer; Pack and Go writes a .cmp
+    // container that opens with the layer.
+    [Fact]
+    public void SaveAsRecentTemplateAndPackAndGo()
+    {
+        var folder = Directory.CreateTempSubdirectory("cv22");
+        var json = WritePoints(folder.FullName);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject();
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+            string first = Path.Combine(folder.FullName, "first" + m.ProjectExtension), second = Path.Combine(folder.FullName, "second" + m.ProjectExtension);
+            m.SaveProjectAs(first);
+            m.SaveProjectAs(second);
+            Assert.Equal(second, m.Project.FilePath);
+            Assert.True(File.Exists(second));
+            Assert.Equal([second, first], m.GetRecentProjects(false).Take(2));
+
+            NewProject();
+            Ui.WhenShown<QUARONEX.LibViewer.Forms.OpenProjectForm>(form =>
+            {
+                var tabs = Ui.Find<TabControl>(form, "tabControl1");
+                tabs.SelectedTab = tabs.TabPages["tabPage_recent"];
+                Ui.Find<ListBox>(form, "listBox_recent").SelectedIndex = 0;
+                Ui.Find<Button>(form, "button_OK").PerformClick();
+            });
+            Command<OpenRecentProjectCommand>().OnClick(null, EventArgs.Empty);
+            Ui.Rethrow();
+            Assert.Equal(second, m.Project.FilePath);
+            Assert.Equal(2, m.FeatureLayers.Single().FeatureTable.Rows.Count);
+
+            var templates = Path.Combine(m.AppConfig.UserFolderPath, "ProjectTemplates");
+            Directory.CreateDirectory(templates);
+            var template = Path.Combine(templates, "cv22-points" + m.ProjectExtension);
+            m.SaveProjectAs(template);
+            NewProject();
+            try
+            {
+                Ui.WhenShown<QUARONEX.LibViewer.Forms.OpenProjectForm>(form =>
+                {
+                    var tabs = Ui.Find<TabControl>(form, "tabControl1");
+                    Assert.Same(tabs.TabPages["tabPage_templates"], tabs.SelectedTab);
+                    var list = Ui.Find<ListBox>(form, "listBoxTemplates");
+                    list.SelectedIndex = list.Items.Cast<object>().ToList().FindIndex(i => i.ToString()!.Contains("cv22-points"));
+                    Ui.Find<Button>(form, "button_OK").PerformClick();
+                });
+                Command<OpenProjectTemplatesCommand>().OnClick(null, EventArgs.Empty);
+                Ui.Rethrow();
+                Assert.Equal(2, m.FeatureLayers.Single().FeatureTable.Rows.Count);
+            }
+            finally
+            {
+                File.Delete(template);
+            }
+
+            AllCommands().OfType<PackAndGoCommand>().Single().OnClick(null, EventArgs.Empty);
+            var pack = Application.OpenForms.OfType<QUARONEX.LibViewer.Forms.PackAndGoForm>().Single();
+            Ui.Find<TextBox>(pack, "textBoxOutput").Text = folder.FullName;
+            Ui.Find<TextBox>(pack, "textBoxName").Text = "packed";
+            Ui.Find<Button>(pack, "buttonOK").PerformClick();
+            pack.Close();
+            var container = Path.Combine(folder.FullName, "packed.cmp");
+            Assert.True(File.Exists(container));
+            NewProject();
+            m.LoadProject(container);
+            Assert.Equal(2, m.FeatureLayers.Single().FeatureTable.Rows.Count);
+        });
+    }
+
+    /// <summary>One 10 x 10 square (0..10) as GeoJSON, filled red.</summary>
+    private static string WriteSquare(string path, params int[] lefts) =>
+        WriteText(path, "{\"type\":\"FeatureCollection\",\"features\":[" + string.Join(",", lefts.Select(l =>
+            $"{{\"type\":\"Feature\",\"properties\":{{\"n\":{l}}},\"geometry\":{{\"type\":\"Polygon\",\"coordinates\":[[[{l},0],[{l + 10},0],[{l + 10},10],[{l},10],[{l},0]]]}}}}")) + "]}");
+
+    private static string WriteText(string path, string text)
+    {
+        File.WriteAllText(path, text);
+        return path;
+    }
+
+    private unsafe System.Drawing.Color DrawnAt(Extent extent, int width, int height, int x, int y)
+    {
+        var info = new QUARONEX.LibGo.Drawing.Vector.DrawMapInfo(extent, width, height, viewer.Viewer.SpatialReference, extent, 96f);
+        using var target = QUARONEX.LibViewer.Rendering.DrawMapHelpers.DrawMapToBitmap(QUARONEX.LibViewer.Rendering.DrawMapSettings.CreateDefault(Map(), false), info, true, false);
+        using var data = target.Bitmap.GetData(System.Drawing.Imaging.ImageLockMode.ReadOnly);
+        byte* p = data.DataPointer + y * data.Stride + x * 4;
+        return System.Drawing.Color.FromArgb(p[2], p[1], p[0]);
+    }
+
+    // Job 7: pan (a drag of 30 px right and 20 px up keeps the grabbed place under the mouse), toggle, flicker,
+    // transparency and swipe on the layer picked in the layer effects box, seen in the drawn map, and reload layers
+    // (the file on disk gained a second square: the full extent grows to 0..30).
+    [Fact]
+    public void PanLayerEffectsAndReload()
+    {
+        var folder = Directory.CreateTempSubdirectory("cv22");
+        var json = WriteSquare(Path.Combine(folder.FullName, "square.geojson"), 0);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject();
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+            var layer = m.FeatureLayers.OfType<QUARONEX.LibViewer.Layer.FeatureLayer>().Single();
+            layer.Symbology.FillBrush = QUARONEX.LibGo.Drawing.Vector.FillBrush.CreateSolid("red", null, System.Drawing.Color.Red);
+            var mc = Map();
+            m.SetMapExtent(new Extent(0, 0, 10, 10), mc);
+            var square = new Extent(0, 0, 10, 10);
+
+            // pan
+            var start = mc.MapInfo.Extent;
+            var grabbed = mc.MapInfo.PixelToMap(100, 80);
+            var pan = Command<PanTool>();
+            pan.OnMouseDown(mc, new MouseEventArgs(MouseButtons.Left, 1, 100, 80, 0));
+            pan.OnMouseMove(mc, new MouseEventArgs(MouseButtons.Left, 0, 130, 60, 0));
+            pan.OnMouseUp(mc, new MouseEventArgs(MouseButtons.Left, 1, 130, 60, 0));
+            Assert.Equal(grabbed.X, mc.MapInfo.PixelToMap(130, 60).X, 1e-6);
+            Assert.Equal(grabbed.Y, mc.MapInfo.PixelToMap(130, 60).Y, 1e-6);
+            Assert.Equal(start.Diag.X, mc.MapInfo.Extent.Diag.X, 1e-6);
+            m.SetMapExtent(square, mc);
+
+            // the layer effects work on the layers picked in their box
+            var select = Command<FlickerLayerComboBoxCommand>();
+            select.SelectedLayers = [layer];
+            Assert.Equal(System.Drawing.Color.Red.ToArgb(), DrawnAt(square, 10, 10, 5, 5).ToArgb());
+
+            var toggle = Command<LayerToggleCommand>();
+            toggle.OnClick(null, EventArgs.Empty);
+            Assert.False(mc.IsChecked(layer));
+            Assert.Equal(System.Drawing.Color.White.ToArgb(), DrawnAt(square, 10, 10, 5, 5).ToArgb());
+            toggle.OnClick(null, EventArgs.Empty);
+            Assert.True(mc.IsChecked(layer));
+
+            // flicker every 200 ms: the layer goes off (or on) while it runs (5 s at most on a busy machine); the second
+            // click stops it
+            var flicker = Command<LayerFlickerCommand>();
+            var strip = new ToolStrip();
+            flicker.AddGuiElements(strip);
+            strip.Items.OfType<ToolStripTextBox>().Single().Text = "200";
+            flicker.OnClick(null, EventArgs.Empty);
+            bool flickered = false;
+            for (var watch = System.Diagnostics.Stopwatch.StartNew(); !flickered && watch.ElapsedMilliseconds < 5000;)
+            {
+                Thread.Sleep(10);
+                Application.DoEvents();
+                flickered = !mc.IsChecked(layer);
+            }
+            flicker.OnClick(null, EventArgs.Empty);
+            Assert.True(flickered);
+            mc.SetChecked(layer, true);
+
+            // transparency 50 %: red over the white background
+            var transparency = Command<LayerTransparencyCommand>();
+            transparency.AddGuiElements(new ToolStrip());
+            m.UpdateMapCommands();
+            transparency.OnClick(null, EventArgs.Empty);
+            var transparencyForm = Application.OpenForms.OfType<QUARONEX.LibViewer.Forms.LayerTransparencyForm>().Single();
+            Ui.Find<TextBox>(transparencyForm, "textBox_value").Text = "50";
+            Assert.Equal(50, layer.LayerTransparency);
+            var half = DrawnAt(square, 10, 10, 5, 5);
+            Assert.Equal(255, half.R);
+            Assert.InRange(half.G, 120, 135);
+            transparency.OnClick(null, EventArgs.Empty);
+            Ui.Find<TextBox>(transparencyForm, "textBox_value").Text = "0";
+
+            // swipe from the left edge to the middle: the layer is hidden on one side of the swipe line only
+            var swipe = Command<LayerSwipeTool>();
+            m.UpdateMapCommands();
+            int midY = mc.Height / 2;
+            swipe.OnMouseDown(mc, new MouseEventArgs(MouseButtons.Left, 1, 1, midY, 0));
+            swipe.OnMouseMove(mc, new MouseEventArgs(MouseButtons.Left, 0, mc.Width / 2, midY, 0));
+            var swipeX = mc.MapInfo.PixelToMap(mc.Width / 2, midY).X;
+            var view = mc.MapInfo.Extent;
+            int w = 40, h = 40;
+            var left = DrawnAt(view, w, h, (int)((Math.Max(swipeX - 1, 0.5) - view.Min.X) / view.Width * w), h / 2);
+            var right = DrawnAt(view, w, h, (int)((Math.Min(swipeX + 1, 9.5) - view.Min.X) / view.Width * w), h / 2);
+            Assert.NotEqual(left.ToArgb(), right.ToArgb());
+            swipe.OnMouseUp(mc, new MouseEventArgs(MouseButtons.Left, 1, mc.Width / 2, midY, 0));
+            Assert.Null(layer.GraphicsClipExtent);
+
+            // reload layers (Ctrl+R): the file now holds two squares
+            WriteSquare(json, 0, 20);
+            AllCommands().OfType<ReloadLayersCommand>().Single().OnClick(null, EventArgs.Empty);
+            Assert.Equal(2, layer.FeatureTable.Rows.Count);
+            Command<ZoomToFullExtentCommand>().OnClick(null, EventArgs.Empty);
+            Assert.True(mc.MapInfo.Extent.Min.X <= 0 && mc.MapInfo.Extent.Max.X >= 30);
+            Assert.Equal(15, mc.MapInfo.Extent.Center.X, 1e-6);
+        });
+    }
+
     // Job 6 through the GDAL bridge: a shapefile created without attribute fields (the driver adds its own "FID"
     // field) is added as a layer with its one point.
     [Fact]
