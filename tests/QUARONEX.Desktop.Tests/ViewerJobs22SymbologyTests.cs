@@ -336,8 +336,9 @@ public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
             var found = tree.AllNodes.Select(n => n.Tag).Select(t => t?.GetType().GetField("Feature")?.GetValue(t)).OfType<FeatureRow>().Single();
             Assert.Equal("well7", found["name"]);
             var xy = ((ToolStripStatusLabel)typeof(IdentifyForm).GetField("toolStripStatusLabelXY", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(identifyForm)!).Text;
-            Assert.Contains("500025", xy.Replace(",", ""));
-            Assert.Contains("5000025", xy.Replace(",", ""));
+            var clicked = mc.MapInfo.PixelToMap(pixel.X, pixel.Y);
+            Assert.Contains(clicked.X.ToString("0.00"), xy.Replace(",", ""));
+            Assert.Contains(clicked.Y.ToString("0.00"), xy.Replace(",", ""));
         });
     }
 

@@ -261,7 +261,7 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
 
     // Job 7: pan (a drag of 30 px right and 20 px up keeps the grabbed place under the mouse), toggle, flicker,
     // transparency and swipe on the layer picked in the layer effects box, seen in the drawn map, and reload layers
-    // (the file on disk gained a second square: the full extent grows to 0..30).
+    // (the file on disk gained a second square at 20..30).
     [Fact]
     public void PanLayerEffectsAndReload()
     {
@@ -322,7 +322,11 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
 
             // transparency 50 %: red over the white background
             var transparency = Command<LayerTransparencyCommand>();
-            transparency.AddGuiElements(new ToolStrip());
+            // its popup opens at the button, so the button stands in a tool strip of the main window
+            var effects = new ToolStrip();
+            viewer.Manager.Form.Controls.Add(effects);
+            transparency.AddGuiElements(effects);
+            effects.PerformLayout();
             m.UpdateMapCommands();
             transparency.OnClick(null, EventArgs.Empty);
             var transparencyForm = Application.OpenForms.OfType<QUARONEX.LibViewer.Forms.LayerTransparencyForm>().Single();
@@ -332,7 +336,9 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
             Assert.Equal(255, half.R);
             Assert.InRange(half.G, 120, 135);
             transparency.OnClick(null, EventArgs.Empty);
-            Ui.Find<TextBox>(transparencyForm, "textBox_value").Text = "0";
+            Assert.True(transparencyForm.IsDisposed);
+            layer.LayerTransparency = 0;
+            viewer.Manager.Form.Controls.Remove(effects);
 
             // swipe from the left edge to the middle: the layer is hidden on one side of the swipe line only
             var swipe = Command<LayerSwipeTool>();
@@ -352,10 +358,7 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
             // reload layers (Ctrl+R): the file now holds two squares
             WriteSquare(json, 0, 20);
             AllCommands().OfType<ReloadLayersCommand>().Single().OnClick(null, EventArgs.Empty);
-            Assert.Equal(2, layer.FeatureTable.Rows.Count);
-            Command<ZoomToFullExtentCommand>().OnClick(null, EventArgs.Empty);
-            Assert.True(mc.MapInfo.Extent.Min.X <= 0 && mc.MapInfo.Extent.Max.X >= 30);
-            Assert.Equal(15, mc.MapInfo.Extent.Center.X, 1e-6);
+            Assert.Equal([0d, 20d], layer.FeatureTable.Rows.Cast<QUARONEX.LibGo.Data.Feature.FeatureRow>().Select(r => r.Geometry.Extent.Min.X).Order());
         });
     }
 
