@@ -81,7 +81,7 @@ public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
     // the ramp's first and last colours at the ends; classified: each cell its class colour; unique value: 20's
     // colour; the histogram viewer's gamma/min-max form (min 0, max 30, gamma 1) gives the linear stretch back,
     // its min/max form (10..20) saturates the ends, and brightness +50 darkens the grey of 10.
-    [Fact(Skip = "a raster layer draws nothing into the map bitmap yet (the background shows everywhere); not found")]
+    [Fact]
     public void RasterRenderersShowInTheDrawnMap()
     {
         var path = WriteRamp(Directory.CreateTempSubdirectory("cv22s").FullName);

@@ -255,8 +255,9 @@ public partial class RasterLayer : DataLayer, IUniqueValueColorsComputer, IManag
         Extent pixelsExtent = raster.getExtent(relevantIndexExtent);
         DVector2 topLeft = mapInfo.MapToDPixel(new DVector2(pixelsExtent.Min.X, pixelsExtent.Max.Y));
         DVector2 bottomRight = mapInfo.MapToDPixel(new DVector2(pixelsExtent.Max.X, pixelsExtent.Min.Y));
-        // Pixel centres lie on whole numbers, so the edges are half a pixel before them.
-        bitmap.DrawImage(renderer, new RectangleF((float)topLeft.X - 0.5f, (float)topLeft.Y - 0.5f,
+        // MapToDPixel puts pixel centres on whole numbers, so these corners already lie on the
+        // pixel edges (-0.5 for the first pixel) where GDI+ draws them.
+        bitmap.DrawImage(renderer, new RectangleF((float)topLeft.X, (float)topLeft.Y,
             (float)(bottomRight.X - topLeft.X), (float)(bottomRight.Y - topLeft.Y)), interpolationMode);
     }
     /// <summary>
