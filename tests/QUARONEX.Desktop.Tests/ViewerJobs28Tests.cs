@@ -240,6 +240,9 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
             var tool = main.GetMatchingCommand<AddSopTargetLayerTool>();
             Assert.NotNull(tool);
             string[] offered = [];
+            // the weather service's API key prompt (when no earlier test met it) is cancelled, as in the AOS test
+            Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.GetPropertiesForm>(dialog => dialog.Close());
+            Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.MessageBoxExForm>(dialog => dialog.Close());
             Ui.WhenShown<MultiSelectFromTreeForm>(dialog =>
             {
                 // the user highlights every row and checks them
