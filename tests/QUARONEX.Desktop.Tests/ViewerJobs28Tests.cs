@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.Feature;
+using QUARONEX.LibGo.Data.Numerics.SatOrbProp;
 using QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
@@ -15,6 +16,7 @@ using QUARONEX.LibViewer.Extensions.SatOrbProp.Layer;
 using QUARONEX.LibViewer.Extensions.SatOrbProp.MapTools;
 using QUARONEX.LibViewer.Extensions.TimeLine;
 using QUARONEX.LibViewer.Forms;
+using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 
@@ -92,6 +94,53 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
             Assert.Contains(rows, r => Math.Abs((r.StartTime - aos).TotalSeconds) < 0.5 && r.EndTime > r.StartTime);
             table.Close();
             main.RemoveLayers(main.AllLayers.Where(l => l == layer || l is DayNightBorderLayer).ToArray());
+        });
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>
+    /// Station visibility from the target layer's context menu for the ISS TLE the test writes: minimum elevation 0,
+    /// the GeoPackage named in the save dialog. The written orbit height is the propagator's lowest geocentric
+    /// distance of the ISS above the horizon in the next 3000 minutes at 60 s steps, less 6378137 m.
+    /// </summary>
+    [Fact]
+    public void SatOrbProp_StationVisibility_WritesTheOrbitHeightOfThePropagator()
+    {
+        string dir = Directory.CreateTempSubdirectory("i28-").FullName;
+        string tle = Path.Combine(dir, "iss.tle"), gpkg = Path.Combine(dir, "visibility.gpkg");
+        File.WriteAllLines(tle, ["ISS (ZARYA)", IssLine1, IssLine2]);
+        fixture.Run(() =>
+        {
+            var main = fixture.Viewer;
+            var satellite = new SopLayerSatelliteInformation { Name = "ISS", SatelliteName = "ISS (ZARYA)", TleUrl = tle };
+            DVector3 station = new(StationLon, StationLat, 0);
+            DVector3 onMap = main.FromWgs84Transform?.Transform3D(station) ?? station;
+            var layer = new SopTargetLayer(main, "Station", new DPoint(onMap.X, onMap.Y, 0, main.SpatialReference, true), [satellite]);
+            // the layer is not drawn: its passes would ask for the OpenWeatherMap key
+            var menu = new LargeIconContextMenuStrip();
+            typeof(SopTargetLayer).GetMethod("CreateAdditionalContextMenuItems", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(layer, [menu, main.GetActiveOrFirstMapControl()]);
+            var item = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Get Station Visibility for Satellites");
+            var now = DateTime.UtcNow;
+            Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.GetNumberForm>(dialog =>
+            {
+                Ui.Find<TextBox>(dialog, "textBoxNumber").Text = "0";
+                Ui.Find<Button>(dialog, "btnOK").PerformClick();
+                Jobs25.ChooseFileInDialog(gpkg);
+            });
+            item.PerformClick();
+            Ui.Rethrow();
+
+            var written = main.FeatureLayers.Single(l => string.Equals(l.FilePath, gpkg, StringComparison.OrdinalIgnoreCase));
+            var row = Assert.Single(written.ToList());
+            Assert.Equal("ISS (ZARYA)", row["Name"]);
+            var observer = new ObserverPosition(station);
+            var points = SatelliteOrbitPropagation.GenerateSopPoints(ProcessInfo.NoDialog, new TleEntry("ISS (ZARYA)", IssLine1, IssLine2).GetPropagator(),
+                satellite, new SimulationParameters(TimeJulian.FromDateTime(now), TimeJulian.FromDateTime(now.AddMinutes(3000)), 60), observer, null, null)
+                .Where(p => p.TopoHorizonInfo.TargetElevation > 0).ToList();
+            Assert.InRange(Convert.ToDouble(row["Height"]), points.Min(p => p.SatPos.PositionECEF.Length()) - 6378137 - 1000,
+                points.Min(p => p.SatPos.PositionECEF.Length()) - 6378137 + 1000);
+            main.RemoveLayers(written);
         });
         Directory.Delete(dir, true);
     }
