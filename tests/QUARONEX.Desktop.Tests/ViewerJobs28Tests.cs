@@ -68,14 +68,14 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
                 EndDateUtc = start.AddDays(1),
                 TimeStepSeconds = 1,
             };
-            main.AddGraphicsLayers(layer);
-
             // the cloud cover of each pass comes from OpenWeatherMap, which first asks for its API key: the test gives
             // none (no outside address), so the forecast stays empty and every pass is kept; the propagation's
-            // end reports the cancelled key prompt in a message box
+            // end reports the cancelled key prompt in a message box. The passes are worked out before the layer is
+            // added: its drawing on the map's render thread would ask first, out of reach of the UI thread's closers
             Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.GetPropertiesForm>(dialog => dialog.Close());
             Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.MessageBoxExForm>(dialog => dialog.Close());
             var passes = layer.GetPaths()[satellite];
+            main.AddGraphicsLayers(layer);
             Assert.NotEmpty(passes);
             // a pass that starts after the start of the window and near the horizon begins at AOS (a pass is also
             // split where the heading turns from ascending to descending)
@@ -289,9 +289,18 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
             var tool = main.GetMatchingCommand<AddSopTargetLayerTool>();
             Assert.NotNull(tool);
             string[] offered = [];
-            // the weather service's API key prompt (when no earlier test met it) is cancelled, as in the AOS test
-            Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.GetPropertiesForm>(dialog => dialog.Close());
-            Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.MessageBoxExForm>(dialog => dialog.Close());
+            // the new layer draws on the map's render thread, where the weather service asks for its API key (and
+            // then reports the cancel): both are closed on their own thread, which the UI thread's closers can't reach
+            using var closer = new System.Threading.Timer(_ =>
+            {
+                try
+                {
+                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f is QUARONEX.LibGo.WinForms.Forms.GetPropertiesForm
+                        or QUARONEX.LibGo.WinForms.Forms.MessageBoxExForm).ToArray())
+                        form.BeginInvoke(form.Close);
+                }
+                catch (InvalidOperationException) { } // the form list changed while read: the next tick reads it again
+            }, null, 0, 200);
             Ui.WhenShown<MultiSelectFromTreeForm>(dialog =>
             {
                 // the user highlights every row and checks them
