@@ -12,6 +12,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
+using static Jobs25;
 
 /// <summary>
 /// Viewer job 13 (issue 23) and the editing modules of issue 26 in the running CyraVel: a polygon shapefile that the
@@ -115,24 +116,6 @@ public class ViewerJobs23EditTests(ViewerFixture viewer)
         });
     }
 
-    /// <summary>Answers every message box of the viewer with its default button (OK/Yes); returns their messages.</summary>
-    private static IDisposable AnswerMessageBoxes(List<string> messages)
-    {
-        var timer = new System.Windows.Forms.Timer { Interval = 50 };
-        timer.Tick += (_, _) =>
-        {
-            foreach (var box in Application.OpenForms.OfType<MessageBoxExForm>().Where(f => f.Visible).ToList())
-            {
-                messages.Add(box.Message);
-                if (box.AcceptButton is Button ok)
-                    ok.PerformClick();
-                else
-                    box.Close();
-            }
-        };
-        timer.Start();
-        return timer;
-    }
 
     private void Sketch(BaseSketchTool tool, params (double X, double Y)[] points)
     {

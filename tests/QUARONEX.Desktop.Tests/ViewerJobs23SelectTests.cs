@@ -11,6 +11,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
+using static Jobs25;
 
 /// <summary>
 /// Viewer jobs 10, 11 and 13 (issue 23), what the last session left: selection by location and by join, the feature
@@ -251,24 +252,6 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
         return viewer.Viewer.FeatureLayers.ToArray();
     }
 
-    /// <summary>Answers every message box of the viewer with its default button (OK/Yes); returns their messages.</summary>
-    private static IDisposable AnswerMessageBoxes(List<string> messages)
-    {
-        var timer = new System.Windows.Forms.Timer { Interval = 50 };
-        timer.Tick += (_, _) =>
-        {
-            foreach (var box in Application.OpenForms.OfType<QUARONEX.LibGo.WinForms.Forms.MessageBoxExForm>().Where(f => f.Visible).ToList())
-            {
-                messages.Add(box.Message);
-                if (box.AcceptButton is Button ok)
-                    ok.PerformClick();
-                else
-                    box.Close();
-            }
-        };
-        timer.Start();
-        return timer;
-    }
 
     [DllImport("user32.dll")]
     private static extern IntPtr SendMessage(IntPtr hWnd, int msg, nint wParam, nint lParam);

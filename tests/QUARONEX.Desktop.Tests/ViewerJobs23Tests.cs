@@ -11,6 +11,7 @@ using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibViewer.GraphicElements;
+using static Jobs25;
 
 /// <summary>
 /// Viewer jobs 10 to 13 (issue 23) in the running CyraVel: a layer of a SQLite file that the test makes (three
@@ -246,24 +247,6 @@ public class ViewerJobs23Tests(ViewerFixture viewer)
         return values.ToArray();
     }
 
-    /// <summary>Answers every message box of the viewer with its default button (OK/Yes); returns their messages.</summary>
-    private static IDisposable AnswerMessageBoxes(List<string> messages)
-    {
-        var timer = new System.Windows.Forms.Timer { Interval = 50 };
-        timer.Tick += (_, _) =>
-        {
-            foreach (var box in Application.OpenForms.OfType<MessageBoxExForm>().Where(f => f.Visible).ToList())
-            {
-                messages.Add(box.Message);
-                if (box.AcceptButton is Button ok)
-                    ok.PerformClick();
-                else
-                    box.Close();
-            }
-        };
-        timer.Start();
-        return timer;
-    }
 
     private T FindControl<T>() where T : Control
     {

@@ -32,7 +32,7 @@ public class ViewerJobs26OtherTests(ViewerFixture viewer)
         {
             var track = Load(Shp(dir, "track", OGRwkbGeometryType.wkbPoint, ["HDOP:r", "Satellites:i"],
                 ["POINT (0 0)", 1.0, 8], ["POINT (10 0)", 5.0, 8], ["POINT (20 0)", 1.0, 3]));
-            using var answering = AnswerMessageBoxes(messages);
+            using var answering = Jobs25.AnswerMessageBoxes(messages);
             MenuItem("menuItem_CleanGPSTrack").PerformClick();
             var form = Application.OpenForms.OfType<CleanGPSTrackForm>().Last(f => f.Visible);
             Assert.Same(track, Ui.Find<ComboBox>(form, "comboBox_layer").SelectedItem);
@@ -109,7 +109,7 @@ public class ViewerJobs26OtherTests(ViewerFixture viewer)
         viewer.Run(() =>
         {
             var parcels = Load(file);
-            using var answering = AnswerMessageBoxes([]);
+            using var answering = Jobs25.AnswerMessageBoxes([]);
             parcels.ShowAttributeTable();
             var table = Application.OpenForms.Cast<Form>().Prepend(viewer.Manager.Form)
                 .SelectMany(f => f.Controls.Find(nameof(FeatureAttributeTableForm), true)).OfType<FeatureAttributeTableForm>().First(c => !c.IsDisposed);

@@ -11,6 +11,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
+using static Jobs25;
 
 /// <summary>
 /// Issue 26, the vector processing modules of CyraVel Express in the running program: each module's command opens its
@@ -415,22 +416,4 @@ public class ViewerJobs26Tests(ViewerFixture viewer)
 
     internal static string TempDir() => Directory.CreateTempSubdirectory("cv26").FullName;
 
-    /// <summary>Answers every message box of the viewer with its default button (OK/Yes); returns their messages.</summary>
-    internal static IDisposable AnswerMessageBoxes(List<string> messages)
-    {
-        var timer = new System.Windows.Forms.Timer { Interval = 50 };
-        timer.Tick += (_, _) =>
-        {
-            foreach (var box in Application.OpenForms.OfType<MessageBoxExForm>().Where(f => f.Visible).ToList())
-            {
-                messages.Add(box.Message);
-                if (box.AcceptButton is Button ok)
-                    ok.PerformClick();
-                else
-                    box.Close();
-            }
-        };
-        timer.Start();
-        return timer;
-    }
 }
