@@ -3,7 +3,7 @@
 # usage: stubs/gdal-wine/build.sh <outdir>
 # Result: <outdir>/x86_64-windows/{gdal,geos_c}.dll (PE builtins) and <outdir>/x86_64-unix/{gdal,geos_c}.so.
 # Use: WINEDLLPATH=<outdir>, and copy <outdir>/x86_64-windows/*.dll once into $WINEPREFIX/drive_c/windows/system32/.
-# Needs (installs nothing): wine64-tools libwine-dev gcc-mingw-w64-x86-64 gcc python3 libgdal-dev libgeos-dev.
+# Needs (installs nothing): wine64-tools libwine-dev gcc-mingw-w64-x86-64 g++-mingw-w64-x86-64 gcc python3 libgdal-dev libgeos-dev.
 set -e
 [ -n "$1" ] || { echo "usage: $0 <outdir>" >&2; exit 2; }
 # x86-64 only: Debian serves no aarch64 mingw compiler for the PE half (GDAL/GEOS stay unavailable under Wine on Arm64).
