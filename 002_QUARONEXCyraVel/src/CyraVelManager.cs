@@ -446,13 +446,15 @@ public class CyraVelManager : GuiMapViewerManager
             projectDoc.Save( Path.Combine( exportPath, @"Settings_Form.xml" ) );
 
             // Toolbars are written only when they are custom, were changed, and the
-            // CustomizeToolbars extension is present.
+            // CustomizeToolbars extension is present; toolbars reset to the defaults remove the file.
             if ( ArrangeableCommandsNode.IsCustomToolbars && ArrangeableCommandsNode.WasChanged
                  && AppConfig.ContainsExtension( "CustomizeToolbars" ) )
             {
                 var destFile = Path.Combine( exportPath, @"Settings_Toolbars.xml" );
                 ArrangeableCommandsNode.SaveToFile( destFile );
             }
+            else if ( ArrangeableCommandsNode.WasChanged && AppConfig.ContainsExtension( "CustomizeToolbars" ) )
+                FileHelpers.DeleteFile( Path.Combine( exportPath, @"Settings_Toolbars.xml" ) );
         }
         catch ( Exception ex )
         {

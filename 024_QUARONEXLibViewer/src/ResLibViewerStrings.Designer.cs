@@ -231,6 +231,7 @@ public class ResLibViewerStrings
 	public static string Reselect_Layers => ResourceManager.GetString("Reselect_Layers", resourceCulture);
 	public static string Reset_Properties => ResourceManager.GetString("Reset_Properties", resourceCulture);
 	public static string Reset_Ratio => ResourceManager.GetString("Reset_Ratio", resourceCulture);
+	public static string Reset_Toolbars => ResourceManager.GetString("Reset_Toolbars", resourceCulture);
 	public static string Reverse_Current_Sketch => ResourceManager.GetString("Reverse_Current_Sketch", resourceCulture);
 	public static string RotationAngleCCW => ResourceManager.GetString("RotationAngleCCW", resourceCulture);
 	public static string Save => ResourceManager.GetString("Save", resourceCulture);

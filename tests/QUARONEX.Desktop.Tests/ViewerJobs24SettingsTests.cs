@@ -2,16 +2,18 @@ using System.Reflection;
 using System.Windows.Forms;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
+using QUARONEX.LibGo.WinForms.TreeViewAdv.NodeControls;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.Helpers.ArrangeableCommands;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using WeifenLuo.WinFormsUI.Docking;
 
 /// <summary>
 /// Issue 24, job 15 in the running CyraVel: settings saved and loaded back (working units and window layouts with the
-/// project, extension states in the user folder).
+/// project, extension states, shortcuts and toolbars in the user folder; the toolbars are issue 26's CustomizeToolbars).
 /// </summary>
 [Collection("Viewer")]
 public class ViewerJobs24SettingsTests(ViewerFixture viewer)
@@ -181,6 +183,79 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
                 m.SaveSettings();
             }
         });
+    }
+
+    /// <summary>
+    /// Settings > Toolbar: the first command of one toolbar moved to the start of another (as the tree's drag and drop
+    /// moves it) and the last command of that one unticked: after OK the main window's toolbars show both; closing the
+    /// program writes Settings_Toolbars.xml, and the next start (as CyraVelForm.OnShown loads it) shows them again.
+    /// Reset Toolbars puts the defaults back, and the file is removed, so the next start has them too.
+    /// </summary>
+    [Fact]
+    public void CustomizedToolbarsComeBackAtTheNextStartAndResetRestoresTheDefaults()
+    {
+        viewer.Run(() =>
+        {
+            var m = viewer.Manager;
+            string file = Path.Combine(m.AppConfig.GetProductSpecificUserFolderPath(false, out _), "Settings_Toolbars.xml");
+            ButtonBaseCommand moved = null!, unticked = null!;
+            string from = null!, to = null!;
+            try
+            {
+                OpenToolbarPage(form =>
+                {
+                    var tree = Controls(form).OfType<ArrangeCommandsControl>().Single();
+                    var strips = tree.AllNodes.Select(n => n.Tag).OfType<ArrangeableToolStrip>()
+                        .Where(s => s.Checked && s.SubNodes.OfType<ArrangeableButton>().Count(b => b.Checked && b.Command is ButtonBaseCommand) > 1).Take(2).ToArray();
+                    var first = strips[0].SubNodes.OfType<ArrangeableButton>().First(b => b.Checked && b.Command is ButtonBaseCommand);
+                    var last = strips[1].SubNodes.OfType<ArrangeableButton>().Last(b => b.Checked && b.Command is ButtonBaseCommand);
+                    (moved, unticked, from, to) = ((ButtonBaseCommand)first.Command, (ButtonBaseCommand)last.Command, strips[0].Name, strips[1].Name);
+                    first.RemoveFromParent();
+                    strips[1].SubNodes.Insert(0, first);
+                    Assert.True(tree.NodeControls.OfType<NodeCheckBox>().Single().SetCheckState(tree.FindNodeByTag(last), CheckState.Unchecked));
+                    Assert.True(Ui.Find<Button>(form, "button_ResetToolbars").Enabled);
+                });
+                Assert.Equal(to, moved.Button.Owner!.Name);
+                Assert.Null(unticked.Button);
+
+                m.SaveFormConfigSettings();
+                Assert.True(File.Exists(file));
+                m.SetArrangeableCommands(m.GetDefaultToolbars(), false);
+                Assert.Equal(from, moved.Button.Owner!.Name);
+                // the next start, as CyraVelForm.OnShown loads the toolbars
+                var root = HiddenArrangeableRootNode.LoadFromXmlString(File.ReadAllText(file), m, false, out bool anyNewFound);
+                root.IsCustomToolbars = true;
+                Assert.False(anyNewFound);
+                m.SetArrangeableCommands(root, false);
+                Assert.Equal(to, moved.Button.Owner!.Name);
+                Assert.Null(unticked.Button);
+
+                OpenToolbarPage(form => Ui.Find<Button>(form, "button_ResetToolbars").PerformClick());
+                Assert.Equal(from, moved.Button.Owner!.Name);
+                Assert.NotNull(unticked.Button);
+                m.SaveFormConfigSettings();
+                Assert.False(File.Exists(file));
+            }
+            finally
+            {
+                File.Delete(file);
+                m.SetArrangeableCommands(m.GetDefaultToolbars(), false);
+            }
+        });
+    }
+
+    /// <summary>Settings as the program's menu opens it, its Toolbar page chosen, act on it, then OK.</summary>
+    private void OpenToolbarPage(Action<SettingsForm> act)
+    {
+        Ui.WhenShown<SettingsForm>(form =>
+        {
+            var tabs = Ui.Find<TabControl>(form, "tabControl");
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => Equals(p.Tag, SettingsForm.TabPage.Toolbar));
+            act(form);
+            Ui.Find<Button>(form, "button_close").PerformClick();
+        });
+        MenuItem("menuItem_Settings").PerformClick();
+        Ui.Rethrow();
     }
 
     private void NewProject()

@@ -5,6 +5,8 @@ using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
 using QUARONEX.LibGo.WinForms.Helpers;
+using QUARONEX.LibViewer.Helpers.ArrangeableCommands;
+using QUARONEX.LibViewer.Modules;
 using QUARONEX.LibViewer.Settings;
 
 namespace QUARONEX.LibViewer.Forms
@@ -12,8 +14,9 @@ namespace QUARONEX.LibViewer.Forms
     /// <summary>
     /// The settings of a map viewer, one page per group: each settings group in a property grid (the edits go
     /// straight into the settings), the slope and contour class colours (taken over when the form closes) and the
-    /// stored credentials. Opens at the page asked for; a page this version does not hold (Layers,
-    /// DemClassification, Shortcut, Toolbar) opens the first one.
+    /// stored credentials, and with the CustomizeToolbars extension the toolbar arrangement (a copy, taken over when the
+    /// form closes; Reset puts the default toolbars in its place). Opens at the page asked for; a page this version does
+    /// not hold (Layers, DemClassification, Shortcut) opens the first one.
     /// </summary>
     public partial class SettingsForm : Form
     {
@@ -39,6 +42,8 @@ namespace QUARONEX.LibViewer.Forms
         private readonly MapViewerManager main;
         private readonly ClassBreakColorsSetting slopeLevels;
         private readonly ClassBreakColorsSetting contourLevels;
+        private readonly ArrangeCommandsControl arrangeCommands;
+        private HiddenArrangeableRootNode toolbars;
 
         public SettingsForm(MapViewerManager main) : this(main, TabPage.Other)
         {
@@ -63,6 +68,21 @@ namespace QUARONEX.LibViewer.Forms
             addPage(TabPage.ContourLevels, ResLibViewerStrings.Contour_Levels, contourLevels.PropBag);
             addPage(TabPage.Credentials, ResLibViewerStrings.Credentials,
                 new ManageCredentialsControl { CredentialStore = CredentialStore.Instance, Dock = DockStyle.Fill });
+            if (main.AppConfig.ContainsExtension(ModuleCustomizeToolbars.Name) && main is GuiMapViewerManager gui)
+            {
+                var reset = new Button { Name = "button_ResetToolbars", Text = ResLibViewerStrings.Reset_Toolbars, Dock = DockStyle.Bottom };
+                arrangeCommands = new ArrangeCommandsControl { Dock = DockStyle.Fill };
+                arrangeCommands.Initialize(toolbars = main.ArrangeableCommandsNode.GetCopy(main), reset);
+                reset.Click += (_, _) =>
+                {
+                    toolbars = gui.GetDefaultToolbars();
+                    toolbars.WasChanged = true;
+                    arrangeCommands.SetHiddenRootNode(toolbars, true);
+                };
+                var panel = new Panel { Dock = DockStyle.Fill };
+                panel.Controls.AddRange([arrangeCommands, reset]);
+                addPage(TabPage.Toolbar, ResLibViewerStrings.Toolbar, panel);
+            }
 
             foreach (System.Windows.Forms.TabPage page in tabControl.TabPages)
             {
@@ -90,6 +110,8 @@ namespace QUARONEX.LibViewer.Forms
         {
             main.SlopeClassBreakColors = slopeLevels.ClassBreakColors;
             main.ContourClassBreakColors = contourLevels.ClassBreakColors;
+            if (arrangeCommands?.ChangesWereMade == true)
+                main.SetArrangeableCommands(toolbars, true);
             base.OnFormClosed(e);
         }
 
