@@ -10,7 +10,9 @@ using QUARONEX.LibViewer.Settings;
 /// Issue 24, job 17 in the running CyraVel: a GPS receiver's NMEA sentences. Under Wine 8 a COM port that is a
 /// pseudo-terminal does not open (.NET's SerialPort.Open: "Request not supported.", Wine's modem-status requests
 /// fail on a pty), so the sentences come from the NMEA reader's own replay file, GPSTest.txt in the program folder,
-/// which it reads in place of the port.
+/// which it reads in place of the port (a real UART, such as this machine's /dev/ttyS0 as COM1, opens, but nothing can be
+/// written into it). The location service's positions come from the file that CV_LOCATION_FILE names, which the
+/// System.Device stand-in reads.
 /// </summary>
 [Collection("Viewer")]
 public class ViewerJobs24GpsTests(ViewerFixture viewer)
@@ -77,6 +79,60 @@ public class ViewerJobs24GpsTests(ViewerFixture viewer)
         {
             File.Delete(replay);
         }
+    }
+
+    /// <summary>
+    /// GPS > Connect with the Windows location service as the provider: the System.Device stand-in reports the file's
+    /// two positions a second apart (47.5 N 9.25 E 400 m, then 47.6 N 9.35 E without a height); each is the device's
+    /// signal (99 satellites and PDOP 99, the reader's "unknown", with no accuracy given), the position marker on the
+    /// map follows them, and the sky plot is drawn again for each (with no satellites: the service names none).
+    /// </summary>
+    [Fact]
+    public void LocationServicePositionsShowOnTheMapAndInTheSkyPlot()
+    {
+        string positions = Path.Combine(Directory.CreateTempSubdirectory("cv24g").FullName, "positions.txt");
+        File.WriteAllText(positions, "47.5 9.25 400\n47.6 9.35\n");
+        Environment.SetEnvironmentVariable("CV_LOCATION_FILE", positions);
+        var signals = new List<(GpsSignal Signal, DVector3 Projected, Image? Sky)>();
+        DPoint? marker = null;
+        viewer.Run(() =>
+        {
+            var main = viewer.Viewer;
+            var settings = main.GpsSettings;
+            var (provider, frequency) = (settings.ProviderType, settings.PositionUpdateFrequency);
+            try
+            {
+                settings.ProviderType = LocationProviderType.WindowsLocation;
+                settings.PositionUpdateFrequency = 0;
+                settings.CreateGpsLog = false;
+                MenuItem("menuItem_GPS_Connect").PerformClick();
+                Assert.True(main.GpsDevice.IsActive);
+                MenuItem("menuItem_GPS_SkyPlot").PerformClick();
+                var plot = Ui.Find<PictureBox>(Application.OpenForms.OfType<GpsSkyPlotForm>().Single(), "pictureBox_SkyPlot");
+                var before = plot.Image;
+                // after the plot's own handler
+                main.GpsDevice.GpsSignalUpdatedEvent += (valid, s, p) => { if (valid) signals.Add((s, p, plot.Image)); };
+                var until = DateTime.UtcNow.AddSeconds(20);
+                while (signals.Count < 2 && DateTime.UtcNow < until)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(50);
+                }
+                marker = main.GraphicElements.OfType<RotatedPointSymbolWithHeightLabel>().Single(g => g.Name == "GpsPosition").Point;
+                Assert.DoesNotContain(before, signals.Select(s => s.Sky));
+                MenuItem("menuItem_GPS_Disconnect").PerformClick();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CV_LOCATION_FILE", null);
+                (settings.ProviderType, settings.PositionUpdateFrequency) = (provider, frequency);
+            }
+        });
+
+        Assert.Equal([(47.5, 9.25, 400.0), (47.6, 9.35, 0.0)], signals.Select(s => (s.Signal.Lat, s.Signal.Lon, s.Signal.Altitude)));
+        Assert.All(signals, s => Assert.Equal((99, 99.0), (s.Signal.NumSatellites, s.Signal.Pdop)));
+        Assert.NotNull(marker);
+        Assert.Equal((signals[1].Projected.X, signals[1].Projected.Y), (marker.X, marker.Y));
     }
 
     private ToolStripMenuItem MenuItem(string name) =>
