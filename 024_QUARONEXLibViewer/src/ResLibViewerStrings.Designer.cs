@@ -266,6 +266,7 @@ public class ResLibViewerStrings
 	public static string Set_Map_Scale => ResourceManager.GetString("Set_Map_Scale", resourceCulture);
 	public static string Set_Sketch_Constraint => ResourceManager.GetString("Set_Sketch_Constraint", resourceCulture);
 	public static string Set_Spatial_Reference => ResourceManager.GetString("Set_Spatial_Reference", resourceCulture);
+	public static string Shortcuts => ResourceManager.GetString("Shortcuts", resourceCulture);
 	public static string Show_Coordinates => ResourceManager.GetString("Show_Coordinates", resourceCulture);
 	public static string Show_Digitizing_Halo => ResourceManager.GetString("Show_Digitizing_Halo", resourceCulture);
 	public static string Show_Editing_Settings => ResourceManager.GetString("Show_Editing_Settings", resourceCulture);

@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Windows.Forms;
+using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Forms;
 using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibGo.WinForms.TreeViewAdv.NodeControls;
@@ -7,6 +8,8 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Helpers.ArrangeableCommands;
+using QUARONEX.LibViewer.Helpers.KeyShortCuts;
+using QUARONEX.LibViewer.Helpers.KeyShortCuts.Nodes;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using WeifenLuo.WinFormsUI.Docking;
@@ -149,13 +152,17 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Key shortcuts and user settings: Zoom to Full Extent given Ctrl+F9 (as the shortcut settings apply it) and the
-    /// GPS baud rate set to 19200 are written when the program closes (SaveSettings) and read back at its next start
-    /// (LoadSettings, after both were put back to their defaults).
+    /// Key shortcuts and user settings: on Settings > Shortcuts, Zoom to Full Extent's Home removed from Key 1 and
+    /// Ctrl+F9 given as Key 2, each by pressing the key in the cell's box (the key shown there clears it); after OK,
+    /// Ctrl+F9 in the map zooms to the layer's full extent and Home does nothing. The shortcut and the GPS baud rate set
+    /// to 19200 are written when the program closes (SaveSettings) and read back at its next start (LoadSettings, after
+    /// both were put back to their defaults).
     /// </summary>
     [Fact]
     public void KeyShortcutsAndUserSettingsComeBackAtTheNextStart()
     {
+        var folder = Directory.CreateTempSubdirectory("cv24s").FullName;
+        string units = WriteGeoJson(folder, "units", ("A", 10, 50));
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
@@ -163,26 +170,55 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
             int baudRate = m.GpsSettings.BaudRate;
             try
             {
-                command.Key1 = Keys.Control | Keys.F9;
-                m.OnShortCutsChanged();
+                NewProject();
+                m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, units);
+                OpenSettingsPage(SettingsForm.TabPage.Shortcut, form =>
+                {
+                    var tree = Ui.Find<TreeViewAdv>(form, "treeView_ShortCuts");
+                    var node = tree.AllNodes.Single(n => n.Tag is KeyShortCutNode k && k.MapCommand == command);
+                    PressKeyInCell(tree, node, "Key1", Keys.Home);
+                    PressKeyInCell(tree, node, "Key2", Keys.Control | Keys.F9);
+                });
+                var map = m.GetActiveOrFirstMapControl()!;
+                m.SetMapExtent(new Extent(0, 0, 4, 4), map);
+                m.OnMapKeyDown(map, new KeyEventArgs(Keys.Home));
+                Assert.Equal(2, map.MapInfo.Extent.Center.X, 1e-6);
+                m.OnMapKeyDown(map, new KeyEventArgs(Keys.Control | Keys.F9));
+                Assert.Equal(10.5, map.MapInfo.Extent.Center.X, 1e-6);
+                Assert.Equal(50.5, map.MapInfo.Extent.Center.Y, 1e-6);
+
                 m.GpsSettings.BaudRate = 19200;
                 m.SaveSettings();
-
-                command.Key1 = command.DefaultKey1;
+                (command.Key1, command.Key2) = (command.DefaultKey1, command.DefaultKey2);
                 m.KeyShortCutManager.RemoveKeyShortCut(command.GetTypeString());
                 m.GpsSettings.BaudRate = 4800;
                 m.LoadSettings();
-                Assert.Equal(Keys.Control | Keys.F9, command.Key1);
+                Assert.Equal((Keys.None, Keys.Control | Keys.F9), (command.Key1, command.Key2));
                 Assert.Equal(19200, m.GpsSettings.BaudRate);
             }
             finally
             {
-                command.Key1 = command.DefaultKey1;
+                (command.Key1, command.Key2) = (command.DefaultKey1, command.DefaultKey2);
                 m.OnShortCutsChanged();
                 m.GpsSettings.BaudRate = baudRate;
                 m.SaveSettings();
+                NewProject();
             }
         });
+    }
+
+    /// <summary>
+    /// A key pressed in a shortcut cell as the user does: a second click on the cell opens its key box, the key goes
+    /// to the box, and leaving the box (focus back to the tree) writes it to the command.
+    /// </summary>
+    private static void PressKeyInCell(TreeViewAdv tree, TreeNodeAdv node, string column, Keys key)
+    {
+        var cell = tree.NodeControls.OfType<NodeKeyShortCutTextBox>().Single(c => c.DataPropertyName == column);
+        typeof(TreeViewAdv).GetMethod("BeginEdit", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(tree, [cell, node]);
+        var box = tree.Controls.OfType<KeyShortCutTextBox>().Single();
+        typeof(KeyShortCutTextBox).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(box, [new KeyEventArgs(key)]);
+        tree.Focus();
+        Assert.Empty(tree.Controls.OfType<KeyShortCutTextBox>());
     }
 
     /// <summary>
@@ -202,7 +238,7 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
             string from = null!, to = null!;
             try
             {
-                OpenToolbarPage(form =>
+                OpenSettingsPage(SettingsForm.TabPage.Toolbar, form =>
                 {
                     var tree = Controls(form).OfType<ArrangeCommandsControl>().Single();
                     var strips = tree.AllNodes.Select(n => n.Tag).OfType<ArrangeableToolStrip>()
@@ -230,7 +266,7 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
                 Assert.Equal(to, moved.Button.Owner!.Name);
                 Assert.Null(unticked.Button);
 
-                OpenToolbarPage(form => Ui.Find<Button>(form, "button_ResetToolbars").PerformClick());
+                OpenSettingsPage(SettingsForm.TabPage.Toolbar, form => Ui.Find<Button>(form, "button_ResetToolbars").PerformClick());
                 Assert.Equal(from, moved.Button.Owner!.Name);
                 Assert.NotNull(unticked.Button);
                 m.SaveFormConfigSettings();
@@ -244,13 +280,13 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
         });
     }
 
-    /// <summary>Settings as the program's menu opens it, its Toolbar page chosen, act on it, then OK.</summary>
-    private void OpenToolbarPage(Action<SettingsForm> act)
+    /// <summary>Settings as the program's menu opens it, the page chosen, act on it, then OK.</summary>
+    private void OpenSettingsPage(SettingsForm.TabPage page, Action<SettingsForm> act)
     {
         Ui.WhenShown<SettingsForm>(form =>
         {
             var tabs = Ui.Find<TabControl>(form, "tabControl");
-            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => Equals(p.Tag, SettingsForm.TabPage.Toolbar));
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => Equals(p.Tag, page));
             act(form);
             Ui.Find<Button>(form, "button_close").PerformClick();
         });

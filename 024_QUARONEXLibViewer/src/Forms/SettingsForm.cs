@@ -5,7 +5,10 @@ using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Controls;
 using QUARONEX.LibGo.WinForms.Helpers;
+using QUARONEX.LibGo.WinForms.TreeViewAdv;
+using QUARONEX.LibGo.WinForms.TreeViewAdv.NodeControls;
 using QUARONEX.LibViewer.Helpers.ArrangeableCommands;
+using QUARONEX.LibViewer.Helpers.KeyShortCuts;
 using QUARONEX.LibViewer.Modules;
 using QUARONEX.LibViewer.Settings;
 
@@ -14,9 +17,10 @@ namespace QUARONEX.LibViewer.Forms
     /// <summary>
     /// The settings of a map viewer, one page per group: each settings group in a property grid (the edits go
     /// straight into the settings), the slope and contour class colours (taken over when the form closes) and the
-    /// stored credentials, and with the CustomizeToolbars extension the toolbar arrangement (a copy, taken over when the
-    /// form closes; Reset puts the default toolbars in its place). Opens at the page asked for; a page this version does
-    /// not hold (Layers, DemClassification, Shortcut) opens the first one.
+    /// stored credentials, the key shortcuts (edited in the commands themselves, stored when the form closes), and with
+    /// the CustomizeToolbars extension the toolbar arrangement (a copy, taken over when the form closes; Reset puts the
+    /// default toolbars in its place). Opens at the page asked for; a page this version does not hold (Layers,
+    /// DemClassification) opens the first one.
     /// </summary>
     public partial class SettingsForm : Form
     {
@@ -68,6 +72,14 @@ namespace QUARONEX.LibViewer.Forms
             addPage(TabPage.ContourLevels, ResLibViewerStrings.Contour_Levels, contourLevels.PropBag);
             addPage(TabPage.Credentials, ResLibViewerStrings.Credentials,
                 new ManageCredentialsControl { CredentialStore = CredentialStore.Instance, Dock = DockStyle.Fill });
+            var shortCuts = new TreeViewAdv { Name = "treeView_ShortCuts", UseColumns = true, Dock = DockStyle.Fill };
+            addColumn(shortCuts, ResLibViewerStrings.Command, 250, new NodeStateIcon { DataPropertyName = "NodeIcon" }, new NodeTextBox { DataPropertyName = "Name" });
+            addColumn(shortCuts, View3D.ResInputControls.Key1, 130, new NodeKeyShortCutTextBox { DataPropertyName = "Key1", EditEnabled = true });
+            addColumn(shortCuts, View3D.ResInputControls.Key2, 130, new NodeKeyShortCutTextBox { DataPropertyName = "Key2", EditEnabled = true });
+            addColumn(shortCuts, ResLibViewerStrings.Required_Extension, 150, new NodeTextBox { DataPropertyName = "RequiredExtensionText" });
+            addColumn(shortCuts, ResLibViewerStrings.RequiredExtension_State, 80, new NodeTextBox { DataPropertyName = "RequiredExtensionDisabledText" });
+            shortCuts.SetHiddenRootNode(main.GetShortCutSettings(), null, null);
+            addPage(TabPage.Shortcut, ResLibViewerStrings.Shortcuts, shortCuts);
             if (main.AppConfig.ContainsExtension(ModuleCustomizeToolbars.Name) && main is GuiMapViewerManager gui)
             {
                 var reset = new Button { Name = "button_ResetToolbars", Text = ResLibViewerStrings.Reset_Toolbars, Dock = DockStyle.Bottom };
@@ -106,8 +118,20 @@ namespace QUARONEX.LibViewer.Forms
             tabControl.TabPages.Add(page);
         }
 
+        private static void addColumn(TreeViewAdv tree, string header, int width, params BindableControl[] controls)
+        {
+            var column = new TreeColumn { Header = header, Width = width };
+            tree.Columns.Add(column);
+            foreach (var control in controls)
+            {
+                control.ParentColumn = column;
+                tree.NodeControls.Add(control);
+            }
+        }
+
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            main.OnShortCutsChanged();
             main.SlopeClassBreakColors = slopeLevels.ClassBreakColors;
             main.ContourClassBreakColors = contourLevels.ClassBreakColors;
             if (arrangeCommands?.ChangesWereMade == true)
