@@ -301,7 +301,7 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         return json;
     }
 
-    private static ToolStrip ContextMenu(BaseLayer layer, MapViewerManager main)
+    internal static ToolStrip ContextMenu(BaseLayer layer, MapViewerManager main)
     {
         for (var type = layer.GetType(); type != null; type = type.BaseType)
             if (type.GetMethod("createContextMenu", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is { } method)
@@ -343,7 +343,7 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
 
     private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
 
-    private static IEnumerable<ToolStripItem> Items(ToolStrip strip) => strip.Items.Cast<ToolStripItem>().SelectMany(Items);
+    internal static IEnumerable<ToolStripItem> Items(ToolStrip strip) => strip.Items.Cast<ToolStripItem>().SelectMany(Items);
 
     private static IEnumerable<ToolStripItem> Items(ToolStripItem item) =>
         item is ToolStripDropDownItem dropDown ? dropDown.DropDownItems.Cast<ToolStripItem>().SelectMany(Items).Prepend(item) : [item];
