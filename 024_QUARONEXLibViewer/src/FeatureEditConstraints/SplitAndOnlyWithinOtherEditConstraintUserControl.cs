@@ -114,13 +114,13 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
 
         private void buttonSelectOtherLayer_Click(object sender, EventArgs e)
         {
-            // Only line layers that don't share the edited layer's feature table, so a layer can't
-            // be picked as its own boundary.
+            // Only polygon layers (the lines are kept within them) that don't share the edited layer's
+            // feature table, so a layer can't be picked as its own boundary.
             var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(featureLayer.Main.LayerGroup, new PredicateLayerClassifier(
                 l =>
                 {
                     var fl = l as FeatureLayer;
-                    return fl != null && fl.ShapeType == QUARONEX.LibGo.Vector.GeometryType.Line && !ReferenceEquals(fl.FeatureTable,featureLayer.FeatureTable);
+                    return fl != null && fl.ShapeType == QUARONEX.LibGo.Vector.GeometryType.MultiPolygon && !ReferenceEquals(fl.FeatureTable,featureLayer.FeatureTable);
                 }
                 ));
 
