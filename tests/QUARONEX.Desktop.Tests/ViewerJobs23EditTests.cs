@@ -127,17 +127,23 @@ public class ViewerJobs23EditTests(ViewerFixture viewer)
     /// <summary>A new project with the shapefile as its one layer, drawn at 1 m a pixel around the parcels.</summary>
     private FeatureLayer LoadPlots(string shp, Func<FeatureLayer, bool>? which = null)
     {
-        // what an earlier test left in editing is dropped
-        foreach (var edited in viewer.Viewer.FeatureLayers.Where(l => l.Editing))
-            edited.StopEditing(ProcessInfo.NoDialog, false);
-        viewer.Viewer.CloseWithoutAsking = true;
-        try { Command<NewProjectCommand>().OnClick(null, EventArgs.Empty); }
-        finally { viewer.Viewer.CloseWithoutAsking = false; }
-        viewer.Viewer.FeatureEditingSettings.OpenFeatureAttributes = false;
-        viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, shp);
+        NewProjectWith(viewer, shp);
         var layer = viewer.Viewer.FeatureLayers.Single(which ?? (_ => true));
         viewer.Viewer.SetMapExtent(new Extent(-20, -20, 60, 40), viewer.Viewer.GetActiveOrFirstLinkedMapControl());
         return layer;
+    }
+
+    /// <summary>A new project with the files as its layers (the attribute form not opened for new features); what an
+    /// earlier test left in editing is dropped.</summary>
+    internal static void NewProjectWith(ViewerFixture viewer, params string[] files)
+    {
+        foreach (var edited in viewer.Viewer.FeatureLayers.Where(l => l.Editing))
+            edited.StopEditing(ProcessInfo.NoDialog, false);
+        viewer.Viewer.CloseWithoutAsking = true;
+        try { viewer.Viewer.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
+        finally { viewer.Viewer.CloseWithoutAsking = false; }
+        viewer.Viewer.FeatureEditingSettings.OpenFeatureAttributes = false;
+        viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, files);
     }
 
     /// <summary>A UTM 32N polygon shapefile with parcel "a", the square 0 0 - 10 10.</summary>
