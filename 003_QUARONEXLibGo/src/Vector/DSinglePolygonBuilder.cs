@@ -54,8 +54,10 @@ public sealed class DSinglePolygonBuilder : DGeometryBuilder
 	/// <returns></returns>
 	public DSinglePolygon BuildSinglePolygon()
 	{
-		// An empty exterior ring means no polygon at all, even if interior rings hold points.
-		if (ExRing.BuildRing() == null)
+		// An empty exterior ring means no polygon at all, even if interior rings hold points. The
+		// ring is built once: building hands the builder's points over to the ring.
+		var exRing = ExRing.BuildRing();
+		if (exRing == null)
 		{
 			return null;
 		}
@@ -79,9 +81,7 @@ public sealed class DSinglePolygonBuilder : DGeometryBuilder
 			rings = list.MoveOrCopyToImmutable();
 		}
 
-		// BuildRing is called a second time here, so the exterior ring is built twice; its result
-		// from the check above is not reused.
-		return new DSinglePolygon(ExRing.BuildRing(), rings);
+		return new DSinglePolygon(exRing, rings);
 	}
 
 	/// <inheritdoc />
