@@ -212,11 +212,11 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector {
                     totalHoleGeometry.Dispose();
                     singlePolyValid.Dispose();
                     singlePolyValid = difference;
-                    if (!singlePolyValid.IsValid()) {
-                        GeosGeometry valid = singlePolyValid.MakeValid();
-                        singlePolyValid.Dispose();
-                        singlePolyValid = valid;
-                    }
+                }
+                if (!singlePolyValid.IsValid()) {
+                    GeosGeometry valid = singlePolyValid.MakeValid();
+                    singlePolyValid.Dispose();
+                    singlePolyValid = valid;
                 }
             }
             return singlePolyValid;
