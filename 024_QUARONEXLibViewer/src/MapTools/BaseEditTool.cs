@@ -514,6 +514,77 @@ namespace QUARONEX.LibViewer.MapTools
 		}
 		
 
+		/// <summary>
+		/// A left press on a vertex of the edited object starts dragging that vertex; one on the selected objects, when
+		/// no object is edited, starts moving them from the pressed point (snapped to a vertex in reach). Either leaves
+		/// the extent tool inactive, so OnMouseUp ends the drag or the move; any other press starts its click or box.
+		/// </summary>
+		public override void OnMouseDown( MapControl mapControl, MouseEventArgs e )
+		{
+			if ( coordinatesForm != null ) {
+				return;
+			}
+			if ( e.Button == MouseButtons.Left ) {
+				DVector2 pos = mapControl.MapInfo.PixelToMap( e.X, e.Y );
+				if ( IsEditingObject ) {
+					if ( FindDragPointOfEditedObject( pos, mapControl ) ) {
+						return;
+					}
+				}
+				else if ( MoveOfSelectedObjectsAllowed() && HitTestSelectedObjects( pos, mapControl ) ) {
+					ILayerCheckStateProvider cp = main.ShowMultiCursor ? main.CombinedLayerCheckStates : mapControl.LayerNodeStates;
+					movingObjects = new DGeometryCollection( GetSelectedObjectsHitTestGeometries( mapControl, cp ).OfType<DGeometry>().ToImmutableArray(), main.SpatialReference, false );
+					GetMovedObjectsSnapping( mapControl, out movedSnaps, out snapPositions );
+					SnapPosition( mapControl, pos, allowVertexSnap, SnappingOption.Never, SnappingOption.Never, SnappingOption.Never, true, null, out DVector2 grabbed );
+					movedSnapVertex = grabbed;
+					offsetTransform = new OffsetInfo( grabbed );
+					offsetTransformValid = false;
+					movedObjectsElement.geometry = movingObjects;
+					main.RefreshMaps( MapRefresh.Graphics );
+					return;
+				}
+			}
+			base.OnMouseDown( mapControl, e );
+		}
+
+		/// <summary>
+		/// A dragged vertex follows the snapped mouse (Z-aware objects take the height at the new position). Moved
+		/// objects follow the mouse from their grabbed point, which snaps where the mouse snaps, or else their line
+		/// snaps snap to the fixed ones. Without either the extent tool follows the mouse.
+		/// </summary>
+		public override void OnMouseMove( MapControl mapControl, MouseEventArgs e )
+		{
+			if ( coordinatesForm != null ) {
+				return;
+			}
+			DVector2 pos = mapControl.MapInfo.PixelToMap( e.X, e.Y );
+			lastMouseMovePos = pos;
+			if ( dragPoint.HasValue && editedGeometryElement.geometry != null ) {
+				SnapPosition( mapControl, pos, allowVertexSnap, allowEdgeSnap, allowHelpLineSnap, allowHelpLineSnap, true, snapElementsHelper, out pos );
+				editedGeometryElement.geometry = MoveVertex( editedGeometryElement.geometry, dragPoint.Value, pos, EditedObjectIsZAware, EditedObjectIsZAware ? GetPointHeight( pos ) : 0 );
+				updatePolyElement();
+				AddVertexElements();
+				editedObjectChanged = true;
+				main.RefreshMaps( MapRefresh.Graphics );
+			}
+			else if ( movingObjects != null && movedSnapVertex.HasValue ) {
+				DVector2 offset = pos - movedSnapVertex.Value;
+				if ( SnapPosition( mapControl, pos, allowVertexSnap, allowEdgeSnap, SnappingOption.Never, SnappingOption.Never, true, snapElementsHelper, out DVector2 snapPos ) ) {
+					offset = snapPos - movedSnapVertex.Value;
+				}
+				else if ( IsSnappingEnabled( allowHelpLineSnap ) && movedSnaps != null && snapPositions != null ) {
+					snapPositions.TryToSnap( movedSnaps.XSnaps, movedSnaps.YSnaps, offset, settings.SnapDistPixel * mapControl.MapInfo.MinCellSize, out offset, out _, out _ );
+				}
+				offsetTransform!.Offset = offset;
+				offsetTransformValid = true;
+				movedObjectsElement.geometry = movingObjects.CreateTransformed( new OffsetTransform( offset ) );
+				main.RefreshMaps( MapRefresh.Graphics );
+			}
+			else {
+				base.OnMouseMove( mapControl, e );
+			}
+		}
+
 		public override void OnMouseUp( MapControl mapControl, MouseEventArgs e )
 		{
 			// While the coordinate table is open, clicks on the map belong to it, so editing must
