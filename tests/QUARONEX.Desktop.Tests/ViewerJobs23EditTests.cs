@@ -117,7 +117,7 @@ public class ViewerJobs23EditTests(ViewerFixture viewer)
     }
 
 
-    private void Sketch(BaseSketchTool tool, params (double X, double Y)[] points)
+    internal void Sketch(BaseSketchTool tool, params (double X, double Y)[] points)
     {
         foreach (var (x, y) in points)
             tool.AddPoint(MapInfo, new DVector3(x, y, 0), SketchSource.Viewer2D);
@@ -125,7 +125,7 @@ public class ViewerJobs23EditTests(ViewerFixture viewer)
     }
 
     /// <summary>A new project with the shapefile as its one layer, drawn at 1 m a pixel around the parcels.</summary>
-    private FeatureLayer LoadPlots(string shp, Func<FeatureLayer, bool>? which = null)
+    internal FeatureLayer LoadPlots(string shp, Func<FeatureLayer, bool>? which = null)
     {
         // what an earlier test left in editing is dropped
         foreach (var edited in viewer.Viewer.FeatureLayers.Where(l => l.Editing))

@@ -284,13 +284,14 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
     private static string MakeShapefile(string name, params (string Name, string Wkt)[] rows)
         => MakeShapefile(name, OGRwkbGeometryType.wkbPolygon, rows);
 
-    private static string MakeShapefile(string name, OGRwkbGeometryType type, params (string Name, string Wkt)[] rows)
+    /// <summary>A shapefile (a GeoPackage when name ends in .gpkg) of the rows in EPSG:32632 with their NAME.</summary>
+    internal static string MakeShapefile(string name, OGRwkbGeometryType type, params (string Name, string Wkt)[] rows)
     {
         var folder = Directory.CreateTempSubdirectory("cv23s");
-        var path = Path.Combine(folder.FullName, name + ".shp");
-        using var driver = Gdal.GdalGetDriverByName("ESRI Shapefile");
+        var path = Path.Combine(folder.FullName, Path.HasExtension(name) ? name : name + ".shp");
+        using var driver = Gdal.GdalGetDriverByName(path.EndsWith(".gpkg") ? "GPKG" : "ESRI Shapefile");
         using var created = driver.Create(path, 0, 0, 0, GDALDataType.GDT_Unknown, null);
-        var layer = created.CreateLayer(name, GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference, type, null);
+        var layer = created.CreateLayer(Path.GetFileNameWithoutExtension(name), GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference, type, null);
         using (var field = new FieldDefn("NAME", OGRFieldType.OFTString))
             layer.CreateField(field, 1);
         foreach (var (value, wkt) in rows)
