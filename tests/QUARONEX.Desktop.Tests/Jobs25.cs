@@ -152,6 +152,18 @@ internal static class Jobs25
         timer.Start();
     }
 
+    /// <summary>The context menu (or other drop-down) shown on this thread, null when none is.</summary>
+    public static ToolStripDropDown? ShownMenu()
+    {
+        ToolStripDropDown? menu = null;
+        EnumThreadWindows(GetCurrentThreadId(), (h, _) =>
+        {
+            if (IsWindowVisible(h)) menu = Control.FromHandle(h) as ToolStripDropDown;
+            return menu == null;
+        }, IntPtr.Zero);
+        return menu;
+    }
+
     private static string ClassOf(IntPtr h)
     {
         var name = new System.Text.StringBuilder(64);

@@ -65,7 +65,7 @@ public class ViewerJobs23VertexTests(ViewerFixture viewer)
     /// drags it onto t's corner (10 15): a and b become trapezoids of 10 x (10 + 15) / 2 = 125 m² each. The vertex
     /// edit tool then edits b (a click selects it, a double click edits it), drags its corner (20 10) onto t's
     /// (20 15), so b is 10 x 15 = 150 m², and a right click on its east edge inserts a vertex there (the area stays);
-    /// the next double click writes the edit to b.
+    /// the next double click writes the edit to b. The vertex menu's Delete Point then takes the new vertex away.
     /// </summary>
     [Fact]
     public void VertexIsMovedInsertedAndMovedInBothParcels()
@@ -102,7 +102,15 @@ public class ViewerJobs23VertexTests(ViewerFixture viewer)
             var ring = Ring(b);
             Assert.Equal(6, ring.Length);
             Assert.Contains(new DVector2(20, 15), ring);
-            Assert.Single(ring, p => p.X == 20 && p.Y > 0 && p.Y < 15);
+            var inserted = Assert.Single(ring, p => p.X == 20 && p.Y > 0 && p.Y < 15);
+
+            // a right click on the inserted vertex opens the vertex menu, whose Delete Point removes it again
+            tool.OnMouseDown(Map, At(inserted.X, inserted.Y, MouseButtons.Right));
+            tool.OnMouseUp(Map, At(inserted.X, inserted.Y, MouseButtons.Right));
+            ShownMenu()!.Items.Cast<ToolStripItem>().Single(i => i.Text == ResLibViewerStrings.Delete_Point).PerformClick();
+            tool.OnMouseDoubleClick(Map, At(15, 5, clicks: 2));
+            Assert.Equal(5, Ring(b).Length);
+            Assert.Equal(150, Area(b), 6);
         });
     }
 
