@@ -7,14 +7,14 @@ using QUARONEX.LibGo.Vector;
 namespace QUARONEX.LibGo.Tests;
 
 // Region growing from a pixel of a 3 x 2 block of value 5 gives the outline of that block only, not
-// of another pixel of 5 apart from it. The raster's no-data value is 0, so the growing mask (which
-// takes it over) starts unlabelled.
+// of another pixel of 5 apart from it. The raster's no-data value (-9999, the rest of the raster) is
+// not the growing mask's: the mask starts unlabelled (0).
 public class SegmentationTests
 {
     [Fact]
     public void GrowRegion_OutlinesTheConnectedPixelsOfTheValue()
     {
-        var info = new RasterInformation(6, 6, RasterPixelType.PT_FLOAT, 0, 1, new DVector2(0, 0), new DVector2(2, 2), null);
+        var info = new RasterInformation(6, 6, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(0, 0), new DVector2(2, 2), null);
         using var raster = RasterCreator.CreateTmpRaster(info);
         using var pixels = raster[0].GetPixels();
         for (int y = 1; y <= 2; y++)

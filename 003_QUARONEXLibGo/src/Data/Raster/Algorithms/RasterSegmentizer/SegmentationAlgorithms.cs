@@ -461,8 +461,10 @@ public static partial class SegmentationAlgorithms
     double minPolyArea, double minHoleArea, bool weed, double shrink, double buffer,
     double generalizeTolerance, double smoothFactor, ThreadSafeCacheManager? cacheManager = null, BandDataMode? bandDataMode = null)
   {
-    DataRaster maskRaster = RasterCreator.CreateTmpRaster(new RasterInformation(rasterInfo, RasterPixelType.PT_LONG),
-      cacheManager, bandDataMode);
+    // The mask's unwritten pixels read as its no-data value, which must be 0 (no region yet), not the input's.
+    var maskInfo = new RasterInformation(rasterInfo, RasterPixelType.PT_LONG);
+    maskInfo.SetNoDataVal(0);
+    DataRaster maskRaster = RasterCreator.CreateTmpRaster(maskInfo, cacheManager, bandDataMode);
     IBand maskBand = maskRaster[0];
     // All areas share label 1, so the polygon step sees them through their common extent rather
     // than through separate labels.
@@ -542,8 +544,10 @@ public static partial class SegmentationAlgorithms
     double minPolyArea, double minHoleArea, bool weed, double shrink, double buffer,
     double generalizeTolerance, double smoothFactor, ThreadSafeCacheManager? cacheManager = null, BandDataMode? bandDataMode = null)
   {
-    DataRaster maskRaster = RasterCreator.CreateTmpRaster(new RasterInformation(rasterInfo, RasterPixelType.PT_LONG),
-      cacheManager, bandDataMode);
+    // The mask's unwritten pixels read as its no-data value, which must be 0 (no region yet), not the input's.
+    var maskInfo = new RasterInformation(rasterInfo, RasterPixelType.PT_LONG);
+    maskInfo.SetNoDataVal(0);
+    DataRaster maskRaster = RasterCreator.CreateTmpRaster(maskInfo, cacheManager, bandDataMode);
     IBand maskBand = maskRaster[0];
     DMultiPolygon? result = (DMultiPolygon?)Generics.Call(growRegionWithMaskGenHelper<DummyBandData<int>>,
       processInfo, maskBand, segmentizer, 1, startX, startY, minPolyArea, minHoleArea, weed, shrink, buffer, generalizeTolerance, smoothFactor,
