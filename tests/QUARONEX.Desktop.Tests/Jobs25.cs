@@ -72,7 +72,7 @@ internal static class Jobs25
             + "\",\"coordinates\":" + (multi ? "[[" : "[") + X(p.X) + "," + X(p.Y) + (multi ? "]]" : "]") + "}}").ToArray());
     }
 
-    private static FeatureLayer AddGeoJson(ViewerFixture viewer, string path, string[] features)
+    public static FeatureLayer AddGeoJson(ViewerFixture viewer, string path, string[] features)
     {
         File.WriteAllText(path, """{"type":"FeatureCollection","crs":{"type":"name","properties":{"name":"EPSG:32632"}},"features":["""
             + string.Join(",", features) + "]}");

@@ -245,7 +245,7 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
             var main = viewer.Viewer;
             var layer = Assert.IsAssignableFrom<FeatureLayer>(main.LoadLayers(MapViewerManager.LoadLayerMode.All, json));
             main.AddLayers(layer);
-            var layout = CreateLayout();
+            var layout = CreateLayout(viewer);
 
             Items(ToolStrips(layout.Form)).Single(i => i.Name == "toolStripButton_BatchPrintFeatureClass").PerformClick();
             var form = Application.OpenForms.OfType<BatchPrintForm>().Single();
@@ -274,7 +274,7 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         Assert.Equal(2, document.PageCount);
     }
 
-    private LayoutViewerManager CreateLayout()
+    internal static LayoutViewerManager CreateLayout(ViewerFixture viewer)
     {
         Ui.WhenShown<SelectPaperSizeForm>(form =>
         {
@@ -301,7 +301,7 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         return json;
     }
 
-    private static ToolStrip ContextMenu(BaseLayer layer, MapViewerManager main)
+    internal static ToolStrip ContextMenu(BaseLayer layer, MapViewerManager main)
     {
         for (var type = layer.GetType(); type != null; type = type.BaseType)
             if (type.GetMethod("createContextMenu", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is { } method)
@@ -337,9 +337,9 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         }
     }
 
-    private static IEnumerable<ToolStripItem> Items(IEnumerable<ToolStrip> strips) => strips.SelectMany(Items);
+    internal static IEnumerable<ToolStripItem> Items(IEnumerable<ToolStrip> strips) => strips.SelectMany(Items);
 
-    private static IEnumerable<ToolStrip> ToolStrips(Control c) => Controls(c).OfType<ToolStrip>();
+    internal static IEnumerable<ToolStrip> ToolStrips(Control c) => Controls(c).OfType<ToolStrip>();
 
     private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
 

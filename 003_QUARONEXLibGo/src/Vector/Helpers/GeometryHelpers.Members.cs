@@ -119,13 +119,14 @@ public static partial class GeometryHelpers
     }
 
     /// <summary>
-    /// The points transformed in 2D into result; X as in <see cref="TransformPoints"/>.
+    /// The points transformed in 2D into result (copied without a transform: no reprojection needed); X as in
+    /// <see cref="TransformPoints"/>.
     /// </summary>
     public static void TransformPoints(ReadOnlySpan<DVector2> points, Span<DVector2> result, ICoordTransform transform, double refX)
     {
         for (int i = 0; i < points.Length; i++)
         {
-            result[i] = transform.Transform(points[i]);
+            result[i] = transform == null ? points[i] : transform.Transform(points[i]);
             if (!double.IsNaN(refX))
                 result[i].X.CheckGeographicX(refX);
         }
