@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Stand-in for the web services of CyraVel's web modules, on 127.0.0.1: map tiles (Bing/Google Maps pages), an OSM Nominatim geocoder and a GeoNames nearby-places service over a small table of its own.
+# Stand-in for the web services of CyraVel's web modules, on 127.0.0.1: map tiles (Bing/Google Maps pages), an OSM Nominatim geocoder and a GeoNames nearby-places service over a small table of its own, and a Google 3D Tiles service over a tileset it builds.
 """
 Usage: server.py [PORT]  (0 or none: a free port; the port is printed as the first line)
 
@@ -11,6 +11,10 @@ Usage: server.py [PORT]  (0 or none: a free port; the port is printed as the fir
   /reverse?lat=LAT&lon=LON           Nominatim reverse geocoding (XML): the nearest place
   /findNearbyPlaceNameJSON?lat=LAT&lng=LON&radius=KM
                                      GeoNames: the places within radius km, nearest first
+  /v1/3dtiles/root.json?key=KEY      Google 3D Tiles: the root tileset, 2 x 2 tiles of 0.1 degrees from 11 E 48 N (boxes in
+                                     ECEF), whose contents name the session
+  /v1/3dtiles/files/I_J.glb?key=KEY&session=S
+                                     the tile's model (glTF binary): a flat square over tile I (east), J (north)
   /requests                          the paths asked so far, one a line
 """
 import http.server
@@ -35,6 +39,8 @@ FONT = {  # 3 x 5 pixels, rows of bits
     "/": (1, 1, 2, 4, 4),
 }
 requests = []
+TILES = (11.0, 48.0, 0.1, 2)  # west, south, size in degrees, tiles a side
+SESSION = "cv-session"
 
 
 def km(lat1, lon1, lat2, lon2):
@@ -69,6 +75,54 @@ def tile_png(text):
             + chunk(b"IDAT", zlib.compress(raw)) + chunk(b"IEND", b""))
 
 
+def ecef(lon, lat, h=0.0):
+    a, e2 = 6378137.0, 6.69437999014e-3
+    lo, la = math.radians(lon), math.radians(lat)
+    n = a / math.sqrt(1 - e2 * math.sin(la) ** 2)
+    return ((n + h) * math.cos(la) * math.cos(lo), (n + h) * math.cos(la) * math.sin(lo), (n * (1 - e2) + h) * math.sin(la))
+
+
+def tile_box(i, j):
+    """The 3D Tiles box (centre, then the east, north and up half axes) of tile i, j, from 50 m below to 50 m above the
+    ellipsoid."""
+    west, south, size, _ = TILES
+    w, s, e, n = west + i * size, south + j * size, west + (i + 1) * size, south + (j + 1) * size
+    cx, cy = (w + e) / 2, (s + n) / 2
+    centre = ecef(cx, cy)
+    half = lambda p, q: [(b - a) / 2 for a, b in zip(p, q)]
+    east, north = half(ecef(w, cy), ecef(e, cy)), half(ecef(cx, s), ecef(cx, n))
+    up = [50 * c / math.sqrt(sum(d * d for d in centre)) for c in centre]
+    return list(centre) + east + north + up
+
+
+def tileset():
+    _, _, _, count = TILES
+    children = ['{"boundingVolume":{"box":%s},"geometricError":0,"refine":"REPLACE","content":{"uri":"/v1/3dtiles/files/%d_%d.glb?session=%s"}}'
+                % (tile_box(i, j), i, j, SESSION) for j in range(count) for i in range(count)]
+    whole = [c * count for c in tile_box(0, 0)]  # a box around all: the first tile's, as large as the whole grid
+    whole[:3] = [sum(c) / 4 for c in zip(*(tile_box(i, j)[:3] for i in (0, count - 1) for j in (0, count - 1)))]
+    return ('{"asset":{"version":"1.0"},"geometricError":10000,"root":{"boundingVolume":{"box":%s},"geometricError":5000,'
+            '"refine":"REPLACE","children":[%s]}}' % (whole, ",".join(children))).encode()
+
+
+def tile_glb(i, j):
+    """A glTF binary of one flat square over tile i, j, in ECEF metres, its corners relative to the tile's centre."""
+    west, south, size, _ = TILES
+    centre = ecef(west + (i + 0.5) * size, south + (j + 0.5) * size)
+    corners = [[c - o for c, o in zip(ecef(west + (i + di) * size, south + (j + dj) * size), centre)] for di, dj in ((0, 0), (1, 0), (1, 1), (0, 1))]
+    positions = b"".join(struct.pack("<3f", *c) for c in corners)
+    data = positions + struct.pack("<6H", 0, 1, 2, 0, 2, 3)
+    gltf = ('{"asset":{"version":"2.0"},"scene":0,"scenes":[{"nodes":[0]}],"nodes":[{"mesh":0,"translation":%s}],'
+            '"meshes":[{"primitives":[{"attributes":{"POSITION":0},"indices":1}]}],"buffers":[{"byteLength":%d}],'
+            '"bufferViews":[{"buffer":0,"byteLength":48,"target":34962},{"buffer":0,"byteOffset":48,"byteLength":12,"target":34963}],'
+            '"accessors":[{"bufferView":0,"componentType":5126,"count":4,"type":"VEC3","min":%s,"max":%s},'
+            '{"bufferView":1,"componentType":5123,"count":6,"type":"SCALAR"}]}'
+            % (list(centre), len(data), [min(c[k] for c in corners) for k in range(3)], [max(c[k] for c in corners) for k in range(3)]))
+    js = gltf.encode() + b" " * (-len(gltf) % 4)
+    return (struct.pack("<4sII", b"glTF", 2, 12 + 8 + len(js) + 8 + len(data)) + struct.pack("<I4s", len(js), b"JSON") + js
+            + struct.pack("<I4s", len(data), b"BIN\0") + data)
+
+
 class Handler(http.server.BaseHTTPRequestHandler):
     def do_GET(self):
         requests.append(self.path)
@@ -97,6 +151,11 @@ class Handler(http.server.BaseHTTPRequestHandler):
             near = sorted((km(lat, lon, p[1], p[2]), p) for p in PLACES if km(lat, lon, p[1], p[2]) <= radius)
             items = ",".join('{"name":"%s","lat":%s,"lng":%s,"distance":%.3f}' % (p[0], p[1], p[2], d) for d, p in near)
             return self.reply(('{"geonames":[%s]}' % items).encode(), "application/json")
+        if url.path == "/v1/3dtiles/root.json" and q.get("key"):
+            return self.reply(tileset(), "application/json")
+        if parts[:3] == ["v1", "3dtiles", "files"] and q.get("key") and q.get("session") == SESSION:
+            i, j = map(int, parts[3].split(".")[0].split("_"))
+            return self.reply(tile_glb(i, j), "model/gltf-binary")
         if url.path == "/requests":
             return self.reply("".join(r + "\n" for r in requests[:-1]).encode(), "text/plain")
         self.send_error(404)

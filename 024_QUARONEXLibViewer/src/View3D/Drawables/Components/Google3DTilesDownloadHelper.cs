@@ -19,6 +19,10 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
     {
         public const string DefaultBaseUrl = "https://tile.googleapis.com";
 
+        /// <summary>The address of the 3D Tiles service: the root tileset and the content paths it names are asked
+        /// for under it.</summary>
+        public static string BaseUrl = DefaultBaseUrl;
+
         public static readonly Google3DTilesDownloadHelper Instance = new Google3DTilesDownloadHelper();
 
         string apikey;
@@ -39,7 +43,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
             // The parent path is ignored because content URIs from this service are absolute paths
             // on the base address.
             GetApiKeyAndSession(out var apikey, out var session);
-            return $"{uri}?key={apikey}&session={session}";
+            return $"{BaseUrl}{uri}?key={apikey}&session={session}";
         }
 
         /// <summary>
@@ -120,7 +124,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                 if (this.apikey == null || this.session == null)
                 {
                     CheckForApiKey();
-                    using var request = new HttpRequestMessage(HttpMethod.Get, "/v1/3dtiles/root.json?key=" + this.apikey);
+                    using var request = new HttpRequestMessage(HttpMethod.Get, BaseUrl + "/v1/3dtiles/root.json?key=" + this.apikey);
                     using var response = httpClient.Send(request);
                     response.EnsureSuccessStatusCode();
                     using var stream = response.Content.ReadAsStream();
