@@ -251,15 +251,7 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
             var form = Application.OpenForms.OfType<BatchPrintForm>().Single();
             // the layer the Select Layer tree dialog hands back
             typeof(BatchPrintForm).GetField("layer", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(form, layer);
-            Ui.WhenShown<BatchPrintToFileForm>(toFile =>
-            {
-                var format = Ui.Find<ComboBox>(toFile, "comboBox_Format");
-                format.SelectedItem = format.Items.Cast<object>().Single(f => f.ToString() == "PDF");
-                Ui.Find<RadioButton>(toFile, "radioButton_multipage").Checked = true;
-                Ui.Find<TextBox>(toFile, "textBox_output").Text = pdf;
-                Ui.Find<TextBox>(toFile, "textBox_dpi").Text = "50";
-                Ui.Find<Button>(toFile, "button_start").PerformClick();
-            });
+            PrintToPdfWhenAsked(pdf);
             using (AnswerMessageBoxes(yes: true, messages))
                 Ui.Find<Button>(form, "button_OK").PerformClick();
             form.Close();
@@ -273,6 +265,18 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         using var document = PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
         Assert.Equal(2, document.PageCount);
     }
+
+    /// <summary>Once the batch print asks for its file, prints to pdf: one multi-page PDF at 50 dpi.</summary>
+    internal static void PrintToPdfWhenAsked(string pdf)
+        => Ui.WhenShown<BatchPrintToFileForm>(toFile =>
+        {
+            var format = Ui.Find<ComboBox>(toFile, "comboBox_Format");
+            format.SelectedItem = format.Items.Cast<object>().Single(f => f.ToString() == "PDF");
+            Ui.Find<RadioButton>(toFile, "radioButton_multipage").Checked = true;
+            Ui.Find<TextBox>(toFile, "textBox_output").Text = pdf;
+            Ui.Find<TextBox>(toFile, "textBox_dpi").Text = "50";
+            Ui.Find<Button>(toFile, "button_start").PerformClick();
+        });
 
     internal static LayoutViewerManager CreateLayout(ViewerFixture viewer)
     {

@@ -135,15 +135,7 @@ public class ViewerJobs25iTests(ViewerFixture viewer)
             PickInDialog(scenes);
             Ui.Find<Button>(form, "button_SelectLayer").PerformClick();
             Ui.Find<CheckBox>(form, "checkBoxQuicklooks").Checked = true;
-            Ui.WhenShown<BatchPrintToFileForm>(toFile =>
-            {
-                var format = Ui.Find<ComboBox>(toFile, "comboBox_Format");
-                format.SelectedItem = format.Items.Cast<object>().Single(f => f.ToString() == "PDF");
-                Ui.Find<RadioButton>(toFile, "radioButton_multipage").Checked = true;
-                Ui.Find<TextBox>(toFile, "textBox_output").Text = pdf;
-                Ui.Find<TextBox>(toFile, "textBox_dpi").Text = "50";
-                Ui.Find<Button>(toFile, "button_start").PerformClick();
-            });
+            ViewerJobs24Tests.PrintToPdfWhenAsked(pdf);
             using (AnswerMessageBoxes(messages, MessageBoxExResult.Yes))
                 Ui.Find<Button>(form, "button_OK").PerformClick();
             form.Close();
