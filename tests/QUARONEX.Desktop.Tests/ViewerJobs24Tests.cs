@@ -245,21 +245,13 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
             var main = viewer.Viewer;
             var layer = Assert.IsAssignableFrom<FeatureLayer>(main.LoadLayers(MapViewerManager.LoadLayerMode.All, json));
             main.AddLayers(layer);
-            var layout = CreateLayout();
+            var layout = CreateLayout(viewer);
 
             Items(ToolStrips(layout.Form)).Single(i => i.Name == "toolStripButton_BatchPrintFeatureClass").PerformClick();
             var form = Application.OpenForms.OfType<BatchPrintForm>().Single();
             // the layer the Select Layer tree dialog hands back
             typeof(BatchPrintForm).GetField("layer", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(form, layer);
-            Ui.WhenShown<BatchPrintToFileForm>(toFile =>
-            {
-                var format = Ui.Find<ComboBox>(toFile, "comboBox_Format");
-                format.SelectedItem = format.Items.Cast<object>().Single(f => f.ToString() == "PDF");
-                Ui.Find<RadioButton>(toFile, "radioButton_multipage").Checked = true;
-                Ui.Find<TextBox>(toFile, "textBox_output").Text = pdf;
-                Ui.Find<TextBox>(toFile, "textBox_dpi").Text = "50";
-                Ui.Find<Button>(toFile, "button_start").PerformClick();
-            });
+            PrintToPdfWhenAsked(pdf);
             using (AnswerMessageBoxes(yes: true, messages))
                 Ui.Find<Button>(form, "button_OK").PerformClick();
             form.Close();
@@ -274,7 +266,19 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         Assert.Equal(2, document.PageCount);
     }
 
-    private LayoutViewerManager CreateLayout()
+    /// <summary>Once the batch print asks for its file, prints to pdf: one multi-page PDF at 50 dpi.</summary>
+    internal static void PrintToPdfWhenAsked(string pdf)
+        => Ui.WhenShown<BatchPrintToFileForm>(toFile =>
+        {
+            var format = Ui.Find<ComboBox>(toFile, "comboBox_Format");
+            format.SelectedItem = format.Items.Cast<object>().Single(f => f.ToString() == "PDF");
+            Ui.Find<RadioButton>(toFile, "radioButton_multipage").Checked = true;
+            Ui.Find<TextBox>(toFile, "textBox_output").Text = pdf;
+            Ui.Find<TextBox>(toFile, "textBox_dpi").Text = "50";
+            Ui.Find<Button>(toFile, "button_start").PerformClick();
+        });
+
+    internal static LayoutViewerManager CreateLayout(ViewerFixture viewer)
     {
         Ui.WhenShown<SelectPaperSizeForm>(form =>
         {
@@ -337,9 +341,9 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         }
     }
 
-    private static IEnumerable<ToolStripItem> Items(IEnumerable<ToolStrip> strips) => strips.SelectMany(Items);
+    internal static IEnumerable<ToolStripItem> Items(IEnumerable<ToolStrip> strips) => strips.SelectMany(Items);
 
-    private static IEnumerable<ToolStrip> ToolStrips(Control c) => Controls(c).OfType<ToolStrip>();
+    internal static IEnumerable<ToolStrip> ToolStrips(Control c) => Controls(c).OfType<ToolStrip>();
 
     private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
 
