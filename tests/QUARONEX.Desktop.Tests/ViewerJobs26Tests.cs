@@ -185,6 +185,33 @@ public class ViewerJobs26Tests(ViewerFixture viewer)
         Assert.Equal((200.0, "z1"), areas["b"]);
     }
 
+    /// <summary>Symmetric difference of two overlapping squares, s1 (0..10 x 0..10) and s2 (5..15 x 5..15), which
+    /// share 5 x 5 m: s1 minus s2 and s2 minus s1, 100 - 25 = 75 m² each, each with its own layer's attribute.</summary>
+    [Fact]
+    public void SymmetricDifferenceOfTwoSquares()
+    {
+        string dir = TempDir(), output = Path.Combine(dir, "difference.shp");
+        viewer.Run(() =>
+        {
+            NewProject();
+            var s1 = Load(Shp(dir, "s1", OGRwkbGeometryType.wkbPolygon, ["A:s"], ["POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))", "s1"]));
+            var s2 = Load(Shp(dir, "s2", OGRwkbGeometryType.wkbPolygon, ["B:s"], ["POLYGON ((5 5, 15 5, 15 15, 5 15, 5 5))", "s2"]));
+            using var answering = AnswerMessageBoxes([]);
+            var form = Open<SymmetricDifferenceVectorLayerForm, SymmetricDifferenceVectorLayerCommand>();
+            Pick(form, "button_SelectLayer1", s1);
+            Pick(form, "button_SelectLayer2", s2);
+            Ui.Find<TextBox>(form, "textBox_Output").Text = output;
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+            NewProject();
+        });
+        var areas = Read(viewer, output, t => t.Rows.Cast<FeatureRow>()
+            .ToDictionary(r => r["A"] as string is { Length: > 0 } a ? a : (string)r["B"], r => r.Geometry.GetPolygonComponents()!.Area));
+        Assert.Equal(["s1", "s2"], areas.Keys.Order());
+        Assert.Equal(75, areas["s1"], 1e-6);
+        Assert.Equal(75, areas["s2"], 1e-6);
+    }
+
     /// <summary>Merging parcels and the zone gives their 4 features, each with its source layer's name.</summary>
     [Fact]
     public void MergeParcelsAndZone()
