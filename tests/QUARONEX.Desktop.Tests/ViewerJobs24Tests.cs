@@ -249,8 +249,10 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
 
             Items(ToolStrips(layout.Form)).Single(i => i.Name == "toolStripButton_BatchPrintFeatureClass").PerformClick();
             var form = Application.OpenForms.OfType<BatchPrintForm>().Single();
-            // the layer the Select Layer tree dialog hands back
-            typeof(BatchPrintForm).GetField("layer", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(form, layer);
+            Jobs25.PickInDialog(layer);
+            Ui.Find<Button>(form, "button_SelectLayer").PerformClick();
+            Ui.Rethrow();
+            Assert.Equal(layer.NameInTOC, Ui.Find<TextBox>(form, "textBox_Layer").Text);
             Ui.WhenShown<BatchPrintToFileForm>(toFile =>
             {
                 var format = Ui.Find<ComboBox>(toFile, "comboBox_Format");
