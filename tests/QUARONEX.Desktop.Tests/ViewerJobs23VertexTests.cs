@@ -115,6 +115,33 @@ public class ViewerJobs23VertexTests(ViewerFixture viewer)
     }
 
     /// <summary>
+    /// Parcel a (0 0 - 10 10) is selected by a click of the edit tool inside it, grabbed at its corner (0 0) and
+    /// dragged by (7, 20): its corners are then (7 20), (17 20), (17 30), (7 30), its area still 100 m² (within a
+    /// pixel: the mouse lands on whole pixels).
+    /// </summary>
+    [Fact]
+    public void SelectedFeatureIsDraggedByTheEditTool()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            var layer = Edit(Write("dragged", OGRwkbGeometryType.wkbPolygon, ("a", "POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))")));
+            var a = Row(layer, "a");
+            var tool = Command<FeatureEditTool>();
+            tool.OnClick(null, EventArgs.Empty);
+            tool.OnMouseDown(Map, At(5, 5));
+            tool.OnMouseUp(Map, At(5, 5));
+            Assert.Same(a, layer.SelectedFeatures.Single());
+            Drag(tool, (0, 0), (4, 10), (7, 20));
+            double pixel = Map.MapInfo.MinCellSize;
+            var ring = Ring(a);
+            foreach (var (x, y) in new[] { (7.0, 20.0), (17.0, 20.0), (17.0, 30.0), (7.0, 30.0) })
+                Assert.Contains(ring, p => Math.Abs(p.X - x) <= pixel && Math.Abs(p.Y - y) <= pixel);
+            Assert.Equal(100, Area(a), 6);
+        });
+    }
+
+    /// <summary>
     /// Parcel a (0 0 - 10 10) selected; the rotation tool's centre is clicked on its corner (0 0), the mouse turned to
     /// its corner (10 10), an azimuth of 45°, and clicked: a turns 45° clockwise about (0 0), (10 0) goes to
     /// (5√2 -5√2), (10 10) to (10√2 0) and (0 10) to (5√2 5√2).
