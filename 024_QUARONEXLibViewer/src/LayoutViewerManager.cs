@@ -60,9 +60,9 @@ namespace QUARONEX.LibViewer
             {
                 // add a map control
                 Extent ext = RootLayer.GetMapExtent();
-                // The root extent is expanded before it becomes the frame of the map control
-                // layer.
-                ext.Expand(0.7, 0.7);
+                // The root extent is shrunk to 70 % about its centre before it becomes the frame
+                // of the map control layer.
+                ext.Expand(0.7, 0.7, true);
                 GraphicsGroupLayer graphicsLayerGroup = new(this, $"{ResLibViewerStrings.Map} {mapControl.MapControlIndex}");
                 MapControlLayer mapControlLayer = new(this, mapControl.MapViewerName, new DEnvelope(ext), mapControl.MapControlIndex);
                 // The map control layer is inserted first in the group, before scale bar and text
