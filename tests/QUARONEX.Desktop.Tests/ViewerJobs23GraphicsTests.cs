@@ -118,31 +118,36 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
 
     private List<GraphicsElementLayer> Graphics() => viewer.Viewer.AllLayers.OfType<GraphicsElementLayer>().ToList();
 
-    private void NewProject()
+    private void NewProject() => NewProject(viewer.Viewer);
+
+    internal static void NewProject(MapViewerManager main)
     {
-        viewer.Viewer.CloseWithoutAsking = true;
-        try { Command<NewProjectCommand>().OnClick(null, EventArgs.Empty); }
-        finally { viewer.Viewer.CloseWithoutAsking = false; }
+        main.CloseWithoutAsking = true;
+        try { main.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
+        finally { main.CloseWithoutAsking = false; }
     }
 
+    private void Sketch<T>(params (double X, double Y)[] points) where T : BaseSketchTool => Sketch(Command<T>(), Map(), points);
+
     /// <summary>Clicks the tool's button and the points on the map, then finishes the sketch (a point tool takes the click).</summary>
-    private void Sketch<T>(params (double X, double Y)[] points) where T : BaseSketchTool
+    internal static void Sketch(BaseSketchTool tool, MapControl map, params (double X, double Y)[] points)
     {
-        var tool = Command<T>();
         tool.OnClick(null, EventArgs.Empty);
         foreach (var (x, y) in points)
-            tool.AddPoint(Map().MapInfo, new DVector3(x, y, 0), SketchSource.Viewer2D);
+            tool.AddPoint(map.MapInfo, new DVector3(x, y, 0), SketchSource.Viewer2D);
         if (points.Length > 1)
             tool.FinishSketch();
     }
 
+    private void Drag(BaseTool tool, (int X, int Y) from, (int X, int Y) to) => Drag(Map(), tool, from, to);
+
     /// <summary>Clicks the tool's button and drags on the map with the left button from one pixel to another.</summary>
-    private void Drag(BaseTool tool, (int X, int Y) from, (int X, int Y) to)
+    internal static void Drag(MapControl map, BaseTool tool, (int X, int Y) from, (int X, int Y) to)
     {
         tool.OnClick(null, EventArgs.Empty);
-        tool.OnMouseDown(Map(), new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
-        tool.OnMouseMove(Map(), new MouseEventArgs(MouseButtons.Left, 0, (from.X + to.X) / 2, (from.Y + to.Y) / 2, 0));
-        tool.OnMouseMove(Map(), new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
-        tool.OnMouseUp(Map(), new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
+        tool.OnMouseDown(map, new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
+        tool.OnMouseMove(map, new MouseEventArgs(MouseButtons.Left, 0, (from.X + to.X) / 2, (from.Y + to.Y) / 2, 0));
+        tool.OnMouseMove(map, new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
+        tool.OnMouseUp(map, new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
     }
 }

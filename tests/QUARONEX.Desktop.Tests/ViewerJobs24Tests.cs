@@ -274,7 +274,10 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         Assert.Equal(2, document.PageCount);
     }
 
-    private LayoutViewerManager CreateLayout()
+    private LayoutViewerManager CreateLayout() => CreateLayout(viewer);
+
+    /// <summary>Create Layout: page setup A4 portrait, rasterized (no PDF printer under Wine).</summary>
+    internal static LayoutViewerManager CreateLayout(ViewerFixture viewer)
     {
         Ui.WhenShown<SelectPaperSizeForm>(form =>
         {
@@ -337,14 +340,14 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         }
     }
 
-    private static IEnumerable<ToolStripItem> Items(IEnumerable<ToolStrip> strips) => strips.SelectMany(Items);
+    internal static IEnumerable<ToolStripItem> Items(IEnumerable<ToolStrip> strips) => strips.SelectMany(Items);
 
-    private static IEnumerable<ToolStrip> ToolStrips(Control c) => Controls(c).OfType<ToolStrip>();
+    internal static IEnumerable<ToolStrip> ToolStrips(Control c) => Controls(c).OfType<ToolStrip>();
 
-    private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
+    internal static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(Controls).Prepend(c);
 
-    private static IEnumerable<ToolStripItem> Items(ToolStrip strip) => strip.Items.Cast<ToolStripItem>().SelectMany(Items);
+    internal static IEnumerable<ToolStripItem> Items(ToolStrip strip) => strip.Items.Cast<ToolStripItem>().SelectMany(Items);
 
-    private static IEnumerable<ToolStripItem> Items(ToolStripItem item) =>
+    internal static IEnumerable<ToolStripItem> Items(ToolStripItem item) =>
         item is ToolStripDropDownItem dropDown ? dropDown.DropDownItems.Cast<ToolStripItem>().SelectMany(Items).Prepend(item) : [item];
 }

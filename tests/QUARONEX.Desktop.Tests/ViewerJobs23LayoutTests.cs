@@ -1,0 +1,320 @@
+using System.Reflection;
+using System.Windows.Forms;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.WinForms.Forms;
+using QUARONEX.LibViewer;
+using QUARONEX.LibViewer.Forms;
+using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.MapTools;
+using static ViewerJobs23GraphicsTests;
+
+/// <summary>
+/// Viewer job 12 (issue 23), the graphics the other classes leave out, and the layout viewer of job 18 (issue 24) with
+/// the page scale of job 7 (issue 22): image and model graphics, sight lines and viewshed points on a GeoTIFF DEM in
+/// the main map, text and attribute blocks, the north arrow, the legend and map frames in the layout; each saved with
+/// its project (.xmp, or the layout's .xmt) and read back.
+/// </summary>
+[Collection("Viewer")]
+public class ViewerJobs23LayoutTests(ViewerFixture viewer)
+{
+    private MapControl Map() => viewer.Viewer.MapControls.OfType<MapControl>().First();
+
+    private T Command<T>() where T : BaseTool => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
+
+    /// <summary>
+    /// A 5 x 3 GeoTIFF DEM (UTM 32, cell 10 from (500000, 5000030)) flat at 0 but for a wall 50 high in column 2
+    /// (x 500020..500030). A sight line clicked from (500005, 5000015) (eye 1.75 above ground) to (500045, 5000015)
+    /// (target on the ground): the ray drops from 1.75 to 0 while the terrain rises from the last flat cell centre
+    /// (500015) to the wall's centre at 5 per metre, so the first sample past 500015 (a metre on) is under ground:
+    /// seen up to x = 500016, hidden from there to the target. One from (500035, 5000005) to (500045, 5000005) runs
+    /// over flat ground and is seen whole. A viewshed point clicked at (500005, 5000025) turns the map's viewshed on.
+    /// The project saved and opened again gives back both lines, with the same parts, and the viewshed point.
+    /// </summary>
+    [Fact]
+    public unsafe void SightLinesAndViewshedPointOnAGeoTiffDemComeBack()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        var folder = Directory.CreateTempSubdirectory("cv23l");
+        var tif = Path.Combine(folder.FullName, "wall.tif");
+        float[] heights = new float[15];
+        for (int i = 0; i < 15; i++)
+            heights[i] = i % 5 == 2 ? 50 : 0;
+        using (var driver = OSGeo.GDAL.Gdal.GdalGetDriverByName("GTiff"))
+        using (var created = driver.Create(tif, 5, 3, 1, OSGeo.GDAL.GDALDataType.GDT_Float32, null))
+        {
+            created.SetSpatialRef(QUARONEX.LibGo.Data.GDAL.CoordinateSystems.GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference);
+            created.SetGeoTransform([500000, 10, 0, 5000030, 0, -10]);
+            fixed (float* p = heights)
+                created.GetRasterBand(1).WriteRaster(0, 0, 5, 3, (IntPtr)p, 5, 3, OSGeo.GDAL.GDALDataType.GDT_Float32, 0, 0);
+        }
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject(m);
+            m.OtherSettings.PromptGraphicsLayerName = false;
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, tif);
+            var dem = m.AllLayers.OfType<RasterLayer>().Single();
+            dem.UseAsDem = true; // as the settings' DEM tab classifies it
+            m.SetMapExtent(new Extent(500000, 5000000, 500050, 5000030), Map());
+
+            var sightLine = Command<GraphicsSightLineTool>();
+            sightLine.OnClick(null, EventArgs.Empty);
+            Click(sightLine, 500005, 5000015);
+            Click(sightLine, 500045, 5000015);
+            Click(sightLine, 500035, 5000005);
+            Click(sightLine, 500045, 5000005);
+            var viewShed = Command<GraphicsViewShedTool>();
+            viewShed.OnClick(null, EventArgs.Empty);
+            Click(viewShed, 500005, 5000025);
+            CheckSightLines();
+            Assert.True(Map().ViewShed);
+
+            var path = Path.Combine(folder.FullName, "sight" + m.ProjectExtension);
+            m.SaveProjectAs(path);
+            NewProject(m);
+            Assert.Empty(m.AllLayers.OfType<SightLineLayer>());
+            m.LoadProject(path);
+            Assert.True(m.AllLayers.OfType<RasterLayer>().Single().UseAsDem);
+            CheckSightLines();
+            var point = m.AllLayers.OfType<PointLayer>().Single(l => l.UseForViewShed);
+            Assert.Equal(500005, point.Point3D.X, 0.5);
+            Assert.Equal(5000025, point.Point3D.Y, 0.5);
+            Assert.True(point.RelativeHeights);
+            Assert.Equal(m.ViewingSettings.EyeHeight, point.Height, 6);
+            Assert.True(Map().ViewShed);
+        });
+
+        void CheckSightLines()
+        {
+            var lines = viewer.Viewer.AllLayers.OfType<SightLineLayer>().OrderByDescending(l => ((DPolyline)l.Geometry!).TotalLength).ToList();
+            Assert.Equal(2, lines.Count);
+            lines[0].GetLineParts(out var visible, out var hidden, out _);
+            Assert.Equal(500016, visible.EndPoint.X, 0.5);
+            Assert.Equal(visible.EndPoint.X, hidden.StartPoint.X, 9);
+            Assert.Equal(500045, hidden.EndPoint.X, 0.5);
+            lines[1].GetLineParts(out visible, out hidden, out _);
+            Assert.Null(hidden);
+            Assert.Equal(500045, visible.EndPoint.X, 0.5);
+        }
+    }
+
+    /// <summary>
+    /// An image dragged over the map pixels (20, 20)-(60, 50) with the image tool (a PNG chosen in the file dialog)
+    /// and a model placed at (10.05, 50.05) with the model tool (an ASCII PLY triangle): both are saved with the
+    /// project and come back with their file and place.
+    /// </summary>
+    [Fact]
+    public void ImageAndModelGraphicsComeBack()
+    {
+        var folder = Directory.CreateTempSubdirectory("cv23m");
+        var png = WriteImage(folder.FullName, 20, 40);
+        var ply = Path.Combine(folder.FullName, "triangle.ply");
+        File.WriteAllText(ply, "ply\nformat ascii 1.0\nelement vertex 3\nproperty float x\nproperty float y\nproperty float z\n"
+            + "element face 1\nproperty list uchar int vertex_indices\nend_header\n0 0 0\n1 0 0\n0 1 0\n3 0 1 2\n");
+        var json = Path.Combine(folder.FullName, "pts.geojson");
+        File.WriteAllText(json, """
+            {"type":"FeatureCollection","features":[
+            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
+            """);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject(m);
+            m.OtherSettings.PromptGraphicsLayerName = false;
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+            Jobs25.ChooseFileInDialog(png);
+            Drag(Map(), Command<GraphicsImageTool>(), (20, 20), (60, 50));
+            var mapInfo = Map().MapInfo;
+            var expected = new Extent(mapInfo.PixelToMap(20, 50).X, mapInfo.PixelToMap(20, 50).Y, mapInfo.PixelToMap(60, 20).X, mapInfo.PixelToMap(60, 20).Y);
+            Jobs25.ChooseFileInDialog(ply);
+            Sketch(Command<GraphicsLoadModelTool>(), Map(), (10.05, 50.05));
+
+            var path = Path.Combine(folder.FullName, "m" + m.ProjectExtension);
+            m.SaveProjectAs(path);
+            NewProject(m);
+            m.LoadProject(path);
+            var image = m.AllLayers.OfType<GraphicsImageLayer>().Single();
+            Assert.Equal(png, image.FilePath, ignoreCase: true);
+            var extent = image.Geometry!.Extent;
+            AssertExtent(expected, extent);
+            var model = m.AllLayers.OfType<ModelLayer>().Single();
+            Assert.Equal(ply, model.ModelFile, ignoreCase: true);
+            Assert.Equal(new DVector2(10.05, 50.05), model.Point!.Vec2);
+        });
+    }
+
+    /// <summary>
+    /// The layout viewer opened with Create Layout (A4 portrait) shows a map frame of the main map: its envelope is
+    /// the page (1 x 11.69 / 8.27) shrunk to 0.7 about its centre, it shows the main map's extent, and its scale is
+    /// that extent's width over the frame's 0.7 * 8.27 inches of paper. Page scale 200 % in the layout's tool bar
+    /// zooms the page to 2 x 96 dpi: a pixel spans 1 / (192 * 8.27) of the page width, the centre stays.
+    /// </summary>
+    [Fact]
+    public void LayoutShowsTheMapFrameAndPageScaleZoomsThePage()
+    {
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject(m);
+            Jobs25.AddPolygons(viewer, Path.Combine(Jobs25.TempDir(), "parcels.geojson"), ("a", 1, 0, 0, 200, 100));
+            m.SetMapExtent(new Extent(0, 0, 200, 100), Map());
+            var shown = Map().MapInfo.Extent;
+            var layout = ViewerJobs24Tests.CreateLayout(viewer);
+            try
+            {
+                Assert.True(layout.Form.Visible);
+                var frame = layout.AllLayers.OfType<MapControlLayer>().Single();
+                double pageHeight = 11.69 / 8.27;
+                var envelope = frame.Geometry!.Extent;
+                Assert.Equal(0.15, envelope.xmin, 9);
+                Assert.Equal(0.85, envelope.xmax, 9);
+                Assert.Equal(pageHeight / 2 - 0.35 * pageHeight, envelope.ymin, 9);
+                Assert.Equal(pageHeight / 2 + 0.35 * pageHeight, envelope.ymax, 9);
+                Assert.Equal(shown, frame.MapControlExtent);
+                double fittedWidth = Math.Max(shown.Width, shown.Height / pageHeight);
+                Assert.Equal((int)Math.Round(fittedWidth / (0.7 * 8.27 * 0.0254)), frame.MapScale);
+
+                var page = layout.MapControl;
+                var center = page.MapInfo.Extent.Center;
+                var scale = ViewerJobs24Tests.Items(ViewerJobs24Tests.ToolStrips(layout.Form)).OfType<ToolStripComboBox>().Single(c => c.Name == "toolStripComboBox_pageScale");
+                scale.SelectedItem = scale.Items.Cast<PageScale>().Single(s => s.Scale == 200);
+                float dpi = QUARONEX.LibGo.Drawing.Vector.Symbology.DisplayDpi;
+                Assert.Equal(2 * dpi, page.MapInfo.DPI, 2);
+                Assert.Equal(1 / (2 * dpi * 8.27), page.MapInfo.CellSize.X, 9);
+                Assert.Equal(center.X, page.MapInfo.Extent.Center.X, 6);
+                Assert.Equal(center.Y, page.MapInfo.Extent.Center.Y, 6);
+            }
+            finally
+            {
+                layout.CloseWithoutAsking = true;
+                layout.Form.Close();
+            }
+        });
+    }
+
+    /// <summary>
+    /// In the layout, dragged with the layout's own tools: a north arrow (a 20 x 40 PNG chosen in the file dialog,
+    /// its box narrowed to the image's 1 : 2 about its centre), a legend of the parcels layer, a text block of two
+    /// lines, an attribute block and an attribute label of [NAME] showing the selected parcel's "a", and a second map
+    /// frame. The layout saved as .xmt and opened again gives them all back.
+    /// </summary>
+    [Fact]
+    public void LayoutGraphicsComeBackWithTheSavedLayout()
+    {
+        var dir = Jobs25.TempDir();
+        var png = WriteImage(dir, 20, 40);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject(m);
+            m.OtherSettings.PromptGraphicsLayerName = false;
+            var parcels = Jobs25.AddPolygons(viewer, Path.Combine(dir, "parcels.geojson"), ("a", 1, 0, 0, 100, 100), ("b", 2, 200, 0, 300, 100));
+            m.SetMapExtent(new Extent(0, 0, 300, 100), Map());
+            parcels.SelectFeatures(Map().LayerNodeStates, Map().MapInfo, new Extent(10, 10, 20, 20), false, false);
+            Assert.Equal(["a"], parcels.SelectedFeatures.Select(f => (string)f["NAME"]));
+            var layout = ViewerJobs24Tests.CreateLayout(viewer);
+            var page = layout.MapControl;
+            // the layer picked, then its field typed as the label expression
+            void Expression()
+            {
+                Jobs25.PickInDialog(parcels);
+                Ui.WhenShown<EnterExpressionForm>(form =>
+                {
+                    Ui.Find<TextBox>(form, "textBox_expression").Text = "[NAME]";
+                    Ui.Find<Button>(form, "button_OK").PerformClick();
+                });
+            }
+            try
+            {
+                Jobs25.ChooseFileInDialog(png);
+                Drag(page, Tool(layout, "toolStripButton_AddNorthArrow"), Px(page, 0.05, 0.05), Px(page, 0.15, 0.15));
+                Jobs25.PickInDialog(parcels);
+                Drag(page, Tool(layout, "toolStripButton_AddLegend"), Px(page, 0.2, 0.05), Px(page, 0.4, 0.12));
+                Ui.WhenShown<GetMultiLineStringForm>(form =>
+                {
+                    Ui.Find<TextBox>(form, "textBoxString").Text = "Line 1\r\nLine 2";
+                    Ui.Find<Button>(form, "btnOK").PerformClick();
+                });
+                Drag(page, Tool(layout, "toolStripButton_AddTextBlock"), Px(page, 0.45, 0.05), Px(page, 0.6, 0.12));
+                Expression();
+                Drag(page, Tool(layout, "toolStripButton_AddFeatureAttributeBlock"), Px(page, 0.65, 0.05), Px(page, 0.8, 0.12));
+                Expression();
+                Sketch((BaseSketchTool)Tool(layout, "toolStripButton_AddFeatureAttributeLayer"), page, (0.9, 0.1));
+                Drag(page, Tool(layout, "toolStripButton_AddMap"), Px(page, 0.1, 1.3), Px(page, 0.3, 1.38));
+                Ui.Rethrow();
+                var drawn = Snapshot(layout);
+                Assert.Equal("a", layout.AllLayers.OfType<FeatureAttributeBlockLayer>().Single().Text);
+                Assert.Equal("a", layout.AllLayers.OfType<FeatureAttributeLayer>().Single().Text);
+                var arrow = layout.AllLayers.OfType<GraphicsImageLayer>().Single().Geometry!.Extent;
+                Assert.Equal(0.5, arrow.Width / arrow.Height, 9);
+                Assert.Equal(0.1, arrow.Center.X, 2);
+
+                var xmt = Path.Combine(dir, "layout" + layout.ProjectExtension);
+                layout.SaveProjectAs(xmt);
+                layout.CloseWithoutAsking = true;
+                layout.Form.Close();
+                layout = (LayoutViewerManager)m.CreateLayoutViewer(xmt);
+                var back = Snapshot(layout);
+                Assert.Equal(drawn.Select(d => (d.Kind, d.Text)).Order(), back.Select(d => (d.Kind, d.Text)).Order());
+                foreach (var (before, after) in drawn.OrderBy(d => d.Kind).ThenBy(d => d.Text).Zip(back.OrderBy(d => d.Kind).ThenBy(d => d.Text)))
+                    AssertExtent(before.Extent, after.Extent);
+                Assert.Equal(png, ((GraphicsImageLayer)back.Single(d => d.Kind == nameof(GraphicsImageLayer)).Layer).FilePath, ignoreCase: true);
+                Assert.Equal([parcels], Legend(back.Single(d => d.Kind == nameof(LegendLayer)).Layer));
+            }
+            finally
+            {
+                layout.CloseWithoutAsking = true;
+                layout.Form.Close();
+            }
+        });
+    }
+
+    private record Drawn(string Kind, string Text, Extent Extent, BaseLayer Layer);
+
+    /// <summary>The layout's graphics but the map frames' scale bars and scale texts, by kind, text and extent.</summary>
+    private static List<Drawn> Snapshot(LayoutViewerManager layout)
+        => layout.AllLayers.OfType<GraphicsElementLayer>().Where(l => l is not ScalebarLayer && l is not ScaleTextLayer)
+            .Select(l => new Drawn(l.GetType().Name, l.Text ?? "", l.Geometry!.Extent, l)).ToList();
+
+    private static List<BaseLayer> Legend(BaseLayer legend)
+        => (List<BaseLayer>)typeof(LegendLayer).GetField("layers", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(legend)!;
+
+    private static void AssertExtent(Extent expected, Extent actual)
+    {
+        Assert.Equal(expected.xmin, actual.xmin, 9);
+        Assert.Equal(expected.ymin, actual.ymin, 9);
+        Assert.Equal(expected.xmax, actual.xmax, 9);
+        Assert.Equal(expected.ymax, actual.ymax, 9);
+    }
+
+    /// <summary>Clicks the layout's tool bar button; the tool it activates.</summary>
+    private static BaseTool Tool(LayoutViewerManager layout, string button)
+    {
+        ViewerJobs24Tests.Items(ViewerJobs24Tests.ToolStrips(layout.Form)).Single(i => i.Name == button).PerformClick();
+        return layout.ActiveTool;
+    }
+
+    private static (int X, int Y) Px(MapControl map, double x, double y)
+    {
+        map.MapInfo.MapToPixel(new DVector2(x, y), out int px, out int py);
+        return (px, py);
+    }
+
+    /// <summary>A left click of the tool at a map point.</summary>
+    private void Click(BaseTool tool, double x, double y)
+    {
+        var (px, py) = Px(Map(), x, y);
+        tool.OnMouseDown(Map(), new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
+        tool.OnMouseUp(Map(), new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
+    }
+
+    private static string WriteImage(string dir, int width, int height)
+    {
+        var png = Path.Combine(dir, "arrow.png");
+        using var bitmap = new System.Drawing.Bitmap(width, height);
+        bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+        return png;
+    }
+}
