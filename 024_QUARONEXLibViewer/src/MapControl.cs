@@ -980,8 +980,9 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
     /// Brings MapImage up to date with the pending refresh requests. The layers are drawn into four
     /// cached images (background, foreground, labels, selections) and only those the request
     /// touches are redrawn; the height buffer is filled when heights or shading need it, and the
-    /// hill shading is rebuilt on post-processing. The composition puts background colour,
-    /// background, shading, foreground, labels, selections and the coordinate grid together.
+    /// hill shading and the viewshed overlay are rebuilt on post-processing (the overlay also when a
+    /// viewshed point changes). The composition puts background colour, background, shading,
+    /// viewshed, foreground, labels, selections and the coordinate grid together.
     /// A new control size redraws everything.
     /// </summary>
     private void drawMap()
@@ -1005,7 +1006,12 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
             MapImage = Main.RenderingCore.CreateRenderingTarget(width, height, mapInfo.DPI, PixelFormat.Format32bppPArgb, false);
         }
         nextMapRefresh = MapRefresh.Nothing;
-        thisMapRefresh.SetThisMapRefresh(refresh, false);
+        // the viewshed points of the map (checked point layers used for viewsheds): a moved, added or removed one
+        // recomputes the viewshed overlay
+        var newViewShedPoints = viewShed ? Main.AllLayers.OfType<PointLayer>().Where(l => l.UseForViewShed && l.Geometry != null && LayerNodeStates.IsChecked(l))
+            .Select(l => new ViewShedPoint(new DPoint(l.Point3D, Main.SpatialReference), l.MinViewShedAngle, l.MaxViewShedAngle, l.MaxViewDistance ?? double.MaxValue)).ToList() : [];
+        bool refreshViewShed = !newViewShedPoints.SequenceEqual(viewShedPoints);
+        thisMapRefresh.SetThisMapRefresh(refresh, refreshViewShed);
         if (!thisMapRefresh[MapRefresh.MapComposition])
         {
             return;
@@ -1066,12 +1072,32 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
                     shadedMap = Main.RenderingCore.CreateRenderedBitmap(render, new IndexExtent(0, 0, heightMap.Width - 1, heightMap.Height - 1), ApplicationInfo.WorkerThreadCount);
                 }
             }
+            if (thisMapRefresh[MapRefresh.PostProcessing] || refreshViewShed)
+            {
+                // what the viewshed points see of the DEMs tinted green, what they do not see red
+                viewShedMap?.Dispose();
+                viewShedMap = null;
+                viewShedPoints.Clear();
+                viewShedPoints.AddRange(newViewShedPoints);
+                var settings = DrawMapSettings.CreateDefault(this, false);
+                var dem = viewShedPoints.Count > 0 ? settings.ViewShedDemFactory() : null;
+                if (dem != null)
+                {
+                    RenderingTarget target = Main.RenderingCore.CreateRenderingTarget(width, height, mapInfo.DPI, PixelFormat.Format32bppPArgb, true);
+                    using (DataRaster<byte> seen = DrawMapHelpers.createViewShed(ProcessInfo.NoDialog, viewShedPoints, dem, settings, mapInfo))
+                    using (Renderer renderer = target.StartRendering(symbolCache, flags | RendererFlag.BackgroundTransparent))
+                        DrawMapHelpers.DrawViewShed(ProcessInfo.NoDialog, seen, settings, mapInfo, renderer,
+                            new QUARONEX.LibGo.Drawing.ARGB(96, 96, 0, 0), new QUARONEX.LibGo.Drawing.ARGB(96, 0, 96, 0));
+                    viewShedMap = target.Bitmap;
+                }
+            }
 
             using (Renderer renderer = MapImage.StartRendering(symbolCache, flags))
             {
                 renderer.Clear(Main.GetRenderingBackGroundColor());
                 bgBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
                 shadedMap?.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
+                viewShedMap?.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
                 fgBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
                 lbBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);
                 slBitmap.Bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bilinear);

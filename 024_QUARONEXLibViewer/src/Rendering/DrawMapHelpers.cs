@@ -379,7 +379,7 @@ public static class DrawMapHelpers
 		}
 	}
 
-	private static DataRaster<byte> createViewShed(ProcessInfo processInfo, List<ViewShedPoint> viewShedPoints, SharedUsageOffer<ManagedRasterLevels> demOffer, DrawMapSettings mapSettings, DrawMapInfo drawInfo)
+	internal static DataRaster<byte> createViewShed(ProcessInfo processInfo, List<ViewShedPoint> viewShedPoints, SharedUsageOffer<ManagedRasterLevels> demOffer, DrawMapSettings mapSettings, DrawMapInfo drawInfo)
 	{
 		var viewShedRaster = (DataRaster<byte>)RasterCreator.CreateRaster(null, new RasterInformation(drawInfo, RasterPixelType.PT_U1, 0, 1), RasterCreationOptions.Optimal);
 		if (demOffer != null)
