@@ -28,8 +28,9 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
     /// (target on the ground): the ray drops from 1.75 to 0 while the terrain rises from the last flat cell centre
     /// (500015) to the wall's centre at 5 per metre, so the first sample past 500015 (a metre on) is under ground:
     /// seen up to x = 500016, hidden from there to the target. One from (500035, 5000005) to (500045, 5000005) runs
-    /// over flat ground and is seen whole. A viewshed point clicked at (500005, 5000025) turns the map's viewshed on.
-    /// The project saved and opened again gives back both lines, with the same parts, and the viewshed point.
+    /// over flat ground and is seen whole. A viewshed point clicked at (500005, 5000025) turns the map's viewshed on:
+    /// the map shows the ground before the wall seen, behind it not. The project saved and opened again gives back
+    /// both lines, with the same parts, and the viewshed point with its viewshed.
     /// </summary>
     [Fact]
     public unsafe void SightLinesAndViewshedPointOnAGeoTiffDemComeBack()
@@ -69,6 +70,7 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
             Click(viewShed, 500005, 5000025);
             CheckSightLines();
             Assert.True(Map().ViewShed);
+            CheckViewShed();
 
             var path = Path.Combine(folder.FullName, "sight" + m.ProjectExtension);
             m.SaveProjectAs(path);
@@ -83,7 +85,25 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
             Assert.True(point.RelativeHeights);
             Assert.Equal(m.ViewingSettings.EyeHeight, point.Height, 6);
             Assert.True(Map().ViewShed);
+            CheckViewShed();
         });
+
+        // the map drawn with its viewshed: green where the point sees the ground (x = 500012, before the wall),
+        // red where it does not (x = 500038, behind it)
+        unsafe void CheckViewShed()
+        {
+            using var image = Map().CreateMapImage();
+            using var data = image.Bitmap.GetData(System.Drawing.Imaging.ImageLockMode.ReadOnly);
+            System.Drawing.Color Colour(double x, double y)
+            {
+                var (px, py) = Px(Map(), x, y);
+                byte* p = data.DataPointer + py * data.Stride + px * 3;
+                return System.Drawing.Color.FromArgb(p[2], p[1], p[0]);
+            }
+            var seen = Colour(500012, 5000022);
+            var hidden = Colour(500038, 5000022);
+            Assert.True(seen.G > seen.R && hidden.R > hidden.G, $"seen {seen}, hidden {hidden}");
+        }
 
         void CheckSightLines()
         {
