@@ -25,18 +25,10 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
     public void GraphicsToolsDrawTheirLayers()
     {
         var folder = Directory.CreateTempSubdirectory("cv23g");
-        var json = Path.Combine(folder.FullName, "pts.geojson");
-        File.WriteAllText(json, """
-            {"type":"FeatureCollection","features":[
-            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
-            """);
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
-            NewProject();
-            m.OtherSettings.PromptGraphicsLayerName = false;
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
-            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+            NewWgs84Project(m, folder.FullName);
 
             Sketch<GraphicsPointTool>((10.01, 50.01));
             Sketch<GraphicsLineTool>((10.0, 50.0), (10.03, 50.04));
@@ -73,18 +65,10 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
     public void DrawnGraphicsComeBackWithTheSavedProject()
     {
         var folder = Directory.CreateTempSubdirectory("cv23s");
-        var json = Path.Combine(folder.FullName, "pts.geojson");
-        File.WriteAllText(json, """
-            {"type":"FeatureCollection","features":[
-            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
-            """);
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
-            NewProject();
-            m.OtherSettings.PromptGraphicsLayerName = false;
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
-            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+            NewWgs84Project(m, folder.FullName);
             Sketch<GraphicsPointTool>((10.01, 50.01));
             Sketch<GraphicsLineTool>((10.0, 50.0), (10.03, 50.04));
             Sketch<GraphicsPolygonTool>((10.0, 50.0), (10.02, 50.0), (10.02, 50.01), (10.0, 50.01));
@@ -119,6 +103,21 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
     private List<GraphicsElementLayer> Graphics() => viewer.Viewer.AllLayers.OfType<GraphicsElementLayer>().ToList();
 
     private void NewProject() => NewProject(viewer.Viewer);
+
+    /// <summary>File > New, a GeoJSON point at (10, 50) added (the map in WGS 84) and shown from (9.9, 49.9) to (10.1, 50.1);
+    /// graphics layers are named without asking.</summary>
+    internal static void NewWgs84Project(MapViewerManager m, string folder)
+    {
+        var json = Path.Combine(folder, "pts.geojson");
+        File.WriteAllText(json, """
+            {"type":"FeatureCollection","features":[
+            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
+            """);
+        NewProject(m);
+        m.OtherSettings.PromptGraphicsLayerName = false;
+        m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+        m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), m.MapControls.OfType<MapControl>().First()); // the new project's map
+    }
 
     internal static void NewProject(MapViewerManager main)
     {

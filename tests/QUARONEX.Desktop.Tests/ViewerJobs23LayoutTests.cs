@@ -132,18 +132,10 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
         var ply = Path.Combine(folder.FullName, "triangle.ply");
         File.WriteAllText(ply, "ply\nformat ascii 1.0\nelement vertex 3\nproperty float x\nproperty float y\nproperty float z\n"
             + "element face 1\nproperty list uchar int vertex_indices\nend_header\n0 0 0\n1 0 0\n0 1 0\n3 0 1 2\n");
-        var json = Path.Combine(folder.FullName, "pts.geojson");
-        File.WriteAllText(json, """
-            {"type":"FeatureCollection","features":[
-            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
-            """);
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
-            NewProject(m);
-            m.OtherSettings.PromptGraphicsLayerName = false;
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
-            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+            NewWgs84Project(m, folder.FullName);
             Jobs25.ChooseFileInDialog(png);
             Drag(Map(), Command<GraphicsImageTool>(), (20, 20), (60, 50));
             var mapInfo = Map().MapInfo;
