@@ -1032,7 +1032,8 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
             if (thisMapRefresh[MapRefresh.Background])
             {
                 using Renderer renderer = bgBitmap.StartRendering(symbolCache, flags);
-                renderer.Clear(Color.Transparent);
+                // the background image is opaque (copied, not blended, into the map image): it holds the map's background colour
+                renderer.Clear(Main.GetRenderingBackGroundColor());
                 rootLayer.DrawBgGraphicsWrapped(LayerNodeStates, mapInfo, renderer);
             }
             if (thisMapRefresh[MapRefresh.Foreground])
