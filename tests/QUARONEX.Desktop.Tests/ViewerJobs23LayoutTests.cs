@@ -90,18 +90,10 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
 
         // the map drawn with its viewshed: green where the point sees the ground (x = 500012, before the wall),
         // red where it does not (x = 500038, behind it)
-        unsafe void CheckViewShed()
+        void CheckViewShed()
         {
-            using var image = Map().CreateMapImage();
-            using var data = image.Bitmap.GetData(System.Drawing.Imaging.ImageLockMode.ReadOnly);
-            System.Drawing.Color Colour(double x, double y)
-            {
-                var (px, py) = Px(Map(), x, y);
-                byte* p = data.DataPointer + py * data.Stride + px * 3;
-                return System.Drawing.Color.FromArgb(p[2], p[1], p[0]);
-            }
-            var seen = Colour(500012, 5000022);
-            var hidden = Colour(500038, 5000022);
+            var seen = Colour(Map(), 500012, 5000022);
+            var hidden = Colour(Map(), 500038, 5000022);
             Assert.True(seen.G > seen.R && hidden.R > hidden.G, $"seen {seen}, hidden {hidden}");
         }
 
@@ -158,10 +150,12 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// The layout viewer opened with Create Layout (A4 portrait) shows a map frame of the main map: its envelope is
+    /// The layout viewer opened with Create Layout (A4 portrait) shows a map frame of the main map (drawn on the
+    /// white page in the colour the main map draws the parcel that fills it): its envelope is
     /// the page (1 x 11.69 / 8.27) shrunk to 0.7 about its centre, it shows the main map's extent, and its scale is
     /// that extent's width over the frame's 0.7 * 8.27 inches of paper. Page scale 200 % in the layout's tool bar
-    /// zooms the page to 2 x 96 dpi: a pixel spans 1 / (192 * 8.27) of the page width, the centre stays.
+    /// zooms the page to 2 x 96 dpi: a pixel spans 1 / (192 * 8.27) of the page width, the centre stays. The map frame
+    /// zoom in clicked in the frame halves the map extent it shows, and its scale.
     /// </summary>
     [Fact]
     public void LayoutShowsTheMapFrameAndPageScaleZoomsThePage()
@@ -189,6 +183,9 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
                 Assert.Equal((int)Math.Round(fittedWidth / (0.7 * 8.27 * 0.0254)), frame.MapScale);
 
                 var page = layout.MapControl;
+                // the page drawn: white paper, and inside the frame the parcel as the main map draws it
+                Assert.Equal(System.Drawing.Color.White.ToArgb(), Colour(page, 0.05, 0.05).ToArgb());
+                Assert.Equal(Colour(Map(), 100, 50).ToArgb(), Colour(page, 0.5, pageHeight / 2).ToArgb());
                 var center = page.MapInfo.Extent.Center;
                 var scale = ViewerJobs24Tests.Items(ViewerJobs24Tests.ToolStrips(layout.Form)).OfType<ToolStripComboBox>().Single(c => c.Name == "toolStripComboBox_pageScale");
                 scale.SelectedItem = scale.Items.Cast<PageScale>().Single(s => s.Scale == 200);
@@ -197,6 +194,15 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
                 Assert.Equal(1 / (2 * dpi * 8.27), page.MapInfo.CellSize.X, 9);
                 Assert.Equal(center.X, page.MapInfo.Extent.Center.X, 6);
                 Assert.Equal(center.Y, page.MapInfo.Extent.Center.Y, 6);
+
+                // the frame's own zoom in, clicked in the frame: half the map extent about its centre, half the scale
+                var zoomIn = Tool(layout, "toolStripButton_ZoomInMapControlLayer");
+                var (px, py) = Px(page, 0.5, pageHeight / 2);
+                zoomIn.OnMouseDown(page, new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
+                zoomIn.OnMouseUp(page, new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
+                Assert.Equal(shown.Width / 2, frame.MapControlExtent.Width, 9);
+                Assert.Equal(shown.Center, frame.MapControlExtent.Center);
+                Assert.Equal((int)Math.Round(fittedWidth / 2 / (0.7 * 8.27 * 0.0254)), frame.MapScale);
             }
             finally
             {
@@ -320,6 +326,17 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
         var (px, py) = Px(Map(), x, y);
         tool.OnMouseDown(Map(), new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
         tool.OnMouseUp(Map(), new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
+    }
+
+    /// <summary>The colour that the map control draws at a map point.</summary>
+    private static unsafe System.Drawing.Color Colour(MapControl map, double x, double y)
+    {
+        using var image = map.CreateMapImage();
+        using var data = image.Bitmap.GetData(System.Drawing.Imaging.ImageLockMode.ReadOnly);
+        var (px, py) = Px(map, x, y);
+        Assert.True(px >= 0 && py >= 0 && px < image.Width && py < image.Height, $"({x}, {y}) at pixel ({px}, {py}) of {image.Width} x {image.Height}");
+        byte* p = data.DataPointer + py * data.Stride + px * 3;
+        return System.Drawing.Color.FromArgb(p[2], p[1], p[0]);
     }
 
     private static string WriteImage(string dir, int width, int height)
