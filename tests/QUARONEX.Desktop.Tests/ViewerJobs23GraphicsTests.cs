@@ -25,18 +25,10 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
     public void GraphicsToolsDrawTheirLayers()
     {
         var folder = Directory.CreateTempSubdirectory("cv23g");
-        var json = Path.Combine(folder.FullName, "pts.geojson");
-        File.WriteAllText(json, """
-            {"type":"FeatureCollection","features":[
-            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
-            """);
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
-            NewProject();
-            m.OtherSettings.PromptGraphicsLayerName = false;
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
-            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+            NewWgs84Project(m, folder.FullName);
 
             Sketch<GraphicsPointTool>((10.01, 50.01));
             Sketch<GraphicsLineTool>((10.0, 50.0), (10.03, 50.04));
@@ -73,18 +65,10 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
     public void DrawnGraphicsComeBackWithTheSavedProject()
     {
         var folder = Directory.CreateTempSubdirectory("cv23s");
-        var json = Path.Combine(folder.FullName, "pts.geojson");
-        File.WriteAllText(json, """
-            {"type":"FeatureCollection","features":[
-            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
-            """);
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
-            NewProject();
-            m.OtherSettings.PromptGraphicsLayerName = false;
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
-            m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), Map());
+            NewWgs84Project(m, folder.FullName);
             Sketch<GraphicsPointTool>((10.01, 50.01));
             Sketch<GraphicsLineTool>((10.0, 50.0), (10.03, 50.04));
             Sketch<GraphicsPolygonTool>((10.0, 50.0), (10.02, 50.0), (10.02, 50.01), (10.0, 50.01));
@@ -118,31 +102,51 @@ public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
 
     private List<GraphicsElementLayer> Graphics() => viewer.Viewer.AllLayers.OfType<GraphicsElementLayer>().ToList();
 
-    private void NewProject()
+    private void NewProject() => NewProject(viewer.Viewer);
+
+    /// <summary>File > New, a GeoJSON point at (10, 50) added (the map in WGS 84) and shown from (9.9, 49.9) to (10.1, 50.1);
+    /// graphics layers are named without asking.</summary>
+    internal static void NewWgs84Project(MapViewerManager m, string folder)
     {
-        viewer.Viewer.CloseWithoutAsking = true;
-        try { Command<NewProjectCommand>().OnClick(null, EventArgs.Empty); }
-        finally { viewer.Viewer.CloseWithoutAsking = false; }
+        var json = Path.Combine(folder, "pts.geojson");
+        File.WriteAllText(json, """
+            {"type":"FeatureCollection","features":[
+            {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Point","coordinates":[10.0,50.0]}}]}
+            """);
+        NewProject(m);
+        m.OtherSettings.PromptGraphicsLayerName = false;
+        m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+        m.SetMapExtent(new Extent(9.9, 49.9, 10.1, 50.1), m.MapControls.OfType<MapControl>().First()); // the new project's map
     }
 
-    /// <summary>Clicks the tool's button and the points on the map, then finishes the sketch (a point tool takes the click).</summary>
-    private void Sketch<T>(params (double X, double Y)[] points) where T : BaseSketchTool
+    internal static void NewProject(MapViewerManager main)
     {
-        var tool = Command<T>();
+        main.CloseWithoutAsking = true;
+        try { main.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
+        finally { main.CloseWithoutAsking = false; }
+    }
+
+    private void Sketch<T>(params (double X, double Y)[] points) where T : BaseSketchTool => Sketch(Command<T>(), Map(), points);
+
+    /// <summary>Clicks the tool's button and the points on the map, then finishes the sketch (a point tool takes the click).</summary>
+    internal static void Sketch(BaseSketchTool tool, MapControl map, params (double X, double Y)[] points)
+    {
         tool.OnClick(null, EventArgs.Empty);
         foreach (var (x, y) in points)
-            tool.AddPoint(Map().MapInfo, new DVector3(x, y, 0), SketchSource.Viewer2D);
+            tool.AddPoint(map.MapInfo, new DVector3(x, y, 0), SketchSource.Viewer2D);
         if (points.Length > 1)
             tool.FinishSketch();
     }
 
+    private void Drag(BaseTool tool, (int X, int Y) from, (int X, int Y) to) => Drag(Map(), tool, from, to);
+
     /// <summary>Clicks the tool's button and drags on the map with the left button from one pixel to another.</summary>
-    private void Drag(BaseTool tool, (int X, int Y) from, (int X, int Y) to)
+    internal static void Drag(MapControl map, BaseTool tool, (int X, int Y) from, (int X, int Y) to)
     {
         tool.OnClick(null, EventArgs.Empty);
-        tool.OnMouseDown(Map(), new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
-        tool.OnMouseMove(Map(), new MouseEventArgs(MouseButtons.Left, 0, (from.X + to.X) / 2, (from.Y + to.Y) / 2, 0));
-        tool.OnMouseMove(Map(), new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
-        tool.OnMouseUp(Map(), new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
+        tool.OnMouseDown(map, new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
+        tool.OnMouseMove(map, new MouseEventArgs(MouseButtons.Left, 0, (from.X + to.X) / 2, (from.Y + to.Y) / 2, 0));
+        tool.OnMouseMove(map, new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
+        tool.OnMouseUp(map, new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
     }
 }
