@@ -102,7 +102,7 @@ namespace QUARONEX.LibViewer.Forms
             if (main.GetActiveOrFirstMapControl() != null)
                 {
                 var currentExtent = main.GetActiveOrFirstMapControl().MapInfo.Extent;
-                currentExtent.Expand(.90, .90);
+                currentExtent.Expand(.90, .90, true);
 
                 var fullExtent = layer.GetMapExtent();
 

@@ -23,7 +23,7 @@ public class RelevantFor3DViewerExtent : Helpers.ILayerCheckStateProvider
       // needed.
       bool needFullExtent = mapExtent.Width <= 0 || mapExtent.Height <= 0;
       if (!needFullExtent)
-         mapExtent.Expand(1.1, 1.1);
+         mapExtent.Expand(1.1, 1.1, true);
       if ((useActiveMapControlExtent || needFullExtent) && mc != null)
       {
          Extent mc_extent = mc.MapInfo.Extent;

@@ -2397,7 +2397,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           Extent fullExtent = this.dopDiagramViewerManager.MapControl.MapInfo.Extent;
           // Stretches the view vertically by 1.3 so the curves do not touch the top and bottom
           // edges.
-          fullExtent.Expand(1.0, 1.3);
+          fullExtent.Expand(1.0, 1.3, true);
           this.dopDiagramViewerManager.SetMapExtent(ref fullExtent, this.dopDiagramViewerManager.MapControl);
           this.dopDiagramViewerManager.ResetExtentQueue();
           this.dopDiagramViewerManager.UndoRedoManager.ClearUndoRedos();
