@@ -63,6 +63,19 @@ public class GeometryTests
         Assert.True(polygon.HitTest(new Extent(9, 9, 12, 12)));
     }
 
+    // A builder made from a geometry builds it as often as asked (the polygon builder builds its exterior ring twice);
+    // a vertex moved after a build leaves the geometry built before unchanged.
+    [Fact]
+    public void Builder_BuildsAgainWithoutChangingEarlierBuilds()
+    {
+        var builder = new DSinglePolygonBuilder(Square);
+        var first = builder.BuildSinglePolygon();
+        Assert.True(first.IsSame(Square));
+        builder.ExRing.SetPosition(0, new DVector2(-1, -1));
+        Assert.Equal(new DVector2(-1, -1), builder.BuildSinglePolygon().ExRing.Points[0]);
+        Assert.Equal(new DVector2(0, 0), first.ExRing.Points[0]);
+    }
+
     // Line-to-polygon (fill) builds each face enclosed by the lines once, as a clockwise exterior ring.
     [Fact]
     public void LinesToPolygons_OneFacePerEnclosedArea()

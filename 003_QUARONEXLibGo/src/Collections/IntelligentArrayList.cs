@@ -15,6 +15,19 @@ public sealed class IntelligentArrayList<T> : IEnumerable<T>
 {
 	private T[] items;
 
+	/// <summary>The array is also an ImmutableArray's (MoveOrCopyToImmutable): it is copied before the next change.</summary>
+	private bool shared;
+
+	private T[] writable()
+	{
+		if (shared)
+		{
+			items = (T[])items.Clone();
+			shared = false;
+		}
+		return items;
+	}
+
 	public IntelligentArrayList() : this(4)
 	{
 	}
@@ -74,7 +87,7 @@ public sealed class IntelligentArrayList<T> : IEnumerable<T>
 		{
 			if ((uint)index >= (uint)Count)
 				throw new ArgumentOutOfRangeException(nameof(index));
-			items[index] = value;
+			writable()[index] = value;
 		}
 	}
 
@@ -83,6 +96,7 @@ public sealed class IntelligentArrayList<T> : IEnumerable<T>
 		var arr = new T[newSize];
 		Array.Copy(items, arr, Count);
 		items = arr;
+		shared = false;
 	}
 
 	private void ensureSpace(int additional)
@@ -138,6 +152,7 @@ public sealed class IntelligentArrayList<T> : IEnumerable<T>
 	{
 		if ((uint)index >= (uint)Count)
 			throw new ArgumentOutOfRangeException(nameof(index));
+		writable();
 		Count--;
 		Array.Copy(items, index + 1, items, index, Count - index);
 		items[Count] = default!;
@@ -145,22 +160,20 @@ public sealed class IntelligentArrayList<T> : IEnumerable<T>
 
 	public void Clear()
 	{
-		Array.Clear(items, 0, Count);
+		Array.Clear(writable(), 0, Count);
 		Count = 0;
 	}
 
 	/// <summary>
-	/// When the array is exactly full it becomes the immutable array and this list is left empty;
-	/// otherwise the elements are copied and the list keeps them.
+	/// When the array is exactly full it becomes the immutable array without a copy (the list keeps its elements and
+	/// copies the array before its next change); otherwise the elements are copied.
 	/// </summary>
 	public ImmutableArray<T> MoveOrCopyToImmutable()
 	{
 		if (Count == items.Length)
 		{
-			var result = ImmutableCollectionsMarshal.AsImmutableArray(items);
-			items = [];
-			Count = 0;
-			return result;
+			shared = true;
+			return ImmutableCollectionsMarshal.AsImmutableArray(items);
 		}
 
 		return ImmutableArray.Create(items, 0, Count);
