@@ -10,12 +10,34 @@ using QUARONEX.LibViewer.MapCommands;
 using static Jobs25;
 
 /// <summary>
-/// Issue 22, what the other job 8 and 9 tests leave out: the histogram viewer's contrast, and the coordinates of a
-/// selected feature (Show Coordinates).
+/// Issue 22, what the other job 5, 8 and 9 tests leave out: File &gt; Save, the histogram viewer's contrast, and the
+/// coordinates of a selected feature (Show Coordinates).
 /// </summary>
 [Collection("Viewer")]
 public class ViewerJobs22MoreTests(ViewerFixture viewer)
 {
+    /// <summary>
+    /// Job 5, File &gt; Save: the project saved as p, its layer's transparency then set to 30 and saved with the Save
+    /// command (no file dialog: the project keeps its file), reopens from p with 30.
+    /// </summary>
+    [Fact]
+    public void SaveWritesTheChangeToTheProjectsFile()
+    {
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            m.RemoveLayers(m.AllLayers.Where(l => l is QUARONEX.LibViewer.Layer.BaseFeatureLayer || l is QUARONEX.LibViewer.Layer.RasterLayer).ToArray());
+            var layer = AddPolygons(viewer, Path.Combine(TempDir(), "parcels.geojson"), ("a", 1, 0, 0, 10, 20));
+            string path = Path.Combine(TempDir(), "p" + m.ProjectExtension);
+            m.SaveProjectAs(path);
+            layer.LayerTransparency = 30;
+            m.ArrangeableCommands.Values.OfType<SaveProjectCommand>().First().OnClick(null, EventArgs.Empty);
+            m.LoadProject(path);
+            Assert.NotSame(layer, m.FeatureLayers.Single());
+            Assert.Equal(30, m.FeatureLayers.Single().LayerTransparency);
+        });
+    }
+
     /// <summary>
     /// Job 8: a raster of 0..40 stretched by the user function 0..40; contrast -50 in the histogram viewer's
     /// brightness/contrast form widens the function by 1.5 about its middle 20, to -10..50.
