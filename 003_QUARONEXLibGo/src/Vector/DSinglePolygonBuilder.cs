@@ -54,10 +54,8 @@ public sealed class DSinglePolygonBuilder : DGeometryBuilder
 	/// <returns></returns>
 	public DSinglePolygon BuildSinglePolygon()
 	{
-		// An empty exterior ring means no polygon at all, even if interior rings hold points. The
-		// ring is built once: building hands the builder's points over to the ring.
-		var exRing = ExRing.BuildRing();
-		if (exRing == null)
+		// An empty exterior ring means no polygon at all, even if interior rings hold points.
+		if (ExRing.BuildRing() == null)
 		{
 			return null;
 		}
@@ -81,7 +79,9 @@ public sealed class DSinglePolygonBuilder : DGeometryBuilder
 			rings = list.MoveOrCopyToImmutable();
 		}
 
-		return new DSinglePolygon(exRing, rings);
+		// BuildRing is called a second time here, so the exterior ring is built twice; its result
+		// from the check above is not reused.
+		return new DSinglePolygon(ExRing.BuildRing(), rings);
 	}
 
 	/// <inheritdoc />
