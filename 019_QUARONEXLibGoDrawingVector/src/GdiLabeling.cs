@@ -81,7 +81,10 @@ namespace QUARONEX.LibGo.Drawing.Vector
                     TextAlignment.Right => StringAlignment.Far,
                     TextAlignment.Left => StringAlignment.Near,
                     _ => getAutoAlignment(labeling.Alignment),
-                }
+                },
+                // The box is the text's measured size; without LineLimit a line a fraction taller than that (GDI+
+                // under Wine measures whole pixels) is still laid out instead of dropped.
+                FormatFlags = StringFormat.GenericTypographic.FormatFlags & ~StringFormatFlags.LineLimit,
             };
         }
 

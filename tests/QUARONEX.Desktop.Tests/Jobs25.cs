@@ -1,5 +1,8 @@
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibGo.WinForms.Forms;
@@ -8,6 +11,7 @@ using QUARONEX.LibGo.WinForms.TreeViewAdv;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
+using QUARONEX.LibViewer.Rendering;
 
 /// <summary>
 /// What the issue 25 test classes share: the module's command clicked as in Express (a toolbar button the
@@ -79,6 +83,23 @@ internal static class Jobs25
         var layer = Assert.IsAssignableFrom<FeatureLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, path));
         viewer.Viewer.AddLayers(layer);
         return layer;
+    }
+
+    /// <summary>The map of the first viewer drawn over extent into width x height pixels; colours by pixel.</summary>
+    public static unsafe Color[,] Draw(ViewerFixture viewer, Extent extent, int width, int height)
+    {
+        var mc = viewer.Viewer.MapControls.OfType<MapControl>().First();
+        var info = new DrawMapInfo(extent, width, height, viewer.Viewer.SpatialReference, extent, 96f);
+        using var target = DrawMapHelpers.DrawMapToBitmap(DrawMapSettings.CreateDefault(mc, false), info, true, false);
+        using var data = target.Bitmap.GetData(ImageLockMode.ReadOnly);
+        var colours = new Color[width, height];
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+            {
+                byte* p = data.DataPointer + y * data.Stride + x * 4;
+                colours[x, y] = Color.FromArgb(p[3], p[2], p[1], p[0]);
+            }
+        return colours;
     }
 
     public static double ReadPixel(string path, int x, int y, int band = 0)

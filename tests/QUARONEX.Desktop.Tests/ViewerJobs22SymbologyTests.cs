@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Reflection;
@@ -41,22 +42,7 @@ public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
         finally { viewer.Viewer.CloseWithoutAsking = false; }
     }
 
-    /// <summary>The map of the first viewer drawn over extent into width x height pixels; colours by pixel.</summary>
-    private unsafe Color[,] Draw(Extent extent, int width, int height)
-    {
-        var mc = Map();
-        var info = new DrawMapInfo(extent, width, height, viewer.Viewer.SpatialReference, extent, 96f);
-        using var target = DrawMapHelpers.DrawMapToBitmap(DrawMapSettings.CreateDefault(mc, false), info, true, false);
-        using var data = target.Bitmap.GetData(ImageLockMode.ReadOnly);
-        var colours = new Color[width, height];
-        for (int y = 0; y < height; y++)
-            for (int x = 0; x < width; x++)
-            {
-                byte* p = data.DataPointer + y * data.Stride + x * 4;
-                colours[x, y] = Color.FromArgb(p[3], p[2], p[1], p[0]);
-            }
-        return colours;
-    }
+    private Color[,] Draw(Extent extent, int width, int height) => Jobs25.Draw(viewer, extent, width, height);
 
     private static void AssertColour(Color expected, Color actual, int tolerance = 2, string? what = null)
     {
@@ -239,6 +225,39 @@ public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
     }
 
     private static Color ColourOf(Symbology symbology) => symbology.FillBrush.GetMainColor();
+
+    // Job 8, labels: the squares layer selected, its labels switched on in the layer properties panel (Show Label,
+    // label expression [name]); the map drawn 10 pixels a unit then holds label pixels inside square A (0..10) that
+    // the map without labels lacks, and none between the squares.
+    [Fact]
+    public void FeatureLabelsShowInTheDrawnMap()
+    {
+        var path = WriteSquares(Directory.CreateTempSubdirectory("cv22s").FullName);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject();
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, path);
+            var layer = m.FeatureLayers.OfType<FeatureLayer>().Single();
+            layer.Symbology.FillBrush = FillBrush.CreateSolid("white", null, Color.White);
+            var extent = new Extent(0, 0, 30, 10);
+            var plain = Draw(extent, 300, 100);
+
+            m.LayerSelection.SetSelectedLayer(layer);
+            m.ShowLayerPropertiesForSelected();
+            var properties = m.GetOrCreateLayerPropertiesForm();
+            var grid = Controls(properties).OfType<PropertyGrid>().Single();
+            var descriptors = TypeDescriptor.GetProperties(grid.SelectedObject);
+            descriptors[nameof(Symbology.ShowLabel)]!.SetValue(grid.SelectedObject, true);
+            descriptors[nameof(FeatureLayer.LabelExpression)]!.SetValue(grid.SelectedObject, "[name]");
+            var labelled = Draw(extent, 300, 100);
+            properties.Close();
+
+            int Changed(int x0, int x1) => Enumerable.Range(x0, x1 - x0).Sum(x => Enumerable.Range(0, 100).Count(y => plain[x, y] != labelled[x, y]));
+            Assert.True(Changed(10, 90) > 10, $"label pixels in A: {Changed(10, 90)}");
+            Assert.Equal(0, Changed(110, 190));
+        });
+    }
 
     /// <summary>
     /// A 4 x 4 GeoTIFF of 3 Int16 bands (UTM 32N, 10 m cells from 500000, 5000040): band b at column x, row y holds
