@@ -535,6 +535,11 @@ namespace QUARONEX.LibGo.Data.Raster
             bool wholeBand = indexExtent.Equals(Raster.getFullIndexExtent());
             if (wholeBand && allowCachedStats && !forceComputation && Stats.GetBandStats(bandIndex) is QUARONEX.LibGo.Raster.BandStats known && (!withHist || known.hist != null))
                 return known;
+            // The reader's own statistics of the whole band come first; a reader of remote data (web tiles) is asked
+            // to compute them, as a scan of its full resolution would fetch every tile.
+            if (wholeBand && allowCachedStats && Stats.TryGetReaderStats(processInfo, Raster.RasterReaderWriter, bandIndex,
+                    forceComputation || !Raster.OnlyLocalData, withHist, statsMode) is QUARONEX.LibGo.Raster.BandStats fromReader && (!withHist || fromReader.hist != null))
+                return fromReader;
 
             BandStatsCombiner<TPixelType> combiner = default;
             for (int by = indexExtent.Start.Y >> shiftY; by <= indexExtent.End.Y >> shiftY; by++)

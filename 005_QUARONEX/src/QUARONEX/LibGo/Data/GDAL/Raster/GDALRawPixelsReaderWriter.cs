@@ -380,7 +380,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
       this.openOptions = openOptions;
       isSecretFilePath = RasterHelpers.IsSecretFilePath(filePath);
       name = isSecretFilePath ? "Raster Connection" : IO.Path.GetFileNameWithoutExtension(filePath);
-      isRealRawFile = pyramidLevel == 0 && FS.FileExists(filePath);
+      isRealRawFile = pyramidLevel == 0 && PathEx.IsPathRootedValidNormal(filePath) && FS.FileExists(filePath);
       onlyLocalData = isRealRawFile;
 
       DTYPE = GDALRasterReaderHelpers.getDataType(fullRasterInfo.PixelType);
