@@ -181,18 +181,22 @@ public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
         return path;
     }
 
+    /// <summary>A new project holding the squares as its one feature layer.</summary>
+    private FeatureLayer NewSquaresLayer()
+    {
+        NewProject();
+        viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, WriteSquares(Directory.CreateTempSubdirectory("cv22s").FullName));
+        return viewer.Viewer.FeatureLayers.OfType<FeatureLayer>().Single();
+    }
+
     // Job 8, vector symbology: the layer's fill colour, unique values by name and class breaks by v, each seen at the
     // squares' centres in the drawn map (1 unit a pixel over 0..30 x 0..10).
     [Fact]
     public void VectorSymbologyShowsInTheDrawnMap()
     {
-        var path = WriteSquares(Directory.CreateTempSubdirectory("cv22s").FullName);
         viewer.Run(() =>
         {
-            var m = viewer.Viewer;
-            NewProject();
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, path);
-            var layer = m.FeatureLayers.OfType<FeatureLayer>().Single();
+            var layer = NewSquaresLayer();
             var extent = new Extent(0, 0, 30, 10);
 
             layer.Symbology.FillBrush = FillBrush.CreateSolid("red", null, Color.Red);
@@ -232,13 +236,10 @@ public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
     [Fact]
     public void FeatureLabelsShowInTheDrawnMap()
     {
-        var path = WriteSquares(Directory.CreateTempSubdirectory("cv22s").FullName);
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
-            NewProject();
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, path);
-            var layer = m.FeatureLayers.OfType<FeatureLayer>().Single();
+            var layer = NewSquaresLayer();
             layer.Symbology.FillBrush = FillBrush.CreateSolid("white", null, Color.White);
             var extent = new Extent(0, 0, 30, 10);
             var plain = Draw(extent, 300, 100);
