@@ -73,7 +73,7 @@ namespace QUARONEX.LibViewer.Layer
         protected ResamplingTypes projectedResampleType;
         protected ResamplingTypes currentProjectedResampleType;
         private PyramidLevelBias pyramidLevelBias;
-        private double pyramidLevelBiasValue;
+        private double pyramidLevelBiasValue = 1.99; // the factor of the default bias, High (the setter sets it on a change only)
         private int minUsedLevel;
 
         private const string NotUsedChannel = "-";
