@@ -42,17 +42,20 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
         Assert.Equal(expected.Max.Y, actual.Max.Y, tolerance);
     }
 
-    // Job 5: a project saved with a layer, its transparency and an extent reopens with all three after File > New.
+    // Job 5: a project saved with a layer, its transparency and an extent reopens with all three after File > New;
+    // a raster layer beside it (its time stamp unset) comes back without an import error logged.
     [Fact]
     public void SavedProjectReopensWithLayerSymbologyAndExtent()
     {
         var folder = Directory.CreateTempSubdirectory("cv22");
         var json = WritePoints(folder.FullName);
+        var raster = Jobs25.WriteRaster(Path.Combine(folder.FullName, "r.rale"), (b, x, y) => x, x0: 9, y0: 53, spatRef: QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GcsWgs84);
+        var log = Path.Combine(folder.FullName, "errors.log");
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
             NewProject();
-            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json);
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, json, raster);
             m.FeatureLayers.Single().LayerTransparency = 40;
             m.SetMapExtent(new Extent(9, 49, 13, 53), Map());
             var saved = Map().MapInfo.Extent;
@@ -63,7 +66,14 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
             NewProject();
             Assert.Empty(m.FeatureLayers);
 
-            m.LoadProject(path);
+            using (var errors = new QUARONEX.LibGo.Helpers.FileLogWriter(log, false, false, false, null, Microsoft.Extensions.Logging.LogLevel.Error))
+            {
+                QUARONEX.LibGo.Helpers.GlobalLog.AddLogger(errors);
+                try { m.LoadProject(path); }
+                finally { QUARONEX.LibGo.Helpers.GlobalLog.RemoveLogger(errors); }
+            }
+            Assert.False(File.Exists(log), File.Exists(log) ? File.ReadAllText(log) : null);
+            Assert.Single(m.RasterLayers);
             var layer = m.FeatureLayers.Single();
             Assert.Equal(2, layer.FeatureTable.Rows.Count);
             Assert.Equal(40, layer.LayerTransparency);

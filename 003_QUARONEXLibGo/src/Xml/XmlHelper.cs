@@ -720,6 +720,12 @@ public static class XmlHelper
                 value = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                 return true;
             }
+            if (type == typeof(DateTime))
+            {
+                // read with the TypeConverter toString writes it with: DateTime.MinValue is written as empty text
+                value = TypeDescriptor.GetConverter(type).ConvertFromString(null, CultureInfo.InvariantCulture, node.InnerText);
+                return true;
+            }
             if (type == typeof(DVector2))
             {
                 value = importDVec2(importSettings, node, errorLogger);
