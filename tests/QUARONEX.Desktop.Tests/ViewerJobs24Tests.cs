@@ -143,7 +143,8 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
         viewer.Run(() =>
         {
             var main = viewer.Viewer;
-            var sr = main.SpatialReference ?? SpatRefHelpers.GcsWgs84;
+            // the graphics are in degrees whatever map projection an earlier test left (they keep their own reference)
+            var sr = SpatRefHelpers.GcsWgs84;
             var polygon = new PolygonLayer(main, "area", new DMultiPolygon(new Extent(10, 50, 12, 51), sr), main.GraphicsSymbology.PolygonSymbology.Create());
             var line = new PolylineLayer(main, "track", new DPolyline(new DLine([new DVector2(10, 50), new DVector2(10.5, 50.25), new DVector2(11, 50)], sr)), null!);
             main.AddGraphicsLayers(polygon, line);
