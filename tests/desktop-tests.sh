@@ -38,6 +38,9 @@ fi
 if [[ ! -f $WINEPREFIX/system.reg ]]; then
   run_wine wineboot --init >/dev/null 2>&1
   cp -n /usr/share/wine/fonts/*.ttf "$WINEPREFIX/drive_c/windows/Fonts/" 2>/dev/null
+# a prefix made before .ci/printer's CUPS queue was up takes the queue in on a Wine update
+elif [[ -n ${QUARONEX_TEST_PRINTER_OUT:-} ]] && ! grep -qF 'Print\\Printers\\CV-PDF]' "$WINEPREFIX/system.reg"; then
+  run_wine wineboot -u >/dev/null 2>&1
 fi
 # Wine looks for a builtin DLL in WINEDLLPATH only once a copy of it stands in system32
 cp "$WINEDLLPATH"/x86_64-windows/*.dll "$WINEPREFIX/drive_c/windows/system32/" 2>/dev/null

@@ -145,7 +145,36 @@ internal static class Jobs25
 
     /// <summary>Once the system's Open File dialog (Wine's) shows on this thread, types path as the file name and
     /// presses OK, as the user does.</summary>
-    public static void ChooseFileInDialog(string path)
+    public static void ChooseFileInDialog(string path) => WhenSystemDialogShown((dialog, controls) =>
+    {
+        // the file name box: comdlg32's combo box cmb13 (1148) or edit edt1 (1152)
+        var name = controls.FirstOrDefault(h => GetDlgCtrlID(h) == 1148 && ClassOf(h) == "ComboBox");
+        if (name == IntPtr.Zero)
+            name = controls.FirstOrDefault(h => GetDlgCtrlID(h) == 1152 && ClassOf(h) == "Edit");
+        if (name == IntPtr.Zero)
+            return false;
+        SendMessage(name, 0x000C /* WM_SETTEXT */, IntPtr.Zero, path);
+        PostMessage(dialog, 0x0111 /* WM_COMMAND */, (IntPtr)1 /* IDOK */, IntPtr.Zero);
+        return true;
+    });
+
+    /// <summary>Once the system's Print dialog (Wine's) shows on this thread, picks printer in its printer list and
+    /// presses OK, as the user does.</summary>
+    public static void ChoosePrinterInDialog(string printer) => WhenSystemDialogShown((dialog, controls) =>
+    {
+        // the printer list: comdlg32's combo box cmb4 (1139)
+        var list = controls.FirstOrDefault(h => GetDlgCtrlID(h) == 1139 && ClassOf(h) == "ComboBox");
+        if (list == IntPtr.Zero)
+            return false;
+        SendMessage(list, 0x014D /* CB_SELECTSTRING */, (IntPtr)(-1), printer);
+        PostMessage(dialog, 0x0111 /* WM_COMMAND */, (IntPtr)(1139 | 1 /* CBN_SELCHANGE */ << 16), list);
+        PostMessage(dialog, 0x0111 /* WM_COMMAND */, (IntPtr)1 /* IDOK */, IntPtr.Zero);
+        return true;
+    });
+
+    /// <summary>Once a system dialog (#32770) shows on this thread, calls answer with it and its controls until
+    /// answer returns true.</summary>
+    private static void WhenSystemDialogShown(Func<IntPtr, List<IntPtr>, bool> answer)
     {
         var timer = new System.Windows.Forms.Timer { Interval = 100 };
         timer.Tick += (_, _) =>
@@ -160,15 +189,8 @@ internal static class Jobs25
                 return;
             var controls = new List<IntPtr>();
             EnumChildWindows(dialog, (h, _) => { controls.Add(h); return true; }, IntPtr.Zero);
-            // the file name box: comdlg32's combo box cmb13 (1148) or edit edt1 (1152)
-            var name = controls.FirstOrDefault(h => GetDlgCtrlID(h) == 1148 && ClassOf(h) == "ComboBox");
-            if (name == IntPtr.Zero)
-                name = controls.FirstOrDefault(h => GetDlgCtrlID(h) == 1152 && ClassOf(h) == "Edit");
-            if (name == IntPtr.Zero)
-                return;
-            timer.Dispose();
-            SendMessage(name, 0x000C /* WM_SETTEXT */, IntPtr.Zero, path);
-            PostMessage(dialog, 0x0111 /* WM_COMMAND */, (IntPtr)1 /* IDOK */, IntPtr.Zero);
+            if (answer(dialog, controls))
+                timer.Dispose();
         };
         timer.Start();
     }

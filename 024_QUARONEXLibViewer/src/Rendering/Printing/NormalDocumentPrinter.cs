@@ -92,6 +92,10 @@ namespace QUARONEX.LibViewer.Rendering.Printing
             if (posterPrintSettings != null)
             {
                 RectangleF printableArea = e.PageSettings.PrintableArea;
+                // turned like the sheet: in landscape PrintableArea can keep the portrait sides, and the tiles
+                // would then run over the sheet's edge
+                if (e.PageBounds.Width > e.PageBounds.Height != printableArea.Width > printableArea.Height)
+                    printableArea = new RectangleF(printableArea.Y, printableArea.X, printableArea.Height, printableArea.Width);
                 pageCount = posterPrintSettings.GetTileCount(printableArea);
                 RectangleF tile = posterPrintSettings.GetTile(printableArea, pageNr);
                 graphics.TranslateTransform(printableArea.X - tile.X, printableArea.Y - tile.Y);
