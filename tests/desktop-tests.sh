@@ -78,6 +78,8 @@ for class in $classes; do
     wait $run; rc=$?
     grep -qE 'Total: [0-9]+, Errors' "$out/$class.log" && break
   done
+  # Wine at times ends a process that has printed its summary with SIGKILL (exit code 137, "Killed"), as the stop does
+  if [[ $rc -eq 137 ]] && grep -qE 'Total: [0-9]+, Errors' "$out/$class.log"; then stopped=1; fi
   if [[ -n $stopped ]]; then echo "desktop tests $class: the process did not exit after its summary (stopped)"; rc=0; fi
   cat "$out/$class.log" >>"$out/tests.log"
   grep -E '^\s*\[FAIL\]|Failed |Total:' "$out/$class.log"
