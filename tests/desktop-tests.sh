@@ -14,6 +14,8 @@ esac
 
 export WINEPREFIX=$out/wine WINEDEBUG=-all WINEDLLPATH=$root/out/gdal-wine
 mkdir -p "$out"
+# Direct3D 11 at feature level 12_1 for the 3D viewer: DXVK on lavapipe (.ci/dxvk installs it; x86-64 only)
+source .ci/dxvk
 # GDAL and GEOS under Wine: the bridge to Debian's libgdal/libgeos_c (stubs/gdal-wine; x86-64 only)
 stubs/gdal-wine/build.sh "$WINEDLLPATH" >/dev/null || { echo "desktop tests: GDAL bridge build failed"; echo "0 passed, 1 failed"; exit 1; }
 
@@ -44,6 +46,7 @@ elif [[ -n ${QUARONEX_TEST_PRINTER_OUT:-} ]] && ! grep -qF 'Print\\Printers\\CV-
 fi
 # Wine looks for a builtin DLL in WINEDLLPATH only once a copy of it stands in system32
 cp "$WINEDLLPATH"/x86_64-windows/*.dll "$WINEPREFIX/drive_c/windows/system32/" 2>/dev/null
+dxvk_prefix
 
 # One process a test class: the viewer fixture starts the whole program, and a long run of many classes in one
 # process under Wine once ended in an internal CLR error while finalizing dynamic methods. Write-xor-execute
