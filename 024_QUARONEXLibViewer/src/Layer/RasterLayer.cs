@@ -106,7 +106,7 @@ namespace QUARONEX.LibViewer.Layer
         private RendererType rendererType;
         private StretchType stretchType;
         private double standardDeviationFactor;
-        private double gamma;
+        private double gamma = 1; // 1: no gamma correction (the colour ramp raises stretched values to the power 1/gamma)
         private StretchStatsType stretchStatsType;
         private readonly RasterTransferFunctionsAttribute tfAttr = new();
         private RasterTransferFunctions stretchFunctions;
