@@ -70,4 +70,38 @@ public class SkiaTests
             folder.Delete(true);
         }
     }
+
+    // A PNG output goes through RasterImageHelpers.ToImage, which stretches a non-byte raster by the statistics of the
+    // resampled in-memory raster (none stored there, so they are computed).
+    [Fact]
+    public void CreateQuicklook_ByName_StretchesAFloatRasterIntoThePng()
+    {
+        Assert.True(GDALInitializer.InitializeDefault());
+        AppParser.AddDefaultTypesFromAssembly(typeof(CreateQuicklookApp).Assembly);
+        var folder = Directory.CreateTempSubdirectory("quicklook");
+        try
+        {
+            var input = Path.Combine(folder.FullName, "dem.tif");
+            var output = Path.Combine(folder.FullName, "ql.png");
+            using (var raster = RasterCreator.CreateRaster(input, new RasterInformation(20, 20, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(10, 10), SpatRefHelpers.CreateFromEpsg(32633)), RasterCreationOptions.Optimal))
+            using (var p = raster[0].GetPixels())
+                for (int y = 0; y < 20; y++)
+                    for (int x = 0; x < 20; x++)
+                        p.SetDouble(x, y, 100 + x + 20 * y);
+
+            using var disposables = new Disposables();
+            var writer = new StringWriter();
+            Assert.True(AppParser.ParseCommandLine(["--run", "CreateQuicklook", "--input", input, "--output", output, "--width", "10", "--mode", "Width"],
+                true, writer, disposables, out var app), writer.ToString());
+            using (app)
+            using (app.RunBase(ProcessInfo.NoDialog)) { }
+            using var png = SKBitmap.Decode(output);
+            Assert.Equal(10, png.Width);
+            Assert.True(png.GetPixel(0, 0).Red < png.GetPixel(9, 9).Red, $"{png.GetPixel(0, 0)} {png.GetPixel(9, 9)}");
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
 }

@@ -137,9 +137,9 @@ public interface IBand {
 	/// </summary>
 	public BandStats? TryGetStats() => TryGetStats(GetStatsMode.Approx);
 	/// <summary>
-	/// As TryGetStats(), with the process info a computation reports to.
+	/// Stored statistics, or approximate ones computed (for an edited band too), reported to the process info.
 	/// </summary>
-	public BandStats? TryGetStats(ProcessInfo processInfo) => TryGetStats(processInfo, false, false, GetStatsMode.Approx);
+	public BandStats? TryGetStats(ProcessInfo processInfo) => TryGetStats(processInfo, false, false, GetStatsMode.Approx) ?? ComputeStats(processInfo, GetStatsMode.Approx);
 	public BandStats? TryGetStats(ProcessInfo processInfo, bool forceStatsComputation, bool forceHistComputation, GetStatsMode statsMode);
 
 	public BandStats ComputeStats(ProcessInfo processInfo, GetStatsMode statsMode);
