@@ -1,6 +1,8 @@
 using OSGeo.GDAL;
 using OSGeo.OGR;
 using OSGeo.OSR;
+using QUARONEX.LibGo.AppRunner;
+using QUARONEX.LibGo.Data.AppRunner;
 using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Raster;
@@ -112,6 +114,48 @@ public class GeoTiffTests
 
         Assert.Equal(500000, utm.X, 3);
         Assert.Equal(0, utm.Y, 3);
+    }
+
+    // ReprojectRaster run by name as the console start runs it: nearest neighbour from UTM to geographic coordinates
+    // gives only the source values, none blended across the edge between the halves.
+    [Fact]
+    public void ReprojectRaster_NearestNeighbor_GivesOnlySourceValues()
+    {
+        AppParser.AddDefaultTypesFromAssembly(typeof(LibGoApp).Assembly);
+        var folder = Directory.CreateTempSubdirectory("gdaltest");
+        try
+        {
+            var input = Path.Combine(folder.FullName, "halves.tif");
+            var output = Path.Combine(folder.FullName, "wgs84.tif");
+            var info = new RasterInformation(20, 20, RasterPixelType.PT_SHORT, -9999, 1, new DVector2(500000, 4999800), new DVector2(10, 10),
+                GDALSpatRef.CreateFromEpsg(32633));
+            using (var raster = RasterCreator.CreateRaster(input, info, RasterCreationOptions.Optimal))
+            using (var p = raster[0].GetPixels())
+                for (var y = 0; y < 20; y++)
+                    for (var x = 0; x < 20; x++)
+                        p.SetDouble(x, y, x < 10 ? 1 : 7);
+
+            using var disposables = new Disposables();
+            var writer = new StringWriter();
+            Assert.True(AppParser.ParseCommandLine(["--run", "ReprojectRaster", "--input", input, "--output", output,
+                "{config", "--targetSpatRef", "EPSG:4326", "--resamplingType", "NearestNeighbor", "}"], true, writer, disposables, out var app), writer.ToString());
+            using (app)
+            using (var result = app.RunBase(ProcessInfo.NoDialog))
+            {
+                var reprojected = ((RasterAppResult)result).Raster.Get();
+                var values = new HashSet<double>();
+                using (var p = reprojected[0].GetPixels())
+                    for (var y = 0; y < reprojected.Height; y++)
+                        for (var x = 0; x < reprojected.Width; x++)
+                            if (p.GetDouble(x, y) != reprojected.NullableNoDataValue)
+                                values.Add(p.GetDouble(x, y));
+                Assert.Equal([1.0, 7.0], values.Order());
+            }
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
     }
 
     [Fact]

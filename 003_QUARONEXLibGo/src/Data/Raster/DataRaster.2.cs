@@ -320,11 +320,11 @@ namespace QUARONEX.LibGo.Data.Raster
 
             using var progressBar = processInfo.Pbc?.Create(Res.Resampling_Raster, ProgressStyle.Continuous);
             float progressIncrement = 1f / count;
-            // Nearest neighbour is swapped for a smoother method here. When the target cell is at
+            // Default resampling chooses a method here. When the target cell is at
             // least three times the source cell on either axis, area resampling is used, otherwise
             // bilinear. Example: target cell 30 and source cell 10 give a ratio of 3, so
             // AreaResample.
-            if (type == ResamplingTypes.NearestNeighbour)
+            if (type == ResamplingTypes.Default)
             {
                 double ratioX = CellSize.X / source.CellSize.X;
                 if (CellSize.Y / source.CellSize.Y >= 3d || ratioX >= 3d)
@@ -402,10 +402,10 @@ namespace QUARONEX.LibGo.Data.Raster
            where TSourcePixelType : unmanaged, IBinaryNumber<TSourcePixelType>
            where TSourceBandData : struct, IBandData<TSourcePixelType>
         {
-            // Nearest neighbour is always replaced by bilinear for transformed inserts, and this
+            // Default resampling is replaced by bilinear for transformed inserts, and this
             // happens before the null-transform fallback. So InsertResampled never sees
-            // NearestNeighbour from here and skips its own cell-ratio choice.
-            if (type == ResamplingTypes.NearestNeighbour)
+            // Default from here and skips its own cell-ratio choice.
+            if (type == ResamplingTypes.Default)
                 type = ResamplingTypes.Bilinear;
             // With no transform the insert is a plain resample into the same index extent.
             if (transf == null)
