@@ -120,33 +120,51 @@ public class ViewerJobs25dTests(ViewerFixture viewer)
     }
 
     /// <summary>ZonalStatistics: the mean of the raster 10 * row + column under a polygon covering the cells of
-    /// columns 1-2 and rows 2-3: (21 + 22 + 31 + 32) / 4 = 26.5, written into the polygon's real field VAL.</summary>
+    /// columns 1-2 and rows 2-3: (21 + 22 + 31 + 32) / 4 = 26.5, written into the polygon's real field VAL; the same for
+    /// a shapefile of a plain single polygon (OGR's POLYGON, not a multipolygon).</summary>
     [Fact]
     public void ZonalMean()
     {
         string dir = TempDir();
         var messages = new List<string>();
-        double mean = 0;
+        var means = new List<double>();
         viewer.Run(() =>
         {
             var raster = Show(viewer, WriteRaster(Path.Combine(dir, "v.rale"), (_, x, y) => 10 * y + x))[0];
-            var zones = AddPolygons(viewer, Path.Combine(dir, "zones.geojson"), ("z", 0.5, 1010, 2010, 1030, 2030));
-            var form = Open<CalculateZonalStatisticsForm, CalculateZonalStatisticsCommand>(viewer);
-            PickInDialog(zones);
-            Ui.Find<Button>(form, "button_SelectLayer").PerformClick();
-            PickInDialog(raster);
-            Ui.Find<Button>(form, "button_SelectValueLayer").PerformClick();
-            Ui.Rethrow();
-            Ui.Find<ComboBox>(form, "comboBox_mode").SelectedItem = ResLibViewerStrings.Mean;
-            var bag = (PropBag)Ui.Find<PropertyGrid>(form, "propertyGrid1").SelectedObject;
-            bag.PropSpecs.Values.First().Value = "VAL";
-            using (AnswerMessageBoxes(messages))
-                Ui.Find<Button>(form, "button_start").PerformClick();
-            form.Close();
-            mean = Convert.ToDouble(zones.Cast<FeatureRow>().Single()["VAL"]);
-            zones.StopEditing(ProcessInfo.NoDialog, false);
+            var multi = AddPolygons(viewer, Path.Combine(dir, "zones.geojson"), ("z", 0.5, 1010, 2010, 1030, 2030));
+            var shp = Path.Combine(dir, "single.shp");
+            using (var driver = OSGeo.GDAL.Gdal.GdalGetDriverByName("ESRI Shapefile"))
+            using (var created = driver.Create(shp, 0, 0, 0, OSGeo.GDAL.GDALDataType.GDT_Unknown, null))
+            {
+                var layer = created.CreateLayer("single", QUARONEX.LibGo.Data.GDAL.CoordinateSystems.GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference,
+                    OSGeo.OGR.OGRwkbGeometryType.wkbPolygon, null);
+                using (var field = new OSGeo.OGR.FieldDefn("VAL", OSGeo.OGR.OGRFieldType.OFTReal))
+                    layer.CreateField(field, 1);
+                using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                feature.SetGeometryDirectlyAndDispose(OSGeo.OGR.Ogr.GeometryCreateFromWkt("POLYGON ((1010 2010, 1030 2010, 1030 2030, 1010 2030, 1010 2010))"));
+                layer.CreateFeature(feature);
+            }
+            var single = Assert.IsAssignableFrom<QUARONEX.LibViewer.Layer.FeatureLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, shp));
+            viewer.Viewer.AddLayers(single);
+            foreach (var zones in new[] { multi, single })
+            {
+                var form = Open<CalculateZonalStatisticsForm, CalculateZonalStatisticsCommand>(viewer);
+                PickInDialog(zones);
+                Ui.Find<Button>(form, "button_SelectLayer").PerformClick();
+                PickInDialog(raster);
+                Ui.Find<Button>(form, "button_SelectValueLayer").PerformClick();
+                Ui.Rethrow();
+                Ui.Find<ComboBox>(form, "comboBox_mode").SelectedItem = ResLibViewerStrings.Mean;
+                var bag = (PropBag)Ui.Find<PropertyGrid>(form, "propertyGrid1").SelectedObject;
+                bag.PropSpecs.Values.First().Value = "VAL";
+                using (AnswerMessageBoxes(messages))
+                    Ui.Find<Button>(form, "button_start").PerformClick();
+                form.Close();
+                means.Add(Convert.ToDouble(zones.Cast<FeatureRow>().Single()["VAL"]));
+                zones.StopEditing(ProcessInfo.NoDialog, false);
+            }
         });
-        Assert.Equal([ResLibViewerStrings.Starting_Edit_Session_], messages);
-        Assert.Equal(26.5, mean, 3);
+        Assert.Equal([ResLibViewerStrings.Starting_Edit_Session_, ResLibViewerStrings.Starting_Edit_Session_], messages);
+        Assert.Equal([26.5, 26.5], means.Select(m => Math.Round(m, 3)));
     }
 }
