@@ -45,7 +45,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp
         /// One cache shared by every user of the plug-in for its whole process lifetime.
         /// </summary>
         public static readonly TleCache TleCache = new TleCache(360.0d);
-        public static readonly IWeatherService WeatherService = new OpenWeatherMapWeatherService("Authentication=ReplaceApiKey:OpenWeatherMap|http://api.openweathermap.org/data/2.5/forecast?lat=[LAT]&lon=[LON]&appid=[APIKEY]");
+        public static readonly IWeatherService WeatherService = new OpenWeatherMapWeatherService("Authentication=ReplaceApiKey:OpenWeatherMap");
 
         static List<SopLayerSatelliteInformation> satelliteInformationList = null;
         /// <summary>

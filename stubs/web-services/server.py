@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Stand-in for the web services of CyraVel's web modules, on 127.0.0.1: map tiles (Bing/Google Maps pages), an OSM Nominatim geocoder and a GeoNames nearby-places service over a small table of its own, and a Google 3D Tiles service over a tileset it builds.
+# Stand-in for the web services of CyraVel's web modules, on 127.0.0.1: map tiles (Bing/Google Maps pages), an OSM Nominatim geocoder and a GeoNames nearby-places service over a small table of its own, a Google 3D Tiles service over a tileset it builds, and an OpenWeatherMap forecast whose cloud cover follows a rule of its own.
 """
 Usage: server.py [PORT]  (0 or none: a free port; the port is printed as the first line)
 
@@ -15,12 +15,16 @@ Usage: server.py [PORT]  (0 or none: a free port; the port is printed as the fir
                                      ECEF), whose contents name the session
   /v1/3dtiles/files/I_J.glb?key=KEY&session=S
                                      the tile's model (glTF binary): a flat square over tile I (east), J (north)
+  /data/2.5/forecast?lat=LAT&lon=LON&appid=KEY
+                                     OpenWeatherMap 5 day / 3 hour forecast (JSON): 40 steps "dt" 3 hours apart from the
+                                     3-hour mark (UTC) at or before the request, "clouds": {"all": cloud_cover(LAT, LON, dt)}
   /requests                          the paths asked so far, one a line
 """
 import http.server
 import math
 import struct
 import sys
+import time
 import urllib.parse
 import zlib
 from xml.sax.saxutils import quoteattr
@@ -47,6 +51,12 @@ def km(lat1, lon1, lat2, lon2):
     p1, p2 = math.radians(lat1), math.radians(lat2)
     a = math.sin((p2 - p1) / 2) ** 2 + math.cos(p1) * math.cos(p2) * math.sin(math.radians(lon2 - lon1) / 2) ** 2
     return 2 * 6371.0 * math.asin(math.sqrt(a))
+
+
+def cloud_cover(lat, lon, dt):
+    """The forecast's cloud cover in percent: tenths of a degree of latitude and longitude plus the 3-hour steps since
+    1970, modulo 101."""
+    return (round(abs(lat) * 10) + round(abs(lon) * 10) + dt // 10800) % 101
 
 
 def tile_of(lat, lon, z):
@@ -156,6 +166,10 @@ class Handler(http.server.BaseHTTPRequestHandler):
         if parts[:3] == ["v1", "3dtiles", "files"] and q.get("key") and q.get("session") == SESSION:
             i, j = map(int, parts[3].split(".")[0].split("_"))
             return self.reply(tile_glb(i, j), "model/gltf-binary")
+        if url.path == "/data/2.5/forecast" and q.get("appid"):
+            lat, lon, first = float(q["lat"]), float(q["lon"]), int(time.time()) // 10800 * 10800
+            steps = ",".join('{"dt":%d,"clouds":{"all":%d}}' % (dt, cloud_cover(lat, lon, dt)) for dt in range(first, first + 40 * 10800, 10800))
+            return self.reply(('{"cod":"200","cnt":40,"list":[%s]}' % steps).encode(), "application/json")
         if url.path == "/requests":
             return self.reply("".join(r + "\n" for r in requests[:-1]).encode(), "text/plain")
         self.send_error(404)

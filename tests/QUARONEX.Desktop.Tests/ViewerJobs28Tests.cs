@@ -99,6 +99,58 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
     }
 
     /// <summary>
+    /// Issue 35: a pass's cloud cover comes from the forecast address setting (OpenWeatherMapWeatherService.ForecastUrl),
+    /// here the OpenWeatherMap stand-in of stubs/web-services (CV_WEB_SERVICES), once the key prompt is given a test key:
+    /// the stand-in's rule for the station and the forecast step (3-hour marks, UTC) nearest the pass's closest point.
+    /// </summary>
+    [Fact]
+    public void SatOrbProp_PassCloudCover_IsTheForecastAtTheStationAndPassTime()
+    {
+        string? services = Environment.GetEnvironmentVariable("CV_WEB_SERVICES");
+        Assert.SkipWhen(services == null, "CV_WEB_SERVICES not set (tests/desktop-tests.sh starts the stand-in)");
+        string tle = Path.Combine(Directory.CreateTempSubdirectory("i35-").FullName, "iss.tle");
+        var now = DateTime.UtcNow;
+        // the ISS elements with today's epoch: its passes of the next day lie within the forecast's 5 days
+        File.WriteAllLines(tle, ["ISS (ZARYA)", IssLine1[..18] + $"{now:yy}{now.DayOfYear:000}.00000000" + IssLine1[32..], IssLine2]);
+        const double lon = 12.3, lat = 47.6;
+        string address = OpenWeatherMapWeatherService.ForecastUrl;
+        OpenWeatherMapWeatherService.ForecastUrl = services + "/data/2.5/forecast?lat=[LAT]&lon=[LON]&appid=[APIKEY]";
+        try
+        {
+            fixture.Run(() =>
+            {
+                var main = fixture.Viewer;
+                var satellite = new SopLayerSatelliteInformation { Name = "ISS", SatelliteName = "ISS (ZARYA)", TleUrl = tle };
+                DVector3 onMap = main.FromWgs84Transform?.Transform3D(new DVector3(lon, lat, 0)) ?? new DVector3(lon, lat, 0);
+                var layer = new SopTargetLayer(main, "Station", new DPoint(onMap.X, onMap.Y, 0, main.SpatialReference, true), [satellite])
+                {
+                    RelativeHeights = true,
+                    Height = 0,
+                    TimeRange = SopTargetLayer.SopTimeRange.Fixed,
+                    StartDateUtc = now,
+                    EndDateUtc = now.AddDays(1),
+                    TimeStepSeconds = 10,
+                };
+                Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.GetPropertiesForm>(dialog =>
+                {
+                    var grid = Ui.Find<PropertyGrid>(dialog, "propertyGrid");
+                    System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)["ApiKey"]!.SetValue(grid.SelectedObject, "cv-test-key");
+                    Ui.Find<Button>(dialog, "btnOK").PerformClick();
+                });
+                var pass = layer.GetPaths()[satellite].First();
+                Ui.Rethrow();
+                long step = (long)Math.Round((pass.Path.ClosestPoint.Time - DateTime.UnixEpoch).TotalSeconds / 10800) * 10800;
+                Assert.Equal((Math.Round(lat * 10) + Math.Round(lon * 10) + step / 10800) % 101, pass.PathCloudCover);
+            });
+        }
+        finally
+        {
+            OpenWeatherMapWeatherService.ForecastUrl = address;
+            CredentialStore.Instance.RemoveEntry("OpenWeatherMap");
+        }
+    }
+
+    /// <summary>
     /// Station visibility from the target layer's context menu for the ISS TLE the test writes: minimum elevation 0,
     /// the GeoPackage named in the save dialog. The written orbit height is the propagator's lowest geocentric
     /// distance of the ISS above the horizon in the next 3000 minutes at 60 s steps, less 6378137 m.

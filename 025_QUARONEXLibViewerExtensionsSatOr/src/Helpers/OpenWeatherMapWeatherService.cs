@@ -11,9 +11,9 @@ using QUARONEX.LibGo.Vector;
 namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers
 {
     /// <summary>
-    /// Cloud cover in percent from the OpenWeatherMap 5 day / 3 hour forecast. The connection is
-    /// "open options|URL" with [LAT], [LON] and [APIKEY] in the URL; each position (rounded to 0.1
-    /// degree) is asked once until ClearCache.
+    /// Cloud cover in percent from the OpenWeatherMap 5 day / 3 hour forecast. The connection holds
+    /// the open options, the address is ForecastUrl; each position (rounded to 0.1 degree) is asked
+    /// once until ClearCache.
     /// </summary>
     public class OpenWeatherMapWeatherService : IWeatherService
     {
@@ -27,6 +27,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers
         /// Half the forecast step: a time further from every step has no value.
         /// </summary>
         private static readonly TimeSpan maxDistance = TimeSpan.FromHours(1.5);
+
+        /// <summary>The forecast address: [LAT] and [LON] of the position, [APIKEY] the user's key.</summary>
+        public static string ForecastUrl = "http://api.openweathermap.org/data/2.5/forecast?lat=[LAT]&lon=[LON]&appid=[APIKEY]";
 
         private readonly string connection;
         private readonly ConcurrentDictionary<(double Lat, double Lon), (DateTime Time, double Clouds)[]> forecasts = new();
@@ -67,7 +70,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Helpers
         {
             try
             {
-                string url = connection;
+                string url = connection + "|" + ForecastUrl;
                 Dictionary<string, string> openOptions = WebRequestHelper.GetOpenOptions(ref url);
                 url = url.Replace("[LAT]", lat.ToString(CultureInfo.InvariantCulture)).Replace("[LON]", lon.ToString(CultureInfo.InvariantCulture));
                 CredentialStore.Instance.ApplyAuthentication(processInfo, ref url, openOptions);
