@@ -542,13 +542,12 @@ namespace QUARONEX.LibViewer
                         fw.Bounds = new Rectangle(Screen.PrimaryScreen.WorkingArea.Location, fw.Size);
                 }
 
-                // This uses DockPanel.ActiveContent, not the pane's captured content. The loop
-                // only runs once for each pane that had active content.
+                // Each pane that had active content gets that captured content activated again.
                 contentsAtPaneActiveIndex.Where(p => p.Value != null)
                     .ForEach(p =>
                     {
                         DockPanel.UpdateDockWindowZOrder(ToDockStyle(p.Key.DockState), true);
-                        DockPanel.ActiveContent.DockHandler.Activate();
+                        p.Value.DockHandler.Activate();
                     });
                 ReturnFocusToMap();
             }
