@@ -33,9 +33,9 @@ namespace QUARONEX.LibViewer.View3D.MapTools
                 string mapName = main.SuggestLayerName(ResLibViewerStrings._3D_Point);
                 if (!string.IsNullOrEmpty(mapName))
                 {
-                    var layer = new PointLayer(main, mapName, geometry as DPoint, main.GraphicsSymbology.PointSymbology.Create());
+                    var layer = new PointLayer(main, mapName, geometry as DPoint, main.GraphicsSymbology.PointSymbology.Create()) { IsZAware = true, RelativeHeights = true };
+                    main.View3dExtension?.Layer3DNodeStates.SetChecked(layer, true);
                     main.AddGraphicsLayers(layer);
-                    main.View3dExtension?.Session?.Viewer.SetCheckedTexture(layer, true);
                 }
             }
             catch (Exception ex)
