@@ -139,7 +139,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
         public void ComputeResourcesToBeRendered(in DVector3 origin, in BoundingFrustumEx frustum1, in BoundingFrustumEx frustum2)
         {
             var priorities = new List<DXResourcePriority>();
-            var containers = session.HiddenRoot.NodeAndSubNodesRecursive.OfType<IDXResourceContainer>().ToList();
+            var containers = session.HiddenRoot.NodeAndSubNodesRecursive.OfType<IDXResourceContainer>().Append(session.DemMosaic).ToList();
             foreach (var c in containers)
                 c.ComputePriorities(priorities, origin, frustum1);
             if (!frustum1.Equals(frustum2))
@@ -233,7 +233,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                 CancelLoading();
                 lock (SchedulingLock)
                 {
-                    foreach (var c in session.HiddenRoot.NodeAndSubNodesRecursive.OfType<IDXResourceContainer>())
+                    foreach (var c in session.HiddenRoot.NodeAndSubNodesRecursive.OfType<IDXResourceContainer>().Append(session.DemMosaic))
                         c.DisposeStreamedResources();
                     SortedResources = new();
                 }
