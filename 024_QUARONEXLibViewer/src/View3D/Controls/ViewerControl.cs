@@ -192,10 +192,11 @@ namespace QUARONEX.LibViewer.View3D.Controls
                 usePixelFieldOfView, fieldOfView, pixelFieldOfView);
         }
 
-        /// <summary>Draws the checked layers of the session into the view.</summary>
+        /// <summary>Draws the session's DEM surface and the checked layers into the view.</summary>
         public void RenderObjects(ViewSettings view, ID3D11DeviceContext context)
         {
             var session = Session;
+            session.DemMosaic.TryRender(view, context);
             tryRenderNodes(session.HiddenRoot.SubNodes, view, context);
             view.DrawAndClearBufferedInstances(view, context);
         }
