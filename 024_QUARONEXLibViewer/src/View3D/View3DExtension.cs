@@ -188,7 +188,7 @@ namespace QUARONEX.LibViewer.View3D
 			DockableView3DForm form = this.GetOrCreateDockableView3DForm();
 			form.SetState(aoiLayer, extent, clipWithLoadedExtent);
 			form.Show(this.main.DockPanel, this.main.Form);
-			session.Viewer.Focus();
+			session?.Viewer.Focus();
 		}
 
 		public void StartAnimation(BaseLayer layer)
