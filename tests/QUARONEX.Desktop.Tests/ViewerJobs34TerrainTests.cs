@@ -1,0 +1,128 @@
+using System.Drawing;
+using System.Windows.Forms;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibViewer;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.MapCommands;
+using QUARONEX.LibViewer.View3D;
+using QUARONEX.LibViewer.View3D.MapTools;
+
+/// <summary>
+/// Issue 34 in the running CyraVel with DXVK's Direct3D 11 (feature level 12_1 on lavapipe): the 3D viewer opened by
+/// its Start 3D Viewer command over a GeoTIFF DEM that the test makes, with a raster and a polygon layer draped on the
+/// terrain and a 3D point drawn with ModuleView3D's 3D point tool (the graphics point symbology's 3D point symbol).
+/// </summary>
+[Collection("Viewer")]
+public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
+{
+    /// <summary>
+    /// A 40 x 40 GeoTIFF DEM (UTM 32, 10 m cells from (500000, 5000400)) rising as a plane, 100 + 2 per column + 1 per
+    /// row, used as the DEM; an RGB GeoTIFF and a GeoJSON polygon over it draped (texture-checked). The 3D point tool
+    /// clicked at the DEM's centre adds a point layer drawn in 3D. Start 3D Viewer opens the 3D panel; after its frames
+    /// have loaded the terrain tiles, the session's ground height at the centre of cell (10, 20) is that cell's 140
+    /// and the point's symbol resource is made, the DEM surface carries the map texture of the draped layers, and the
+    /// frame read back from the render target shows the terrain in a colour other than the sky around it.
+    /// </summary>
+    [Fact]
+    public unsafe void Start3DViewerShowsTheDemWithDrapedLayersAndA3DPoint()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        var folder = Directory.CreateTempSubdirectory("cv34t").FullName;
+        string dem = WriteTiff(Path.Combine(folder, "dem.tif"), 1, OSGeo.GDAL.GDALDataType.GDT_Float32, (b, x, y) => 100 + 2 * x + y);
+        string image = WriteTiff(Path.Combine(folder, "image.tif"), 3, OSGeo.GDAL.GDALDataType.GDT_Byte, (b, x, y) => b == 0 ? 200 : 40);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            m.OtherSettings.PromptGraphicsLayerName = false;
+            m.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, dem, image);
+            var demLayer = m.AllLayers.OfType<RasterLayer>().Single(l => l.DataSource.EndsWith("dem.tif"));
+            var imageLayer = m.AllLayers.OfType<RasterLayer>().Single(l => l != demLayer);
+            demLayer.UseAsDem = true; // as the settings' DEM tab classifies it
+            var polygons = Jobs25.AddPolygons(viewer, Path.Combine(folder, "area.geojson"), ("area", 1, 500100, 5000100, 500300, 5000300));
+            var map = viewer.Viewer.MapControls.OfType<MapControl>().First();
+            m.SetMapExtent(new Extent(500000, 5000000, 500400, 5000400), map);
+
+            // ModuleView3D's 3D point tool, clicked in the map at the DEM's centre
+            var pointTool = m.ArrangeableCommands.Values.OfType<CreatePoint3DTool>().First();
+            pointTool.OnClick(null, EventArgs.Empty);
+            map.MapInfo.MapToPixel(new DVector2(500200, 5000200), out int px, out int py);
+            pointTool.OnMouseDown(map, new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
+            pointTool.OnMouseUp(map, new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
+            var point = m.AllLayers.OfType<PointLayer>().Single();
+
+            // Start 3D Viewer, clicked as in Express (a tool bar button the customisation adds)
+            var start = m.ArrangeableCommands.Values.OfType<Show3DViewerFullExtentCommand>().First();
+            start.AddGuiElements(new ToolStrip());
+            start.Button.PerformClick();
+            var session = m.View3dExtension.Session;
+            // DXVK presents through a Vulkan surface of the 3D view, a child window; Wine 8's X11 driver makes Vulkan
+            // surfaces for top-level windows only (VK_ERROR_INCOMPATIBLE_DRIVER), so the swap chain and the session fail
+            Assert.SkipWhen(session == null && WineMajorVersion() is > 0 and < 10,
+                "Wine " + WineMajorVersion() + " creates no Vulkan surface for a child window: DXVK's swap chain of the 3D view fails");
+            Assert.NotNull(session);
+            Assert.True(session.DockableView3DForm.Visible);
+            // the raster and the polygons draped on the terrain, as their texture check boxes in the 3D layer tree do
+            session.Viewer.SetCheckedTexture(imageLayer, true);
+            session.Viewer.SetCheckedTexture(polygons, true);
+            Assert.True(point.IsRendered(session.LayerNodeStates), "the 3D point is not drawn in the 3D viewer");
+
+            // frames until the terrain tiles are loaded (the content loader works on its own thread)
+            var view = session.Views[3];
+            double height = double.NaN;
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!session.TryGetApproxHeightGround(view, new DVector2(500105, 5000195), out height))
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "no terrain under the DEM's cell within 60 s of frames");
+                session.Viewer.RequestRender();
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.Equal(140, height, 0.5);
+            Assert.NotNull(session.DemMosaic.DemSurface.GetRenderedTextureDrawable());
+            for (int i = 0; i < 10; i++)
+            {
+                session.Viewer.RequestRender();
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+
+            // the last frame: the terrain under the centre of the view, the sky in the top corner
+            using var context = session.Content.TryGetImmediateContext();
+            Assert.NotNull(context);
+            using var frame = session.RenderOutput.SaveRenderTargetToBitmap(context.Context);
+            string shot = Environment.GetEnvironmentVariable("QUARONEX_TEST_3D_SCREENSHOT") ?? Path.Combine(folder, "3d.png");
+            frame.Save(shot);
+            Color terrain = frame.GetPixel(frame.Width / 2, frame.Height * 2 / 3), sky = frame.GetPixel(2, 2);
+            Assert.True(Math.Abs(terrain.R - sky.R) + Math.Abs(terrain.G - sky.G) + Math.Abs(terrain.B - sky.B) > 60,
+                $"terrain {terrain} and sky {sky} look alike ({shot})");
+        });
+    }
+
+    [System.Runtime.InteropServices.DllImport("ntdll.dll", EntryPoint = "wine_get_version")]
+    private static extern IntPtr WineGetVersion();
+
+    /// <summary>The major version of the Wine the test runs under (0 on Windows).</summary>
+    private static int WineMajorVersion()
+    {
+        try { return int.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(WineGetVersion())!.Split('.')[0]); }
+        catch (EntryPointNotFoundException) { return 0; }
+    }
+
+    /// <summary>A 40 x 40 GeoTIFF in UTM 32 (EPSG:32632), 10 m cells from (500000, 5000400); value(band, x, y).</summary>
+    private static unsafe string WriteTiff(string path, int bands, OSGeo.GDAL.GDALDataType type, Func<int, int, int, double> value)
+    {
+        using var driver = OSGeo.GDAL.Gdal.GdalGetDriverByName("GTiff");
+        using var created = driver.Create(path, 40, 40, bands, type, null);
+        created.SetSpatialRef(QUARONEX.LibGo.Data.GDAL.CoordinateSystems.GDALSpatRef.CreateFromEpsg(32632).OsrSpatialReference);
+        created.SetGeoTransform([500000, 10, 0, 5000400, 0, -10]);
+        var values = new double[40 * 40];
+        for (int b = 0; b < bands; b++)
+        {
+            for (int i = 0; i < values.Length; i++)
+                values[i] = value(b, i % 40, i / 40);
+            fixed (double* p = values)
+                created.GetRasterBand(b + 1).WriteRaster(0, 0, 40, 40, (IntPtr)p, 40, 40, OSGeo.GDAL.GDALDataType.GDT_Float64, 0, 0);
+        }
+        return path;
+    }
+}
