@@ -20,8 +20,8 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
     /// row, used as the DEM; an RGB GeoTIFF and a GeoJSON polygon over it draped (texture-checked). The 3D point tool
     /// clicked at the DEM's centre adds a point layer drawn in 3D. Start 3D Viewer opens the 3D panel; after its frames
     /// have loaded the terrain tiles, the session's ground height at the centre of cell (10, 20) is that cell's 140
-    /// and the point's symbol resource is made, the DEM surface carries the map texture of the draped layers, and the
-    /// frame read back from the render target shows the terrain in a colour other than the sky around it.
+    /// and the DEM surface carries the map texture of the draped layers; the frame read back from the render target
+    /// shows the ground at (500120, 5000120), where the view projects it, in a colour other than the sky's.
     /// </summary>
     [Fact]
     public unsafe void Start3DViewerShowsTheDemWithDrapedLayersAndA3DPoint()
@@ -86,13 +86,16 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
                 Thread.Sleep(50);
             }
 
-            // the last frame: the terrain under the centre of the view, the sky in the top corner
+            // the last frame: the terrain where the view projects the ground at (500120, 5000120), the sky in the top
+            // corner
+            Assert.True(session.TryGetApproxHeightGround(view, new DVector2(500120, 5000120), out double ground));
+            var at = view.Project(session.Transform.getLocalFromWorld(view.vOrigin, new DVector3(500120, 5000120, ground)));
             using var context = session.Content.TryGetImmediateContext();
             Assert.NotNull(context);
             using var frame = session.RenderOutput.SaveRenderTargetToBitmap(context.Context);
             string shot = Environment.GetEnvironmentVariable("QUARONEX_TEST_3D_SCREENSHOT") ?? Path.Combine(folder, "3d.png");
             frame.Save(shot);
-            Color terrain = frame.GetPixel(frame.Width / 2, frame.Height * 2 / 3), sky = frame.GetPixel(2, 2);
+            Color terrain = frame.GetPixel((int)at.X, (int)at.Y), sky = frame.GetPixel(2, 2);
             Assert.True(Math.Abs(terrain.R - sky.R) + Math.Abs(terrain.G - sky.G) + Math.Abs(terrain.B - sky.B) > 60,
                 $"terrain {terrain} and sky {sky} look alike ({shot})");
         });
