@@ -65,12 +65,19 @@ classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/
 python3 stubs/web-services/server.py 0 >"$out/web-services.port" & web_services=$!
 for _ in {1..20}; do [[ -s $out/web-services.port ]] && break; sleep 0.5; done
 export CV_WEB_SERVICES=http://127.0.0.1:$(head -1 "$out/web-services.port")
+# The classes that open the 3D viewer's window run on Wine's own Direct3D 11 (feature level 11_1; the tests hand
+# DeviceCreator that device): DXVK presents through a Vulkan surface, and Wine 8's X11 driver makes those for top-level
+# windows only ("Application requires child window rendering, which is not implemented yet!"); the 3D view is a child
+# window, so DXVK's CreateSwapChainForHwnd fails with E_FAIL.
+wined3d_classes=" ViewerJobs27SessionTests ViewerJobs34MultiUserTests ViewerJobs34VRTests "
 for class in $classes; do
+  overrides=${WINEDLLOVERRIDES:-}
+  [[ $wined3d_classes == *" $class "* ]] && overrides="d3d11,dxgi=b"
   # A class whose process ends without a summary (the CLR error above) runs once more. A process that prints its
   # summary but does not exit within 20 seconds (a window of the program left open) is stopped: its summary counts,
   # and the README names the class. A class gets 10 minutes in all.
   for try in 1 2; do
-    wine_timeout=600 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep --line-buffered -v '^X connection to .* broken' >"$out/$class.log" &
+    WINEDLLOVERRIDES=$overrides wine_timeout=600 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep --line-buffered -v '^X connection to .* broken' >"$out/$class.log" &
     run=$! stopped=
     while kill -0 $run 2>/dev/null; do
       if grep -qE 'Total: [0-9]+, Errors' "$out/$class.log" && ! timeout 20 tail --pid=$run -f /dev/null; then

@@ -270,24 +270,34 @@ namespace DirectXTexNet
             switch (metadata.Dimension)
             {
                 case TEX_DIMENSION.TEXTURE1D:
-                    return device.CreateTexture1D(new Vortice.Direct3D11.Texture1DDescription
+                    return handOver(device.CreateTexture1D(new Vortice.Direct3D11.Texture1DDescription
                     {
                         Width = (uint) metadata.Width, MipLevels = (uint) metadata.MipLevels, ArraySize = (uint) metadata.ArraySize, Format = format,
                         Usage = resourceUsage, BindFlags = bind, CPUAccessFlags = cpuAccess, MiscFlags = options
-                    }, data).NativePointer;
+                    }, data));
                 case TEX_DIMENSION.TEXTURE3D:
-                    return device.CreateTexture3D(new Vortice.Direct3D11.Texture3DDescription
+                    return handOver(device.CreateTexture3D(new Vortice.Direct3D11.Texture3DDescription
                     {
                         Width = (uint) metadata.Width, Height = (uint) metadata.Height, Depth = (uint) metadata.Depth, MipLevels = (uint) metadata.MipLevels, Format = format,
                         Usage = resourceUsage, BindFlags = bind, CPUAccessFlags = cpuAccess, MiscFlags = options
-                    }, data).NativePointer;
+                    }, data));
                 default:
-                    return device.CreateTexture2D(new Vortice.Direct3D11.Texture2DDescription
+                    return handOver(device.CreateTexture2D(new Vortice.Direct3D11.Texture2DDescription
                     {
                         Width = (uint) metadata.Width, Height = (uint) metadata.Height, MipLevels = (uint) metadata.MipLevels, ArraySize = (uint) metadata.ArraySize, Format = format,
                         SampleDescription = new Vortice.DXGI.SampleDescription(1, 0), Usage = resourceUsage, BindFlags = bind, CPUAccessFlags = cpuAccess, MiscFlags = options
-                    }, data).NativePointer;
+                    }, data));
             }
+        }
+
+        /// <summary>The texture's pointer with a reference of its own for the caller; the wrapper is released here, so
+        /// its finalizer does not release the texture a second time.</summary>
+        private static IntPtr handOver(Vortice.Direct3D11.ID3D11Resource texture)
+        {
+            var pointer = texture.NativePointer;
+            Marshal.AddRef(pointer);
+            texture.Dispose();
+            return pointer;
         }
 
         public void Dispose()

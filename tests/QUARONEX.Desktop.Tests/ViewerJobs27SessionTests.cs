@@ -13,7 +13,10 @@ using Vortice.Direct3D11;
 /// Issue 27 in the running CyraVel: the 3D viewer as its command opens it, and its multi-user client against the
 /// 027 server. Wine's Direct3D 11 offers feature level 11_1 at most and DeviceCreator asks for 12_0-12_2 only, so
 /// the test makes the 11_1 device on the adapter DeviceCreator found and hands the content built on it (DXContent,
-/// as DeviceCreator builds it) to DeviceCreator; everything after that is the program's own path.
+/// as DeviceCreator builds it) to DeviceCreator; everything after that is the program's own path. DXVK's 12_1 device
+/// would do without that, but DXVK presents through a Vulkan surface, which Wine 8's X11 driver makes for top-level
+/// windows only (the 3D view is a child window), so the swap chain fails: tests/desktop-tests.sh runs the classes
+/// that open the 3D viewer on Wine's own Direct3D 11.
 /// </summary>
 [Collection("Viewer")]
 public sealed class ViewerJobs27SessionTests(ViewerFixture fixture)
@@ -34,7 +37,7 @@ public sealed class ViewerJobs27SessionTests(ViewerFixture fixture)
         int port = int.Parse(server.Split(':')[1]);
         fixture.Run(() =>
         {
-            var session = Open3DViewer();
+            var session = Open3DViewer(fixture);
             session.Config.UserInfo.UserName = "First viewer";
             using var first = new View3DClient(session);
             using var second = new View3DClient(session);
@@ -61,16 +64,16 @@ public sealed class ViewerJobs27SessionTests(ViewerFixture fixture)
     }
 
     /// <summary>Whether the one other user a client sees (as the server relayed it) has its head at position.</summary>
-    private static bool Sees(View3DClient client, QUARONEX.LibGo.Vector.DVector3 position)
+    internal static bool Sees(View3DClient client, QUARONEX.LibGo.Vector.DVector3 position)
         => client.OtherUsers.SingleOrDefault() is { } user && user.State.Head.Position.Equals(position);
 
-    /// <summary>Runs the UI thread's messages (the clients poll the network on a timer) until done, at most 10 s.</summary>
-    private static void Pump(Func<bool> done)
+    /// <summary>Runs the UI thread's messages (the clients poll the network on a timer) until done, at most seconds.</summary>
+    internal static void Pump(Func<bool> done, int seconds = 10)
     {
         var watch = System.Diagnostics.Stopwatch.StartNew();
         while (!done())
         {
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "the multi-user clients did not get the expected state in 10 s");
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(seconds), $"the multi-user clients did not get the expected state in {seconds} s");
             Application.DoEvents();
             Thread.Sleep(20);
         }
@@ -80,7 +83,7 @@ public sealed class ViewerJobs27SessionTests(ViewerFixture fixture)
     /// Opens the 3D viewer through Start 3D Viewer (Show3DViewerFullExtentCommand) on an 11_1 device of the adapter
     /// DeviceCreator found; returns its session.
     /// </summary>
-    private View3DSession Open3DViewer()
+    internal static View3DSession Open3DViewer(ViewerFixture fixture)
     {
         var main = fixture.Viewer;
         if (main.View3dExtension.Session is { } open)
@@ -91,7 +94,7 @@ public sealed class ViewerJobs27SessionTests(ViewerFixture fixture)
             // the factory and adapters are made on the first device attempt; the 12_x device then fails (the fixture
             // answers the warning and the adapter settings)
             try { creator.GetOrCreateContent(); }
-            catch (NullReferenceException) { }
+            catch (QUARONEX.LibViewer.View3D.Exceptions.HardwareException) { }
         }
         var adapter = creator.Adapters![0];
         var result = D3D11.D3D11CreateDevice(adapter.Adapter, DriverType.Unknown, DeviceCreationFlags.BgraSupport,
