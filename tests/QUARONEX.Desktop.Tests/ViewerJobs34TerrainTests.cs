@@ -8,8 +8,7 @@ using QUARONEX.LibViewer.View3D;
 using QUARONEX.LibViewer.View3D.MapTools;
 
 /// <summary>
-/// Issue 34 in the running CyraVel with DXVK's Direct3D 11 (feature level 12_1 on lavapipe): the 3D viewer opened by
-/// its Start 3D Viewer command over a GeoTIFF DEM that the test makes, with a raster and a polygon layer draped on the
+/// Issue 34 in the running CyraVel: the 3D viewer opened by its Start 3D Viewer command over a GeoTIFF DEM that the test makes, with a raster and a polygon layer draped on the
 /// terrain and a 3D point drawn with ModuleView3D's 3D point tool (the graphics point symbology's 3D point symbol).
 /// </summary>
 [Collection("Viewer")]
@@ -50,16 +49,9 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
             pointTool.OnMouseUp(map, new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
             var point = m.AllLayers.OfType<PointLayer>().Single();
 
-            // Start 3D Viewer, clicked as in Express (a tool bar button the customisation adds)
-            var start = m.ArrangeableCommands.Values.OfType<Show3DViewerFullExtentCommand>().First();
-            start.AddGuiElements(new ToolStrip());
-            start.Button.PerformClick();
-            var session = m.View3dExtension.Session;
-            // DXVK presents through a Vulkan surface of the 3D view, a child window; Wine 8's X11 driver makes Vulkan
-            // surfaces for top-level windows only (VK_ERROR_INCOMPATIBLE_DRIVER), so the swap chain and the session fail
-            Assert.SkipWhen(session == null && WineMajorVersion() is > 0 and < 10,
-                "Wine " + WineMajorVersion() + " creates no Vulkan surface for a child window: DXVK's swap chain of the 3D view fails");
-            Assert.NotNull(session);
+            // Start 3D Viewer on Wine's own Direct3D 11 (ViewerJobs27SessionTests.Open3DViewer): Wine 8 makes DXVK no
+            // Vulkan surface for the 3D view, a child window, so the class runs without DXVK (tests/desktop-tests.sh)
+            var session = ViewerJobs27SessionTests.Open3DViewer(viewer);
             Assert.True(session.DockableView3DForm.Visible);
             // the raster and the polygons draped on the terrain, as their texture check boxes in the 3D layer tree do
             session.Viewer.SetCheckedTexture(imageLayer, true);
@@ -99,16 +91,6 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
             Assert.True(Math.Abs(terrain.R - sky.R) + Math.Abs(terrain.G - sky.G) + Math.Abs(terrain.B - sky.B) > 60,
                 $"terrain {terrain} and sky {sky} look alike ({shot})");
         });
-    }
-
-    [System.Runtime.InteropServices.DllImport("ntdll.dll", EntryPoint = "wine_get_version")]
-    private static extern IntPtr WineGetVersion();
-
-    /// <summary>The major version of the Wine the test runs under (0 on Windows).</summary>
-    private static int WineMajorVersion()
-    {
-        try { return int.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(WineGetVersion())!.Split('.')[0]); }
-        catch (EntryPointNotFoundException) { return 0; }
     }
 
     /// <summary>A 40 x 40 GeoTIFF in UTM 32 (EPSG:32632), 10 m cells from (500000, 5000400); value(band, x, y).</summary>
