@@ -332,6 +332,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
             using var depthView = device.CreateDepthStencilView(depthTexture);
 
             var context = device.ImmediateContext;
+            using var cycleDone = device.CreateQuery(new Vortice.Direct3D11.QueryDescription(Vortice.Direct3D11.QueryType.Event));
             var bgColor = ColorConversions.ToColor4(Color.Maroon);
 
             var stopwatch = Stopwatch.StartNew();
@@ -355,13 +356,17 @@ namespace QUARONEX.LibViewer.View3D.Forms
               effect.SetShaders(context, Vortice.Direct3D.PrimitiveTopology.TriangleList, EffectMode.Light.AsDoubleSided());
               effect.AlbedoTexture.SetResource(context, texture, uberCommon.SamplerStateAnisotropicWrap);
 
-              // Each timed cycle is ten indexed draws of the whole grid. Flush submits them
-              // without waiting for completion.
+              // Each timed cycle is ten indexed draws of the whole grid. Flush submits them and
+              // the cycle waits for their completion: a driver that holds back no flushes (DXVK)
+              // otherwise queues work for hours, which the device's disposal waits for.
               for (int i = 0; i < 10; i++)
               {
                 effect.DrawIndexed(context, vertexBuf, indexBuffer);
               }
+              context.End(cycleDone);
               context.Flush();
+              while (!context.IsDataAvailable(cycleDone))
+                System.Threading.Thread.Sleep(1);
 
               cycles++;
               msLast = stopwatch.ElapsedMilliseconds;
