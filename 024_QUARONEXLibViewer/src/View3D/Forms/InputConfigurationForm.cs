@@ -93,14 +93,14 @@ public class InputConfigurationForm : Form {
 	}
 
 	private void setSettings() {
+		// Speeds come from the numeric boxes, which can hold values beyond the trackbar range.
+		inputHandler.SetSettings((float)numMoveSpeed.Value, (float)numTurnSpeed.Value);
 		config.SetInputConfig(inputHandler.TurnSpeed,
 			checkBox_HorizontalTouchMovement.Checked,
 			checkBox_TwoFingerPanUpisForward.Checked,
 			checkBox_ControllerHorizontalMovement.Checked,
 			checkBox_ControllerSwapForwardUp.Checked,
 			checkBox_ControllerInvertVerticalTurn.Checked);
-		// Speeds come from the numeric boxes, which can hold values beyond the trackbar range.
-		inputHandler.SetSettings((float)numMoveSpeed.Value, (float)numTurnSpeed.Value);
 	}
 
 	private void btnCancel_Click(object sender, EventArgs e) {

@@ -39,6 +39,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
             this.toolStripDropDownButton_Stereo = new System.Windows.Forms.ToolStripDropDownButton();
             this.toolStripButton_FirstPerson = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_Fullscreen = new System.Windows.Forms.ToolStripButton();
+            this.toolStripButton_InputConfig = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
             this.toolStripButton_MultiUser = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_SendLayers = new System.Windows.Forms.ToolStripButton();
@@ -75,6 +76,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
             this.toolStripDropDownButton_Stereo,
             this.toolStripButton_FirstPerson,
             this.toolStripButton_Fullscreen,
+            this.toolStripButton_InputConfig,
             this.toolStripSeparator4,
             this.toolStripButton_MultiUser,
             this.toolStripButton_SendLayers});
@@ -203,6 +205,14 @@ namespace QUARONEX.LibViewer.View3D.Forms
             this.toolStripButton_Fullscreen.ToolTipText = "Fullscreen";
             this.toolStripButton_Fullscreen.Click += new System.EventHandler(this.toolStripButton_Fullscreen_Click);
             // 
+            // toolStripButton_InputConfig
+            // 
+            this.toolStripButton_InputConfig.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.toolStripButton_InputConfig.Name = "toolStripButton_InputConfig";
+            this.toolStripButton_InputConfig.Text = "Input";
+            this.toolStripButton_InputConfig.ToolTipText = "Edit input configuration";
+            this.toolStripButton_InputConfig.Click += new System.EventHandler(this.toolStripButton_InputConfig_Click);
+            // 
             // toolStripButton_MultiUser
             // 
             this.toolStripButton_MultiUser.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
@@ -289,6 +299,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
         private System.Windows.Forms.ToolStripDropDownButton toolStripDropDownButton_Stereo;
         private System.Windows.Forms.ToolStripButton toolStripButton_FirstPerson;
         private System.Windows.Forms.ToolStripButton toolStripButton_Fullscreen;
+        private System.Windows.Forms.ToolStripButton toolStripButton_InputConfig;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator4;
         private System.Windows.Forms.ToolStripButton toolStripButton_MultiUser;
         private System.Windows.Forms.ToolStripButton toolStripButton_SendLayers;

@@ -4,6 +4,7 @@ using System.Numerics;
 using System.Windows.Forms;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.View3D.Controls;
 using QUARONEX.LibViewer.View3D.Enums;
@@ -349,6 +350,12 @@ namespace QUARONEX.LibViewer.View3D.Forms
         {
             if (session != null)
                 session.Prop.Fullscreen = !session.Prop.Fullscreen;
+        }
+
+        private void toolStripButton_InputConfig_Click(object sender, EventArgs e)
+        {
+            if (session != null)
+                new InputConfigurationForm(session.Config, session.UserInput).ShowDialogEx(this);
         }
 
         private void toolStripButton_MultiUser_Click(object sender, EventArgs e)
