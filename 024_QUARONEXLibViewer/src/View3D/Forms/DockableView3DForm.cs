@@ -174,6 +174,8 @@ namespace QUARONEX.LibViewer.View3D.Forms
                     !(DockableView3DTreeForm.DockState == DockState.Hidden || DockableView3DTreeForm.DockState == DockState.Unknown);
                 if (DockableView3DTreeForm.DockState != DockState.Unknown && DockableView3DTreeForm.DockState != DockState.Hidden)
                     BeginInvoke(new Action(() => DockableView3DTreeForm.DockState = DockState.Hidden));
+				// the 3D map is reported closed while its control still stands, as the other viewer forms do
+				main.OnMapClosed(UserControl.GetViewer());
 				Controls.Remove(UserControl);
 				// The session is disposed only after the control has been detached from the form.
 				UserControl.DisposeSession();
