@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Stand-in for the web services of CyraVel's web modules, on 127.0.0.1: map tiles (Bing/Google Maps pages), an OSM Nominatim geocoder and a GeoNames nearby-places service over a small table of its own, and a Google 3D Tiles service over a tileset it builds.
+# Stand-in for the web services of CyraVel's web modules, on 127.0.0.1: map tiles (Bing/Google Maps pages), an OSM Nominatim geocoder and a GeoNames nearby-places service over a small table of its own, and a Google 3D Tiles service and a plain (Cesium) 3D Tiles tileset over a tileset it builds.
 """
 Usage: server.py [PORT]  (0 or none: a free port; the port is printed as the first line)
 
@@ -15,6 +15,9 @@ Usage: server.py [PORT]  (0 or none: a free port; the port is printed as the fir
                                      ECEF), whose contents name the session
   /v1/3dtiles/files/I_J.glb?key=KEY&session=S
                                      the tile's model (glTF binary): a flat square over tile I (east), J (north)
+  /3dtiles/tileset.json              a plain 3D Tiles tileset (as Cesium serves them, no key): the same tiles, whose
+                                     contents are named relative to it
+  /3dtiles/I_J.glb                   that tile's model
   /requests                          the paths asked so far, one a line
 """
 import http.server
@@ -95,10 +98,10 @@ def tile_box(i, j):
     return list(centre) + east + north + up
 
 
-def tileset():
+def tileset(uri="/v1/3dtiles/files/%d_%d.glb?session=" + SESSION):
     _, _, _, count = TILES
-    children = ['{"boundingVolume":{"box":%s},"geometricError":0,"refine":"REPLACE","content":{"uri":"/v1/3dtiles/files/%d_%d.glb?session=%s"}}'
-                % (tile_box(i, j), i, j, SESSION) for j in range(count) for i in range(count)]
+    children = ['{"boundingVolume":{"box":%s},"geometricError":0,"refine":"REPLACE","content":{"uri":"%s"}}'
+                % (tile_box(i, j), uri % (i, j)) for j in range(count) for i in range(count)]
     whole = [c * count for c in tile_box(0, 0)]  # a box around all: the first tile's, as large as the whole grid
     whole[:3] = [sum(c) / 4 for c in zip(*(tile_box(i, j)[:3] for i in (0, count - 1) for j in (0, count - 1)))]
     return ('{"asset":{"version":"1.0"},"geometricError":10000,"root":{"boundingVolume":{"box":%s},"geometricError":5000,'
@@ -155,6 +158,11 @@ class Handler(http.server.BaseHTTPRequestHandler):
             return self.reply(tileset(), "application/json")
         if parts[:3] == ["v1", "3dtiles", "files"] and q.get("key") and q.get("session") == SESSION:
             i, j = map(int, parts[3].split(".")[0].split("_"))
+            return self.reply(tile_glb(i, j), "model/gltf-binary")
+        if url.path == "/3dtiles/tileset.json":
+            return self.reply(tileset("%d_%d.glb"), "application/json")
+        if parts[0] == "3dtiles" and len(parts) == 2 and parts[1].endswith(".glb"):
+            i, j = map(int, parts[1].split(".")[0].split("_"))
             return self.reply(tile_glb(i, j), "model/gltf-binary")
         if url.path == "/requests":
             return self.reply("".join(r + "\n" for r in requests[:-1]).encode(), "text/plain")
