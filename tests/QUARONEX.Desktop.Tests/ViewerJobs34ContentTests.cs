@@ -1,0 +1,304 @@
+using System.Drawing;
+using System.Windows.Forms;
+using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Vector;
+using QUARONEX.LibViewer;
+using QUARONEX.LibViewer.Layer;
+using QUARONEX.LibViewer.MapCommands;
+using QUARONEX.LibViewer.MapTools;
+using QUARONEX.LibViewer.View3D;
+using QUARONEX.LibViewer.View3D.Drawables.Components;
+using QUARONEX.LibViewer.View3D.Enums;
+using QUARONEX.LibViewer.View3D.Forms;
+using static Jobs25;
+
+/// <summary>
+/// Issue 34 (JOBS.md 19) in the running CyraVel: the 3D viewer opened through its Start 3D Viewer command (see
+/// Open3DViewer for the device), on a map in UTM zone 32 (a GeoJSON layer the test makes), shows the content the user
+/// adds: glTF and Collada models, Google and Cesium 3D tiles from the tileset stand-in; its input
+/// configuration and its video of an animation.
+/// </summary>
+[Collection("Viewer")]
+public class ViewerJobs34ContentTests(ViewerFixture viewer)
+{
+    private static readonly string? services = Environment.GetEnvironmentVariable("CV_WEB_SERVICES");
+
+    /// <summary>
+    /// The Add Model tool (Graphics) puts a glTF box (40 x 40 m, 20 m high, red) and a Collada box (40 x 40 m, 30 m
+    /// high, blue), which the test writes, on the clicked points; in the 3D viewer a ray down onto each point hits its
+    /// model layer at the model's top, and the drawn frame holds the Collada box's blue.
+    /// </summary>
+    [Fact]
+    public void GltfAndColladaModelsStandInThe3DView()
+    {
+        string dir = TempDir();
+        string gltf = WriteGltfBox(Path.Combine(dir, "box.gltf"), 40, 20);
+        string dae = WriteColladaBox(Path.Combine(dir, "box.dae"), 40, 30);
+        viewer.Run(() =>
+        {
+            var map = NewUtmProject(dir);
+            var tool = viewer.Viewer.ArrangeableCommands.Values.OfType<GraphicsLoadModelTool>().First();
+            ChooseFileInDialog(gltf);
+            ViewerJobs23GraphicsTests.Sketch(tool, map, (500050, 5300050));
+            ChooseFileInDialog(dae);
+            ViewerJobs23GraphicsTests.Sketch(tool, map, (500150, 5300150));
+            var models = viewer.Viewer.AllLayers.OfType<ModelLayer>().ToList();
+            Assert.Equal(2, models.Count);
+
+            var session = Open3DViewer();
+            Frames(session, 20);
+            foreach (var (x, y, top) in new[] { (500050.0, 5300050.0, 20.0), (500150.0, 5300150.0, 30.0) })
+            {
+                var hit = session.UserInput.getObjectAt(IntersectMode.Normal, new QUARONEX.LibViewer.View3D.Helpers.DRay(
+                    new DVector3(x, y, 1000), new DVector3(0, 0, -2000)), out var info);
+                Assert.IsType<ModelLayer>(hit);
+                Assert.Equal(top, info.isec.Z, 0.5);
+            }
+            using var frame = Frame(session);
+            var colours = Colours(frame);
+            // the stand-in shaders draw flat in the material colour: the Collada box's blue
+            Assert.Contains(colours.Keys, c => c.B > 150 && c.R < 100 && c.G < 100);
+        });
+    }
+
+    /// <summary>
+    /// Google3DTiles and a Cesium tileset: a Google 3D Tiles layer of the area 11.02-11.08° E 48.02-48.08° N and the
+    /// plain tileset at CV_WEB_SERVICES/3dtiles/tileset.json added as layers (the stand-in's 2 x 2 tiles of 0.1° from
+    /// 11° E 48° N); with the 3D viewer open on them, the viewer streams their tiles from the stand-in.
+    /// </summary>
+    [Fact]
+    public void GoogleAndCesium3DTilesStreamFromTheTilesetServer()
+    {
+        Assert.SkipWhen(services == null, "CV_WEB_SERVICES not set (tests/desktop-tests.sh starts the stand-in)");
+        Google3DTilesDownloadHelper.BaseUrl = services;
+        CredentialStore.Instance.AddCredential("GoogleMaps", new ReplaceApiKeyAuthentication { ApiKey = "cv-key" });
+        string dir = TempDir();
+        viewer.Run(() =>
+        {
+            NewProject();
+            AddPoints(viewer, Path.Combine(dir, "points.geojson"), false, (1, 650000, 5320000), (2, 660000, 5330000));
+            var google = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, "Google3DTiles:11.02 48.02 11.08 48.08"));
+            var cesium = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, services + "/3dtiles/tileset.json"));
+            viewer.Viewer.AddLayers(google, cesium);
+            var session = Open3DViewer();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            string asked = "";
+            while (watch.Elapsed < TimeSpan.FromSeconds(60) && !(asked.Contains("/v1/3dtiles/files/") && asked.Contains("/3dtiles/0_")))
+            {
+                Frames(session, 10);
+                using var client = new System.Net.Http.HttpClient();
+                asked = client.GetStringAsync(services + "/requests").Result;
+            }
+            Assert.Contains("/v1/3dtiles/files/", asked);
+            Assert.Contains("/3dtiles/0_", asked);
+        });
+    }
+
+    /// <summary>
+    /// The 3D viewer's Edit Input Configuration button: move speed 50, turn speed 40 and horizontal touch movement
+    /// accepted in its form are the viewer's input settings and are saved in the user's 3D11_InputConfig.xml.
+    /// </summary>
+    [Fact]
+    public void InputConfigurationIsAppliedAndSaved()
+    {
+        string dir = TempDir();
+        viewer.Run(() =>
+        {
+            NewUtmProject(dir);
+            var session = Open3DViewer();
+            Ui.WhenShown<InputConfigurationForm>(form =>
+            {
+                Ui.Find<NumericUpDown>(form, "numMoveSpeed").Value = 50;
+                Ui.Find<NumericUpDown>(form, "numTurnSpeed").Value = 40;
+                Ui.Find<CheckBox>(form, "checkBox_HorizontalTouchMovement").Checked = true;
+                Ui.Find<Button>(form, "btnAccept").PerformClick();
+            });
+            ToolbarButton(session, "toolStripButton_InputConfig").PerformClick();
+            Ui.Rethrow();
+            Assert.Equal(50, session.UserInput.MoveSpeed);
+            Assert.Equal(40, session.UserInput.TurnSpeed);
+            Assert.True(session.Config.HorizontalTouchMovement);
+        });
+        var saved = System.Xml.Linq.XDocument.Load(Path.Combine(viewer.AppConfig.UserFolderPath, "3D11_InputConfig.xml"));
+        string Saved(string name) => saved.Descendants(name).Single().Value;
+        Assert.Equal(40, double.Parse(Saved("TurnSpeed"), System.Globalization.CultureInfo.InvariantCulture));
+        Assert.Equal("true", Saved("HorizontalTouchMovement"), ignoreCase: true);
+    }
+
+    /// <summary>
+    /// Video capture: the current position recorded as a view point (Record Current Position), selected, and Create
+    /// Video with an AVI file of 64 x 48 at 5 frames a second, uncompressed: the file holds one frame a fifth of a
+    /// second of the flight to the view point (and one more), each the drawn 3D view (the scene's background colour).
+    /// </summary>
+    [Fact]
+    public void CreateVideoWritesTheAnimationToAnAviFile()
+    {
+        string dir = TempDir(), avi = Path.Combine(dir, "flight.avi");
+        var messages = new List<string>();
+        viewer.Run(() =>
+        {
+            NewUtmProject(dir);
+            viewer.Viewer.OtherSettings.ZoomToFlightTime = 2;
+            var session = Open3DViewer();
+            Frames(session, 5);
+            ToolbarButton(session, "btnRecordCurrentPos").PerformClick();
+            var point = viewer.Viewer.AllLayers.OfType<ViewPointLayer>().Single();
+            session.Selection.SetSelectedLayer(point);
+            session.View3DForm.OnMainStatesChanged();
+            Ui.WhenShown<CreateVideoForm>(form =>
+            {
+                Ui.Find<TextBox>(form, "txtBoxFile").Text = avi;
+                Ui.Find<NumericUpDown>(form, "numWidth").Value = 64;
+                Ui.Find<NumericUpDown>(form, "numHeight").Value = 48;
+                Ui.Find<NumericUpDown>(form, "numFrameRate").Value = 5;
+                Ui.Find<CheckBox>(form, "chkAviCompress").Checked = false;
+                Ui.Find<Button>(form, "btnOk").PerformClick();
+            });
+            using (AnswerMessageBoxes(messages))
+            {
+                ToolbarButton(session, "btnCreateVideo").PerformClick();
+                Ui.Rethrow();
+                for (int i = 0; i < 10; i++) { Application.DoEvents(); Thread.Sleep(20); }
+            }
+        });
+        var bytes = File.ReadAllBytes(avi);
+        Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(bytes, 0, 4));
+        Assert.Equal("AVI ", System.Text.Encoding.ASCII.GetString(bytes, 8, 4));
+        // avih: total frames at 48, width and height at 64 and 68 (RIFF, AVI, LIST hdrl, avih headers before)
+        int frames = BitConverter.ToInt32(bytes, 48);
+        Assert.Equal(11, frames);
+        Assert.Equal(64, BitConverter.ToInt32(bytes, 64));
+        Assert.Equal(48, BitConverter.ToInt32(bytes, 68));
+        Assert.Contains(messages, m => m.StartsWith("Created video in"));
+    }
+
+    /// <summary>File > New with a GeoJSON layer of two points in UTM zone 32 (500000, 5300000 and 500200, 5300200), the
+    /// map showing them; returns the map.</summary>
+    private MapControl NewUtmProject(string dir)
+    {
+        NewProject();
+        viewer.Viewer.OtherSettings.PromptGraphicsLayerName = false;
+        AddPoints(viewer, Path.Combine(dir, "points.geojson"), false, (1, 500000, 5300000), (2, 500200, 5300200));
+        var map = viewer.Viewer.MapControls.OfType<MapControl>().First();
+        viewer.Viewer.SetMapExtent(new Extent(499950, 5299950, 500250, 5300250), map);
+        return map;
+    }
+
+    private void NewProject() => ViewerJobs23GraphicsTests.NewProject(viewer.Viewer);
+
+    /// <summary>
+    /// Start 3D Viewer (the full extent of the map's layers); returns the viewer's session. Where DeviceCreator's own
+    /// device (feature level 12_x) gives no session, the device is made at 11_1 on the adapter DeviceCreator found and
+    /// handed to it, as ViewerJobs27SessionTests does, and the command is clicked again.
+    /// </summary>
+    private View3DSession Open3DViewer()
+    {
+        var main = viewer.Viewer;
+        var command = main.GetMatchingCommand<Show3DViewerFullExtentCommand>();
+        try { command.OnClick(null, EventArgs.Empty); }
+        catch (NullReferenceException) { } // Start3DViewer focuses the session's viewer, which was not made
+        if (main.View3dExtension.Session == null)
+        {
+            var creator = main.View3dExtension.DeviceCreator;
+            var adapter = creator.Adapters![0];
+            var result = Vortice.Direct3D11.D3D11.D3D11CreateDevice(adapter.Adapter, Vortice.Direct3D.DriverType.Unknown,
+                Vortice.Direct3D11.DeviceCreationFlags.BgraSupport, [Vortice.Direct3D.FeatureLevel.Level_11_1, Vortice.Direct3D.FeatureLevel.Level_11_0],
+                out Vortice.Direct3D11.ID3D11Device device);
+            Assert.True(result.Success, "no Direct3D 11 device: " + result);
+            typeof(QUARONEX.LibViewer.View3D.Helpers.ContentLoading.DeviceCreator).GetField("content", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+                .SetValue(creator, new QUARONEX.LibViewer.View3D.Helpers.ContentLoading.DXContent(creator, adapter, device));
+            command.OnClick(null, EventArgs.Empty);
+        }
+        var session = main.View3dExtension.Session;
+        Assert.NotNull(session);
+        // a new session returns to where the last one was closed: the toolbar's Full Extent shows this map's layers
+        ToolbarButton(session, "btnFullExtent").PerformClick();
+        return session;
+    }
+
+    private static ToolStripItem ToolbarButton(View3DSession session, string name)
+        => session.View3DForm.Controls.OfType<ToolStrip>().Single().Items[name]!;
+
+    /// <summary>Lets the 3D viewer draw count frames (each asked for and painted).</summary>
+    private static void Frames(View3DSession session, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            session.Viewer.RequestRender();
+            Application.DoEvents();
+            Thread.Sleep(30);
+        }
+    }
+
+    /// <summary>The last frame the 3D viewer drew (its render output).</summary>
+    private static Bitmap Frame(View3DSession session)
+    {
+        using var context = session.Content.TryGetImmediateContext();
+        Assert.NotNull(context);
+        return session.RenderOutput.SaveRenderTargetToBitmap(context.Context);
+    }
+
+    private static Dictionary<Color, int> Colours(Bitmap frame)
+    {
+        var counts = new Dictionary<Color, int>();
+        for (int y = 0; y < frame.Height; y++)
+            for (int x = 0; x < frame.Width; x++)
+            {
+                var c = frame.GetPixel(x, y);
+                counts[c] = counts.GetValueOrDefault(c) + 1;
+            }
+        return counts;
+    }
+
+    /// <summary>A glTF 2.0 box of size x size metres and height metres (glTF's Y up), red, its buffer embedded.</summary>
+    private static string WriteGltfBox(string path, float size, float height)
+    {
+        float h = size / 2;
+        var corners = Corners(h, height).Select(c => (c.X, c.Z, -c.Y)).ToArray(); // Z up to glTF's Y up
+        var data = corners.SelectMany(c => new[] { c.X, c.Item2, c.Item3 }).SelectMany(BitConverter.GetBytes)
+            .Concat(BoxIndices.SelectMany(i => BitConverter.GetBytes((ushort)i))).ToArray();
+        string F(float v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        File.WriteAllText(path, $$$"""
+            {"asset":{"version":"2.0"},"scene":0,"scenes":[{"nodes":[0]}],"nodes":[{"mesh":0}],
+             "materials":[{"pbrMetallicRoughness":{"baseColorFactor":[1,0,0,1],"metallicFactor":0}}],
+             "meshes":[{"primitives":[{"attributes":{"POSITION":0},"indices":1,"material":0}]}],
+             "buffers":[{"byteLength":{{{data.Length}}},"uri":"data:application/octet-stream;base64,{{{Convert.ToBase64String(data)}}}"}],
+             "bufferViews":[{"buffer":0,"byteLength":96,"target":34962},{"buffer":0,"byteOffset":96,"byteLength":72,"target":34963}],
+             "accessors":[{"bufferView":0,"componentType":5126,"count":8,"type":"VEC3","min":[{{{F(-h)}}},0,{{{F(-h)}}}],"max":[{{{F(h)}}},{{{F(height)}}},{{{F(h)}}}]},
+                          {"bufferView":1,"componentType":5123,"count":36,"type":"SCALAR"}]}
+            """);
+        return path;
+    }
+
+    /// <summary>A Collada 1.4 box of size x size metres and height metres (Z up), blue.</summary>
+    private static string WriteColladaBox(string path, float size, float height)
+    {
+        float h = size / 2;
+        string positions = string.Join(" ", Corners(h, height).Select(c => FormattableString.Invariant($"{c.X} {c.Y} {c.Z}")));
+        File.WriteAllText(path, $"""
+            <?xml version="1.0" encoding="utf-8"?>
+            <COLLADA xmlns="http://www.collada.org/2005/11/COLLADASchema" version="1.4.1">
+              <asset><unit name="meter" meter="1"/><up_axis>Z_UP</up_axis></asset>
+              <library_effects><effect id="blue-fx"><profile_COMMON><technique sid="common"><phong><diffuse><color>0 0 1 1</color></diffuse></phong></technique></profile_COMMON></effect></library_effects>
+              <library_materials><material id="blue" name="blue"><instance_effect url="#blue-fx"/></material></library_materials>
+              <library_geometries><geometry id="box"><mesh>
+                <source id="box-pos"><float_array id="box-pos-array" count="24">{positions}</float_array>
+                  <technique_common><accessor source="#box-pos-array" count="8" stride="3"><param name="X" type="float"/><param name="Y" type="float"/><param name="Z" type="float"/></accessor></technique_common></source>
+                <vertices id="box-vtx"><input semantic="POSITION" source="#box-pos"/></vertices>
+                <triangles material="mat" count="12"><input semantic="VERTEX" source="#box-vtx" offset="0"/><p>{string.Join(" ", BoxIndices)}</p></triangles>
+              </mesh></geometry></library_geometries>
+              <library_visual_scenes><visual_scene id="scene"><node id="box-node"><instance_geometry url="#box"><bind_material><technique_common><instance_material symbol="mat" target="#blue"/></technique_common></bind_material></instance_geometry></node></visual_scene></library_visual_scenes>
+              <scene><instance_visual_scene url="#scene"/></scene>
+            </COLLADA>
+            """);
+        return path;
+    }
+
+    /// <summary>The corners of a box from -h to h in x and y and 0 to height in z: the bottom four, then the top four.</summary>
+    private static (float X, float Y, float Z)[] Corners(float h, float height)
+        => [(-h, -h, 0), (h, -h, 0), (h, h, 0), (-h, h, 0), (-h, -h, height), (h, -h, height), (h, h, height), (-h, h, height)];
+
+    /// <summary>The box's 12 triangles, counter-clockwise seen from outside (z up).</summary>
+    private static readonly int[] BoxIndices =
+        [0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 1, 2, 6, 1, 6, 5, 2, 3, 7, 2, 7, 6, 3, 0, 4, 3, 4, 7];
+}
