@@ -58,6 +58,9 @@ dotnet run --project 027_QUARONEXToolsMultiUserServer -v q -- --port 19051 --ses
 server_pid=$!
 trap 'kill $server_pid 2>/dev/null' EXIT
 export QUARONEX_MULTIUSER_SERVER=127.0.0.1:19051
+# ViewerExitTests starts the published CyraVel.exe (the same publish as the start check at the end)
+dotnet publish 028_QUARONEX/src/CyraVel/CyraVel.csproj -c Debug -r "$rid" --self-contained -o "$out/CyraVel" -v q -nologo \
+  >"$out/CyraVel.log" 2>&1
 classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/^public (sealed )?class ([A-Za-z0-9_]+).*/\2/p' | sort -u)
 : >"$out/tests.log"
 # The web modules' stand-in services (stubs/web-services) on 127.0.0.1; the tests take the address from CV_WEB_SERVICES

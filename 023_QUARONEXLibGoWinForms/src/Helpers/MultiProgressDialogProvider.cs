@@ -22,6 +22,12 @@ public sealed partial class MultiProgressDialogProvider : IProcessDialogProvider
     private ProgressForm? progressForm;
     private System.Windows.Forms.Timer? timer;
 
+    /// <summary>The thread's id, to which the process's exit posts WM_QUIT.</summary>
+    private uint nativeThreadId;
+
+    [System.Runtime.InteropServices.DllImport("kernel32")] private static extern uint GetCurrentThreadId();
+    [System.Runtime.InteropServices.DllImport("user32")] private static extern bool PostThreadMessage(uint threadId, int msg, IntPtr wParam, IntPtr lParam);
+
     private readonly List<MultiProgressDialog> currentProcessDialogs = new List<MultiProgressDialog>();
 
     private readonly List<WinFormsProgressBar> queuedProgressBars = new List<WinFormsProgressBar>();
@@ -68,6 +74,14 @@ public sealed partial class MultiProgressDialogProvider : IProcessDialogProvider
             thread.Start();
 
             Monitor.Wait(lockObject);
+            // The process's exit ends a background thread wherever it is: ended inside the window
+            // system with its lock held, this one left the exit hanging (Wine). So the exit ends its
+            // loop (WM_QUIT: its windows may be gone already, the loop not) and waits for it.
+            AppDomain.CurrentDomain.ProcessExit += (_, _) =>
+            {
+                PostThreadMessage(nativeThreadId, 0x0012, IntPtr.Zero, IntPtr.Zero);
+                thread.Join();
+            };
         }
     }
 
@@ -87,6 +101,7 @@ public sealed partial class MultiProgressDialogProvider : IProcessDialogProvider
         lock (lockObject)
         {
             getTextAndCancelButton(out status, out cancelVisible, out cancelRequested);
+            nativeThreadId = GetCurrentThreadId();
             Monitor.Pulse(lockObject);
         }
 
