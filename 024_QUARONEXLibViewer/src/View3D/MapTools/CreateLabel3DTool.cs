@@ -34,9 +34,9 @@ namespace QUARONEX.LibViewer.View3D.MapTools
             {
                 try
                 {
-                    var layer = new TextLayer(main, text, geometry as DPoint, main.GraphicsSymbology.LabelSymbology.Create());
+                    var layer = new TextLayer(main, text, geometry as DPoint, main.GraphicsSymbology.LabelSymbology.Create()) { IsZAware = true, RelativeHeights = true };
+                    main.View3dExtension?.Layer3DNodeStates.SetChecked(layer, true);
                     main.AddGraphicsLayers(layer);
-                    main.View3dExtension?.Session?.Viewer.SetCheckedTexture(layer, true);
                 }
                 catch (Exception ex)
                 {
