@@ -5,11 +5,13 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.View3D;
+using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.MapTools;
 
 /// <summary>
 /// Issue 34 in the running CyraVel: the 3D viewer opened by its Start 3D Viewer command over a GeoTIFF DEM that the test makes, with a raster and a polygon layer draped on the
-/// terrain and a 3D point drawn with ModuleView3D's 3D point tool (the graphics point symbology's 3D point symbol).
+/// terrain, a 3D point drawn with ModuleView3D's 3D point tool (the graphics point symbology's 3D point symbol) and a
+/// label added with its 3D Label tool.
 /// </summary>
 [Collection("Viewer")]
 public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
@@ -17,13 +19,16 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
     /// <summary>
     /// A 40 x 40 GeoTIFF DEM (UTM 32, 10 m cells from (500000, 5000400)) rising as a plane, 100 + 2 per column + 1 per
     /// row, used as the DEM; an RGB GeoTIFF and a GeoJSON polygon over it draped (texture-checked). The 3D point tool
-    /// clicked at the DEM's centre adds a point layer drawn in 3D. Start 3D Viewer opens the 3D panel; after its frames
-    /// have loaded the terrain tiles, the session's ground height at the centre of cell (10, 20) is that cell's 140
-    /// and the DEM surface carries the map texture of the draped layers; the frame read back from the render target
-    /// shows the ground at (500120, 5000120), where the view projects it, in a colour other than the sky's.
+    /// clicked at the DEM's centre adds a point layer drawn in 3D. Start 3D Viewer opens the 3D panel; the 3D Label
+    /// tool clicked at cell (20, 10) adds no layer when its prompt is cancelled, and a text layer with the text typed.
+    /// After its frames have loaded the terrain tiles, the session's ground height at the centre of cell (10, 20) is
+    /// that cell's 140; the 3D view's pick straight down at cell (20, 10) hits the label, which stands at the eye height
+    /// above the ground there; the DEM surface carries the map texture of the draped layers; the frame read back from
+    /// the render target shows the ground at (500120, 5000120), where the view projects it, in a colour other than the
+    /// sky's.
     /// </summary>
     [Fact]
-    public unsafe void Start3DViewerShowsTheDemWithDrapedLayersAndA3DPoint()
+    public unsafe void Start3DViewerShowsTheDemWithDrapedLayersA3DPointAndA3DLabel()
     {
         Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
         var folder = Directory.CreateTempSubdirectory("cv34t").FullName;
@@ -57,6 +62,20 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
             session.Viewer.SetCheckedTexture(imageLayer, true);
             session.Viewer.SetCheckedTexture(polygons, true);
             Assert.True(point.IsRendered(session.LayerNodeStates), "the 3D point is not drawn in the 3D viewer");
+            // ModuleView3D's 3D Label tool clicked at cell (20, 10) (ground 150): its prompt cancelled adds no layer,
+            // "Peak" typed into it adds the label
+            var labelTool = m.ArrangeableCommands.Values.OfType<CreateLabel3DTool>().First();
+            foreach (string? text in new[] { null, "Peak" })
+            {
+                Ui.WhenShown<QUARONEX.LibGo.WinForms.Forms.GetStringForm>(form =>
+                {
+                    Ui.Find<TextBox>(form, "textBoxString").Text = text ?? "";
+                    Ui.Find<Button>(form, text == null ? "btnCancel" : "btnOK").PerformClick();
+                });
+                ViewerJobs23GraphicsTests.Sketch(labelTool, map, (500205, 5000295));
+                Ui.Rethrow();
+                Assert.Equal(text == null ? 0 : 1, m.AllLayers.OfType<TextLayer>().Count());
+            }
 
             // frames until the terrain tiles are loaded (the content loader works on its own thread)
             var view = session.Views[3];
@@ -70,6 +89,15 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
                 Thread.Sleep(50);
             }
             Assert.Equal(140, height, 0.5);
+            // the label in the 3D scene: the 3D view's pick straight down at its cell hits it, at the eye height above
+            // the ground the view has there
+            var hit = session.UserInput.getObjectAt(IntersectMode.Approx, new QUARONEX.LibViewer.View3D.Helpers.DRay(
+                new DVector3(500205, 5000295, 1000), new DVector3(0, 0, -2000)), out _);
+            var label = Assert.IsType<TextLayer>(hit);
+            Assert.Equal("Peak", label.Name);
+            Assert.True(session.TryGetApproxHeightGround(view, new DVector2(500205, 5000295), out double labelGround));
+            Assert.Equal(new DVector2(500205, 5000295), label.Point3D.getVec2());
+            Assert.Equal(labelGround + m.ViewingSettings.EyeHeight, label.Point3D.Z, 0.5);
             Assert.NotNull(session.DemMosaic.DemSurface.GetRenderedTextureDrawable());
             for (int i = 0; i < 10; i++)
             {
