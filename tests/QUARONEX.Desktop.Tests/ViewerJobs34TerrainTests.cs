@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using QUARONEX.LibGo.Drawing.Vector;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Layer;
@@ -20,7 +21,8 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
     /// clicked at the DEM's centre adds a point layer drawn in 3D. Start 3D Viewer opens the 3D panel; after its frames
     /// have loaded the terrain tiles, the session's ground height at the centre of cell (10, 20) is that cell's 140
     /// and the DEM surface carries the map texture of the draped layers; the frame read back from the render target
-    /// shows the ground at (500120, 5000120), where the view projects it, in a colour other than the sky's.
+    /// shows the ground, where the view projects it, in the raster's red outside the polygon and in the polygon's blue
+    /// fill inside it.
     /// </summary>
     [Fact]
     public unsafe void Start3DViewerShowsTheDemWithDrapedLayersAndA3DPoint()
@@ -38,6 +40,8 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
             var imageLayer = m.AllLayers.OfType<RasterLayer>().Single(l => l != demLayer);
             demLayer.UseAsDem = true; // as the settings' DEM tab classifies it
             var polygons = Jobs25.AddPolygons(viewer, Path.Combine(folder, "area.geojson"), ("area", 1, 500100, 5000100, 500300, 5000300));
+            polygons.Symbology.FillBrush = FillBrush.CreateSolid("blue", null, Color.Blue); // not the layer's random colour
+            polygons.ReCreateSubLayers();
             var map = viewer.Viewer.MapControls.OfType<MapControl>().First();
             m.SetMapExtent(new Extent(500000, 5000000, 500400, 5000400), map);
 
@@ -78,18 +82,23 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
                 Thread.Sleep(50);
             }
 
-            // the last frame: the terrain where the view projects the ground at (500120, 5000120), the sky in the top
-            // corner
-            Assert.True(session.TryGetApproxHeightGround(view, new DVector2(500120, 5000120), out double ground));
-            var at = view.Project(session.Transform.getLocalFromWorld(view.vOrigin, new DVector3(500120, 5000120, ground)));
+            // the last frame, where the view projects the ground: the draped raster's red (200, 40, 40) outside the
+            // polygon, the polygon's blue inside it
             using var context = session.Content.TryGetImmediateContext();
             Assert.NotNull(context);
             using var frame = session.RenderOutput.SaveRenderTargetToBitmap(context.Context);
             string shot = Environment.GetEnvironmentVariable("QUARONEX_TEST_3D_SCREENSHOT") ?? Path.Combine(folder, "3d.png");
             frame.Save(shot);
-            Color terrain = frame.GetPixel((int)at.X, (int)at.Y), sky = frame.GetPixel(2, 2);
-            Assert.True(Math.Abs(terrain.R - sky.R) + Math.Abs(terrain.G - sky.G) + Math.Abs(terrain.B - sky.B) > 60,
-                $"terrain {terrain} and sky {sky} look alike ({shot})");
+            Color At(double x, double y)
+            {
+                Assert.True(session.TryGetApproxHeightGround(view, new DVector2(x, y), out double ground));
+                var at = view.Project(session.Transform.getLocalFromWorld(view.vOrigin, new DVector3(x, y, ground)));
+                return frame.GetPixel((int)at.X, (int)at.Y);
+            }
+            int Diff(Color a, Color b) => Math.Abs(a.R - b.R) + Math.Abs(a.G - b.G) + Math.Abs(a.B - b.B);
+            Color raster = At(500050, 5000350), inside = At(500250, 5000150);
+            Assert.True(Diff(raster, Color.FromArgb(200, 40, 40)) < 60, $"the terrain outside the polygon is {raster} ({shot})");
+            Assert.True(Diff(inside, Color.Blue) < 60, $"the terrain inside the polygon is {inside} ({shot})");
         });
     }
 

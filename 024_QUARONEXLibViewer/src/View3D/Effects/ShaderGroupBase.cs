@@ -188,10 +188,10 @@ public class InstStandardVsColTexGroup : VertexShaderGroup<QUARONEX.LibViewer.Vi
     /// </summary>
     public InstStandardVsColTexGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTex, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
     }) { }
 }
 
@@ -199,10 +199,10 @@ public class InstStandardVsColTexOrmTexGroup : VertexShaderGroup<QUARONEX.LibVie
 {
     public InstStandardVsColTexOrmTexGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTex, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
     }) { }
 }
 
@@ -210,10 +210,10 @@ public class InstStandardVsColTexOrmTexNormTexObjectSpaceGroup : VertexShaderGro
 {
     public InstStandardVsColTexOrmTexNormTexObjectSpaceGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexObjectSpace, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
     }) { }
 }
 
@@ -221,10 +221,10 @@ public class InstStandardVsColTexOrmTexNormTexObjectSpaceVertColorGroup : Vertex
 {
     public InstStandardVsColTexOrmTexNormTexObjectSpaceVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexObjectSpaceVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
     }) { }
 }
 
@@ -232,10 +232,10 @@ public class InstStandardVsColTexOrmTexNormTexTangentGroup : VertexShaderGroup<Q
 {
     public InstStandardVsColTexOrmTexNormTexTangentGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTangent, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
     }) { }
 }
 
@@ -243,10 +243,10 @@ public class InstStandardVsColTexOrmTexNormTexTangentVertColorGroup : VertexShad
 {
     public InstStandardVsColTexOrmTexNormTexTangentVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTangentVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
     }) { }
 }
 
@@ -254,10 +254,10 @@ public class InstStandardVsColTexOrmTexNormTexTDDGroup : VertexShaderGroup<QUARO
 {
     public InstStandardVsColTexOrmTexNormTexTDDGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTDD, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
     }) { }
 }
 
@@ -265,10 +265,10 @@ public class InstStandardVsColTexOrmTexNormTexTDDVertColorGroup : VertexShaderGr
 {
     public InstStandardVsColTexOrmTexNormTexTDDVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexNormTexTDDVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
     }) { }
 }
 
@@ -276,10 +276,10 @@ public class InstStandardVsColTexOrmTexVertColorGroup : VertexShaderGroup<QUARON
 {
     public InstStandardVsColTexOrmTexVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexOrmTexVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
     }) { }
 }
 
@@ -287,10 +287,10 @@ public class InstStandardVsColTexVertColorGroup : VertexShaderGroup<QUARONEX.Lib
 {
     public InstStandardVsColTexVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsColTexVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
     }) { }
 }
 
@@ -307,10 +307,10 @@ public class InstStandardVsUnlitColTexGroup : VertexShaderGroup<QUARONEX.LibView
 {
     public InstStandardVsUnlitColTexGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsUnlitColTex, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3784u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3820u),
     }) { }
 }
 
@@ -318,10 +318,10 @@ public class InstStandardVsUnlitColTexVertColorGroup : VertexShaderGroup<QUARONE
 {
     public InstStandardVsUnlitColTexVertColorGroup(ID3D11Device device) : base(device, ResView3DEffects.InstStandardVsUnlitColTexVertColor, new[]
     {
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
-        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3876u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.None, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
+        ShaderInfo.Create(QUARONEX.LibViewer.View3D.Helpers.EffectMode.ClipPlanes6 | QUARONEX.LibViewer.View3D.Helpers.EffectMode.FlipTexcY, 3912u),
     }) { }
 }
 

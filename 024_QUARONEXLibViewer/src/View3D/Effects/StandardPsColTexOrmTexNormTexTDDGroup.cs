@@ -20,473 +20,473 @@ namespace QUARONEX.LibViewer.View3D.Effects
             : base(device,
                ResView3DEffects.StandardPsColTexOrmTexNormTexTDD,
                new ShaderInfo<EffectMode>[]{
-               ShaderInfo.Create<EffectMode>(EffectMode.None, 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.AlphaClip, 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.WithColors, 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip | EffectMode.WithColors), 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.Fog, 384u),
+               ShaderInfo.Create<EffectMode>(EffectMode.None, 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.AlphaClip, 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.WithColors, 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip | EffectMode.WithColors), 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.Fog, 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | EffectMode.FogFlag)), 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.Viewsheds, 384u),
+                           | (EffectMode.WithColors | EffectMode.FogFlag)), 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.Viewsheds, 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | EffectMode.ViewshedsFlag)), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ViewshedsFlag), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | EffectMode.ViewshedsFlag))), 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.Light, 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | EffectMode.LightFlag)), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag), 384u),
+                           | (EffectMode.WithColors | EffectMode.ViewshedsFlag)), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ViewshedsFlag), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | EffectMode.LightFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ViewshedsFlag), 384u),
+                           | (EffectMode.FogFlag | EffectMode.ViewshedsFlag))), 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.Light, 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors | EffectMode.LightFlag)), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | EffectMode.ViewshedsFlag))), 384u),
+                           | (EffectMode.FogFlag | EffectMode.LightFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ViewshedsFlag), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag | EffectMode.ViewshedsFlag))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ViewshedsFlag))), 384u),
+                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ViewshedsFlag))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ViewshedsFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.Incons, 384u),
+                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ViewshedsFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.Incons, 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | EffectMode.InconsFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag), 384u),
+                           | (EffectMode.LightFlag | EffectMode.InconsFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag))), 384u),
+                           | (EffectMode.FogFlag | EffectMode.LightFlag | EffectMode.InconsFlag))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag))))), 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.Shadow, 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | EffectMode.ShadowFlag)), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | EffectMode.ShadowFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | (EffectMode.LightFlag | EffectMode.ShadowFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ShadowFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ShadowFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ViewshedsFlag))))), 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.Shadow, 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag)))), 384u),
+                           | (EffectMode.WithColors | EffectMode.ShadowFlag)), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.ShadowFlag), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag))))), 384u),
+                           | (EffectMode.FogFlag | EffectMode.ShadowFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.ShadowFlag | EffectMode.ViewshedsFlag), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.LightFlag | EffectMode.ShadowFlag), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors | (EffectMode.LightFlag | EffectMode.ShadowFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ShadowFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.ShadowFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))))), 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.ShadowCascades, 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))), 384u),
+                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.LightFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 384u),
+                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ViewshedsFlag)))))), 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.ShadowCascades, 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))))), 384u),
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 384u),
+                           | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))))), 384u),
+                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))))), 384u),
+                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.ShadowCascadesFlag)))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))))), 384u),
-               ShaderInfo.Create<EffectMode>(EffectMode.DirectXNormalMap, 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip | EffectMode.DirectXNormalMap), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.DirectXNormalMap), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors | EffectMode.DirectXNormalMap)), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.DirectXNormalMap), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | EffectMode.DirectXNormalMap)), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.ViewshedsFlag))))))), 600u),
+               ShaderInfo.Create<EffectMode>(EffectMode.DirectXNormalMap, 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip | EffectMode.DirectXNormalMap), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.DirectXNormalMap), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors | EffectMode.DirectXNormalMap)), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors | EffectMode.FogFlag | EffectMode.DirectXNormalMap), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | EffectMode.DirectXNormalMap)), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.LightFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.DirectXNormalMap))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag | (EffectMode.InconsFlag | (EffectMode.ShadowFlag | EffectMode.DirectXNormalMap)))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.ShadowFlag
                            | (EffectMode.ShadowCascadesFlag
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 384u),
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.LightFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.ShadowFlag
                            | (EffectMode.ShadowCascadesFlag
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
                            | (EffectMode.ShadowFlag
                            | (EffectMode.ShadowCascadesFlag
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 384u),
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.FogFlag
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 384u),
-               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
-                           | (EffectMode.WithColors
-                           | (EffectMode.LightFlag
-                           | (EffectMode.InconsFlag
-                           | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 384u),
+                           | (EffectMode.ShadowFlag | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.FogFlag
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
                            | (EffectMode.ShadowFlag
-                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 384u),
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap)))))), 600u),
                ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
                            | (EffectMode.WithColors
                            | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag
+                           | (EffectMode.ShadowCascadesFlag | EffectMode.DirectXNormalMap))))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
                            | (EffectMode.LightFlag
                            | (EffectMode.InconsFlag
                            | (EffectMode.ShadowFlag
                            | (EffectMode.ShadowCascadesFlag
-                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))))), 384u)})
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag
+                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag
+                           | (EffectMode.ShadowCascadesFlag | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap))))))), 600u),
+               ShaderInfo.Create<EffectMode>((EffectMode.AlphaClip
+                           | (EffectMode.WithColors
+                           | (EffectMode.FogFlag
+                           | (EffectMode.LightFlag
+                           | (EffectMode.InconsFlag
+                           | (EffectMode.ShadowFlag
+                           | (EffectMode.ShadowCascadesFlag
+                           | (EffectMode.ViewshedsFlag | EffectMode.DirectXNormalMap)))))))), 600u)})
         {
         }
     }

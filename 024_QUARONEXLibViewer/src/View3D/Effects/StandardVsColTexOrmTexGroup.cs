@@ -20,16 +20,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTex,
                 ShaderInfo.Create(EffectMode.None,
-                    3880u
+                    3916u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3880u
+                    3916u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    3880u
+                    3916u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    3880u
+                    3916u
                 )
                 )
         {

@@ -21,16 +21,16 @@ namespace QUARONEX.LibViewer.View3D.Effects
                 device,
                 ResView3DEffects.StandardVsColTexOrmTexNormTexTangentVertColor,
                 ShaderInfo.Create(EffectMode.None,
-                    3972u
+                    4008u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6,
-                    3972u
+                    4008u
                 ),
                 ShaderInfo.Create(EffectMode.FlipTexcY,
-                    3972u
+                    4008u
                 ),
                 ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.FlipTexcY,
-                    3972u
+                    4008u
                 )
                 )
         {

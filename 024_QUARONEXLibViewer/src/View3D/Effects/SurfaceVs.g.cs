@@ -11,9 +11,9 @@ namespace QUARONEX.LibViewer.View3D.Effects;
 public class SurfaceVsGroup : VertexShaderGroup<EffectMode>
 {
     public SurfaceVsGroup(ID3D11Device device) : base(device, ResView3DEffects.SurfaceVs,
-        ShaderInfo.Create(EffectMode.None, 5200),
-        ShaderInfo.Create(EffectMode.ClipPlanes6, 5200),
-        ShaderInfo.Create(EffectMode.Morph, 5200),
-        ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.Morph, 5200))
+        ShaderInfo.Create(EffectMode.None, 5308),
+        ShaderInfo.Create(EffectMode.ClipPlanes6, 5308),
+        ShaderInfo.Create(EffectMode.Morph, 5308),
+        ShaderInfo.Create(EffectMode.ClipPlanes6 | EffectMode.Morph, 5308))
     { }
 }

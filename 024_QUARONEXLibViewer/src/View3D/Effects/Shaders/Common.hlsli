@@ -1,7 +1,8 @@
 // Plain stand-ins for the original 3D viewer shaders, which are not in the first commit: every group gets one
 // vertex and one pixel shader whose signatures and constant buffers fit the C# side, so the viewer draws its
-// geometry flat-shaded (no lighting, fog, shadows, clip planes, textures or viewsheds). tools/build-shaders.sh
-// compiles them into ResView3DEffects.resx; this file is put in front of each shader source by that build.
+// geometry flat-shaded (no lighting, fog, shadows, clip planes or viewsheds; of the textures only the models'
+// colour texture and the terrain's draped map texture are drawn). tools/build-shaders.sh compiles them into
+// ResView3DEffects.resx; this file is put in front of each shader source by that build.
 
 // b0..b4 in the order of SharedShaderParameters.constantsBinding; the layouts follow the C# structs.
 cbuffer CommonShaderData : register(b0) // Types.cs CommonShaderData (432 bytes)

@@ -1,11 +1,15 @@
 // Plain stand-in (not the original shader): position through the world (or instance) matrix and ViewProj;
-// the colour is the material colour, times the vertex colour where the layout has one (VERTCOLOR).
+// the colour is the material colour, times the vertex colour where the layout has one (VERTCOLOR), times the
+// colour texture (t0, sampler s5) at TEXCOORD0 in the ColTex groups (COLTEX).
 // INSTANCED takes the per-instance matrix rows of InstanceMatrix.InstanceElements; SKY the sky colour.
 struct VSIn
 {
     float3 Pos : POSITION;
 #ifdef VERTCOLOR
     float4 Color : COLOR0;
+#endif
+#ifdef COLTEX
+    float2 TexC : TEXCOORD0;
 #endif
 #ifdef INSTANCED
     float4 M0 : INSTANCEMATRIX0;
@@ -32,11 +36,24 @@ PSIn VSMain(VSIn i)
 #ifdef VERTCOLOR
     o.Color *= i.Color;
 #endif
+#ifdef COLTEX
+    o.TexC = i.TexC;
+#else
     o.TexC = 0;
+#endif
     return o;
 }
 
+#ifdef COLTEX
+Texture2D ColorTex : register(t0);
+SamplerState ColorSampler : register(s5);
+#endif
+
 float4 PSMain(PSIn i) : SV_Target
 {
+#ifdef COLTEX
+    return i.Color * ColorTex.Sample(ColorSampler, i.TexC);
+#else
     return i.Color;
+#endif
 }
