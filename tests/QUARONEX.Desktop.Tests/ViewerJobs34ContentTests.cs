@@ -15,11 +15,14 @@ using static Jobs25;
 /// <summary>
 /// Issue 34 (JOBS.md 19) in the running CyraVel: the 3D viewer opened through its Start 3D Viewer command (see
 /// Open3DViewer for the device), on a map in UTM zone 32 (a GeoJSON layer the test makes), shows the content the user
-/// adds: glTF and Collada models; its input configuration and its video of an animation.
+/// adds: glTF and Collada models, Google and Cesium 3D tiles from the tileset stand-in; its input
+/// configuration and its video of an animation.
 /// </summary>
 [Collection("Viewer")]
 public class ViewerJobs34ContentTests(ViewerFixture viewer)
 {
+    private static readonly string? services = Environment.GetEnvironmentVariable("CV_WEB_SERVICES");
+
     /// <summary>
     /// The Add Model tool (Graphics) puts a glTF box (40 x 40 m, 20 m high, red) and a Collada box (40 x 40 m, 30 m
     /// high, blue), which the test writes, on the clicked points; in the 3D viewer a ray down onto each point hits its
@@ -55,6 +58,42 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
             var colours = Colours(frame);
             // the stand-in shaders draw flat in the material colour: the Collada box's blue
             Assert.Contains(colours.Keys, c => c.B > 150 && c.R < 100 && c.G < 100);
+        });
+    }
+
+    /// <summary>
+    /// Google3DTiles and a Cesium tileset: a Google 3D Tiles layer of the area 11.02-11.08° E 48.02-48.08° N and the
+    /// plain tileset at CV_WEB_SERVICES/3dtiles/tileset.json added as layers (the stand-in's 2 x 2 tiles of 0.1° from
+    /// 11° E 48° N); with the 3D viewer open on them, the viewer streams their tiles from the stand-in. The tile cache
+    /// folder is the test's own: the one in the user's Documents keeps the tiles of earlier runs, which are not asked again.
+    /// </summary>
+    [Fact]
+    public void GoogleAndCesium3DTilesStreamFromTheTilesetServer()
+    {
+        Assert.SkipWhen(services == null, "CV_WEB_SERVICES not set (tests/desktop-tests.sh starts the stand-in)");
+        Google3DTilesDownloadHelper.BaseUrl = services;
+        CredentialStore.Instance.AddCredential("GoogleMaps", new ReplaceApiKeyAuthentication { ApiKey = "cv-key" });
+        string dir = TempDir();
+        QUARONEX.LibGo.Raster.RasterHelpers.SetTmsChacheFolderPath(dir);
+        using var client = new System.Net.Http.HttpClient();
+        int before = client.GetStringAsync(services + "/requests").Result.Length; // what the stand-in was asked before this test
+        viewer.Run(() =>
+        {
+            NewProject();
+            AddPoints(viewer, Path.Combine(dir, "points.geojson"), false, (1, 650000, 5320000), (2, 660000, 5330000));
+            var google = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, "Google3DTiles:11.02 48.02 11.08 48.08"));
+            var cesium = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, services + "/3dtiles/tileset.json"));
+            viewer.Viewer.AddLayers(google, cesium);
+            var session = Open3DViewer();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            string asked = "";
+            while (watch.Elapsed < TimeSpan.FromSeconds(20) && !(asked.Contains("/v1/3dtiles/files/") && asked.Contains("/3dtiles/0_")))
+            {
+                Frames(session, 10);
+                asked = client.GetStringAsync(services + "/requests").Result[before..];
+            }
+            Assert.Contains("/v1/3dtiles/files/", asked);
+            Assert.Contains("/3dtiles/0_", asked);
         });
     }
 
