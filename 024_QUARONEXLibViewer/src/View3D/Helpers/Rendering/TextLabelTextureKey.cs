@@ -74,6 +74,8 @@ public sealed class TextLabelTextureKey : LabelTextureKey
             graphics.FillPath(textBrush, path);
         }
 
+        // bottom-up rows, as LabelTexture's FlipY takes them (flipped again on load)
+        bitmap.RotateFlip(RotateFlipType.RotateNoneFlipY);
         return bitmap;
     }
 
