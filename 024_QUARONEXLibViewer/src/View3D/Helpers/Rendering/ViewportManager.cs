@@ -330,11 +330,13 @@ public sealed partial class ViewportManager : IDisposable
     /// <summary>
     /// Start views of the four viewports: the axis views look at the centre of the scene box from
     /// +X, -Y and above; the perspective view looks from the south at 30 degrees down onto the
-    /// whole box. The box is the full scene with fullExtent, else the loaded part.
+    /// whole box. The box is the full scene with fullExtent, else the loaded part, both first checked against the
+    /// layers' boxes (those that changed invalidated it).
     /// </summary>
     private ViewSettingsData[] getDefaultViewData(bool fullExtent)
     {
         var t = session.Transform;
+        session.HandleGlobalTransformChanges(t.CheckWorldBBox(session.HiddenRoot));
         var box = fullExtent ? t.FullWorldBBox : t.LoadedWorldBBox;
         var center = box.getCenter();
 
