@@ -23,7 +23,7 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
     /// <summary>
     /// The Add Model tool (Graphics) puts a glTF box (40 x 40 m, 20 m high, red) and a Collada box (40 x 40 m, 30 m
     /// high, blue), which the test writes, on the clicked points; in the 3D viewer a ray down onto each point hits its
-    /// model layer at the model's top, and the drawn frame holds the Collada box's blue.
+    /// model layer at the model's top, and the drawn frame holds the glTF box's red and the Collada box's blue.
     /// </summary>
     [Fact]
     public void GltfAndColladaModelsStandInThe3DView()
@@ -53,7 +53,9 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
             }
             using var frame = Frame(session);
             var colours = Colours(frame);
-            // the stand-in shaders draw flat in the material colour: the Collada box's blue
+            frame.Save(Environment.GetEnvironmentVariable("QUARONEX_TEST_3D_SCREENSHOT") ?? Path.Combine(dir, "3d.png"));
+            // the stand-in shaders draw flat in the material colour: the glTF box's red and the Collada box's blue
+            Assert.Contains(colours.Keys, c => c.R > 150 && c.G < 100 && c.B < 100);
             Assert.Contains(colours.Keys, c => c.B > 150 && c.R < 100 && c.G < 100);
         });
     }
