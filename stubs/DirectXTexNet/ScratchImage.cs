@@ -252,7 +252,17 @@ namespace DirectXTexNet
         {
             Marshal.AddRef(pDevice);
             using var device = new Vortice.Direct3D11.ID3D11Device(pDevice);
-            var format = (Vortice.DXGI.Format) metadata.Format;
+            var format = (Vortice.DXGI.Format) ((flags & CREATETEX_FLAGS.CREATETEX_FORCE_SRGB) == 0 ? metadata.Format : metadata.Format switch
+            {
+                DXGI_FORMAT.R8G8B8A8_UNORM => DXGI_FORMAT.R8G8B8A8_UNORM_SRGB,
+                DXGI_FORMAT.B8G8R8A8_UNORM => DXGI_FORMAT.B8G8R8A8_UNORM_SRGB,
+                DXGI_FORMAT.B8G8R8X8_UNORM => DXGI_FORMAT.B8G8R8X8_UNORM_SRGB,
+                DXGI_FORMAT.BC1_UNORM => DXGI_FORMAT.BC1_UNORM_SRGB,
+                DXGI_FORMAT.BC2_UNORM => DXGI_FORMAT.BC2_UNORM_SRGB,
+                DXGI_FORMAT.BC3_UNORM => DXGI_FORMAT.BC3_UNORM_SRGB,
+                DXGI_FORMAT.BC7_UNORM => DXGI_FORMAT.BC7_UNORM_SRGB,
+                var other => other
+            });
             var resourceUsage = (Vortice.Direct3D11.ResourceUsage) usage;
             var bind = (Vortice.Direct3D11.BindFlags) bindFlags;
             var cpuAccess = (Vortice.Direct3D11.CpuAccessFlags) cpuAccessFlags;

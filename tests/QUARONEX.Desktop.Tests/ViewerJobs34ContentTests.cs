@@ -24,9 +24,10 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
     private static readonly string? services = Environment.GetEnvironmentVariable("CV_WEB_SERVICES");
 
     /// <summary>
-    /// The Add Model tool (Graphics) puts a glTF box (40 x 40 m, 20 m high, red) and a Collada box (40 x 40 m, 30 m
-    /// high, blue), which the test writes, on the clicked points; in the 3D viewer a ray down onto each point hits its
-    /// model layer at the model's top, and the drawn frame holds the glTF box's red and the Collada box's blue.
+    /// The Add Model tool (Graphics) puts a glTF box (40 x 40 m, 20 m high, its colour texture the sRGB red (200, 40, 40))
+    /// and a Collada box (40 x 40 m, 30 m high, blue), which the test writes, on the clicked points; in the 3D viewer a
+    /// ray down onto each point hits its model layer at the model's top, and the drawn frame holds the glTF box's red
+    /// (the texture's, read as sRGB) and the Collada box's blue.
     /// </summary>
     [Fact]
     public void GltfAndColladaModelsStandInThe3DView()
@@ -57,8 +58,9 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
             using var frame = Frame(session);
             var colours = Colours(frame);
             frame.Save(Environment.GetEnvironmentVariable("QUARONEX_TEST_3D_SCREENSHOT") ?? Path.Combine(dir, "3d.png"));
-            // the stand-in shaders draw flat in the material colour: the glTF box's red and the Collada box's blue
-            Assert.Contains(colours.Keys, c => c.R > 150 && c.G < 100 && c.B < 100);
+            // the stand-in shaders draw flat in the colour texture's and the material colour: the glTF box's red (a
+            // texture read as linear would give about (229, 110, 112)) and the Collada box's blue
+            Assert.Contains(colours.Keys, c => Math.Abs(c.R - 200) < 20 && c.G < 70 && c.B < 70);
             Assert.Contains(colours.Keys, c => c.B > 150 && c.R < 100 && c.G < 100);
         });
     }
@@ -255,22 +257,28 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         return counts;
     }
 
-    /// <summary>A glTF 2.0 box of size x size metres and height metres (glTF's Y up), red, its buffer embedded.</summary>
+    /// <summary>A glTF 2.0 box of size x size metres and height metres (glTF's Y up), its colour texture a 1 x 1 PNG of
+    /// (200, 40, 40), buffer and image embedded.</summary>
     private static string WriteGltfBox(string path, float size, float height)
     {
         float h = size / 2;
         var corners = Corners(h, height).Select(c => (c.X, c.Z, -c.Y)).ToArray(); // Z up to glTF's Y up
         var data = corners.SelectMany(c => new[] { c.X, c.Item2, c.Item3 }).SelectMany(BitConverter.GetBytes)
-            .Concat(BoxIndices.SelectMany(i => BitConverter.GetBytes((ushort)i))).ToArray();
+            .Concat(BoxIndices.SelectMany(i => BitConverter.GetBytes((ushort)i))).Concat(new byte[8 * 8]).ToArray();
+        using var texel = new Bitmap(1, 1);
+        texel.SetPixel(0, 0, Color.FromArgb(200, 40, 40));
+        using var png = new MemoryStream();
+        texel.Save(png, System.Drawing.Imaging.ImageFormat.Png);
         string F(float v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         File.WriteAllText(path, $$$"""
             {"asset":{"version":"2.0"},"scene":0,"scenes":[{"nodes":[0]}],"nodes":[{"mesh":0}],
-             "materials":[{"pbrMetallicRoughness":{"baseColorFactor":[1,0,0,1],"metallicFactor":0}}],
-             "meshes":[{"primitives":[{"attributes":{"POSITION":0},"indices":1,"material":0}]}],
+             "materials":[{"pbrMetallicRoughness":{"baseColorTexture":{"index":0},"metallicFactor":0}}],
+             "textures":[{"source":0}],"images":[{"uri":"data:image/png;base64,{{{Convert.ToBase64String(png.ToArray())}}}"}],
+             "meshes":[{"primitives":[{"attributes":{"POSITION":0,"TEXCOORD_0":2},"indices":1,"material":0}]}],
              "buffers":[{"byteLength":{{{data.Length}}},"uri":"data:application/octet-stream;base64,{{{Convert.ToBase64String(data)}}}"}],
-             "bufferViews":[{"buffer":0,"byteLength":96,"target":34962},{"buffer":0,"byteOffset":96,"byteLength":72,"target":34963}],
+             "bufferViews":[{"buffer":0,"byteLength":96,"target":34962},{"buffer":0,"byteOffset":96,"byteLength":72,"target":34963},{"buffer":0,"byteOffset":168,"byteLength":64,"target":34962}],
              "accessors":[{"bufferView":0,"componentType":5126,"count":8,"type":"VEC3","min":[{{{F(-h)}}},0,{{{F(-h)}}}],"max":[{{{F(h)}}},{{{F(height)}}},{{{F(h)}}}]},
-                          {"bufferView":1,"componentType":5123,"count":36,"type":"SCALAR"}]}
+                          {"bufferView":1,"componentType":5123,"count":36,"type":"SCALAR"},{"bufferView":2,"componentType":5126,"count":8,"type":"VEC2"}]}
             """);
         return path;
     }

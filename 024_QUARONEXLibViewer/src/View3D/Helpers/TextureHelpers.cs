@@ -217,7 +217,8 @@ public static class TextureHelpers
 
 			// Texture creation on the device is serialized through DeviceLocker.
 			using var deviceLock = DeviceLocker.GetDeviceLock();
-			return scratchImage2.CreateTextureEx(device.NativePointer, D3D11_USAGE.IMMUTABLE, D3D11_BIND_FLAG.SHADER_RESOURCE, 0, metadata.MiscFlags, (textureOptions.Flags & TextureFlags.TreatAs2DTextureArray) != 0 ? CREATETEX_FLAGS.CREATETEX_FORCE_2D_ARRAY_TEXTURE : CREATETEX_FLAGS.NONE);
+			return scratchImage2.CreateTextureEx(device.NativePointer, D3D11_USAGE.IMMUTABLE, D3D11_BIND_FLAG.SHADER_RESOURCE, 0, metadata.MiscFlags, ((textureOptions.Flags & TextureFlags.TreatAs2DTextureArray) != 0 ? CREATETEX_FLAGS.CREATETEX_FORCE_2D_ARRAY_TEXTURE : CREATETEX_FLAGS.NONE)
+				| ((textureOptions.Flags & TextureFlags.ForceSRGB) != 0 ? CREATETEX_FLAGS.CREATETEX_FORCE_SRGB : CREATETEX_FLAGS.NONE));
 		}
 		finally
 		{
