@@ -746,20 +746,9 @@ public class CyraVelManager : GuiMapViewerManager
 
         base.OnMapClosed( mapControl );
 
-        // When the active map closes, the fallback from the base class becomes active and the
-        // scale and map commands are refreshed.
-        if ( ReferenceEquals( activeMapControl, mapControl ) )
-        {
-            activeMapControl = null;
-            SetActiveMapControl( GetActiveMapControl() );
-
-            form.mapScaleCommand?.UpdateCurrentScale();
-            
-            UpdateMapCommands();
-        }
-
         // After the last map closes, every other docked window is closed and the slot list
-        // cleared, so numbering starts at 1 again.
+        // cleared, so numbering starts at 1 again. Closing them may activate the closing map's own
+        // window (left open here), which makes its map active again: so it is reset after this.
         if ( MapControls.Count == 0 )
         {
             foreach ( var content in DockPanel.Contents.ToArray() )
@@ -770,6 +759,18 @@ public class CyraVelManager : GuiMapViewerManager
             }
 
             dockableMapViewerForms.Clear();
+        }
+
+        // When the active map closes, the fallback from the base class becomes active and the
+        // scale and map commands are refreshed.
+        if ( ReferenceEquals( activeMapControl, mapControl ) )
+        {
+            activeMapControl = null;
+            SetActiveMapControl( GetActiveMapControl() );
+
+            form.mapScaleCommand?.UpdateCurrentScale();
+            
+            UpdateMapCommands();
         }
     }
 }
