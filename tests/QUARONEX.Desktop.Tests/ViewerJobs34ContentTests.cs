@@ -136,6 +136,28 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         Assert.Contains(messages, m => m.StartsWith("Created video in"));
     }
 
+    /// <summary>
+    /// File > New while the 3D viewer is open and another docked window (Show Feature Selection) is the active one:
+    /// the 3D viewer closes with the project and the new project's map is the active map control, which a layer is
+    /// added to (the closed 3D viewer stayed active, and adding a layer ended in a stack overflow).
+    /// </summary>
+    [Fact]
+    public void NewProjectWithThe3DViewerOpenActivatesTheNewMap()
+    {
+        string dir = TempDir();
+        viewer.Run(() =>
+        {
+            NewUtmProject(dir);
+            Open3DViewer();
+            viewer.Viewer.GetMatchingCommand<ShowFeatureSelectionFormCommand>().OnClick(null, EventArgs.Empty);
+            NewProject();
+            var map = Assert.IsType<MapControl>(viewer.Viewer.GetActiveMapControl());
+            AddPoints(viewer, Path.Combine(dir, "points.geojson"), false, (1, 500000, 5300000));
+            Assert.Single(viewer.Viewer.FeatureLayers);
+            Assert.Same(map, viewer.Viewer.GetActiveMapControl());
+        });
+    }
+
     /// <summary>File > New with a GeoJSON layer of two points in UTM zone 32 (500000, 5300000 and 500200, 5300200), the
     /// map showing them; returns the map.</summary>
     private MapControl NewUtmProject(string dir)
