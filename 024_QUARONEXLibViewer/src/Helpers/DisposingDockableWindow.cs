@@ -30,7 +30,17 @@ namespace QUARONEX.LibViewer.Helpers
 		{
 			// A window shown for the first time takes the size of its content.
 			createUserControl(DockState == DockState.Unknown);
-			base.show(dockPanel, parentForm);
+			// DockPanelSuite puts a window into its pane while still hidden and shows it then: the state is
+			// processed once it is shown, so that passing Hidden does not dispose the content just made.
+			SuspendDockStateChanges();
+			try
+			{
+				base.show(dockPanel, parentForm);
+			}
+			finally
+			{
+				ResumeDockStateChanges();
+			}
 		}
 
 		protected override void processDockStateChange()
