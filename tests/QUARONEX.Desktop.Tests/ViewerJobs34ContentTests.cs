@@ -201,6 +201,28 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>
+    /// Start 3D Viewer with current map extent on a map zoomed into its layers: the 3D viewer keeps the session the
+    /// command made, its scene loaded for and clipped to the visible part of the layers (the dock panel passes a new
+    /// window through Hidden, which disposed that session; a second one took the layers' full extent, unclipped).
+    /// </summary>
+    [Fact]
+    public void StartWithCurrentMapExtentLoadsAndClipsThatExtent()
+    {
+        string dir = TempDir();
+        viewer.Run(() =>
+        {
+            Open3DViewer(); // the 3D device; File > New closes the viewer again
+            var map = NewUtmProject(dir);
+            viewer.Viewer.SetMapExtent(new Extent(500000, 5300000, 500100, 5300100), map);
+            var visible = RelevantFor3DViewerExtent.GetRelevantMapExtent(viewer.Viewer, true);
+            viewer.Viewer.GetMatchingCommand<Show3DViewerCommand>().OnClick(null, EventArgs.Empty);
+            var transform = viewer.Viewer.View3dExtension.Session!.Transform;
+            Assert.True(transform.ClipWithLoadedWorldExtent);
+            Assert.Equal(visible, transform.LoadedWorldExtent);
+        });
+    }
+
     /// <summary>File > New with a GeoJSON layer of two points in UTM zone 32 (500000, 5300000 and 500200, 5300200), the
     /// map showing them; returns the map.</summary>
     private MapControl NewUtmProject(string dir)
