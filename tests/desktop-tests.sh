@@ -19,6 +19,10 @@ source .ci/dxvk
 # GDAL and GEOS under Wine: the bridge to Debian's libgdal/libgeos_c (stubs/gdal-wine; x86-64 only)
 stubs/gdal-wine/build.sh "$WINEDLLPATH" >/dev/null || { echo "desktop tests: GDAL bridge build failed"; echo "0 passed, 1 failed"; exit 1; }
 
+# The programs' GDAL folder, the first of GDALInitializer's PossibleRootFolders (<program folder>\GDAL\): its proj-data,
+# the PROJ data folder (proj.db, the geoid grid egm96_15.gtx), is a link to Debian's /usr/share/proj
+gdal_folder() { mkdir -p "$1/GDAL" && ln -sfn /usr/share/proj "$1/GDAL/proj-data"; }
+
 passed=0 failed=0
 # Runs a Windows program under Wine and Xvfb; stops Wine's leftover processes of the prefix afterwards.
 run_wine() {
@@ -34,6 +38,7 @@ if ! dotnet publish tests/QUARONEX.Desktop.Tests/QUARONEX.Desktop.Tests.csproj -
   echo "0 passed, 1 failed"
   exit 1
 fi
+gdal_folder "$out/bin"
 
 # A new prefix gets Wine's own TrueType fonts (Tahoma ...): Debian's Wine does not load them from its data folder,
 # and GDI+ (FontFamily.GenericSansSerif) looks for Microsoft Sans Serif, then Tahoma. First start: about a minute.
@@ -61,6 +66,7 @@ export QUARONEX_MULTIUSER_SERVER=127.0.0.1:19051
 # ViewerExitTests starts the published CyraVel.exe (the same publish as the start check at the end)
 dotnet publish 028_QUARONEX/src/CyraVel/CyraVel.csproj -c Debug -r "$rid" --self-contained -o "$out/CyraVel" -v q -nologo \
   >"$out/CyraVel.log" 2>&1
+gdal_folder "$out/CyraVel"
 classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/^public (sealed )?class ([A-Za-z0-9_]+).*/\2/p' | sort -u)
 : >"$out/tests.log"
 # The web modules' stand-in services (stubs/web-services) on 127.0.0.1; the tests take the address from CV_WEB_SERVICES
@@ -116,7 +122,7 @@ kill $web_services
 # Debug, as the tests above, so the libraries they built are reused.
 for program in CyraVel IxneFen; do
   if dotnet publish 028_QUARONEX/src/$program/$program.csproj -c Debug -r "$rid" --self-contained -o "$out/$program" \
-      -v q -nologo >"$out/$program.log" 2>&1 && run_wine "$out/$program/$program.exe" -TestConsistencyOnly >>"$out/$program.log" 2>&1; then
+      -v q -nologo >"$out/$program.log" 2>&1 && gdal_folder "$out/$program" && run_wine "$out/$program/$program.exe" -TestConsistencyOnly >>"$out/$program.log" 2>&1; then
     echo "$program -TestConsistencyOnly: exit code 0"
     passed=$((passed + 1))
   else

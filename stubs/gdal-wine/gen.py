@@ -27,6 +27,8 @@ SCALARS = {
 }
 # File-name arguments: Windows paths in, Unix paths to GDAL.
 PATH_PARAMS = {'pszFilename', 'pszPathname', 'pszDirname', 'pszPath', 'pszSource', 'pszTarget'}
+# String lists of file names: each entry converted as a file name (the PROJ search paths).
+PATH_LISTS = {'OSRSetPROJSearchPaths'}
 # Config option values: converted when they are absolute Windows paths (GDAL_DATA, OSM_CONFIG_FILE ...).
 CONFIG_SETTERS = {'CPLSetConfigOption', 'CPLSetThreadLocalConfigOption'}
 # Results holding Unix file names, handed back as Windows paths.
@@ -186,6 +188,9 @@ def generate(lib, funcs, enums, long_ptrs, out):
             elif p.base == 'byte' and p.indirect and entry in CONFIG_SETTERS and p.name == 'pszValue':
                 body.append('    char *c%d = bridge_to_unix((const char *)a%d, 1); s[%d].p = c%d ? c%d : (void *)a%d;' % (i, i, 2 + i, i, i, i))
                 post.append('    bridge_free(c%d);' % i)
+            elif p.indirect and entry in PATH_LISTS:
+                body.append('    char **c%d = bridge_list_to_unix((char **)a%d); s[%d].p = c%d;' % (i, i, 2 + i, i))
+                post.append('    bridge_free_list(c%d);' % i)
             elif p.base == 'GDALRasterIOExtraArg':
                 # progress callbacks cannot run on the Unix side: a copy without one
                 body.append('    bridge_extra_arg x%d; s[%d].p = bridge_extra_arg_copy(&x%d, a%d);' % (i, 2 + i, i, i))

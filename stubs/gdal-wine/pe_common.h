@@ -117,6 +117,30 @@ static char *bridge_to_unix(const char *s, int only_abs)
     return r;
 }
 
+/* A copy of a NULL-terminated list of file names with each entry as bridge_to_unix makes it. */
+static char **bridge_list_to_unix(char **list)
+{
+    size_t n = 0;
+    char **r;
+    if (!list) return NULL;
+    while (list[n]) n++;
+    r = HeapAlloc(GetProcessHeap(), 0, (n + 1) * sizeof(char *));
+    for (size_t i = 0; i < n; i++)
+    {
+        char *c = bridge_to_unix(list[i], 0);
+        r[i] = c ? c : bridge_strdup(list[i], strlen(list[i]));
+    }
+    r[n] = NULL;
+    return r;
+}
+
+static void bridge_free_list(char **list)
+{
+    if (!list) return;
+    for (char **l = list; *l; l++) bridge_free(*l);
+    HeapFree(GetProcessHeap(), 0, list);
+}
+
 /* GDALRasterIOExtraArg (version 1 layout): a copy with no progress callback. */
 typedef struct { int nVersion; int eResampleAlg; void *pfnProgress; void *pProgressData;
                  int bFloatingPointWindowValidity; double dfXOff, dfYOff, dfXSize, dfYSize; } bridge_extra_arg;
