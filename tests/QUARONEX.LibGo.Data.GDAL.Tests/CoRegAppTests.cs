@@ -34,9 +34,10 @@ public class CoRegAppTests
 
     // The reference is the input moved by 3 cells east and 2 cells south (10 m cells): the reference
     // correlation finds that shift at every point, and CoRegApp reports it as its RMSE. No RPC refinement config is
-    // given (the option is not required): the ground control points take its default errors.
+    // given (the option is not required): the ground control points take its default errors. The DEM is marked geoidal:
+    // each point's ellipH is the DEM height plus the undulation there, between the four cells of PROJ's EGM96 grid around it.
     [Fact]
-    public void CoReg_ReportsTheShiftOfTheReference()
+    public unsafe void CoReg_ReportsTheShiftOfTheReference()
     {
         var folder = Directory.CreateTempSubdirectory("coreg");
         try
@@ -46,10 +47,11 @@ public class CoRegAppTests
             var reference = Path.Combine(folder.FullName, "reference.tif");
             var dem = Path.Combine(folder.FullName, "dem.tif");
             var references = Path.Combine(folder.FullName, "references.gpkg");
+            var demHeight = 100.0;
             writeRaster(input, spatRef, 0, 0);
             writeRaster(reference, spatRef, 3, 2);
             using (var raster = RasterCreator.CreateRaster(dem, new RasterInformation(12, 12, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(100, 100), spatRef), RasterCreationOptions.Optimal))
-                raster[0].SetAllTo(ProcessInfo.NoDialog, 100.0, true);
+                raster[0].SetAllTo(ProcessInfo.NoDialog, demHeight, true);
             using (var driver = Gdal.GdalGetDriverByName("GPKG"))
             using (var created = driver.Create(references, 0, 0, 0, GDALDataType.GDT_Unknown, null))
             using (var sr = new OSGeo.OSR.SpatialReference(null))
@@ -77,6 +79,7 @@ public class CoRegAppTests
                 WorkingDir = Path.Combine(folder.FullName, "work"),
                 ReferenceTable = new EventualTable(references),
                 DEM = new EventualRasterLevels(dem),
+                DEMIsGeoidal = true,
                 CoRegConfig = new EventualXml<CoRegConfig>(null, new CoRegConfig { RefRMSEThresh = 1000, ReprojToRefBelowThresh = false, MinGcp = 4 }),
                 RefCorrelConfig = correlConfig,
                 CheckCorrelConfig = correlConfig,
@@ -84,6 +87,20 @@ public class CoRegAppTests
             using var result = (CoRegAppResult)app.RunBase(ProcessInfo.NoDialog);
             Assert.True(result.ValidCount >= 4);
             Assert.Equal(Math.Sqrt(30 * 30 + 20 * 20), result.RMSER, 0.5);
+
+            using var geoid = Gdal.GdalOpenRaster(Path.Combine(SpatRefHelpers.GetProjDataFolderPath(), "egm96_15.gtx"), GDALAccess.GA_ReadOnly);
+            var gt = new double[6];
+            geoid.GetGeoTransform(gt);
+            using var toWgs84 = SpatRefHelpers.GetReprojectionTransform(spatRef, SpatRefHelpers.GcsWgs84);
+            using var points = Directory.GetFiles(folder.FullName, "valuables.gpkg", SearchOption.AllDirectories).Single().OpenFeatureTableLoader().OpenExisting(ProcessInfo.NoDialog);
+            foreach (FeatureRow row in points.Rows)
+            {
+                var lonLat = toWgs84.Transform(((DPoint)row.Geometry).Vec2);
+                var cells = new float[4];
+                fixed (float* p = cells)
+                    geoid.GetRasterBand(1).ReadRaster((int)Math.Floor((lonLat.X - gt[0]) / gt[1] - 0.5), (int)Math.Floor((lonLat.Y - gt[3]) / gt[5] - 0.5), 2, 2, (IntPtr)p, 2, 2, GDALDataType.GDT_Float32, 0, 0);
+                Assert.InRange((double)row["ellipH"] - demHeight, cells.Min(), cells.Max());
+            }
         }
         finally
         {

@@ -1,4 +1,6 @@
+using OSGeo.GDAL;
 using QUARONEX.LibGo.AppRunner;
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Data.AppRunner;
 using QUARONEX.LibGo.Data.GDAL;
 using QUARONEX.LibGo.Data.Numerics;
@@ -26,6 +28,10 @@ internal static class Program
         EnvironmentHelper.AddDefaultNativeLibFolder();
         ScriptCompiler.SetDefaultCSharpCompiler(new RoslynCSharpCompiler());
         GDALInitializer.InitializeDefault(null);
+        // GDALInitializer looks for no GDAL folder on Linux: as the desktop start takes its GDAL\proj-data, the PROJ data
+        // folder (for the geoid grids) is the first of PROJ's own search paths that holds proj.db (Debian: /usr/share/proj)
+        if (EnvironmentHelper.IsLinux)
+            SpatRefHelpers.SetProjDataFolderPath(Cpl.GetPROJSearchPaths().FirstOrDefault(p => File.Exists(Path.Combine(p, "proj.db"))));
         NumericsInitializer.InitializeDefault();
 
         using var disposables = new Disposables();
