@@ -39,13 +39,13 @@ internal static class Jobs25
         return layers;
     }
 
-    /// <summary>A 5 x 5 float raster of 10 m cells from (1000, 2000) (or x0, y0), no-data -9999, without a spatial
+    /// <summary>A 5 x 5 float raster of 10 m cells (or cell) from (1000, 2000) (or x0, y0), no-data -9999, without a spatial
     /// reference unless given; value(band, x, y).</summary>
     public static string WriteRaster(string path, Func<int, int, int, double> value, int bands = 1, double x0 = 1000, double y0 = 2000,
-        QUARONEX.LibGo.CoordinateSystems.ISpatRef? spatRef = null)
+        QUARONEX.LibGo.CoordinateSystems.ISpatRef? spatRef = null, double cell = 10)
     {
         using var raster = RasterCreator.CreateRaster(path,
-            new RasterInformation(5, 5, RasterPixelType.PT_FLOAT, -9999, bands, new DVector2(x0, y0), new DVector2(10, 10), spatRef));
+            new RasterInformation(5, 5, RasterPixelType.PT_FLOAT, -9999, bands, new DVector2(x0, y0), new DVector2(cell, cell), spatRef));
         using var pixels = raster.GetPixels();
         for (int b = 0; b < bands; b++)
             for (int y = 0; y < 5; y++)

@@ -96,6 +96,64 @@ public class ViewerJobs25hTests(ViewerFixture viewer)
         }
     }
 
+    /// <summary>DataReprojection, Change Vertical Coordinate System: a DEM in WGS 84 near 9° E 45° N with cells of 0.25°
+    /// centred on the nodes of the geoid grid egm96_15.gtx, browsed in the PROJ data folder, from the geoid to the WGS 84
+    /// ellipsoid: each cell is its height plus the grid's undulation at its centre. Run first without an output file:
+    /// the form asks to check the input and writes nothing.</summary>
+    [Fact]
+    public void GeoidToEllipsoid()
+    {
+        string dir = TempDir(), output = Path.Combine(dir, "ellipsoidal.tif");
+        var wgs84 = QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.CreateFromEpsg(4326);
+        string input = WriteRaster(Path.Combine(dir, "geoidal.rale"), (_, x, y) => 100 + 10 * y + x, x0: 8.875, y0: 44.875, spatRef: wgs84, cell: 0.25);
+        string geoid = "";
+        string[] before = [], afterCheck = [];
+        var messages = new List<string>();
+        viewer.Run(() =>
+        {
+            var dem = Show(viewer, input)[0];
+            var form = Open<ChangeVerticalCoordinateSystemForm, ChangeVerticalCoordinateSystemCommand>(viewer);
+            PickInDialog(dem);
+            Ui.Find<Button>(form, "button_browseInput").PerformClick();
+            Ui.Find<RadioButton>(form, "radioButtonInputGeoid").Checked = true;
+            geoid = Path.Combine(QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GetProjDataFolderPath(), "egm96_15.gtx");
+            ChooseFileInDialog(geoid);
+            Ui.Find<Button>(form, "button_BrowseInputGeoid").PerformClick();
+            Ui.Find<TextBox>(form, "textBox_targetWKT").Text = wgs84.GetSpatRefWkt();
+            using (AnswerMessageBoxes(messages, QUARONEX.LibGo.Helpers.MessageBoxExResult.No))
+            {
+                before = Directory.GetFiles(dir);
+                Ui.Find<Button>(form, "button_Reproject").PerformClick();
+                afterCheck = Directory.GetFiles(dir);
+                Ui.Find<TextBox>(form, "textBox_targetfile").Text = output;
+                Ui.Find<Button>(form, "button_Reproject").PerformClick();
+            }
+            form.Close();
+        });
+        Assert.Equal([ResLibViewerStrings.Check_your_input_, ResLibViewerStrings.Add_Layer_to_map], messages);
+        Assert.Equal(before, afterCheck);
+        using var raster = QUARONEX.LibGo.Data.Raster.RasterCreator.OpenRasterFromFile(output, false);
+        using var heights = raster[0].GetPixels();
+        for (int y = 0; y < 5; y++)
+            for (int x = 0; x < 5; x++)
+            {
+                var centre = raster.PixelToMap(x, y);
+                Assert.Equal(ReadPixel(input, x, y) + Undulation(geoid, centre.X, centre.Y), heights.GetDouble(x, y), 3);
+            }
+    }
+
+    /// <summary>The value of the grid file's cell holding (x, y), read through GDAL.</summary>
+    private static unsafe double Undulation(string grid, double x, double y)
+    {
+        using var dataset = OSGeo.GDAL.Gdal.GdalOpenRaster(grid, OSGeo.GDAL.GDALAccess.GA_ReadOnly);
+        var t = new double[6];
+        dataset.GetGeoTransform(t);
+        double value;
+        dataset.GetRasterBand(1).ReadRaster((int)Math.Floor((x - t[0]) / t[1]), (int)Math.Floor((y - t[3]) / t[5]), 1, 1,
+            (IntPtr)(&value), 1, 1, OSGeo.GDAL.GDALDataType.GDT_Float64, 0, 0);
+        return value;
+    }
+
     private static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items)
         => items.Cast<ToolStripItem>().SelectMany(i => (i is ToolStripMenuItem m ? Items(m.DropDownItems) : []).Prepend(i));
 }
