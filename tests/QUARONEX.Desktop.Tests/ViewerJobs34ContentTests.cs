@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 using QUARONEX.LibViewer;
@@ -70,6 +71,8 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
     /// plain tileset at CV_WEB_SERVICES/3dtiles/tileset.json added as layers (the stand-in's 2 x 2 tiles of 0.1° from
     /// 11° E 48° N); with the 3D viewer open on them, the viewer streams their tiles from the stand-in. The tile cache
     /// folder is the test's own: the one in the user's Documents keeps the tiles of earlier runs, which are not asked again.
+    /// The tileset is placed at its origin's height plus the geoid undulation there (the PROJ data folder's grid), and
+    /// loading logs no "Could not load GeoidUndulation".
     /// </summary>
     [Fact]
     public void GoogleAndCesium3DTilesStreamFromTheTilesetServer()
@@ -77,7 +80,7 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         Assert.SkipWhen(services == null, "CV_WEB_SERVICES not set (tests/desktop-tests.sh starts the stand-in)");
         Google3DTilesDownloadHelper.BaseUrl = services;
         CredentialStore.Instance.AddCredential("GoogleMaps", new ReplaceApiKeyAuthentication { ApiKey = "cv-key" });
-        string dir = TempDir();
+        string dir = TempDir(), log = Path.Combine(dir, "errors.log");
         QUARONEX.LibGo.Raster.RasterHelpers.SetTmsChacheFolderPath(dir);
         using var client = new System.Net.Http.HttpClient();
         int before = client.GetStringAsync(services + "/requests").Result.Length; // what the stand-in was asked before this test
@@ -85,9 +88,18 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         {
             NewProject();
             AddPoints(viewer, Path.Combine(dir, "points.geojson"), false, (1, 650000, 5320000), (2, 660000, 5330000));
-            var google = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, "Google3DTiles:11.02 48.02 11.08 48.08"));
-            var cesium = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, services + "/3dtiles/tileset.json"));
-            viewer.Viewer.AddLayers(google, cesium);
+            ModelLayer google, cesium;
+            using (var errors = new FileLogWriter(log, false, false, false, null, Microsoft.Extensions.Logging.LogLevel.Error))
+            {
+                GlobalLog.AddLogger(errors);
+                try
+                {
+                    google = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, "Google3DTiles:11.02 48.02 11.08 48.08"));
+                    cesium = Assert.IsType<ModelLayer>(viewer.Viewer.LoadLayers(MapViewerManager.LoadLayerMode.All, services + "/3dtiles/tileset.json"));
+                    viewer.Viewer.AddLayers(google, cesium);
+                }
+                finally { GlobalLog.RemoveLogger(errors); }
+            }
             var session = Open3DViewer();
             var watch = System.Diagnostics.Stopwatch.StartNew();
             string asked = "";
@@ -98,6 +110,11 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
             }
             Assert.Contains("/v1/3dtiles/files/", asked);
             Assert.Contains("/3dtiles/0_", asked);
+            Assert.DoesNotContain("Could not load GeoidUndulation", File.Exists(log) ? File.ReadAllText(log) : "");
+            // the tileset's adjusted location: its origin's height plus the geoid undulation there
+            var reference = cesium.ModelInstance.Reference;
+            using (var toWgs84 = SpatRefHelpers.GetReprojectionTransform(reference.Location.SpatRef, SpatRefHelpers.GcsWgs84))
+                Assert.Equal(reference.Location.Z + Undulation(toWgs84.Transform(reference.Location.Vec2)), reference.GetAdjustedLocation().Z, 3);
         });
     }
 
@@ -233,6 +250,20 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         var map = viewer.Viewer.MapControls.OfType<MapControl>().First();
         viewer.Viewer.SetMapExtent(new Extent(499950, 5299950, 500250, 5300250), map);
         return map;
+    }
+
+    /// <summary>The geoid undulation at a WGS 84 longitude and latitude: bilinear between the centres of the four cells
+    /// around it in egm96_15.gtx in the PROJ data folder, read through GDAL.</summary>
+    private static unsafe double Undulation(DVector2 at)
+    {
+        using var grid = OSGeo.GDAL.Gdal.GdalOpenRaster(Path.Combine(SpatRefHelpers.GetProjDataFolderPath(), "egm96_15.gtx"), OSGeo.GDAL.GDALAccess.GA_ReadOnly);
+        var t = new double[6];
+        grid.GetGeoTransform(t);
+        double x = (at.X - t[0]) / t[1] - 0.5, y = (at.Y - t[3]) / t[5] - 0.5, fx = x - Math.Floor(x), fy = y - Math.Floor(y);
+        var v = new float[4];
+        fixed (float* p = v)
+            grid.GetRasterBand(1).ReadRaster((int)Math.Floor(x), (int)Math.Floor(y), 2, 2, (IntPtr)p, 2, 2, OSGeo.GDAL.GDALDataType.GDT_Float32, 0, 0);
+        return (v[0] * (1 - fx) + v[1] * fx) * (1 - fy) + (v[2] * (1 - fx) + v[3] * fx) * fy;
     }
 
     private void NewProject() => ViewerJobs23GraphicsTests.NewProject(viewer.Viewer);
