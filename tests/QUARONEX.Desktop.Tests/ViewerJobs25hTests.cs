@@ -106,7 +106,6 @@ public class ViewerJobs25hTests(ViewerFixture viewer)
         string dir = TempDir(), output = Path.Combine(dir, "ellipsoidal.tif");
         var wgs84 = QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.CreateFromEpsg(4326);
         string input = WriteRaster(Path.Combine(dir, "geoidal.rale"), (_, x, y) => 100 + 10 * y + x, x0: 8.875, y0: 44.875, spatRef: wgs84, cell: 0.25);
-        string geoid = "";
         string[] before = [], afterCheck = [];
         var messages = new List<string>();
         viewer.Run(() =>
@@ -116,7 +115,7 @@ public class ViewerJobs25hTests(ViewerFixture viewer)
             PickInDialog(dem);
             Ui.Find<Button>(form, "button_browseInput").PerformClick();
             Ui.Find<RadioButton>(form, "radioButtonInputGeoid").Checked = true;
-            geoid = Path.Combine(QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GetProjDataFolderPath(), "egm96_15.gtx");
+            var geoid = Path.Combine(QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GetProjDataFolderPath(), "egm96_15.gtx");
             ChooseFileInDialog(geoid);
             Ui.Find<Button>(form, "button_BrowseInputGeoid").PerformClick();
             Ui.Find<TextBox>(form, "textBox_targetWKT").Text = wgs84.GetSpatRefWkt();
@@ -138,20 +137,8 @@ public class ViewerJobs25hTests(ViewerFixture viewer)
             for (int x = 0; x < 5; x++)
             {
                 var centre = raster.PixelToMap(x, y);
-                Assert.Equal(ReadPixel(input, x, y) + Undulation(geoid, centre.X, centre.Y), heights.GetDouble(x, y), 3);
+                Assert.Equal(ReadPixel(input, x, y) + ViewerJobs34ContentTests.Undulation(centre), heights.GetDouble(x, y), 3);
             }
-    }
-
-    /// <summary>The value of the grid file's cell holding (x, y), read through GDAL.</summary>
-    private static unsafe double Undulation(string grid, double x, double y)
-    {
-        using var dataset = OSGeo.GDAL.Gdal.GdalOpenRaster(grid, OSGeo.GDAL.GDALAccess.GA_ReadOnly);
-        var t = new double[6];
-        dataset.GetGeoTransform(t);
-        double value;
-        dataset.GetRasterBand(1).ReadRaster((int)Math.Floor((x - t[0]) / t[1]), (int)Math.Floor((y - t[3]) / t[5]), 1, 1,
-            (IntPtr)(&value), 1, 1, OSGeo.GDAL.GDALDataType.GDT_Float64, 0, 0);
-        return value;
     }
 
     private static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items)

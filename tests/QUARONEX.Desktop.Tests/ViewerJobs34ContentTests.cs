@@ -254,7 +254,7 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
 
     /// <summary>The geoid undulation at a WGS 84 longitude and latitude: bilinear between the centres of the four cells
     /// around it in egm96_15.gtx in the PROJ data folder, read through GDAL.</summary>
-    private static unsafe double Undulation(DVector2 at)
+    internal static unsafe double Undulation(DVector2 at)
     {
         using var grid = OSGeo.GDAL.Gdal.GdalOpenRaster(Path.Combine(SpatRefHelpers.GetProjDataFolderPath(), "egm96_15.gtx"), OSGeo.GDAL.GDALAccess.GA_ReadOnly);
         var t = new double[6];
