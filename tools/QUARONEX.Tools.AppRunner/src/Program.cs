@@ -42,7 +42,9 @@ internal static class Program
         }
 
         using var _ = app;
-        using var processDialog = ProcessInfo.Create(out var processInfo, app.AppName, null, new ConsoleLogWriter(app.LogLevel));
+        // the console is GlobalLog's background logger, which the app's log reaches through ProcessInfo: it takes the app's --loglevel
+        GlobalLog.SetLogger(new ConsoleLogWriter(app.LogLevel));
+        using var processDialog = ProcessInfo.Create(out var processInfo, app.AppName);
         try
         {
             using var result = app.RunBase(processInfo);
