@@ -1264,7 +1264,7 @@ public partial class Correlator4
         }
       }
     }
-    int pixelCount = csRaster.RasterData.Width * csRaster.RasterData.Height;
+    int pixelCount = (right - left + 1) * (bottom - top + 1);
     if ((double) noDataCount / (double) pixelCount > (double) this.correlatorProject.maxNoDataPerc / 100.0)
       return 0.0;
     int validCount = (int) ((long) pixelCount - noDataCount);

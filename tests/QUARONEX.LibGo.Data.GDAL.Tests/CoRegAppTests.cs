@@ -1,6 +1,8 @@
 using OSGeo.GDAL;
 using OSGeo.OGR;
+using QUARONEX.LibGo.AppRunner;
 using QUARONEX.LibGo.CoordinateSystems;
+using QUARONEX.LibGo.Data.AppRunner;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.GDAL.Feature;
 using QUARONEX.LibGo.Data.Raster;
@@ -8,6 +10,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Processing.Correlator;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
+using QUARONEX.LibGo.Xml;
 
 namespace QUARONEX.LibGo.Data.GDAL.Tests;
 
@@ -18,18 +21,36 @@ public class CoRegAppTests
         GdalTestSetup.EnsureInitialized();
         Gdal.AllRegister();
         FeatureTableLoader.AddProvider(new GDALFeatureTableLoaderProvider(1000));
+        AppParser.AddDefaultTypesFromAssembly(typeof(CoRegApp).Assembly);
     }
 
     static double texture(double x, double y) =>
         100 + 40 * Math.Sin(x * 0.31) * Math.Cos(y * 0.23) + 30 * Math.Sin((x + 2 * y) * 0.17) + 20 * Math.Cos((3 * x - y) * 0.11);
 
-    static void writeRaster(string file, ISpatRef spatRef, int dx, int dy)
+    static void writeRaster(string file, ISpatRef spatRef, int dx, int dy, Func<double, double, double> value = null)
     {
         using var raster = RasterCreator.CreateRaster(file, new RasterInformation(120, 120, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(10, 10), spatRef), RasterCreationOptions.Optimal);
         using var p = raster[0].GetPixels();
         for (int y = 0; y < 120; y++)
             for (int x = 0; x < 120; x++)
-                p.SetDouble(x, y, texture(x - dx, y - dy));
+                p.SetDouble(x, y, (value ?? texture)(x - dx, y - dy));
+    }
+
+    static void writeReferences(string references, string reference)
+    {
+        using (var driver = Gdal.GdalGetDriverByName("GPKG"))
+        using (var created = driver.Create(references, 0, 0, 0, GDALDataType.GDT_Unknown, null))
+        using (var sr = new OSGeo.OSR.SpatialReference(null))
+        {
+            sr.ImportFromUserInput("EPSG:32632");
+            var layer = created.CreateLayer("references", sr, OGRwkbGeometryType.wkbMultiPolygon, null);
+            using (var field = new FieldDefn("file", OGRFieldType.OFTString))
+                layer.CreateField(field, 1);
+            using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+            feature.SetFieldString(0, reference);
+            feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt("MULTIPOLYGON (((500000 5000000, 500000 5001200, 501200 5001200, 501200 5000000, 500000 5000000)))"));
+            layer.CreateFeature(feature);
+        }
     }
 
     // The reference is the input moved by 3 cells east and 2 cells south (10 m cells): the reference
@@ -52,19 +73,7 @@ public class CoRegAppTests
             writeRaster(reference, spatRef, 3, 2);
             using (var raster = RasterCreator.CreateRaster(dem, new RasterInformation(12, 12, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(100, 100), spatRef), RasterCreationOptions.Optimal))
                 raster[0].SetAllTo(ProcessInfo.NoDialog, demHeight, true);
-            using (var driver = Gdal.GdalGetDriverByName("GPKG"))
-            using (var created = driver.Create(references, 0, 0, 0, GDALDataType.GDT_Unknown, null))
-            using (var sr = new OSGeo.OSR.SpatialReference(null))
-            {
-                sr.ImportFromUserInput("EPSG:32632");
-                var layer = created.CreateLayer("references", sr, OGRwkbGeometryType.wkbMultiPolygon, null);
-                using (var field = new FieldDefn("file", OGRFieldType.OFTString))
-                    layer.CreateField(field, 1);
-                using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
-                feature.SetFieldString(0, reference);
-                feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt("MULTIPOLYGON (((500000 5000000, 500000 5001200, 501200 5001200, 501200 5000000, 500000 5000000)))"));
-                layer.CreateFeature(feature);
-            }
+            writeReferences(references, reference);
             var correlConfig = Path.Combine(folder.FullName, "correl.xml");
             new CorrelatorProject
             {
@@ -101,6 +110,48 @@ public class CoRegAppTests
                     geoid.GetRasterBand(1).ReadRaster((int)Math.Floor((lonLat.X - gt[0]) / gt[1] - 0.5), (int)Math.Floor((lonLat.Y - gt[3]) / gt[5] - 0.5), 2, 2, (IntPtr)p, 2, 2, GDALDataType.GDT_Float32, 0, 0);
                 Assert.InRange((double)row["ellipH"] - demHeight, cells.Min(), cells.Max());
             }
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+
+    // One sector whose ranking decides the points kept: the west half of the input is bright with a weak texture, the
+    // east half dark with a strong one, and both correlate. The points are ranked by the spread of the values under
+    // their window, so the three kept come from the east half. CoReg runs by name as the AppRunner runs it.
+    [Fact]
+    public void CoReg_KeepsThePointsOfTheLargestSpread()
+    {
+        var folder = Directory.CreateTempSubdirectory("coreg");
+        try
+        {
+            var spatRef = SpatRefHelpers.CreateFromEpsg(32632);
+            string file(string name) => Path.Combine(folder.FullName, name);
+            Func<double, double, double> halves = (x, y) => x < 60 ? 170 + 0.1 * (texture(x, y) - 100) : 100 + 2 * (texture(x, y) - 100);
+            writeRaster(file("input.tif"), spatRef, 0, 0, halves);
+            writeRaster(file("reference.tif"), spatRef, 3, 2, halves);
+            using (var raster = RasterCreator.CreateRaster(file("dem.tif"), new RasterInformation(12, 12, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(100, 100), spatRef), RasterCreationOptions.Optimal))
+                raster[0].SetAllTo(ProcessInfo.NoDialog, 100, true);
+            writeReferences(file("references.gpkg"), file("reference.tif"));
+            new CorrelatorProject
+            {
+                masterFolder = folder.FullName, slaveFolder = folder.FullName, outputFolder = folder.FullName, pairNameSchema = "", destRes = 10,
+                numSectors = 1, maxValPerSector = 3, multiCore = false, completeLog = false, lineScale1 = 0, lineScale2 = 0,
+            }.ExportToXml(file("correl.xml"));
+            XmlHelper.SaveAsXML(new CoRegConfig { RefRMSEThresh = 1000, ReprojToRefBelowThresh = false, MinGcp = 3 }, file("coreg.xml"));
+
+            using var disposables = new Disposables();
+            var writer = new StringWriter();
+            Assert.True(AppParser.ParseCommandLine(["--run", "CoReg", "--input", file("input.tif"), "--workingdir", file("work"), "--referenceTable", file("references.gpkg"),
+                "--dem", file("dem.tif"), "--coRegConfig", file("coreg.xml"), "--refCorrelConfig", file("correl.xml"), "--checkCorrelConfig", file("correl.xml")],
+                true, writer, disposables, out var app), writer.ToString());
+            using (app)
+            using (var result = app.RunBase(ProcessInfo.NoDialog))
+                Assert.Equal(3, ((CoRegAppResult)result).ValidCount);
+            using var points = Directory.GetFiles(folder.FullName, "valuables.gpkg", SearchOption.AllDirectories).Single().OpenFeatureTableLoader().OpenExisting(ProcessInfo.NoDialog);
+            // the input's column 60 starts at x 500600
+            Assert.All(points.Rows.Cast<FeatureRow>(), row => Assert.InRange((double)row["m_mapX"], 500600, 501200));
         }
         finally
         {
