@@ -259,7 +259,7 @@ public abstract class FeatureTableLoader
 	/// <summary>
 	/// The filter geometry in the given spatial reference.
 	/// </summary>
-	protected DGeometry GetFilterGeometry(ISpatRef srcSpatRef)
+	public DGeometry GetFilterGeometry(ISpatRef srcSpatRef)
 	{
 		if (FilterGeometry?.SpatRef == null)
 			return FilterGeometry;

@@ -181,6 +181,11 @@ public sealed class GDALFeatureTableUpdater<TType> : IFeatureTableUpdater where 
 
     private void readFeatures(ProcessInfo processInfo, OgrLayer layer)
     {
+        // The layer reads only what the loader's filters let through: its where clause with the working unit
+        // filter, and its filter geometry in the layer's spatial reference (no filter clears the layer's own).
+        layer.Layer.SetAttributeFilter(creationInfo.GetFullFilterWhereClause(featClass.Columns));
+        using (var filterGeometry = GDALGeometryConverter.GetGDAL(creationInfo.GetFilterGeometry(featClass.SrcSpatRef)))
+            layer.Layer.SetSpatialFilter(filterGeometry);
         featClass.BeginLoadData();
         try
         {
