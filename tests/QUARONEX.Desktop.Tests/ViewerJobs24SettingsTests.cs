@@ -24,7 +24,8 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
     /// <summary>
     /// Working units: Working Units Settings with the units layer (field WU, two polygons) as the table and the
     /// parcels layer filtered by attribute; the project saved and reopened asks which unit to work on (A or B; B
-    /// taken) and holds the setting: column WU, the two unit geometries, unit B selected.
+    /// taken) and holds the setting: column WU, the two unit geometries, unit B selected; the parcels layer holds
+    /// B's parcel only.
     /// </summary>
     [Fact]
     public void WorkingUnitsComeBackWithTheProject()
@@ -74,6 +75,9 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
             Assert.Equal("WU", setting.ColumnName);
             Assert.Equal("B", setting.SelectedWorkingUnit);
             Assert.Equal(["A", "B"], setting.WorkingUnitGeometries.Keys.Select(k => Convert.ToString(k)).Order());
+            // the parcels layer, filtered by the unit's attribute, holds B's parcel only
+            var parcelsLayer = m.FeatureLayers.Single(l => l.Name.StartsWith("parcels"));
+            Assert.Equal(["B"], parcelsLayer.FeatureTable.Rows.Cast<QUARONEX.LibGo.Data.Feature.FeatureRow>().Select(r => r["WU"]));
             NewProject();
         });
     }

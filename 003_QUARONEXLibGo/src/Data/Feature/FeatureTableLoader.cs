@@ -301,6 +301,17 @@ public abstract class FeatureTableLoader
 		XmlHelper.exportOptionalValue(exportSettings, xmlDoc, node, "FilterWhereClause", FilterWhereClause);
 		if (FilterGeometry != null)
 			XmlHelper.exportDGeometry(exportSettings, xmlDoc, node, "FilterGeometry", FilterGeometry);
+		if (WorkingUnitFilter != null)
+		{
+			// the filter's column and kind; the unit comes from the project's working unit setting when it is read back
+			XmlNode wufNode = XmlHelper.createNode(xmlDoc, node, "WorkingUnitFilter");
+			XmlHelper.exportAttribute(exportSettings, xmlDoc, wufNode, "ColumnName", WorkingUnitFilter.WorkingUnitColumnName);
+			XmlHelper.exportAttribute(exportSettings, xmlDoc, wufNode, "AttributeFilter", WorkingUnitFilter.UseWorkingUnitAttributeFilter);
+			XmlHelper.exportAttribute(exportSettings, xmlDoc, wufNode, "Exclude", WorkingUnitFilter.ExcludeWorkingUnit);
+			XmlHelper.exportAttribute(exportSettings, xmlDoc, wufNode, "GeometryFilter", WorkingUnitFilter.UseWorkingUnitGeometryFilter);
+			XmlHelper.exportAttribute(exportSettings, xmlDoc, wufNode, "LockingTable", WorkingUnitFilter.UseAsLockingTable);
+			XmlHelper.exportAttribute(exportSettings, xmlDoc, wufNode, "LockPerTable", WorkingUnitFilter.LockPerTable);
+		}
 		if (SpecialColumnNames != null)
 			SpecialColumnNames.ExportToXml(exportSettings, XmlHelper.createNode(xmlDoc, node, "SpecialColumnNames"));
 		if (ShapeTypeSetting.IsSet)
@@ -364,7 +375,8 @@ public abstract class FeatureTableLoader
 	}
 
 	/// <summary>
-	/// Reads what ExportToXml wrote. The working unit filter is not exported and comes back null.
+	/// Reads what ExportToXml wrote. A working unit filter takes its unit from the import settings' working unit setting
+	/// of its column (none without one).
 	/// </summary>
 	protected static void ImportInfoFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger,
 		out string connection, out string name, out string query, out SpecialColumnNames specialColumnNames, out string filterWhereClause,
@@ -382,6 +394,29 @@ public abstract class FeatureTableLoader
 		XmlHelper.importOptionalValue(importSettings, xmlNode, "Query", ref query, errorLogger);
 		XmlHelper.importOptionalValue(importSettings, xmlNode, "FilterWhereClause", ref filterWhereClause, errorLogger);
 		XmlHelper.importOptionalDGeometry(importSettings, xmlNode, "FilterGeometry", ref filterGeometry, errorLogger);
+
+		XmlNode wufNode = XmlHelper.GetFirstChildNode(xmlNode, "WorkingUnitFilter");
+		if (wufNode != null)
+		{
+			string columnName = null;
+			bool attributeFilter = false, exclude = false, geometryFilter = false, lockingTable = false, lockPerTable = false;
+			XmlHelper.importAttribute(importSettings, wufNode, "ColumnName", ref columnName, errorLogger);
+			XmlHelper.importAttribute(importSettings, wufNode, "AttributeFilter", ref attributeFilter, errorLogger);
+			XmlHelper.importAttribute(importSettings, wufNode, "Exclude", ref exclude, errorLogger);
+			XmlHelper.importAttribute(importSettings, wufNode, "GeometryFilter", ref geometryFilter, errorLogger);
+			XmlHelper.importAttribute(importSettings, wufNode, "LockingTable", ref lockingTable, errorLogger);
+			XmlHelper.importAttribute(importSettings, wufNode, "LockPerTable", ref lockPerTable, errorLogger);
+			// the unit chosen for the project's setting of that column (and its geometry), as the layer's Change Working Unit sets it
+			string unit = null;
+			DGeometry unitGeometry = null;
+			if (columnName != null && importSettings.WorkingUnitSettings != null && importSettings.WorkingUnitSettings.TryGetSetting(columnName, out var setting))
+			{
+				unit = setting.SelectedWorkingUnit;
+				if (geometryFilter && !string.IsNullOrEmpty(unit))
+					unitGeometry = setting.GetWorkingUnitGeometry(unit);
+			}
+			workingUnitFilter = new WorkingUnitFilter(columnName, unit, attributeFilter, exclude, geometryFilter, unitGeometry, lockingTable, lockPerTable);
+		}
 
 		XmlNode specialColumnsNode = XmlHelper.GetFirstChildNode(xmlNode, "SpecialColumnNames");
 		specialColumnNames = specialColumnsNode != null ? SpecialColumnNames.ImportFromXml(importSettings, specialColumnsNode, errorLogger) : null;
