@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using QUARONEX.LibGo.CoordinateSystems;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
@@ -485,7 +486,8 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
         /// The raster information of a dataset: size, band count, pixel type and no-data value of
         /// its first band, the geotransform (none gives EMPTYGEOTRANSFORM, i.e. pixel units with
         /// the top-left corner at 0,0) and the spatial reference. A north-up geotransform gives
-        /// the lower-left origin and cell size; a rotated one is kept as Skew.
+        /// the lower-left origin and cell size; a rotated one is kept as Skew. GCPs and the "RPC"
+        /// metadata domain are read when the dataset holds them.
         /// </summary>
         public static RasterInformation getRasterInfo(Dataset ds, string fileName)
         {
@@ -509,6 +511,29 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
 
             var spatRef = GDALSpatRef.CreateFromOsr(ds.GetSpatialRef());
 
+            // GCPs as GDALSpatRefFactory.GetApproxGeoTransform writes them: pixel/line the file
+            // coordinate, X/Y/Z the map coordinate. Their reference system is the raster's when
+            // the dataset has none of its own.
+            RasterGCPs gcps = null;
+            int gcpCount = ds.GetGCPCount();
+            if (gcpCount > 0)
+            {
+                var gcpArray = new RasterGCP[gcpCount];
+                unsafe
+                {
+                    GDAL_GCP* g = ds.GetGCPs();
+                    for (int i = 0; i < gcpCount; i++)
+                        gcpArray[i] = new RasterGCP(g[i].Id, new DVector2(g[i].dfGCPPixel, g[i].dfGCPLine),
+                            new DVector3(g[i].dfGCPX, g[i].dfGCPY, g[i].dfGCPZ), g[i].Info);
+                }
+                var gcpSpatRef = GDALSpatRef.CreateFromOsr(ds.GetGCPSpatialRef());
+                gcps = new RasterGCPs(gcpArray, gcpSpatRef);
+                spatRef ??= gcpSpatRef;
+            }
+
+            string[] rpcMetadata = ds.GetMetadata("RPC");
+            RpcParameters rpc = rpcMetadata?.Length > 0 ? new RpcParameters(rpcMetadata) : null;
+
             int width = ds.RasterXSize;
             int height = ds.RasterYSize;
             var columnStep = new DVector2(gt[1], gt[4]);
@@ -520,7 +545,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Raster
                 : null;
 
             return new RasterInformation(width, height, pixelType, hasNoDataValue != 0 ? noDataValue : null, bandCount,
-                origin, cellSize, skew, spatRef);
+                origin, cellSize, skew, gcps, rpc, spatRef);
         }
     }
 }
