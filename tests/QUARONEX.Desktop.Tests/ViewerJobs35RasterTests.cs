@@ -1,9 +1,12 @@
 using QUARONEX.LibViewer;
+using QUARONEX.LibViewer.Helpers;
+using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 
 /// <summary>
-/// Issue 35, item 1 in the running CyraVel: a single-band GeoTIFF added through the Add Layers command (the manager
-/// call it makes with the chosen file) is drawn with the defaults a new layer takes, not all black.
+/// GeoTIFFs added in the running CyraVel through the Add Layers command (the manager call it makes with the chosen
+/// files). Issue 35, item 1: a single-band one is drawn with the defaults a new layer takes, not all black. Issue 44:
+/// one with RPC tags is placed by its RPC over a DEM layer.
 /// </summary>
 [Collection("Viewer")]
 public class ViewerJobs35RasterTests(ViewerFixture viewer)
@@ -41,6 +44,56 @@ public class ViewerJobs35RasterTests(ViewerFixture viewer)
                 Assert.True(Math.Abs(drawn.R - grey) <= 3 && drawn.G == drawn.R && drawn.B == drawn.R && drawn.A == 255,
                     $"column {x} (height {height}): expected grey {grey}, drawn {drawn}");
             }
+        });
+    }
+
+    // rpc.tif of issue 44 (100 x 100, RPC tags, no geotransform): sample = 50 + 50·(lon − 9)/0.05 and
+    // line = 50 − 50·(lat − 45)/0.05 + 25·h/500. Over a flat 100 m DEM (EPSG:4326, the map's reference system) line 0
+    // lies at 45.055 and sample 0 at 8.95.
+    [Fact]
+    public unsafe void RpcGeoTiffIsPlacedOverTheDem()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        var dir = Directory.CreateTempSubdirectory("cv44").FullName;
+        var rpc = Path.Combine(dir, "rpc.tif");
+        var dem = Path.Combine(dir, "dem.tif");
+        string coeffs(params (int Index, double Value)[] set) =>
+            string.Join(" ", Enumerable.Range(0, 20).Select(i => set.Where(s => s.Index == i).Select(s => s.Value).FirstOrDefault()
+                .ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        using (var driver = OSGeo.GDAL.Gdal.GdalGetDriverByName("GTiff"))
+        {
+            using (var created = driver.Create(rpc, 100, 100, 1, OSGeo.GDAL.GDALDataType.GDT_Byte, null))
+                foreach (var (key, value) in new[] {
+                    ("LAT_OFF", "45"), ("LONG_OFF", "9"), ("LAT_SCALE", "0.05"), ("LONG_SCALE", "0.05"), ("LINE_OFF", "50"), ("SAMP_OFF", "50"),
+                    ("LINE_SCALE", "50"), ("SAMP_SCALE", "50"), ("HEIGHT_OFF", "0"), ("HEIGHT_SCALE", "500"),
+                    ("SAMP_NUM_COEFF", coeffs((1, 1))), ("LINE_NUM_COEFF", coeffs((2, -1), (3, 0.5))),
+                    ("SAMP_DEN_COEFF", coeffs((0, 1))), ("LINE_DEN_COEFF", coeffs((0, 1))) })
+                    created.SetMetadataItem(key, value, "RPC");
+            using (var created = driver.Create(dem, 40, 40, 1, OSGeo.GDAL.GDALDataType.GDT_Float32, null))
+            {
+                created.SetSpatialRef(QUARONEX.LibGo.Data.GDAL.CoordinateSystems.GDALSpatRef.CreateFromEpsg(4326).OsrSpatialReference);
+                created.SetGeoTransform([8.8, 0.01, 0, 45.2, 0, -0.01]);
+                fixed (float* p = Enumerable.Repeat(100f, 40 * 40).ToArray())
+                    created.GetRasterBand(1).WriteRaster(0, 0, 40, 40, (IntPtr)p, 40, 40, OSGeo.GDAL.GDALDataType.GDT_Float32, 0, 0);
+            }
+        }
+        viewer.Run(() =>
+        {
+            viewer.Viewer.CloseWithoutAsking = true;
+            try { viewer.Viewer.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
+            finally { viewer.Viewer.CloseWithoutAsking = false; }
+            viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, dem, rpc);
+            var demLayer = viewer.Viewer.RasterLayers.Single(l => l.Name == "dem");
+            var rpcLayer = viewer.Viewer.RasterLayers.Single(l => l.Name == "rpc");
+            Assert.True(rpcLayer.GetPropBag()![nameof(RasterLayer.UseRpc)].Browsable);
+            rpcLayer.UseRpc = true;
+            rpcLayer.RpcDem = new LayerGuid(demLayer);
+
+            Assert.Equal(4326, viewer.Viewer.SpatialReference.GetEPSG());
+            var extent = rpcLayer.GetMapExtent(null);
+            var cell = rpcLayer.ProjectedLevels.FullRasterInfo.CellSize.X;
+            Assert.InRange(extent.Max.Y, 45.055 - cell, 45.055 + cell);
+            Assert.InRange(extent.Min.X, 8.95 - cell, 8.95 + cell);
         });
     }
 }

@@ -380,10 +380,12 @@ namespace QUARONEX.LibGo.Data.CoordinateSystems
                     err_cor_lon = (
                         err_row * inv_lon2 - err_col * inv_lat2) / err_cor_lon;
 
+                    // Where the column does not change with latitude, the row gives the latitude
+                    // step.
                     if (inv_lon2 != 0)
                         err_cor_lat = (err_col - err_cor_lon * inv_lon1) / inv_lon2;
                     else
-                        return false;
+                        err_cor_lat = (err_row - err_cor_lon * inv_lat1) / inv_lat2;
                 }
 
                 err_cor_lon *= delta_lon;
