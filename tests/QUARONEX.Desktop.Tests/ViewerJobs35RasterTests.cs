@@ -47,9 +47,9 @@ public class ViewerJobs35RasterTests(ViewerFixture viewer)
         });
     }
 
-    // rpc.tif of issue 44 (100 x 100, RPC tags, no geotransform): sample = 50 + 50·(lon − 9)/0.05 and
-    // line = 50 − 50·(lat − 45)/0.05 + 25·h/500. Over a flat 100 m DEM (EPSG:4326, the map's reference system) line 0
-    // lies at 45.055 and sample 0 at 8.95.
+    // rpc.tif of issue 44 (100 x 100, RPC tags, no geotransform, values rising 2 a column from 50): sample =
+    // 50 + 50·(lon − 9)/0.05 and line = 50 − 50·(lat − 45)/0.05 + 25·h/500. Over a flat 100 m DEM (EPSG:4326, the map's
+    // reference system) line 0 lies at 45.055 and sample 0 at 8.95.
     [Fact]
     public unsafe void RpcGeoTiffIsPlacedOverTheDem()
     {
@@ -63,12 +63,16 @@ public class ViewerJobs35RasterTests(ViewerFixture viewer)
         using (var driver = OSGeo.GDAL.Gdal.GdalGetDriverByName("GTiff"))
         {
             using (var created = driver.Create(rpc, 100, 100, 1, OSGeo.GDAL.GDALDataType.GDT_Byte, null))
+            {
                 foreach (var (key, value) in new[] {
                     ("LAT_OFF", "45"), ("LONG_OFF", "9"), ("LAT_SCALE", "0.05"), ("LONG_SCALE", "0.05"), ("LINE_OFF", "50"), ("SAMP_OFF", "50"),
                     ("LINE_SCALE", "50"), ("SAMP_SCALE", "50"), ("HEIGHT_OFF", "0"), ("HEIGHT_SCALE", "500"),
                     ("SAMP_NUM_COEFF", coeffs((1, 1))), ("LINE_NUM_COEFF", coeffs((2, -1), (3, 0.5))),
                     ("SAMP_DEN_COEFF", coeffs((0, 1))), ("LINE_DEN_COEFF", coeffs((0, 1))) })
                     created.SetMetadataItem(key, value, "RPC");
+                fixed (byte* p = Enumerable.Range(0, 100 * 100).Select(i => (byte)(50 + 2 * (i % 100))).ToArray())
+                    created.GetRasterBand(1).WriteRaster(0, 0, 100, 100, (IntPtr)p, 100, 100, OSGeo.GDAL.GDALDataType.GDT_Byte, 0, 0);
+            }
             using (var created = driver.Create(dem, 40, 40, 1, OSGeo.GDAL.GDALDataType.GDT_Float32, null))
             {
                 created.SetSpatialRef(QUARONEX.LibGo.Data.GDAL.CoordinateSystems.GDALSpatRef.CreateFromEpsg(4326).OsrSpatialReference);
@@ -82,7 +86,8 @@ public class ViewerJobs35RasterTests(ViewerFixture viewer)
             viewer.Viewer.CloseWithoutAsking = true;
             try { viewer.Viewer.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
             finally { viewer.Viewer.CloseWithoutAsking = false; }
-            viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, dem, rpc);
+            viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, dem);
+            viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, rpc);
             var demLayer = viewer.Viewer.RasterLayers.Single(l => l.Name == "dem");
             var rpcLayer = viewer.Viewer.RasterLayers.Single(l => l.Name == "rpc");
             Assert.True(rpcLayer.GetPropBag()![nameof(RasterLayer.UseRpc)].Browsable);
@@ -94,6 +99,9 @@ public class ViewerJobs35RasterTests(ViewerFixture viewer)
             var cell = rpcLayer.ProjectedLevels.FullRasterInfo.CellSize.X;
             Assert.InRange(extent.Max.Y, 45.055 - cell, 45.055 + cell);
             Assert.InRange(extent.Min.X, 8.95 - cell, 8.95 + cell);
+            // the image over the DEM: its east-west ramp drawn across the layer's extent
+            var map = Jobs25.Draw(viewer, extent, 20, 20);
+            Assert.True(map[2, 10].R < map[10, 10].R && map[10, 10].R < map[17, 10].R, $"drawn {map[2, 10]}, {map[10, 10]}, {map[17, 10]}");
         });
     }
 }

@@ -319,7 +319,8 @@ namespace QUARONEX.LibGo.Data.Raster
         public override bool UseDynamicLevelOffset { get; set; }
 
         /// <summary>
-        /// Fills the block by projecting it into the source through the backward transform.
+        /// Fills the block by projecting it into the source through the backward transform; the
+        /// default resampling is bilinear there, as in Band.InsertTransformed.
         /// </summary>
         public void FillBlock(int bandIndex, bool insertNoData, BlockPixels<TPixelType> targetBlock)
         {
@@ -327,7 +328,7 @@ namespace QUARONEX.LibGo.Data.Raster
             try
             {
                 RasterBlockHelpers.InsertTransformed(info, converter[bandIndex], targetBlock, TransformQuality, bwTransform,
-                    resampleType, 0, insertNoData, canCopyValuesSamePixelType, origRaster[bandIndex]);
+                    resampleType == ResamplingTypes.Default ? ResamplingTypes.Bilinear : resampleType, 0, insertNoData, canCopyValuesSamePixelType, origRaster[bandIndex]);
             }
             finally
             {
