@@ -24,7 +24,7 @@ public class CoRegAppTests
         AppParser.AddDefaultTypesFromAssembly(typeof(CoRegApp).Assembly);
     }
 
-    static double texture(double x, double y) =>
+    internal static double texture(double x, double y) =>
         100 + 40 * Math.Sin(x * 0.31) * Math.Cos(y * 0.23) + 30 * Math.Sin((x + 2 * y) * 0.17) + 20 * Math.Cos((3 * x - y) * 0.11);
 
     static void writeRaster(string file, ISpatRef spatRef, int dx, int dy, Func<double, double, double> value = null)

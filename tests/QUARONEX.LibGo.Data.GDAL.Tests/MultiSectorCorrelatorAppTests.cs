@@ -25,16 +25,13 @@ public class MultiSectorCorrelatorAppTests
         AppParser.TryAddDefaultTypesFromAssembly("QUARONEX.LibGo.Processing.Correlator");
     }
 
-    static double texture(double x, double y) =>
-        100 + 40 * Math.Sin(x * 0.31) * Math.Cos(y * 0.23) + 30 * Math.Sin((x + 2 * y) * 0.17) + 20 * Math.Cos((3 * x - y) * 0.11);
-
     static void writeRaster(string file, ISpatRef spatRef, int dx, int dy)
     {
         using var raster = RasterCreator.CreateRaster(file, new RasterInformation(100, 100, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(10, 10), spatRef), RasterCreationOptions.Optimal);
         using var p = raster[0].GetPixels();
         for (int y = 0; y < 100; y++)
             for (int x = 0; x < 100; x++)
-                p.SetDouble(x, y, texture(x - dx, y - dy));
+                p.SetDouble(x, y, CoRegAppTests.texture(x - dx, y - dy));
     }
 
     // A GeoPackage layer in EPSG:32633 (a feature: its WKT, then its field values in the fields' order).
