@@ -1711,7 +1711,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
                              !blockSetup.CompactBlocks && !blockSetup.PixelInterleaved;
 
       var pixelSize = sizeof(TPixelType);
-      var hasData = block.pinnedData.Pointer != IntPtr.Zero;
+      var hasData = block.pinnedData != null && block.pinnedData.Pointer != IntPtr.Zero;
       var channelCount = blockSetup.CombinedChannelIndices.IsDefault ? 1 : blockSetup.CombinedChannelIndices.Length;
       for (var c = 0; c < channelCount; c++)
       {
