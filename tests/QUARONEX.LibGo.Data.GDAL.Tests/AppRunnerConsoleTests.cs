@@ -5,6 +5,9 @@ using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Data.GDAL.Tests;
 
+// The console is global: this class runs alone, so that no other test's app logs into the output it reads.
+[CollectionDefinition(nameof(AppRunnerConsoleTests), DisableParallelization = true)]
+[Collection(nameof(AppRunnerConsoleTests))]
 public class AppRunnerConsoleTests
 {
     // The AppRunner's own start (its Main) runs Toa as a user runs it: each line of the app's log reaches the console once.
