@@ -271,9 +271,9 @@ namespace QUARONEX.LibGo.Processing.Correlator
             // The mean is taken over valid pixels only. If every pixel is no-data the divisor is
             // zero, but that case is only reachable when MaxNoData is at least 1.
             mean = sum / (pixelcount - noDataCount);
-            // The variance uses the full pixel count rather than the valid count, and SqrtSafe is
+            // The variance uses the valid pixel count, and SqrtSafe is
             // used on the result, which can be slightly negative through rounding.
-            stdDev = MiscHelpers.SqrtSafe((pixelcount * sum2 - sum * sum) / (pixelcount * (pixelcount - 1.0)));
+            stdDev = MiscHelpers.SqrtSafe(((pixelcount - noDataCount) * sum2 - sum * sum) / ((pixelcount - noDataCount) * (pixelcount - noDataCount - 1.0)));
             return CorrelResultType.Successful;
         }
 
