@@ -92,6 +92,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
             var validPoints = new List<CorrelInfo>();
             // Counts existing points per sector so sectors already at the limit are skipped.
             var pFCount = valuables.ValidFeatures.GroupBy(f => (int)f["sectorix"]).ToDictionary(g => g.Key, g => g.Count());
+            var maxValPerSector = correlatorProject.maxValPerSector;
 
             using (var provider = CorrelateKernelWorkerProvider.CreateProvider())
             {
@@ -100,12 +101,12 @@ namespace QUARONEX.LibGo.Processing.Correlator
                     var sectorIx = (int)feature["sectorix"];
                     var count = pFCount.TryGetValue(sectorIx, out var c) ? c : 0;
                     valCount += count;
-                    // maxValPerSector is decreased by each processed sector's existing count and
-                    // never restored, so later sectors face a smaller limit. Example: limit 50,
-                    // first sector holds 10, the next must hold fewer than 40.
-                    if (count < correlatorProject.maxValPerSector)
+                    // maxValPerSector is set to the original limit minus this sector's existing
+                    // count, so each sector is measured against the same limit. Example: limit 50,
+                    // a sector holding 10 may gain up to 40.
+                    if (count < maxValPerSector)
                     {
-                        correlatorProject.maxValPerSector -= count;
+                        correlatorProject.maxValPerSector = maxValPerSector - count;
                         var correlator = new Correlator4(correlatorProject, provider);
                         List<CorrelInfo> sectorPoints;
                         if (correlatorProject.multiPoints)
