@@ -153,10 +153,10 @@ namespace QUARONEX.LibGo.Processing.Correlator
 			result.shiftdiff = (double)valFeature["shiftdif"];
 			result.bestk = (double)valFeature["corrCoef"];
 			result.pointIx = (int)valFeature["PointIx"];
-			// m_band and s_band are written as doubles by the schema but read back as int, so the
-			// stored type must match the cast.
-			result.m_band = (int)valFeature["m_band"];
-			result.s_band = (int)valFeature["s_band"];
+			// m_band and s_band are written as doubles by the schema, so they are unboxed as
+			// double before the conversion to int.
+			result.m_band = (int)(double)valFeature["m_band"];
+			result.s_band = (int)(double)valFeature["s_band"];
 			result.sectorIx = (int)valFeature["SectorIx"];
             result.multiPointIx = (int)valFeature["MultiPIx"];
             result.m_uniqueN = (string)valFeature["m_uniqueN"];
