@@ -207,8 +207,11 @@ namespace QUARONEX.LibGo
 
                     string disableCertificateValidation = appSettings["DisableCertificateValidation"];
                     if (disableCertificateValidation != null) {
-                        if (bool.TryParse(disableCertificateValidation, out _)) {
-                            ServicePointManager.ServerCertificateValidationCallback = null;
+                        if (bool.TryParse(disableCertificateValidation, out bool disableValidation)) {
+                            if (disableValidation) {
+                                ServicePointManager.ServerCertificateValidationCallback =
+                                    (sender, certificate, chain, sslPolicyErrors) => true;
+                            }
                         } else {
                             GlobalLog.LogWarning("Could not parse DisableCertificateValidation from Configuration.");
                         }
