@@ -132,6 +132,7 @@ public abstract class UnlimitedList<T> : IDisposable where T : unmanaged
 		// Takes this thread's spare array if there is one; the spare is not cleared, so
 		// restoreData or the caller must fill every slot that will be read.
 		block.data = unusedData;
+		unusedData = null;
 		if (block.data == null) block.data = new T[BLOCKSIZE];
 	}
 	#endregion
