@@ -43,7 +43,7 @@ public class DeviceProgram : IDisposable
     protected static string ToDefinitionString(float val)
     {
         var str = val.ToString("R", CultureInfo.InvariantCulture) + "f";
-        if (!str.Contains('.'))
+        if (!str.Contains('.') && !str.Contains('E'))
             str = val.ToString("0.0######", CultureInfo.InvariantCulture) + "f";
         return str;
     }
@@ -54,7 +54,7 @@ public class DeviceProgram : IDisposable
     protected static string ToDefinitionString(double val)
     {
         var str = val.ToString("R", CultureInfo.InvariantCulture);
-        if (!str.Contains('.'))
+        if (!str.Contains('.') && !str.Contains('E'))
             str = val.ToString("0.0##############", CultureInfo.InvariantCulture);
         return str;
     }
