@@ -39,8 +39,8 @@ namespace QUARONEX.LibGo.CoordinateSystems
 
             // The reference passed to each transform is set only when it is non-null, so a
             // transform built without one reports no target reference.
-            FromEcefTransform = new EcefToEllipsoidTransform3D(this, ecef != null, ecef);
-            ToEcefTransform = new EllipsoidToEcefTransform3D(this, ellipsoid != null, ellipsoid);
+            FromEcefTransform = new EcefToEllipsoidTransform3D(this, ellipsoid != null, ellipsoid);
+            ToEcefTransform = new EllipsoidToEcefTransform3D(this, ecef != null, ecef);
         }
 
         /// <summary>
