@@ -53,11 +53,12 @@ public class AppStarterApp : LibGoApp<AppResult>
 					var cmdLine = (string)item[this.ParameterField]!;
 
 					var containedPlaceHolder = true;
+					var passes = 0;
 
 					// Loops until no placeholder remains, so a substituted value that itself holds
-					// a "[column]" token is expanded too; a value that contains its own token
-					// never ends.
-					while (containedPlaceHolder)
+					// a "[column]" token is expanded too; the loop stops after one pass per column
+					// plus one, which is enough for any chain of columns without a cycle.
+					while (containedPlaceHolder && passes++ <= item.Table.Columns.Count)
 					{
 						cmdLine = replacePlaceHolders(cmdLine, item, out containedPlaceHolder);
 					}
