@@ -90,7 +90,7 @@ public static class GeoidHelpers
         if (toWgs84Transform is not null)
         {
             // Transforming at height 0 makes the resulting Z the offset between the source
-            // ellipsoid and WGS84, which is added to the undulation.
+            // ellipsoid and WGS84, which is subtracted from the undulation.
             DVector3 wgs84Height = toWgs84Transform.Transform3D(new DVector3(point, 0));
             wgs84Position = wgs84Height.getVec2();
             ellipsoidHeightDiff = wgs84Height.Z;
@@ -102,8 +102,8 @@ public static class GeoidHelpers
         }
 
         wgs84Undulation = GetGeoidUndulation(wgs84Position);
-        // Example: an ellipsoid offset of 1.5 m and a grid undulation of 40 m give 41.5 m.
-        return ellipsoidHeightDiff + wgs84Undulation;
+        // Example: an ellipsoid offset of 1.5 m and a grid undulation of 40 m give 38.5 m.
+        return wgs84Undulation - ellipsoidHeightDiff;
     }
 
     /// <summary>
