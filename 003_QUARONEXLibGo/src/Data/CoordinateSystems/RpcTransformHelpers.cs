@@ -201,9 +201,9 @@ namespace QUARONEX.LibGo.Data.CoordinateSystems
                 // with 8 decimals, which is the layout addAfftrs reads.
                 sw.WriteLine(strAL + strAS + strA0);
                 sw.WriteLine(strBL + strBS + strB0);
-                // Written with the current culture, unlike the lines above. In a culture that uses
-                // a decimal comma, the reader's invariant parse would misread the values.
-                sw.WriteLine($"# RPCOrigin {rpcOriginX} {rpcOriginY}");
+                // Written with the invariant culture, like the lines above, which matches the
+                // reader's invariant parse.
+                sw.WriteLine($"# RPCOrigin {rpcOriginX.ToString(CultureInfo.InvariantCulture)} {rpcOriginY.ToString(CultureInfo.InvariantCulture)}");
             }
         }
 
