@@ -226,8 +226,10 @@ namespace QUARONEX.LibGo.SatelliteSceneSearch
             if (openOptions.Count > 0)
                 return;
 
-            // The last '@' is used so an '@' inside the password does not split the URL early.
-            int index = connection.LastIndexOf('@');
+            // The last '@' before any "://" is used so an '@' inside the password does not split
+            // the URL early, and one inside the address itself is left alone.
+            int schemeIdx = connection.IndexOf("://", StringComparison.Ordinal);
+            int index = schemeIdx >= 0 ? connection.LastIndexOf('@', schemeIdx) : connection.LastIndexOf('@');
             if (index > 0)
             {
                 var split = connection.Substring(0, index).Split(':');

@@ -57,9 +57,12 @@ public sealed class AtomFeatureTableInfoSource : IFeatureTableInfoSource
         string? password = null;
         int limit = -1;
 
-        // The last '@' is used, so an '@' inside the user part stays there, and a leading '@'
-        // (index 0) is ignored.
-        int p = connectionString.LastIndexOf('@');
+        // The last '@' before any "://" is used, so an '@' inside the user part stays there, one
+        // inside the address itself is left alone, and a leading '@' (index 0) is ignored.
+        int schemeIdx = connectionString.IndexOf("://", StringComparison.Ordinal);
+        int p = schemeIdx >= 0
+            ? connectionString.LastIndexOf('@', schemeIdx)
+            : connectionString.LastIndexOf('@');
 
         if (p > 0)
         {
