@@ -111,7 +111,7 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnHelpers
             if (XmlHelper.importOptionalAttribute(importSettings, xmlNode, "ColumnHelperType", ref columnHelperTypeString, errorLogger))
             {
                 var columnHelperType = Type.GetType(columnHelperTypeString);
-                if (columnHelperType is not null && !typeof(IColumnHelper).IsAssignableFrom(columnHelperType))
+                if (columnHelperType is null || !typeof(IColumnHelper).IsAssignableFrom(columnHelperType))
                     return null;
                 return columnHelperType.GetMethod("ImportFromXml", parameterTypes).InvokeEx(null, column, importSettings, xmlNode, errorLogger) as IColumnHelper;
             }
@@ -300,6 +300,8 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnHelpers
             // checked.
             set
             {
+                if (ValueFormattingLocked)
+                    return;
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     if (Column.DataType == typeof(DateTime))
