@@ -273,7 +273,8 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnHelpers
 
             // The expressions are rebuilt whenever a different creator instance is passed in,
             // because compiled expressions belong to their creator.
-            if (!ReferenceEquals(cachedExpressionCreator, expressionCreator) || conditionExpressions == null)
+            if (!ReferenceEquals(cachedExpressionCreator, expressionCreator) || conditionExpressions == null ||
+                LookUp.Values.Any(e => !conditionExpressions.ContainsKey(e.Value)))
             {
                 TestSettings(expressionCreator);
             }
@@ -299,8 +300,8 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnHelpers
         /// </summary>
         bool MeetsCondition(object lookUpEntryKey, FeatureRow feature)
         {
-            // The key must already have been compiled; a key added to LookUp after the expressions
-            // were built makes this indexer throw.
+            // The key must already have been compiled; GetEntries rebuilds the expressions when
+            // LookUp holds a key that was not compiled yet.
             var expression = conditionExpressions![lookUpEntryKey];
             if (expression == null)
             {

@@ -164,7 +164,8 @@ public class ConditionalPickListEditHelper : BaseLookUpEditHelper
         if (feature == null || expressionCreator == null)
             return LookUp;
 
-        if(!ReferenceEquals(cachedExpressionCreator, expressionCreator) || conditionExpressions == null)
+        if(!ReferenceEquals(cachedExpressionCreator, expressionCreator) || conditionExpressions == null ||
+           LookUp.Values.Any(e => !conditionExpressions.ContainsKey(e.Value)))
             TestSettings(expressionCreator);
 
         var entries = LookUp.Values
@@ -194,8 +195,8 @@ public class ConditionalPickListEditHelper : BaseLookUpEditHelper
 
     private bool MeetsCondition(object lookUpEntryKey, FeatureRow feature)
     {
-        // Assumes conditions were built from the current LookUp; a value added since then throws a
-        // missing key here.
+        // Assumes conditions were built from the current LookUp; GetEntries rebuilds them when
+        // LookUp holds a value that was not compiled yet.
         var conditionExpression = conditionExpressions[lookUpEntryKey];
         if (conditionExpression == null) return true;
 
