@@ -130,7 +130,7 @@ public class SubtypeDomainEditHelper : DropDownHelper
         {
             XmlNode stXmlNode = XmlHelper.createNode(xmlNode.OwnerDocument, xmlNode, "SubType");
             XmlHelper.exportObject(exportSettings, xmlNode.OwnerDocument, stXmlNode, "Code", entry.Key);
-            // Entry conditions are not written, so a Condition read on import does not survive an
+            // Entry conditions are written only when set, so a Condition read on import survives an
             // export and re-import.
             XmlHelper.exportValue(exportSettings, xmlNode.OwnerDocument, stXmlNode, "DomainName", entry.Value.Name);
 
@@ -141,6 +141,9 @@ public class SubtypeDomainEditHelper : DropDownHelper
                     "LookUpEntry", valueEntry.Key);
                 XmlHelper.exportAttribute(exportSettings, xmlNode.OwnerDocument, valueXmlNode, "DisplayName",
                     valueEntry.Value.DisplayName);
+                if (valueEntry.Value.Condition != null)
+                    XmlHelper.exportAttribute(exportSettings, xmlNode.OwnerDocument, valueXmlNode, "Condition",
+                        valueEntry.Value.Condition);
             }
         }
     }
