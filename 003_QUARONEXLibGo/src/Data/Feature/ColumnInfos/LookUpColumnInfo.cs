@@ -97,7 +97,7 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnInfos
             // is replaced when it is not a known key.
             if (!column.AllowDBNull || firstValue != null)
             {
-                if ((firstValue == null || LookUpDictionary.ContainsKey(firstValue)) == false)
+                if (firstValue == null || !LookUpDictionary.ContainsKey(firstValue))
                 {
                     // Uses the dictionary's first key in its enumeration order.
                     column.DefaultValue = LookUpDictionary.Keys.First();
