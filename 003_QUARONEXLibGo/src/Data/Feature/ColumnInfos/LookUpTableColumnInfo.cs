@@ -56,8 +56,8 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnInfos
                 {
                     string displayName = item[displayNameColumn].ToString();
                     // When display names repeat, only the first row is kept. A repeated value with
-                    // a new display name makes Add throw.
-                    if (!LookUpDictionary.Values.Select(p => p.DisplayName).Contains(displayName))
+                    // a new display name is skipped as well.
+                    if (!LookUpDictionary.Values.Select(p => p.DisplayName).Contains(displayName) && !LookUpDictionary.ContainsKey(item[valueColumn]))
                         LookUpDictionary.Add(item[valueColumn], new LookUpEntry(item[valueColumn], displayName, null));
                 }
             }
