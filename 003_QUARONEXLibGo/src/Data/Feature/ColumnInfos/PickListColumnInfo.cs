@@ -84,7 +84,7 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnInfos
         {
             // A null value always passes the list check here; rejecting nulls is left to the
             // not-null check driven by NotNull.
-            return base.IsFeatureValid(featureRow, expressionCreator) && (featureRow.IsNull(Column) || PickList.Contains(featureRow[Column]));
+            return base.IsFeatureValid(featureRow, expressionCreator) && (!Exclusive || featureRow.IsNull(Column) || PickList.Contains(featureRow[Column]));
         }
     }
 }
