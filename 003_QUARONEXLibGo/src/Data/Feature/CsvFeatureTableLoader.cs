@@ -67,7 +67,7 @@ public sealed class CsvFeatureTableLoader : FeatureTableLoader
         // same parsing path.
         this.xColumns = [xColumn];
         this.yColumns = [yColumn];
-        this.zColumns = [zColumn];
+        this.zColumns = string.IsNullOrEmpty(zColumn) ? Array.Empty<string>() : [zColumn];
     }
 
     public CsvFeatureTableLoader(string filePath, ColumnSeparatorString columnSeparator, string decimalSeparator, string[] xColumns, string[] yColumns, string[] zColumns, GeometryType geometryType, Dictionary<string, Type>? columns, ISpatRef? srcSpatRef, DGeometry? filterGeometry, OverrideColumnProperty[]? overrideColumnProperties, Predicate<string[]>? predicate = null)
@@ -207,7 +207,7 @@ public sealed class CsvFeatureTableLoader : FeatureTableLoader
         // The first line is taken as the header.
         string? line = reader.ReadLine();
 
-        // Header names are upper-cased and made unique, and empty names are dropped. For example,
+        // Header names are upper-cased and made unique, and empty names keep their place. For example,
         // "a;A;a" gives A, A_1, A_2.
         string[] headerColumnNames = GetUniqueGetColumnNames(line, regexCSVParser).ToArray();
         int headerColumnNamesLength = headerColumnNames.Length;
@@ -243,7 +243,10 @@ public sealed class CsvFeatureTableLoader : FeatureTableLoader
             typeDict = [];
             for (int i = 0; i < headerColumnNames.Length; i++)
             {
-                typeDict.Add(headerColumnNames[i], typeof(string));
+                if (headerColumnNames[i].Length > 0)
+                {
+                    typeDict.Add(headerColumnNames[i], typeof(string));
+                }
             }
         }
 
@@ -287,7 +290,7 @@ public sealed class CsvFeatureTableLoader : FeatureTableLoader
             dataColumnTimeseries = featureTable.Columns.Add(tsColumnName, typeof(object));
             dateTimeColumns = Enumerable.Range(0, headerColumnNames.Length)
                                         .Where(nx => timeAndValueColumns.Contains(headerColumnNames[nx]))
-                                        .Select(ny => new KeyValuePair<int, DateTime>(ny, DateTime.ParseExact(headerColumnNames[ny], "yyyyMMdd", null, DateTimeStyles.AssumeUniversal))).ToDictionary();
+                                        .Select(ny => new KeyValuePair<int, DateTime>(ny, DateTime.ParseExact(headerColumnNames[ny], "yyyyMMdd", null, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal))).ToDictionary();
         }
 
         // When no special column names are configured, the database defaults are used.
@@ -487,9 +490,9 @@ public sealed class CsvFeatureTableLoader : FeatureTableLoader
                                 // Each time-series entry is the number of days since 1970-01-01,
                                 // stored as a short, paired with the value stored as a Half. For
                                 // example, a column named 19700111 gives day 10. The values are
-                                // parsed with the invariant culture, so the decimal separator is
-                                // not replaced here.
-                                var ts = dateTimeColumns!.Select(c => ((short)(((c.Value) - DateTime.UnixEpoch).Days), Half.Parse(data[c.Key], CultureInfo.InvariantCulture))).ToList();
+                                // parsed with the invariant culture after the configured decimal
+                                // separator is replaced.
+                                var ts = dateTimeColumns!.Select(c => ((short)(((c.Value) - DateTime.UnixEpoch).Days), Half.Parse(data[c.Key].Replace(decimalSeparator, decSepString), CultureInfo.InvariantCulture))).ToList();
                                 feature[dataColumnTimeseries] = ts;
                             }
 
@@ -567,6 +570,11 @@ public sealed class CsvFeatureTableLoader : FeatureTableLoader
                     finalName = fld.ToUpper() + "_" + (idx++).ToString();
                 }
                 finalNames.Add(finalName);
+            }
+            else
+            {
+                // An empty name keeps its position so header and data indices stay aligned.
+                finalNames.Add(fld);
             }
         }
         return finalNames;
