@@ -147,9 +147,10 @@ namespace QUARONEX.LibGo.Data.Feature
 						Stats[i] = 0.0;
 				}
 
-				// Count is the number of features already processed, which is what the running
-				// mean needs.
+				// Count is the number of features already processed; the running mean uses the
+				// number of non-null values already met in its own column.
 				Count = 0;
+				int[] meanCounts = new int[Stats.Length];
 				foreach (FeatureRow feature in features)
 				{
 					for (int i = 0; i < Stats.Length; i++)
@@ -166,7 +167,10 @@ namespace QUARONEX.LibGo.Data.Feature
 							else if (info.Operation == DissolveStatsOperation.Sum)
 								Stats[i] = (double)Stats[i] + Convert.ToDouble(val, CultureInfo.InvariantCulture);
 							else if (info.Operation == DissolveStatsOperation.Mean)
-								Stats[i] = ((double)Stats[i] * Count + Convert.ToDouble(val, CultureInfo.InvariantCulture)) / (Count + 1);
+							{
+								Stats[i] = ((double)Stats[i] * meanCounts[i] + Convert.ToDouble(val, CultureInfo.InvariantCulture)) / (meanCounts[i] + 1);
+								meanCounts[i]++;
+							}
 							else if (info.Operation == DissolveStatsOperation.FirstSet)
 							{
 								// Keeps the first non-null value met in list order.
