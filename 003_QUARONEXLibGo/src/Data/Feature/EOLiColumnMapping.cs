@@ -56,9 +56,9 @@ public class EOLiColumnMapping
 
     private static void AddColumnMappings(Dictionary<string, EOLiColumnMapping> mappings, List<string> propertyPath, XmlNode xmlElement)
     {
-        // The cast assumes every child is an element; a text or comment node mixed in among
-        // elements would throw here.
-        foreach (XmlElement el in xmlElement.ChildNodes)
+        // Only element children are visited; text or comment nodes mixed in among elements
+        // are skipped.
+        foreach (XmlElement el in xmlElement.ChildNodes.OfType<XmlElement>())
         {
             // Add: propertyPath is the whole path to the element, including the element name itself
             propertyPath.Add(el.Name);
