@@ -273,8 +273,11 @@ public static class GeometryCleaner
                                         // result does, there is nothing to diff against.
                                         if (validMultiPolygon == null && gI.Geometry != null)
                                         {
-                                           problemList.Add(new ProblemPosition(GeometryProblem.CannotComputeDifferenceProblem, gI.OldGeometry.AllPoints.FirstOrDefault()));
-                                           gI.AddProblems(problemList);
+                                           if (collectProblems)
+                                           {
+                                               problemList.Add(new ProblemPosition(GeometryProblem.CannotComputeDifferenceProblem, gI.OldGeometry.AllPoints.FirstOrDefault()));
+                                               gI.AddProblems(problemList);
+                                           }
                                         }
                                         else if (gI.Geometry == null)
                                         {
@@ -290,7 +293,7 @@ public static class GeometryCleaner
                                             gI.Difference = diffs?.GetWindingOrderCheckedMultiPolygon();
                                         }
 
-                                        if (gI.Difference != null && !ReferenceEquals(validMultiPolygon,gI.OldGeometry) && ReferenceEquals(gI.OldGeometry, gI.Geometry))
+                                        if (collectProblems && gI.Difference != null && !ReferenceEquals(validMultiPolygon,gI.OldGeometry) && ReferenceEquals(gI.OldGeometry, gI.Geometry))
                                         {
                                             problemList.Add(new ProblemPosition(GeometryProblem.UnknownProblem, gI.OldGeometry.AllPoints.FirstOrDefault()));
                                             gI.AddProblems(problemList);
@@ -301,8 +304,11 @@ public static class GeometryCleaner
                                         // A failure affects only this entry: it is logged and
                                         // recorded as a problem, and processing goes on.
                                         GlobalLog.LogWarning(exc, "GeometryCleaner: could not compute SymmetricDifference");
-                                        problemList.Add(new ProblemPosition(GeometryProblem.CannotComputeDifferenceProblem, gI.OldGeometry.AllPoints.FirstOrDefault()));
-                                        gI.AddProblems(problemList);
+                                        if (collectProblems)
+                                        {
+                                            problemList.Add(new ProblemPosition(GeometryProblem.CannotComputeDifferenceProblem, gI.OldGeometry.AllPoints.FirstOrDefault()));
+                                            gI.AddProblems(problemList);
+                                        }
                                     }
 
                                     break;
