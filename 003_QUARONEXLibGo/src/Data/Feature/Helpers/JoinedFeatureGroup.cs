@@ -54,7 +54,7 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                     }
                 }
 
-                // Groups with no features from the first set are removed afterwards. The keys are
+                // Groups with no features from the second set are removed afterwards. The keys are
                 // collected first because a Dictionary cannot be changed while it is being
                 // enumerated.
                 if (!keepUnjoined1)
@@ -62,7 +62,7 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                     var keys = new List<string>();
                     foreach (var p in Groups)
                     {
-                        if (p.Value.Features1.Count == 0)
+                        if (p.Value.Features2.Count == 0)
                             keys.Add(p.Key);
                     }
                     foreach (var k in keys)
