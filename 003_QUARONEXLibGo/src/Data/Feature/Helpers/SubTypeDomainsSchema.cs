@@ -74,9 +74,14 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                     {
                         var fieldDomain = subType.FieldDomains[col.ColumnName.ToLower()];
                         var domain = new SubtypeDomainEditHelper.Domain() { Name = fieldDomain };
-                        // Throws KeyNotFoundException if a subtype names a domain that was not
-                        // loaded from sys_domains.
-                        foreach (var d in Domains[fieldDomain])
+                        // A subtype that names a domain that was not loaded from sys_domains is
+                        // skipped for this column.
+                        if (!Domains.TryGetValue(fieldDomain, out var domainValues))
+                        {
+                            GlobalLog.LogWarning($"ApplySchema: domain {fieldDomain} is not loaded for {dataTable.TableName}");
+                            continue;
+                        }
+                        foreach (var d in domainValues)
                         {
                             // Domain keys come from JSON, where they are strings. They are
                             // converted to the column's type so lookups match the stored values,
