@@ -272,6 +272,8 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                     }
 
                     var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(predefinedAttributesReader.GetString(2));
+                    if (dict is null)
+                        continue;
                     // Attribute names in predefined sets are looked up case-insensitively.
                     predefinedAttributes.Add(new PredefinedFeatureAttributes(predefinedAttributesReader.GetString(1), true,
                         dict.ToDictionary(p=>p.Key, p=>p.Value, StringComparer.OrdinalIgnoreCase)));

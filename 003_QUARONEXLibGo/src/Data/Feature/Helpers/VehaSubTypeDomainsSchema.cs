@@ -329,6 +329,8 @@ namespace QUARONEX.LibGo.Data.Feature.Helpers
                     // Null attribute values are dropped, and the rest are turned into
                     // culture-invariant strings. Keys are matched case-insensitively.
                     var tmp = JsonConvert.DeserializeObject<Dictionary<string, object>>((string)dreader[1]);
+                    if (tmp is null)
+                        continue;
                     predefinedAttributes.Add(new PredefinedFeatureAttributes(
                                                   (string)dreader[0],
                                                   true,
