@@ -63,14 +63,15 @@ public sealed class JoinedFeatureTableLoader : FeatureTableLoader
 	}
 
 	/// <summary>
-	/// Index 0 is the "Joined" prefix and indexes 1 and 2 are the two inner connections. This
-	/// relies on neither inner connection containing "||", or the parts would shift.
+	/// Index 0 is the "Joined" prefix. The left connection takes as many parts as the left
+	/// loader's current connection has, and the remaining parts form the right connection.
 	/// </summary>
 	public override FeatureTableLoader GetWithAdjustedConnection(string adjustedConnection)
 	{
 		string[] parts = adjustedConnection.Split(new string[] { "||" }, StringSplitOptions.None);
-		var adjustedFeatClassLoader = featClassLoader.GetWithAdjustedConnection(parts[1]);
-		var adjustedDataTableLoader = dataTableLoader.GetWithAdjustedConnection(parts[2]);
+		int leftPartCount = featClassLoader.Connection.Split(new string[] { "||" }, StringSplitOptions.None).Length;
+		var adjustedFeatClassLoader = featClassLoader.GetWithAdjustedConnection(string.Join("||", parts, 1, leftPartCount));
+		var adjustedDataTableLoader = dataTableLoader.GetWithAdjustedConnection(string.Join("||", parts, 1 + leftPartCount, parts.Length - 1 - leftPartCount));
 		return new JoinedFeatureTableLoader(
 			adjustedFeatClassLoader, featClassJoinColumnName, includeUnjoinedLeft,
 			adjustedDataTableLoader, dataTableJoinColumnName, includeUnjoinedRight);
