@@ -197,7 +197,7 @@ namespace QUARONEX.LibGo.Data.Feature
 				// pair.
 				var features = from feat in mainFeatureTable.Resource.ValidFeatures
 				               join row in otherTable.Resource.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted)
-							   on Convert.ChangeType(feat[mainJoinCol], commonType) equals Convert.ChangeType(row[otherJoinCol], commonType)
+							   on (feat[mainJoinCol] is DBNull ? null : Convert.ChangeType(feat[mainJoinCol], commonType)) equals (row[otherJoinCol] is DBNull ? null : Convert.ChangeType(row[otherJoinCol], commonType))
 				               select helper.GetJoinedData(feat.Geometry, feat, row);
 
 				// This depends on the inner join having filled UsedRows1 first. The query is lazy,
