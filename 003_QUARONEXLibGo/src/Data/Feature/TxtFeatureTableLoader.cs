@@ -161,6 +161,7 @@ public sealed class TxtFeatureTableLoader : FeatureTableLoader
                                     }
                                 }
                                 vectors.Add(new DVector3(currentTxtLine.x, currentTxtLine.y, currentTxtLine.z));
+                                prevTxtLine = currentTxtLine;
                             }
                             else
                             {
@@ -180,7 +181,6 @@ public sealed class TxtFeatureTableLoader : FeatureTableLoader
                             // and ignore this line
                         }
 
-                        prevTxtLine = possTxtLine;
                     } // end while
 
                     if (vectors.Count > 0)
