@@ -18,7 +18,7 @@ namespace QUARONEX.LibGo.Data.Helpers
             do
             {
                 index = filePath.LastIndexOf(Path.DirectorySeparatorChar, index - 1);
-                if (index < 0)
+                if (index <= 0)
                     break;
                 string zipFilePath = filePath.Substring(0, index);
                 // The first existing file found walking back from the end decides the format; no
@@ -69,7 +69,7 @@ namespace QUARONEX.LibGo.Data.Helpers
             do
             {
                 index = filePath.LastIndexOf(Path.DirectorySeparatorChar, index - 1);
-                if (index < 0)
+                if (index <= 0)
                     break;
                 string zipFilePath = filePath.Substring(0, index);
                 if (File.Exists(zipFilePath))
