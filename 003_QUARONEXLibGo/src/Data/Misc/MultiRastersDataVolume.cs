@@ -27,7 +27,7 @@ namespace QUARONEX.LibGo.Data.Misc
 			// 200 m steps up to 22500 m give 113 layers, including both ends.
 			Depth = (22500 / (int)step) + 1;
 
-			double minTemp = -273.15, maxTemp = -173.15, refTemp = minTemp;
+			double minTemp = 173.15, maxTemp = 273.15, refTemp = minTemp;
 
 			string[] files = Directory.GetFiles(folder, "*.grib2");
 			// Logical sort keeps numbered layer files in numeric order, which the layer indexes
@@ -65,7 +65,7 @@ namespace QUARONEX.LibGo.Data.Misc
 
 				byte[] image = new byte[Width * Height * Depth];
 
-				// Maps the -273.15..-173.15 range onto 0..255, about 2.55 per degree.
+				// Maps the 173.15..273.15 range onto 0..255, about 2.55 per degree.
 				double diffTemp = 255.0f / (maxTemp - minTemp);
 
 				RasterInformation demInfo = demPixels.Info;
@@ -130,7 +130,7 @@ namespace QUARONEX.LibGo.Data.Misc
 								}
 							}
 
-							image[index++] = (byte)(diffTemp * (val - minTemp));
+							image[index++] = (byte)Math.Clamp(diffTemp * (val - minTemp), 0.0, 255.0);
 						}
 					}
 				}
