@@ -65,7 +65,7 @@ namespace QUARONEX.LibGo.Data.Misc
 				{
 					int size = Width * Height * Depth;
 
-					float factor = 1 / (maxim - minim);
+					float factor = maxim > minim ? 1 / (maxim - minim) : 0f;
 
 					for (index = 0; index < size; index++)
 					{
