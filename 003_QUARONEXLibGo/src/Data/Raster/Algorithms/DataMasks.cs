@@ -700,7 +700,7 @@ public static partial class DataMasks
             double area = 0;
             // breakThresh is a fraction, turned into map area. For example, 0.5 of a 100x100
             // raster with 1 m cells is 5000.
-            double absBreakThreshArea = breakThresh * (band.Info.Width * band.Info.Height) * band.Info.CellSize.X * band.Info.CellSize.Y;
+            double absBreakThreshArea = breakThresh * ((long)band.Info.Width * band.Info.Height) * band.Info.CellSize.X * band.Info.CellSize.Y;
 
             bool cont = true;
             for (int skipI = 0; cont && skipI < rowBatchSkip; skipI++)
