@@ -39,8 +39,8 @@ public static class MultiThreadedRasterAlgo
 			try
 			{
 				FilterThreadStarter[] starters = new FilterThreadStarter[threadCnt];
-				// Rounded up so the bands cover every row. Example: 10 rows over 3 threads give
-				// yStep 4, so the rows split 0-3, 4-7, 8-9.
+				// Rows are shared out as evenly as possible so the bands cover every row. Example:
+				// 10 rows over 3 threads split 0-2, 3-5, 6-9.
 				int yStep = (int)Math.Ceiling((double)orig.Height / threadCnt);
 
 				LockObject lockObj = new();
@@ -51,7 +51,7 @@ public static class MultiThreadedRasterAlgo
 				for (int a = 0; a < threadCnt; a++)
 				{
 					writeExtent.Start.Y = minY;
-					minY += yStep;
+					minY = (int)((long)(a + 1) * orig.Height / threadCnt);
 
 					// The last band is clamped to the raster height, so it never runs past the
 					// last row even when yStep overshoots.
