@@ -205,19 +205,17 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                     sortedIndicesEnumeratorMinDist = minDist;
                 }
 
-                if (sortedIndicesEnumerator.MoveNext())
+                while (sortedIndicesEnumerator.MoveNext())
                 {
                     nextIndex = sortedIndicesEnumerator.Current;
-                    // The enumerated cell comes from the candidate set, which holds only possible
-                    // cells, so the attempt marks it and records it in the lists.
-                    tryPossibleIndex(nextIndex, assumeSuccess);
-                    return true;
+                    // The enumerated cell may have been taken since the set was built, so only a
+                    // cell that is still possible is marked, recorded in the lists and returned.
+                    if (tryPossibleIndex(nextIndex, assumeSuccess))
+                        return true;
                 }
-                else
-                {
-                    nextIndex = default;
-                    return false;
-                }
+
+                nextIndex = default;
+                return false;
             }
         }
 
@@ -228,13 +226,17 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                 // The cell may sit in either trying list depending on how it was started, so both
                 // lists and the pending list are cleared of it.
                 tryingIndicesAssumingSuccess.Remove(index);
-                tryingIndicesAssumingFailure.Remove(index);
+                bool wasAssumingFailure = tryingIndicesAssumingFailure.Remove(index);
                 newIndicesAssumingSuccess.Remove(index);
 
                 if (worked)
                 {
                     foundPointCount++;
                     newlyFoundIndices.Add(index);
+
+                    //temp does not yet count this cell as found
+                    if (wasAssumingFailure)
+                        isTempValid = false;
                 }
                 else
                 {
