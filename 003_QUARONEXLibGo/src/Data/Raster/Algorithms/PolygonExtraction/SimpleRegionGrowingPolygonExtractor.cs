@@ -478,12 +478,12 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.PolygonExtraction
             else
             {
                 var seedPixel = info.MapToPixel(pos);
-                // Sized by bandCount and indexed by raster band, not by position in usedBands, so
-                // seeds for unused bands stay 0.
-                seedValues = new double[bandCount];
+                // Indexed by position in usedBands, matching the order of the bands array and the
+                // reordered tolerances.
+                seedValues = new double[bands.Length];
                 for (int i = 0; i < bands.Length; i++)
                 {
-                    seedValues[usedBands[i]] = bands[i].GetDouble(seedPixel.X, seedPixel.Y);
+                    seedValues[i] = bands[i].GetDouble(seedPixel.X, seedPixel.Y);
                 }
             }
 
