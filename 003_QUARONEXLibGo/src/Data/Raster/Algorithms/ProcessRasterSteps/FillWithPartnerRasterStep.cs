@@ -93,7 +93,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.ProcessRasterSteps
                             ct.Dispose();
                         }
                         //Reproject partner to raster if needed.
-                        ct = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(poly.SpatRef, demInfo.SpatRef);
+                        ct = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(partner.SpatRef, demInfo.SpatRef);
                         if (ct != null)
                         {
                             var poleExtent = poly.Extent;
@@ -137,7 +137,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms.ProcessRasterSteps
                         }
                         if (entry.MeanPlaneMode == MeanPlaneMode.Const0)
                             mean = 0;
-                        else
+                        else if (osPs.Count > 0)
                             mean /= osPs.Count;
 
                         DMultiPolygon mpGB = null;
