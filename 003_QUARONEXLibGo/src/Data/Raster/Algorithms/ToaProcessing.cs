@@ -315,10 +315,10 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                     {
                         for (int j = 0; j < gain.Length; j++)
                         {
-                            // For "sp4"/"sp5" both arrays become 0.1 divided by the value; a zero
-                            // entry gives infinity.
+                            // For "sp4"/"sp5" gain becomes 0.1 divided by the value and offset is
+                            // scaled by 0.1; a zero gain entry gives infinity.
                             gain[j] = 0.1 / gain[j];
-                            offset[j] = 0.1 / offset[j];
+                            offset[j] = offset[j] * 0.1;
                         }
 
                         c0 = offset;
