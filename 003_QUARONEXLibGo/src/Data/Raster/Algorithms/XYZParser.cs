@@ -213,7 +213,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                 // once the corner is shifted half a cell.
                 rangeX += rangeX * 1d / (width - 1);
                 rangeY += rangeY * 1d / (height - 1);
-                cellSizeX = cellSizeY = Math.Min(rangeX / width, rangeY / height);
+                cellSizeX = cellSizeY = Math.Max(rangeX / width, rangeY / height);
             }
             // The origin sits half a cell below the minimum, so the minimum point lands at a cell
             // centre.
