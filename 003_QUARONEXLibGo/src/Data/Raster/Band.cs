@@ -833,7 +833,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                                 // The exponent sharpens the highlight; with 1 it is skipped.
                                 if (shininess != 1) SRn = Math.Pow(SRn, shininess);
 
-                                if (colorChannelCnt < 4 || ldres.GetByteUnsafe(alphaChannel, xIndex, yIndex) > 128)
+                                if (alphaChannel < 0 || ldres.GetByteUnsafe(alphaChannel, xIndex, yIndex) > 128)
                                 {
                                     double val;
                                     if (colorChannelCnt == 1)
@@ -850,7 +850,7 @@ public sealed partial class Band<TPixelType, TBandData> : IBand<TPixelType>
                                         if (ramp != null)
                                         {
                                             // Height is mapped into ramp space before lookup.
-                                            val = ((minH + (h22 - minH) * scaleH));
+                                            val = ((h22 - minH) * scaleH);
                                             switch (colorChannelCnt)
                                             {
                                                 case 1:
