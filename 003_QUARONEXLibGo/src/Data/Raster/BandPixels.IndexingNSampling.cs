@@ -1466,7 +1466,7 @@ public sealed partial class BandPixels<TPixelType, TBandData>
             // A round trip through the pixel type rejects override values the type cannot hold
             // exactly. For example, 2.5 on an integer band fails.
             double back = Generic.ToDouble<TPixelType>(noDataVal);
-            if (back != overrideNoDataValue.Value)
+            if (!back.Equals(overrideNoDataValue.Value))
             {
                 throw new Exception("Invalid overrideNoDataValue specified for this pixelType");
             }
