@@ -513,7 +513,7 @@ namespace QUARONEX.LibGo.Data.Raster
                     // Cached statistics are returned unless a forced request needs a histogram
                     // they lack. In that case they become the fallback result while the blocks are
                     // recomputed.
-                    if (!forceComputation || !withHist || stats.hist != null)
+                    if ((!forceComputation || !withHist || stats.hist != null) && !(forceComputation && stats.isApprox && statsMode == GetStatsMode.Full))
                         return stats;
                 }
 
@@ -1100,6 +1100,19 @@ namespace QUARONEX.LibGo.Data.Raster
                             try
                             {
                                 handleEnumeratedBlock(block, arr);
+                            }
+                            finally
+                            {
+                                manager.ExitLockIfUsed();
+                            }
+                        }
+                        else
+                        {
+                            manager.EnterLockIfUsed();
+                            try
+                            {
+                                if (arr.data == array)
+                                    arr.DecrementUsage();
                             }
                             finally
                             {
