@@ -207,7 +207,7 @@ public abstract class DataRaster : RasterInformation, IDisposableEx {
                 if (value) {
                     EnableComputeBlockStatsWhenUnloadingBlock();
                 }
-                else {
+                else if (!saveSeparateStatsWhenDisposing && !saveHistogramWhenDisposing) {
                     DisableComputeBlockStatsWhenUnloadingBlock();
                 }
             }
@@ -225,7 +225,7 @@ public abstract class DataRaster : RasterInformation, IDisposableEx {
                 if (value) {
                     EnableComputeBlockStatsWhenUnloadingBlock();
                 }
-                else {
+                else if (!saveBlockStatsWhenDisposing && !saveHistogramWhenDisposing) {
                     DisableComputeBlockStatsWhenUnloadingBlock();
                 }
             }
@@ -237,15 +237,16 @@ public abstract class DataRaster : RasterInformation, IDisposableEx {
         set {
             if (IsRealRawFile && value != saveHistogramWhenDisposing) {
                 saveHistogramWhenDisposing = value;
-                // Histograms depend on block stats, so turning this on enables both and turning it
-                // off disables both. Turning it off also disables block stats even when
-                // SaveBlockStatsWhenDisposing or SaveSeparateStatsWhenDisposing still want them.
+                // Histograms depend on block stats, so turning this on enables both. Turning it
+                // off disables histograms, and block stats only when neither
+                // SaveBlockStatsWhenDisposing nor SaveSeparateStatsWhenDisposing still wants them.
                 if (value) {
                     EnableComputeBlockStatsWhenUnloadingBlock();
                     EnableComputeBlockHistWhenUnloadingBlock();
                 }
                 else {
-                    DisableComputeBlockStatsWhenUnloadingBlock();
+                    if (!saveBlockStatsWhenDisposing && !saveSeparateStatsWhenDisposing)
+                        DisableComputeBlockStatsWhenUnloadingBlock();
                     DisableComputeBlockHistWhenUnloadingBlock();
                 }
             }
