@@ -343,6 +343,8 @@ namespace QUARONEX.LibGo.Data.Raster
                 if (removeUnusedBlocks)
                 {
                     blocks.Clear();
+                    lastBlockKey = -1;
+                    lastBlock = null;
                 }
             }
             finally
