@@ -3,8 +3,8 @@ using QUARONEX.LibGo.Helpers;
 namespace QUARONEX.LibGo.Data.Raster
 {
     /// <summary>
-    /// Cached view of one long band. Floating inputs go through Round.Int, so values set from
-    /// double or float are limited to the int range.
+    /// Cached view of one long band. Float inputs go through Round.Int, so values set from
+    /// float are limited to the int range.
     /// </summary>
     public readonly struct LongCachedBandData : IBandData<long>, IToPixelTypeConverter<long>
     {
@@ -42,10 +42,9 @@ namespace QUARONEX.LibGo.Data.Raster
         public double GetDouble(int x, int y) => data[x, y];
 
         /// <summary>
-        /// Round.Int yields an int, so doubles beyond the int range cannot reach the full long
-        /// range through this setter.
+        /// Doubles round through Round.Long, so they keep the full long range.
         /// </summary>
-        public void SetDouble(int x, int y, double val) => data[x, y] = Round.Int(val);
+        public void SetDouble(int x, int y, double val) => data[x, y] = Round.Long(val);
 
         public float GetFloat(int x, int y) => data[x, y];
 
@@ -98,12 +97,11 @@ namespace QUARONEX.LibGo.Data.Raster
         public long ToPixelType(double a) => Round.Int(a);
 
         /// <summary>
-        /// The clamp bounds come from Info, but rounding goes through Round.Int, so results stay
-        /// within what an int can hold.
+        /// The clamp bounds come from Info, and rounding keeps the full long range.
         /// </summary>
         public long ClampToPixelType(double a)
         {
-            long val = Round.Int(a.Clamp(Info.PossibleMinValue, Info.PossibleMaxValue));
+            long val = Round.Long(a.Clamp(Info.PossibleMinValue, Info.PossibleMaxValue));
             // A result equal to the marker becomes FallbackValue, so computed pixels are never
             // read back as missing.
             if (Info.HasNoDataVal && (val == Info.NoDataValue))

@@ -61,7 +61,7 @@ namespace QUARONEX.LibGo.Data.Raster
 
         public void SetDouble(int x, int y, double val)
         {
-            data[x, y] = Round.Int(val);
+            data[x, y] = Round.Long(val);
         }
 
         public float GetFloat(int x, int y)
@@ -194,7 +194,7 @@ namespace QUARONEX.LibGo.Data.Raster
         public long ClampToPixelType(double a)
         {
             // The value is clamped to the band's possible range before rounding.
-            long val = Round.Int(MiscHelpers.Clamp(a, Info.PossibleMinValue, Info.PossibleMaxValue));
+            long val = Round.Long(MiscHelpers.Clamp(a, Info.PossibleMinValue, Info.PossibleMaxValue));
             // A result that lands on the no-data value is replaced by the fallback value, so the
             // no-data marker is never produced here.
             if (Info.HasNoDataVal && val == Info.NoDataValue)

@@ -107,7 +107,7 @@ public readonly struct LongSimpleBandData : IBandData<long>, IToPixelTypeConvert
     /// <summary>
     /// Sets the double value for the given pixel
     /// </summary>
-    public void SetDouble(int x, int y, double val) => data[x, y] = (long)Round.Int(val);
+    public void SetDouble(int x, int y, double val) => data[x, y] = Round.Long(val);
 
     /// <summary>
     /// Returns the raster value for the given pixel as a float.
@@ -245,7 +245,7 @@ public readonly struct LongSimpleBandData : IBandData<long>, IToPixelTypeConvert
         // The input is limited to the band's possible range before rounding, so out-of-range
         // doubles cannot reach the long conversion. For example, with a range of 0..100, an input
         // of 250.7 is limited to 100 and then rounded to 100.
-        long v = Round.Int(a.Clamp(Info.PossibleMinValue, Info.PossibleMaxValue));
+        long v = Round.Long(a.Clamp(Info.PossibleMinValue, Info.PossibleMaxValue));
         // The no-data check runs after rounding because a value that differs only by a fraction
         // can still round onto the no-data value.
         if (Info.HasNoDataVal)
