@@ -533,9 +533,10 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData.Extraction
                     str.LastIndexOf(StartToken, StringComparison.InvariantCultureIgnoreCase) :
                     str.IndexOf(StartToken, StringComparison.InvariantCultureIgnoreCase);
 
-                // A token that is not found adds nothing; the start is the token's own position,
-                // so the token is kept in the result.
-                specificStartPos += Math.Max(0, tokenStart);
+                // A token that is not found adds nothing; otherwise the start is just after the
+                // token, so the token is not part of the result.
+                if (tokenStart >= 0)
+                    specificStartPos += tokenStart + StartToken.Length;
             }
 
             // A start beyond the string length throws.
