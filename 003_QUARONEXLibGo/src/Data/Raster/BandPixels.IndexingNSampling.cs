@@ -590,10 +590,10 @@ public sealed partial class BandPixels<TPixelType, TBandData>
         // col-1 to col+2 and from row-1 to row+2.
         col = (int)X; row = (int)Y;
         // If that support would leave the raster, the code falls back to bilinear with threshold
-        // 0. It passes the truncated col and row, not X and Y, so the fractional offset is lost.
+        // 0 at the original fractional X and Y.
         if (col < 1 || col > S.Width - 3 || row < 1 || row > S.Height - 3)
         {
-            return GetBilinear(col, row, 0); //edges
+            return GetBilinear(X, Y, 0); //edges
         }
 
         double p, q, a, b, c, u, v, r1, r2, r3, AA, BB, CC;
@@ -610,7 +610,7 @@ public sealed partial class BandPixels<TPixelType, TBandData>
         // straight away.
         if (v == nodata)
         {
-            return GetBilinear(col, row, 0);
+            return GetBilinear(X, Y, 0);
         }
 
         u = GetDoubleUnsafe(col - 1, row - 1);
@@ -724,7 +724,7 @@ public sealed partial class BandPixels<TPixelType, TBandData>
 
         if (isNoData)
         {
-            return GetBilinear(col, row, 0);
+            return GetBilinear(X, Y, 0);
         }
         return p;
     }

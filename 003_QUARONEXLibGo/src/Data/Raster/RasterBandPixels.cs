@@ -749,9 +749,9 @@ public sealed class RasterBandPixels<TPixelType, TBandData>
         if (x_0 < 1 || x_0 > thisDataInfo.Width - 3
             || y_0 < 1 || y_0 > thisDataInfo.Height - 3)
         {
-            // The fallback is given the truncated integer coordinates, so its result is the value
-            // at pixel (x_0 - 1, y_0 - 1), not at the fractional position.
-            return GetBilinear(x_0, y_0, 0);
+            // The fallback is given the original fractional coordinates, so it interpolates at
+            // the requested position.
+            return GetBilinear(X, Y, 0);
         }
         double p00, p01, p02;
         double x = X - x_0, y = Y - y_0, a, b, c, d, temp1, temp2, temp3, p11, p12, p13;
@@ -763,7 +763,7 @@ public sealed class RasterBandPixels<TPixelType, TBandData>
         // If the first anchor is no-data, the method falls back at once. The other samples are
         // only collected into hasNoDataValue and checked at the end.
         if (p11 == noDataVal)
-            return GetBilinear(x_0, y_0, 0);
+            return GetBilinear(X, Y, 0);
         p00 = GetDoubleUnsafe(x_0 - 1, y_0 - 1);
         hasNoDataValue |= p00 == noDataVal;
         temp1 = p00 - p11;
@@ -844,7 +844,7 @@ public sealed class RasterBandPixels<TPixelType, TBandData>
         hasNoDataValue |= d == noDataVal;
 
         if (hasNoDataValue)
-            return GetBilinear(x_0, y_0, 0);
+            return GetBilinear(X, Y, 0);
 
         return d;
     }
