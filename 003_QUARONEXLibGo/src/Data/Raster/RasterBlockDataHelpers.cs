@@ -61,11 +61,11 @@ namespace QUARONEX.LibGo.Data.Raster
                     double[] interimValues = new double[sourceEndCol - sourceStartCol + 1];
 
                     // minimum target grid tresholds:
-                    double startCellColumnOffset = (targetMapExtent.Min.X - source.Extent.Min.X) / source.CellSize.X;
-                    // The offsets are anchored to the block's map extent, yet row and col below
-                    // are absolute target indices multiplied by the ratio. The two only agree when
-                    // the block starts at index 0.
-                    double startCellRowOffset = (source.Extent.Max.Y - targetMapExtent.Max.Y) / source.CellSize.Y;
+                    double startCellColumnOffset = (targetMapExtent.Min.X - source.Extent.Min.X) / source.CellSize.X - targetExtent.Start.X * sourceCellRatioX;
+                    // The offsets are anchored to the block's map extent, and row and col below
+                    // are absolute target indices multiplied by the ratio, so the block's start
+                    // index is taken back out of the offsets.
+                    double startCellRowOffset = (source.Extent.Max.Y - targetMapExtent.Max.Y) / source.CellSize.Y - targetExtent.Start.Y * sourceCellRatioY;
                     #endregion
                     for (int row = targetExtent.Start.Y; row <= targetExtent.End.Y; ++row)
                     {
@@ -389,8 +389,8 @@ namespace QUARONEX.LibGo.Data.Raster
                     double[] interimValues = new double[sourceEndCol - sourceStartCol + 1];
 
                     // minimum target grid tresholds:
-                    double startCellColumnOffset = (targetMapExtent.Min.X - source.Extent.Min.X) / source.CellSize.X;
-                    double startCellRowOffset = (source.Extent.Max.Y - targetMapExtent.Max.Y) / source.CellSize.Y;
+                    double startCellColumnOffset = (targetMapExtent.Min.X - source.Extent.Min.X) / source.CellSize.X - targetExtent.Start.X * sourceCellRatioX;
+                    double startCellRowOffset = (source.Extent.Max.Y - targetMapExtent.Max.Y) / source.CellSize.Y - targetExtent.Start.Y * sourceCellRatioY;
                     #endregion
                     for (int row = targetExtent.Start.Y; row <= targetExtent.End.Y; ++row)
                     {
