@@ -1107,6 +1107,8 @@ public static partial class RasterCreator
         RasterInformation info = band.Info;
         // Output is byte RGB, or RGBA when useAlpha is set, with no no-data value.
         DataRaster raster = CreateRaster(fileName, new RasterInformation(info, RasterPixelType.PT_UCHAR, null, useAlpha ? 4 : 3), creationOptions, cacheManager, bandDataMode);
+        try
+        {
         using (IBandPixels classData = band.GetPixels())
         {
             using (RasterPixels colorData = raster.GetPixels())
@@ -1117,7 +1119,7 @@ public static partial class RasterCreator
                     {
                         int value = classData.GetInt(x, y);
                         // A value missing from the map uses undefinedColor; if that is Color.Empty
-                        // the method throws, leaving the created raster undisposed.
+                        // the method throws and the created raster is discarded.
                         if (!colors.TryGetValue(value, out Color col))
                         {
                             if (!undefinedColor.IsEmpty)
@@ -1143,6 +1145,12 @@ public static partial class RasterCreator
 
                 return raster;
             }
+        }
+        }
+        catch
+        {
+            raster.Discard();
+            throw;
         }
     }
     /// <summary>
