@@ -96,7 +96,7 @@ public class MappedRasterPixels : IDisposable {
 
 	public void Flush() {
 		foreach (var pixel in pixels) {
-			pixel.Flush();
+			pixel?.Flush();
 		}
 	}
 
@@ -209,7 +209,7 @@ public class MappedRasterBlockPixels : IDisposable {
 
 	public void RequestWriteOnDispose() {
 		foreach (var pixel in pixels) {
-			pixel.RequestWriteOnDispose();
+			pixel?.RequestWriteOnDispose();
 		}
 	}
 
