@@ -228,6 +228,7 @@ public static class SegyRasterReaderHelpers
                 // With a zero scalar, powers of ten are tried until the first trace's X divided by
                 // it is at most 10000000; X = 523456789 gives 100.
                 if (scalCo > 0) scalCo = 1.0 / scalCo;
+                else if (scalCo < 0) scalCo = -scalCo;
                 else if (scalCo == 0)
                 {
                     scalCo = 1.0;
