@@ -184,8 +184,9 @@ public sealed class SimpleBandDataClass<TPixelType,TBandData> : IBandDataClass<T
 
 			if (lastStats != null) {
 				// Cached stats are returned unless a forced computation asks for a histogram they
-				// lack.
-				if (!forceComputation || !withHist || lastStats.hist is not null) return lastStats;
+				// lack or for full stats when they are approximate.
+				if (!forceComputation || ((!withHist || lastStats.hist is not null)
+						&& !(statsMode == GetStatsMode.Full && lastStats.isApprox))) return lastStats;
 			}
 		}
 
