@@ -900,7 +900,7 @@ namespace QUARONEX.LibViewer.Layer
 					string type = wmsRasterReader.WmsConfig?.Cache?.Type;
 					string name = wmsRasterReader.WmsConfig?.Cache?.Name;
 
-					var cacheDateDependent = !string.IsNullOrEmpty(wmsRasterReader.WmsConfig?.CopyrightHeader) || string.IsNullOrEmpty(wmsRasterReader.WmsConfig?.DateRangeHeader);
+					var cacheDateDependent = !string.IsNullOrEmpty(wmsRasterReader.WmsConfig?.CopyrightHeader) || !string.IsNullOrEmpty(wmsRasterReader.WmsConfig?.DateRangeHeader);
 
 					tileCache = TileCacheStorageHelpers.GetTileCacheStorage(!string.IsNullOrWhiteSpace(name) ? name : wmsRasterReader.Name, type, cacheDateDependent);
 				}

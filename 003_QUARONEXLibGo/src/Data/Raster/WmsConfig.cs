@@ -537,7 +537,7 @@ namespace QUARONEX.LibGo.Data.Raster
 
 				if (Cache != null)
 				{
-					var createInCacheMetadata = !string.IsNullOrEmpty(CopyrightHeader) || string.IsNullOrEmpty(DateRangeHeader);
+					var createInCacheMetadata = !string.IsNullOrEmpty(CopyrightHeader) || !string.IsNullOrEmpty(DateRangeHeader);
 					tileCacheStorage = TileCacheStorageHelpers.GetTileCacheStorage(!string.IsNullOrWhiteSpace(Cache.Name) ? Cache.Name : name, Cache.Type, createInCacheMetadata);
 				}
 
