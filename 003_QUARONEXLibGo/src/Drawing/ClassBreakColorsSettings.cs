@@ -91,8 +91,8 @@ namespace QUARONEX.LibGo.Drawing
             for (var i = 0; i < classCount; i++)
             {
                 // The ramp is sampled evenly from 0 to 1 across the classes. With classCount 1 the
-                // divisor is zero.
-                ColorValue temp = colorRamp.getColor((double)(i)/(float)(classCount-1)) ;
+                // single class takes the start of the ramp.
+                ColorValue temp = colorRamp.getColor(classCount > 1 ? (double)(i)/(float)(classCount-1) : 0.0) ;
                 if (newClasses)
                 {
                     // Each break is the upper edge of its class, so the first break lies one step
