@@ -158,10 +158,15 @@ namespace QUARONEX.LibGo.Helpers
             }
             else
             {
-                // Any other value goes through Convert with the provider. So 1.5 under a culture
-                // that uses a comma gives "1,5", which collides with the ',' separator when
-                // parsed.
-                sb.Append(Convert.ToString(value, formatProvider));
+                // Any other value goes through Convert with the provider. Text that contains a
+                // ',' or '}' (such as "1,5" under a culture that uses a comma) is written quoted
+                // so that it is read back as one element and converted with the same provider.
+                string text = Convert.ToString(value, formatProvider);
+                if (text.IndexOf(',') >= 0 || text.IndexOf('}') >= 0)
+                {
+                    text = "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+                }
+                sb.Append(text);
             }
         }
 
