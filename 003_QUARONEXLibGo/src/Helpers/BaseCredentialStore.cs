@@ -115,7 +115,11 @@ public abstract class BaseCredentialStore
             foreach (var kvp in entries.ToArray())
             {
                 if (!kvp.Value.AuthenticationEntry.IsReadonly)
+                {
                     entries.Remove(kvp.Key);
+                    if (readonlyBackup.TryGetValue(kvp.Key, out var backup))
+                        entries.Add(kvp.Key, new Entry { AuthenticationEntry = backup.AuthenticationEntry, Code = backup.Code });
+                }
             }
             UserCredentialsFolder = folder;
             LoadFromFolder(UserCredentialsFolder);
@@ -399,7 +403,8 @@ public abstract class BaseCredentialStore
         {
             if (entries.TryGetValue(id, out var entry) && !entry.AuthenticationEntry.IsReadonly)
             {
-                FileHelpers.DeleteFile(Path.Combine(UserCredentialsFolder, id + FileExtension));
+                if (!string.IsNullOrEmpty(UserCredentialsFolder))
+                    FileHelpers.DeleteFile(Path.Combine(UserCredentialsFolder, id + FileExtension));
                 if (entries.Remove(id))
                 {
                     if (readonlyBackup.TryGetValue(id, out var exists))
