@@ -31,7 +31,7 @@ public class UIntBinArray : BinArray
 
     public override ushort GetCountUShort(int binIdx)
     {
-        return (ushort)arr[binIdx];
+        return arr[binIdx] > ushort.MaxValue ? ushort.MaxValue : (ushort)arr[binIdx];
     }
 
     public override void AddToIdx(int idx)
@@ -77,7 +77,7 @@ public class ULongBinArray : BinArray
 
     public override ushort GetCountUShort(int binIdx)
     {
-        return (ushort)arr[binIdx];
+        return arr[binIdx] > ushort.MaxValue ? ushort.MaxValue : (ushort)arr[binIdx];
     }
 
     public override void AddToIdx(int idx)
