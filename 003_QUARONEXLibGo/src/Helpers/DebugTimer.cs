@@ -67,7 +67,7 @@ public sealed class DebugTimer : IDisposable
             string? dir = Path.GetDirectoryName(logFile);
             // GetDirectoryName returns an empty string for a bare file name, and CreateDirectory
             // throws on empty input.
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }
