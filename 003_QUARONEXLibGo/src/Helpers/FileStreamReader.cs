@@ -59,25 +59,27 @@ namespace QUARONEX.LibGo.Helpers
             // the disk and the providers.
             if (Uri.TryCreate(filePath, UriKind.Absolute, out var uri) && !uri.IsFile)
             {
-                var res = WebRequestHelper.CreateWebRequest(uri).GetResponse();
-                long cl;
-                try
+                using (var res = WebRequestHelper.CreateWebRequest(uri).GetResponse())
                 {
-                    // Reading the length can throw, and any failure is treated as unknown.
-                    cl = res.ContentLength; //usually -1 for dynamically generated data
-                }
-                catch { cl = -1; }
+                    long cl;
+                    try
+                    {
+                        // Reading the length can throw, and any failure is treated as unknown.
+                        cl = res.ContentLength; //usually -1 for dynamically generated data
+                    }
+                    catch { cl = -1; }
 
-                // A Content-Length of 0 also falls back to downloading the body.
-                if (cl > 0) return cl;
+                    // A Content-Length of 0 also falls back to downloading the body.
+                    if (cl > 0) return cl;
 
-                using (var stream = res.GetResponseStream())
-                using (var mem = new MemoryStream())
-                {
-                    // The whole body is buffered in memory just to measure it. The response from
-                    // this request is not reused by any reader.
-                    stream.CopyTo(mem);
-                    return mem.Length; //we can't know since we are downloading it our selves
+                    using (var stream = res.GetResponseStream())
+                    using (var mem = new MemoryStream())
+                    {
+                        // The whole body is buffered in memory just to measure it. The response from
+                        // this request is not reused by any reader.
+                        stream.CopyTo(mem);
+                        return mem.Length; //we can't know since we are downloading it our selves
+                    }
                 }
             }
 
