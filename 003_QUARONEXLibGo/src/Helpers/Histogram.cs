@@ -848,8 +848,8 @@ public class IntHistogram : CombinableHistogram<int>
 
 public class ULongHistogram : CombinableHistogram<ulong>
 {
-    private readonly uint firstBinStart;
-    private readonly uint lastBinStart;
+    private readonly ulong firstBinStart;
+    private readonly ulong lastBinStart;
 
 
     /// <summary>
@@ -862,8 +862,8 @@ public class ULongHistogram : CombinableHistogram<ulong>
 
     public ULongHistogram(CombinableHistogramSetup setup): base(setup)
     {
-        firstBinStart = (uint)(setup.idxOffset << setup.bitShift);
-        lastBinStart = (uint)((setup.idxOffset + binCount - 1) << setup.bitShift);
+        firstBinStart = (ulong)((long)setup.idxOffset << setup.bitShift);
+        lastBinStart = (ulong)(((long)setup.idxOffset + binCount - 1) << setup.bitShift);
     }
 
     public override int GetBinIdx(double val)
@@ -914,8 +914,8 @@ public class ULongHistogram : CombinableHistogram<ulong>
 
 public class LongHistogram : CombinableHistogram<long>
 {
-    private readonly int firstBinStart;
-    private readonly int lastBinStart;
+    private readonly long firstBinStart;
+    private readonly long lastBinStart;
 
 
     public LongHistogram(in MinMax minMax, BinArrayType type) : 
@@ -925,8 +925,8 @@ public class LongHistogram : CombinableHistogram<long>
 
     public LongHistogram(CombinableHistogramSetup setup): base(setup)
     {
-        firstBinStart = setup.idxOffset << setup.bitShift;
-        lastBinStart = (setup.idxOffset + binCount - 1) << setup.bitShift;
+        firstBinStart = (long)setup.idxOffset << setup.bitShift;
+        lastBinStart = ((long)setup.idxOffset + binCount - 1) << setup.bitShift;
     }
 
     public override int GetBinIdx(double val)
