@@ -166,14 +166,17 @@ namespace QUARONEX.LibGo.Helpers
                 {
                     // avoid InvalidCastException e.g. convert a float to an int
                     decimal tmpVal = decimal.Parse(valStr, NumberFormatInfo.InvariantInfo);
-                    // Rounds half to even and goes through int. For example, 2.5 gives 2 and 3.5
-                    // gives 4. Values outside int range overflow, so large Int64 and UInt64 inputs
-                    // cannot pass this way.
-                    return Convert.ChangeType((int)Math.Round(tmpVal), targetType);
+                    // Rounds half to even and converts straight to the target type. For example,
+                    // 2.5 gives 2 and 3.5 gives 4. Values outside the target range overflow.
+                    return Convert.ChangeType(Math.Round(tmpVal), targetType);
                 }
+
+                if (value is string rawStr && !double.TryParse(rawStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _))
+                    return Convert.ChangeType(valStr, targetType, CultureInfo.InvariantCulture);
             }
 
-            // Floating-point targets still receive the original value, not the cleaned string.
+            // Floating-point targets receive the original value unless it is a string that does
+            // not parse as is.
             return Convert.ChangeType(value, targetType, CultureInfo.InvariantCulture);
         }
 
