@@ -46,8 +46,8 @@ namespace QUARONEX.LibGo.Helpers
                     int nextClosingBracket = schema.IndexOf(']', nextOpenBracket + 1);
                     if (nextClosingBracket >= 0)
                     {
-                        // "[1,]" splits into two entries with an empty second one, and int.Parse
-                        // throws on an empty string, so an omitted end index fails here.
+                        // "[1,]" splits into two entries with an empty second one, which is read
+                        // as the last character of the name.
                         var bracketContent = schema.Substring(nextOpenBracket + 1, nextClosingBracket - nextOpenBracket - 1).Split(',');
                         int fromIndex, toIndex;
                         if (bracketContent.Length == 1)
@@ -59,7 +59,7 @@ namespace QUARONEX.LibGo.Helpers
                         else if (bracketContent.Length == 2)
                         {
                             fromIndex = int.Parse(bracketContent[0]);
-                            toIndex = int.Parse(bracketContent[1]);
+                            toIndex = string.IsNullOrWhiteSpace(bracketContent[1]) ? -1 : int.Parse(bracketContent[1]);
                         }
                         else
                         {
