@@ -377,14 +377,15 @@ namespace QUARONEX.LibGo.Helpers
 
                         foreach (var entry in storageSA.Resource.GetObjects(s => s.ObjectType == StoredObjectType.SingleBlob && s.Name.StartsWith(checkPrefix, StringComparison.InvariantCultureIgnoreCase)))
                         {
-                            // Only blobs directly inside the folder are examined. So subfolders
-                            // that contain only deeper blobs, for example "a/b/c/f" when listing
-                            // "a", are not reported here.
-                            if (entry.Name.LastIndexOf('/') <= maxIndex)
+                            // Only blobs below a subfolder are examined. The subfolder directly
+                            // inside the listed folder is taken from the name, for example "a/b"
+                            // from "a/b/c/f" when listing "a".
+                            int slashIndex = entry.Name.IndexOf('/', checkPrefix.Length);
+                            if (slashIndex >= 0)
                             {
-                                var fullEntryPath = PathEx.Combine(archivePath, entry.Name);
+                                var fullEntryPath = PathEx.Combine(archivePath, entry.Name.Substring(0, slashIndex));
 
-                                collectDirectoriesHelper.Collect(PathEx.GetParentPath(fullEntryPath), d => entriesList.Add(d));
+                                collectDirectoriesHelper.Collect(fullEntryPath, d => entriesList.Add(d));
                             }
                         }
                     }
@@ -412,10 +413,11 @@ namespace QUARONEX.LibGo.Helpers
 
                         foreach (var entry in zipFile.Cast<ZipEntry>().Where(e => (e.Name.StartsWith(checkPrefix, StringComparison.InvariantCultureIgnoreCase) || e.Name.StartsWith(checkPrefixInverted, StringComparison.InvariantCultureIgnoreCase)) && e.Name.Length > checkPrefix.Length))
                         {
-                            if (Math.Max(entry.Name.LastIndexOf('/'), entry.Name.LastIndexOf('\\')) <= maxIndex)
+                            int separatorIndex = entry.Name.IndexOfAny(new[] { '/', '\\' }, checkPrefix.Length);
+                            if (separatorIndex >= 0)
                             {
-                                var fullEntryPath = PathEx.Combine(archivePath, entry.Name);
-                                var name = entry.Name;
+                                var name = entry.Name.Substring(0, separatorIndex + 1);
+                                var fullEntryPath = PathEx.Combine(archivePath, name);
 
                                 if (PathEx.IsSeparatorChar(name[name.Length - 1]))
                                 {
