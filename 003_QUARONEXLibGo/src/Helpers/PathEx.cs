@@ -316,6 +316,11 @@ namespace QUARONEX.LibGo.Helpers
 
             foreach (var part in EnumerateAdditionalParts(path, rootLength))
             {
+                // A "." part refers to the current directory and is dropped.
+                if (part.end - part.start == 1 && span[part.start] == '.')
+                {
+                    continue;
+                }
                 // ".." removes the last normal part; a leading ".." in a relative path is kept, so
                 // "../a" stays "../a".
                 if (part.end - part.start == 2 && span[part.start] == '.' && span[part.start + 1] == '.')
