@@ -13,8 +13,8 @@ public sealed class PinnedArray<T> : PinnedData where T : unmanaged
         array = zero ? GC.AllocateArray<T>(length, true) : GC.AllocateUninitializedArray<T>(length, true);
         // Reading element 0 throws when length is 0.
         pointer = new IntPtr(Unsafe.AsPointer(ref array[0]));
-        // The product is computed in int, so huge element sizes times length can overflow.
-        SizeInBytes = length * sizeof(T);
+        // The product is computed in long, so arrays above 2 GB get their full size.
+        SizeInBytes = (long)length * sizeof(T);
     }
 
     protected override void Dispose(bool disposing)

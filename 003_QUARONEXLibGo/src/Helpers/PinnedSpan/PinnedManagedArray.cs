@@ -16,7 +16,7 @@ public class PinnedManagedArray<T> : PinnedData where T : unmanaged
         // The handle pins the caller's array so the raw pointer stays valid until Dispose.
         gcHandle = GCHandle.Alloc(array, GCHandleType.Pinned);
         pointer = gcHandle.AddrOfPinnedObject();
-        SizeInBytes = array.Length * sizeof(T);
+        SizeInBytes = (long)array.Length * sizeof(T);
     }
 
     protected override void Dispose(bool disposing)

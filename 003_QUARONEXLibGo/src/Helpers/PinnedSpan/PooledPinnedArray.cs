@@ -16,8 +16,8 @@ public sealed class PooledPinnedArray<T>:PinnedData where T:unmanaged
 
     public unsafe PooledPinnedArray(int length, bool zero)
     {
-        // Byte length in int; very large lengths of wide types overflow this product.
-        var byteLength = length * sizeof(T);
+        // Byte length in long, so very large lengths of wide types do not overflow.
+        var byteLength = (long)length * sizeof(T);
         SizeInBytes = byteLength;
         // Rent may return a longer array; only length elements are covered by SizeInBytes.
         array = ArrayPool<T>.Shared.Rent(length);
