@@ -450,10 +450,10 @@ public readonly partial struct PinnedSpan2D<T>: ISpan2D<T> where T : unmanaged
             ptr += span.Stride.X;
             // On passing the row end, moves to the next row start by Stride.Y instead of
             // continuing past padding.
-            if (ptr >= endOfRow)
+            while (ptr >= endOfRow)
             {
-                // Returns false once all Size.Y rows are done; an empty Size.Y ends after the
-                // first row is walked.
+                // Returns false once all Size.Y rows are done; an empty Size.Y yields no
+                // element.
                 if (++y >= span.Size.Y)
                 {
                     return false;
@@ -461,7 +461,7 @@ public readonly partial struct PinnedSpan2D<T>: ISpan2D<T> where T : unmanaged
                 ptr = span.Pointer + y * span.Stride.Y;
                 endOfRow = ptr + span.Size.X * span.Stride.X;
             }
-            return true;
+            return y < span.Size.Y;
         }
     }
 }
