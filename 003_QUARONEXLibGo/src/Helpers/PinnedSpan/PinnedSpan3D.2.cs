@@ -415,6 +415,8 @@ public readonly unsafe struct PinnedSpan3D<T> where T : unmanaged
         {
             // Advancing first matches the constructor starting one step back, so the first call
             // lands on Pointer.
+            if (span.Size.X <= 0 | span.Size.Y <= 0 | span.Size.Z <= 0)
+                return false;
             ptr += span.Stride.X;
             // Compares pointers, so the X stride must be positive for the row end to be reached.
             if (ptr >= endOfRow)
@@ -424,8 +426,8 @@ public readonly unsafe struct PinnedSpan3D<T> where T : unmanaged
                 {
                     y = 0;
                     z++;
-                    // Returning here ends iteration after the last row; with any size of zero,
-                    // fewer or no elements are visited in row order.
+                    // Returning here ends iteration after the last row; a span with any size of
+                    // zero has already ended at the check above.
                     if (z >= span.Size.Z)
                         return false;
                 }
