@@ -142,7 +142,7 @@ public readonly unsafe struct PinnedSpan<T> : IEnumerable<T> where T : unmanaged
     private void checkOffsetLength(int offset, int length)
     {
         var l = (long)Length - offset;
-        if (l < 0)
+        if (offset < 0 | l < 0)
             ThrowHelper.ThrowArgumentOutOfRangeException(nameof(offset));
         if (length > l)
             ThrowHelper.ThrowArgumentOutOfRangeException(nameof(length));

@@ -145,9 +145,9 @@ public readonly unsafe struct PinnedSpanL<T> where T : unmanaged
     /// </summary>
     private void checkOffsetLength(long offset, long length)
     {
-        // Negative offsets pass this check because they increase the available length.
+        // Negative offsets are rejected together with offsets beyond Length.
         var availableLength = Length - offset;
-        if (availableLength < 0)
+        if (offset < 0 | availableLength < 0)
             ThrowHelper.ThrowArgumentOutOfRangeException(nameof(offset));
         else if (length > availableLength)
             ThrowHelper.ThrowArgumentOutOfRangeException(nameof(length));
