@@ -53,8 +53,8 @@ namespace QUARONEX.LibGo.Helpers
 
             // declination
             var alpha = Math.Atan2(Math.Cos(e) * Math.Sin(lambda), Math.Cos(lambda));
-            // Declination from the right ascension alpha and the obliquity e, both in radians.
-            var delta = Math.Asin(Math.Sin(alpha) * Math.Sin(e));
+            // Declination from the ecliptic longitude lambda and the obliquity e, both in radians.
+            var delta = Math.Asin(Math.Sin(lambda) * Math.Sin(e));
 
             // hour angle
             var angleH = CorrectAngle(theta * Deg2Rad) - alpha;
