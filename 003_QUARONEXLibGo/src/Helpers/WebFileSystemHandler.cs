@@ -77,7 +77,10 @@ public class WebFileSystemHandler : IFileSystemHandler
             }
             if (response is FtpWebResponse ftpResponse)
             {
-                return ftpResponse.StatusCode == FtpStatusCode.CommandOK;
+                return ftpResponse.StatusCode == FtpStatusCode.CommandOK ||
+                    ftpResponse.StatusCode == FtpStatusCode.OpeningData ||
+                    ftpResponse.StatusCode == FtpStatusCode.DataAlreadyOpen ||
+                    ftpResponse.StatusCode == FtpStatusCode.ClosingData;
             }
         }
         // A response that is neither HTTP nor FTP counts as existing.
