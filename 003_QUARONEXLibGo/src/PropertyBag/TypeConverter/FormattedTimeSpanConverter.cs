@@ -33,6 +33,11 @@ public class FormattedTimeSpanConverter : TimeSpanConverter
         {
             output = output.TrimEnd('.');
         }
+        // The default format has no day field, so whole days are prefixed to keep the value round-trippable.
+        if (attr == null && time.Days != 0 && !displayFormat.Contains('d'))
+        {
+            output = time.Days.ToString(CultureInfo.InvariantCulture) + "." + output;
+        }
         return output;
     }
 
