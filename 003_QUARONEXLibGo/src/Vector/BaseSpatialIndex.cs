@@ -149,6 +149,7 @@ namespace QUARONEX.LibGo.Vector
 
         protected BaseSpatialIndex(BaseSpatialIndex otherIndex) : base(otherIndex)
         {
+            cells = new List<T>[this.CellCountX * this.CellCountY];
         }
     }
 }
