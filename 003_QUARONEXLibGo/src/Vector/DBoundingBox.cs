@@ -217,12 +217,12 @@ namespace QUARONEX.LibGo.Vector
 		}
 
 		/// <summary>
-		/// Create a new bounding box from two bounding boxes by maxing the minima and mining the maxima
+		/// Create a new bounding box from two bounding boxes by maxing the minima and mining the maxima in X and Y; Z spans both boxes
 		/// </summary>
 		public static DBoundingBox Intersect2D(in DBoundingBox box1, in DBoundingBox box2)
 		{
-			var newMin = DVector3.Max(box1.Min, box2.Min);
-			var newMax = DVector3.Min(box1.Max, box2.Max);
+			var newMin = new DVector3(Math.Max(box1.Min.X, box2.Min.X), Math.Max(box1.Min.Y, box2.Min.Y), Math.Min(box1.Min.Z, box2.Min.Z));
+			var newMax = new DVector3(Math.Min(box1.Max.X, box2.Max.X), Math.Min(box1.Max.Y, box2.Max.Y), Math.Max(box1.Max.Z, box2.Max.Z));
 			return new DBoundingBox(newMin, newMax);
 		}
 
