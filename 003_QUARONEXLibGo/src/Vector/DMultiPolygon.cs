@@ -578,11 +578,11 @@ namespace QUARONEX.LibGo.Vector {
 		/// Sume of all outer ring areas. If not ignored all inner ring areas are subtracted too.
 		/// </summary>
 		public double getArea (bool ignoreHoles) {
-			// This branch adds up ring lengths, not areas.
+			// This branch adds up exterior ring areas only.
 			if (ignoreHoles) {
 				double area = 0;
 				foreach(DSinglePolygon single in Polygons) {
-					area += single.ExRing.Length;
+					area += new DSinglePolygon (single.ExRing).Area;
 				}
 				return area;
 			} else {
