@@ -272,6 +272,9 @@ namespace QUARONEX.LibGo.Vector
 
 		public DBoundingBox TransformedAABB<TTransform>(TTransform transform) where TTransform : ICoordTransform3D
 		{
+			if (IsEmpty)
+				return DBoundingBox.Empty;
+
 			Span<DVector3> corners = stackalloc DVector3[8];
 			GetCorners(corners);
 			// The corners are transformed in place. The AABB of the transformed corners encloses
