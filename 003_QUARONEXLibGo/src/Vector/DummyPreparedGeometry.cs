@@ -231,7 +231,7 @@ public class DummyPreparedGeometry : IPreparedGeometry
 	public IPreparedGeometry Intersection(IPreparedGeometry _other, GeoOpCheckMode geoCheck = GeoOpCheckMode.DefaultValidateOutputOnly)
 	{
 		// The instance mode is OR-ed with the relevant base flags of the caller's mode, so checks
-		// set at construction always apply; Difference does not combine them this way.
+		// set at construction always apply; Difference combines them the same way.
 		geoCheck = geoOpCheck | GeometryOperator.GetRelevantBaseGeoOpCheckMode(geoCheck);
 		var intersection = GeometryOperator.ComputeIntersection(geometry, _other.Geometry, geoCheck);
 		// The result is wrapped with the instance mode, not the combined geoCheck, so later
@@ -247,9 +247,9 @@ public class DummyPreparedGeometry : IPreparedGeometry
 	/// <returns></returns>
 	public IPreparedGeometry Difference(IPreparedGeometry _other, GeoOpCheckMode geoCheck = GeoOpCheckMode.DefaultValidateOutputOnly)
 	{
-		// Only the relevant base flags of the caller's mode are used here; the instance mode is
-		// not OR-ed in.
-		geoCheck = GeometryOperator.GetRelevantBaseGeoOpCheckMode(geoCheck);
+		// The instance mode is OR-ed with the relevant base flags of the caller's mode, as in
+		// Intersection.
+		geoCheck = geoOpCheck | GeometryOperator.GetRelevantBaseGeoOpCheckMode(geoCheck);
 		var difference = GeometryOperator.ComputeDifference(geometry, _other.Geometry, geoCheck);
 		// As in Intersection, the result is wrapped with the instance mode, so the caller's flags
 		// do not carry over to later operations.
