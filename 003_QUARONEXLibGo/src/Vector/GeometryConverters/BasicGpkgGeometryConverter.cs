@@ -65,8 +65,8 @@ public class BasicGpkgGeometryConverter : IGpkgGeometryConverter, IGeometryConve
                 // The flags byte fixes the byte order for the header integers that follow.
                 readBuffer.IsLittleEndian = (flags & GeoPackageGeometryFlag.LittleEndian) ==
                                             GeoPackageGeometryFlag.LittleEndian;
-                // The header srs id is skipped; srid comes from the WKB body, if it carries one.
-                readBuffer.ReadInt32();
+                // The header srs id is reported as srid.
+                var headerSrid = readBuffer.ReadInt32();
                 int envInDimensions;
                 // XYZM is tested first since its bits include the others; the count is min/max
                 // pairs per axis.
@@ -88,8 +88,10 @@ public class BasicGpkgGeometryConverter : IGpkgGeometryConverter, IGeometryConve
                     for (var i = 0; i < envInDimensions; i++) envBuffer[i] = readBuffer.ReadDouble();
                 }
 
-                return BasicWkbGeometryConverter.FromReadBuffer(readBuffer, sourceSpatRef, targetSpatRef, geometryType,
-                    transform, out srid);
+                var geometry = BasicWkbGeometryConverter.FromReadBuffer(readBuffer, sourceSpatRef, targetSpatRef, geometryType,
+                    transform, out _);
+                srid = headerSrid;
+                return geometry;
             }
         }
     }
