@@ -153,7 +153,7 @@ public partial class BasicWkbGeometryConverter : IWkbGeometryConverter, IGeometr
             {
                 var numRings = readBuffer.ReadInt32();
                 // A polygon with no rings, or whose exterior ring cannot be built, yields null;
-                // later rings are then left unread.
+                // later rings are then read and discarded.
                 if (numRings > 0)
                 {
                     readPoints(readBuffer, hasZ, hasM, true, out var points, out var heights);
@@ -179,6 +179,9 @@ public partial class BasicWkbGeometryConverter : IWkbGeometryConverter, IGeometr
 
                         return new DSinglePolygon(exRing, inRings);
                     }
+
+                    for (int i = 1; i < numRings; i++)
+                        readPoints(readBuffer, hasZ, hasM, true, out points, out heights);
                 }
 
                 return null;
