@@ -72,7 +72,8 @@ namespace QUARONEX.LibGo.Vector
         private static GeoOpCheckMode getRelevantBaseGeoOpCheckMode(GeoOpCheckMode geoCheck)
         {
             //Base has only these three flags: Validate / OutputValidate / InputWasCleaned
-            return geoCheck & GeoOpCheckMode.OutputValidate;
+            return geoCheck & (GeoOpCheckMode.InputValidate | GeoOpCheckMode.OutputValidate |
+                               GeoOpCheckMode.InputWasCleaned);
         }
 
         public static GeoOpCheckModeBase GetRelevantBaseGeoOpCheckModeBase(GeoOpCheckMode geoCheck)
@@ -197,18 +198,20 @@ namespace QUARONEX.LibGo.Vector
         private static void validateInput(ref DGeometry first, ref DGeometry other, GeoOpCheckMode geoCheck,
             VertexCleaner vertexCleaner = null)
         {
-            if (geoCheck.HasFlag(GeoOpCheckMode.InputFilter))
+            if (geoCheck.HasFlag(GeoOpCheckMode.InputFilter) && (first != null || other != null))
             {
                 // Both geometries are cleaned with the precision and cleaner of the first
                 // geometry, so duplicate detection is consistent across the pair.
-                CoordinatePrecision prec = first.Precision;
+                CoordinatePrecision prec = (first ?? other).Precision;
 
                 if (vertexCleaner == null)
                     vertexCleaner = new VertexCleaner(prec.PointsDuplicateTol);
 
                 //No ModifyPoints allowed. No "InputMustBeValid" allowed (too many changes), Self-intersections checked later anew.
-                first = DGeometry.GetValid(first.CreateFiltered(vertexCleaner, null));
-                other = DGeometry.GetValid(other.CreateFiltered(vertexCleaner, null));
+                if (first != null)
+                    first = DGeometry.GetValid(first.CreateFiltered(vertexCleaner, null));
+                if (other != null)
+                    other = DGeometry.GetValid(other.CreateFiltered(vertexCleaner, null));
 
                 // Missing vertices are only added when both geometries survived filtering, because
                 // insertion works on the pair.
