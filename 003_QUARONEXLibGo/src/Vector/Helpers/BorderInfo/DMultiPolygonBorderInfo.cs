@@ -35,7 +35,7 @@ public class DMultiPolygonBorderInfo
 
         foreach (var exRingInfo in ExRingInfos)
         {
-            var ringBorderInfo = exRingInfo.getBorderInfo();
+            var ringBorderInfo = exRingInfo?.getBorderInfo();
             if (ringBorderInfo is null) continue;
 
             var borderPixelCount = ringBorderInfo.borderPixelCount;
