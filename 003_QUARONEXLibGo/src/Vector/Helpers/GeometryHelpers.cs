@@ -197,7 +197,7 @@ public static partial class GeometryHelpers
         }
         else
         {
-            altitude = Math.Atan(vec.Z / d) - (Math.PI / 2);
+            altitude = -Math.Atan(vec.Z / d);
             azimuth = MiscHelpers.AcosSafe(vec.Y / d);
             if (vec.X < 0.0)
                 azimuth = Math.PI * 2.0 - azimuth;
@@ -950,7 +950,7 @@ public static partial class GeometryHelpers
     #region Geometric calculations on curved spaces
     public static DVector3 GetOrthogonalToNormalizedVector(in DVector3 vector)
     {
-        var axis = vector.X < vector.Y ? DVector3.UnitX : DVector3.UnitY;
+        var axis = Math.Abs(vector.X) < Math.Abs(vector.Y) ? DVector3.UnitX : DVector3.UnitY;
         DVector3 cross = DVector3.Cross(vector, axis);
         return cross.Normalized();
     }
