@@ -611,9 +611,9 @@ namespace QUARONEX.LibGo.Vector.Helpers
             }
             else
             {
-                // Only boundary crossings are checked against the rectangle. A ring lying wholly
-                // inside the envelope, with no crossing, returns false from this branch.
-                return SplitInfo.HasIntersections(dRing, dEnvelope.GetPolygon().ExRing);
+                // The envelope is turned into a polygon so that a ring wholly inside the rectangle
+                // is found by the containment test as well as by edge crossings.
+                return IsRingIntersectingSinglePolygon(dRing, dEnvelope.GetPolygon());
             }
         }
 
@@ -1008,9 +1008,9 @@ namespace QUARONEX.LibGo.Vector.Helpers
             }
             else
             {
-                // Same rule as for rings: only crossings with the rectangle's edges count. A line
-                // wholly inside the envelope is not found by this call.
-                return SplitInfo.HasIntersections(dLine, dEnvelope.GetPolygon().ExRing);
+                // The envelope is turned into a polygon so that a line wholly inside the rectangle
+                // is found by the containment test as well as by edge crossings.
+                return IsLineIntersectingSinglePolygon(dLine, dEnvelope.GetPolygon());
             }
         }
 
