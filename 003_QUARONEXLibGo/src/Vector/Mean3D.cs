@@ -79,6 +79,7 @@ public readonly partial struct Mean3D
         var lastMeanIx = means.Count - 1;
         // The helper list is cleared even when no merge happens, so its old contents are always
         // discarded.
+        helperList ??= new List<Mean3D>();
         helperList.Clear();
         var canMerge = false;
         for (var i = 0; i <= lastMeanIx; i++)
