@@ -384,7 +384,7 @@ namespace QUARONEX.LibGo.Vector {
           if (group.CheckIntersectionsWithLaterGroups && i + 1 < groups.Count) {
             foreach (var item in items) {
               if (item.geometry != null) {
-                for (int n = i + 1; n < groups.Count; n++) {
+                for (int n = i + 1; n < groups.Count && item.geometry != null; n++) {
                   var resItemGeometriesGroup = groups[n];
 
                   var relevantItems = filterers[n].GetRelevant(item.geometry, in spatialIndexOptions, out int relItemCount);
@@ -519,7 +519,7 @@ namespace QUARONEX.LibGo.Vector {
           if (foundAddedMissingVertices) {
             // The cleaner was used during preparation. Resetting it makes the final pass start
             // without state from that step.
-            vertexCleaner!.Reset();
+            vertexCleaner?.Reset();
           } else {
             modSnapChecks = false;
             prioritySnapGroupCount = 0;
