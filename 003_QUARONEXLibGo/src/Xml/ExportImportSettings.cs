@@ -116,7 +116,9 @@ public class ExportImportSettings
                     }
                     else
                     {
-                        if (!string.IsNullOrEmpty(Folder) && path?.StartsWith(Folder, StringComparison.InvariantCultureIgnoreCase) == true)
+                        if (!string.IsNullOrEmpty(Folder) && path?.StartsWith(Folder, StringComparison.InvariantCultureIgnoreCase) == true &&
+                            path.Length > Folder.Length &&
+                            (path[Folder.Length] == Path.DirectorySeparatorChar || path[Folder.Length] == Path.AltDirectorySeparatorChar))
                         {
                             // The + 1 drops the separator after Folder, e.g. Folder "C:\p" and
                             // path "C:\p\a.txt" gives "a.txt".
