@@ -1381,9 +1381,12 @@ public static class XmlHelper
         var result = node.SelectNodes(str);
         // Matches are removed before recursing, so the recursion visits only the surviving
         // children. The count includes all matches at every depth.
-        foreach (XmlNode childToRetire in result ?? throw new NullReferenceException())
+        var matches = new List<XmlNode>();
+        foreach (XmlNode match in result ?? throw new NullReferenceException())
+            matches.Add(match);
+        foreach (var childToRetire in matches)
             node.RemoveChild(childToRetire);
-        var count = result.Count;
+        var count = matches.Count;
         // The recursion descends into every remaining child, including text nodes, whose
         // SelectNodes returns an empty list.
         foreach (XmlNode child in node.ChildNodes)
