@@ -25,7 +25,7 @@ namespace QUARONEX.LibGo.Zip
                 // Walks back one separator at a time. For "C:\a\b.zip\p\f.xml" it tries
                 // "C:\a\b.zip\p" first, then "C:\a\b.zip", and stops at the first existing file.
                 index = filePath.LastIndexOf(Path.DirectorySeparatorChar, index - 1);
-                if (index < 0)
+                if (index <= 0)
                     break;
                 string zipFilePath = filePath.Substring(0, index);
                 if (File.Exists(zipFilePath))
@@ -81,7 +81,7 @@ namespace QUARONEX.LibGo.Zip
             do
             {
                 index = filePath.LastIndexOf(Path.DirectorySeparatorChar, index - 1);
-                if (index < 0)
+                if (index <= 0)
                     break;
                 string zipFilePath = filePath.Substring(0, index);
                 if (File.Exists(zipFilePath))
