@@ -34,8 +34,8 @@ namespace QUARONEX.LibGo.Data.DirectXTex
                             ref uint tl = ref prevLevel[2 * x + stepX, 2 * y];
                             ref uint br = ref prevLevel[2 * x, 2 * y + stepY];
                             ref uint bl = ref prevLevel[2 * x + stepX, 2 * y + stepY];
-                            // The sum stays in uint arithmetic and the division by 4 truncates.
-                            level[x, y] = (tr + tl + br + bl) / 4;
+                            // The sum is taken in ulong arithmetic and the division by 4 truncates.
+                            level[x, y] = (uint) (((ulong) tr + tl + br + bl) / 4);
                         }
                     });
                 }
@@ -49,7 +49,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
                             ref uint tl = ref prevLevel[2 * x + stepX, 2 * y];
                             ref uint br = ref prevLevel[2 * x, 2 * y + stepY];
                             ref uint bl = ref prevLevel[2 * x + stepX, 2 * y + stepY];
-                            level[x, y] = (tr + tl + br + bl) / 4;
+                            level[x, y] = (uint) (((ulong) tr + tl + br + bl) / 4);
                         }
                     }
                 }
