@@ -165,7 +165,7 @@ namespace OSGeo.GDAL
             // Key and default are encoded with the ANSI encoding, not UTF-8, so characters outside
             // it may not round-trip. The result, however, is decoded as UTF-8.
             var utf8_key = QUARONEX.LibGo.Helpers.AdditionalEncodings.GetDefaultAnsiEncoding().GetBytes(pszKey);
-            var utf8_default = QUARONEX.LibGo.Helpers.AdditionalEncodings.GetDefaultAnsiEncoding().GetBytes(pszDefault);
+            var utf8_default = pszDefault == null ? null : QUARONEX.LibGo.Helpers.AdditionalEncodings.GetDefaultAnsiEncoding().GetBytes(pszDefault);
             var result = CplApi.CPLGetConfigOption(utf8_key, utf8_default);
             return Utf8Encoder.Utf8PointerToString(result, int.MaxValue);
         }
