@@ -437,10 +437,11 @@ namespace OSGeo.OGR
                     errorCount++;
                     processInfo.LogWarning(ex, logPrefix);
                     // A feature read before CheckLastError threw is still handed back, so a
-                    // warning raised by the native read does not drop the record; the error still
-                    // counts toward the limit.
+                    // warning raised by the native read does not drop the record; since a feature
+                    // was read, the run of errors is cleared.
                     if (next != null)
                     {
+                        errorCount = 0;
                         return next;
                     }
                 }
@@ -488,6 +489,7 @@ namespace OSGeo.OGR
             try
             {
                 OgrApi.OGR_L_ResetReading(Pointer);
+                errorCount = 0;
             }
             finally
             {
