@@ -100,6 +100,8 @@ namespace QUARONEX.LibGo.Data.GDAL.CoordinateSystems
         /// </returns>
         public static bool IsEqual(QUARONEX.LibGo.CoordinateSystems.ISpatRef a, QUARONEX.LibGo.CoordinateSystems.ISpatRef b)
         {
+            if (a == b) { return true; }
+            if (a == null || b == null) { return false; }
             var gA = GetGDALSpatRef(a);
             var gB = GetGDALSpatRef(b);
             // Both instances are locked in a fixed order so neither OSR object changes during the
@@ -667,9 +669,8 @@ namespace QUARONEX.LibGo.Data.GDAL.CoordinateSystems
         {
             lock (lockObject)
             {
-                // Shares the same OSR object rather than cloning it; the new instance only differs
-                // in precision.
-                return new GDALSpatRef(OsrSpatialReference, _isGeographic, precision, _epsg);
+                // Works on a clone of the OSR object; the new instance only differs in precision.
+                return new GDALSpatRef(OsrSpatialReference.Clone(), _isGeographic, precision, _epsg);
             }
         }
 
