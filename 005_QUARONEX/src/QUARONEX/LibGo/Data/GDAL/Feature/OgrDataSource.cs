@@ -73,9 +73,8 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
                         {
                             pi.ThrowIfCancellationRequested();
 
-                            // The retry always asks for shared read access, even when editable was
-                            // requested, so a caller that waited ends up with a read lock.
-                            lockFileStream = File.Open(lockFilePath, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read);
+                            // The retry asks for the same access and sharing as the first attempt.
+                            lockFileStream = File.Open(lockFilePath, FileMode.OpenOrCreate, lockAccess, lockShare);
 
                             break;
                         }
@@ -302,7 +301,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
 								//try to open in update mode, otherwise create new file
 								try
 								{
-									if (File.Exists(connection))
+									if (ogrDataSource == null && File.Exists(connection))
 									{
 										ds = Gdal.GdalOpenVector(connection, GDALAccess.GA_Update, options, null);
 									}
@@ -347,28 +346,28 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
 						else if (ext == ".GML")
 						{
 							Driver driver = Gdal.GdalGetDriverByName("GML");
-							ds = driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray());
+							ds = ogrDataSource == null ? driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray()) : null;
 							needsFlushCache = false;
 							creating = true;
 						}
 						else if (ext == ".KML")
 						{
 							Driver driver = Gdal.GdalGetDriverByName("KML");
-							ds = driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray());
+							ds = ogrDataSource == null ? driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray()) : null;
 							needsFlushCache = false;
 							creating = true;
 						}
 						else if (ext == ".GEOJSON")
 						{
 							Driver driver = Gdal.GdalGetDriverByName("GeoJSON");
-							ds = driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray());
+							ds = ogrDataSource == null ? driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray()) : null;
 							needsFlushCache = false;
 							creating = true;
 						}
 						else if (ext == ".CSV")
 						{
 							Driver driver = Gdal.GdalGetDriverByName("CSV");
-							ds = driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray());
+							ds = ogrDataSource == null ? driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray()) : null;
 						}
 						else if (ext == ".GPKG")
 						{
@@ -377,7 +376,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
 								//try to open in update mode, otherwise create new geopackage
 								try
 								{
-									if (File.Exists(connection))
+									if (ogrDataSource == null && File.Exists(connection))
 									{
 										ds = Gdal.GdalOpenVector(connection, GDALAccess.GA_Update, options, null);
 									}
@@ -419,7 +418,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
 						else if (ext == ".XLSX")
 						{
 							Driver driver = Gdal.GdalGetDriverByName("XLSX");
-							ds = driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray());
+							ds = ogrDataSource == null ? driver.Create(connection, 0, 0, 0, GDALDataType.GDT_Unknown, creationOptions.DataSourceOptions?.ToStringArray()) : null;
 							needsFlushCache = false;
 							creating = true;
 						}
