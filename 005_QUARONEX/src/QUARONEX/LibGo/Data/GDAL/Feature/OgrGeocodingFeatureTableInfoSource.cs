@@ -45,6 +45,8 @@ namespace QUARONEX.LibGo.Data.GDAL.Feature
             try
             {
                 var dl = dss.Geocode(name, query);
+                if (dl == null)
+                    return null;
                 try
                 {
                     return dl.GetFeatureTableInfo();
