@@ -321,7 +321,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Helpers
 					if ((ent->mode & S_IFDIR) == 0)
 					{
 						var name = UnsafeUtf8Encoder.Utf8PointerToString(ent->pszName);
-						ret.Add(Path.Combine(path, name));
+						ret.Add(PathEx.Combine(path, name));
 					}
 				}
 
