@@ -657,6 +657,7 @@ public sealed class GDALRawPixelsReaderWriter<TPixelType> : RasterReaderWriter<T
                if (hasHist && invalidHist[bandIdx])
                {
                   hasHist = false;
+                  gotInvalidHisto = true;
                }
 
                // The non-short-circuit & evaluates both operands. For bool values the result is
