@@ -54,11 +54,11 @@ public class GDALWkbGeometryConverter : IWkbGeometryConverter
 
 		fixed (byte* pData = &obj.GetPinnableReference())
 		{
-			// Byte 0 is the byte-order marker. Any value other than 0 is treated as little-endian.
+			// Byte 0 is the byte-order marker: 0 means big-endian and 1 means little-endian.
 			var isLittleEndian = *pData != 0;
 
 			// If we received TWKB
-			if ((pData[isLittleEndian ? 4 : 1] & 64) != 0)
+			if (*pData > 1)
 			{
 				srid = 0;
 				return null;
