@@ -439,7 +439,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
                 // The result takes this instance's SpatRef. The new instance owns the GEOS result
                 // and builds its DGeometry only on first access.
                 GeosGeometry _resultGeos = GeosGeometry.Intersection(_otherImpl.GeosGeometry);
-                validateOutput(_resultGeos, geoCheck, out GeoOpCheckModeBase geoOpCheckModeBase);
+                _resultGeos = validateOutput(_resultGeos, geoCheck, out GeoOpCheckModeBase geoOpCheckModeBase);
                 return new GeosPreparedGeometryImpl(_resultGeos, geoOpCheckModeBase, SpatRef);
             }
         }
@@ -451,7 +451,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector
             {
                 // Same ownership as Intersection: the returned instance disposes the GEOS result.
                 GeosGeometry _resultGeos = GeosGeometry.Difference(_otherImpl.GeosGeometry);
-                validateOutput(_resultGeos, geoCheck, out GeoOpCheckModeBase geoOpCheckModeBase);
+                _resultGeos = validateOutput(_resultGeos, geoCheck, out GeoOpCheckModeBase geoOpCheckModeBase);
                 return new GeosPreparedGeometryImpl(_resultGeos, geoOpCheckModeBase, SpatRef);
             }
         }
