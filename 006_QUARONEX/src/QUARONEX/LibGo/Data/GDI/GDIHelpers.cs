@@ -61,21 +61,21 @@ public static class RasterBitmapHelpers {
                     var stats = raster[blue].TryGetStats(processInfo);
                     // Maps min..max onto 0..255. For example, min 100 and max 1100 give a scale of
                     // 0.255, so the value 600 becomes 127.5 before cropping. If max equals min,
-                    // the division gives infinity or NaN.
-                    scaling[0] = 255.0 / (stats.max - stats.min);
-                    offset[0] = stats.min;
+                    // the band is not stretched and its values pass through cropped.
+                    scaling[0] = stats.max > stats.min ? 255.0 / (stats.max - stats.min) : 1.0;
+                    offset[0] = stats.max > stats.min ? stats.min : 0.0;
 
                     stats = raster[green].TryGetStats(processInfo);
-                    scaling[1] = 255.0 / (stats.max - stats.min);
-                    offset[1] = stats.min;
+                    scaling[1] = stats.max > stats.min ? 255.0 / (stats.max - stats.min) : 1.0;
+                    offset[1] = stats.max > stats.min ? stats.min : 0.0;
 
                     stats = raster[red].TryGetStats(processInfo);
-                    scaling[2] = 255.0 / (stats.max - stats.min);
-                    offset[2] = stats.min;
+                    scaling[2] = stats.max > stats.min ? 255.0 / (stats.max - stats.min) : 1.0;
+                    offset[2] = stats.max > stats.min ? stats.min : 0.0;
                     if (alpha >= 0) {
                         stats = raster[alpha].TryGetStats(processInfo);
-                        scaling[3] = 255.0 / (stats.max - stats.min);
-                        offset[3] = stats.min;
+                        scaling[3] = stats.max > stats.min ? 255.0 / (stats.max - stats.min) : 1.0;
+                        offset[3] = stats.max > stats.min ? stats.min : 0.0;
                     }
 
                     if (width == raster.Width && height == raster.Height) {
