@@ -177,7 +177,7 @@ namespace QUARONEX.LibGo.Data.Json.Feature
 					jToken = jToken[name];
 			}
             // Scalars are unwrapped; objects and arrays are returned as tokens.
-            return (jToken as JValue)?.Value ?? jToken;
+            return jToken is JValue jValue ? jValue.Value : jToken;
         }
 	}
 }
