@@ -93,7 +93,7 @@ namespace QUARONEX.LibGo.Data.Json.Feature
             
             //Connection is <url>|<authentication>|<post body>, the url may hold <username>:<password>@
             var urlParts = parts[0].Split('@');
-            if(urlParts.Length == 2)
+            if(urlParts.Length == 2 && IsUserInfo(urlParts[0]))
             {
                 var userParts = urlParts[0].Split(':');
                 if (userParts.Length > 1)
@@ -152,6 +152,13 @@ namespace QUARONEX.LibGo.Data.Json.Feature
             {
                 openOptions.Add("Limit", limit.ToString());
             }
+        }
+
+        private static bool IsUserInfo(string text)
+        {
+            int idx = text.IndexOf("//", StringComparison.Ordinal);
+            string rest = idx >= 0 ? text.Substring(idx + 2) : text;
+            return rest.IndexOfAny(new[] { '/', '?', '#' }) < 0;
         }
 
         /// <summary>
