@@ -177,7 +177,7 @@ namespace QUARONEX.LibGo.Data.Json.Geometry
             }
             // The collection takes its Z awareness from its first member only. Example: a 3D point
             // followed by a 2D line gives a Z-aware collection.
-            bool zAware = geoObjs[0].IsZAware;
+            bool zAware = geoObjs[0]?.IsZAware ?? false;
             return new DGeometryCollection(geoObjs.MoveToImmutable(), sourceSpatRef, zAware);
           }
         default:

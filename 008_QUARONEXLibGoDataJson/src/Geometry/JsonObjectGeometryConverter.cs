@@ -175,7 +175,10 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
                         // fit becomes a null entry.
                         builder[i] = FromSource(geos[i], sourceSpatRef, targetSpatRef, nullableGeometryType, transform)!;
                     }
-                    return DGeometryCollection.Create(builder.MoveToImmutable());
+                    // Members carry targetSpatRef; the first member, which may be null, gives the Z
+                    // awareness.
+                    var members = builder.MoveToImmutable();
+                    return DGeometryCollection.Create(members, targetSpatRef, members.FirstOrDefault()?.IsZAware ?? false);
                 }
                 coords = jsonObject["coordinates"] as JArray;
                 // Without a "coordinates" member, the first array found in property order is used,
