@@ -170,10 +170,9 @@ namespace QUARONEX.LibGo.Data.Json.Geometry {
                     var geos = (JArray)jsonObject["geometries"]!;
                     ImmutableArrayFixedSizeBuilder<DGeometry> builder = new(geos.Count);
                     for(int i = 0; i < builder.Length; i++) {
-                        // Members are built with the caller's nullableGeometryType. When a type is
-                        // forced, every member is parsed as that type, and a member that does not
-                        // fit becomes a null entry.
-                        builder[i] = FromSource(geos[i], sourceSpatRef, targetSpatRef, nullableGeometryType, transform)!;
+                        // Members are built without a forced type, so each member is parsed by its
+                        // own "type" member, and a member that cannot be read becomes a null entry.
+                        builder[i] = FromSource(geos[i], sourceSpatRef, targetSpatRef, null, transform)!;
                     }
                     // Members carry targetSpatRef; the first member, which may be null, gives the Z
                     // awareness.
