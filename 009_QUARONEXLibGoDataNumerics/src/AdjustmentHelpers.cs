@@ -267,14 +267,14 @@ namespace QUARONEX.LibGo.Data.Numerics
         }
 
         /// <summary>
-        /// Returns true when no element of AᵀPv reaches 0.01. Mx supplies only the row count.
+        /// Returns true when no element of AᵀPv reaches 0.01 in magnitude. Mx supplies only the row count.
         /// </summary>
         public static bool kontrolleAtPv(Matrix<double> AtPv, Matrix<double> Mx)
         {
             int num = 0;
             for (int i = 0; i < Mx.RowCount; i++)
             {
-                if (AtPv.At(i, 0) >= 0.01)
+                if (Math.Abs(AtPv.At(i, 0)) >= 0.01)
                 {
                     num++;
                 }
