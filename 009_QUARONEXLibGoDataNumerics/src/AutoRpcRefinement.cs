@@ -72,7 +72,7 @@ namespace QUARONEX.LibGo.Data.Numerics
             this.thresholdGrossError = rpcConfig.ThresholdMaxNV;
 
             this.removeGrossErrorAutomatically = removeGrossErrorAutoIn;
-            this.log = log;
+            this.log = log = log ?? TextWriter.Null;
             log.WriteLine("**********************************************************************");
             log.WriteLine("Computation");
 
@@ -125,10 +125,10 @@ namespace QUARONEX.LibGo.Data.Numerics
                 bool m0apost_or_ce90_toobigIn = m0apost_or_ce90_tooBig(this.rpcConfig.ThresholdMaxM0aposteriori, this.rpcConfig.ThresholdMaxCE90nadir);
                 int NumberOfIterations = 0;
                 // Operator precedence makes this (enough active points && iteration budget &&
-                // maxNV above threshold) || (m0/CE90 too big && maxNV_2 > 2.5). The second branch
-                // ignores both the point-count guard and the iteration budget, so it can keep
-                // looping on its own for as long as the m0/CE90 check holds.
-                while ((this.tpList.Where(p => p.TYPE != "TPOUT").Count() >= 3) && (NumberOfIterations < 2 * this.tpList.Count) && (this.maxNV > this.thresholdGrossError) || (m0apost_or_ce90_toobigIn && this.maxNV_2 > 2.5))
+                // maxNV above threshold) || (iteration budget && m0/CE90 too big && maxNV_2 > 2.5).
+                // The second branch ignores the point-count guard, but it also stops once the
+                // iteration budget runs out.
+                while ((this.tpList.Where(p => p.TYPE != "TPOUT").Count() >= 3) && (NumberOfIterations < 2 * this.tpList.Count) && (this.maxNV > this.thresholdGrossError) || (NumberOfIterations < 2 * this.tpList.Count && m0apost_or_ce90_toobigIn && this.maxNV_2 > 2.5))
                 {
                     this.blockAdjustment(this.n, this.u, this.log, this.thresholdGrossError, this.maxIteration, this.stopIteration);
                     m0apost_or_ce90_toobigIn = this.m0apost_or_ce90_tooBig(this.rpcConfig.ThresholdMaxM0aposteriori, this.rpcConfig.ThresholdMaxCE90nadir);
