@@ -80,8 +80,7 @@ namespace QUARONEX.LibGo.Data.Numerics
             T[2, 3] = center[2];
 
             // After this translation, the 3×3 block keeps the quadratic form. The constant term
-            // M1[3,3] is not used afterwards, so the axis lengths assume the right-hand side stays
-            // 1.
+            // M1[3,3] sets the scale of the axis lengths.
             Matrix<double> M1 = T.Transpose() * M * T;
 
 
@@ -112,9 +111,9 @@ namespace QUARONEX.LibGo.Data.Numerics
             }
 
             // Semi-axes lengths
-            Vector<double> axis1 = sortedEigenVectors.Column(0) / Math.Sqrt(Math.Abs(sortedEigenValues[0]));
-            Vector<double> axis2 = sortedEigenVectors.Column(1) / Math.Sqrt(Math.Abs(sortedEigenValues[1]));
-            Vector<double> axis3 = sortedEigenVectors.Column(2) / Math.Sqrt(Math.Abs(sortedEigenValues[2]));
+            Vector<double> axis1 = sortedEigenVectors.Column(0) * Math.Sqrt(Math.Abs(M1[3, 3] / sortedEigenValues[0]));
+            Vector<double> axis2 = sortedEigenVectors.Column(1) * Math.Sqrt(Math.Abs(M1[3, 3] / sortedEigenValues[1]));
+            Vector<double> axis3 = sortedEigenVectors.Column(2) * Math.Sqrt(Math.Abs(M1[3, 3] / sortedEigenValues[2]));
 
             return new EllipsoidParameters
             {
@@ -136,10 +135,10 @@ namespace QUARONEX.LibGo.Data.Numerics
         public static Vector<double> IntersectRayEllipsoidClosest(EllipsoidParameters ellipsoid, Vector<double> rayOrigin, Vector<double> rayDirection)
         {
             // The ray is moved into the ellipsoid frame by translating and then multiplying by
-            // RotationMatrix. Here the eigenvector matrix is applied untransposed.
+            // the transpose of RotationMatrix.
             Vector<double> relativeOrigin = rayOrigin - ellipsoid.Center;
-            Vector<double> rotatedRayOrigin = ellipsoid.RotationMatrix * relativeOrigin;
-            Vector<double> rotatedRayDirection = ellipsoid.RotationMatrix * rayDirection;
+            Vector<double> rotatedRayOrigin = ellipsoid.RotationMatrix.Transpose() * relativeOrigin;
+            Vector<double> rotatedRayDirection = ellipsoid.RotationMatrix.Transpose() * rayDirection;
 
             // Each squared axis length is the semi-axis vector's dot product with itself. The
             // coefficients A, B and C solve |o + t·d|² = 1 in scaled coordinates.
@@ -165,13 +164,12 @@ namespace QUARONEX.LibGo.Data.Numerics
             double t1 = (-B + Math.Sqrt(discriminant)) / (2 * A);
             double t2 = (-B - Math.Sqrt(discriminant)) / (2 * A);
 
-            // The (float) casts round t to single precision. For Earth-sized distances this shifts
-            // the point by metres.
-            Vector<double> intersection1 = rotatedRayOrigin + (float)t1 * rotatedRayDirection;
-            Vector<double> intersection2 = rotatedRayOrigin + (float)t2 * rotatedRayDirection;
+            // t is used at full double precision, which matters for Earth-sized distances.
+            Vector<double> intersection1 = rotatedRayOrigin + t1 * rotatedRayDirection;
+            Vector<double> intersection2 = rotatedRayOrigin + t2 * rotatedRayDirection;
 
-            var closestIntersection1 = ellipsoid.RotationMatrix.Transpose() * intersection1;
-            var closestIntersection2 = ellipsoid.RotationMatrix.Transpose() * intersection2;
+            var closestIntersection1 = ellipsoid.RotationMatrix * intersection1;
+            var closestIntersection2 = ellipsoid.RotationMatrix * intersection2;
 
             // Only t ≥ 0 lies on the ray. When both roots are in front, the smaller one is the
             // nearer hit. An origin inside the ellipsoid gives exactly one non-negative root.
@@ -199,8 +197,8 @@ namespace QUARONEX.LibGo.Data.Numerics
         public static double[] IntersectRayEllipsoid(EllipsoidParameters ellipsoid, Vector<double> rayOrigin, Vector<double> rayDirection)
         {
             Vector<double> relativeOrigin = rayOrigin - ellipsoid.Center;
-            Vector<double> rotatedRayOrigin = ellipsoid.RotationMatrix * relativeOrigin;
-            Vector<double> rotatedRayDirection = ellipsoid.RotationMatrix * rayDirection;
+            Vector<double> rotatedRayOrigin = ellipsoid.RotationMatrix.Transpose() * relativeOrigin;
+            Vector<double> rotatedRayDirection = ellipsoid.RotationMatrix.Transpose() * rayDirection;
 
             double A = (rotatedRayDirection[0] * rotatedRayDirection[0]) / ellipsoid.SemiAxis1.DotProduct(ellipsoid.SemiAxis1)
                        + (rotatedRayDirection[1] * rotatedRayDirection[1]) / ellipsoid.SemiAxis2.DotProduct(ellipsoid.SemiAxis2)
@@ -256,9 +254,9 @@ namespace QUARONEX.LibGo.Data.Numerics
                 Vector<double> point = Vector<double>.Build.Dense(new[] { xStd, yStd, zStd });
 
 
-                // Applies the transpose, the opposite of the ray code, to bring the surface point
-                // back from the ellipsoid frame.
-                var correct = ellipsoid.RotationMatrix.Transpose() * point + ellipsoid.Center;
+                // The semi-axis vectors are already in the world frame, so only the centre is
+                // added.
+                var correct = point + ellipsoid.Center;
 
                 var height = Wgs84EcefTransformation.FromEcef(new DVector3(correct.ToArray())).Z;
 
