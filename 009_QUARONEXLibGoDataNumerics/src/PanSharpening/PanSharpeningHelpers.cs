@@ -722,7 +722,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                         BandStats panStats = null;
                         // Pan statistics are needed for equalization and for the ExtraSharp
                         // threshold, which is measured in pan standard deviations.
-                        if (fusionHelper_glp.Equalize || (fusionHelper_glp.ExtraSharp > 0f && fusionHelper_glp.ExtraSharpThresh > 0f))
+                        if (fusionHelper_glp.Equalize || fusionHelper_glp.ExtraSharp > 0f)
                         {
                             panStats = panRaster[0].ComputeStats(processInfo, false);
                         }
