@@ -60,8 +60,8 @@ public class LinearRegressionRadiometricCalibration : IRadiometricCalibrations
     /// </summary>
     public void ProcessSamples(ProcessInfo processInfo, double sampleFactor)
     {
-        // With no samples the identity map set in the constructor stays in place.
-        if (SampleCount == 0)
+        // With fewer than two samples the identity map set in the constructor stays in place.
+        if (SampleCount < 2)
             return;
 
         for (int band = 0; band < BandCount; band++)
@@ -80,6 +80,8 @@ public class LinearRegressionRadiometricCalibration : IRadiometricCalibrations
             // Ceiling keeps at least one sample whenever sampleFactor is above zero; for 7 samples
             // and 0.5 it keeps 4.
             int newSampleCount = (int)Math.Ceiling(diffs.Length * sampleFactor);
+            if (newSampleCount < 2)
+                continue;
             double[] newPixelVal = new double[newSampleCount];
             double[] newReferencePixelVal = new double[newSampleCount];
             for (int j = 0; j < newSampleCount; j++)

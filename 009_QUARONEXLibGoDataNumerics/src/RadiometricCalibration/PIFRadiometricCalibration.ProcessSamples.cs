@@ -7,12 +7,12 @@ public partial class PIFRadiometricCalibration
 {
     /// <summary>
     /// Fits, per band, the reference values against this image's values over the samples the
-    /// across-band correlation kept (the pseudo-invariant features). With no samples the identity
-    /// map set in the constructor stays. sampleFactor is not used: the samples are already chosen.
+    /// across-band correlation kept (the pseudo-invariant features). With fewer than two samples the
+    /// identity map set in the constructor stays. sampleFactor is not used: the samples are already chosen.
     /// </summary>
     public void ProcessSamples(ProcessInfo processInfo, double sampleFactor)
     {
-        if (SampleCount == 0)
+        if (SampleCount < 2)
             return;
 
         for (int band = 0; band < BandCount; band++)
