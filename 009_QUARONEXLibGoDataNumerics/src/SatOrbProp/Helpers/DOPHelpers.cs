@@ -118,7 +118,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SatOrbProp.Helpers
                         visSatellites.Add(satPos);
                 }
 
-                if (visSatellites.Count > 4)
+                if (visSatellites.Count >= 4)
                 {
                     // The loop bounds keep j < k < l < m, so each combination is tried once. For
                     // example, 6 visible satellites give 15 subsets.
