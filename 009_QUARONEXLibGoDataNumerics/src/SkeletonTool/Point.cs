@@ -272,7 +272,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
                     {
                         p = line[i].point[1];
                     }
-                    if (p.coord.Z < limit && p.minimumChecked == false)
+                    if (p != null && p.coord.Z < limit && p.minimumChecked == false)
                     {
                         return p;
                     }
