@@ -113,6 +113,11 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 			{
 				SkeletonGenerator generator = new SkeletonGenerator(processInfoIn, splittedPoly.poly, in sktParams);
 				Skeleton skeleton = generator.GenerateSkeleton();
+				if (skeleton == null)
+				{
+					list.Add(null);
+					return;
+				}
 				skeleton.spittedInputPolygon = splittedPoly.poly;
 				skeleton.extentUnbuffered = splittedPoly.extent;
 				list.Add(skeleton);
