@@ -34,7 +34,7 @@ namespace QUARONEX.LibGo.Data.PDFsharp
 
             PdfDocument doc = PdfReader.Open(inputPdfFilePath, null);
 
-            ReplaceStreamBytes(doc, @"/U3D", fileBytes, false);
+            ReplaceStreamBytes(doc, @"/U3D", fileBytes, zipStream);
 
             if (!string.IsNullOrWhiteSpace(title) || !string.IsNullOrWhiteSpace(text))
             {
