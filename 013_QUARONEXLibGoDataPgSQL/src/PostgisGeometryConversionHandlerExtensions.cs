@@ -154,7 +154,11 @@ namespace QUARONEX.LibGo.Data.PgSQL
             // The async flag must be respected so that a synchronous reader never blocks on an
             // awaited network read.
             if (async)
-                await buf.ReadAsync(new Memory<byte>(bytes, 0, len));
+            {
+                int offset = 0;
+                while (offset < len)
+                    offset += await buf.ReadAsync(new Memory<byte>(bytes, offset, len - offset));
+            }
             else
                 buf.ReadBytes(bytes, 0, len);
             // The extended WKB carries its own SRID, so no spatial reference, transformation or
