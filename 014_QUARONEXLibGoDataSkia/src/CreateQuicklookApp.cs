@@ -123,7 +123,7 @@ public class CreateQuicklookApp : RasterCreationApp<AppResult> {
         else if (Mode == SizeMode.PixelCount) {
             // Scales both sides by sqrt(PixelCount / input pixels), keeping the aspect ratio.
             // Example: 4000x2000 and 1000000 gives 4000*sqrt(0.125), truncated to 1414.
-            usedWidth = (int)(raster.Width * Math.Sqrt((double)PixelCount / (raster.Width * raster.Height)));
+            usedWidth = (int)(raster.Width * Math.Sqrt((double)PixelCount / ((double)raster.Width * raster.Height)));
         }
         else if (Mode == SizeMode.CellsizeFactor) {
             // A factor of 20 on a 4000 wide raster gives width 200; a factor below 1 enlarges.
@@ -177,21 +177,21 @@ public class CreateQuicklookApp : RasterCreationApp<AppResult> {
         int quality;
         string outputFileNameGDal;
         if (".jpg".Equals(Path.GetExtension(OutputRasterPath), StringComparison.OrdinalIgnoreCase)) {
-            // Image formats hold at most three colour bands, and the mapping is rebuilt as 0..n-1,
-            // so only the count of UsedBands is kept here, not its indices.
-            usedBands = RasterHelpers.GetDefaultMapping(Math.Min(usedBands.Length, 3));
+            // Image formats hold at most three colour bands, so only the first three entries of the
+            // mapping are kept, in their given order.
+            usedBands = usedBands.Take(3).ToArray();
             format = SkiaSharp.SKEncodedImageFormat.Jpeg;
             quality = 85;
             outputFileNameGDal = null;
         }
         else if (".png".Equals(Path.GetExtension(OutputRasterPath), StringComparison.OrdinalIgnoreCase)) {
-            usedBands = RasterHelpers.GetDefaultMapping(Math.Min(usedBands.Length, 3));
+            usedBands = usedBands.Take(3).ToArray();
             format = SkiaSharp.SKEncodedImageFormat.Png;
             quality = 100;
             outputFileNameGDal = null;
         }
         else if (".webp".Equals(Path.GetExtension(OutputRasterPath), StringComparison.OrdinalIgnoreCase)) {
-            usedBands = RasterHelpers.GetDefaultMapping(Math.Min(usedBands.Length, 3));
+            usedBands = usedBands.Take(3).ToArray();
             format = SkiaSharp.SKEncodedImageFormat.Webp;
             quality = 85;
             outputFileNameGDal = null;
@@ -242,9 +242,8 @@ public class CreateQuicklookApp : RasterCreationApp<AppResult> {
             }
         }
 
-        // Only restores when the raster had a NoData value before; a raster that had none keeps
-        // the override.
-        if (oldNoData.HasValue && raster.NullableNoDataValue != oldNoData) {
+        // Restores the previous NoData value, including none, whenever the override changed it.
+        if (raster.NullableNoDataValue != oldNoData) {
             raster.SetNoDataVal(oldNoData);
         }
         return new AppResult { LayersToBeLoaded = [OutputRasterPath] };
