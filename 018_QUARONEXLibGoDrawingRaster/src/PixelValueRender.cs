@@ -94,9 +94,15 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
             else
             {
                weightedMin[i] = stats.min;
-               // A band with max equal to min makes this multiplier infinite; only the custom
-               // branch guards against that.
                weightedMul[i] = 1.0 / (stats.max - stats.min);
+
+               // A band with max equal to min would make this multiplier infinite, so it falls
+               // back to the unstretched 1/255 scaling.
+               if (stats.max == stats.min)
+               {
+                  weightedMin[i] = 0;
+                  weightedMul[i] = 1.0 / 255.0;
+               }
             }
          }
       }
@@ -135,6 +141,12 @@ public sealed class PixelValueRender<TPixelType, TBandData> :
 
                weightedMin[i] = stats.min;
                weightedMul[i] = 1.0 / (stats.max - stats.min);
+
+               if (stats.max == stats.min)
+               {
+                  weightedMin[i] = 0;
+                  weightedMul[i] = 1.0 / 255.0;
+               }
             }
          }
       }
