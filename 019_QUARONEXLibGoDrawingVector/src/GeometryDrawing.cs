@@ -559,7 +559,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
                     isComplex = true;
                     if (patternLength == 0 || poly.ExRing
                             .EnumerateClippedPaths(clipExtent, patternLength)
-                            .Count() > 1)
+                            .Count() > 0)
                     {
                         yield return poly;
                     }
