@@ -60,7 +60,8 @@ namespace QUARONEX.LibGo.Drawing.Vector
 
                 // For example, on segment (0,0)-(3,4) with length 5, s=2.5 gives fac 0.5 and
                 // position (1.5,2).
-                var fac = (s - currentSegStartS) / (currentSegEndS - currentSegStartS);
+                var segLen = currentSegEndS - currentSegStartS;
+                var fac = segLen > 0 ? (s - currentSegStartS) / segLen : 0;
                 var ifac = 1 - fac;
                 pos = new PointF(
                     ifac * currentSegStart.X + fac * currentSegEnd.X,
@@ -77,7 +78,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 var tmp = new PointF { X = end.X - start.X, Y = end.Y - start.Y };
                 len = (float)Math.Sqrt(tmp.X * tmp.X + tmp.Y * tmp.Y);
                 // Unit normal turned left of the direction: (3,4) gives (-0.8,0.6).
-                ortho = new PointF(-tmp.Y / len, tmp.X / len);
+                ortho = len > 0 ? new PointF(-tmp.Y / len, tmp.X / len) : this.currentOrtho;
             }
         }
     }
