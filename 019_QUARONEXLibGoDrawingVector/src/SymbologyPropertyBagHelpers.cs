@@ -79,6 +79,10 @@ public static class SymbologyPropertyBagHelpers
         SymbologyPropertyType propType, SymbolLists defaultSymbols, bool hasView3D = false)
     {
         PropBag propBag = new PropBag();
+        if (propItem == null)
+        {
+            propItem = new SymbologyPropVisibilityUpdater(symbology, propType) { HasView3D = hasView3D };
+        }
         // The properties must exist before their visibility can be set, so init comes before
         // update.
         InitSymbologyPropertyBag(propBag, propItem, symbology, propType, defaultSymbols); //init
@@ -132,6 +136,7 @@ public static class SymbologyPropertyBagHelpers
     {
         private readonly Symbology symb;
         private readonly SymbologyPropertyType propertyType;
+        public bool HasView3D;
 
         public SymbologyPropVisibilityUpdater(Symbology symb, SymbologyPropertyType propertyType)
         {
@@ -141,9 +146,9 @@ public static class SymbologyPropertyBagHelpers
 
         public void PropValueEdited(PropBag.APropSpec name)
         {
-            // hasView3D is passed as false, so after any edit through this handler the 3D-only
-            // properties are hidden, even if the bag was created with a 3D view.
-            UpdatePropertyVisibility(name.PropBag, symb, propertyType, false);
+            // hasView3D is the value the bag was created with, so 3D-only properties keep their
+            // visibility after edits through this handler.
+            UpdatePropertyVisibility(name.PropBag, symb, propertyType, HasView3D);
         }
 
         public void PropValueEditing(PropBag.APropSpec name) { }
