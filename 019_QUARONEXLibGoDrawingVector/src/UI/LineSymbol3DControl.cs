@@ -483,12 +483,16 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
         /// </summary>
         private void textBox_PointSymbolName_Validating(object sender, CancelEventArgs e)
         {
+            if (LineSymbol == null)
+                return;
             LineSymbol.Name = textBox_PointSymbolName.Text;
             UpdatePreview();
         }
 
         private void textBox_Category_Validating(object sender, CancelEventArgs e)
         {
+            if (LineSymbol == null)
+                return;
             LineSymbol.Category = textBox_Category.Text;
             UpdatePreview();
             // The name box is reloaded from the settings so it shows whatever Name they hold after

@@ -279,12 +279,16 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 
         private void textBox_PointSymbolName_Validating(object sender, CancelEventArgs e)
         {
+            if (Material3D == null)
+                return;
             Material3D.Name = textBox_PointSymbolName.Text;
             UpdatePreview();
         }
         
         private void textBox_Category_Validating(object sender, CancelEventArgs e)
         {
+            if (Material3D == null)
+                return;
             Material3D.Category = textBox_Category.Text;
             UpdatePreview();
             // The name box is read back after the category is stored, so it shows the name as the

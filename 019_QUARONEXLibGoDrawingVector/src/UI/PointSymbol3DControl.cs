@@ -316,12 +316,16 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 
 		private void textBox_PointSymbolName_Validating(object sender, CancelEventArgs e)
 		{
+			if (MultiPointSymbol == null)
+				return;
 			MultiPointSymbol.Name = textBox_PointSymbolName.Text;
 			UpdatePreview();
 		}
 
 		private void textBox_Category_Validating(object sender, CancelEventArgs e)
 		{
+			if (MultiPointSymbol == null)
+				return;
 			MultiPointSymbol.Category = textBox_Category.Text;
 			UpdatePreview();
 			// The name box is reloaded from the symbol so it shows whatever Name holds after the
