@@ -133,6 +133,12 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                 var oldPattern = new bool[Height];
                 pattern.CopyTo(oldPattern, 0);
                 pattern = oldPattern;
+                if (compoundArray != null)
+                {
+                    // A cached array is mapped again onto the new rows so the stripes keep their proportions.
+                    CompoundArray = compoundArray;
+                    return;
+                }
                 compoundArray = null;
                 Invalidate();
                 OnCompoundArrayChanged();
