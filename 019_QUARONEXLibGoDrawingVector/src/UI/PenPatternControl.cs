@@ -174,7 +174,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
             }
             // Grid lines are drawn only when each cell is wider than three pixels, so small grids
             // are not hidden by lines.
-            if (PatternWidth * 3 < Width)
+            if (showGrid && PatternWidth * 3 < Width)
             {
                 for (int x = 1; x < PatternWidth; x++)
                 {
