@@ -125,15 +125,16 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			if (symbolList != null) {
 				foreach (var s in symbolList) {
 					// Symbols with the same category share one tab; a null or empty category is
-					// shown as "Custom" while the tag keeps the raw value.
-					if (!buttons.ContainsKey(s.Category)) {
+					// shown as "Custom" and keyed and tagged by the empty string.
+					var key = s.Category ?? string.Empty;
+					if (!buttons.ContainsKey(key)) {
 						var button = new TabStripButton(string.IsNullOrEmpty(s.Category) ? "Custom" : s.Category)
 						{ DisplayStyle = ToolStripItemDisplayStyle.Text, TextDirection = textDirection };
-						button.Tag = s.Category;
+						button.Tag = key;
 						button.Click += ButtonOnClick;
 						control.tabStrip1.Items.Add(button);
 						button.SelectedFont = button.Font;
-						buttons.Add(s.Category, button);
+						buttons.Add(key, button);
 					}
 				}
 			}
@@ -175,7 +176,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 					categorySet = true;
 
 					if (category != null) {
-						control.listBox_defaultSymbols.BindListItems(symbolList.Where(s => s.Category == category).ToList(), iconSize);
+						control.listBox_defaultSymbols.BindListItems(symbolList.Where(s => (s.Category ?? string.Empty) == category).ToList(), iconSize);
 					} else {
 						// Grouping puts symbols of the same category next to each other in the
 						// "[All]" view.
@@ -187,7 +188,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 							// Only remembered symbols that belong to the shown category are
 							// reselected; the others are dropped from the remembered selection
 							// below.
-							if (category == null || s.Category == category) {
+							if (category == null || (s.Category ?? string.Empty) == category) {
 								control.listBox_defaultSymbols.SelectedItems.Add(s);
 							}
 						}
@@ -216,6 +217,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
 			if (symbolList != null && symbolList.TryGetSymbol(symbol, out var item))
 				currentlySelectedSymbols.Add(item);
 
+			currentCategory = symbol.Category == null ? string.Empty : null;
 			LoadCategory(symbol.Category);
 		}
 
