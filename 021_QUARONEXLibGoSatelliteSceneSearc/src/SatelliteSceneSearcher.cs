@@ -83,7 +83,7 @@ public class SatelliteSceneSearcher
 		// type; otherwise a new table is created.
 		if (filePath.EndsWith(".gpkg", StringComparison.InvariantCultureIgnoreCase) && File.Exists(files))
 		{
-			File.Copy(files, filePath);
+			File.Copy(files, filePath, true);
 			return filePath.OpenFeatureTableLoader().OpenExisting(ProcessInfo.NoDialog, SpatRefHelpers.GcsWgs84, null, null);
 		}
 
