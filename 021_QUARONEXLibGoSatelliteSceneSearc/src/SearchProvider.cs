@@ -467,7 +467,7 @@ namespace QUARONEX.LibGo.SatelliteSceneSearch {
 							}
 
 							if (resultOrbitDirectionUrlColumn != null) {
-								quicklookInfo.OrbitDirection = (string)resultFeature[resultOrbitDirectionUrlColumn];
+								quicklookInfo.OrbitDirection = resultFeature[resultOrbitDirectionUrlColumn] as string;
 							}
 						}
 
