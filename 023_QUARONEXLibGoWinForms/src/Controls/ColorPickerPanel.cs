@@ -42,10 +42,15 @@ namespace QUARONEX.LibGo.WinForms.Controls
             {
                 var f=new ColorPickerForm(false,true);
                 f.Color = ColorValue;
+                var originalColor = ColorValue;
                 f.ColorChangedEvent += FormOnColorChangedEvent;
                 if (GuiHelpers.ShowDialogEx(f) == DialogResult.OK)
                 {
                     ColorValue = f.Color;
+                }
+                else
+                {
+                    ColorValue = originalColor;
                 }
                 
             }
