@@ -84,7 +84,7 @@ public class DataGridViewSelectionHelper<T> : IDisposable
 		{
 			saveHorizontalScrollingOffset();
 		}
-		if (e.Button == MouseButtons.Left && e.ColumnIndex == -1 && e.RowIndex == -1)
+		if (e.Button == MouseButtons.Left && e.ColumnIndex == -1 && e.RowIndex == -1 && items.Count > 0)
 		{
 			bool addToSelection = CurrentKeyState.IsControlPressed();
 			// The top-left corner cell selects every row; with Ctrl held, rows already selected
