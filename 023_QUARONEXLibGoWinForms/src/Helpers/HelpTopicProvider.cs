@@ -107,7 +107,8 @@ namespace QUARONEX.LibGo.WinForms.Helpers
                     setHelpButtonEnabled(helpButton, true);
                     // The handler is not stored here; it is expected to stay alive through the
                     // event subscriptions it makes on the root control and button.
-                    new HelpRequestHandler(this, GetRootParent(helpButton), helpButton, isMainTopic, key);
+                    if (helpButton != null)
+                        new HelpRequestHandler(this, GetRootParent(helpButton), helpButton, isMainTopic, key);
                     return true;
                 }
                 else
