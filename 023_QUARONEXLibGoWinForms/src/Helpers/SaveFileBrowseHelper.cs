@@ -39,6 +39,7 @@ public class SaveFileBrowseHelper
                 if (QUARONEX.LibGo.Helpers.FileHelpers.CheckDirectoryExists(suggestedDirectory, 2000))
                 {
                     lastOpenDirectory = suggestedDirectory;
+                    _suggestedDirectory = suggestedDirectory;
                     _ignoreCurrentDirectory = true;
                 }
             }
