@@ -30,6 +30,11 @@ namespace QUARONEX.LibGo.WinForms.Helpers
 
         public override Encoding Encoding => Encoding.Default;
 
+        public override void Write(char value)
+        {
+            textBox.AppendText(value.ToString());
+        }
+
         public override void WriteLine(string line)
         {
             // The newline is written before the text, so each line starts on a fresh line and
