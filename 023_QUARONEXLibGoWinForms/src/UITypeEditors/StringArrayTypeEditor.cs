@@ -42,10 +42,12 @@ namespace QUARONEX.LibGo.WinForms.UITypeEditors
 
             if (value is string[] strings)
             {
+                var first = true;
                 foreach (var s in strings)
                 {
-                    // Every entry gets a trailing CRLF, so {"a","b"} becomes "a\r\nb\r\n".
-                    initText += s + "\r\n";
+                    // Entries are separated by CRLF, so {"a","b"} becomes "a\r\nb".
+                    initText += (first ? "" : "\r\n") + s;
+                    first = false;
                 }
             }
 
