@@ -77,8 +77,10 @@ namespace QUARONEX.LibViewer.Controls
 
 		private void loadLayoutState()
 		{
-			UserControl.LayerColumnSize = layerColumnSize;
-			UserControl.SelectionCountColumnSize = selectionCountColumnSize;
+			if (layerColumnSize > 0)
+				UserControl.LayerColumnSize = layerColumnSize;
+			if (selectionCountColumnSize > 0)
+				UserControl.SelectionCountColumnSize = selectionCountColumnSize;
 
 			UserControl.CheckTreeWidth();
 		}
