@@ -90,7 +90,7 @@ namespace QUARONEX.LibViewer.Controls
                // Example: a 1200 m line whose profile spans 400 raster units gives dx = 3 map
                // units per raster unit.
                var dx = length / extent.Width; // distance in map units per raster unit
-               var drawZoomScale = new DVector2(extent.Width / e.ClipRectangle.Width, extent.Height / e.ClipRectangle.Height);
+               var drawZoomScale = new DVector2(extent.Width / this.ClientRectangle.Width, extent.Height / this.ClientRectangle.Height);
 
                double exageration = 5;
                double minHeight = extent.Min.Y;
@@ -102,8 +102,8 @@ namespace QUARONEX.LibViewer.Controls
                   // With a fixed exaggeration the height range follows from the horizontal scale:
                   // e.g. 0.5 raster units per pixel, dx = 3, exaggeration 5 and a 200 px tall area
                   // give 0.5*3/5*200 = 60 height units above minHeight.
-                  maxHeight = minHeight + drawZoomScale.X * dx / exageration * e.ClipRectangle.Height;
-                  drawZoomScale.Y = (maxHeight - minHeight) / e.ClipRectangle.Height;
+                  maxHeight = minHeight + drawZoomScale.X * dx / exageration * this.ClientRectangle.Height;
+                  drawZoomScale.Y = (maxHeight - minHeight) / this.ClientRectangle.Height;
                }
 
                if (form.MinHeight.HasValue || form.MaxHeight.HasValue)
@@ -120,7 +120,7 @@ namespace QUARONEX.LibViewer.Controls
 
                   // User-set bounds override both the extent and the exaggeration-derived maximum,
                   // so the vertical scale is recomputed from them.
-                  drawZoomScale.Y = (maxHeight - minHeight) / e.ClipRectangle.Height;
+                  drawZoomScale.Y = (maxHeight - minHeight) / this.ClientRectangle.Height;
                }
 
                // Auto mode derives the exaggeration from the final scales, so it runs after any
@@ -138,17 +138,17 @@ namespace QUARONEX.LibViewer.Controls
 
                // The map origin is the extent's left edge at minHeight, so heights below minHeight
                // fall outside the drawn area.
-               mapInfo = new QUARONEX.LibGo.Drawing.Vector.DrawMapInfo(e.ClipRectangle.Width, e.ClipRectangle.Height, new DVector2(extent.Min.X, minHeight), drawZoomScale, null, Symbology.DisplayDpi);
+               mapInfo = new QUARONEX.LibGo.Drawing.Vector.DrawMapInfo(this.ClientRectangle.Width, this.ClientRectangle.Height, new DVector2(extent.Min.X, minHeight), drawZoomScale, null, Symbology.DisplayDpi);
 
                // draw profilepolygon - fill
 
                if (polygonShape != null)
                {
                   // Pen and brush are rebuilt each paint because the gradient spans the current
-                  // clip rectangle.
+                  // client rectangle.
                   polygonShape.Symbology.LinePen = MultiPen.CreateSimplePen("Profile Pen", null, Color.Black, 1f);
 
-                  var fill = FillBrush.Create("Profile Gradient Brush", null, LinearGradientFillBrush.Create(new System.Drawing.Drawing2D.LinearGradientBrush(e.ClipRectangle, Color.White, Color.Blue, 90)));
+                  var fill = FillBrush.Create("Profile Gradient Brush", null, LinearGradientFillBrush.Create(new System.Drawing.Drawing2D.LinearGradientBrush(this.ClientRectangle, Color.White, Color.Blue, 90)));
                   polygonShape.Symbology.FillBrush = fill;
                   polygonShape.DrawGraphics(null, mapInfo, renderer);
                }
