@@ -243,7 +243,7 @@ namespace QUARONEX.LibViewer.Controls
         {
             mapControl.GraphicElements.Add(positionMarker);
 
-            DMultiPolygon cellsExtent = new DMultiPolygon(RasterInfo.getExtent(indexExtent), mapControl.Main.SpatialReference);
+            DMultiPolygon cellsExtent = new DMultiPolygon(RasterInfo.getExtent(indexExtent), RasterInfo.SpatRef);
             if (RasterLevelsItem.FwTransform != null)
             {
                 cellsExtent = cellsExtent.CreateTransformedMultiPolygon(RasterLevelsItem.FwTransform, double.NaN);
@@ -262,6 +262,8 @@ namespace QUARONEX.LibViewer.Controls
 
         private void dataGridView1_SelectionChanged(object sender, EventArgs e)
         {
+            if (dataGridView1.SelectedCells.Count == 0)
+                return;
             setPosition(dataGridView1.SelectedCells[0].ColumnIndex, dataGridView1.SelectedCells[0].RowIndex);
         }
 
