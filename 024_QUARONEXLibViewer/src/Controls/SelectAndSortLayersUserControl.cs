@@ -95,6 +95,8 @@ namespace QUARONEX.LibViewer.Controls
             // Reselect the items at their new positions.
             indices.ForEach(listBox1.SelectedIndices.Add);
 
+            LayerReorderedEvent?.Invoke();
+
         }
 
         private void buttonDown_Click(object sender, EventArgs e)
@@ -121,6 +123,8 @@ namespace QUARONEX.LibViewer.Controls
             ResetList();
             listBox1.SelectedIndices.Clear();
             indices.ForEach(listBox1.SelectedIndices.Add);
+
+            LayerReorderedEvent?.Invoke();
         }
 
         private void buttonAdd_Click(object sender, EventArgs e)
