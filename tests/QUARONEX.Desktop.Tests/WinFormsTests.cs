@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using QUARONEX.LibGo.WinForms;
 using QUARONEX.LibGo.WinForms.Forms;
+using QUARONEX.LibGo.WinForms.UITypeEditors;
 
 public class WinFormsTests
 {
@@ -28,6 +29,23 @@ public class WinFormsTests
 
             Assert.True(openAfterEmptyOk);
             Assert.Equal("Lookup", picked);
+        });
+    }
+
+    /// <summary>
+    /// StringArrayTypeEditor (a string array property in a property grid): OK on the unchanged text gives the same
+    /// entries back, with no empty one added.
+    /// </summary>
+    [Fact]
+    public void StringArrayEditorKeepsAnUnchangedArray()
+    {
+        Ui.Run(() =>
+        {
+            Ui.WhenShown<GetMultiLineStringForm>(form => Ui.Find<Button>(form, "btnOK").PerformClick());
+            var edited = new StringArrayTypeEditor().EditValue(null, null!, new[] { "a", "b" });
+            Ui.Rethrow();
+
+            Assert.Equal(new[] { "a", "b" }, (string[])edited!);
         });
     }
 }
