@@ -21,4 +21,17 @@ public class RadiometricCalibrationTests
         Assert.Equal(3, calibration.SampleCount);
         Assert.Equal(210, calibration.Calibrate(1, 100), 1e-9);
     }
+
+    [Fact]
+    public void LinearRegressionWithTwoSamplesKeepsTheirFit()
+    {
+        var calibration = new LinearRegressionRadiometricCalibration(1, 2);
+        calibration.AddSample([10], [30]);
+        calibration.AddSample([20], [50]);
+
+        // half of two samples leaves one for the refit, too few for a regression
+        calibration.ProcessSamples(ProcessInfo.NoDialog, 0.5);
+
+        Assert.Equal(210, calibration.Calibrate(0, 100), 1e-9);
+    }
 }
