@@ -104,4 +104,36 @@ public class SkiaTests
             folder.Delete(true);
         }
     }
+
+    // The chosen band, not the first, goes into the PNG.
+    [Fact]
+    public void CreateQuicklook_ByName_WritesTheChosenBandIntoThePng()
+    {
+        Assert.True(GDALInitializer.InitializeDefault());
+        AppParser.AddDefaultTypesFromAssembly(typeof(CreateQuicklookApp).Assembly);
+        var folder = Directory.CreateTempSubdirectory("quicklook");
+        try
+        {
+            var input = Path.Combine(folder.FullName, "two.tif");
+            var output = Path.Combine(folder.FullName, "ql.png");
+            using (var raster = RasterCreator.CreateRaster(input, new RasterInformation(20, 20, RasterPixelType.PT_UCHAR, null, 2, new DVector2(500000, 5000000), new DVector2(10, 10), SpatRefHelpers.CreateFromEpsg(32633)), RasterCreationOptions.Optimal))
+            {
+                raster[0].SetAllTo(ProcessInfo.NoDialog, 10.0, true);
+                raster[1].SetAllTo(ProcessInfo.NoDialog, 200.0, true);
+            }
+
+            using var disposables = new Disposables();
+            var writer = new StringWriter();
+            Assert.True(AppParser.ParseCommandLine(["--run", "CreateQuicklook", "--input", input, "--output", output, "--width", "10", "--usedbands", "1"],
+                true, writer, disposables, out var app), writer.ToString());
+            using (app)
+            using (app.RunBase(ProcessInfo.NoDialog)) { }
+            using var png = SKBitmap.Decode(output);
+            Assert.Equal(200, png.GetPixel(5, 5).Red);
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
 }
