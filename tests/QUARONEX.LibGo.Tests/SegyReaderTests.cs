@@ -46,4 +46,27 @@ public class SegyReaderTests
             File.Delete(path);
         }
     }
+
+    [Fact]
+    public void Segy_NegativeCoordinateScalar_DividesTheShotPointPositions()
+    {
+        var file = new byte[3600 + 240 + 4];
+        BinaryPrimitives.WriteInt16BigEndian(file.AsSpan(3216), 4000); // sample interval (microseconds)
+        BinaryPrimitives.WriteInt16BigEndian(file.AsSpan(3220), 1);    // samples per trace
+        BinaryPrimitives.WriteInt16BigEndian(file.AsSpan(3224), 1);    // IBM float
+        BinaryPrimitives.WriteInt16BigEndian(file.AsSpan(3600 + 70), -100);   // coordinate scalar: divide by 100
+        BinaryPrimitives.WriteInt32BigEndian(file.AsSpan(3600 + 72), 123450); // source X
+        BinaryPrimitives.WriteInt32BigEndian(file.AsSpan(3600 + 76), 678900); // source Y
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sgy");
+        File.WriteAllBytes(path, file);
+        try
+        {
+            using var reader = (SegyRasterReaderWriter<float>)SegyRasterReaderHelpers.CreateReader(path, true);
+            Assert.Equal((1234.5, 6789.0), (reader.ShotPoints[0].X, reader.ShotPoints[0].Y));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }
