@@ -37,4 +37,25 @@ public class XYZParserTests
             folder.Delete(true);
         }
     }
+
+    [Fact]
+    public void XyzPoints_CellSizeFromRatio_RasterSpansEveryPoint()
+    {
+        var folder = Directory.CreateTempSubdirectory("xyz");
+        try
+        {
+            // 10 points over 3 x 2 m: 3 x 3 cells, the widened X range asks for 1.5 m cells and Y for 1 m.
+            var input = Path.Combine(folder.FullName, "points.xyz");
+            File.WriteAllLines(input, ["0,0,1", "1,0,2", "2,0,3", "3,0,4", "0,1,5", "1,1,6", "2,1,7", "3,1,8", "0,2,9", "3,2,10"]);
+            var parser = new XYZParser { Zcols = [2], Xcol = 0, Ycol = 1 };
+
+            var info = parser.ReadFile(input, out var positions, out _);
+            Assert.Equal((3, 3), (info.Width, info.Height));
+            Assert.True(info.Extent.Contains(new Extent(positions.ToArray())), "the raster does not span the points");
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
 }
