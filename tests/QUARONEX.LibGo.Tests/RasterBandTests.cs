@@ -111,4 +111,14 @@ public class RasterBandTests
         var e = Assert.Throws<Exception>(() => RasterCreator.CreateMosaicVrt(file, [a, b]));
         Assert.Contains("band count", e.Message);
     }
+
+    [Fact]
+    public void Bicubic_NearTheEdge_FallsBackToBilinearAtTheFractionalPosition()
+    {
+        using var r = Create(6, 6, RasterPixelType.PT_FLOAT, -9999);
+        Fill(r, (x, y) => 10 * x + y);
+        using var p = r[0].GetPixels();
+        // Within one pixel of the edge: the mean of pixels (0,0), (1,0), (0,1) and (1,1).
+        Assert.Equal(5.5, p.GetBicubic(0.5, 0.5), 6);
+    }
 }
