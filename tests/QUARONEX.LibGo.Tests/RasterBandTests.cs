@@ -121,4 +121,15 @@ public class RasterBandTests
         // Within one pixel of the edge: the mean of pixels (0,0), (1,0), (0,1) and (1,1).
         Assert.Equal(5.5, p.GetBicubic(0.5, 0.5), 6);
     }
+
+    [Fact]
+    public void InsertResampled_WithAnUnmappedTargetBand_FillsTheMappedBands()
+    {
+        using var source = Create(40, 30, RasterPixelType.PT_FLOAT, -9999);
+        Fill(source, (x, y) => x + y);
+        using var target = Create(40, 30, RasterPixelType.PT_FLOAT, -9999, bands: 3);
+        target.InsertResampled(ProcessInfo.NoDialog, source, [0, -1, 0], ResamplingTypes.NearestNeighbor, 0, true, target.getFullIndexExtent(), requestImmediateWrite: true);
+        using var p = target.GetPixels();
+        Assert.Equal((7, 7), (p[0].GetDouble(3, 4), p[2].GetDouble(3, 4)));
+    }
 }
