@@ -18,11 +18,11 @@ public class FeatureTableTests
         public void SetRedoButtonEnabled(bool enable, string tooltip) { }
     }
 
-    private static FeatureTable Load(string csv)
+    private static FeatureTable Load(string csv, Dictionary<string, Type>? columns = null)
     {
         string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
         File.WriteAllText(path, csv);
-        var columns = new Dictionary<string, Type> { ["NAME"] = typeof(string), ["X"] = typeof(double), ["Y"] = typeof(double) };
+        columns ??= new Dictionary<string, Type> { ["NAME"] = typeof(string), ["X"] = typeof(double), ["Y"] = typeof(double) };
         var loader = new CsvFeatureTableLoader(path, ColumnSeparatorString.Semicolon, ".", "X", "Y", "", columns, null);
         var doc = new XmlDocument();
         var layerNode = doc.AppendChild(doc.CreateElement("Layer"))!;
@@ -39,6 +39,17 @@ public class FeatureTableTests
         var point = Assert.IsType<DPoint>(rows[0].Geometry);
         Assert.Equal(new DVector2(1.5, 2), point.Vec2);
         Assert.Equal(DataRowState.Unchanged, rows[1].RowState);
+    }
+
+    // An unnamed leading column (an index column as many tools write it) keeps its place, so the
+    // named columns still read their own fields.
+    [Fact]
+    public void Csv_UnnamedLeadingColumn_FieldsStayInPlace()
+    {
+        using var table = Load(";Name;X;Y\n0;A;1.5;2\n");
+        var row = Assert.Single(table.Rows.Cast<FeatureRow>());
+        Assert.Equal("A", row["NAME"]);
+        Assert.Equal(new DVector2(1.5, 2), Assert.IsType<DPoint>(row.Geometry).Vec2);
     }
 
     [Fact]
@@ -94,5 +105,33 @@ public class FeatureTableTests
 
         Assert.Equal([new DVector2(1, 2), new DVector2(3, 4)], Assert.IsType<DMultiPoint>(dissolved.Geometry).Points.ToArray());
         Assert.Equal("A;B;C", dissolved.Stats[0]);
+    }
+
+    // A mean skips features whose value is null: null and 10 give 10.
+    [Fact]
+    public void Dissolve_MeanIgnoresNullValues()
+    {
+        var columns = new Dictionary<string, Type> { ["X"] = typeof(double), ["Y"] = typeof(double), ["V"] = typeof(double) };
+        using var table = Load("X;Y;V\n1;2;\n3;4;10\n", columns);
+        var group = new DissolvedFeatureGroup();
+        group.AddRange(table.Rows.Cast<FeatureRow>());
+
+        var stats = new[] { new DissolveColumnStatsInfo(table.Columns["V"]!, DissolveStatsOperation.Mean) };
+        var dissolved = Assert.Single(group.GetDissolvedFeatures(false, stats, GeometryType.MultiPoint, false, null));
+        Assert.Equal(10.0, dissolved.Stats[0]);
+    }
+
+    // A numeric join column holding null in one row still loads the joined table; the null row
+    // stays unjoined.
+    [Fact]
+    public void Join_NumericKeyWithNull_Loads()
+    {
+        var columns = new Dictionary<string, Type> { ["NAME"] = typeof(string), ["X"] = typeof(double), ["Y"] = typeof(double), ["ID"] = typeof(int) };
+        using var main = Load("Name;X;Y;ID\nA;1;2;1\nB;3;4;\n", columns);
+        using var other = Load("Name;X;Y;ID\nC;5;6;1\n", columns);
+
+        var loader = JoinedFeatureTableLoader.Create(main, main.Columns["ID"]!, true, other, other.Columns["ID"]!, false);
+        using var joined = loader.OpenExisting(ProcessInfo.NoDialog);
+        Assert.Equal(2, joined.Rows.Count);
     }
 }
