@@ -92,6 +92,18 @@ public sealed class BinaryStorageTests : IDisposable
         Assert.Equal("hello", FS.ReadAllText(path + "/docs/readme.txt"));
     }
 
+    // A path with no existing file prefix is not the provider's: it answers "not found" rather
+    // than throwing, also for a path that starts with the separator.
+    [Fact]
+    public void StreamProviderLeavesPathWithoutStorageAlone()
+    {
+        var path = Path.Combine(folder, "missing", "docs", "readme.txt");
+        var provider = new BinStorageStreamReaderProvider();
+
+        Assert.False(provider.TryGetStreamLength(path, out _));
+        Assert.Null(provider.GetFileStreamReader(path));
+    }
+
     private static System.Buffers.IMemoryOwner<byte> Owned(byte[] data)
     {
         var buffer = BufferHandler.CreateTemp<byte>();
