@@ -1,6 +1,7 @@
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.Feature.SpecialColumns;
 using QUARONEX.LibGo.Data.Json.Feature;
+using QUARONEX.LibGo.Data.Json.Geometry;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
 
@@ -39,5 +40,31 @@ public class JsonTests
         {
             File.Delete(path);
         }
+    }
+
+    // A geometry collection read with its type passed explicitly, as a layer with a set shape type reads it.
+    [Fact]
+    public void GeometryCollection_WithExplicitType_ReadsItsMembers()
+    {
+        var geometry = new JsonObjectGeometryConverter().FromSource("""
+            {"type":"GeometryCollection","geometries":[{"type":"Point","coordinates":[1,2]},{"type":"LineString","coordinates":[[0,0],[3,4]]}]}
+            """, null, null, GeometryType.GeometryCollection, null);
+
+        var members = Assert.IsType<DGeometryCollection>(geometry).Geometries;
+        Assert.Equal(new DVector2(1, 2), Assert.IsType<DPoint>(members[0]).Vec2);
+        Assert.Equal([new DVector2(0, 0), new DVector2(3, 4)], Assert.IsType<DLine>(members[1]).Points.ToArray());
+    }
+
+    // A collection whose first member has no positions keeps its other members.
+    [Fact]
+    public void GeometryCollection_WithEmptyFirstMember_ReadsTheOthers()
+    {
+        var geometry = new JsonObjectGeometryConverter().FromSource("""
+            {"type":"GeometryCollection","geometries":[{"type":"LineString","coordinates":[]},{"type":"Point","coordinates":[1,2]}]}
+            """, null);
+
+        var members = Assert.IsType<DGeometryCollection>(geometry).Geometries;
+        Assert.Null(members[0]);
+        Assert.Equal(new DVector2(1, 2), Assert.IsType<DPoint>(members[1]).Vec2);
     }
 }
