@@ -264,7 +264,7 @@ namespace QUARONEX.LibViewer.Controls
                         sql += $", {table}.method_name";
                     }
                     // LEFT JOIN keeps operations that have no scope row; their Scope stays null.
-                    sql += $" FROM {table}, usage, extent LEFT JOIN scope ON scope.code = {table}.code WHERE {table}.code = usage.object_code AND usage.extent_code = extent.code";
+                    sql += $" FROM {table}, usage, extent LEFT JOIN scope ON scope.code = usage.scope_code WHERE {table}.code = usage.object_code AND usage.extent_code = extent.code";
                     sql += $" AND (({table}.source_crs_code = '{sourceEpsg}' AND {table}.target_crs_code = '{targetEpsg}')";
                     if (allowReverse)
                     {
