@@ -62,7 +62,13 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             if (otherLayer == null)
                 throw new Exception(FeatureEditName + @": " + ResLibViewerStrings.No_Other_Layer_selected);
             
-            if (featureEdit == null || featureEdit.GetOtherLayer(false) != otherLayer)
+            FeatureLayer resolvedOtherLayer = null;
+            try
+            {
+                resolvedOtherLayer = featureEdit?.GetOtherLayer(false);
+            }
+            catch { }
+            if (featureEdit == null || resolvedOtherLayer != otherLayer)
                 featureEdit = new NoOverlapsAndOnlyWithinOtherEditConstraint(featureLayer.Main,
                                                                               featureLayer.FeatureTable,
                                                                               otherLayer.Name);

@@ -81,7 +81,15 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
 
             // The constraint is reused only while it still resolves to the same layer object.
             // Otherwise a new one is built by layer name and carries over only ExplodeMultiparts.
-            if (featureEdit == null || featureEdit.GetOtherLayer(false) != otherLayer)
+            FeatureLayer resolvedOtherLayer = null;
+            try
+            {
+                resolvedOtherLayer = featureEdit?.GetOtherLayer(false);
+            }
+            catch
+            {
+            }
+            if (featureEdit == null || resolvedOtherLayer != otherLayer)
             {
                 featureEdit = new NotWithinOtherEditConstraint(featureLayer.Main, featureLayer.FeatureTable, otherLayer.Name);
             }

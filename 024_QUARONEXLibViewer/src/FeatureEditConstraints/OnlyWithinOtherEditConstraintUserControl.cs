@@ -75,7 +75,15 @@ public class OnlyWithinOtherEditConstraintUserControl : UserControl, IFeatureEdi
         // A new constraint is built only when none was passed in or the picked layer differs from
         // the one it resolves. Otherwise the existing instance is reused, and ExplodeMultiparts is
         // always overwritten from the checkbox.
-        if (featureEdit == null || featureEdit.GetOtherLayer(false) != otherLayer)
+        FeatureLayer? resolvedOtherLayer = null;
+        try
+        {
+            resolvedOtherLayer = featureEdit?.GetOtherLayer(false);
+        }
+        catch
+        {
+        }
+        if (featureEdit == null || resolvedOtherLayer != otherLayer)
         {
             featureEdit = new OnlyWithinOtherEditConstraint(featureLayer.Main, featureLayer.FeatureTable, otherLayer.Name);
         }
