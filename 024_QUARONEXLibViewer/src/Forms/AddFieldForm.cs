@@ -85,6 +85,7 @@ public class AddFieldForm : Form
             {
                 DataColumn column = DataTableHelpers.CreateColumn(textBox_name.Text, fft.GetDataType(), null, true, length);
                 m_layer.FeatureTable.AddColumns(column);
+                DialogResult = DialogResult.OK;
                 Close();
             }
         }
