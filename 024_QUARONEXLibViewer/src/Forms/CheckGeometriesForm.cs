@@ -199,7 +199,7 @@ namespace QUARONEX.LibViewer.Forms
 				return;
 			}
 
-			if (checkBoxComputeDifferences.Checked)
+			if (checkBoxComputeDifferences.Enabled && checkBoxComputeDifferences.Checked)
 			{
 				// The differences file must have its own path, since both files are written and
 				// one would replace the other.
