@@ -276,6 +276,9 @@ namespace QUARONEX.LibViewer.Forms
 													featureClass.InsertFeature(difference, preventMultipart, problems,
 														Tuple.Create(feature.Item, firstLayerColumnMappingAdjusted));
 											}
+											else
+												featureClass.InsertFeature(feature.Geometry, preventMultipart, problems,
+													Tuple.Create(feature.Item, firstLayerColumnMappingAdjusted));
 										}
 										// pb is null when no progress container is available.
 										if (pb != null)
@@ -301,6 +304,9 @@ namespace QUARONEX.LibViewer.Forms
 															featureClass.InsertFeature(difference, preventMultipart, problems,
 																Tuple.Create(feature.Item, secondLayerColumnMappingAdjusted));
 													}
+													else
+														featureClass.InsertFeature(feature.Geometry, preventMultipart, problems,
+															Tuple.Create(feature.Item, secondLayerColumnMappingAdjusted));
 												}
 												if (pb != null)
 													pb.IncrementProgress(stepProg);
