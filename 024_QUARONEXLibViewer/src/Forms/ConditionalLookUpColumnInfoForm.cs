@@ -86,7 +86,10 @@ namespace QUARONEX.LibViewer.Forms
                 {
                     // The display name defaults to the invariant-culture text, so 1.5 becomes
                     // "1.5" whatever the user's locale.
-                    dt.Rows.Add(val, Convert.ToString(val, CultureInfo.InvariantCulture), null);
+                    string name = val is DateTime
+                        ? ((DateTime)val).ToString("MM/dd/yyyy HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture)
+                        : Convert.ToString(val, CultureInfo.InvariantCulture);
+                    dt.Rows.Add(val, name, null);
                 }
             }
 

@@ -86,7 +86,9 @@ namespace QUARONEX.LibViewer.Forms
 					// The display name defaults to the value's invariant-culture text, so 3.5
 					// becomes "3.5" whatever the UI locale.
 					dataTable.Rows.Add(v,
-						Convert.ToString(v, CultureInfo.InvariantCulture));
+						v is DateTime
+							? ((DateTime)v).ToString("MM/dd/yyyy HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture)
+							: Convert.ToString(v, CultureInfo.InvariantCulture));
 				}
 			}
 			this.dataGridView_Picklist.DataSource = dataTable.DefaultView;
