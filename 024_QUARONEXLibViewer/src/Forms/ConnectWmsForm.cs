@@ -138,6 +138,7 @@ namespace QUARONEX.LibViewer.Forms
                     comboBox_ImageFormat.Items.Add("image/jpeg");
                 comboBox_ImageFormat.SelectedIndex = 0;
 
+                layerInfos.Clear();
                 getLayers(importSettings, capabilityNode, null, errorLogger);
 
                 fillLayers();
@@ -214,8 +215,8 @@ namespace QUARONEX.LibViewer.Forms
             {
                 var layerInfo = new WmsLayerInfo(importSettings, layerNode, parentLayerInfo, errorLogger);
                 // Category layers are not listed, but their children are still visited. A name
-                // already present keeps its first entry, also across repeated fetches, because
-                // layerInfos is never cleared.
+                // already present keeps its first entry within one fetch. layerInfos is cleared
+                // before each fetch.
                 if (!layerInfo.isCategory && !layerInfos.ContainsKey(layerInfo.Name))
                     layerInfos.Add(layerInfo.Name, layerInfo);
                 getLayers(importSettings, layerNode, layerInfo, errorLogger);
