@@ -201,9 +201,19 @@ namespace QUARONEX.LibViewer.Forms
 			// The origin is snapped to the chosen raster's grid, so layers that share that grid
 			// can be copied without resampling.
 			var origin = RasterHelpers.GetSnappedOrigin(extent.Min, ri.CellSize, ri.Origin);
+			double? noDataValue;
+			try
+			{
+				noDataValue = GetNoDataValue();
+			}
+			catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+			{
+				MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
+				return;
+			}
 			// Output band i is list entry i, so the list order is the band order. The same band
 			// may appear twice.
-			RasterInformation newInfo = new RasterInformation(cells, rows, ri.PixelType, GetNoDataValue(), layers.Count, origin, ri.CellSize, ri.SpatRef);
+			RasterInformation newInfo = new RasterInformation(cells, rows, ri.PixelType, noDataValue, layers.Count, origin, ri.CellSize, ri.SpatRef);
 
 			// Drawing and the lock are restored in finally, even when writing fails. Errors are
 			// logged only.
