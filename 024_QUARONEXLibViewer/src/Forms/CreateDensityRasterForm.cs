@@ -87,6 +87,12 @@ public class CreateDensityRasterForm : Form
     }
     private void button_start_Click(object sender, EventArgs e)
     {
+        if (featLayer == null)
+        {
+            MessageBoxEx.Show(ResLibViewerStrings.Select_Layer, Text, MessageBoxExButtons.OK,
+                MessageBoxExIcon.Error);
+            return;
+        }
         if (string.IsNullOrEmpty(textBox_file.Text))
         {
             MessageBoxEx.Show(ResLibViewerStrings.No_file_path_specified, Text, MessageBoxExButtons.OK,
