@@ -226,7 +226,16 @@ namespace QUARONEX.LibViewer.Forms
                         pixelType = layer.RasterInfo.PixelType;
                     }
                 }
-				double? noDataValue = GetNoDataValue();   // the NoDataValue will be mapped using this function...
+				double? noDataValue;
+				try
+				{
+					noDataValue = GetNoDataValue();   // the NoDataValue will be mapped using this function...
+				}
+				catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+				{
+					MessageBoxEx.Show(ResLibViewerStrings.Invalid_NoData_Value_, Text);
+					return;
+				}
                 if (noDataValue != null)
                 {
                     // The no-data value must fit the chosen output pixel type. For a type holding
