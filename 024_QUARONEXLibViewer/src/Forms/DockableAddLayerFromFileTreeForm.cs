@@ -126,6 +126,15 @@ namespace QUARONEX.LibViewer.Forms
             XmlHelper.importValue(importSettings, xmlNode, "Filter", ref filter, errorLogger);
             form.filter = filter;
 
+            if (form.UserControl != null)
+            {
+              if (directory != null)
+                form.UserControl.Directory = directory;
+              if (filter != null)
+                form.UserControl.Filter = filter;
+              form.UserControl.RefreshTree();
+            }
+
             return form;
           }
         }

@@ -211,6 +211,12 @@ namespace QUARONEX.LibViewer.Forms
             // Optional, so settings without this entry import it as false.
             XmlHelper.importOptionalValue(importSettings, xmlNode, "CheckIntersection", ref checkIntersection, errorLogger); // new since v3.2.2.0
             form.checkIntersection = checkIntersection;
+
+            if (form.UserControl != null)
+            {
+              form.UserControl.GetSelection = getSelection;
+              form.UserControl.CheckIntersection = checkIntersection;
+            }
           }
           // The form is returned even when null, which then means no form could be created.
           return form;

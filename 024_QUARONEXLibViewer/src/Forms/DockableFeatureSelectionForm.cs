@@ -233,10 +233,14 @@ namespace QUARONEX.LibViewer.Forms {
                     XmlHelper.importOptionalValue<bool>(importSettings, xmlNode, "GetSelection", ref getSelection, errorLogger);
                     dockableFeatureSelectionForm.getSelection= getSelection;
                     bool setSelection = false;
-                    // Flags go straight into the fields; they reach the control when
-                    // createUserControl runs.
+                    // Flags go into the fields, and into a live control at once; otherwise they
+                    // reach the control when createUserControl runs.
                     XmlHelper.importValue(importSettings, xmlNode, "SetSelection", ref setSelection, errorLogger);
                     dockableFeatureSelectionForm.setSelection = setSelection;
+                    if (dockableFeatureSelectionForm.UserControl != null) {
+                        dockableFeatureSelectionForm.UserControl.GetSelection = getSelection;
+                        dockableFeatureSelectionForm.UserControl.SetSelection = setSelection;
+                    }
                 }
                 return dockableFeatureSelectionForm;
             }
