@@ -110,6 +110,7 @@ namespace QUARONEX.LibViewer.Forms
 				// Run before disposal so the table can finish its deactivation while its controls
 				// still exist.
 				UserControl.Form_FeatureAttributeTable_Deactivate(false);
+				RemoveShapeElement();
 				saveState();
 				this.KeyDown -= UserControl.FeatureAttributeTableForm_KeyDown;
 				this.Controls.Remove(UserControl);
