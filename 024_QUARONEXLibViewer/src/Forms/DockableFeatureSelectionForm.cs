@@ -176,8 +176,12 @@ namespace QUARONEX.LibViewer.Forms {
         private void saveLayoutState() {
             // Inverse of loadLayoutState: 99 pixels of a 300-pixel height stores 0.33. Horizontal
             // orientation splits along Height, vertical along Width.
-            splitterDistance = (float)UserControl.SplitContainer.SplitterDistance /
-                (UserControl.SplitContainer.Orientation == Orientation.Horizontal ? UserControl.SplitContainer.Height : UserControl.SplitContainer.Width);
+            // A zero-sized container keeps the last stored fraction.
+            int length = UserControl.SplitContainer.Orientation == Orientation.Horizontal ? UserControl.SplitContainer.Height : UserControl.SplitContainer.Width;
+            if (length <= 0) {
+                return;
+            }
+            splitterDistance = (float)UserControl.SplitContainer.SplitterDistance / length;
         }
 
         public override void ImportLayoutStateFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger) {

@@ -92,10 +92,12 @@ namespace QUARONEX.LibViewer.Forms
 		private void saveLayoutState()
 		{
 			// Divides by Height for a horizontal splitter and Width otherwise; a zero-sized
-			// container would give infinity or NaN.
-			splitterDistance = UserControl.SplitContainer.SplitterDistance /
-				(float)(UserControl.SplitContainer.Orientation == Orientation.Horizontal ?
-				UserControl.SplitContainer.Height : UserControl.SplitContainer.Width);
+			// container keeps the last stored fraction.
+			int length = UserControl.SplitContainer.Orientation == Orientation.Horizontal ?
+				UserControl.SplitContainer.Height : UserControl.SplitContainer.Width;
+			if (length <= 0)
+				return;
+			splitterDistance = UserControl.SplitContainer.SplitterDistance / (float)length;
 		}
 
 		public override void ImportLayoutStateFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
