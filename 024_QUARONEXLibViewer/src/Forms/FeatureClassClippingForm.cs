@@ -287,8 +287,8 @@ public class FeatureClassClippingForm : Form {
 
                                     // cnt2 counts features written to this file. When "discard
                                     // empty" is checked and nothing was written, the output is
-                                    // removed again: the whole key folder in per-folder mode,
-                                    // otherwise the shapefile.
+                                    // removed again: in per-folder mode the file and, once empty,
+                                    // its key folder, otherwise the shapefile.
                                     if(cnt2 > 0 || !checkBoxDiscardEmpty.Checked) {
                                         if(checkBoxCreateSymFile.Checked) {
                                             inputLayer.ExportSymbology(Path.ChangeExtension(outFilepath, ".sym"));
@@ -296,7 +296,9 @@ public class FeatureClassClippingForm : Form {
                                         createdFiles.Add(outFilepath);
                                     } else {
                                         if(checkBoxCreateDirectoryPerClipFeature.Checked) {
-                                            Directory.Delete(Path.GetDirectoryName(outFilepath), true);
+                                            FileHelpers.DeleteShapeFile(outFilepath);
+                                            if(!Directory.EnumerateFileSystemEntries(Path.GetDirectoryName(outFilepath)).Any())
+                                                Directory.Delete(Path.GetDirectoryName(outFilepath), true);
                                         } else {
                                             FileHelpers.DeleteShapeFile(outFilepath);
                                         }
@@ -332,7 +334,8 @@ public class FeatureClassClippingForm : Form {
             // deleted, otherwise the shapefile and its .sym file.
             foreach(string fName in createdFiles) {
                 if(checkBoxCreateDirectoryPerClipFeature.Checked) {
-                    Directory.Delete(Path.GetDirectoryName(fName), true);
+                    if(Directory.Exists(Path.GetDirectoryName(fName)))
+                        Directory.Delete(Path.GetDirectoryName(fName), true);
                 } else {
                     FileHelpers.DeleteShapeFile(fName);
                     FileHelpers.DeleteFile(Path.ChangeExtension(fName, ".sym"));
