@@ -155,6 +155,7 @@ namespace QUARONEX.LibViewer.Forms
 				return;
 			}
 
+			FeatureTable? editingTable = null;
 			try
 			{
 				int overlapCount = 0;
@@ -238,6 +239,7 @@ namespace QUARONEX.LibViewer.Forms
 						// another reference trigger a warning on selection.
 						destOutputFeatureTable = FeatureTableLoader.CreateLoader(this.textBox_Output.Text).CreateNew(this.featLayers[0].ShapeType, false, columns, this.main.DataLayerSpatialReference, this.main.DataLayerSpatialReference);
 						destOutputFeatureTable.StartEditing();
+						editingTable = destOutputFeatureTable;
 						double currentCount = 0;
 						// Per group, the increments below add up to n(n-1)/2. For 4 rows that is
 						// 3+2+1+0 = 6 pairs.
@@ -318,6 +320,7 @@ namespace QUARONEX.LibViewer.Forms
 								{
 									destOutputFeatureTable.StopEditing(ProcessInfo.NoDialog, false);
 									destOutputFeatureTable.Dispose();
+									editingTable = null;
 									FileHelpers.DeleteShapeFile(this.textBox_Output.Text);
 									return;
 								}
@@ -325,6 +328,7 @@ namespace QUARONEX.LibViewer.Forms
 						}
 
 						destOutputFeatureTable.StopEditing(ProcessInfo.NoDialog, true);
+						editingTable = null;
 					}
 				}
 
@@ -351,8 +355,21 @@ namespace QUARONEX.LibViewer.Forms
 			}
 			catch (Exception ex)
 			{
-				// Errors are only logged. The form stays open and no message is shown.
+				// Errors are logged and shown. The form stays open.
 				GlobalLog.LogError(ex);
+				if (editingTable != null)
+				{
+					try
+					{
+						editingTable.StopEditing(ProcessInfo.NoDialog, false);
+						editingTable.Dispose();
+						FileHelpers.DeleteShapeFile(this.textBox_Output.Text);
+					}
+					catch (Exception cleanupEx)
+					{
+						GlobalLog.LogError(cleanupEx);
+					}
+				}
 			}
 		}
 
