@@ -204,7 +204,7 @@ public partial class PolygonToPointForm : Form
         }
         catch (Exception ex)
         {
-            // Errors are only logged here, and the user gets no message.
+            // The error is logged; the program's UI logger shows it to the user.
             GlobalLog.LogError(ex);
         }
         finally
