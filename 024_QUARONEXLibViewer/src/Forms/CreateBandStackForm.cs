@@ -194,13 +194,14 @@ namespace QUARONEX.LibViewer.Forms
 					ri = layer.RasterLevels.FullRasterInfo;
 				}
 			}
-			// A partial cell at the edge is rounded up so the whole union extent is covered. A
-			// width of 1005 with 10 m cells gives 101 columns.
-			int cells = (int)Math.Ceiling(extent.Width / ri.CellSize.X);
-			int rows = (int)Math.Ceiling(extent.Height / ri.CellSize.Y);
 			// The origin is snapped to the chosen raster's grid, so layers that share that grid
 			// can be copied without resampling.
 			var origin = RasterHelpers.GetSnappedOrigin(extent.Min, ri.CellSize, ri.Origin);
+			// Cells are counted from the snapped origin and a partial cell at the edge is rounded
+			// up so the whole union extent is covered. A width of 1005 from the origin with 10 m
+			// cells gives 101 columns.
+			int cells = (int)Math.Ceiling((extent.Max.X - origin.X) / ri.CellSize.X);
+			int rows = (int)Math.Ceiling((extent.Max.Y - origin.Y) / ri.CellSize.Y);
 			double? noDataValue;
 			try
 			{

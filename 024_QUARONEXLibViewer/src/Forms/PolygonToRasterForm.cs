@@ -184,10 +184,11 @@ namespace QUARONEX.LibViewer.Forms
                             // The origin is snapped to the anchor grid, so cell edges fall on
                             // multiples of cellsize from (apx, apy).
                             var origin = RasterHelpers.GetSnappedOrigin(extent.Min, pixelSize, new DVector2(apx, apy));
-                            // Partial cells are rounded up. For example, an extent 1005 wide with
-                            // cellsize 10 gives 101 columns.
-                            var width = (int)Math.Ceiling(extent.Width / cellsize);
-                            var height = (int)Math.Ceiling(extent.Height / cellsize);
+                            // Cells are counted from the snapped origin and partial cells are rounded
+                            // up. For example, an extent 1005 wide starting on the grid with cellsize
+                            // 10 gives 101 columns.
+                            var width = (int)Math.Ceiling((extent.Width + extent.Min.X - origin.X) / cellsize);
+                            var height = (int)Math.Ceiling((extent.Height + extent.Min.Y - origin.Y) / cellsize);
                             outputRaster = RasterCreator.CreateRaster(
                                 outfile,
                                 new RasterInformation(
