@@ -372,6 +372,12 @@ namespace QUARONEX.LibViewer.Forms
       FormatChanged();
     }
 
+    private void checkBox_zaware_CheckedChanged(object sender, EventArgs e)
+    {
+      if (comboBox_type.SelectedItem is PointCoordinatesConverterEntry)
+        label_3.Visible = comboBox_3.Visible = checkBox_zaware.Checked;
+    }
+
     private void FormatChanged()
     {
       comboBox_1.DataSource = null;
@@ -1095,6 +1101,7 @@ namespace QUARONEX.LibViewer.Forms
       resources.ApplyResources(this.checkBox_zaware, "checkBox_zaware");
       this.checkBox_zaware.Name = "checkBox_zaware";
       this.checkBox_zaware.UseVisualStyleBackColor = true;
+      this.checkBox_zaware.CheckedChanged += new System.EventHandler(this.checkBox_zaware_CheckedChanged);
       // 
       // label4
       // 
