@@ -254,7 +254,7 @@ public class ReclassifyPixelsForm : Form
                                         for (int c = block.Item2.Start.X; c <= block.Item2.End.X; c++)
                                         {
                                             double val = info.GetDouble(c, r);
-                                            if (val == noDataValue) continue;
+                                            if (val == noDataValue || double.IsNaN(val) && double.IsNaN(noDataValue)) continue;
                                             // Binary search for the first class whose ClassBreak
                                             // is at or above val, so each break is the inclusive
                                             // upper bound of its class. Breaks 10, 20, 30 send 15
@@ -309,7 +309,7 @@ public class ReclassifyPixelsForm : Form
                                         for (int c = block.Item2.Start.X; c <= block.Item2.End.X; c++)
                                         {
                                             double val = info.GetDouble(c, r);
-                                            if (val == noDataValue) continue;
+                                            if (val == noDataValue || double.IsNaN(val) && double.IsNaN(noDataValue)) continue;
                                             col.SetDouble(c, r, lookup[val]); //should be in the dictionary: if not we have a bug somewhere else
                                         }
                                     }
