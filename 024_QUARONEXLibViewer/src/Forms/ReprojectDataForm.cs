@@ -260,6 +260,7 @@ namespace QUARONEX.LibViewer.Forms
             {
                 SetSpatRef(sref, this.textBox_sourceWKT, this.checkBox_SourceDatumShift,
                     this.userControl_TOWGS84_Source);
+                this.UpdateCellsize();
             }
         }
 
