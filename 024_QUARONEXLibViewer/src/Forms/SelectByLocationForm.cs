@@ -404,7 +404,7 @@ namespace QUARONEX.LibViewer.Forms
                 }else if (this.otherlayer is GraphicsElementLayer g)
                 {
                     var geom = g.GetHitTestGeometry(this.main.GetActiveOrFirstMapControl()?.MapInfo);
-                    this.checkBoxLocationOutlinesOnly.Enabled = geom.GeoType >= GeometryType.Polygon;
+                    this.checkBoxLocationOutlinesOnly.Enabled = geom != null && geom.GeoType >= GeometryType.Polygon;
                 }
             }
             else
