@@ -207,14 +207,19 @@ namespace QUARONEX.LibViewer.Forms
         {
             if (this.radioButton_inch.Checked)
             {
-                this.numericUpDown_height.Value /= 2.54M;
-                this.numericUpDown_width.Value /= 2.54M;
+                this.numericUpDown_height.Value = ClampToBox(this.numericUpDown_height, this.numericUpDown_height.Value / 2.54M);
+                this.numericUpDown_width.Value = ClampToBox(this.numericUpDown_width, this.numericUpDown_width.Value / 2.54M);
             }
             else
             {
-                this.numericUpDown_height.Value *= 2.54M;
-                this.numericUpDown_width.Value *= 2.54M;
+                this.numericUpDown_height.Value = ClampToBox(this.numericUpDown_height, this.numericUpDown_height.Value * 2.54M);
+                this.numericUpDown_width.Value = ClampToBox(this.numericUpDown_width, this.numericUpDown_width.Value * 2.54M);
             }
+        }
+
+        private static decimal ClampToBox(NumericUpDown box, decimal value)
+        {
+            return Math.Min(box.Maximum, Math.Max(box.Minimum, value));
         }
 
         private void numericUpDown_height_ValueChanged(object sender, EventArgs e)
