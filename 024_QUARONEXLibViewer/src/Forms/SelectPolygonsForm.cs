@@ -246,7 +246,7 @@ namespace QUARONEX.LibViewer.Forms
         var geom = lf.Feature.Geometry!; // w/o geometry no closer possible
         // With a distance of 0 nothing is buffered, so only touching or overlapping polygons
         // match.
-        if (minLength > 0)
+        if (minLength > 0 && geom is not null)
         {
           if (wgs84ToDe)
           {
