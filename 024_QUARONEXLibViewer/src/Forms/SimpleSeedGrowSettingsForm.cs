@@ -35,6 +35,7 @@ namespace QUARONEX.LibViewer.Forms {
 
 			this.main = main;
 			this.main.MapKeyDownEvent += main_MapKeyDownEvent;
+			this.Disposed += (s, ev) => this.main.MapKeyDownEvent -= main_MapKeyDownEvent;
 
 			// disable moust wheel interaction
 			numericUpDown_localGrow.MouseWheel+=numericUpDownSeedOnMouseWheel;
