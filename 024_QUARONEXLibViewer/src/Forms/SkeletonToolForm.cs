@@ -251,7 +251,7 @@ namespace QUARONEX.LibViewer.Forms
                                             foreach (var subSkeleton in skeletons)
                                             {
                                                 // A null part counts as a failure. The whole source
-                                                // polygon is written to the marker table with a
+                                                // polygon is written to the marker table, if any, with a
                                                 // message in SourceID, and the remaining parts are
                                                 // still processed.
                                                 if (subSkeleton is null)
@@ -268,9 +268,12 @@ namespace QUARONEX.LibViewer.Forms
                                                         hasFailed = true;
                                                     }
                                                     failedIds += sourceID;
-                                                    var catchThrowFeature = outputOutputMinMarkerFeatTable.CreateAndAttachNewFeature();
-                                                    catchThrowFeature.Geometry = singlePolygon;
-                                                    catchThrowFeature["SourceID"] = $"For the following source ID no skeleton could be generated: {sourceID}";
+                                                    if (outputOutputMinMarkerFeatTable != null)
+                                                    {
+                                                        var catchThrowFeature = outputOutputMinMarkerFeatTable.CreateAndAttachNewFeature();
+                                                        catchThrowFeature.Geometry = singlePolygon;
+                                                        catchThrowFeature["SourceID"] = $"For the following source ID no skeleton could be generated: {sourceID}";
+                                                    }
                                                     continue;
                                                 }
                                                 // Skeleton and ridgeline are written only when the
@@ -419,6 +422,7 @@ namespace QUARONEX.LibViewer.Forms
                     outputRidgelineFeatTable?.Dispose();
                     outputOutputMinMarkerFeatTable?.Dispose();
                     outputOutputMinLineFeatTable?.Dispose();
+                    outputSplittedPolygons?.Dispose();
                     if (ex is OperationCanceledException)
                     {
                         FileHelpers.DeleteFile(this.textBoxOutputFile.Text);
