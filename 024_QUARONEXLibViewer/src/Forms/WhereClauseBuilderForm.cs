@@ -317,7 +317,7 @@ public partial class WhereClauseBuilderForm : Form
 							{
 								WhereClause += " LIKE '" + text + "%'";
 							}
-							else if (!string.IsNullOrEmpty(text) && (string)row.Cells[1].Value == ResLibViewerStrings.Ends_with)
+							else if ((string)row.Cells[1].Value == ResLibViewerStrings.Ends_with)
 							{
 								WhereClause += " LIKE '%" + text + "'";
 							}
