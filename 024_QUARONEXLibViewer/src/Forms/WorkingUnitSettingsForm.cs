@@ -137,8 +137,8 @@ namespace QUARONEX.LibViewer.Forms {
 						return;
 					} else {
 						// An existing table-based setting is reused, with its loaded geometries.
-						// It survives only while the table key and the column still match.
-						if (wuSetting?.WuTableLoader == null) {
+						// It survives only while the table key, the column and the buffer still match.
+						if (wuSetting?.WuTableLoader == null || wuSetting.GeometryBuffer != geometryBuffer) {
 							wuSetting = new WorkingUnitSetting(wuTableLoader, wuField, main.SpatialReference, geometryBuffer);
 						}
 					}
@@ -152,7 +152,7 @@ namespace QUARONEX.LibViewer.Forms {
 						// A temporary table-based setting loads the geometries. They are then
 						// frozen into a setting without a loader, so reopening the dialog selects
 						// the current working units option.
-						if (wuSetting == null || wuSetting.WuTableLoader?.Key != wuTableLoader?.Key) {
+						if (wuSetting == null || wuSetting.WuTableLoader != null || wuSetting.WuTableLoader?.Key != wuTableLoader?.Key) {
 							var setting = new WorkingUnitSetting(wuTableLoader, wuField, main.SpatialReference, geometryBuffer);
 							wuSetting = new WorkingUnitSetting(wuField, main.SpatialReference, setting.WorkingUnitGeometries, geometryBuffer);
 						}
