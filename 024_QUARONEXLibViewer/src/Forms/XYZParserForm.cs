@@ -514,11 +514,11 @@ namespace QUARONEX.LibViewer.Forms
                 height2 = (int)(count / width2);
                 // Each side is widened by one cell's share so the outermost points land on cell
                 // centres. In the example, width becomes 200 + 200/99 ≈ 202.02 and height 100 +
-                // 100/49 ≈ 102.04. The smaller of 2.0202 and 2.0408 is taken, so cells stay square
+                // 100/49 ≈ 102.04. The larger of 2.0202 and 2.0408 is taken, so cells stay square
                 // and the grid covers both directions.
                 width += width * 1d / (width2 - 1);
                 height += height * 1d / (height2 - 1);
-                pixelSize.X = pixelSize.Y = Math.Min(width / width2, height / height2);
+                pixelSize.X = pixelSize.Y = Math.Max(width / width2, height / height2);
             }
             // Shifting the origin half a cell back from the extent minimum puts the minimum
             // coordinate at the centre of the first cell. This matches the +1 and the widening
@@ -725,8 +725,8 @@ namespace QUARONEX.LibViewer.Forms
                             continue;
                         DVector2 val = new DVector2
                         {
-                            X = double.Parse(values[this.cbXcolumn.SelectedIndex], CultureInfo.InvariantCulture),
-                            Y = double.Parse(values[this.cbYcolumn.SelectedIndex], CultureInfo.InvariantCulture)
+                            X = double.Parse(values[this.cbXcolumn.SelectedIndex], this.parser.Culture),
+                            Y = double.Parse(values[this.cbYcolumn.SelectedIndex], this.parser.Culture)
                         };
 
                         if (first.X == double.MinValue)
