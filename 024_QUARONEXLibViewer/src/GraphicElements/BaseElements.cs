@@ -578,18 +578,33 @@ public class ShapeElement : BaseElement
 
     public override void OnSpatRefChanged(ISpatRef oldSpatRef, ISpatRef newSpatRef)
     {
-        // Only geometry is reprojected; SeparateGeometry3D keeps its old coordinates.
-        if (geometry != null && !SpatRefHelpers.IsEqualOrCannotTransform(oldSpatRef, newSpatRef))
+        // Both geometry and SeparateGeometry3D are reprojected.
+        if ((geometry != null || SeparateGeometry3D != null) && !SpatRefHelpers.IsEqualOrCannotTransform(oldSpatRef, newSpatRef))
         {
             using var t = SpatRefHelpers.GetReprojectionTransform(oldSpatRef, newSpatRef);
-            try
+            if (geometry != null)
             {
-                geometry = geometry.CreateTransformed(t);
+                try
+                {
+                    geometry = geometry.CreateTransformed(t);
+                }
+                catch
+                {
+                    // A failed transform drops the geometry, so the element stops drawing in 2D.
+                    geometry = null;
+                }
             }
-            catch
+
+            if (SeparateGeometry3D != null)
             {
-                // A failed transform drops the geometry, so the element stops drawing in 2D.
-                geometry = null;
+                try
+                {
+                    SeparateGeometry3D = SeparateGeometry3D.CreateTransformed(t);
+                }
+                catch
+                {
+                    SeparateGeometry3D = null;
+                }
             }
         }
     }
