@@ -215,10 +215,15 @@ namespace QUARONEX.LibViewer.Helpers.ArrangeableCommands
                     var dropTargetLayer = (dropPosition.Position == NodePosition.After)
                         ? dropNodeLayer.NextNode
                         : dropNodeLayer;
+                    // A target that is itself dragged gives way to the next sibling that is not.
+                    var draggedLayers = dragNodes.Select(n => n.Tag as BaseArrangeableNode).ToList();
+                    while (dropTargetLayer != null && draggedLayers.Contains(dropTargetLayer))
+                    {
+                        dropTargetLayer = dropTargetLayer.NextNode;
+                    }
 
                     // All dragged nodes are removed before the index is looked up, because
-                    // removing them shifts positions. If the target was itself among the dragged
-                    // nodes, it is gone now and IndexOf yields -1.
+                    // removing them shifts positions. The target is never among the dragged nodes.
                     foreach (TreeNodeAdv dragNode in dragNodes)
                     {
                         (dragNode.Tag as BaseArrangeableNode).RemoveFromParent();
