@@ -105,11 +105,12 @@ namespace QUARONEX.LibViewer.Helpers
 					}
 				case Msgs.WM_CLOSE:
 					{
-						// A window that still holds panes is not closed, only brought back to
-						// normal state.
+						// A window that still holds panes is brought back to normal state, and the
+						// base closes its panes.
 						if (NestedPanes.Count == 0)
 						{
 							base.WndProc(ref m);
+							return;
 						}
 						else if (this.WindowState != FormWindowState.Normal)
 						{
