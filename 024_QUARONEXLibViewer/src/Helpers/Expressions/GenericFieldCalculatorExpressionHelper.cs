@@ -165,7 +165,8 @@ public static class GenericFieldCalculatorExpressionHelper
             {
               // Strings are quoted and dates written as DateTime(...) calls so that a picked
               // suggestion can be inserted straight into the expression as a literal.
-              tmp.Add($"\"{v}\"");
+              var escaped = v.Replace("\\", "\\\\").Replace("\"", "\\\"");
+              tmp.Add($"\"{escaped}\"");
             }
             else if (value is DateTime d)
             {
