@@ -54,17 +54,17 @@ namespace QUARONEX.LibViewer.Helpers
                     List<List<FallBackMapControlSettings>> wList;
                     
                     // With up to three windows, a larger summed top than left means they were
-                    // stacked vertically, so they become a single column ordered by left;
-                    // otherwise each window becomes its own column ordered by top.
+                    // stacked vertically, so they become a single column ordered by top;
+                    // otherwise each window becomes its own column ordered by left.
                     if (sizeAndPositions.Count <= 3)
                     {
                         if (sizeAndPositions.Sum(s=>s.top)> sizeAndPositions.Sum(s=>s.left))
                         {
-                            wList = new List<List<FallBackMapControlSettings>> { sizeAndPositions.OrderBy(s => s.left).ToList() };
+                            wList = new List<List<FallBackMapControlSettings>> { sizeAndPositions.OrderBy(s => s.top).ToList() };
                         }
                         else
                         {
-                            wList = sizeAndPositions.OrderBy(s => s.top).Select(p => new List<FallBackMapControlSettings> { p }).ToList();
+                            wList = sizeAndPositions.OrderBy(s => s.left).Select(p => new List<FallBackMapControlSettings> { p }).ToList();
                         }
                     }
                     else
