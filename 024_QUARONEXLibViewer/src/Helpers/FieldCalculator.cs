@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.Helpers
             else if (operation == ResLibViewerStrings.Square_root)
                 unaryOp = Math.Sqrt;
             else if (operation == ResLibViewerStrings.Cube_root)
-                unaryOp = (a) => { return Math.Pow(a, 1 / 3d); };
+                unaryOp = (a) => { return a < 0 ? -Math.Pow(-a, 1 / 3d) : Math.Pow(a, 1 / 3d); };
             else if (operation == ResLibViewerStrings.Inverse)
                 unaryOp = (a) => { return 1d / a; };
             else if (operation == ResLibViewerStrings.Absolute_Value)
