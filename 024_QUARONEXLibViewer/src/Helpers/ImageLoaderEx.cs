@@ -42,13 +42,13 @@ namespace QUARONEX.LibViewer.Helpers
                IntPtr hdc = refGraphics.GetHdc();
                RectangleF frame;
 
-               // If the viewBox does not start at positive coordinates, the drawing bounds are
+               // If the viewBox does not have a positive size, the drawing bounds are
                // used with a 2% margin on each side instead. Example: 100 x 50 bounds get a margin
                // of 2, giving a 104 x 54 frame.
-               if (svgDocument.ViewBox.MinX <= 0 || svgDocument.ViewBox.MinY <= 0)
+               if (svgDocument.ViewBox.Width <= 0 || svgDocument.ViewBox.Height <= 0)
                {
                   frame = svgDocument.Bounds;
-                  if (frame.X <= 0 || frame.Y <= 0)
+                  if (frame.Width <= 0 || frame.Height <= 0)
                   {
                      throw new Exception($"Could not determine bounds of SVG '{filePath}'");
                   }
