@@ -539,7 +539,18 @@ namespace QUARONEX.LibViewer.Helpers
 				spatRef = SpatRefHelpers.CreateFromWkt(spatRefEpgsWkt);
 			var multiGeomNode = xmlNode.SelectSingleNode("MultiGeometry");
 			if (multiGeomNode != null)
-				return ImportGeometry(importSettings, multiGeomNode, errorLogger);
+			{
+				var outerDefaultSpatRef = importSettings.DefaultSpatRef;
+				importSettings.DefaultSpatRef = spatRef;
+				try
+				{
+					return ImportGeometry(importSettings, multiGeomNode, errorLogger);
+				}
+				finally
+				{
+					importSettings.DefaultSpatRef = outerDefaultSpatRef;
+				}
+			}
 			var PolygonsNodes = xmlNode.SelectNodes("Polygon");
 			if (PolygonsNodes.Count > 0)
 			{
