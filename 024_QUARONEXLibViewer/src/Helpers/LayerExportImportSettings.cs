@@ -178,7 +178,7 @@ namespace QUARONEX.LibViewer.Helpers
                     }
                 }
 
-                return newPath.GetProperFilePathCapitalization() + postFix;
+                return newPath == null ? null : newPath.GetProperFilePathCapitalization() + postFix;
             }
 
             // A connection string that was already replaced earlier in this import is answered
