@@ -302,6 +302,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 
 				var polyCumulative = new List<DVector2>();
 				fullCount = maxCount = 0;
+				startBin = endBin = -1;
 				SetBandStats(BandStatsProvider.GetStats(processInfo, true, GetStatsMode.Approximate));
 				Histogram bandStats = BandStats.hist;
 				// Returns with the totals at zero and the layer geometry unchanged.
