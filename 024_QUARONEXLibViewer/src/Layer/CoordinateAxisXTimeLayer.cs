@@ -21,7 +21,8 @@ namespace QUARONEX.LibViewer.Layer
 
         /// <summary>
         /// Picks the finest step whose on-screen spacing still exceeds labelSize. The loop walks
-        /// the enum from coarse to fine until one step fits within labelSize pixels, then backs off
+        /// the enum from coarse to fine until one step fits within labelSize pixels or the enum
+        /// runs out, then backs off
         /// by one, so it relies on the enum values being consecutive and ordered from coarsest to
         /// finest. If HundredYears is already too narrow, ThousandYears is returned without being
         /// tested itself.
@@ -35,7 +36,8 @@ namespace QUARONEX.LibViewer.Layer
             {
                 result = result + 1;
                 GetStepSize(result, out timeStepTmp);
-            } while ((GetPosition(AddStep(ZeroTime, timeStepTmp)) - GetPosition(ZeroTime)) /
+            } while (Enum.IsDefined(typeof(TimeAxisStepSize), result) &&
+                (GetPosition(AddStep(ZeroTime, timeStepTmp)) - GetPosition(ZeroTime)) /
                 mapInfo.CellSize.X > labelSize);
 
             result = result - 1;
