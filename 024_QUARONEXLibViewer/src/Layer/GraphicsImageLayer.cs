@@ -232,7 +232,9 @@ public sealed class GraphicsImageLayer : RectangleLayer
       {
         bitmap.DrawImageUnscaled(renderer, 0, 0, ImageInterpolationMode.Bicubic);
       }
-      image.Save(file);
+      string ext = System.IO.Path.GetExtension(file);
+      bool isJpeg = string.Equals(ext, ".jpg", System.StringComparison.OrdinalIgnoreCase) || string.Equals(ext, ".jpeg", System.StringComparison.OrdinalIgnoreCase);
+      image.Save(file, isJpeg ? System.Drawing.Imaging.ImageFormat.Jpeg : System.Drawing.Imaging.ImageFormat.Png);
       image.Dispose();
       // The world file sits beside the image with "w" appended to the full name, e.g. "a.png"
       // gives "a.pngw". Pixel size is extent divided by pixel count, e.g. 1000 map units over 500
