@@ -73,8 +73,8 @@ namespace QUARONEX.LibViewer.Layer
                             }
                             else
                             {
-                                // The cast truncates toward zero, e.g. a step of 0.01 gives -2.
-                                precision =  (int)Math.Log10(StepSize);
+                                // As many decimals as the step has, e.g. a step of 0.05 or 0.25 gives -2.
+                                precision =  -((decimal)StepSize).Scale;
                             }
 
                             for (double d = -90; d <= 90; d += StepSize)
