@@ -276,7 +276,7 @@ namespace QUARONEX.LibViewer.Layer
                 {
                     useAsClipPlane = value;
                     // The clip plane is registered with the session only while a drawable exists.
-                    // View3DStarted does not register it when it creates the drawable later.
+                    // View3DStarted registers it when it creates the drawable later.
                     if (tileData != null)
                     {
                         if (useAsClipPlane)
@@ -783,9 +783,15 @@ namespace QUARONEX.LibViewer.Layer
                 tileData = new SeismicDrawable(this, Main.View3dExtension.Session);
                 tileData.computeBoundingBox();
                 tileData.computeClipPlane();
+                if (useAsClipPlane)
+                    tileData.session.Prop.RenderOptions.AddClipPlane(tileData.clipPlane);
             }
             else if (!isIn3DExtent && tileData != null)
+            {
+                if (useAsClipPlane)
+                    tileData.session.Prop.RenderOptions.RemoveClipPlane(tileData.clipPlane);
                 MiscHelpers.Dispose(ref tileData);
+            }
         }
 
         public override BaseLayer Intersect(ViewSettings view, in DRay ray, IntersectMode isecMode, out IntersectInformation ii)
