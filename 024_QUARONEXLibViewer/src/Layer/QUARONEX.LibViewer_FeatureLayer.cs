@@ -461,7 +461,7 @@ namespace QUARONEX.LibViewer.Layer
                 propbag["LabelPlacement3D"].Browsable = show3D && Symbology.ShowLabel3D;
                 propbag["Label3DPriorityExpression"].Browsable = show3D && Symbology.ShowLabel3D;
                 propbag["LabelDistance3D"].Browsable = show3D && Symbology.ShowLabel3D && LabelPlacementMode == LabelPlacementMode.AlongLines;
-                propbag["HideLabelWithSymbol"].Browsable = show3D && Symbology.ShowLabel3D && isPoint && HideLabelWithSymbol;
+                propbag["HideLabelWithSymbol"].Browsable = show3D && Symbology.ShowLabel3D && isPoint;
                 propbag["AlignTopMaterialMode"].Browsable = isPolygon;
                 propbag["TopMaterialRotationExpression"].Browsable = isPolygon && (AlignTopMaterialMode == AlignTopMaterialMode.AttributeValues || AlignTopMaterialMode == AlignTopMaterialMode.FirstSegmentAndAttribute);
                 propbag["ZValueModeExtrusion"].Browsable = isLineOrPolygon;
