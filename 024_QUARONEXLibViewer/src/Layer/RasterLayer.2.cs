@@ -251,7 +251,7 @@ namespace QUARONEX.LibViewer.Layer
                 else
                 {
                     // make image
-                    bool isDem = currentProjectedResampleType == ResamplingTypes.Bilinear && !useAsDem;
+                    bool isDem = currentProjectedResampleType != ResamplingTypes.Bilinear || useAsDem;
                     {
                         Data.Raster.DataRaster inRaster = null;
                         try
@@ -355,7 +355,7 @@ namespace QUARONEX.LibViewer.Layer
                                                     // copied 1:1. Otherwise, if the data is not
                                                     // continuous, they are resampled with nearest
                                                     // neighbour.
-                                                    if (!isDem && !QUARONEX.LibGo.Raster.RasterHelpers.HasIdenticalCellSizeAndCellBorders(inPyramidRaster, outPyramidRaster))
+                                                    if (isDem && !QUARONEX.LibGo.Raster.RasterHelpers.HasIdenticalCellSizeAndCellBorders(inPyramidRaster, outPyramidRaster))
                                                     {
                                                         outPyramidRaster.InsertResampled(packAndGoSettings.ProcessInfo
                                                                          , inPyramidRaster, null, ResamplingTypes.NearestNeighbor, 0, false, outPyramidRaster.getFullIndexExtent(), false);
