@@ -1128,13 +1128,13 @@ namespace QUARONEX.LibViewer.Layer
         {
 	        // Only Band mode generates times. Band i gets timeStamp plus i × interval, for example
 	        // with an interval of 2 hours bands 0, 1 and 2 sit at +0 h, +2 h and +4 h. An interval
-	        // of 0 gives every band the same key, and Add then throws on the duplicate.
+	        // of 0 gives every band the same key, and only the last band keeps it.
 	        if (TimeStampType == RasterTimeStampType.Band)
 	        {
 		        bandTimes.Clear();
 		        for (int i = 0; i < this.BandCount; i++)
 		        {
-			        bandTimes.Add(timeStamp.AddInterval(i * bandTimesInterval, bandTimesIntervalUnit), i);
+			        bandTimes[timeStamp.AddInterval(i * bandTimesInterval, bandTimesIntervalUnit)] = i;
 		        }
             }
         }
