@@ -608,14 +608,14 @@ namespace QUARONEX.LibViewer.Layer
                             .To(Main.SpatialReference);
 
                         DMultiPolygon rowPoly = cutFeature?.Geometry is DMultiPolygon poly
-                            ? poly.ComputeIntersection(itemPoly).GetPolygonComponents()
+                            ? poly.ComputeIntersection(itemPoly)?.GetPolygonComponents()
                             : itemPoly;
 
                         // Each earlier used area is subtracted in turn. Once nothing is left, the
                         // item is skipped and gets no row.
                         foreach (var polygon in geometricUnion)
                         {
-                            rowPoly = rowPoly.ComputeDifference(polygon).GetPolygonComponents();
+                            rowPoly = rowPoly?.ComputeDifference(polygon).GetPolygonComponents();
 
                             if (rowPoly == null)
                             {
