@@ -153,7 +153,13 @@ namespace QUARONEX.LibViewer.Layer
 
             // The extent is written without a spatial reference. It is assumed to share the
             // reference written for the location.
-            XmlHelper.exportDEnvelope(exportSettings, XmlDoc, rootNode, "Extent", new DEnvelope(Extent, (ISpatRef)null));
+            var extent = this.Extent;
+            if (transformToDefaultSpatRef && !SpatRefHelpers.IsEqualOrCannotTransform(exportSettings.DefaultSpatRef, this.Position.Location.SpatRef))
+            {
+               using (var transform = SpatRefHelpers.GetReprojectionTransform(this.Position.Location.SpatRef, exportSettings.DefaultSpatRef))
+                  extent = GeometryHelpers.ProjectExtent(extent, transform, double.NaN);
+            }
+            XmlHelper.exportDEnvelope(exportSettings, XmlDoc, rootNode, "Extent", new DEnvelope(extent, (ISpatRef)null));
             return rootNode;
          }
          return null;
