@@ -161,6 +161,8 @@ public class LayerDragDropHelper
                     var layerNode = resultLayer;
                     if (TreeViewAdv.DropPosition.Position == NodePosition.After)
                         layerNode = resultLayer.NextNode;
+                    while (layerNode != null && nodes.Any(n => ReferenceEquals(n.Tag, layerNode)))
+                        layerNode = layerNode.NextNode;
 
                     // All nodes are detached before the anchor index is looked up. Otherwise,
                     // removing dragged siblings that sit before the anchor would shift that index.
@@ -173,7 +175,7 @@ public class LayerDragDropHelper
                     foreach (TreeNodeAdv item in nodes)
                     {
                         BaseLayer l = (item.Tag as BaseLayer);
-                        // An index of -1 means the anchor is null or was itself detached, so the
+                        // An index of -1 means the anchor is null, so the
                         // nodes are appended. Otherwise each inserted node advances the index to
                         // keep their order.
                         if (index == -1)
