@@ -114,7 +114,17 @@ namespace QUARONEX.LibViewer.MapCommands
             // The stream stays open while the property items are read and is disposed only after
             // the image.
             var fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
-            var loadedImage = Image.FromStream(fileStream, false, false);
+            Image loadedImage;
+            try
+            {
+                loadedImage = Image.FromStream(fileStream, false, false);
+            }
+            catch (ArgumentException)
+            {
+                // A file that cannot be decoded as an image yields no layer.
+                fileStream.Dispose();
+                return null;
+            }
             double? lat = null;
             double? lon = null;
             double? height = null;
