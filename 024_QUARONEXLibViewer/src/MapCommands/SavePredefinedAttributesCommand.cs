@@ -34,9 +34,9 @@ namespace QUARONEX.LibViewer.MapCommands
         }
         public override void OnClick(object sender, EventArgs e)
         {
-            // This assumes an edited layer exists, which GetStatus guarantees only while the
-            // button state is current.
-            if (main.EditedFeatureLayer.PredefinedAttributes.Count > 0)
+            // An edited layer is guaranteed by GetStatus only while the button state is
+            // current, so it is checked here as well.
+            if (main.EditedFeatureLayer != null && main.EditedFeatureLayer.PredefinedAttributes.Count > 0)
             {
                 // The suggested file name is the cleaned layer name followed by
                 // "_PredefinedAttributes.prop".
