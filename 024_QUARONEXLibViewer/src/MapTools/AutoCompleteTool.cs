@@ -84,7 +84,15 @@ namespace QUARONEX.LibViewer.MapTools
                 // header. The lines list grows across batches and is never cleared.
                 for (int i = 0; i < distances.Count;)
                 {
-                    pi.ThrowIfCancellationRequested();
+                    try
+                    {
+                        pi.ThrowIfCancellationRequested();
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        // A cancel ends the tool without a message and without creating a feature.
+                        return;
+                    }
 
                     int actSpan = Math.Min(span, distances.Count - i);
                     span *= 2;
