@@ -202,8 +202,8 @@ namespace QUARONEX.LibViewer.MapTools
 
         /// <summary>
         /// The first line stays on the original feature and each further line gets a new feature
-        /// with copied attributes. One feature too many is created, so the last new one never gets
-        /// a geometry and is left out of the selection by the IsValid/DPolyline filter.
+        /// with copied attributes. Only features that are valid and hold a DPolyline are used for
+        /// the selection.
         /// </summary>
         protected override void SplitEditedLine(List<DLine> lines)
         {
@@ -212,7 +212,7 @@ namespace QUARONEX.LibViewer.MapTools
             {
                 var editFeature = EditLayerFeature;
                 var newFeatures = new List<FeatureRow> { editFeature.Feature };
-                for (var i = 0; i < lines.Count; i++)
+                for (var i = 1; i < lines.Count; i++)
                 {
                     var nf = editFeature.Layer.CreateAndAttachNewFeature(true);
                     FeatureTableHelpers.CopyAttributes(editFeature.Feature, nf);
@@ -225,7 +225,7 @@ namespace QUARONEX.LibViewer.MapTools
                 editedObjectChanged = true;
                 StopObjectEditing(false);
                 // newFeatures[0] is the original feature, so index i lines up with lines[i]. For
-                // example, 3 lines give original + 3 new features, and the new features get lines
+                // example, 3 lines give original + 2 new features, and the new features get lines
                 // 1 and 2.
                 for (var i = 0; i < lines.Count; i++)
                     newFeatures[i].Geometry = new DPolyline(lines[i]);
