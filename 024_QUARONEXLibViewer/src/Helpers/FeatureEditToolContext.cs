@@ -190,7 +190,7 @@ namespace QUARONEX.LibViewer.Helpers
 			}
 			var message = string.Format(ResLibViewerStrings.Delete_the__0__selected_features_, featureLayers.Sum(l => l.SelectedFeaturesCount));
 			var icon = MessageBoxExIcon.Question;
-			if (featureLayers.SelectMany(l => l.SelectedFeatures).Any(f => f.Geometry.IsMultiPart()))
+			if (featureLayers.SelectMany(l => l.SelectedFeatures).Any(f => f.Geometry != null && f.Geometry.IsMultiPart()))
 			{
 				message = ResLibViewerStrings.The_selected_features_contain_multiparts_ + Environment.NewLine + message;
 				icon = MessageBoxExIcon.Warning;

@@ -160,7 +160,7 @@ namespace QUARONEX.LibViewer.MapTools
           {
             foreach (FeatureRow selectedFeature in layer.SelectedFeatures)
             {
-              if (selectedFeature.Geometry.IsMultiPart())
+              if (selectedFeature.Geometry != null && selectedFeature.Geometry.IsMultiPart())
               {
                 multipart = true;
                 break;

@@ -148,7 +148,7 @@ namespace QUARONEX.LibViewer.MapTools
                         {
                             foreach (var fr in layer.SelectedFeatures)
                             {
-                                if (fr.Geometry.IsMultiPart())
+                                if (fr.Geometry != null && fr.Geometry.IsMultiPart())
                                 {
                                     multiPart = true;
                                     break;
