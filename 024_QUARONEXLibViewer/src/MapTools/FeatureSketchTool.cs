@@ -226,8 +226,8 @@ public class FeatureSketchTool : BaseSketchTool
     /// </returns>
     static bool IsStartOrEnd(DVector2 pos, DPolyline polyline)
     {
-        // Compares against both ends of every segment, so an interior vertex within precision also
-        // counts as a start or end.
+        // Compares against both ends of every part of the line (Lines holds its parts), so a
+        // sketch can continue any part at either end.
         foreach (var line in polyline.Lines)
         {
             if (line.Precision.PointsIdentical(line.StartPoint, pos) || line.Precision.PointsIdentical(line.EndPoint, pos))
