@@ -219,9 +219,8 @@ namespace QUARONEX.LibViewer.MapTools
                         }
                     }
 
-                    // Highlighting happens only with more than one element, so a single shape is
-                    // never highlighted.
-                    if (groupElement.Elements.Count > 1)
+                    // Highlighting happens only when at least one element was collected.
+                    if (groupElement.Elements.Count > 0)
                     {
                         main.HighLight(groupElement);
                     }
