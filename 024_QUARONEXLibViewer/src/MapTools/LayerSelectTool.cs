@@ -85,9 +85,10 @@ namespace QUARONEX.LibViewer.MapTools
             }
             else
             {
-                // This branch always uses the clicked map's states, even in multi-cursor mode,
-                // unlike the Alt branch.
-                this.main.RootLayer.GetLayers(mapControl.LayerNodeStates, mapControl.MapInfo,
+                // Like the Alt branch, multi-cursor mode uses the combined layer check states.
+                this.main.RootLayer.GetLayers(
+                    this.main.ShowMultiCursor ? this.main.CombinedLayerCheckStates : mapControl.LayerNodeStates,
+                    mapControl.MapInfo,
                     mapControl.MapInfo.PixelToMap(mouseX, mouseY), layerCollection);
                 main.LayerSelection.AddToSelection(layerCollection, append, invert);
             }
