@@ -29,9 +29,9 @@ namespace QUARONEX.LibViewer.MapTools
       base.OnMouseDown(mapControl, e);
       if (e.Button == MouseButtons.Right)
       {
-        // A right click finishes the line once the sketch reaches two steps; other step counts
+        // A right click finishes the line once the sketch has at least two steps; fewer steps
         // leave it open.
-        if (sketch.StepCount == 2)
+        if (sketch.StepCount >= 2)
         {
           FinishSketch();
         }
