@@ -141,7 +141,7 @@ public class ReshapeTool : BaseSketchTool
         // Only the first line of the sketched polyline is used, and the sketch is refused while
         // the reshape would fail.
         DLine? line = geometry is DPolyline polyline ? polyline.Lines[0] : null;
-        return line != null && selectedFeature.Geometry.ReshapeGeometry(layer!.ShapeType, line) != null;
+        return line != null && selectedFeature.Geometry?.ReshapeGeometry(layer!.ShapeType, line) != null;
     }
 
     protected override void GeometrySketched(DGeometry geometry)
