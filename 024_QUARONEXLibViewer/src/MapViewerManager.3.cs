@@ -448,7 +448,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
             GlobalLog.LogError(ex);
             // On failure, log and re-apply the previous reference without recording an undo step,
             // so a failed change leaves no undo entry and the layers return to the old state.
-            return SetSpatialReferenceInternal(oldSpatRef, createUndoRedos: false);
+            return createUndoRedos && SetSpatialReferenceInternal(oldSpatRef, createUndoRedos: false);
          }
          finally
          {
