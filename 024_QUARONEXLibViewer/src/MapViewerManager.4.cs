@@ -439,7 +439,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
         // is always set together with the tool.
         if (otherToolActive && otherTool?.AnyButtonPressed == false)
         {
-            if (otherToolKey!.IsAvailable || !CurrentKeyState.IsPressed(otherToolKey))
+            if (!otherToolKey!.IsAvailable || !CurrentKeyState.IsPressed(otherToolKey))
             {
                 otherToolActive = false;
                 if (ActiveTool is null)
