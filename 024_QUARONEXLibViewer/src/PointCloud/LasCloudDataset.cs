@@ -23,8 +23,8 @@ public class LasCloudDatasetLoader : CloudDatasetLoader
     {
         if (cloudFormat == PointCloudFormat.Las)
         {
-            int colorMax = 0;
-            // ColorMax stays 0 if the attribute is missing.
+            int colorMax = 255;
+            // ColorMax stays 255 if the attribute is missing.
             _ = XmlHelper.importAttribute<int>(importSettings, xmlNode, "ColorMax", ref  colorMax, errorLogger);
             ISpatRef spatRef = null;
             string spatialReference = null;

@@ -26,7 +26,7 @@ public class AsciiCloudDatasetLoader : CloudDatasetLoader
         var startLine = 0;
         XmlHelper.importAttribute(importSettings, xmlNode, "StartLine", ref startLine, errorLogger);
 
-        var colorMax = 0;
+        var colorMax = 255;
         XmlHelper.importAttribute(importSettings, xmlNode, "ColorMax", ref colorMax, errorLogger);
 
         ISpatRef spatialReference = null;

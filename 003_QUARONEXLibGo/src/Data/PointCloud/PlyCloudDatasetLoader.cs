@@ -15,9 +15,8 @@ public class PlyCloudDatasetLoader : CloudDatasetLoader
     {
       if (cloudFormat != PointCloudFormat.Ply)
         return (CloudDataset) null;
-      int colorMax = 0;
-      // ColorMax starts at 0 here. If the attribute is absent, the intensity scale 255/0 becomes
-      // infinite.
+      int colorMax = 255;
+      // ColorMax stays 255 if the attribute is missing.
       importSettings.importAttribute<int>(xmlNode, "ColorMax", ref colorMax, errorLogger);
       ISpatRef spatRef = (ISpatRef) null;
       string spatRefWkt = (string) null;
