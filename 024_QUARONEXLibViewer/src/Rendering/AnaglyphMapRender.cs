@@ -50,8 +50,9 @@ namespace QUARONEX.LibViewer.Rendering
             focusHeight = heightMap.MaxHeight;
             // With focus at the maximum height this reduces to basePixelShift over the height
             // range; e.g. heights 100 to 300 and a base shift of 10 give 0.05 pixel per metre. A
-            // flat map gives a zero divisor.
-            shiftstep = basePixelShift / Math.Max(focusHeight - heightMap.MinHeight, heightMap.MaxHeight - focusHeight);
+            // flat map gets no shift.
+            double heightRange = Math.Max(focusHeight - heightMap.MinHeight, heightMap.MaxHeight - focusHeight);
+            shiftstep = heightRange > 0 ? basePixelShift / heightRange : 0;
             // Half the extra width on each side; e.g. map 1040 wide and target 1000 give 20.
             maxPixelShift = (heightMap.Width - targetInfo.Width) / 2;
 
