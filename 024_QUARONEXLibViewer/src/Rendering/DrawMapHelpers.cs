@@ -500,6 +500,8 @@ public static class DrawMapHelpers
 		if (stepSize.HasValue)
 		{
 			step = stepSize.Value;
+			unit = " m";
+			unitMultiplier = 1;
 			if (step >= 1000)
 			{
 				unit = " km";
