@@ -37,9 +37,9 @@ namespace QUARONEX.LibViewer.Rendering
                 this.lightSettings.SetAnglesForDate(new DPoint(targetInfo.Extent.Center, targetInfo.SpatRef));
             }
 
-            // The normal step follows the ratio of target pixel size to DEM cell size, so coarse
-            // output samples wider slopes. It is capped at the height map border, so neighbour
-            // reads stay within the stored data.
+            // The normal step is one DEM cell measured in target pixels (DEM cell size over target
+            // pixel size), at least 1. It is capped at the height map border, so neighbour reads
+            // stay within the stored data.
             normalStep = Math.Min(heightMap.Border, Math.Max(1, (int)(this.heightMap.SmallestCellSize / targetInfo.CellSize.X)));
             normalComputor = new NormalComputor(this.heightMap, normalStep, this.lightSettings.shadingContrast);
 
