@@ -42,6 +42,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 
                     return string.Empty;
                 }
+                return value;
             }
             return string.Empty;
         }

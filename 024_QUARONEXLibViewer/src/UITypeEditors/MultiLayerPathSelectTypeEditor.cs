@@ -45,8 +45,8 @@ namespace QUARONEX.LibViewer.UITypeEditors
                     }
                     return result;
                 }
+                return value;
             }
-            // A cancelled dialog returns null here, not the previous value.
             return null;
         }
     }
