@@ -35,8 +35,9 @@ namespace QUARONEX.LibViewer.UITypeEditors
                 var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, SelectFromTreeMode.SingleSelect, 0, 1, sa);
                 if (GuiHelpers.ShowDialogEx(form) == System.Windows.Forms.DialogResult.OK)
                     return form.SelectedObject;
+                return value;
             }
-            // Cancel or a missing attribute returns null, which clears the property.
+            // A missing attribute returns null, which clears the property.
             return null;
         }
     }

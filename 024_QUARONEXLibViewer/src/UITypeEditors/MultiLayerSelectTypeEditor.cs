@@ -41,6 +41,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
                     form.SelectedObjects.CopyTo(result, 0);
                     return result;
                 }
+                return value;
             }
             return null;
         }
