@@ -23,8 +23,8 @@ namespace QUARONEX.LibViewer.UITypeEditors
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             // Semicolons become line breaks for editing and are turned back on OK. A null value
-            // throws here.
-            var dlg = new GetMultiUrlForm(((string)value).Replace(";", "\r\n"));
+            // is edited as an empty list.
+            var dlg = new GetMultiUrlForm(((string)value ?? string.Empty).Replace(";", "\r\n"));
             if (GuiHelpers.ShowDialogEx(dlg) == DialogResult.OK)
                 return dlg.MultiLineText.Replace("\r\n", ";");
             return value;
