@@ -56,6 +56,11 @@ namespace QUARONEX.LibViewer.View3D.Controls
 
         private void OnDisposed(object sender, EventArgs e)
         {
+            if (this.session == null)
+            {
+                return;
+            }
+
             this.session.MultiUserChanged -= SessionOnMultiUserChanged;
             this.session.MultiUserAutoHideChanged -= SessionOnMultiUserAutoHideChanged;
         }
