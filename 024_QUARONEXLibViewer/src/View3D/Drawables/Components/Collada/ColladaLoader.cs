@@ -789,10 +789,10 @@ public static partial class ColladaLoader
                 {
                     int[] indices = ParseIntegers(trifans.P);
 
-                    // A fan or strip of n triangles uses n + 2 vertices, e.g. 4 triangles need 6
-                    // vertices.
-                    int allvert = trifans.Count + 2; //startvertex + triangleCount
-                    int indexStride = (indices.Length / allvert);
+                    // The count gives the number of fans, not triangles, so the stride comes from
+                    // the largest input offset and the vertex total from the index count.
+                    int indexStride = trifans.Input.Max(i => (int)i.Offset) + 1;
+                    int allvert = indices.Length / indexStride;
                     if (indexStride * allvert != indices.Length)
                         throw new Exception($"The trifans element has {allvert} vertices but unexpected count of indices {indices.Length}");
 
@@ -814,8 +814,8 @@ public static partial class ColladaLoader
                 {
                     int[] indices = ParseIntegers(tristrips.P);
 
-                    int allvert = tristrips.Count + 2; //startvertex + triangleCount
-                    int indexStride = (indices.Length / allvert);
+                    int indexStride = tristrips.Input.Max(i => (int)i.Offset) + 1; //count is the number of strips
+                    int allvert = indices.Length / indexStride;
                     if (indexStride * allvert != indices.Length)
                         throw new Exception($"The trifans element has {allvert} vertices but unexpected count of indices {indices.Length}");
 
@@ -866,9 +866,10 @@ public static partial class ColladaLoader
                 {
                     int[] indices = ParseIntegers(linestrips.P);
 
-                    // A strip of n segments shares endpoints, so it needs n + 1 vertices.
-                    int allvert = linestrips.Count + 1;
-                    int indexStride = (indices.Length / allvert);
+                    // The count gives the number of strips, so the stride comes from the largest
+                    // input offset and the vertex total from the index count.
+                    int indexStride = linestrips.Input.Max(i => (int)i.Offset) + 1;
+                    int allvert = indices.Length / indexStride;
                     if (indexStride * allvert != indices.Length)
                         throw new Exception($"The lines element has {allvert} vertices but unexpected count of indices {indices.Length}");
 
