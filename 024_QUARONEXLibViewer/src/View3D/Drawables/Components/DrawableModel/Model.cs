@@ -608,7 +608,7 @@ public sealed class ModelImage
 	public TextureOptions TextureOptions;
 
 	internal QUARONEX.LibViewer.View3D.Helpers.ContentLoading.CachedItemUsage<TextureSourceAndOptions, TextureResource>? resourceUsage;
-	internal TextureResource? resource => resourceUsage!.Item;
+	internal TextureResource? resource => resourceUsage?.Item;
 	private ShaderResourceView<ID3D11Texture2D>? resourceView;
 
 	public ModelImage( TextureSource source, TextureOptions textureOptions )
