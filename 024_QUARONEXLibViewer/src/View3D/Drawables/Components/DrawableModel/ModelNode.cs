@@ -36,6 +36,7 @@ public class ModelNode
     /// computed.
     /// </summary>
     Boxed<DBoundingBox> cachedBBox;
+    ModelNode parent;
     internal ModelNodeOrder order;
 
     /// <summary>
@@ -93,6 +94,15 @@ public class ModelNode
         inverseMatrix = Matrix4X4<double>.Identity;
         matrixIsMirror = EffectMode.None;
         this.cachedBBox = cachedBBox;
+        linkChildren();
+    }
+
+    private void linkChildren()
+    {
+        if (children != null)
+        {
+            foreach (var child in children) child.parent = this;
+        }
     }
 
     public ModelNode(ModelMesh mesh, List<ModelNode> children, in DInstanceMatrix matrix, in Matrix4X4<double> inverseMatrix, Boxed<DBoundingBox> cachedBBox = null)
@@ -105,6 +115,7 @@ public class ModelNode
         this.matrixIsMirror = DXHelpers.MatrixIsMirror(in matrix.Matrix);
         this.inverseMatrix = inverseMatrix;
         this.cachedBBox = cachedBBox;
+        linkChildren();
     }
 
     public void SetMatrix(in DInstanceMatrix matrix, in Matrix4X4<double> inverseMatrix)
@@ -112,6 +123,8 @@ public class ModelNode
         // The cached box includes the children's transformed boxes, so it is dropped and rebuilt
         // on the next request.
         this.cachedBBox = null;
+        // Every ancestor's box includes this node's transformed box, so those are dropped too.
+        for (var p = parent; p != null; p = p.parent) p.cachedBBox = null;
         this.matrix = matrix;
         this.matrixIsMirror = DXHelpers.MatrixIsMirror(in matrix.Matrix);
         this.inverseMatrix = inverseMatrix;
