@@ -414,14 +414,14 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables
                     var columnX = featureLayer.scaleXExpression.GetExpression();
                     var columnY = featureLayer.scaleYExpression.GetExpression();
                     var columnZ = featureLayer.scaleZExpression.GetExpression();
-                    Vector3 maxColumn = GetMaxColumnAbsFloatValue(featureLayer, 0f,
+                    Vector3 maxColumn = GetMaxColumnAbsFloatValue(featureLayer, 1f,
                         columnX != null ? columnX.GetValueAsFloat : null,
                         columnY != null ? columnY.GetValueAsFloat : null,
                         columnZ != null ? columnZ.GetValueAsFloat : null);
 
                     // In Scale mode the column values are the scale factors themselves, so the
-                    // maximum absolute component is used with no floor of 1. If no expressions are
-                    // set, this is 0.
+                    // maximum absolute component is used with a floor of 1, because rendering uses
+                    // 1 for a missing axis or a NaN value. If no expressions are set, this is 1.
                     maxScale = maxColumn.GetMaxComponent();
                 }
                 cachedMaxScale = maxScale;
