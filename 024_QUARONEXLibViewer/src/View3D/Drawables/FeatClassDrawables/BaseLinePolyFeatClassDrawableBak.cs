@@ -311,6 +311,7 @@ public class BaseLinePolyFeatClassDrawableBak
 		propBag.ImportPropertiesFromXml(importSettings, node, errorLogger);
 		// Only the values below reach the layer; this object is just a holder for the import.
 		featureLayer.SizeUnit = SizeUnit;
+		featureLayer.SizePixel = SizePixel;
 		featureLayer.SizeScene = SizeScene;
 		featureLayer.HeightExpression = HeightExpression;
 		featureLayer.ExtrusionHeightExpression = ExtrusionHeightExpression;
