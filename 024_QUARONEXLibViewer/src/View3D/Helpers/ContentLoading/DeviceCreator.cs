@@ -293,6 +293,9 @@ public sealed class DeviceCreator : MultiPointSymbol3DPreviewerProvider, IDispos
 
         // Create device
         var result = D3D11.D3D11CreateDevice(adapter.Adapter, DriverType.Unknown, deviceCreationFlags, featureLevels, out var device);
+        // Runtimes that do not know level 12.2 reject the whole list, so it is tried again without it.
+        if (result.Failure)
+            result = D3D11.D3D11CreateDevice(adapter.Adapter, DriverType.Unknown, deviceCreationFlags, featureLevels.Skip(1).ToArray(), out device);
         // Turns a failed HRESULT into an exception, which TryCreateGraphicsDevice catches to offer
         // other settings.
         result.CheckError();
