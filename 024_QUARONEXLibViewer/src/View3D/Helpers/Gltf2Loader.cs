@@ -234,9 +234,8 @@ public class Gltf2Loader : GltfLoader
                 if (diffuseTextureToken != null)
                 {
                     baseColorIndex = diffuseTextureToken["index"].Value<int>();
-                    // Throws if diffuseTexture has no "texCoord" key, because Value<int> is called
-                    // on a missing token.
-                    texCoordIndices.AlbedoTexCoordIndex = diffuseTextureToken["texCoord"].Value<int>();
+                    // A diffuseTexture with no "texCoord" key uses coordinate set 0.
+                    texCoordIndices.AlbedoTexCoordIndex = diffuseTextureToken["texCoord"]?.Value<int>() ?? 0;
                 }
                 JToken glossinessFactorToken = pbrSGJObject["glossinessFactor"];
                 if(glossinessFactorToken != null)
@@ -336,11 +335,11 @@ public class Gltf2Loader : GltfLoader
         ModelSampler baseSampler = null;
         if (baseColorIndex >= 0)
         {
-            // The base colour is sRGB; blended materials ignore texture alpha, while masked ones
+            // The base colour is sRGB; opaque materials ignore texture alpha, while masked ones
             // keep alpha through the mip chain and get the cutoff for alpha-aware mip generation.
             TextureFlags flag = TextureFlags.ForceSRGB | TextureFlags.ForceNonPreMultipliedAlpha;
             float alphaClipOff = 0;
-            if (materialDef.AlphaMode == Material.AlphaModeEnum.BLEND)
+            if (materialDef.AlphaMode == Material.AlphaModeEnum.OPAQUE)
             {
                 flag |= TextureFlags.IgnoreAlpha;
             }
