@@ -27,8 +27,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.HeightReading
         {
             // Local indices are shifted by the extent start to read from the whole band.
             height = this.rData.GetFloat(x + this.offsetX, y + this.offsetY);
-            // Exact float equality is used; NaN samples therefore count as valid.
-            return !(height == noDataVal);
+            // Exact float equality is used; a NaN no-data value matches NaN samples.
+            return !(height == noDataVal || (float.IsNaN(noDataVal) && float.IsNaN(height)));
         }
 
         public override void Dispose()
