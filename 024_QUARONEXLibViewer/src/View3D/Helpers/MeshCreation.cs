@@ -480,9 +480,9 @@ public static partial class MeshCreation
         ushort previousIndexLower = (ushort)(centerIndexLower + quality); // Index of "previous" vertex
         verts.Add(new VertexPositionNormal(point, normal));
         for (int v = 0; v < quality; ++v) {
-            // point.Z is multiplied by radius as well, so the cap lies at z = radius * height / 2
-            // and not at height / 2. Only with radius 1 do the caps meet the side walls.
-            point = radius * new Vector3((float)Math.Sin(angle), (float)Math.Cos(angle), point.Z);
+            // point.Z is not scaled by radius, so the cap lies at z = height / 2 and meets the
+            // side walls.
+            point = new Vector3(radius * (float)Math.Sin(angle), radius * (float)Math.Cos(angle), point.Z);
             ushort currentIndexLower = (ushort)verts.Count; // Index of the vertex to be created
             // This cap winds previous, center, current; the other cap winds center, previous,
             // current. The opposite orders give the two caps opposite facing.
@@ -507,7 +507,7 @@ public static partial class MeshCreation
         ushort previousIndexUpper = (ushort)(centerIndexUpper + quality); // Index of "previous" vertex
         verts.Add(new VertexPositionNormal(point, normal));
         for (int v = 0; v < quality; ++v) {
-            point = radius * new Vector3((float)Math.Sin(angle), (float)Math.Cos(angle), point.Z);
+            point = new Vector3(radius * (float)Math.Sin(angle), radius * (float)Math.Cos(angle), point.Z);
             ushort currentIndexUpper = (ushort)verts.Count; // Index of the vertex to be created
 
             indices.Add(centerIndexUpper);
@@ -568,7 +568,7 @@ public static partial class MeshCreation
         ushort previousIndexLower = (ushort)(centerIndexLower + quality); // Index of "previous" vertex
         verts.Add(new VertexPositionNormal(point, normal));
         for (int v = 0; v < quality; ++v) {
-            point = radius * new Vector3((float)Math.Sin(angle), (float)Math.Cos(angle), point.Z);
+            point = new Vector3(radius * (float)Math.Sin(angle), radius * (float)Math.Cos(angle), point.Z);
             ushort currentIndexLower = (ushort)verts.Count; // Index of the vertex to be created
             indices.Add(centerIndexLower); // Index of the center vertex
             indices.Add(previousIndexLower); // Index of "previous" vertex
