@@ -250,7 +250,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 
 				var renderTargetViewDesc = new RenderTargetViewDescription
 				{
-					ViewDimension = sampleCount > 1 ? RenderTargetViewDimension.Texture2DMultisampled : RenderTargetViewDimension.Texture2D,
+					ViewDimension = textureSampleCount > 1 ? RenderTargetViewDimension.Texture2DMultisampled : RenderTargetViewDimension.Texture2D,
 					Format = session.Config.RenderTargetFormat,
 					Texture2D = new Texture2DRenderTargetView()
 					{
