@@ -309,6 +309,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                 // usage after this point.
                 TextureKey = null;
                 var oldUsage = textureUsage;
+                textureUsage = null;
                 if (oldUsage == null)
                     return;
                 oldUsage.Dispose();
