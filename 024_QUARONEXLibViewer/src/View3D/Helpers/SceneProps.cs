@@ -466,8 +466,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 
 
             // The shadow-map pass draws the plane only when its material casts and receives
-            // shadows; every other pass always draws it.
-            if (view.vpType != VPType.vpShadowMap || horizontalPlaneMaterial3D.CastAndReceiveShadows)
+            // shadows; every other pass draws it whenever a model has been built.
+            if (horizontalPlaneMaterialModel != null && (view.vpType != VPType.vpShadowMap || horizontalPlaneMaterial3D.CastAndReceiveShadows))
             {
 				var inst = InstanceMatrix.Translation(horiPlaneVecs[0].Position);
 				horizontalPlaneMaterialModel.Draw(view, context, view.EffectMode.WithLight(horizontalPlaneMaterial3D.Shading).WithShadowOrViewshed(horizontalPlaneMaterial3D.CastAndReceiveShadows), in inst);
