@@ -435,9 +435,9 @@ namespace QUARONEX.LibViewer.View3D
 					// Node changes during project import cause problems unless tree drawing is
 					// stopped, so updates are suspended on the freshly created session's tree
 					// right after CreateSession.
-					session.Viewer.TreeViewAdv.BeginUpdate(); // not nice, but changing nodes here causes problems for unknown reasons. Need to stop drawing.
+					this.session?.Viewer.TreeViewAdv.BeginUpdate(); // not nice, but changing nodes here causes problems for unknown reasons. Need to stop drawing.
 					var stored3DViewerPosition = Stored3DViewerPosition.ImportFromXml(importSettings, storedViewNode, errorLogger);
-					if (stored3DViewerPosition != null)
+					if (stored3DViewerPosition != null && this.session != null)
 					{
 						this.session.View3DForm.Set3DViewerPosition(stored3DViewerPosition);
 					}
