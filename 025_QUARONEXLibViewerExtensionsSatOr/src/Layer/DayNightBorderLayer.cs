@@ -196,7 +196,13 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
                             }
 
                         }
-                        this.dayNightGeometryProjected = dayNightGeometry?.CreateTransformedMultiPolygon(Main.FromWgs84Transform, double.NaN);
+                        DMultiPolygon projected = dayNightGeometry?.CreateTransformedMultiPolygon(Main.FromWgs84Transform, double.NaN);
+                        if (!relevantPartCoveredRobustly)
+                        {
+                            // Clipped to the current view, so it is rebuilt on every draw.
+                            return projected;
+                        }
+                        this.dayNightGeometryProjected = projected;
                     }
                 }
                 else
