@@ -831,7 +831,7 @@ namespace QUARONEX.LibViewer.Layer
             propBag["DisentangleLine"].Browsable = disentangle;
             propBag["CastAndReceiveShadows"].Browsable = Main.Is3dViewerOpen && !UseForViewShed && this.IsZAware && !symbology.PointSymbol3D.IsEmpty;
             propBag["LabelPriority3D"].Browsable = Main.Is3dViewerOpen && symbology.ShowLabel3D;
-            propBag["HideLabelWithSymbol"].Browsable = Main.Is3dViewerOpen && symbology.ShowLabel3D && SymbPropType == SymbologyPropertyType.Point && hideLabelWithSymbol;
+            propBag["HideLabelWithSymbol"].Browsable = Main.Is3dViewerOpen && symbology.ShowLabel3D && SymbPropType == SymbologyPropertyType.Point;
         }
 
         protected override string ExportKmlStyle(KmlExport kmlExport)

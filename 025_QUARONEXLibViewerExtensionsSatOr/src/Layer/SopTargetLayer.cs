@@ -1451,7 +1451,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       // already makes GetPaths compute the horizon.
       this.propBag["ComputeViewshedAndShadows"].Browsable = !this.FilterObstructed && !this.filterInShadow;
       this.propBag["LabelPriority3D"].Browsable = this.Main.Is3dViewerOpen && this.symbology.ShowLabel3D;
-      this.propBag["HideLabelWithSymbol"].Browsable = this.Main.Is3dViewerOpen && this.symbology.ShowLabel3D && this.SymbPropType == SymbologyPropertyType.Point && this.hideLabelWithSymbol;
+      this.propBag["HideLabelWithSymbol"].Browsable = this.Main.Is3dViewerOpen && this.symbology.ShowLabel3D && this.SymbPropType == SymbologyPropertyType.Point;
     }
 
     [PropGrid]
