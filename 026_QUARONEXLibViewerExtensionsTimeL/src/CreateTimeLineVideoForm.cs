@@ -167,7 +167,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                                 long timeStamp = 0;
                                 // This is the per-frame duration for equal steps. For example, 60
                                 // s over 31 stamps gives 2000 ms per frame.
-                                int wmvSimFrameTimeMs = (int)(length / (timeStamps.Length - 1) * 1000);
+                                int wmvSimFrameTimeMs = timeStamps.Length > 1 ? (int)(length / (timeStamps.Length - 1) * 1000) : (int)(lastFrame * 1000);
                                 for (int k = 0;
                                     k < timeStamps.Length; k++)
                                 {
@@ -424,8 +424,12 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
         {
             if (this.checkBox_equalTimeSteps.Checked)
             {
-                this.numericUpDown_lastFrame.Value = (decimal)Math.Round(
-                    (double)this.numericUpDown_TotalTime.Value / (this.timeStamps.Length - 1), 1);
+                // With a single stamp there is no step, and the current value is kept.
+                if (this.timeStamps.Length > 1)
+                {
+                    this.numericUpDown_lastFrame.Value = (decimal)Math.Round(
+                        (double)this.numericUpDown_TotalTime.Value / (this.timeStamps.Length - 1), 1);
+                }
             }
             else
             {
