@@ -523,6 +523,10 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
 
                 if (this.timeStamps.Count > 0)
                 {
+                    if (this.timeStampIndex >= this.timeStamps.Count)
+                    {
+                        this.timeStampIndex = this.timeStamps.Count - 1;
+                    }
                     this.trackBar1.Maximum = this.timeStamps.Count - 1;
                     this.SetTimeStamp();
                     // The default playback length is one second per gap, clamped to 1..100. For
