@@ -434,6 +434,15 @@ public abstract class BaseNode<T> : INode where T : BaseNode<T>
 
 			// Replacing goes through removal and insertion so indexes and tree events stay
 			// consistent.
+			if (this[index] == item)
+				return;
+			if (item._parentNode == _owner)
+			{
+				int oldIndex = item._nodeIndex;
+				RemoveAt(oldIndex);
+				if (oldIndex < index)
+					index--;
+			}
 			RemoveAt(index);
 			InsertItem(index, item);
 		}
