@@ -164,6 +164,7 @@ namespace QUARONEX.LibGo.WinForms.TreeViewAdv
                 this.maxSelCount = 1;
 
             this.AutoRowHeight = false;
+            this.CurrentNodeChanged -= _tree_CurrentNodeChanged;
             this.CurrentNodeChanged += new EventHandler(_tree_CurrentNodeChanged);
             this.ShiftFirstNode = false;
 
@@ -173,10 +174,15 @@ namespace QUARONEX.LibGo.WinForms.TreeViewAdv
             // unchecked.
             this._nodeCheckBox.ThreeState = false;
             this._nodeCheckBox.VisualizeParent = false;
+            this._nodeTextBox.IsEditEnabledValueNeeded -= _nodeTextBox_IsEditEnabledValueNeeded;
             this._nodeTextBox.IsEditEnabledValueNeeded += _nodeTextBox_IsEditEnabledValueNeeded;
+            this._nodeTextBox.LabelChanged -= _nodeTextBox_LabelChanged;
             this._nodeTextBox.LabelChanged += _nodeTextBox_LabelChanged;
+            this.NodeMouseDoubleClick -= _tree_NodeMouseDoubleClick;
             this.NodeMouseDoubleClick += _tree_NodeMouseDoubleClick;
+            this.NodeMouseClick -= _tree_NodeMouseClick;
             this.NodeMouseClick += _tree_NodeMouseClick;
+            this.KeyDown -= _tree_KeyDown;
             this.KeyDown += _tree_KeyDown;
 
 
