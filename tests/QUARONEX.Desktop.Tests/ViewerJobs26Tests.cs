@@ -212,6 +212,34 @@ public class ViewerJobs26Tests(ViewerFixture viewer)
         Assert.Equal(75, areas["s2"], 1e-6);
     }
 
+    /// <summary>Combining all geometries of the parcels and of two zones, z1 (0..25 x 0..50) and z2 (100..110 x 0..10)
+    /// that meets no parcel: a and 5 x 40 m of b within z1, the rest of b, c (within no zone) and z2 whole, and z1 outside
+    /// the parcels, 1250 - 200 - 200 = 850 m².</summary>
+    [Fact]
+    public void CombineKeepsFeaturesWithoutOverlap()
+    {
+        string dir = TempDir(), output = Path.Combine(dir, "combined.shp");
+        viewer.Run(() =>
+        {
+            NewProject();
+            var parcels = Load(Parcels(dir));
+            var zones = Load(Shp(dir, "zones", OGRwkbGeometryType.wkbPolygon, ["ZONE:s"],
+                ["POLYGON ((0 0, 25 0, 25 50, 0 50, 0 0))", "z1"], ["POLYGON ((100 0, 110 0, 110 10, 100 10, 100 0))", "z2"]));
+            using var answering = AnswerMessageBoxes([]);
+            var form = Open<CombineVectorLayersForm, IdentityVectorLayerCommand>();
+            Pick(form, "button_SelectLayer1", parcels);
+            Pick(form, "button_SelectLayer2", zones);
+            Ui.Find<RadioButton>(form, "radioButton_geoAll").Checked = true;
+            Ui.Find<TextBox>(form, "textBox_Output").Text = output;
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+            NewProject();
+        });
+        var pieces = Read(viewer, output, t => t.Rows.Cast<FeatureRow>()
+            .Select(r => $"{r["NAME"]}/{r["ZONE"]} {r.Geometry.GetPolygonComponents()!.Area:0}").Order(StringComparer.Ordinal).ToArray());
+        Assert.Equal(["/z1 850", "/z2 100", "a/z1 200", "b/ 1000", "b/z1 200", "c/ 12"], pieces);
+    }
+
     /// <summary>Merging parcels and the zone gives their 4 features, each with its source layer's name.</summary>
     [Fact]
     public void MergeParcelsAndZone()
