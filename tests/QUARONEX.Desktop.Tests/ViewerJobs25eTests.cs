@@ -38,6 +38,30 @@ public class ViewerJobs25eTests(ViewerFixture viewer)
         Assert.Equal(2, ReadPixel(output, 7, 2));
     }
 
+    /// <summary>MosaicCreation with the no-data box checked and "abc" typed as its value: the invalid no-data message,
+    /// and no mosaic is written.</summary>
+    [Fact]
+    public void MosaicWithTextAsNoDataValue()
+    {
+        string dir = TempDir(), output = Path.Combine(dir, "mosaic.rale");
+        var messages = new List<string>();
+        viewer.Run(() =>
+        {
+            var layers = Show(viewer, WriteRaster(Path.Combine(dir, "west.rale"), (_, _, _) => 1));
+            viewer.Viewer.LayerSelection.ClearSelection();
+            viewer.Viewer.LayerSelection.Select(layers[0]);
+            var form = Open<CreateMosaicForm, CreateMosaicCommand>(viewer);
+            Ui.Find<TextBox>(form, "textBox_file").Text = output;
+            Ui.Find<CheckBox>(form, "checkBox_UseNoDataValue").Checked = true;
+            Ui.Find<TextBox>(form, "textBox_NoDataValue").Text = "abc";
+            using (AnswerMessageBoxes(messages))
+                Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+        });
+        Assert.Equal([ResLibViewerStrings.Invalid_NoData_Value_], messages);
+        Assert.False(File.Exists(output));
+    }
+
     /// <summary>PanSharpening: a colour raster (60, 90, 120) weighted a third each has the intensity 90; a pan band of
     /// 90 leaves the colours as they are.</summary>
     [Fact]
