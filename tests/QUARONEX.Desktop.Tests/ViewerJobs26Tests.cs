@@ -109,6 +109,35 @@ public class ViewerJobs26Tests(ViewerFixture viewer)
         Assert.Empty(Read(viewer, Path.Combine(folder, "pts_c.shp"), PointIds));
     }
 
+    /// <summary>Clipping two layers into a folder a parcel, empty results discarded: each parcel's folder keeps the file
+    /// of the layer that has features there though the other layer has none (pts in a and b, marks in c).</summary>
+    [Fact]
+    public void ClipTwoLayersIntoFoldersKeepsEachFile()
+    {
+        string dir = TempDir(), folder = Path.Combine(dir, "clipped");
+        viewer.Run(() =>
+        {
+            NewProject();
+            var parcels = Load(Parcels(dir));
+            var points = Load(Points(dir));
+            var marks = Load(Shp(dir, "marks", OGRwkbGeometryType.wkbPoint, ["PID:i", "KIND:s"], ["POINT (61 1)", 4, "x"]));
+            using var answering = AnswerMessageBoxes([]);
+            var form = Open<FeatureClassClippingForm, FeatureClassClippingCommand>();
+            Pick(form, "button_SelectLayer", parcels);
+            Pick(form, "button_SelectInputLayer", points, marks);
+            Ui.Find<CheckBox>(form, "checkBoxCreateDirectoryPerClipFeature").Checked = true;
+            Ui.Find<CheckBox>(form, "checkBoxDiscardEmpty").Checked = true;
+            Ui.Find<TextBox>(form, "textBox_folder").Text = folder;
+            Ui.Find<TextBox>(form, "textBox_Buffer").Text = "0";
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+            NewProject();
+        });
+        Assert.Equal([1], Read(viewer, Path.Combine(folder, "a", "pts.shp"), PointIds));
+        Assert.Equal([2], Read(viewer, Path.Combine(folder, "b", "pts.shp"), PointIds));
+        Assert.Equal([4], Read(viewer, Path.Combine(folder, "c", "marks.shp"), PointIds));
+    }
+
     /// <summary>A clip layer without polygons (an empty polygon shapefile) is refused with "Check your input" and
     /// writes nothing.</summary>
     [Fact]
