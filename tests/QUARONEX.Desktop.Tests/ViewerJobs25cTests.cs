@@ -118,6 +118,36 @@ public class ViewerJobs25cTests(ViewerFixture viewer)
         Assert.Equal(7, ReadPixel(output, 2, 1));
     }
 
+    /// <summary>PolygonToRaster of a 29 x 19 m rectangle off the anchor grid, (500008, 5000008) to (500037, 5000027): the grid
+    /// of 10 m cells starts at (500000, 5000000), so 4 x 3 cells reach the far corner, and the top right cell is 7.</summary>
+    [Fact]
+    public void RasterOfAPolygonOffTheGrid()
+    {
+        string dir = TempDir(), output = Path.Combine(dir, "burnt.rale");
+        viewer.Run(() =>
+        {
+            Show(viewer);
+            var polygons = AddPolygons(viewer, Path.Combine(dir, "p.geojson"), ("a", 7, 500008, 5000008, 500037, 5000027));
+            var form = Open<PolygonToRasterForm, PolygonToRasterCommand>(viewer);
+            PickInDialog(polygons);
+            Ui.Find<Button>(form, "button_SelectLayer").PerformClick();
+            Ui.Rethrow();
+            var field = Ui.Find<ComboBox>(form, "comboBox_NameField");
+            field.SelectedItem = field.Items.Cast<DataColumn>().Single(c => c.ColumnName == "VAL");
+            Ui.Find<ComboBox>(form, "comboBox_PixelType").SelectedValue = QUARONEX.LibGo.Raster.RasterPixelType.PT_UCHAR;
+            Ui.Find<TextBox>(form, "textBox_cellsize").Text = "10";
+            Ui.Find<TextBox>(form, "textBox_APX").Text = "0";
+            Ui.Find<TextBox>(form, "textBox_APY").Text = "0";
+            Ui.Find<TextBox>(form, "textBox_file").Text = output;
+            using (AnswerMessageBoxes([], QUARONEX.LibGo.Helpers.MessageBoxExResult.No))
+                Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+        });
+        using (var raster = QUARONEX.LibGo.Data.Raster.RasterCreator.OpenRasterFromFile(output, false))
+            Assert.Equal((4, 3), (raster.Width, raster.Height));
+        Assert.Equal(7, ReadPixel(output, 3, 0));
+    }
+
     /// <summary>RasterClipping: the raster under a polygon from (1012, 2012) to (1028, 2028) goes to a GeoTIFF named
     /// after the polygon: 2 x 2 cells whose first is the raster's cell (1, 2), value 10 * 2 + 1.</summary>
     [Fact]
