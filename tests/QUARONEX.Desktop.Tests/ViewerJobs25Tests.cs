@@ -86,6 +86,28 @@ public class ViewerJobs25Tests(ViewerFixture viewer)
         Assert.Equal(3, ReadPixel(output, 2, 3));
     }
 
+    /// <summary>The same with NaN as the no-data value and a column of no-data: the NaN pixels are skipped, the value 2
+    /// still becomes 20.</summary>
+    [Fact]
+    public void ReclassifiedValueBesideNaNNoData()
+    {
+        string dir = TempDir(), output = Path.Combine(dir, "reclassified.rale");
+        viewer.Run(() =>
+        {
+            ShowDem(WriteRaster(Path.Combine(dir, "classes.rale"), (x, y) => x == 0 ? double.NaN : x % 3 + 1, noData: double.NaN));
+            var form = Open<ReclassifyPixelsForm, ReclassifyPixelsCommand>();
+            Ui.Find<ComboBox>(form, "cbType").SelectedIndex = 1;
+            var grid = Ui.Find<DataGridView>(form, "dataGridView1");
+            Assert.Equal([1d, 2d, 3d], grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToDouble(r.Cells[0].Value)));
+            grid.Rows[1].Cells[1].Value = 20d;
+            Ui.Find<TextBox>(form, "textBox_file").Text = output;
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+        });
+        Assert.Equal(20, ReadPixel(output, 4, 3));
+        Assert.Equal(3, ReadPixel(output, 2, 3));
+    }
+
     /// <summary>Aspect of the plane rising eastwards, as Band.CreateAspect writes it (atan2(-N.Y, N.X) in degrees of
     /// the surface normal pointing to -Z): the normal's horizontal part points east, up the slope, so 0.</summary>
     [Fact]
@@ -141,11 +163,11 @@ public class ViewerJobs25Tests(ViewerFixture viewer)
         main.AddLayers(RasterLayer.CreateRasterLayer(path, main));
     }
 
-    /// <summary>A 5 x 5 float raster of 10 m cells, no-data -9999, without a spatial reference.</summary>
-    private static string WriteRaster(string path, Func<int, int, double> value)
+    /// <summary>A 5 x 5 float raster of 10 m cells, no-data -9999 (or noData), without a spatial reference.</summary>
+    private static string WriteRaster(string path, Func<int, int, double> value, double noData = -9999)
     {
         using var raster = RasterCreator.CreateRaster(path,
-            new RasterInformation(5, 5, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(1000, 2000), new DVector2(10, 10), null));
+            new RasterInformation(5, 5, RasterPixelType.PT_FLOAT, noData, 1, new DVector2(1000, 2000), new DVector2(10, 10), null));
         using var pixels = raster[0].GetPixels();
         for (int y = 0; y < 5; y++)
             for (int x = 0; x < 5; x++)
