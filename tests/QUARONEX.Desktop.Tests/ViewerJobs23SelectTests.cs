@@ -243,6 +243,31 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>
+    /// Select Polygons (Vector Checks menu) closer than 5 m, on a map in WGS84, on plots a (x 0-10), b (x 12-20), c (x 40-50)
+    /// and d, a row without geometry: a and b, 2 m apart, are selected, and d as empty (checked as the form opens).
+    /// </summary>
+    [Fact]
+    public void SelectPolygonsCloserThanADistancePassesOverARowWithoutGeometry()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            var plots = NewProjectWith(MakeShapefile("plots", ("a", "POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))"),
+                ("b", "POLYGON ((12 0, 20 0, 20 10, 12 10, 12 0))"), ("c", "POLYGON ((40 0, 50 0, 50 10, 40 10, 40 0))"), ("d", null!))).Single();
+            // a map in WGS84: the distance is measured in the UTM zone of each plot
+            viewer.Viewer.SetSpatialReference(QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GcsWgs84);
+            Command<SelectPolygonsCommand>().OnClick(null, EventArgs.Empty);
+            var form = Application.OpenForms.OfType<SelectPolygonsForm>().Single(f => !f.IsDisposed);
+            PickInDialog(form, "button_SelectLayer1", plots);
+            Ui.Find<CheckBox>(form, "checkBoxCloser").Checked = true;
+            Ui.Find<TextBox>(form, "textBoxDist").Text = "5";
+            Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+            Assert.Equal(["a", "b", "d"], plots.SelectedFeatures.Select(f => (string)f["NAME"]).Order());
+        });
+    }
+
     private FeatureLayer[] NewProjectWith(params string[] files)
     {
         viewer.Viewer.CloseWithoutAsking = true;
@@ -298,7 +323,8 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
         {
             using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
             feature.SetFieldString(0, value);
-            feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt(wkt));
+            if (wkt != null)
+                feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt(wkt));
             layer.CreateFeature(feature);
         }
         return path;
