@@ -115,6 +115,32 @@ public class ViewerJobs23VertexTests(ViewerFixture viewer)
     }
 
     /// <summary>
+    /// Road r (0 0, 10 0, 20 0) edited by the vertex edit tool; the vertex menu's Split Line at (10 0) cuts it in two:
+    /// r keeps the west half and one new road (a copy of r's NAME) gets the east half, 10 m each, and no third road
+    /// without geometry is left in the layer.
+    /// </summary>
+    [Fact]
+    public void SplitLineGivesOneNewFeaturePerPart()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            var layer = Edit(Write("split", OGRwkbGeometryType.wkbLineString, ("r", "LINESTRING (0 0, 10 0, 20 0)")));
+            var tool = Command<FeatureEditTool>();
+            tool.OnClick(null, EventArgs.Empty);
+            tool.OnMouseDown(Map, At(5, 0));
+            tool.OnMouseUp(Map, At(5, 0));
+            tool.OnMouseDoubleClick(Map, At(5, 0, clicks: 2));
+            tool.OnMouseDown(Map, At(10, 0, MouseButtons.Right));
+            tool.OnMouseUp(Map, At(10, 0, MouseButtons.Right));
+            ShownMenu()!.Items.Cast<ToolStripItem>().Single(i => i.Text == ResLibViewerStrings.Split_Line).PerformClick();
+            var rows = layer.FeatureTable.Rows.Cast<FeatureRow>().ToList();
+            Assert.Equal([10.0, 10.0], rows.Select(f => Math.Round((f.Geometry as DPolyline)?.TotalLength ?? 0, 9)));
+            Assert.Equal([0.0, 10.0], rows.Select(f => f.Geometry.Extent.xmin).Order());
+        });
+    }
+
+    /// <summary>
     /// Parcel a (0 0 - 10 10) is selected by a click of the edit tool inside it, grabbed at its corner (0 0) and
     /// dragged by (7, 20): its corners are then (7 20), (17 20), (17 30), (7 30), its area still 100 m² (within a
     /// pixel: the mouse lands on whole pixels).
