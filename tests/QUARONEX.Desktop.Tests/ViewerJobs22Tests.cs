@@ -372,6 +372,27 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
         });
     }
 
+    // A spatial reference change whose change handler fails each time is undone once: the map is back without a
+    // reference and the call returns, instead of switching back and forth until the stack overflows (the handler
+    // stops failing after 10 calls, so that the run survives it).
+    [Fact]
+    public void FailedSpatialReferenceChangeIsUndoneOnce()
+    {
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject();
+            m.SetSpatialReference(null);
+            int calls = 0;
+            SpatialReferenceChangedEventHandler fail = (_, _) => { if (++calls < 10) throw new InvalidOperationException("change refused"); };
+            m.SpatialReferenceChangedEvent += fail;
+            try { m.SetSpatialReference(QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GcsWgs84); }
+            finally { m.SpatialReferenceChangedEvent -= fail; }
+            Assert.Equal(2, calls);
+            Assert.Null(m.SpatialReference);
+        });
+    }
+
     // Job 6 through the GDAL bridge: a shapefile created without attribute fields (the driver adds its own "FID"
     // field) is added as a layer with its one point.
     [Fact]
