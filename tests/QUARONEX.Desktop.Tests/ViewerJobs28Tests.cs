@@ -272,6 +272,65 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
     }
 
     /// <summary>
+    /// The time line moved from a layer of three times, stepped to its last, to a layer of one time: it shows that
+    /// time, and with equal time steps its video is the one frame, lasting the dialog's last frame (1 s).
+    /// </summary>
+    [Fact]
+    public void TimeLine_OfOneTimeAfterALongerOne_WritesItsOneFrameVideo()
+    {
+        string dir = Directory.CreateTempSubdirectory("i28-").FullName;
+        string gif = Path.Combine(dir, "one.gif");
+        fixture.Run(() =>
+        {
+            var main = fixture.Viewer;
+            var columns = new Dictionary<string, Type> { ["NAME"] = typeof(string), ["WHEN"] = typeof(DateTime), ["X"] = typeof(double), ["Y"] = typeof(double) };
+            FeatureLayer Load(string name, string rows)
+            {
+                string csv = Path.Combine(dir, name + ".csv");
+                File.WriteAllText(csv, "NAME;WHEN;X;Y\n" + rows);
+                var loader = new CsvFeatureTableLoader(csv, ColumnSeparatorString.Semicolon, ".", "X", "Y", "", columns, main.SpatialReference);
+                var layer = FeatureLayer.CreateFromLoader(ProcessInfo.NoDialog, loader, main, name);
+                layer.UseForTimeLine = true;
+                layer.TimeStampType = TimeStampType.Attribute;
+                layer.TimeStampField = "WHEN";
+                main.AddLayers(layer);
+                return layer;
+            }
+            var three = Load("three", "A;2024-05-01 10:00:00;1;1\nB;2024-05-01 11:00:00;2;2\nC;2024-05-01 13:00:00;3;3\n");
+            var one = Load("one", "D;2024-05-02 10:00:00;4;4\n");
+
+            var command = main.GetMatchingCommand<ControlTimeLineCommand>();
+            command.OnClick(null, EventArgs.Empty);
+            var timeLine = command.GetOrCreateForm().UserControl;
+            timeLine.SetGroupLayer(three);
+            Ui.Find<Button>(timeLine, "button_prev").PerformClick();
+            timeLine.SetGroupLayer(one);
+            Assert.Equal(new DateTime(2024, 5, 2, 10, 0, 0), timeLine.GetCurrentTimeStamp());
+
+            Ui.Find<CheckBox>(timeLine, "checkBox_equalTimeSteps").Checked = true;
+            Ui.WhenShown<CreateTimeLineVideoForm>(dialog =>
+            {
+                Ui.Find<TextBox>(dialog, "txtBoxFile").Text = gif;
+                Ui.Find<Button>(dialog, "btnOk").PerformClick();
+                if (!dialog.IsDisposed)
+                    dialog.Close();
+            });
+            Ui.Find<Button>(timeLine, "button_save").PerformClick();
+            Ui.Rethrow();
+            using (var image = Image.FromFile(gif))
+                Assert.Equal(1, image.GetFrameCount(FrameDimension.Time));
+            // the delay of the frame's graphic control extension, in hundredths of a second
+            byte[] bytes = File.ReadAllBytes(gif);
+            int extension = bytes.AsSpan().IndexOf([(byte)0x21, (byte)0xF9, (byte)4]);
+            Assert.Equal(100, bytes[extension + 4] | bytes[extension + 5] << 8);
+
+            command.GetOrCreateForm().Close();
+            main.RemoveLayers(three, one);
+        });
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>
     /// The time line's time values and time diagram tools on a 2 x 2 raster of two bands (ESRI BIL, UTM 33N, cells
     /// of 10 m from (0, 0)) whose band 1 is 7 and band 2 is 9 everywhere, stamped by band (2024-06-01, one day a
     /// band): the values tool lists 7 on the first day and 9 on the second for a point clicked on the raster, and
