@@ -289,6 +289,34 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>
+    /// A scale bar of a fixed step of 500 m over 5000 m (a map frame's scale bar set by hand), drawn 500 px wide: its
+    /// ten steps of 50 px fill the whole width, though the width alone would step in kilometres.
+    /// </summary>
+    [Fact]
+    public void ScalebarOfAFixedStepInMetresFillsItsWidth()
+    {
+        viewer.Run(() =>
+        {
+            var settings = QUARONEX.LibViewer.Rendering.DrawMapSettings.CreateDefault(Map(), false);
+            var extent = new Extent(0, 0, 5000, 1000);
+            var info = new QUARONEX.LibGo.Drawing.Vector.DrawMapInfo(extent, 500, 100, null, extent, 96f);
+            using var target = settings.RenderingCore.CreateRenderingTarget(500, 100, 96f, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, true);
+            using (var renderer = target.StartRendering(settings.CacheInstance, QUARONEX.LibGo.Drawing.Vector.RendererFlag.BackgroundTransparent))
+            {
+                renderer.Clear(System.Drawing.Color.Transparent);
+                renderer.DrawScalebar(info, 5000, 500, new Extent(0, 400, 5000, 600), settings.ScalebarSymbology, false, System.Drawing.Color.Empty);
+            }
+            using var data = target.Bitmap.GetData(System.Drawing.Imaging.ImageLockMode.ReadOnly);
+            unsafe
+            {
+                // the bar's middle row, from the first step to the last: all drawn
+                for (int x = 5; x < 495; x++)
+                    Assert.True(data.DataPointer[50 * data.Stride + x * 4 + 3] == 255, $"pixel {x} of the bar not drawn");
+            }
+        });
+    }
+
     private record Drawn(string Kind, string Text, Extent Extent, BaseLayer Layer);
 
     /// <summary>The layout's graphics but the map frames' scale bars and scale texts, by kind, text and extent.</summary>
