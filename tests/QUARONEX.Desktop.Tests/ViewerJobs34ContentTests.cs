@@ -67,6 +67,33 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
     }
 
     /// <summary>
+    /// Model files the Add Model tool opens: a Collada box whose top is a triangle fan, its bottom a triangle strip and a
+    /// side's outline a line strip (count: one fan or strip each) loads with 2 + 2 triangles and 4 lines; a glTF box
+    /// whose specular-glossiness diffuse texture names no texCoord (set 0) loads with that colour texture.
+    /// </summary>
+    [Fact]
+    public void ColladaFansAndStripsAndGltfDiffuseTextureWithoutTexCoordLoad()
+    {
+        string dir = TempDir();
+        var dae = QUARONEX.LibViewer.View3D.Drawables.Components.Collada.ColladaLoader.LoadModel(WriteColladaBox(Path.Combine(dir, "strips.dae"), 40, 30, """
+            <trifans material="mat" count="1"><input semantic="VERTEX" source="#box-vtx" offset="0"/><p>4 5 6 7</p></trifans>
+            <tristrips material="mat" count="1"><input semantic="VERTEX" source="#box-vtx" offset="0"/><p>0 3 1 2</p></tristrips>
+            <linestrips material="mat" count="1"><input semantic="VERTEX" source="#box-vtx" offset="0"/><p>0 1 5 4 0</p></linestrips>
+            """));
+        var parts = Primitives(dae.Root).ToList();
+        Assert.Equal(4, parts.Sum(p => p.TriangleCount));
+        Assert.Equal(4, parts.Sum(p => p.LineCount));
+        var gltf = QUARONEX.LibViewer.View3D.Helpers.GltfLoader.LoadModel(WriteGltfBox(Path.Combine(dir, "specgloss.gltf"), 40, 20,
+            """{"extensions":{"KHR_materials_pbrSpecularGlossiness":{"diffuseTexture":{"index":0}}}}"""));
+        Assert.NotNull(Primitives(gltf.Root).Single().Material.AlbedoTexture);
+    }
+
+    private static IEnumerable<QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelPrimitives> Primitives(
+        QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelNode node)
+        => (node.Mesh ?? Enumerable.Empty<QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelPrimitives>())
+            .Concat((node.Children ?? []).SelectMany(Primitives));
+
+    /// <summary>
     /// Google3DTiles and a Cesium tileset: a Google 3D Tiles layer of the area 11.02-11.08° E 48.02-48.08° N and the
     /// plain tileset at CV_WEB_SERVICES/3dtiles/tileset.json added as layers (the stand-in's 2 x 2 tiles of 0.1° from
     /// 11° E 48° N); with the 3D viewer open on them, the viewer streams their tiles from the stand-in. The tile cache
@@ -334,7 +361,8 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
 
     /// <summary>A glTF 2.0 box of size x size metres and height metres (glTF's Y up), its colour texture a 1 x 1 PNG of
     /// (200, 40, 40), buffer and image embedded.</summary>
-    private static string WriteGltfBox(string path, float size, float height)
+    private static string WriteGltfBox(string path, float size, float height,
+        string material = """{"pbrMetallicRoughness":{"baseColorTexture":{"index":0},"metallicFactor":0}}""")
     {
         float h = size / 2;
         var corners = Corners(h, height).Select(c => (c.X, c.Z, -c.Y)).ToArray(); // Z up to glTF's Y up
@@ -347,7 +375,7 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         string F(float v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         File.WriteAllText(path, $$$"""
             {"asset":{"version":"2.0"},"scene":0,"scenes":[{"nodes":[0]}],"nodes":[{"mesh":0}],
-             "materials":[{"pbrMetallicRoughness":{"baseColorTexture":{"index":0},"metallicFactor":0}}],
+             "materials":[{{{material}}}],
              "textures":[{"source":0}],"images":[{"uri":"data:image/png;base64,{{{Convert.ToBase64String(png.ToArray())}}}"}],
              "meshes":[{"primitives":[{"attributes":{"POSITION":0,"TEXCOORD_0":2},"indices":1,"material":0}]}],
              "buffers":[{"byteLength":{{{data.Length}}},"uri":"data:application/octet-stream;base64,{{{Convert.ToBase64String(data)}}}"}],
@@ -359,10 +387,11 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
     }
 
     /// <summary>A Collada 1.4 box of size x size metres and height metres (Z up), blue.</summary>
-    private static string WriteColladaBox(string path, float size, float height)
+    private static string WriteColladaBox(string path, float size, float height, string? primitives = null)
     {
         float h = size / 2;
         string positions = string.Join(" ", Corners(h, height).Select(c => FormattableString.Invariant($"{c.X} {c.Y} {c.Z}")));
+        primitives ??= $"""<triangles material="mat" count="12"><input semantic="VERTEX" source="#box-vtx" offset="0"/><p>{string.Join(" ", BoxIndices)}</p></triangles>""";
         File.WriteAllText(path, $"""
             <?xml version="1.0" encoding="utf-8"?>
             <COLLADA xmlns="http://www.collada.org/2005/11/COLLADASchema" version="1.4.1">
@@ -373,7 +402,7 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
                 <source id="box-pos"><float_array id="box-pos-array" count="24">{positions}</float_array>
                   <technique_common><accessor source="#box-pos-array" count="8" stride="3"><param name="X" type="float"/><param name="Y" type="float"/><param name="Z" type="float"/></accessor></technique_common></source>
                 <vertices id="box-vtx"><input semantic="POSITION" source="#box-pos"/></vertices>
-                <triangles material="mat" count="12"><input semantic="VERTEX" source="#box-vtx" offset="0"/><p>{string.Join(" ", BoxIndices)}</p></triangles>
+                {primitives}
               </mesh></geometry></library_geometries>
               <library_visual_scenes><visual_scene id="scene"><node id="box-node"><instance_geometry url="#box"><bind_material><technique_common><instance_material symbol="mat" target="#blue"/></technique_common></bind_material></instance_geometry></node></visual_scene></library_visual_scenes>
               <scene><instance_visual_scene url="#scene"/></scene>
