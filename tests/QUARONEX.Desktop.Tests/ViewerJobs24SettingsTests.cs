@@ -85,8 +85,7 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
     /// <summary>
     /// Docked window layouts: a layout saved as Window > Save Layout saves it (a menu entry Express leaves out, so the
     /// manager call it makes) is written into the saved project, and its Window > Load Saved Layout entry puts the
-    /// floated map viewer back where it was docked. (Reading it back from the project is not reached under Wine: the
-    /// project load stops earlier, where the 3D viewer's Direct3D device cannot be made.)
+    /// floated map viewer back where it was docked.
     /// </summary>
     [Fact]
     public void SavedWindowLayoutIsSavedWithTheProjectAndRestoresTheDockState()
@@ -113,6 +112,38 @@ public class ViewerJobs24SettingsTests(ViewerFixture viewer)
         var saved = System.Xml.Linq.XDocument.Load(project).Descendants("SavedWindowLayout").Single();
         Assert.Equal("mine", (string?)saved.Attribute("Name"));
         Assert.Equal(docked.ToString(), saved.Descendants("Pane").Select(p => (string?)p.Attribute("DockState")).First());
+    }
+
+    /// <summary>
+    /// A project saved while the 3D viewer was open (its View3DForm holds the viewer's Stored3DViewerLocation), opened
+    /// where the 3D viewer cannot start (here DXVK cannot present into the 3D view's child window): the load goes on
+    /// past the 3D viewer and brings back the project's saved window layout.
+    /// </summary>
+    [Fact]
+    public void ProjectSavedWithThe3DViewerOpenLoadsItsLayoutsWhenThe3DViewerCannotStart()
+    {
+        var folder = Directory.CreateTempSubdirectory("cv24s").FullName;
+        string project = Path.Combine(folder, "open3d" + viewer.Viewer.ProjectExtension);
+        viewer.Run(() =>
+        {
+            var m = viewer.Viewer;
+            NewProject();
+            m.GetWindowLayoutXml(out var layout, out var states);
+            m.SavedWindowLayouts.Add(new MapViewerManager.SavedWindowLayout("mine", layout, states));
+            m.SaveProjectAs(project);
+            var doc = System.Xml.Linq.XDocument.Load(project);
+            System.Xml.Linq.XElement Vec(string name, double x, double y, double z) =>
+                new(name, new System.Xml.Linq.XAttribute("X", x), new System.Xml.Linq.XAttribute("Y", y), new System.Xml.Linq.XAttribute("Z", z));
+            doc.Descendants("View3DForm").Single().Add(new System.Xml.Linq.XElement("Stored3DViewerLocation",
+                Vec("Location", 10, 50, 1000), Vec("Direction", 0, 1, 0), new System.Xml.Linq.XElement("MoveSpeed", 100)));
+            doc.Save(project);
+
+            NewProject();
+            Assert.Empty(m.SavedWindowLayouts);
+            m.LoadProject(project);
+            Assert.Equal("mine", m.SavedWindowLayouts.Single().Name);
+            NewProject();
+        });
     }
 
     /// <summary>
