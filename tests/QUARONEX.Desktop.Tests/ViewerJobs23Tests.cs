@@ -178,6 +178,33 @@ public class ViewerJobs23Tests(ViewerFixture viewer)
         Assert.Equal([5.0, 15.0, 25.0, 5.0], ReadValues(file, "V2"));
     }
 
+    /// <summary>The Field calculator's Cube root on VAL gives parcel 4's -8 the root -2, not NaN.</summary>
+    [Fact]
+    public void FieldCalculatorCubeRootKeepsTheSign()
+    {
+        string file = MakeParcels("INSERT INTO parcels VALUES (4, 'd', -8, 'POLYGON ((70 0, 71 0, 71 1, 70 1, 70 0))');");
+        viewer.Run(() =>
+        {
+            using var answering = AnswerMessageBoxes([]);
+            NewProject();
+            var layer = LoadParcels(file, 4);
+            layer.ShowAttributeTable();
+            Ui.WhenShown<FieldCalculatorForm>(form =>
+            {
+                var field = Ui.Find<ComboBox>(form, "comboBox_field");
+                field.SelectedItem = field.Items.Cast<System.Data.DataColumn>().Single(c => c.ColumnName == "VAL");
+                Ui.Find<ComboBox>(form, "comboBox_Operation").SelectedItem = ResLibViewerStrings.Cube_root;
+                Ui.Find<Button>(form, "button_ok").PerformClick();
+                form.Close();
+            });
+            Ui.Find<DataGridView>(FindControl<FeatureAttributeTableForm>(), "dataGridView1").ContextMenuStrip!.Items["toolStripMenuItem_fieldCalculator"]!.PerformClick();
+            Ui.Rethrow();
+            SaveFeatureEditingCommand.SaveEditing(layer);
+            FindControl<FeatureAttributeTableForm>().FindForm()!.Close();
+        });
+        Assert.Equal(-2.0, ReadValues(file)[3], 9);
+    }
+
     /// <summary>
     /// Job 11: the angle tool, as its label on the map shows, gives the sketch (0 10, 0 0, 10 10) 45.0°.
     /// </summary>
