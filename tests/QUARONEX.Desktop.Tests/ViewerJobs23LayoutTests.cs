@@ -149,6 +149,19 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>An SVG picture whose viewBox and drawing start at the origin (a 30 x 20 rectangle) loads.</summary>
+    [Fact]
+    public void SvgFromTheOriginLoads()
+    {
+        var svg = Path.Combine(Directory.CreateTempSubdirectory("cv23s").FullName, "box.svg");
+        File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 30 20\"><rect width=\"30\" height=\"20\" fill=\"red\"/></svg>");
+        viewer.Run(() =>
+        {
+            using var image = QUARONEX.LibGo.Drawing.Vector.ImageLoader.Default.LoadImage(svg);
+            Assert.Equal((30, 20), (image.Width, image.Height));
+        });
+    }
+
     /// <summary>
     /// The layout viewer opened with Create Layout (A4 portrait) shows a map frame of the main map (drawn on the
     /// white page in the colour the main map draws the parcel that fills it): its envelope is
