@@ -197,6 +197,30 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
         Directory.Delete(dir, true);
     }
 
+    /// <summary>
+    /// The sky plot's polar axis with a manual step of 0.05 (SatOrbProp's PolarCoordinateAxisLayer, labels on) and
+    /// the time diagram's x axis with automatic steps zoomed in to one second over 200 pixels (the time line's
+    /// CoordinateAxisXTimeLayer): each is drawn on the map and the drawing ends.
+    /// </summary>
+    [Fact]
+    public void SatOrbPropAndTimeLine_AxesWithFineSteps_AreDrawn()
+    {
+        fixture.Run(() =>
+        {
+            var main = fixture.Viewer;
+            var polar = new PolarCoordinateAxisLayer(main, null) { AutomaticStepSize = false, StepSize = 0.05 };
+            var time = new CoordinateAxisXTimeLayer(main.MapControls.OfType<QUARONEX.LibViewer.MapControl>().First());
+            foreach (var (layer, extent) in new (BaseGraphicsLayer, Extent)[] { (polar, new Extent(-1, -1, 1, 1)), (time, new Extent(0, 0, 1, 1)) })
+            {
+                main.AddGraphicsLayers(layer);
+                var drawing = new Thread(() => Jobs25.Draw(fixture, extent, 200, 200)) { IsBackground = true };
+                drawing.Start();
+                Assert.True(drawing.Join(TimeSpan.FromSeconds(30)), layer.GetType().Name + " was still drawing after 30 s");
+                main.RemoveLayers(layer);
+            }
+        });
+    }
+
     /// <summary>Elevation in degrees of the satellite above the station's horizon (geodetic up), from its ECEF position.</summary>
     private static double ElevationAtStation(QUARONEX.LibGo.Data.Numerics.SatOrbProp.Propagate.PropagatorEx propagator, DateTime time)
     {
