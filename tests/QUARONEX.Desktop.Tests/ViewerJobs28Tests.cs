@@ -355,6 +355,31 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
     }
 
     /// <summary>
+    /// A band interval of 0 on a raster of two bands stamped by band (ESRI BIL) puts both bands at the layer's time.
+    /// </summary>
+    [Fact]
+    public void TimeLine_BandIntervalOfZero_PutsTheBandsAtOneTime()
+    {
+        string bil = Path.Combine(Directory.CreateTempSubdirectory("i28-").FullName, "series.bil");
+        File.WriteAllBytes(bil, [7, 9]);
+        File.WriteAllText(Path.ChangeExtension(bil, ".hdr"), "nrows 1\nncols 1\nnbands 2\nnbits 8\nlayout bil\nulxmap 5\nulymap 5\nxdim 10\nydim 10\n");
+        File.WriteAllText(Path.ChangeExtension(bil, ".prj"), SpatRefHelpers.CreateFromEpsg(32633).GetSpatRefWkt());
+        var day1 = new DateTime(2024, 6, 1, 0, 0, 0, DateTimeKind.Utc);
+        fixture.Run(() =>
+        {
+            ISpatRef? spatRef = fixture.Viewer.SpatialReference;
+            var layer = fixture.Viewer.LoadRasterLayer(bil, "series", null!, ref spatRef);
+            fixture.Viewer.AddLayers(layer);
+            layer.TimeStamp = day1;
+            layer.TimeStampType = RasterTimeStampType.Band;
+            layer.BandTimesInterval = 0;
+            fixture.Viewer.RemoveLayers(layer);
+            Assert.Equal([day1], layer.GetBandTimes().Keys);
+        });
+        Directory.Delete(Path.GetDirectoryName(bil)!, true);
+    }
+
+    /// <summary>
     /// The time line's time values and time diagram tools on a 2 x 2 raster of two bands (ESRI BIL, UTM 33N, cells
     /// of 10 m from (0, 0)) whose band 1 is 7 and band 2 is 9 everywhere, stamped by band (2024-06-01, one day a
     /// band): the values tool lists 7 on the first day and 9 on the second for a point clicked on the raster, and
