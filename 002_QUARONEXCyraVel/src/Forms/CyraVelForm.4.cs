@@ -57,8 +57,9 @@ namespace QUARONEX.CyraVel.Forms
             }
             // Switching the active control, and then refreshing the scale display and map
             // commands, happens only on a real change, so re-activating the same viewer does no
-            // extra work.
-            if (viewer != null && viewer != manager.GetActiveMapControl())
+            // extra work. A closing window whose map was already reported closed (its control
+            // still set while it is removed) does not make that map active again.
+            if (viewer != null && viewer != manager.GetActiveMapControl() && manager.MapControls.Contains(viewer))
             {
                 manager.SetActiveMapControl(viewer);
                 mapScaleCommand?.UpdateCurrentScale();
