@@ -86,7 +86,7 @@ for class in $classes; do
   # summary but does not exit within 20 seconds (a window of the program left open) is stopped: its summary counts,
   # and the README names the class. A class gets 10 minutes in all.
   for try in 1 2; do
-    WINEDLLOVERRIDES=$overrides wine_timeout=600 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" 2>&1 | grep --line-buffered -v '^X connection to .* broken' >"$out/$class.log" &
+    WINEDLLOVERRIDES=$overrides wine_timeout=600 run_wine "$out/bin/QUARONEX.Desktop.Tests.exe" -class "$class" -verbose 2>&1 | grep --line-buffered -v '^X connection to .* broken' >"$out/$class.log" &
     run=$! stopped=
     while kill -0 $run 2>/dev/null; do
       if grep -qE 'Total: [0-9]+, Errors' "$out/$class.log" && ! timeout 20 tail --pid=$run -f /dev/null; then
@@ -111,7 +111,8 @@ for class in $classes; do
     failed=$((failed + fails + errors))
     if [[ $rc -ne 0 && $((fails + errors)) -eq 0 ]]; then failed=$((failed + 1)); fi
   else
-    echo "desktop tests $class: no summary (exit code $rc; see $out/$class.log)"
+    echo "desktop tests $class: no summary (exit code $rc; see $out/$class.log); its last lines (-verbose names each test as it starts), stack frames left out:"
+    grep -v '^\s*at ' "$out/$class.log" | tail -20
     failed=$((failed + 1))
   fi
 done
