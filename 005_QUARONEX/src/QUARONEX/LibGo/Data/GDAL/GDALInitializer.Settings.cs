@@ -2,7 +2,7 @@ using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Data.GDAL;
 
-// Settings of GDALInitializer that the OSGeo bindings (Ogr.2.cs), GDALSpatRef, the geometry converters and OgrDataSource read; kept apart from GDALInitializer.cs, which
+// Settings of GDALInitializer that the OSGeo bindings (Ogr.cs), GDALSpatRef, the geometry converters and OgrDataSource read; kept apart from GDALInitializer.cs, which
 // registers the raster and feature providers, so the bindings build while those wait on 003.
 public static partial class GDALInitializer
 {
