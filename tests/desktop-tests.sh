@@ -58,13 +58,13 @@ dxvk_prefix
 # mapping is off for the same reason (.NET's double-mapped code pages under Wine).
 export DOTNET_EnableWriteXorExecute=0
 # The multi-user test's server: the Linux 027 server on 127.0.0.1 (its session "Test"), stopped at the end
-dotnet run --project 027_QUARONEXToolsMultiUserServer -v q -- --port 19051 --sessionname Test --disablediscovery \
+dotnet run --project QUARONEX.Tools.MultiUserServer -v q -- --port 19051 --sessionname Test --disablediscovery \
   </dev/null >"$out/multiuser-server.log" 2>&1 &
 server_pid=$!
 trap 'kill $server_pid 2>/dev/null' EXIT
 export QUARONEX_MULTIUSER_SERVER=127.0.0.1:19051
 # ViewerExitTests starts the published CyraVel.exe (the same publish as the start check at the end)
-dotnet publish 028_QUARONEX/src/CyraVel/CyraVel.csproj -c Debug -r "$rid" --self-contained -o "$out/CyraVel" -v q -nologo \
+dotnet publish CyraVel/CyraVel.csproj -c Debug -r "$rid" --self-contained -o "$out/CyraVel" -v q -nologo \
   >"$out/CyraVel.log" 2>&1
 gdal_folder "$out/CyraVel"
 classes=$(grep -l '\[Fact' tests/QUARONEX.Desktop.Tests/*.cs | xargs sed -nE 's/^public (sealed )?class ([A-Za-z0-9_]+).*/\2/p' | sort -u)
@@ -122,7 +122,7 @@ kill $web_services
 # The programs' own start check: each initialises everything without dialogs and exits 0 (-TestConsistencyOnly).
 # Debug, as the tests above, so the libraries they built are reused.
 for program in CyraVel IxneFen; do
-  if dotnet publish 028_QUARONEX/src/$program/$program.csproj -c Debug -r "$rid" --self-contained -o "$out/$program" \
+  if dotnet publish $program/$program.csproj -c Debug -r "$rid" --self-contained -o "$out/$program" \
       -v q -nologo >"$out/$program.log" 2>&1 && gdal_folder "$out/$program" && run_wine "$out/$program/$program.exe" -TestConsistencyOnly >>"$out/$program.log" 2>&1; then
     echo "$program -TestConsistencyOnly: exit code 0"
     passed=$((passed + 1))

@@ -6,4 +6,4 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 out=$root/out/build-shaders
 dotnet publish "$root/tools/BuildShaders/BuildShaders.csproj" -c Release -o "$out/bin" -v q -nologo
 export WINEPREFIX=${WINEPREFIX:-$out/wine} WINEDEBUG=${WINEDEBUG:--all}
-wine "$out/bin/BuildShaders.exe" "Z:$root/024_QUARONEXLibViewer/src/View3D/Effects"
+wine "$out/bin/BuildShaders.exe" "Z:$root/QUARONEX.LibViewer/src/View3D/Effects"

@@ -9,7 +9,7 @@ set -e
 # x86-64 only: Debian serves no aarch64 mingw compiler for the PE half (GDAL/GEOS stay unavailable under Wine on Arm64).
 if [ "$(uname -m)" != x86_64 ]; then echo "gdal-wine: not built on $(uname -m) (x86-64 only)" >&2; exit 0; fi
 here=$(cd "$(dirname "$0")" && pwd)
-src="$here/../../005_QUARONEX/src"
+src="$here/../../QUARONEX.LibGo.Data.GDAL/src"
 mkdir -p "$1/x86_64-windows" "$1/x86_64-unix"
 out=$(cd "$1" && pwd)
 gen=$(mktemp -d)

@@ -99,7 +99,7 @@ def classify(cs_type, indirect, enums):
 def parse(src):
     texts = read_sources(src)
     # enums of the signatures may live in 003 (LibGo), which 005 references
-    enums, consts = enums_and_consts(texts + read_sources(os.path.join(src, '..', '..', '003_QUARONEXLibGo', 'src')))
+    enums, consts = enums_and_consts(texts + read_sources(os.path.join(src, '..', '..', 'QUARONEX.LibGo', 'src')))
     libs = {'gdal': {}, 'geos_c': {}}
     for t in texts:
         for m in DECL.finditer(t):
