@@ -78,7 +78,7 @@ export CV_WEB_SERVICES=http://127.0.0.1:$(head -1 "$out/web-services.port")
 # DeviceCreator that device): DXVK presents through a Vulkan surface, and Wine 8's X11 driver makes those for top-level
 # windows only ("Application requires child window rendering, which is not implemented yet!"); the 3D view is a child
 # window, so DXVK's CreateSwapChainForHwnd fails with E_FAIL.
-wined3d_classes=" ViewerJobs27SessionTests ViewerJobs34MultiUserTests ViewerJobs34VRTests ViewerJobs34TerrainTests ViewerJobs34ContentTests "
+wined3d_classes=" Viewer3DMultiUserTests Viewer3DMultiUserServerTests Viewer3DVRTests Viewer3DTerrainTests Viewer3DContentTests "
 for class in $classes; do
   overrides=${WINEDLLOVERRIDES:-}
   [[ $wined3d_classes == *" $class "* ]] && overrides="d3d11,dxgi=b"

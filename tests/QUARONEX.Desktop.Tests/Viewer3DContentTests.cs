@@ -11,7 +11,7 @@ using QUARONEX.LibViewer.View3D;
 using QUARONEX.LibViewer.View3D.Drawables.Components;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Forms;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 34 (JOBS.md 19) in the running CyraVel: the 3D viewer opened through its Start 3D Viewer command (see
@@ -20,7 +20,7 @@ using static Jobs25;
 /// configuration and its video of an animation.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs34ContentTests(ViewerFixture viewer)
+public class Viewer3DContentTests(ViewerFixture viewer)
 {
     private static readonly string? services = Environment.GetEnvironmentVariable("CV_WEB_SERVICES");
 
@@ -41,9 +41,9 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
             var map = NewUtmProject(dir);
             var tool = viewer.Viewer.ArrangeableCommands.Values.OfType<GraphicsLoadModelTool>().First();
             ChooseFileInDialog(gltf);
-            ViewerJobs23GraphicsTests.Sketch(tool, map, (500050, 5300050));
+            ViewerGraphicsTests.Sketch(tool, map, (500050, 5300050));
             ChooseFileInDialog(dae);
-            ViewerJobs23GraphicsTests.Sketch(tool, map, (500150, 5300150));
+            ViewerGraphicsTests.Sketch(tool, map, (500150, 5300150));
             var models = viewer.Viewer.AllLayers.OfType<ModelLayer>().ToList();
             Assert.Equal(2, models.Count);
 
@@ -293,12 +293,12 @@ public class ViewerJobs34ContentTests(ViewerFixture viewer)
         return (v[0] * (1 - fx) + v[1] * fx) * (1 - fy) + (v[2] * (1 - fx) + v[3] * fx) * fy;
     }
 
-    private void NewProject() => ViewerJobs23GraphicsTests.NewProject(viewer.Viewer);
+    private void NewProject() => ViewerGraphicsTests.NewProject(viewer.Viewer);
 
     /// <summary>
     /// Start 3D Viewer (the full extent of the map's layers); returns the viewer's session. Where DeviceCreator's own
     /// device (feature level 12_x) gives no session, the device is made at 11_1 on the adapter DeviceCreator found and
-    /// handed to it, as ViewerJobs27SessionTests does, and the command is clicked again.
+    /// handed to it, as Viewer3DMultiUserTests does, and the command is clicked again.
     /// </summary>
     private View3DSession Open3DViewer()
     {

@@ -2,19 +2,19 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.MultiUser;
 using QUARONEX.LibViewer.View3D.Forms;
 using QUARONEX.LibViewer.View3D.MultiUser;
-using static ViewerJobs27SessionTests;
+using static Viewer3DMultiUserTests;
 
 /// <summary>
 /// Issue 34, job 3 with the win-x64 server: the multi-user form of the running CyraVel's 3D viewer starts the 027
 /// server (QUARONEX.Tools.MultiUserServer.exe beside the program, run by Wine) and connects to it.
 /// </summary>
 [Collection("Viewer")]
-public sealed class ViewerJobs34MultiUserTests(ViewerFixture fixture)
+public sealed class Viewer3DMultiUserServerTests(ViewerFixture fixture)
 {
     /// <summary>
     /// The 3D viewer's Multi-user button opens ConnectMultiUserForm; its Start server button starts the server on
     /// port 19052 with the session name the user gives (StartServerForm), Search finds the session and Connect joins
-    /// it. A second client of the session (as in ViewerJobs27SessionTests) joins the same server: each sees the
+    /// it. A second client of the session (as in Viewer3DMultiUserTests) joins the same server: each sees the
     /// other, and when the camera of the perspective view moves, the second client sees the first user's head move.
     /// </summary>
     [Fact]

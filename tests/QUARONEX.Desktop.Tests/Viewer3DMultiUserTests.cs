@@ -19,7 +19,7 @@ using Vortice.Direct3D11;
 /// that open the 3D viewer on Wine's own Direct3D 11.
 /// </summary>
 [Collection("Viewer")]
-public sealed class ViewerJobs27SessionTests(ViewerFixture fixture)
+public sealed class Viewer3DMultiUserTests(ViewerFixture fixture)
 {
     /// <summary>
     /// Job 3: two multi-user clients of the open 3D viewer (View3DClient, as ConnectMultiUserForm's Connect button

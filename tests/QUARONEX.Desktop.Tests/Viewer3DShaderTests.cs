@@ -12,7 +12,7 @@ using Vortice.Mathematics;
 /// Direct3D 11 device (Wine's wined3d here, feature level 11_1), and PositionEffect draws a triangle in the material
 /// colour through them.
 /// </summary>
-public class ViewerJobs27Tests
+public class Viewer3DShaderTests
 {
     [Fact]
     public unsafe void ShaderGroupsLoadAndPositionEffectDrawsTheMaterialColour()

@@ -15,7 +15,7 @@ using QUARONEX.LibViewer.View3D.MapTools;
 /// label added with its 3D Label tool.
 /// </summary>
 [Collection("Viewer")]
-public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
+public sealed class Viewer3DTerrainTests(ViewerFixture viewer)
 {
     /// <summary>
     /// A 40 x 40 GeoTIFF DEM (UTM 32, 10 m cells from (500000, 5000400)) rising as a plane, 100 + 2 per column + 1 per
@@ -43,7 +43,7 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
             var demLayer = m.AllLayers.OfType<RasterLayer>().Single(l => l.DataSource.EndsWith("dem.tif"));
             var imageLayer = m.AllLayers.OfType<RasterLayer>().Single(l => l != demLayer);
             demLayer.UseAsDem = true; // as the settings' DEM tab classifies it
-            var polygons = Jobs25.AddPolygons(viewer, Path.Combine(folder, "area.geojson"), ("area", 1, 500100, 5000100, 500300, 5000300));
+            var polygons = ViewerTestHelpers.AddPolygons(viewer, Path.Combine(folder, "area.geojson"), ("area", 1, 500100, 5000100, 500300, 5000300));
             polygons.Symbology.FillBrush = FillBrush.CreateSolid("blue", null, Color.Blue); // not the layer's random colour
             polygons.ReCreateSubLayers();
             var map = viewer.Viewer.MapControls.OfType<MapControl>().First();
@@ -57,9 +57,9 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
             pointTool.OnMouseUp(map, new MouseEventArgs(MouseButtons.Left, 1, px, py, 0));
             var point = m.AllLayers.OfType<PointLayer>().Single();
 
-            // Start 3D Viewer on Wine's own Direct3D 11 (ViewerJobs27SessionTests.Open3DViewer): Wine 8 makes DXVK no
+            // Start 3D Viewer on Wine's own Direct3D 11 (Viewer3DMultiUserTests.Open3DViewer): Wine 8 makes DXVK no
             // Vulkan surface for the 3D view, a child window, so the class runs without DXVK (tests/desktop-tests.sh)
-            var session = ViewerJobs27SessionTests.Open3DViewer(viewer);
+            var session = Viewer3DMultiUserTests.Open3DViewer(viewer);
             Assert.True(session.DockableView3DForm.Visible);
             // the raster and the polygons draped on the terrain, as their texture check boxes in the 3D layer tree do
             session.Viewer.SetCheckedTexture(imageLayer, true);
@@ -75,7 +75,7 @@ public sealed class ViewerJobs34TerrainTests(ViewerFixture viewer)
                     Ui.Find<TextBox>(form, "textBoxString").Text = text ?? "";
                     Ui.Find<Button>(form, text == null ? "btnCancel" : "btnOK").PerformClick();
                 });
-                ViewerJobs23GraphicsTests.Sketch(labelTool, map, (500205, 5000295));
+                ViewerGraphicsTests.Sketch(labelTool, map, (500205, 5000295));
                 Ui.Rethrow();
                 Assert.Equal(text == null ? 0 : 1, m.AllLayers.OfType<TextLayer>().Count());
             }

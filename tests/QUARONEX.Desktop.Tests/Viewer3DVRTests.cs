@@ -3,14 +3,14 @@ using System.Windows.Forms;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.Forms;
-using static ViewerJobs27SessionTests;
+using static Viewer3DMultiUserTests;
 
 /// <summary>
 /// Issue 34, VR in the running CyraVel's 3D viewer: the Oculus, SteamVR (OpenVR) and OpenXR runtimes are the stand-ins
 /// of stubs/OVR, stubs/Valve.VR and stubs/Silk.NET.OpenXR, which report that no runtime or headset is there.
 /// </summary>
 [Collection("Viewer")]
-public sealed class ViewerJobs34VRTests(ViewerFixture fixture)
+public sealed class Viewer3DVRTests(ViewerFixture fixture)
 {
     /// <summary>
     /// The user turns the three headset runtimes on in the 3D viewer's graphics settings (EditConfigForm, as

@@ -11,14 +11,14 @@ using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibViewer.GraphicElements;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Viewer jobs 10 to 13 (issue 23) in the running CyraVel: a layer of a SQLite file that the test makes (three
 /// parcels with a value field and their outline as WKT), driven through the menus and forms the user clicks.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23Tests(ViewerFixture viewer)
+public class ViewerAttributeAndMeasureTests(ViewerFixture viewer)
 {
     /// <summary>
     /// Job 10: the attribute table's context menu opens Select by Attribute ("VAL &gt; 10" selects parcels 2 and 3)
@@ -246,7 +246,7 @@ public class ViewerJobs23Tests(ViewerFixture viewer)
     /// <summary>Parcels 1 (10 x 20 m), 2 (30 x 40 m) and 3 (3 x 4 m) with VAL 5, 15, 25.</summary>
     private static string MakeParcels(string moreRows = "")
     {
-        string dir = Path.Combine(Path.GetTempPath(), "ViewerJobs23", Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(Path.GetTempPath(), "ViewerAttributeAndMeasureTests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         string file = Path.Combine(dir, "parcels.sqlite");
         using var connection = new SQLiteConnection("Data Source=" + file);

@@ -9,10 +9,10 @@ using QUARONEX.LibViewer.ViewerForms;
 
 /// <summary>
 /// Issue 24, job 18 in the running CyraVel: the multi-profile, diagram and editor viewers (the DEM profile and the
-/// layout viewer are in ViewerJobs24Tests). Rasters are small files in UTM 33N that the test writes.
+/// layout viewer are in ViewerPrintAndExportTests). Rasters are small files in UTM 33N that the test writes.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs24ViewersTests(ViewerFixture viewer)
+public class ViewerDiagramAndEditorViewersTests(ViewerFixture viewer)
 {
     /// <summary>
     /// Multi-profile: two 3 x 2 DEMs (cell 10 from (0, 0); heights rising 2 per metre eastward from 110, and falling

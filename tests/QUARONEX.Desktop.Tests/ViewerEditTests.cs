@@ -12,14 +12,14 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Viewer job 13 (issue 23) and the editing modules of issue 26 in the running CyraVel: a polygon shapefile that the
 /// test makes (through the GDAL bridge) is edited with the commands and tools of the editing tool bars.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23EditTests(ViewerFixture viewer)
+public class ViewerEditTests(ViewerFixture viewer)
 {
     private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
 

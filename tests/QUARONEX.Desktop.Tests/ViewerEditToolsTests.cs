@@ -12,7 +12,7 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibViewer.TopoCheck;
-using static ViewerJobs26Tests;
+using static ViewerVectorProcessingTests;
 
 /// <summary>
 /// Viewer job 13 (issue 23) and the editing modules LineSplitEditing and NoOverlapEditing (issue 26): the centre line,
@@ -20,7 +20,7 @@ using static ViewerJobs26Tests;
 /// writes (UTM 32N, metres). Tools get the map's mouse and key events as the map control hands them on.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23ToolsTests(ViewerFixture viewer)
+public class ViewerEditToolsTests(ViewerFixture viewer)
 {
     private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
 
@@ -164,7 +164,7 @@ public class ViewerJobs23ToolsTests(ViewerFixture viewer)
                 });
                 Ui.Find<Button>(control, "buttonSelectOtherLayer").PerformClick();
             });
-            using (Jobs25.AnswerMessageBoxes([], MessageBoxExResult.Yes))
+            using (ViewerTestHelpers.AnswerMessageBoxes([], MessageBoxExResult.Yes))
                 Edit(roads);
             var tool = Command<FeatureSketchTool>();
             tool.OnClick(null, EventArgs.Empty);
@@ -203,7 +203,7 @@ public class ViewerJobs23ToolsTests(ViewerFixture viewer)
     /// (0, 0) - (40, 25).</summary>
     private (FeatureLayer, FeatureLayer) Open(params string[] files)
     {
-        ViewerJobs23EditTests.NewProjectWith(viewer, files);
+        ViewerEditTests.NewProjectWith(viewer, files);
         viewer.Viewer.SetMapExtent(new Extent(-10, -10, 50, 30), Map);
         var layers = files.Select(f => viewer.Viewer.FeatureLayers.Single(l => l.Name.StartsWith(Path.GetFileNameWithoutExtension(f)))).ToArray();
         return (layers[0], layers.Length > 1 ? layers[1] : layers[0]);

@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.MapCommands;
 /// one with RPC tags is placed by its RPC over a DEM layer.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs35RasterTests(ViewerFixture viewer)
+public class ViewerGeoTiffTests(ViewerFixture viewer)
 {
     // A 50 x 50 Int32 DEM (UTM 33N, 10 m cells) rising 7 a column from 100 to 443, drawn one map pixel a cell: the
     // new layer's colour ramp "gray" stretches the heights over its range, so column 12 (184) is a dark grey and
@@ -36,7 +36,7 @@ public class ViewerJobs35RasterTests(ViewerFixture viewer)
             try { viewer.Viewer.ArrangeableCommands.Values.OfType<NewProjectCommand>().First().OnClick(null, EventArgs.Empty); }
             finally { viewer.Viewer.CloseWithoutAsking = false; }
             viewer.Viewer.AddLayersFromFile(MapViewerManager.LoadLayerMode.All, tif);
-            var map = Jobs25.Draw(viewer, viewer.Viewer.RasterLayers.Single().ProjectedLevels.FullRasterInfo.Extent, 50, 50);
+            var map = ViewerTestHelpers.Draw(viewer, viewer.Viewer.RasterLayers.Single().ProjectedLevels.FullRasterInfo.Extent, 50, 50);
             foreach (var (x, height) in new[] { (12, 184), (37, 359) })
             {
                 var grey = (int)Math.Round((height - 100) * 255 / 343.0);
@@ -100,7 +100,7 @@ public class ViewerJobs35RasterTests(ViewerFixture viewer)
             Assert.InRange(extent.Max.Y, 45.055 - cell, 45.055 + cell);
             Assert.InRange(extent.Min.X, 8.95 - cell, 8.95 + cell);
             // the image over the DEM: its east-west ramp drawn across the layer's extent
-            var map = Jobs25.Draw(viewer, extent, 20, 20);
+            var map = ViewerTestHelpers.Draw(viewer, extent, 20, 20);
             Assert.True(map[2, 10].R < map[10, 10].R && map[10, 10].R < map[17, 10].R, $"drawn {map[2, 10]}, {map[10, 10]}, {map[17, 10]}");
         });
     }

@@ -15,7 +15,7 @@ using QUARONEX.LibViewer.Settings;
 /// System.Device stand-in reads.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs24GpsTests(ViewerFixture viewer)
+public class ViewerGpsTests(ViewerFixture viewer)
 {
     /// <summary>
     /// GPS > Connect (COM port provider, 38400 baud): the NMEA fix (GGA 4807.038 N, 01131.000 E, 545.4 m, 8

@@ -15,7 +15,7 @@ using QUARONEX.LibViewer.MapTools;
 /// geometry; a project saved with them gives them back with their geometry when opened again.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23GraphicsTests(ViewerFixture viewer)
+public class ViewerGraphicsTests(ViewerFixture viewer)
 {
     private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
 

@@ -7,14 +7,14 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 26, the modules of CyraVel Express's vector and web group left by the earlier classes: the KML opener tool
 /// and the offline pack of Google 3D Tiles (from the tileset stand-in of stubs/web-services, CV_WEB_SERVICES).
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs26ModulesTests(ViewerFixture viewer)
+public class ViewerKmlOpenerAnd3DTilesTests(ViewerFixture viewer)
 {
     private static readonly string? services = Environment.GetEnvironmentVariable("CV_WEB_SERVICES");
 

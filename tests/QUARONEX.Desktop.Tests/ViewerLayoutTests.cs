@@ -7,7 +7,7 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapTools;
-using static ViewerJobs23GraphicsTests;
+using static ViewerGraphicsTests;
 
 /// <summary>
 /// Viewer job 12 (issue 23), the graphics the other classes leave out, and the layout viewer of job 18 (issue 24) with
@@ -16,7 +16,7 @@ using static ViewerJobs23GraphicsTests;
 /// its project (.xmp, or the layout's .xmt) and read back.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23LayoutTests(ViewerFixture viewer)
+public class ViewerLayoutTests(ViewerFixture viewer)
 {
     private MapControl Map() => viewer.Viewer.MapControls.OfType<MapControl>().First();
 
@@ -128,11 +128,11 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
         {
             var m = viewer.Viewer;
             NewWgs84Project(m, folder.FullName);
-            Jobs25.ChooseFileInDialog(png);
+            ViewerTestHelpers.ChooseFileInDialog(png);
             Drag(Map(), Command<GraphicsImageTool>(), (20, 20), (60, 50));
             var mapInfo = Map().MapInfo;
             var expected = new Extent(mapInfo.PixelToMap(20, 50).X, mapInfo.PixelToMap(20, 50).Y, mapInfo.PixelToMap(60, 20).X, mapInfo.PixelToMap(60, 20).Y);
-            Jobs25.ChooseFileInDialog(ply);
+            ViewerTestHelpers.ChooseFileInDialog(ply);
             Sketch(Command<GraphicsLoadModelTool>(), Map(), (10.05, 50.05));
 
             var path = Path.Combine(folder.FullName, "m" + m.ProjectExtension);
@@ -177,10 +177,10 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
         {
             var m = viewer.Viewer;
             NewProject(m);
-            Jobs25.AddPolygons(viewer, Path.Combine(Jobs25.TempDir(), "parcels.geojson"), ("a", 1, 0, 0, 200, 100));
+            ViewerTestHelpers.AddPolygons(viewer, Path.Combine(ViewerTestHelpers.TempDir(), "parcels.geojson"), ("a", 1, 0, 0, 200, 100));
             m.SetMapExtent(new Extent(0, 0, 200, 100), Map());
             var shown = Map().MapInfo.Extent;
-            var layout = ViewerJobs24Tests.CreateLayout(viewer);
+            var layout = ViewerPrintAndExportTests.CreateLayout(viewer);
             try
             {
                 Assert.True(layout.Form.Visible);
@@ -200,7 +200,7 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
                 Assert.Equal(System.Drawing.Color.White.ToArgb(), Colour(page, 0.05, 0.05).ToArgb());
                 Assert.Equal(Colour(Map(), 100, 50).ToArgb(), Colour(page, 0.5, pageHeight / 2).ToArgb());
                 var center = page.MapInfo.Extent.Center;
-                var scale = ViewerJobs24Tests.Items(ViewerJobs24Tests.ToolStrips(layout.Form)).OfType<ToolStripComboBox>().Single(c => c.Name == "toolStripComboBox_pageScale");
+                var scale = ViewerPrintAndExportTests.Items(ViewerPrintAndExportTests.ToolStrips(layout.Form)).OfType<ToolStripComboBox>().Single(c => c.Name == "toolStripComboBox_pageScale");
                 scale.SelectedItem = scale.Items.Cast<PageScale>().Single(s => s.Scale == 200);
                 float dpi = QUARONEX.LibGo.Drawing.Vector.Symbology.DisplayDpi;
                 Assert.Equal(2 * dpi, page.MapInfo.DPI, 2);
@@ -234,23 +234,23 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
     [Fact]
     public void LayoutGraphicsComeBackWithTheSavedLayout()
     {
-        var dir = Jobs25.TempDir();
+        var dir = ViewerTestHelpers.TempDir();
         var png = WriteImage(dir, 20, 40);
         viewer.Run(() =>
         {
             var m = viewer.Viewer;
             NewProject(m);
             m.OtherSettings.PromptGraphicsLayerName = false;
-            var parcels = Jobs25.AddPolygons(viewer, Path.Combine(dir, "parcels.geojson"), ("a", 1, 0, 0, 100, 100), ("b", 2, 200, 0, 300, 100));
+            var parcels = ViewerTestHelpers.AddPolygons(viewer, Path.Combine(dir, "parcels.geojson"), ("a", 1, 0, 0, 100, 100), ("b", 2, 200, 0, 300, 100));
             m.SetMapExtent(new Extent(0, 0, 300, 100), Map());
             parcels.SelectFeatures(Map().LayerNodeStates, Map().MapInfo, new Extent(10, 10, 20, 20), false, false);
             Assert.Equal(["a"], parcels.SelectedFeatures.Select(f => (string)f["NAME"]));
-            var layout = ViewerJobs24Tests.CreateLayout(viewer);
+            var layout = ViewerPrintAndExportTests.CreateLayout(viewer);
             var page = layout.MapControl;
             // the layer picked, then its field typed as the label expression
             void Expression()
             {
-                Jobs25.PickInDialog(parcels);
+                ViewerTestHelpers.PickInDialog(parcels);
                 Ui.WhenShown<EnterExpressionForm>(form =>
                 {
                     Ui.Find<TextBox>(form, "textBox_expression").Text = "[NAME]";
@@ -259,9 +259,9 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
             }
             try
             {
-                Jobs25.ChooseFileInDialog(png);
+                ViewerTestHelpers.ChooseFileInDialog(png);
                 Drag(page, Tool(layout, "toolStripButton_AddNorthArrow"), Px(page, 0.05, 0.05), Px(page, 0.15, 0.15));
-                Jobs25.PickInDialog(parcels);
+                ViewerTestHelpers.PickInDialog(parcels);
                 Drag(page, Tool(layout, "toolStripButton_AddLegend"), Px(page, 0.2, 0.05), Px(page, 0.4, 0.12));
                 Ui.WhenShown<GetMultiLineStringForm>(form =>
                 {
@@ -351,7 +351,7 @@ public class ViewerJobs23LayoutTests(ViewerFixture viewer)
     /// <summary>Clicks the layout's tool bar button; the tool it activates.</summary>
     private static BaseTool Tool(LayoutViewerManager layout, string button)
     {
-        ViewerJobs24Tests.Items(ViewerJobs24Tests.ToolStrips(layout.Form)).Single(i => i.Name == button).PerformClick();
+        ViewerPrintAndExportTests.Items(ViewerPrintAndExportTests.ToolStrips(layout.Form)).Single(i => i.Name == button).PerformClick();
         return layout.ActiveTool;
     }
 

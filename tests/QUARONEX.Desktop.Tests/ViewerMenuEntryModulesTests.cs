@@ -10,7 +10,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
-using static ViewerJobs26Tests;
+using static ViewerVectorProcessingTests;
 
 /// <summary>
 /// Issue 26, the modules of CyraVel Express that add no form of their own but an entry of a menu, a context menu,
@@ -19,7 +19,7 @@ using static ViewerJobs26Tests;
 /// map), each run where the program offers it, on shapefiles the test makes.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs26OtherTests(ViewerFixture viewer)
+public class ViewerMenuEntryModulesTests(ViewerFixture viewer)
 {
     /// <summary>CleanGPSTrack (GPS menu): with at most HDOP 2 and at least 4 satellites, the fix of HDOP 5 and the fix
     /// of 3 satellites are deleted in an edit session; saved, one of three stays.</summary>
@@ -32,7 +32,7 @@ public class ViewerJobs26OtherTests(ViewerFixture viewer)
         {
             var track = Load(Shp(dir, "track", OGRwkbGeometryType.wkbPoint, ["HDOP:r", "Satellites:i"],
                 ["POINT (0 0)", 1.0, 8], ["POINT (10 0)", 5.0, 8], ["POINT (20 0)", 1.0, 3]));
-            using var answering = Jobs25.AnswerMessageBoxes(messages);
+            using var answering = ViewerTestHelpers.AnswerMessageBoxes(messages);
             MenuItem("menuItem_CleanGPSTrack").PerformClick();
             var form = Application.OpenForms.OfType<CleanGPSTrackForm>().Last(f => f.Visible);
             Assert.Same(track, Ui.Find<ComboBox>(form, "comboBox_layer").SelectedItem);
@@ -109,7 +109,7 @@ public class ViewerJobs26OtherTests(ViewerFixture viewer)
         viewer.Run(() =>
         {
             var parcels = Load(file);
-            using var answering = Jobs25.AnswerMessageBoxes([]);
+            using var answering = ViewerTestHelpers.AnswerMessageBoxes([]);
             parcels.ShowAttributeTable();
             var table = Application.OpenForms.Cast<Form>().Prepend(viewer.Manager.Form)
                 .SelectMany(f => f.Controls.Find(nameof(FeatureAttributeTableForm), true)).OfType<FeatureAttributeTableForm>().First(c => !c.IsDisposed);

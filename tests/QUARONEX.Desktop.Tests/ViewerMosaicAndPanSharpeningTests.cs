@@ -4,13 +4,13 @@ using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, raster combining modules of CyraVel Express (fifth class): mosaics and pan sharpening.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25eTests(ViewerFixture viewer)
+public class ViewerMosaicAndPanSharpeningTests(ViewerFixture viewer)
 {
     /// <summary>MosaicCreation: two selected rasters side by side (1 west, 2 east of x = 1050) become one raster of
     /// 10 x 5 cells.</summary>

@@ -5,14 +5,14 @@ using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapTools;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 23, what the other job 10 and 11 tests leave out: selection with a sketched polygon, and the Measure
 /// Length and Measure Area tools in the units of the sketch settings.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23MoreTests(ViewerFixture viewer)
+public class ViewerPolygonSelectAndMeasureUnitsTests(ViewerFixture viewer)
 {
     /// <summary>Parcels a (x 0-10), b (x 20-30), c (x 40-50), all y 0-10, as the viewer's one feature layer.</summary>
     private FeatureLayer Parcels()

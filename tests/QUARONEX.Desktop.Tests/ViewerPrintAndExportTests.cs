@@ -13,7 +13,7 @@ using QUARONEX.LibGo.WinForms.Forms;
 
 /// <summary>Issue 24: printing and export, settings, profiles in the running viewer.</summary>
 [Collection("Viewer")]
-public class ViewerJobs24Tests(ViewerFixture viewer)
+public class ViewerPrintAndExportTests(ViewerFixture viewer)
 {
     /// <summary>
     /// Job 14, print to file: Create Layout (page setup A4 portrait, rasterize all), then the layout viewer's
@@ -250,7 +250,7 @@ public class ViewerJobs24Tests(ViewerFixture viewer)
 
             Items(ToolStrips(layout.Form)).Single(i => i.Name == "toolStripButton_BatchPrintFeatureClass").PerformClick();
             var form = Application.OpenForms.OfType<BatchPrintForm>().Single();
-            Jobs25.PickInDialog(layer);
+            ViewerTestHelpers.PickInDialog(layer);
             Ui.Find<Button>(form, "button_SelectLayer").PerformClick();
             Ui.Rethrow();
             Assert.Equal(layer.NameInTOC, Ui.Find<TextBox>(form, "textBox_Layer").Text);

@@ -5,7 +5,7 @@ using PdfSharp.Pdf.IO;
 /// (.ci/printer), whose PDFs land in QUARONEX_TEST_PRINTER_OUT (skipped when unset).
 /// </summary>
 [Collection("Viewer")]
-public sealed class ViewerJobs24PrinterTests(ViewerFixture viewer)
+public sealed class ViewerPrinterTests(ViewerFixture viewer)
 {
     /// <summary>
     /// Poster Print of an A4 portrait layout (8.27 x 11.69 in) on the queue's A4 sheets (printable 2479 x 3508 dots
@@ -39,9 +39,9 @@ public sealed class ViewerJobs24PrinterTests(ViewerFixture viewer)
         var before = Directory.GetFiles(dir, "*.pdf").ToHashSet();
         viewer.Run(() =>
         {
-            var layout = ViewerJobs24Tests.CreateLayout(viewer);
-            Jobs25.ChoosePrinterInDialog("CV-PDF");
-            ViewerJobs24Tests.Items(ViewerJobs24Tests.ToolStrips(layout.Form)).Single(i => i.Name == button).PerformClick();
+            var layout = ViewerPrintAndExportTests.CreateLayout(viewer);
+            ViewerTestHelpers.ChoosePrinterInDialog("CV-PDF");
+            ViewerPrintAndExportTests.Items(ViewerPrintAndExportTests.ToolStrips(layout.Form)).Single(i => i.Name == button).PerformClick();
             Ui.Rethrow();
             layout.CloseWithoutAsking = true;
             layout.Form.Close();

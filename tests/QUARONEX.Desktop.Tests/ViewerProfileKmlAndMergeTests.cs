@@ -8,14 +8,14 @@ using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issues 24 and 26, what the other classes left without a test: the DEM profile of a line drawn with the profile
 /// tool, KML export and import through a graphics group's menu, and a merge refused for its empty field name.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs26MoreTests(ViewerFixture viewer)
+public class ViewerProfileKmlAndMergeTests(ViewerFixture viewer)
 {
     /// <summary>DEMProfile's profile tool on a DEM rising 2 per metre eastward (110, 130, 150 at the pixel centres
     /// x = 5, 15, 25): two clicks near (10, 10) and (20, 10) draw the line, whose profile runs from 100 + 2 x to
@@ -134,5 +134,5 @@ public class ViewerJobs26MoreTests(ViewerFixture viewer)
 
     /// <summary>The item named text of the layer's context menu, as a right click on the layer shows it.</summary>
     private ToolStripItem MenuItem(BaseLayer layer, string text)
-        => ViewerJobs24Tests.Items(ViewerJobs24Tests.ContextMenu(layer, viewer.Viewer)).Single(i => i.Text == text);
+        => ViewerPrintAndExportTests.Items(ViewerPrintAndExportTests.ContextMenu(layer, viewer.Viewer)).Single(i => i.Text == text);
 }

@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.MapTools;
 /// paths are the manager calls each command makes with the chosen file name.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs22Tests(ViewerFixture viewer)
+public class ViewerProjectTests(ViewerFixture viewer)
 {
     private static string WritePoints(string folder)
     {
@@ -49,7 +49,7 @@ public class ViewerJobs22Tests(ViewerFixture viewer)
     {
         var folder = Directory.CreateTempSubdirectory("cv22");
         var json = WritePoints(folder.FullName);
-        var raster = Jobs25.WriteRaster(Path.Combine(folder.FullName, "r.rale"), (b, x, y) => x, x0: 9, y0: 53, spatRef: QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GcsWgs84);
+        var raster = ViewerTestHelpers.WriteRaster(Path.Combine(folder.FullName, "r.rale"), (b, x, y) => x, x0: 9, y0: 53, spatRef: QUARONEX.LibGo.CoordinateSystems.SpatRefHelpers.GcsWgs84);
         var log = Path.Combine(folder.FullName, "errors.log");
         viewer.Run(() =>
         {

@@ -5,14 +5,14 @@ using QUARONEX.LibGo.PropertyBag;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, raster analysis modules of CyraVel Express (fourth class): buffered classes, volumes, XYZ files,
 /// interpolation from points and zonal statistics.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25dTests(ViewerFixture viewer)
+public class ViewerRasterAnalysisTests(ViewerFixture viewer)
 {
     /// <summary>BufferClassificationRaster: class 1 at the centre cell of zeros, buffered by one cell, reaches the cell
     /// north of it but not the corner.</summary>

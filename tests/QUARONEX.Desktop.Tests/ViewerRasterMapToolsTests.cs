@@ -4,14 +4,14 @@ using QUARONEX.LibViewer.Controls;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, raster tools of CyraVel Express that work on the map (sixth class): the pixel inspector and the raster
 /// display properties.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25fTests(ViewerFixture viewer)
+public class ViewerRasterMapToolsTests(ViewerFixture viewer)
 {
     /// <summary>RasterInfo: the pixel inspector clicked at the map's centre, with the raster 10 * row + column zoomed
     /// to, shows the value of the cell under the clicked point in the middle of its grid.</summary>

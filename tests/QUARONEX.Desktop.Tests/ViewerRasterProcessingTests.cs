@@ -3,14 +3,14 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, raster processing modules of CyraVel Express (second class): each job from its command (a toolbar
 /// button in Express) through its form's start button on rasters the test writes, one value checked by hand.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25bTests(ViewerFixture viewer)
+public class ViewerRasterProcessingTests(ViewerFixture viewer)
 {
     /// <summary>HillshadeCreation: a flat area lit from 30 degrees above the horizon, grey, without highlight:
     /// 255 * sin 30 = 127.5, written as 127.</summary>

@@ -6,14 +6,14 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, raster and vector conversions of CyraVel Express (third class): isolines, raster extents, polygons
 /// from rasters and rasters from polygons, clipping, and the raster calculator of an area of interest.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25cTests(ViewerFixture viewer)
+public class ViewerRasterVectorConversionTests(ViewerFixture viewer)
 {
     /// <summary>IsolinesCreation: a plane rising 5 per 10 m cell eastwards, lines every 10 from 2.5: the line of 12.5
     /// runs straight north-south through x = 1000 + 10 * (12.5 / 5 + 0.5) = 1030. Without an output file the form

@@ -25,7 +25,7 @@ using QUARONEX.LibViewer.MapCommands;
 /// into the running CyraVel.
 /// </summary>
 [Collection("Viewer")]
-public sealed class ViewerJobs28Tests(ViewerFixture fixture)
+public sealed class ViewerSatOrbPropAndTimeLineTests(ViewerFixture fixture)
 {
     // The ISS element set of 2008-09-20 (the example of the TLE format's description).
     private const string IssLine1 = "1 25544U 98067A   08264.51782528 -.00002182  00000-0 -11606-4 0  2927";
@@ -178,7 +178,7 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
             {
                 Ui.Find<TextBox>(dialog, "textBoxNumber").Text = "0";
                 Ui.Find<Button>(dialog, "btnOK").PerformClick();
-                Jobs25.ChooseFileInDialog(gpkg);
+                ViewerTestHelpers.ChooseFileInDialog(gpkg);
             });
             item.PerformClick();
             Ui.Rethrow();
@@ -213,7 +213,7 @@ public sealed class ViewerJobs28Tests(ViewerFixture fixture)
             foreach (var (layer, extent) in new (BaseGraphicsLayer, Extent)[] { (polar, new Extent(-1, -1, 1, 1)), (time, new Extent(0, 0, 1, 1)) })
             {
                 main.AddGraphicsLayers(layer);
-                var drawing = new Thread(() => Jobs25.Draw(fixture, extent, 200, 200)) { IsBackground = true };
+                var drawing = new Thread(() => ViewerTestHelpers.Draw(fixture, extent, 200, 200)) { IsBackground = true };
                 drawing.Start();
                 Assert.True(drawing.Join(TimeSpan.FromSeconds(30)), layer.GetType().Name + " was still drawing after 30 s");
                 main.RemoveLayers(layer);

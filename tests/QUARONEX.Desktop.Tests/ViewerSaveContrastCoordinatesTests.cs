@@ -7,14 +7,14 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.HistogramViewer;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 22, what the other job 5, 8 and 9 tests leave out: File &gt; Save, the histogram viewer's contrast, and the
 /// coordinates of a selected feature (Show Coordinates).
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs22MoreTests(ViewerFixture viewer)
+public class ViewerSaveContrastCoordinatesTests(ViewerFixture viewer)
 {
     /// <summary>
     /// Job 5, File &gt; Save: the project saved as p, its layer's transparency then set to 30 and saved with the Save

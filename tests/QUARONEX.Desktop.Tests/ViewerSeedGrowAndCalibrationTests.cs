@@ -10,7 +10,7 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Helpers;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, the last modules of CyraVel Express's raster group (ninth class): Seed &amp; Grow on a raster into the
@@ -18,7 +18,7 @@ using static Jobs25;
 /// batch print with the scenes' quicklooks.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25iTests(ViewerFixture viewer)
+public class ViewerSeedGrowAndCalibrationTests(ViewerFixture viewer)
 {
     private static readonly ISpatRef Utm32 = SpatRefHelpers.CreateFromEpsg(32632);
 
@@ -95,7 +95,7 @@ public class ViewerJobs25iTests(ViewerFixture viewer)
             // the catalog's items start inactive: Activate Items in View Extent over both, then Radiometric Calibration
             viewer.Viewer.SetMapExtent(new Extent(499990, 4999990, 500080, 5000060), viewer.Viewer.MapControls.OfType<MapControl>().First());
             ToolStripItem MenuItem(string text)
-                => ViewerJobs24Tests.ContextMenu(catalog, viewer.Viewer).Items.Cast<ToolStripItem>().Single(i => i.Text == text);
+                => ViewerPrintAndExportTests.ContextMenu(catalog, viewer.Viewer).Items.Cast<ToolStripItem>().Single(i => i.Text == text);
             MenuItem(ResLibViewerStrings.Activate_items_in_view_extent).PerformClick();
             MenuItem(ResLibViewerStrings.Radiometric_Calibration).PerformClick();
             Ui.Rethrow();
@@ -129,13 +129,13 @@ public class ViewerJobs25iTests(ViewerFixture viewer)
         {
             Show(viewer);
             var scenes = AddGeoJson(viewer, Path.Combine(dir, "scenes.geojson"), [Scene(1, 500000, 500100), Scene(2, 500100, 500300)]);
-            var layout = ViewerJobs24Tests.CreateLayout(viewer);
-            ViewerJobs24Tests.Items(ViewerJobs24Tests.ToolStrips(layout.Form)).Single(i => i.Name == "toolStripButton_BatchPrintFeatureClass").PerformClick();
+            var layout = ViewerPrintAndExportTests.CreateLayout(viewer);
+            ViewerPrintAndExportTests.Items(ViewerPrintAndExportTests.ToolStrips(layout.Form)).Single(i => i.Name == "toolStripButton_BatchPrintFeatureClass").PerformClick();
             var form = Application.OpenForms.OfType<BatchPrintForm>().Single();
             PickInDialog(scenes);
             Ui.Find<Button>(form, "button_SelectLayer").PerformClick();
             Ui.Find<CheckBox>(form, "checkBoxQuicklooks").Checked = true;
-            ViewerJobs24Tests.PrintToPdfWhenAsked(pdf);
+            ViewerPrintAndExportTests.PrintToPdfWhenAsked(pdf);
             using (AnswerMessageBoxes(messages, MessageBoxExResult.Yes))
                 Ui.Find<Button>(form, "button_OK").PerformClick();
             form.Close();

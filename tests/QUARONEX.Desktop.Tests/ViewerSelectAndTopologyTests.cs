@@ -11,7 +11,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Viewer jobs 10, 11 and 13 (issue 23), what the last session left: selection by location and by join, the feature
@@ -19,7 +19,7 @@ using static Jobs25;
 /// polygon shapefiles that the test writes through the GDAL bridge.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23SelectTests(ViewerFixture viewer)
+public class ViewerSelectAndTopologyTests(ViewerFixture viewer)
 {
     private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
 
@@ -183,7 +183,7 @@ public class ViewerJobs23SelectTests(ViewerFixture viewer)
             Assert.Equal([ResLibViewerStrings.No_Status_Layer_found_], answered);
 
             string file = Path.Combine(Directory.CreateTempSubdirectory("cv23st").FullName, "status.gpkg");
-            Jobs25.ChooseFileInDialog(file);
+            ViewerTestHelpers.ChooseFileInDialog(file);
             Command<CreateStatusLayerCommand>().OnClick(null, EventArgs.Empty);
             var status = viewer.Viewer.FeatureLayers.Single(l => l.IsStatusLayer);
             Assert.Equal(file, status.FilePath);

@@ -19,7 +19,7 @@ using WeifenLuo.WinFormsUI.Docking;
 /// project, extension states, shortcuts and toolbars in the user folder; the toolbars are issue 26's CustomizeToolbars).
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs24SettingsTests(ViewerFixture viewer)
+public class ViewerSettingsTests(ViewerFixture viewer)
 {
     /// <summary>
     /// Working units: Working Units Settings with the units layer (field WU, two polygons) as the table and the

@@ -5,13 +5,13 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.Extensions.MapCommands;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, vector results of CyraVel Express's raster and terrain group (eighth class): polygon skeletons.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25hTests(ViewerFixture viewer)
+public class ViewerSkeletonAndReprojectionTests(ViewerFixture viewer)
 {
     /// <summary>SkeletonComputation: the skeleton of a 100 x 20 m rectangle runs along its middle line, 10 m from the
     /// long sides, between the points where the corners' bisectors meet: x = 10 to x = 90.</summary>
@@ -137,7 +137,7 @@ public class ViewerJobs25hTests(ViewerFixture viewer)
             for (int x = 0; x < 5; x++)
             {
                 var centre = raster.PixelToMap(x, y);
-                Assert.Equal(ReadPixel(input, x, y) + ViewerJobs34ContentTests.Undulation(centre), heights.GetDouble(x, y), 3);
+                Assert.Equal(ReadPixel(input, x, y) + Viewer3DContentTests.Undulation(centre), heights.GetDouble(x, y), 3);
             }
     }
 

@@ -29,7 +29,7 @@ using QUARONEX.LibViewer.Rendering;
 /// values the test wrote.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
+public class ViewerSymbologyTests(ViewerFixture viewer)
 {
     private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
 
@@ -42,7 +42,7 @@ public class ViewerJobs22SymbologyTests(ViewerFixture viewer)
         finally { viewer.Viewer.CloseWithoutAsking = false; }
     }
 
-    private Color[,] Draw(Extent extent, int width, int height) => Jobs25.Draw(viewer, extent, width, height);
+    private Color[,] Draw(Extent extent, int width, int height) => ViewerTestHelpers.Draw(viewer, extent, width, height);
 
     private static void AssertColour(Color expected, Color actual, int tolerance = 2, string? what = null)
     {

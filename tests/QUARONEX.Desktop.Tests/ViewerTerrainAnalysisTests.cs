@@ -15,7 +15,7 @@ using QUARONEX.LibViewer.Modules;
 /// library's own raster format, so no GDAL is needed).
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25Tests(ViewerFixture viewer)
+public class ViewerTerrainAnalysisTests(ViewerFixture viewer)
 {
     private static readonly string[] rasterModules =
     [
@@ -182,5 +182,5 @@ public class ViewerJobs25Tests(ViewerFixture viewer)
         return pixels.GetDouble(x, y);
     }
 
-    private static string TempDir() => Directory.CreateTempSubdirectory("cyravel-i25-").FullName;
+    private static string TempDir() => Directory.CreateTempSubdirectory("cyravel-modules-").FullName;
 }

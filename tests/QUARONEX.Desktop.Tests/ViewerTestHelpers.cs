@@ -18,7 +18,7 @@ using QUARONEX.LibViewer.Rendering;
 /// customisation adds), small rasters written by the test (RaLe, the library's own format), the layer dialogs
 /// answered as the user answers them.
 /// </summary>
-internal static class Jobs25
+internal static class ViewerTestHelpers
 {
     /// <summary>Clicks the command and returns the form it opened.</summary>
     public static TForm Open<TForm, TCommand>(ViewerFixture viewer) where TForm : Form where TCommand : ButtonBaseCommand
@@ -109,7 +109,7 @@ internal static class Jobs25
         return pixels.GetDouble(x, y);
     }
 
-    public static string TempDir() => Directory.CreateTempSubdirectory("cyravel-i25-").FullName;
+    public static string TempDir() => Directory.CreateTempSubdirectory("cyravel-modules-").FullName;
 
     /// <summary>Once a layer dialog (SelectFromTreeForm) shows, picks objects in it and clicks OK.</summary>
     public static void PickInDialog(params object[] objects)

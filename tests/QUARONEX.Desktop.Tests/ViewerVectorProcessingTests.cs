@@ -11,7 +11,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 26, the vector processing modules of CyraVel Express in the running program: each module's command opens its
@@ -20,7 +20,7 @@ using static Jobs25;
 /// written files.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs26Tests(ViewerFixture viewer)
+public class ViewerVectorProcessingTests(ViewerFixture viewer)
 {
     /// <summary>Parcels a (10 x 20 m), b (30 x 40 m), c (3 x 4 m); classes x, y, x.</summary>
     private static string Parcels(string dir) => Shp(dir, "parcels", OGRwkbGeometryType.wkbPolygon, ["NAME:s", "CLS:s", "VAL:r"],

@@ -8,7 +8,7 @@ using QUARONEX.LibViewer;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Viewer job 13 (issue 23), the editing tools the first editing tests left: the vertex edit tool, Move Common Vertex,
@@ -16,9 +16,9 @@ using static Jobs25;
 /// the map's mouse events on layers that the test writes through the GDAL bridge.
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs23VertexTests(ViewerFixture viewer)
+public class ViewerVertexEditTests(ViewerFixture viewer)
 {
-    private readonly ViewerJobs23EditTests edit = new(viewer);
+    private readonly ViewerEditTests edit = new(viewer);
 
     private T Command<T>() where T : BaseCommand => viewer.Viewer.ArrangeableCommands.Values.OfType<T>().First();
 
@@ -42,7 +42,7 @@ public class ViewerJobs23VertexTests(ViewerFixture viewer)
 
     /// <summary>The rows (NAME, WKT) written to a file of that name.</summary>
     private static string Write(string file, OGRwkbGeometryType type, params (string Name, string Wkt)[] rows)
-        => ViewerJobs23SelectTests.MakeShapefile(file, type, rows);
+        => ViewerSelectAndTopologyTests.MakeShapefile(file, type, rows);
 
     /// <summary>A new project with the file as its one layer, editing started on it.</summary>
     private FeatureLayer Edit(string path)

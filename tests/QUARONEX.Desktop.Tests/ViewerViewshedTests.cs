@@ -6,14 +6,14 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using static Jobs25;
+using static ViewerTestHelpers;
 
 /// <summary>
 /// Issue 25, viewsheds in CyraVel Express (seventh class): the viewshed point placed on the map with the viewshed
 /// tool (ViewshedVisualization) and the viewshed raster computed from it (ViewshedCreation).
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs25gTests(ViewerFixture viewer)
+public class ViewerViewshedTests(ViewerFixture viewer)
 {
     /// <summary>A flat terrain at 0 with a wall 100 m high in column 3; the viewshed point clicked in column 1 at
     /// eye height: column 0 is seen (1), column 4 behind the wall is not (0).</summary>
@@ -82,7 +82,7 @@ public class ViewerJobs25gTests(ViewerFixture viewer)
             Ui.Rethrow();
             Ui.Find<TextBox>(form, "textBoxVerticalOffset").Text = "5";
             Ui.Find<TextBox>(form, "textBox_folder").Text = folder;
-            using (Jobs25.AnswerMessageBoxes(messages))
+            using (ViewerTestHelpers.AnswerMessageBoxes(messages))
                 Ui.Find<Button>(form, "button_start").PerformClick();
             form.Close();
             var created = main.FeatureLayers.Single(l => l != points);

@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.Forms;
 using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
-using static ViewerJobs26Tests;
+using static ViewerVectorProcessingTests;
 
 /// <summary>
 /// Issue 26, the web modules of CyraVel Express against the stand-in services of stubs/web-services, which
@@ -18,7 +18,7 @@ using static ViewerJobs26Tests;
 /// opens (Wine's winebrowser, set to fetch the page as a browser would, so the stand-in sees the request).
 /// </summary>
 [Collection("Viewer")]
-public class ViewerJobs26WebTests(ViewerFixture viewer)
+public class ViewerWebModulesTests(ViewerFixture viewer)
 {
     private static readonly string? services = Environment.GetEnvironmentVariable("CV_WEB_SERVICES");
 
