@@ -14,7 +14,7 @@ using QUARONEX.LibViewer.View3D.Forms;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 34 (JOBS.md 19) in the running CyraVel: the 3D viewer opened through its Start 3D Viewer command (see
+/// In the running CyraVel: the 3D viewer opened through its Start 3D Viewer command (see
 /// Open3DViewer for the device), on a map in UTM zone 32 (a GeoJSON layer the test makes), shows the content the user
 /// adds: glTF and Collada models, Google and Cesium 3D tiles from the tileset stand-in; its input
 /// configuration and its video of an animation.

@@ -5,7 +5,7 @@ using QUARONEX.LibViewer.View3D.MultiUser;
 using static Viewer3DMultiUserTests;
 
 /// <summary>
-/// Issue 34, job 3 with the win-x64 server: the multi-user form of the running CyraVel's 3D viewer starts the 027
+/// Multi-user with the win-x64 server: the multi-user form of the running CyraVel's 3D viewer starts the 027
 /// server (QUARONEX.Tools.MultiUserServer.exe beside the program, run by Wine) and connects to it.
 /// </summary>
 [Collection("Viewer")]

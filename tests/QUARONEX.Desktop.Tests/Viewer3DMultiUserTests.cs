@@ -10,7 +10,7 @@ using Vortice.Direct3D;
 using Vortice.Direct3D11;
 
 /// <summary>
-/// Issue 27 in the running CyraVel: the 3D viewer as its command opens it, and its multi-user client against the
+/// In the running CyraVel: the 3D viewer as its command opens it, and its multi-user client against the
 /// 027 server. Wine's Direct3D 11 offers feature level 11_1 at most and DeviceCreator asks for 12_0-12_2 only, so
 /// the test makes the 11_1 device on the adapter DeviceCreator found and hands the content built on it (DXContent,
 /// as DeviceCreator builds it) to DeviceCreator; everything after that is the program's own path. DXVK's 12_1 device
@@ -22,7 +22,7 @@ using Vortice.Direct3D11;
 public sealed class Viewer3DMultiUserTests(ViewerFixture fixture)
 {
     /// <summary>
-    /// Job 3: two multi-user clients of the open 3D viewer (View3DClient, as ConnectMultiUserForm's Connect button
+    /// Two multi-user clients of the open 3D viewer (View3DClient, as ConnectMultiUserForm's Connect button
     /// makes it) join the Linux server that tests/desktop-tests.sh starts on 127.0.0.1 (QUARONEX_MULTIUSER_SERVER,
     /// host:port, session "Test"). Each is welcomed into the session and learns the other's user info through the
     /// server; each sends the camera of the perspective view as its head pose, and when the camera moves 10 units

@@ -8,7 +8,7 @@ using Vortice.DXGI;
 using Vortice.Mathematics;
 
 /// <summary>
-/// The 3D viewer's shaders (issue 27): SharedShaderParameters loads every shader group of ResView3DEffects on a
+/// The 3D viewer's shaders: SharedShaderParameters loads every shader group of ResView3DEffects on a
 /// Direct3D 11 device (Wine's wined3d here, feature level 11_1), and PositionEffect draws a triangle in the material
 /// colour through them.
 /// </summary>

@@ -10,7 +10,7 @@ using QUARONEX.LibViewer.View3D.Enums;
 using QUARONEX.LibViewer.View3D.MapTools;
 
 /// <summary>
-/// Issue 34 in the running CyraVel: the 3D viewer opened by its Start 3D Viewer command over a GeoTIFF DEM that the test makes, with a raster and a polygon layer draped on the
+/// In the running CyraVel: the 3D viewer opened by its Start 3D Viewer command over a GeoTIFF DEM that the test makes, with a raster and a polygon layer draped on the
 /// terrain, a 3D point drawn with ModuleView3D's 3D point tool (the graphics point symbology's 3D point symbol) and a
 /// label added with its 3D Label tool.
 /// </summary>

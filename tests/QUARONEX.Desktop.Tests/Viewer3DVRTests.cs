@@ -6,7 +6,7 @@ using QUARONEX.LibViewer.View3D.Forms;
 using static Viewer3DMultiUserTests;
 
 /// <summary>
-/// Issue 34, VR in the running CyraVel's 3D viewer: the Oculus, SteamVR (OpenVR) and OpenXR runtimes are the stand-ins
+/// VR in the running CyraVel's 3D viewer: the Oculus, SteamVR (OpenVR) and OpenXR runtimes are the stand-ins
 /// of stubs/OVR, stubs/Valve.VR and stubs/Silk.NET.OpenXR, which report that no runtime or headset is there.
 /// </summary>
 [Collection("Viewer")]

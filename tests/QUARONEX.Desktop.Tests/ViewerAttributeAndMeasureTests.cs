@@ -14,14 +14,14 @@ using QUARONEX.LibViewer.GraphicElements;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Viewer jobs 10 to 13 (issue 23) in the running CyraVel: a layer of a SQLite file that the test makes (three
+/// Attributes, selection and measuring in the running CyraVel: a layer of a SQLite file that the test makes (three
 /// parcels with a value field and their outline as WKT), driven through the menus and forms the user clicks.
 /// </summary>
 [Collection("Viewer")]
 public class ViewerAttributeAndMeasureTests(ViewerFixture viewer)
 {
     /// <summary>
-    /// Job 10: the attribute table's context menu opens Select by Attribute ("VAL &gt; 10" selects parcels 2 and 3)
+    /// The attribute table's context menu opens Select by Attribute ("VAL &gt; 10" selects parcels 2 and 3)
     /// and the Field calculator (VAL + 100 on the selection); the edit, saved with Save Edits, reads back from the
     /// file as 5, 115, 125.
     /// </summary>
@@ -82,7 +82,7 @@ public class ViewerAttributeAndMeasureTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 11: the Measure tool's form, in metres and square metres, gives the sketched line (0 0, 30 0, 30 40) a
+    /// The Measure tool's form, in metres and square metres, gives the sketched line (0 0, 30 0, 30 40) a
     /// length of 70 m, and the sketched 30 x 40 m rectangle an area of 1200 m² and a perimeter of 140 m.
     /// </summary>
     [Fact]
@@ -116,7 +116,7 @@ public class ViewerAttributeAndMeasureTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 10 on four parcels (parcel 4, "d", repeats parcel 1's VAL 5): Select with Expression
+    /// On four parcels (parcel 4, "d", repeats parcel 1's VAL 5): Select with Expression
     /// "[VAL] &gt; 10 &amp;&amp; [NAME] != "c"" selects b; Select duplicate features on VAL selects a and d. Then the attribute
     /// table's Add Field makes the Double field V2, the Field calculator copies VAL into it, and the saved file reads
     /// back 5, 15, 25, 5.
@@ -206,7 +206,7 @@ public class ViewerAttributeAndMeasureTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 11: the angle tool, as its label on the map shows, gives the sketch (0 10, 0 0, 10 10) 45.0°.
+    /// The angle tool, as its label on the map shows, gives the sketch (0 10, 0 0, 10 10) 45.0°.
     /// </summary>
     [Fact]
     public void AngleToolMeasuresTheSketchedAngle()

@@ -8,7 +8,7 @@ using QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibViewer.ViewerForms;
 
 /// <summary>
-/// Issue 24, job 18 in the running CyraVel: the multi-profile, diagram and editor viewers (the DEM profile and the
+/// In the running CyraVel: the multi-profile, diagram and editor viewers (the DEM profile and the
 /// layout viewer are in ViewerPrintAndExportTests). Rasters are small files in UTM 33N that the test writes.
 /// </summary>
 [Collection("Viewer")]

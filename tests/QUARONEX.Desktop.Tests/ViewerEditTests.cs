@@ -15,7 +15,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Viewer job 13 (issue 23) and the editing modules of issue 26 in the running CyraVel: a polygon shapefile that the
+/// Editing and the editing modules in the running CyraVel: a polygon shapefile that the
 /// test makes (through the GDAL bridge) is edited with the commands and tools of the editing tool bars.
 /// </summary>
 [Collection("Viewer")]

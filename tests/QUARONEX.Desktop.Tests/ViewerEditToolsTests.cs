@@ -15,7 +15,7 @@ using QUARONEX.LibViewer.TopoCheck;
 using static ViewerVectorProcessingTests;
 
 /// <summary>
-/// Viewer job 13 (issue 23) and the editing modules LineSplitEditing and NoOverlapEditing (issue 26): the centre line,
+/// Editing tools and the editing modules LineSplitEditing and NoOverlapEditing: the centre line,
 /// fill, brush, snapping and sketch constraint tools, and the two modules' edit constraints, on shapefiles the test
 /// writes (UTM 32N, metres). Tools get the map's mouse and key events as the map control hands them on.
 /// </summary>

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// Issue 35.5: the published CyraVel.exe (tests/desktop-tests.sh publishes it beside the tests) ends the thread of its
+/// The published CyraVel.exe (tests/desktop-tests.sh publishes it beside the tests) ends the thread of its
 /// progress dialogs before the process exits. A thread still running at the exit is ended by it wherever it is (it
 /// then carries the process's exit code): inside Wine's window system, with its lock held, it left the exit hanging.
 /// </summary>

@@ -5,7 +5,7 @@ using QUARONEX.LibViewer.MapCommands;
 
 /// <summary>
 /// GeoTIFFs added in the running CyraVel through the Add Layers command (the manager call it makes with the chosen
-/// files). Issue 35, item 1: a single-band one is drawn with the defaults a new layer takes, not all black. Issue 44:
+/// files). A single-band one is drawn with the defaults a new layer takes, not all black. And
 /// one with RPC tags is placed by its RPC over a DEM layer.
 /// </summary>
 [Collection("Viewer")]
@@ -47,7 +47,7 @@ public class ViewerGeoTiffTests(ViewerFixture viewer)
         });
     }
 
-    // rpc.tif of issue 44 (100 x 100, RPC tags, no geotransform, values rising 2 a column from 50): sample =
+    // rpc.tif (100 x 100, RPC tags, no geotransform, values rising 2 a column from 50): sample =
     // 50 + 50·(lon − 9)/0.05 and line = 50 − 50·(lat − 45)/0.05 + 25·h/500. Over a flat 100 m DEM (EPSG:4326, the map's
     // reference system) line 0 lies at 45.055 and sample 0 at 8.95.
     [Fact]

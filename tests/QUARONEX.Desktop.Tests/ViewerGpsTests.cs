@@ -7,7 +7,7 @@ using QUARONEX.LibViewer.GraphicElements;
 using QUARONEX.LibViewer.Settings;
 
 /// <summary>
-/// Issue 24, job 17 in the running CyraVel: a GPS receiver's NMEA sentences. Under Wine 8 a COM port that is a
+/// GPS in the running CyraVel: a GPS receiver's NMEA sentences. Under Wine 8 a COM port that is a
 /// pseudo-terminal does not open (.NET's SerialPort.Open: "Request not supported.", Wine's modem-status requests
 /// fail on a pty), so the sentences come from the NMEA reader's own replay file, GPSTest.txt in the program folder,
 /// which it reads in place of the port (a real UART, such as this machine's /dev/ttyS0 as COM1, opens, but nothing can be

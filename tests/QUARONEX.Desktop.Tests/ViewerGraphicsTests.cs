@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
 
 /// <summary>
-/// Viewer job 12 (issue 23) and the BasicGraphicsEditTools module of issue 26 in the running CyraVel: the graphics
+/// Graphics and the BasicGraphicsEditTools module in the running CyraVel: the graphics
 /// tools draw on a project whose map is in WGS 84 (a GeoJSON layer the test makes), as the user clicks and drags on
 /// the map: point, line, polygon, view point, flight line, text, rectangle and ellipse layers with the sketched
 /// geometry; a project saved with them gives them back with their geometry when opened again.
@@ -60,7 +60,7 @@ public class ViewerGraphicsTests(ViewerFixture viewer)
         });
     }
 
-    // Job 12: drawn graphics are saved with the project and come back, with their geometry, after File > New and open.
+    // Drawn graphics are saved with the project and come back, with their geometry, after File > New and open.
     [Fact]
     public void DrawnGraphicsComeBackWithTheSavedProject()
     {

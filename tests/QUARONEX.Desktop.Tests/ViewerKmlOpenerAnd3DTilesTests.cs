@@ -10,7 +10,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 26, the modules of CyraVel Express's vector and web group left by the earlier classes: the KML opener tool
+/// Modules of CyraVel Express's vector and web group: the KML opener tool
 /// and the offline pack of Google 3D Tiles (from the tileset stand-in of stubs/web-services, CV_WEB_SERVICES).
 /// </summary>
 [Collection("Viewer")]

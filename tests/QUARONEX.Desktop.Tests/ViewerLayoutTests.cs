@@ -10,8 +10,8 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerGraphicsTests;
 
 /// <summary>
-/// Viewer job 12 (issue 23), the graphics the other classes leave out, and the layout viewer of job 18 (issue 24) with
-/// the page scale of job 7 (issue 22): image and model graphics, sight lines and viewshed points on a GeoTIFF DEM in
+/// Graphics the other classes leave out, and the layout viewer with
+/// the page scale: image and model graphics, sight lines and viewshed points on a GeoTIFF DEM in
 /// the main map, text and attribute blocks, the north arrow, the legend and map frames in the layout; each saved with
 /// its project (.xmp, or the layout's .xmt) and read back.
 /// </summary>

@@ -13,7 +13,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerVectorProcessingTests;
 
 /// <summary>
-/// Issue 26, the modules of CyraVel Express that add no form of their own but an entry of a menu, a context menu,
+/// The modules of CyraVel Express that add no form of their own but an entry of a menu, a context menu,
 /// a property or an operation elsewhere (GPS track cleaning, attribute comparison, CyraVel Mobile data, field
 /// calculator expressions, graphics from geometry strings, layer files, layer effects, on-screen info, the rotated
 /// map), each run where the program offers it, on shapefiles the test makes.

@@ -7,7 +7,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, raster combining modules of CyraVel Express (fifth class): mosaics and pan sharpening.
+/// Raster combining modules of CyraVel Express: mosaics and pan sharpening.
 /// </summary>
 [Collection("Viewer")]
 public class ViewerMosaicAndPanSharpeningTests(ViewerFixture viewer)

@@ -8,7 +8,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 23, what the other job 10 and 11 tests leave out: selection with a sketched polygon, and the Measure
+/// What the other selection and measuring tests leave out: selection with a sketched polygon, and the Measure
 /// Length and Measure Area tools in the units of the sketch settings.
 /// </summary>
 [Collection("Viewer")]
@@ -37,7 +37,7 @@ public class ViewerPolygonSelectAndMeasureUnitsTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 10: Select with Polygon (intersects) over x 5-25 selects a and b; Select with Polygon (completely within)
+    /// Select with Polygon (intersects) over x 5-25 selects a and b; Select with Polygon (completely within)
     /// over x 5-55 then selects b and c (a lies half outside).
     /// </summary>
     [Fact]
@@ -56,7 +56,7 @@ public class ViewerPolygonSelectAndMeasureUnitsTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 11: with kilometres and hectares as the sketch units, Measure Length shows the line (0 0, 300 0, 300 400)
+    /// With kilometres and hectares as the sketch units, Measure Length shows the line (0 0, 300 0, 300 400)
     /// as 0.7 km, and Measure Area the 300 x 400 m rectangle as 12 ha.
     /// </summary>
     [Fact]

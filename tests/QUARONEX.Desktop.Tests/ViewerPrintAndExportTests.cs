@@ -11,12 +11,12 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibGo.WinForms.Forms;
 
-/// <summary>Issue 24: printing and export, settings, profiles in the running viewer.</summary>
+/// <summary>Printing and export, settings, profiles in the running viewer.</summary>
 [Collection("Viewer")]
 public class ViewerPrintAndExportTests(ViewerFixture viewer)
 {
     /// <summary>
-    /// Job 14, print to file: Create Layout (page setup A4 portrait, rasterize all), then the layout viewer's
+    /// Print to file: Create Layout (page setup A4 portrait, rasterize all), then the layout viewer's
     /// Export Print to a .pdf at 100 dpi. Under Wine there is no PDF printer, so PDFsharp writes the rendered
     /// page: one page of ceil(8.27 * 100) x ceil(11.69 * 100) = 827 x 1169 pixels, i.e. 595.44 x 841.68 points.
     /// </summary>
@@ -58,7 +58,7 @@ public class ViewerPrintAndExportTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 14, export map: an AOI rectangle (0, 0)-(100, 50) as the AOI tool makes it, its context menu's Export Map
+    /// Export map: an AOI rectangle (0, 0)-(100, 50) as the AOI tool makes it, its context menu's Export Map
     /// to a .png at cell size 10: a 10 x 5 image and its world file (cell 10 / -10, first pixel centre 5, 45).
     /// </summary>
     [Fact]
@@ -88,7 +88,7 @@ public class ViewerPrintAndExportTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 18, DEM profile: a 3 x 2 DEM (ASCII grid, UTM 33N, cell 10 from (0, 0)) whose heights rise 2 per metre
+    /// DEM profile: a 3 x 2 DEM (ASCII grid, UTM 33N, cell 10 from (0, 0)) whose heights rise 2 per metre
     /// eastward (pixel centres x = 5, 15, 25 hold 110, 130, 150), used as DEM; a polyline from (10, 10) to (20, 10)
     /// and its context menu's Create Height Profile: the profile runs over the 10 m of the line from 120 to 140,
     /// 130 halfway.
@@ -130,7 +130,7 @@ public class ViewerPrintAndExportTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 14, KML export and import: a polygon graphic (a 2 x 1 degree rectangle) and a polyline graphic written by
+    /// KML export and import: a polygon graphic (a 2 x 1 degree rectangle) and a polyline graphic written by
     /// the graphic's Export > to KML (its save dialog's OK path: the KmlExport it makes with the chosen file) and the
     /// file added again as the map's Add Data does: both come back as graphics with the same vertices.
     /// </summary>
@@ -167,7 +167,7 @@ public class ViewerPrintAndExportTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 14, export graphics: a 2 x 1 degree polygon graphic's Export > to Shape writes a shapefile that is added to
+    /// Export graphics: a 2 x 1 degree polygon graphic's Export > to Shape writes a shapefile that is added to
     /// the map as a feature layer with the graphic's extent.
     /// </summary>
     [Fact]
@@ -199,7 +199,7 @@ public class ViewerPrintAndExportTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 14, export feature class (DataExport): a GeoJSON layer of two polygons with a field, its context menu's
+    /// Export feature class (DataExport): a GeoJSON layer of two polygons with a field, its context menu's
     /// Export Feature Class to a GeoPackage; the file read back holds both features, their values and areas 2 and 6.
     /// </summary>
     [Fact]
@@ -231,7 +231,7 @@ public class ViewerPrintAndExportTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 14, batch print: the layout's Batch Print of the two-parcel layer, printed to one multi-page PDF: the
+    /// Batch print: the layout's Batch Print of the two-parcel layer, printed to one multi-page PDF: the
     /// count question says 2 pages and the file holds 2 A4 pages (layout rasterized: Wine offers no PDF printer).
     /// </summary>
     [Fact]

@@ -1,7 +1,7 @@
 using PdfSharp.Pdf.IO;
 
 /// <summary>
-/// Issue 24, job 14: printing to the printer Wine offers, a CUPS-PDF queue "CV-PDF" of a CUPS daemon on this machine
+/// Printing to the printer Wine offers, a CUPS-PDF queue "CV-PDF" of a CUPS daemon on this machine
 /// (.ci/printer), whose PDFs land in QUARONEX_TEST_PRINTER_OUT (skipped when unset).
 /// </summary>
 [Collection("Viewer")]

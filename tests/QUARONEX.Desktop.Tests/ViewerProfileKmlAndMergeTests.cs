@@ -11,7 +11,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issues 24 and 26, what the other classes left without a test: the DEM profile of a line drawn with the profile
+/// What the other classes left without a test: the DEM profile of a line drawn with the profile
 /// tool, KML export and import through a graphics group's menu, and a merge refused for its empty field name.
 /// </summary>
 [Collection("Viewer")]

@@ -5,7 +5,7 @@ using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.MapTools;
 
 /// <summary>
-/// Issue 22, viewer jobs 5 to 9 in the running CyraVel: projects, adding data, navigation. The file dialogs' OK
+/// In the running CyraVel: projects, adding data, navigation. The file dialogs' OK
 /// paths are the manager calls each command makes with the chosen file name.
 /// </summary>
 [Collection("Viewer")]
@@ -42,7 +42,7 @@ public class ViewerProjectTests(ViewerFixture viewer)
         Assert.Equal(expected.Max.Y, actual.Max.Y, tolerance);
     }
 
-    // Job 5: a project saved with a layer, its transparency and an extent reopens with all three after File > New;
+    // A project saved with a layer, its transparency and an extent reopens with all three after File > New;
     // a raster layer beside it (its time stamp unset) comes back without an import error logged.
     [Fact]
     public void SavedProjectReopensWithLayerSymbologyAndExtent()
@@ -83,7 +83,7 @@ public class ViewerProjectTests(ViewerFixture viewer)
         });
     }
 
-    // Job 5, harmless mistake: opening a project file that does not exist leaves no project and one map viewer.
+    // Harmless mistake: opening a project file that does not exist leaves no project and one map viewer.
     [Fact]
     public void MissingProjectFileLeavesNoProject()
     {
@@ -97,7 +97,7 @@ public class ViewerProjectTests(ViewerFixture viewer)
         });
     }
 
-    // Job 7: zoom in by a click (factor 1.5 keeps the clicked place), zoom out, last and next extent, full extent,
+    // Zoom in by a click (factor 1.5 keeps the clicked place), zoom out, last and next extent, full extent,
     // go to (centre moved, size kept) and the map scale box.
     [Fact]
     public void NavigationCommandsSetTheExpectedExtents()
@@ -178,7 +178,7 @@ public class ViewerProjectTests(ViewerFixture viewer)
     private IEnumerable<BaseCommand> AllCommands() =>
         (IEnumerable<BaseCommand>)typeof(MapViewerManager).GetField("MapCommands", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(viewer.Viewer)!;
 
-    // Job 5: Save As moves the project to a second file and puts it first in the recent list; Open Recent (the
+    // Save As moves the project to a second file and puts it first in the recent list; Open Recent (the
     // dialog's recent tab) and a user template (the templates tab) reopen the layer; Pack and Go writes a .cmp
     // container that opens with the layer.
     [Fact]
@@ -269,7 +269,7 @@ public class ViewerProjectTests(ViewerFixture viewer)
         return System.Drawing.Color.FromArgb(p[2], p[1], p[0]);
     }
 
-    // Job 7: pan (a drag of 30 px right and 20 px up keeps the grabbed place under the mouse), toggle, flicker,
+    // Pan (a drag of 30 px right and 20 px up keeps the grabbed place under the mouse), toggle, flicker,
     // transparency and swipe on the layer picked in the layer effects box, seen in the drawn map, and reload layers
     // (the file on disk gained a second square at 20..30).
     [Fact]
@@ -393,7 +393,7 @@ public class ViewerProjectTests(ViewerFixture viewer)
         });
     }
 
-    // Job 6 through the GDAL bridge: a shapefile created without attribute fields (the driver adds its own "FID"
+    // Adding data through the GDAL bridge: a shapefile created without attribute fields (the driver adds its own "FID"
     // field) is added as a layer with its one point.
     [Fact]
     public void ShapefileWithoutFieldsIsAdded()

@@ -8,7 +8,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, raster analysis modules of CyraVel Express (fourth class): buffered classes, volumes, XYZ files,
+/// Raster analysis modules of CyraVel Express: buffered classes, volumes, XYZ files,
 /// interpolation from points and zonal statistics.
 /// </summary>
 [Collection("Viewer")]

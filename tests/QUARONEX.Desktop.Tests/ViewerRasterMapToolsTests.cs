@@ -7,7 +7,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, raster tools of CyraVel Express that work on the map (sixth class): the pixel inspector and the raster
+/// Raster tools of CyraVel Express that work on the map: the pixel inspector and the raster
 /// display properties.
 /// </summary>
 [Collection("Viewer")]

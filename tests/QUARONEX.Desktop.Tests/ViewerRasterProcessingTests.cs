@@ -6,7 +6,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, raster processing modules of CyraVel Express (second class): each job from its command (a toolbar
+/// Raster processing modules of CyraVel Express: each job from its command (a toolbar
 /// button in Express) through its form's start button on rasters the test writes, one value checked by hand.
 /// </summary>
 [Collection("Viewer")]

@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, raster and vector conversions of CyraVel Express (third class): isolines, raster extents, polygons
+/// Raster and vector conversions of CyraVel Express: isolines, raster extents, polygons
 /// from rasters and rasters from polygons, clipping, and the raster calculator of an area of interest.
 /// </summary>
 [Collection("Viewer")]

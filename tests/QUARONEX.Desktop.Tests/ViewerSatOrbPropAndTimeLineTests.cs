@@ -21,7 +21,7 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 
 /// <summary>
-/// Jobs 20 (SatOrbProp) and 21 (TimeLine) of issue 28: the two extensions as the Express app config loads them
+/// SatOrbProp and TimeLine: the two extensions as the Express app config loads them
 /// into the running CyraVel.
 /// </summary>
 [Collection("Viewer")]
@@ -99,7 +99,7 @@ public sealed class ViewerSatOrbPropAndTimeLineTests(ViewerFixture fixture)
     }
 
     /// <summary>
-    /// Issue 35: a pass's cloud cover comes from the forecast address setting (OpenWeatherMapWeatherService.ForecastUrl),
+    /// A pass's cloud cover comes from the forecast address setting (OpenWeatherMapWeatherService.ForecastUrl),
     /// here the OpenWeatherMap stand-in of stubs/web-services (CV_WEB_SERVICES), once the key prompt is given a test key:
     /// the stand-in's rule for the station and the forecast step (3-hour marks, UTC) nearest the pass's closest point.
     /// </summary>

@@ -10,14 +10,14 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 22, what the other job 5, 8 and 9 tests leave out: File &gt; Save, the histogram viewer's contrast, and the
+/// What the other project, symbology and inspect tests leave out: File &gt; Save, the histogram viewer's contrast, and the
 /// coordinates of a selected feature (Show Coordinates).
 /// </summary>
 [Collection("Viewer")]
 public class ViewerSaveContrastCoordinatesTests(ViewerFixture viewer)
 {
     /// <summary>
-    /// Job 5, File &gt; Save: the project saved as p, its layer's transparency then set to 30 and saved with the Save
+    /// File &gt; Save: the project saved as p, its layer's transparency then set to 30 and saved with the Save
     /// command (no file dialog: the project keeps its file), reopens from p with 30.
     /// </summary>
     [Fact]
@@ -39,7 +39,7 @@ public class ViewerSaveContrastCoordinatesTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 8: a raster of 0..40 stretched by the user function 0..40; contrast -50 in the histogram viewer's
+    /// A raster of 0..40 stretched by the user function 0..40; contrast -50 in the histogram viewer's
     /// brightness/contrast form widens the function by 1.5 about its middle 20, to -10..50.
     /// </summary>
     [Fact]
@@ -72,7 +72,7 @@ public class ViewerSaveContrastCoordinatesTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 9: Show Coordinates with parcel a (0 0 - 10 20) selected lists its corners; with a and b selected it is
+    /// Show Coordinates with parcel a (0 0 - 10 20) selected lists its corners; with a and b selected it is
     /// refused (one feature has to be selected).
     /// </summary>
     [Fact]

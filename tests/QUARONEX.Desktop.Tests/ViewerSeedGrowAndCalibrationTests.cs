@@ -13,7 +13,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, the last modules of CyraVel Express's raster group (ninth class): Seed &amp; Grow on a raster into the
+/// Modules of CyraVel Express's raster group: Seed &amp; Grow on a raster into the
 /// edited polygon layer, the radiometric calibration of a mosaic (raster catalog) layer's items, and the layout's
 /// batch print with the scenes' quicklooks.
 /// </summary>

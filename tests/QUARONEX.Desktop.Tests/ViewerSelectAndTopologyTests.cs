@@ -14,7 +14,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Viewer jobs 10, 11 and 13 (issue 23), what the last session left: selection by location and by join, the feature
+/// Selecting, measuring and editing: selection by location and by join, the feature
 /// list, the viewer's feature search, distance to selected features, and topology auto-fix (TopologicalChecks), on
 /// polygon shapefiles that the test writes through the GDAL bridge.
 /// </summary>
@@ -97,7 +97,7 @@ public class ViewerSelectAndTopologyTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 11: with plots a (x 0-10) and b (x 20-30) selected, the Measure Distance to Selected Features tool
+    /// With plots a (x 0-10) and b (x 20-30) selected, the Measure Distance to Selected Features tool
     /// clicked at (14, 5) lists a at 4 m and b at 6 m.
     /// </summary>
     [Fact]
@@ -164,7 +164,7 @@ public class ViewerSelectAndTopologyTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 13, the status layer (StatusLayer module): Set Approved Status with no status layer is refused (the
+    /// The status layer (StatusLayer module): Set Approved Status with no status layer is refused (the
     /// harmless mistake); Create Status Layer makes the GeoPackage chosen in the save dialog; Set Approved Status
     /// then adds the map's extent as a polygon with Comment "OK", which Save Edits writes to the file.
     /// </summary>
@@ -203,7 +203,7 @@ public class ViewerSelectAndTopologyTests(ViewerFixture viewer)
     }
 
     /// <summary>
-    /// Job 13, work-layer editing (WorklayerEditing module): a line layer made the work layer (the Worklayer
+    /// Work-layer editing (WorklayerEditing module): a line layer made the work layer (the Worklayer
     /// constraint chosen in its Feature edit constraint form), its triangle
     /// (0 0, 10 0, 5 8) closed and the line 30 0 - 40 0 open; Check worklayer consistency lists the two loose
     /// ends of the open line and selects it.

@@ -15,8 +15,8 @@ using QUARONEX.LibViewer.MapCommands;
 using WeifenLuo.WinFormsUI.Docking;
 
 /// <summary>
-/// Issue 24, job 15 in the running CyraVel: settings saved and loaded back (working units and window layouts with the
-/// project, extension states, shortcuts and toolbars in the user folder; the toolbars are issue 26's CustomizeToolbars).
+/// In the running CyraVel: settings saved and loaded back (working units and window layouts with the
+/// project, extension states, shortcuts and toolbars in the user folder; the toolbars are the CustomizeToolbars module's).
 /// </summary>
 [Collection("Viewer")]
 public class ViewerSettingsTests(ViewerFixture viewer)

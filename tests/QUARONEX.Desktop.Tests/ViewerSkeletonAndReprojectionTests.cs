@@ -8,7 +8,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, vector results of CyraVel Express's raster and terrain group (eighth class): polygon skeletons.
+/// Vector results of CyraVel Express's raster and terrain group: polygon skeletons.
 /// </summary>
 [Collection("Viewer")]
 public class ViewerSkeletonAndReprojectionTests(ViewerFixture viewer)

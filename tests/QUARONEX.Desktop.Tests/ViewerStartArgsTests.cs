@@ -6,7 +6,7 @@ using QUARONEX.LibViewer.Layer;
 using QUARONEX.LibViewer.MapCommands;
 
 /// <summary>
-/// Issue 21: the command-line arguments a second start hands to the running instance (-SameInstance sends its
+/// The command-line arguments a second start hands to the running instance (-SameInstance sends its
 /// command line to the main window with WM_COPYDATA, which CyraVelForm splits and applies).
 /// </summary>
 [Collection("Viewer")]

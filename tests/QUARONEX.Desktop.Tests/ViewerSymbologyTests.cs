@@ -24,7 +24,7 @@ using QUARONEX.LibViewer.MapTools;
 using QUARONEX.LibViewer.Rendering;
 
 /// <summary>
-/// Issue 22, jobs 8 and 9 in the running CyraVel: layer symbology and raster renderers seen in the drawn map
+/// In the running CyraVel: layer symbology and raster renderers seen in the drawn map
 /// bitmap (the map drawn as the program draws it for an export), and the inspect tools clicked on a place whose
 /// values the test wrote.
 /// </summary>
@@ -62,7 +62,7 @@ public class ViewerSymbologyTests(ViewerFixture viewer)
         return path;
     }
 
-    // Job 8, raster renderers, transfer function and histogram viewer: a 4-cell raster of 0, 10, 20, 30 drawn one
+    // Raster renderers, transfer function and histogram viewer: a 4-cell raster of 0, 10, 20, 30 drawn one
     // map pixel a cell. Pixel value (a user transfer function 0..30 -> 0..255): grey 0, 85, 170, 255; colour ramp:
     // the ramp's first and last colours at the ends; classified: each cell its class colour; unique value: 20's
     // colour; the histogram viewer's gamma/min-max form (min 0, max 30, gamma 1) gives the linear stretch back,
@@ -189,7 +189,7 @@ public class ViewerSymbologyTests(ViewerFixture viewer)
         return viewer.Viewer.FeatureLayers.OfType<FeatureLayer>().Single();
     }
 
-    // Job 8, vector symbology: the layer's fill colour, unique values by name and class breaks by v, each seen at the
+    // Vector symbology: the layer's fill colour, unique values by name and class breaks by v, each seen at the
     // squares' centres in the drawn map (1 unit a pixel over 0..30 x 0..10).
     [Fact]
     public void VectorSymbologyShowsInTheDrawnMap()
@@ -230,7 +230,7 @@ public class ViewerSymbologyTests(ViewerFixture viewer)
 
     private static Color ColourOf(Symbology symbology) => symbology.FillBrush.GetMainColor();
 
-    // Job 8, labels: the squares layer selected, its labels switched on in the layer properties panel (Show Label,
+    // Labels: the squares layer selected, its labels switched on in the layer properties panel (Show Label,
     // label expression [name]); the map drawn 10 pixels a unit then holds label pixels inside square A (0..10) that
     // the map without labels lacks, and none between the squares.
     [Fact]
@@ -297,7 +297,7 @@ public class ViewerSymbologyTests(ViewerFixture viewer)
         return (tif, shp);
     }
 
-    // Job 9: a click at (500025, 5000025), column 2 / row 1 of the GeoTIFF. Pixel info lists 112, 212, 312 per band;
+    // A click at (500025, 5000025), column 2 / row 1 of the GeoTIFF. Pixel info lists 112, 212, 312 per band;
     // the pixel inspector's centre cell of band 1 holds 112; the spectral diagram of the chosen layer plots
     // (1, 112), (2, 212), (3, 312); identify finds the point "well7" and shows the clicked coordinates.
     [Fact]

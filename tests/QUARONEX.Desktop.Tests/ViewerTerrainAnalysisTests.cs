@@ -10,7 +10,7 @@ using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.Modules;
 
 /// <summary>
-/// Issue 25: the raster and terrain analysis modules of CyraVel Express, loaded as the program loads them, and their
+/// The raster and terrain analysis modules of CyraVel Express, loaded as the program loads them, and their
 /// jobs run from the menu command through the form's start button on small rasters made by the test (RaLe files, the
 /// library's own raster format, so no GDAL is needed).
 /// </summary>

@@ -14,7 +14,7 @@ using QUARONEX.LibViewer.MapCommands;
 using QUARONEX.LibViewer.Rendering;
 
 /// <summary>
-/// What the issue 25 test classes share: the module's command clicked as in Express (a toolbar button the
+/// What the module test classes share: the module's command clicked as in Express (a toolbar button the
 /// customisation adds), small rasters written by the test (RaLe, the library's own format), the layer dialogs
 /// answered as the user answers them.
 /// </summary>

@@ -14,7 +14,7 @@ using QUARONEX.LibViewer.MapCommands;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 26, the vector processing modules of CyraVel Express in the running program: each module's command opens its
+/// The vector processing modules of CyraVel Express in the running program: each module's command opens its
 /// form, the layers are picked in the form's layer dialog as the user picks them, and the job runs from the start
 /// button on shapefiles the test makes (UTM 32N, metres, through the GDAL bridge). Results are read back from the
 /// written files.

@@ -11,7 +11,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Viewer job 13 (issue 23), the editing tools the first editing tests left: the vertex edit tool, Move Common Vertex,
+/// The editing tools the first editing tests left: the vertex edit tool, Move Common Vertex,
 /// rotation, reshape, extend and trim (saved to a GeoPackage, with undo) and a self-intersecting sketch, driven with
 /// the map's mouse events on layers that the test writes through the GDAL bridge.
 /// </summary>

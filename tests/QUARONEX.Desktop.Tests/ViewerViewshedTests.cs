@@ -9,7 +9,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerTestHelpers;
 
 /// <summary>
-/// Issue 25, viewsheds in CyraVel Express (seventh class): the viewshed point placed on the map with the viewshed
+/// Viewsheds in CyraVel Express: the viewshed point placed on the map with the viewshed
 /// tool (ViewshedVisualization) and the viewshed raster computed from it (ViewshedCreation).
 /// </summary>
 [Collection("Viewer")]

@@ -12,7 +12,7 @@ using QUARONEX.LibViewer.MapTools;
 using static ViewerVectorProcessingTests;
 
 /// <summary>
-/// Issue 26, the web modules of CyraVel Express against the stand-in services of stubs/web-services, which
+/// The web modules of CyraVel Express against the stand-in services of stubs/web-services, which
 /// tests/desktop-tests.sh starts on 127.0.0.1 and names in CV_WEB_SERVICES: the feature search's online geocoding,
 /// the GeoNames places near a point (ReverseGeocoding) and the Bing/Google Maps tools, whose pages the "browser"
 /// opens (Wine's winebrowser, set to fetch the page as a browser would, so the stand-in sees the request).

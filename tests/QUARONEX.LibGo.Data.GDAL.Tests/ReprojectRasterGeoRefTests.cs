@@ -10,7 +10,7 @@ using QUARONEX.LibGo.Vector;
 namespace QUARONEX.LibGo.Data.GDAL.Tests;
 
 /// <summary>
-/// Issue 44: ReprojectRaster, run by name as the console start runs it, places GeoTIFFs that GDAL georeferences by
+/// ReprojectRaster, run by name as the console start runs it, places GeoTIFFs that GDAL georeferences by
 /// their GCPs or RPC (no geotransform) where these put them, not in pixel space.
 /// </summary>
 public class ReprojectRasterGeoRefTests

@@ -15,7 +15,7 @@ public class ToaAppTests
         AppParser.AddDefaultTypesFromAssembly(typeof(LibGoApp).Assembly);
     }
 
-    // Issue 49: Toa, run by name as the console start runs it, on a GeoTIFF whose west half (a whole output block) is 0, as a
+    // Toa, run by name as the console start runs it, on a GeoTIFF whose west half (a whole output block) is 0, as a
     // scene's collar: the blocks it never touches are written as no data, and the rest gets the TOA value.
     [Fact]
     public void Toa_ZeroCollar_WritesTheUntouchedBlocks()

@@ -5,7 +5,7 @@ using QUARONEX.LibGo.Vector.Helpers;
 
 namespace QUARONEX.LibGo.Tests;
 
-// Issue 52: WKB reading, polygon area and the envelope intersection test on plain input.
+// WKB reading, polygon area and the envelope intersection test on plain input.
 public class VectorFaultTests
 {
     private static DRing Ring(params double[] xy)
