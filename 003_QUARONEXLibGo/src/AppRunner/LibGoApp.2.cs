@@ -66,7 +66,7 @@ public abstract class LibGoApp<TR> : LibGoApp where TR : AppResult
 			}
 			catch (Exception loadError)
 			{
-				((ILogger)runInfo).LogWarning(loadError, "Problem loading Credentials for AppPath '" + AppPath + "'");
+				runInfo.LogWarning(loadError, "Problem loading Credentials for AppPath '" + AppPath + "'");
 			}
 
 			if (ThreadCount.HasValue)
@@ -138,7 +138,7 @@ public abstract class LibGoApp<TR> : LibGoApp where TR : AppResult
 					}
 					catch (Exception ex)
 					{
-						((ILogger)runInfo).LogWarning(ex, "Could not generate CommandLine");
+						runInfo.LogWarning(ex, "Could not generate CommandLine");
 					}
 
 					TR loggedResult = RunInternal(runInfo);

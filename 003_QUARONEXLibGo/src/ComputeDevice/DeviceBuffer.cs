@@ -114,7 +114,7 @@ public readonly struct DeviceBufferView2D<T>
     {
         // Both dimensions are widened to long before multiplying, so a size such as 65536 x 65536
         // is not truncated by int overflow before the check.
-        if(((long)size.X * (long)size.Y) > buffer.Length)
+        if(((long)size.X * size.Y) > buffer.Length)
             ThrowHelper.ThrowArgumentOutOfRangeException(nameof(size));
 
         Buffer = buffer;
@@ -133,7 +133,7 @@ public readonly struct DeviceBufferView3D<T>
     public DeviceBufferView3D(DeviceBuffer<T> buffer, Index3 size)
     {
         // Widening the first two factors makes the whole product long, since Z is promoted too.
-        if(((long)size.X * (long)size.Y * size.Z) > buffer.Length)
+        if(((long)size.X * size.Y * size.Z) > buffer.Length)
             ThrowHelper.ThrowArgumentOutOfRangeException(nameof(size));
 
         Buffer = buffer;

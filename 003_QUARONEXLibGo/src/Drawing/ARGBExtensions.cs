@@ -22,7 +22,7 @@ namespace QUARONEX.LibGo.Drawing
         /// </summary>
         public static int ToPackedValue(this in ARGB _this)
         {
-            return (_this.Alpha << 24) | (_this.Red << 16) | (_this.Green << 8) | (int)_this.Blue;
+            return (_this.Alpha << 24) | (_this.Red << 16) | (_this.Green << 8) | _this.Blue;
         }
 
         /// <summary>

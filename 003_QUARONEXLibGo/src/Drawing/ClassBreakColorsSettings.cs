@@ -92,7 +92,7 @@ namespace QUARONEX.LibGo.Drawing
             {
                 // The ramp is sampled evenly from 0 to 1 across the classes. With classCount 1 the
                 // single class takes the start of the ramp.
-                ColorValue temp = colorRamp.getColor(classCount > 1 ? (double)(i)/(float)(classCount-1) : 0.0) ;
+                ColorValue temp = colorRamp.getColor(classCount > 1 ? (double)(i)/(classCount-1) : 0.0) ;
                 if (newClasses)
                 {
                     // Each break is the upper edge of its class, so the first break lies one step

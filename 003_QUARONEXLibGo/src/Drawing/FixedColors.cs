@@ -58,7 +58,7 @@ public static class FixedColors
             // gets the ARGB-to-name entry.
             Dictionary<string, int> colorArgbDict = new()
             {
-                { "Transparent",            unchecked((int)0x00FFFFFF) },
+                { "Transparent",            unchecked(0x00FFFFFF) },
                 { "AliceBlue",              unchecked((int)0xFFF0F8FF) },
                 { "AntiqueWhite",           unchecked((int)0xFFFAEBD7) },
                 { "Aquamarine",             unchecked((int)0xFF7FFFD4) },
@@ -425,11 +425,11 @@ public static class FixedColors
         // otherwise.
         result[12] = new AHSV(withAlpha ? (byte) 00 : (byte) 255, 0, 0.00f, 1.00f).ToNamedColor();
         // The gray column runs white, white, 75%, 50%, 25%, black (indices 25, 38, 51, 64, 77).
-        result[25] = new AHSV((byte) 255, 0, 0.00f, 1.00f).ToNamedColor();
-        result[38] = new AHSV((byte) 255, 0, 0.00f, 0.75f).ToNamedColor();
-        result[51] = new AHSV((byte) 255, 0, 0.00f, 0.50f).ToNamedColor();
-        result[64] = new AHSV((byte) 255, 0, 0.00f, 0.25f).ToNamedColor();
-        result[77] = new AHSV((byte) 255, 0, 0.00f, 0.00f).ToNamedColor();
+        result[25] = new AHSV(255, 0, 0.00f, 1.00f).ToNamedColor();
+        result[38] = new AHSV(255, 0, 0.00f, 0.75f).ToNamedColor();
+        result[51] = new AHSV(255, 0, 0.00f, 0.50f).ToNamedColor();
+        result[64] = new AHSV(255, 0, 0.00f, 0.25f).ToNamedColor();
+        result[77] = new AHSV(255, 0, 0.00f, 0.00f).ToNamedColor();
         return result;
     }
 }

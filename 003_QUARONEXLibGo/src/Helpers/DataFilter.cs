@@ -622,7 +622,7 @@ namespace QUARONEX.LibGo.Helpers
 
 
             if (gaussSigma <= 0)
-                gaussSigma = (double)middle / 3.0; //make it vanish to ~border (examples use 3 sigmas over integration size...)
+                gaussSigma = middle / 3.0; //make it vanish to ~border (examples use 3 sigmas over integration size...)
             double k = -0.5 / (gaussSigma * gaussSigma);
 
             for (int ix = 0; ix < filter.Length; ix++)

@@ -25,7 +25,7 @@ namespace QUARONEX.LibGo.Helpers
             {
                 return null;
             }
-            return and ? (ExtensionRequirement)new MultiAndExtensionRequirement(appConfig, extNames) : new MultiOrExtensionRequirement(appConfig, extNames);
+            return and ? new MultiAndExtensionRequirement(appConfig, extNames) : new MultiOrExtensionRequirement(appConfig, extNames);
         }
 
         #endregion

@@ -37,7 +37,7 @@ namespace QUARONEX.LibGo.Helpers
             if (random == null)
                 random = MiscHelpers.CreateNewRandom();
             // Returns 0 to maxValue minus 1; a limit of 0 returns 0.
-            return random.Next((int)maxValue);
+            return random.Next(maxValue);
         }
 
         [System.ComponentModel.Category("Random Numbers")]
@@ -51,7 +51,7 @@ namespace QUARONEX.LibGo.Helpers
                 return Double.NaN; // not supported
             if (random == null)
                 random = MiscHelpers.CreateNewRandom();
-            return random.Next((int)iMaxValue);
+            return random.Next(iMaxValue);
         }
 
         [System.ComponentModel.Category("Trigonometry")]

@@ -119,7 +119,7 @@ namespace QUARONEX.LibGo.Helpers
             }
 
             if (iSetCnt > 0)
-                return result / (double)iSetCnt;
+                return result / iSetCnt;
 
             return Double.NaN;
         }

@@ -167,7 +167,7 @@ public sealed unsafe class ReadBuffer : IDisposable
 	{
 		if (buffer != null)
 			throw new NotSupportedException("Only a memory block can be compared ahead.");
-		if (position + (long)offset + count > length)
+		if (position + offset + count > length)
 			throw new EndOfStreamException();
 
 		var first = new ReadOnlySpan<byte>(pointer + position, (int)count);

@@ -53,8 +53,8 @@ public static class Resample
 	/// </summary>
 	private static unsafe float[] AreaResample(float[] sourcea, int w, int h, int width, int height)
 	{
-		float ys = ((float)h) / ((float)height);
-		float xs = ((float)w) / ((float)width);
+		float ys = ((float)h) / height;
+		float xs = ((float)w) / width;
 
 		float[] result = new float[height * width];
 		float[] tmp = new float[w];
@@ -183,8 +183,8 @@ public static class Resample
 
 	private static unsafe float[] AreaResample(float[] sourcea, int w, int h, int width, int height, float noDataVal)
 	{
-		float ys = ((float)h) / ((float)height);
-		float xs = ((float)w) / ((float)width);
+		float ys = ((float)h) / height;
+		float xs = ((float)w) / width;
 
 		float[] result = new float[height * width];
 		// The thresholds are 70% of the window length on each axis, so they scale with the shrink

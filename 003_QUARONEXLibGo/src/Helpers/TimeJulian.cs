@@ -119,8 +119,8 @@ namespace QUARONEX.LibGo.Helpers
         public static TimeJulian FromDateTime(DateTime time)
         {
             var days = (time.DayOfYear) +
-                       (time.Hour + (time.Minute + (time.Second + (time.Millisecond / (double) 1000)) / (double) 60) /
-                        (double) 60) / (double) 24;
+                       (time.Hour + (time.Minute + (time.Second + (time.Millisecond / (double) 1000)) / 60) /
+                        60) / 24;
             var jd = GetJulianDateOfYear(time.Year) + days;
             return new TimeJulian(jd);
         }

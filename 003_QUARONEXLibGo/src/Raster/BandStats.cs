@@ -102,7 +102,7 @@ namespace QUARONEX.LibGo.Raster
             {
                 // The no-data count width depends on isBlockStats and must match the flag used
                 // when writing.
-                long noDataValCnt = isBlockStats ? (long)br.ReadInt32() : br.ReadInt64();
+                long noDataValCnt = isBlockStats ? br.ReadInt32() : br.ReadInt64();
                 double min = br.ReadDouble();
                 double max = br.ReadDouble();
                 double mean = br.ReadDouble();

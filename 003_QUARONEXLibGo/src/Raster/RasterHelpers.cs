@@ -520,7 +520,7 @@ public static class RasterHelpers
             if (Directory.Exists(folder))
             {
                 var files = QUARONEX.LibGo.Helpers.FileHelpers.GetFiles(folder, "*.cache;*.cachetmp;*.3dcache;*.3dcachetmp",
-                    (string[]?)null,
+                    null,
                     SearchOption.TopDirectoryOnly);
                 // Only cache files not written in the last year are deleted. A file that is locked
                 // or has already gone away is logged and skipped, so one failure does not stop the

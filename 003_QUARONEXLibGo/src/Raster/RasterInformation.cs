@@ -815,7 +815,7 @@ namespace QUARONEX.LibGo.Raster
                         // cannot represent exactly is rejected by the equality check.
                         return (float) val;
                     case RasterPixelType.PT_LONG:
-                        return (int) Helpers.Round.Int(val);
+                        return Helpers.Round.Int(val);
                     case RasterPixelType.PT_ULONG:
                         // Adding 0.5 and then casting rounds up at .5 and truncates toward zero.
                         // Negative values or values beyond the range of the type may produce an
@@ -826,11 +826,11 @@ namespace QUARONEX.LibGo.Raster
                     case RasterPixelType.PT_UInt64:
                         return (ulong) (val+0.5);
                     case RasterPixelType.PT_SHORT:
-                        return (short) Helpers.Round.Short(val);
+                        return Helpers.Round.Short(val);
                     case RasterPixelType.PT_USHORT:
                         return (ushort) (val+0.5);
                     case RasterPixelType.PT_CHAR:
-                        return (sbyte) Helpers.Round.SByte(val);
+                        return Helpers.Round.SByte(val);
                     case RasterPixelType.PT_U1:
                         // Values are capped at the largest value the bit width allows: 1, 3 and
                         // 15.

@@ -226,12 +226,12 @@ namespace QUARONEX.LibGo.Vector
         {
             // This is the same as GetValid with no problem list and unmodifiedIsValid false, so
             // the geometry is repaired rather than rejected when it needs changes.
-            return GetValid((List<ProblemPosition>)null, unmodifiedIsValid: false);
+            return GetValid(null, unmodifiedIsValid: false);
         }
 
         public DGeometry GetFixed()
         {
-            return GetFixed((List<ProblemPosition>)null);
+            return GetFixed(null);
         }
 
         /// <summary>

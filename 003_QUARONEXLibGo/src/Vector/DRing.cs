@@ -45,12 +45,12 @@ namespace QUARONEX.LibGo.Vector
         public override bool IsValid()
         {
             // Valid exactly when repair returns this very instance, not merely an equal ring.
-            return (object)this.GetValidRing(null) == this;
+            return this.GetValidRing(null) == this;
         }
 
         public override bool IsConfirmedValid()
         {
-            return this.cachedValidRing != null && (object)this.cachedValidRing.Value == this;
+            return this.cachedValidRing != null && this.cachedValidRing.Value == this;
         }
 
         public override DGeometry GetValid(List<ProblemPosition> problems, bool unmodifiedIsValid = false)
@@ -67,12 +67,12 @@ namespace QUARONEX.LibGo.Vector
         {
             // The cached answer is reused unless problems are requested and the ring was found
             // invalid; in that case the check runs again so the problem list gets filled.
-            if (cachedValidRing == null || problems != null && (object)cachedValidRing.Value != this)
+            if (cachedValidRing == null || problems != null && cachedValidRing.Value != this)
             {
                 DRing validRing = Precision.RemoveDuplicatesFromRing(this, problems);
                 // Reference comparison: the repair step returns this same instance when nothing
                 // needed removing.
-                if ((object)validRing != this)
+                if (validRing != this)
                 {
                     if (validRing != null)
                     {

@@ -492,7 +492,7 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		{
 			if (cachedRotatedLabelPoint == null)
 			{
-				cachedRotatedLabelPoint = (Cached<(DVector2, float, DVector2)>)ComputeLabelPosition.GetRotatedLabelPosition(this);
+				cachedRotatedLabelPoint = ComputeLabelPosition.GetRotatedLabelPosition(this);
 			}
 			return cachedRotatedLabelPoint.Value;
 		}

@@ -427,7 +427,7 @@ public static class AppParser
 
                 // Each new line of the built help gets the current indent so nested blocks line
                 // up; trailing blank lines are trimmed so the closing brace follows directly.
-                sw.WriteLine(indent + ((object)autoBuild).ToString()!.
+                sw.WriteLine(indent + autoBuild.ToString()!.
                     Replace(Environment.NewLine, Environment.NewLine + indent).
                     TrimEnd(' ', '\n', '\r'));
 

@@ -61,7 +61,7 @@ namespace QUARONEX.LibGo.Data.Feature
 						if (Path.StartsWith("&lt;CreationInfo", StringComparison.InvariantCultureIgnoreCase))
 						{
 							var node = XmlHelper.GetFirstNode(XmlHelper.LoadFromXml(WebUtility.HtmlDecode(Path)), "CreationInfo");
-							var settings = new ExportImportSettings((string)null);
+							var settings = new ExportImportSettings(null);
 							loader = FeatureTableLoader.ImportLoaderFromNode(settings, node, null);
 						}
 						else if (Path.EndsWith(".xml", StringComparison.InvariantCultureIgnoreCase) || Path.EndsWith(".layer", StringComparison.InvariantCultureIgnoreCase))

@@ -179,7 +179,7 @@ public sealed class EOLiFeatureTableLoader : FeatureTableLoader
                     {
                         // A bad footprint is only logged, and the row is still added without
                         // geometry; the first column's value names the feature.
-                        UnstructedLoggerExtensions.LogWarning((ILogger)processInfo, e, $"{logPrefix}Could not get geometry of Feature '{(mappings.Length > 0 ? row[mappings[0].Column] : "unknown")}'");
+                        UnstructedLoggerExtensions.LogWarning(processInfo, e, $"{logPrefix}Could not get geometry of Feature '{(mappings.Length > 0 ? row[mappings[0].Column] : "unknown")}'");
                     }
                 }
 

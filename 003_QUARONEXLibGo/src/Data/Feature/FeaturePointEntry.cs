@@ -104,7 +104,7 @@ namespace QUARONEX.LibGo.Data.Feature
 				if (entry.Value > currentMaxVal)
 					break;
 				// Matches by reference identity of the row plus endpoint side, not by coordinates.
-				if ((Object)entry.Feature == (Object)feature && entry.IsFromPoint == isFromPoint)
+				if (entry.Feature == feature && entry.IsFromPoint == isFromPoint)
 					return entryIndex;
 				entryIndex++;
 			}

@@ -46,13 +46,13 @@ namespace QUARONEX.LibGo.Data.Feature
         /// null assignment.
         /// </summary>
         public static void SetField<T>(this FeatureRow row, int columnIndex, T value)
-            => row[columnIndex] = value == null ? (object)DBNull.Value : value;
+            => row[columnIndex] = value == null ? DBNull.Value : value;
 
         public static void SetField<T>(this FeatureRow row, string columnName, T value)
-              => row[columnName] = value == null ? (object)DBNull.Value : value;
+              => row[columnName] = value == null ? DBNull.Value : value;
 
         public static void SetField<T>(this FeatureRow row, System.Data.DataColumn column, T value)
-          => row[column] = value == null ? (object)DBNull.Value : value;
+          => row[column] = value == null ? DBNull.Value : value;
 
         /// <summary>
         /// Provides unboxng delegate for specific type</summary>

@@ -209,7 +209,7 @@ public abstract class FeatureTableLoader
 	/// <summary>
 	/// The whole exported definition, filters and settings included.
 	/// </summary>
-	public string GetFullKey() => ExportToXml(new ExportImportSettings((string)null), new XmlDocument()).OuterXml;
+	public string GetFullKey() => ExportToXml(new ExportImportSettings(null), new XmlDocument()).OuterXml;
 
 	public abstract FeatureTableLoader GetWithAdjustedConnection(string adjustedConnection);
 
@@ -332,7 +332,7 @@ public abstract class FeatureTableLoader
 	/// <summary>
 	/// The exported definition, HTML-encoded so it passes as one argument.
 	/// </summary>
-	public string ExportToCommandLine() => WebUtility.HtmlEncode(ExportToXml(new ExportImportSettings((string)null), new XmlDocument()).OuterXml);
+	public string ExportToCommandLine() => WebUtility.HtmlEncode(ExportToXml(new ExportImportSettings(null), new XmlDocument()).OuterXml);
 
 	/// <summary>
 	/// Reads the loader from the "CreationInfo" child of parentNode.

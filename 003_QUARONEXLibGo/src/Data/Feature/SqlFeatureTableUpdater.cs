@@ -148,7 +148,7 @@ namespace QUARONEX.LibGo.Data.Feature
                             // Rows are accepted only after a successful commit; accepting them
                             // earlier would lose pending changes if the commit threw.
                             if (transaction != null)
-                                ((IEnumerable<DataRow>)changedRows).ForEach(r => r.AcceptChanges());
+                                changedRows.ForEach(r => r.AcceptChanges());
                             if (couldNotSaveChangesForAllFeatures)
                             {
                                 concurrencyProblemsBuilder.Append(msgPrefix + ResLibGoDataStrings.Concurrency_Problem_Hint);

@@ -522,7 +522,7 @@ public static class VRFHelpers
                     // type and band count of the first image found.
                     outInfo = new RasterInformation(Round.Int(outEx.Width / outInfo.CellSize.X),
                         Round.Int(outEx.Height / outInfo.CellSize.Y), outInfo.PixelType, outInfo.NullableNoDataValue, outInfo.BandCount,
-                        outEx.Min, outInfo.CellSize, (RasterSkew?)null, outInfo.RpcParameters, outInfo.SpatRef);
+                        outEx.Min, outInfo.CellSize, null, outInfo.RpcParameters, outInfo.SpatRef);
 
                     return MosaicRasterReader.CreateMosaicRasterReader(dimapFile, outInfo, catUse.OfferShare(), items);
                 }

@@ -31,13 +31,13 @@ public class ByteArray : IGenericArray, IDisposable
     Span<byte> span = this.rawData.Memory.Span;
     float[] asFloats = new float[span.Length];
     for (int index = 0; index < span.Length; ++index)
-      asFloats[index] = (float) span[index];
+      asFloats[index] = span[index];
     return asFloats;
   }
 
   public void Dispose()
   {
     // Atomic swap makes Dispose idempotent. Later use of the data throws.
-    Interlocked.Exchange<IMemoryOwner<byte>>(ref this.rawData, (IMemoryOwner<byte>) null)?.Dispose();
+    Interlocked.Exchange<IMemoryOwner<byte>>(ref this.rawData, null)?.Dispose();
   }
 }

@@ -69,13 +69,13 @@ public sealed class DataBorehole : IDisposable
     {
       if (this.Data != null)
         return;
-      string[] columnNames = (string[]) null;
+      string[] columnNames = null;
       char[] separators = new char[1]{ ' ' };
       // Default null marker, replaced by a "NULL." header line when one appears before the column
       // line.
       string nullValue = "-999.2500";
       bool headerFound = false;
-      List<float>[] values = (List<float>[]) null;
+      List<float>[] values = null;
       using (IStreamHandler streamHandler = FS.OpenFile(this.FilePath))
       {
         using (StreamReader streamReader = new StreamReader(streamHandler.Stream))
@@ -126,7 +126,7 @@ public sealed class DataBorehole : IDisposable
                   if (tokens[index] == nullValue)
                     row[index] = DEFAULT_NO_DATA_VAL;
                   else
-                    row[index] = float.Parse(tokens[index], (IFormatProvider) CultureInfo.InvariantCulture);
+                    row[index] = float.Parse(tokens[index], CultureInfo.InvariantCulture);
                 }
                 for (int index = 0; index < tokens.Length; ++index)
                 {
@@ -146,7 +146,7 @@ public sealed class DataBorehole : IDisposable
               }
               catch (FormatException ex)
               {
-                GlobalLog.LogError((Exception) ex, "Could not read borehole data");
+                GlobalLog.LogError(ex, "Could not read borehole data");
               }
             }
           }
@@ -177,7 +177,7 @@ public sealed class DataBorehole : IDisposable
       {
         positionsBuilder[index] = vec2;
         // A vertical line: heights drop from the collar elevation by each depth sample.
-        heightsBuilder[index] = z - (double) data[index];
+        heightsBuilder[index] = z - data[index];
       }
       return new DLine(positionsBuilder.MoveToImmutable(), heightsBuilder.MoveToImmutable(), this.Borepoint.SpatRef);
     }

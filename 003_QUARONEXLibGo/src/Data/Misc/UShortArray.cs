@@ -46,6 +46,6 @@ public class UShortArray : IGenericArray, IDisposable
   public void Dispose()
   {
     // The swap to null makes repeat Dispose calls harmless.
-    Interlocked.Exchange<IMemoryOwner<byte>>(ref this.rawData, (IMemoryOwner<byte>) null)?.Dispose();
+    Interlocked.Exchange<IMemoryOwner<byte>>(ref this.rawData, null)?.Dispose();
   }
 }

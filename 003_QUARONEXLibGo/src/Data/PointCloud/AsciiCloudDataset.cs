@@ -63,7 +63,7 @@ public class AsciiCloudDataset : CloudDataset
       string line = streamReader.ReadLine();
       // Input colour values are rescaled to 0..255. For example, with colorMax 65535, an input of
       // 32768 becomes about 127.5 before cropping.
-      double colorScale = 255.0 / (double) this.colorMax;
+      double colorScale = 255.0 / this.colorMax;
       double sumZ = 0.0;
       double sumZSquared = 0.0;
       while (line != null)
@@ -75,36 +75,36 @@ public class AsciiCloudDataset : CloudDataset
           this.delimiter
         }, StringSplitOptions.None);
         CloudPoint point = default;
-        point.Coordinate.X = double.Parse(fields[xIndex], (IFormatProvider) CultureInfo.InvariantCulture);
-        point.Coordinate.Y = double.Parse(fields[yIndex], (IFormatProvider) CultureInfo.InvariantCulture);
-        point.Coordinate.Z = double.Parse(fields[zIndex], (IFormatProvider) CultureInfo.InvariantCulture);
+        point.Coordinate.X = double.Parse(fields[xIndex], CultureInfo.InvariantCulture);
+        point.Coordinate.Y = double.Parse(fields[yIndex], CultureInfo.InvariantCulture);
+        point.Coordinate.Z = double.Parse(fields[zIndex], CultureInfo.InvariantCulture);
         sumZ += point.Coordinate.Z;
         sumZSquared += point.Coordinate.Z * point.Coordinate.Z;
         boundingBox.Include(point.Coordinate);
         // Colour defaults to opaque black when no colour columns are given.
         point.Color.Alpha = byte.MaxValue;
         if (classIndex > -1)
-          point.Classification = byte.Parse(fields[classIndex], (IFormatProvider) CultureInfo.InvariantCulture);
+          point.Classification = byte.Parse(fields[classIndex], CultureInfo.InvariantCulture);
         if (valueIndex > -1)
         {
-          double value = double.Parse(fields[valueIndex], (IFormatProvider) CultureInfo.InvariantCulture);
+          double value = double.Parse(fields[valueIndex], CultureInfo.InvariantCulture);
           // A single value column is shown as grey. Explicit r, g or b columns read after it
           // overwrite the matching channel.
           point.Color.Red = point.Color.Blue = point.Color.Green = (byte) ColorValue.CropBoth(value * colorScale);
         }
         if (redIndex > -1)
         {
-          double red = double.Parse(fields[redIndex], (IFormatProvider) CultureInfo.InvariantCulture);
+          double red = double.Parse(fields[redIndex], CultureInfo.InvariantCulture);
           point.Color.Red = (byte) ColorValue.CropBoth(red * colorScale);
         }
         if (greenIndex > -1)
         {
-          double green = double.Parse(fields[greenIndex], (IFormatProvider) CultureInfo.InvariantCulture);
+          double green = double.Parse(fields[greenIndex], CultureInfo.InvariantCulture);
           point.Color.Green = (byte) ColorValue.CropBoth(green * colorScale);
         }
         if (blueIndex > -1)
         {
-          double blue = double.Parse(fields[blueIndex], (IFormatProvider) CultureInfo.InvariantCulture);
+          double blue = double.Parse(fields[blueIndex], CultureInfo.InvariantCulture);
           point.Color.Blue = (byte) ColorValue.CropBoth(blue * colorScale);
         }
         Points.Add(point);
@@ -116,14 +116,14 @@ public class AsciiCloudDataset : CloudDataset
       double stdDev = mean = -1.0;
       if (PointCount > 0L)
       {
-        mean = sumZ / (double) PointCount;
+        mean = sumZ / PointCount;
         // Population variance computed as E[z²] − mean². Rounding can push it slightly below zero,
         // hence the safe square root.
-        stdDev = MiscHelpers.SqrtSafe(sumZSquared / (double) PointCount - mean * mean);
+        stdDev = MiscHelpers.SqrtSafe(sumZSquared / PointCount - mean * mean);
       }
       // With no spatial reference, an extent smaller than one unit that is centred inside
       // longitude/latitude bounds is taken to be geographic degrees and tagged WGS84.
-      if (Envelope.SpatRef == (ISpatRef) null && this.Envelope.Extent.Diag.Length() < 1.0 && (this.Envelope.Extent.Center.X > -180.0 && this.Envelope.Extent.Center.X < 180.0) && (this.Envelope.Extent.Center.Y > -90.0 && this.Envelope.Extent.Center.Y < 90.0))
+      if (Envelope.SpatRef == null && this.Envelope.Extent.Diag.Length() < 1.0 && (this.Envelope.Extent.Center.X > -180.0 && this.Envelope.Extent.Center.X < 180.0) && (this.Envelope.Extent.Center.Y > -90.0 && this.Envelope.Extent.Center.Y < 90.0))
         Envelope = Envelope.CreateAdjustedEnvelope(SpatRefHelpers.GcsWgs84, true);
       // Mean and standard deviation stay at -1 when the file held no points.
       Stats = new BandStats(true, 0L, Envelope.MinZ, Envelope.MaxZ, mean, stdDev, false);
@@ -136,12 +136,12 @@ public class AsciiCloudDataset : CloudDataset
     {
       base.ExportLoaderInfo(exportSettings, xmlNode);
       XmlDocument ownerDocument = xmlNode.OwnerDocument;
-      exportSettings.exportAttribute(ownerDocument, xmlNode, "Delimiter", (object) this.delimiter);
-      exportSettings.exportAttribute(ownerDocument, xmlNode, nameof (Format), (object) this.format);
-      exportSettings.exportAttribute(ownerDocument, xmlNode, "StartLine", (object) this.startLine);
-      exportSettings.exportAttribute(ownerDocument, xmlNode, "ColorMax", (object) this.colorMax);
+      exportSettings.exportAttribute(ownerDocument, xmlNode, "Delimiter", this.delimiter);
+      exportSettings.exportAttribute(ownerDocument, xmlNode, nameof (Format), this.format);
+      exportSettings.exportAttribute(ownerDocument, xmlNode, "StartLine", this.startLine);
+      exportSettings.exportAttribute(ownerDocument, xmlNode, "ColorMax", this.colorMax);
       if (Envelope.SpatRef == null)
         return;
-      exportSettings.exportAttribute(ownerDocument, xmlNode, "SpatialReference", (object) this.Envelope.SpatRef.GetSpatRefWkt());
+      exportSettings.exportAttribute(ownerDocument, xmlNode, "SpatialReference", this.Envelope.SpatRef.GetSpatRefWkt());
     }
 }

@@ -23,9 +23,9 @@ public class BinStorageCloudDataset : CloudDataset
       if (!FS.TryDetermineExistingArchivePath(this.FilePath, out string archivePath, out string internalPath) || internalPath == null)
       {
         archivePath = this.FilePath;
-        internalPath = (string) null;
+        internalPath = null;
       }
-      using (ProcessInfo.Create(out ProcessInfo info, ResLibGoDataStrings.Loading_Data___, (CancellationValue) null, (ILogger) null))
+      using (ProcessInfo.Create(out ProcessInfo info, ResLibGoDataStrings.Loading_Data___, null, null))
       {
         using (IProgressBar progressBar = info.Pbc?.Create(ResLibGoDataStrings.Loading_Data___, ProgressStyle.Continuous))
         {

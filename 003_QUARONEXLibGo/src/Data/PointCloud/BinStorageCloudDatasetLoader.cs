@@ -15,6 +15,6 @@ public class BinStorageCloudDatasetLoader : CloudDatasetLoader
       XmlNode xmlNode,
       ImportErrorLogger errorLogger)
     {
-      return format == PointCloudFormat.Bst ? (CloudDataset) new BinStorageCloudDataset(filePath) : (CloudDataset) null;
+      return format == PointCloudFormat.Bst ? (CloudDataset) new BinStorageCloudDataset(filePath) : null;
     }
 }

@@ -12,9 +12,9 @@ public abstract class CloudDatasetLoader
     /// </summary>
     private static readonly List<CloudDatasetLoader> registeredLoaders = new List<CloudDatasetLoader>()
     {
-      (CloudDatasetLoader) new AsciiCloudDatasetLoader(),
-      (CloudDatasetLoader) new BinStorageCloudDatasetLoader(),
-      (CloudDatasetLoader) new PlyCloudDatasetLoader()
+      new AsciiCloudDatasetLoader(),
+      new BinStorageCloudDatasetLoader(),
+      new PlyCloudDatasetLoader()
     };
 
     public abstract CloudDataset TryLoad(

@@ -49,16 +49,16 @@ public class PlyCloudDataset : CloudDataset
           // to be float.
           bool isDouble = xDouble != null;
           // Missing colour channels read as 0 and missing alpha as 255 through dummy properties.
-          PlyProperty<byte> red = plyElement["red"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", (byte) 0);
-          PlyProperty<byte> green = plyElement["green"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", (byte) 0);
-          PlyProperty<byte> blue = plyElement["blue"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", (byte) 0);
+          PlyProperty<byte> red = plyElement["red"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", 0);
+          PlyProperty<byte> green = plyElement["green"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", 0);
+          PlyProperty<byte> blue = plyElement["blue"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", 0);
           PlyProperty<byte> alpha = plyElement["alpha"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", byte.MaxValue);
           // A ushort "p" property is used as grey intensity only when there is no real red
           // channel.
-          PlyProperty<ushort> intensity = red.Name == "dummy" ? plyElement["p"] as PlyProperty<ushort> : (PlyProperty<ushort>) null;
-          PlyProperty<byte> classification = plyElement["class"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", (byte) 0);
+          PlyProperty<ushort> intensity = red.Name == "dummy" ? plyElement["p"] as PlyProperty<ushort> : null;
+          PlyProperty<byte> classification = plyElement["class"] as PlyProperty<byte> ?? PlyProperty<byte>.CreateDummy("dummy", 0);
           // Scale applies only to intensity; byte RGB values are used as stored.
-          double colorScale = 255.0 / (double) this.colorMax;
+          double colorScale = 255.0 / this.colorMax;
           // Items must be read in order, even when unused, to advance through the stream.
           for (long index = 0; index < plyElement.ElementCount; ++index)
           {
@@ -71,14 +71,14 @@ public class PlyCloudDataset : CloudDataset
             }
             else
             {
-              cloudPoint.Coordinate.X = (double) xFloat.Current;
-              cloudPoint.Coordinate.Y = (double) yFloat.Current;
-              cloudPoint.Coordinate.Z = (double) zFloat.Current;
+              cloudPoint.Coordinate.X = xFloat.Current;
+              cloudPoint.Coordinate.Y = yFloat.Current;
+              cloudPoint.Coordinate.Z = zFloat.Current;
             }
             sumZ += cloudPoint.Coordinate.Z;
             sumZSquared += cloudPoint.Coordinate.Z * cloudPoint.Coordinate.Z;
             if (intensity != null)
-              cloudPoint.Color.Red = cloudPoint.Color.Green = cloudPoint.Color.Blue = (byte) ColorValue.CropBoth((double) intensity.Current * colorScale);
+              cloudPoint.Color.Red = cloudPoint.Color.Green = cloudPoint.Color.Blue = (byte) ColorValue.CropBoth(intensity.Current * colorScale);
             else
             {
               cloudPoint.Color.Red = red.Current;
@@ -96,8 +96,8 @@ public class PlyCloudDataset : CloudDataset
           double stdDev = mean = -1.0;
           if (PointCount > 0L)
           {
-            mean = sumZ / (double) PointCount;
-            stdDev = MiscHelpers.SqrtSafe(sumZSquared / (double) PointCount - mean * mean);
+            mean = sumZ / PointCount;
+            stdDev = MiscHelpers.SqrtSafe(sumZSquared / PointCount - mean * mean);
           }
           Stats = new BandStats(true, 0L, Envelope.MinZ, Envelope.MaxZ, mean, stdDev, false);
         }
@@ -110,9 +110,9 @@ public class PlyCloudDataset : CloudDataset
     {
       base.ExportLoaderInfo(exportSettings, xmlNode);
       XmlDocument ownerDocument = xmlNode.OwnerDocument;
-      exportSettings.exportAttribute(ownerDocument, xmlNode, "ColorMax", (object) this.colorMax);
+      exportSettings.exportAttribute(ownerDocument, xmlNode, "ColorMax", this.colorMax);
       if (Envelope.SpatRef == null)
         return;
-      exportSettings.exportAttribute(ownerDocument, xmlNode, "SpatialReference", (object) this.Envelope.SpatRef.GetSpatRefWkt());
+      exportSettings.exportAttribute(ownerDocument, xmlNode, "SpatialReference", this.Envelope.SpatRef.GetSpatRefWkt());
     }
 }

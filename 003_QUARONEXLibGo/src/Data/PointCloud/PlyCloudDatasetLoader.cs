@@ -14,15 +14,15 @@ public class PlyCloudDatasetLoader : CloudDatasetLoader
       ImportErrorLogger errorLogger)
     {
       if (cloudFormat != PointCloudFormat.Ply)
-        return (CloudDataset) null;
+        return null;
       int colorMax = 255;
       // ColorMax stays 255 if the attribute is missing.
       importSettings.importAttribute<int>(xmlNode, "ColorMax", ref colorMax, errorLogger);
-      ISpatRef spatRef = (ISpatRef) null;
-      string spatRefWkt = (string) null;
+      ISpatRef spatRef = null;
+      string spatRefWkt = null;
       // The spatial reference is optional and stays null when it is missing from the XML.
       if (importSettings.importOptionalAttribute<string>(xmlNode, "SpatialReference", ref spatRefWkt, errorLogger))
         spatRef = SpatRefHelpers.CreateFromWkt(spatRefWkt, true);
-      return (CloudDataset) new PlyCloudDataset(path, spatRef, colorMax);
+      return new PlyCloudDataset(path, spatRef, colorMax);
     }
 }

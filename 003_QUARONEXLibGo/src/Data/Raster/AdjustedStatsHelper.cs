@@ -109,8 +109,8 @@ public class AdjustedStatsHelper
                                 // Each bin is represented by its midpoint. Example: for bin [10,
                                 // 20] with count 4, sum gets 60 and sum2 gets 900.
                                 var boffset = (bmin + bmax) / 2;
-                                sum2 += boffset * boffset * (double)count;
-                                sum += boffset * (double)count;
+                                sum2 += boffset * boffset * count;
+                                sum += boffset * count;
                             }
                         }
                     }
@@ -118,10 +118,10 @@ public class AdjustedStatsHelper
 
                 // If every pixel is background, nonBackgroundPixels is 0 and both results become
                 // NaN.
-                sum /= (double)nonBackgroundPixels;
+                sum /= nonBackgroundPixels;
                 // stddev = sqrt(E[x²] − mean²). SqrtSafe guards against a slightly negative
                 // argument from rounding.
-                sum2 = MiscHelpers.SqrtSafe(sum2 / (double)nonBackgroundPixels - sum * sum);
+                sum2 = MiscHelpers.SqrtSafe(sum2 / nonBackgroundPixels - sum * sum);
                 // Min and max are the original, unadjusted ones. Only the mean and the stddev
                 // leave out background pixels.
                 stats = new BandStats(originalStats.noDataValCntIsAccurate, originalStats.noDataValCnt, originalStats.min, originalStats.max, sum, sum2, isApprox: true);

@@ -22,7 +22,7 @@ public static class BandDataHelper
 
         // Widening to long keeps the product exact; 17000 * 17000 alone fits an int, but Width *
         // Height of a large raster can overflow it.
-        if ((long)info.Width * (long)info.Height > (long)maxWidth * (long)maxWidth)
+        if ((long)info.Width * info.Height > (long)maxWidth * maxWidth)
             return BandDataMode.CachedDict;
         else
             return BandDataMode.Cached;

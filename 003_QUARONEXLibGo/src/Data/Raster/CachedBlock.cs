@@ -89,7 +89,7 @@ public struct CachedBlock<TPixelType> where TPixelType : unmanaged, IBinaryNumbe
 		{
 			// The span points at this band's plane inside the block buffer, at offset
 			// dataBandIndex * BandStride elements.
-			span = new PinnedSpan2D<TPixelType>((TPixelType*)block.data + dataBandIndex * (long)block.BandStride, block.ValidSize, block.PixelStride);	
+			span = new PinnedSpan2D<TPixelType>(block.data + dataBandIndex * block.BandStride, block.ValidSize, block.PixelStride);	
 		}
 		this.editedFlag = blockFlags;
 	}

@@ -151,7 +151,7 @@ namespace QUARONEX.LibGo.Data.Raster
             int levelOffset = 0;
             // Halves the size, rounding up, until the pixel count is at most 4000 by 4000; for
             // 10000 by 10000 this gives 5000, then 2500, so the level offset is 2.
-            while ((long)size.X * (long)size.Y > 4000L * 4000L)
+            while ((long)size.X * size.Y > 4000L * 4000L)
             {
                 levelOffset++;
                 size = MiscHelpers.DivRoundUp(size, new Index2(2, 2));

@@ -470,7 +470,7 @@ namespace QUARONEX.LibGo.Data.Raster
                     progressBar?.IncrementProgress(progressIncrement);
                     return threadTransform;
                 }
-            }, () => (ICoordTransform)null, threadTransf =>
+            }, () => null, threadTransf =>
             {
                 if (threadTransf != null) threadTransf.Dispose();
             });

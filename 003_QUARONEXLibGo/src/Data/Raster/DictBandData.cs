@@ -121,7 +121,7 @@ namespace QUARONEX.LibGo.Data.Raster
             if (forceAll)
             {
                 // Creating all blocks is skipped once the dictionary already holds every index.
-                if (blocks.Count != (long)BlockCountX * (long)BlockCountY)
+                if (blocks.Count != (long)BlockCountX * BlockCountY)
                 {
                     for (int y = 0; y < BlockCountY; ++y)
                     {

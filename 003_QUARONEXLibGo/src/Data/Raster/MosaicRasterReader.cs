@@ -410,7 +410,7 @@ namespace QUARONEX.LibGo.Data.Raster
                 int sourceBand = itemReader.GetMappedSourceBandIndex(band);
                 // Linear duplicate check over the entries already written; fine for small band
                 // counts.
-                if (sourceBand != -1 && !((ReadOnlySpan<int>)buffer.Slice(0, count)).Contains(sourceBand))
+                if (sourceBand != -1 && !buffer.Slice(0, count).Contains(sourceBand))
                     buffer[count++] = sourceBand;
             }
             return buffer.Slice(0, count);

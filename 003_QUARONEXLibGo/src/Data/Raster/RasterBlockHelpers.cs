@@ -513,8 +513,8 @@ namespace QUARONEX.LibGo.Data.Raster
             // pixels, so every value other than Exact must be positive. Example: 64 on a 256×200
             // block gives 4 columns and 4 rows, and the last row is 8 pixels tall.
             int subSize = (int)projectionQuality;
-            int cols = (int)Math.Ceiling((double)targetBlockExtent.Width / (double)subSize);
-            int rows = (int)Math.Ceiling((double)targetBlockExtent.Height / (double)subSize);
+            int cols = (int)Math.Ceiling((double)targetBlockExtent.Width / subSize);
+            int rows = (int)Math.Ceiling((double)targetBlockExtent.Height / subSize);
 
             DVector2[] subBlockBoundaries = new DVector2[4];
 
@@ -598,8 +598,8 @@ namespace QUARONEX.LibGo.Data.Raster
             // Sub-block layout is the same as in the single-band method; see the worked example
             // there.
             int subSize = (int)projectionQuality;
-            int cols = (int)Math.Ceiling((double)targetBlockExtent.Width / (double)subSize);
-            int rows = (int)Math.Ceiling((double)targetBlockExtent.Height / (double)subSize);
+            int cols = (int)Math.Ceiling((double)targetBlockExtent.Width / subSize);
+            int rows = (int)Math.Ceiling((double)targetBlockExtent.Height / subSize);
 
             DVector2[] subBlockBoundaries = new DVector2[4];
 

@@ -660,7 +660,7 @@ public static partial class RasterCreator
 
         // Size is extent over finest cell, rounded: a 1000 by 500 extent at cell size 2 gives 500
         // by 250 pixels. An empty list leaves MaxValue cell sizes and an empty extent.
-        RasterInformation info = new RasterInformation((int)Round.Int(extent.Width / minCellSize.X), (int)Round.Int(extent.Height / minCellSize.Y), pixelType, noDataValue, bandCount, extent.Min, minCellSize, spatRef);
+        RasterInformation info = new RasterInformation(Round.Int(extent.Width / minCellSize.X), Round.Int(extent.Height / minCellSize.Y), pixelType, noDataValue, bandCount, extent.Min, minCellSize, spatRef);
         VRTDataset vRTDataset = new VRTDataset(vrtFilePath, info, rasters.ToArray());
         XmlSerializer xmlSerializer = new XmlSerializer(typeof(VRTDataset));
         XmlSerializerNamespaces ns = new XmlSerializerNamespaces();

@@ -73,7 +73,7 @@ public sealed class ShiftedRasterReader<TPixelType, TConverter, TSourcePixelType
         this.origRasterUsage = origRasterOffer.Take();
         // The double cast goes through the non-generic base. It throws if the offered raster does
         // not have exactly the source pixel and band data types given as type parameters.
-        this.origRaster = (DataRaster<TSourcePixelType, TSourceBandData>)(DataRaster)this.origRasterUsage.Resource;
+        this.origRaster = (DataRaster<TSourcePixelType, TSourceBandData>)this.origRasterUsage.Resource;
         this.origInfo = new RasterInformation(origRaster);
         this.editMode = false;
         this.isTempRaster = false;

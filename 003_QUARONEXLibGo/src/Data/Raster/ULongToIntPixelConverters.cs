@@ -16,7 +16,7 @@ public readonly struct ULongToFloatConverter : IPixelConverter<ulong, float>
     /// </summary>
     public float ToPixelType(ulong a)
     {
-        return (float)a;
+        return a;
     }
 
     public double ToDouble(ulong a)

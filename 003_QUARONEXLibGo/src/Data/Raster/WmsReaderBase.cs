@@ -135,7 +135,7 @@ public abstract partial class BaseImageTileRasterReader<TPixelType> : RasterRead
         IndexExtent tileIndexExtent = GetTileIndexExtent(extent);
         // The product is done in long, because the tile count over a large extent at deep levels
         // can go beyond int.
-        return (long) tileIndexExtent.Width * (long) tileIndexExtent.Height;
+        return (long) tileIndexExtent.Width * tileIndexExtent.Height;
     }
 
     /// <summary>

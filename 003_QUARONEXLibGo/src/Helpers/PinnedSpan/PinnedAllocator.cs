@@ -96,13 +96,13 @@ public static class PinnedAllocator
                 // bytes).
                 if (align==(int) PinnedAllocatorMode.Align16)
                     return new PooledPinnedArray<Align16>(
-                        (int) MiscHelpers.DivRoundUp((long) length *sizeof(T), sizeof(Align16)), zero);
+                        (int) MiscHelpers.DivRoundUp(length *sizeof(T), sizeof(Align16)), zero);
                 if (align==(int) PinnedAllocatorMode.Align32)
                     return new PooledPinnedArray<Align32>(
-                        (int) MiscHelpers.DivRoundUp((long) length *sizeof(T), sizeof(Align32)), zero);
+                        (int) MiscHelpers.DivRoundUp(length *sizeof(T), sizeof(Align32)), zero);
                 if (align==(int) PinnedAllocatorMode.Align64)
                     return new PooledPinnedArray<Align64>(
-                        (int) MiscHelpers.DivRoundUp((long) length *sizeof(T), sizeof(Align64)), zero);
+                        (int) MiscHelpers.DivRoundUp(length *sizeof(T), sizeof(Align64)), zero);
             }
         }
 
@@ -115,13 +115,13 @@ public static class PinnedAllocator
                 return new PinnedArray<T>((int) length, zero);
             if (align==(int) PinnedAllocatorMode.Align16)
                 return new PinnedArray<Align16>(
-                    (int) MiscHelpers.DivRoundUp((long) length *sizeof(T), sizeof(Align16)), zero);
+                    (int) MiscHelpers.DivRoundUp(length *sizeof(T), sizeof(Align16)), zero);
             if (align==(int) PinnedAllocatorMode.Align32)
                 return new PinnedArray<Align32>(
-                    (int) MiscHelpers.DivRoundUp((long) length *sizeof(T), sizeof(Align32)), zero);
+                    (int) MiscHelpers.DivRoundUp(length *sizeof(T), sizeof(Align32)), zero);
             if (align==(int) PinnedAllocatorMode.Align64)
                 return new PinnedArray<Align64>(
-                    (int) MiscHelpers.DivRoundUp((long) length *sizeof(T), sizeof(Align64)), zero);
+                    (int) MiscHelpers.DivRoundUp(length *sizeof(T), sizeof(Align64)), zero);
         }
 
         // Pressure is on when the mode asks for it or when Default sent a large buffer here.
@@ -129,7 +129,7 @@ public static class PinnedAllocator
             var memoryPressure = (mode & PinnedAllocatorMode.NativeWithMemoryPressure) ==
                                  PinnedAllocatorMode.NativeWithMemoryPressure;
             if (align==0)
-                return new NativeData((long) length *sizeof(T), zero, memoryPressure);
+                return new NativeData(length *sizeof(T), zero, memoryPressure);
             else
                 return new AlignedNativeData(length *sizeof(T), align, zero, memoryPressure);
         }

@@ -215,7 +215,7 @@ public readonly unsafe struct PinnedSpan<T> : IEnumerable<T> where T : unmanaged
     public PinnedSpanL<T> GetSpanL(int offset, int length)
     {
         checkOffsetLength(offset, length);
-        return new PinnedSpanL<T>(Pointer + (long)offset * Stride, length, Stride);
+        return new PinnedSpanL<T>(Pointer + offset * Stride, length, Stride);
     }
 
     public PinnedSpan2D<T> GetSpan2D(Index2 size)
@@ -259,8 +259,8 @@ public readonly unsafe struct PinnedSpan<T> : IEnumerable<T> where T : unmanaged
 
     public void SetRangeUnsafe(in IndexStartEnd indexExtent, T value)
     {
-        var last = Pointer + (long)indexExtent.End * Stride;
-        for (var first = Pointer + (long)indexExtent.Start * Stride; first <= last; first += Stride)
+        var last = Pointer + indexExtent.End * Stride;
+        for (var first = Pointer + indexExtent.Start * Stride; first <= last; first += Stride)
             *first = value;
     }
 

@@ -268,7 +268,7 @@ public readonly partial struct PinnedSpan2D<T>: ISpan2D<T> where T : unmanaged
             {
                 // Each row starts at y * Stride.Y and holds Size.X adjacent elements because
                 // Stride.X is 1.
-                Span<T> source = new Span<T>(Pointer + y * Stride.Y, (int)Size.X);
+                Span<T> source = new Span<T>(Pointer + y * Stride.Y, Size.X);
                 source.CopyTo(target.Slice(y * Size.X, Size.X));
             }
         }

@@ -173,7 +173,7 @@ public readonly unsafe struct PinnedSpan3D<T> where T : unmanaged
         {
             // Only valid when IsContinuous holds, so the whole block is one run of length elements
             // starting at Pointer.
-            var source = new Span<T>((void*) Pointer, length);
+            var source = new Span<T>(Pointer, length);
             var target = array.AsSpan();
             source.CopyTo(target);
         }

@@ -183,7 +183,7 @@ public readonly unsafe struct PinnedSpanL<T> where T : unmanaged
         if (IsContinuous)
         {
             // Contiguous data has stride 1, so offset is applied directly in elements.
-            var source = new Span<T>((void*)(Pointer+offset), length);
+            var source = new Span<T>(Pointer+offset, length);
             var target = array.AsSpan();
             source.CopyTo(target);
         }
@@ -225,7 +225,7 @@ public readonly unsafe struct PinnedSpanL<T> where T : unmanaged
         if (IsContinuous)
         {
             checkOffsetLength(offset, length);
-            return new ReadOnlySpan<T>((void*)(Pointer + offset), length);
+            return new ReadOnlySpan<T>(Pointer + offset, length);
         }
         // Pinned allocation keeps the copied data in place for the returned span.
         return new ReadOnlySpan<T>(CreateContinuousArrayCopy(offset, length, pinned:true));
@@ -262,7 +262,7 @@ public readonly unsafe struct PinnedSpanL<T> where T : unmanaged
             // is returned.
             checkOffsetLength(offset, length);
 
-            span = new Span<T>((void*)(Pointer + offset), length);
+            span = new Span<T>(Pointer + offset, length);
             return true;
         }
 

@@ -47,7 +47,7 @@ namespace QUARONEX.LibGo.Vector.GeometryConverters
             if (geo is null)
                 return null;
             // Casts to the byte[] interface to choose that ToSource overload.
-            return Convert.ToHexString(((IGeometryConverter<byte[]>)ewkbConverter).ToSource(geo, spatRef));
+            return Convert.ToHexString(ewkbConverter.ToSource(geo, spatRef));
         }
     }
 }

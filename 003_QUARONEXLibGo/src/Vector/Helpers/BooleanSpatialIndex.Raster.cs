@@ -37,7 +37,7 @@ namespace QUARONEX.LibGo.Vector.Helpers
                         for (int xi = 0; xi < raster.Width; xi++)
                         {
                             if (GetValueAtIndex(new Index2(xi, cellsIndexExtent.End.Y - yi)))
-                                rasterBand.SetByte(xi, yi, (byte)1);
+                                rasterBand.SetByte(xi, yi, 1);
                         }
                     }
 

@@ -445,17 +445,17 @@ public static partial class GeometryHelpers
         double length = 0;
         foreach(var line in lines.Lines)
         {
-            length += ComputeLength((DPath)line, scale);
+            length += ComputeLength(line, scale);
         }
         return length;
     }
 
     public static double ComputeLength(DSinglePolygon poly, DVector3 scale)
     {
-        double length = ComputeLength((DPath)poly.ExRing, scale);
+        double length = ComputeLength(poly.ExRing, scale);
         foreach (DRing ring in poly.InRings)
         {
-            length += GeometryHelpers.ComputeLength((DPath)ring, scale);
+            length += GeometryHelpers.ComputeLength(ring, scale);
         }
         return length;
     }

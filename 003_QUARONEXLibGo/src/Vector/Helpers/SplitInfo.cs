@@ -636,7 +636,7 @@ public partial class SplitInfo
                     GeometryAddMissingVertices.AddMissingVertices(lineEntry.Item, other.Item, false, precision.PointsIdenticalTol, false);
                 }
 
-                DPolyline? lineComps=DGeometry.GetLineComponents(lineEntry.Item.GetAdjustedLine(out _, null, false).CreateFilteredLine(vertexFilter, null)?.GetValid((List<ProblemPosition>?)null, false));
+                DPolyline? lineComps=DGeometry.GetLineComponents(lineEntry.Item.GetAdjustedLine(out _, null, false).CreateFilteredLine(vertexFilter, null)?.GetValid(null, false));
 
                 if (lineComps!=null)
                 {

@@ -96,8 +96,8 @@ namespace QUARONEX.LibGo.Vector.Triangulation
             {
                 DVector2 point = points[i];
 
-                *verts = (double)point.X;
-                verts[1] = (double)point.Y;
+                *verts = point.X;
+                verts[1] = point.Y;
                 // Z is fixed at zero; the tessellator still takes three doubles per vertex.
                 verts[2] = 0;
                 // The same pointer is passed as coordinates and as vertex data, so callbackVertex

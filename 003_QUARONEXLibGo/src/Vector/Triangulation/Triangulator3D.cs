@@ -69,8 +69,8 @@ namespace QUARONEX.LibGo.Vector.Triangulation
                 {
                     DVector2 point = points[i];
 
-                    *verts = (double)point.X;
-                    verts[1] = (double)point.Y;
+                    *verts = point.X;
+                    verts[1] = point.Y;
                     verts[2] = heights[i];
                     Glu.gluTessVertex(tess, verts, verts);
 
@@ -83,8 +83,8 @@ namespace QUARONEX.LibGo.Vector.Triangulation
                 {
                     DVector2 point = points[i];
 
-                    *verts = (double)point.X;
-                    verts[1] = (double)point.Y;
+                    *verts = point.X;
+                    verts[1] = point.Y;
                     verts[2] = standardHeight;
                     Glu.gluTessVertex(tess, verts, verts);
 

@@ -40,7 +40,7 @@ public class ConsistencyCheckedUndoOperation : IUndoRedoOperation
   public bool RemoveFor(ICanUndoRedo relatedObj)
   {
     // Reference comparison: only operations bound to this exact table instance are removed.
-    return (object)featureTable == relatedObj;
+    return featureTable == relatedObj;
   }
   
   public override string ToString()

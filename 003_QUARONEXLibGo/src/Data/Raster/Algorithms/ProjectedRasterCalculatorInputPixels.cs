@@ -28,7 +28,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
             this.sourceInfo = band.Info;
         }
 
-        public override double this[int x, int y] => this[(double)x, (double)y];
+        public override double this[int x, int y] => this[(double)x, y];
 
         public override double this[double x, double y]
         {

@@ -112,7 +112,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
             int num = this.offset + ((int)((val - this.min) * this.factor));
             if (num > 0xff)
             {
-                offset = (byte)0xff;
+                offset = 0xff;
             }
             else if (num < this.offset)
             {

@@ -188,7 +188,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                     if (progressBar != null)
                     {
                         processedCount++;
-                        progressBar.SetProgress((double)processedCount / (double)photoList.Count);
+                        progressBar.SetProgress((double)processedCount / photoList.Count);
                     }
                     if (processInfo.Canceled)
                     {
@@ -291,7 +291,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                     if (progressBar != null)
                     {
                         processedParts++;
-                        progressBar.SetProgress((double)processedParts / (double)partCount);
+                        progressBar.SetProgress((double)processedParts / partCount);
                     }
                     if (processInfo.Canceled)
                     {

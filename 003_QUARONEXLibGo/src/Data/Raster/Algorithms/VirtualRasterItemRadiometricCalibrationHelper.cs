@@ -34,7 +34,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                         {
                             // Despite the name, this is the fraction of the whole raster covered
                             // by extent, e.g. 1e6 of 4e6 pixels gives 0.25.
-                            double invCountPerPattern = count / ((double)rasterItem.RasterInfo.Width * (double)rasterItem.RasterInfo.Height);
+                            double invCountPerPattern = count / ((double)rasterItem.RasterInfo.Width * rasterItem.RasterInfo.Height);
                             // Scales the sample budget up to whole-raster terms so the suggested
                             // level yields about sampleCount pixels inside extent.
                             double overallSamples = sampleCount / invCountPerPattern;
@@ -47,7 +47,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                             // pixel count at that level; griding is the step per axis that leaves
                             // about sampleCount samples, e.g. 4e6 pixels at level 1 is 1e6, and
                             // sqrt(1e6 / 5e5) floors to 1.
-                            griding = (int)Math.Max(Math.Floor(Math.Sqrt(((double)(count >> (2 * level)) / (double)sampleCount))), 1d);
+                            griding = (int)Math.Max(Math.Floor(Math.Sqrt(((double)(count >> (2 * level)) / sampleCount))), 1d);
                             // now add some extra factor:
                             if (level > 1)
                             {

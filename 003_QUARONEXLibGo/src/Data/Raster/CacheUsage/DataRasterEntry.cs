@@ -15,7 +15,7 @@ namespace QUARONEX.LibGo.Data.Raster.CacheUsage
         {
             this.entry = entry;
             // Bytes to MB rounded to two places, e.g. 3,670,016 bytes / 1024 / 1024 = 3.5.
-            this.CachedMB = Math.Round((double)this.entry.GetCachedBytes() / 1024.0 / 1024.0,2);
+            this.CachedMB = Math.Round(this.entry.GetCachedBytes() / 1024.0 / 1024.0,2);
         }
 
         

@@ -34,7 +34,7 @@ public class LayerRasterFinder : RasterFinderBase
 
 		// Each row gets an equal share of progress; the max of count and 1 avoids dividing by
 		// zero.
-		var progressIncrementMain = 1 / MathEx.Max((double) searchFeatures.Count, 1);
+		var progressIncrementMain = 1 / MathEx.Max(searchFeatures.Count, 1);
 		foreach (var row in searchFeatures)
 		{
 			var folder = row[folderColumn].ToString();
