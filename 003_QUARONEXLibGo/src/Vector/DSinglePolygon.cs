@@ -109,17 +109,17 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		// The builder is created lazily, so a polygon whose rings are all correctly oriented is
 		// returned without allocating anything.
 		ImmutableArrayFixedSizeBuilder<DRing> immutableArrayFixedSizeBuilder = null;
-		DRing windingOrderCheckedRing = getWindingOrderCheckedRing(ExRing, inner: false, null);
+		DRing checkedExRing = getWindingOrderCheckedRing(ExRing, inner: false, null);
 		// If the exterior changed, every hole has to be copied into the new array, even holes that
 		// are unchanged.
-		if (!ReferenceEquals(windingOrderCheckedRing, ExRing))
+		if (!ReferenceEquals(checkedExRing, ExRing))
 		{
 			immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
 		}
 		for (int i = 0; i < InRings.Length; i++)
 		{
-			DRing windingOrderCheckedRing2 = getWindingOrderCheckedRing(InRings[i], inner: true, null);
-			if (!ReferenceEquals(windingOrderCheckedRing2, InRings[i]) && immutableArrayFixedSizeBuilder == null)
+			DRing checkedInRing = getWindingOrderCheckedRing(InRings[i], inner: true, null);
+			if (!ReferenceEquals(checkedInRing, InRings[i]) && immutableArrayFixedSizeBuilder == null)
 			{
 				immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
 				// The first reversed hole triggers the builder; the holes before it were unchanged
@@ -131,12 +131,12 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 			}
 			if (immutableArrayFixedSizeBuilder != null)
 			{
-				immutableArrayFixedSizeBuilder[i] = windingOrderCheckedRing2;
+				immutableArrayFixedSizeBuilder[i] = checkedInRing;
 			}
 		}
 		if (immutableArrayFixedSizeBuilder != null)
 		{
-			return new DSinglePolygon(windingOrderCheckedRing, immutableArrayFixedSizeBuilder.MoveToImmutable());
+			return new DSinglePolygon(checkedExRing, immutableArrayFixedSizeBuilder.MoveToImmutable());
 		}
 		return this;
 	}
@@ -161,12 +161,12 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		// it can be returned without rescanning.
 		if (cachedValidPolygon == null || (problems != null && !ReferenceEquals(cachedValidPolygon.Value, this)))
 		{
-			bool flag = false;
+			bool needsReconstruct = false;
 			// Candidate problems are collected separately and only handed to the caller if the
 			// reconstruction actually changes the polygon, so intersections that turn out harmless
 			// are not reported.
-			List<ProblemPosition> list = ((problems != null) ? new List<ProblemPosition>() : null);
-			DRing cleanedRing = getCleanedRing(ExRing, inner: false, unmodifiedIsValid, ref flag, problems, list);
+			List<ProblemPosition> possibleProblems = ((problems != null) ? new List<ProblemPosition>() : null);
+			DRing cleanedRing = getCleanedRing(ExRing, inner: false, unmodifiedIsValid, ref needsReconstruct, problems, possibleProblems);
 			// A null exterior ring makes the whole polygon degenerate, and the null result is
 			// cached so later calls return null at once.
 			if (cleanedRing == null)
@@ -177,53 +177,53 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 			{
 				// Stays true only while every cleaned ring is the same instance as its input; it
 				// decides whether this polygon can be returned unchanged.
-				bool flag2 = true;
+				bool ringsUnchanged = true;
 				ImmutableArray<DRing> inRings = InRings;
 				if (InRings.Length > 0)
 				{
-					List<DRing> list2 = null;
+					List<DRing> cleanedInRings = null;
 					for (int index = 0; index < InRings.Length; index++)
 					{
 						DRing dRing = InRings[index];
-						DRing cleanedRing2 = getCleanedRing(dRing, inner: true, unmodifiedIsValid, ref flag, problems, list);
-						flag2 &= ReferenceEquals(cleanedRing2, dRing);
-						if (!flag2)
+						DRing cleanedInRing = getCleanedRing(dRing, inner: true, unmodifiedIsValid, ref needsReconstruct, problems, possibleProblems);
+						ringsUnchanged &= ReferenceEquals(cleanedInRing, dRing);
+						if (!ringsUnchanged)
 						{
 							// The list of holes is only built once the first hole differs, and the
 							// unchanged holes before it are copied in first so the order is kept.
-							if (list2 == null)
+							if (cleanedInRings == null)
 							{
-								list2 = new List<DRing>(InRings.Length);
+								cleanedInRings = new List<DRing>(InRings.Length);
 								for (int i = 0; i < index; i++)
 								{
-									list2.Add(InRings[i]);
+									cleanedInRings.Add(InRings[i]);
 								}
 							}
 							// Holes that clean to null are dropped rather than stored as null
 							// entries.
-							if (cleanedRing2 != null)
+							if (cleanedInRing != null)
 							{
-								list2.Add(cleanedRing2);
+								cleanedInRings.Add(cleanedInRing);
 							}
 						}
 					}
-					if (!flag2)
+					if (!ringsUnchanged)
 					{
-						inRings = ImmutableArray.ToImmutableArray(list2);
+						inRings = ImmutableArray.ToImmutableArray(cleanedInRings);
 					}
 				}
-				flag2 &= ReferenceEquals(cleanedRing, ExRing);
+				ringsUnchanged &= ReferenceEquals(cleanedRing, ExRing);
 				// When unmodifiedIsValid is set and no ring changed, the polygon is accepted
 				// without the hole structure checks below.
-				if (unmodifiedIsValid && flag2)
+				if (unmodifiedIsValid && ringsUnchanged)
 				{
 					cachedValidPolygon = new Cached<DGeometry>(this);
 					return this;
 				}
-				DSinglePolygon dSinglePolygon = (flag2 ? this : new DSinglePolygon(cleanedRing, inRings));
+				DSinglePolygon dSinglePolygon = (ringsUnchanged ? this : new DSinglePolygon(cleanedRing, inRings));
 				// The structure checks run when self-intersections have not already forced a
 				// rebuild, or when problems are being collected and every issue should be listed.
-				if (!flag || list != null)
+				if (!needsReconstruct || possibleProblems != null)
 				{
 					if (dSinglePolygon.InRings.Length > 0)
 					{
@@ -231,31 +231,31 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 						{
 							// A hole touching or crossing the exterior ring needs a rebuild;
 							// without a problem list the first hit is enough and the scan stops.
-							if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.ExRing, list, GeometryProblem.RingIntersection))
+							if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.ExRing, possibleProblems, GeometryProblem.RingIntersection))
 							{
-								flag = true;
-								if (list == null)
+								needsReconstruct = true;
+								if (possibleProblems == null)
 								{
 									break;
 								}
 							}
 							else if (!dSinglePolygon.ExRing.IsInside(dSinglePolygon.InRings[j].Points[0], true))
 							{
-								flag = true;
-								if (list == null)
+								needsReconstruct = true;
+								if (possibleProblems == null)
 								{
 									break;
 								}
-								list.Add(new ProblemPosition(GeometryProblem.RingStructure, dSinglePolygon.InRings[j].Points[0]));
+								possibleProblems.Add(new ProblemPosition(GeometryProblem.RingStructure, dSinglePolygon.InRings[j].Points[0]));
 							}
 							// Each pair of holes is checked once (k > j), for crossings and for
 							// either hole lying inside the other.
 							for (int k = j + 1; k < dSinglePolygon.InRings.Length; k++)
 							{
-								if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.InRings[k], list, GeometryProblem.RingIntersection))
+								if (SplitInfo.HasIntersections(dSinglePolygon.InRings[j], dSinglePolygon.InRings[k], possibleProblems, GeometryProblem.RingIntersection))
 								{
-									flag = true;
-									if (list == null)
+									needsReconstruct = true;
+									if (possibleProblems == null)
 									{
 										break;
 									}
@@ -263,52 +263,52 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 								}
 								if (dSinglePolygon.InRings[j].IsInside(dSinglePolygon.InRings[k].Points[0], true))
 								{
-									flag = true;
-									if (list == null)
+									needsReconstruct = true;
+									if (possibleProblems == null)
 									{
 										break;
 									}
-									list.Add(new ProblemPosition(GeometryProblem.RingStructure, dSinglePolygon.InRings[k].Points[0]));
+									possibleProblems.Add(new ProblemPosition(GeometryProblem.RingStructure, dSinglePolygon.InRings[k].Points[0]));
 								}
 								if (dSinglePolygon.InRings[k].IsInside(dSinglePolygon.InRings[j].Points[0], true))
 								{
-									flag = true;
-									if (list == null)
+									needsReconstruct = true;
+									if (possibleProblems == null)
 									{
 										break;
 									}
-									list.Add(new ProblemPosition(GeometryProblem.RingStructure, dSinglePolygon.InRings[j].Points[0]));
+									possibleProblems.Add(new ProblemPosition(GeometryProblem.RingStructure, dSinglePolygon.InRings[j].Points[0]));
 								}
 							}
-							if (flag && list == null)
+							if (needsReconstruct && possibleProblems == null)
 							{
 								break;
 							}
 						}
 					}
 				}
-				if (flag)
+				if (needsReconstruct)
 				{
 					// Reconstruction is done as a multipolygon, because repairing crossings can
 					// split the area into several parts or remove it entirely.
 					DMultiPolygon dMultiPolygon = new DMultiPolygon(dSinglePolygon);
-					DMultiPolygon dMultiPolygon2 = GeometryOperator.MakeValidAndCleanedPolygon(dMultiPolygon);
+					DMultiPolygon validMultiPolygon = GeometryOperator.MakeValidAndCleanedPolygon(dMultiPolygon);
 					// Problems are only reported when the repair really changed the geometry.
-					if (problems != null && !ReferenceEquals(dMultiPolygon, dMultiPolygon2))
+					if (problems != null && !ReferenceEquals(dMultiPolygon, validMultiPolygon))
 					{
-						problems.AddRange(list);
+						problems.AddRange(possibleProblems);
 					}
-					if (dMultiPolygon2 == null)
+					if (validMultiPolygon == null)
 					{
 						cachedValidPolygon = new Cached<DGeometry>(null);
 					}
-					else if (dMultiPolygon2.Polygons.Length == 1)
+					else if (validMultiPolygon.Polygons.Length == 1)
 					{
-						cachedValidPolygon = new Cached<DGeometry>(dMultiPolygon2.Polygons[0]);
+						cachedValidPolygon = new Cached<DGeometry>(validMultiPolygon.Polygons[0]);
 					}
 					else
 					{
-						cachedValidPolygon = new Cached<DGeometry>(dMultiPolygon2);
+						cachedValidPolygon = new Cached<DGeometry>(validMultiPolygon);
 					}
 				}
 				else
@@ -377,14 +377,14 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 	{
 		get
 		{
-			double num = 0.0;
-			num += ExRing.Length;
+			double totalLength = 0.0;
+			totalLength += ExRing.Length;
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				num += dRing.Length;
+				totalLength += dRing.Length;
 			}
-			return num;
+			return totalLength;
 		}
 	}
 
@@ -535,13 +535,13 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 	{
 		get
 		{
-			int num = ExRing.Points.Length;
+			int pointCount = ExRing.Points.Length;
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				num += dRing.Points.Length;
+				pointCount += dRing.Points.Length;
 			}
-			return num;
+			return pointCount;
 		}
 	}
 
@@ -549,31 +549,31 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 
 	public int getPointCnt(bool includeInRings)
 	{
-		int num = ExRing.Points.Length;
+		int pointCount = ExRing.Points.Length;
 		if (includeInRings)
 		{
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				num += dRing.Points.Length;
+				pointCount += dRing.Points.Length;
 			}
 		}
-		return num;
+		return pointCount;
 	}
 
 	public int getSegmentCnt(bool includeInRings)
 	{
 		// A closed ring repeats its first point at the end, so n points give n-1 segments.
-		int num = ExRing.Points.Length - 1;
+		int segmentCount = ExRing.Points.Length - 1;
 		if (includeInRings)
 		{
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				num += dRing.Points.Length - 1;
+				segmentCount += dRing.Points.Length - 1;
 			}
 		}
-		return num;
+		return segmentCount;
 	}
 
 	public override IEnumerable<DVector2> OnePointPerPart
@@ -588,16 +588,16 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 	{
 		get
 		{
-			foreach (DVector2 allPoint in ExRing.AllPoints)
+			foreach (DVector2 exRingPoint in ExRing.AllPoints)
 			{
-				yield return allPoint;
+				yield return exRingPoint;
 			}
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				foreach (DVector2 allPoint2 in dRing.AllPoints)
+				foreach (DVector2 inRingPoint in dRing.AllPoints)
 				{
-					yield return allPoint2;
+					yield return inRingPoint;
 				}
 			}
 		}
@@ -607,16 +607,16 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 	{
 		get
 		{
-			foreach (DVector3 item in ExRing.AllPoints3D)
+			foreach (DVector3 exRingPoint in ExRing.AllPoints3D)
 			{
-				yield return item;
+				yield return exRingPoint;
 			}
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				foreach (DVector3 item2 in dRing.AllPoints3D)
+				foreach (DVector3 inRingPoint in dRing.AllPoints3D)
 				{
-					yield return item2;
+					yield return inRingPoint;
 				}
 			}
 		}
@@ -704,64 +704,64 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 
 	public int getCutsAtX(ref List<double> cuts, double testx)
 	{
-		int num = ExRing.getCutsAtX(ref cuts, testx);
+		int cutCount = ExRing.getCutsAtX(ref cuts, testx);
 		// When the exterior is not cut at this coordinate, the holes, which lie inside it, cannot
 		// be cut either, so they are skipped.
-		if (num > 0)
+		if (cutCount > 0)
 		{
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				num += dRing.getCutsAtX(ref cuts, testx);
+				cutCount += dRing.getCutsAtX(ref cuts, testx);
 			}
 		}
-		return num;
+		return cutCount;
 	}
 
 	public int getCutsAtY(ref List<double> cuts, double testy)
 	{
-		int num = ExRing.getCutsAtY(ref cuts, testy);
-		if (num > 0)
+		int cutCount = ExRing.getCutsAtY(ref cuts, testy);
+		if (cutCount > 0)
 		{
 			ImmutableArray<DRing> inRings = InRings;
 			foreach (DRing dRing in inRings)
 			{
-				num += dRing.getCutsAtY(ref cuts, testy);
+				cutCount += dRing.getCutsAtY(ref cuts, testy);
 			}
 		}
-		return num;
+		return cutCount;
 	}
 
 	public bool HasLoops(List<ProblemPosition> problems)
 	{
-		bool flag = false;
-		flag |= SplitInfo.HasSelfIntersections(ExRing, problems, GeometryProblem.SelfIntersection);
-		if (flag && problems == null)
+		bool hasLoops = false;
+		hasLoops |= SplitInfo.HasSelfIntersections(ExRing, problems, GeometryProblem.SelfIntersection);
+		if (hasLoops && problems == null)
 		{
 			return true;
 		}
 		for (int i = 0; i < InRings.Length; i++)
 		{
-			flag |= SplitInfo.HasSelfIntersections(InRings[i], problems, GeometryProblem.SelfIntersection);
-			if (flag && problems == null)
+			hasLoops |= SplitInfo.HasSelfIntersections(InRings[i], problems, GeometryProblem.SelfIntersection);
+			if (hasLoops && problems == null)
 			{
 				return true;
 			}
-			flag |= SplitInfo.HasIntersections(ExRing, InRings[i], problems, GeometryProblem.RingIntersection);
-			if (flag && problems == null)
+			hasLoops |= SplitInfo.HasIntersections(ExRing, InRings[i], problems, GeometryProblem.RingIntersection);
+			if (hasLoops && problems == null)
 			{
 				return true;
 			}
 			for (int j = i + 1; j < InRings.Length; j++)
 			{
-				flag |= SplitInfo.HasIntersections(InRings[i], InRings[j], problems, GeometryProblem.RingIntersection);
-				if (flag && problems == null)
+				hasLoops |= SplitInfo.HasIntersections(InRings[i], InRings[j], problems, GeometryProblem.RingIntersection);
+				if (hasLoops && problems == null)
 				{
 					return true;
 				}
 			}
 		}
-		return flag;
+		return hasLoops;
 	}
 
 	public override DGeometry CreateAdjusted(ISpatRef spatRef, bool zAware)
@@ -773,7 +773,7 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 	{
 		// Starts as true only when nothing is asked to change; it stays true only if every ring
 		// comes back as the same instance.
-		bool flag = ReferenceEquals(spatRef, SpatRef) && zAware == IsZAware;
+		bool unchanged = ReferenceEquals(spatRef, SpatRef) && zAware == IsZAware;
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
@@ -781,7 +781,7 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 			for (int i = 0; i < InRings.Length; i++)
 			{
 				immutableArrayFixedSizeBuilder[i] = InRings[i].CreateAdjustedRing(spatRef, zAware);
-				flag &= ReferenceEquals(immutableArrayFixedSizeBuilder[i], InRings[i]);
+				unchanged &= ReferenceEquals(immutableArrayFixedSizeBuilder[i], InRings[i]);
 			}
 			inRings = immutableArrayFixedSizeBuilder.MoveToImmutable();
 		}
@@ -789,15 +789,15 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		{
 			inRings = ImmutableArray<DRing>.Empty;
 		}
-		DRing dRing = ExRing.CreateAdjustedRing(spatRef, zAware);
-		flag &= ReferenceEquals(dRing, ExRing);
-		if (flag)
+		DRing newExRing = ExRing.CreateAdjustedRing(spatRef, zAware);
+		unchanged &= ReferenceEquals(newExRing, ExRing);
+		if (unchanged)
 		{
 			return this;
 		}
 		// The cached label point is carried over because adjusting the reference or Z-awareness
 		// does not move the 2D coordinates.
-		return new DSinglePolygon(dRing, inRings, CachedLabelPoint);
+		return new DSinglePolygon(newExRing, inRings, CachedLabelPoint);
 	}
 
 	public override DGeometry CreateTransformed(ICoordTransform transform)
@@ -884,28 +884,28 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 
 	public DSinglePolygon CreateDensifiedSinglePolygon(double maxDist)
 	{
-		DRing dRing = ExRing.CreateDensifiedRing(maxDist);
-		if (dRing == null)
+		DRing newExRing = ExRing.CreateDensifiedRing(maxDist);
+		if (newExRing == null)
 		{
 			// If the exterior ring collapses, the whole polygon is dropped.
 			return null;
 		}
-		bool flag = !ReferenceEquals(dRing, ExRing);
+		bool changed = !ReferenceEquals(newExRing, ExRing);
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
 			IntelligentArrayList<DRing> intelligentArrayList = new IntelligentArrayList<DRing>(InRings.Length);
 			ImmutableArray<DRing> inRings2 = InRings;
-			foreach (DRing dRing2 in inRings2)
+			foreach (DRing inRing in inRings2)
 			{
-				DRing dRing3 = dRing2.CreateDensifiedRing(maxDist);
-				if (!ReferenceEquals(dRing3, dRing2))
+				DRing newInRing = inRing.CreateDensifiedRing(maxDist);
+				if (!ReferenceEquals(newInRing, inRing))
 				{
-					flag = true;
+					changed = true;
 				}
-				if (dRing3 != null)
+				if (newInRing != null)
 				{
-					intelligentArrayList.Add(dRing3);
+					intelligentArrayList.Add(newInRing);
 				}
 			}
 			inRings = intelligentArrayList.MoveOrCopyToImmutable();
@@ -914,38 +914,38 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		{
 			inRings = ImmutableArray<DRing>.Empty;
 		}
-		if (flag)
+		if (changed)
 		{
 			// The label point cache is reused because densifying adds vertices along the same
 			// edges without changing the shape.
-			return new DSinglePolygon(dRing, inRings, CachedLabelPoint);
+			return new DSinglePolygon(newExRing, inRings, CachedLabelPoint);
 		}
 		return this;
 	}
 
 	public override DGeometry CreateGeneralized(double tolerance, IGeometrySimplifier simplifier)
 	{
-		DRing dRing = ExRing.CreateGeneralizedRing(tolerance, simplifier);
-		if (dRing == null)
+		DRing newExRing = ExRing.CreateGeneralizedRing(tolerance, simplifier);
+		if (newExRing == null)
 		{
 			return null;
 		}
-		bool flag = !ReferenceEquals(dRing, ExRing);
+		bool changed = !ReferenceEquals(newExRing, ExRing);
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
 			IntelligentArrayList<DRing> intelligentArrayList = new IntelligentArrayList<DRing>(InRings.Length);
 			ImmutableArray<DRing> inRings2 = InRings;
-			foreach (DRing dRing2 in inRings2)
+			foreach (DRing inRing in inRings2)
 			{
-				DRing dRing3 = dRing2.CreateGeneralizedRing(tolerance, simplifier);
-				if (!ReferenceEquals(dRing3, dRing2))
+				DRing newInRing = inRing.CreateGeneralizedRing(tolerance, simplifier);
+				if (!ReferenceEquals(newInRing, inRing))
 				{
-					flag = true;
+					changed = true;
 				}
-				if (dRing3 != null)
+				if (newInRing != null)
 				{
-					intelligentArrayList.Add(dRing3);
+					intelligentArrayList.Add(newInRing);
 				}
 			}
 			inRings = intelligentArrayList.MoveOrCopyToImmutable();
@@ -954,38 +954,38 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		{
 			inRings = ImmutableArray<DRing>.Empty;
 		}
-		if (flag)
+		if (changed)
 		{
 			// Generalizing can make rings cross or collapse, so the result is put through GetValid
 			// before it is returned.
-			return new DSinglePolygon(dRing, inRings).GetValid();
+			return new DSinglePolygon(newExRing, inRings).GetValid();
 		}
 		return this;
 	}
 
 	public override DGeometry CreateFiltered(IVertexFilter filter, List<ProblemPosition> problems)
 	{
-		DRing dRing = ExRing.CreateFilteredRing(filter, problems);
-		if (dRing == null)
+		DRing newExRing = ExRing.CreateFilteredRing(filter, problems);
+		if (newExRing == null)
 		{
 			return null;
 		}
-		bool flag = !ReferenceEquals(dRing, ExRing);
+		bool changed = !ReferenceEquals(newExRing, ExRing);
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
 			IntelligentArrayList<DRing> intelligentArrayList = new IntelligentArrayList<DRing>(InRings.Length);
 			ImmutableArray<DRing> inRings2 = InRings;
-			foreach (DRing dRing2 in inRings2)
+			foreach (DRing inRing in inRings2)
 			{
-				DRing dRing3 = dRing2.CreateFilteredRing(filter, problems);
-				if (!ReferenceEquals(dRing3, dRing2))
+				DRing newInRing = inRing.CreateFilteredRing(filter, problems);
+				if (!ReferenceEquals(newInRing, inRing))
 				{
-					flag = true;
+					changed = true;
 				}
-				if (dRing3 != null)
+				if (newInRing != null)
 				{
-					intelligentArrayList.Add(dRing3);
+					intelligentArrayList.Add(newInRing);
 				}
 			}
 			inRings = intelligentArrayList.MoveOrCopyToImmutable();
@@ -994,9 +994,9 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		{
 			inRings = ImmutableArray<DRing>.Empty;
 		}
-		if (flag)
+		if (changed)
 		{
-			return new DSinglePolygon(dRing, inRings);
+			return new DSinglePolygon(newExRing, inRings);
 		}
 		return this;
 	}
@@ -1106,12 +1106,12 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		if (ExRing.Extent.isPointInsideWithTolerance(in pnt, smallestDist))
 		{
 			vertexId.interiorId = -1;
-			int? nearestVertex = ExRing.getNearestVertex(pnt, smallestDist, out var nearestPnt2, out var smallestDist2);
-			if (nearestVertex.HasValue && smallestDist2 < smallestDist)
+			int? nearestVertex = ExRing.getNearestVertex(pnt, smallestDist, out var ringNearestPnt, out var ringSmallestDist);
+			if (nearestVertex.HasValue && ringSmallestDist < smallestDist)
 			{
 				vertexId.vertexId = nearestVertex.Value;
-				nearestPnt = nearestPnt2;
-				smallestDist = smallestDist2;
+				nearestPnt = ringNearestPnt;
+				smallestDist = ringSmallestDist;
 				result = vertexId;
 			}
 			ImmutableArray<DRing> inRings = InRings;
@@ -1126,12 +1126,12 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 				{
 					continue;
 				}
-				nearestVertex = dRing.getNearestVertex(pnt, smallestDist, out nearestPnt2, out smallestDist2);
-				if (nearestVertex.HasValue && smallestDist2 < smallestDist)
+				nearestVertex = dRing.getNearestVertex(pnt, smallestDist, out ringNearestPnt, out ringSmallestDist);
+				if (nearestVertex.HasValue && ringSmallestDist < smallestDist)
 				{
 					vertexId.vertexId = nearestVertex.Value;
-					nearestPnt = nearestPnt2;
-					smallestDist = smallestDist2;
+					nearestPnt = ringNearestPnt;
+					smallestDist = ringSmallestDist;
 					result = vertexId;
 				}
 			}
@@ -1197,13 +1197,13 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		if (ExRing.Extent.isPointInsideWithTolerance(in pnt, smallestDist))
 		{
 			segmentId.interiorId = -1;
-			int? nearestSegment = ExRing.getNearestSegment(pnt, smallestDist, out var nearestPnt2, out var smallestDist2, out var nearestSegmentFactor2);
-			if (nearestSegment.HasValue && smallestDist2 < smallestDist)
+			int? nearestSegment = ExRing.getNearestSegment(pnt, smallestDist, out var ringNearestPnt, out var ringSmallestDist, out var ringSegmentFactor);
+			if (nearestSegment.HasValue && ringSmallestDist < smallestDist)
 			{
 				segmentId.segmentId = nearestSegment.Value;
-				nearestPnt = nearestPnt2;
-				smallestDist = smallestDist2;
-				nearestSegmentFactor = nearestSegmentFactor2;
+				nearestPnt = ringNearestPnt;
+				smallestDist = ringSmallestDist;
+				nearestSegmentFactor = ringSegmentFactor;
 				result = segmentId;
 			}
 			ImmutableArray<DRing> inRings = InRings;
@@ -1215,13 +1215,13 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 				{
 					continue;
 				}
-				nearestSegment = dRing.getNearestSegment(pnt, smallestDist, out nearestPnt2, out smallestDist2, out nearestSegmentFactor2);
-				if (nearestSegment.HasValue && smallestDist2 < smallestDist)
+				nearestSegment = dRing.getNearestSegment(pnt, smallestDist, out ringNearestPnt, out ringSmallestDist, out ringSegmentFactor);
+				if (nearestSegment.HasValue && ringSmallestDist < smallestDist)
 				{
 					segmentId.segmentId = nearestSegment.Value;
-					nearestPnt = nearestPnt2;
-					smallestDist = smallestDist2;
-					nearestSegmentFactor = nearestSegmentFactor2;
+					nearestPnt = ringNearestPnt;
+					smallestDist = ringSmallestDist;
+					nearestSegmentFactor = ringSegmentFactor;
 					result = segmentId;
 				}
 			}
@@ -1254,27 +1254,27 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		{
 			return new DMultiPoint(ExRing);
 		}
-		IntelligentArrayList<DVector2> intelligentArrayList = new IntelligentArrayList<DVector2>(PointCount);
-		intelligentArrayList.AddRange(ExRing.Points);
+		IntelligentArrayList<DVector2> pointList = new IntelligentArrayList<DVector2>(PointCount);
+		pointList.AddRange(ExRing.Points);
 		ImmutableArray<DRing>.Enumerator enumerator = InRings.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
-			DRing current = enumerator.Current;
-			intelligentArrayList.AddRange(current.Points);
+			DRing inRing = enumerator.Current;
+			pointList.AddRange(inRing.Points);
 		}
-		ImmutableArray<DVector2> points = intelligentArrayList.MoveOrCopyToImmutable();
+		ImmutableArray<DVector2> points = pointList.MoveOrCopyToImmutable();
 		ImmutableArray<double> pointHeights;
 		if (IsZAware)
 		{
-			IntelligentArrayList<double> intelligentArrayList2 = new IntelligentArrayList<double>(intelligentArrayList.Count);
-			intelligentArrayList2.AddRange(ExRing.PointHeights);
+			IntelligentArrayList<double> heightList = new IntelligentArrayList<double>(pointList.Count);
+			heightList.AddRange(ExRing.PointHeights);
 			enumerator = InRings.GetEnumerator();
 			while (enumerator.MoveNext())
 			{
-				DRing current2 = enumerator.Current;
-				intelligentArrayList2.AddRange(current2.PointHeights);
+				DRing inRing = enumerator.Current;
+				heightList.AddRange(inRing.PointHeights);
 			}
-			pointHeights = intelligentArrayList2.MoveOrCopyToImmutable();
+			pointHeights = heightList.MoveOrCopyToImmutable();
 		}
 		else
 		{
