@@ -168,16 +168,16 @@ public static partial class GeometryHelpers
     public static void VectorToAngles(DVector3 vec, out double r, out double theta, out double phi)
     {
         r = vec.Length();
-        double num = Math.Sqrt(vec.X * vec.X + vec.Y * vec.Y);
-        if (num == 0.0)
+        double horizontalLength = Math.Sqrt(vec.X * vec.X + vec.Y * vec.Y);
+        if (horizontalLength == 0.0)
         {
             theta = vec.Z < 0.0 ? 180 : 0;
             phi = 0.0;
         }
         else
         {
-            theta = Math.PI / 2 - Math.Atan(vec.Z / num);
-            phi = MiscHelpers.AcosSafe(vec.X / num);
+            theta = Math.PI / 2 - Math.Atan(vec.Z / horizontalLength);
+            phi = MiscHelpers.AcosSafe(vec.X / horizontalLength);
             if (vec.Y < 0.0)
                 phi = Math.PI * 2.0 - phi;
 
@@ -624,13 +624,13 @@ public static partial class GeometryHelpers
         DVector3 point, int index,
         out ImmutableArray<DVector2> newPoints, out ImmutableArray<double> newHeights)
     {
-        var num = Points.Length;
-        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(num + 1);
+        var pointCount = Points.Length;
+        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(pointCount + 1);
         int i;
         for (i = 0; i < index; i++)
             pointsBuilder[i] = Points[i];
         pointsBuilder[index] = point.getVec2();
-        for (i = index + 1; i < num + 1; i++)
+        for (i = index + 1; i < pointCount + 1; i++)
             pointsBuilder[i] = Points[i - 1];
         newPoints = pointsBuilder.MoveToImmutable();
         if (PointHeights.IsDefault)
@@ -639,11 +639,11 @@ public static partial class GeometryHelpers
         }
         else
         {
-            var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(num + 1);
+            var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(pointCount + 1);
             for (i = 0; i < index; i++)
                 heightsBuilder[i] = PointHeights[i];
             heightsBuilder[index] = point.Z;
-            for (i = index + 1; i < num + 1; i++)
+            for (i = index + 1; i < pointCount + 1; i++)
                 heightsBuilder[i] = PointHeights[i - 1];
             newHeights = heightsBuilder.MoveToImmutable();
         }
@@ -652,12 +652,12 @@ public static partial class GeometryHelpers
     public static void RemovePointFromPath(ImmutableArray<DVector2> Points, ImmutableArray<double> PointHeights, int index,
         out ImmutableArray<DVector2> newPoints, out ImmutableArray<double> newHeights)
     {
-        var num = Points.Length;
-        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(num - 1);
+        var pointCount = Points.Length;
+        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(pointCount - 1);
         int i;
         for (i = 0; i < index; i++)
             pointsBuilder[i] = Points[i];
-        for (i = index; i < num - 1; i++)
+        for (i = index; i < pointCount - 1; i++)
             pointsBuilder[i] = Points[i + 1];
         newPoints = pointsBuilder.MoveToImmutable();
         if (PointHeights.IsDefault)
@@ -666,10 +666,10 @@ public static partial class GeometryHelpers
             return;
         }
 
-        var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(num - 1);
+        var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(pointCount - 1);
         for (i = 0; i < index; i++)
             heightsBuilder[i] = PointHeights[i];
-        for (i = index; i < num - 1; i++)
+        for (i = index; i < pointCount - 1; i++)
             heightsBuilder[i] = PointHeights[i + 1];
         newHeights = heightsBuilder.MoveToImmutable();
     }
@@ -678,17 +678,17 @@ public static partial class GeometryHelpers
         DVector3 point, int index,
         out ImmutableArray<DVector2> newPoints, out ImmutableArray<double> newHeights)
     {
-        var num = Points.Length;
-        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(num + 1);
+        var pointCount = Points.Length;
+        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(pointCount + 1);
         int i;
         for (i = 0; i < index; i++)
             pointsBuilder[i] = Points[i];
         pointsBuilder[index] = point.getVec2();
-        for (i = index + 1; i < num + 1; i++)
+        for (i = index + 1; i < pointCount + 1; i++)
             pointsBuilder[i] = Points[i - 1];
         if (index == 0)
-            pointsBuilder[num] = point.getVec2();
-        if (index == num)
+            pointsBuilder[pointCount] = point.getVec2();
+        if (index == pointCount)
             pointsBuilder[0] = point.getVec2();
         newPoints = pointsBuilder.MoveToImmutable();
         if (PointHeights.IsDefault)
@@ -697,16 +697,16 @@ public static partial class GeometryHelpers
         }
         else
         {
-            var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(num + 1);
+            var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(pointCount + 1);
 
             for (i = 0; i < index; i++)
                 heightsBuilder[i] = PointHeights[i];
             heightsBuilder[index] = point.Z;
-            for (i = index + 1; i < num + 1; i++)
+            for (i = index + 1; i < pointCount + 1; i++)
                 heightsBuilder[i] = PointHeights[i - 1];
             if (index == 0)
-                heightsBuilder[num] = point.Z;
-            if (index == num)
+                heightsBuilder[pointCount] = point.Z;
+            if (index == pointCount)
                 heightsBuilder[0] = point.Z;
             newHeights = heightsBuilder.MoveToImmutable();
         }
@@ -738,17 +738,17 @@ public static partial class GeometryHelpers
     public static void RemovePointFromRing(ImmutableArray<DVector2> Points, ImmutableArray<double> PointHeights, int index,
         out ImmutableArray<DVector2> newPoints, out ImmutableArray<double> newHeights)
     {
-        var num = Points.Length;
-        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(num - 1);
+        var pointCount = Points.Length;
+        var pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(pointCount - 1);
         int i;
         for (i = 0; i < index; i++)
             pointsBuilder[i] = Points[i];
-        for (i = index; i < num - 1; i++)
+        for (i = index; i < pointCount - 1; i++)
             pointsBuilder[i] = Points[i + 1];
         if (index == 0)
-            pointsBuilder[num - 2] = pointsBuilder[0];
-        if (index == (num - 1))
-            pointsBuilder[0] = pointsBuilder[num - 2];
+            pointsBuilder[pointCount - 2] = pointsBuilder[0];
+        if (index == (pointCount - 1))
+            pointsBuilder[0] = pointsBuilder[pointCount - 2];
         newPoints = pointsBuilder.MoveToImmutable();
         if (PointHeights.IsDefault)
         {
@@ -756,15 +756,15 @@ public static partial class GeometryHelpers
             return;
         }
 
-        var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(num - 1);
+        var heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(pointCount - 1);
         for (i = 0; i < index; i++)
             heightsBuilder[i] = PointHeights[i];
-        for (i = index; i < num - 1; i++)
+        for (i = index; i < pointCount - 1; i++)
             heightsBuilder[i] = PointHeights[i + 1];
         if (index == 0)
-            heightsBuilder[num - 2] = heightsBuilder[0];
-        if (index == (num - 1))
-            heightsBuilder[0] = heightsBuilder[num - 2];
+            heightsBuilder[pointCount - 2] = heightsBuilder[0];
+        if (index == (pointCount - 1))
+            heightsBuilder[0] = heightsBuilder[pointCount - 2];
         newHeights = heightsBuilder.MoveToImmutable();
     }
 
