@@ -479,9 +479,9 @@ public class RpcParameters : IBinaryExportable
                                 CultureInfo.InvariantCulture) - 1;
                             // Everything after ':' is trimmed and parsed; a leading "+" as written
                             // by toRpcFileValue parses under the invariant culture.
-                            double num = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
+                            double coefficient = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
                                 CultureInfo.InvariantCulture);
-                            LINE_NUM_COEFF[idx] = num;
+                            LINE_NUM_COEFF[idx] = coefficient;
                         }
 
                         search = "LINE_DEN_COEFF_";
@@ -489,9 +489,9 @@ public class RpcParameters : IBinaryExportable
                         {
                             int idx = int.Parse(line.AsSpan(search.Length, line.IndexOf(':', search.Length) - search.Length),
                                 CultureInfo.InvariantCulture) - 1;
-                            double num = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
+                            double coefficient = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
                                 CultureInfo.InvariantCulture);
-                            LINE_DEN_COEFF[idx] = num;
+                            LINE_DEN_COEFF[idx] = coefficient;
                         }
 
                         search = "SAMP_NUM_COEFF_";
@@ -499,9 +499,9 @@ public class RpcParameters : IBinaryExportable
                         {
                             int idx = int.Parse(line.AsSpan(search.Length, line.IndexOf(':', search.Length) - search.Length),
                                 CultureInfo.InvariantCulture) - 1;
-                            double num = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
+                            double coefficient = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
                                 CultureInfo.InvariantCulture);
-                            SAMP_NUM_COEFF[idx] = num;
+                            SAMP_NUM_COEFF[idx] = coefficient;
                         }
 
                         search = "SAMP_DEN_COEFF_";
@@ -509,9 +509,9 @@ public class RpcParameters : IBinaryExportable
                         {
                             int idx = int.Parse(line.AsSpan(search.Length, line.IndexOf(':', search.Length) - search.Length),
                                 CultureInfo.InvariantCulture) - 1;
-                            double num = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
+                            double coefficient = double.Parse(line.Substring(line.IndexOf(':', search.Length) + 1).Trim(),
                                 CultureInfo.InvariantCulture);
-                            SAMP_DEN_COEFF[idx] = num;
+                            SAMP_DEN_COEFF[idx] = coefficient;
                         }
 
                         line = sr.ReadLine();

@@ -284,17 +284,17 @@ namespace QUARONEX.LibGo.Vector
 			{
 				return false;
 			}
-			double num = Math.Abs(extent.Min.X - point.X);
-			if (!(num <= tolerance))
+			double distance = Math.Abs(extent.Min.X - point.X);
+			if (!(distance <= tolerance))
 			{
-				num = Math.Abs(extent.Max.X - point.X);
-				if (!(num <= tolerance))
+				distance = Math.Abs(extent.Max.X - point.X);
+				if (!(distance <= tolerance))
 				{
-					num = Math.Abs(extent.Min.Y - point.Y);
-					if (!(num <= tolerance))
+					distance = Math.Abs(extent.Min.Y - point.Y);
+					if (!(distance <= tolerance))
 					{
-						num = Math.Abs(extent.Max.Y - point.Y);
-						return num <= tolerance;
+						distance = Math.Abs(extent.Max.Y - point.Y);
+						return distance <= tolerance;
 					}
 					return true;
 				}
@@ -372,11 +372,11 @@ namespace QUARONEX.LibGo.Vector
 				DVector2 center = extent.Center;
 				refX = coordTransform3D.Transform3D(new DVector3(center, 0.0)).X;
 			}
-			bool flag = !double.IsNaN(refX);
-			foreach (DVector3 allPoints3D in AllPoints3D)
+			bool hasRefX = !double.IsNaN(refX);
+			foreach (DVector3 corner in AllPoints3D)
 			{
-				DVector3 dVector = transform.Transform3D(allPoints3D);
-				if (flag)
+				DVector3 dVector = transform.Transform3D(corner);
+				if (hasRefX)
 				{
 					GeometryHelpers.CheckGeographicX(ref dVector.X, refX);
 				}

@@ -127,33 +127,33 @@ namespace QUARONEX.LibGo.Data.CoordinateSystems
                 {
                     using (System.IO.StreamReader sr = new System.IO.StreamReader(file.Stream))
                     {
-                        string str1 = sr.ReadLine();
-                        string str2 = sr.ReadLine();
-                        string str3 = sr.ReadLine();
-                        string[] strParan1 = str1.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        string aLine = sr.ReadLine();
+                        string bLine = sr.ReadLine();
+                        string originLine = sr.ReadLine();
+                        string[] aValues = aLine.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         // The file stores AL and BS with a 1-based offset; for example, a stored
                         // 1.5 becomes 0.5. CreateFileAfftrs adds the 1 back.
-                        rpcParameters.AL = double.Parse(strParan1[0], System.Globalization.CultureInfo.InvariantCulture) - 1; //AFFTRS is from ImageLib where 1 is the base
-                        rpcParameters.AS = double.Parse(strParan1[1], System.Globalization.CultureInfo.InvariantCulture);
-                        rpcParameters.A0 = double.Parse(strParan1[2], System.Globalization.CultureInfo.InvariantCulture);
+                        rpcParameters.AL = double.Parse(aValues[0], System.Globalization.CultureInfo.InvariantCulture) - 1; //AFFTRS is from ImageLib where 1 is the base
+                        rpcParameters.AS = double.Parse(aValues[1], System.Globalization.CultureInfo.InvariantCulture);
+                        rpcParameters.A0 = double.Parse(aValues[2], System.Globalization.CultureInfo.InvariantCulture);
 
-                        string[] strParan2 = str2.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                        rpcParameters.BL = double.Parse(strParan2[0], System.Globalization.CultureInfo.InvariantCulture);
-                        rpcParameters.BS = double.Parse(strParan2[1], System.Globalization.CultureInfo.InvariantCulture) - 1;
-                        rpcParameters.B0 = double.Parse(strParan2[2], System.Globalization.CultureInfo.InvariantCulture);
+                        string[] bValues = bLine.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        rpcParameters.BL = double.Parse(bValues[0], System.Globalization.CultureInfo.InvariantCulture);
+                        rpcParameters.BS = double.Parse(bValues[1], System.Globalization.CultureInfo.InvariantCulture) - 1;
+                        rpcParameters.B0 = double.Parse(bValues[2], System.Globalization.CultureInfo.InvariantCulture);
 
                         // The origin line is optional. If it is absent, RPCOriginX and RPCOriginY
                         // keep their previous values.
-                        if (str3 != null)
+                        if (originLine != null)
                         {
-                            if (str3.ContainsNoCase("RPCOrigin"))
+                            if (originLine.ContainsNoCase("RPCOrigin"))
                             {
                                 // Strips the "#" comment marker and the key, leaving the two
                                 // numbers.
-                                str3 = str3.ReplaceString("RPCOrigin", "", StringComparison.OrdinalIgnoreCase).Replace("#", "");
-                                string[] strParan3 = str3.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                                rpcParameters.RPCOriginX = double.Parse(strParan3[0], CultureInfo.InvariantCulture);
-                                rpcParameters.RPCOriginY = double.Parse(strParan3[1], CultureInfo.InvariantCulture);
+                                originLine = originLine.ReplaceString("RPCOrigin", "", StringComparison.OrdinalIgnoreCase).Replace("#", "");
+                                string[] originValues = originLine.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                                rpcParameters.RPCOriginX = double.Parse(originValues[0], CultureInfo.InvariantCulture);
+                                rpcParameters.RPCOriginY = double.Parse(originValues[1], CultureInfo.InvariantCulture);
                             }
                         }
                         return true;

@@ -124,38 +124,38 @@ public static class SegyBandReaderWriter
 			ptr[1] = b;
 
 			// The exponent is base 16 with an excess of 64. The 24-bit fraction is shifted left
-			// until its top bit is set, and num counts those shifts.
-			byte b2 = (byte)(*ptr3 >> 24);
+			// until its top bit is set, and shiftCount counts those shifts.
+			byte exponentByte = (byte)(*ptr3 >> 24);
 			*ptr3 = *ptr3 << 8;
-			int num = 1;
-			while (*ptr3 > 0 && num < 23)
+			int shiftCount = 1;
+			while (*ptr3 > 0 && shiftCount < 23)
 			{
 				*ptr3 = *ptr3 << 1;
-				num++;
+				shiftCount++;
 			}
 
 			*ptr3 = *ptr3 << 1;
 
 			// The top bit of the first byte is the sign, and the low 7 bits are the exponent.
-			byte b3 = (byte)(b2 & 0x80u);
-			b2 = (byte)(b2 & 0x7F);
+			byte sign = (byte)(exponentByte & 0x80u);
+			exponentByte = (byte)(exponentByte & 0x7F);
 
-			if (b2 != 0)
+			if (exponentByte != 0)
 			{
-				b2 = (byte)(b2 - 64);
+				exponentByte = (byte)(exponentByte - 64);
 				*ptr2 = *ptr2 >> 9;
-				// Multiplying by 4 turns the base-16 exponent into a base-2 one. Subtracting num
+				// Multiplying by 4 turns the base-16 exponent into a base-2 one. Subtracting shiftCount
 				// undoes the normalising shifts.
-				uint num2 = 127u + (b2 * 4u - (uint)num);
-				num2 <<= 23;
+				uint ieeeExponent = 127u + (exponentByte * 4u - (uint)shiftCount);
+				ieeeExponent <<= 23;
 
-				if (b3 != 0)
+				if (sign != 0)
 				{
-					*ptr2 = num2 | (uint)*ptr3 | 0x80000000u;
+					*ptr2 = ieeeExponent | (uint)*ptr3 | 0x80000000u;
 				}
 				else
 				{
-					*ptr2 = num2 | (uint)*ptr3;
+					*ptr2 = ieeeExponent | (uint)*ptr3;
 				}
 			}
 		}

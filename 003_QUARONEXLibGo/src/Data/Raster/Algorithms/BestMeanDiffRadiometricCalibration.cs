@@ -61,7 +61,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
 
         /// <summary>
         /// sampleFactor is the fraction of best samples kept. For example, 100 samples with 0.3
-        /// keep the 30 with the smallest error. A factor of 0 gives num 0 and a NaN offset. With no
+        /// keep the 30 with the smallest error. A factor of 0 gives keptCount 0 and a NaN offset. With no
         /// samples, Diff stays zero.
         /// </summary>
         public void ProcessSamples(ProcessInfo processInfo, double sampleFactor)
@@ -96,14 +96,14 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                 // the best-matching samples.
                 Array.Sort(bestDiffs, l);
 
-                int num = (int)Math.Ceiling(bestDiffs.Length * sampleFactor);
+                int keptCount = (int)Math.Ceiling(bestDiffs.Length * sampleFactor);
                 this.diffSum[b] = 0;
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < keptCount; i++)
                 {
                     this.diffSum[b] += l[i].Y - l[i].X;
                 }
                 // Final offset is the mean of reference minus pixel over the kept samples.
-                this.Diff[b] = this.diffSum[b] / num;
+                this.Diff[b] = this.diffSum[b] / keptCount;
             }
         }
         public double Calibrate(int band, double pixelVal)

@@ -109,18 +109,18 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
             }
             // E.g. min 100, factor 2, offset 1: value 150 maps to 1 + 100 = 101. Results above 255
             // clamp to 255, below offset to offset.
-            int num = this.offset + ((int)((val - this.min) * this.factor));
-            if (num > 0xff)
+            int stretched = this.offset + ((int)((val - this.min) * this.factor));
+            if (stretched > 0xff)
             {
                 offset = 0xff;
             }
-            else if (num < this.offset)
+            else if (stretched < this.offset)
             {
                 offset = this.offset;
             }
             else
             {
-                offset = (byte)num;
+                offset = (byte)stretched;
             }
             return offset;
         }

@@ -27,23 +27,23 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                     {
                         for (int j = 0; j < bufferRaster.Width; j++)
                         {
-                            bool flag = false;
+                            bool hasBorderNeighbour = false;
                             for (int k = Math.Max(0, i - size); k < Math.Min(bufferRaster.Height, (i + size) + 1); k++)
                             {
                                 for (int m = Math.Max(0, j - size); m < Math.Min(bufferRaster.Width, (j + size) + 1); m++)
                                 {
                                     if (raster.GetDouble(m, k) == borderValue)
                                     {
-                                        flag = true;
+                                        hasBorderNeighbour = true;
                                         break;
                                     }
                                 }
-                                if (flag)
+                                if (hasBorderNeighbour)
                                 {
                                     break;
                                 }
                             }
-                            if (flag)
+                            if (hasBorderNeighbour)
                             {
                                 bufferPixels.SetByte(j, i, 1);
                             }
@@ -59,23 +59,23 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
                             // of pixels changed.
                             if (raster.GetDouble(x, y) != borderValue)
                             {
-                                bool flag2 = false;
+                                bool hasUnmarkedNeighbour = false;
                                 for (int ny = Math.Max(0, y - size); ny < Math.Min(bufferRaster.Height, (y + size) + 1); ny++)
                                 {
                                     for (int nx = Math.Max(0, x - size); nx < Math.Min(bufferRaster.Width, (x + size) + 1); nx++)
                                     {
                                         if (bufferPixels.GetByte(nx, ny) == 0)
                                         {
-                                            flag2 = true;
+                                            hasUnmarkedNeighbour = true;
                                             break;
                                         }
                                     }
-                                    if (flag2)
+                                    if (hasUnmarkedNeighbour)
                                     {
                                         break;
                                     }
                                 }
-                                if (!flag2)
+                                if (!hasUnmarkedNeighbour)
                                 {
                                     count++;
                                     raster.SetDouble(x, y, borderValue);
