@@ -101,9 +101,9 @@ public class UniqueValueColors : IXmlExportable, IEnumerable<KeyValuePair<double
 
         // In a mixed comparison the value is formatted with the invariant culture and compared
         // logically against the name. For example, unnamed 10 becomes "10".
-        var str1 = string.IsNullOrEmpty(a.Item2) ? a.Item1.ToString(CultureInfo.InvariantCulture) : a.Item2;
-        var str2 = string.IsNullOrEmpty(b.Item2) ? b.Item1.ToString(CultureInfo.InvariantCulture) : b.Item2;
-        return StringLogicalComparer.CompareCheckNumInvariant(str1, str2);
+        var aText = string.IsNullOrEmpty(a.Item2) ? a.Item1.ToString(CultureInfo.InvariantCulture) : a.Item2;
+        var bText = string.IsNullOrEmpty(b.Item2) ? b.Item1.ToString(CultureInfo.InvariantCulture) : b.Item2;
+        return StringLogicalComparer.CompareCheckNumInvariant(aText, bText);
     }
 
     /// <summary>

@@ -125,21 +125,21 @@ public sealed class PredefinedFeatureAttributes : IXmlExportable
     foreach (PropBag.APropSpec ps in propBag.PropSpecs.Values)
       if (ps.Browsable)
       {
-        var obj = ps.Value?.ToString();
+        var displayedText = ps.Value?.ToString();
 
         string val;
         try
         {
-          if (string.IsNullOrEmpty(obj) ||
-              "[DateTime.Now]".Equals(obj, StringComparison.InvariantCultureIgnoreCase) ||
-              "[Environment.UserName]".Equals(obj, StringComparison.InvariantCultureIgnoreCase) ||
-              "[Layer.WorkingUnit]".Equals(obj, StringComparison.InvariantCultureIgnoreCase))
+          if (string.IsNullOrEmpty(displayedText) ||
+              "[DateTime.Now]".Equals(displayedText, StringComparison.InvariantCultureIgnoreCase) ||
+              "[Environment.UserName]".Equals(displayedText, StringComparison.InvariantCultureIgnoreCase) ||
+              "[Layer.WorkingUnit]".Equals(displayedText, StringComparison.InvariantCultureIgnoreCase))
           {
-            val = obj;
+            val = displayedText;
           }
-          else if (obj.StartsWith("[SpatialJoin(", StringComparison.InvariantCultureIgnoreCase))
+          else if (displayedText.StartsWith("[SpatialJoin(", StringComparison.InvariantCultureIgnoreCase))
           {
-            var data = obj.Substring(13, obj.IndexOf(')') - 13).Trim().Split(new [] {';'}, StringSplitOptions.RemoveEmptyEntries);
+            var data = displayedText.Substring(13, displayedText.IndexOf(')') - 13).Trim().Split(new [] {';'}, StringSplitOptions.RemoveEmptyEntries);
             if (data.Length > 2)
             {
               // No culture argument here, so the distance is read in the current culture, the
@@ -148,20 +148,20 @@ public sealed class PredefinedFeatureAttributes : IXmlExportable
               val = $"[SpatialJoin({data[0]};{data[1]};{Convert.ToString(dist, CultureInfo.InvariantCulture)})]";
             }
             else
-              val = obj;
+              val = displayedText;
           }
           else
           {
             DataColumn dc = featureTable.Columns[ps.Name];
             if (dc != null)
-              val = Convert.ToString(Convert.ChangeType(obj, dc.DataType), CultureInfo.InvariantCulture);
+              val = Convert.ToString(Convert.ChangeType(displayedText, dc.DataType), CultureInfo.InvariantCulture);
             else
-              val = obj;
+              val = displayedText;
           }
         }
         catch
         {
-          val = obj;
+          val = displayedText;
         }
 
         // Add throws if two property names differ only in case, because the dictionary ignores

@@ -79,10 +79,10 @@ public static class VRFHelpers
         {
             for (int i = 0; i < nLines; i++)
             {
-                string? text2 = streamReader.ReadLine();
-                if (text2 is null)
+                string? line = streamReader.ReadLine();
+                if (line is null)
                     break;
-                text = text + text2 + Environment.NewLine;
+                text = text + line + Environment.NewLine;
             }
         }
 

@@ -319,7 +319,7 @@ public static class GeometryOverlap {
             if (parentInfo.s != 0.0){
                 // With no kept neighbour before it, the sample is half of s. For example, s = 0.6
                 // gives a sample at 0.3 along segment idx.
-                double num2 = parentInfo.s / 2.0;
+                double t = parentInfo.s / 2.0;
                 // The backward scan stops at k > 0, so entry 0 is never taken as the previous
                 // neighbour. When it is the only earlier split on the segment, the sample falls
                 // halfway between the segment start and parentInfo.s.
@@ -327,9 +327,9 @@ public static class GeometryOverlap {
                     // Split entries are scanned only while they stay on the same segment index.
                     // Crossing into another segment would make the parameters incomparable.
                     if (splitInfo.getSecInfo(k).idx != parentInfo.idx) break;
-                    if (splitInfo.getSecInfo(k).discard == 0){ num2 = (parentInfo.s + splitInfo.getSecInfo(k).s) / 2.0; break; }
+                    if (splitInfo.getSecInfo(k).discard == 0){ t = (parentInfo.s + splitInfo.getSecInfo(k).s) / 2.0; break; }
 				}
-                if (otherPolygon.IsInside(splitInfo.Path.GetPosition(parentInfo.idx,num2), false)) return true;
+                if (otherPolygon.IsInside(splitInfo.Path.GetPosition(parentInfo.idx,t), false)) return true;
             }
             if (parentInfo.s != 1.0){
                 // With no kept neighbour after it, the sample is halfway from s to the segment
