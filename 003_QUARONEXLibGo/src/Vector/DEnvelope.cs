@@ -375,12 +375,12 @@ namespace QUARONEX.LibGo.Vector
 			bool hasRefX = !double.IsNaN(refX);
 			foreach (DVector3 corner in AllPoints3D)
 			{
-				DVector3 dVector = transform.Transform3D(corner);
+				DVector3 transformedCorner = transform.Transform3D(corner);
 				if (hasRefX)
 				{
-					GeometryHelpers.CheckGeographicX(ref dVector.X, refX);
+					GeometryHelpers.CheckGeographicX(ref transformedCorner.X, refX);
 				}
-				empty.Include(dVector);
+				empty.Include(transformedCorner);
 			}
 			// Z comes from the transformed box, so a 3D transform can shift or stretch the height
 			// range; all eight corners are visited when there is height, four otherwise.
@@ -511,17 +511,17 @@ namespace QUARONEX.LibGo.Vector
 				{
 					// With a height range, the base points are listed twice: first at ZMin, then
 					// the same points at ZMax.
-					ImmutableArrayFixedSizeBuilder<DVector2> immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(2 * value.Length);
-					immutableArrayFixedSizeBuilder.SetRange(value, 0);
-					immutableArrayFixedSizeBuilder.SetRange(value, value.Length);
-					ImmutableArrayFixedSizeBuilder<double> immutableArrayFixedSizeBuilder2 = new ImmutableArrayFixedSizeBuilder<double>(immutableArrayFixedSizeBuilder.Length);
+					ImmutableArrayFixedSizeBuilder<DVector2> pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(2 * value.Length);
+					pointsBuilder.SetRange(value, 0);
+					pointsBuilder.SetRange(value, value.Length);
+					ImmutableArrayFixedSizeBuilder<double> heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(pointsBuilder.Length);
 					for (int i = 0; i < value.Length; i++)
 					{
-						immutableArrayFixedSizeBuilder2[i] = ZMin;
-						immutableArrayFixedSizeBuilder2[i + value.Length] = ZMax;
+						heightsBuilder[i] = ZMin;
+						heightsBuilder[i + value.Length] = ZMax;
 					}
-					value = immutableArrayFixedSizeBuilder.MoveToImmutable();
-					zValues = immutableArrayFixedSizeBuilder2.MoveToImmutable();
+					value = pointsBuilder.MoveToImmutable();
+					zValues = heightsBuilder.MoveToImmutable();
 				}
 				else
 				{

@@ -89,8 +89,8 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		ImmutableArray<DRing>.Enumerator enumerator = InRings.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
-			DRing current = enumerator.Current;
-			current.SetIsValid();
+			DRing inRing = enumerator.Current;
+			inRing.SetIsValid();
 		}
 	}
 
@@ -108,35 +108,35 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		}
 		// The builder is created lazily, so a polygon whose rings are all correctly oriented is
 		// returned without allocating anything.
-		ImmutableArrayFixedSizeBuilder<DRing> immutableArrayFixedSizeBuilder = null;
+		ImmutableArrayFixedSizeBuilder<DRing> inRingsBuilder = null;
 		DRing checkedExRing = getWindingOrderCheckedRing(ExRing, inner: false, null);
 		// If the exterior changed, every hole has to be copied into the new array, even holes that
 		// are unchanged.
 		if (!ReferenceEquals(checkedExRing, ExRing))
 		{
-			immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
+			inRingsBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
 		}
 		for (int i = 0; i < InRings.Length; i++)
 		{
 			DRing checkedInRing = getWindingOrderCheckedRing(InRings[i], inner: true, null);
-			if (!ReferenceEquals(checkedInRing, InRings[i]) && immutableArrayFixedSizeBuilder == null)
+			if (!ReferenceEquals(checkedInRing, InRings[i]) && inRingsBuilder == null)
 			{
-				immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
+				inRingsBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
 				// The first reversed hole triggers the builder; the holes before it were unchanged
 				// and are copied over first.
 				for (int j = 0; j < i; j++)
 				{
-					immutableArrayFixedSizeBuilder[j] = InRings[j];
+					inRingsBuilder[j] = InRings[j];
 				}
 			}
-			if (immutableArrayFixedSizeBuilder != null)
+			if (inRingsBuilder != null)
 			{
-				immutableArrayFixedSizeBuilder[i] = checkedInRing;
+				inRingsBuilder[i] = checkedInRing;
 			}
 		}
-		if (immutableArrayFixedSizeBuilder != null)
+		if (inRingsBuilder != null)
 		{
-			return new DSinglePolygon(checkedExRing, immutableArrayFixedSizeBuilder.MoveToImmutable());
+			return new DSinglePolygon(checkedExRing, inRingsBuilder.MoveToImmutable());
 		}
 		return this;
 	}
@@ -652,8 +652,8 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		ImmutableArray<DRing>.Enumerator enumerator = InRings.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
-			DRing current = enumerator.Current;
-			if (current.IsInsideSimple(test))
+			DRing inRing = enumerator.Current;
+			if (inRing.IsInsideSimple(test))
 			{
 				return false;
 			}
@@ -777,13 +777,13 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
-			ImmutableArrayFixedSizeBuilder<DRing> immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
+			ImmutableArrayFixedSizeBuilder<DRing> inRingsBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
 			for (int i = 0; i < InRings.Length; i++)
 			{
-				immutableArrayFixedSizeBuilder[i] = InRings[i].CreateAdjustedRing(spatRef, zAware);
-				unchanged &= ReferenceEquals(immutableArrayFixedSizeBuilder[i], InRings[i]);
+				inRingsBuilder[i] = InRings[i].CreateAdjustedRing(spatRef, zAware);
+				unchanged &= ReferenceEquals(inRingsBuilder[i], InRings[i]);
 			}
-			inRings = immutableArrayFixedSizeBuilder.MoveToImmutable();
+			inRings = inRingsBuilder.MoveToImmutable();
 		}
 		else
 		{
@@ -825,12 +825,12 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
-			ImmutableArrayFixedSizeBuilder<DRing> immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
+			ImmutableArrayFixedSizeBuilder<DRing> inRingsBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
 			for (int i = 0; i < InRings.Length; i++)
 			{
-				immutableArrayFixedSizeBuilder[i] = InRings[i].CreateTransformedRing(transform, refX);
+				inRingsBuilder[i] = InRings[i].CreateTransformedRing(transform, refX);
 			}
-			inRings = immutableArrayFixedSizeBuilder.MoveToImmutable();
+			inRings = inRingsBuilder.MoveToImmutable();
 		}
 		else
 		{
@@ -863,12 +863,12 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		}
 		if (InRings.Length > 0)
 		{
-			ImmutableArrayFixedSizeBuilder<DRing> immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
+			ImmutableArrayFixedSizeBuilder<DRing> inRingsBuilder = new ImmutableArrayFixedSizeBuilder<DRing>(InRings.Length);
 			for (int i = 0; i < InRings.Length; i++)
 			{
-				immutableArrayFixedSizeBuilder[i] = InRings[i].CreateTransformed3DRing(transform, refX);
+				inRingsBuilder[i] = InRings[i].CreateTransformed3DRing(transform, refX);
 			}
-			inRings = immutableArrayFixedSizeBuilder.MoveToImmutable();
+			inRings = inRingsBuilder.MoveToImmutable();
 		}
 		else
 		{
@@ -894,7 +894,7 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
-			IntelligentArrayList<DRing> intelligentArrayList = new IntelligentArrayList<DRing>(InRings.Length);
+			IntelligentArrayList<DRing> newInRings = new IntelligentArrayList<DRing>(InRings.Length);
 			ImmutableArray<DRing> inRings2 = InRings;
 			foreach (DRing inRing in inRings2)
 			{
@@ -905,10 +905,10 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 				}
 				if (newInRing != null)
 				{
-					intelligentArrayList.Add(newInRing);
+					newInRings.Add(newInRing);
 				}
 			}
-			inRings = intelligentArrayList.MoveOrCopyToImmutable();
+			inRings = newInRings.MoveOrCopyToImmutable();
 		}
 		else
 		{
@@ -934,7 +934,7 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
-			IntelligentArrayList<DRing> intelligentArrayList = new IntelligentArrayList<DRing>(InRings.Length);
+			IntelligentArrayList<DRing> newInRings = new IntelligentArrayList<DRing>(InRings.Length);
 			ImmutableArray<DRing> inRings2 = InRings;
 			foreach (DRing inRing in inRings2)
 			{
@@ -945,10 +945,10 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 				}
 				if (newInRing != null)
 				{
-					intelligentArrayList.Add(newInRing);
+					newInRings.Add(newInRing);
 				}
 			}
-			inRings = intelligentArrayList.MoveOrCopyToImmutable();
+			inRings = newInRings.MoveOrCopyToImmutable();
 		}
 		else
 		{
@@ -974,7 +974,7 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 		ImmutableArray<DRing> inRings;
 		if (InRings.Length > 0)
 		{
-			IntelligentArrayList<DRing> intelligentArrayList = new IntelligentArrayList<DRing>(InRings.Length);
+			IntelligentArrayList<DRing> newInRings = new IntelligentArrayList<DRing>(InRings.Length);
 			ImmutableArray<DRing> inRings2 = InRings;
 			foreach (DRing inRing in inRings2)
 			{
@@ -985,10 +985,10 @@ public sealed partial class DSinglePolygon : DGeometry, IComputeAxisAlignedLineC
 				}
 				if (newInRing != null)
 				{
-					intelligentArrayList.Add(newInRing);
+					newInRings.Add(newInRing);
 				}
 			}
-			inRings = intelligentArrayList.MoveOrCopyToImmutable();
+			inRings = newInRings.MoveOrCopyToImmutable();
 		}
 		else
 		{
