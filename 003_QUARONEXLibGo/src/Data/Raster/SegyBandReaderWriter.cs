@@ -111,30 +111,30 @@ public static class SegyBandReaderWriter
 		/// </summary>
 		private unsafe void ibm2ieee(float* input)
 		{
-			byte* ptr = (byte*)(nint)input;
-			uint* ptr2 = (uint*)(nint)input;
-			int* ptr3 = (int*)(nint)input;
+			byte* bytes = (byte*)(nint)input;
+			uint* word = (uint*)(nint)input;
+			int* signedWord = (int*)(nint)input;
 
-			byte b = *ptr;
-			*ptr = ptr[3];
-			ptr[3] = b;
+			byte swap = *bytes;
+			*bytes = bytes[3];
+			bytes[3] = swap;
 
-			b = ptr[2];
-			ptr[2] = ptr[1];
-			ptr[1] = b;
+			swap = bytes[2];
+			bytes[2] = bytes[1];
+			bytes[1] = swap;
 
 			// The exponent is base 16 with an excess of 64. The 24-bit fraction is shifted left
 			// until its top bit is set, and shiftCount counts those shifts.
-			byte exponentByte = (byte)(*ptr3 >> 24);
-			*ptr3 = *ptr3 << 8;
+			byte exponentByte = (byte)(*signedWord >> 24);
+			*signedWord = *signedWord << 8;
 			int shiftCount = 1;
-			while (*ptr3 > 0 && shiftCount < 23)
+			while (*signedWord > 0 && shiftCount < 23)
 			{
-				*ptr3 = *ptr3 << 1;
+				*signedWord = *signedWord << 1;
 				shiftCount++;
 			}
 
-			*ptr3 = *ptr3 << 1;
+			*signedWord = *signedWord << 1;
 
 			// The top bit of the first byte is the sign, and the low 7 bits are the exponent.
 			byte sign = (byte)(exponentByte & 0x80u);
@@ -143,7 +143,7 @@ public static class SegyBandReaderWriter
 			if (exponentByte != 0)
 			{
 				exponentByte = (byte)(exponentByte - 64);
-				*ptr2 = *ptr2 >> 9;
+				*word = *word >> 9;
 				// Multiplying by 4 turns the base-16 exponent into a base-2 one. Subtracting shiftCount
 				// undoes the normalising shifts.
 				uint ieeeExponent = 127u + (exponentByte * 4u - (uint)shiftCount);
@@ -151,11 +151,11 @@ public static class SegyBandReaderWriter
 
 				if (sign != 0)
 				{
-					*ptr2 = ieeeExponent | (uint)*ptr3 | 0x80000000u;
+					*word = ieeeExponent | (uint)*signedWord | 0x80000000u;
 				}
 				else
 				{
-					*ptr2 = ieeeExponent | (uint)*ptr3;
+					*word = ieeeExponent | (uint)*signedWord;
 				}
 			}
 		}
