@@ -578,26 +578,26 @@ public class RpcParameters : IBinaryExportable
             rpcParameters.LINE_NUM_COEFF[i] = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
         }
 
-        XmlNode xmlNode2 = xmlDocument.SelectSingleNode("Dimap_Document/Rational_Function_Model/Global_RFM/RFM_Validity");
-        xmlNode = xmlNode2.SelectSingleNode("LONG_SCALE");
+        XmlNode validityNode = xmlDocument.SelectSingleNode("Dimap_Document/Rational_Function_Model/Global_RFM/RFM_Validity");
+        xmlNode = validityNode.SelectSingleNode("LONG_SCALE");
         rpcParameters.LONG_SCALE = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("LONG_OFF");
+        xmlNode = validityNode.SelectSingleNode("LONG_OFF");
         rpcParameters.LONG_OFF = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("LAT_SCALE");
+        xmlNode = validityNode.SelectSingleNode("LAT_SCALE");
         rpcParameters.LAT_SCALE = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("LAT_OFF");
+        xmlNode = validityNode.SelectSingleNode("LAT_OFF");
         rpcParameters.LAT_OFF = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("HEIGHT_SCALE");
+        xmlNode = validityNode.SelectSingleNode("HEIGHT_SCALE");
         rpcParameters.HEIGHT_SCALE = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("HEIGHT_OFF");
+        xmlNode = validityNode.SelectSingleNode("HEIGHT_OFF");
         rpcParameters.HEIGHT_OFF = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("SAMP_SCALE");
+        xmlNode = validityNode.SelectSingleNode("SAMP_SCALE");
         rpcParameters.SAMP_SCALE = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("SAMP_OFF");
+        xmlNode = validityNode.SelectSingleNode("SAMP_OFF");
         rpcParameters.SAMP_OFF = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("LINE_SCALE");
+        xmlNode = validityNode.SelectSingleNode("LINE_SCALE");
         rpcParameters.LINE_SCALE = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
-        xmlNode = xmlNode2.SelectSingleNode("LINE_OFF");
+        xmlNode = validityNode.SelectSingleNode("LINE_OFF");
         rpcParameters.LINE_OFF = double.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
         // For the PHR_SENSOR profile, the line and sample offsets are shifted down by one, so a
         // LINE_OFF of 5000 becomes 4999. This fits that profile counting pixels from 1 where this

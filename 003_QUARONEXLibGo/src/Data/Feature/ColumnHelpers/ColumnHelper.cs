@@ -55,18 +55,18 @@ namespace QUARONEX.LibGo.Data.Feature.ColumnHelpers
         /// </summary>
         public void ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
         {
-            var xmlNode2 = xmlNode.SelectSingleNode(nameof(EditHelper));
-            if (xmlNode2 != null && EditHelper == null)
-                EditHelper = importColumnHelper(Column, importSettings, xmlNode2, errorLogger);
-            xmlNode2 = xmlNode.SelectSingleNode(nameof(NotNullColumnHelper));
-            if (xmlNode2 != null && NotNullColumnHelper == null)
-                NotNullColumnHelper = importColumnHelper(Column, importSettings, xmlNode2, errorLogger) as INotNullColumnHelper;
-            xmlNode2 = xmlNode.SelectSingleNode(nameof(HiddenColumnHelper));
-            if (xmlNode2 != null && HiddenColumnHelper == null)
-                HiddenColumnHelper = importColumnHelper(Column, importSettings, xmlNode2, errorLogger) as IHiddenColumnHelper;
-            xmlNode2 = xmlNode.SelectSingleNode(nameof(ReadonlyColumnHelper));
-            if (xmlNode2 != null && ReadonlyColumnHelper == null)
-                ReadonlyColumnHelper = importColumnHelper(Column, importSettings, xmlNode2, errorLogger) as IReadonlyColumnHelper;
+            var helperNode = xmlNode.SelectSingleNode(nameof(EditHelper));
+            if (helperNode != null && EditHelper == null)
+                EditHelper = importColumnHelper(Column, importSettings, helperNode, errorLogger);
+            helperNode = xmlNode.SelectSingleNode(nameof(NotNullColumnHelper));
+            if (helperNode != null && NotNullColumnHelper == null)
+                NotNullColumnHelper = importColumnHelper(Column, importSettings, helperNode, errorLogger) as INotNullColumnHelper;
+            helperNode = xmlNode.SelectSingleNode(nameof(HiddenColumnHelper));
+            if (helperNode != null && HiddenColumnHelper == null)
+                HiddenColumnHelper = importColumnHelper(Column, importSettings, helperNode, errorLogger) as IHiddenColumnHelper;
+            helperNode = xmlNode.SelectSingleNode(nameof(ReadonlyColumnHelper));
+            if (helperNode != null && ReadonlyColumnHelper == null)
+                ReadonlyColumnHelper = importColumnHelper(Column, importSettings, helperNode, errorLogger) as IReadonlyColumnHelper;
             // Only an empty or whitespace formatting is replaced, and the setter can throw if the
             // imported format string is not valid for the column type.
             string valueFormattingString = null;
