@@ -19,27 +19,27 @@ namespace QUARONEX.LibGo.Data.Raster
             this.blockCntW = blockCntW;
             this.blockCntH = blockCntH;
             blocks = new CachedDataBlock<TPixelType, TBandData, TBlockProvider>[this.blockCntW * this.blockCntH];
-            int num = Blocks<TPixelType>.XSIZE;
-            int num2 = Blocks<TPixelType>.YSIZE;
+            int blockWidth = Blocks<TPixelType>.XSIZE;
+            int blockHeight = Blocks<TPixelType>.YSIZE;
             for (int i = 0; i < this.blockCntH; i++)
             {
                 // Only the last block row can overrun the band; it is shortened to the rows left.
                 // With 256-row blocks and a height of 600, row 2 starts at 512 and gets 88 rows.
                 if (i == this.blockCntH - 1 && i + 1 << Blocks<TPixelType>.YSHIFT > band.Height)
                 {
-                    num2 = band.Height - (i << Blocks<TPixelType>.YSHIFT);
+                    blockHeight = band.Height - (i << Blocks<TPixelType>.YSHIFT);
                 }
 
                 // The width resets for every row, because the previous row's last column left it
                 // shortened.
-                num = Blocks<TPixelType>.XSIZE;
+                blockWidth = Blocks<TPixelType>.XSIZE;
                 for (int j = 0; j < this.blockCntW; j++)
                 {
                     // The last block column is clipped the same way: width 1000 with 256-wide
                     // blocks leaves 1000 - 768 = 232 columns.
                     if (j == this.blockCntW - 1 && j + 1 << Blocks<TPixelType>.XSHIFT > band.Width)
                     {
-                        num = band.Width - (j << Blocks<TPixelType>.XSHIFT);
+                        blockWidth = band.Width - (j << Blocks<TPixelType>.XSHIFT);
                     }
 
                     if (checkIfOrigBlockHasData)
@@ -49,7 +49,7 @@ namespace QUARONEX.LibGo.Data.Raster
                         hasData = origBand.BlockHasData(j, i);
                     }
 
-                    CachedDataBlock<TPixelType, TBandData, TBlockProvider> cachedDataBlock = new CachedDataBlock<TPixelType, TBandData, TBlockProvider>(band, j << Blocks<TPixelType>.XSHIFT, i << Blocks<TPixelType>.YSHIFT, num, num2, hasData);
+                    CachedDataBlock<TPixelType, TBandData, TBlockProvider> cachedDataBlock = new CachedDataBlock<TPixelType, TBandData, TBlockProvider>(band, j << Blocks<TPixelType>.XSHIFT, i << Blocks<TPixelType>.YSHIFT, blockWidth, blockHeight, hasData);
                     // Every block of a new raster starts as edited so that the first flush writes
                     // it to storage.
                     cachedDataBlock.wasEdited = isNewRaster;
@@ -59,7 +59,7 @@ namespace QUARONEX.LibGo.Data.Raster
                         // Stats that count every pixel of the clipped block as no-data mark the
                         // block as empty. The count must be accurate, because an estimate could
                         // drop real pixels.
-                        if (cachedDataBlock.stats != null && cachedDataBlock.stats.noDataValCntIsAccurate && cachedDataBlock.stats.noDataValCnt == num * num2)
+                        if (cachedDataBlock.stats != null && cachedDataBlock.stats.noDataValCntIsAccurate && cachedDataBlock.stats.noDataValCnt == blockWidth * blockHeight)
                         {
                             cachedDataBlock.hasData = false;
                             cachedDataBlock.stats = null;
@@ -81,11 +81,11 @@ namespace QUARONEX.LibGo.Data.Raster
         {
             // One shared buffer of QSIZE pixels covers the largest block and is reused for every
             // empty block written.
-            TPixelType[] array = new TPixelType[Blocks<TPixelType>.QSIZE];
+            TPixelType[] noDataPixels = new TPixelType[Blocks<TPixelType>.QSIZE];
             TPixelType noDataValue = band.RasterInfo.NoDataValue;
             for (int i = 0; i < Blocks<TPixelType>.QSIZE; i++)
             {
-                array[i] = noDataValue;
+                noDataPixels[i] = noDataValue;
             }
 
             CachedDataBlock<TPixelType, TBandData, TBlockProvider>[] array2 = blocks;
@@ -97,7 +97,7 @@ namespace QUARONEX.LibGo.Data.Raster
                     byte blockUsage = cachedDataBlock.BlockUsage;
                     try
                     {
-                        cachedDataBlock.SetData(array, byte.MaxValue);
+                        cachedDataBlock.SetData(noDataPixels, byte.MaxValue);
                         band.bandReader.writeBlock(cachedDataBlock);
                     }
                     catch (Exception e)
@@ -118,17 +118,17 @@ namespace QUARONEX.LibGo.Data.Raster
 
         public BandBlockStats GetBlockStats()
         {
-            int num = blockCntW * blockCntH;
-            BandStats[] array = new BandStats[num];
-            for (int i = 0; i < num; i++)
+            int blockCount = blockCntW * blockCntH;
+            BandStats[] blockStats = new BandStats[blockCount];
+            for (int i = 0; i < blockCount; i++)
             {
                 CachedDataBlock<TPixelType, TBandData, TBlockProvider> cachedDataBlock = blocks[i];
                 // An empty block reports a stats entry whose no-data count is its full w * h pixel
                 // area, marked accurate, with -1 for the other values.
-                array[i] = cachedDataBlock.hasData ? cachedDataBlock.stats : new BandStats(true, cachedDataBlock.w * cachedDataBlock.h, -1d, -1d, -1d, -1d, false);
+                blockStats[i] = cachedDataBlock.hasData ? cachedDataBlock.stats : new BandStats(true, cachedDataBlock.w * cachedDataBlock.h, -1d, -1d, -1d, -1d, false);
             }
 
-            return new BandBlockStats(blockCntW, blockCntH, array);
+            return new BandBlockStats(blockCntW, blockCntH, blockStats);
         }
 
         public void InvalidateBlockStats()
@@ -142,18 +142,18 @@ namespace QUARONEX.LibGo.Data.Raster
 
         public long GetCachedBytes()
         {
-            long num = 0L;
+            long cachedBytes = 0L;
             CachedDataBlock<TPixelType, TBandData, TBlockProvider>[] array = blocks;
             foreach (CachedDataBlock<TPixelType, TBandData, TBlockProvider> cachedDataBlock in array)
             {
                 // Only blocks whose buffer is loaded count toward the cache size.
                 if (cachedDataBlock.data != null)
                 {
-                    num += cachedDataBlock.SizeInBytes;
+                    cachedBytes += cachedDataBlock.SizeInBytes;
                 }
             }
 
-            return num;
+            return cachedBytes;
         }
 
         public void FlushCache()
