@@ -284,17 +284,17 @@ namespace QUARONEX.LibGo.Vector
 			{
 				return false;
 			}
-			double num = Math.Abs(extent.Min.X - point.X);
-			if (!(num <= tolerance))
+			double distance = Math.Abs(extent.Min.X - point.X);
+			if (!(distance <= tolerance))
 			{
-				num = Math.Abs(extent.Max.X - point.X);
-				if (!(num <= tolerance))
+				distance = Math.Abs(extent.Max.X - point.X);
+				if (!(distance <= tolerance))
 				{
-					num = Math.Abs(extent.Min.Y - point.Y);
-					if (!(num <= tolerance))
+					distance = Math.Abs(extent.Min.Y - point.Y);
+					if (!(distance <= tolerance))
 					{
-						num = Math.Abs(extent.Max.Y - point.Y);
-						return num <= tolerance;
+						distance = Math.Abs(extent.Max.Y - point.Y);
+						return distance <= tolerance;
 					}
 					return true;
 				}
@@ -372,15 +372,15 @@ namespace QUARONEX.LibGo.Vector
 				DVector2 center = extent.Center;
 				refX = coordTransform3D.Transform3D(new DVector3(center, 0.0)).X;
 			}
-			bool flag = !double.IsNaN(refX);
-			foreach (DVector3 allPoints3D in AllPoints3D)
+			bool hasRefX = !double.IsNaN(refX);
+			foreach (DVector3 corner in AllPoints3D)
 			{
-				DVector3 dVector = transform.Transform3D(allPoints3D);
-				if (flag)
+				DVector3 transformedCorner = transform.Transform3D(corner);
+				if (hasRefX)
 				{
-					GeometryHelpers.CheckGeographicX(ref dVector.X, refX);
+					GeometryHelpers.CheckGeographicX(ref transformedCorner.X, refX);
 				}
-				empty.Include(dVector);
+				empty.Include(transformedCorner);
 			}
 			// Z comes from the transformed box, so a 3D transform can shift or stretch the height
 			// range; all eight corners are visited when there is height, four otherwise.
@@ -511,17 +511,17 @@ namespace QUARONEX.LibGo.Vector
 				{
 					// With a height range, the base points are listed twice: first at ZMin, then
 					// the same points at ZMax.
-					ImmutableArrayFixedSizeBuilder<DVector2> immutableArrayFixedSizeBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(2 * value.Length);
-					immutableArrayFixedSizeBuilder.SetRange(value, 0);
-					immutableArrayFixedSizeBuilder.SetRange(value, value.Length);
-					ImmutableArrayFixedSizeBuilder<double> immutableArrayFixedSizeBuilder2 = new ImmutableArrayFixedSizeBuilder<double>(immutableArrayFixedSizeBuilder.Length);
+					ImmutableArrayFixedSizeBuilder<DVector2> pointsBuilder = new ImmutableArrayFixedSizeBuilder<DVector2>(2 * value.Length);
+					pointsBuilder.SetRange(value, 0);
+					pointsBuilder.SetRange(value, value.Length);
+					ImmutableArrayFixedSizeBuilder<double> heightsBuilder = new ImmutableArrayFixedSizeBuilder<double>(pointsBuilder.Length);
 					for (int i = 0; i < value.Length; i++)
 					{
-						immutableArrayFixedSizeBuilder2[i] = ZMin;
-						immutableArrayFixedSizeBuilder2[i + value.Length] = ZMax;
+						heightsBuilder[i] = ZMin;
+						heightsBuilder[i + value.Length] = ZMax;
 					}
-					value = immutableArrayFixedSizeBuilder.MoveToImmutable();
-					zValues = immutableArrayFixedSizeBuilder2.MoveToImmutable();
+					value = pointsBuilder.MoveToImmutable();
+					zValues = heightsBuilder.MoveToImmutable();
 				}
 				else
 				{

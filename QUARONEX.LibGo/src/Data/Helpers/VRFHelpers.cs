@@ -79,10 +79,10 @@ public static class VRFHelpers
         {
             for (int i = 0; i < nLines; i++)
             {
-                string? text2 = streamReader.ReadLine();
-                if (text2 is null)
+                string? line = streamReader.ReadLine();
+                if (line is null)
                     break;
-                text = text + text2 + Environment.NewLine;
+                text = text + line + Environment.NewLine;
             }
         }
 
@@ -522,7 +522,7 @@ public static class VRFHelpers
                     // type and band count of the first image found.
                     outInfo = new RasterInformation(Round.Int(outEx.Width / outInfo.CellSize.X),
                         Round.Int(outEx.Height / outInfo.CellSize.Y), outInfo.PixelType, outInfo.NullableNoDataValue, outInfo.BandCount,
-                        outEx.Min, outInfo.CellSize, (RasterSkew?)null, outInfo.RpcParameters, outInfo.SpatRef);
+                        outEx.Min, outInfo.CellSize, null, outInfo.RpcParameters, outInfo.SpatRef);
 
                     return MosaicRasterReader.CreateMosaicRasterReader(dimapFile, outInfo, catUse.OfferShare(), items);
                 }
