@@ -32,14 +32,14 @@ public static class SendMessageToOtherProcessHelper
     public static void SendMessageString(Process p, string str)
     {
         COPYDATASTRUCT cds;
-        cds.dwData = (IntPtr)0;
+        cds.dwData = IntPtr.Zero;
         cds.lpData = Marshal.StringToHGlobalUni(str);
         // cbData is the allocated block size, which covers the UTF-16 text and its null terminator
         // and may be larger.
         cds.cbData = GlobalSize(cds.lpData).ToInt32();
         // SendMessage is synchronous, so the buffer may only be freed after it returns; the
         // receiver must copy the data during its handler.
-        SendMessage(p.MainWindowHandle, WM_COPYDATA, (IntPtr)0, ref cds);
+        SendMessage(p.MainWindowHandle, WM_COPYDATA, IntPtr.Zero, ref cds);
         Marshal.FreeHGlobal(cds.lpData);
     }
 

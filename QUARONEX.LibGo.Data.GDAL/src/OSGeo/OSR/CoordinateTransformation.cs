@@ -28,7 +28,7 @@ namespace OSGeo.OSR
         }
 
         public CoordinateTransformation(SpatialReference osra, SpatialReference osrb)
-            : base((IntPtr)0, true)
+            : base(IntPtr.Zero, true)
         {
             lock (lockObject)
             {
@@ -53,7 +53,7 @@ namespace OSGeo.OSR
         }
 
         public CoordinateTransformation(SpatialReference osra, SpatialReference osrb, CoordinateTransformationOptions options)
-            : base((IntPtr)0, true)
+            : base(IntPtr.Zero, true)
         {
             lock (lockObject)
             {

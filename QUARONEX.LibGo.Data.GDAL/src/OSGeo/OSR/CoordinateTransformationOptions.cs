@@ -14,7 +14,7 @@ namespace OSGeo.OSR
         public override bool IsInvalid { get { return handle == System.IntPtr.Zero; } }
 
         public CoordinateTransformationOptions()
-            : base((IntPtr)0, true)
+            : base(IntPtr.Zero, true)
         {
             Cpl.ResetLastError();
             try
