@@ -1021,7 +1021,7 @@ public static class RasterHelpers
 
     public static double FindClosestMBTilesCellSize(double cellSize, int blockSize = 256)
     {
-        const double maxGm = 20037508.342789244;
+        const double maxGm = MAX_GM;
         // The level-0 cell size is the full spherical Mercator width, 2 × 20037508.34 m, divided
         // by the tile size. With 256 pixels this gives about 156543.03 m, and each later level
         // halves it.

@@ -319,7 +319,7 @@ public sealed class PlyFile : IDisposable
         foreach (var headerLine in headerLines)
         {
             writeBuffer.WriteString(headerLine);
-            writeBuffer.WriteByte(0x0A);
+            writeBuffer.WriteByte(LineEndByte);
         }
     }
 
@@ -353,7 +353,7 @@ public sealed class PlyFile : IDisposable
     internal void WriteItemEnd()
     {
         if (!Binary)
-            writeBuffer.WriteByte(0x0A);
+            writeBuffer.WriteByte(LineEndByte);
     }
 
     internal static Type getType(string typeStr)

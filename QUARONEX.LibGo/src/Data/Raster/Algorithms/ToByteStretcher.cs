@@ -46,7 +46,7 @@ namespace QUARONEX.LibGo.Data.Raster.Algorithms
             if (this.stretchMode == StretchMode.Default)
             {
                 // Default mode ignores the passed stdDevFactor and uses 2.
-                stdDevFactor = 2.0;
+                stdDevFactor = STD_DEV_FACTOR;
                 // Min/max is chosen when the range is narrower than mean plus or minus 2 standard
                 // deviations, since that window would exceed the data.
                 if (bandStats.stdDev == 0.0 || (bandStats.max - bandStats.min) < (2.0 * stdDevFactor * bandStats.stdDev))

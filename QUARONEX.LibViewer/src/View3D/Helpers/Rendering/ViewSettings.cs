@@ -35,7 +35,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
         public const float ZNear = 1f;
         public const float ZFar = 0.0f;
 
-        private float fieldOfView = 45.0f; // Reasonable value for general layouting.
+        private float fieldOfView = DefaultFieldOfView; // Reasonable value for general layouting.
 
         public const float DefaultFieldOfView = 45.0f; // Reasonable value for general layouting.
 
