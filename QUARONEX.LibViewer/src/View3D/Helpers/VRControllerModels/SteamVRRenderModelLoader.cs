@@ -10,7 +10,7 @@ using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Numerics;
 using QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibViewer.View3D.Helpers.Rendering;
-using river = QUARONEX.LibViewer.View3D.Effects;
+using Effects = QUARONEX.LibViewer.View3D.Effects;
 using QUARONEX.LibGo.Data.DirectXTex;
 
 namespace QUARONEX.LibViewer.View3D.Helpers.VRControllerModels;
@@ -103,7 +103,7 @@ public sealed class SteamVRRenderModelLoader : IDisposable
                 var indexBuffer = new IndexBuffer<ushort>(session.D3dDevice, pModel->rIndexData, (int)pModel->unTriangleCount * 3);
                 var mesh = new StandardEffectIndexedDrawableMesh<VertexPositionNormalTexture, ushort>(session.Content.EffectPositionNormalTexture, PrimitiveTopology.TriangleList, EffectMode.OneSided, vertexBuffer, indexBuffer);
 
-                var material = new river.MaterialShaderData(Color3Ex.White3);
+                var material = new Effects.MaterialShaderData(Color3Ex.White3);
 
                 // The texture is fetched before the model is freed, because diffuseTextureId is
                 // read from the runtime's memory.
@@ -181,7 +181,7 @@ public class SteamVRRenderModelComponent
     private RenderModel_ControllerMode_State_t controllerMode;
     private RenderModel_ComponentState_t componentState;
     private EffectMode matrixIsMirror;
-    private river.InstanceMatrix matrix = river.InstanceMatrix.Identity;
+    private Effects.InstanceMatrix matrix = Effects.InstanceMatrix.Identity;
 
     public SteamVRRenderModelComponent(CVRRenderModels api, string parentName, string componentName, IVRControllerModel model)
     {
@@ -214,7 +214,7 @@ public class SteamVRRenderModelComponent
         }
     }
 
-    public void Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in river.InstanceMatrix world)
+    public void Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in Effects.InstanceMatrix world)
     {
         // Bit 2 of uProperties is tested as the visibility flag. Until the first successful state
         // update, componentState is all zero and the component is not drawn.
@@ -222,7 +222,7 @@ public class SteamVRRenderModelComponent
         {
             effectMode = effectMode.Inverse(matrixIsMirror);
             // The component transform is applied first, then the controller's world matrix.
-            river.InstanceMatrix.MultiplyUnsafe(matrix, world, out var wm);
+            Effects.InstanceMatrix.MultiplyUnsafe(matrix, world, out var wm);
             model.Draw(view, context, effectMode, wm);
         }
     }
@@ -249,7 +249,7 @@ public sealed class SteamVRMultiRenderModels : IVRControllerModel
     {
     }
 
-    public void Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in river.InstanceMatrix world)
+    public void Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in Effects.InstanceMatrix world)
     {
         foreach (var component in components)
         {
@@ -265,22 +265,22 @@ public sealed class SteamVRMultiRenderModels : IVRControllerModel
         }
     }
 
-    void IVRControllerModel.Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in river.InstanceMatrix world) => Draw(view, context, effectMode, world);
+    void IVRControllerModel.Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in Effects.InstanceMatrix world) => Draw(view, context, effectMode, world);
 }
 
 public sealed class SteamVRRenderModel : IVRControllerModel
 {
     private StandardEffectIndexedDrawableMesh<VertexPositionNormalTexture, ushort>? mesh;
-    private river.MaterialShaderData materialShaderData;
+    private Effects.MaterialShaderData materialShaderData;
     private ShaderResourceView<ID3D11Texture2D>? textureView;
 
-    public readonly river.PixelShaderTextureAndSampler<ID3D11Texture2D> AlbedoTexture;
-    public readonly river.PixelShaderTextureAndSampler<ID3D11Texture2D> EmissiveTexture;
+    public readonly Effects.PixelShaderTextureAndSampler<ID3D11Texture2D> AlbedoTexture;
+    public readonly Effects.PixelShaderTextureAndSampler<ID3D11Texture2D> EmissiveTexture;
 
     public string Name { get; }
     public bool IsReady => true;
 
-    public SteamVRRenderModel(string name, StandardEffectIndexedDrawableMesh<VertexPositionNormalTexture, ushort> mesh, river.MaterialShaderData materialShaderData, ShaderResourceView<ID3D11Texture2D>? textureView)
+    public SteamVRRenderModel(string name, StandardEffectIndexedDrawableMesh<VertexPositionNormalTexture, ushort> mesh, Effects.MaterialShaderData materialShaderData, ShaderResourceView<ID3D11Texture2D>? textureView)
     {
         this.Name = name;
         this.mesh = mesh;
@@ -293,7 +293,7 @@ public sealed class SteamVRRenderModel : IVRControllerModel
         EmissiveTexture = new(1, 6);
     }
 
-    public void Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in river.InstanceMatrix world)
+    public void Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in Effects.InstanceMatrix world)
     {
         var sharedResources = view.Content.SharedShaderParameters;
         sharedResources.WorldMatrix.SetValue(context, world);
@@ -316,5 +316,5 @@ public sealed class SteamVRRenderModel : IVRControllerModel
         MiscHelpers.Dispose(ref this.mesh);
     }
 
-    void IVRControllerModel.Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in river.InstanceMatrix world) => Draw(view, context, effectMode, world);
+    void IVRControllerModel.Draw(ViewSettings view, ID3D11DeviceContext context, EffectMode effectMode, in Effects.InstanceMatrix world) => Draw(view, context, effectMode, world);
 }
