@@ -1058,9 +1058,9 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                         {
                             editTool.RefreshSketch();
                         }
-                        else if (ActiveTool is GraphicsEditTool graphicsToool)
+                        else if (ActiveTool is GraphicsEditTool graphicsTool)
                         {
-                            graphicsToool.RefreshSketch();
+                            graphicsTool.RefreshSketch();
                         }
                     }
                 }

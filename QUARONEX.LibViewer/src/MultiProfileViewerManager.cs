@@ -75,11 +75,11 @@ namespace QUARONEX.LibViewer
             // the line. A 10 m cell gives a 5 m spacing. With an empty list the resolution stays
             // at double.MaxValue / 2.
             resolution /= 2.0;
-            var densifedProfilePath = profilePath.CreateDensifiedLine(resolution);
+            var densifiedProfilePath = profilePath.CreateDensifiedLine(resolution);
 
             // Both the original line and the densified line are passed on. The original line is
             // kept as ProfileLine.
-            return new MultiProfileViewerManager(mapViewerName, profilePath, densifedProfilePath, null, null, managedRasterLevelsItems.ToArray(), parentManager, names);
+            return new MultiProfileViewerManager(mapViewerName, profilePath, densifiedProfilePath, null, null, managedRasterLevelsItems.ToArray(), parentManager, names);
         }
 
         /// <summary>

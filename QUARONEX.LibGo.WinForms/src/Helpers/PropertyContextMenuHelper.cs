@@ -103,7 +103,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
 
                 // useResetAll lets a subclass hide Reset All even when the bag holds resettable
                 // specs.
-                bool resettable = useResetAll && ContainesResettable(this.currentPropBag);
+                bool resettable = useResetAll && ContainsResettable(this.currentPropBag);
                 bool collapsable = CanCollapse(this.propertyGrid.SelectedGridItem);
                 bool expandable = CanExpand(this.propertyGrid.SelectedGridItem);
 
@@ -116,7 +116,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
             }
         }
 
-        static bool ContainesResettable(PropBag propBag)
+        static bool ContainsResettable(PropBag propBag)
         {
             // Unlike the per-item checks, this looks at every spec in the bag, not just the
             // selected grid item.

@@ -2148,9 +2148,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             // ends. For example, min 100 and max 300 become -0 and 400.
             double max = stats.max + (stats.isApprox ? (stats.max - stats.min) * 0.5 : 0.0);
             double min = stats.min - (stats.isApprox ? (stats.max - stats.min) * 0.5 : 0.0);
-            DVector2 meterDegreecale = SpatRefHelpers.GetMeterDegreeScale(rasterDsmUsage.Resource.FullRasterInfo.Extent.Center.Y);
-            double width = rasterDsmUsage.Resource.FullRasterInfo.Extent.Width * meterDegreecale.X;
-            double height = rasterDsmUsage.Resource.FullRasterInfo.Extent.Height * meterDegreecale.Y;
+            DVector2 meterDegreeScale = SpatRefHelpers.GetMeterDegreeScale(rasterDsmUsage.Resource.FullRasterInfo.Extent.Center.Y);
+            double width = rasterDsmUsage.Resource.FullRasterInfo.Extent.Width * meterDegreeScale.X;
+            double height = rasterDsmUsage.Resource.FullRasterInfo.Extent.Height * meterDegreeScale.Y;
 
             // The search distance is capped by the DEM diagonal, by 200 km and by the view
             // distance for this height and relief.

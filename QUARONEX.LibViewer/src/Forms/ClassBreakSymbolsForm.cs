@@ -409,13 +409,13 @@ namespace QUARONEX.LibViewer.Forms
                 // can change.
                 this.ClassBreakSymbols = null;
                 settings.CreateClassSymbols((int)numericUpDown1.Value, colorRampEntry.Name, colorRampEntry, PrimarySymbologyParts, true);
-                double[] quatiles = info?.GetQuantileClassBreaks(settings.Count);
+                double[] quantiles = info?.GetQuantileClassBreaks(settings.Count);
                 // The quantile breaks replace the freshly created ones only when there is exactly
                 // one per class; otherwise the evenly spaced breaks from CreateClassSymbols stay.
-                if (quatiles != null && quatiles.Length == settings.Count)
+                if (quantiles != null && quantiles.Length == settings.Count)
                 {
-                    for (int i = 0; i < quatiles.Length; i++)
-                        settings[i].ClassBreak = quatiles[i];
+                    for (int i = 0; i < quantiles.Length; i++)
+                        settings[i].ClassBreak = quantiles[i];
                 }
                 this.ClassBreakSymbols = settings;
                 SettingsChanged?.Invoke(classBreakSymbols);

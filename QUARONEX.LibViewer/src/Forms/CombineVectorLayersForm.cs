@@ -139,13 +139,13 @@ namespace QUARONEX.LibViewer.Forms
 				Dictionary<String, String> firstLayerColumnMapping = new Dictionary<String, String>(StringComparer.InvariantCultureIgnoreCase);
 				Dictionary<String, String> secondLayerColumnMapping = new Dictionary<String, String>(StringComparer.InvariantCultureIgnoreCase);
 				List<DataColumn> columns = new List<DataColumn>();
-				List<DataColumn> optioalColumns = new List<DataColumn>();
+				List<DataColumn> optionalColumns = new List<DataColumn>();
 				foreach (DataColumn col in this.featLayer1.FeatureTable.Columns)
 				{
 					// The list of taken names is rebuilt on each pass because columns grows inside
 					// the loop.
 					DataColumn newCol = FeatureTableHelpers.CreateColumnCopy(col, columns.Select(c => c.ColumnName).ToList(),
-						false, false, optioalColumns, this.featLayer1.FeatureTable, this.featLayer2.FeatureTable);
+						false, false, optionalColumns, this.featLayer1.FeatureTable, this.featLayer2.FeatureTable);
 					if (newCol != null)
 					{
 						columns.Add(newCol);
@@ -159,7 +159,7 @@ namespace QUARONEX.LibViewer.Forms
 					if (this.radioButton_fieldsAll.Checked || this.checkBoxAddFidOfLayer2.Checked && this.featLayer2.FeatureTable.IsPrimaryKey(col.Ordinal))
 					{
 						DataColumn newCol = FeatureTableHelpers.CreateColumnCopy(col, columns.Select(c => c.ColumnName).ToList(),
-							false, false, optioalColumns, this.featLayer1.FeatureTable, this.featLayer2.FeatureTable);
+							false, false, optionalColumns, this.featLayer1.FeatureTable, this.featLayer2.FeatureTable);
 						if (newCol != null)
 						{
 							columns.Add(newCol);
@@ -169,7 +169,7 @@ namespace QUARONEX.LibViewer.Forms
 				}
 				// Optional columns collected by CreateColumnCopy go after both layers' columns and
 				// appear in neither mapping.
-				columns.AddRange(optioalColumns);
+				columns.AddRange(optionalColumns);
 				// The returned mapping relates requested names to the actual output column names.
 				// Both layer mappings are re-keyed through it below so they address columns that
 				// exist.

@@ -237,7 +237,7 @@ namespace QUARONEX.LibViewer.Forms
                     srsName = (string)listBox_EPSG.SelectedItem;
                 if (checkBox_CombineLayers.Checked)
                 {
-                    bool uneqalScales = false;
+                    bool unequalScales = false;
                     var config = new WmsConfig()
                     {
                         Service = new WmsConfig.ServiceConfig()
@@ -284,7 +284,7 @@ namespace QUARONEX.LibViewer.Forms
                         // added.
                         if (maxScale.HasValue && layer.maxScaleDpi.HasValue)
                         {
-                            uneqalScales |= (maxScale.Value != layer.maxScaleDpi.Value);
+                            unequalScales |= (maxScale.Value != layer.maxScaleDpi.Value);
                             maxScale = Math.Min(maxScale.Value, layer.maxScaleDpi.Value);
                         }
                         else if (layer.maxScaleDpi.HasValue)
@@ -292,7 +292,7 @@ namespace QUARONEX.LibViewer.Forms
 
                         if (minScale.HasValue && layer.minScaleDpi.HasValue)
                         {
-                            uneqalScales |= (minScale.Value != layer.minScaleDpi.Value);
+                            unequalScales |= (minScale.Value != layer.minScaleDpi.Value);
                             minScale = Math.Min(minScale.Value, layer.minScaleDpi.Value);
                             // This reads minScaleOrig.Value whenever both minScaleDpi values are
                             // set, so it relies on minScaleOrig being set together with
@@ -384,7 +384,7 @@ namespace QUARONEX.LibViewer.Forms
                         // matches them.
                         raster.UpdatePropertyVisibility();
                         main.AddLayers(new QUARONEX.LibViewer.Layer.BaseLayer[] { raster });
-                        if (uneqalScales)
+                        if (unequalScales)
                             MessageBoxEx.Show(ResLibViewerStrings.The_selected_layers_have_different_min_or_max_scale__therefore_not_all_layers_may_be_visible_at_all_scales_, Text, icon: MessageBoxExIcon.Information);
                     }
                 }

@@ -87,7 +87,7 @@ namespace QUARONEX.LibViewer.Forms
             this.main.GraphicElements.Add(this.selectedPoints);
 
             this.SetGeometryElements();
-            this.RefeshPartList();
+            this.RefreshPartList();
             this.main.RefreshMaps(MapRefresh.Graphics);
 
             // Read-only mode: the grid only accepts programmatic edits, and removing the context
@@ -123,7 +123,7 @@ namespace QUARONEX.LibViewer.Forms
                 this.resultingFillElement.geometry = this.editedGeometryElement.geometry.GetValid();
         }
 
-        private void RefeshPartList()
+        private void RefreshPartList()
         {
             // Drawing is suspended while the list is rebuilt, and the finally block makes sure it
             // resumes even if a builder throws.
@@ -581,7 +581,7 @@ namespace QUARONEX.LibViewer.Forms
             // Part indexes shift after a removal, so the elements and the list are rebuilt and the
             // selection restarts at the first part.
             SetGeometryElements();
-            RefeshPartList();
+            RefreshPartList();
         }
 
         private void button_cancel_Click(object sender, EventArgs e)
@@ -653,7 +653,7 @@ namespace QUARONEX.LibViewer.Forms
                         if (dist > .5) id.segmentId++;
 
                         // Index 0 is the polygon entry and inner ring n sits at n + 1, matching
-                        // the order RefeshPartList adds them.
+                        // the order RefreshPartList adds them.
                         var selPart = id.interiorId + 1;
                         listBox1.SelectedIndex = selPart;
 

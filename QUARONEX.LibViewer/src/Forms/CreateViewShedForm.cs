@@ -155,8 +155,8 @@ namespace QUARONEX.LibViewer.Forms
 		private void button_start_Click(object sender, EventArgs e)
 		{
 			Extent extent;
-			if (extentControl1.GetExtent() is { } coordExent)
-				extent = coordExent;
+			if (extentControl1.GetExtent() is { } coordExtent)
+				extent = coordExtent;
 			else
 			{
 				MessageBoxEx.Show(ResLibViewerStrings.Invalid_Extent_entered, this.Text, icon: (MessageBoxExIcon.Warning | MessageBoxExIcon.Error));

@@ -318,7 +318,7 @@ namespace QUARONEX.LibViewer.Forms
             {
                 var dgv = ((RasterPixelsControl)tabControl1.SelectedTab.Controls[0]).DataGridView;
                 var sCopiedData = Environment.NewLine;
-                string sSeperator = "\t";
+                string sSeparator = "\t";
                 StringBuilder sb = new StringBuilder();
                 // Cells in a row are joined with tabs, and each row ends with a newline. A null
                 // value becomes an empty field, and no header row is written.
@@ -332,7 +332,7 @@ namespace QUARONEX.LibViewer.Forms
                         }
                         else
                         {
-                            sb.Append(dr.Cells[i].Value?.ToString() + sSeperator);
+                            sb.Append(dr.Cells[i].Value?.ToString() + sSeparator);
                         }
                     }
                 }

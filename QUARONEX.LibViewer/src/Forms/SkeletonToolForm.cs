@@ -32,7 +32,7 @@ namespace QUARONEX.LibViewer.Forms
         /// </summary>
         private const double defaultNotch2factor = 215;
         private const double defaultNotch4factor = 260;
-        private const double defaulParallelFactor = 0.06;
+        private const double defaultParallelFactor = 0.06;
         private const double defaultWidthCheckFactor = 2;
         private const double defaultWidthLimitGeographic = 25;
         private const double defaultWidthLimit = 0.0003;
@@ -68,7 +68,7 @@ namespace QUARONEX.LibViewer.Forms
             this.textBoxWidthCheckFactor.Text = defaultWidthCheckFactor.ToString("0.0");
             this.textBoxNotch2.Text = defaultNotch2factor.ToString();
             this.textBoxNotch4.Text = defaultNotch4factor.ToString();
-            this.textBoxParallel.Text = defaulParallelFactor.ToString();
+            this.textBoxParallel.Text = defaultParallelFactor.ToString();
             this.textBoxLimitNodes.Text = defaultLimitNodes.ToString();
             this.checkBoxApplyNotch.Checked = true;
             this.checkBoxDoWidthCheck.Checked = true;
@@ -168,12 +168,12 @@ namespace QUARONEX.LibViewer.Forms
                 {
                     // Every table goes into the same output file under its own table name.
                     var skeletonLoader = FeatureTableLoader.CreateLoader(this.textBoxOutputFile.Text, "Skeleton");
-                    var rigdelineLoader = FeatureTableLoader.CreateLoader(this.textBoxOutputFile.Text, "Ridgelines");
+                    var ridgelineLoader = FeatureTableLoader.CreateLoader(this.textBoxOutputFile.Text, "Ridgelines");
                     outputSkeletonFeatTable = skeletonLoader.CreateNew(GeometryType.Polyline, false, new List<System.Data.DataColumn>()
                     {
                         DataTableHelpers.CreateColumn("SourceID", typeof(string), null, true)
                     }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true, null, null));
-                    outputRidgelineFeatTable = rigdelineLoader.CreateNew(GeometryType.Polyline, false, new List<System.Data.DataColumn>()
+                    outputRidgelineFeatTable = ridgelineLoader.CreateNew(GeometryType.Polyline, false, new List<System.Data.DataColumn>()
                     {
                         DataTableHelpers.CreateColumn("SourceID", typeof(string), null, true)
                     }, main.SpatialReference, main.SpatialReference, out _, creationOptions: new FeatureTableCreationOptions(true, null, null));

@@ -334,8 +334,8 @@ namespace QUARONEX.LibViewer.Forms {
 					// The old values are captured before any cell is changed. A cell whose value
 					// is null makes the cast throw.
 					var modifiedCheckBoxStates = gridView.SelectedCells.OfType<DataGridViewCheckBoxCell>().Select(cbc => Tuple.Create(cbc, (bool)cbc.Value)).ToList();
-					foreach (var newStateAndPerviousState in modifiedCheckBoxStates) {
-						newStateAndPerviousState.Item1.Value = !newStateAndPerviousState.Item2;
+					foreach (var newStateAndPreviousState in modifiedCheckBoxStates) {
+						newStateAndPreviousState.Item1.Value = !newStateAndPreviousState.Item2;
 					}
 					gridView.Invalidate(true);
 				} finally {

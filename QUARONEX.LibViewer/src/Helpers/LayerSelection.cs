@@ -618,7 +618,7 @@ namespace QUARONEX.LibViewer.Helpers
                 bool noGraphicsLayer = true;
                 bool dragDropAllowed = true;
                 bool useCheckBox = false;
-                bool isRrmovable = false;
+                bool isRemovable = false;
                 bool hasAttributeTable = false;
                 bool hasSelectedFeatures = false;
                 bool hasDisentangled = false;
@@ -702,7 +702,7 @@ namespace QUARONEX.LibViewer.Helpers
                         groupOrGraphicLayer = false;
 
                     useCheckBox |= item.UseCheckBox;
-                    isRrmovable |= item.IsNodeRemoveAllowed;
+                    isRemovable |= item.IsNodeRemoveAllowed;
                     SupportsPropBag |= item.SupportsPropBag;
                     // Once one layer has a non-empty extent the check stops, so remaining layers
                     // skip GetMapExtent.
@@ -724,7 +724,7 @@ namespace QUARONEX.LibViewer.Helpers
 
                 #region Remove Selected Layers
 
-                if (isRrmovable)
+                if (isRemovable)
                 {
                     startGroup();
                     ContextMenu.Items.Add(ResLibViewerStrings.Remove_Selected,

@@ -59,14 +59,14 @@ public partial class BrightnessContrastForm : Form
 			var range     = this.minmax[i].Y - this.minmax[i].X;
 			var middle    = (this.minmax[i].Y + this.minmax[i].X) / 2.0;
 			var stepBrit  = range / 100.0;
-			var brightnes = this.trackBar_brightness.Value * stepBrit;
+			var brightness = this.trackBar_brightness.Value * stepBrit;
 			// Slider -100..100 maps to factor 2.0..0.0. At 0 the factor is 1.0, and at 100 every
 			// point collapses onto the middle.
 			var contrast  = (this.trackBar_contrast.Value - 100) / -100.0;
 
 			foreach(var pt in this.transferPoints[i]) {
 				this.histograms[i].TransferFunction.points.Add(new DVector2(
-				((pt.X - middle) * contrast) + middle - brightnes, pt.Y));
+				((pt.X - middle) * contrast) + middle - brightness, pt.Y));
 			}
 
 			this.histograms[i].UpdateFunction(false);

@@ -1334,7 +1334,7 @@ namespace QUARONEX.LibViewer.Layer
 
             try
             {
-                UniqueList<RasterCatalogItem> intersctingItems = new UniqueList<RasterCatalogItem>();
+                UniqueList<RasterCatalogItem> intersectingItems = new UniqueList<RasterCatalogItem>();
 
                 foreach (var rasterCatalogItem in rasterCatalogItems)
                 {
@@ -1342,15 +1342,15 @@ namespace QUARONEX.LibViewer.Layer
 
                     if (Extent.Intersects(in itemExtent, in mapControl.MapInfo.Extent))
                     {
-                        intersctingItems.Add(rasterCatalogItem);
+                        intersectingItems.Add(rasterCatalogItem);
                     }
                 }
 
                 // Above 50 items the user is asked first. Answering no returns through finally, so
                 // drawing and the tree resume.
-                if (intersctingItems.Count > 50)
+                if (intersectingItems.Count > 50)
                 {
-                    var result = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Activate__0__items_, intersctingItems.Count), ResLibViewerStrings.Activate_items_in_view_extent, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question);
+                    var result = MessageBoxEx.Show(string.Format(ResLibViewerStrings.Activate__0__items_, intersectingItems.Count), ResLibViewerStrings.Activate_items_in_view_extent, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question);
 
                     if (result == MessageBoxExResult.No)
                     {
@@ -1362,7 +1362,7 @@ namespace QUARONEX.LibViewer.Layer
 
                 foreach (var rasterCatalogItem in rasterCatalogItems)
                 {
-                    if (intersctingItems.Contains(rasterCatalogItem))
+                    if (intersectingItems.Contains(rasterCatalogItem))
                     {
                         if (!rasterCatalogItem.IsActive)
                         {

@@ -164,14 +164,14 @@ namespace QUARONEX.LibViewer.MapCommands
                 }
             }
 
-            var alitudePropItem = loadedImage.PropertyItems.FirstOrDefault(p => p.Id == 6);
+            var altitudePropItem = loadedImage.PropertyItems.FirstOrDefault(p => p.Id == 6);
             var alitudeRefPropItem = loadedImage.PropertyItems.FirstOrDefault(p => p.Id == 5);
 
-            if (alitudePropItem != null)
+            if (altitudePropItem != null)
             {
                 // Altitude is one rational truncated to whole units. A reference byte of 1 means
                 // below sea level, so the value is negated.
-                height = (int)(Convert.ToDouble(BitConverter.ToUInt32(alitudePropItem.Value, 0)) / Convert.ToDouble(BitConverter.ToUInt32(alitudePropItem.Value, 4)));
+                height = (int)(Convert.ToDouble(BitConverter.ToUInt32(altitudePropItem.Value, 0)) / Convert.ToDouble(BitConverter.ToUInt32(altitudePropItem.Value, 4)));
                 if (alitudeRefPropItem != null && (alitudeRefPropItem.Value[0] == 1))
                 {
                     height = height * -1;

@@ -100,7 +100,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                 DGeometry newGeometry = feat.Geometry;
                                 // A feature without geometry is copied as attributes only,
                                 // skipping all geometric handling.
-                                bool insertCompletly = newGeometry == null;
+                                bool insertCompletely = newGeometry == null;
 
                                 // Gap or overlay handling applies only when the dialog gave a
                                 // choice and both layers are polygons.
@@ -168,7 +168,7 @@ namespace QUARONEX.LibViewer.MapCommands
                                     }
                                 }
 
-                                if (insertCompletly)
+                                if (insertCompletely)
                                 {
                                     FeatureRow newFeature = main.EditedFeatureLayer.FeatureTable.CreateAndAttachNewFeature();
                                     FeatureTableHelpers.CopyAttributes(feat, newFeature, columnMapping, errorInformations);

@@ -55,7 +55,7 @@ namespace QUARONEX.LibViewer.MapCommands
                 return;
             }
 
-            double bigestSize = 0d;
+            double biggestSize = 0d;
             FeatureRow biggestFeature = null;
 
             layer.Main.BeginUpdate();
@@ -78,10 +78,10 @@ namespace QUARONEX.LibViewer.MapCommands
                     }
 
                     // Strictly greater: on a tie the first feature wins, and size 0 never wins,
-                    // since bigestSize starts at 0.
-                    if (size > bigestSize)
+                    // since biggestSize starts at 0.
+                    if (size > biggestSize)
                     {
-                        bigestSize = size;
+                        biggestSize = size;
                         biggestFeature = feature;
                     }
                 }

@@ -55,8 +55,8 @@ namespace QUARONEX.LibViewer.MapCommands
                 // was removed, setting it back uses a name that no longer exists.
                 string previousAttributeSet = main.EditedFeatureLayer.SelectedPredefinedAttributes;
                 main.EditedFeatureLayer.SetSelectedPredefinedAttributes(null);
-                foreach (string confilctName in form.SelectedObjects.Cast<string>())
-                    main.EditedFeatureLayer.PredefinedAttributes.Remove(confilctName);
+                foreach (string conflictName in form.SelectedObjects.Cast<string>())
+                    main.EditedFeatureLayer.PredefinedAttributes.Remove(conflictName);
                 main.EditedFeatureLayer.SetSelectedPredefinedAttributes(previousAttributeSet);
                 // Setting the same layer again as the edited layer lets dependent controls pick up
                 // the changed preset list.

@@ -26,7 +26,7 @@ namespace QUARONEX.LibViewer.MapTools
         private FeatureLayer layer;
         private readonly Timer timer = new();
         private readonly List<LabelElement> partLabelElements = new();
-        private Symbology labelElemtSymbology;
+        private Symbology labelElementSymbology;
         private readonly FeatureEditToolContext featureEditToolContext = new();
 
         public CutTool(
@@ -55,10 +55,10 @@ namespace QUARONEX.LibViewer.MapTools
             Category = ResLibViewerStrings.Feature_Editing;
             // A copy is used so that changing its labeling to centered text leaves the sketch
             // symbology itself unchanged.
-            labelElemtSymbology = main.FeatureEditingSettings.CombinedSketchSymbology.CreateCopy();
-            var labelSettings = LabelingSettings.Create(labelElemtSymbology.Labeling);
+            labelElementSymbology = main.FeatureEditingSettings.CombinedSketchSymbology.CreateCopy();
+            var labelSettings = LabelingSettings.Create(labelElementSymbology.Labeling);
             labelSettings.Alignment = ContentAlignment.MiddleCenter;
-            labelElemtSymbology.Labeling = labelSettings.GetLabeling();
+            labelElementSymbology.Labeling = labelSettings.GetLabeling();
 
             // Milliseconds of rest before the area labels are computed.
             timer.Interval = 300;
@@ -319,13 +319,13 @@ namespace QUARONEX.LibViewer.MapTools
                                 }
                                 else if (geometry is DPolyline geomLine)
                                 {
-                                    List<DGeometry> idividualGeoms = new List<DGeometry>();
+                                    List<DGeometry> individualGeoms = new List<DGeometry>();
                                     List<double> sizes = new List<double>();
                                     if (layer.ShapeType == GeometryType.Polyline)
                                     {
                                         foreach (var line in ((DPolyline)f.Geometry).SplitLine(geomLine.Lines[0], false))
                                         {
-                                            idividualGeoms.Add(line);
+                                            individualGeoms.Add(line);
                                             sizes.Add(line.TotalLength);
                                         }
                                     }
@@ -334,18 +334,18 @@ namespace QUARONEX.LibViewer.MapTools
                                         foreach (var poly in ((DMultiPolygon)f.Geometry).SplitPolygon(cutLine))
                                         {
                                             var multiPoly = new DMultiPolygon(poly);
-                                            idividualGeoms.Add(multiPoly);
+                                            individualGeoms.Add(multiPoly);
                                             sizes.Add(multiPoly.Area);
                                         }
                                     }
-                                    var geoms = idividualGeoms.ToArray();
+                                    var geoms = individualGeoms.ToArray();
                                     // Array.Sort(keys, items) reorders geoms by the matching
                                     // sizes, smallest first. The SelectionAfterCut cases below
                                     // rely on this: index 0 is the smallest part and the last
                                     // index is the biggest.
                                     Array.Sort(sizes.ToArray(), geoms);
 
-                                    if (idividualGeoms.Count > 1 && !layer.AllowCreateFeatures)
+                                    if (individualGeoms.Count > 1 && !layer.AllowCreateFeatures)
                                     {
                                         var options = new Dictionary<string, DGeometry>();
                                         // The options are listed largest first and numbered from
@@ -590,7 +590,7 @@ namespace QUARONEX.LibViewer.MapTools
                                             "SplitPart",
                                             SpatRefHelpers.GetMetricAreaString(polygon, main.FeatureEditingSettings.AreaUnit),
                                             new DPoint(polygon.LabelPoints.First(), main.SpatialReference),
-                                            labelElemtSymbology);
+                                            labelElementSymbology);
                                         main.GraphicElements.Add(element);
                                         partLabelElements.Add(element);
                                         refreshGraphics = true;
@@ -641,7 +641,7 @@ namespace QUARONEX.LibViewer.MapTools
                                         "SplitPart",
                                         SpatRefHelpers.GetMetricAreaString(diff, main.FeatureEditingSettings.AreaUnit),
                                         new DPoint(diff.LabelPoints.First(), main.SpatialReference),
-                                        labelElemtSymbology);
+                                        labelElementSymbology);
                                     main.GraphicElements.Add(element);
                                     partLabelElements.Add(element);
                                     refreshGraphics = true;

@@ -182,7 +182,7 @@ namespace QUARONEX.LibViewer.MapTools
                             features = main.EditedFeatureLayer.SelectedFeatures;
                         }
 
-                        DGeometry eraserGeometry = GetTranformedGeometry();
+                        DGeometry eraserGeometry = GetTransformedGeometry();
 
                         //first find feature that touch or intersects to apply intersections
                         List<FeatureRow> featureToBeDeletedList = new List<FeatureRow>();
@@ -211,7 +211,7 @@ namespace QUARONEX.LibViewer.MapTools
                     else
                     {
                         FeatureRow newFeature = main.EditedFeatureLayer.CreateAndAttachNewFeature(true);
-                        newFeature.Geometry = GetTranformedGeometry();
+                        newFeature.Geometry = GetTransformedGeometry();
                         // The new copy becomes the selection, so Delete removes it right away.
                         main.EditedFeatureLayer.SetFeatureSelection(false, false, newFeature);
                     }
@@ -253,7 +253,7 @@ namespace QUARONEX.LibViewer.MapTools
                 if (!finishing)
                     toPoint = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
 
-                shapeElement.geometry = GetTranformedGeometry();
+                shapeElement.geometry = GetTransformedGeometry();
 
                 main.RefreshMaps(MapRefresh.Graphics);
             }
@@ -268,7 +268,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// The picked geometry as it will be stamped: scaled around the grab position fromPoint,
         /// moved from there to toPoint and rotated around toPoint.
         /// </summary>
-        private DGeometry GetTranformedGeometry()
+        private DGeometry GetTransformedGeometry()
         {
             if (geometry == null)
                 return null;

@@ -185,15 +185,15 @@ namespace QUARONEX.LibViewer.Project
 
             // The grid is off by default, so a file with no CoordinateGrid element shows no grid.
             mapControl.ShowGrid = false;
-            XmlNode coodinateGridNode = mapViewerNode.SelectSingleNode("CoordinateGrid");
-            if (coodinateGridNode != null)
+            XmlNode coordinateGridNode = mapViewerNode.SelectSingleNode("CoordinateGrid");
+            if (coordinateGridNode != null)
             {
                 boolValue = false;
-                if (XmlHelper.importValue(importSettings, coodinateGridNode, "ShowGrid", ref boolValue, errorLogger))
+                if (XmlHelper.importValue(importSettings, coordinateGridNode, "ShowGrid", ref boolValue, errorLogger))
                 {
                     mapControl.ShowGrid = boolValue;
                 }
-                mapControl.CoordinateGridSettings.PropBag.ImportPropertiesFromXml(importSettings, coodinateGridNode, errorLogger, true, null);
+                mapControl.CoordinateGridSettings.PropBag.ImportPropertiesFromXml(importSettings, coordinateGridNode, errorLogger, true, null);
                 // Runs after the properties are imported so visibility follows the loaded values.
                 mapControl.CoordinateGridSettings.UpdatePropertyVisibility();
             }

@@ -673,7 +673,7 @@ public partial class SplitInfo
         }
 
         List<DLine> result=new List<DLine>(allSplitInfos.Count);
-        List<DLine> didardedParts=new List<DLine>();
+        List<DLine> discardedParts=new List<DLine>();
 
         foreach (SplitInfo splitInfo in allSplitInfos)
         {
@@ -685,7 +685,7 @@ public partial class SplitInfo
 
                 if (discarded!=null)
                 {
-                    didardedParts.AddRange(discarded.Lines);
+                    discardedParts.AddRange(discarded.Lines);
                 }
             }
             else
@@ -696,10 +696,10 @@ public partial class SplitInfo
             processInfo.ThrowIfCancellationRequested();
         }
 
-        if (didardedParts.Count>0)
+        if (discardedParts.Count>0)
         {
             // Discarded pieces come back only after overlaps among them are removed.
-            result.AddRange(CleanOverlappingParts(processInfo, didardedParts, extent));
+            result.AddRange(CleanOverlappingParts(processInfo, discardedParts, extent));
         }
 
         return result;

@@ -125,12 +125,12 @@ public static partial class TimeLineDiagramHelpers
 
             // The axis starts at the smallest X of all series; an empty extent gives the date for
             // ext.Min.X of Extent.Empty.
-            var xAxisPositon = new CoordinateAxisXTimeLayer(diagramViewerManager.MapControl)
+            var xAxisPosition = new CoordinateAxisXTimeLayer(diagramViewerManager.MapControl)
             {
                 StartDate = CoordinateAxisXTimeLayer.GetDateTime(ext.Min.X),
                 YPositionOfXAxis = timeLineSettings.XAxisPosition
             };
-            diagramViewerManager.AddLayers(new[] { xAxisPositon });
+            diagramViewerManager.AddLayers(new[] { xAxisPosition });
             if (timeLineSettings.AxisRatio > 0)
             {
                 diagramViewerManager.MapControl.CellSizeRatio = timeLineSettings.AxisRatio;

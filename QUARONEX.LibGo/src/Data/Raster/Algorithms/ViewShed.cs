@@ -96,7 +96,7 @@ public static class ViewShed
     /// where the ray lies inside the extent, clipped to clipE; (0, 0) means the ray never enters
     /// the extent before clipE.
     /// </summary>
-    private static (double clipMin, double clipMax) GetExtentInsersections(
+    private static (double clipMin, double clipMax) GetExtentIntersections(
         double p, double minE, double maxE,
         EprTransformation eprTrans, in Extent extent,
         DLine extentLine, bool pointInsideExtent, double clipE,
