@@ -812,7 +812,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             // The style is not stored in the material, so it is inferred from which texture paths
             // are non-empty. For example, only an albedo path gives BaseTexture, and any other
             // texture path gives ComplexMaterial even when albedo is empty.
-            var hasAlbedyTexture = !string.IsNullOrEmpty(AlbedoTexture);
+            var hasAlbedoTexture = !string.IsNullOrEmpty(AlbedoTexture);
             var hasOpacityTexture = !string.IsNullOrEmpty(OpacityTexture);
             var hasEmissiveTexture = !string.IsNullOrEmpty(EmissiveTexture);
             var hasOcclusionTexture = !string.IsNullOrEmpty(OcclusionTexture);
@@ -821,7 +821,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             var hasNormalMapTexture = !string.IsNullOrEmpty(NormalMapTexture);
             var hasComplexMaterialTexture = hasOpacityTexture || hasEmissiveTexture || hasOcclusionTexture || hasRoughnessTexture || hasMetallicTexture || hasNormalMapTexture;
             Material3DStyle materialStyle = Material3DStyle.Color;
-            if (hasAlbedyTexture || hasComplexMaterialTexture)
+            if (hasAlbedoTexture || hasComplexMaterialTexture)
             {
                 if (hasComplexMaterialTexture)
                     materialStyle = Material3DStyle.ComplexMaterial;

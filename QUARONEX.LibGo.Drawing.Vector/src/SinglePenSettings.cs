@@ -100,17 +100,17 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 width = singlePen.Width;
                 // Any pen that is neither simple nor point-symbol is assumed to be a PatternPen;
                 // another SinglePen subtype throws InvalidCastException here.
-                var pattenPen = (PatternPen)singlePen;
-                linePattern = pattenPen.LinePattern;
+                var patternPen = (PatternPen)singlePen;
+                linePattern = patternPen.LinePattern;
                 // Pattern pens take no dash or compound settings, so these are reset to neutral
                 // values that would be valid if the type is switched to Simple.
                 dashStyle = DashStyle.Solid;
                 dashPattern = null;
                 dashOffset = 0;
-                alignment = pattenPen.Alignment;
+                alignment = patternPen.Alignment;
                 compoundArray = null;
-                startCap = PatternPen.GetValidLineCap(pattenPen.StartCap);
-                endCap = PatternPen.GetValidLineCap(pattenPen.EndCap);
+                startCap = PatternPen.GetValidLineCap(patternPen.StartCap);
+                endCap = PatternPen.GetValidLineCap(patternPen.EndCap);
                 dashCap = DashCap.Flat;
             }
 

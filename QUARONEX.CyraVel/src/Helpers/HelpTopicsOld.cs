@@ -473,62 +473,62 @@ namespace QUARONEX.CyraVel.Helpers
         static int linkTopics(HelpTopicProvider helpProvider,
             Dictionary<string, string> helpChapters, string chmFile)
         {
-            var hlper = new ChmHelpTopicsLinker(helpProvider, helpChapters, chmFile);
+            var helper = new ChmHelpTopicsLinker(helpProvider, helpChapters, chmFile);
 
             // The main window gets the manual's front page, so help opened from outside any dialog
             // lands at the start of the manual.
-            hlper.SetHelpTopic(topic_GeoMap, typeof(CyraVelForm));
+            helper.SetHelpTopic(topic_GeoMap, typeof(CyraVelForm));
 
             #region basic clases
 
             // Each call ties one type to one topic key. The same key can serve several types,
             // which is how two dialogs can share a section.
-            hlper.SetHelpTopic(topic_2_2_1, typeof(SettingsForm));
-            hlper.SetHelpTopic(topic_3_1_1_2_1, typeof(OpenFeatureClassForm));
-            hlper.SetHelpTopic(topic_3_1_1_2_2, typeof(OpenCsvForm));
-            hlper.SetHelpTopic(topic_3_1_1_2_6, typeof(ConnectWmsForm));
-            hlper.SetHelpTopic(topic_3_1_1_2_7, typeof(ConnectWfsForm));
-            hlper.SetHelpTopic(topic_3_2_2, typeof(ExportGraphicsToShapeForm));
-            hlper.SetHelpTopic(topic_3_2_5_1, typeof(FeatureAttributeTableForm));
-            hlper.SetHelpTopic(topic_3_2_5_1_1, typeof(SelectByAttributeForm));
-            hlper.SetHelpTopic(topic_3_2_5_1_2, typeof(SelectByLocationForm));
-            hlper.SetHelpTopic(topic_3_2_5_1_3, typeof(AddFieldForm));
-            hlper.SetHelpTopic(topic_3_2_5_2, typeof(ExportFeatureClassForm));
+            helper.SetHelpTopic(topic_2_2_1, typeof(SettingsForm));
+            helper.SetHelpTopic(topic_3_1_1_2_1, typeof(OpenFeatureClassForm));
+            helper.SetHelpTopic(topic_3_1_1_2_2, typeof(OpenCsvForm));
+            helper.SetHelpTopic(topic_3_1_1_2_6, typeof(ConnectWmsForm));
+            helper.SetHelpTopic(topic_3_1_1_2_7, typeof(ConnectWfsForm));
+            helper.SetHelpTopic(topic_3_2_2, typeof(ExportGraphicsToShapeForm));
+            helper.SetHelpTopic(topic_3_2_5_1, typeof(FeatureAttributeTableForm));
+            helper.SetHelpTopic(topic_3_2_5_1_1, typeof(SelectByAttributeForm));
+            helper.SetHelpTopic(topic_3_2_5_1_2, typeof(SelectByLocationForm));
+            helper.SetHelpTopic(topic_3_2_5_1_3, typeof(AddFieldForm));
+            helper.SetHelpTopic(topic_3_2_5_2, typeof(ExportFeatureClassForm));
             // DefinitionQueryForm and the WhereClauseBuilderForm on the next line both use topic
             // 3_2_5_3_1. Help from either dialog opens the same section of the manual.
-            hlper.SetHelpTopic(topic_3_2_5_3_1, typeof(DefinitionQueryForm));
-            hlper.SetHelpTopic(topic_3_2_5_3_1, typeof(WhereClauseBuilderForm));
-            hlper.SetHelpTopic(topic_3_2_6_1, typeof(ExportRasterForm));
-            hlper.SetHelpTopic(topic_3_3_4_5, typeof(ExportMapForm));
+            helper.SetHelpTopic(topic_3_2_5_3_1, typeof(DefinitionQueryForm));
+            helper.SetHelpTopic(topic_3_2_5_3_1, typeof(WhereClauseBuilderForm));
+            helper.SetHelpTopic(topic_3_2_6_1, typeof(ExportRasterForm));
+            helper.SetHelpTopic(topic_3_3_4_5, typeof(ExportMapForm));
             // Symbol and label editors are controls rather than forms. They are linked by type in
             // the same way, so a control type can carry its own help page.
-            hlper.SetHelpTopic(topic_4_1_1, typeof(PointSymbolControl));
-            hlper.SetHelpTopic(topic_4_1_2, typeof(LineSymbolControl));
-            hlper.SetHelpTopic(topic_4_1_3, typeof(FillSymbolControl));
-            hlper.SetHelpTopic(topic_4_1_4, typeof(LabelingControl));
-            hlper.SetHelpTopic(topic_4_3_1, typeof(CreateShapefileForm));
-            hlper.SetHelpTopic(topic_4_3_16, typeof(BufferFeaturesForm));
-            hlper.SetHelpTopic(topic_4_4_1, typeof(ProfileForm));
-            hlper.SetHelpTopic(topic_4_4_2, typeof(CreateHillshadeForm));
-            hlper.SetHelpTopic(topic_4_4_3, typeof(CreateSlopeForm));
-            hlper.SetHelpTopic(topic_4_4_4, typeof(CreateViewShedForm));
-            hlper.SetHelpTopic(topic_4_4_5, typeof(CreateIsolinesForm));
-            hlper.SetHelpTopic(topic_4_5_1, typeof(BasicRasterCalculatorForm));
-            hlper.SetHelpTopic(topic_4_5_2, typeof(GeoReferencingForm));
-            hlper.SetHelpTopic(topic_4_5_3, typeof(CreateMosaicForm));
-            hlper.SetHelpTopic(topic_4_5_4, typeof(CreateBandStackForm));
+            helper.SetHelpTopic(topic_4_1_1, typeof(PointSymbolControl));
+            helper.SetHelpTopic(topic_4_1_2, typeof(LineSymbolControl));
+            helper.SetHelpTopic(topic_4_1_3, typeof(FillSymbolControl));
+            helper.SetHelpTopic(topic_4_1_4, typeof(LabelingControl));
+            helper.SetHelpTopic(topic_4_3_1, typeof(CreateShapefileForm));
+            helper.SetHelpTopic(topic_4_3_16, typeof(BufferFeaturesForm));
+            helper.SetHelpTopic(topic_4_4_1, typeof(ProfileForm));
+            helper.SetHelpTopic(topic_4_4_2, typeof(CreateHillshadeForm));
+            helper.SetHelpTopic(topic_4_4_3, typeof(CreateSlopeForm));
+            helper.SetHelpTopic(topic_4_4_4, typeof(CreateViewShedForm));
+            helper.SetHelpTopic(topic_4_4_5, typeof(CreateIsolinesForm));
+            helper.SetHelpTopic(topic_4_5_1, typeof(BasicRasterCalculatorForm));
+            helper.SetHelpTopic(topic_4_5_2, typeof(GeoReferencingForm));
+            helper.SetHelpTopic(topic_4_5_3, typeof(CreateMosaicForm));
+            helper.SetHelpTopic(topic_4_5_4, typeof(CreateBandStackForm));
             // The settings type is linked to the settings section of the GPS module chapter, not
             // to the general settings chapter used for SettingsForm.
-            hlper.SetHelpTopic(topic_4_6_7, typeof(GpsSettings));
+            helper.SetHelpTopic(topic_4_6_7, typeof(GpsSettings));
             // The layout viewer is given the module's chapter anchor rather than one of its
             // subsections, so it opens at the top of that part of the manual.
-            hlper.SetHelpTopic(topic_4_8, typeof(LayoutViewerForm));
+            helper.SetHelpTopic(topic_4_8, typeof(LayoutViewerForm));
 
             #endregion
 
             // The count comes from the linker, not from this list of calls. It can be lower than
             // the number of SetHelpTopic calls, depending on what the linker accepts.
-            return hlper.LinkedTopicsCount;
+            return helper.LinkedTopicsCount;
         }
 
         #endregion

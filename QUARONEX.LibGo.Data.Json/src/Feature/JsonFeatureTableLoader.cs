@@ -91,7 +91,7 @@ namespace QUARONEX.LibGo.Data.Json.Feature
                     // token.
                     if (Name != JsonFeatureTableInfoSource.RootTable)
                     {
-                        var filterdSelect = jObject.SelectToken(Name);
+                        var filteredSelect = jObject.SelectToken(Name);
                         if (jObject.SelectToken(Name) is JArray jArray)
                         {
                             jArrays.Add(jArray);
@@ -106,12 +106,12 @@ namespace QUARONEX.LibGo.Data.Json.Feature
                                 }
                             }
                         }
-                        else if (filterdSelect != null)
+                        else if (filteredSelect != null)
                         {
                             // A single object or value matched by the path is wrapped so it
                             // becomes exactly one row.
                             var nArray = new JArray();
-                            nArray.Add(filterdSelect);
+                            nArray.Add(filteredSelect);
                             jArrays.Add(nArray);
                         }
                         else

@@ -58,20 +58,20 @@ namespace QUARONEX.LibGo.Helpers
                 {
                     IgnoreInaccessible = true,
                 };
-                List<string> directoies = new List<string>();
+                List<string> directories = new List<string>();
                 if (first)
                 {
                     options.RecurseSubdirectories = true;
-                    directoies.Add(basePath);
-                    directoies.AddRange(Directory.EnumerateDirectories(basePath, currentPath, options));
+                    directories.Add(basePath);
+                    directories.AddRange(Directory.EnumerateDirectories(basePath, currentPath, options));
                 }
                 else
                 {
                     options.RecurseSubdirectories = false;
-                    directoies.AddRange(Directory.EnumerateDirectories(basePath, currentPath, options));
+                    directories.AddRange(Directory.EnumerateDirectories(basePath, currentPath, options));
                 }
                 string[] rest = tokens.Skip(1).ToArray();
-                foreach (string directory in directoies)
+                foreach (string directory in directories)
                 {
                     results.AddRange(GetAccessibleFilesEx(directory, rest, false));
                 }

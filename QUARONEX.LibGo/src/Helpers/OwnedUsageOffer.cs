@@ -8,7 +8,7 @@ public sealed class OwnedUsageOffer<T>
 	where T : class, IDisposable
 {
 	private OwnedUsage<T>? ownedUsage;
-	private bool wasTranferred;
+	private bool wasTransferred;
 
 	internal OwnedUsageOffer(OwnedUsage<T> ownedUsage)
 		: base(ownedUsage.Resource)
@@ -24,12 +24,12 @@ public sealed class OwnedUsageOffer<T>
 	public OwnedUsage<T> Take()
 	{
 		// The flag is set before the disposed check, so a failed Take still uses up the offer.
-		if (this.wasTranferred)
+		if (this.wasTransferred)
 		{
 			throw new Exception("This owned usage offer was already taken.");
 		}
 
-		this.wasTranferred = true;
+		this.wasTransferred = true;
 
 		if (this.ownedUsage == null || this.ownedUsage.IsUsageDisposed)
 		{

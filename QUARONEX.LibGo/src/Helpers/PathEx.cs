@@ -691,10 +691,10 @@ namespace QUARONEX.LibGo.Helpers
             // Relative paths compare case-insensitively unless on Linux; drive-letter and SMB
             // styles always do.
             var isWindowsPath = fromDirStyle == PathStyle.RelativePath && !EnvironmentHelper.IsLinux || fromDirStyle <= PathStyle.SmbPath;
-            var pathComparision = isWindowsPath ? StringComparison.InvariantCultureIgnoreCase : StringComparison.Ordinal;
+            var pathComparison = isWindowsPath ? StringComparison.InvariantCultureIgnoreCase : StringComparison.Ordinal;
             // Only returns a relative path for descendants of fromDirectory; otherwise the
             // original input is returned.
-            if (toPath.StartsWith(fromDir, pathComparision))
+            if (toPath.StartsWith(fromDir, pathComparison))
             {
                 return Normalize(toPath.Substring(fromDir.Length));
             }
@@ -734,7 +734,7 @@ namespace QUARONEX.LibGo.Helpers
 
             var fromDir = fromDirectory + (fromDirBackslashPreferred ? '\\' : '/');
             var isWindowsPath = fromDirStyle == PathStyle.RelativePath && !EnvironmentHelper.IsLinux || fromDirStyle <= PathStyle.SmbPath;
-            var pathComparision = isWindowsPath ? StringComparison.InvariantCultureIgnoreCase : StringComparison.Ordinal;
+            var pathComparison = isWindowsPath ? StringComparison.InvariantCultureIgnoreCase : StringComparison.Ordinal;
 
             var commonPathLen = 0;
             var minLys = Math.Min(fromDir.Length, toPath.Length);
@@ -742,7 +742,7 @@ namespace QUARONEX.LibGo.Helpers
             {
                 // Compares char by char with the chosen comparison to find the longest common
                 // prefix.
-                if (string.Equals(fromDir.Substring(i, 1), toPath.Substring(i, 1), pathComparision))
+                if (string.Equals(fromDir.Substring(i, 1), toPath.Substring(i, 1), pathComparison))
                 {
                     commonPathLen++;
                 }

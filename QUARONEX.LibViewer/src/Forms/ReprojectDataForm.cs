@@ -513,7 +513,7 @@ namespace QUARONEX.LibViewer.Forms
 
                         // With zero rows the step is infinite, but the loop never runs, so it is
                         // never used.
-                        double progreStep = 1.0 / this.inputFeatureClass.Resource.Rows.Count;
+                        double progressStep = 1.0 / this.inputFeatureClass.Resource.Rows.Count;
                         UniqueList<string> prjErrors = new UniqueList<string>();
 
                         using (IProgressBar progressBar = pi.Pbc?.Create(this.Text, ProgressStyle.Block))
@@ -558,7 +558,7 @@ namespace QUARONEX.LibViewer.Forms
                                             prjErrors.Add(string.Format(QUARONEX.LibGo.Data.ResLibGoDataStrings.Could_not_reproject_geometry_for_feature___0___, f.GetFeatureKey()));
                                         }
 
-                                        progressBar?.IncrementProgress(progreStep);
+                                        progressBar?.IncrementProgress(progressStep);
 
                                         if (pi.Canceled)
                                         {

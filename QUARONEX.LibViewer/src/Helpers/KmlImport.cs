@@ -477,9 +477,9 @@ namespace QUARONEX.LibViewer.Helpers
 		public static DPoint ImportLatLonLocation(LayerExportImportSettings importSettings, XmlNode parentNode, ImportErrorLogger errorLogger)
 		{
 			var spatRef = importSettings.DefaultSpatRef;
-			string spatRefEpgsWkt = null;
-			if (XmlHelper.importOptionalValue(importSettings, parentNode, "SpatialReference", ref spatRefEpgsWkt, errorLogger))
-				spatRef = SpatRefHelpers.CreateFromWkt(spatRefEpgsWkt);
+			string spatRefEpsgWkt = null;
+			if (XmlHelper.importOptionalValue(importSettings, parentNode, "SpatialReference", ref spatRefEpsgWkt, errorLogger))
+				spatRef = SpatRefHelpers.CreateFromWkt(spatRefEpsgWkt);
 			var locNode = parentNode.SelectSingleNode("Location");
 			DVector3 lonLatAlt = new DVector3();
 			XmlHelper.importValue(importSettings, locNode, "longitude", ref lonLatAlt.X, errorLogger);
@@ -491,9 +491,9 @@ namespace QUARONEX.LibViewer.Helpers
 		public static DEnvelope ImportLatLonBox(LayerExportImportSettings importSettings, XmlNode parentNode, ImportErrorLogger errorLogger)
 		{
 			var spatRef = importSettings.DefaultSpatRef;
-			string spatRefEpgsWkt = null;
-			if (XmlHelper.importOptionalValue(importSettings, parentNode, "SpatialReference", ref spatRefEpgsWkt, errorLogger))
-				spatRef = SpatRefHelpers.CreateFromWkt(spatRefEpgsWkt);
+			string spatRefEpsgWkt = null;
+			if (XmlHelper.importOptionalValue(importSettings, parentNode, "SpatialReference", ref spatRefEpsgWkt, errorLogger))
+				spatRef = SpatRefHelpers.CreateFromWkt(spatRefEpsgWkt);
 			var lonLatNode = parentNode.SelectSingleNode("LatLonBox");
 			var left = 0.0; var bottom = 0.0; var right = 0.0; var top = 0.0;
 
@@ -534,9 +534,9 @@ namespace QUARONEX.LibViewer.Helpers
 		public static DGeometry ImportGeometry(LayerExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
 		{
 			var spatRef = importSettings.DefaultSpatRef;
-			string spatRefEpgsWkt = null;
-			if (XmlHelper.importOptionalValue(importSettings, xmlNode, "SpatialReference", ref spatRefEpgsWkt, errorLogger))
-				spatRef = SpatRefHelpers.CreateFromWkt(spatRefEpgsWkt);
+			string spatRefEpsgWkt = null;
+			if (XmlHelper.importOptionalValue(importSettings, xmlNode, "SpatialReference", ref spatRefEpsgWkt, errorLogger))
+				spatRef = SpatRefHelpers.CreateFromWkt(spatRefEpsgWkt);
 			var multiGeomNode = xmlNode.SelectSingleNode("MultiGeometry");
 			if (multiGeomNode != null)
 			{

@@ -363,9 +363,9 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
         public override void CreateStreamedResources()
         {
             var data = column.data.Raster;
-            var tmpDataTextute = (ShaderResourceView<ID3D11Texture2D>)null;
+            var tmpDataTexture = (ShaderResourceView<ID3D11Texture2D>)null;
             if (data.PixelType == RasterPixelType.PT_UCHAR)
-                tmpDataTextute = (ShaderResourceView<ID3D11Texture2D>)Generics.Call(createTextureFromByteDataGenHelper<DummyBandData<byte>>, data.GetBandDataType());
+                tmpDataTexture = (ShaderResourceView<ID3D11Texture2D>)Generics.Call(createTextureFromByteDataGenHelper<DummyBandData<byte>>, data.GetBandDataType());
             else
             {
                 int srcPosX, srcPosY;
@@ -418,7 +418,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                             }
                         }
 
-                        tmpDataTextute = TextureHelpers.createTexture2D(session.D3dDevice, data_rgbaSpan, SIZE, SIZE,
+                        tmpDataTexture = TextureHelpers.createTexture2D(session.D3dDevice, data_rgbaSpan, SIZE, SIZE,
                             Vortice.DXGI.Format.R16_UNorm,
                             new DirectXTex.TextureOptions(session.Config.CreateMipMaps ? DATA_TEX_MIPMAP_LEVELS : 1, DirectXTex.TextureFlags.Nothing, 0.0f),
                             out int byteSize);
@@ -430,7 +430,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
             // so each upload must be paired with one dispose.
             bytesLoaded = sizeTexture;
             session.Streaming.AddResourceLoadedBytes(bytesLoaded);
-            dataTexture = tmpDataTextute;
+            dataTexture = tmpDataTexture;
         }
 
         /// <summary>

@@ -73,9 +73,9 @@ public class RasterTextureDrawable : TextureDrawable
             var cornerIndexExtent = IndexExtent.Empty;
             foreach (var demCorner in demCorners)
             {
-                RpcTransform.transformToFileCoord(demCorner.X, demCorner.Y, default, out var fileCoodX,
+                RpcTransform.transformToFileCoord(demCorner.X, demCorner.Y, default, out var fileCoordX,
                     out var fileCoordY);
-                cornerIndexExtent.Include(QUARONEX.LibGo.Helpers.Round.Int(fileCoodX),
+                cornerIndexExtent.Include(QUARONEX.LibGo.Helpers.Round.Int(fileCoordX),
                     QUARONEX.LibGo.Helpers.Round.Int(fileCoordY));
             }
 

@@ -400,9 +400,9 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                 }
                 // The pitch scale runs from -175 to 175 in steps of 5. The bound on pitchAngle is
                 // reached before 360, so the wrap check above never fires in this range.
-                var beginingNAngle = -175;
+                var beginningNAngle = -175;
                 var endingNAngle = 175;
-                var pitchAngle = beginingNAngle;
+                var pitchAngle = beginningNAngle;
                 while (true)
                 {
                     if (pitchAngle == 360)
