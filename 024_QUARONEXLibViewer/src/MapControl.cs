@@ -525,7 +525,7 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
             INode nodeTag = null;
             if (tna != null)
             {
-                nodeTag = tna.Tag as INode;
+                nodeTag = tna.Tag;
             }
 
             foreach (var map in Main.MapControls)
@@ -754,7 +754,7 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
     private Extent getMapRatioExtentOld(Extent layerExtent)
     {
         Extent mapRatioExtent = layerExtent;
-        var mapRatio = (double)MapControlWidth / (double)MapControlHeight;
+        var mapRatio = MapControlWidth / (double)MapControlHeight;
         var layerRatio = layerExtent.Diag.X / layerExtent.Diag.Y;
         if (mapRatio > layerRatio)
         {
@@ -805,7 +805,7 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
         if (MapControlWidth != otherInfo.Width || MapControlHeight != otherInfo.Height)
         {
             var origin = otherInfo.Origin;
-            var shiftX = (int)((this.MapControlWidth - otherInfo.Width) / 2);
+            var shiftX = (this.MapControlWidth - otherInfo.Width) / 2;
             var shiftY = this.MapControlHeight - otherInfo.Height;
             shiftY = (shiftY - (shiftY / 2));
             origin.X -= shiftX * otherInfo.CellSize.X;
@@ -1291,7 +1291,7 @@ public partial class MapControl : UserControl, IMapControl, NodeStatesProvider.I
                         if (Main.ViewingSettings.OverviewExtentSymbology.ShowLabel == true)
                         {
                             Index2 p = drawMapInfo.MapToPixel(map.MapInfo.Extent.Min);
-                            renderer.DrawLabel(map.MapViewerName, (float)p.X, (float)p.Y, drawMapInfo, Main.ViewingSettings.OverviewExtentSymbology);
+                            renderer.DrawLabel(map.MapViewerName, p.X, p.Y, drawMapInfo, Main.ViewingSettings.OverviewExtentSymbology);
                         }
                     }
                     catch (Exception ex)

@@ -376,7 +376,7 @@ namespace QUARONEX.LibViewer
 
         public void ActivateMatchingTool<T>() where T : BaseTool
         {
-            BaseTool tool = (BaseTool)GetMatchingCommand<T>();
+            BaseTool tool = GetMatchingCommand<T>();
             tool?.Activate();
         }
 

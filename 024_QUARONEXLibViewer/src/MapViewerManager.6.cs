@@ -370,7 +370,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
             MapControlClosedEvent?.Invoke(this, mapControl);
             if (IsSingleMapViewer)
             {
-                ((NodeCheckStateProvider)mapControl.LayerNodeStates).ClearStates();
+                mapControl.LayerNodeStates.ClearStates();
             }
             else
             {
@@ -475,7 +475,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
         {
             // Overview maps redraw to show the new extent, all except the map that raised the
             // change.
-            if (mapControl.IsOverview && (object)mapControl != changedMapControl)
+            if (mapControl.IsOverview && mapControl != changedMapControl)
             {
                 mapControl.RefreshMap(MapRefresh.Graphics);
             }
@@ -699,7 +699,7 @@ public partial class MapViewerManager : MapViewerManagerSettings, IHasUndoRedoBu
                 {
                     p = demLayer.BwTransform.Transform(p);
                 }
-                DataRaster demRaster = demLayer.RasterLevels.GetFullRaster() as DataRaster;
+                DataRaster demRaster = demLayer.RasterLevels.GetFullRaster();
                 p = demRaster.MapToDPixel(p);
                 using (IBandPixels bandPixels = demRaster[0].GetPixels())
                 {

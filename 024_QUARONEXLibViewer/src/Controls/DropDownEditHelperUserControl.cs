@@ -37,7 +37,7 @@ namespace QUARONEX.LibViewer.Controls
             UniqueList<object> usedValues = new UniqueList<object>();
             if (helper != null)
             {
-                var entries = ((Dictionary<object, LookUpEntry>)helper.GetEntries(null, null, false)).Values.Where(v => v.Value is not DBNull).ToList();
+                var entries = helper.GetEntries(null, null, false).Values.Where(v => v.Value is not DBNull).ToList();
                 foreach (LookUpEntry entry in entries)
                 {
                     usedValues.Add(entry.Value);

@@ -112,7 +112,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
 
             var xmlD = xmlNode.OwnerDocument;
 
-            XmlHelper.exportValue((ExportImportSettings) exportSettings, xmlD, xmlNode, "OnlyActivateGapsInTopoCheck", OnlyActivateGapsInTopoCheck);
+            XmlHelper.exportValue(exportSettings, xmlD, xmlNode, "OnlyActivateGapsInTopoCheck", OnlyActivateGapsInTopoCheck);
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
             bool onlyActivateGapsInTopoCheck = false;
             // Unlike the other settings, this value is read with importValue, not
             // importOptionalValue.
-            XmlHelper.importValue((ExportImportSettings) importSettings, xmlNode, "OnlyActivateGapsInTopoCheck", ref onlyActivateGapsInTopoCheck, errorLogger);
+            XmlHelper.importValue(importSettings, xmlNode, "OnlyActivateGapsInTopoCheck", ref onlyActivateGapsInTopoCheck, errorLogger);
 
             if (!string.IsNullOrEmpty(otherLayerName))
                 return new NoOverlapsAndOnlyWithinOtherEditConstraint(importSettings.Main, featureTable, otherLayerName)

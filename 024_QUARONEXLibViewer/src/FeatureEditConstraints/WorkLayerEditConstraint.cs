@@ -58,7 +58,7 @@ namespace QUARONEX.LibViewer.FeatureEditConstraints
                 // forces a reference comparison, so an overloaded equality operator cannot match a
                 // different table.
                 foreach (FeatureLayer featureLayer in main.FeatureLayers)
-                    if ((object)featureLayer.FeatureTable == (object)featureClass)
+                    if (featureLayer.FeatureTable == featureClass)
                         yield return featureLayer;
             }
         }

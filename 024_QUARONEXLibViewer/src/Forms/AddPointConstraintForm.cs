@@ -158,7 +158,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // Empty text means no value; non-numeric text throws here, parsed with the current
             // culture.
-            return textBox.TextLength > 0 ? double.Parse(textBox.Text) : (double?)null;
+            return textBox.TextLength > 0 ? double.Parse(textBox.Text) : null;
         }
 
         #endregion

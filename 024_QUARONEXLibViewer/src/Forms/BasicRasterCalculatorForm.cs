@@ -114,7 +114,7 @@ namespace QUARONEX.LibViewer.Forms
 			// time checkExtent resets the extent control's reference.
 			this.initialExtent = new DEnvelope(extent, main.SpatialReference);
 
-			this.extentControl1.SetSnappedExtentAndDefaultExtent(((DGeometry)this.initialExtent.To(this.extentControl1.SpatialReference)).Extent);
+			this.extentControl1.SetSnappedExtentAndDefaultExtent(this.initialExtent.To(this.extentControl1.SpatialReference).Extent);
 		}
 
 		/// <summary>
@@ -233,7 +233,7 @@ namespace QUARONEX.LibViewer.Forms
 				}
 				else
 				{
-					this.extentControl1.DefaultExtent = ((DGeometry)this.initialExtent.To(this.extentControl1.SpatialReference)).Extent;
+					this.extentControl1.DefaultExtent = this.initialExtent.To(this.extentControl1.SpatialReference).Extent;
 				}
 
 				this.extentControl1.SetExtent(this.extentControl1.DefaultExtent);

@@ -30,7 +30,7 @@ public partial class CleanGeometriesForm : Form
   public CleanGeometriesForm(MapViewerManager main)
   {
     this.InitializeComponent();
-    GuiHelpers.FixDpiScalingIssues((Form) this);
+    GuiHelpers.FixDpiScalingIssues(this);
     this.main = main;
     HelpTopicProvider.ActiveHelp.InitHelpButton(this.btnShowHelp, this.GetType());
   }
@@ -87,7 +87,7 @@ public partial class CleanGeometriesForm : Form
         }
         catch
         {
-          MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, (object) this.textBox_Output.Text), this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Hand);
+          MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, this.textBox_Output.Text), this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Hand);
           return;
         }
       }
@@ -106,7 +106,7 @@ public partial class CleanGeometriesForm : Form
         }
         catch
         {
-          MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, (object) this.textBoxDifferences.Text), this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Hand);
+          MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, this.textBoxDifferences.Text), this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Hand);
           return;
         }
       }
@@ -161,7 +161,7 @@ public partial class CleanGeometriesForm : Form
 
         this.main.Run<int>(
             ResLibViewerStrings.Clean_Geometries,
-            processInfo => GeometryCleaner.CleanGeometriesGroups<FeatureRow>(processInfo, (string) null, groups, geoOpCheckMode1, in QUARONEX.LibGo.Vector.SpatialIndexOptions.Default, precision.PointsIdenticalTol, (VertexCleaner) null, useStrictSnapPriority ? groups.Count : 0, collectProblems, reportNullGeometriesAsProblems, computeLoops, computeDifferences),
+            processInfo => GeometryCleaner.CleanGeometriesGroups<FeatureRow>(processInfo, null, groups, geoOpCheckMode1, in QUARONEX.LibGo.Vector.SpatialIndexOptions.Default, precision.PointsIdenticalTol, null, useStrictSnapPriority ? groups.Count : 0, collectProblems, reportNullGeometriesAsProblems, computeLoops, computeDifferences),
             true, null, false);
 
         if (collectProblems)
@@ -180,7 +180,7 @@ public partial class CleanGeometriesForm : Form
         if (computeDifferences)
         {
           // Likewise, a differences layer is created only when some entry has a difference.
-          if (groups.Any<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>>(g => g.Items.Any<CheckGeometryEntry<FeatureRow>>(entry => (object) entry.Difference != null)))
+          if (groups.Any<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>>(g => g.Items.Any<CheckGeometryEntry<FeatureRow>>(entry => entry.Difference != null)))
           {
             DataColumn geometryIdColumn;
             Func<FeatureRow, object> uniqueIdentifier = CheckGeometriesForm.CreateGetKeyFunc(this.featLayer, out geometryIdColumn);
@@ -204,7 +204,7 @@ public partial class CleanGeometriesForm : Form
       {
         // Reference comparison: an entry counts as changed when the cleaner replaced its geometry
         // object.
-        CheckGeometryEntry<FeatureRow>[] array1 = groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, CheckGeometryEntry<FeatureRow>>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => (object) entry.OldGeometry != (object) entry.Geometry)))).ToArray<CheckGeometryEntry<FeatureRow>>();
+        CheckGeometryEntry<FeatureRow>[] array1 = groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, CheckGeometryEntry<FeatureRow>>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry != entry.Geometry)))).ToArray<CheckGeometryEntry<FeatureRow>>();
         // If any geometry was replaced, the features to delete are those whose cleaned geometry is
         // null. Otherwise they are those that had no geometry before cleaning.
         FeatureRow[] array2 = array1.Length != 0 ? groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, FeatureRow>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.Geometry == null)).Select<CheckGeometryEntry<FeatureRow>, FeatureRow>((entry => entry.Item)))).ToArray<FeatureRow>() : groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, FeatureRow>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry == null)).Select<CheckGeometryEntry<FeatureRow>, FeatureRow>((entry => entry.Item)))).ToArray<FeatureRow>();
@@ -215,8 +215,8 @@ public partial class CleanGeometriesForm : Form
         bool flag4 = false;
         if (array2.Length != 0)
         {
-          string str = " (" + string.Format(ResLibViewerStrings._0_before_adjustment, (object) num) + ")";
-          if (MessageBoxEx.Show(string.Format(ResLibViewerStrings._0__features_have_no_geometry__delete_those_features_, (object) array2.Length, (object) str), this.Text, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes)
+          string str = " (" + string.Format(ResLibViewerStrings._0_before_adjustment, num) + ")";
+          if (MessageBoxEx.Show(string.Format(ResLibViewerStrings._0__features_have_no_geometry__delete_those_features_, array2.Length, str), this.Text, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes)
             flag4 = true;
           else
             array2 = Array.Empty<FeatureRow>();
@@ -271,9 +271,9 @@ public partial class CleanGeometriesForm : Form
         // (the features emptied by cleaning) leaves only the reshaped ones. For example, 10
         // changed, 4 empty now and 1 empty before gives 10 - (4 - 1) = 7 adjusted and 4 deleted.
         if (flag4)
-          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, (object) (array1.Length - (length - num))) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_deleted_features___0_, (object) length);
+          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, array1.Length - (length - num)) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_deleted_features___0_, length);
         else
-          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, (object) array1.Length) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_empty_geometries___0_, (object) length);
+          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, array1.Length) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_empty_geometries___0_, length);
         MessageBoxEx.Show(msg, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Asterisk);
         // The dialog closes after success only when the setting asks for it.
         if (!this.main.OtherSettings.CloseToolWindowsOnSuccess)
@@ -291,10 +291,10 @@ public partial class CleanGeometriesForm : Form
   {
     // The picker offers only feature layers that can enter an edit session and have one of the
     // listed shape types.
-    RootWrappedObjectNode wrappedLayersRoot = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer) this.main.LayerGroup, (IWrappedNodeClassifier) new PredicateLayerClassifier((Predicate<INode>) (l => l is FeatureLayer featureLayer && featureLayer.IsEditSessionPossible && (featureLayer.ShapeType == GeometryType.MultiPatch || featureLayer.ShapeType == GeometryType.Polyline || featureLayer.ShapeType == GeometryType.Point || featureLayer.ShapeType == GeometryType.MultiPoint))), (Func<BaseLayer, IIconDrawer>) null);
+    RootWrappedObjectNode wrappedLayersRoot = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, new PredicateLayerClassifier(l => l is FeatureLayer featureLayer && featureLayer.IsEditSessionPossible && (featureLayer.ShapeType == GeometryType.MultiPatch || featureLayer.ShapeType == GeometryType.Polyline || featureLayer.ShapeType == GeometryType.Point || featureLayer.ShapeType == GeometryType.MultiPoint)), null);
     // At least one layer must be chosen, and the current selection is preselected.
-    SelectFromTreeForm selectFromTreeForm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, (IWrappedObjectNode) wrappedLayersRoot, SelectFromTreeMode.MultiSelect, 1, int.MaxValue, this.featLayer);
-    if (GuiHelpers.ShowDialogEx((Form) selectFromTreeForm) != DialogResult.OK)
+    SelectFromTreeForm selectFromTreeForm = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, wrappedLayersRoot, SelectFromTreeMode.MultiSelect, 1, int.MaxValue, this.featLayer);
+    if (GuiHelpers.ShowDialogEx(selectFromTreeForm) != DialogResult.OK)
       return;
     this.setFeatureLayer(selectFromTreeForm.SelectedObjects);
   }

@@ -134,7 +134,7 @@ namespace QUARONEX.LibViewer.Forms
                             // without a message.
                             process.ThrowIfCancellationRequested();
                             loaders.Add(FeatureLayer.CreateFromLoader(process.WithNoCancellation(),
-                                FeatureTableLoader.CreateLoader(connectionString, item.ToString()!, env: (DGeometry?)env), this.main));
+                                FeatureTableLoader.CreateLoader(connectionString, item.ToString()!, env: env), this.main));
                         }
                     }
                 }

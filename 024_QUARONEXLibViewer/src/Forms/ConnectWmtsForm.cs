@@ -56,7 +56,7 @@ namespace QUARONEX.LibViewer.Forms
 			}
 			this.Cursor = Cursors.WaitCursor;
 			var errorLogger = new ImportErrorLogger();
-			var importSettings = new ExportImportSettings((string)null);
+			var importSettings = new ExportImportSettings(null);
 			// Stays empty when the request itself fails, so the logger gets no XML in that case.
 			string capabilitiesXml = "";
 			try

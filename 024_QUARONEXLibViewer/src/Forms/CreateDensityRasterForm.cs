@@ -185,7 +185,7 @@ public class CreateDensityRasterForm : Form
                             {
                                 if (GeometryOperator.Overlaps(pixelPoly, fr.Geometry))
                                 {
-                                    dat.GetDangerousRefValueUnsafe(x, y) = (uint)(dat.GetDangerousRefValueUnsafe(x, y) + 1);
+                                    dat.GetDangerousRefValueUnsafe(x, y) = dat.GetDangerousRefValueUnsafe(x, y) + 1;
                                 }
                             }
                         }
@@ -239,7 +239,7 @@ public class CreateDensityRasterForm : Form
 
                                     for (int col = colMin; col <= colMax; ++col)
                                     {
-                                        dat.GetDangerousRefValueUnsafe(col, row) = (uint)(dat.GetDangerousRefValueUnsafe(col, row) + 1);
+                                        dat.GetDangerousRefValueUnsafe(col, row) = dat.GetDangerousRefValueUnsafe(col, row) + 1;
                                     }
                                 }
                             }
@@ -268,7 +268,7 @@ public class CreateDensityRasterForm : Form
                                 if (pix.Y > raster.Height - 1)
                                     pix.Y = raster.Height - 1;
                                 dat.GetDangerousRefValue((int)(pix.X + .5), ((int)(pix.Y + .5))) =
-                                    (uint)(dat.GetDangerousRefValue((int)(pix.X + .5), (int)(pix.Y + .5)) + 1);
+                                    dat.GetDangerousRefValue((int)(pix.X + .5), (int)(pix.Y + .5)) + 1;
                             }
                         }
 
@@ -278,7 +278,7 @@ public class CreateDensityRasterForm : Form
                         {
                             foreach (var idx in raster.GetPixelsAlongLine(pline))
                             {
-                                dat.GetDangerousRefValue(idx.X, idx.Y) = (uint)(dat.GetDangerousRefValue(idx.X, idx.Y) + 1);
+                                dat.GetDangerousRefValue(idx.X, idx.Y) = dat.GetDangerousRefValue(idx.X, idx.Y) + 1;
                             }
                         }
                         // Progress is per feature, not per row.

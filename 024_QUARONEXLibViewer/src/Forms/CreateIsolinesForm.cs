@@ -50,7 +50,7 @@ namespace QUARONEX.LibViewer.Forms
 			// a null initialExtent and used the raster's own extent. The caller's extent replaces
 			// it here and is reused whenever another layer is picked.
 			this.initialExtent = new DEnvelope(extent, main.SpatialReference);
-			extentControl1.SetSnappedExtentAndDefaultExtent(((DEnvelope)this.initialExtent.To(extentControl1.SpatialReference)).Extent);
+			extentControl1.SetSnappedExtentAndDefaultExtent(this.initialExtent.To(extentControl1.SpatialReference).Extent);
 		}
 
 		private Extent ExtentChanged(Extent extent)
@@ -93,7 +93,7 @@ namespace QUARONEX.LibViewer.Forms
 					}
 					else
 					{
-						this.extentControl1.DefaultExtent = ((DEnvelope)this.initialExtent.To(this.extentControl1.SpatialReference)).Extent;
+						this.extentControl1.DefaultExtent = this.initialExtent.To(this.extentControl1.SpatialReference).Extent;
 					}
 
 					this.extentControl1.SetExtent(extentControl1.DefaultExtent);
@@ -305,7 +305,7 @@ namespace QUARONEX.LibViewer.Forms
 
 		private void button_SelectLayer_Click(object sender, EventArgs e)
 		{
-			RootWrappedObjectNode node = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer)main.LayerGroup, new SingleBandRasterClassifier(), null);
+			RootWrappedObjectNode node = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(main.LayerGroup, new SingleBandRasterClassifier(), null);
 
 			SelectFromTreeForm form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, node, rasterLayer);
 

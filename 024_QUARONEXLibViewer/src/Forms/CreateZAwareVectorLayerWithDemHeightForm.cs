@@ -69,7 +69,7 @@ namespace QUARONEX.LibViewer.Forms
 		public CreateZAwareVectorLayerWithDemHeightForm(MapViewerManager main)
 		{
 			this.InitializeComponent();
-			(this as Form).FixDpiScalingIssues();
+			this.FixDpiScalingIssues();
 			this.main = main;
 			this.SetGui();
 			HelpTopicProvider.ActiveHelp.InitHelpButton(this.btnShowHelp, base.GetType());
@@ -168,7 +168,7 @@ namespace QUARONEX.LibViewer.Forms
 				// Each feature advances the bar by an equal share, null geometries included,
 				// because the total also counts them. The total is never 0 here, since that case
 				// returned earlier.
-				double progress = 1.0 / (double)num3;
+				double progress = 1.0 / num3;
 				using (ProcessInfo.Create(out ProcessInfo pi, this.Text, true, null, null, Microsoft.Extensions.Logging.LogLevel.Trace, null))
 				{
 					using IProgressBar progressBar = (this.inputLayers.Length > 1) ? pi.Pbc?.Create(this.Text, ProgressStyle.Normal) : null;
@@ -183,7 +183,7 @@ namespace QUARONEX.LibViewer.Forms
 						outputFilenames.Add(outFilename);
 						using FeatureTable featureTable = FeatureTableHelpers.CreateEmptyFeatureTableCopy(inputLayer.FeatureTable, outFilename, inputLayer.ShapeType, true, this.main.SpatialReference, null, null, ref warnOnTrunc, out DataColumnMapping[] columns, false);
 						featureTable.StartEditing();
-						IEnumerable<FeatureRow> enumerable = (!this.checkBox_selected.Checked) ? ((IEnumerable<FeatureRow>)inputLayer) : ((IEnumerable<FeatureRow>)inputLayer.SelectedFeatures);
+						IEnumerable<FeatureRow> enumerable = (!this.checkBox_selected.Checked) ? inputLayer : inputLayer.SelectedFeatures;
 						foreach (FeatureRow item in enumerable)
 						{
 							if (item.Geometry != null)
@@ -268,7 +268,7 @@ namespace QUARONEX.LibViewer.Forms
 
 		private void button_SelectInput_Click(object sender, EventArgs e)
 		{
-			RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer)this.main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>
+			RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.main.LayerGroup, new TypedFeatureLayerClassifier(new List<GeometryType>
 			{
 				GeometryType.MultiPoint,
 				GeometryType.Polyline,

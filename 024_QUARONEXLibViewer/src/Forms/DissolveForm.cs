@@ -361,12 +361,12 @@ namespace QUARONEX.LibViewer.Forms
         {
             if(featLayer != null)
             {
-                MultiSelectFromTreeForm frm2 = new MultiSelectFromTreeForm(this.labelStatsFields.Text, this.labelStatsFields.Text, ((DataTable)this.featLayer.FeatureTable).Columns.Cast<DataColumn>().Where(c =>
+                MultiSelectFromTreeForm frm2 = new MultiSelectFromTreeForm(this.labelStatsFields.Text, this.labelStatsFields.Text, this.featLayer.FeatureTable.Columns.Cast<DataColumn>().Where(c =>
                 !this.featLayer.FeatureTable.IsPrimaryKey(c.Ordinal) && this.featLayer.FeatureTable.AllowManualEditing(c.Ordinal)
                 ).ToList(), null, "ColumnName", null, null);
                 if(frm2.ShowDialogEx() == DialogResult.OK)
                 {
-                    foreach(DataColumn item in (List<object>)frm2.SelectedObjects)
+                    foreach(DataColumn item in frm2.SelectedObjects)
                     {
                         // Each new row starts at None. Its combo cell gets the numeric operations
                         // only when the field type is a number.

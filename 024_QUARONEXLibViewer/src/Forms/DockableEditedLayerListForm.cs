@@ -157,7 +157,7 @@ namespace QUARONEX.LibViewer.Forms
 			// form rather than building a second one.
 			if (importSettings is LayerExportImportSettings importSettings2)
 			{
-				EditedLayerCommand? command = (EditedLayerCommand?)importSettings2.Main.GetMatchingCommand<EditedLayerCommand>();
+				EditedLayerCommand? command = importSettings2.Main.GetMatchingCommand<EditedLayerCommand>();
 				return command?.GetOrCreateForm();
 			}
 			return null;

@@ -47,7 +47,7 @@ namespace QUARONEX.LibViewer.Forms
             pointTool.PointChanged += pointTool_PointChanged;
             // Grows with the column count and is capped at 500. For example, at a scaling of 1, 10
             // columns give 90 + 10 * 16 = 250, and 26 columns give 506, which is capped to 500.
-            Height = Math.Min((int)GuiHelpers.DpiScaling * (90 + ((DataTable)layer.FeatureTable).Columns.Count * 16), 500);
+            Height = Math.Min((int)GuiHelpers.DpiScaling * (90 + layer.FeatureTable.Columns.Count * 16), 500);
             HelpTopicProvider.ActiveHelp.InitHelpButton(btnShowHelp, GetType());
 
             layer.Changed += processFeatureLayerChanges;
@@ -178,7 +178,7 @@ namespace QUARONEX.LibViewer.Forms
                             // Copies only manually editable columns that are not marked
                             // PreventValueCopying, and maps each column to the column with the
                             // same name.
-                            var ColumnMapping = ((DataTable)layer.FeatureTable).Columns.Cast<DataColumn>()
+                            var ColumnMapping = layer.FeatureTable.Columns.Cast<DataColumn>()
                             .Where(c => layer.FeatureTable.AllowManualEditing(c.Ordinal) && layer.FeatureTable.GetColumnHelper(c)?.PreventValueCopying != true)
                             .ToDictionary(
                                 c => c.ColumnName,
@@ -439,7 +439,7 @@ namespace QUARONEX.LibViewer.Forms
             main.BeginUpdate();
             try
             {
-                foreach (DataColumn column in ((DataTable)layer.FeatureTable).Columns)
+                foreach (DataColumn column in layer.FeatureTable.Columns)
                 {
                     if (layer.AllowManualEditing(column.Ordinal))
                     {

@@ -359,7 +359,7 @@ namespace QUARONEX.LibViewer.Forms
                 this.CustomTransformationSettings.Clear();
                 loadRows();
                 RasterInformation ri = layer.RasterLevels.FullRasterInfo;
-                var displayExt = ((RasterInformation)mc.MapInfo).Extent;
+                var displayExt = mc.MapInfo.Extent;
                 // The display extent is adjusted by the factor 0.9 in both axes before the raster
                 // is fitted into it.
                 displayExt.Expand(0.9, 0.9, true);

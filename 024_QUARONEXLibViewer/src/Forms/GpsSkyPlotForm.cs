@@ -169,11 +169,11 @@ namespace QUARONEX.LibViewer.Forms
                 g.DrawRectangle(Pens.Black, x, base_y - h, barWidth, h);
 
                 sf.LineAlignment = StringAlignment.Near;
-                g.DrawString(sat.PRN, new Font("Arial", 9f, FontStyle.Italic), new SolidBrush(Color.Black), (float)(x + barWidth / 2),
+                g.DrawString(sat.PRN, new Font("Arial", 9f, FontStyle.Italic), new SolidBrush(Color.Black), x + barWidth / 2,
                              newImg.Height - span, sf);
 
                 sf.LineAlignment = StringAlignment.Far;
-                g.DrawString(sat.Snr.ToString(), new Font("Arial", 9f), new SolidBrush(Color.Black), (float)(x + barWidth / 2), base_y - h,
+                g.DrawString(sat.Snr.ToString(), new Font("Arial", 9f), new SolidBrush(Color.Black), x + barWidth / 2, base_y - h,
                              sf);
             }
 

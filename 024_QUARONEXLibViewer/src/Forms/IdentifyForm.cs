@@ -407,7 +407,7 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         if (this.PropBagObject.Symbology != null)
                         {
-                            this.PropBagObject.Symbology.DrawPreview(SymbolCacheInstance.DefaultSymbolCacheInstance, PropBagObject.SymbologyPropertyType, graphics, bounds, Symbology.DisplayDpi, (float)this.PropBagObject.Symbology.Transparency, true, true);
+                            this.PropBagObject.Symbology.DrawPreview(SymbolCacheInstance.DefaultSymbolCacheInstance, PropBagObject.SymbologyPropertyType, graphics, bounds, Symbology.DisplayDpi, this.PropBagObject.Symbology.Transparency, true, true);
                         }
                     }
                     catch (Exception ex)
@@ -498,7 +498,7 @@ namespace QUARONEX.LibViewer.Forms
                         {
                             Symbology overridingSymbology = this.FeatureLayer.getSymbology(this.Feature);
                             SymbologyPropertyType overridingSymbologyPropertyType = this.FeatureLayer.getSymbologyPropertyType(this.Feature);
-                            overridingSymbology.DrawPreview(SymbolCacheInstance.DefaultSymbolCacheInstance, overridingSymbologyPropertyType, graphics, bounds, Symbology.DisplayDpi, (float)overridingSymbology.Transparency, true, true);
+                            overridingSymbology.DrawPreview(SymbolCacheInstance.DefaultSymbolCacheInstance, overridingSymbologyPropertyType, graphics, bounds, Symbology.DisplayDpi, overridingSymbology.Transparency, true, true);
                         }
                     }
                     catch (Exception ex)

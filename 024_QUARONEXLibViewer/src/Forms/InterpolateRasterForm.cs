@@ -191,7 +191,7 @@ namespace QUARONEX.LibViewer.Forms
                         var usageOffer = featLayer.GetSharedUsageOffer();
                         // The cast gives both branches a common type. Without it, the conditional
                         // expression would not compile.
-                        using (var sharedPoints = new EventualFeatures(usageOffer, !checkBox_selected.Checked ? (IEnumerable<FeatureRow>)featLayer : featLayer.SelectedFeatures))
+                        using (var sharedPoints = new EventualFeatures(usageOffer, !checkBox_selected.Checked ? featLayer : featLayer.SelectedFeatures))
                         {
                             app.OutputRasterPath = filename;
                             app.Points = sharedPoints;

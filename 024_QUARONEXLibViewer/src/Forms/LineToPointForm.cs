@@ -199,7 +199,7 @@ namespace QUARONEX.LibViewer.Forms
 						if (pi.Canceled)
 						{
 							newTable.StopEditing(ProcessInfo.NoDialog, false);
-							((MarshalByValueComponent)newTable).Dispose();
+							newTable.Dispose();
 							FileHelpers.DeleteShapeFile(this.textBox_file.Text);
 							return;
 						}

@@ -230,7 +230,7 @@ namespace QUARONEX.LibViewer.Forms
                                              newRow[mapping.B] = feature[mapping.A];
                                           }
                                           newRow.EndEdit();
-                                          newRow.Geometry = biggestPolygon as DGeometry;
+                                          newRow.Geometry = biggestPolygon;
                                        }
                                        else
                                        {

@@ -237,7 +237,7 @@ namespace QUARONEX.LibViewer.Forms
 
 		private void button_browse_Click(object sender, EventArgs e)
 		{
-			string rootName = GuiHelpers.BrowseDirectory((string)(main.OtherSettings.DefaultDataDirectory),
+			string rootName = GuiHelpers.BrowseDirectory(main.OtherSettings.DefaultDataDirectory,
 				GuiHelpers.RasterInputRestoreKey,false, null);
 			if (rootName == null)
 			{

@@ -99,7 +99,7 @@ namespace QUARONEX.LibViewer.Forms
 					IAskToCreatePyramid cpyram = new MultiCreatePyramidAsker(true, 3602);
 
 					// Passed by ref, so the loader may replace it.
-					QUARONEX.LibGo.CoordinateSystems.ISpatRef groupSpatRef = (QUARONEX.LibGo.CoordinateSystems.ISpatRef)main.DataLayerSpatialReference;
+					QUARONEX.LibGo.CoordinateSystems.ISpatRef groupSpatRef = main.DataLayerSpatialReference;
 					List<BaseLayer> rasterLayers = main.LoadRasterLayersFromFolder(textBox_folder.Text, textBox_filter.Text,
 						searchEnvelope, cpyram, ref groupSpatRef, null);
 					// With no layers loaded, no group is added, but the dialog still closes.
@@ -132,7 +132,7 @@ namespace QUARONEX.LibViewer.Forms
 
 		private void button_browse_Click(object sender, EventArgs e)
 		{
-			string rootName = GuiHelpers.BrowseDirectory((string)(main.OtherSettings.DefaultDataDirectory),
+			string rootName = GuiHelpers.BrowseDirectory(main.OtherSettings.DefaultDataDirectory,
 				GuiHelpers.RasterInputRestoreKey,false, null);
 			if (rootName == null)
 			{

@@ -216,7 +216,7 @@ namespace QUARONEX.LibViewer.Forms
 				}
 				// Bytes become MB, then the label rounds up. For example, 1572864 bytes is 1.5 MB
 				// and shows as "2 MB".
-				combinedSizeMB = (double)approxUncompressedSize / 1024.0 / 1024.0;
+				combinedSizeMB = approxUncompressedSize / 1024.0 / 1024.0;
 				if (combinedSizeMB < 1.0)
 				{
 					labelPackSize.Text = "< 1 MB";

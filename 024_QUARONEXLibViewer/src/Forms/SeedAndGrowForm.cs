@@ -294,7 +294,7 @@ namespace QUARONEX.LibViewer.Forms
                     var clipPoly = new DMultiPolygon(polys.ToImmutableArray());
                     var selRows = main.EditedFeatureLayer.SelectedFeatures.Count > 0
                         ? main.EditedFeatureLayer.EnumerateSelectedFeaturesOrdered()
-                        : (IEnumerable<FeatureRow>)main.EditedFeatureLayer;
+                        : main.EditedFeatureLayer;
                     var elementsToDelete = new List<FeatureRow>();
                     foreach (var f in selRows)
                     {

@@ -242,7 +242,7 @@ namespace QUARONEX.LibViewer.Forms
                             // selected rows the positions are 0/2, 1/2 and 2/2, that is 0, 0.5 and
                             // 1. This branch runs only when more than one row is selected, so the
                             // divisor is never zero.
-                            ColorValue color = colorMap.getColor((double)selectionIndex++ / (selectionCount - 1.0));
+                            ColorValue color = colorMap.getColor(selectionIndex++ / (selectionCount - 1.0));
                             this.uniqueValueSymbols[r].Symbology.SetSymbolColor(color.ToColor(), "UniqueValueSymbol", symbologyParts, false);
                         }
                     }
@@ -368,7 +368,7 @@ namespace QUARONEX.LibViewer.Forms
                 if (symbolSettings != null)
                 {
                     e.Graphics.FillRectangle(DrawingHelpers.TranspBrush, bounds);
-                    symbolSettings.Symbology.DrawPreview(SymbolCacheInstance.DefaultSymbolCacheInstance, getSymbologyPart(e.ColumnIndex), e.Graphics, bounds, Symbology.DisplayDpi, (float)symbolSettings.Symbology.Transparency, true, true);
+                    symbolSettings.Symbology.DrawPreview(SymbolCacheInstance.DefaultSymbolCacheInstance, getSymbologyPart(e.ColumnIndex), e.Graphics, bounds, Symbology.DisplayDpi, symbolSettings.Symbology.Transparency, true, true);
                     e.Graphics.DrawRectangle(borderPen, bounds);// box around new symbol just to see whats selected
                     e.Handled = true;
                 }

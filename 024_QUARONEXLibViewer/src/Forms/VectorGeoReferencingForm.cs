@@ -206,7 +206,7 @@ public partial class VectorGeoReferencingForm : Form, IGeoReferencingForm
         {
             CustomTransformationSettings.Clear();
             loadRows();
-            var displayExt = ((QUARONEX.LibGo.Raster.RasterInformation)mc.MapInfo).Extent;
+            var displayExt = mc.MapInfo.Extent;
             displayExt.Expand(0.9, 0.9, true);
             double scale = Math.Min(displayExt.Width / layerExt.Width, displayExt.Height / layerExt.Height);
             Extent mapExt = layerExt;

@@ -23,7 +23,7 @@ public class FlightPoint
     }
 
 
-    public static float DefaultFlightTime = (float)30;
+    public static float DefaultFlightTime = 30;
         
     public static FlightPoint CreateFlightPoint(double time, DVector3 wpos, DVector3 vLook, DVector3 vRight, bool usePixelFieldOfView, double fieldOfView, double pixelFieldOfView)
     {

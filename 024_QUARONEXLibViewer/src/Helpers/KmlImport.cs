@@ -413,7 +413,7 @@ namespace QUARONEX.LibViewer.Helpers
 		{
 			// The name element wins, then the id attribute, and blank values count as missing; the
 			// result is trimmed.
-			var name = ResLibGoStrings.unnamed as string;
+			var name = ResLibGoStrings.unnamed;
 			if (!XmlHelper.importOptionalValue(ImportSettings, node, "name", ref name, errorLogger) || string.IsNullOrWhiteSpace(name))
 			{
 				if (!XmlHelper.importOptionalAttribute(ImportSettings, node, "id", ref name, errorLogger) || string.IsNullOrWhiteSpace(name))

@@ -60,7 +60,7 @@ namespace QUARONEX.LibViewer.Helpers
             // below then returns null.
             if (this.baseLayer == null)
             {
-                this.baseLayer = (BaseLayer)main.GetFirstLayer<T>(this.guid);
+                this.baseLayer = main.GetFirstLayer<T>(this.guid);
             }
 
             return this.baseLayer as T;

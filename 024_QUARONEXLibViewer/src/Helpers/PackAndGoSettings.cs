@@ -227,11 +227,11 @@ namespace QUARONEX.LibViewer.Helpers {
                         }
                     }
                 }
-                UnstructedLoggerExtensions.LogDebug((ILogger)ProcessInfo, string.Format(ResLibGoDataStrings.Packed__0_, relTargetPath));
+                UnstructedLoggerExtensions.LogDebug(ProcessInfo, string.Format(ResLibGoDataStrings.Packed__0_, relTargetPath));
             }
             catch (Exception ex)
             {
-                UnstructedLoggerExtensions.LogError((ILogger)ProcessInfo, ex, "Could not pack data");
+                UnstructedLoggerExtensions.LogError(ProcessInfo, ex, "Could not pack data");
             }
         }
 
@@ -290,11 +290,11 @@ namespace QUARONEX.LibViewer.Helpers {
                         }
                     }
                 }
-                UnstructedLoggerExtensions.LogDebug((ILogger)ProcessInfo, string.Format(ResLibGoDataStrings.Packed__0_, relTargetPath));
+                UnstructedLoggerExtensions.LogDebug(ProcessInfo, string.Format(ResLibGoDataStrings.Packed__0_, relTargetPath));
             }
             catch (Exception ex)
             {
-                UnstructedLoggerExtensions.LogError((ILogger)ProcessInfo, ex, "Could not pack file of path '" + sourcePath + "'");
+                UnstructedLoggerExtensions.LogError(ProcessInfo, ex, "Could not pack file of path '" + sourcePath + "'");
             }
         }
 

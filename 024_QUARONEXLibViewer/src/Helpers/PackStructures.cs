@@ -218,7 +218,7 @@ public class PackAndGoLayerSettings : IProperties {
 	public Extent? Extent {
 		get {
 			// IgnoreExtent makes this layer pack without the shared extent.
-			return IgnoreExtent ? (Extent?)null : PackOptions.Extent;
+			return IgnoreExtent ? null : PackOptions.Extent;
 		}
 	}
 

@@ -30,7 +30,7 @@ public class AllLayersSnappingHelper(MapViewerManager main, CachedWorkLayer? cac
 	{
 		// In multi-cursor mode the combined check states of all map controls decide which layers
 		// take part; otherwise only this control's own layer tree states do.
-		this.main.RootLayer.AddSnapPositions(this.main.ShowMultiCursor ? this.main.CombinedLayerCheckStates : (ILayerCheckStateProvider)mapControl.LayerNodeStates, mapControl.MapInfo, pos, maxSnapDist, allowLineSnap, snapPositions);
+		this.main.RootLayer.AddSnapPositions(this.main.ShowMultiCursor ? this.main.CombinedLayerCheckStates : mapControl.LayerNodeStates, mapControl.MapInfo, pos, maxSnapDist, allowLineSnap, snapPositions);
 	}
 
 	public override DLine? TraceLine(MapControl mapControl, DVector2 fromPoint, DVector2 toPoint, bool zAware, List<DGeometry>? additionalTraceGeometries, Func<DVector2, double>? getHeightFunc)
@@ -49,7 +49,7 @@ public class AllLayersSnappingHelper(MapViewerManager main, CachedWorkLayer? cac
 			mapControl.Main.ShowMessage(ResLibViewerStrings.TracingNotPossible_StartNotInExtent, 2000);
 			return null;
 		}
-		ILayerCheckStateProvider layerCheckStates = mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : (ILayerCheckStateProvider)mapControl.LayerNodeStates;
+		ILayerCheckStateProvider layerCheckStates = mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : mapControl.LayerNodeStates;
 		// Returns null when the visible lines exceed tracingMaxLineCount; lineCount then carries
 		// the count found, used in the message below.
 		BaseWorkLayerEditConstraint baseWorkLayerEditConstraint = this.cachedWorkLayer.GetWorkLayer(mapControl.Main, mapControl.MapInfo, layerCheckStates, additionalTraceGeometries, tracingMaxLineCount, out var lineCount);
@@ -81,7 +81,7 @@ public class WorkLayerSnappingHelper : SnappingHelper
 	{
 		if (this.featureLayer?.FeatureEditConstraint is WorkLayerEditConstraint)
 		{
-			this.featureLayer.AddSnapPositions(mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : (ILayerCheckStateProvider)mapControl.LayerNodeStates, mapControl.MapInfo, pos, maxSnapDist, allowLineSnap, snapPositions);
+			this.featureLayer.AddSnapPositions(mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : mapControl.LayerNodeStates, mapControl.MapInfo, pos, maxSnapDist, allowLineSnap, snapPositions);
 		}
 	}
 
@@ -94,7 +94,7 @@ public class WorkLayerSnappingHelper : SnappingHelper
 		}
 		// Tracing is refused unless the layer is fully checked in the relevant check states, so a
 		// hidden or partly checked layer cannot be traced on.
-		bool flag2 = (mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : ((ILayerCheckStateProvider)mapControl.LayerNodeStates)).IsFullyChecked(this.featureLayer);
+		bool flag2 = (mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : mapControl.LayerNodeStates).IsFullyChecked(this.featureLayer);
 		if (!flag2)
 		{
 			return null;

@@ -151,7 +151,7 @@ namespace QUARONEX.LibViewer.HistogramViewer
 					// 0 is at the bottom. With Height 200, row 199 shows 0.0.
 					this.colorRamp.getColor((double)i / pictureBox_ramp.Height, ref cols);
 					var colPen = new Pen(
-						Color.FromArgb((int)(byte)cols[3], (int)(byte)cols[0], (int)(byte)cols[1], (int)(byte)cols[2]))
+						Color.FromArgb((byte)cols[3], (byte)cols[0], (byte)cols[1], (byte)cols[2]))
 					{ MiterLimit = 0 };
 					g.DrawLine(colPen, 0, pictureBox_ramp.Height - 1 - i, pictureBox_ramp.Width - 1, pictureBox_ramp.Height - 1 - i);
 				}

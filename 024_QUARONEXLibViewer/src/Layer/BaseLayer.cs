@@ -615,8 +615,8 @@ namespace QUARONEX.LibViewer.Layer
             // With no extent set, or with an extent that contains this fixed sentinel point, every
             // layer counts as inside the pack.
             if (!packAndGoLayerSettings.Extent.HasValue ||
-                packAndGoLayerSettings.Extent.Value.isPointInside(new DVector2(0.5 * (double) Int32.MaxValue,
-                    -0.5 * (double) UInt32.MaxValue)))
+                packAndGoLayerSettings.Extent.Value.isPointInside(new DVector2(0.5 * Int32.MaxValue,
+                    -0.5 * UInt32.MaxValue)))
                 return true;
 
             Extent mapExtent = GetMapExtent();

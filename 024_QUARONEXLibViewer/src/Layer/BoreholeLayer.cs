@@ -137,7 +137,7 @@ namespace QUARONEX.LibViewer.Layer
                     {
                         foreach (DVector2 labelPt in TransformedBorepoint.LabelPoints )
                         {
-                        renderer.DrawLabel(Name, (float)mapInfo.MapToPixelX(labelPt.X), (float)mapInfo.MapToPixelY(labelPt.Y), mapInfo, Symbology);
+                        renderer.DrawLabel(Name, mapInfo.MapToPixelX(labelPt.X), mapInfo.MapToPixelY(labelPt.Y), mapInfo, Symbology);
                     }
                     }
                 }

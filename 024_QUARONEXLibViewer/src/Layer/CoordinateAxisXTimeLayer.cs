@@ -133,7 +133,7 @@ namespace QUARONEX.LibViewer.Layer
                                             // position shifts it by -tickLength and rotates it by
                                             // 270 degrees.
                                             var yp = (float)mapInfo.MapToDPixelY(xAxisPosition) +
-                                                     ((int)ShowXAxisLabelPosition == 0 ? tickLength : -tickLength);
+                                                     (ShowXAxisLabelPosition == 0 ? tickLength : -tickLength);
 
                                             // Without a grid, labels appear only to the right of
                                             // the y-axis.
@@ -141,7 +141,7 @@ namespace QUARONEX.LibViewer.Layer
                                             {
                                                 renderer.DrawLabel(currentDate2.ToString(timeStep.LabelFormat), xp, yp,
                                                     mapInfo, symbology,
-                                                    (int)ShowXAxisLabelPosition == 0 ? 90.0f : 270.0f, align);
+                                                    ShowXAxisLabelPosition == 0 ? 90.0f : 270.0f, align);
                                             }
                                         }
 
@@ -346,7 +346,7 @@ namespace QUARONEX.LibViewer.Layer
         }
         public static double GetLength(TimeSpan timeSpan)
         {
-            return (double)timeSpan.Ticks / 1.0e7;
+            return timeSpan.Ticks / 1.0e7;
         }
 
         /// <summary>

@@ -57,16 +57,16 @@ namespace QUARONEX.LibViewer.Layer
         [NotExportable]
         public double CenterX
         {
-            get => Envelope == null ? 0 : ((DGeometry)Envelope).Extent.Center.X;
+            get => Envelope == null ? 0 : Envelope.Extent.Center.X;
             set {
                 if (Envelope != null) {
-                    Extent extent = ((DGeometry)Envelope).Extent;
+                    Extent extent = Envelope.Extent;
                     // Moves the extent so only its X centre changes; width, height and the Y
                     // centre are kept.
                     extent.CenterAt(value, extent.Center.Y);
                     // Assigning Geometry rather than changing the extent in place goes through the
                     // geometry change path, which clears the cached ellipse.
-                    Geometry = new DEnvelope(extent, ((DGeometry)Envelope).SpatRef);
+                    Geometry = new DEnvelope(extent, Envelope.SpatRef);
                 }
             }
         }
@@ -77,13 +77,13 @@ namespace QUARONEX.LibViewer.Layer
         [NotExportable]
         public double CenterY
         {
-            get => Envelope == null ? 0 : ((DGeometry)Envelope).Extent.Center.Y;
+            get => Envelope == null ? 0 : Envelope.Extent.Center.Y;
             set
             {
                 if (Envelope != null) {
-                    Extent extent = ((DGeometry)Envelope).Extent;
+                    Extent extent = Envelope.Extent;
                     extent.CenterAt(extent.Center.X, value);
-                    Geometry = new DEnvelope(extent, ((DGeometry)Envelope).SpatRef);
+                    Geometry = new DEnvelope(extent, Envelope.SpatRef);
                 }
             }
         }
@@ -94,15 +94,15 @@ namespace QUARONEX.LibViewer.Layer
         [NotExportable]
         public double RadiusX
         {
-            get => Envelope == null ? 0 : ((DGeometry)Envelope).Extent.Width / 2;
+            get => Envelope == null ? 0 : Envelope.Extent.Width / 2;
             set
             {
                 if (Envelope != null) {
-                    Extent extent = ((DGeometry)Envelope).Extent;
+                    Extent extent = Envelope.Extent;
                     // Expands only in X by the difference from the current radius, so the centre
                     // stays put. Setting 5 when the radius is 3 grows the width from 6 to 10.
                     extent.Expand(value - RadiusX, 0, false);
-                    Geometry = new DEnvelope(extent, ((DGeometry)Envelope).SpatRef);
+                    Geometry = new DEnvelope(extent, Envelope.SpatRef);
                 }
             }
         }
@@ -113,14 +113,14 @@ namespace QUARONEX.LibViewer.Layer
         [NotExportable]
         public double RadiusY
         {
-            get => Envelope == null ? 0 : ((DGeometry)Envelope).Extent.Height / 2;
+            get => Envelope == null ? 0 : Envelope.Extent.Height / 2;
             set {
                 if (Envelope != null) {
-                    Extent extent = ((DGeometry)Envelope).Extent;
+                    Extent extent = Envelope.Extent;
                     // Same as RadiusX but in Y only: the change is value minus the current
                     // RadiusY, and X is left as it is.
                     extent.Expand(0, value - RadiusY, false);
-                    Geometry = new DEnvelope(extent, ((DGeometry)Envelope).SpatRef);
+                    Geometry = new DEnvelope(extent, Envelope.SpatRef);
                 }
             }
         }
@@ -183,7 +183,7 @@ namespace QUARONEX.LibViewer.Layer
                 // A null state provider means every layer counts as checked.
                 if (nodeStates == null || nodeStates.IsFullyChecked(this)) {
                     var coords = new ImmutableArrayFixedSizeBuilder<DVector2>(5);
-                    var extent = ((DGeometry)Envelope).Extent;
+                    var extent = Envelope.Extent;
                     var center = extent.Center;
                     coords[0] = center;
                     coords[1] = new DVector2(extent.Min.X, center.Y);

@@ -304,14 +304,14 @@ namespace QUARONEX.LibViewer.Layer
         /// </summary>
         private List<FeatureRow> GetPackFeatures(PackAndGoLayerSettings packAndGoLayerSettings)
         {
-            IEnumerable<FeatureRow> source = (IEnumerable<FeatureRow>) this;
+            IEnumerable<FeatureRow> source = this;
             if (packAndGoLayerSettings.OnlySelectedFeatures)
-                source = (IEnumerable<FeatureRow>) SelectedFeatures;
+                source = SelectedFeatures;
             else if (!packAndGoLayerSettings.OnlyFeaturesInDefinitionQuery)
-                source = (IEnumerable<FeatureRow>) FeatureTable.ValidFeatures;
+                source = FeatureTable.ValidFeatures;
             else if (temporaryFilterFuncs.Count != 0)
             {
-                source = (IEnumerable<FeatureRow>) FeatureTable.ValidFeatures;
+                source = FeatureTable.ValidFeatures;
                 try
                 {
                     if (useDefinitionQuery)
@@ -324,7 +324,7 @@ namespace QUARONEX.LibViewer.Layer
                                 source = FeatureTable.ValidFeatures.Where(row => expression.EvaluateExpressionFromFeatureAndRow(row, row));
                             }
                             else
-                                source = this.featureTable.GetFeatures(definitionQuery.WhereClause, (string) null,
+                                source = this.featureTable.GetFeatures(definitionQuery.WhereClause, null,
                                     DataViewRowState.CurrentRows);
                         }
                     }
@@ -334,7 +334,7 @@ namespace QUARONEX.LibViewer.Layer
                         if (definitionQuery?.Envelope != null)
                         {
                             Extent tmpFilterExtent =
-                                ((DGeometry) definitionQuery.Envelope.GetTransformed(Main.SpatialReference))
+                                definitionQuery.Envelope.GetTransformed(Main.SpatialReference)
                                 .Extent;
                             source = source.Where(row => row.Geometry.Extent.Intersects(tmpFilterExtent));
                         }

@@ -283,7 +283,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 					{
 						try
 						{
-							Extent tmpFilterExtent = ((DGeometry)definitionQuery.Envelope.GetTransformed(Main.SpatialReference)).Extent;
+							Extent tmpFilterExtent = definitionQuery.Envelope.GetTransformed(Main.SpatialReference).Extent;
 							Func<FeatureRow, bool> prevFunc = filterFunc;
 							if (prevFunc != null)
 							{
@@ -341,7 +341,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 							prevFunc = filterFunc;
 							try
 							{
-								bool hasPrimaryKeys = ((DataTable)featureTable).PrimaryKey.Length != 0;
+								bool hasPrimaryKeys = featureTable.PrimaryKey.Length != 0;
 								if (hasPrimaryKeys)
 								{
 									if (featureTable.PrimaryKey.Length == 1)
@@ -356,11 +356,11 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 									// sort must be exactly the primary key columns in key order
 									// for the lookups above to work. The lambdas run only when the
 									// view is enumerated on the next line, after this sort is set.
-									rowFilterDataView.Sort = string.Join(',', ((DataTable)featureTable).PrimaryKey.Select((DataColumn col) => "[" + col.ColumnName + "]"));
+									rowFilterDataView.Sort = string.Join(',', featureTable.PrimaryKey.Select((DataColumn col) => "[" + col.ColumnName + "]"));
 									// AsDataView gives a view holding the rows that passed at
 									// build time. Later changes to the filters go through a
 									// rebuild of this view, not through a re-evaluation of it.
-									_featureView = ((DataTable)featureTable).AsEnumerable().Where((DataRow row) => filterFunc((FeatureRow)row)).AsDataView();
+									_featureView = featureTable.AsEnumerable().Where((DataRow row) => filterFunc((FeatureRow)row)).AsDataView();
 									IsCurrentlyFiltered = true;
 								}
 								else
@@ -383,7 +383,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 									feats.Add(feature);
 								}
 								filterFunc = (FeatureRow row) => prevFunc(row) && feats.Contains(row);
-								_featureView = ((DataTable)featureTable).AsEnumerable().Where((DataRow row) => filterFunc((FeatureRow)row)).AsDataView();
+								_featureView = featureTable.AsEnumerable().Where((DataRow row) => filterFunc((FeatureRow)row)).AsDataView();
 								IsCurrentlyFiltered = true;
 							}
 						}
@@ -395,7 +395,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 					}
 					else if (filterFunc != null)
 					{
-						_featureView = ((DataTable)featureTable).AsEnumerable().Where((DataRow row) => filterFunc((FeatureRow)row)).AsDataView();
+						_featureView = featureTable.AsEnumerable().Where((DataRow row) => filterFunc((FeatureRow)row)).AsDataView();
 						IsCurrentlyFiltered = true;
 					}
 					else
@@ -512,7 +512,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 		string text = "";
 		// Columns that no longer exist in the table are dropped from SortColumns permanently, not
 		// just left out of the string.
-		string[] array = SortColumns.Keys.Where((string t) => !((DataTable)featureTable).Columns.Contains(t)).ToArray();
+		string[] array = SortColumns.Keys.Where((string t) => !featureTable.Columns.Contains(t)).ToArray();
 		foreach (string key in array)
 		{
 			SortColumns.Remove(key);
@@ -629,7 +629,7 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 		{
 			return false;
 		}
-		ColumnHelper columnHelper = featureTable.GetColumnHelper(((DataTable)featureTable).Columns[columnIdx]);
+		ColumnHelper columnHelper = featureTable.GetColumnHelper(featureTable.Columns[columnIdx]);
 		// A column is manually editable only if the table allows it, and the column is not always
 		// hidden, not always read-only, and not filled by an auto-value expression.
 		if (columnHelper?.HiddenColumnHelper?.AlwaysHidden == true || columnHelper?.ReadonlyColumnHelper?.AlwaysReadonly == true || !string.IsNullOrEmpty(columnHelper?.AutoValueExpression))

@@ -285,7 +285,7 @@ public partial class HeightProfileLayer : GraphicsElementLayer, ILayerWithSubLay
 				if (symbology.ShowLabel)
 				{
 					foreach (QUARONEX.LibGo.Vector.DVector2 p in Polyline.LabelPoints)
-						renderer.DrawLabel(GetReplacedText(), (float)mapInfo.MapToPixelX(p.X), (float)mapInfo.MapToPixelY(p.Y), mapInfo, symbology, 1f);
+						renderer.DrawLabel(GetReplacedText(), mapInfo.MapToPixelX(p.X), mapInfo.MapToPixelY(p.Y), mapInfo, symbology, 1f);
 				}
 			}
 		}

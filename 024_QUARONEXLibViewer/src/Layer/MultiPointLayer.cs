@@ -55,7 +55,7 @@ namespace QUARONEX.LibViewer.Layer
                     {
                         foreach (DVector2 labelPoint in MultiPoint.LabelPoints)
                         {
-                            renderer.DrawLabel(GetReplacedText(), (float)mapInfo.MapToPixelX(labelPoint.X), (float)mapInfo.MapToPixelY(labelPoint.Y), mapInfo, symbology, scale);
+                            renderer.DrawLabel(GetReplacedText(), mapInfo.MapToPixelX(labelPoint.X), mapInfo.MapToPixelY(labelPoint.Y), mapInfo, symbology, scale);
                         }
                     }
                 }

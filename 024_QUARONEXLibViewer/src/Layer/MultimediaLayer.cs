@@ -120,7 +120,7 @@ namespace QUARONEX.LibViewer.Layer
                         int x = 0;
                         int y = 0;
                         mapInfo.MapToPixel(this.DrawPoint.X, this.DrawPoint.Y, out x, out y);
-                        renderer.DrawLabel(this.GetReplacedText(), (float)x, (float)y, mapInfo, this.symbology, scale);
+                        renderer.DrawLabel(this.GetReplacedText(), x, y, mapInfo, this.symbology, scale);
                     }
                 }
             }

@@ -70,18 +70,18 @@ public class PointCloudLayer : DataLayer
         this.envelope = cloudDataset.Envelope;
         Extent envelopeExtent = this.envelope.Extent;
         this.wbbox = new DBoundingBox(ref envelopeExtent, this.ZMin, this.ZMax);
-        this.symbology = Symbology.GetDefaultPolygonSymbology((string)null, ColorHelpers.getRandomColor(), System.Drawing.Color.Transparent);
-        SymbologyPropertyBagHelpers.InitSymbologyPropertyBag(this.propbag, (IProperties)this, this.symbology, this.symbPropType, this.Main.SymbolLists);
-        this.propbag.addProperties((IProperties)this, "General", (Attribute[])[new PropGridAttribute()], false, false);
+        this.symbology = Symbology.GetDefaultPolygonSymbology(null, ColorHelpers.getRandomColor(), System.Drawing.Color.Transparent);
+        SymbologyPropertyBagHelpers.InitSymbologyPropertyBag(this.propbag, this, this.symbology, this.symbPropType, this.Main.SymbolLists);
+        this.propbag.addProperties(this, "General", [new PropGridAttribute()], false, false);
         this.propbag.Localize(BaseLayer.LocalizedLayerProperties);
         // Setting ColorRamp through its property also assigns the ramp to the transfer function
         // editor.
         this.ColorRamp = this.colorRamp;
         // Null makes the setter build the default Z ramp from wbbox, so wbbox must already be set
         // above.
-        this.TransferFunction = (RasterTransferFunctions)null;
+        this.TransferFunction = null;
         // Standard deviation above zero is passed as the flag only when the heights vary.
-        this.tfAttr.Stats = (IRasterStatsProvider)new SimpleRasterStatsProvider([(IBandStatsProvider)new SimpleStatsProvider(cloudDataset.Stats, cloudDataset.Stats.stdDev > 0.0)]);
+        this.tfAttr.Stats = new SimpleRasterStatsProvider([new SimpleStatsProvider(cloudDataset.Stats, cloudDataset.Stats.stdDev > 0.0)]);
         // Only band 0 (height) feeds the transfer function; -1 marks the other channels unused.
         this.tfAttr.BandMapping = [0, -1, -1, -1];
         List<PointType> pointTypeList = new List<PointType>();
@@ -92,26 +92,26 @@ public class PointCloudLayer : DataLayer
         pointTypeList.Add(PointType.DX_Points);
         this.propbag["PointType"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<PointType>().GetRestrictedList(pointTypeList));
         this.propbag["SizeUnit"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<SizeUnit>().GetRestrictedList(SizeUnit.Meter, SizeUnit.Scene));
-        this.propbag["TransferFunction"].SetAttribute([(Attribute)this.tfAttr]);
-        this.propbag["TransferFunction"].DefaultValue = (object)this.transfer;
+        this.propbag["TransferFunction"].SetAttribute([this.tfAttr]);
+        this.propbag["TransferFunction"].DefaultValue = this.transfer;
         ColorRampEntry colorRamp = ColorRampManager.Default.getColorRamp("rainbow");
         this.stepColors = new Color3[6];
         for (int index = 0; index < this.stepColors.Length; ++index)
         {
             // Six colors sampled evenly along the rainbow ramp at 0, 0.2, ... 1, one for each LOD
             // step exponent 0 to 5 used by the render info boxes.
-            this.stepColors[index] = colorRamp.getColor((double)((float)index / (float)(this.stepColors.Length - 1))).ToColor().ToColor3();
+            this.stepColors[index] = colorRamp.getColor((double)(index / (float)(this.stepColors.Length - 1))).ToColor().ToColor3();
         }
         double? areaSize;
         double? lenSize;
-        if (SpatRefHelpers.GetMetricMeasures((DGeometry)new DMultiPolygon(this.envelope.Extent, this.envelope.SpatRef),
+        if (SpatRefHelpers.GetMetricMeasures(new DMultiPolygon(this.envelope.Extent, this.envelope.SpatRef),
                 out areaSize, out lenSize, false) && areaSize.HasValue)
         {
             // Default point size is about the spacing of evenly spread points: 1.2 times the
             // square root of area per point, rounded to a nice number and clamped to 0.01–1000 m.
             // Example: 1,000,000 m² with 1,000,000 points gives 1.2 m.
             this.sizeMeter = MiscHelpers.Clamp((float)MiscHelpers.GetNiceNumber(1.2 * Math.Sqrt(areaSize.Value / this.PointCount), 2), 0.01f, 1000f);
-            this.propbag["SizeMeter"].DefaultValue = (object)this.sizeMeter;
+            this.propbag["SizeMeter"].DefaultValue = this.sizeMeter;
         }
             
         this.UpdatePropertyVisibility();
@@ -125,29 +125,29 @@ public class PointCloudLayer : DataLayer
         LargeIconContextMenuStrip contextMenu = base.createContextMenu(mapControl);
         if (this.Main.AppConfig.IsExtensionEnabled("AddData"))
         {
-            ((ToolStrip)contextMenu).Items.Add((ToolStripItem)new ToolStripSeparator());
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Save_Layer_File, (Image)null, new EventHandler(this.OnExportLayerFile));
-            ((ToolStrip)contextMenu).Items.Add((ToolStripItem)new ToolStripSeparator());
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Export_Properties, (Image)null, new EventHandler(this.OnExportProperties));
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Import_Properties, (Image)null, new EventHandler(this.OnImportProperties));
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Apply_Properties_to, (Image)null, new EventHandler(this.OnApplyPropertiesTo));
-            ((ToolStrip)contextMenu).Items.Add((ToolStripItem)new ToolStripSeparator());
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Export_Symbology, (Image)null, new EventHandler(this.OnExportSymbology));
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Import_Symbology, (Image)null, new EventHandler(this.OnImportSymbology));
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Apply_Symbology_to, (Image)null, new EventHandler(this.OnApplySymbologyTo));
+            contextMenu.Items.Add(new ToolStripSeparator());
+            contextMenu.Items.Add(ResLibViewerStrings.Save_Layer_File, null, new EventHandler(this.OnExportLayerFile));
+            contextMenu.Items.Add(new ToolStripSeparator());
+            contextMenu.Items.Add(ResLibViewerStrings.Export_Properties, null, new EventHandler(this.OnExportProperties));
+            contextMenu.Items.Add(ResLibViewerStrings.Import_Properties, null, new EventHandler(this.OnImportProperties));
+            contextMenu.Items.Add(ResLibViewerStrings.Apply_Properties_to, null, new EventHandler(this.OnApplyPropertiesTo));
+            contextMenu.Items.Add(new ToolStripSeparator());
+            contextMenu.Items.Add(ResLibViewerStrings.Export_Symbology, null, new EventHandler(this.OnExportSymbology));
+            contextMenu.Items.Add(ResLibViewerStrings.Import_Symbology, null, new EventHandler(this.OnImportSymbology));
+            contextMenu.Items.Add(ResLibViewerStrings.Apply_Symbology_to, null, new EventHandler(this.OnApplySymbologyTo));
         }
         if (this.Main.AppConfig.IsExtensionEnabled("AddData") && this.FilePath != null)
         {
-            ((ToolStrip)contextMenu).Items.Add((ToolStripItem)new ToolStripSeparator());
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Open_Containing_Folder, ResLibViewerImages.Folder, new EventHandler(this.OpenContainingFolder));
+            contextMenu.Items.Add(new ToolStripSeparator());
+            contextMenu.Items.Add(ResLibViewerStrings.Open_Containing_Folder, ResLibViewerImages.Folder, new EventHandler(this.OpenContainingFolder));
         }
         if (!string.IsNullOrEmpty(this.LayerInfo))
         {
-            ((ToolStrip)contextMenu).Items.Add((ToolStripItem)new ToolStripSeparator());
-            ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Show_Layer_Info, (Image)null, (EventHandler)((e, args) => this.ShowLayerInfo(this.LayerInfo, this.Name + " " + ResLayerProperties.LayerInfo_DisplayName, ResLayerProperties.LayerInfo_DisplayName)));
+            contextMenu.Items.Add(new ToolStripSeparator());
+            contextMenu.Items.Add(ResLibViewerStrings.Show_Layer_Info, null, (e, args) => this.ShowLayerInfo(this.LayerInfo, this.Name + " " + ResLayerProperties.LayerInfo_DisplayName, ResLayerProperties.LayerInfo_DisplayName));
         }
-        ((ToolStrip)contextMenu).Items.Add((ToolStripItem)new ToolStripSeparator());
-        ((ToolStrip)contextMenu).Items.Add(ResLibViewerStrings.Properties, (Image)ResLibViewerImages.layer_settings, new EventHandler(this.OnLayerProperties));
+        contextMenu.Items.Add(new ToolStripSeparator());
+        contextMenu.Items.Add(ResLibViewerStrings.Properties, ResLibViewerImages.layer_settings, new EventHandler(this.OnLayerProperties));
         return contextMenu;
     }
 
@@ -156,17 +156,17 @@ public class PointCloudLayer : DataLayer
         ImportErrorLogger errorLogger = new ImportErrorLogger();
         try
         {
-            LayerExportImportSettings helperSettings = new LayerExportImportSettings(this.Main, new ExportImportSettings((string)null), true);
-            LayerExportImportSettings importSettings = new LayerExportImportSettings(this.Main, new ExportImportSettings((string)null), true);
+            LayerExportImportSettings helperSettings = new LayerExportImportSettings(this.Main, new ExportImportSettings(null), true);
+            LayerExportImportSettings importSettings = new LayerExportImportSettings(this.Main, new ExportImportSettings(null), true);
             // The current properties are exported once and applied to every other point cloud
             // layer; errors are gathered and shown together.
-            this.ApplyPropertiesTo(new WrappedLayerClassifiers.PredicateLayerClassifier(l => (object)l != (object)this && l is PointCloudLayer), this.CreatePropertiesXmlNode(helperSettings), importSettings, (ImportErrorLogger)errorLogger);
+            this.ApplyPropertiesTo(new WrappedLayerClassifiers.PredicateLayerClassifier(l => l != this && l is PointCloudLayer), this.CreatePropertiesXmlNode(helperSettings), importSettings, errorLogger);
         }
         catch (Exception ex)
         {
             errorLogger.LogException(ex);
         }
-        errorLogger.GlobalLogErrorIfAny((string)null);
+        errorLogger.GlobalLogErrorIfAny(null);
     }
 
     private void OnApplySymbologyTo(object sender, EventArgs e)
@@ -174,19 +174,19 @@ public class PointCloudLayer : DataLayer
         ImportErrorLogger errorLogger = new ImportErrorLogger();
         try
         {
-            LayerExportImportSettings exportImportSettings = new LayerExportImportSettings(this.Main, new ExportImportSettings((string)null), true);
-            this.ApplyPropertiesTo(new WrappedLayerClassifiers.PredicateLayerClassifier(l => (object)l != (object)this && l is PointCloudLayer), this.CreateSymbologyXmlNode(), exportImportSettings, errorLogger);
+            LayerExportImportSettings exportImportSettings = new LayerExportImportSettings(this.Main, new ExportImportSettings(null), true);
+            this.ApplyPropertiesTo(new WrappedLayerClassifiers.PredicateLayerClassifier(l => l != this && l is PointCloudLayer), this.CreateSymbologyXmlNode(), exportImportSettings, errorLogger);
         }
         catch (Exception ex)
         {
             errorLogger.LogException(ex);
         }
-        errorLogger.GlobalLogErrorIfAny((string)null);
+        errorLogger.GlobalLogErrorIfAny(null);
     }
 
     protected void UpdateLayerIcon()
     {
-        ((BaseLayer)this).NodeIcon = (IIconDrawer)new ImageIconDrawer((Image)this.symbology.GetRectangleIcon(SymbolCacheInstance.DefaultSymbolCacheInstance));
+        this.NodeIcon = new ImageIconDrawer(this.symbology.GetRectangleIcon(SymbolCacheInstance.DefaultSymbolCacheInstance));
     }
 
     public override void PropValueEdited(PropBag.APropSpec spec)
@@ -248,9 +248,9 @@ public class PointCloudLayer : DataLayer
         try
         {
             // The selection outline is drawn only for a selected and checked layer.
-            if (this.envelope == null || !this.IsSelected || !nodeStates.IsChecked((BaseLayer)this))
+            if (this.envelope == null || !this.IsSelected || !nodeStates.IsChecked(this))
                 return;
-            renderer.DrawGeometry((DGeometry)this.envelope, mapInfo, this.Main.ViewingSettings.SelectedSymbology, 1f);
+            renderer.DrawGeometry(this.envelope, mapInfo, this.Main.ViewingSettings.SelectedSymbology, 1f);
         }
         catch (Exception ex)
         {
@@ -264,16 +264,16 @@ public class PointCloudLayer : DataLayer
     {
         try
         {
-            if (this.envelope == null || !nodeStates.IsChecked((BaseLayer)this) || !this.IsInScaleRange(mapInfo.MapScale))
+            if (this.envelope == null || !nodeStates.IsChecked(this) || !this.IsInScaleRange(mapInfo.MapScale))
                 return;
             float symbScale = 1f;
-            renderer.DrawGeometry((DGeometry)this.envelope, mapInfo, this.symbology, symbScale);
+            renderer.DrawGeometry(this.envelope, mapInfo, this.symbology, symbScale);
             if (!this.symbology.ShowLabel)
                 return;
             int x;
             int y;
-            ((RasterInformation)mapInfo).MapToPixel(((DGeometry)this.envelope).Extent.Center.X, ((DGeometry)this.envelope).Extent.Center.Y, out x, out y);
-            renderer.DrawLabel(this.Name, (float)x, (float)y, mapInfo, this.symbology, symbScale);
+            mapInfo.MapToPixel(this.envelope.Extent.Center.X, this.envelope.Extent.Center.Y, out x, out y);
+            renderer.DrawLabel(this.Name, x, y, mapInfo, this.symbology, symbScale);
         }
         catch (Exception ex)
         {
@@ -303,9 +303,9 @@ public class PointCloudLayer : DataLayer
       LayerCollection layers)
     {
         // The layer counts as hit by an extent when its envelope intersects it.
-        if (nodeStates != null && !nodeStates.IsFullyChecked((BaseLayer)this) || !((DGeometry)this.envelope).HitTest(extent))
+        if (nodeStates != null && !nodeStates.IsFullyChecked(this) || !this.envelope.HitTest(extent))
             return;
-        layers.Add((BaseLayer)this);
+        layers.Add(this);
     }
 
     public override BaseLayer? GetTopMostLayer(
@@ -314,20 +314,20 @@ public class PointCloudLayer : DataLayer
       DVector2 pos,
       out object? featureInfo)
     {
-        featureInfo = (object)null;
-        if (nodeStates == null || nodeStates.IsFullyChecked((BaseLayer)this))
+        featureInfo = null;
+        if (nodeStates == null || nodeStates.IsFullyChecked(this))
         {
             // Tolerance is the snap distance in pixels converted to map units.
-            double tol = this.Main.FeatureEditingSettings.SnapDistPixel * ((RasterInformation)mapInfo).MinCellSize;
-            if (((DGeometry)this.envelope).HitTest(pos, tol))
-                return (BaseLayer)this;
+            double tol = this.Main.FeatureEditingSettings.SnapDistPixel * mapInfo.MinCellSize;
+            if (this.envelope.HitTest(pos, tol))
+                return this;
         }
-        return (BaseLayer)null;
+        return null;
     }
 
     public override ISpatRef SpatialReference
     {
-        get => ((DGeometry)this.CloudDataset.Envelope).SpatRef;
+        get => this.CloudDataset.Envelope.SpatRef;
     }
 
     public override void OnSpatRefChanged()
@@ -345,7 +345,7 @@ public class PointCloudLayer : DataLayer
                 }
                 catch
                 {
-                    Main.ShowMessage(string.Format(ResLibViewerStrings.The_layer___0___cannot_be_reprojected_to_current_spatial_reference_, (object)this.Name), 5000);
+                    Main.ShowMessage(string.Format(ResLibViewerStrings.The_layer___0___cannot_be_reprojected_to_current_spatial_reference_, this.Name), 5000);
                     this.envelope = this.CloudDataset.Envelope;
                 }
             }
@@ -363,7 +363,7 @@ public class PointCloudLayer : DataLayer
 
     public override Extent GetMapExtent(ILayerCheckStateProvider nodeStates)
     {
-        return nodeStates == null || nodeStates.IsChecked((BaseLayer)this) ? this.envelope.Extent : Extent.Empty;
+        return nodeStates == null || nodeStates.IsChecked(this) ? this.envelope.Extent : Extent.Empty;
     }
 
     public override XmlNode ExportLayerToXml(
@@ -372,9 +372,9 @@ public class PointCloudLayer : DataLayer
       int ID)
     {
         XmlNode xmlNode = base.ExportLayerToXml(exportSettings, XmlDoc, ID);
-        if (exportSettings is PackAndGoSettings packSettings && !packSettings.GetPackAndGoLayerSettings((BaseLayer)this).ConnectionInfoOnly)
+        if (exportSettings is PackAndGoSettings packSettings && !packSettings.GetPackAndGoLayerSettings(this).ConnectionInfoOnly)
         {
-            PackAndGoLayerSettings settings = packSettings.GetPackAndGoLayerSettings((BaseLayer)this);
+            PackAndGoLayerSettings settings = packSettings.GetPackAndGoLayerSettings(this);
             Extent envelopeExtent = this.envelope.Extent;
             // Clipping is needed when a pack extent is given that does not hold the whole
             // envelope.
@@ -383,11 +383,11 @@ public class PointCloudLayer : DataLayer
             // uncompressed point size times the count.
             if (this.CloudDataset is LasCloudDataset cloudDataset && cloudDataset.IsCompressed && !flag)
             {
-                long storageSize = this.CloudDataset.PointCount * (long)Unsafe.SizeOf<CloudPoint>();
+                long storageSize = this.CloudDataset.PointCount * Unsafe.SizeOf<CloudPoint>();
                 string str = packSettings.PackFile(this.CloudDataset.FilePath, "PointClouds", new long?(storageSize));
-                XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "File", (object)str);
-                XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "PointCloudFormat", (object)this.CloudDataset.Format);
-                this.CloudDataset.ExportLoaderInfo((ExportImportSettings)exportSettings, xmlNode);
+                XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "File", str);
+                XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "PointCloudFormat", this.CloudDataset.Format);
+                this.CloudDataset.ExportLoaderInfo(exportSettings, xmlNode);
             }
             else
             {
@@ -402,7 +402,7 @@ public class PointCloudLayer : DataLayer
                 {
                     DEnvelope dEnvelope = this.CloudDataset.Envelope;
                     HugeList<CloudPoint> positions;
-                    using (IReprojectionTransform ct = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(((DGeometry)this.CloudDataset.Envelope).SpatRef, this.Main.SpatialReference))
+                    using (IReprojectionTransform ct = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(this.CloudDataset.Envelope.SpatRef, this.Main.SpatialReference))
                     {
                         // Without clipping or reprojection the dataset's points are written
                         // directly; otherwise a filtered and reprojected copy is built.
@@ -424,7 +424,7 @@ public class PointCloudLayer : DataLayer
                                 DVector3 dVector3 = point.Coordinate;
                                 DVector2 position = dVector3.getVec2();
                                 if (ct != null)
-                                    position = ((ICoordTransform)ct).Transform(position);
+                                    position = ct.Transform(position);
                                 if (settings.Extent.HasValue)
                                 {
                                     Extent pointExtent = settings.Extent.Value;
@@ -444,28 +444,28 @@ public class PointCloudLayer : DataLayer
                                 // layer envelope in the map reference.
                                 extent = Extent.Intersect(ref clipExtent, ref envelopeExtent);
                             }
-                            dEnvelope = new DEnvelope(extent, z, val2, ((DGeometry)this.envelope).SpatRef);
+                            dEnvelope = new DEnvelope(extent, z, val2, this.envelope.SpatRef);
                         }
                     }
                     // The constructor call writes the dataset to storage; its object is not kept.
                     new PointCloudDatasetObject(packSettings.ProcessInfo, sharedUsage.Resource, fileName, CompressionType.BrotliOptimal, CompressionType.BrotliOptimal, dEnvelope, positions, this.CloudDataset.Stats);
-                    XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "File", (object)exportSettings.GetRelativePath(PathEx.Combine(exportSettings.Folder, str), true));
-                    XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "PointCloudFormat", (object)PointCloudFormat.NativePointCloud);
+                    XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "File", exportSettings.GetRelativePath(PathEx.Combine(exportSettings.Folder, str), true));
+                    XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "PointCloudFormat", PointCloudFormat.NativePointCloud);
                 }
             }
         }
         else
         {
-            XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "File", (object)exportSettings.GetRelativePath(this.DataSource, true));
-            XmlHelper.exportAttribute((ExportImportSettings)exportSettings, XmlDoc, xmlNode, "PointCloudFormat", (object)this.CloudDataset.Format);
-            this.CloudDataset.ExportLoaderInfo((ExportImportSettings)exportSettings, xmlNode);
+            XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "File", exportSettings.GetRelativePath(this.DataSource, true));
+            XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "PointCloudFormat", this.CloudDataset.Format);
+            this.CloudDataset.ExportLoaderInfo(exportSettings, xmlNode);
         }
         return xmlNode;
     }
 
     public override PackCapabilities PackCapabilities
     {
-        get => PackCapabilities.GetDefaultPackCapabilities((BaseLayer)this, true);
+        get => PackCapabilities.GetDefaultPackCapabilities(this, true);
     }
 
     public static BaseLayer? ImportLayerFromXml(
@@ -474,12 +474,12 @@ public class PointCloudLayer : DataLayer
       ImportErrorLogger? errorLogger = null)
     {
         string unnamedWithNumber = ResLibGoStrings.unnamed;
-        XmlHelper.importAttribute<string>((ExportImportSettings)importSettings, xmlNode, "Name", ref unnamedWithNumber, errorLogger);
-        string connectionString = (string)null;
-        if (XmlHelper.importAttribute<string>((ExportImportSettings)importSettings, xmlNode, "File", ref connectionString, errorLogger))
+        XmlHelper.importAttribute<string>(importSettings, xmlNode, "Name", ref unnamedWithNumber, errorLogger);
+        string connectionString = null;
+        if (XmlHelper.importAttribute<string>(importSettings, xmlNode, "File", ref connectionString, errorLogger))
             connectionString = importSettings.GetAbsolutePath(connectionString, true);
         PointCloudFormat format = PointCloudFormat.Las;
-        XmlHelper.importAttribute<PointCloudFormat>((ExportImportSettings)importSettings, xmlNode, "PointCloudFormat", ref format, errorLogger);
+        XmlHelper.importAttribute<PointCloudFormat>(importSettings, xmlNode, "PointCloudFormat", ref format, errorLogger);
         try
         {
             CloudDataset cloudDataset;
@@ -490,27 +490,27 @@ public class PointCloudLayer : DataLayer
                 // they are asked again; an empty answer skips the layer and an unchanged one
                 // rethrows.
                 importSettings.Main.ConfirmImportedLayerConnection(importSettings, unnamedWithNumber, ref connectionString, false);
-                cloudDataset = CloudDatasetLoader.Load(format, connectionString, (ExportImportSettings)importSettings, xmlNode, errorLogger);
+                cloudDataset = CloudDatasetLoader.Load(format, connectionString, importSettings, xmlNode, errorLogger);
             }
             catch
             {
                 string str = connectionString;
                 importSettings.Main.ConfirmImportedLayerConnection(importSettings, unnamedWithNumber, ref connectionString, true);
                 if (string.IsNullOrEmpty(connectionString))
-                    return (BaseLayer)null;
+                    return null;
                 if (connectionString == str)
                     throw;
-                cloudDataset = CloudDatasetLoader.Load(format, connectionString, (ExportImportSettings)importSettings, xmlNode, errorLogger);
+                cloudDataset = CloudDatasetLoader.Load(format, connectionString, importSettings, xmlNode, errorLogger);
             }
             pointCloudLayer = new PointCloudLayer(cloudDataset, importSettings.Main, unnamedWithNumber);
             pointCloudLayer.ImportLayerPropertiesFromXml(importSettings, xmlNode, errorLogger);
-            return (BaseLayer)pointCloudLayer;
+            return pointCloudLayer;
         }
         catch (Exception ex)
         {
             // All load errors are wrapped with the connection string so the message says which
             // file failed.
-            throw new Exception(string.Format(ResLibViewerStrings.Error_at_loading, (object)connectionString), ex);
+            throw new Exception(string.Format(ResLibViewerStrings.Error_at_loading, connectionString), ex);
         }
     }
 
@@ -803,7 +803,7 @@ public class PointCloudLayer : DataLayer
         {
             // Setting the same instance again does nothing; null is replaced by a linear ramp from
             // the box's minimum Z (0) to maximum Z (1).
-            if ((object)this.transfer == (object)value && value != null)
+            if (this.transfer == value && value != null)
                 return;
             if (value == null)
                 this.transfer = new RasterTransferFunctions([new BandTransferFunction([new DVector2(this.wbbox.Min.Z, 0.0), new DVector2(this.wbbox.Max.Z, 1.0)])]);
@@ -958,7 +958,7 @@ public class PointCloudLayer : DataLayer
             // far side, so the box is grown by the largest point size any tile can get.
             int num2 = Math.Max(1, (int) ((double) this.LodFactor * (double) num1 / (double) datasetSize));
             int num3 = Math.Min(6, (int) Math.Round(Math.Log(num2, 2.0)));
-            size1 = new Vector3(size * (float) Math.Pow((double) (1f + this.InstanceStepSizeFactor), (double) num3));
+            size1 = new Vector3(size * (float) Math.Pow((double) (1f + this.InstanceStepSizeFactor), num3));
         }
         else
             size1 = new Vector3(size);
@@ -984,7 +984,7 @@ public class PointCloudLayer : DataLayer
         // changes colors, extent or tiling, so the next frame rebuilds them.
         if (this.instanceBuffers.IsDefault)
         {
-            using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Loading_Data___, (CancellationValue)null, (ILogger)null, (ILogger)null, LogLevel.Trace, (IProcessDialogProvider)null))
+            using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Loading_Data___, null, null, null, LogLevel.Trace, null))
             {
                 using (processInfo.Pbc?.Create(ResLibGoDataStrings.Loading_Data___, ProgressStyle.Blocks))
                 {
@@ -1003,7 +1003,7 @@ public class PointCloudLayer : DataLayer
 
                     using (Disposer disposer = new Disposer())
                     {
-                        ICoordTransform innerCt = (ICoordTransform)null;
+                        ICoordTransform innerCt = null;
                         // Points are reprojected on the fly when the layer's spatial reference
                         // differs from the map's and a transform exists.
                         if (!SpatRefHelpers.IsEqualOrCannotTransform(this.SpatialReference, this.Main.SpatialReference))
@@ -1047,10 +1047,10 @@ public class PointCloudLayer : DataLayer
                                         // Classes without a color get a random one that is stored
                                         // in uniqueValueColors, so the same class keeps its color
                                         // and the user sees it in the property editor.
-                                        if (!this.uniqueValueColors.TryGetValue((double)cloudPoint.Classification, out ColorWithName dcolor))
+                                        if (!this.uniqueValueColors.TryGetValue(cloudPoint.Classification, out ColorWithName dcolor))
                                         {
-                                            dcolor = new ColorWithName(ColorHelpers.getRandomARGB(), (string)null);
-                                            this.uniqueValueColors.Add((double)cloudPoint.Classification, dcolor);
+                                            dcolor = new ColorWithName(ColorHelpers.getRandomARGB(), null);
+                                            this.uniqueValueColors.Add(cloudPoint.Classification, dcolor);
                                         }
                                         byteVector4 = dcolor.Color.ToColor4();
                                         break;
@@ -1064,7 +1064,7 @@ public class PointCloudLayer : DataLayer
                         this.instanceBuffers = immutableArray;
                         // Loaded bytes are counted for all dataset points even when the AOI clip
                         // drops some; disposeInstanceBuffers subtracts the same value.
-                        this.loadedBytes = (long)this.CloudDataset.PointCount * (long)Unsafe.SizeOf<InstancePositionSizeColor>();
+                        this.loadedBytes = this.CloudDataset.PointCount * Unsafe.SizeOf<InstancePositionSizeColor>();
                         view.Content.AddLoadedBytes(this.loadedBytes);
                     }
                 }
@@ -1158,7 +1158,7 @@ public class PointCloudLayer : DataLayer
             if (num6 != num1 && (double)instanceStepSizeFactor > 0.0)
             {
                 num1 = num6;
-                size = new Vector3(baseSize * (float)Math.Pow((double)(1f + instanceStepSizeFactor), (double)num5));
+                size = new Vector3(baseSize * (float)Math.Pow((double)(1f + instanceStepSizeFactor), num5));
             }
             // The box is grown by the point size so points whose centers lie just outside the
             // frustum but whose extent reaches in are not culled.
@@ -1195,7 +1195,7 @@ public class PointCloudLayer : DataLayer
         if (!Collision.RayIntersectsBox(in localFromWorld1, in localFromWorld, out dist) || (double)dist > 1.0)
             return BaseLayer.NoIntersection(out closestii);
         closestii = IntersectInformation.NoIntersection;
-        BaseLayer layer = (BaseLayer)null;
+        BaseLayer layer = null;
         // Picking tests only points already loaded to buffers; before the first render only the
         // coarse box test above has run.
         if (this.instanceBuffers.IsNotDefault<TileBuffer>())
@@ -1216,7 +1216,7 @@ public class PointCloudLayer : DataLayer
                 {
                     instanceStep = num2;
                     int num3 = MiscHelpers.Log2(instanceStep);
-                    size1 = new Vector3(size * (float)Math.Pow((double)instanceStepSizeFactor + 1.0, (double)num3));
+                    size1 = new Vector3(size * (float)Math.Pow((double)instanceStepSizeFactor + 1.0, num3));
                 }
                 // Only every InstanceStep-th point is tested, the same ones that are drawn for
                 // that tile.
@@ -1228,10 +1228,10 @@ public class PointCloudLayer : DataLayer
                     BoundingBox boundingBox = new BoundingBox(center - size1, center + size1);
                     // Using <= lets a later point at equal distance replace an earlier one; the
                     // intersection info stores the tile index, not the point.
-                    if (Collision.RayIntersectsBox(in localFromWorld1, in boundingBox, out dist) && (double)dist <= (double)closestii.Dist)
+                    if (Collision.RayIntersectsBox(in localFromWorld1, in boundingBox, out dist) && (double)dist <= closestii.Dist)
                     {
-                        layer = (BaseLayer)this;
-                        closestii = new IntersectInformation(in ray, (double)dist, (object)instancesInfo.Index);
+                        layer = this;
+                        closestii = new IntersectInformation(in ray, (double)dist, instancesInfo.Index);
                     }
                 }
             }
@@ -1262,7 +1262,7 @@ public class PointCloudLayer : DataLayer
             // side is split into 4 tiles. Integer division happens first, so fewer points than
             // approxInstancesPerBuffer gives mm = 1, a single tile; approxInstancesPerBuffer of
             // zero throws DivideByZeroException.
-            int mm = Math.Max(1, (int)Math.Sqrt((double)(totalCount / approxInstancesPerBuffer)));
+            int mm = Math.Max(1, (int)Math.Sqrt(totalCount / approxInstancesPerBuffer));
             
             Vector3 totalSize = totalBBox.Max - totalBBox.Min;
             // Tiles are square with side len taken from the longer axis; the shorter axis gets

@@ -1058,7 +1058,7 @@ namespace QUARONEX.LibViewer.Layer
                 {
                     if (view.ProcessAllLabels || label.GetState(SingleLabelCache.Label3DState.WillBeRendered))
                     {
-                        label.Add(SymbolCacheInstance.DefaultSymbolCacheInstance, view, context, renderSettings.Position, bbox, (int)SingleLabelCache.Label3DState.WillBeRendered);
+                        label.Add(SymbolCacheInstance.DefaultSymbolCacheInstance, view, context, renderSettings.Position, bbox, SingleLabelCache.Label3DState.WillBeRendered);
                     }
                 }
             }

@@ -154,7 +154,7 @@ namespace QUARONEX.LibViewer.Layer
                         {
                             foreach (DVector2 pos in DrawnPolygon.LabelPoints)
                             {
-                                renderer.DrawLabel(GetReplacedText(), (float)mapInfo.MapToPixelX(pos.X), (float)mapInfo.MapToPixelY(pos.Y), mapInfo, symbology, ewz);
+                                renderer.DrawLabel(GetReplacedText(), mapInfo.MapToPixelX(pos.X), mapInfo.MapToPixelY(pos.Y), mapInfo, symbology, ewz);
                             }
                         }
                     }

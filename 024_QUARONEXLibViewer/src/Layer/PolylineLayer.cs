@@ -208,7 +208,7 @@ namespace QUARONEX.LibViewer.Layer
                         // One label is drawn per label point of the drawn line, all sharing the
                         // same replaced text.
                         foreach (DVector2 mapLabelPt in DrawnPolyline.LabelPoints)
-                            renderer.DrawLabel(GetReplacedText(), (float)mapInfo.MapToPixelX(mapLabelPt.X), (float)mapInfo.MapToPixelY(mapLabelPt.Y), 
+                            renderer.DrawLabel(GetReplacedText(), mapInfo.MapToPixelX(mapLabelPt.X), mapInfo.MapToPixelY(mapLabelPt.Y), 
                                 mapInfo, symbology, scaleMult);
                     }
                 }

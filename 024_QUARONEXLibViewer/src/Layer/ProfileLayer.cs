@@ -531,7 +531,7 @@ namespace QUARONEX.LibViewer.Layer
                         foreach (DVector2 pos in ProfilePath.LabelPoints)
                         {
                             renderer.DrawLabel(Name,
-                                                (float)mapInfo.MapToPixelX(pos.X), (float)mapInfo.MapToPixelY(pos.Y),
+                                                mapInfo.MapToPixelX(pos.X), mapInfo.MapToPixelY(pos.Y),
                                                 mapInfo, Symbology);
                         }
                     }

@@ -145,7 +145,7 @@ namespace QUARONEX.LibViewer.Layer
                         string columnName = null;
                         if (XmlHelper.importAttribute<string>(importSettings, infoNode, "ColumnName", ref columnName, errorLogger))
                         {
-                            DataColumn column = ((DataTable)FeatureTable).Columns[columnName];
+                            DataColumn column = FeatureTable.Columns[columnName];
                             if (column != null)
                             {
                                 FeatureTable.GetOrCreateColumnHelper(column).ImportFromXmlFallback(importSettings, infoNode, errorLogger);
@@ -172,7 +172,7 @@ namespace QUARONEX.LibViewer.Layer
                         string columnName = null;
                         if (XmlHelper.importAttribute<string>(importSettings, helperNode, "ColumnName", ref columnName, errorLogger))
                         {
-                            DataColumn column = ((DataTable)FeatureTable).Columns[columnName];
+                            DataColumn column = FeatureTable.Columns[columnName];
                             if (column != null)
                             {
                                 FeatureTable.GetOrCreateColumnHelper(column).ImportFromXml(importSettings, helperNode, errorLogger);
@@ -369,7 +369,7 @@ namespace QUARONEX.LibViewer.Layer
             }
             zValueModes.Add(ZValueModeEnum.Defaults);
             zValueModes.Add(ZValueModeEnum.AttributeValues);
-            propbag["ZValueMode"].setListConverter((ILocalizedList)LocalizedEnums.Default.GetEnumLocalization<ZValueModeEnum>().GetRestrictedList(zValueModes));
+            propbag["ZValueMode"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<ZValueModeEnum>().GetRestrictedList(zValueModes));
 
             List<ExtrusionHeightMode> extrusionModes = new List<ExtrusionHeightMode>();
             extrusionModes.Add(ExtrusionHeightMode.Off);
@@ -381,7 +381,7 @@ namespace QUARONEX.LibViewer.Layer
             }
             extrusionModes.Add(ExtrusionHeightMode.Defaults);
             extrusionModes.Add(ExtrusionHeightMode.AttributeValues);
-            propbag["ZValueModeExtrusion"].setListConverter((ILocalizedList)LocalizedEnums.Default.GetEnumLocalization<ExtrusionHeightMode>().GetRestrictedList(extrusionModes));
+            propbag["ZValueModeExtrusion"].setListConverter(LocalizedEnums.Default.GetEnumLocalization<ExtrusionHeightMode>().GetRestrictedList(extrusionModes));
 
             propbag["ExtrusionHeightExpression"].SetAttribute(new Attribute[] { new ManagedExpressionAttribute(extrusionHeightExpression) });
             propbag["ExtrusionWidthExpression"].SetAttribute(new Attribute[] { new ManagedExpressionAttribute(extrusionWidthExpression) });
@@ -490,8 +490,8 @@ namespace QUARONEX.LibViewer.Layer
                         drawModes = new DrawSymbolMode[] { DrawSymbolMode.Off, DrawSymbolMode.On };
                     }
                     RestrictedLocalizedList drawModeList = LocalizedEnums.Default.GetEnumLocalization<DrawSymbolMode>().GetRestrictedList(drawModes);
-                    propbag["DrawPointsMode"].setListConverter((ILocalizedList)drawModeList);
-                    propbag["DrawLinesMode"].setListConverter((ILocalizedList)drawModeList);
+                    propbag["DrawPointsMode"].setListConverter(drawModeList);
+                    propbag["DrawLinesMode"].setListConverter(drawModeList);
                 }
 
                 propbag["ScalingMode"].Browsable = showPointSymbols;

@@ -44,7 +44,7 @@ namespace QUARONEX.LibViewer.Layer
                     {
                         var wmsConfig = QUARONEX.LibGo.Data.Raster.WmsConfig.LoadFromFile(s);
                         if (wmsConfig.Cache != null && string.IsNullOrWhiteSpace(wmsConfig.Cache.Name))
-                            wmsConfig.Cache.Name = ((Data.Raster.IRasterReaderWriter)RasterLevels.RasterReaderWriter).Name;
+                            wmsConfig.Cache.Name = RasterLevels.RasterReaderWriter.Name;
                         s = wmsConfig.ToXml();
                     }
                     else if (RasterLevels.RasterReaderWriter.DriverName == "GDAL(WMS)"
@@ -230,7 +230,7 @@ namespace QUARONEX.LibViewer.Layer
                     }
                     else
                     {
-                        imageTileEncoder = new Data.Skia.SkiaSharpJpegExImageTileEncoder((float)packAndGoLayerSettings.CompressionQuality);
+                        imageTileEncoder = new Data.Skia.SkiaSharpJpegExImageTileEncoder(packAndGoLayerSettings.CompressionQuality);
                     }
                     // The band count comes from the encoder because the encoded tiles can have a
                     // different band count than the layer.

@@ -373,7 +373,7 @@ namespace QUARONEX.LibViewer.Layer
                         ulong count = histogram.GetCount(i);
                         // Empty bins are skipped, so the table lists only values that occur in the
                         // raster.
-                        if (count > (ulong) 0L)
+                        if (count > 0L)
                         {
                             FeatureRow featureRow = table.CreateAndAttachNewFeature();
                             int integerMiddle = histogram.GetBinIntegerMiddle(i);
@@ -440,7 +440,7 @@ namespace QUARONEX.LibViewer.Layer
         {
             // Only other raster layers with exactly the same pixel width and height are offered,
             // because the copied control points are stated in pixel positions of this raster.
-            RootWrappedObjectNode treeItems = (RootWrappedObjectNode)BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(Main.LayerGroup, new PredicateLayerClassifier(l =>
+            RootWrappedObjectNode treeItems = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(Main.LayerGroup, new PredicateLayerClassifier(l =>
                 {
                     RasterLayer otherLayer = l as RasterLayer;
                     if (l != this && otherLayer != null && this.RasterLevels.FullRasterInfo.Width == otherLayer.RasterWidth && this.RasterLevels.FullRasterInfo.Height == otherLayer.RasterHeight)

@@ -505,7 +505,7 @@ namespace QUARONEX.LibViewer.Layer
         if (spatRefOverride == null)
           _rasterLevelsUsage = editMode
             ? SharedRasterLevelsPool.Default.MakeShared(RasterCreator.OpenRasterLevels(
-                DataSource, rt, (QUARONEX.LibGo.Data.Raster.ThreadSafeCacheManager)null, NeverCreatePyramid.Instance, editMode, OpenOptions))
+                DataSource, rt, null, NeverCreatePyramid.Instance, editMode, OpenOptions))
             : RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Shared, DataSource,
                 OpenOptions, rt, NeverCreatePyramid.Instance);
         else

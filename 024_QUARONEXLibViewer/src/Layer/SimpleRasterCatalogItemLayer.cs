@@ -54,7 +54,7 @@ namespace QUARONEX.LibViewer.Layer
         protected override LargeIconContextMenuStrip createContextMenu(IMapControl mapControl)
         {
             LargeIconContextMenuStrip cm = new LargeIconContextMenuStrip();
-            ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Zoom_To_Layer, ResLibViewerImages.zoom_layer, (s, e) =>
+            cm.Items.Add(ResLibViewerStrings.Zoom_To_Layer, ResLibViewerImages.zoom_layer, (s, e) =>
             {
                 Main.ZoomTo(this, mapControl);
                 if (mapControl != null) mapControl.Focus();
@@ -62,7 +62,7 @@ namespace QUARONEX.LibViewer.Layer
 
             if (RasterCatalogItem.RasterItem.ClipPolygon != null)
             {
-                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Zoom_to_Cut_Line, ResLibViewerImages.zoom_region, (s, e) => OnZoomToCutLine(mapControl));
+                cm.Items.Add(ResLibViewerStrings.Zoom_to_Cut_Line, ResLibViewerImages.zoom_region, (s, e) => OnZoomToCutLine(mapControl));
 
                 // The cut line feature entry is only offered when the catalog is a
                 // SimpleRasterCatalogLayer that has a cut line layer.
@@ -71,7 +71,7 @@ namespace QUARONEX.LibViewer.Layer
                     FeatureLayer cutLineLayer = srcl.GetCutLineLayer();
                     if (cutLineLayer != null)
                     {
-                        ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Select_Cut_Line_Feature, ResLibViewerImages.SelectFeature, (s, e) =>
+                        cm.Items.Add(ResLibViewerStrings.Select_Cut_Line_Feature, ResLibViewerImages.SelectFeature, (s, e) =>
                            cutLineLayer.SetFeatureSelection(false, false, srcl.GetCutFeature(cutLineLayer, this.RasterCatalogItem)));
                     }
                 }
@@ -79,9 +79,9 @@ namespace QUARONEX.LibViewer.Layer
 
             if (Main.AppConfig.IsExtensionEnabled("AddData"))
             {
-                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Add_raster_as_separate_layer, ResLibViewerImages.plus, (s, e) => OnAddAsLayer(mapControl));
-                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Remove_raster_from_catalog, ResLibViewerImages.Minus, OnRemove);
+                cm.Items.Add(new ToolStripSeparator());
+                cm.Items.Add(ResLibViewerStrings.Add_raster_as_separate_layer, ResLibViewerImages.plus, (s, e) => OnAddAsLayer(mapControl));
+                cm.Items.Add(ResLibViewerStrings.Remove_raster_from_catalog, ResLibViewerImages.Minus, OnRemove);
             }
 
             // Copying stretch settings and the standard-deviation stretch both need a
@@ -89,21 +89,21 @@ namespace QUARONEX.LibViewer.Layer
             // catalog.
             if (Main.AppConfig.IsExtensionEnabled("AddData") && RasterCatalogItem.CatalogLayer is SimpleRasterCatalogLayer)
             {
-                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Apply_Properties_to, null, OnApplySymbologyTo);
-                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.SetStandardDeviationStretch, null, OnSetStandardDeviationStretch);
+                cm.Items.Add(new ToolStripSeparator());
+                cm.Items.Add(ResLibViewerStrings.Apply_Properties_to, null, OnApplySymbologyTo);
+                cm.Items.Add(new ToolStripSeparator());
+                cm.Items.Add(ResLibViewerStrings.SetStandardDeviationStretch, null, OnSetStandardDeviationStretch);
             }
 
             // Radiometric calibration needs both its own extension and AddData to be enabled.
             if (Main.AppConfig.IsExtensionEnabled("MosaicLayerRadiometricCalibration") && Main.AppConfig.IsExtensionEnabled("AddData"))
             {
-                ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
-                ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Radiometric_Calibration, null, OnRadiometricCalibration);
+                cm.Items.Add(new ToolStripSeparator());
+                cm.Items.Add(ResLibViewerStrings.Radiometric_Calibration, null, OnRadiometricCalibration);
             }
 
-            ((LargeIconContextMenuStrip)cm).Items.Add(new ToolStripSeparator());
-            ((LargeIconContextMenuStrip)cm).Items.Add(ResLibViewerStrings.Properties, ResLibViewerImages.layer_settings, OnShowProperties);
+            cm.Items.Add(new ToolStripSeparator());
+            cm.Items.Add(ResLibViewerStrings.Properties, ResLibViewerImages.layer_settings, OnShowProperties);
             return cm;
         }
 
@@ -111,7 +111,7 @@ namespace QUARONEX.LibViewer.Layer
         {
             // Targets are restricted to other items under the same parent node, so this layer
             // never copies onto itself.
-            RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer)RasterCatalogItem.CatalogLayer, new QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(l => l != this && l is SimpleRasterCatalogItemLayer srl && srl.ParentNode == this.ParentNode), null);
+            RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(RasterCatalogItem.CatalogLayer, new QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(l => l != this && l is SimpleRasterCatalogItemLayer srl && srl.ParentNode == this.ParentNode), null);
             SelectFromTreeForm ff = new SelectFromTreeForm(ResLibViewerStrings.Select_target_Layers, root, SelectFromTreeMode.OnSelect);
             if (ff.ShowDialogEx() == System.Windows.Forms.DialogResult.OK && ff.SelectedObjects.Length > 0)
             {
@@ -275,7 +275,7 @@ namespace QUARONEX.LibViewer.Layer
                 // The item nodes are rebuilt first so the tree offered for reference selection
                 // reflects the current catalog.
                 RasterCatalogItem.CatalogLayer.ReCreateItemNodes();
-                RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer)RasterCatalogItem.CatalogLayer,
+                RootWrappedObjectNode root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(RasterCatalogItem.CatalogLayer,
                     new QUARONEX.LibViewer.Helpers.WrappedLayerClassifiers.PredicateLayerClassifier(IsOverlappingLayer), null);
                 SelectFromTreeForm ff = new SelectFromTreeForm(ResLibViewerStrings.Select_Reference_Layer, root);
                 if (ff.ShowDialogEx() == System.Windows.Forms.DialogResult.OK && ff.SelectedObject is SimpleRasterCatalogItemLayer r)

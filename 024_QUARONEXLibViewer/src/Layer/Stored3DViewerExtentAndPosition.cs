@@ -159,7 +159,7 @@ namespace QUARONEX.LibViewer.Layer
                using (var transform = SpatRefHelpers.GetReprojectionTransform(this.Position.Location.SpatRef, exportSettings.DefaultSpatRef))
                   extent = GeometryHelpers.ProjectExtent(extent, transform, double.NaN);
             }
-            XmlHelper.exportDEnvelope(exportSettings, XmlDoc, rootNode, "Extent", new DEnvelope(extent, (ISpatRef)null));
+            XmlHelper.exportDEnvelope(exportSettings, XmlDoc, rootNode, "Extent", new DEnvelope(extent, null));
             return rootNode;
          }
          return null;

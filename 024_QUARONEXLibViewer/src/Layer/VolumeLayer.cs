@@ -263,7 +263,7 @@ public partial class VolumeLayer: DataLayer, IRenderItem
         renderer.DrawGeometry(VolumeExtent, mapInfo, Symbology, 1.0f);
         if (Symbology.ShowLabel)
           foreach (var labelPos in VolumeExtent.LabelPoints)
-            renderer.DrawLabel(Name, (float)mapInfo.MapToPixelX(labelPos.X), (float)mapInfo.MapToPixelY(labelPos.Y),
+            renderer.DrawLabel(Name, mapInfo.MapToPixelX(labelPos.X), mapInfo.MapToPixelY(labelPos.Y),
               mapInfo, Symbology, 1.0f);
       }
     }

@@ -99,7 +99,7 @@ namespace QUARONEX.LibViewer.MapCommands
 									// falls into the same group as a null value.
 									string key = "";
 
-									foreach (DataColumn column in ((List<object>)columnsForm.SelectedObjects).Cast<DataColumn>())
+									foreach (DataColumn column in columnsForm.SelectedObjects.Cast<DataColumn>())
 									{
 										key += f.IsNull(column) ? "null|||" : $"{f[column]}|||";
 										// The values themselves are kept next to the string key,

@@ -57,7 +57,7 @@ namespace QUARONEX.LibViewer.MapCommands
 						SelectFromTreeForm f = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, rootNode, SelectFromTreeMode.Selection, 1, int.MaxValue);
 						if (f.ShowDialogEx() == DialogResult.OK)
 						{
-							foreach (object obj in (object[]) f.SelectedObjects)
+							foreach (object obj in f.SelectedObjects)
 							{
 								var featureLayer = obj as FeatureLayer;
 								if (featureLayer != null)

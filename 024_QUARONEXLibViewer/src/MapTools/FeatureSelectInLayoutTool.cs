@@ -49,7 +49,7 @@ namespace QUARONEX.LibViewer.MapTools
       bool flag3 = CurrentKeyState.IsAltPressed();
       // Only a map frame that fully contains the dragged extent is used; a drag across two frames
       // or outside any frame selects nothing.
-      if (main.GetFirstLayer<MapControlLayer>((System.Predicate<MapControlLayer>) (p => p.GetMapExtent(layoutMapControl.LayerNodeStates).Contains(layoutExtent))) is not MapControlLayer mapControlLayer)
+      if (main.GetFirstLayer<MapControlLayer>(p => p.GetMapExtent(layoutMapControl.LayerNodeStates).Contains(layoutExtent)) is not MapControlLayer mapControlLayer)
       {
         // Clicking empty layout clears the selection unless a modifier asks to keep it.
         if (!flag1 && !flag2)
@@ -67,7 +67,7 @@ namespace QUARONEX.LibViewer.MapTools
         main.ParentManager.SuspendDrawing();
         try
         {
-          (FeatureLayer featureLayer, List<FeatureRow> featureRowList) = main.ParentManager.EnumerateLayers<FeatureLayer>((System.Predicate<FeatureLayer>) (f =>
+          (FeatureLayer featureLayer, List<FeatureRow> featureRowList) = main.ParentManager.EnumerateLayers<FeatureLayer>(f =>
           {
             if (!f.FeatureSelectable)
               return false;
@@ -75,17 +75,17 @@ namespace QUARONEX.LibViewer.MapTools
             // otherwise from this map frame's own states.
             ILayerCheckStateProvider checkStateProvider = !main.ParentManager.ShowMultiCursor ? mapControl.LayerNodeStates : main.ParentManager.CombinedLayerCheckStates;
             return checkStateProvider.IsFullyChecked(f);
-          })).Select<FeatureLayer, (FeatureLayer, List<FeatureRow>)>((System.Func<FeatureLayer, (FeatureLayer, List<FeatureRow>)>) (fl =>
+          }).Select<FeatureLayer, (FeatureLayer, List<FeatureRow>)>(fl =>
           {
-            List<FeatureRow> list = fl.GetFeatures((DrawMapInfo) mapControl.MapInfo, extent).ToList<FeatureRow>();
+            List<FeatureRow> list = fl.GetFeatures(mapControl.MapInfo, extent).ToList<FeatureRow>();
             return (fl, list);
-          })).FirstOrDefault<(FeatureLayer, List<FeatureRow>)>(p => p.Item2.Count > 0);
-          object obj = (object) featureRowList;
+          }).FirstOrDefault<(FeatureLayer, List<FeatureRow>)>(p => p.Item2.Count > 0);
+          object obj = featureRowList;
           FeatureLayer topMost = featureLayer;
           // Without Ctrl, every other layer loses its selection; the chosen layer's own selection
           // is handled by SetFeatureSelection.
           if (!flag1)
-            main.ParentManager.FeatureLayers.Where<FeatureLayer>((System.Func<FeatureLayer, bool>) (p => p != topMost)).ForEach<FeatureLayer>((System.Action<FeatureLayer>) (p => p.ClearFeatureSelection()));
+            main.ParentManager.FeatureLayers.Where<FeatureLayer>(p => p != topMost).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
           if (topMost is not null && obj is List<FeatureRow> source)
             topMost.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
         }
@@ -95,8 +95,8 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.ParentManager.RootLayer.SelectFeatures((ILayerCheckStateProvider) mapControl.LayerNodeStates, (DrawMapInfo) mapControl.MapInfo, extent, flag1, flag2);
-      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.ParentManager.LayerGroup.SelectionCount), 2000);
+        main.ParentManager.RootLayer.SelectFeatures(mapControl.LayerNodeStates, mapControl.MapInfo, extent, flag1, flag2);
+      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.ParentManager.LayerGroup.SelectionCount), 2000);
     }
 
     protected override void pointFinished(MapControl layoutMapControl, int mouseX, int mouseY)
@@ -106,7 +106,7 @@ namespace QUARONEX.LibViewer.MapTools
       bool flag2 = CurrentKeyState.IsShiftPressed() != flag1;
       bool flag3 = CurrentKeyState.IsAltPressed();
       // A click outside every map frame behaves like clicking empty space.
-      if (main.GetFirstLayer<MapControlLayer>((System.Predicate<MapControlLayer>) (p => p.GetMapExtent(layoutMapControl.LayerNodeStates).isPointInside(layoutPos))) is not MapControlLayer mapControlLayer)
+      if (main.GetFirstLayer<MapControlLayer>(p => p.GetMapExtent(layoutMapControl.LayerNodeStates).isPointInside(layoutPos)) is not MapControlLayer mapControlLayer)
       {
         if (!flag1 && !flag2)
           main.ParentManager.ClearFeatureSelection();
@@ -119,12 +119,12 @@ namespace QUARONEX.LibViewer.MapTools
         main.ParentManager.SuspendDrawing();
         try
         {
-          object featureInfo = (object) null;
+          object featureInfo = null;
           // featureInfo is set by the GetTopMostLayer call that found a hit, because the search
           // stops at the first non-null result.
-          FeatureLayer featureLayer = main.ParentManager.GetFirstLayer<FeatureLayer>((System.Predicate<FeatureLayer>) (p => (object) p.GetTopMostLayer(mapControl.LayerNodeStates, mapControl.MapInfo, pos, out featureInfo) != null));
+          FeatureLayer featureLayer = main.ParentManager.GetFirstLayer<FeatureLayer>(p => p.GetTopMostLayer(mapControl.LayerNodeStates, mapControl.MapInfo, pos, out featureInfo) != null);
           if (!flag1)
-            main.ParentManager.FeatureLayers.Where<FeatureLayer>((System.Func<FeatureLayer, bool>) (p => p != featureLayer)).ForEach<FeatureLayer>((System.Action<FeatureLayer>) (p => p.ClearFeatureSelection()));
+            main.ParentManager.FeatureLayers.Where<FeatureLayer>(p => p != featureLayer).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
           if (featureLayer is not null && featureInfo is List<FeatureRow> source)
             featureLayer.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
         }
@@ -134,8 +134,8 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.ParentManager.RootLayer.SelectFeatures((ILayerCheckStateProvider) mapControl.LayerNodeStates, (DrawMapInfo) mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
-      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.ParentManager.LayerGroup.SelectionCount), 2000);
+        main.ParentManager.RootLayer.SelectFeatures(mapControl.LayerNodeStates, mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
+      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.ParentManager.LayerGroup.SelectionCount), 2000);
     }
   }
 }

@@ -63,23 +63,23 @@ namespace QUARONEX.LibViewer.MapTools
         main.SuspendDrawing();
         try
         {
-          (FeatureLayer featureLayer, List<FeatureRow> featureRowList) = main.EnumerateLayers<FeatureLayer>((System.Predicate<FeatureLayer>) (f =>
+          (FeatureLayer featureLayer, List<FeatureRow> featureRowList) = main.EnumerateLayers<FeatureLayer>(f =>
           {
             if (!f.FeatureSelectable)
               return false;
             ILayerCheckStateProvider checkStateProvider = !main.ShowMultiCursor ? mapControl.LayerNodeStates : main.CombinedLayerCheckStates;
             return checkStateProvider.IsFullyChecked(f);
-          })).Select<FeatureLayer, (FeatureLayer, List<FeatureRow>)>((System.Func<FeatureLayer, (FeatureLayer, List<FeatureRow>)>) (fl =>
+          }).Select<FeatureLayer, (FeatureLayer, List<FeatureRow>)>(fl =>
           {
             // Each selectable, fully checked layer is queried lazily in order; FirstOrDefault
             // stops at the first one with hits.
-            List<FeatureRow> list = fl.GetFeatures((DrawMapInfo) mapControl.MapInfo, extent).ToList<FeatureRow>();
+            List<FeatureRow> list = fl.GetFeatures(mapControl.MapInfo, extent).ToList<FeatureRow>();
             return (fl, list);
-          })).FirstOrDefault<(FeatureLayer, List<FeatureRow>)>(p => p.Item2.Count > 0);
-          object obj = (object) featureRowList;
+          }).FirstOrDefault<(FeatureLayer, List<FeatureRow>)>(p => p.Item2.Count > 0);
+          object obj = featureRowList;
           FeatureLayer topMost = featureLayer;
           if (!flag1)
-            main.FeatureLayers.Where<FeatureLayer>((System.Func<FeatureLayer, bool>) (p => p != topMost)).ForEach<FeatureLayer>((System.Action<FeatureLayer>) (p => p.ClearFeatureSelection()));
+            main.FeatureLayers.Where<FeatureLayer>(p => p != topMost).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
           if (topMost is not null && obj is List<FeatureRow> source)
             topMost.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
         }
@@ -89,8 +89,8 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? (ILayerCheckStateProvider) mapControl.LayerNodeStates : main.CombinedLayerCheckStates, (DrawMapInfo) mapControl.MapInfo, extent, flag1, flag2);
-      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.LayerGroup.SelectionCount), 2000);
+        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? mapControl.LayerNodeStates : main.CombinedLayerCheckStates, mapControl.MapInfo, extent, flag1, flag2);
+      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.LayerGroup.SelectionCount), 2000);
     }
 
     protected override void pointFinished(MapControl mapControl, int mouseX, int mouseY)
@@ -103,7 +103,7 @@ namespace QUARONEX.LibViewer.MapTools
         main.SuspendDrawing();
         try
         {
-          (FeatureLayer featureLayer, object featureInfo) = main.EnumerateLayers<FeatureLayer>((System.Predicate<FeatureLayer>) (f => f.FeatureSelectable)).Select<FeatureLayer, (FeatureLayer, object)>((System.Func<FeatureLayer, (FeatureLayer, object)>) (fl =>
+          (FeatureLayer featureLayer, object featureInfo) = main.EnumerateLayers<FeatureLayer>(f => f.FeatureSelectable).Select<FeatureLayer, (FeatureLayer, object)>(fl =>
           {
             FeatureLayer key = fl;
             object fi;
@@ -112,11 +112,11 @@ namespace QUARONEX.LibViewer.MapTools
             // the result is cast and non-feature hits count as no hit.
             object topMostLayer = key.GetTopMostLayer(checkStateProvider, mapControl.MapInfo, pos, out fi);
             return (topMostLayer as FeatureLayer, fi);
-          })).FirstOrDefault<(FeatureLayer, object)>(p => p.Item1 is not null);
+          }).FirstOrDefault<(FeatureLayer, object)>(p => p.Item1 is not null);
           FeatureLayer topMost = featureLayer;
           object obj = featureInfo;
           if (!flag1)
-            main.FeatureLayers.Where<FeatureLayer>((System.Func<FeatureLayer, bool>) (p => p != topMost)).ForEach<FeatureLayer>((System.Action<FeatureLayer>) (p => p.ClearFeatureSelection()));
+            main.FeatureLayers.Where<FeatureLayer>(p => p != topMost).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
           if (topMost is not null && obj is List<FeatureRow> source)
             topMost.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
         }
@@ -126,8 +126,8 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? (ILayerCheckStateProvider) mapControl.LayerNodeStates : main.CombinedLayerCheckStates, (DrawMapInfo) mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
-      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.LayerGroup.SelectionCount), 2000);
+        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? mapControl.LayerNodeStates : main.CombinedLayerCheckStates, mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
+      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.LayerGroup.SelectionCount), 2000);
     }
 
     public override void OnKeyDown(MapControl mapControl, System.Windows.Forms.KeyEventArgs e)
@@ -172,7 +172,7 @@ namespace QUARONEX.LibViewer.MapTools
       // With nothing deletable selected, no dialog appears.
       if (selectedCount <= 0)
         return;
-      string text = string.Format(ResLibViewerStrings.Delete_the__0__selected_features_, (object) selectedCount);
+      string text = string.Format(ResLibViewerStrings.Delete_the__0__selected_features_, selectedCount);
       MessageBoxExIcon icon = MessageBoxExIcon.QUESTION;
       if (multipart)
       {
@@ -240,11 +240,11 @@ namespace QUARONEX.LibViewer.MapTools
           BoundingFrustumEx customFrustum = vp.getCustomFrustum(rectangle);
           foreach (FeatureLayer featureLayer in main.FeatureLayers)
           {
-            if (featureLayer.IsRendered((ILayerCheckStateProvider) viewer.LayerNodeStates))
+            if (featureLayer.IsRendered(viewer.LayerNodeStates))
               layerSelectionList.Add(featureLayer.GetFeaturesInside(vp, in ray1, in customFrustum));
           }
           viewer.Session.Main.SetFeatureSelections(control, shift, layerSelectionList.ToArray());
-          main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.LayerGroup.SelectionCount), 2000);
+          main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.LayerGroup.SelectionCount), 2000);
           return;
         }
       }
@@ -266,7 +266,7 @@ namespace QUARONEX.LibViewer.MapTools
       {
         DrawMapInfo getDrawMapInfo = renderedTextureDrawable.getRenderedTextureInfo();
         DVector3 isec = intersectInfo.isec;
-        main.RootLayer.SelectFeatures((ILayerCheckStateProvider) renderedTextureDrawable.WrappedLayerTextureStates, getDrawMapInfo, isec.getVec2(), main.FeatureEditingSettings.SnapDistPixel, control, shift);
+        main.RootLayer.SelectFeatures(renderedTextureDrawable.WrappedLayerTextureStates, getDrawMapInfo, isec.getVec2(), main.FeatureEditingSettings.SnapDistPixel, control, shift);
       }
       else
       {
@@ -275,7 +275,7 @@ namespace QUARONEX.LibViewer.MapTools
         if (!control)
           main.ClearFeatureSelection();
       }
-      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, (object) main.LayerGroup.SelectionCount), 2000);
+      main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.LayerGroup.SelectionCount), 2000);
     }
   }
 }

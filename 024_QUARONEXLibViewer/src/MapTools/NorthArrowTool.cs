@@ -48,9 +48,9 @@ namespace QUARONEX.LibViewer.MapTools
 							// 64x256 image gives la = 32 and la2 = 128.
 							float la = 128, la2 = 128;
 							if (ir.Height > ir.Width)
-								la *= (float)ir.Width / (float)ir.Height;
+								la *= ir.Width / (float)ir.Height;
 							else
-								la2 *= (float)ir.Height / (float)ir.Width;
+								la2 *= ir.Height / (float)ir.Width;
 							arrows.Add(MultiPointSymbol.Create(Path.GetFileNameWithoutExtension(f), "NorthArrows",
 								ImagePointSymbol.Create(ir, la, la2, .5f, .5f)));
 						}

@@ -30,7 +30,7 @@ namespace QUARONEX.LibViewer.MapTools
 
 		public override void OnMouseMove(MapControl mapControl, MouseEventArgs e)
 		{
-			var mapPos = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+			var mapPos = mapControl.MapInfo.PixelToMap(e.X, e.Y);
 			if (GetLayers(mapPos, mapControl.MapInfo, mapControl.LayerNodeStates).Count > 0)
 				main.SetMapCursor(Cursors.Hand);
 			else
@@ -59,7 +59,7 @@ namespace QUARONEX.LibViewer.MapTools
 		{
 			base.OnMouseDown(mapControl, e);
 
-			DVector2 mapPos = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+			DVector2 mapPos = mapControl.MapInfo.PixelToMap(e.X, e.Y);
 			OpenMultimediaFor(mapControl.MapInfo, mapPos, mapControl, e.Location, mapControl.LayerNodeStates);
 		}
 

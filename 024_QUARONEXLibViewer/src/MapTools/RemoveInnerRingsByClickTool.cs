@@ -35,7 +35,7 @@ public sealed class RemoveInnerRingsByClickTool : BaseTool
     {
         if (e.Button == MouseButtons.Left)
         {
-            var position = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+            var position = mapControl.MapInfo.PixelToMap(e.X, e.Y);
             var selectedCount = 0;
             var foundFeature = false;
 

@@ -46,7 +46,7 @@ public class ReshapeTool : BaseSketchTool
         // sketch.
         if (sketch.StepCount == 0)
         {
-            var position = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+            var position = mapControl.MapInfo.PixelToMap(e.X, e.Y);
             if (e.Button == MouseButtons.Right)
             {
                 SelectEditedFeatures(mapControl, position);
@@ -59,7 +59,7 @@ public class ReshapeTool : BaseSketchTool
                 var selection = (from feature in layer!.SelectedFeatures
                     where feature.Geometry == null || feature.Geometry.HitTest(position,
                         main.FeatureEditingSettings.SnapDistPixel *
-                        ((RasterInformation)mapControl.MapInfo).MinCellSize)
+                        mapControl.MapInfo.MinCellSize)
                     select feature).ToList();
                 // The selection is redone at the click unless exactly one selected feature is
                 // under it.
@@ -106,7 +106,7 @@ public class ReshapeTool : BaseSketchTool
                 // Alt picks only the topmost feature at the point, the last one returned, instead
                 // of everything under the cursor.
                 var feature =
-                    main.EditedFeatureLayer!.GetFeatures((DrawMapInfo)mapControl.MapInfo, pos,
+                    main.EditedFeatureLayer!.GetFeatures(mapControl.MapInfo, pos,
                         main.FeatureEditingSettings.SnapDistPixel).LastOrDefault();
                 if (feature != null)
                 {
@@ -122,7 +122,7 @@ public class ReshapeTool : BaseSketchTool
         {
             main.EditedFeatureLayer?.SelectFeatures(
                 main.ShowMultiCursor ? main.CombinedLayerCheckStates : mapControl.LayerNodeStates,
-                (DrawMapInfo)mapControl.MapInfo,
+                mapControl.MapInfo,
                 pos, main.FeatureEditingSettings.SnapDistPixel, isCtrlPressed, isShiftPressed);
         }
 

@@ -74,7 +74,7 @@ public sealed partial class ShowSpectralDiagramTool : BaseTool
             base.OnMouseDown(mapControl, e);
             if (e.Button == MouseButtons.Left)
             {
-                var position = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+                var position = mapControl.MapInfo.PixelToMap(e.X, e.Y);
 
                 // The click snaps like the mouse move, so the marker lands where the snap preview
                 // showed it.
@@ -117,7 +117,7 @@ public sealed partial class ShowSpectralDiagramTool : BaseTool
     public override void OnMouseMove(MapControl mapControl, MouseEventArgs e)
     {
         base.OnMouseMove(mapControl, e);
-        var position = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+        var position = mapControl.MapInfo.PixelToMap(e.X, e.Y);
         SnapPosition(mapControl, position, SnappingOption.Always, SnappingOption.Always,
             SnappingOption.OnlyWhenShiftPressed, SnappingOption.OnlyWhenShiftPressed, true, snapElementsHelper,
             out _);

@@ -100,7 +100,7 @@ namespace QUARONEX.LibViewer.MapTools
             base.OnMouseDown(mapControl, e);
 
             // Mouse coordinates are in pixels and are converted to map units before any snapping.
-            point = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+            point = mapControl.MapInfo.PixelToMap(e.X, e.Y);
             DVector2 pointSnapped;
             // Vertices and nodes always snap, while the other two targets snap only while Shift is
             // held, matching the mouse-move call so the preview equals the outcome.
@@ -124,7 +124,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// </summary>
         public override void OnMouseMove(MapControl mapControl, System.Windows.Forms.MouseEventArgs e)
         {
-            var pos = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+            var pos = mapControl.MapInfo.PixelToMap(e.X, e.Y);
             DVector2 posOut;
             SnapPosition(mapControl, pos, SnappingOption.Always, SnappingOption.Always,
                 SnappingOption.OnlyWhenShiftPressed, SnappingOption.OnlyWhenShiftPressed, true,

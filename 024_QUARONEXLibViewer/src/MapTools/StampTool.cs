@@ -121,7 +121,7 @@ namespace QUARONEX.LibViewer.MapTools
                     finishing = false;
                     scale = 1.0;
                     rotation = 0.0;
-                    fromPoint = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+                    fromPoint = mapControl.MapInfo.PixelToMap(e.X, e.Y);
                     FeatureRow feature = main.EditedFeatureLayer.GetFeatures(mapControl.MapInfo, fromPoint,
                         main.FeatureEditingSettings.SnapDistPixel).FirstOrDefault();
                     if (feature != null)
@@ -143,7 +143,7 @@ namespace QUARONEX.LibViewer.MapTools
                 else if (geometry != null)
                 {
                     // A plain left press only records the target; the copy is made on release.
-                    toPoint = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+                    toPoint = mapControl.MapInfo.PixelToMap(e.X, e.Y);
                     finishing = true;
                 }
             }
@@ -251,7 +251,7 @@ namespace QUARONEX.LibViewer.MapTools
                 // During a pending stamp the target stays fixed; otherwise the preview follows the
                 // cursor.
                 if (!finishing)
-                    toPoint = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+                    toPoint = mapControl.MapInfo.PixelToMap(e.X, e.Y);
 
                 shapeElement.geometry = GetTranformedGeometry();
 

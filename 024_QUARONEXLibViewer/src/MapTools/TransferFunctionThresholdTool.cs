@@ -54,7 +54,7 @@ namespace QUARONEX.LibViewer.MapTools
             {
                 if (e.Button == MouseButtons.Left)
                 {
-                    var position = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+                    var position = mapControl.MapInfo.PixelToMap(e.X, e.Y);
                     set(mapControl, position, true);
                 }
             }
@@ -81,7 +81,7 @@ namespace QUARONEX.LibViewer.MapTools
             {
                 if (e.Button == MouseButtons.Left)
                 {
-                    var position = ((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y);
+                    var position = mapControl.MapInfo.PixelToMap(e.X, e.Y);
                     set(mapControl, position, false);
                 }
             }

@@ -102,7 +102,7 @@ namespace QUARONEX.LibViewer.MapTools
                 {
                     // AddPoint returns the index of the inserted point, so a new point can be
                     // dragged right away.
-                    movingIx = histViewCon.TransferFunction.AddPoint(((RasterInformation)mapControl.MapInfo).PixelToMap(e.X, e.Y));
+                    movingIx = histViewCon.TransferFunction.AddPoint(mapControl.MapInfo.PixelToMap(e.X, e.Y));
                 }
                 histViewCon.UpdateFunction(true);
             }

@@ -37,7 +37,7 @@ namespace QUARONEX.LibViewer.MapTools
                 if (mapCursor == null)
                 {
                     mapCursor = new System.Windows.Forms.Cursor(
-                        new MemoryStream((byte[])ResLibViewerCursors.ZoomInCursor));
+                        new MemoryStream(ResLibViewerCursors.ZoomInCursor));
                 }
                 return mapCursor;
             }

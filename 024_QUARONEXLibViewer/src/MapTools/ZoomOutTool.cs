@@ -22,7 +22,7 @@ namespace QUARONEX.LibViewer.MapTools
                 if (mapCursor == null)
                 {
                     mapCursor = new System.Windows.Forms.Cursor(
-                        new MemoryStream((byte[])ResLibViewerCursors.ZoomOutCursor));
+                        new MemoryStream(ResLibViewerCursors.ZoomOutCursor));
                 }
                 return mapCursor;
             }

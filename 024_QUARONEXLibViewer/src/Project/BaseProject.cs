@@ -331,7 +331,7 @@ namespace QUARONEX.LibViewer.Project
         /// </summary>
         protected virtual void ExportMapControlSettings(ExportImportSettings exportSettings, XmlDocument XmlDoc, XmlNode mapViewerNode, MapControl mapControl)
         {
-            XmlHelper.exportDVec2s(exportSettings, XmlDoc, mapViewerNode, "Extent", ((RasterInformation)mapControl.MapInfo).Extent.getCorners());
+            XmlHelper.exportDVec2s(exportSettings, XmlDoc, mapViewerNode, "Extent", mapControl.MapInfo.Extent.getCorners());
         }
         #endregion // Save
 

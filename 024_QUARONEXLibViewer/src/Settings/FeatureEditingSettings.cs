@@ -52,7 +52,7 @@ public class FeatureEditingSettings : BaseSettings
 		this.appConfig = appConfig;
 		// The measurement label of the sketch is drawn with the combined symbology, so it has a
 		// shown labeling besides the sketch symbols.
-		CombinedSketchSymbology.Labeling = Labeling.Create("Measurement", (string)null, Color.Black);
+		CombinedSketchSymbology.Labeling = Labeling.Create("Measurement", null, Color.Black);
 		CombinedSketchSymbology.ShowLabel = true;
 		updateCombinedSymbologies();
 		PropBag.addProperties(this, CategoryKey, [new PropGridAttribute()], true, false);

@@ -33,7 +33,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 			}
 			RootWrappedObjectNode root = WrappedObjectNodes.BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(layerSelectAttribute.Main.LayerGroup, layerSelectAttribute.NodeClassifier);
 			// No layers beyond the root, or Ctrl held, switches to browsing for files.
-			if (root.NodeAndSubNodesRecursive.All((WrappedObjectNode n) => (object)n == root || CurrentKeyState.IsControlPressed()))
+			if (root.NodeAndSubNodesRecursive.All((WrappedObjectNode n) => n == root || CurrentKeyState.IsControlPressed()))
 			{
 				string[] files = GuiHelpers.BrowseFiles(FileFilterHelper.GetFileFilter("<RASTER>", false) + "|Raster (*.*)|*.*", 0, null, "RasterInput");
 				if (files == null)

@@ -34,7 +34,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 			RootWrappedObjectNode root = WrappedObjectNodes.BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(layerSelectAttribute.Main.LayerGroup, layerSelectAttribute.NodeClassifier);
 			// True when the tree has only its root, that is no selectable layers, or when Ctrl is
 			// held, which forces the file dialog even when layers exist.
-			if (root.NodeAndSubNodesRecursive.All((WrappedObjectNode n) => (object)n == root || CurrentKeyState.IsControlPressed()))
+			if (root.NodeAndSubNodesRecursive.All((WrappedObjectNode n) => n == root || CurrentKeyState.IsControlPressed()))
 			{
 				string file = GuiHelpers.BrowseFile(FileFilterHelper.GetFileFilter("<RASTER>", false) + "|Raster (*.*)|*.*", 0, null, "RasterInput");
 				if (string.IsNullOrEmpty(file))

@@ -31,7 +31,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
                 var root = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(lsa.Main.LayerGroup,
                     lsa.NodeClassifier, null);
 
-                var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, (object)null);
+                var form = new SelectFromTreeForm(ResLibViewerStrings.Select_Layer, root, null);
                 if (GuiHelpers.ShowDialogEx(form) == System.Windows.Forms.DialogResult.OK)
                 {
                     var layer = form.SelectedObject as DataLayer;

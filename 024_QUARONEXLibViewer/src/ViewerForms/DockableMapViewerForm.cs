@@ -149,7 +149,7 @@ namespace QUARONEX.LibViewer.ViewerForms
                     MapControl copyFrom = Main.GetActiveOrFirstMapControl();
                     Main.AddMapControlInternal(vnet.MapControl);
                     if (copyFrom != null)
-                        vnet.MapControl.SetMapExtent((DrawMapInfo)copyFrom.MapInfo);
+                        vnet.MapControl.SetMapExtent(copyFrom.MapInfo);
                     else
                         Main.ZoomToFullExtent(vnet.MapControl);
                 }
@@ -182,9 +182,9 @@ namespace QUARONEX.LibViewer.ViewerForms
                 // multiplied by CellSize.X and rounded to an int. For example, a cell width of 2
                 // in a non-geographic reference gives 2 * 3780 = 7560.
                 if (mapControl.Main.SpatialReference != null && mapControl.Main.SpatialReference.IsGeographic())
-                    name += "    " + Rendering.MapScale.ScaleToString((int)Round.Int(mapInfo.CellSize.X * 420263251.071115703714943));
+                    name += "    " + Rendering.MapScale.ScaleToString(Round.Int(mapInfo.CellSize.X * 420263251.071115703714943));
                 else
-                    name += "    " + Rendering.MapScale.ScaleToString((int)Round.Int(mapInfo.CellSize.X * 3780));
+                    name += "    " + Rendering.MapScale.ScaleToString(Round.Int(mapInfo.CellSize.X * 3780));
 
                 Text = name;
                 DockableMapViewerTreeForm.Text = mapControl.MapViewerName + " TOC";

@@ -238,7 +238,7 @@ public partial class LayoutViewerForm : Form
 
 	private void toolStripButton_OpenPrintTemplate_Click(object sender, EventArgs e)
 	{
-		((MapViewerManager)this.manager).OpenRecentProject(true, (int)((MapViewerManager)this.manager).OtherSettings.OpenProjectsTab);
+		this.manager.OpenRecentProject(true, (int)this.manager.OtherSettings.OpenProjectsTab);
 	}
 
 	private void toolStripButton_Help_Click(object sender, EventArgs e)

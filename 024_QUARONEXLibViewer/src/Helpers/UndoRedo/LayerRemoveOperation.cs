@@ -28,7 +28,7 @@ public class LayerRemoveOperation : SimpleUndoRedoOperation
         // A layer whose add cannot be undone is skipped together with its whole subtree.
         if (layer.AddLayerCanBeUndone)
         {
-            ((List<IUndoRedoOperation>)undoGroup).Add(new LayerRemoveOperation(layer));
+            undoGroup.Add(new LayerRemoveOperation(layer));
             if (!layer.IsLeaf)
             {
                 foreach (var childLayer in layer.SubNodes)

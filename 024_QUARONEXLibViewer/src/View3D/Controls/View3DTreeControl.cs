@@ -107,11 +107,11 @@ namespace QUARONEX.LibViewer.View3D.Controls
         {
             get
             {
-                return (int)((float)this.treeColumnDescr.Width / Symbology.DpiScaling);
+                return (int)(this.treeColumnDescr.Width / Symbology.DpiScaling);
             }
             set
             {
-                this.treeColumnDescr.Width = (int)(Symbology.DpiScaling * (float)value);
+                this.treeColumnDescr.Width = (int)(Symbology.DpiScaling * value);
             }
         }
 
@@ -120,11 +120,11 @@ namespace QUARONEX.LibViewer.View3D.Controls
         {
             get
             {
-                return (int)((float)this.treeColumnCount.Width / Symbology.DpiScaling);
+                return (int)(this.treeColumnCount.Width / Symbology.DpiScaling);
             }
             set
             {
-                this.treeColumnCount.Width = (int)(Symbology.DpiScaling * (float)value);
+                this.treeColumnCount.Width = (int)(Symbology.DpiScaling * value);
             }
         }
 
@@ -140,7 +140,7 @@ namespace QUARONEX.LibViewer.View3D.Controls
                 this.ignoreColumnChanges = true;
                 try
                 {
-                    int num = (int)((float)this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
+                    int num = (int)(this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
                     if (this.countColumnVisible)
                     {
                         this.treeColumnCount.Width = Math.Max(20, num - this.treeColumnDescr.Width);
@@ -175,7 +175,7 @@ namespace QUARONEX.LibViewer.View3D.Controls
                     // finally.
                     this.oldWidth = this._tree.Width;
                     this.treeColumnTexture.Width = (int)(Symbology.DpiScaling * 30f);
-                    int num = (int)((float)this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
+                    int num = (int)(this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
                     if (this.countColumnVisible)
                     {
                         int num2 = Math.Max(20, num - this.treeColumnCount.Width);
@@ -185,8 +185,8 @@ namespace QUARONEX.LibViewer.View3D.Controls
                             return;
                         }
 
-                        this.treeColumnDescr.Width = (int)(0.5 * (double)num);
-                        this.treeColumnCount.Width = (int)(0.5 * (double)num);
+                        this.treeColumnDescr.Width = (int)(0.5 * num);
+                        this.treeColumnCount.Width = (int)(0.5 * num);
                         return;
                     }
 

@@ -105,11 +105,11 @@ namespace QUARONEX.LibViewer.View3D.Effects
             if (resource.IndexCount > 0)
             {
                 context.IASetIndexBuffer(resource.IndexBinding.Buffer, resource.IndexBinding.Format, (uint)resource.IndexBinding.ByteOffset);
-                context.DrawIndexed((int)resource.IndexCount, 0, 0);
+                context.DrawIndexed(resource.IndexCount, 0, 0);
             }
             else
             {
-                context.Draw((int)resource.VertexCount, 0);
+                context.Draw(resource.VertexCount, 0);
             }
         }
 
@@ -129,11 +129,11 @@ namespace QUARONEX.LibViewer.View3D.Effects
             if (resource.IndexCount > 0)
             {
                 context.IASetIndexBuffer(resource.IndexBinding.Buffer, resource.IndexBinding.Format, (uint)resource.IndexBinding.ByteOffset);
-                context.DrawIndexedInstanced((int)resource.IndexCount, vib.ElementCount, 0, 0, 0);
+                context.DrawIndexedInstanced(resource.IndexCount, vib.ElementCount, 0, 0, 0);
             }
             else
             {
-                context.DrawInstanced((int)resource.VertexCount, vib.ElementCount, 0, 0);
+                context.DrawInstanced(resource.VertexCount, vib.ElementCount, 0, 0);
             }
         }
 

@@ -127,7 +127,7 @@ namespace QUARONEX.LibViewer.View3D.Forms
 
         numDefaultExaggeration.Value = (decimal)config.DefaultExaggeration;
 
-        numFrameLimit.Value = (decimal)_config.FrameLimit;
+        numFrameLimit.Value = _config.FrameLimit;
         chkShowFPS.Checked = config.ShowFps;
         numPerformanceRating.Value = config.PerformanceRating;
         numMaxGraphicsCache.Value = config.MaxGraCacheMB;

@@ -554,7 +554,7 @@ public class Gltf2Loader : GltfLoader
                         using (var dracoData = new DracoData(attributeData))
                         {
                             //Check type size
-                            int attributeNumComponents = (int)att.numComponents;
+                            int attributeNumComponents = att.numComponents;
 
                             // The decoded data must match the accessor layout exactly, e.g. VEC3
                             // float is 3 × 4 = 12 bytes per element, and Count × stride must equal
@@ -617,7 +617,7 @@ public class Gltf2Loader : GltfLoader
                             case "POSITION":
                                 position = new ModelPrimitivesAttribute(attributeAccessor, ModelSemantic.Position, indices);
                                 //BoundingBox
-                                var posDef = gltf.Accessors[(int)attribute.Value];
+                                var posDef = gltf.Accessors[attribute.Value];
                                 if (posDef.Min == null || posDef.Max == null
                                     || posDef.Min.Length != 3 || posDef.Max.Length != 3)
                                 {
@@ -1095,7 +1095,7 @@ public class Gltf2Loader : GltfLoader
             {
                 // The span is only pinned during decompression, so Draco must not keep the pointer
                 // afterwards.
-                Mesh = Draco.Decompress((IntPtr) ptr, (nuint) (uint) span.Length);
+                Mesh = Draco.Decompress((IntPtr) ptr, (uint) span.Length);
             }
         }
 

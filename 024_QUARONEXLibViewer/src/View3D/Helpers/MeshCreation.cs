@@ -521,7 +521,7 @@ public static partial class MeshCreation
         }
 
         // Now the sides
-        Vector3 pointUp = new Vector3((float)0, (float)0, (float)(height / 2));
+        Vector3 pointUp = new Vector3(0, 0, (float)(height / 2));
 
         angle = 0.0;
         // offset starts at the pair added on the last pass, (quality - 1) pairs on, so the first
@@ -583,7 +583,7 @@ public static partial class MeshCreation
 
         // Now the sides
         var adjust = radius / height;
-        var pointUp = new Vector3((float)0, (float)0, (float)(height / 2));
+        var pointUp = new Vector3(0, 0, (float)(height / 2));
 
         angle = 0.0;
         // As for the cylinder, offset first points at the last column pair so the side wraps

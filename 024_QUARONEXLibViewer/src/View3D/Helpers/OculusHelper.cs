@@ -131,7 +131,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 					throw new Exception("Could not create VR Session. Error = " + result);
 
 				OVR.ovr_GetHmdDesc(out hmdDesc, oculus);
-				if ((HmdType)hmdDesc.Type == HmdType.None)
+				if (hmdDesc.Type == HmdType.None)
 					throw new Exception("No HMD detected.");
 
 				session.View3DForm.ShowMessage($"Starting Oculus VR with '{hmdDesc.ProductName}'({(int)hmdDesc.Type}) Device", false, 5000);
@@ -360,7 +360,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 
 				try
 				{
-					if ((HmdType)hmdDesc.Type == HmdType.CV1)
+					if (hmdDesc.Type == HmdType.CV1)
 					{
 						this.modelLeft = OculusTouchController.CreateOculusTouchLeftController(session);
 						this.modelRight = OculusTouchController.CreateOculusTouchRightController(session);

@@ -427,7 +427,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 					// width. texRatio is width / height; for example, a 1024x512 texture gives 2.
 					if (texWidth > 0)
 					{
-						float texRatio = (float)texWidth / (float)texHeight;
+						float texRatio = texWidth / (float)texHeight;
 						horizontalPlaneMaterial3D.ComputeTexCoords(horiPlanePos, (v) => v.ToVector2(), angleRad, texRatio, horiPlaneTexCoords);
 						modelPrimitivesAttributeTexCoord = new ModelPrimitivesAttribute(modelData.CreateFromManaged(horiPlaneTexCoords, Vortice.DXGI.Format.R32G32_Float), ModelSemantic.TexCoord, null);
 						// Tangents are needed only for normal mapping, so they are computed and

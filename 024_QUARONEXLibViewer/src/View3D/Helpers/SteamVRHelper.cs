@@ -362,7 +362,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                     // rAxis0 to rAxis4 lie next to each other in VRControllerState_t, so they are
                     // indexed as an array. The index comes from GetControllerAxis, which only
                     // returns 0 to 4.
-                    var rawStates = (VRControllerAxis_t*) &state.rAxis0;
+                    var rawStates = &state.rAxis0;
 
                     if (leftStick != null)
                         cockpitTurn = applyDeadzone(ToVector2(rawStates[leftStick.Item1]));
@@ -444,7 +444,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
 
                 unsafe
                 {
-                    var rawStates = (VRControllerAxis_t*) &state.rAxis0;
+                    var rawStates = &state.rAxis0;
 
                     if (rightStick != null)
                         rightFlight = applyDeadzone(ToVector2(rawStates[rightStick.Item1]));
@@ -649,7 +649,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             // OpenVR controllers have five axes, and Prop_Axis0Type_Int32 to Prop_Axis4Type_Int32
             // are consecutive property ids.
             for (int i = 0; i < 5L; i++)
-                allAxes[i] = Tuple.Create(i, (EVRControllerAxisType) system.GetInt32TrackedDeviceProperty(deviceIndex, (ETrackedDeviceProperty) (ETrackedDeviceProperty.Prop_Axis0Type_Int32 + i), ref err));
+                allAxes[i] = Tuple.Create(i, (EVRControllerAxisType) system.GetInt32TrackedDeviceProperty(deviceIndex, ETrackedDeviceProperty.Prop_Axis0Type_Int32 + i, ref err));
 
             // A joystick is preferred over a trackpad for the stick. If neither exists the stick
             // stays null, and no movement input is read.

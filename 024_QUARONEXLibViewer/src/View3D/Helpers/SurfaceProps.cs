@@ -420,8 +420,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers
         [PropGrid, NumberEditorInfo(0.0, 100.0, 2)] public float SurfaceTransparency { get { return this.transparency; } set { this.transparency = MiscHelpers.Clamp ( value, 0f, 100f ); } }
         [PropGrid] public bool Shading { get; set; }
         [PropGrid, NumberEditorInfo(0.001, 20.0 ), DefaultValue(1f)] public float Contrast { get { return this.contrast; } set { this.contrast = value; } }
-        [PropGrid, NumberEditorInfo(0.0, 1.0, 2), DefaultValue(0.35f)] public float Roughness { get { return this.roughness; } set { this.roughness = (float)MiscHelpers.ClampZeroOne ( value ); } }
-        [PropGrid, NumberEditorInfo(0.0, 1.0, 2), DefaultValue(0.10f)] public float Metallic { get { return this.metallic; } set { this.metallic = (float)MiscHelpers.ClampZeroOne ( value ); } }
+        [PropGrid, NumberEditorInfo(0.0, 1.0, 2), DefaultValue(0.35f)] public float Roughness { get { return this.roughness; } set { this.roughness = MiscHelpers.ClampZeroOne ( value ); } }
+        [PropGrid, NumberEditorInfo(0.0, 1.0, 2), DefaultValue(0.10f)] public float Metallic { get { return this.metallic; } set { this.metallic = MiscHelpers.ClampZeroOne ( value ); } }
 
         /// <summary>
         /// The preferred level is recorded on every set. The mesh is invalidated only when the

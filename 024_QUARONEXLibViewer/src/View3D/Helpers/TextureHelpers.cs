@@ -46,7 +46,7 @@ public static class TextureHelpers
 		var dxgi_FORMAT = (DXGI_FORMAT)format;
 		// The image is one row, so the slice pitch equals the row pitch. Bytes per row are
 		// computed as width times bits per pixel divided by 8 in long arithmetic.
-		long num = (long)width * (long)TexHelper.Instance.BitsPerPixel(dxgi_FORMAT) / 8L;
+		long num = width * (long)TexHelper.Instance.BitsPerPixel(dxgi_FORMAT) / 8L;
 		var rowPitch = num;
 		var image = new Image(width, 1, dxgi_FORMAT, num, rowPitch, ptr, null);
 		var x = new TexMetadata(width, 1, 1, 1, 1, TEX_MISC_FLAG.NONE, TEX_MISC_FLAG2.NONE, dxgi_FORMAT, TEX_DIMENSION.TEXTURE1D);
@@ -159,7 +159,7 @@ public static class TextureHelpers
 		var dxgi_FORMAT = (DXGI_FORMAT)format;
 		if (rowPitch <= 0)
 		{
-			rowPitch = (long)width * (long)TexHelper.Instance.BitsPerPixel(dxgi_FORMAT) / 8L;
+			rowPitch = width * (long)TexHelper.Instance.BitsPerPixel(dxgi_FORMAT) / 8L;
 		}
 
 		var slicePitch = rowPitch * height;

@@ -415,8 +415,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers
             viewVr.vEye = viewVr.vHead;
             // Clip planes follow the VR scale: VrScale 2 limits zNear to at most 0.2 and raises
             // zFar to at least 20.
-            viewVr.zNear = (float)Math.Min(viewOrig.zNear, currentFrameInfo.VrScale * 0.1f);
-            viewVr.zFar = (float)Math.Max(viewOrig.zFar, currentFrameInfo.VrScale * 10f);
+            viewVr.zNear = Math.Min(viewOrig.zNear, currentFrameInfo.VrScale * 0.1f);
+            viewVr.zFar = Math.Max(viewOrig.zFar, currentFrameInfo.VrScale * 10f);
 
             float maxEyeLen = 0;
             for (int a = 0; a < currentFrameInfo.LocalTracking.ViewPositions.Length; a++)

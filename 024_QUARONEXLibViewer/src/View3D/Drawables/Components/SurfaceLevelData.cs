@@ -22,7 +22,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
             DataRaster = raster;
             // The product is taken as long so a very large tile grid cannot overflow; above
             // MAX_TILES_IN_ARRAY tiles are held in a dictionary instead of a dense array.
-            if (((long)TileCntX * (long)TileCntY) > VdbSurfaceService.MAX_TILES_IN_ARRAY)
+            if ((TileCntX * (long)TileCntY) > VdbSurfaceService.MAX_TILES_IN_ARRAY)
                 Tiles = new DictionarySurfaceTileProvider(this);
             else Tiles = new ArraySurfaceTileProvider(this);
         }

@@ -698,7 +698,7 @@ public abstract partial class SurfaceTile : IDXResource {
       data.cellSize = session.Transform.getLocalFromWorldVector(LevelData.LevelInfo.CellSize);
       data.cellSize.Y = -data.cellSize.Y;  // Anchor is top-left AND World.Y is North-->South(!) so WorldToLocal of Y must be flipped
 
-      Vector3 diag = new Vector3((float)data.cellSize.X, (float)data.cellSize.Y, (float)session.Transform.getLocalFromWorldZLen(1d));
+      Vector3 diag = new Vector3(data.cellSize.X, data.cellSize.Y, (float)session.Transform.getLocalFromWorldZLen(1d));
       float normFac = 1;
       int levelOffset = LevelData.Level - LevelData.Surface.ActualDemLevelOffset;
       if (levelOffset < 0) {
@@ -708,7 +708,7 @@ public abstract partial class SurfaceTile : IDXResource {
         data.cellSize *= normFac;
       }
       // Minus sign together with the flipped Y cell size keeps the stretch factor positive.
-      float Nstretch = -(2f * (float)data.cellSize.X * (float)data.cellSize.Y / diag.Z);
+      float Nstretch = -(2f * data.cellSize.X * data.cellSize.Y / diag.Z);
 
       data.normalStepX = data.normalStepY = normFac / 256f;
       data.Nstretch = Nstretch / LevelData.Surface.Props.Contrast;

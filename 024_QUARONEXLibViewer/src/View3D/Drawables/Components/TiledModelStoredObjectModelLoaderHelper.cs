@@ -42,7 +42,7 @@ public class TiledModelStoredObjectModelLoaderHelper : IModelLoaderHelper
             TiledModelStoredObject.Data.Read(tile.Id, bb);
             // No file path is given, so the model is built only from the read bytes and the shared
             // textures.
-            return GltfLoader.LoadModel((string?)null, bb.GetMemory(), TiledModelStoredObject.TextureData);
+            return GltfLoader.LoadModel(null, bb.GetMemory(), TiledModelStoredObject.TextureData);
 
         }
 

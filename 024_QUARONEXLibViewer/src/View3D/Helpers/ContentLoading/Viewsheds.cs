@@ -122,10 +122,10 @@ namespace QUARONEX.LibViewer.View3D.Helpers.ContentLoading
                     unusedPoints.Add(point);
                     continue;
                 }
-                if (!entries.TryGetValue((PointLayer) point, out var entry))
+                if (!entries.TryGetValue(point, out var entry))
                 {
-                    entry = new ViewshedEntry(this, (PointLayer) point);
-                    entries.Add((PointLayer) point, entry);
+                    entry = new ViewshedEntry(this, point);
+                    entries.Add(point, entry);
                 }
                 entry.IsUsed = true;
                 // Each entry reports whether its position, scene box or view settings changed; any

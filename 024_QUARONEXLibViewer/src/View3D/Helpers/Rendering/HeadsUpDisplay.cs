@@ -115,7 +115,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                                 // The rate is frames divided by the real seconds elapsed. The
                                 // window lasts at least one second but may run longer. Example: 90
                                 // frames in 1.5 s gives 60.00 fps.
-                                LastFrameRate = (float)((double)Frames / (timespan / (double)Stopwatch.Frequency));
+                                LastFrameRate = (float)(Frames / (timespan / (double)Stopwatch.Frequency));
                                 lastFrameRateUpdate = now;
                                 Frames = 0;
                             }
@@ -366,7 +366,7 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
                     // 5 degrees, and index 72 would fall outside it.
                     if (compassAngle == 360)
                         compassAngle = 0;
-                    double rotX = GeometryHelpers.DegreeToRadian((float)-compassAngle);
+                    double rotX = GeometryHelpers.DegreeToRadian(-compassAngle);
                     var vec = camPos + new Vector3((float)Math.Sin(-rotX), (float)Math.Cos(-rotX), 0);
                     vec = viewHorizontal.Project(vec);
                     // Snaps to a pixel centre so one-pixel lines are drawn sharp instead of

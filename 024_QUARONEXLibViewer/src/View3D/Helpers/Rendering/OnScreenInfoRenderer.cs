@@ -257,7 +257,7 @@ public class OnScreenInfoRenderer : IDisposable
       effect.AlbedoTexture.SetResource(context, quadTexture, shared.SamplerStateAnisotropicWrap);
       // The emissive slot is cleared so no texture from an earlier draw is applied to the overlay.
       effect.EmissiveTexture.SetResource(context, null, null);
-      effect.DrawUserPrimitives(context, (ReadOnlySpan<VertexPositionTexture>)vertices);
+      effect.DrawUserPrimitives(context, vertices);
     }
     finally
     {

@@ -136,7 +136,7 @@ public sealed class SteamVRRenderModelLoader : IDisposable
                 RenderModel_TextureMap_t* pTexture = (RenderModel_TextureMap_t*)p.ToPointer();
                 // The runtime supplies RGBA8 pixel data. When the config setting is enabled, BC
                 // compression is requested.
-                texture = TextureHelpers.createTexture2D(session.D3dDevice, pTexture->rubTextureMapData, (int)pTexture->unWidth, (int)pTexture->unHeight, Format.R8G8B8A8_UNorm, (long)-1,
+                texture = TextureHelpers.createTexture2D(session.D3dDevice, pTexture->rubTextureMapData, pTexture->unWidth, pTexture->unHeight, Format.R8G8B8A8_UNorm, -1,
                     new TextureOptions(0, TextureFlags.Nothing | (session.Config.CompressModelTextures ? TextureFlags.CompressionAllowed | TextureFlags.Uniform : 0), 0.0f), out var _);
                 // Freeing the runtime buffer is safe at this point because createTexture2D has
                 // already copied the pixels to the GPU.

@@ -680,7 +680,7 @@ public static partial class ColladaLoader
                 // source into an exception instead of a later out-of-range read. The long
                 // arithmetic keeps offset + count * stride from overflowing int, e.g. count
                 // 1,000,000,000 with stride 3.
-                if (offset < 0 || length < 0 || (long)offset + (long)length * stride > flarray.Length)
+                if (offset < 0 || length < 0 || offset + (long)length * stride > flarray.Length)
                 {
                     throw new Exception($"Source {source.ID} has offset {offset} and count {length} with stride {stride} but only {flarray.Length} values.");
                 }
@@ -791,7 +791,7 @@ public static partial class ColladaLoader
 
                     // The count gives the number of fans, not triangles, so the stride comes from
                     // the largest input offset and the vertex total from the index count.
-                    int indexStride = trifans.Input.Max(i => (int)i.Offset) + 1;
+                    int indexStride = trifans.Input.Max(i => i.Offset) + 1;
                     int allvert = indices.Length / indexStride;
                     if (indexStride * allvert != indices.Length)
                         throw new Exception($"The trifans element has {allvert} vertices but unexpected count of indices {indices.Length}");
@@ -814,7 +814,7 @@ public static partial class ColladaLoader
                 {
                     int[] indices = ParseIntegers(tristrips.P);
 
-                    int indexStride = tristrips.Input.Max(i => (int)i.Offset) + 1; //count is the number of strips
+                    int indexStride = tristrips.Input.Max(i => i.Offset) + 1; //count is the number of strips
                     int allvert = indices.Length / indexStride;
                     if (indexStride * allvert != indices.Length)
                         throw new Exception($"The trifans element has {allvert} vertices but unexpected count of indices {indices.Length}");
@@ -868,7 +868,7 @@ public static partial class ColladaLoader
 
                     // The count gives the number of strips, so the stride comes from the largest
                     // input offset and the vertex total from the index count.
-                    int indexStride = linestrips.Input.Max(i => (int)i.Offset) + 1;
+                    int indexStride = linestrips.Input.Max(i => i.Offset) + 1;
                     int allvert = indices.Length / indexStride;
                     if (indexStride * allvert != indices.Length)
                         throw new Exception($"The lines element has {allvert} vertices but unexpected count of indices {indices.Length}");
@@ -937,13 +937,13 @@ public static partial class ColladaLoader
                     {
                         // Indices behind a VERTEX input are checked against every source the
                         // vertices element lists.
-                        checkRange((int)input.Offset, vert_in.Semantic, urlToID(vert_in.source));
+                        checkRange(input.Offset, vert_in.Semantic, urlToID(vert_in.source));
                     }
                 }
             }
             else
             {
-                checkRange((int)input.Offset, input.Semantic, inSourceID);
+                checkRange(input.Offset, input.Semantic, inSourceID);
             }
         }
     }

@@ -225,14 +225,14 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel
                                 // vertices yields 3 triangles.
                                 if (vcnt > 2) // ignore Point and Line PolyTypes
                                 {
-                                    int idxA = (int)iSpan[idx + 0];
-                                    int idxB = (int)iSpan[idx + 1];
+                                    int idxA = iSpan[idx + 0];
+                                    int idxB = iSpan[idx + 1];
                                     triangle.A = vSpan[idxA];
                                     triangle.B = vSpan[idxB];
 
                                     for (int i = 2; i < vcnt; i++)
                                     {
-                                        var idxC = (int)iSpan[idx + i];
+                                        var idxC = iSpan[idx + i];
                                         triangle.C = vSpan[idxC];
 
                                         yield return triangle;
