@@ -164,7 +164,7 @@ public class SelectSatellitesControl : UserControl, IProperties
             if (fn != null)
             {
                 System.Xml.XmlDocument doc = XmlHelper.CreateEmptyDoc();
-                XmlHelper.exportValue(new ExportImportSettings(Path.GetDirectoryName(fn), false, false), doc, doc, "SatelliteInformation", ((IEnumerable)listBox1.SelectedItems).Cast<SopLayerSatelliteInformation>().ToArray());
+                XmlHelper.exportValue(new ExportImportSettings(Path.GetDirectoryName(fn), false, false), doc, doc, "SatelliteInformation", listBox1.SelectedItems.Cast<SopLayerSatelliteInformation>().ToArray());
                 doc.Save(fn);
             }
         }

@@ -156,7 +156,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       SopTargetLayer.SopTargetLayerChanges currentChanges = this.getOrCreateChanges();
       currentChanges.UpdateAttributeTables = true;
-      Main.ChangeEventSuspender.HandleChanges((CollectableChanges)currentChanges);
+      Main.ChangeEventSuspender.HandleChanges(currentChanges);
     }
 
     /// <summary>
@@ -176,9 +176,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         // Dropping the cached paths makes the next GetPaths call propagate again. The selections
         // refer to the old path points, so they are cleared along with them.
-        this.paths = (Dictionary<SopLayerSatelliteInformation, List<SopLayerPath>>)null;
-        this.selectedPaths = (Selection<SopLayerPoint>)null;
-        this.selectedPoints = (Selection<SopLayerPoint>)null;
+        this.paths = null;
+        this.selectedPaths = null;
+        this.selectedPoints = null;
         // Lets the next drawing failure be logged once as an error instead of going to the usual
         // draw-exception handler.
         this.showRenderException = true;
@@ -190,8 +190,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         // long time.
         if (changes.TargetPositionChanged)
         {
-          this.minElevationAngles = (double[])null;
-          this.cachedDemHeight = (Cached<double>)null;
+          this.minElevationAngles = null;
+          this.cachedDemHeight = null;
         }
         if (changes.SatellitesChanged)
         {
@@ -199,7 +199,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           // Removes inactive flags for satellites no longer in the list, so the inactive set never
           // holds entries that GetPaths would have nothing to filter against. ToList is taken
           // first because the loop removes from the collection it reads.
-          this.inactiveSatellites.Where<SopLayerSatelliteInformation>((Func<SopLayerSatelliteInformation, bool>) (p => !((IEnumerable<SopLayerSatelliteInformation>) this.satellites).Contains<SopLayerSatelliteInformation>(p))).ToList<SopLayerSatelliteInformation>().ForEach((Action<SopLayerSatelliteInformation>) (p => this.inactiveSatellites.Remove(p)));
+          this.inactiveSatellites.Where<SopLayerSatelliteInformation>(p => !((IEnumerable<SopLayerSatelliteInformation>) this.satellites).Contains<SopLayerSatelliteInformation>(p)).ToList<SopLayerSatelliteInformation>().ForEach(p => this.inactiveSatellites.Remove(p));
         }
         flag2 = true;
         flag1 = true;
@@ -231,7 +231,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       // Only the map refresh depends on flag1. The earlier steps have already run by this point.
       if (!flag1)
         return;
-      this.Main.RefreshMapsIfNeeded((BaseLayer) this, MapRefresh.Nothing | this.UsedDrawPhasesEx);
+      this.Main.RefreshMapsIfNeeded(this, MapRefresh.Nothing | this.UsedDrawPhasesEx);
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         currentChanges.TargetPositionChanged = true;
       if (satellitesChanges)
         currentChanges.SatellitesChanged = true;
-      this.Main.ChangeEventSuspender.HandleChanges((CollectableChanges)currentChanges);
+      this.Main.ChangeEventSuspender.HandleChanges(currentChanges);
     }
 
     /// <summary>
@@ -258,11 +258,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       string name,
       DPoint targetPoint,
       SopLayerSatelliteInformation[] satellites = null)
-      : base(main, name, (DGeometry)targetPoint, true)
+      : base(main, name, targetPoint, true)
     {
       Color randomColor = ColorHelpers.getRandomColor();
-      this.symbology = Symbology.GetDefaultPointSymbology((string) null, randomColor, 9f);
-      this.symbology.PointSymbol3D = MultiPointSymbol3D.Create((string) null, (string) null, 30, 30, (ImageResource) null, 2f, (IEnumerable<PointSymbol3D>) new SimplePointSymbol3D[1]
+      this.symbology = Symbology.GetDefaultPointSymbology(null, randomColor, 9f);
+      this.symbology.PointSymbol3D = MultiPointSymbol3D.Create(null, null, 30, 30, null, 2f, new SimplePointSymbol3D[1]
       {
         SimplePointSymbol3D.Create(new Vector3(0.0f, 0.0f, -1f), new Vector3(1f, 1f, -1f), Vector3.Zero, SizeUnit.Pixel, 1f, 10f, 20f, 0.0f, 0.0f, true, false, PointType.Sphere, randomColor, 0.35f, 0.0f)
       });
@@ -292,13 +292,13 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       // the middle of a batch.
       if (this._currentChanges != null)
       {
-        GlobalLog.LogWarning((Exception) LoggingStackTrace.Create(), "GetPaths is accessed while changes are suspended!");
+        GlobalLog.LogWarning(LoggingStackTrace.Create(), "GetPaths is accessed while changes are suspended!");
         if (this.paths == null)
           return new Dictionary<SopLayerSatelliteInformation, List<SopLayerPath>>();
       }
       if (this.paths == null)
       {
-        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibViewerExtSatOrbPropStrings.Generating_Orbits, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibViewerExtSatOrbPropStrings.Generating_Orbits, (CancellationValue) true, null, null, LogLevel.Trace, null))
         {
           // The target is converted to WGS84 when the map uses another reference system, because
           // the observer position is built from geographic coordinates.
@@ -309,7 +309,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           Dictionary<SopLayerSatelliteInformation, List<SopLayerPath>> dictionary = new Dictionary<SopLayerSatelliteInformation, List<SopLayerPath>>();
           // The terrain horizon is computed only when something uses it, either the viewshed
           // computation or one of the two filters.
-          double[] minElevationAngles = (this.ComputeViewshedAndShadows || this.FilterObstructed ? 1 : (this.FilterInShadow ? 1 : 0)) != 0 ? this.GetMinElevationAngles() : (double[]) null;
+          double[] minElevationAngles = (this.ComputeViewshedAndShadows || this.FilterObstructed ? 1 : (this.FilterInShadow ? 1 : 0)) != 0 ? this.GetMinElevationAngles() : null;
           // A failure for one satellite is caught below, so the other satellites are still added.
           // The failing satellite gets no entry in the dictionary at all.
           foreach (SopLayerSatelliteInformation satelliteInformation in this.satellites)
@@ -317,9 +317,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             try
             {
               List<SopLayerPath> sopLayerPathList = new List<SopLayerPath>();
-              foreach (TleEntry tleEntry in SatOrbPropExtensionLoader.TleCache.GeTleData((SatelliteInformation) satelliteInformation))
+              foreach (TleEntry tleEntry in SatOrbPropExtensionLoader.TleCache.GeTleData(satelliteInformation))
               {
-                FilterSettings fs = (FilterSettings) null;
+                FilterSettings fs = null;
                 // Only LEO and earth-resources satellites get the GSD limits and the off-nadir
                 // flag. For all other types GSD is opened to the range 0 to 99999 and off-nadir is
                 // turned off.
@@ -355,7 +355,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
                 var sl = this.swathLength;
                 // A null swath direction leaves the direction for GeneratePaths to choose.
                 double? sd = this.ManualSwathDirection ? this.SwathDirection : new double?();
-                foreach (SopPath sopPath in SatelliteOrbitPropagation.GeneratePaths(e_, prop, si, sp, op, fs_, sl, sd, this.MinPathSeconds, (double[])minElevationAngles))
+                foreach (SopPath sopPath in SatelliteOrbitPropagation.GeneratePaths(e_, prop, si, sp, op, fs_, sl, sd, this.MinPathSeconds, minElevationAngles))
                 {
                     // Without a weather service the cloud cover is -9999. That is never above any
                     // non-negative MaxCloudCover, so every path is kept. The weather is looked up
@@ -369,7 +369,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             }
             catch (Exception ex)
             {
-              string str = string.Format(ResLibViewerExtSatOrbPropStrings.SopTargetLayer_GetPaths_Could_not_propagate_orbits_for__0____1_, (object) satelliteInformation.Name, (object) ex.Message);
+              string str = string.Format(ResLibViewerExtSatOrbPropStrings.SopTargetLayer_GetPaths_Could_not_propagate_orbits_for__0____1_, satelliteInformation.Name, ex.Message);
               GlobalLog.LogWarning(ex, str);
               this.Main.ShowMessage(str, 10000);
             }
@@ -383,7 +383,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       }
       // With no inactive satellites the cached dictionary itself is returned. Otherwise the result
       // is a filtered copy, and changes made to that copy do not reach the cache.
-      return this.inactiveSatellites.Count == 0 ? this.paths : this.paths.Where<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>>((Func<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, bool>) (p => !this.inactiveSatellites.Contains(p.Key))).ToDictionary<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, SopLayerSatelliteInformation, List<SopLayerPath>>((Func<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, SopLayerSatelliteInformation>) (p => p.Key), (Func<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, List<SopLayerPath>>) (p => p.Value));
+      return this.inactiveSatellites.Count == 0 ? this.paths : this.paths.Where<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>>(p => !this.inactiveSatellites.Contains(p.Key)).ToDictionary<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, SopLayerSatelliteInformation, List<SopLayerPath>>(p => p.Key, p => p.Value);
     }
 
     public void UpdateAttributeTableForms()
@@ -403,7 +403,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         return;
       IEnumerable<SopLayerPoint> points = this.GetTimelineFilteredPoints();
       if (userControl.InvokeRequired)
-        userControl.BeginInvoke((Action) (() => userControl.LoadItems(points, this.selectedPoints)));
+        userControl.BeginInvoke(() => userControl.LoadItems(points, this.selectedPoints));
       else
         userControl.LoadItems(points, this.selectedPoints);
     }
@@ -419,7 +419,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       if (!this.showPotentialSwathLeftRight)
           paths = paths.Where(p => p.SwathPolygon != null);
       if (userControl.InvokeRequired)
-        userControl.BeginInvoke((Action) (() => userControl.LoadItems(paths, this.selectedPaths)));
+        userControl.BeginInvoke(() => userControl.LoadItems(paths, this.selectedPaths));
       else
         userControl.LoadItems(paths, this.selectedPaths);
     }
@@ -437,7 +437,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         filterSpec.Browsable = this.Main.AppConfig.IsExtensionEnabled("AddData");
       propBag.Localize(BaseLayer.LocalizedLayerProperties);
       SelectSatelliteTypeEditor.setSatelliteSelectEditor(propBag["Satellites"], SatOrbPropExtensionLoader.GetSatelliteProperties(this.Main.AppConfig));
-      propBag["Satellites"].SetAttribute((Attribute) new SymbologyListsAttribute(this.Main.SymbolLists));
+      propBag["Satellites"].SetAttribute(new SymbologyListsAttribute(this.Main.SymbolLists));
       return propBag;
     }
 
@@ -445,7 +445,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       Bitmap bm = (Bitmap) ResLibViewerExtSatOrbPropImages.SopTargetLayer.Clone();
       this.AddOverlayIcon(bm);
-      this.NodeIcon = (IIconDrawer) new ImageIconDrawer((Image) bm);
+      this.NodeIcon = new ImageIconDrawer(bm);
     }
 
     public override MapRefresh UsedDrawPhases
@@ -461,37 +461,37 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       IMapControl mapControl)
     {
       base.CreateAdditionalContextMenuItems(menu, mapControl);
-      menu.Items.Add((ToolStripItem) new ToolStripSeparator());
-      menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_Point_Table, (Image) null, new EventHandler(this.OnShowTable));
-      menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_Swath_Table, (Image) null, new EventHandler(this.OnShowSwathTable));
-      menu.Items.Add((ToolStripItem) new ToolStripSeparator());
-      menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_Sky_Map, (Image) null, new EventHandler(this.OnShowSkyMap));
+      menu.Items.Add(new ToolStripSeparator());
+      menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_Point_Table, null, new EventHandler(this.OnShowTable));
+      menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_Swath_Table, null, new EventHandler(this.OnShowSwathTable));
+      menu.Items.Add(new ToolStripSeparator());
+      menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_Sky_Map, null, new EventHandler(this.OnShowSkyMap));
       // The DOP entry is offered only when every satellite is of type Sensor. An empty list also
       // passes this test.
-      if (((IEnumerable<SopLayerSatelliteInformation>) this.Satellites).All<SopLayerSatelliteInformation>((Func<SopLayerSatelliteInformation, bool>) (p => p.Type == SatelliteInformation.SatelliteType.Sensor)))
+      if (this.Satellites.All<SopLayerSatelliteInformation>(p => p.Type == SatelliteInformation.SatelliteType.Sensor))
       {
-        menu.Items.Add((ToolStripItem) new ToolStripSeparator());
-        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_DOP, (Image) null, new EventHandler(this.OnShowDop));
+        menu.Items.Add(new ToolStripSeparator());
+        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Show_DOP, null, new EventHandler(this.OnShowDop));
       }
       if (this.Main.AppConfig.IsExtensionEnabled("AddData"))
       {
-        menu.Items.Add((ToolStripItem) new ToolStripSeparator());
-        menu.Items.Add(ResLibViewerStrings.ClearCache, (Image) null, new EventHandler(this.OnClearCache));
-        menu.Items.Add((ToolStripItem) new ToolStripSeparator());
-        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Save_to_GPKG, (Image) null, new EventHandler(this.OnExport));
+        menu.Items.Add(new ToolStripSeparator());
+        menu.Items.Add(ResLibViewerStrings.ClearCache, null, new EventHandler(this.OnClearCache));
+        menu.Items.Add(new ToolStripSeparator());
+        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Save_to_GPKG, null, new EventHandler(this.OnExport));
       }
       if (this.Main.AppConfig.IsExtensionEnabled("SatOrbPropStationVisibility"))
       {
-        menu.Items.Add((ToolStripItem) new ToolStripSeparator());
-        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Get_Station_Visibility_for_Satellites, (Image) null, new EventHandler(this.OnStationVisibilityForSatellites));
-        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Get_Station_Visibility_for_Custom_Orbit, (Image) null, new EventHandler(this.OnStationVisibilityForCustomOrbit));
+        menu.Items.Add(new ToolStripSeparator());
+        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Get_Station_Visibility_for_Satellites, null, new EventHandler(this.OnStationVisibilityForSatellites));
+        menu.Items.Add(ResLibViewerExtSatOrbPropStrings.Get_Station_Visibility_for_Custom_Orbit, null, new EventHandler(this.OnStationVisibilityForCustomOrbit));
       }
       if (!this.Main.AppConfig.IsExtensionEnabled("SatOrbPropAosLos"))
         return;
-      menu.Items.Add((ToolStripItem) new ToolStripSeparator());
-      menu.Items.Add("Set Calender Week", (Image) null, new EventHandler(this.OnSetCalenderWeek));
-      menu.Items.Add("Create AOS LOS XML", (Image) null, new EventHandler(this.OnCreateAOSLOSXml));
-      menu.Items.Add("Create AOS LOS XML for Imaging Region", (Image) null, new EventHandler(this.OnCreateAOSLOSXmlFromImagingRegion));
+      menu.Items.Add(new ToolStripSeparator());
+      menu.Items.Add("Set Calender Week", null, new EventHandler(this.OnSetCalenderWeek));
+      menu.Items.Add("Create AOS LOS XML", null, new EventHandler(this.OnCreateAOSLOSXml));
+      menu.Items.Add("Create AOS LOS XML for Imaging Region", null, new EventHandler(this.OnCreateAOSLOSXmlFromImagingRegion));
     }
 
     /// <summary>
@@ -505,7 +505,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         Year = DateTime.Now.Year,
         Week = ISOWeek.GetWeekOfYear(DateTime.Now)
       };
-      if (GuiHelpers.GetProperties("Calender Week", false, false, (object) o))
+      if (GuiHelpers.GetProperties("Calender Week", false, false, o))
       {
         // Drawing is suspended because the three property setters below each queue an
         // invalidation.
@@ -537,19 +537,19 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
     private void OnCreateAOSLOSXml(object sender, EventArgs e)
     {
-      GuiHelpers.ShowAtCenterOf((Form) new SelectPathDataGridViewForm(this, (DMultiPolygon) null), this.Main.Form);
+      GuiHelpers.ShowAtCenterOf(new SelectPathDataGridViewForm(this, null), this.Main.Form);
     }
 
     private void OnCreateAOSLOSXmlFromImagingRegion(object sender, EventArgs e)
     {
-      RootWrappedObjectNode rootWrappedObjectNode = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot((BaseLayer) this.Main.LayerGroup, (IWrappedNodeClassifier) new PolygonFeatureLayerClassifier(), (Func<BaseLayer, IIconDrawer>) null);
-      SelectFromTreeForm selectFromTreeForm = new SelectFromTreeForm("Select Imaging Region", (IWrappedObjectNode) rootWrappedObjectNode, (object) null);
-      if (GuiHelpers.ShowDialogEx((Form) selectFromTreeForm) != DialogResult.OK || !(selectFromTreeForm.SelectedObject is FeatureLayer selectedObject))
+      RootWrappedObjectNode rootWrappedObjectNode = BaseNodeWrapper<BaseLayer>.getWrappedLayersRoot(this.Main.LayerGroup, new PolygonFeatureLayerClassifier(), null);
+      SelectFromTreeForm selectFromTreeForm = new SelectFromTreeForm("Select Imaging Region", rootWrappedObjectNode, null);
+      if (GuiHelpers.ShowDialogEx(selectFromTreeForm) != DialogResult.OK || !(selectFromTreeForm.SelectedObject is FeatureLayer selectedObject))
         return;
       // Every polygon of every polygon feature in the chosen layer is merged into a single
       // multipolygon region. Features with other geometry types are skipped.
-      DMultiPolygon region = new DMultiPolygon(ImmutableArray.ToImmutableArray<DSinglePolygon>(selectedObject.Where<FeatureRow>((Func<FeatureRow, bool>) (p => p.Geometry is DMultiPolygon)).SelectMany<FeatureRow, DSinglePolygon>((Func<FeatureRow, IEnumerable<DSinglePolygon>>) (p => (IEnumerable<DSinglePolygon>) ((DMultiPolygon) p.Geometry).Polygons))));
-      GuiHelpers.ShowAtCenterOf((Form) new SelectPathDataGridViewForm(this, region), this.Main.Form);
+      DMultiPolygon region = new DMultiPolygon(ImmutableArray.ToImmutableArray<DSinglePolygon>(selectedObject.Where<FeatureRow>(p => p.Geometry is DMultiPolygon).SelectMany<FeatureRow, DSinglePolygon>(p => ((DMultiPolygon) p.Geometry).Polygons)));
+      GuiHelpers.ShowAtCenterOf(new SelectPathDataGridViewForm(this, region), this.Main.Form);
     }
 
     /// <summary>
@@ -571,7 +571,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         if (this.Main.ToWgs84Transform != null)
           dvector3 = this.Main.ToWgs84Transform.Transform3D(dvector3);
         ObserverPosition observerPosition = new ObserverPosition(dvector3);
-        this.CreateStationVisibility(observerPosition, (IEnumerable<(string, (double, double, double))>) new List<(string, (double, double, double))>()
+        this.CreateStationVisibility(observerPosition, new List<(string, (double, double, double))>()
         {
           ("Custom", (isl, 6378137.0 + isl, 6378137.0 + isl))
         }, minElevation, minElevations, file);
@@ -615,11 +615,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         List<(string, (double, double, double))> radii = new List<(string, (double, double, double))>();
         foreach (SopLayerSatelliteInformation satellite in this.satellites)
         {
-            foreach (TleEntry tleEntry in SatOrbPropExtensionLoader.TleCache.GeTleData((SatelliteInformation) satellite))
+            foreach (TleEntry tleEntry in SatOrbPropExtensionLoader.TleCache.GeTleData(satellite))
             {
                 // fs is null and the terrain horizon is not passed here, so no filtering or
                 // terrain masking takes place during this propagation.
-                List<SopPoint> list = SatelliteOrbitPropagation.GenerateSopPoints(ProcessInfo.NoDialog, tleEntry.GetPropagator(), (SatelliteInformation) satellite, new SimulationParameters(timeJulian1, timeJulian2, 60.0), op, fs, (double[]) null).ToList();
+                List<SopPoint> list = SatelliteOrbitPropagation.GenerateSopPoints(ProcessInfo.NoDialog, tleEntry.GetPropagator(), satellite, new SimulationParameters(timeJulian1, timeJulian2, 60.0), op, fs, null).ToList();
 
                 // Only samples above the user's minimum elevation are used for the radius. If none
                 // exist, all samples are used, so Min below never runs on an empty list.
@@ -662,11 +662,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       DVector3 observerEcef = Wgs84EcefTransformation.ToEcef(observerPosition.GeographicPosition);
       List<DataColumn> columns = new List<DataColumn>()
       {
-        DataTableHelpers.CreateColumn("Name", typeof (string), (object) null, true),
-        DataTableHelpers.CreateColumn("Height", typeof (double), (object) null, true),
-        DataTableHelpers.CreateColumn("MinElevation", typeof (double), (object) null, true)
+        DataTableHelpers.CreateColumn("Name", typeof (string), null, true),
+        DataTableHelpers.CreateColumn("Height", typeof (double), null, true),
+        DataTableHelpers.CreateColumn("MinElevation", typeof (double), null, true)
       };
-      using (FeatureTable t = FeatureTableLoader.CreateLoader(file, "StationVisibility").CreateNew(GeometryType.MultiPolygon, false, columns, SpatRefHelpers.GcsWgs84, SpatRefHelpers.GcsWgs84, out Dictionary<string, string> _, new FeatureTableCreationOptions(true, (StringOptions) null, (StringOptions) null)))
+      using (FeatureTable t = FeatureTableLoader.CreateLoader(file, "StationVisibility").CreateNew(GeometryType.MultiPolygon, false, columns, SpatRefHelpers.GcsWgs84, SpatRefHelpers.GcsWgs84, out Dictionary<string, string> _, new FeatureTableCreationOptions(true, null, null)))
       using (FeatureTableEditHelpers.Edit(t, true))
       {
         foreach ((string name, (double height, double radiusEquator, double radiusPole)) in orbits)
@@ -685,10 +685,10 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             return observerEcef + direction * new DVector3(root, root, root);
           };
           FeatureRow featureRow = t.CreateAndAttachNewFeature();
-          featureRow["Name"] = (object) name;
-          featureRow["Height"] = (object) height;
-          featureRow["MinElevation"] = (object) minElevation;
-          featureRow.Geometry = (DGeometry) GetPolygon(observerPosition, upVector, sideVector, northVector, minElevation, minElevationAngles, getEcef);
+          featureRow["Name"] = name;
+          featureRow["Height"] = height;
+          featureRow["MinElevation"] = minElevation;
+          featureRow.Geometry = GetPolygon(observerPosition, upVector, sideVector, northVector, minElevation, minElevationAngles, getEcef);
         }
       }
     }
@@ -713,7 +713,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       for (int index = 0; index < minElevs.Length; ++index)
       {
         // num1 is the azimuth in radians. With 720 samples each step is 0.5 degrees.
-        double num1 = (double) index * (Math.PI * 2.0) / (double) minElevs.Length;
+        double num1 = index * (Math.PI * 2.0) / minElevs.Length;
         double num2 = (minElevs[index] + minElevation) * (Math.PI / 180.0);
         // Tilts the north vector upward by the elevation angle about the side axis, then turns it
         // about the up axis by the negative azimuth, which makes the azimuth run clockwise from
@@ -760,7 +760,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         if (flag)
         {
           MiscHelpers.WrapAroundPole(dvector2ListList[0], observerPosition.GeographicPosition.Y > 0.0);
-          dvector2ListList[0].AddRange((IEnumerable<DVector2>) dvector2ListList[1]);
+          dvector2ListList[0].AddRange(dvector2ListList[1]);
           dvector2ListList = new List<List<DVector2>>(1)
           {
             dvector2ListList[0]
@@ -769,8 +769,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         else if (dvector2ListList.Count == 3)
         {
           List<DVector2> dvector2List3 = new List<DVector2>();
-          dvector2List3.AddRange((IEnumerable<DVector2>) dvector2ListList[2]);
-          dvector2List3.AddRange((IEnumerable<DVector2>) dvector2ListList[0]);
+          dvector2List3.AddRange(dvector2ListList[2]);
+          dvector2List3.AddRange(dvector2ListList[0]);
           dvector2ListList[0] = dvector2List3;
           dvector2ListList.Remove(dvector2ListList[2]);
         }
@@ -780,9 +780,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         // Each ring is closed by repeating its first vertex.
         dvector2List.Add(dvector2List[0]);
-        source.Add(new DSinglePolygon(ImmutableArray.ToImmutableArray<DVector2>((IEnumerable<DVector2>) dvector2List), SpatRefHelpers.GcsWgs84));
+        source.Add(new DSinglePolygon(ImmutableArray.ToImmutableArray<DVector2>(dvector2List), SpatRefHelpers.GcsWgs84));
       }
-      return new DMultiPolygon(ImmutableArray.ToImmutableArray<DSinglePolygon>((IEnumerable<DSinglePolygon>) source), SpatRefHelpers.GcsWgs84);
+      return new DMultiPolygon(ImmutableArray.ToImmutableArray<DSinglePolygon>(source), SpatRefHelpers.GcsWgs84);
     }
 
     /// <summary>
@@ -800,11 +800,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       // All points are exported. Swath paths are exported only for LEO and earth-resources
       // satellites, which matches the types that get swath filters in GetPaths.
-      this.PromptExport(this.GetPaths().Values.SelectMany<List<SopLayerPath>, SopLayerPoint>((Func<List<SopLayerPath>, IEnumerable<SopLayerPoint>>) (p => p.SelectMany<SopLayerPath, SopLayerPoint>((Func<SopLayerPath, IEnumerable<SopLayerPoint>>) (c => c.Points)))), this.GetPaths().Where<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>>((Func<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, bool>) (p =>
+      this.PromptExport(this.GetPaths().Values.SelectMany<List<SopLayerPath>, SopLayerPoint>(p => p.SelectMany<SopLayerPath, SopLayerPoint>(c => c.Points)), this.GetPaths().Where<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>>(p =>
       {
         SatelliteInformation.SatelliteType type = p.Key.Type;
         return type == SatelliteInformation.SatelliteType.LEO || type == SatelliteInformation.SatelliteType.EarthResources;
-      })).SelectMany<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, SopLayerPath>((Func<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, IEnumerable<SopLayerPath>>) (p => (IEnumerable<SopLayerPath>) p.Value)), this.ShowSwath, this.showCoverageArea, this.showPotentialSwathLeftRight);
+      }).SelectMany<KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>>, SopLayerPath>(p => p.Value), this.ShowSwath, this.showCoverageArea, this.showPotentialSwathLeftRight);
     }
 
     public void PromptExport(
@@ -825,11 +825,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         if (MessageBoxEx.Show(ResLibViewerStrings.Add_new_Layer_to_Map, this.Text, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes)
         {
           GroupLayer group = new GroupLayer(this.Main, Path.GetFileNameWithoutExtension(file));
-          featureTableList.ForEach((Action<FeatureTable>) (p => group.SubNodes.Add((BaseLayer) FeatureLayer.CreateFromTable(p, this.Main, p.TableName))));
-          this.Main.AddLayers(true, (BaseLayer) group);
+          featureTableList.ForEach(p => group.SubNodes.Add(FeatureLayer.CreateFromTable(p, this.Main, p.TableName)));
+          this.Main.AddLayers(true, group);
         }
         else
-          featureTableList.ForEach((Action<FeatureTable>) (t => t.Dispose()));
+          featureTableList.ForEach(t => t.Dispose());
       }
       catch (OperationCanceledException ex)
       {
@@ -847,7 +847,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         // Without a timeline filter, more than 100000 points asks the user first. The point count
         // is computed a second time for the message.
-        if (this.timelineFilter == null && this.GetPaths().Values.Sum<List<SopLayerPath>>((Func<List<SopLayerPath>, int>) (p => p.Sum<SopLayerPath>((Func<SopLayerPath, int>) (c => c.Points.Length)))) > 100000 && MessageBoxEx.Show(string.Format(ResLibViewerExtSatOrbPropStrings.ReallyShowShowSkyMapWith_Points_, (object) this.GetPaths().Values.Sum<List<SopLayerPath>>((Func<List<SopLayerPath>, int>) (p => p.Sum<SopLayerPath>((Func<SopLayerPath, int>) (c => c.Points.Length))))), this.Name, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.No)
+        if (this.timelineFilter == null && this.GetPaths().Values.Sum<List<SopLayerPath>>(p => p.Sum<SopLayerPath>(c => c.Points.Length)) > 100000 && MessageBoxEx.Show(string.Format(ResLibViewerExtSatOrbPropStrings.ReallyShowShowSkyMapWith_Points_, this.GetPaths().Values.Sum<List<SopLayerPath>>(p => p.Sum<SopLayerPath>(c => c.Points.Length))), this.Name, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.No)
           return;
         this.CreateSkyMap(this.GetTimelineFilteredPoints());
       }
@@ -870,7 +870,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         // Without a persist string a new GUID is used, so the docking layout can tell forms apart.
         // Closing the form clears the field so that the next request creates a new one.
         this.pointTableForm = new DockableSopLayerAttributeTableForm(this, true, persistString ?? Guid.NewGuid().ToString());
-        this.pointTableForm.FormClosed += (FormClosedEventHandler) ((sender, args) => this.pointTableForm = (DockableSopLayerAttributeTableForm) null);
+        this.pointTableForm.FormClosed += (sender, args) => this.pointTableForm = null;
       }
       return this.pointTableForm;
     }
@@ -881,7 +881,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       try
       {
         this.GetOrCreatePointAttributeTableForm();
-        this.pointTableForm.Show(this.Main.DockPanel, (Form) this.Main.Form);
+        this.pointTableForm.Show(this.Main.DockPanel, this.Main.Form);
       }
       catch (OperationCanceledException ex)
       {
@@ -902,7 +902,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       if (this.swathTableForm == null)
       {
         this.swathTableForm = new DockableSopLayerAttributeTableForm(this, false, persistString ?? Guid.NewGuid().ToString());
-        this.swathTableForm.FormClosed += (FormClosedEventHandler) ((sender, args) => this.swathTableForm = (DockableSopLayerAttributeTableForm) null);
+        this.swathTableForm.FormClosed += (sender, args) => this.swathTableForm = null;
       }
       return this.swathTableForm;
     }
@@ -913,7 +913,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       try
       {
         this.GetOrCreateSwathAttributeTableForm();
-        this.swathTableForm.Show(this.Main.DockPanel, (Form) this.Main.Form);
+        this.swathTableForm.Show(this.Main.DockPanel, this.Main.Form);
       }
       catch (OperationCanceledException ex)
       {
@@ -934,7 +934,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       this.Main.RefreshMaps(this.UsedDrawPhases);
     }
 
-    private void ReCreateSubLayers() => this.Main.ReCreateSubLayersFor((ILayerWithSubLayers) this);
+    private void ReCreateSubLayers() => this.Main.ReCreateSubLayersFor(this);
 
     /// <summary>
     /// Builds one symbology node per satellite in list order. The tree update is paired with
@@ -947,7 +947,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         this.SubNodes.Clear();
         for (int index = 0; index < this.satellites.Length; ++index)
-          this.SubNodes.Add((BaseLayer) new SatelliteSymbologyNode(this, this.satellites[index].Name, this.satellites[index], true));
+          this.SubNodes.Add(new SatelliteSymbologyNode(this, this.satellites[index].Name, this.satellites[index], true));
       }
       finally
       {
@@ -969,9 +969,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       this.timeLineTimeStamp = timeStamp;
       this.incremental = incremental;
       if (this.incremental)
-        this.timelineFilter = (Func<SopLayerPoint, bool>) (p => p.RoundedTime <= this.timeLineTimeStamp);
+        this.timelineFilter = p => p.RoundedTime <= this.timeLineTimeStamp;
       else
-        this.timelineFilter = (Func<SopLayerPoint, bool>) (p => p.RoundedTime == this.timeLineTimeStamp);
+        this.timelineFilter = p => p.RoundedTime == this.timeLineTimeStamp;
       this.TimelineFilterChanged();
     }
 
@@ -982,7 +982,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     /// </summary>
     private IEnumerable<SopLayerPath> GetTimelineFilteredPaths()
     {
-      return this.timelineFilter == null ? (IEnumerable<SopLayerPath>) ((IEnumerable<List<SopLayerPath>>) this.GetPaths().Values).SelectMany<List<SopLayerPath>, SopLayerPath>((Func<List<SopLayerPath>, IEnumerable<SopLayerPath>>) (p => p)) : ((IEnumerable<List<SopLayerPath>>) this.GetPaths().Values).SelectMany<List<SopLayerPath>, SopLayerPath>((Func<List<SopLayerPath>, IEnumerable<SopLayerPath>>) (p => p)).Where<SopLayerPath>((Func<SopLayerPath, bool>) (p =>
+      return this.timelineFilter == null ? this.GetPaths().Values.SelectMany<List<SopLayerPath>, SopLayerPath>(p => p) : this.GetPaths().Values.SelectMany<List<SopLayerPath>, SopLayerPath>(p => p).Where<SopLayerPath>(p =>
       {
         if (p.Points[0].RoundedTime > this.timeLineTimeStamp)
           return false;
@@ -990,32 +990,32 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           return true;
         SopLayerPoint[] points = p.Points;
         return points[points.Length - 1].RoundedTime >= this.timeLineTimeStamp;
-      }));
+      });
     }
 
     private IEnumerable<SopLayerPoint> GetTimelineFilteredPoints()
     {
       // With the filter set, paths are pre-filtered first and then each point is tested, so points
       // from paths that cannot match are skipped.
-      return this.timelineFilter == null ? ((IEnumerable<List<SopLayerPath>>) this.GetPaths().Values).SelectMany<List<SopLayerPath>, SopLayerPoint>((Func<List<SopLayerPath>, IEnumerable<SopLayerPoint>>) (p => p.SelectMany<SopLayerPath, SopLayerPoint>((Func<SopLayerPath, IEnumerable<SopLayerPoint>>) (c => c.Points)))) : this.GetTimelineFilteredPaths().SelectMany<SopLayerPath, SopLayerPoint>((Func<SopLayerPath, IEnumerable<SopLayerPoint>>) (p => p.Points.Where<SopLayerPoint>(this.timelineFilter)));
+      return this.timelineFilter == null ? this.GetPaths().Values.SelectMany<List<SopLayerPath>, SopLayerPoint>(p => p.SelectMany<SopLayerPath, SopLayerPoint>(c => c.Points)) : this.GetTimelineFilteredPaths().SelectMany<SopLayerPath, SopLayerPoint>(p => p.Points.Where<SopLayerPoint>(this.timelineFilter));
     }
 
     private void TimelineFilterChanged()
     {
       SopTargetLayer.SopTargetLayerChanges currentChanges = this.getOrCreateChanges();
       currentChanges.TimelineFilterChanged = true;
-      this.Main.ChangeEventSuspender.HandleChanges((CollectableChanges)currentChanges);
+      this.Main.ChangeEventSuspender.HandleChanges(currentChanges);
     }
 
     public override void ResetTimeLineStatus(IMapControl mapControl)
     {
-      this.timelineFilter = (Func<SopLayerPoint, bool>) null;
+      this.timelineFilter = null;
       this.TimelineFilterChanged();
     }
 
     public override void CollectTimeLineTimes(UniqueList<DateTime> timeStamps)
     {
-      this.GetPaths().Values.ForEach<List<SopLayerPath>>((Action<List<SopLayerPath>>) (p => p.ForEach((Action<SopLayerPath>) (path => timeStamps.AddRange(path.Points.Select<SopLayerPoint, DateTime>((Func<SopLayerPoint, DateTime>) (point => point.RoundedTime)))))));
+      this.GetPaths().Values.ForEach<List<SopLayerPath>>(p => p.ForEach(path => timeStamps.AddRange(path.Points.Select<SopLayerPoint, DateTime>(point => point.RoundedTime))));
     }
 
     /// <summary>
@@ -1024,10 +1024,10 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     /// </summary>
     public override Extent GetMapExtent(ILayerCheckStateProvider nodeStates)
     {
-      Extent extent = ((GraphicsElementLayer) this).Geometry.Extent;
+      Extent extent = this.Geometry.Extent;
       if (this.paths != null)
       {
-        foreach (SopLayerPoint sopLayerPoint in this.paths.Values.SelectMany<List<SopLayerPath>, SopLayerPoint>((Func<List<SopLayerPath>, IEnumerable<SopLayerPoint>>) (s => s.SelectMany<SopLayerPath, SopLayerPoint>((Func<SopLayerPath, IEnumerable<SopLayerPoint>>) (p => p.Points)))))
+        foreach (SopLayerPoint sopLayerPoint in this.paths.Values.SelectMany<List<SopLayerPath>, SopLayerPoint>(s => s.SelectMany<SopLayerPath, SopLayerPoint>(p => p.Points)))
         {
           if (sopLayerPoint.MapPosition != null)
           {
@@ -1046,7 +1046,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       bool includeBgLayers,
       LayerCollection layers)
     {
-      this.getLayers(nodeStates, mapInfo, (Predicate<DGeometry>) (geo => geo != null && geo.HitTest(extent)), layers);
+      this.getLayers(nodeStates, mapInfo, geo => geo != null && geo.HitTest(extent), layers);
     }
 
     public override void GetLayers(
@@ -1055,8 +1055,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       DVector2 pos,
       LayerCollection layers)
     {
-      double tol = (double) this.Main.FeatureEditingSettings.SnapDistPixel * mapInfo.MinCellSize;
-      this.getLayers(nodeStates, mapInfo, (Predicate<DGeometry>) (geo => geo != null && geo.HitTest(pos, tol)), layers);
+      double tol = this.Main.FeatureEditingSettings.SnapDistPixel * mapInfo.MinCellSize;
+      this.getLayers(nodeStates, mapInfo, geo => geo != null && geo.HitTest(pos, tol), layers);
     }
 
     /// <summary>
@@ -1070,7 +1070,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       LayerCollection layers)
     {
       // Layers that are only partly checked are skipped.
-      if (nodeStates != null && !nodeStates.IsFullyChecked((BaseLayer) this))
+      if (nodeStates != null && !nodeStates.IsFullyChecked(this))
         return;
       List<PropBagObject> propBagObjectList = new List<PropBagObject>();
       foreach (KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>> keyValuePair in this.GetPaths())
@@ -1078,29 +1078,29 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         foreach (SopLayerPath sopLayerPath in keyValuePair.Value)
         {
           DGeometry geometry = sopLayerPath.GetGeometry(this.showPotentialSwathLeftRight);
-          if (hitTest((DGeometry) geometry))
+          if (hitTest(geometry))
           {
             PropBag propBag = new PropBag();
             propBag.MainCat = ResLibViewerStrings.Attribute;
-            propBag.addProperties((object) sopLayerPath, (IProperties) null, (string) null, new Attribute[] { new PropGridAttribute() }, false, false);
+            propBag.addProperties(sopLayerPath, null, null, new Attribute[] { new PropGridAttribute() }, false, false);
             propBagObjectList.Add(new PropBagObject(sopLayerPath.SatelliteName + "  " + sopLayerPath.Time_UTC, propBag, geometry, keyValuePair.Key.PolygonSymbology, SymbologyPropertyType.Polygon));
           }
           foreach (SopLayerPoint sopLayerPoint in sopLayerPath.Points)
           {
-            DGeometry hitTestGeometry = (DGeometry) sopLayerPoint.GetGeometry(false);
+            DGeometry hitTestGeometry = sopLayerPoint.GetGeometry(false);
             if (hitTest(hitTestGeometry))
             {
               PropBag propBag = new PropBag();
               propBag.MainCat = ResLibViewerStrings.Attribute;
-              propBag.addProperties((object) sopLayerPoint, (IProperties) null, (string) null, new Attribute[] { new PropGridAttribute() }, false, false);
+              propBag.addProperties(sopLayerPoint, null, null, new Attribute[] { new PropGridAttribute() }, false, false);
               propBagObjectList.Add(new PropBagObject(sopLayerPoint.SatelliteName + "  " + sopLayerPoint.Time_UTC, propBag, hitTestGeometry, keyValuePair.Key.PointSymbology, SymbologyPropertyType.Point));
             }
           }
         }
       }
-      if (!hitTest((DGeometry) this.GetHitTestGeometry(mapInfo)) && propBagObjectList.Count <= 0)
+      if (!hitTest(this.GetHitTestGeometry(mapInfo)) && propBagObjectList.Count <= 0)
         return;
-      layers.Add((BaseLayer) this, (object) propBagObjectList);
+      layers.Add(this, propBagObjectList);
     }
 
     /// <summary>
@@ -1114,7 +1114,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       try
       {
-        if (!nodeStates.IsChecked((BaseLayer) this) || !this.IsInScaleRange(mapInfo.MapScale))
+        if (!nodeStates.IsChecked(this) || !this.IsInScaleRange(mapInfo.MapScale))
           return;
         if (this.IsSelected)
           renderer.DrawGeometry(this.Geometry, mapInfo, this.Main.ViewingSettings.SelectedSymbology, 1f);
@@ -1141,19 +1141,19 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       try
       {
-        if (nodeStates.IsChecked((BaseLayer) this) && this.IsInScaleRange(mapInfo.MapScale))
+        if (nodeStates.IsChecked(this) && this.IsInScaleRange(mapInfo.MapScale))
         {
           // With reference-scale rendering the symbol size is scaled by referenceScale / map
           // scale. For example, a 1:50000 reference on a 1:100000 map draws at 0.5.
           float num = 1f;
           if (this.referenceScaleRendering)
             num = (float) (this.referenceScale / mapInfo.MapScale);
-          List<SopLayerPoint> sopLayerPointList = (List<SopLayerPoint>) null;
+          List<SopLayerPoint> sopLayerPointList = null;
           foreach (KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>> keyValuePair in this.GetPaths())
           {
             foreach (SopLayerPath sopLayerPath in keyValuePair.Value)
             {
-              IEnumerable<SopLayerPoint> points = sopLayerPath.Points.Where<SopLayerPoint>((Func<SopLayerPoint, bool>) (p => p.MapPosition != null));
+              IEnumerable<SopLayerPoint> points = sopLayerPath.Points.Where<SopLayerPoint>(p => p.MapPosition != null);
               // While a timeline filter is active only the filtered points are drawn, without
               // swaths. Swath polygons are drawn only when there is no filter.
               if (this.timelineFilter != null)
@@ -1166,14 +1166,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
                 {
                   DMultiPolygon potentialSwathPolygon = sopLayerPath.GetPotentialSwathPolygon();
                   if (potentialSwathPolygon != null)
-                    renderer.DrawGeometry((DGeometry) potentialSwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, num);
+                    renderer.DrawGeometry(potentialSwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, num);
                 }
                 if (this.ShowSwath && sopLayerPath.SwathPolygon != null)
-                    renderer.DrawGeometry((DGeometry)sopLayerPath.SwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, num);
+                    renderer.DrawGeometry(sopLayerPath.SwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, num);
               }
               foreach (SopLayerPoint sopLayerPoint in points)
               {
-                renderer.DrawGeometry((DGeometry) sopLayerPoint.MapPosition, mapInfo, sopLayerPoint.SatProps.PointSymbology, num);
+                renderer.DrawGeometry(sopLayerPoint.MapPosition, mapInfo, sopLayerPoint.SatProps.PointSymbology, num);
                 // sopLayerPointList is never assigned a list here, so the coverage-area drawing
                 // below does not run.
                 if (sopLayerPointList != null && sopLayerPointList.Count < 1000)
@@ -1189,7 +1189,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
               {
                 DMultiPolygon coverageAreaPolygon = sopLayerPoint.GetCoverageAreaPolygon();
                 if (coverageAreaPolygon != null)
-                  renderer.DrawGeometry((DGeometry) coverageAreaPolygon, mapInfo, sopLayerPoint.SatProps.PolygonSymbology, num);
+                  renderer.DrawGeometry(coverageAreaPolygon, mapInfo, sopLayerPoint.SatProps.PolygonSymbology, num);
               }
             }
             else
@@ -1201,7 +1201,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             int pixelX;
             int pixelY;
             mapInfo.MapToPixel(((DPoint) this.Geometry).X, ((DPoint) this.Geometry).Y, out pixelX, out pixelY);
-            renderer.DrawLabel(this.GetReplacedText(), (float) pixelX, (float) pixelY, mapInfo, this.symbology, num);
+            renderer.DrawLabel(this.GetReplacedText(), pixelX, pixelY, mapInfo, this.symbology, num);
           }
         }
       }
@@ -1232,11 +1232,11 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       if (!this.Main.AppConfig.IsExtensionEnabled("AddData"))
         return;
       SelectSatelliteForm selectSatelliteForm = new SelectSatelliteForm(this.Satellites, SatOrbPropExtensionLoader.GetSatelliteProperties(this.Main.AppConfig), this.Main.SymbolLists, satelliteInformation);
-      if (GuiHelpers.ShowDialogEx((Form) selectSatelliteForm) != DialogResult.OK)
+      if (GuiHelpers.ShowDialogEx(selectSatelliteForm) != DialogResult.OK)
         return;
       // The undo entry is recorded with the old satellite list before the new list is assigned.
       PropBag.APropSpec aprop = this.GetPropBag()["Satellites"];
-      this.Main.UndoRedoManager.AddUndo((IUndoRedoOperation) new PropertyChangeOperation((ICanUndoRedo) this, aprop.Name, aprop.DisplayName, (object) this.Satellites, true));
+      this.Main.UndoRedoManager.AddUndo(new PropertyChangeOperation(this, aprop.Name, aprop.DisplayName, this.Satellites, true));
       this.Satellites = selectSatelliteForm.SelectedSatelliteInformations;
       this.Main.RefreshMaps(this.UsedDrawPhases);
     }
@@ -1251,7 +1251,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
     public override DGeometry GetInfoGeometry()
     {
-      return (DGeometry) new DPoint(this.Point3D, this.Main.SpatialReference, true);
+      return new DPoint(this.Point3D, this.Main.SpatialReference, true);
     }
 
     /// <summary>
@@ -1347,7 +1347,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           return;
         DPointBuilder builder = geometry.CreatePointBuilder();
         builder.X = value;
-        this.Geometry = (DGeometry) builder.BuildPoint();
+        this.Geometry = builder.BuildPoint();
       }
     }
 
@@ -1364,7 +1364,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           return;
         DPointBuilder builder = geometry.CreatePointBuilder();
         builder.Y = value;
-        this.Geometry = (DGeometry) builder.BuildPoint();
+        this.Geometry = builder.BuildPoint();
       }
     }
 
@@ -1437,7 +1437,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         this.inactiveSatellites.Add(satellite);
       SopTargetLayer.SopTargetLayerChanges currentChanges = this.getOrCreateChanges();
       currentChanges.ActiveSatellitesChanged = true;
-      this.Main.ChangeEventSuspender.HandleChanges((CollectableChanges)currentChanges);
+      this.Main.ChangeEventSuspender.HandleChanges(currentChanges);
     }
 
     protected override void UpdatePropertyVisibilityInternal()
@@ -1830,7 +1830,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
     public override PackCapabilities PackCapabilities
     {
-      get => PackCapabilities.GetDefaultPackCapabilities((BaseLayer) this, true);
+      get => PackCapabilities.GetDefaultPackCapabilities(this, true);
     }
 
     /// <summary>
@@ -1843,7 +1843,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       XmlDocument XmlDoc,
       int ID)
     {
-      SopLayerSatelliteInformation[] informationArray = (SopLayerSatelliteInformation[]) null;
+      SopLayerSatelliteInformation[] informationArray = null;
       bool flag = false;
       DateTime dateTime1 = this.startDate;
       DateTime dateTime2 = this.endDate;
@@ -1860,7 +1860,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             // Same span as in GetPaths: daysAhead + 1 days from today.
             this.endDate = this.startDate.AddDays(this.daysAhead + 1.0);
           }
-          if (!settings.GetPackAndGoLayerSettings((BaseLayer) this).ConnectionInfoOnly)
+          if (!settings.GetPackAndGoLayerSettings(this).ConnectionInfoOnly)
           {
             informationArray = this.Satellites;
             SopLayerSatelliteInformation[] satelliteInformationArray = new SopLayerSatelliteInformation[informationArray.Length];
@@ -1893,14 +1893,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       ImportErrorLogger errorLogger)
     {
       string str = ResLibGoStrings.unnamed;
-      XmlHelper.importAttribute<string>((ExportImportSettings) importSettings, xmlNode, "Name", ref str, errorLogger);
+      XmlHelper.importAttribute<string>(importSettings, xmlNode, "Name", ref str, errorLogger);
       DGeometry dgeometry = KmlImport.ImportGeometry(importSettings, xmlNode, errorLogger);
       // Non-point geometry gives a null point. The constructor then dereferences it when reading
       // targetPoint.Z.
-      DPoint targetPoint = dgeometry is DPoint ? (DPoint) dgeometry : (DPoint) null;
+      DPoint targetPoint = dgeometry is DPoint ? (DPoint) dgeometry : null;
       SopTargetLayer layer = new SopTargetLayer(importSettings.Main, str, targetPoint);
       layer.ImportLayerPropertiesFromXml(importSettings, xmlNode, errorLogger);
-      return (BaseLayer) layer;
+      return layer;
     }
 
     public override bool AllowKmlExport => false;
@@ -2062,9 +2062,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       Vector3 fromWorld = view.Transform.getLocalFromWorld(in view.vOrigin, in dvector3);
       Ray localFromWorld1 = view.Transform.getLocalFromWorld(in view.vOrigin, in ray);
       closestii = IntersectInformation.NoIntersection;
-      BaseLayer baseLayer = (BaseLayer) null;
+      BaseLayer baseLayer = null;
       float distance = 0.0f;
-      Label3D label = (Label3D) null;
+      Label3D label = null;
       bool flag1 = (isecMode & IntersectMode.Labels) != 0;
       if (this.Symbology.ShowLabel3D && flag1)
       {
@@ -2087,7 +2087,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
       SymbolRenderData info = new SymbolRenderData();
       if (pointSymbolResource == null)
-        SetSymbologyResource((View3DSession)Main.View3dExtension.Session);
+        SetSymbologyResource(Main.View3dExtension.Session);
       var res = pointSymbolResource.Resource;
       symbolRenderOptions.SetPosition(fromWorld);
       BoundingBox bbox = default;
@@ -2103,8 +2103,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       }
       if (flag2)
       {
-        baseLayer = (BaseLayer) this;
-        closestii = new IntersectInformation(in ray, (double)distance, (object) null);
+        baseLayer = this;
+        closestii = new IntersectInformation(in ray, (double)distance, null);
       }
       return baseLayer;
     }
@@ -2118,7 +2118,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       if (this.minElevationAngles == null)
       {
-        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_minimal_elevation_angles, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
+        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_minimal_elevation_angles, (CancellationValue) true, null, null, LogLevel.Trace, null))
           this.minElevationAngles = this.CalculateMinElevationAngles(processInfo);
       }
       return this.minElevationAngles;
@@ -2156,14 +2156,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             // distance for this height and relief.
             double maxCalcDistance = Math.Min(Math.Min(Math.Sqrt(width * width + height * height), 200000.0), ViewShed.GetMaxViewDistance(src.Z, min, max));
             ObserverPosition observerPosition = new ObserverPosition(src);
-            double progressStep = 1.0 / (double) listElevationAngleTarDsm.Length;
+            double progressStep = 1.0 / listElevationAngleTarDsm.Length;
             using (IProgressBar al = processInfo.Pbc?.Create(ResLayerProperties.Viewshed_DisplayName, ProgressStyle.AvailableProgress))
             {
               Parallel.For(0, listElevationAngleTarDsm.Length, i =>
               {
                 // The radian result is converted to degrees with 180/pi. Each index writes only
                 // its own entry, so the parallel loop needs no lock.
-                listElevationAngleTarDsm[i] = 57.29577951308232 * ViewShed.CalculateMinElevation((double) i / (double) listElevationAngleTarDsm.Length * (Math.PI * 2.0), observerPosition.RectangularPosition, observerPosition.GeographicPosition, rasterDsmUsage, maxCalcDistance, viewshedQuality.SegmentPixelCount, (double) viewshedQuality.Oversampling);
+                listElevationAngleTarDsm[i] = 57.29577951308232 * ViewShed.CalculateMinElevation(i / (double) listElevationAngleTarDsm.Length * (Math.PI * 2.0), observerPosition.RectangularPosition, observerPosition.GeographicPosition, rasterDsmUsage, maxCalcDistance, viewshedQuality.SegmentPixelCount, viewshedQuality.Oversampling);
                 al.IncrementProgress(progressStep);
               });
             }
@@ -2191,30 +2191,30 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           diagramViewerManager.BeginTreeUpdate();
           try
           {
-            this.skyMapMinElevsLayer = new PolygonLayer((MapViewerManager) diagramViewerManager, ResLibViewerExtSatOrbPropStrings.GraphicsGroupLayer_Visibility_withDEM, (DMultiPolygon) null, Symbology.GetDefaultPolygonSymbology("Vis", Color.Black, Color.CornflowerBlue, Color.Black));
-            ((PolygonLayer) this.skyMapMinElevsLayer).Symbology.Transparency = (byte) 70;
+            this.skyMapMinElevsLayer = new PolygonLayer(diagramViewerManager, ResLibViewerExtSatOrbPropStrings.GraphicsGroupLayer_Visibility_withDEM, null, Symbology.GetDefaultPolygonSymbology("Vis", Color.Black, Color.CornflowerBlue, Color.Black));
+            this.skyMapMinElevsLayer.Symbology.Transparency = 70;
             this.UpdateSkyMapMinElevs();
-            diagramViewerManager.AddLayers(false, (BaseLayer) this.skyMapMinElevsLayer);
-            GraphicsGroupLayer graphicsGroupLayer = new GraphicsGroupLayer((MapViewerManager) diagramViewerManager, ResLibViewerExtSatOrbPropStrings.GraphicsGroupLayer_Satellites);
+            diagramViewerManager.AddLayers(false, this.skyMapMinElevsLayer);
+            GraphicsGroupLayer graphicsGroupLayer = new GraphicsGroupLayer(diagramViewerManager, ResLibViewerExtSatOrbPropStrings.GraphicsGroupLayer_Satellites);
             this.FillSkyMap(graphicsGroupLayer, points);
-            diagramViewerManager.AddLayers(false, (BaseLayer) graphicsGroupLayer);
-            PolarCoordinateAxisLayer coordinateAxisLayer = new PolarCoordinateAxisLayer((MapViewerManager) diagramViewerManager, (Symbology) null);
-            ((GraphicsElementLayer) coordinateAxisLayer).Symbology.ShowLabel = true;
-            diagramViewerManager.AddLayers(false, (BaseLayer) coordinateAxisLayer);
+            diagramViewerManager.AddLayers(false, graphicsGroupLayer);
+            PolarCoordinateAxisLayer coordinateAxisLayer = new PolarCoordinateAxisLayer(diagramViewerManager, null);
+            coordinateAxisLayer.Symbology.ShowLabel = true;
+            diagramViewerManager.AddLayers(false, coordinateAxisLayer);
             diagramViewerManager.MapControl.CellSizeRatio = 1.0;
             diagramViewerManager.DisableAxisRatioChangeButtons();
             // The sky plot spans ±90 because radius 90 − elevation places the horizon at 90 and
             // the zenith at the centre.
             Extent skyExtent = new Extent(-90.0, -90.0, 90.0, 90.0);
-            diagramViewerManager.ZoomTo(ref skyExtent, (IMapControl) null);
+            diagramViewerManager.ZoomTo(ref skyExtent, null);
             diagramViewerManager.ResetExtentQueue();
             diagramViewerManager.UndoRedoManager.ClearUndoRedos();
-            diagramViewerManager.Form.ShowOnTopOf((Form) this.Main.Form);
-            diagramViewerManager.Form.FormClosed += (FormClosedEventHandler) ((sender, args) =>
+            diagramViewerManager.Form.ShowOnTopOf(this.Main.Form);
+            diagramViewerManager.Form.FormClosed += (sender, args) =>
             {
-              this.skyMap = (GraphicsGroupLayer) null;
-              this.skyMapMinElevsLayer = (PolygonLayer) null;
-            });
+              this.skyMap = null;
+              this.skyMapMinElevsLayer = null;
+            };
             this.skyMap = graphicsGroupLayer;
           }
           finally
@@ -2234,14 +2234,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
 
     private void UpdateSkyMapMinElevs()
     {
-      DMultiPolygon dmultiPolygon = (DMultiPolygon) null;
+      DMultiPolygon dmultiPolygon = null;
       double[] minElevationAngles = this.GetMinElevationAngles();
       if (minElevationAngles != null)
       {
         ImmutableArrayFixedSizeBuilder<DVector2> vertices = new ImmutableArrayFixedSizeBuilder<DVector2>(minElevationAngles.Length + 1);
         for (int index = 0; index < minElevationAngles.Length; ++index)
         {
-          double num1 = (double) index * (Math.PI * 2.0) / (double) minElevationAngles.Length;
+          double num1 = index * (Math.PI * 2.0) / minElevationAngles.Length;
           double minElevationAngle = minElevationAngles[index];
           // The same polar mapping as the satellite points: azimuth clockwise from north on +y.
           // For example, elevation 10 at azimuth 90 gives (80, 0).
@@ -2253,7 +2253,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         vertices[vertices.Length - 1] = vertices[0];
         dmultiPolygon = new DMultiPolygon(vertices.MoveToImmutable(), null);
       }
-      ((GraphicsElementLayer) this.skyMapMinElevsLayer).Geometry = (DGeometry) dmultiPolygon;
+      this.skyMapMinElevsLayer.Geometry = dmultiPolygon;
     }
 
     private void FillSkyMap(
@@ -2267,7 +2267,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         // The previous satellite groups are removed before refilling, so the refill never adds
         // points twice.
-        main.RemoveLayers(((BaseNode<BaseLayer>) graphicsGroup).SubNodes.ToArray<BaseLayer>());
+        main.RemoveLayers(graphicsGroup.SubNodes.ToArray<BaseLayer>());
         if (updateMinElevs)
           this.UpdateSkyMapMinElevs();
         Dictionary<SopLayerSatelliteInformation, GraphicsGroupLayer> dictionary = new Dictionary<SopLayerSatelliteInformation, GraphicsGroupLayer>();
@@ -2276,7 +2276,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           GraphicsGroupLayer layer;
           if (!dictionary.TryGetValue(point.SatProps, out layer))
           {
-            layer = new GraphicsGroupLayer((MapViewerManager) main, point.SatProps.SatelliteName);
+            layer = new GraphicsGroupLayer(main, point.SatProps.SatelliteName);
             dictionary.Add(point.SatProps, layer);
           }
           double targetElevation = point.SopPoint.TargetElevation;
@@ -2285,14 +2285,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
           double y = (90.0 - targetElevation) * Math.Cos(toSatAzimuth * Math.PI / 180.0);
           Symbology pointSymbology = point.SatProps.PointSymbology.CreateCopy();
           pointSymbology.SymbolScale = 0.7f;
-          PointLayer pointLayer = new PointLayer((MapViewerManager) main, point.Time_UTC, (DGeometry) new DPoint(x, y, null), pointSymbology);
+          PointLayer pointLayer = new PointLayer(main, point.Time_UTC, new DPoint(x, y, null), pointSymbology);
           pointLayer.Description = point.SatProps.SatelliteName;
-          layer.SubNodes.Add((BaseLayer) pointLayer);
+          layer.SubNodes.Add(pointLayer);
         }
         foreach (GraphicsGroupLayer graphicsGroupLayer in dictionary.Values)
         {
-          ((BaseNode<BaseLayer>) graphicsGroup).SubNodes.Add((BaseLayer) graphicsGroupLayer);
-          main.MapControl.SetExpanded((INode) graphicsGroupLayer, false);
+          graphicsGroup.SubNodes.Add(graphicsGroupLayer);
+          main.MapControl.SetExpanded(graphicsGroupLayer, false);
         }
       }
       finally
@@ -2308,8 +2308,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     {
       if (this.dops == null)
       {
-        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
-          this.dops = DOPHelpers.CalculateDopValuesForVisibleSatellites(processInfo, ((IEnumerable<List<SopLayerPath>>) this.GetPaths().Values).SelectMany<List<SopLayerPath>, SopLayerPoint>((Func<List<SopLayerPath>, IEnumerable<SopLayerPoint>>) (p => p.SelectMany<SopLayerPath, SopLayerPoint>((Func<SopLayerPath, IEnumerable<SopLayerPoint>>) (t => t.Points)))).Select<SopLayerPoint, SopPoint>((Func<SopLayerPoint, SopPoint>) (p => p.SopPoint)), this.GetMinElevationAngles());
+        using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, (CancellationValue) true, null, null, LogLevel.Trace, null))
+          this.dops = DOPHelpers.CalculateDopValuesForVisibleSatellites(processInfo, this.GetPaths().Values.SelectMany<List<SopLayerPath>, SopLayerPoint>(p => p.SelectMany<SopLayerPath, SopLayerPoint>(t => t.Points)).Select<SopLayerPoint, SopPoint>(p => p.SopPoint), this.GetMinElevationAngles());
       }
       return this.dops;
     }
@@ -2344,39 +2344,39 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             vertices3[index] = new DVector2(position, dopValue.HDOP);
             vertices4[index] = new DVector2(position, dopValue.VDOP);
             vertices5[index] = new DVector2(position, dopValue.TDOP);
-            vertices6[index] = new DVector2(position, (double) dopValue.VisibleSatellites);
+            vertices6[index] = new DVector2(position, dopValue.VisibleSatellites);
           }
           Symbology lineSymbology1 = Symbology.GetDefaultLineSymbology("GDOP", Color.Red);
-          PolylineLayer layer1 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "GDOP", new DPolyline(new DLine(vertices1.MoveToImmutable(), null)), lineSymbology1);
-          this.dopDiagramViewerManager.AddLayers((BaseLayer) layer1);
+          PolylineLayer layer1 = new PolylineLayer(this.dopDiagramViewerManager, "GDOP", new DPolyline(new DLine(vertices1.MoveToImmutable(), null)), lineSymbology1);
+          this.dopDiagramViewerManager.AddLayers(layer1);
           Extent extent = layer1.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology2 = Symbology.GetDefaultLineSymbology("PDOP", Color.Blue);
-          PolylineLayer layer2 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "PDOP", new DPolyline(new DLine(vertices2.MoveToImmutable(), null)), lineSymbology2);
-          this.dopDiagramViewerManager.AddLayers((BaseLayer) layer2);
+          PolylineLayer layer2 = new PolylineLayer(this.dopDiagramViewerManager, "PDOP", new DPolyline(new DLine(vertices2.MoveToImmutable(), null)), lineSymbology2);
+          this.dopDiagramViewerManager.AddLayers(layer2);
           extent = layer2.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology3 = Symbology.GetDefaultLineSymbology("HDOP", Color.Green);
-          PolylineLayer layer3 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "HDOP", new DPolyline(new DLine(vertices3.MoveToImmutable(), null)), lineSymbology3);
-          this.dopDiagramViewerManager.AddLayers((BaseLayer) layer3);
+          PolylineLayer layer3 = new PolylineLayer(this.dopDiagramViewerManager, "HDOP", new DPolyline(new DLine(vertices3.MoveToImmutable(), null)), lineSymbology3);
+          this.dopDiagramViewerManager.AddLayers(layer3);
           extent = layer3.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology4 = Symbology.GetDefaultLineSymbology("VDOP", Color.DarkOrange);
-          PolylineLayer layer4 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "VDOP", new DPolyline(new DLine(vertices4.MoveToImmutable(), null)), lineSymbology4);
-          this.dopDiagramViewerManager.AddLayers((BaseLayer) layer4);
+          PolylineLayer layer4 = new PolylineLayer(this.dopDiagramViewerManager, "VDOP", new DPolyline(new DLine(vertices4.MoveToImmutable(), null)), lineSymbology4);
+          this.dopDiagramViewerManager.AddLayers(layer4);
           extent = layer4.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology5 = Symbology.GetDefaultLineSymbology("TDOP", Color.Gray);
-          PolylineLayer layer5 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, "TDOP", new DPolyline(new DLine(vertices5.MoveToImmutable(), null)), lineSymbology5);
-          this.dopDiagramViewerManager.AddLayers((BaseLayer) layer5);
+          PolylineLayer layer5 = new PolylineLayer(this.dopDiagramViewerManager, "TDOP", new DPolyline(new DLine(vertices5.MoveToImmutable(), null)), lineSymbology5);
+          this.dopDiagramViewerManager.AddLayers(layer5);
           extent = layer5.GetMapExtent();
           empty.Union(ref extent);
           Symbology lineSymbology6 = Symbology.GetDefaultLineSymbology("Visible Satellites", Color.Black);
-          PolylineLayer layer6 = new PolylineLayer((MapViewerManager) this.dopDiagramViewerManager, ResLibViewerExtSatOrbPropStrings.Visible_Satellites, new DPolyline(new DLine(vertices6.MoveToImmutable(), null)), lineSymbology6);
-          this.dopDiagramViewerManager.AddLayers((BaseLayer) layer6);
-          CoordinateAxisXTimeLayer coordinateAxisLayer = new CoordinateAxisXTimeLayer(this.dopDiagramViewerManager.MapControl, (Symbology) null, (DPoint) null);
-          coordinateAxisLayer.StartDate = dops.Min<DopValue, DateTime>((Func<DopValue, DateTime>) (p => p.Time));
-          this.dopDiagramViewerManager.AddLayers((BaseLayer) coordinateAxisLayer);
+          PolylineLayer layer6 = new PolylineLayer(this.dopDiagramViewerManager, ResLibViewerExtSatOrbPropStrings.Visible_Satellites, new DPolyline(new DLine(vertices6.MoveToImmutable(), null)), lineSymbology6);
+          this.dopDiagramViewerManager.AddLayers(layer6);
+          CoordinateAxisXTimeLayer coordinateAxisLayer = new CoordinateAxisXTimeLayer(this.dopDiagramViewerManager.MapControl, null, null);
+          coordinateAxisLayer.StartDate = dops.Min<DopValue, DateTime>(p => p.Time);
+          this.dopDiagramViewerManager.AddLayers(coordinateAxisLayer);
           extent = layer6.GetMapExtent();
           empty.Union(ref extent);
           this.dopDiagramViewerManager.MapControl.TreeViewAdv.ClearSelection();
@@ -2406,8 +2406,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         {
           this.dopDiagramViewerManager.EndTreeUpdate();
         }
-        this.dopDiagramViewerManager.Form.ShowOnTopOf((Form) this.Main.Form);
-        this.dopDiagramViewerManager.Form.FormClosed += (FormClosedEventHandler) ((sender, args) => this.dopDiagramViewerManager = (DiagramViewerManager) null);
+        this.dopDiagramViewerManager.Form.ShowOnTopOf(this.Main.Form);
+        this.dopDiagramViewerManager.Form.FormClosed += (sender, args) => this.dopDiagramViewerManager = null;
       }
       catch (OperationCanceledException ex)
       {
@@ -2430,31 +2430,31 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       bool exportCoverageArea,
       bool exportPotentialSwathLeftRight)
     {
-      using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, (CancellationValue) true, (ILogger) null, (ILogger) null, LogLevel.Trace, (IProcessDialogProvider) null))
+      using (ProcessInfo.Create(out ProcessInfo processInfo, ResLibGoDataStrings.Computing_DOP_values, (CancellationValue) true, null, null, LogLevel.Trace, null))
       {
         using (processInfo.Pbc?.Create(ResLibViewerStrings.Export, ProgressStyle.GeneralProgress))
         {
           List<FeatureTable> source = new List<FeatureTable>();
           List<DataColumn> columns = new List<DataColumn>()
           {
-            DataTableHelpers.CreateColumn("Name", typeof (string), (object) null, true),
-            DataTableHelpers.CreateColumn("Lon", typeof (double), (object) null, true),
-            DataTableHelpers.CreateColumn("Lat", typeof (double), (object) null, true),
-            DataTableHelpers.CreateColumn("Height", typeof (double), (object) null, true)
+            DataTableHelpers.CreateColumn("Name", typeof (string), null, true),
+            DataTableHelpers.CreateColumn("Lon", typeof (double), null, true),
+            DataTableHelpers.CreateColumn("Lat", typeof (double), null, true),
+            DataTableHelpers.CreateColumn("Height", typeof (double), null, true)
           };
           Dictionary<string, string> createdOptions;
-          FeatureTable t = FeatureTableLoader.CreateLoader(file, "Target").CreateNew(GeometryType.Point, false, columns, SpatRefHelpers.GcsWgs84, SpatRefHelpers.GcsWgs84, out createdOptions, new FeatureTableCreationOptions(true, (StringOptions) null, (StringOptions) null));
+          FeatureTable t = FeatureTableLoader.CreateLoader(file, "Target").CreateNew(GeometryType.Point, false, columns, SpatRefHelpers.GcsWgs84, SpatRefHelpers.GcsWgs84, out createdOptions, new FeatureTableCreationOptions(true, null, null));
           using (FeatureTableEditHelpers.Edit(t, true))
           {
             DVector2 dvector2 = this.Point3D.getVec2();
             if (this.Main.ToWgs84Transform != null)
-              dvector2 = ((ICoordTransform) this.Main.ToWgs84Transform).Transform(dvector2);
+              dvector2 = this.Main.ToWgs84Transform.Transform(dvector2);
             FeatureRow featureRow = t.CreateAndAttachNewFeature();
-            featureRow["Name"] = (object) this.Name;
-            featureRow["Lon"] = (object) dvector2.X;
-            featureRow["Lat"] = (object) dvector2.Y;
-            featureRow["Height"] = (object) this.Point3D.Z;
-            featureRow.Geometry = (DGeometry) new DPoint(dvector2, SpatRefHelpers.GcsWgs84);
+            featureRow["Name"] = this.Name;
+            featureRow["Lon"] = dvector2.X;
+            featureRow["Lat"] = dvector2.Y;
+            featureRow["Height"] = this.Point3D.Z;
+            featureRow.Geometry = new DPoint(dvector2, SpatRefHelpers.GcsWgs84);
           }
           source.Add(t);
           if (points != null && points.Any<SopLayerPoint>())
@@ -2498,7 +2498,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         // is left in place.
         if (this.sopTargetLayer._currentChanges != this)
           return;
-        this.sopTargetLayer._currentChanges = (SopTargetLayer.SopTargetLayerChanges) null;
+        this.sopTargetLayer._currentChanges = null;
       }
 
       public override void ProcessChanges() => this.sopTargetLayer.ProcessChanges(this);
