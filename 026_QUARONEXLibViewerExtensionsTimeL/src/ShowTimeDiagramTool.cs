@@ -59,7 +59,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
         {
             this.main.MapControlClosedEvent += (manager, mapControl) =>
             {
-                if (this.forms.TryGetValue(mapControl as IMapControl, out var form))
+                if (this.forms.TryGetValue(mapControl, out var form))
                 {
                     form.CloseMainForm();
                 }
@@ -224,17 +224,17 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                 try
                 {
                     var isNew = false;
-                    if (!this.forms.TryGetValue(mapControl as IMapControl, out form))
+                    if (!this.forms.TryGetValue(mapControl, out form))
                     {
                         isNew = true;
-                        form = new DiagramViewerManager(ResLibViewerExtTimeLineStrings.TimeLine + " [" + (mapControl as IMapControl).MapViewerName + "]", this.main, false, true, true, this.GetType().FullName);
+                        form = new DiagramViewerManager(ResLibViewerExtTimeLineStrings.TimeLine + " [" + mapControl.MapViewerName + "]", this.main, false, true, true, this.GetType().FullName);
                         form.Form.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.form_Closed);
-                        this.forms.Add(mapControl as IMapControl, form);
+                        this.forms.Add(mapControl, form);
 
 
                         // Created together with the form so that the label count and form_Closed
                         // can index it directly.
-                        shapeElementDictionary.Add(mapControl as IMapControl, new());
+                        shapeElementDictionary.Add(mapControl, new());
                     }
 
                     form.BeginTreeUpdate();
@@ -251,7 +251,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     // The label number continues from the labels already placed on this map. For
                     // example, two earlier clicks give "3". The numbering restarts at 1 after the
                     // window closes, because the list is removed.
-                    int count = shapeElementDictionary[mapControl as IMapControl].Count + 1;
+                    int count = shapeElementDictionary[mapControl].Count + 1;
                     Extent overallExtent = Extent.Empty;
 
                     var layer = new GraphicsGroupLayer(form, ResLibViewerExtTimeLineStrings.TimeLine + " " + count.ToString());
@@ -335,7 +335,7 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                     var result = new ShapeElementWithLabel(count.ToString(), point, this.main.ViewingSettings.HighlightSymbology.CreateCopy());
                     result.Symbology.ShowLabel = true;
                     mapControl.GraphicElements.Add(result);
-                    shapeElementDictionary[mapControl as IMapControl].Add(result);
+                    shapeElementDictionary[mapControl].Add(result);
 
                     this.main.RefreshMaps(MapRefresh.Everything);
 
