@@ -319,19 +319,19 @@ public sealed class LegendLayer : GraphicsElementLayer
 	/// </summary>
 	private int getRowCount()
 	{
-		double num = 0.0;
+		double entryCount = 0.0;
 		foreach (BaseLayer layer in layers)
 		{
-			num += 1.0;
+			entryCount += 1.0;
 			if (layer is FeatureLayer featureLayer)
 			{
 				if (featureLayer.RendererType == FeatureRendererType.UniqueValue)
 				{
-					num += featureLayer.UniqueValueSymbols.Symbols.Count((KeyValuePair<string, SymbologyWithName> p) => p.Value.Enabled);
+					entryCount += featureLayer.UniqueValueSymbols.Symbols.Count((KeyValuePair<string, SymbologyWithName> p) => p.Value.Enabled);
 				}
 				else if (featureLayer.RendererType == FeatureRendererType.ClassBreaks)
 				{
-					num += featureLayer.ClassBreakSymbols.symbols.Count((ClassBreakSymbol p) => p.Enabled);
+					entryCount += featureLayer.ClassBreakSymbols.symbols.Count((ClassBreakSymbol p) => p.Enabled);
 				}
 			}
 			else
@@ -343,22 +343,22 @@ public sealed class LegendLayer : GraphicsElementLayer
 				if (rasterLayer.RendererType == RendererType.Classified || rasterLayer.RendererType == RendererType.ContourLevels || rasterLayer.RendererType == RendererType.SlopeLevels)
 				{
 					ClassBreakColors classBreakColors = ((rasterLayer.RendererType == RendererType.ContourLevels) ? layer.Main.ContourClassBreakColors : ((rasterLayer.RendererType != RendererType.SlopeLevels) ? rasterLayer.ClassBreakColors : layer.Main.SlopeClassBreakColors));
-					num += classBreakColors.ClassCount;
+					entryCount += classBreakColors.ClassCount;
 				}
 				else if (rasterLayer.RendererType == RendererType.UniqueValue)
 				{
 					UniqueValueColors uniqueValueColors = rasterLayer.UniqueValueColors;
-					num += uniqueValueColors.ColorCount;
+					entryCount += uniqueValueColors.ColorCount;
 				}
 				else if (rasterLayer.RendererType == RendererType.Direct && rasterLayer.StretchStatsType == StretchStatsType.Dataset)
 				{
-					num += ColorRampStepCount;
+					entryCount += ColorRampStepCount;
 				}
 			}
 		}
 		// A ColumnCount of zero makes this Ceiling of a division by zero, which is infinity and
 		// has no defined int result.
-		return (int)Math.Ceiling(num / ColumnCount);
+		return (int)Math.Ceiling(entryCount / ColumnCount);
 	}
 
 	private void OnConvertToGraphics(object sender, EventArgs args)
@@ -376,17 +376,17 @@ public sealed class LegendLayer : GraphicsElementLayer
 			// against the page width to give map units. DrawFgGraphics uses the same factors, also
 			// divided by the cell size, to get pixels. Both methods cast RootLayer to LayoutLayer,
 			// so this layer only works inside a page layout.
-			double num = RowHeight / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
-			double num2 = SymbolSize / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
+			double rowHeight = RowHeight / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
+			double symbolSize = SymbolSize / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
 			// Map Y grows upward here, so rows step down from the upper-left corner by
 			// subtracting; in DrawFgGraphics pixel Y grows downward and rows are added.
 			DVector2 upperLeft = base.Geometry.Extent.UpperLeft;
-			// The legend width is split evenly into ColumnCount columns, and num3 is the width of
+			// The legend width is split evenly into ColumnCount columns, and columnWidth is the width of
 			// one column.
-			double num3 = (base.Geometry.Extent.Max.X - upperLeft.X) / ColumnCount;
+			double columnWidth = (base.Geometry.Extent.Max.X - upperLeft.X) / ColumnCount;
 			GraphicsGroupLayer graphicsGroupLayer = new GraphicsGroupLayer(base.Main, Name);
-			int num4 = 0;
-			int num5 = 0;
+			int column = 0;
+			int row = 0;
 			int rowCount = getRowCount();
 			// With OnlyVisibleLayers, a layer is kept only if at least one main map control
 			// (overview maps excluded) shows it fully checked.
@@ -422,12 +422,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 						// a symbol below the row top, so it lines up with the middle of the symbol
 						// square. Each new element is inserted at index 0, so the group ends up in
 						// reverse order of creation.
-						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology));
-						num5++;
-						if (num5 == rowCount)
+						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology));
+						row++;
+						if (row == rowCount)
 						{
-							num4++;
-							num5 = 0;
+							column++;
+							row = 0;
 						}
 						UniqueValueSymbols uniqueValueSymbols = featureLayer.UniqueValueSymbols;
 						foreach (string item in uniqueValueSymbols.EnumerateSortedKeys())
@@ -435,18 +435,18 @@ public sealed class LegendLayer : GraphicsElementLayer
 							SymbologyWithName symbologyWithName = uniqueValueSymbols[item];
 							if (symbologyWithName.Enabled)
 							{
-								Extent rect = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+								Extent rect = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 								graphicsGroupLayer.SubNodes.Insert(0, GetGraphicsLayer(symbologyWithName.Symbology, uniqueValueSymbols.SymbologyType, rect, item + "_Symbol", DrawPolygonsAsRectangles));
 								symbology = this.symbology.CreateCopy();
 								labelingSettings = LabelingSettings.Create(symbology.Labeling);
 								labelingSettings.Alignment = ContentAlignment.MiddleRight;
 								symbology.Labeling = labelingSettings.GetLabeling();
-								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(symbologyWithName.Name) ? item : symbologyWithName.Name, new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology));
-								num5++;
-								if (num5 == rowCount)
+								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(symbologyWithName.Name) ? item : symbologyWithName.Name, new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology));
+								row++;
+								if (row == rowCount)
 								{
-									num4++;
-									num5 = 0;
+									column++;
+									row = 0;
 								}
 							}
 						}
@@ -458,12 +458,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 						LabelingSettings labelingSettings2 = LabelingSettings.Create(symbology2.Labeling);
 						labelingSettings2.Alignment = ContentAlignment.MiddleRight;
 						symbology2.Labeling = labelingSettings2.GetLabeling();
-						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology2));
-						num5++;
-						if (num5 == rowCount)
+						graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology2));
+						row++;
+						if (row == rowCount)
 						{
-							num4++;
-							num5 = 0;
+							column++;
+							row = 0;
 						}
 						ClassBreakSymbols classBreakSymbols = featureLayer.ClassBreakSymbols;
 						for (int i = 0; i < classBreakSymbols.symbols.Length; i++)
@@ -471,35 +471,35 @@ public sealed class LegendLayer : GraphicsElementLayer
 							ClassBreakSymbol classBreakSymbol = classBreakSymbols.symbols[i];
 							if (classBreakSymbol.Enabled)
 							{
-								Extent rect2 = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+								Extent rect2 = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 								graphicsGroupLayer.SubNodes.Insert(0, GetGraphicsLayer(classBreakSymbol.Symbology, classBreakSymbols.SymbologyType, rect2, classBreakSymbol.ClassBreak.ToString() + "_Symbol", DrawPolygonsAsRectangles));
 								symbology2 = this.symbology.CreateCopy();
 								labelingSettings2 = LabelingSettings.Create(symbology2.Labeling);
 								labelingSettings2.Alignment = ContentAlignment.MiddleRight;
 								symbology2.Labeling = labelingSettings2.GetLabeling();
-								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakSymbols.GetClassLabel(i), new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology2));
-								num5++;
-								if (num5 == rowCount)
+								graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakSymbols.GetClassLabel(i), new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology2));
+								row++;
+								if (row == rowCount)
 								{
-									num4++;
-									num5 = 0;
+									column++;
+									row = 0;
 								}
 							}
 						}
 						continue;
 					}
-					Extent rect3 = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+					Extent rect3 = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 					graphicsGroupLayer.SubNodes.Insert(0, GetGraphicsLayer(featureLayer.Symbology, featureLayer.symbPropType, rect3, layer.Name + "_Symbol", DrawPolygonsAsRectangles));
 					Symbology symbology3 = this.symbology.CreateCopy();
 					LabelingSettings labelingSettings3 = LabelingSettings.Create(symbology3.Labeling);
 					labelingSettings3.Alignment = ContentAlignment.MiddleRight;
 					symbology3.Labeling = labelingSettings3.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology3));
-					num5++;
-					if (num5 == rowCount)
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology3));
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 				}
 				else if (layer is RasterLayer rasterLayer)
@@ -508,12 +508,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 					LabelingSettings labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 					labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 					symbology4.Labeling = labelingSettings4.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology4));
-					num5++;
-					if (num5 == rowCount)
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name + "_Label", new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology4));
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 					if (rasterLayer.RendererType == RendererType.Classified || rasterLayer.RendererType == RendererType.ContourLevels || rasterLayer.RendererType == RendererType.SlopeLevels)
 					{
@@ -522,7 +522,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 						for (int j = 0; j < classBreaks.Count; j++)
 						{
 							ClassBreakColor classBreakColor = classBreaks[j];
-							Extent rectangle = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+							Extent rectangle = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 							RectangleLayer rectangleLayer = new RectangleLayer(base.Main, classBreakColor.ClassBreak.ToString() + "_Symbol", new DEnvelope(rectangle, null), Symbology.GetDefaultPolygonSymbology(null, classBreakColor.Color.ToColor()));
 							rectangleLayer.Symbology.ShowLabel = false;
 							graphicsGroupLayer.SubNodes.Insert(0, rectangleLayer);
@@ -530,12 +530,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 							labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 							labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 							symbology4.Labeling = labelingSettings4.GetLabeling();
-							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakColors.GetClassLabel(j), new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology4));
-							num5++;
-							if (num5 == rowCount)
+							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, classBreakColors.GetClassLabel(j), new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology4));
+							row++;
+							if (row == rowCount)
 							{
-								num4++;
-								num5 = 0;
+								column++;
+								row = 0;
 							}
 						}
 						continue;
@@ -544,18 +544,18 @@ public sealed class LegendLayer : GraphicsElementLayer
 					{
 						foreach (KeyValuePair<double, ColorWithName> item2 in rasterLayer.UniqueValueColors.EnumerateSorted())
 						{
-							Extent rectangle2 = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+							Extent rectangle2 = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 							graphicsGroupLayer.SubNodes.Insert(0, new RectangleLayer(base.Main, item2.Key.ToString() + "_Symbol", new DEnvelope(rectangle2, null), Symbology.GetDefaultPolygonSymbology(null, item2.Value.Color.ToColor())));
 							symbology4 = this.symbology.CreateCopy();
 							labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 							labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 							symbology4.Labeling = labelingSettings4.GetLabeling();
-							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(item2.Value.Name) ? item2.Key.ToString() : item2.Value.Name, new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology4));
-							num5++;
-							if (num5 == rowCount)
+							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, string.IsNullOrEmpty(item2.Value.Name) ? item2.Key.ToString() : item2.Value.Name, new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology4));
+							row++;
+							if (row == rowCount)
 							{
-								num4++;
-								num5 = 0;
+								column++;
+								row = 0;
 							}
 						}
 						continue;
@@ -578,38 +578,38 @@ public sealed class LegendLayer : GraphicsElementLayer
 						// digits; any span of 1 or more gives 1 digit. The same arithmetic runs in
 						// DrawFgGraphics so the converted graphics show the same values as the
 						// drawn legend.
-						int num6 = 1 + Math.Max(0, (int)Math.Log10(usedMinMax.Value.Max - usedMinMax.Value.Min) * -1);
-						double num7 = Math.Round(usedMinMax.Value.Min, num6);
+						int digits = 1 + Math.Max(0, (int)Math.Log10(usedMinMax.Value.Max - usedMinMax.Value.Min) * -1);
+						double rampStart = Math.Round(usedMinMax.Value.Min, digits);
 						// Step width is the span from the rounded start to the max, shared over
 						// ColorRampStepCount - 1 gaps. Example: start 0, max 100, 5 steps gives 25
 						// before GetNiceNumber. A ColorRampStepCount of 1 divides by zero here.
-						double num8 = MiscHelpers.GetNiceNumber((usedMinMax.Value.Max - num7) / (ColorRampStepCount - 1));
+						double rampStep = MiscHelpers.GetNiceNumber((usedMinMax.Value.Max - rampStart) / (ColorRampStepCount - 1));
 						for (int k = 0; k < ColorRampStepCount; k++)
 						{
 							// The nice step can push later values past the real maximum, so each
 							// value is clamped to the max and the top entries may repeat it.
-							double num9 = Math.Min(num7 + k * num8, usedMinMax.Value.Max);
-							ColorValue color = baseRasterRender.GetColor(num9);
-							Extent rectangle3 = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
-							RectangleLayer layer2 = new RectangleLayer(base.Main, num9.ToString(), new DEnvelope(rectangle3, null), Symbology.GetDefaultPolygonSymbology(null, color.ToColor()));
+							double rampValue = Math.Min(rampStart + k * rampStep, usedMinMax.Value.Max);
+							ColorValue color = baseRasterRender.GetColor(rampValue);
+							Extent rectangle3 = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
+							RectangleLayer layer2 = new RectangleLayer(base.Main, rampValue.ToString(), new DEnvelope(rectangle3, null), Symbology.GetDefaultPolygonSymbology(null, color.ToColor()));
 							graphicsGroupLayer.SubNodes.Insert(0, layer2);
 							symbology4 = this.symbology.CreateCopy();
 							labelingSettings4 = LabelingSettings.Create(symbology4.Labeling);
 							labelingSettings4.Alignment = ContentAlignment.MiddleRight;
 							symbology4.Labeling = labelingSettings4.GetLabeling();
-							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, num9.ToString(), new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology4));
-							num5++;
-							if (num5 == rowCount)
+							graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, rampValue.ToString(), new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology4));
+							row++;
+							if (row == rowCount)
 							{
-								num4++;
-								num5 = 0;
+								column++;
+								row = 0;
 							}
 						}
 					}
 				}
 				else if (layer is SightLineLayer)
 				{
-					Extent rect4 = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+					Extent rect4 = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 					Symbology symbology5 = Symbology.GetDefaultPointSymbology(layer.Name + "_Symbol", Color.Black, 5f);
 					symbology5.PointSymbol = MultiPointSymbol.Create(layer.Name + "_Symbol", "General", ImagePointSymbol.Create(ImageResource.Create(MiscHelpers.ProgramFolder + "\\Icons\\SightLine.png"), RowHeight, RowHeight, 0.5f, 0.5f));
 					graphicsGroupLayer.SubNodes.Insert(0, new PointLayer(base.Main, layer.Name + "_Symbol", new DPoint(rect4.Center, null), symbology5));
@@ -617,17 +617,17 @@ public sealed class LegendLayer : GraphicsElementLayer
 					LabelingSettings labelingSettings5 = LabelingSettings.Create(symbology6.Labeling);
 					labelingSettings5.Alignment = ContentAlignment.MiddleRight;
 					symbology6.Labeling = labelingSettings5.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology6));
-					num5++;
-					if (num5 == rowCount)
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology6));
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 				}
 				else if (layer is EllipseLayer ellipseLayer)
 				{
-					Extent rect5 = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+					Extent rect5 = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 					// The ellipse copies the source layer's symbology and takes 0.75 of the symbol
 					// square, keeping its aspect ratio.
 					EllipseLayer ellipseLayer2 = new EllipseLayer(base.Main, layer.Name + "_Symbol", new DEnvelope(rect5.GetExpanded(0.75, 0.75, asRatio: true), null), ellipseLayer.Symbology.CreateCopy());
@@ -637,12 +637,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 					LabelingSettings labelingSettings6 = LabelingSettings.Create(symbology7.Labeling);
 					labelingSettings6.Alignment = ContentAlignment.MiddleRight;
 					symbology7.Labeling = labelingSettings6.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology7));
-					num5++;
-					if (num5 == rowCount)
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology7));
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 				}
 				else
@@ -653,7 +653,7 @@ public sealed class LegendLayer : GraphicsElementLayer
 					{
 						continue;
 					}
-					Extent rect6 = new Extent(upperLeft.X + num4 * num3, upperLeft.Y - num5 * num - num2, upperLeft.X + num4 * num3 + num2, upperLeft.Y - num5 * num);
+					Extent rect6 = new Extent(upperLeft.X + column * columnWidth, upperLeft.Y - row * rowHeight - symbolSize, upperLeft.X + column * columnWidth + symbolSize, upperLeft.Y - row * rowHeight);
 					// Rectangle layers are always shown as rectangles, whatever
 					// DrawPolygonsAsRectangles says.
 					graphicsGroupLayer.SubNodes.Insert(0, GetGraphicsLayer(graphicsElementLayer.Symbology, graphicsElementLayer.SymbPropType, rect6, layer.Name + "_Symbol", DrawPolygonsAsRectangles || graphicsElementLayer is RectangleLayer));
@@ -661,12 +661,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 					LabelingSettings labelingSettings7 = LabelingSettings.Create(symbology8.Labeling);
 					labelingSettings7.Alignment = ContentAlignment.MiddleRight;
 					symbology8.Labeling = labelingSettings7.GetLabeling();
-					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(num4 * num3 + upperLeft.X + num, upperLeft.Y - num5 * num - 0.5 * num2), null), symbology8));
-					num5++;
-					if (num5 == rowCount)
+					graphicsGroupLayer.SubNodes.Insert(0, new TextLayer(base.Main, layer.Name, new DPoint(new DVector2(column * columnWidth + upperLeft.X + rowHeight, upperLeft.Y - row * rowHeight - 0.5 * symbolSize), null), symbology8));
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 				}
 			}
@@ -733,15 +733,15 @@ public sealed class LegendLayer : GraphicsElementLayer
 			}
 			// Same point-to-map scaling as OnConvertToGraphics, further divided by the map cell
 			// size to give pixels.
-			double num = RowHeight / mapInfo.CellSize.X / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
-			double num2 = SymbolSize / mapInfo.CellSize.X / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
+			double rowHeight = RowHeight / mapInfo.CellSize.X / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
+			double symbolSize = SymbolSize / mapInfo.CellSize.X / (double)((LayoutLayer)base.Main.RootLayer).PageWidth / 72.0;
 			Graphics graphics = renderer.UseGDI();
 			Index2 index = mapInfo.MapToPixel(base.Geometry.Extent.UpperLeft);
 			// Integer pixel division, so any leftover pixels go unused at the right edge of the
 			// legend.
-			int num3 = (mapInfo.MapToPixel(base.Geometry.Extent.Max).X - index.X) / ColumnCount;
-			int num4 = 0;
-			int num5 = 0;
+			int columnWidth = (mapInfo.MapToPixel(base.Geometry.Extent.Max).X - index.X) / ColumnCount;
+			int column = 0;
+			int row = 0;
 			int rowCount = getRowCount();
 			List<LayerNodeStates> fullyCheckedStates = null;
 			if (OnlyVisibleLayers)
@@ -762,12 +762,12 @@ public sealed class LegendLayer : GraphicsElementLayer
 					{
 						// Pixel positions are truncated to whole pixels before drawing, so labels
 						// stay on whole-pixel coordinates.
-						renderer.DrawLabel(layer.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-						num5++;
-						if (num5 == rowCount)
+						renderer.DrawLabel(layer.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+						row++;
+						if (row == rowCount)
 						{
-							num4++;
-							num5 = 0;
+							column++;
+							row = 0;
 						}
 						UniqueValueSymbols uniqueValueSymbols = featureLayer.UniqueValueSymbols;
 						foreach (string item in uniqueValueSymbols.EnumerateSortedKeys())
@@ -777,24 +777,24 @@ public sealed class LegendLayer : GraphicsElementLayer
 							{
 								continue;
 							}
-							DrawFeatureLayerSymbol(renderer.CacheInstance, symbologyWithName.Symbology, uniqueValueSymbols.SymbologyType, graphics, new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2), mapInfo.DPI, DrawPolygonsAsRectangles);
-							renderer.DrawLabel(string.IsNullOrEmpty(symbologyWithName.Name) ? item : symbologyWithName.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-							num5++;
-							if (num5 == rowCount)
+							DrawFeatureLayerSymbol(renderer.CacheInstance, symbologyWithName.Symbology, uniqueValueSymbols.SymbologyType, graphics, new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize), mapInfo.DPI, DrawPolygonsAsRectangles);
+							renderer.DrawLabel(string.IsNullOrEmpty(symbologyWithName.Name) ? item : symbologyWithName.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+							row++;
+							if (row == rowCount)
 							{
-								num4++;
-								num5 = 0;
+								column++;
+								row = 0;
 							}
 						}
 					}
 					else if (featureLayer.RendererType == FeatureRendererType.ClassBreaks)
 					{
-						renderer.DrawLabel(layer.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-						num5++;
-						if (num5 == rowCount)
+						renderer.DrawLabel(layer.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+						row++;
+						if (row == rowCount)
 						{
-							num4++;
-							num5 = 0;
+							column++;
+							row = 0;
 						}
 						ClassBreakSymbols classBreakSymbols = featureLayer.ClassBreakSymbols;
 						for (int i = 0; i < classBreakSymbols.symbols.Length; i++)
@@ -802,37 +802,37 @@ public sealed class LegendLayer : GraphicsElementLayer
 							ClassBreakSymbol classBreakSymbol = classBreakSymbols.symbols[i];
 							if (classBreakSymbol.Enabled)
 							{
-								DrawFeatureLayerSymbol(renderer.CacheInstance, classBreakSymbol.Symbology, classBreakSymbols.SymbologyType, graphics, new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2), mapInfo.DPI, DrawPolygonsAsRectangles);
-								renderer.DrawLabel(classBreakSymbols.GetClassLabel(i), (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-								num5++;
-								if (num5 == rowCount)
+								DrawFeatureLayerSymbol(renderer.CacheInstance, classBreakSymbol.Symbology, classBreakSymbols.SymbologyType, graphics, new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize), mapInfo.DPI, DrawPolygonsAsRectangles);
+								renderer.DrawLabel(classBreakSymbols.GetClassLabel(i), (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+								row++;
+								if (row == rowCount)
 								{
-									num4++;
-									num5 = 0;
+									column++;
+									row = 0;
 								}
 							}
 						}
 					}
 					else
 					{
-						DrawFeatureLayerSymbol(renderer.CacheInstance, featureLayer.Symbology, featureLayer.symbPropType, graphics, new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2), mapInfo.DPI, DrawPolygonsAsRectangles);
-						renderer.DrawLabel(layer.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-						num5++;
-						if (num5 == rowCount)
+						DrawFeatureLayerSymbol(renderer.CacheInstance, featureLayer.Symbology, featureLayer.symbPropType, graphics, new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize), mapInfo.DPI, DrawPolygonsAsRectangles);
+						renderer.DrawLabel(layer.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+						row++;
+						if (row == rowCount)
 						{
-							num4++;
-							num5 = 0;
+							column++;
+							row = 0;
 						}
 					}
 				}
 				else if (layer is RasterLayer rasterLayer)
 				{
-					renderer.DrawLabel(layer.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-					num5++;
-					if (num5 == rowCount)
+					renderer.DrawLabel(layer.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 					if (rasterLayer.RendererType == RendererType.Classified || rasterLayer.RendererType == RendererType.ContourLevels || rasterLayer.RendererType == RendererType.SlopeLevels)
 					{
@@ -841,15 +841,15 @@ public sealed class LegendLayer : GraphicsElementLayer
 						for (int j = 0; j < classBreaks.Count; j++)
 						{
 						ClassBreakColor classBreakColor = classBreaks[j];
-						Rectangle rect = new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2);
+						Rectangle rect = new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize);
 						graphics.FillRectangle(new SolidBrush(classBreakColor.Color.ToColor()), rect);
 						graphics.DrawRectangle(Pens.Black, rect);
-						renderer.DrawLabel(classBreakColors.GetClassLabel(j), (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-						num5++;
-						if (num5 == rowCount)
+						renderer.DrawLabel(classBreakColors.GetClassLabel(j), (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+						row++;
+						if (row == rowCount)
 						{
-							num4++;
-							num5 = 0;
+							column++;
+							row = 0;
 						}
 					}
 					}
@@ -857,15 +857,15 @@ public sealed class LegendLayer : GraphicsElementLayer
 					{
 						foreach (KeyValuePair<double, ColorWithName> item2 in rasterLayer.UniqueValueColors.EnumerateSorted())
 						{
-							Rectangle rect2 = new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2);
+							Rectangle rect2 = new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize);
 							graphics.FillRectangle(new SolidBrush(item2.Value.Color.ToColor()), rect2);
 							graphics.DrawRectangle(Pens.Black, rect2);
-							renderer.DrawLabel(string.IsNullOrEmpty(item2.Value.Name) ? item2.Key.ToString() : item2.Value.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-							num5++;
-							if (num5 == rowCount)
+							renderer.DrawLabel(string.IsNullOrEmpty(item2.Value.Name) ? item2.Key.ToString() : item2.Value.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+							row++;
+							if (row == rowCount)
 							{
-								num4++;
-								num5 = 0;
+								column++;
+								row = 0;
 							}
 						}
 					}
@@ -877,22 +877,22 @@ public sealed class LegendLayer : GraphicsElementLayer
 						{
 							// Matches OnConvertToGraphics: smaller value spans get more rounding
 							// digits for the ramp start value.
-							int num6 = 1 + Math.Max(0, (int)Math.Log10(usedMinMax.Value.Max - usedMinMax.Value.Min) * -1);
-							double num7 = Math.Round(usedMinMax.Value.Min, num6);
-							double num8 = MiscHelpers.GetNiceNumber((usedMinMax.Value.Max - num7) / (ColorRampStepCount - 1));
+							int digits = 1 + Math.Max(0, (int)Math.Log10(usedMinMax.Value.Max - usedMinMax.Value.Min) * -1);
+							double rampStart = Math.Round(usedMinMax.Value.Min, digits);
+							double rampStep = MiscHelpers.GetNiceNumber((usedMinMax.Value.Max - rampStart) / (ColorRampStepCount - 1));
 							for (int k = 0; k < ColorRampStepCount; k++)
 							{
-								double num9 = Math.Min(num7 + k * num8, usedMinMax.Value.Max);
-								ColorValue color = baseRasterRender.GetColor(num9);
-							Rectangle rect3 = new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2);
+								double rampValue = Math.Min(rampStart + k * rampStep, usedMinMax.Value.Max);
+								ColorValue color = baseRasterRender.GetColor(rampValue);
+							Rectangle rect3 = new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize);
 							graphics.FillRectangle(new SolidBrush(color.ToColor()), rect3);
 							graphics.DrawRectangle(Pens.Black, rect3);
-							renderer.DrawLabel(num9.ToString(), (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-							num5++;
-							if (num5 == rowCount)
+							renderer.DrawLabel(rampValue.ToString(), (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+							row++;
+							if (row == rowCount)
 							{
-								num4++;
-								num5 = 0;
+								column++;
+								row = 0;
 							}
 						}
 					}
@@ -901,29 +901,29 @@ public sealed class LegendLayer : GraphicsElementLayer
 				}
 				else if (layer is SightLineLayer)
 				{
-					Rectangle rect4 = new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2);
+					Rectangle rect4 = new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize);
 					ImageResource imageResource = ImageResource.Create(MiscHelpers.ProgramFolder + "\\Icons\\SightLine.png");
 					graphics.DrawImage(imageResource.Image, rect4);
-					renderer.DrawLabel(layer.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
+					renderer.DrawLabel(layer.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
 					// Each row of the same layer kind follows this pattern: draw the symbol
 					// square, draw the label, then move to the next row or column.
-					num5++;
-					if (num5 == rowCount)
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 				}
 				else if (layer is EllipseLayer ellipseLayer)
 				{
-					Rectangle rect5 = new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2);
+					Rectangle rect5 = new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize);
 					ellipseLayer.Symbology.DrawCireclePreview(renderer.CacheInstance, graphics, rect5, mapInfo.DPI, ellipseLayer.Symbology.Transparency, ellipseLayer.DrawCenterCross);
-					renderer.DrawLabel(layer.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-					num5++;
-					if (num5 == rowCount)
+					renderer.DrawLabel(layer.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 				}
 				else
@@ -932,14 +932,14 @@ public sealed class LegendLayer : GraphicsElementLayer
 					{
 						continue;
 					}
-					Rectangle rectangle = new Rectangle(index.X + num4 * num3, (int)(index.Y + num5 * num), (int)num2, (int)num2);
+					Rectangle rectangle = new Rectangle(index.X + column * columnWidth, (int)(index.Y + row * rowHeight), (int)symbolSize, (int)symbolSize);
 					DrawFeatureLayerSymbol(renderer.CacheInstance, graphicsElementLayer.Symbology, graphicsElementLayer.SymbPropType, graphics, rectangle, mapInfo.DPI, DrawPolygonsAsRectangles || graphicsElementLayer is RectangleLayer);
-					renderer.DrawLabel(layer.Name, (int)(index.X + num4 * num3 + num), (int)(index.Y + num5 * num + 0.5 * num2), mapInfo, symbology, ContentAlignment.MiddleRight);
-					num5++;
-					if (num5 == rowCount)
+					renderer.DrawLabel(layer.Name, (int)(index.X + column * columnWidth + rowHeight), (int)(index.Y + row * rowHeight + 0.5 * symbolSize), mapInfo, symbology, ContentAlignment.MiddleRight);
+					row++;
+					if (row == rowCount)
 					{
-						num4++;
-						num5 = 0;
+						column++;
+						row = 0;
 					}
 				}
 			}

@@ -378,27 +378,27 @@ public class PointCloudLayer : DataLayer
             Extent envelopeExtent = this.envelope.Extent;
             // Clipping is needed when a pack extent is given that does not hold the whole
             // envelope.
-            bool flag = settings.Extent.HasValue && !settings.Extent.Value.Contains(ref envelopeExtent);
+            bool needsClip = settings.Extent.HasValue && !settings.Extent.Value.Contains(ref envelopeExtent);
             // A compressed LAS file with no clipping is copied as it is; the size estimate is the
             // uncompressed point size times the count.
-            if (this.CloudDataset is LasCloudDataset cloudDataset && cloudDataset.IsCompressed && !flag)
+            if (this.CloudDataset is LasCloudDataset cloudDataset && cloudDataset.IsCompressed && !needsClip)
             {
                 long storageSize = this.CloudDataset.PointCount * Unsafe.SizeOf<CloudPoint>();
-                string str = packSettings.PackFile(this.CloudDataset.FilePath, "PointClouds", new long?(storageSize));
-                XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "File", str);
+                string packFileName = packSettings.PackFile(this.CloudDataset.FilePath, "PointClouds", new long?(storageSize));
+                XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "File", packFileName);
                 XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "PointCloudFormat", this.CloudDataset.Format);
                 this.CloudDataset.ExportLoaderInfo(exportSettings, xmlNode);
             }
             else
             {
                 string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(this.Name);
-                string str = packSettings.GetFreeFileName(Path.Combine("PointClouds", FileHelpers.CleanFileName(fileNameWithoutExtension, false) + ".pntc"));
-                string fileName = str;
+                string packFileName = packSettings.GetFreeFileName(Path.Combine("PointClouds", FileHelpers.CleanFileName(fileNameWithoutExtension, false) + ".pntc"));
+                string fileName = packFileName;
                 // Outside binary storage the XML stores only the file name, because the file is
                 // written in the pack folder.
                 if (!packSettings.IsBinaryStorage)
-                    fileName = Path.GetFileName(str);
-                using (SharedUsage<BinaryStorage> sharedUsage = packSettings.IsBinaryStorage ? packSettings.GetBinaryStorageUsageOffer().Take() : BinStoragePool.Default.OpenStorage(Path.Combine(packSettings.Folder, str), true, 8, 0L))
+                    fileName = Path.GetFileName(packFileName);
+                using (SharedUsage<BinaryStorage> sharedUsage = packSettings.IsBinaryStorage ? packSettings.GetBinaryStorageUsageOffer().Take() : BinStoragePool.Default.OpenStorage(Path.Combine(packSettings.Folder, packFileName), true, 8, 0L))
                 {
                     DEnvelope dEnvelope = this.CloudDataset.Envelope;
                     HugeList<CloudPoint> positions;
@@ -406,7 +406,7 @@ public class PointCloudLayer : DataLayer
                     {
                         // Without clipping or reprojection the dataset's points are written
                         // directly; otherwise a filtered and reprojected copy is built.
-                        if (!flag && ct == null)
+                        if (!needsClip && ct == null)
                         {
                             positions = this.CloudDataset.Points;
                         }
@@ -449,7 +449,7 @@ public class PointCloudLayer : DataLayer
                     }
                     // The constructor call writes the dataset to storage; its object is not kept.
                     new PointCloudDatasetObject(packSettings.ProcessInfo, sharedUsage.Resource, fileName, CompressionType.BrotliOptimal, CompressionType.BrotliOptimal, dEnvelope, positions, this.CloudDataset.Stats);
-                    XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "File", exportSettings.GetRelativePath(PathEx.Combine(exportSettings.Folder, str), true));
+                    XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "File", exportSettings.GetRelativePath(PathEx.Combine(exportSettings.Folder, packFileName), true));
                     XmlHelper.exportAttribute(exportSettings, XmlDoc, xmlNode, "PointCloudFormat", PointCloudFormat.NativePointCloud);
                 }
             }
@@ -494,11 +494,11 @@ public class PointCloudLayer : DataLayer
             }
             catch
             {
-                string str = connectionString;
+                string previousConnectionString = connectionString;
                 importSettings.Main.ConfirmImportedLayerConnection(importSettings, unnamedWithNumber, ref connectionString, true);
                 if (string.IsNullOrEmpty(connectionString))
                     return null;
-                if (connectionString == str)
+                if (connectionString == previousConnectionString)
                     throw;
                 cloudDataset = CloudDatasetLoader.Load(format, connectionString, importSettings, xmlNode, errorLogger);
             }
@@ -953,12 +953,12 @@ public class PointCloudLayer : DataLayer
         if (this.pointType != PointType.IFace && (double) this.InstanceStepSizeFactor > 0.0 && (double) this.LodFactor > 0.0)
         {
             Vector3 vector3 = localFromWorld.GetCenter() - activeView.vHead;
-            float num1 = vector3.ToVector2().Length() + vector.ToVector2().Length();
+            float distance = vector3.ToVector2().Length() + vector.ToVector2().Length();
             // Same LOD formula as enumerateBuffer but for the whole dataset with distance to its
             // far side, so the box is grown by the largest point size any tile can get.
-            int num2 = Math.Max(1, (int) ((double) this.LodFactor * (double) num1 / (double) datasetSize));
-            int num3 = Math.Min(6, (int) Math.Round(Math.Log(num2, 2.0)));
-            size1 = new Vector3(size * (float) Math.Pow((double) (1f + this.InstanceStepSizeFactor), num3));
+            int lodFactor = Math.Max(1, (int) ((double) this.LodFactor * (double) distance / (double) datasetSize));
+            int stepExponent = Math.Min(6, (int) Math.Round(Math.Log(lodFactor, 2.0)));
+            size1 = new Vector3(size * (float) Math.Pow((double) (1f + this.InstanceStepSizeFactor), stepExponent));
         }
         else
             size1 = new Vector3(size);
@@ -1077,14 +1077,14 @@ public class PointCloudLayer : DataLayer
         Vector3 vector3_2 = view.Transform.getLocalFromWorld(in view.vOrigin, in wbboxMin);
         SharedShaderParameters content = view.Content.SharedShaderParameters;
         content.SetWorldMatrix(context, in vector3_2);
-        float num1 = 0.0f;
+        float eyeDomeFactor = 0.0f;
         // Eye dome lighting applies only to the DX point type; its factor is scaled by the inverse
         // dataset size so the shading looks alike whatever the cloud size.
         if (this.eyeDomeLighting && this.pointType == PointType.DX)
-            num1 = this.eyeDomeLightingFactor * 100f / datasetSize;
+            eyeDomeFactor = this.eyeDomeLightingFactor * 100f / datasetSize;
         this.material.AlbedoFactor = Color3Ex.White3;
         content.Material.SetValue(context, in this.material);
-        view.Content.DrawPoints(view, context, this.pointType, view.EffectMode.WithLight(this.shading).WithShadowOrViewshed(shadowsActive), size, this.InstanceStepSizeFactor, num1, this.eyeDomeLightingMin, enumerateBuffer(view, vector3_2, size, datasetSize));
+        view.Content.DrawPoints(view, context, this.pointType, view.EffectMode.WithLight(this.shading).WithShadowOrViewshed(shadowsActive), size, this.InstanceStepSizeFactor, eyeDomeFactor, this.eyeDomeLightingMin, enumerateBuffer(view, vector3_2, size, datasetSize));
         if (!this.ShowRenderInfo || view.vpType == VPType.vpShadowMap)
             return;
         View3DSession view3dSession = this.Main.View3dExtension.Session;
@@ -1098,10 +1098,10 @@ public class PointCloudLayer : DataLayer
             Vector3 vector3_3 = localFromWorld.Max - localFromWorld.Min;
             Vector3 vector3_4 = localFromWorld.Min + vector3_2;
             content.SetWorldMatrix(context, in vector3_3, in vector3_4);
-            int num2 = MiscHelpers.Log2(instancesInfo.InstanceStep);
+            int stepExponent = MiscHelpers.Log2(instancesInfo.InstanceStep);
             // With render info on, each tile box is drawn in a color by its LOD step: step 1 the
             // first color, step 32 the sixth, and higher steps white.
-            this.material.AlbedoFactor = num2 < this.stepColors.Length ? this.stepColors[num2] : Color3Ex.White3;
+            this.material.AlbedoFactor = stepExponent < this.stepColors.Length ? this.stepColors[stepExponent] : Color3Ex.White3;
             content.Material.SetValue(context, in this.material);
             effectPosition.Draw(context, view.Content.VbBoxLines01);
         }
@@ -1133,39 +1133,39 @@ public class PointCloudLayer : DataLayer
         // Point size growth for thinned tiles is off for IFace or when LOD is disabled.
         float instanceStepSizeFactor = this.pointType != PointType.IFace && (double)this.LodFactor > 0.0 ? this.InstanceStepSizeFactor : 0.0f;
         Vector3 size = new Vector3(baseSize);
-        int num1 = 1;
+        int currentStep = 1;
         foreach (TileBuffer instanceBuffer in this.instanceBuffers)
         {
             BoundingBox boundingBox1 = instanceBuffer.BBox;
 
             boundingBox1 = boundingBox1.Added(in translation);
 
-            float num2 = boundingBox1.Max.X - boundingBox1.Min.X;
+            float tileWidth = boundingBox1.Max.X - boundingBox1.Min.X;
             Vector3 v1 = vHead - 0.5f * (boundingBox1.Max + boundingBox1.Min);
             Vector2 vector2 = new Vector2(v1.X, v1.Y);
-            float num3 = vector2.Length() - num2;
+            float distance = vector2.Length() - tileWidth;
             // Level of detail per tile: distance from the eye to the tile center minus the tile
             // width, scaled by LodFactor relative to dataset size. Near tiles (negative or small
             // distance) clamp to 1.
-            int num4 = Math.Max(1, (int)((double)this.LodFactor * (double)num3 / (double)datasetSize));
+            int lodFactor = Math.Max(1, (int)((double)this.LodFactor * (double)distance / (double)datasetSize));
             // Step exponent is the rounded log2 of the factor, capped at 6, so at most every 64th
             // point is drawn. Example: factor 10 gives log2 3.32, rounded 3, so every 8th point.
-            int num5 = Math.Min(6, (int)Math.Round(Math.Log(num4, 2.0)));
-            int num6 = 1 << num5;
+            int stepExponent = Math.Min(6, (int)Math.Round(Math.Log(lodFactor, 2.0)));
+            int tileStep = 1 << stepExponent;
             // Point size grows by (1 + factor)^exponent to fill gaps left by skipped points; it is
             // only recomputed when the step changes, because tiles with the same step share the
             // size. With factor 0.5 and exponent 3, size is 3.375 times the base.
-            if (num6 != num1 && (double)instanceStepSizeFactor > 0.0)
+            if (tileStep != currentStep && (double)instanceStepSizeFactor > 0.0)
             {
-                num1 = num6;
-                size = new Vector3(baseSize * (float)Math.Pow((double)(1f + instanceStepSizeFactor), num5));
+                currentStep = tileStep;
+                size = new Vector3(baseSize * (float)Math.Pow((double)(1f + instanceStepSizeFactor), stepExponent));
             }
             // The box is grown by the point size so points whose centers lie just outside the
             // frustum but whose extent reaches in are not culled.
             boundingBox1 = boundingBox1.Expanded(in size);
             if (Collision.FrustumIntersectsBox(in view.Frustum, in boundingBox1))
             {
-                    di.InstanceStep = num6;
+                    di.InstanceStep = tileStep;
                     di.Buffer = instanceBuffer.Buffer;
                     tileCount++;
                     // Counts drawn points for the render info; a tile with fewer points than the
@@ -1204,23 +1204,23 @@ public class PointCloudLayer : DataLayer
             Vector3 localFromWorld2 = view.Transform.getLocalFromWorld(view.vOrigin, in wbboxMin);
             // Passes the local box size as datasetSize, not the unexpanded value render uses, so
             // LOD steps can differ a little from the drawn ones.
-            float num1 = Math.Max(localFromWorld.Max.X - localFromWorld.Min.X, localFromWorld.Max.Y - localFromWorld.Min.Y);
+            float boxSize = Math.Max(localFromWorld.Max.X - localFromWorld.Min.X, localFromWorld.Max.Y - localFromWorld.Min.Y);
             Vector3 size1 = new Vector3(size);
             int instanceStep = 1;
             float instanceStepSizeFactor = this.pointType != PointType.IFace && (double)this.LodFactor > 0.0 ? this.InstanceStepSizeFactor : 0.0f;
-            foreach (DrawInstancesInfo<InstancePositionSizeColor> instancesInfo in enumerateBuffer(view, localFromWorld2, size, num1))
+            foreach (DrawInstancesInfo<InstancePositionSizeColor> instancesInfo in enumerateBuffer(view, localFromWorld2, size, boxSize))
             {
-                int num2 = instancesInfo.InstanceStep;
+                int tileStep = instancesInfo.InstanceStep;
                 ImmutableArray<InstancePositionSizeColor> instances = this.instanceBuffers[instancesInfo.Index].Instances;
-                if (num2 != instanceStep && (double)instanceStepSizeFactor > 0.0)
+                if (tileStep != instanceStep && (double)instanceStepSizeFactor > 0.0)
                 {
-                    instanceStep = num2;
-                    int num3 = MiscHelpers.Log2(instanceStep);
-                    size1 = new Vector3(size * (float)Math.Pow((double)instanceStepSizeFactor + 1.0, num3));
+                    instanceStep = tileStep;
+                    int stepExponent = MiscHelpers.Log2(instanceStep);
+                    size1 = new Vector3(size * (float)Math.Pow((double)instanceStepSizeFactor + 1.0, stepExponent));
                 }
                 // Only every InstanceStep-th point is tested, the same ones that are drawn for
                 // that tile.
-                for (int index = 0; index < instances.Length; index += num2)
+                for (int index = 0; index < instances.Length; index += tileStep)
                 {
                     Vector3 center = instances[index].Position + localFromWorld2;
                     if (this.pointType == PointType.IFace)
