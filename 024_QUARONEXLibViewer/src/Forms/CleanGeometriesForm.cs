@@ -39,10 +39,10 @@ public partial class CleanGeometriesForm : Form
   {
     List<FeatureLayer> featureLayerList = new List<FeatureLayer>(layer.Length);
     this.textBox_SelectedLayer.Text = string.Empty;
-    bool flag;
-    this.buttonBrowseDifferences.Enabled = flag = false;
-    this.textBoxDifferences.Enabled = flag;
-    this.checkBoxComputeDifferences.Enabled = flag;
+    bool enabled;
+    this.buttonBrowseDifferences.Enabled = enabled = false;
+    this.textBoxDifferences.Enabled = enabled;
+    this.checkBoxComputeDifferences.Enabled = enabled;
     this.checkBoxFindLoops.Enabled = false;
     // Differences and loop options stay disabled unless at least one multipatch layer is chosen.
     if ((layer != null) && (layer.Length != 0))
@@ -54,8 +54,8 @@ public partial class CleanGeometriesForm : Form
         featureLayerList.Add(featureLayer);
         isMultipatchLayer |= featureLayer.ShapeType == GeometryType.MultiPatch;
       }
-      this.checkBoxComputeDifferences.Enabled = flag = isMultipatchLayer;
-      this.checkBoxFindLoops.Enabled = flag = isMultipatchLayer;
+      this.checkBoxComputeDifferences.Enabled = enabled = isMultipatchLayer;
+      this.checkBoxFindLoops.Enabled = enabled = isMultipatchLayer;
       // The differences path is editable only when its checkbox is both enabled and checked.
       this.textBoxDifferences.Enabled = this.buttonBrowseDifferences.Enabled = this.checkBoxComputeDifferences.Enabled && this.checkBoxComputeDifferences.Checked;
     }
@@ -111,13 +111,13 @@ public partial class CleanGeometriesForm : Form
         }
       }
       List<FeatureTable> featureTableList = new List<FeatureTable>();
-      bool flag1 = false;
-      bool flag2 = false;
-      bool flag3 = false;
+      bool hasMultipatch = false;
+      bool hasPolyline = false;
+      bool anyNotEditing = false;
       foreach (FeatureLayer featureLayer in this.featLayer)
       {
         if (!featureLayer.Editing)
-          flag3 = true;
+          anyNotEditing = true;
         // Each feature table may be cleaned only once, because two layers over the same table
         // would write the same rows twice.
         if (featureTableList.Contains(featureLayer.FeatureTable))
@@ -127,8 +127,8 @@ public partial class CleanGeometriesForm : Form
           return;
         }
         featureTableList.Add(featureLayer.FeatureTable);
-        flag1 |= featureLayer.ShapeType == GeometryType.MultiPatch;
-        flag2 |= featureLayer.ShapeType == GeometryType.Polyline;
+        hasMultipatch |= featureLayer.ShapeType == GeometryType.MultiPatch;
+        hasPolyline |= featureLayer.ShapeType == GeometryType.Polyline;
       }
 
       using ProcessGeometriesGroups<CheckGeometryEntry<FeatureRow>> groups = new ProcessGeometriesGroups<CheckGeometryEntry<FeatureRow>>();
@@ -138,7 +138,7 @@ public partial class CleanGeometriesForm : Form
         GeoOpCheckMode geoOpCheckMode1 = GeoOpCheckMode.CheckSelfIntersections | GeoOpCheckMode.CheckForAreaZeroIsMax | GeoOpCheckMode.FixRingOrientation | GeoOpCheckMode.RejectIfEmptyAreaPathsExist;
         // Missing-vertex and loop fixes are requested only when a multipatch or polyline layer is
         // selected and the option is checked.
-        if ((flag1 | flag2) && this.checkBoxMissingVertices.Checked)
+        if ((hasMultipatch | hasPolyline) && this.checkBoxMissingVertices.Checked)
         {
           geoOpCheckMode1 |= GeoOpCheckMode.FixMissingPointsInSelfTouches | GeoOpCheckMode.RejectIfMissingPointsCantBeFixed | GeoOpCheckMode.FixSinglePointLoops;
           if (useStrictSnapPriority)
@@ -148,8 +148,8 @@ public partial class CleanGeometriesForm : Form
         bool collectProblems = this.checkBoxLogProblems.Checked;
         bool reportNullGeometriesAsProblems = collectProblems;
         // Loop detection needs problem logging and at least one multipatch layer.
-        bool computeLoops = collectProblems & flag1 && this.checkBoxFindLoops.Checked;
-        bool computeDifferences = flag1 && this.checkBoxComputeDifferences.Checked;
+        bool computeLoops = collectProblems & hasMultipatch && this.checkBoxFindLoops.Checked;
+        bool computeDifferences = hasMultipatch && this.checkBoxComputeDifferences.Checked;
 
         CoordinatePrecision precision = this.main.CoordinatePrecision;
         // Each layer is enumerated as its feature rows. Empty layers add no group.
@@ -204,28 +204,28 @@ public partial class CleanGeometriesForm : Form
       {
         // Reference comparison: an entry counts as changed when the cleaner replaced its geometry
         // object.
-        CheckGeometryEntry<FeatureRow>[] array1 = groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, CheckGeometryEntry<FeatureRow>>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry != entry.Geometry)))).ToArray<CheckGeometryEntry<FeatureRow>>();
+        CheckGeometryEntry<FeatureRow>[] changedEntries = groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, CheckGeometryEntry<FeatureRow>>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry != entry.Geometry)))).ToArray<CheckGeometryEntry<FeatureRow>>();
         // If any geometry was replaced, the features to delete are those whose cleaned geometry is
         // null. Otherwise they are those that had no geometry before cleaning.
-        FeatureRow[] array2 = array1.Length != 0 ? groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, FeatureRow>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.Geometry == null)).Select<CheckGeometryEntry<FeatureRow>, FeatureRow>((entry => entry.Item)))).ToArray<FeatureRow>() : groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, FeatureRow>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry == null)).Select<CheckGeometryEntry<FeatureRow>, FeatureRow>((entry => entry.Item)))).ToArray<FeatureRow>();
-        int length = array2.Length;
+        FeatureRow[] emptyFeatures = changedEntries.Length != 0 ? groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, FeatureRow>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.Geometry == null)).Select<CheckGeometryEntry<FeatureRow>, FeatureRow>((entry => entry.Item)))).ToArray<FeatureRow>() : groups.SelectMany<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>, FeatureRow>((g => g.Items.Where<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry == null)).Select<CheckGeometryEntry<FeatureRow>, FeatureRow>((entry => entry.Item)))).ToArray<FeatureRow>();
+        int length = emptyFeatures.Length;
         // Counts features that had no geometry before cleaning. It is shown in the prompt and used
         // for the adjusted count.
-        int num = groups.Sum<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>>((g => g.Items.Count<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry == null))));
-        bool flag4 = false;
-        if (array2.Length != 0)
+        int emptyBeforeCount = groups.Sum<IProcessGeometriesGroup<CheckGeometryEntry<FeatureRow>>>((g => g.Items.Count<CheckGeometryEntry<FeatureRow>>((entry => entry.OldGeometry == null))));
+        bool deleteFeatures = false;
+        if (emptyFeatures.Length != 0)
         {
-          string str = " (" + string.Format(ResLibViewerStrings._0_before_adjustment, num) + ")";
-          if (MessageBoxEx.Show(string.Format(ResLibViewerStrings._0__features_have_no_geometry__delete_those_features_, array2.Length, str), this.Text, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes)
-            flag4 = true;
+          string beforeAdjustment = " (" + string.Format(ResLibViewerStrings._0_before_adjustment, emptyBeforeCount) + ")";
+          if (MessageBoxEx.Show(string.Format(ResLibViewerStrings._0__features_have_no_geometry__delete_those_features_, emptyFeatures.Length, beforeAdjustment), this.Text, MessageBoxExButtons.YesNo, MessageBoxExIcon.Question) == MessageBoxExResult.Yes)
+            deleteFeatures = true;
           else
-            array2 = Array.Empty<FeatureRow>();
+            emptyFeatures = Array.Empty<FeatureRow>();
         }
-        if ((array1.Length != 0) || (array2.Length != 0))
+        if ((changedEntries.Length != 0) || (emptyFeatures.Length != 0))
         {
           // An edit session is started only when there is something to write. Only layers not
           // already editing are started.
-          if (flag3)
+          if (anyNotEditing)
           {
             MessageBoxEx.Show(ResLibViewerStrings.Starting_Edit_Session_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Asterisk);
             foreach (FeatureLayer featureLayer in this.featLayer)
@@ -248,14 +248,14 @@ public partial class CleanGeometriesForm : Form
           this.main.BeginUpdate();
           try
           {
-            if (array1.Length != 0)
+            if (changedEntries.Length != 0)
             {
-              foreach (var entry in array1)
+              foreach (var entry in changedEntries)
                 entry.Item.Geometry = entry.Geometry;
             }
-            if (array2.Length != 0)
+            if (emptyFeatures.Length != 0)
             {
-              foreach (FeatureRow feature in array2)
+              foreach (FeatureRow feature in emptyFeatures)
                 feature.FeatureTable.DeleteFeatures(feature);
             }
           }
@@ -267,13 +267,13 @@ public partial class CleanGeometriesForm : Form
           }
         }
         string msg;
-        // Features emptied by cleaning also count as changed in array1. Subtracting length - num
+        // Features emptied by cleaning also count as changed in changedEntries. Subtracting length - emptyBeforeCount
         // (the features emptied by cleaning) leaves only the reshaped ones. For example, 10
         // changed, 4 empty now and 1 empty before gives 10 - (4 - 1) = 7 adjusted and 4 deleted.
-        if (flag4)
-          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, array1.Length - (length - num)) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_deleted_features___0_, length);
+        if (deleteFeatures)
+          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, changedEntries.Length - (length - emptyBeforeCount)) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_deleted_features___0_, length);
         else
-          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, array1.Length) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_empty_geometries___0_, length);
+          msg = string.Format(ResLibViewerStrings.Number_of_adjusted_geometries___0_, changedEntries.Length) + Environment.NewLine + string.Format(ResLibViewerStrings.Number_of_empty_geometries___0_, length);
         MessageBoxEx.Show(msg, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Asterisk);
         // The dialog closes after success only when the setting asks for it.
         if (!this.main.OtherSettings.CloseToolWindowsOnSuccess)

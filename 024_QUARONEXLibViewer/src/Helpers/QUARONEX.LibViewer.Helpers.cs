@@ -94,8 +94,8 @@ public class WorkLayerSnappingHelper : SnappingHelper
 		}
 		// Tracing is refused unless the layer is fully checked in the relevant check states, so a
 		// hidden or partly checked layer cannot be traced on.
-		bool flag2 = (mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : mapControl.LayerNodeStates).IsFullyChecked(this.featureLayer);
-		if (!flag2)
+		bool isFullyChecked = (mapControl.Main.ShowMultiCursor ? mapControl.Main.CombinedLayerCheckStates : mapControl.LayerNodeStates).IsFullyChecked(this.featureLayer);
+		if (!isFullyChecked)
 		{
 			return null;
 		}
@@ -177,9 +177,9 @@ public sealed class SketchStepManager
 		{
 			List<SketchStep> list = new List<SketchStep>(this.Steps.Count);
 			DLine? dLine = null;
-			for (int num = this.Steps.Count - 1; num >= 0; num--)
+			for (int index = this.Steps.Count - 1; index >= 0; index--)
 			{
-				SketchStep sketchStep = this.Steps[num];
+				SketchStep sketchStep = this.Steps[index];
 				list.Add(new SketchStep(sketchStep.BestSnapPosition, sketchStep.SnapPositions, dLine, sketchStep.SketchSource));
 				dLine = sketchStep.LinePart?.CreateReversedLine();
 			}
@@ -656,7 +656,7 @@ public class SnapPositions1D : IEnumerable<double>, IEnumerable
 		this.snapPositions.Clear();
 		this.snapPositions.Capacity = 2;
 		// The two sentinels ensure the binary search in TryToSnap always has a neighbour on both
-		// sides, so index num2 and num2 - 1 stay in range.
+		// sides, so index searchIndex and searchIndex - 1 stay in range.
 		this.snapPositions.Add(double.MinValue);
 		this.snapPositions.Add(double.MaxValue);
 	}
@@ -690,12 +690,12 @@ public class SnapPositions1D : IEnumerable<double>, IEnumerable
 		// base is kept because the comparison is strict.
 		foreach (double item in positionsBase)
 		{
-			double? num = this.TryToSnap(item, positionOffset, maxSnapDist, out var snapDist2, out var snapOffset2);
-			if (num.HasValue && snapDist2 < snapDist)
+			double? snapPosition = this.TryToSnap(item, positionOffset, maxSnapDist, out var snapDist2, out var snapOffset2);
+			if (snapPosition.HasValue && snapDist2 < snapDist)
 			{
 				snapDist = snapDist2;
 				snapOffset = snapOffset2;
-				result = num;
+				result = snapPosition;
 			}
 		}
 		return result;
@@ -708,13 +708,13 @@ public class SnapPositions1D : IEnumerable<double>, IEnumerable
 			this.snapPositions.Sort();
 			// Starting at double.MaxValue means duplicates are dropped but the MaxValue sentinel
 			// still gets added, because MinValue comes first and resets the compare value.
-			double num = double.MaxValue;
+			double previous = double.MaxValue;
 			foreach (double snapPosition in this.snapPositions)
 			{
-				if (snapPosition != num)
+				if (snapPosition != previous)
 				{
 					this.sortedAndCleaned.Add(snapPosition);
-					num = snapPosition;
+					previous = snapPosition;
 				}
 			}
 			this.snapPositions.Clear();
@@ -732,37 +732,37 @@ public class SnapPositions1D : IEnumerable<double>, IEnumerable
 	public double? TryToSnap(double positionBase, double positionOffset, double maxSnapDist, out double snapDist, out double snapOffset)
 	{
 		this.SortListIfNeeded();
-		double num = positionBase + positionOffset;
-		int num2 = this.sortedAndCleaned.BinarySearch(num);
-		if (num2 >= 0)
+		double position = positionBase + positionOffset;
+		int searchIndex = this.sortedAndCleaned.BinarySearch(position);
+		if (searchIndex >= 0)
 		{
 			snapDist = 0.0;
 			snapOffset = positionOffset;
-			return this.sortedAndCleaned[num2];
+			return this.sortedAndCleaned[searchIndex];
 		}
-		num2 = ~num2;
-		// num3 is the distance to the next larger position and num4 to the next smaller one; on a
+		searchIndex = ~searchIndex;
+		// distToLarger is the distance to the next larger position and distToSmaller to the next smaller one; on a
 		// tie the smaller neighbour is taken.
-		double num3 = this.sortedAndCleaned[num2] - num;
-		double num4 = num - this.sortedAndCleaned[num2 - 1];
-		if (num3 < num4)
+		double distToLarger = this.sortedAndCleaned[searchIndex] - position;
+		double distToSmaller = position - this.sortedAndCleaned[searchIndex - 1];
+		if (distToLarger < distToSmaller)
 		{
 			// The distance must be strictly below maxSnapDist; a position exactly maxSnapDist away
 			// does not snap.
-			if (num3 < maxSnapDist)
+			if (distToLarger < maxSnapDist)
 			{
 				// The offset is shifted so base plus offset lands on the snap, for example base
 				// 10, offset 2, snap 13 gives offset 3 and distance 1.
-				snapOffset = positionOffset + num3;
-				snapDist = num3;
-				return this.sortedAndCleaned[num2];
+				snapOffset = positionOffset + distToLarger;
+				snapDist = distToLarger;
+				return this.sortedAndCleaned[searchIndex];
 			}
 		}
-		else if (num4 < maxSnapDist)
+		else if (distToSmaller < maxSnapDist)
 		{
-			snapOffset = positionOffset - num4;
-			snapDist = num4;
-			return this.sortedAndCleaned[num2 - 1];
+			snapOffset = positionOffset - distToSmaller;
+			snapDist = distToSmaller;
+			return this.sortedAndCleaned[searchIndex - 1];
 		}
 		snapOffset = positionOffset;
 		snapDist = double.MaxValue;
@@ -774,8 +774,8 @@ public class SnapPositions1D : IEnumerable<double>, IEnumerable
 		this.SortListIfNeeded();
 		// The enumeration skips the first and last entries, the MinValue and MaxValue sentinels,
 		// so only real positions are returned.
-		int num = this.sortedAndCleaned.Count - 2;
-		for (int i = 1; i <= num; i++)
+		int lastIndex = this.sortedAndCleaned.Count - 2;
+		for (int i = 1; i <= lastIndex; i++)
 		{
 			yield return this.sortedAndCleaned[i];
 		}
@@ -824,10 +824,10 @@ public class SnapPositions2D
 	/// </summary>
 	public void TryToSnap(IEnumerable<double> xPos, IEnumerable<double> yPos, DVector2 offset, double maxSnapDist, out DVector2 snapOffset, out double? snapPositionX, out double? snapPositionY)
 	{
-		double num;
-		snapPositionX = this.XSnaps.TryToSnap(xPos, offset.X, maxSnapDist, out num, out snapOffset.X);
-		double num2;
-		snapPositionY = this.YSnaps.TryToSnap(yPos, offset.Y, maxSnapDist, out num2, out snapOffset.Y);
+		double snapDistX;
+		snapPositionX = this.XSnaps.TryToSnap(xPos, offset.X, maxSnapDist, out snapDistX, out snapOffset.X);
+		double snapDistY;
+		snapPositionY = this.YSnaps.TryToSnap(yPos, offset.Y, maxSnapDist, out snapDistY, out snapOffset.Y);
 	}
 }
 public class WmsBitmapCache
