@@ -166,12 +166,12 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
     /// </summary>
     private void ProcessChanges(SopTargetLayer.SopTargetLayerChanges changes)
     {
-      // flag1 means refresh the maps, flag2 reload the attribute tables, flag3 rebuild the
-      // satellite sublayers, flag4 refill the sky map.
-      bool flag1 = false;
-      bool flag2 = false;
-      bool flag3 = false;
-      bool flag4 = false;
+      // Each flag marks one piece of work: refresh the maps, reload the attribute tables, rebuild
+      // the satellite sublayers, refill the sky map.
+      bool refreshMaps = false;
+      bool updateTables = false;
+      bool recreateSubLayers = false;
+      bool refillSkyMap = false;
       if (changes.PathsChanged)
       {
         // Dropping the cached paths makes the next GetPaths call propagate again. The selections
@@ -195,41 +195,41 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         }
         if (changes.SatellitesChanged)
         {
-          flag3 = true;
+          recreateSubLayers = true;
           // Removes inactive flags for satellites no longer in the list, so the inactive set never
           // holds entries that GetPaths would have nothing to filter against. ToList is taken
           // first because the loop removes from the collection it reads.
           this.inactiveSatellites.Where<SopLayerSatelliteInformation>(p => !((IEnumerable<SopLayerSatelliteInformation>) this.satellites).Contains<SopLayerSatelliteInformation>(p)).ToList<SopLayerSatelliteInformation>().ForEach(p => this.inactiveSatellites.Remove(p));
         }
-        flag2 = true;
-        flag1 = true;
-        flag4 = true;
+        updateTables = true;
+        refreshMaps = true;
+        refillSkyMap = true;
       }
       // Toggling a satellite only filters the cached paths in GetPaths, so no propagation is
       // needed. The sky map is not refilled here.
       if (changes.ActiveSatellitesChanged)
       {
-        flag2 = true;
-        flag1 = true;
+        updateTables = true;
+        refreshMaps = true;
       }
       if (changes.TimelineFilterChanged)
       {
-        flag2 = true;
-        flag1 = true;
-        flag4 = true;
+        updateTables = true;
+        refreshMaps = true;
+        refillSkyMap = true;
       }
       if (changes.UpdateAttributeTables)
-        flag2 = true;
-      if (flag3)
+        updateTables = true;
+      if (recreateSubLayers)
         this.ReCreateSubLayers();
       // The sky-map elevation mask is recomputed only when the paths changed. A timeline step
       // reuses it.
-      if (this.skyMap != null && flag4)
+      if (this.skyMap != null && refillSkyMap)
         this.FillSkyMap(this.skyMap, this.GetTimelineFilteredPoints(), changes.PathsChanged);
-      if (flag2)
+      if (updateTables)
         this.UpdateAttributeTableForms();
-      // Only the map refresh depends on flag1. The earlier steps have already run by this point.
-      if (!flag1)
+      // Only the map refresh depends on refreshMaps. The earlier steps have already run by this point.
+      if (!refreshMaps)
         return;
       this.Main.RefreshMapsIfNeeded(this, MapRefresh.Nothing | this.UsedDrawPhasesEx);
     }
@@ -369,9 +369,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
             }
             catch (Exception ex)
             {
-              string str = string.Format(ResLibViewerExtSatOrbPropStrings.SopTargetLayer_GetPaths_Could_not_propagate_orbits_for__0____1_, satelliteInformation.Name, ex.Message);
-              GlobalLog.LogWarning(ex, str);
-              this.Main.ShowMessage(str, 10000);
+              string message = string.Format(ResLibViewerExtSatOrbPropStrings.SopTargetLayer_GetPaths_Could_not_propagate_orbits_for__0____1_, satelliteInformation.Name, ex.Message);
+              GlobalLog.LogWarning(ex, message);
+              this.Main.ShowMessage(message, 10000);
             }
           }
           // The selections are replaced together with the paths, so they never refer to points
@@ -712,15 +712,15 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       List<List<DVector2>> dvector2ListList = new List<List<DVector2>>();
       for (int index = 0; index < minElevs.Length; ++index)
       {
-        // num1 is the azimuth in radians. With 720 samples each step is 0.5 degrees.
-        double num1 = index * (Math.PI * 2.0) / minElevs.Length;
-        double num2 = (minElevs[index] + minElevation) * (Math.PI / 180.0);
+        // The azimuth is in radians. With 720 samples each step is 0.5 degrees.
+        double azimuth = index * (Math.PI * 2.0) / minElevs.Length;
+        double elevation = (minElevs[index] + minElevation) * (Math.PI / 180.0);
         // Tilts the north vector upward by the elevation angle about the side axis, then turns it
         // about the up axis by the negative azimuth, which makes the azimuth run clockwise from
         // north.
-        Matrix4X4<double> axisAngle1 = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(sideVectorNormalized), num2);
+        Matrix4X4<double> axisAngle1 = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(sideVectorNormalized), elevation);
         Vector3D<double> vector3D1 = Vector3D.Transform<double>(VectorConversion.ToVec3D(northVectorNormalized), axisAngle1);
-        Matrix4X4<double> axisAngle2 = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(upVector), -num1);
+        Matrix4X4<double> axisAngle2 = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(upVector), -azimuth);
         Vector3D<double> vector3D2 = Vector3D.Transform<double>(vector3D1, axisAngle2);
         DVector3 dvector3_1 = getEcef(VectorConversion.ToDVector(vector3D2));
         DVector3 dvector3_2 = Wgs84EcefTransformation.FromEcef(dvector3_1);
@@ -739,25 +739,25 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       // pole is the north pole when the observer's latitude is positive.
       if (dvector2ListList.Count > 1)
       {
-        bool flag = false;
+        bool crossesZero = false;
         foreach (List<DVector2> dvector2List2 in dvector2ListList)
         {
-          double num3 = double.MaxValue;
-          double num4 = double.MinValue;
+          double minX = double.MaxValue;
+          double maxX = double.MinValue;
           foreach (DVector2 dvector2_2 in dvector2List2)
           {
-            if (dvector2_2.X < num3)
-              num3 = dvector2_2.X;
-            if (dvector2_2.X > num4)
-              num4 = dvector2_2.X;
+            if (dvector2_2.X < minX)
+              minX = dvector2_2.X;
+            if (dvector2_2.X > maxX)
+              maxX = dvector2_2.X;
           }
-          if (num3 <= 0.0 && num4 >= 0.0)
+          if (minX <= 0.0 && maxX >= 0.0)
           {
-            flag = true;
+            crossesZero = true;
             break;
           }
         }
-        if (flag)
+        if (crossesZero)
         {
           MiscHelpers.WrapAroundPole(dvector2ListList[0], observerPosition.GeographicPosition.Y > 0.0);
           dvector2ListList[0].AddRange(dvector2ListList[1]);
@@ -1145,9 +1145,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         {
           // With reference-scale rendering the symbol size is scaled by referenceScale / map
           // scale. For example, a 1:50000 reference on a 1:100000 map draws at 0.5.
-          float num = 1f;
+          float scale = 1f;
           if (this.referenceScaleRendering)
-            num = (float) (this.referenceScale / mapInfo.MapScale);
+            scale = (float) (this.referenceScale / mapInfo.MapScale);
           List<SopLayerPoint> sopLayerPointList = null;
           foreach (KeyValuePair<SopLayerSatelliteInformation, List<SopLayerPath>> keyValuePair in this.GetPaths())
           {
@@ -1166,14 +1166,14 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
                 {
                   DMultiPolygon potentialSwathPolygon = sopLayerPath.GetPotentialSwathPolygon();
                   if (potentialSwathPolygon != null)
-                    renderer.DrawGeometry(potentialSwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, num);
+                    renderer.DrawGeometry(potentialSwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, scale);
                 }
                 if (this.ShowSwath && sopLayerPath.SwathPolygon != null)
-                    renderer.DrawGeometry(sopLayerPath.SwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, num);
+                    renderer.DrawGeometry(sopLayerPath.SwathPolygon, mapInfo, sopLayerPath.SatProps.PolygonSymbology, scale);
               }
               foreach (SopLayerPoint sopLayerPoint in points)
               {
-                renderer.DrawGeometry(sopLayerPoint.MapPosition, mapInfo, sopLayerPoint.SatProps.PointSymbology, num);
+                renderer.DrawGeometry(sopLayerPoint.MapPosition, mapInfo, sopLayerPoint.SatProps.PointSymbology, scale);
                 // sopLayerPointList is never assigned a list here, so the coverage-area drawing
                 // below does not run.
                 if (sopLayerPointList != null && sopLayerPointList.Count < 1000)
@@ -1189,19 +1189,19 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
               {
                 DMultiPolygon coverageAreaPolygon = sopLayerPoint.GetCoverageAreaPolygon();
                 if (coverageAreaPolygon != null)
-                  renderer.DrawGeometry(coverageAreaPolygon, mapInfo, sopLayerPoint.SatProps.PolygonSymbology, num);
+                  renderer.DrawGeometry(coverageAreaPolygon, mapInfo, sopLayerPoint.SatProps.PolygonSymbology, scale);
               }
             }
             else
               this.Main.ShowMessage(ResLibViewerExtSatOrbPropStrings.Too_many_coverage_polygons, 2000);
           }
-          renderer.DrawGeometry(this.Geometry, mapInfo, this.symbology, num);
+          renderer.DrawGeometry(this.Geometry, mapInfo, this.symbology, scale);
           if (this.symbology.ShowLabel)
           {
             int pixelX;
             int pixelY;
             mapInfo.MapToPixel(((DPoint) this.Geometry).X, ((DPoint) this.Geometry).Y, out pixelX, out pixelY);
-            renderer.DrawLabel(this.GetReplacedText(), pixelX, pixelY, mapInfo, this.symbology, num);
+            renderer.DrawLabel(this.GetReplacedText(), pixelX, pixelY, mapInfo, this.symbology, scale);
           }
         }
       }
@@ -1844,7 +1844,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       int ID)
     {
       SopLayerSatelliteInformation[] informationArray = null;
-      bool flag = false;
+      bool switchedToFixed = false;
       DateTime dateTime1 = this.startDate;
       DateTime dateTime2 = this.endDate;
       try
@@ -1854,7 +1854,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         {
           if (settings.IsBinaryStorage && this.timeRange == SopTargetLayer.SopTimeRange.DaysAhead)
           {
-            flag = true;
+            switchedToFixed = true;
             this.timeRange = SopTargetLayer.SopTimeRange.Fixed;
             this.startDate = DateTime.Today;
             // Same span as in GetPaths: daysAhead + 1 days from today.
@@ -1878,7 +1878,7 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       {
         if (informationArray != null)
           this.satellites = informationArray;
-        if (flag)
+        if (switchedToFixed)
         {
           this.timeRange = SopTargetLayer.SopTimeRange.DaysAhead;
           this.startDate = dateTime1;
@@ -1892,13 +1892,13 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       XmlNode xmlNode,
       ImportErrorLogger errorLogger)
     {
-      string str = ResLibGoStrings.unnamed;
-      XmlHelper.importAttribute<string>(importSettings, xmlNode, "Name", ref str, errorLogger);
+      string name = ResLibGoStrings.unnamed;
+      XmlHelper.importAttribute<string>(importSettings, xmlNode, "Name", ref name, errorLogger);
       DGeometry dgeometry = KmlImport.ImportGeometry(importSettings, xmlNode, errorLogger);
       // Non-point geometry gives a null point. The constructor then dereferences it when reading
       // targetPoint.Z.
       DPoint targetPoint = dgeometry is DPoint ? (DPoint) dgeometry : null;
-      SopTargetLayer layer = new SopTargetLayer(importSettings.Main, str, targetPoint);
+      SopTargetLayer layer = new SopTargetLayer(importSettings.Main, name, targetPoint);
       layer.ImportLayerPropertiesFromXml(importSettings, xmlNode, errorLogger);
       return layer;
     }
@@ -2065,8 +2065,8 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       BaseLayer baseLayer = null;
       float distance = 0.0f;
       Label3D label = null;
-      bool flag1 = (isecMode & IntersectMode.Labels) != 0;
-      if (this.Symbology.ShowLabel3D && flag1)
+      bool includeLabels = (isecMode & IntersectMode.Labels) != 0;
+      if (this.Symbology.ShowLabel3D && includeLabels)
       {
         if (this.labelCache == null)
           this.labelCache = new SingleLabelCache(view.Content, _ => this.GetReplacedText(), _ => this.LabelPriority3D, _ => this.Symbology);
@@ -2092,16 +2092,16 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       symbolRenderOptions.SetPosition(fromWorld);
       BoundingBox bbox = default;
       Ray ray1 = localFromWorld1;
-      bool flag2 = res.Intersects(view, ref symbolRenderOptions, ref info, out bbox, ref ray1, out distance) && (double) distance <= closestii.Dist;
-      if (!flag2 && label != null)
-        flag2 = label.Intersects(SymbolCacheInstance.DefaultSymbolCacheInstance, view, ref ray1, ref fromWorld, ref bbox, out distance) && (double) distance <= closestii.Dist;
-      if (!flag2 && isSelection && bbox.IsEmpty())
+      bool hit = res.Intersects(view, ref symbolRenderOptions, ref info, out bbox, ref ray1, out distance) && (double) distance <= closestii.Dist;
+      if (!hit && label != null)
+        hit = label.Intersects(SymbolCacheInstance.DefaultSymbolCacheInstance, view, ref ray1, ref fromWorld, ref bbox, out distance) && (double) distance <= closestii.Dist;
+      if (!hit && isSelection && bbox.IsEmpty())
       {
-        float num = 5f * view.GetToPixelFactor(symbolRenderOptions.Position);
-        bbox = new BoundingBox(symbolRenderOptions.Position.Subtracted(num), symbolRenderOptions.Position.Added(num));
-        flag2 = Collision.RayIntersectsBox(ref ray1, ref bbox, out distance) && (double) distance <= closestii.Dist;
+        float pickRadius = 5f * view.GetToPixelFactor(symbolRenderOptions.Position);
+        bbox = new BoundingBox(symbolRenderOptions.Position.Subtracted(pickRadius), symbolRenderOptions.Position.Added(pickRadius));
+        hit = Collision.RayIntersectsBox(ref ray1, ref bbox, out distance) && (double) distance <= closestii.Dist;
       }
-      if (flag2)
+      if (hit)
       {
         baseLayer = this;
         closestii = new IntersectInformation(in ray, (double)distance, null);
@@ -2241,13 +2241,13 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         ImmutableArrayFixedSizeBuilder<DVector2> vertices = new ImmutableArrayFixedSizeBuilder<DVector2>(minElevationAngles.Length + 1);
         for (int index = 0; index < minElevationAngles.Length; ++index)
         {
-          double num1 = index * (Math.PI * 2.0) / minElevationAngles.Length;
+          double azimuth = index * (Math.PI * 2.0) / minElevationAngles.Length;
           double minElevationAngle = minElevationAngles[index];
           // The same polar mapping as the satellite points: azimuth clockwise from north on +y.
           // For example, elevation 10 at azimuth 90 gives (80, 0).
-          double num2 = (90.0 - minElevationAngle) * Math.Sin(num1);
-          double num3 = (90.0 - minElevationAngle) * Math.Cos(num1);
-          vertices[index] = new DVector2(num2, num3);
+          double x = (90.0 - minElevationAngle) * Math.Sin(azimuth);
+          double y = (90.0 - minElevationAngle) * Math.Cos(azimuth);
+          vertices[index] = new DVector2(x, y);
         }
         // The extra last vertex repeats the first, which closes the ring.
         vertices[vertices.Length - 1] = vertices[0];
