@@ -42,17 +42,17 @@ namespace QUARONEX.LibViewer.MapTools
     /// </summary>
     protected override void extentFinished(MapControl layoutMapControl, QUARONEX.LibGo.Vector.Extent layoutExtent)
     {
-      bool flag1 = CurrentKeyState.IsControlPressed();
+      bool add = CurrentKeyState.IsControlPressed();
       // Shift counts as toggle only when it differs from Ctrl, so Ctrl+Shift together gives an add
       // without toggling.
-      bool flag2 = CurrentKeyState.IsShiftPressed() != flag1;
-      bool flag3 = CurrentKeyState.IsAltPressed();
+      bool removeIfSelected = CurrentKeyState.IsShiftPressed() != add;
+      bool topMostOnly = CurrentKeyState.IsAltPressed();
       // Only a map frame that fully contains the dragged extent is used; a drag across two frames
       // or outside any frame selects nothing.
       if (main.GetFirstLayer<MapControlLayer>(p => p.GetMapExtent(layoutMapControl.LayerNodeStates).Contains(layoutExtent)) is not MapControlLayer mapControlLayer)
       {
         // Clicking empty layout clears the selection unless a modifier asks to keep it.
-        if (!flag1 && !flag2)
+        if (!add && !removeIfSelected)
           main.ParentManager.ClearFeatureSelection();
         return;
       }
@@ -60,7 +60,7 @@ namespace QUARONEX.LibViewer.MapTools
       // querying features.
       QUARONEX.LibGo.Vector.Extent extent = mapControlLayer.GetMapControlMapExtent(layoutExtent);
       MapControl mapControl = mapControlLayer.MapControl;
-      if (flag3)
+      if (topMostOnly)
       {
         // Drawing is suspended so clearing other layers and setting the new selection repaint
         // once; the finally block always resumes it.
@@ -80,14 +80,14 @@ namespace QUARONEX.LibViewer.MapTools
             List<FeatureRow> list = fl.GetFeatures(mapControl.MapInfo, extent).ToList<FeatureRow>();
             return (fl, list);
           }).FirstOrDefault<(FeatureLayer, List<FeatureRow>)>(p => p.Item2.Count > 0);
-          object obj = featureRowList;
+          object foundRows = featureRowList;
           FeatureLayer topMost = featureLayer;
           // Without Ctrl, every other layer loses its selection; the chosen layer's own selection
           // is handled by SetFeatureSelection.
-          if (!flag1)
+          if (!add)
             main.ParentManager.FeatureLayers.Where<FeatureLayer>(p => p != topMost).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
-          if (topMost is not null && obj is List<FeatureRow> source)
-            topMost.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
+          if (topMost is not null && foundRows is List<FeatureRow> source)
+            topMost.SetFeatureSelection(add, removeIfSelected, source.Last<FeatureRow>());
         }
         finally
         {
@@ -95,26 +95,26 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.ParentManager.RootLayer.SelectFeatures(mapControl.LayerNodeStates, mapControl.MapInfo, extent, flag1, flag2);
+        main.ParentManager.RootLayer.SelectFeatures(mapControl.LayerNodeStates, mapControl.MapInfo, extent, add, removeIfSelected);
       main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.ParentManager.LayerGroup.SelectionCount), 2000);
     }
 
     protected override void pointFinished(MapControl layoutMapControl, int mouseX, int mouseY)
     {
       QUARONEX.LibGo.Vector.DVector2 layoutPos = layoutMapControl.MapInfo.PixelToMap(mouseX, mouseY);
-      bool flag1 = CurrentKeyState.IsControlPressed();
-      bool flag2 = CurrentKeyState.IsShiftPressed() != flag1;
-      bool flag3 = CurrentKeyState.IsAltPressed();
+      bool add = CurrentKeyState.IsControlPressed();
+      bool removeIfSelected = CurrentKeyState.IsShiftPressed() != add;
+      bool topMostOnly = CurrentKeyState.IsAltPressed();
       // A click outside every map frame behaves like clicking empty space.
       if (main.GetFirstLayer<MapControlLayer>(p => p.GetMapExtent(layoutMapControl.LayerNodeStates).isPointInside(layoutPos)) is not MapControlLayer mapControlLayer)
       {
-        if (!flag1 && !flag2)
+        if (!add && !removeIfSelected)
           main.ParentManager.ClearFeatureSelection();
         return;
       }
       QUARONEX.LibGo.Vector.DVector2 pos = mapControlLayer.GetMapControlMapPoint(layoutPos);
       MapControl mapControl = mapControlLayer.MapControl;
-      if (flag3)
+      if (topMostOnly)
       {
         main.ParentManager.SuspendDrawing();
         try
@@ -123,10 +123,10 @@ namespace QUARONEX.LibViewer.MapTools
           // featureInfo is set by the GetTopMostLayer call that found a hit, because the search
           // stops at the first non-null result.
           FeatureLayer featureLayer = main.ParentManager.GetFirstLayer<FeatureLayer>(p => p.GetTopMostLayer(mapControl.LayerNodeStates, mapControl.MapInfo, pos, out featureInfo) != null);
-          if (!flag1)
+          if (!add)
             main.ParentManager.FeatureLayers.Where<FeatureLayer>(p => p != featureLayer).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
           if (featureLayer is not null && featureInfo is List<FeatureRow> source)
-            featureLayer.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
+            featureLayer.SetFeatureSelection(add, removeIfSelected, source.Last<FeatureRow>());
         }
         finally
         {
@@ -134,7 +134,7 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.ParentManager.RootLayer.SelectFeatures(mapControl.LayerNodeStates, mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
+        main.ParentManager.RootLayer.SelectFeatures(mapControl.LayerNodeStates, mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, add, removeIfSelected);
       main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.ParentManager.LayerGroup.SelectionCount), 2000);
     }
   }

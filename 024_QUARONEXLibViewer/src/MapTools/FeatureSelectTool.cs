@@ -55,9 +55,9 @@ namespace QUARONEX.LibViewer.MapTools
 
     protected override void extentFinished(MapControl mapControl, QUARONEX.LibGo.Vector.Extent extent)
     {
-      bool flag1 = CurrentKeyState.IsControlPressed();
+      bool add = CurrentKeyState.IsControlPressed();
       // Shift means toggle only when it differs from Ctrl; Ctrl+Shift acts as add.
-      bool flag2 = CurrentKeyState.IsShiftPressed() != CurrentKeyState.IsControlPressed();
+      bool removeIfSelected = CurrentKeyState.IsShiftPressed() != CurrentKeyState.IsControlPressed();
       if (CurrentKeyState.IsAltPressed())
       {
         main.SuspendDrawing();
@@ -76,12 +76,12 @@ namespace QUARONEX.LibViewer.MapTools
             List<FeatureRow> list = fl.GetFeatures(mapControl.MapInfo, extent).ToList<FeatureRow>();
             return (fl, list);
           }).FirstOrDefault<(FeatureLayer, List<FeatureRow>)>(p => p.Item2.Count > 0);
-          object obj = featureRowList;
+          object foundRows = featureRowList;
           FeatureLayer topMost = featureLayer;
-          if (!flag1)
+          if (!add)
             main.FeatureLayers.Where<FeatureLayer>(p => p != topMost).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
-          if (topMost is not null && obj is List<FeatureRow> source)
-            topMost.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
+          if (topMost is not null && foundRows is List<FeatureRow> source)
+            topMost.SetFeatureSelection(add, removeIfSelected, source.Last<FeatureRow>());
         }
         finally
         {
@@ -89,15 +89,15 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? mapControl.LayerNodeStates : main.CombinedLayerCheckStates, mapControl.MapInfo, extent, flag1, flag2);
+        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? mapControl.LayerNodeStates : main.CombinedLayerCheckStates, mapControl.MapInfo, extent, add, removeIfSelected);
       main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.LayerGroup.SelectionCount), 2000);
     }
 
     protected override void pointFinished(MapControl mapControl, int mouseX, int mouseY)
     {
       QUARONEX.LibGo.Vector.DVector2 pos = mapControl.MapInfo.PixelToMap(mouseX, mouseY);
-      bool flag1 = CurrentKeyState.IsControlPressed();
-      bool flag2 = CurrentKeyState.IsShiftPressed() != CurrentKeyState.IsControlPressed();
+      bool add = CurrentKeyState.IsControlPressed();
+      bool removeIfSelected = CurrentKeyState.IsShiftPressed() != CurrentKeyState.IsControlPressed();
       if (CurrentKeyState.IsAltPressed())
       {
         main.SuspendDrawing();
@@ -114,11 +114,11 @@ namespace QUARONEX.LibViewer.MapTools
             return (topMostLayer as FeatureLayer, fi);
           }).FirstOrDefault<(FeatureLayer, object)>(p => p.Item1 is not null);
           FeatureLayer topMost = featureLayer;
-          object obj = featureInfo;
-          if (!flag1)
+          object foundRows = featureInfo;
+          if (!add)
             main.FeatureLayers.Where<FeatureLayer>(p => p != topMost).ForEach<FeatureLayer>(p => p.ClearFeatureSelection());
-          if (topMost is not null && obj is List<FeatureRow> source)
-            topMost.SetFeatureSelection(flag1, flag2, source.Last<FeatureRow>());
+          if (topMost is not null && foundRows is List<FeatureRow> source)
+            topMost.SetFeatureSelection(add, removeIfSelected, source.Last<FeatureRow>());
         }
         finally
         {
@@ -126,7 +126,7 @@ namespace QUARONEX.LibViewer.MapTools
         }
       }
       else
-        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? mapControl.LayerNodeStates : main.CombinedLayerCheckStates, mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, flag1, flag2);
+        main.RootLayer.SelectFeatures(!main.ShowMultiCursor ? mapControl.LayerNodeStates : main.CombinedLayerCheckStates, mapControl.MapInfo, pos, main.FeatureEditingSettings.SnapDistPixel, add, removeIfSelected);
       main.ShowMessage(string.Format(ResLibViewerStrings._0__feature_s__selected_, main.LayerGroup.SelectionCount), 2000);
     }
 
