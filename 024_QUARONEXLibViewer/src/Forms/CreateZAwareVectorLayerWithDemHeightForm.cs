@@ -87,23 +87,23 @@ namespace QUARONEX.LibViewer.Forms
 				MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
 				return;
 			}
-			double num;
-			if (!double.TryParse(this.textBoxVerticalOffset.Text, out num))
+			double verticalOffset;
+			if (!double.TryParse(this.textBoxVerticalOffset.Text, out verticalOffset))
 			{
 				MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
 				return;
 			}
-			double num2 = 0.0;
+			double maxDensifyLength = 0.0;
 			if (this.checkBoxDensify.Checked)
 			{
-				if (!double.TryParse(this.textBoxMaxDensifyLength.Text, out num2) || num2 <= 0.0)
+				if (!double.TryParse(this.textBoxMaxDensifyLength.Text, out maxDensifyLength) || maxDensifyLength <= 0.0)
 				{
 					MessageBoxEx.Show(ResLibViewerStrings.Check_your_input_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
 					return;
 				}
 			}
-			int num3 = this.inputLayers.Sum((FeatureLayer p) => this.checkBox_selected.Checked ? p.SelectedFeaturesCount : p.FeatureCount);
-			if (num3 == 0)
+			int featureCount = this.inputLayers.Sum((FeatureLayer p) => this.checkBox_selected.Checked ? p.SelectedFeaturesCount : p.FeatureCount);
+			if (featureCount == 0)
 			{
 				MessageBoxEx.Show(ResLibViewerStrings.No_features_selected_, this.Text, MessageBoxExButtons.OK, MessageBoxExIcon.Warning);
 				return;
@@ -157,23 +157,22 @@ namespace QUARONEX.LibViewer.Forms
 						// For a geographic reference the length entered is divided by this
 						// constant, e.g. 10 becomes about 0.0000898. When densifying is off, the
 						// length is 0 and stays 0, so no geometry is densified.
-						num2 /= 111319.49079327358;
+						maxDensifyLength /= 111319.49079327358;
 					}
 					else
 					{
-						num2 /= this.main.SpatialReference.GetLinearUnits();
+						maxDensifyLength /= this.main.SpatialReference.GetLinearUnits();
 					}
 				}
 				UniqueList<string> warnOnTrunc = new UniqueList<string>();
 				// Each feature advances the bar by an equal share, null geometries included,
 				// because the total also counts them. The total is never 0 here, since that case
 				// returned earlier.
-				double progress = 1.0 / num3;
+				double progress = 1.0 / featureCount;
 				using (ProcessInfo.Create(out ProcessInfo pi, this.Text, true, null, null, Microsoft.Extensions.Logging.LogLevel.Trace, null))
 				{
 					using IProgressBar progressBar = (this.inputLayers.Length > 1) ? pi.Pbc?.Create(this.Text, ProgressStyle.Normal) : null;
-					FeatureLayer[] array = this.inputLayers;
-					foreach (FeatureLayer inputLayer in array)
+					foreach (FeatureLayer inputLayer in this.inputLayers)
 					{
 						// The output is named "<cleaned layer name>_Z". It is a shapefile if the
 						// source path ends in .shp, and a GeoPackage otherwise.
@@ -190,8 +189,7 @@ namespace QUARONEX.LibViewer.Forms
 							{
 								FeatureRow featureRow = featureTable.CreateAndAttachNewFeature();
 								((DataRow)(object)featureRow).BeginEdit();
-								DataColumnMapping[] array2 = columns;
-								foreach (DataColumnMapping dataColumnMapping in array2)
+								foreach (DataColumnMapping dataColumnMapping in columns)
 								{
 									// Strings longer than the target column's MaxLength are cut to
 									// that length. A MaxLength of 0 or less means no limit.
@@ -209,11 +207,11 @@ namespace QUARONEX.LibViewer.Forms
 								DGeometry dGeometry = item.Geometry;
 								// Only lines and polylines are densified. Points and polygons keep
 								// their original vertices.
-								if (num2 > 0.0 && (dGeometry is DLine || dGeometry is DPolyline))
+								if (maxDensifyLength > 0.0 && (dGeometry is DLine || dGeometry is DPolyline))
 								{
-									dGeometry = dGeometry.CreateDensified(num2);
+									dGeometry = dGeometry.CreateDensified(maxDensifyLength);
 								}
-								featureRow.Geometry = VertexHeightsToDemCommand.CreateWithDemHeight(dGeometry, this.main, num);
+								featureRow.Geometry = VertexHeightsToDemCommand.CreateWithDemHeight(dGeometry, this.main, verticalOffset);
 							}
 							progressBar?.IncrementProgress(progress);
 							pi.ThrowIfCancellationRequested();

@@ -629,10 +629,10 @@ namespace QUARONEX.LibViewer.Layer
 
         public override void GetLayers(ILayerCheckStateProvider nodeStates, DrawMapInfo mapInfo, DVector2 pos, LayerCollection layers)
         {
-            object obj;
-            var l = GetTopMostLayer(nodeStates, mapInfo, pos, out obj);
+            object featureInfo;
+            var l = GetTopMostLayer(nodeStates, mapInfo, pos, out featureInfo);
             if (l != null)
-                layers.Add(l, obj);
+                layers.Add(l, featureInfo);
         }
 
         public override void GetLayers(ILayerCheckStateProvider nodeStates, DrawMapInfo mapInfo, Extent extent, bool includeBgLayers, LayerCollection layers)
@@ -911,11 +911,11 @@ namespace QUARONEX.LibViewer.Layer
             else if (rendererType == FeatureRendererType.ClassBreaks)
             {
                 var column = getClassBreakRendererField();
-                if (column != null && classBreaks != null && TryGetFeatureValue(feature, column, out object obj))
+                if (column != null && classBreaks != null && TryGetFeatureValue(feature, column, out object fieldValue))
                 {
                     // The value is converted with the invariant culture. A non-numeric value
                     // throws here instead of falling back to the layer symbology.
-                    var sym = adjustTransparency(classBreaks.GetSymbology(Convert.ToDouble(obj, CultureInfo.InvariantCulture)));
+                    var sym = adjustTransparency(classBreaks.GetSymbology(Convert.ToDouble(fieldValue, CultureInfo.InvariantCulture)));
                     if (!LabelPerClass)
                     {
                         sym = sym.CreateCopy();
@@ -1263,9 +1263,9 @@ namespace QUARONEX.LibViewer.Layer
                 int totalCount = 0;
                 foreach (var feat in EnumerateFeatures())
                 {
-                    if (TryGetFeatureValue(feat, column, out object obj))
+                    if (TryGetFeatureValue(feat, column, out object fieldValue))
                     {
-                        double val = Convert.ToDouble(obj, CultureInfo.InvariantCulture);
+                        double val = Convert.ToDouble(fieldValue, CultureInfo.InvariantCulture);
                         if (!colValuesCount.TryGetValue(val, out int count))
                         {
                             colValuesCount.Add(val, 1);

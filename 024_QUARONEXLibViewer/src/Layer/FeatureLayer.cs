@@ -473,10 +473,9 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 		SortColumns.Clear();
 		if (sorting != null)
 		{
-			var array = sorting;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < sorting.Length; i++)
 			{
-				var (text, value) = array[i];
+				var (text, value) = sorting[i];
 				SortColumns.Add(text, value);
 			}
 		}
@@ -512,16 +511,16 @@ public partial class FeatureLayer : BaseFeatureLayer<FeatureRow, FeatureRow, Dat
 		string text = "";
 		// Columns that no longer exist in the table are dropped from SortColumns permanently, not
 		// just left out of the string.
-		string[] array = SortColumns.Keys.Where((string t) => !featureTable.Columns.Contains(t)).ToArray();
-		foreach (string key in array)
+		string[] missingColumns = SortColumns.Keys.Where((string t) => !featureTable.Columns.Contains(t)).ToArray();
+		foreach (string key in missingColumns)
 		{
 			SortColumns.Remove(key);
 		}
 		foreach (string sortColumn in SortColumns.Keys)
 		{
-			bool num = SortColumns[sortColumn];
+			bool descending = SortColumns[sortColumn];
 			text = text + "[" + sortColumn + "] ";
-			text = ((!num) ? (text + ", ") : (text + " DESC, "));
+			text = ((!descending) ? (text + ", ") : (text + " DESC, "));
 		}
 		// This trims the trailing ", ". For { "A": false, "B": true } the result is "[A] , [B]
 		// DESC"; an empty map gives "".
