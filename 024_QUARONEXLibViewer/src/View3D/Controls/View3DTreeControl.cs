@@ -140,10 +140,10 @@ namespace QUARONEX.LibViewer.View3D.Controls
                 this.ignoreColumnChanges = true;
                 try
                 {
-                    int num = (int)(this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
+                    int availableWidth = (int)(this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
                     if (this.countColumnVisible)
                     {
-                        this.treeColumnCount.Width = Math.Max(20, num - this.treeColumnDescr.Width);
+                        this.treeColumnCount.Width = Math.Max(20, availableWidth - this.treeColumnDescr.Width);
                     }
                 }
                 finally
@@ -175,22 +175,22 @@ namespace QUARONEX.LibViewer.View3D.Controls
                     // finally.
                     this.oldWidth = this._tree.Width;
                     this.treeColumnTexture.Width = (int)(Symbology.DpiScaling * 30f);
-                    int num = (int)(this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
+                    int availableWidth = (int)(this._tree.Width - (float)this.treeColumnTexture.Width - Symbology.DpiScaling * 20f);
                     if (this.countColumnVisible)
                     {
-                        int num2 = Math.Max(20, num - this.treeColumnCount.Width);
-                        if (num2 >= this.treeColumnCount.Width)
+                        int descrWidth = Math.Max(20, availableWidth - this.treeColumnCount.Width);
+                        if (descrWidth >= this.treeColumnCount.Width)
                         {
-                            this.treeColumnDescr.Width = num2;
+                            this.treeColumnDescr.Width = descrWidth;
                             return;
                         }
 
-                        this.treeColumnDescr.Width = (int)(0.5 * num);
-                        this.treeColumnCount.Width = (int)(0.5 * num);
+                        this.treeColumnDescr.Width = (int)(0.5 * availableWidth);
+                        this.treeColumnCount.Width = (int)(0.5 * availableWidth);
                         return;
                     }
 
-                    this.treeColumnDescr.Width = num;
+                    this.treeColumnDescr.Width = availableWidth;
                 }
             }
             finally

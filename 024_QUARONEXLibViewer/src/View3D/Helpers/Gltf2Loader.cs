@@ -200,16 +200,16 @@ public class Gltf2Loader : GltfLoader
             materialData.OpacityFactor = 1;
             if (materialDef.PbrMetallicRoughness.BaseColorFactor != null)
             {
-                var array = materialDef.PbrMetallicRoughness.BaseColorFactor;
+                var baseColorFactor = materialDef.PbrMetallicRoughness.BaseColorFactor;
                 // RGBA gives both colour and opacity; RGB alone leaves the opacity at 1.
-                if (array.Length >= 4) // Quad
+                if (baseColorFactor.Length >= 4) // Quad
                 {
-                    materialData.AlbedoFactor = new Color3((float)array[0], (float)array[1], (float)array[2]);
-                    materialData.OpacityFactor = (float)array[3];
+                    materialData.AlbedoFactor = new Color3((float)baseColorFactor[0], (float)baseColorFactor[1], (float)baseColorFactor[2]);
+                    materialData.OpacityFactor = (float)baseColorFactor[3];
                 }
-                else if(array.Length == 3) // Triple
+                else if(baseColorFactor.Length == 3) // Triple
                 {
-                    materialData.AlbedoFactor = new Color3((float)array[0], (float)array[1], (float)array[2]);
+                    materialData.AlbedoFactor = new Color3((float)baseColorFactor[0], (float)baseColorFactor[1], (float)baseColorFactor[2]);
                 }
             }
             materialData.MetallicFactor = materialDef.PbrMetallicRoughness.MetallicFactor;
@@ -281,10 +281,10 @@ public class Gltf2Loader : GltfLoader
 
         if (materialDef.EmissiveFactor != null)
         {
-            var array = materialDef.EmissiveFactor;
-            // Assumes at least three entries; a shorter emissiveFactor array throws
+            var emissiveFactor = materialDef.EmissiveFactor;
+            // Assumes at least three entries; a shorter emissiveFactor emissiveFactor throws
             // IndexOutOfRangeException.
-            materialData.EmissiveFactor = new Color3((float)array[0], (float)array[1], (float)array[2]);
+            materialData.EmissiveFactor = new Color3((float)emissiveFactor[0], (float)emissiveFactor[1], (float)emissiveFactor[2]);
         }
         else
         {
@@ -337,19 +337,19 @@ public class Gltf2Loader : GltfLoader
         {
             // The base colour is sRGB; opaque materials ignore texture alpha, while masked ones
             // keep alpha through the mip chain and get the cutoff for alpha-aware mip generation.
-            TextureFlags flag = TextureFlags.ForceSRGB | TextureFlags.ForceNonPreMultipliedAlpha;
+            TextureFlags textureFlags = TextureFlags.ForceSRGB | TextureFlags.ForceNonPreMultipliedAlpha;
             float alphaClipOff = 0;
             if (materialDef.AlphaMode == Material.AlphaModeEnum.OPAQUE)
             {
-                flag |= TextureFlags.IgnoreAlpha;
+                textureFlags |= TextureFlags.IgnoreAlpha;
             }
             else if (materialDef.AlphaMode == Material.AlphaModeEnum.MASK)
             {
-                flag |= TextureFlags.AlphaClip;
+                textureFlags |= TextureFlags.AlphaClip;
                 alphaClipOff = materialData.AlphaClipOff;
             }
             var texture = gltf.Textures[baseColorIndex];
-            baseColor = textures.Get(textureSources.Get(texture.Source.Value), new TextureOptions(0, flag, alphaClipOff));
+            baseColor = textures.Get(textureSources.Get(texture.Source.Value), new TextureOptions(0, textureFlags, alphaClipOff));
             baseSampler = texture.Sampler != null ? samplers[(int)texture.Sampler] : DefaultSampler;
         }
         ModelImage emissive = null;
