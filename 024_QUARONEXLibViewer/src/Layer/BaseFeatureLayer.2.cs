@@ -1499,7 +1499,7 @@ namespace QUARONEX.LibViewer.Layer
         /// <summary>Gets the relevant extent for the symbology depending on the dpiFactor and the resulting symbol size. The origin must be included in the returned extent.</summary>
         protected virtual Extent GetRelevantExtent(SymbolCacheInstance cacheInstance, DrawMapInfo mapInfo, float dpifactor)
         {
-            return Symbology.GetAdjustedExtent(cacheInstance, mapInfo, dpifactor, symbPropType == (SymbologyPropertyType)2);
+            return Symbology.GetAdjustedExtent(cacheInstance, mapInfo, dpifactor, symbPropType == SymbologyPropertyType.Point);
         }
 
         public override void PropValueEdited(APropSpec spec)

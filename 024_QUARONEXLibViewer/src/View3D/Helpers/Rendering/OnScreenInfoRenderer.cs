@@ -90,7 +90,7 @@ public class OnScreenInfoRenderer : IDisposable
       gdiLabeling.DrawTextBlock(graphics, new Rectangle(default(Point), size), format, Text);
     }
 
-    TextureOptions options = new TextureOptions(0, (TextureFlags)49, -1f);
+    TextureOptions options = new TextureOptions(0, TextureFlags.ForceSRGB | TextureFlags.AlphaFull | TextureFlags.CompressionAllowed, -1f);
     texture = TextureHelpers.createTexture2D(device, bitmap, options, out _);
   }
 
@@ -136,7 +136,7 @@ public class OnScreenInfoRenderer : IDisposable
       }
     }
 
-    TextureOptions options = new TextureOptions(0, (TextureFlags)49, -1f);
+    TextureOptions options = new TextureOptions(0, TextureFlags.ForceSRGB | TextureFlags.AlphaFull | TextureFlags.CompressionAllowed, -1f);
     logoTexture = TextureHelpers.createTexture2D(device, bitmap, options, out _);
   }
 
