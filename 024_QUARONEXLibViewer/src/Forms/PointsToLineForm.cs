@@ -123,20 +123,20 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         if (fr.Geometry is DPoint p)
                         {
-                            object obj = featLayer.Name;
+                            object groupValue = featLayer.Name;
                             if (groupCol != null)
-                                obj = fr[groupCol];
+                                groupValue = fr[groupCol];
                             // A null value cannot be a dictionary key, so it is stored under "".
-                            if (obj == null)
-                                obj = "";
+                            if (groupValue == null)
+                                groupValue = "";
 
                             // Points are bucketed by group value, in first-seen order. Without a
                             // group field, every point falls into the single bucket named after
                             // the layer.
-                            if (!valuesAndPoints.TryGetValue(obj, out List<DVector3> points))
+                            if (!valuesAndPoints.TryGetValue(groupValue, out List<DVector3> points))
                             {
                                 points = new List<DVector3>();
-                                valuesAndPoints.Add(obj, points);
+                                valuesAndPoints.Add(groupValue, points);
                             }
                             points.Add(p.Vec3);
                         }

@@ -129,8 +129,8 @@ namespace QUARONEX.LibViewer.Forms
         private void comboBox_Size_SelectedIndexChanged(object sender, EventArgs e)
         {
             NamedPaperSize item = (NamedPaperSize)this.comboBox_Size.SelectedItem;
-            bool flag = item.Name == ResLibViewerStrings.Custom;
-            if (flag)
+            bool isCustom = item.Name == ResLibViewerStrings.Custom;
+            if (isCustom)
             {
                 double width = item.Width;
                 double height = item.Height;
@@ -142,8 +142,8 @@ namespace QUARONEX.LibViewer.Forms
                 this.numericUpDown_width.Value = (decimal)width;
                 this.numericUpDown_height.Value = (decimal)height;
             }
-            this.panel_custom.Enabled = flag;
-            this.panel_regular.Enabled = !flag;
+            this.panel_custom.Enabled = isCustom;
+            this.panel_regular.Enabled = !isCustom;
             this.SetImage();
         }
 

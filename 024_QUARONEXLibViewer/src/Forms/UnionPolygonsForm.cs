@@ -123,20 +123,20 @@ namespace QUARONEX.LibViewer.Forms
                     {
                         if (fr.Geometry is DMultiPolygon p)
                         {
-                            object obj = featLayer.Name;
+                            object groupValue = featLayer.Name;
                             if (groupCol != null)
-                                obj = fr[groupCol];
+                                groupValue = fr[groupCol];
                             // A null value cannot be a dictionary key, so it is stored under "".
-                            if (obj == null)
-                                obj = "";
+                            if (groupValue == null)
+                                groupValue = "";
 
                             // Polygons are bucketed by group value, in first-seen order. Without a
                             // group field, every polygon falls into the single bucket named after
                             // the layer.
-                            if (!valuesAndPolygons.TryGetValue(obj, out List<DMultiPolygon> polygons))
+                            if (!valuesAndPolygons.TryGetValue(groupValue, out List<DMultiPolygon> polygons))
                             {
                                 polygons = new List<DMultiPolygon>();
-                                valuesAndPolygons.Add(obj, polygons);
+                                valuesAndPolygons.Add(groupValue, polygons);
                             }
                             polygons.Add(p);
                         }

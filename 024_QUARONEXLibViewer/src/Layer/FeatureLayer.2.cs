@@ -392,12 +392,12 @@ namespace QUARONEX.LibViewer.Layer
                     {
                         List<FeatureRow> packFeatures = GetPackFeatures(packAndGoLayerSettings);
 
-                        double num = 0;
+                        double progressStep = 0;
                         // With 0 features this gives infinity, but the loop does not run, so the
                         // value is never used. With 200 features, each one adds 0.005 to the
                         // progress.
                         if (processInfo.Pbc is not null)
-                            num = 1 / (double) packFeatures.Count;
+                            progressStep = 1 / (double) packFeatures.Count;
 
                         foreach (FeatureRow feat in packFeatures)
                         {
@@ -450,7 +450,7 @@ namespace QUARONEX.LibViewer.Layer
                                     row.Geometry = newGeom;
                             }
 
-                            pb?.IncrementProgress(num);
+                            pb?.IncrementProgress(progressStep);
                         }
                     }
                 }

@@ -75,16 +75,16 @@ namespace QUARONEX.LibViewer.Layer
 			}
 			set
 			{
-				int num;
+				int bandNumber;
 				// Any text that does not parse, or a number outside 1..BandCount, clears the
 				// fourth band to -1 rather than clamping it the way Band3 does.
-				if (!int.TryParse(value, out num))
+				if (!int.TryParse(value, out bandNumber))
 				{
-					num = -1;
+					bandNumber = -1;
 				}
-				if (num > 0 && num <= this.RasterLevels.FullRasterInfo.BandCount)
+				if (bandNumber > 0 && bandNumber <= this.RasterLevels.FullRasterInfo.BandCount)
 				{
-					this.BandMapping[3] = num - 1;
+					this.BandMapping[3] = bandNumber - 1;
 				}
 				else
 				{

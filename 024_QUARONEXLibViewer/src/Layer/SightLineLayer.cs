@@ -374,10 +374,10 @@ namespace QUARONEX.LibViewer.Layer
 				// string cannot be produced, the raw length in map units is shown instead.
 				if (Geometry is DPolyline == false)
 					return "0";
-				var str = SpatRefHelpers.GetMetricLengthString(Geometry, Main.FeatureEditingSettings.LengthUnit, false);
-				if (string.IsNullOrEmpty(str))
-					str = ((DPolyline)Geometry).TotalLength.ToString();
-				return str;
+				var lengthText = SpatRefHelpers.GetMetricLengthString(Geometry, Main.FeatureEditingSettings.LengthUnit, false);
+				if (string.IsNullOrEmpty(lengthText))
+					lengthText = ((DPolyline)Geometry).TotalLength.ToString();
+				return lengthText;
 			}
 		}
 

@@ -147,9 +147,9 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                 var deserialized = false;
                 try
                 {
-                    var obj = JsonConvert.DeserializeObject<Gltf2>(text);
+                    var gltf = JsonConvert.DeserializeObject<Gltf2>(text);
                     deserialized = true;
-                    var loader = new Gltf2Loader(filePath, obj, null, blobDictionary);
+                    var loader = new Gltf2Loader(filePath, gltf, null, blobDictionary);
                     return loader.LoadModel();
                 }
                 catch
@@ -161,8 +161,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers
                         // Try Version 1
                         try
                         {
-                            var obj = JsonConvert.DeserializeObject<Gltf>(text);
-                            var loader = new Gltf1Loader(filePath, obj, null, blobDictionary);
+                            var gltf = JsonConvert.DeserializeObject<Gltf>(text);
+                            var loader = new Gltf1Loader(filePath, gltf, null, blobDictionary);
                             return loader.LoadModel();
                         }
                         catch

@@ -46,9 +46,9 @@ public static class TextureHelpers
 		var dxgi_FORMAT = (DXGI_FORMAT)format;
 		// The image is one row, so the slice pitch equals the row pitch. Bytes per row are
 		// computed as width times bits per pixel divided by 8 in long arithmetic.
-		long num = width * (long)TexHelper.Instance.BitsPerPixel(dxgi_FORMAT) / 8L;
-		var rowPitch = num;
-		var image = new Image(width, 1, dxgi_FORMAT, num, rowPitch, ptr, null);
+		long rowPitch = width * (long)TexHelper.Instance.BitsPerPixel(dxgi_FORMAT) / 8L;
+		var slicePitch = rowPitch;
+		var image = new Image(width, 1, dxgi_FORMAT, rowPitch, slicePitch, ptr, null);
 		var x = new TexMetadata(width, 1, 1, 1, 1, TEX_MISC_FLAG.NONE, TEX_MISC_FLAG2.NONE, dxgi_FORMAT, TEX_DIMENSION.TEXTURE1D);
 		using var scratchImage = TexHelper.Instance.InitializeTemporary([image], x);
 		return createTexture1D(device, scratchImage, textureOptions, out sizeInBytes);

@@ -462,13 +462,13 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
             {
                 foreach (var child in tile.Children)
                 {
-                    var str = child.Content?.GetUri();
+                    var uri = child.Content?.GetUri();
                     // Children whose content is another .json tileset are not expanded here; their
                     // URIs are kept on the parent in SubTreeUris and no tile is created for them.
-                    if (!string.IsNullOrEmpty(str) && str.EndsWith(".json", StringComparison.OrdinalIgnoreCase) )
+                    if (!string.IsNullOrEmpty(uri) && uri.EndsWith(".json", StringComparison.OrdinalIgnoreCase) )
                     {
                         modelTile.SubTreeUris ??= new List<string>(1);
-                        modelTile.SubTreeUris.Add(str);
+                        modelTile.SubTreeUris.Add(uri);
                     }
                     else
                     {
