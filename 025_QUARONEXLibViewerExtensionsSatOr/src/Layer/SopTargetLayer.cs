@@ -707,9 +707,9 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
       double[] minElevs,
       Func<DVector3, DVector3> getEcef)
     {
-      DVector2 dvector2_1 = DVector2.Zero;
-      List<DVector2> dvector2List1 = new List<DVector2>();
-      List<List<DVector2>> dvector2ListList = new List<List<DVector2>>();
+      DVector2 previous = DVector2.Zero;
+      List<DVector2> piece = new List<DVector2>();
+      List<List<DVector2>> pieces = new List<List<DVector2>>();
       for (int index = 0; index < minElevs.Length; ++index)
       {
         // The azimuth is in radians. With 720 samples each step is 0.5 degrees.
@@ -718,38 +718,38 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         // Tilts the north vector upward by the elevation angle about the side axis, then turns it
         // about the up axis by the negative azimuth, which makes the azimuth run clockwise from
         // north.
-        Matrix4X4<double> axisAngle1 = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(sideVectorNormalized), elevation);
-        Vector3D<double> vector3D1 = Vector3D.Transform<double>(VectorConversion.ToVec3D(northVectorNormalized), axisAngle1);
-        Matrix4X4<double> axisAngle2 = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(upVector), -azimuth);
-        Vector3D<double> vector3D2 = Vector3D.Transform<double>(vector3D1, axisAngle2);
-        DVector3 dvector3_1 = getEcef(VectorConversion.ToDVector(vector3D2));
-        DVector3 dvector3_2 = Wgs84EcefTransformation.FromEcef(dvector3_1);
+        Matrix4X4<double> tilt = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(sideVectorNormalized), elevation);
+        Vector3D<double> tilted = Vector3D.Transform<double>(VectorConversion.ToVec3D(northVectorNormalized), tilt);
+        Matrix4X4<double> turn = Matrix4X4.CreateFromAxisAngle<double>(VectorConversion.ToVec3D(upVector), -azimuth);
+        Vector3D<double> direction = Vector3D.Transform<double>(tilted, turn);
+        DVector3 ecef = getEcef(VectorConversion.ToDVector(direction));
+        DVector3 geographic = Wgs84EcefTransformation.FromEcef(ecef);
         // A jump of more than 180 degrees in longitude starts a new ring.
-        if (index > 0 && Math.Abs(dvector3_2.X - dvector2_1.X) > 180.0)
+        if (index > 0 && Math.Abs(geographic.X - previous.X) > 180.0)
         {
-          dvector2ListList.Add(dvector2List1);
-          dvector2List1 = new List<DVector2>();
+          pieces.Add(piece);
+          piece = new List<DVector2>();
         }
-        dvector2List1.Add(dvector3_2.getVec2());
-        dvector2_1 = dvector3_2.getVec2();
+        piece.Add(geographic.getVec2());
+        previous = geographic.getVec2();
       }
-      dvector2ListList.Add(dvector2List1);
+      pieces.Add(piece);
       // The ring was split. If any piece spans longitude 0, the footprint is taken to enclose a
       // pole: the first piece is closed around that pole and the second piece is joined to it. The
       // pole is the north pole when the observer's latitude is positive.
-      if (dvector2ListList.Count > 1)
+      if (pieces.Count > 1)
       {
         bool crossesZero = false;
-        foreach (List<DVector2> dvector2List2 in dvector2ListList)
+        foreach (List<DVector2> part in pieces)
         {
           double minX = double.MaxValue;
           double maxX = double.MinValue;
-          foreach (DVector2 dvector2_2 in dvector2List2)
+          foreach (DVector2 vertex in part)
           {
-            if (dvector2_2.X < minX)
-              minX = dvector2_2.X;
-            if (dvector2_2.X > maxX)
-              maxX = dvector2_2.X;
+            if (vertex.X < minX)
+              minX = vertex.X;
+            if (vertex.X > maxX)
+              maxX = vertex.X;
           }
           if (minX <= 0.0 && maxX >= 0.0)
           {
@@ -759,30 +759,30 @@ namespace QUARONEX.LibViewer.Extensions.SatOrbProp.Layer
         }
         if (crossesZero)
         {
-          MiscHelpers.WrapAroundPole(dvector2ListList[0], observerPosition.GeographicPosition.Y > 0.0);
-          dvector2ListList[0].AddRange(dvector2ListList[1]);
-          dvector2ListList = new List<List<DVector2>>(1)
+          MiscHelpers.WrapAroundPole(pieces[0], observerPosition.GeographicPosition.Y > 0.0);
+          pieces[0].AddRange(pieces[1]);
+          pieces = new List<List<DVector2>>(1)
           {
-            dvector2ListList[0]
+            pieces[0]
           };
         }
-        else if (dvector2ListList.Count == 3)
+        else if (pieces.Count == 3)
         {
-          List<DVector2> dvector2List3 = new List<DVector2>();
-          dvector2List3.AddRange(dvector2ListList[2]);
-          dvector2List3.AddRange(dvector2ListList[0]);
-          dvector2ListList[0] = dvector2List3;
-          dvector2ListList.Remove(dvector2ListList[2]);
+          List<DVector2> joined = new List<DVector2>();
+          joined.AddRange(pieces[2]);
+          joined.AddRange(pieces[0]);
+          pieces[0] = joined;
+          pieces.Remove(pieces[2]);
         }
       }
-      List<DSinglePolygon> source = new List<DSinglePolygon>();
-      foreach (List<DVector2> dvector2List in dvector2ListList)
+      List<DSinglePolygon> polygons = new List<DSinglePolygon>();
+      foreach (List<DVector2> ring in pieces)
       {
         // Each ring is closed by repeating its first vertex.
-        dvector2List.Add(dvector2List[0]);
-        source.Add(new DSinglePolygon(ImmutableArray.ToImmutableArray<DVector2>(dvector2List), SpatRefHelpers.GcsWgs84));
+        ring.Add(ring[0]);
+        polygons.Add(new DSinglePolygon(ImmutableArray.ToImmutableArray<DVector2>(ring), SpatRefHelpers.GcsWgs84));
       }
-      return new DMultiPolygon(ImmutableArray.ToImmutableArray<DSinglePolygon>(source), SpatRefHelpers.GcsWgs84);
+      return new DMultiPolygon(ImmutableArray.ToImmutableArray<DSinglePolygon>(polygons), SpatRefHelpers.GcsWgs84);
     }
 
     /// <summary>
