@@ -180,13 +180,13 @@ namespace QUARONEX.LibViewer.Extensions.TimeLine
                         }
                         else
                         {
-                            if (!values.TryGetValue(layer, out var list2))
+                            if (!values.TryGetValue(layer, out var layerValues))
                             {
-                                list2 = new();
-                                values.Add(layer, list2);
+                                layerValues = new();
+                                values.Add(layer, layerValues);
                             }
 
-                            list2.Add((dt, item.value));
+                            layerValues.Add((dt, item.value));
                         }
                     }
                 }
