@@ -415,8 +415,8 @@ public class PointCloudLayer : DataLayer
                             positions = new HugeList<CloudPoint>();
                             // Z bounds start inverted so the first kept point sets them; if no
                             // point is kept, they stay at MaxValue and MinValue.
-                            double z = double.MaxValue;
-                            double val2 = double.MinValue;
+                            double minZ = double.MaxValue;
+                            double maxZ = double.MinValue;
                             foreach (CloudPoint cloudPoint in this.CloudDataset.EnumeratePoints())
                             {
                                 CloudPoint point = cloudPoint;
@@ -431,10 +431,10 @@ public class PointCloudLayer : DataLayer
                                     if (!pointExtent.isPointInside(ref position))
                                         continue;
                                 }
-                                CloudPoint cloudPoint1 = ct != null ? new CloudPoint() { Coordinate = new DVector3(ref position, point.Coordinate.Z), Classification = point.Classification, Color = point.Color } : point;
-                                z = Math.Min(cloudPoint1.Coordinate.Z, z);
-                                val2 = Math.Max(cloudPoint1.Coordinate.Z, val2);
-                                positions.Add(ref cloudPoint1);
+                                CloudPoint keptPoint = ct != null ? new CloudPoint() { Coordinate = new DVector3(ref position, point.Coordinate.Z), Classification = point.Classification, Color = point.Color } : point;
+                                minZ = Math.Min(keptPoint.Coordinate.Z, minZ);
+                                maxZ = Math.Max(keptPoint.Coordinate.Z, maxZ);
+                                positions.Add(ref keptPoint);
                             }
                             Extent extent = this.envelope.Extent;
                             if (settings.Extent.HasValue)
@@ -444,7 +444,7 @@ public class PointCloudLayer : DataLayer
                                 // layer envelope in the map reference.
                                 extent = Extent.Intersect(ref clipExtent, ref envelopeExtent);
                             }
-                            dEnvelope = new DEnvelope(extent, z, val2, this.envelope.SpatRef);
+                            dEnvelope = new DEnvelope(extent, minZ, maxZ, this.envelope.SpatRef);
                         }
                     }
                     // The constructor call writes the dataset to storage; its object is not kept.
@@ -947,7 +947,7 @@ public class PointCloudLayer : DataLayer
                 size = 0.0f;
                 break;
         }
-        Vector3 size1;
+        Vector3 grownSize;
         // The size growth for thinned tiles applies only with LOD on and a non-IFace point type,
         // the same condition the tile enumeration uses.
         if (this.pointType != PointType.IFace && (double) this.InstanceStepSizeFactor > 0.0 && (double) this.LodFactor > 0.0)
@@ -958,11 +958,11 @@ public class PointCloudLayer : DataLayer
             // far side, so the box is grown by the largest point size any tile can get.
             int lodFactor = Math.Max(1, (int) ((double) this.LodFactor * (double) distance / (double) datasetSize));
             int stepExponent = Math.Min(6, (int) Math.Round(Math.Log(lodFactor, 2.0)));
-            size1 = new Vector3(size * (float) Math.Pow((double) (1f + this.InstanceStepSizeFactor), stepExponent));
+            grownSize = new Vector3(size * (float) Math.Pow((double) (1f + this.InstanceStepSizeFactor), stepExponent));
         }
         else
-            size1 = new Vector3(size);
-        localFromWorld = localFromWorld.Expanded(in size1);
+            grownSize = new Vector3(size);
+        localFromWorld = localFromWorld.Expanded(in grownSize);
         return localFromWorld;
     }
 
@@ -978,7 +978,7 @@ public class PointCloudLayer : DataLayer
         BoundingBox adjustedBoundingBox = this.GetAdjustedBoundingBox(view, out size, out datasetSize);
         if (!Collision.FrustumIntersectsBox(in view.Frustum, in adjustedBoundingBox))
             return;
-        Vector3 vector3_1;
+        Vector3 localPosition;
         DVector3 wbboxMin = this.wbbox.Min;
         // Buffers are built lazily on first render and thrown away by any setter or event that
         // changes colors, extent or tiling, so the next frame rebuilds them.
@@ -1032,7 +1032,7 @@ public class PointCloudLayer : DataLayer
                             // lies inside.
                             if (!this.checkAoiExtent || this.aoiExtent.isPointInside(dVector3.X, dVector3.Y))
                             {
-                                vector3_1 = view.Transform.getLocalFromWorld(in wbboxMin, in dVector3);
+                                localPosition = view.Transform.getLocalFromWorld(in wbboxMin, in dVector3);
 
                                 switch (this.colorMode)
                                 {
@@ -1056,7 +1056,7 @@ public class PointCloudLayer : DataLayer
                                         break;
                                 }
 
-                                var InstancePositionSizeColor = new InstancePositionSizeColor(vector3_1, 1f, byteVector4);
+                                var InstancePositionSizeColor = new InstancePositionSizeColor(localPosition, 1f, byteVector4);
                                 environmentBuffers.Add(in InstancePositionSizeColor);
                             }
                         }
@@ -1074,9 +1074,9 @@ public class PointCloudLayer : DataLayer
             return;
         // Offset from the view origin to the world box minimum; it goes into the world matrix
         // because instance positions are relative to that minimum.
-        Vector3 vector3_2 = view.Transform.getLocalFromWorld(in view.vOrigin, in wbboxMin);
+        Vector3 originOffset = view.Transform.getLocalFromWorld(in view.vOrigin, in wbboxMin);
         SharedShaderParameters content = view.Content.SharedShaderParameters;
-        content.SetWorldMatrix(context, in vector3_2);
+        content.SetWorldMatrix(context, in originOffset);
         float eyeDomeFactor = 0.0f;
         // Eye dome lighting applies only to the DX point type; its factor is scaled by the inverse
         // dataset size so the shading looks alike whatever the cloud size.
@@ -1084,7 +1084,7 @@ public class PointCloudLayer : DataLayer
             eyeDomeFactor = this.eyeDomeLightingFactor * 100f / datasetSize;
         this.material.AlbedoFactor = Color3Ex.White3;
         content.Material.SetValue(context, in this.material);
-        view.Content.DrawPoints(view, context, this.pointType, view.EffectMode.WithLight(this.shading).WithShadowOrViewshed(shadowsActive), size, this.InstanceStepSizeFactor, eyeDomeFactor, this.eyeDomeLightingMin, enumerateBuffer(view, vector3_2, size, datasetSize));
+        view.Content.DrawPoints(view, context, this.pointType, view.EffectMode.WithLight(this.shading).WithShadowOrViewshed(shadowsActive), size, this.InstanceStepSizeFactor, eyeDomeFactor, this.eyeDomeLightingMin, enumerateBuffer(view, originOffset, size, datasetSize));
         if (!this.ShowRenderInfo || view.vpType == VPType.vpShadowMap)
             return;
         View3DSession view3dSession = this.Main.View3dExtension.Session;
@@ -1092,12 +1092,12 @@ public class PointCloudLayer : DataLayer
             return;
         PositionEffect effectPosition = view.Content.EffectPosition;
         effectPosition.SetShaders(context, Vortice.Direct3D.PrimitiveTopology.LineList, view.EffectMode.NoShadowOrViewshed());
-        foreach (DrawInstancesInfo<InstancePositionSizeColor> instancesInfo in enumerateBuffer(view, vector3_2, size, datasetSize))
+        foreach (DrawInstancesInfo<InstancePositionSizeColor> instancesInfo in enumerateBuffer(view, originOffset, size, datasetSize))
         {
             BoundingBox localFromWorld = this.instanceBuffers[instancesInfo.Index].BBox;
-            Vector3 vector3_3 = localFromWorld.Max - localFromWorld.Min;
-            Vector3 vector3_4 = localFromWorld.Min + vector3_2;
-            content.SetWorldMatrix(context, in vector3_3, in vector3_4);
+            Vector3 boxSize = localFromWorld.Max - localFromWorld.Min;
+            Vector3 boxMin = localFromWorld.Min + originOffset;
+            content.SetWorldMatrix(context, in boxSize, in boxMin);
             int stepExponent = MiscHelpers.Log2(instancesInfo.InstanceStep);
             // With render info on, each tile box is drawn in a color by its LOD step: step 1 the
             // first color, step 32 the sixth, and higher steps white.
@@ -1205,7 +1205,7 @@ public class PointCloudLayer : DataLayer
             // Passes the local box size as datasetSize, not the unexpanded value render uses, so
             // LOD steps can differ a little from the drawn ones.
             float boxSize = Math.Max(localFromWorld.Max.X - localFromWorld.Min.X, localFromWorld.Max.Y - localFromWorld.Min.Y);
-            Vector3 size1 = new Vector3(size);
+            Vector3 pickSize = new Vector3(size);
             int instanceStep = 1;
             float instanceStepSizeFactor = this.pointType != PointType.IFace && (double)this.LodFactor > 0.0 ? this.InstanceStepSizeFactor : 0.0f;
             foreach (DrawInstancesInfo<InstancePositionSizeColor> instancesInfo in enumerateBuffer(view, localFromWorld2, size, boxSize))
@@ -1216,7 +1216,7 @@ public class PointCloudLayer : DataLayer
                 {
                     instanceStep = tileStep;
                     int stepExponent = MiscHelpers.Log2(instanceStep);
-                    size1 = new Vector3(size * (float)Math.Pow((double)instanceStepSizeFactor + 1.0, stepExponent));
+                    pickSize = new Vector3(size * (float)Math.Pow((double)instanceStepSizeFactor + 1.0, stepExponent));
                 }
                 // Only every InstanceStep-th point is tested, the same ones that are drawn for
                 // that tile.
@@ -1224,8 +1224,8 @@ public class PointCloudLayer : DataLayer
                 {
                     Vector3 center = instances[index].Position + localFromWorld2;
                     if (this.pointType == PointType.IFace)
-                        size1 = new Vector3(view.GetToPixelFactor(center));
-                    BoundingBox boundingBox = new BoundingBox(center - size1, center + size1);
+                        pickSize = new Vector3(view.GetToPixelFactor(center));
+                    BoundingBox boundingBox = new BoundingBox(center - pickSize, center + pickSize);
                     // Using <= lets a later point at equal distance replace an earlier one; the
                     // intersection info stores the tile index, not the point.
                     if (Collision.RayIntersectsBox(in localFromWorld1, in boundingBox, out dist) && (double)dist <= closestii.Dist)
