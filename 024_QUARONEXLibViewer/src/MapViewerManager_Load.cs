@@ -414,7 +414,7 @@ public partial class MapViewerManager : QUARONEX.LibViewer.Settings.MapViewerMan
             userCanceled = false;
             return LoadRasterLayer(subDatasets[0].Connection, subDatasets[0].OpenOptions, null, askToCreatePyramid, ref targetSpatRef);
         }
-        var list1 = new List<RasterLayer>(subDatasets.Length);
+        var subLayers = new List<RasterLayer>(subDatasets.Length);
         if (subDatasetsMode == LoadSubDatasetsMode.LoadAll)
         {
             askToCreatePyramid ??= GetAskToCreatePyramid(true);
@@ -422,7 +422,7 @@ public partial class MapViewerManager : QUARONEX.LibViewer.Settings.MapViewerMan
             // selection branch below instead logs the failure and skips it.
             foreach (var sub in subDatasets)
             {
-                list1.Add(LoadRasterLayer(sub.Connection, sub.OpenOptions, null, askToCreatePyramid, ref targetSpatRef));
+                subLayers.Add(LoadRasterLayer(sub.Connection, sub.OpenOptions, null, askToCreatePyramid, ref targetSpatRef));
             }
         }
         else
@@ -445,7 +445,7 @@ public partial class MapViewerManager : QUARONEX.LibViewer.Settings.MapViewerMan
                     try
                     {
                         var sub = dic[name];
-                        list1.Add(LoadRasterLayer(sub.Connection, sub.OpenOptions, null, askToCreatePyramid, ref targetSpatRef));
+                        subLayers.Add(LoadRasterLayer(sub.Connection, sub.OpenOptions, null, askToCreatePyramid, ref targetSpatRef));
                     }
                     catch (Exception ex)
                     {
@@ -475,13 +475,13 @@ public partial class MapViewerManager : QUARONEX.LibViewer.Settings.MapViewerMan
             else
                 groupName = connection;
         }
-        var list = new GroupLayer(this, groupName);
-        foreach (var layer in list1)
+        var groupLayer = new GroupLayer(this, groupName);
+        foreach (var layer in subLayers)
         {
-            list.SubNodes.Add(layer);
+            groupLayer.SubNodes.Add(layer);
         }
         userCanceled = false;
-        return list;
+        return groupLayer;
     }
 
     public BaseLayer LoadGroupedGraphicsLayersFromXmlFile(string file, ref ISpatRef targetSpatRef)

@@ -159,21 +159,21 @@ namespace QUARONEX.LibViewer.Helpers
                         // and "D:\b\x\f.shp" the shared suffix is "\x\f.shp" (8 chars), which
                         // gives oldPath "C:\a" and replacePath "D:\b".
                         int min = Math.Min(path.Length, newPath.Length);
-                        int index2;
-                        for (index2 = 1; index2 <= min; index2++)
+                        int suffixLength;
+                        for (suffixLength = 1; suffixLength <= min; suffixLength++)
                         {
-                            if (path[path.Length - index2] != newPath[newPath.Length - index2])
+                            if (path[path.Length - suffixLength] != newPath[newPath.Length - suffixLength])
                             {
                                 break;
                             }
                         }
-                        index2--;
-                        // When one path is entirely a suffix of the other (index2 == min), no rule
+                        suffixLength--;
+                        // When one path is entirely a suffix of the other (suffixLength == min), no rule
                         // is stored.
-                        if ((index2 >= 0) && (index2 < min))
+                        if ((suffixLength >= 0) && (suffixLength < min))
                         {
-                            oldPath = path.Substring(0, path.Length - index2);
-                            replacePath = newPath.Substring(0, newPath.Length - index2);
+                            oldPath = path.Substring(0, path.Length - suffixLength);
+                            replacePath = newPath.Substring(0, newPath.Length - suffixLength);
                         }
                     }
                 }

@@ -253,13 +253,13 @@ public class KeyControls {
             var kc1 = prop.GetValue(this, null) as IKeyControlInfo;
             if (kc1 != null) {
                 string actionStr = kc1.Text;
-                string str1 = kc1.getKeyString(1);
-                string str2 = kc1.getKeyString(2);
+                string key1 = kc1.getKeyString(1);
+                string key2 = kc1.getKeyString(2);
                 int cs = 1;
                 // Both keys null marks a header row; only key 1 present widens it across both key
                 // columns.
-                if (str2 == null) {
-                    if (str1 == null) {
+                if (key2 == null) {
+                    if (key1 == null) {
                         sw.Write("<tr bgcolor='" + strHeaderBgCol + "'><th colspan='3'>" + actionStr + "</th></tr>");
                         continue;
                     }
@@ -267,10 +267,10 @@ public class KeyControls {
                 }
                 sw.Write("<tr><td>" + actionStr + "</td>");
                 // Action names and key strings are inserted without HTML encoding.
-                if (str1 != null)
-                    sw.Write("<td colspan='" + cs.ToString() + "'>&nbsp;" + str1 + "</td>");
-                if (str2 != null)
-                    sw.Write("<td>&nbsp;" + str2 + "</td>");
+                if (key1 != null)
+                    sw.Write("<td colspan='" + cs.ToString() + "'>&nbsp;" + key1 + "</td>");
+                if (key2 != null)
+                    sw.Write("<td>&nbsp;" + key2 + "</td>");
                 sw.Write("</tr>");
             }
         }

@@ -83,14 +83,14 @@ public static partial class TimeLineDiagramHelpers
                     // The filter sees only Y values, assuming evenly spaced samples, which is why
                     // gaps are densified first.
                     double[]? tmp = new QUARONEX.LibGo.Data.Numerics.SavitzkyGolayFilter(setting.SmoothingSidePoints, setting.SmoothingOrder).Process(pointsSource.Select(p => p.Y).ToArray());
-                    var list2 = new DVector2[tmp.Length];
+                    var smoothed = new DVector2[tmp.Length];
                     for (int n = 0; n < tmp.Length; n++)
                     {
                         // Each smoothed value keeps the X of its source point, so the filter
                         // output must match the input length.
-                        list2[n] = new DVector2(pointsSource[n].X, tmp[n]);
+                        smoothed[n] = new DVector2(pointsSource[n].X, tmp[n]);
                     }
-                    var addData = new PolylineLayer(diagramViewerManager, setting.Name + " Smoothed", new(new DLine(list2.ToImmutableArray(), null)), Symbology.GetDefaultLineSymbology("Line", setting.GetColor(), 2));
+                    var addData = new PolylineLayer(diagramViewerManager, setting.Name + " Smoothed", new(new DLine(smoothed.ToImmutableArray(), null)), Symbology.GetDefaultLineSymbology("Line", setting.GetColor(), 2));
                     groupLayer.SubNodes.Insert(0, addData);
                 }
                 diagramViewerManager.MapControl.SetExpanded(pointGroupLayer, false);

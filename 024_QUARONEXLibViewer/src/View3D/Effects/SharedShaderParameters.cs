@@ -89,7 +89,7 @@ public sealed partial class SharedShaderParameters : IDisposable
     this.ShaderGroups = new ShaderGroupStore(device);
 
     int maxAnisotropy = 8;
-    float num3 = -0.5f;
+    float mipLodBias = -0.5f;
 
     this.CommonData = new ConstantBuffer<CommonShaderData>(device);
     this.ClipPlanes = new ArrayConstantBuffer<Vector4>(device, MaxClipPlaneCount);
@@ -116,7 +116,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       AddressW = TextureAddressMode.Wrap,
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
-      MipLODBias = num3,
+      MipLODBias = mipLodBias,
       MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
@@ -129,7 +129,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       AddressW = TextureAddressMode.Clamp,
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
-      MipLODBias = num3,
+      MipLODBias = mipLodBias,
       MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
@@ -143,7 +143,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       AddressW = TextureAddressMode.Clamp,
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
-      MipLODBias = num3,
+      MipLODBias = mipLodBias,
       MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
@@ -157,7 +157,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       AddressW = TextureAddressMode.Clamp,
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
-      MipLODBias = num3,
+      MipLODBias = mipLodBias,
       MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
@@ -186,7 +186,7 @@ public sealed partial class SharedShaderParameters : IDisposable
       AddressW = TextureAddressMode.Wrap,
       MinLOD = float.MinValue,
       MaxLOD = float.MaxValue,
-      MipLODBias = num3,
+      MipLODBias = mipLodBias,
       MaxAnisotropy = (uint)maxAnisotropy,
       ComparisonFunc = ComparisonFunction.Never,
       BorderColor = default
