@@ -467,8 +467,7 @@ namespace QUARONEX.LibViewer.Layer
 
 		protected override PropBag createPropBag()
 		{
-			PropBag propBag = base.createPropBag();
-			return propBag;
+			return base.createPropBag();
 		}
 
 		protected override void UpdatePropertyVisibilityInternal()
