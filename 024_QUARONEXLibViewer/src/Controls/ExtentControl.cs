@@ -228,12 +228,12 @@ public class ExtentControl : UserControl
 		}
 		else
 		{
-			TextBox obj = textBox_xmin;
-			TextBox textBox = textBox_xmax;
+			TextBox xminBox = textBox_xmin;
+			TextBox xmaxBox = textBox_xmax;
 			string text;
 			textBox_ymin.Text = (text = (textBox_ymax.Text = string.Empty));
-			textBox.Text = text;
-			obj.Text = text;
+			xmaxBox.Text = text;
+			xminBox.Text = text;
 		}
 		// Listeners get the value passed in, while the drawing below reads it back from the boxes.
 		this.ExtentChanged?.Invoke(this, extent);

@@ -15,8 +15,8 @@ public class FeatureEditTypeEditor : UITypeEditor
 	public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
 	{
 		// A missing context or descriptor counts as editable, giving the modal dialog.
-		bool? flag = context?.PropertyDescriptor?.IsReadOnly;
-		if (!flag.GetValueOrDefault())
+		bool? isReadOnly = context?.PropertyDescriptor?.IsReadOnly;
+		if (!isReadOnly.GetValueOrDefault())
 		{
 			return UITypeEditorEditStyle.Modal;
 		}

@@ -180,22 +180,22 @@ namespace QUARONEX.LibViewer.Forms
 		{
 			if (settingsNode.Checked && settingsNode.PackAndGoLayerSettings.Layer.IsCurrentlyInToc)
 			{
-				bool flag = settingsNode.PackAndGoLayerSettings.Layer.IsInPackExtent(settingsNode.PackAndGoLayerSettings);
+				bool export = settingsNode.PackAndGoLayerSettings.Layer.IsInPackExtent(settingsNode.PackAndGoLayerSettings);
 				if (!settingsNode.IsLeaf)
 				{
 					foreach (PackAndGoLayerSettingsNode subNode in settingsNode.SubNodes)
 					{
 						if (DetermineLayersToBeExported(subNode, layersToBeExported))
 						{
-							flag = true;
+							export = true;
 						}
 					}
 				}
-				if (flag)
+				if (export)
 				{
 					layersToBeExported.Add(settingsNode.PackAndGoLayerSettings.Layer, settingsNode.PackAndGoLayerSettings);
 				}
-				return flag;
+				return export;
 			}
 			return false;
 		}
@@ -366,12 +366,12 @@ namespace QUARONEX.LibViewer.Forms
 
 		private void buttonPackSettings_Click(object sender, EventArgs e)
 		{
-			PropBag[] array = (from s in packAndGoTreeControl1.SelectedNodes.Select((TreeNodeAdv p) => ((PackAndGoLayerSettingsNode)p.Tag).PackAndGoLayerSettings)
+			PropBag[] propBags = (from s in packAndGoTreeControl1.SelectedNodes.Select((TreeNodeAdv p) => ((PackAndGoLayerSettingsNode)p.Tag).PackAndGoLayerSettings)
 				where s.HasProperties
 				select s.PropBag).ToArray();
-			if (array.Length != 0)
+			if (propBags.Length != 0)
 			{
-				new PropertyGridForm(ResLibViewerStrings.Settings, applyInstanceSettings: true, applyToDefaultInstanceSettings: true, array).ShowDialogEx(this);
+				new PropertyGridForm(ResLibViewerStrings.Settings, applyInstanceSettings: true, applyToDefaultInstanceSettings: true, propBags).ShowDialogEx(this);
 			}
 			else
 			{

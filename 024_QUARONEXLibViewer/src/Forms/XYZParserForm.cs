@@ -123,13 +123,13 @@ namespace QUARONEX.LibViewer.Forms
             {
                 System.IO.StreamReader sr = new System.IO.StreamReader(this.textBox_xyzfile.Text);
                 string sp;
-                int num = 0;
+                int lineCount = 0;
                 while (!sr.EndOfStream)
                 {
-                    ++num;
+                    ++lineCount;
                     sp = sr.ReadLine();
                     this.lbHdr.Items.Add(sp);
-                    if (num >= this.lastLine)
+                    if (lineCount >= this.lastLine)
                     {
                         break;
                     }

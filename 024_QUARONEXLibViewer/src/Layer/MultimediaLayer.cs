@@ -79,7 +79,7 @@ namespace QUARONEX.LibViewer.Layer
 
         public override string GetReplacedText()
         {
-            string str = string.Empty;
+            string lines = string.Empty;
             foreach (string url in url.Split(';'))
             {
                 string text = url;
@@ -94,9 +94,9 @@ namespace QUARONEX.LibViewer.Layer
                         text = url;
                     }
                 }
-                str = str + text + Environment.NewLine;
+                lines = lines + text + Environment.NewLine;
             }
-            return str;
+            return lines;
         }
 
         public override void DrawFgGraphics(ILayerCheckStateProvider nodeStates, DrawMapInfo mapInfo, Renderer renderer)
@@ -266,7 +266,7 @@ namespace QUARONEX.LibViewer.Layer
 
         public override long GetPackSize(PackAndGoLayerSettings packAndGoLayerSettings, UniqueList<string> packedFiles)
         {
-            long num = 0;
+            long packSize = 0;
             if (!string.IsNullOrEmpty(url))
             {
                 foreach (string relpath in url.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
@@ -278,7 +278,7 @@ namespace QUARONEX.LibViewer.Layer
                         {
                             if (FS.TryDetermineExistingArchivePath(fullpath, out var archivefile, out var fileInArchivePath))
                             {
-                                num += FS.GetFileSizeSafe(fullpath);
+                                packSize += FS.GetFileSizeSafe(fullpath);
                             }
                         }
                         catch
@@ -287,8 +287,8 @@ namespace QUARONEX.LibViewer.Layer
                     }
                 }
             }
-            num += base.GetPackSize(packAndGoLayerSettings, packedFiles);
-            return num;
+            packSize += base.GetPackSize(packAndGoLayerSettings, packedFiles);
+            return packSize;
         }
         public static new BaseLayer ImportLayerFromXml(LayerExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
         {

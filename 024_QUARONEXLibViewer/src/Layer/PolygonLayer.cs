@@ -255,14 +255,14 @@ namespace QUARONEX.LibViewer.Layer
                     // A layer without a polygon reports "0" instead of failing.
                     return "0";
                 }
-                string str = SpatRefHelpers.GetMetricAreaString(DrawnPolygon, Main.FeatureEditingSettings.AreaUnit);
-                if (string.IsNullOrEmpty(str))
+                string areaText = SpatRefHelpers.GetMetricAreaString(DrawnPolygon, Main.FeatureEditingSettings.AreaUnit);
+                if (string.IsNullOrEmpty(areaText))
                 {
                     // When no metric area string is returned, the planar area in map units is
                     // shown.
-                    str = DrawnPolygon.Area.ToString();
+                    areaText = DrawnPolygon.Area.ToString();
                 }
-                return str;
+                return areaText;
             }
         }
 
@@ -276,14 +276,14 @@ namespace QUARONEX.LibViewer.Layer
                 {
                     return "0";
                 }
-                string str = SpatRefHelpers.GetMetricLengthString(DrawnPolygon, Main.FeatureEditingSettings.LengthUnit, false);
-                if (string.IsNullOrEmpty(str))
+                string lengthText = SpatRefHelpers.GetMetricLengthString(DrawnPolygon, Main.FeatureEditingSettings.LengthUnit, false);
+                if (string.IsNullOrEmpty(lengthText))
                 {
                     // When no metric length string is returned, the planar perimeter in map units
                     // is shown.
-                    str = DrawnPolygon.OuterPerimeter.ToString();
+                    lengthText = DrawnPolygon.OuterPerimeter.ToString();
                 }
-                return str;
+                return lengthText;
             }
         }
 

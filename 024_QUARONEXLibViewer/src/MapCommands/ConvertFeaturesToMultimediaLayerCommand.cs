@@ -50,18 +50,18 @@ namespace QUARONEX.LibViewer.MapCommands
                 {
                     features = fLayer;
                 }
-                int num = 0;
+                int addedCount = 0;
                 foreach (var feature in features)
                 {
                     foreach (var mmLayer in CreateMultimediaLayer(feature, col))
                     {
-                        num++;
+                        addedCount++;
                         layer.SubNodes.Add(mmLayer);
                     }
                 }
                 // The group layer is added only when it holds at least one marker, so no empty
                 // group is left behind.
-                if (num > 0)
+                if (addedCount > 0)
                 {
                     main.AddGraphicsLayers(layer);
                 }

@@ -65,10 +65,10 @@ namespace QUARONEX.LibViewer.MapTools
 				else if (e.Button == MouseButtons.Right)
 				{
 					// Unselect polygons
-					var array = selectedFeatures.ToArray();
-					for (int i = 0; i < array.Length; i++)
+					var selected = selectedFeatures.ToArray();
+					for (int i = 0; i < selected.Length; i++)
 					{
-						var selectedFeature = array[i];
+						var selectedFeature = selected[i];
 						// Compares the X coordinate of each step with the list index and drops
 						// each selection whose index matches no step.
 						if (!sketch.Steps.Any(p => p.BestSnapPosition.X == i))
