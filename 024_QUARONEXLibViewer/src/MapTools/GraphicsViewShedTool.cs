@@ -198,8 +198,8 @@ public partial class GraphicsViewShedTool : BaseTool
         if (movedObj == null)
         {
             // In 3D the same cursor rule applies, limited to viewshed points.
-            BaseLayer? obj = viewer.Session.UserInput.getObjectAt(e.Location, IntersectMode.Approx, out DRay _, out IntersectInformation _);
-            main.SetMapCursor(obj is PointLayer { UseForViewShed: true, IsLayerAdjustable: true } ? Cursors.SizeAll : MapCursor);
+            BaseLayer? hitLayer = viewer.Session.UserInput.getObjectAt(e.Location, IntersectMode.Approx, out DRay _, out IntersectInformation _);
+            main.SetMapCursor(hitLayer is PointLayer { UseForViewShed: true, IsLayerAdjustable: true } ? Cursors.SizeAll : MapCursor);
         }
     }
 

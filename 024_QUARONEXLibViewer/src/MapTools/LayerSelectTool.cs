@@ -71,10 +71,10 @@ namespace QUARONEX.LibViewer.MapTools
             // there.
             if (allBelow)
             {
-                object obj;
+                object featureInfo;
                 BaseLayer layer = this.main.RootLayer.GetTopMostLayer(
                     this.main.ShowMultiCursor ? this.main.CombinedLayerCheckStates : mapControl.LayerNodeStates,
-                    mapControl.MapInfo, mapControl.MapInfo.PixelToMap(mouseX, mouseY), out obj);
+                    mapControl.MapInfo, mapControl.MapInfo.PixelToMap(mouseX, mouseY), out featureInfo);
 
                 if (layer != null)
                 {

@@ -153,7 +153,7 @@ namespace QUARONEX.LibViewer.View3D.Controls
                     };
                     // The same 0.5 is the arrival time of the second waypoint and the time passed
                     // to UpdateWorld in VR.
-                    float num = 0.5f;
+                    float flightTime = 0.5f;
                     double pitch;
                     double yaw;
                     // The head's local +Z and +X axes, rotated by its orientation, give the view
@@ -171,7 +171,7 @@ namespace QUARONEX.LibViewer.View3D.Controls
                         AboveGround = false,
                         Pitch = pitch,
                         Yaw = yaw,
-                        Time = num,
+                        Time = flightTime,
                         UsePixelFieldOfView = false,
                         FieldOfView = 45.0,
                         PixelFieldOfView = ViewSettings.DefaultPixelFieldOfView
@@ -183,19 +183,19 @@ namespace QUARONEX.LibViewer.View3D.Controls
                     {
                         this.session.Prop.Exaggeration = user.State.Exaggeration;
                     }
-                    bool flag = VRSystemHelpers.IsVR(this.session.Prop.StereoTechnique);
+                    bool isVR = VRSystemHelpers.IsVR(this.session.Prop.StereoTechnique);
                     // The world scale is copied unless in VR with the head flagged
                     // AvatarScaleOnly.
-                    if (!flag || (user.State.Head.Flags & UserObjectFlags.AvatarScaleOnly) == 0)
+                    if (!isVR || (user.State.Head.Flags & UserObjectFlags.AvatarScaleOnly) == 0)
                     {
                         this.session.Prop.OculusWorldScale = user.State.VrScale;
                     }
                     this.session.Extension.OnScenePropsChanged();
                     this.session.Main.ProjectWasChanged();
                     flightAnimator.StartAnimation();
-                    if (flag)
+                    if (isVR)
                     {
-                        flightAnimator.UpdateWorld(num);
+                        flightAnimator.UpdateWorld(flightTime);
                     }
                     this.session.Viewer.RequestRender();
                 }

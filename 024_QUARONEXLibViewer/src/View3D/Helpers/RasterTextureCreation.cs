@@ -117,8 +117,8 @@ public static partial class RasterTextureCreation
 
 		// The level is picked from the target cell size; the factor is passed through unchanged to
 		// GetSuggestedLevel.
-		var num = projectedLevels.GetSuggestedLevel(info.CellSize.X, 1.7);
-		var dataRaster = projectedLevels.GetLevelRaster(num);
+		var level = projectedLevels.GetSuggestedLevel(info.CellSize.X, 1.7);
+		var dataRaster = projectedLevels.GetLevelRaster(level);
 		var indexExtent = dataRaster.getIndexExtent(info.Extent);
 		var newIndexExtent = indexExtent;
 		dataRaster.ClampIndexExtent(ref newIndexExtent);
