@@ -304,14 +304,14 @@ namespace QUARONEX.LibViewer.Layer
         /// </summary>
         private List<FeatureRow> GetPackFeatures(PackAndGoLayerSettings packAndGoLayerSettings)
         {
-            IEnumerable<FeatureRow> source = (IEnumerable<FeatureRow>) this;
+            IEnumerable<FeatureRow> source = this;
             if (packAndGoLayerSettings.OnlySelectedFeatures)
-                source = (IEnumerable<FeatureRow>) SelectedFeatures;
+                source = SelectedFeatures;
             else if (!packAndGoLayerSettings.OnlyFeaturesInDefinitionQuery)
-                source = (IEnumerable<FeatureRow>) FeatureTable.ValidFeatures;
+                source = FeatureTable.ValidFeatures;
             else if (temporaryFilterFuncs.Count != 0)
             {
-                source = (IEnumerable<FeatureRow>) FeatureTable.ValidFeatures;
+                source = FeatureTable.ValidFeatures;
                 try
                 {
                     if (useDefinitionQuery)
@@ -324,7 +324,7 @@ namespace QUARONEX.LibViewer.Layer
                                 source = FeatureTable.ValidFeatures.Where(row => expression.EvaluateExpressionFromFeatureAndRow(row, row));
                             }
                             else
-                                source = this.featureTable.GetFeatures(definitionQuery.WhereClause, (string) null,
+                                source = this.featureTable.GetFeatures(definitionQuery.WhereClause, null,
                                     DataViewRowState.CurrentRows);
                         }
                     }
@@ -334,7 +334,7 @@ namespace QUARONEX.LibViewer.Layer
                         if (definitionQuery?.Envelope != null)
                         {
                             Extent tmpFilterExtent =
-                                ((DGeometry) definitionQuery.Envelope.GetTransformed(Main.SpatialReference))
+                                definitionQuery.Envelope.GetTransformed(Main.SpatialReference)
                                 .Extent;
                             source = source.Where(row => row.Geometry.Extent.Intersects(tmpFilterExtent));
                         }
@@ -392,12 +392,12 @@ namespace QUARONEX.LibViewer.Layer
                     {
                         List<FeatureRow> packFeatures = GetPackFeatures(packAndGoLayerSettings);
 
-                        double num = 0;
+                        double progressStep = 0;
                         // With 0 features this gives infinity, but the loop does not run, so the
                         // value is never used. With 200 features, each one adds 0.005 to the
                         // progress.
                         if (processInfo.Pbc is not null)
-                            num = 1 / (double) packFeatures.Count;
+                            progressStep = 1 / (double) packFeatures.Count;
 
                         foreach (FeatureRow feat in packFeatures)
                         {
@@ -450,7 +450,7 @@ namespace QUARONEX.LibViewer.Layer
                                     row.Geometry = newGeom;
                             }
 
-                            pb?.IncrementProgress(num);
+                            pb?.IncrementProgress(progressStep);
                         }
                     }
                 }
