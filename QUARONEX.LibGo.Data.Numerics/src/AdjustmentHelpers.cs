@@ -157,17 +157,17 @@ namespace QUARONEX.LibGo.Data.Numerics
             double redundanz, TextWriter log)
         {
             Matrix<double> matrix = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(n, 1);
-            double num = 0.0;
-            double num2 = 0.0;
+            double redundancyNumber = 0.0;
+            double trace = 0.0;
             for (int i = 0; i < n; i++)
             {
-                num = Qvv.At(i, i) * P.At(i, i);
-                matrix.At(i, 0, num);
-                num2 += num;
+                redundancyNumber = Qvv.At(i, i) * P.At(i, i);
+                matrix.At(i, 0, redundancyNumber);
+                trace += redundancyNumber;
             }
 
             // The check is skipped entirely when log is null.
-            if ((log != null) && (Math.Abs(num2 - redundanz) > 0.01))
+            if ((log != null) && (Math.Abs(trace - redundanz) > 0.01))
             {
                 log.WriteLine("Kontrolle: SpurQvvP ungleich r ");
             }
@@ -187,15 +187,15 @@ namespace QUARONEX.LibGo.Data.Numerics
         public static void kontrolleSpurQlqlqPnurElementeDiag(Matrix<double> Qlqlq, Matrix<double> P, int u, int n,
             TextWriter log)
         {
-            double num = 0.0;
-            double num2 = 0.0;
+            double diagonalProduct = 0.0;
+            double trace = 0.0;
             for (int i = 0; i < n; i++)
             {
-                num = Qlqlq.At(i, i) * P.At(i, i);
-                num2 += num;
+                diagonalProduct = Qlqlq.At(i, i) * P.At(i, i);
+                trace += diagonalProduct;
             }
 
-            if ((log != null) && (Math.Abs(num2 - u) > 0.01))
+            if ((log != null) && (Math.Abs(trace - u) > 0.01))
             {
                 log.WriteLine("Kontrolle: SpurQllquerP ungleich u ");
             }
@@ -271,16 +271,16 @@ namespace QUARONEX.LibGo.Data.Numerics
         /// </summary>
         public static bool kontrolleAtPv(Matrix<double> AtPv, Matrix<double> Mx)
         {
-            int num = 0;
+            int largeCount = 0;
             for (int i = 0; i < Mx.RowCount; i++)
             {
                 if (Math.Abs(AtPv.At(i, 0)) >= 0.01)
                 {
-                    num++;
+                    largeCount++;
                 }
             }
 
-            if (num <= 0)
+            if (largeCount <= 0)
             {
                 return true;
             }

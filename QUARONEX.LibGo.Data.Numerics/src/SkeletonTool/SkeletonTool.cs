@@ -133,12 +133,12 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 			{
 				// This is the tile count. For example, 250 vertices with a limit of 100 give 3
 				// tiles, arranged into rows and columns by GetRowsCols.
-				int num = (int)Math.Ceiling((double)polygon.PointCount / (double)maxVertCount);
-				QUARONEX.LibGo.Indices.Index2 rowsCols = QUARONEX.LibGo.Helpers.MiscHelpers.GetRowsCols(polygon.Extent, num);
+				int tileCount = (int)Math.Ceiling((double)polygon.PointCount / (double)maxVertCount);
+				QUARONEX.LibGo.Indices.Index2 rowsCols = QUARONEX.LibGo.Helpers.MiscHelpers.GetRowsCols(polygon.Extent, tileCount);
 				// Rows and columns come from the polygon extent, but tile sizes come from
 				// cutExtent, so the tiles always cover exactly the cut extent.
-				double num2 = cutExtent.Width / (double)rowsCols.X;
-				double num3 = cutExtent.Height / (double)rowsCols.Y;
+				double tileWidth = cutExtent.Width / (double)rowsCols.X;
+				double tileHeight = cutExtent.Height / (double)rowsCols.Y;
 				for (int i = 0; i < rowsCols.Y; i++)
 				{
 					for (int j = 0; j < rowsCols.X; j++)
@@ -147,7 +147,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 						{
 							QUARONEX.LibGo.Helpers.UnstructedLoggerExtensions.LogTrace(processInfoIn, $"Generate tile with index x: {j}, y:{i}: recursion: {recursion}");
 						}
-						QUARONEX.LibGo.Vector.Extent extent = new QUARONEX.LibGo.Vector.Extent(cutExtent.Min.X + (double)j * num2, cutExtent.Min.Y + (double)i * num3, cutExtent.Min.X + (double)(j + 1) * num2, cutExtent.Min.Y + (double)(i + 1) * num3);
+						QUARONEX.LibGo.Vector.Extent extent = new QUARONEX.LibGo.Vector.Extent(cutExtent.Min.X + (double)j * tileWidth, cutExtent.Min.Y + (double)i * tileHeight, cutExtent.Min.X + (double)(j + 1) * tileWidth, cutExtent.Min.Y + (double)(i + 1) * tileHeight);
 						// The clip window is enlarged by the buffer so neighbouring tiles overlap.
 						// The unbuffered extent is kept as the tile's own area.
 						QUARONEX.LibGo.Vector.Extent extent2 = extent.GetExpanded(buffer, buffer, false);
@@ -245,29 +245,29 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 		/// </summary>
 		public bool CheckIndices(int i0, int i1, int i2)
 		{
-			int num = 0;
-			int num2 = ringSize[0];
+			int ringStart = 0;
+			int ringEnd = ringSize[0];
 			for (int j = 0; j < accRingSize.Count; j++)
 			{
 				if (j == 0)
 				{
-					num = 0;
+					ringStart = 0;
 				}
 				else
 				{
-					num = accRingSize[j - 1];
+					ringStart = accRingSize[j - 1];
 				}
 
-				num2 = accRingSize[j];
+				ringEnd = accRingSize[j];
 				// accRingSize holds cumulative ring ends, so ring j spans from accRingSize[j-1] up
 				// to, but not including, accRingSize[j].
-				if (i2 >= num && i2 < num2)
+				if (i2 >= ringStart && i2 < ringEnd)
 				{
 					break;
 				}
 			}
 
-			if (i0 >= num && i0 < num2 && i1 >= num && i1 < num2)
+			if (i0 >= ringStart && i0 < ringEnd && i1 >= ringStart && i1 < ringEnd)
 			{
 				if (i1 > i0)
 				{
