@@ -23,63 +23,63 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     {
         // A leading "PostgreSQL:" prefix, matched in any case, is stripped so the remainder is a
         // plain Npgsql connection string.
-        string text = ((!connectionString.StartsWith("PostgreSQL:", StringComparison.InvariantCultureIgnoreCase))
+        string plainConnectionString = ((!connectionString.StartsWith("PostgreSQL:", StringComparison.InvariantCultureIgnoreCase))
             ? connectionString
             : connectionString.Remove(0, "PostgreSQL:".Length));
         // Entries are split on ';' only, so a value that itself contains ';' is cut into separate
         // entries.
-        string[] array = text.Split(';', StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0; i < array.Length; i++)
+        string[] entries = plainConnectionString.Split(';', StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0; i < entries.Length; i++)
         {
-            if (array[i].ContainsNoCase("="))
+            if (entries[i].ContainsNoCase("="))
             {
                 // Only the part before the first '=' is the option name; later parts are rejoined
                 // with '=' so values containing '=' survive.
-                string[] array2 = array[i].Split('=', StringSplitOptions.None);
-                string optionName = array2[0].Trim();
+                string[] nameAndValue = entries[i].Split('=', StringSplitOptions.None);
+                string optionName = nameAndValue[0].Trim();
                 if (optionName.Equals("SubTypeDomains", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // SubTypeDomains is recorded only when its entry contains "true" anywhere; any
                     // other value drops the option silently. The first occurrence wins over later
                     // duplicates.
-                    if (!base.AdditionalOptions.ContainsKey("SubTypeDomains") && array[i].ContainsNoCase("true"))
+                    if (!base.AdditionalOptions.ContainsKey("SubTypeDomains") && entries[i].ContainsNoCase("true"))
                     {
                         base.AdditionalOptions.Add("SubTypeDomains", "true");
                     }
 
                     // Library-specific options are nulled out so they never reach Npgsql, which
                     // would reject unknown keywords.
-                    array[i] = null;
+                    entries[i] = null;
                 }
                 else if (optionName.Equals("SubTypeDomainSchema", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (!base.AdditionalOptions.ContainsKey("SubTypeDomainSchema"))
                     {
-                        base.AdditionalOptions.Add("SubTypeDomainSchema", string.Join('=', array2.Skip(1)).Trim());
+                        base.AdditionalOptions.Add("SubTypeDomainSchema", string.Join('=', nameAndValue.Skip(1)).Trim());
                     }
 
-                    array[i] = null;
+                    entries[i] = null;
                 }
                 else if (optionName.Equals("SubTypeFieldName", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (!base.AdditionalOptions.ContainsKey("SubTypeFieldName"))
                     {
-                        base.AdditionalOptions.Add("SubTypeFieldName", string.Join('=', array2.Skip(1)).Trim());
+                        base.AdditionalOptions.Add("SubTypeFieldName", string.Join('=', nameAndValue.Skip(1)).Trim());
                     }
 
-                    array[i] = null;
+                    entries[i] = null;
                 }
             }
         }
 
         // The string is rebuilt only when something was removed, so an untouched connection string
         // keeps its exact original text.
-        if (array.Any(delegate(string p)
+        if (entries.Any(delegate(string p)
             {
                 return p == null;
             }))
         {
-            text = string.Join(';', array.Where(delegate(string p)
+            plainConnectionString = string.Join(';', entries.Where(delegate(string p)
             {
                 return p != null;
             }));
@@ -87,7 +87,7 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
         // The connection is opened eagerly here; the constructor throws if the server cannot be
         // reached.
-        connection = DataSourceCache.GetDataSource(text).OpenConnection();
+        connection = DataSourceCache.GetDataSource(plainConnectionString).OpenConnection();
     }
 
     public override string GetConnectionInfo()
@@ -126,22 +126,22 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             // Unqualified names fall back to the "public" schema. The split ignores dots inside
             // double quotes, so "a.b" stays one name.
-            string text = "public";
-            string text2 = table;
+            string schema = "public";
+            string tableName = table;
             int firstIndextOfNotWithin = table.GetFirstIndextOfNotWithin('.', '"');
             if (firstIndextOfNotWithin > 0 && firstIndextOfNotWithin < table.Length - 1)
             {
-                text = table.Substring(0, firstIndextOfNotWithin);
-                text2 = table.Substring(firstIndextOfNotWithin + 1);
+                schema = table.Substring(0, firstIndextOfNotWithin);
+                tableName = table.Substring(firstIndextOfNotWithin + 1);
             }
 
             // Quotes are removed because geometry_columns stores bare identifiers.
-            text = text.Replace("\"", "");
-            text2 = text2.Replace("\"", "");
+            schema = schema.Replace("\"", "");
+            tableName = tableName.Replace("\"", "");
             using (DbCommand dbCommand = CreateCommand("SELECT f_geometry_column, type, coord_dimension, srid FROM geometry_columns where f_table_schema = @schema and f_table_name = @table"))
             {
-                dbCommand.Parameters.Add(new NpgsqlParameter("schema", text));
-                dbCommand.Parameters.Add(new NpgsqlParameter("table", text2));
+                dbCommand.Parameters.Add(new NpgsqlParameter("schema", schema));
+                dbCommand.Parameters.Add(new NpgsqlParameter("table", tableName));
                 using (DbDataReader dbDataReader = dbCommand.ExecuteReader())
                 {
                     if (dbDataReader.Read())
@@ -167,8 +167,8 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             // Geography columns are only looked up when no geometry_columns row matched the table.
             using (DbCommand dbCommand2 = CreateCommand("SELECT f_geography_column, type, coord_dimension, srid FROM geography_columns where f_table_schema = @schema and f_table_name = @table"))
             {
-                dbCommand2.Parameters.Add(new NpgsqlParameter("schema", text));
-                dbCommand2.Parameters.Add(new NpgsqlParameter("table", text2));
+                dbCommand2.Parameters.Add(new NpgsqlParameter("schema", schema));
+                dbCommand2.Parameters.Add(new NpgsqlParameter("table", tableName));
                 using (DbDataReader dbDataReader2 = dbCommand2.ExecuteReader())
                 {
                     if (dbDataReader2.Read())
@@ -357,22 +357,22 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             while (npgsqlDataReader.Read())
             {
-                string text = (string)npgsqlDataReader[1];
+                string tableName = (string)npgsqlDataReader[1];
                 // PostGIS metadata tables and views are hidden from the list.
-                if (text != "spatial_ref_sys" && text != "geography_columns" && text != "geometry_columns" &&
-                    text != "raster_columns" && text != "raster_overviews")
+                if (tableName != "spatial_ref_sys" && tableName != "geography_columns" && tableName != "geometry_columns" &&
+                    tableName != "raster_columns" && tableName != "raster_overviews")
                 {
-                    text = FixName(text);
-                    string text2 = (string)npgsqlDataReader[0];
-                    string text3 = "";
+                    tableName = FixName(tableName);
+                    string schemaName = (string)npgsqlDataReader[0];
+                    string schemaPrefix = "";
                     // Names in "public" are returned unqualified; any other schema gets a prefix,
                     // e.g. "Roads" in schema gis becomes gis."Roads".
-                    if (text2 != "public")
+                    if (schemaName != "public")
                     {
-                        text3 = FixName(text2) + ".";
+                        schemaPrefix = FixName(schemaName) + ".";
                     }
 
-                    list.Add(text3 + text);
+                    list.Add(schemaPrefix + tableName);
                 }
             }
         }
@@ -418,11 +418,11 @@ public class WrappedPgSQLConnection : WrappedDBConnection
                                 // Doubled quotes are masked first so the first remaining quote
                                 // ends the literal, e.g. 'it''s'::text becomes "it's".
                                 text = text.Substring(1).Replace("''", "[EscapedSingleQuote]");
-                                int num = text.IndexOf('\'', 0);
-                                // An empty literal (num == 0) sets no default.
-                                if (num > 0)
+                                int quoteIndex = text.IndexOf('\'', 0);
+                                // An empty literal (quoteIndex == 0) sets no default.
+                                if (quoteIndex > 0)
                                 {
-                                    dataColumn.DefaultValue = Convert.ChangeType(text.Substring(0, num).Replace("[EscapedSingleQuote]", "'"), dataColumn.DataType);
+                                    dataColumn.DefaultValue = Convert.ChangeType(text.Substring(0, quoteIndex).Replace("[EscapedSingleQuote]", "'"), dataColumn.DataType);
                                 }
                             }
                             else if (dataColumn.DataType == typeof(bool))
@@ -461,11 +461,11 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         string[] array;
         if (!tableName.Contains('"'))
         {
-            int num = tableName.IndexOf('.');
-            if (num > 0 && num < tableName.Length - 1)
+            int dotIndex = tableName.IndexOf('.');
+            if (dotIndex > 0 && dotIndex < tableName.Length - 1)
             {
-                schema = FixName(tableName.Substring(0, num));
-                table = FixName(tableName.Substring(num + 1));
+                schema = FixName(tableName.Substring(0, dotIndex));
+                table = FixName(tableName.Substring(dotIndex + 1));
             }
             else
             {
@@ -508,11 +508,11 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         // Names that already contain quotes are used exactly as given.
         if (!tableName.Contains('"'))
         {
-            int num = tableName.IndexOf('.');
-            if (num > 0 && num < tableName.Length - 1)
+            int dotIndex = tableName.IndexOf('.');
+            if (dotIndex > 0 && dotIndex < tableName.Length - 1)
             {
-                text = FixName(tableName.Substring(0, num)) + ".";
-                tableName = tableName.Substring(num + 1);
+                text = FixName(tableName.Substring(0, dotIndex)) + ".";
+                tableName = tableName.Substring(dotIndex + 1);
             }
 
             tableName = FixName(tableName);
@@ -575,15 +575,15 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             }
 
             // When both options are set, SubTypeDomainSchema replaces the SubTypeDomains result.
-            if (base.AdditionalOptions.TryGetValue("SubTypeDomainSchema", out var value2))
+            if (base.AdditionalOptions.TryGetValue("SubTypeDomainSchema", out var domainSchema))
             {
                 string code_PropertyName = "fcsubtype";
-                if (base.AdditionalOptions.TryGetValue("SubTypeFieldName", out var value3))
+                if (base.AdditionalOptions.TryGetValue("SubTypeFieldName", out var fieldName))
                 {
-                    code_PropertyName = value3;
+                    code_PropertyName = fieldName;
                 }
 
-                subTypeDomainsSchema = SubTypeDomainsSchema.Create(value2, code_PropertyName, this);
+                subTypeDomainsSchema = SubTypeDomainsSchema.Create(domainSchema, code_PropertyName, this);
             }
 
             if (subTypeDomainsSchema != null)
@@ -603,40 +603,40 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             NpgsqlCommand npgsqlCommand = connection.CreateCommand();
             string schema = "public";
-            string text = table;
+            string tableName = table;
             int firstIndextOfNotWithin = table.GetFirstIndextOfNotWithin('.', '"');
             if (firstIndextOfNotWithin > 0 && firstIndextOfNotWithin < table.Length - 1)
             {
                 schema = table.Substring(0, firstIndextOfNotWithin);
-                text = table.Substring(firstIndextOfNotWithin + 1);
+                tableName = table.Substring(firstIndextOfNotWithin + 1);
             }
 
             schema = schema.Replace("\"", "");
-            text = text.Replace("\"", "");
+            tableName = tableName.Replace("\"", "");
             npgsqlCommand.CommandText = "\r\nSELECT pk.table_name,\r\n       pk.table_schema,\r\n       cu.column_name\r\nFROM information_schema.referential_constraints rc\r\n    INNER JOIN information_schema.table_constraints fk ON rc.constraint_name = fk.constraint_name\r\n        AND rc.constraint_schema = fk.constraint_schema\r\n    INNER JOIN information_schema.table_constraints pk ON rc.unique_constraint_name = pk.constraint_name\r\n        AND rc.unique_constraint_schema = pk.constraint_schema\r\n    INNER JOIN information_schema.key_column_usage cu ON rc.constraint_name = cu.constraint_name\r\n        AND rc.constraint_schema = cu.constraint_schema\r\nWHERE EXISTS\r\n        (SELECT 1\r\n         FROM\r\n             (SELECT i1.table_name,\r\n                     i1.table_schema,\r\n                     i2.column_name\r\n              FROM information_schema.table_constraints i1\r\n              INNER JOIN information_schema.key_column_usage i2 ON i1.constraint_name = i2.constraint_name\r\n              AND i1.constraint_schema = i2.constraint_schema\r\n              WHERE i1.constraint_type = 'PRIMARY KEY') as pt\r\n         WHERE pt.table_name = pk.table_name\r\n             AND pt.table_schema = pk.table_schema)\r\n    AND fk.table_name = @table\r\n    AND fk.table_schema = @schema";
-            npgsqlCommand.Parameters.AddWithValue("table", text);
+            npgsqlCommand.Parameters.AddWithValue("table", tableName);
             npgsqlCommand.Parameters.AddWithValue("schema", schema);
             using (NpgsqlDataReader npgsqlDataReader = npgsqlCommand.ExecuteReader(CommandBehavior.Default))
             {
                 while (npgsqlDataReader.Read())
                 {
-                    string text2 = (string)npgsqlDataReader[0];
+                    string referencedTable = (string)npgsqlDataReader[0];
                     // Only references to other tables named LUT_ or SYS_ (in any case) count as
                     // lookup tables. A later row for the same column overwrites the earlier one.
-                    if (text2 != null && !text2.Equals(text, StringComparison.InvariantCultureIgnoreCase) && (text2.StartsWith("LUT_", StringComparison.InvariantCultureIgnoreCase) || text2.StartsWith("SYS_", StringComparison.InvariantCultureIgnoreCase)))
+                    if (referencedTable != null && !referencedTable.Equals(tableName, StringComparison.InvariantCultureIgnoreCase) && (referencedTable.StartsWith("LUT_", StringComparison.InvariantCultureIgnoreCase) || referencedTable.StartsWith("SYS_", StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        string text3 = (string)npgsqlDataReader[1];
-                        string text4 = (string)npgsqlDataReader[2];
+                        string referencedSchema = (string)npgsqlDataReader[1];
+                        string columnName = (string)npgsqlDataReader[2];
                         // columns[...] returns null for a column that is not in the collection,
                         // and a null key makes the dictionary add throw.
-                        DataColumn key = columns[text4];
+                        DataColumn key = columns[columnName];
                         if (dictionary.ContainsKey(key))
                         {
-                            dictionary[key] = text3 + "." + text2;
+                            dictionary[key] = referencedSchema + "." + referencedTable;
                         }
                         else
                         {
-                            dictionary.Add(key, text3 + "." + text2);
+                            dictionary.Add(key, referencedSchema + "." + referencedTable);
                         }
                     }
                 }
