@@ -16,18 +16,18 @@ public sealed class SQLiteFeatureTableLoader : SqlFeatureTableLoader
 		// Takes the text between the first '=' after "Data Source" and the next ';' or the end,
 		// trimmed. For example "SQLite:Data Source= a.db ;" gives "a.db"; null when either marker
 		// is absent.
-		int num = connection.IndexOf("Data Source", StringComparison.InvariantCultureIgnoreCase);
-		if (num >= 0)
+		int index = connection.IndexOf("Data Source", StringComparison.InvariantCultureIgnoreCase);
+		if (index >= 0)
 		{
-			num = connection.IndexOf('=', num);
-			if (num >= 0)
+			index = connection.IndexOf('=', index);
+			if (index >= 0)
 			{
-				int num2 = connection.IndexOf(';', num);
-				if (num2 == -1)
+				int endIndex = connection.IndexOf(';', index);
+				if (endIndex == -1)
 				{
-					num2 = connection.Length;
+					endIndex = connection.Length;
 				}
-				return connection.Substring(num + 1, num2 - num - 1).Trim();
+				return connection.Substring(index + 1, endIndex - index - 1).Trim();
 			}
 		}
 		return null;
@@ -67,14 +67,14 @@ public sealed class SQLiteFeatureTableLoader : SqlFeatureTableLoader
 	public static SQLiteFeatureTableLoader ImportFromXml(ExportImportSettings importSettings, XmlNode xmlNode, ImportErrorLogger errorLogger)
 	{
 		FeatureTableLoader.ImportInfoFromXml(importSettings, xmlNode, errorLogger, out var connection, out var name, out var query, out var specialColumnNames, out var filterWhereClause, out var _, out var workingUnitFilter, out var shapeTypeSetting, out var zAwareSetting, out var srcSpatRefSetting, out var overrideColumnProperties);
-		string text = ExtractFilePath(connection);
-		string text2 = null;
-		if (text != null)
+		string storedPath = ExtractFilePath(connection);
+		string filePath = null;
+		if (storedPath != null)
 		{
-			text2 = importSettings.GetAbsolutePath(text, true);
-			connection = connection.Replace(text, text2);
+			filePath = importSettings.GetAbsolutePath(storedPath, true);
+			connection = connection.Replace(storedPath, filePath);
 		}
 		// The file path stays null when the connection string holds no Data Source.
-		return new SQLiteFeatureTableLoader(connection, text2, name, query, specialColumnNames, filterWhereClause, workingUnitFilter, shapeTypeSetting, zAwareSetting, srcSpatRefSetting, overrideColumnProperties);
+		return new SQLiteFeatureTableLoader(connection, filePath, name, query, specialColumnNames, filterWhereClause, workingUnitFilter, shapeTypeSetting, zAwareSetting, srcSpatRefSetting, overrideColumnProperties);
 	}
 }
