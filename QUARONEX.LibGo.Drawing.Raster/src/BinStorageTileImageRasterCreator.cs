@@ -183,15 +183,15 @@ public static class BinStorageTileImageRasterCreator
                     statsComputer.hist[noDataVal] = 0;
                 }
 
-                ulong num = 0;
+                ulong pixelCount = 0;
                 foreach (var v in statsComputer.hist)
-                    num += v;
+                    pixelCount += v;
 
-                // With num being zero, for example when every pixel is no-data, the result is NaN
+                // With pixelCount being zero, for example when every pixel is no-data, the result is NaN
                 // or infinity.
-                var dAvg = statsComputer.sum / num;
+                var dAvg = statsComputer.sum / pixelCount;
                 var dStdDev =
-                    MiscHelpers.SqrtSafe(statsComputer.sumSquared / num - dAvg * dAvg);
+                    MiscHelpers.SqrtSafe(statsComputer.sumSquared / pixelCount - dAvg * dAvg);
                 var gdalBandStats = new BandStats(true, (long)nodataCount, statsComputer.min,
                     statsComputer.max,
                     dAvg, dStdDev, false);

@@ -133,7 +133,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
                 // Null or empty means one dash of ten times Height.
                 if (value == null || value.Length == 0) value = new float[] { 10 };
                 float total = 0;
-                foreach (float num in value) total += num;
+                foreach (float dash in value) total += dash;
                 // Total width is the sum of the entries scaled by Height, e.g. 1, 0.5 at Height 20
                 // gives 30 columns before clamping.
                 Length = (int)(total * Height);
