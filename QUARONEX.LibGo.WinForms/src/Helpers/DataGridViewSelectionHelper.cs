@@ -96,18 +96,18 @@ public class DataGridViewSelectionHelper<T> : IDisposable
 			SelStartRowIndex = e.RowIndex;
 			SelStartFeatureRow = items[e.RowIndex];
 			SelPrevRowIndex = SelStartRowIndex;
-			bool addToSelection2 = CurrentKeyState.IsControlPressed();
+			bool addToSelection = CurrentKeyState.IsControlPressed();
 			if (CurrentKeyState.IsShiftPressed())
 			{
-				int num = e.RowIndex;
-				int fromIndex = num;
+				int toIndex = e.RowIndex;
+				int fromIndex = toIndex;
 				DataGridViewRow currentRow = dataGridView.CurrentRow;
 				if (currentRow != null && currentRow.Index >= 0)
 				{
 					fromIndex = dataGridView.CurrentRow.Index;
 				}
 				Predicate<int> addToListPredicate = (int i) => true;
-				if (addToSelection2)
+				if (addToSelection)
 				{
 					bool fromIsSelected = selection.Contains(items[fromIndex]);
 					// With Ctrl+Shift, only rows whose state differs from the anchor row are
@@ -115,13 +115,13 @@ public class DataGridViewSelectionHelper<T> : IDisposable
 					// is left as it is.
 					addToListPredicate = (int i) => i != fromIndex && selection.Contains(items[i]) != fromIsSelected;
 				}
-				List<T> features = getFeatures(fromIndex, num, addToListPredicate);
-				SetSelectedRows(addToSelection2, addToSelection2, features);
+				List<T> features = getFeatures(fromIndex, toIndex, addToListPredicate);
+				SetSelectedRows(addToSelection, addToSelection, features);
 			}
 			else
 			{
 				T feature = items[e.RowIndex];
-				SetSelectedRows(addToSelection2, addToSelection2, feature);
+				SetSelectedRows(addToSelection, addToSelection, feature);
 			}
 		}
 	}
@@ -142,44 +142,44 @@ public class DataGridViewSelectionHelper<T> : IDisposable
 			{
 				int rowIndex = currentCell.RowIndex;
 				int columnIndex = currentCell.ColumnIndex;
-				int num = -1;
+				int anchorRowIndex = -1;
 				if (CurrentKeyState.IsShiftPressed())
 				{
-					num = cursorUpDownStartRowIndex;
-					if (num == -1)
+					anchorRowIndex = cursorUpDownStartRowIndex;
+					if (anchorRowIndex == -1)
 					{
-						num = rowIndex;
+						anchorRowIndex = rowIndex;
 					}
 				}
-				int num2;
+				int newRowIndex;
 				if (CurrentKeyState.IsControlPressed())
 				{
 					// Ctrl+Up/Down jumps to the first or last row.
-					num2 = ((e.KeyCode != Keys.Down) ? 0 : (dataGridView.Rows.Count - 1));
+					newRowIndex = ((e.KeyCode != Keys.Down) ? 0 : (dataGridView.Rows.Count - 1));
 				}
 				else
 				{
-					int num3 = currentCell.RowIndex;
-					bool flag = e.KeyCode == Keys.Down;
-					num2 = num3 + ((!flag) ? (-1) : 1);
+					int currentRowIndex = currentCell.RowIndex;
+					bool moveDown = e.KeyCode == Keys.Down;
+					newRowIndex = currentRowIndex + ((!moveDown) ? (-1) : 1);
 				}
 				// A move past the first or last row selects nothing, but the key is still marked
 				// handled and the anchor is kept.
-				if (num2 >= 0 && num2 < dataGridView.Rows.Count)
+				if (newRowIndex >= 0 && newRowIndex < dataGridView.Rows.Count)
 				{
-					if (num != -1)
+					if (anchorRowIndex != -1)
 					{
-						List<T> items = getFeatures(num, num2, (int i) => true);
+						List<T> items = getFeatures(anchorRowIndex, newRowIndex, (int i) => true);
 						SetSelectedRows(add: false, removeIfSelected: false, items);
 					}
 					else
 					{
-						SetSelectedRows(add: false, removeIfSelected: false, (T)dataGridView.Rows[num2].DataBoundItem);
+						SetSelectedRows(add: false, removeIfSelected: false, (T)dataGridView.Rows[newRowIndex].DataBoundItem);
 					}
-					dataGridView.SetCurrentCellAddressEx(num2, columnIndex);
-					dataGridView.EnsureRowVisible(num2);
+					dataGridView.SetCurrentCellAddressEx(newRowIndex, columnIndex);
+					dataGridView.EnsureRowVisible(newRowIndex);
 				}
-				cursorUpDownStartRowIndex = num;
+				cursorUpDownStartRowIndex = anchorRowIndex;
 				e.Handled = true;
 			}
 		}
@@ -340,9 +340,9 @@ public class DataGridViewSelectionHelper<T> : IDisposable
 			{
 				SetSelectedRows(add: true, removeIfSelected: true, items[i]);
 			}
-			int num = Math.Max(SelStartRowIndex, SelPrevRowIndex) + 1;
+			int firstRowToAdd = Math.Max(SelStartRowIndex, SelPrevRowIndex) + 1;
 			int index = currentRow.Index;
-			for (int j = num; j <= index; j++)
+			for (int j = firstRowToAdd; j <= index; j++)
 			{
 				SetSelectedRows(add: true, addToSelection, items[j]);
 			}
@@ -354,11 +354,11 @@ public class DataGridViewSelectionHelper<T> : IDisposable
 			{
 				SetSelectedRows(add: true, removeIfSelected: true, items[k]);
 			}
-			int num2 = Math.Min(SelStartRowIndex, SelPrevRowIndex) - 1;
+			int firstRowToAdd = Math.Min(SelStartRowIndex, SelPrevRowIndex) - 1;
 			int index = currentRow.Index;
-			for (int num3 = num2; num3 >= index; num3--)
+			for (int j = firstRowToAdd; j >= index; j--)
 			{
-				SetSelectedRows(add: true, addToSelection, items[num3]);
+				SetSelectedRows(add: true, addToSelection, items[j]);
 			}
 		}
 		SelPrevRowIndex = currentRow.Index;
