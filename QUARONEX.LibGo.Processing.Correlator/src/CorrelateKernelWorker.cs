@@ -262,7 +262,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
             // The share of no-data uses the full square patch as denominator; for filter size 5
             // that is 25 pixels, so with MaxNoData 0.2 up to 5 missing pixels pass.
             int pixelcount = this.Filtersize * this.Filtersize;
-            if ((float)noDataCount / (float)pixelcount > MaxNoData)
+            if (noDataCount / (float)pixelcount > MaxNoData)
             {
                 stdDev = 0.0;
                 mean = 0.0;

@@ -31,7 +31,7 @@ public partial class Correlator4
     ICoordTransform toDemTransform)
   {
     CorrelSectorRaster chip = settings is PreCorrelSettings ? pair.masterPreCorrelSectorRaster : pair.masterCorrelSectorRaster;
-    Correlator4 ranker = new Correlator4(pair.CorrelatorProject, (CorrelateKernelWorkerProvider) null);
+    Correlator4 ranker = new Correlator4(pair.CorrelatorProject, null);
     // One neighbour distance is a filter window, the half distance half a window.
     int neighborDist = settings.CorrelNeighborDistance == CorrelNeighborDistance.Neighbour1 ? settings.Filtersize : Math.Max(1, settings.Filtersize / 2);
     int border = Math.Max(settings.SearchsizeX, settings.SearchsizeY) / 2 + settings.Filtersize / 2 + neighborDist + 1;

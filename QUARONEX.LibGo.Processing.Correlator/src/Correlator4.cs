@@ -38,7 +38,7 @@ public partial class Correlator4
     CorrelateKernelWorkerProvider workerProvider)
   {
     this.correlatorProject = correlatorProject;
-    this.missings = (CorrelSectorBase[]) null;
+    this.missings = null;
     this.RMSEX = this.RMSEY = this.RMSER = 0.0;
     this.WorkerProvider = workerProvider;
   }
@@ -55,14 +55,14 @@ public partial class Correlator4
     bool demIsGeoidal,
     bool createOutputShapes)
   {
-    List<EventualRaster> masterRasters = masterFiles.Select<string, EventualRaster>((Func<string, EventualRaster>) (f => new EventualRaster(f))).ToList<EventualRaster>();
-    List<EventualRaster> slaveRasters = slaveFiles.Select<string, EventualRaster>((Func<string, EventualRaster>) (f => new EventualRaster(f))).ToList<EventualRaster>();
+    List<EventualRaster> masterRasters = masterFiles.Select<string, EventualRaster>(f => new EventualRaster(f)).ToList<EventualRaster>();
+    List<EventualRaster> slaveRasters = slaveFiles.Select<string, EventualRaster>(f => new EventualRaster(f)).ToList<EventualRaster>();
     // An empty ignore1A keeps the value from the settings, and -1 disables sectorizing on the
     // intersection.
     List<CorrelInfo> correlInfoList = Correlator4.Correlate(processInfo, correlationSettings, correlSpatRef, cellsize, new bool?(), outputFolder, masterRasters, slaveRasters, demFile, demIsGeoidal, createOutputShapes, -1.0);
     // The rasters created from the paths are owned here and disposed once correlation is done.
-    masterRasters.ForEach((Action<EventualRaster>) (r => r.Dispose()));
-    slaveRasters.ForEach((Action<EventualRaster>) (r => r.Dispose()));
+    masterRasters.ForEach(r => r.Dispose());
+    slaveRasters.ForEach(r => r.Dispose());
     return correlInfoList;
   }
 
@@ -103,44 +103,44 @@ public partial class Correlator4
         List<CorrelExtent> extents = ExtentCreator4.CreateExtents(processInfo, corrProject, masterRasters, slaveRasters);
         // Extents and sectors are registered with the disposer so they are released when this
         // block exits.
-        extents.ForEach((Action<CorrelExtent>) (e => disposer.Register<CorrelExtent>(e)));
+        extents.ForEach(e => disposer.Register<CorrelExtent>(e));
         List<CorrelInfo> correlInfoList;
         if (corrProject.multiPoints)
         {
           List<CorrelSectorBase> sectorBases = new List<CorrelSectorBase>();
-          DMultiPolygon polygon = (DMultiPolygon) null;
+          DMultiPolygon polygon = null;
           // The threshold is in square kilometres and is compared in square metres. For example,
           // 2.5 gives 2,500,000 m². Without a threshold, sectors are still built on the
           // intersection when no extent is ready.
-          if (sectorizeOnIntersectionThresh > 0.0 || extents.Count<CorrelExtent>((Func<CorrelExtent, bool>) (p => p.status < 2)) == 0)
+          if (sectorizeOnIntersectionThresh > 0.0 || extents.Count<CorrelExtent>(p => p.status < 2) == 0)
           {
             polygon = extents[0].polygon;
             for (int index = 1; index < extents.Count; ++index)
             {
               // The intersection is folded across all extents. An empty result stops early and
               // falls back to the union.
-              polygon = DGeometry.GetPolygonComponents(GeometryOperator.ComputeIntersection((DGeometry) polygon, (DGeometry) extents[index].polygon, true));
+              polygon = DGeometry.GetPolygonComponents(GeometryOperator.ComputeIntersection(polygon, extents[index].polygon, true));
               if (polygon == null)
                 break;
             }
             if (polygon != null)
             {
               double? area;
-              SpatRefHelpers.GetMetricMeasures((DGeometry) polygon, out area, out double? _);
+              SpatRefHelpers.GetMetricMeasures(polygon, out area, out double? _);
               double minArea = sectorizeOnIntersectionThresh * 1000.0 * 1000.0;
               // A polygon without a metric area is kept. Only a known area below the minimum
               // discards it.
               if (area.GetValueOrDefault() < minArea & area.HasValue)
-                polygon = (DMultiPolygon) null;
+                polygon = null;
               else
                 processInfo.LogInfo("Sectorizing on intersection");
             }
           }
           // The fallback sector area is the union of the ready extents only.
           if (polygon == null)
-            polygon = GeometryOperator.ComputeUnionCascaded(extents.Where<CorrelExtent>((Func<CorrelExtent, bool>) (p => p.status < 2)).SelectMany<CorrelExtent, DSinglePolygon>((Func<CorrelExtent, IEnumerable<DSinglePolygon>>) (p => (IEnumerable<DSinglePolygon>) p.polygon.Polygons)).ToList<DSinglePolygon>());
+            polygon = GeometryOperator.ComputeUnionCascaded(extents.Where<CorrelExtent>(p => p.status < 2).SelectMany<CorrelExtent, DSinglePolygon>(p => p.polygon.Polygons).ToList<DSinglePolygon>());
           // The polygon is grown by extentBuffer before being split into sectors.
-          DMultiPolygon bufferedPolygon = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered((DGeometry) polygon, corrProject.extentBuffer));
+          DMultiPolygon bufferedPolygon = DGeometry.GetPolygonComponents(GeometryOperator.ComputeBuffered(polygon, corrProject.extentBuffer));
           List<DMultiPolygon> polygons;
           if (corrProject.equidistant)
             polygons = SectorCreator4.getEqudistEnv(bufferedPolygon, corrProject);
@@ -155,7 +155,7 @@ public partial class Correlator4
         else
         {
           List<CorrelSector> sectors = SectorCreator4.CreateSectors(processInfo, extents, corrProject);
-          sectors.ForEach((Action<CorrelSector>) (e => disposer.Register<CorrelSector>(e)));
+          sectors.ForEach(e => disposer.Register<CorrelSector>(e));
           correlInfoList = correlator4.Correlate(processInfo, sectors);
         }
         if (createOutputShapes)
@@ -184,9 +184,9 @@ public partial class Correlator4
     List<CorrelExtent> extents = ExtentCreator4.CreateExtents(processInfo, this.correlatorProject, masterfiles, slavefiles);
     // Returns null when no extents or sectors could be built.
     if (extents == null)
-      return (List<CorrelInfo>) null;
+      return null;
     List<CorrelSector> sectors = SectorCreator4.CreateSectors(processInfo, extents, this.correlatorProject);
-    return sectors != null ? this.Correlate(processInfo, sectors) : (List<CorrelInfo>) null;
+    return sectors != null ? this.Correlate(processInfo, sectors) : null;
   }
 
   public List<CorrelInfo> Correlate(ProcessInfo processInfo, List<CorrelSector> sectors)
@@ -195,9 +195,9 @@ public partial class Correlator4
     processInfo.LogInfo("Version " + this.correlatorProject.version);
     Interlocked.Exchange(ref this.PointIndex, 0);
     Interlocked.Exchange(ref this.MultiPointIndex, 0);
-    DMultiPolygon excludePolygon = (DMultiPolygon) null;
-    SharedUsage<ManagedRasterLevels> excludeMaskUsage = (SharedUsage<ManagedRasterLevels>) null;
-    SharedUsage<ManagedRasterLevels> demUsage = (SharedUsage<ManagedRasterLevels>) null;
+    DMultiPolygon excludePolygon = null;
+    SharedUsage<ManagedRasterLevels> excludeMaskUsage = null;
+    SharedUsage<ManagedRasterLevels> demUsage = null;
     // EnterLock is balanced by ExitLock in the outer finally, which also runs on cancellation and
     // errors.
     CurrentThread.EnterLock();
@@ -207,24 +207,24 @@ public partial class Correlator4
       {
         try
         {
-          excludeMaskUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.excludeLayer, ResamplingTypes.NearestNeighbour, (IAskToCreatePyramid) NeverCreatePyramid.Instance);
+          excludeMaskUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.excludeLayer, ResamplingTypes.NearestNeighbour, NeverCreatePyramid.Instance);
         }
         catch
         {
           // If the exclude layer cannot be opened as a raster, it is read as vector polygons. Only
           // features inside the combined extent of all sectors are loaded.
           Extent queryExtent = Extent.Empty;
-          sectors.ForEach((Action<CorrelSector>) (sector =>
+          sectors.ForEach(sector =>
           {
-            Extent sectorExtent = ((DGeometry) sector.polygon).Extent;
+            Extent sectorExtent = sector.polygon.Extent;
             ExtentExtensions.Include(ref queryExtent, ref sectorExtent);
-          }));
-          FeatureTable featureTable = FeatureTableHelpers.OpenFeatureTableLoader(this.correlatorProject.excludeLayer).GetWithAdjustedFilterGeometry((DGeometry) new DEnvelope(queryExtent, sectors.FirstOrDefault<CorrelSector>()?.polygon.SpatRef)).OpenExisting((ProcessInfo) ProcessInfo.NoDialog, this.correlatorProject.spatialReference, (ICoordTransform) null, (ICoordTransform) null);
+          });
+          FeatureTable featureTable = FeatureTableHelpers.OpenFeatureTableLoader(this.correlatorProject.excludeLayer).GetWithAdjustedFilterGeometry(new DEnvelope(queryExtent, sectors.FirstOrDefault<CorrelSector>()?.polygon.SpatRef)).OpenExisting(ProcessInfo.NoDialog, this.correlatorProject.spatialReference, null, null);
           List<DSinglePolygon> list = new List<DSinglePolygon>();
           foreach (FeatureRow validFeature in featureTable.ValidFeatures)
           {
             if (validFeature.Geometry is DMultiPolygon geometry)
-              list.AddRange((IEnumerable<DSinglePolygon>) geometry.Polygons);
+              list.AddRange(geometry.Polygons);
           }
           featureTable.Dispose();
           // With no polygon features, excludePolygon stays null and nothing is excluded by vector.
@@ -234,7 +234,7 @@ public partial class Correlator4
       }
       List<CorrelInfo> points = new List<CorrelInfo>();
       if (!string.IsNullOrEmpty(this.correlatorProject.DEMfile) && File.Exists(this.correlatorProject.DEMfile))
-        demUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.DEMfile, ResamplingTypes.NearestNeighbour, (IAskToCreatePyramid) NeverCreatePyramid.Instance);
+        demUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.DEMfile, ResamplingTypes.NearestNeighbour, NeverCreatePyramid.Instance);
       Dictionary<EventualRasterIdentity, CorrelRaster> eventualRasterIdentityMap = new Dictionary<EventualRasterIdentity, CorrelRaster>();
       List<CorrelSectorRasters> correlSectorRastersList = new List<CorrelSectorRasters>();
       try
@@ -243,20 +243,20 @@ public partial class Correlator4
         {
           // Sectors without a polygon are left out of pairing and therefore never count as
           // missing.
-          foreach (CorrelSector sector in sectors.Where<CorrelSector>((Func<CorrelSector, bool>) (s => (object) s.polygon != null)))
+          foreach (CorrelSector sector in sectors.Where<CorrelSector>(s => s.polygon != null))
           {
             // Each distinct raster is opened once and shared by every sector that uses it. Bands
             // are 1-based in the sector and 0-based here.
-            if (!eventualRasterIdentityMap.ContainsKey(new EventualRasterIdentity((EventuallyShared<DataRaster>) sector.master)))
-              eventualRasterIdentityMap.Add(new EventualRasterIdentity((EventuallyShared<DataRaster>) sector.master), new CorrelRaster(((EventuallyShared<DataRaster>) sector.master).Get(), sector.m_uniqueN, sector.m_band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal));
-            if (!eventualRasterIdentityMap.ContainsKey(new EventualRasterIdentity((EventuallyShared<DataRaster>) sector.slave)))
-              eventualRasterIdentityMap.Add(new EventualRasterIdentity((EventuallyShared<DataRaster>) sector.slave), new CorrelRaster(((EventuallyShared<DataRaster>) sector.slave).Get(), sector.s_uniqueN, sector.s_band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal));
+            if (!eventualRasterIdentityMap.ContainsKey(new EventualRasterIdentity(sector.master)))
+              eventualRasterIdentityMap.Add(new EventualRasterIdentity(sector.master), new CorrelRaster(sector.master.Get(), sector.m_uniqueN, sector.m_band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal));
+            if (!eventualRasterIdentityMap.ContainsKey(new EventualRasterIdentity(sector.slave)))
+              eventualRasterIdentityMap.Add(new EventualRasterIdentity(sector.slave), new CorrelRaster(sector.slave.Get(), sector.s_uniqueN, sector.s_band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal));
           }
-          foreach (CorrelSector correlSector in sectors.Where<CorrelSector>((Func<CorrelSector, bool>) (s => (object) s.polygon != null)))
+          foreach (CorrelSector correlSector in sectors.Where<CorrelSector>(s => s.polygon != null))
           {
             DMultiPolygon polygon = correlSector.polygon;
             int ix = correlSector.SectorIx;
-            CorrelSectorRasterPair correlSectorRasterPair = new CorrelSectorRasterPair(polygon, ix, eventualRasterIdentityMap[new EventualRasterIdentity((EventuallyShared<DataRaster>) correlSector.master)], eventualRasterIdentityMap[new EventualRasterIdentity((EventuallyShared<DataRaster>) correlSector.slave)], this.correlatorProject);
+            CorrelSectorRasterPair correlSectorRasterPair = new CorrelSectorRasterPair(polygon, ix, eventualRasterIdentityMap[new EventualRasterIdentity(correlSector.master)], eventualRasterIdentityMap[new EventualRasterIdentity(correlSector.slave)], this.correlatorProject);
             correlSectorRastersList.Add(new CorrelSectorRasters(correlSector, new List<CorrelSectorRasterPair>()
             {
               correlSectorRasterPair
@@ -283,7 +283,7 @@ public partial class Correlator4
                   correlateWorkers[index] = new Correlator4.PreCorrelateWorker(processInfo, correlateProgress, this, this.correlatorProject.preCorrelSettings, excludeMaskUsage?.Resource.GetFullRaster(), excludePolygon, lockObject);
                 // Work items go to the worker pool. Cancellation is checked after each item is
                 // handed out.
-                ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>((IItemWorker<CorrelSectorRasters>[]) correlateWorkers);
+                ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>(correlateWorkers);
                 foreach (CorrelSectorRasters entry in correlSectorRastersList)
                 {
                   itemWorkerWaiter.RunWorkItem(entry, false);
@@ -312,19 +312,19 @@ public partial class Correlator4
           for (int runIndex = 0; runIndex < this.correlatorProject.correlSettings.Count; ++runIndex)
           {
             runsProgressBar?.SetStatus("Correlation run " + (runIndex + 1).ToString() + " of " + this.correlatorProject.correlSettings.Count.ToString());
-            runsProgressBar?.SetProgress((double) runIndex / (double) this.correlatorProject.correlSettings.Count);
+            runsProgressBar?.SetProgress(runIndex / (double) this.correlatorProject.correlSettings.Count);
             processInfo.LogInfo("Correlation run " + (runIndex + 1).ToString() + " of " + this.correlatorProject.correlSettings.Count.ToString());
             List<CorrelSectorRasters> entries = correlSectorRastersList;
             if (runIndex > 0)
             {
               // Later runs retry only sectors below the cap whose master raster is not yet
               // finished.
-              entries = correlSectorRastersList.Where<CorrelSectorRasters>((Func<CorrelSectorRasters, bool>) (cs => cs.valuablesCount < this.correlatorProject.maxValPerSector && !finishedMasters.Contains(cs.MasterRaster))).ToList<CorrelSectorRasters>();
+              entries = correlSectorRastersList.Where<CorrelSectorRasters>(cs => cs.valuablesCount < this.correlatorProject.maxValPerSector && !finishedMasters.Contains(cs.MasterRaster)).ToList<CorrelSectorRasters>();
               // Cached correlation results depend on filter size and search size. When either
               // differs from the previous run, the caches of the retried sectors are cleared so
               // results from the old window sizes are not reused.
               if (this.correlatorProject.correlSettings[runIndex].Filtersize != this.correlatorProject.correlSettings[runIndex - 1].Filtersize || this.correlatorProject.correlSettings[runIndex].SearchsizeX != this.correlatorProject.correlSettings[runIndex - 1].SearchsizeX || this.correlatorProject.correlSettings[runIndex].SearchsizeY != this.correlatorProject.correlSettings[runIndex - 1].SearchsizeY)
-                entries.ForEach((Action<CorrelSectorRasters>) (se => se.correlSectorRasterPairs.ForEach((Action<CorrelSectorRasterPair>) (p => p.Correlations.Clear()))));
+                entries.ForEach(se => se.correlSectorRasterPairs.ForEach(p => p.Correlations.Clear()));
             }
             ThreadLock threadLock2 = CurrentThread.CreateLock();
             try
@@ -336,7 +336,7 @@ public partial class Correlator4
                 LockObject lockObject = new LockObject();
                 for (int index = 0; index < workerCount; ++index)
                   correlateWorkers[index] = new Correlator4.CorrelateWorker(processInfo, correlateProgress, this, runIndex, excludeMaskUsage?.Resource.GetFullRaster(), excludePolygon, points, demUsage?.Resource.GetFullRaster(), lockObject);
-                ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>((IItemWorker<CorrelSectorRasters>[]) correlateWorkers);
+                ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>(correlateWorkers);
                 try
                 {
                   foreach (CorrelSectorRasters entry in entries)
@@ -365,7 +365,7 @@ public partial class Correlator4
             // Success is measured per master raster over the sectors of this run. For example, 3
             // of 4 sectors at the cap gives 0.75, and with a rate of 0.7 that master is finished
             // and skipped in later runs. A rate of 1 or more disables the check.
-            if ((double) this.correlatorProject.minSuccesRate < 1.0)
+            if (this.correlatorProject.minSuccesRate < 1.0)
             {
               Dictionary<object, Correlator4.MasterCount> dictionary = new Dictionary<object, Correlator4.MasterCount>();
               foreach (CorrelSectorRasters correlSectorRasters in entries)
@@ -382,7 +382,7 @@ public partial class Correlator4
               }
               foreach (KeyValuePair<object, Correlator4.MasterCount> keyValuePair in dictionary)
               {
-                if ((double) keyValuePair.Value.SuccessCount / (double) keyValuePair.Value.TotalCount >= (double) this.correlatorProject.minSuccesRate)
+                if (keyValuePair.Value.SuccessCount / (double) keyValuePair.Value.TotalCount >= this.correlatorProject.minSuccesRate)
                   finishedMasters.Add(keyValuePair.Key);
               }
             }
@@ -413,7 +413,7 @@ public partial class Correlator4
       }
       this.missings = correlSectorBaseList.ToArray();
       // The RMSE is computed over the raw shifts of all accepted points.
-      Correlator4.getRMSE((IEnumerable<CorrelInfo>) points, out this.RMSEX, out this.RMSEY, out this.RMSER);
+      Correlator4.getRMSE(points, out this.RMSEX, out this.RMSEY, out this.RMSER);
       processInfo.LogInfo("Finished Correlation, RMSE x: " + this.RMSEX.ToString() + " RMSE y: " + this.RMSEY.ToString() + " RMSE r: " + this.RMSER.ToString());
       // Co-registration needs at least one point and is skipped after cancellation.
       if (points.Count > 0 && this.correlatorProject.coReg && !processInfo.Canceled)
@@ -461,7 +461,7 @@ public partial class Correlator4
       // skipOnPreCorrelFail is set.
       if (this.correlatorProject.preCorrelation && this.correlatorProject.skipOnPreCorrelFail && !sectorRasterPair.hasPreShift)
       {
-        processInfo.LogInfo("Skipping " + (object) sectorRasterPair + " because of failed preCorrelation");
+        processInfo.LogInfo("Skipping " + sectorRasterPair + " because of failed preCorrelation");
         return;
       }
       sectorRasterPair.Load(processInfo, false, newdata);
@@ -469,15 +469,15 @@ public partial class Correlator4
       {
         if (this.correlatorProject.writeChips)
         {
-          processInfo.LogInfo("Start writing chips for sector " + (object) sectorRasterPair);
-          RasterCreator.CreateCopy((ProcessInfo) ProcessInfo.NoDialog, (DataRaster) sectorRasterPair.masterCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "m_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
-          RasterCreator.CreateCopy((ProcessInfo) ProcessInfo.NoDialog, (DataRaster) sectorRasterPair.slaveCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "s_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
-          processInfo.LogInfo("End writing chips for sector " + (object) sectorRasterPair);
+          processInfo.LogInfo("Start writing chips for sector " + sectorRasterPair);
+          RasterCreator.CreateCopy(ProcessInfo.NoDialog, sectorRasterPair.masterCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "m_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
+          RasterCreator.CreateCopy(ProcessInfo.NoDialog, sectorRasterPair.slaveCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "s_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
+          processInfo.LogInfo("End writing chips for sector " + sectorRasterPair);
         }
         CorrelPoint[] correlPointArray = Correlator4.sortPoints(processInfo, correlSector.sector.polygon, sectorRasterPair, excludeMask, toExcludeMaskTransform, excludePolygon, correlSetting, dem, toDemTransform);
-        processInfo.LogInfo("Start Correlating sector " + (object) sectorRasterPair);
+        processInfo.LogInfo("Start Correlating sector " + sectorRasterPair);
         processInfo.LogInfo("Using " + worker.Name);
-        CorrelInfo bestInfo = (CorrelInfo) null;
+        CorrelInfo bestInfo = null;
         List<CorrelInfo> correlInfoValList = new List<CorrelInfo>();
         // remaining is the number of slots left when this pair started. For example, a cap of 10
         // with 7 already found leaves 3.
@@ -492,14 +492,14 @@ public partial class Correlator4
               if (correlInfo.correlResult != CorrelResultType.Successful)
               {
                 if (this.correlatorProject.completeLog)
-                  processInfo.LogInfo("Point=" + index.ToString() + " " + correlInfo.correlResult.ToString() + " for " + (object) sectorRasterPair);
+                  processInfo.LogInfo("Point=" + index.ToString() + " " + correlInfo.correlResult.ToString() + " for " + sectorRasterPair);
               }
               else
               {
                 // A match counts as valuable only if all three limits hold. For example, with
                 // MaxShiftDif 0.5 a point needs shiftdiff below 0.5, RMSEr below 1.0 and meanCC
                 // above 0.3.
-                bool valid = (double) correlInfo.shiftdiff < (double) correlSetting.MaxShiftDif && (double) correlInfo.RMSEr < (double) correlSetting.MaxShiftDif * 2.0 && (double) correlInfo.meanCC > 0.3;
+                bool valid = correlInfo.shiftdiff < (double) correlSetting.MaxShiftDif && correlInfo.RMSEr < (double) correlSetting.MaxShiftDif * 2.0 && correlInfo.meanCC > 0.3;
                 // With a DEM present, the terrain check can still reject a match that passed the
                 // shift tests.
                 if (valid && dem != null)
@@ -519,7 +519,7 @@ public partial class Correlator4
                     correlInfo.slaveHeight = GeoidHelpers.GeoidToEllipsoid(new DVector3(vector2.X, vector2.Y, correlInfo.slaveHeight)).Z;
                   }
                   // deltaH may equal MaxDeltaH, while the shift limits above are strict.
-                  valid = (double) correlInfo.correlPoint.deltaH <= (double) correlSetting.MaxDeltaH;
+                  valid = correlInfo.correlPoint.deltaH <= (double) correlSetting.MaxDeltaH;
                 }
                 if (valid)
                 {
@@ -537,7 +537,7 @@ public partial class Correlator4
                 {
                   // bestInfo only feeds the log line reporting the closest rejected match. It
                   // never enters the results.
-                  if (bestInfo == null || (double) correlInfo.shiftdiff < (double) bestInfo.shiftdiff)
+                  if (bestInfo == null || correlInfo.shiftdiff < bestInfo.shiftdiff)
                     bestInfo = correlInfo;
                   if (this.correlatorProject.completeLog)
                     processInfo.LogInfo("Point=" + index.ToString() + " shiftDiff=" + correlInfo.shiftdiff.ToString() + " xshift=" + correlInfo.xshift.ToString() + " yshift=" + correlInfo.yshift.ToString() + " deltaH=" + correlInfo.correlPoint.deltaH.ToString());
@@ -552,11 +552,11 @@ public partial class Correlator4
           // shiftdiff are added, and the count is pinned to the cap.
           if (correlSector.valuablesCount > this.correlatorProject.maxValPerSector)
           {
-            points.AddRange(correlInfoValList.OrderBy<CorrelInfo, double>((Func<CorrelInfo, double>) (p => p.shiftdiff)).Take<CorrelInfo>(remaining));
+            points.AddRange(correlInfoValList.OrderBy<CorrelInfo, double>(p => p.shiftdiff).Take<CorrelInfo>(remaining));
             correlSector.valuablesCount = this.correlatorProject.maxValPerSector;
           }
           else
-            points.AddRange((IEnumerable<CorrelInfo>) correlInfoValList);
+            points.AddRange(correlInfoValList);
           // A sector below the cap after this pair is logged as short so it can be retried in the
           // next run.
           if (correlSector.valuablesCount < this.correlatorProject.maxValPerSector)
@@ -566,7 +566,7 @@ public partial class Correlator4
             else
               processInfo.LogInfo("---> NOT enough vals found");
           }
-          processInfo.LogInfo("End Correlating sector " + (object) sectorRasterPair + ", " + correlSector.valuablesCount.ToString() + " vals found.");
+          processInfo.LogInfo("End Correlating sector " + sectorRasterPair + ", " + correlSector.valuablesCount.ToString() + " vals found.");
         }
       }
       finally
@@ -590,9 +590,9 @@ public partial class Correlator4
     this.correlatorProject.multiPoints = true;
     Interlocked.Exchange(ref this.PointIndex, 0);
     Interlocked.Exchange(ref this.MultiPointIndex, 0);
-    DMultiPolygon excludePolygon = (DMultiPolygon) null;
-    SharedUsage<ManagedRasterLevels> excludeMaskUsage = (SharedUsage<ManagedRasterLevels>) null;
-    SharedUsage<ManagedRasterLevels> demUsage = (SharedUsage<ManagedRasterLevels>) null;
+    DMultiPolygon excludePolygon = null;
+    SharedUsage<ManagedRasterLevels> excludeMaskUsage = null;
+    SharedUsage<ManagedRasterLevels> demUsage = null;
     CurrentThread.EnterLock();
     try
     {
@@ -600,22 +600,22 @@ public partial class Correlator4
       {
         try
         {
-          excludeMaskUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.excludeLayer, ResamplingTypes.NearestNeighbour, (IAskToCreatePyramid) NeverCreatePyramid.Instance);
+          excludeMaskUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.excludeLayer, ResamplingTypes.NearestNeighbour, NeverCreatePyramid.Instance);
         }
         catch
         {
           Extent queryExtent = Extent.Empty;
-          sectors.ForEach((Action<CorrelSectorBase>) (sector =>
+          sectors.ForEach(sector =>
           {
-            Extent sectorExtent = ((DGeometry) sector.polygon).Extent;
+            Extent sectorExtent = sector.polygon.Extent;
             ExtentExtensions.Include(ref queryExtent, ref sectorExtent);
-          }));
-          FeatureTable featureTable = FeatureTableHelpers.OpenFeatureTableLoader(this.correlatorProject.excludeLayer).GetWithAdjustedFilterGeometry((DGeometry) new DEnvelope(queryExtent, sectors.FirstOrDefault<CorrelSectorBase>()?.polygon.SpatRef)).OpenExisting((ProcessInfo) ProcessInfo.NoDialog, this.correlatorProject.spatialReference, (ICoordTransform) null, (ICoordTransform) null);
+          });
+          FeatureTable featureTable = FeatureTableHelpers.OpenFeatureTableLoader(this.correlatorProject.excludeLayer).GetWithAdjustedFilterGeometry(new DEnvelope(queryExtent, sectors.FirstOrDefault<CorrelSectorBase>()?.polygon.SpatRef)).OpenExisting(ProcessInfo.NoDialog, this.correlatorProject.spatialReference, null, null);
           List<DSinglePolygon> list = new List<DSinglePolygon>();
           foreach (FeatureRow validFeature in featureTable.ValidFeatures)
           {
             if (validFeature.Geometry is DMultiPolygon geometry)
-              list.AddRange((IEnumerable<DSinglePolygon>) geometry.Polygons);
+              list.AddRange(geometry.Polygons);
           }
           featureTable.Dispose();
           if (list.Count > 0)
@@ -624,12 +624,12 @@ public partial class Correlator4
       }
       List<CorrelInfo> points = new List<CorrelInfo>();
       if (!string.IsNullOrEmpty(this.correlatorProject.DEMfile) && File.Exists(this.correlatorProject.DEMfile))
-        demUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.DEMfile, ResamplingTypes.NearestNeighbour, (IAskToCreatePyramid) NeverCreatePyramid.Instance);
+        demUsage = RasterCreator.OpenRasterLevelsShared(SharedRasterLevelsPool.Default, this.correlatorProject.DEMfile, ResamplingTypes.NearestNeighbour, NeverCreatePyramid.Instance);
       List<(CorrelRaster, DMultiPolygon)> readyRasters = new List<(CorrelRaster, DMultiPolygon)>();
       List<(CorrelRaster, DMultiPolygon)> initializingRasters = new List<(CorrelRaster, DMultiPolygon)>();
-      foreach (CorrelExtent extent in extents.Where<CorrelExtent>((Func<CorrelExtent, bool>) (e => (object) e.polygon != null)))
+      foreach (CorrelExtent extent in extents.Where<CorrelExtent>(e => e.polygon != null))
       {
-        (CorrelRaster, DMultiPolygon) tuple = (new CorrelRaster(((EventuallyShared<DataRaster>) extent.raster).Get(), extent.uniqueN, extent.band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal), extent.polygon);
+        (CorrelRaster, DMultiPolygon) tuple = (new CorrelRaster(extent.raster.Get(), extent.uniqueN, extent.band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal), extent.polygon);
         // Rasters still initializing are kept apart. They can only be the slave of a reference
         // pair.
         if (extent.status < 2)
@@ -644,22 +644,22 @@ public partial class Correlator4
         {
           foreach (CorrelSectorBase sector in sectors)
           {
-            if ((object) sector.polygon != null)
+            if (sector.polygon != null)
             {
               DMultiPolygon polygon = sector.polygon;
               double maxOverlapArea = 0.0;
               List<CorrelRaster> correlRasterList = new List<CorrelRaster>();
-              CorrelRaster bestRaster = (CorrelRaster) null;
+              CorrelRaster bestRaster = null;
               int sectorIx = sector.SectorIx;
               foreach ((CorrelRaster, DMultiPolygon) valueTuple in readyRasters)
               {
-                if (GeometryOperator.Overlaps((DGeometry) valueTuple.Item2, (DGeometry) sector.polygon))
+                if (GeometryOperator.Overlaps(valueTuple.Item2, sector.polygon))
                   correlRasterList.Add(valueTuple.Item1);
               }
               foreach ((CorrelRaster, DMultiPolygon) valueTuple in initializingRasters)
               {
-                Extent rasterExtent = ((DGeometry) valueTuple.Item2).Extent;
-                Extent sectorExtent = ((DGeometry) sector.polygon).Extent;
+                Extent rasterExtent = valueTuple.Item2.Extent;
+                Extent sectorExtent = sector.polygon.Extent;
                 Extent overlap = Extent.Intersect(ref rasterExtent, ref sectorExtent);
                 // The initializing raster whose bounding box overlaps the sector most becomes the
                 // reference slave. Bounding boxes are compared, not true shapes.
@@ -680,7 +680,7 @@ public partial class Correlator4
                 {
                   // The first ready raster is skipped here because it already serves as the master
                   // of the reference pair.
-                  if ((object) correlRaster != (object) referencePair.masterRaster)
+                  if (correlRaster != referencePair.masterRaster)
                   {
                     CorrelSectorRasterPair pair = new CorrelSectorRasterPair(polygon, sectorIx, referencePair.masterRaster, correlRaster, this.correlatorProject);
                     correlSectorRasterPairList.Add(pair);
@@ -717,7 +717,7 @@ public partial class Correlator4
               LockObject lockObject = new LockObject();
               for (int index = 0; index < workerCount; ++index)
                 correlateWorkers[index] = new Correlator4.PreCorrelateWorker(processInfo, correlateProgress, this, this.correlatorProject.preCorrelSettings, excludeMaskUsage?.Resource.GetFullRaster(), excludePolygon, lockObject);
-              ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>((IItemWorker<CorrelSectorRasters>[]) correlateWorkers);
+              ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>(correlateWorkers);
               try
               {
                 foreach (CorrelSectorRasters entry in correlSectorRastersList)
@@ -746,13 +746,13 @@ public partial class Correlator4
           for (int runIndex = 0; runIndex < this.correlatorProject.correlSettings.Count; ++runIndex)
           {
             runsProgressBar?.SetStatus("Correlation run " + (runIndex + 1).ToString() + " of " + this.correlatorProject.correlSettings.Count.ToString());
-            runsProgressBar?.SetProgress((double) runIndex / (double) this.correlatorProject.correlSettings.Count);
+            runsProgressBar?.SetProgress(runIndex / (double) this.correlatorProject.correlSettings.Count);
             processInfo.LogInfo("Correlation run " + (runIndex + 1).ToString() + " of " + this.correlatorProject.correlSettings.Count.ToString());
             List<CorrelSectorRasters> entries = correlSectorRastersList;
             // Later runs retry only sectors below the cap whose master raster is not yet finished.
             // The pair caches are kept between runs here.
             if (runIndex > 0)
-              entries = correlSectorRastersList.Where<CorrelSectorRasters>((Func<CorrelSectorRasters, bool>) (cs => cs.valuablesCount < this.correlatorProject.maxValPerSector && !finishedMasters.Contains(cs.MasterRaster))).ToList<CorrelSectorRasters>();
+              entries = correlSectorRastersList.Where<CorrelSectorRasters>(cs => cs.valuablesCount < this.correlatorProject.maxValPerSector && !finishedMasters.Contains(cs.MasterRaster)).ToList<CorrelSectorRasters>();
             ThreadLock threadLock2 = CurrentThread.CreateLock();
             try
             {
@@ -763,7 +763,7 @@ public partial class Correlator4
                 LockObject lockObject = new LockObject();
                 for (int index = 0; index < workerCount; ++index)
                   correlateWorkers[index] = new Correlator4.CorrelateWorker(processInfo, correlateProgress, this, runIndex, excludeMaskUsage?.Resource.GetFullRaster(), excludePolygon, points, demUsage?.Resource.GetFullRaster(), lockObject);
-                ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>((IItemWorker<CorrelSectorRasters>[]) correlateWorkers);
+                ItemWorkerWaiter<CorrelSectorRasters> itemWorkerWaiter = new ItemWorkerWaiter<CorrelSectorRasters>(correlateWorkers);
                 try
                 {
                   foreach (CorrelSectorRasters entry in entries)
@@ -785,7 +785,7 @@ public partial class Correlator4
             {
               ((IDisposable) threadLock2)?.Dispose();
             }
-            if ((double) this.correlatorProject.minSuccesRate < 1.0)
+            if (this.correlatorProject.minSuccesRate < 1.0)
             {
               Dictionary<object, Correlator4.MasterCount> dictionary = new Dictionary<object, Correlator4.MasterCount>();
               foreach (CorrelSectorRasters correlSectorRasters in entries)
@@ -802,7 +802,7 @@ public partial class Correlator4
               }
               foreach (KeyValuePair<object, Correlator4.MasterCount> keyValuePair in dictionary)
               {
-                if ((double) keyValuePair.Value.SuccessCount / (double) keyValuePair.Value.TotalCount >= (double) this.correlatorProject.minSuccesRate)
+                if (keyValuePair.Value.SuccessCount / (double) keyValuePair.Value.TotalCount >= this.correlatorProject.minSuccesRate)
                   finishedMasters.Add(keyValuePair.Key);
               }
             }
@@ -820,8 +820,8 @@ public partial class Correlator4
           foreach (CorrelSectorRasterPair correlSectorRasterPair in correlSectorRasters.correlSectorRasterPairs)
             correlSectorRasterPair.UnLoad(false, false);
         }
-        readyRasters.ForEach((Action<(CorrelRaster, DMultiPolygon)>) (m => m.Item1.Dispose()));
-        initializingRasters.ForEach((Action<(CorrelRaster, DMultiPolygon)>) (m => m.Item1.Dispose()));
+        readyRasters.ForEach(m => m.Item1.Dispose());
+        initializingRasters.ForEach(m => m.Item1.Dispose());
       }
       List<CorrelSectorBase> correlSectorBaseList = new List<CorrelSectorBase>();
       foreach (CorrelSectorRasters correlSectorRasters in correlSectorRastersList)
@@ -830,7 +830,7 @@ public partial class Correlator4
           correlSectorBaseList.Add(correlSectorRasters.sector);
       }
       this.missings = correlSectorBaseList.ToArray();
-      Correlator4.getRMSE((IEnumerable<CorrelInfo>) points, out this.RMSEX, out this.RMSEY, out this.RMSER);
+      Correlator4.getRMSE(points, out this.RMSEX, out this.RMSEY, out this.RMSER);
       return points;
     }
     finally
@@ -875,10 +875,10 @@ public partial class Correlator4
       sectorRasterPair.Load(processInfo, false, newdata);
       if (this.correlatorProject.writeChips)
       {
-        processInfo.LogInfo("Start writing chips for sector " + (object) sectorRasterPair);
-        RasterCreator.CreateCopy((ProcessInfo) ProcessInfo.NoDialog, (DataRaster) sectorRasterPair.masterCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "m_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
-        RasterCreator.CreateCopy((ProcessInfo) ProcessInfo.NoDialog, (DataRaster) sectorRasterPair.slaveCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "s_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
-        processInfo.LogInfo("End writing chips for sector " + (object) sectorRasterPair);
+        processInfo.LogInfo("Start writing chips for sector " + sectorRasterPair);
+        RasterCreator.CreateCopy(ProcessInfo.NoDialog, sectorRasterPair.masterCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "m_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
+        RasterCreator.CreateCopy(ProcessInfo.NoDialog, sectorRasterPair.slaveCorrelSectorRaster.RasterData, FileHelpers.getFreeFilePath(this.correlatorProject.outputFolder + "tmp", "s_" + correlSector.sector.SectorIx.ToString() + "_0", ".img", true), RasterCreationOptions.Optimal).Dispose();
+        processInfo.LogInfo("End writing chips for sector " + sectorRasterPair);
       }
     }
     try
@@ -898,7 +898,7 @@ public partial class Correlator4
           CorrelInfo correlInfo = Correlator4.doCorrelations(processInfo, correlSectorRasterPair, correlPointArray[pointIndex], correlSetting, worker);
           if (correlInfo.correlResult == CorrelResultType.Successful)
           {
-            bool valid = (double) correlInfo.shiftdiff < (double) correlSetting.MaxShiftDif && (double) correlInfo.RMSEr < (double) correlSetting.MaxShiftDif * 2.0 && (double) correlInfo.meanCC > 0.3;
+            bool valid = correlInfo.shiftdiff < (double) correlSetting.MaxShiftDif && correlInfo.RMSEr < (double) correlSetting.MaxShiftDif * 2.0 && correlInfo.meanCC > 0.3;
             // The height check runs only for the reference sector, because only there does the
             // first pair involve a raster that was still initializing.
             if (valid && dem != null && correlSector.isMultiPointReferenceSector)
@@ -915,7 +915,7 @@ public partial class Correlator4
                   vector2 = toWgs84Transform.Transform(vector2);
                 correlInfo.slaveHeight = GeoidHelpers.GeoidToEllipsoid(new DVector3(vector2.X, vector2.Y, correlInfo.slaveHeight)).Z;
               }
-              valid = (double) correlInfo.correlPoint.deltaH <= (double) correlSetting.MaxDeltaH;
+              valid = correlInfo.correlPoint.deltaH <= (double) correlSetting.MaxDeltaH;
             }
             if (valid)
             {
@@ -927,7 +927,7 @@ public partial class Correlator4
               for (int pairIndex = 1; pairIndex < correlSector.correlSectorRasterPairs.Count; ++pairIndex)
               {
                 CorrelInfo pairInfo = Correlator4.doCorrelations(processInfo, correlSector.correlSectorRasterPairs[pairIndex], correlPointArray[pointIndex], correlSetting, worker);
-                if (pairInfo.correlResult == CorrelResultType.Successful && (double) pairInfo.shiftdiff < (double) correlSetting.MaxShiftDif && (double) pairInfo.RMSEr < (double) correlSetting.MaxShiftDif * 2.0 && (double) pairInfo.meanCC > 0.3)
+                if (pairInfo.correlResult == CorrelResultType.Successful && pairInfo.shiftdiff < (double) correlSetting.MaxShiftDif && pairInfo.RMSEr < (double) correlSetting.MaxShiftDif * 2.0 && pairInfo.meanCC > 0.3)
                 {
                   processInfo.LogInfo(" found val for " + correlSector.correlSectorRasterPairs[pairIndex]?.ToString() + ", shiftDiff=" + pairInfo.shiftdiff.ToString() + " xshift=" + pairInfo.xshift.ToString() + " yshift=" + pairInfo.yshift.ToString());
                   pairInfos.Add(pairInfo);
@@ -979,21 +979,21 @@ public partial class Correlator4
               }
             }
             else if (this.correlatorProject.completeLog)
-              processInfo.LogInfo("Point=" + pointIndex.ToString() + " shiftdiff=" + correlInfo.shiftdiff.ToString() + " RMSEr=" + correlInfo.RMSEr.ToString() + " xshift=" + correlInfo.xshift.ToString() + " yshift=" + correlInfo.yshift.ToString() + " deltaH=" + correlInfo.correlPoint.deltaH.ToString() + " for " + (object) correlSectorRasterPair);
+              processInfo.LogInfo("Point=" + pointIndex.ToString() + " shiftdiff=" + correlInfo.shiftdiff.ToString() + " RMSEr=" + correlInfo.RMSEr.ToString() + " xshift=" + correlInfo.xshift.ToString() + " yshift=" + correlInfo.yshift.ToString() + " deltaH=" + correlInfo.correlPoint.deltaH.ToString() + " for " + correlSectorRasterPair);
           }
           else if (this.correlatorProject.completeLog)
-            processInfo.LogInfo("Point=" + pointIndex.ToString() + " " + correlInfo.correlResult.ToString() + " for " + (object) correlSectorRasterPair);
+            processInfo.LogInfo("Point=" + pointIndex.ToString() + " " + correlInfo.correlResult.ToString() + " for " + correlSectorRasterPair);
         }
       }
       if (correlSector.valuablesCount > this.correlatorProject.maxValPerSector)
       {
         // Groups are ranked by the mean shiftdiff of their members. For example, members with 0.2
         // and 0.4 rank as 0.3, and the best "remaining" groups are kept.
-        multiPoints.OrderBy<List<CorrelInfo>, double>((Func<List<CorrelInfo>, double>) (p => p.Sum<CorrelInfo>((Func<CorrelInfo, double>) (s => s.shiftdiff)) / (double) p.Count)).Take<List<CorrelInfo>>(remaining).ForEach((Action<List<CorrelInfo>>) (p => points.AddRange((IEnumerable<CorrelInfo>) p)));
+        multiPoints.OrderBy<List<CorrelInfo>, double>(p => p.Sum<CorrelInfo>(s => s.shiftdiff) / p.Count).Take<List<CorrelInfo>>(remaining).ForEach(p => points.AddRange(p));
         correlSector.valuablesCount = this.correlatorProject.maxValPerSector;
       }
       else
-        multiPoints.ForEach((Action<List<CorrelInfo>>) (p => points.AddRange((IEnumerable<CorrelInfo>) p)));
+        multiPoints.ForEach(p => points.AddRange(p));
       processInfo.ThrowIfCancellationRequested();
       processInfo.LogInfo("End MultiPointCorrelating sector " + correlSector.sector.SectorIx.ToString() + ", " + correlSector.valuablesCount.ToString() + " vals found.");
     }
@@ -1043,7 +1043,7 @@ public partial class Correlator4
     double bestShiftDiff = double.MaxValue;
     double bestXShift = 0.0;
     double bestYShift = 0.0;
-    CorrelPoint[] correlPointArray = Correlator4.sortPoints(processInfo, correlSectorRasterPair.polygon, correlSectorRasterPair, excludeMask, toExcludeMaskTransform, excludePolygon, preCorrelSettings, (DataRaster) null, (ICoordTransform) null);
+    CorrelPoint[] correlPointArray = Correlator4.sortPoints(processInfo, correlSectorRasterPair.polygon, correlSectorRasterPair, excludeMask, toExcludeMaskTransform, excludePolygon, preCorrelSettings, null, null);
     processInfo.LogInfo("Created points: " + correlPointArray.Length.ToString());
     int foundCount = 0;
     double sumXShift = 0.0;
@@ -1055,13 +1055,13 @@ public partial class Correlator4
       if (!processInfo.Canceled && foundCount < 1)
       {
         CorrelInfo correlInfo = Correlator4.doCorrelations(processInfo, correlSectorRasterPair, correlPointArray[index], preCorrelSettings, worker);
-        if (correlInfo.correlResult == CorrelResultType.Successful && (double) correlInfo.shiftdiff < bestShiftDiff)
+        if (correlInfo.correlResult == CorrelResultType.Successful && correlInfo.shiftdiff < bestShiftDiff)
         {
           bestShiftDiff = correlInfo.shiftdiff;
           bestXShift = correlInfo.xshift;
           bestYShift = correlInfo.yshift;
         }
-        if (correlInfo.correlResult == CorrelResultType.Successful && (double) correlInfo.shiftdiff < (double) preCorrelSettings.MaxShiftDif && (double) correlInfo.RMSEr < (double) preCorrelSettings.MaxShiftDif * 2.0 && (double) correlInfo.meanCC > 0.3)
+        if (correlInfo.correlResult == CorrelResultType.Successful && correlInfo.shiftdiff < (double) preCorrelSettings.MaxShiftDif && correlInfo.RMSEr < (double) preCorrelSettings.MaxShiftDif * 2.0 && correlInfo.meanCC > 0.3)
         {
           using (CurrentThread.CreateLock())
           {
@@ -1079,8 +1079,8 @@ public partial class Correlator4
     if (foundCount > 0)
     {
       // For example, two valid matches with xshift 1.0 and 3.0 would give preShiftX 2.0.
-      correlSectorRasterPair.preShiftX = sumXShift / (double) foundCount;
-      correlSectorRasterPair.preShiftY = sumYShift / (double) foundCount;
+      correlSectorRasterPair.preShiftX = sumXShift / foundCount;
+      correlSectorRasterPair.preShiftY = sumYShift / foundCount;
       correlSectorRasterPair.hasPreShift = true;
       found = true;
     }
@@ -1107,8 +1107,8 @@ public partial class Correlator4
       sumX += dx * dx;
       sumY += dy * dy;
     }
-    double rmseX = Math.Sqrt(sumX / (double) count);
-    double rmseY = Math.Sqrt(sumY / (double) count);
+    double rmseX = Math.Sqrt(sumX / count);
+    double rmseY = Math.Sqrt(sumY / count);
     RMSEX = rmseX;
     RMSEY = rmseY;
     RMSER = Math.Sqrt(RMSEX * RMSEX + RMSEY * RMSEY);
@@ -1131,16 +1131,16 @@ public partial class Correlator4
     int ordinalY = featureTable.Columns[fieldy].Ordinal;
     foreach (FeatureRow validFeature in featureTable.ValidFeatures)
     {
-      DataRow dataRow = (DataRow) validFeature;
+      DataRow dataRow = validFeature;
       ++count;
-      double dx = Math.Abs(Convert.ToDouble(dataRow[ordinalX], (IFormatProvider) CultureInfo.InvariantCulture));
-      double dy = Math.Abs(Convert.ToDouble(dataRow[ordinalY], (IFormatProvider) CultureInfo.InvariantCulture));
+      double dx = Math.Abs(Convert.ToDouble(dataRow[ordinalX], CultureInfo.InvariantCulture));
+      double dy = Math.Abs(Convert.ToDouble(dataRow[ordinalY], CultureInfo.InvariantCulture));
       sumX += dx * dx;
       sumY += dy * dy;
     }
     // An empty table gives count 0 and NaN results, as in the list overload.
-    double rmseX = Math.Sqrt(sumX / (double) count);
-    double rmseY = Math.Sqrt(sumY / (double) count);
+    double rmseX = Math.Sqrt(sumX / count);
+    double rmseY = Math.Sqrt(sumY / count);
     RMSEX = rmseX;
     RMSEY = rmseY;
     RMSER = Math.Sqrt(RMSEX * RMSEX + RMSEY * RMSEY);
@@ -1155,10 +1155,10 @@ public partial class Correlator4
     out FeatureTable lines1,
     out FeatureTable lines2)
   {
-    valsTable = (FeatureTable) null;
-    missingsTable = (FeatureTable) null;
-    lines1 = (FeatureTable) null;
-    lines2 = (FeatureTable) null;
+    valsTable = null;
+    missingsTable = null;
+    lines1 = null;
+    lines2 = null;
     // The missing-sector layer is written even when there are no points.
     if (missings != null)
       missingsTable = SectorCreator4.CreateSectorShape(missings, Path.Combine(correlatorProject.outputFolder, "missing" + correlatorProject.VectorFormat), correlatorProject);
@@ -1188,12 +1188,12 @@ public partial class Correlator4
       if (!points.IsPrimaryKey(column.Ordinal))
         columns.Add(DataTableHelpers.CreateColumnCopy(column));
     }
-    FeatureTable featureTable = FeatureTableLoader.CreateLoader(file).CreateNew(GeometryType.Polyline, false, (IEnumerable<DataColumn>) columns, points.SrcSpatRef, points.DestSpatRef);
+    FeatureTable featureTable = FeatureTableLoader.CreateLoader(file).CreateNew(GeometryType.Polyline, false, columns, points.SrcSpatRef, points.DestSpatRef);
     Correlator4.fillLineFeatureClass(points, featureTable, xfield, yfield, scaleFactor);
     featureTable.Dispose();
     // The table is disposed to flush it to disk and then reopened for the caller. The caller owns
     // the returned table.
-    return FeatureTableHelpers.OpenFeatureTableLoader(file).OpenExisting((ProcessInfo) ProcessInfo.NoDialog, (ISpatRef) null, (ICoordTransform) null, (ICoordTransform) null);
+    return FeatureTableHelpers.OpenFeatureTableLoader(file).OpenExisting(ProcessInfo.NoDialog, null, null, null);
   }
 
   private static void fillLineFeatureClass(
@@ -1211,13 +1211,13 @@ public partial class Correlator4
       DVector2 start = (validFeature.Geometry as DPoint).Vec2;
       // The line runs from the point along its shift, stretched by scaleFactor. For example, scale
       // 10 and xshift 0.5 move the end 5 map units along X.
-      DVector2 end = new DVector2() { X = start.X + (double) scaleFactor * Convert.ToDouble(((DataRow) validFeature)[xfield], (IFormatProvider) CultureInfo.InvariantCulture), Y = start.Y + (double) scaleFactor * Convert.ToDouble(((DataRow) validFeature)[yfield], (IFormatProvider) CultureInfo.InvariantCulture) };
+      DVector2 end = new DVector2() { X = start.X + scaleFactor * Convert.ToDouble(((DataRow) validFeature)[xfield], CultureInfo.InvariantCulture), Y = start.Y + scaleFactor * Convert.ToDouble(((DataRow) validFeature)[yfield], CultureInfo.InvariantCulture) };
       DPolyline line = new DPolyline(ImmutableArray.Create(start, end), validFeature.Geometry.SpatRef);
       FeatureRow featureRow = lines.CreateAndAttachNewFeature();
-      featureRow.Geometry = (DGeometry) line;
-      FeatureTableHelpers.CopyAttributes(validFeature, featureRow, (Dictionary<string, string>) null, (UniqueList<string>) null);
+      featureRow.Geometry = line;
+      FeatureTableHelpers.CopyAttributes(validFeature, featureRow, (Dictionary<string, string>) null, null);
     }
-    lines.StopEditing((ProcessInfo) ProcessInfo.NoDialog, true);
+    lines.StopEditing(ProcessInfo.NoDialog, true);
   }
 
   private double getStdDevorRange(
@@ -1265,13 +1265,13 @@ public partial class Correlator4
       }
     }
     int pixelCount = (right - left + 1) * (bottom - top + 1);
-    if ((double) noDataCount / (double) pixelCount > (double) this.correlatorProject.maxNoDataPerc / 100.0)
+    if (noDataCount / (double) pixelCount > this.correlatorProject.maxNoDataPerc / 100.0)
       return 0.0;
-    int validCount = (int) ((long) pixelCount - noDataCount);
-    double mean = sum / (double) pixelCount;
+    int validCount = (int) (pixelCount - noDataCount);
+    double mean = sum / pixelCount;
     // StandardDeviation gives the square root of the mean of squares minus the squared mean,
     // through SqrtSafe. Any other order method gives max minus min over the valid pixels.
-    return (correlOrderMethod == CorrelOrderMethod.StandardDeviation ? MiscHelpers.SqrtSafe(sumSquares / (double) validCount - mean * mean) : max - min);
+    return (correlOrderMethod == CorrelOrderMethod.StandardDeviation ? MiscHelpers.SqrtSafe(sumSquares / validCount - mean * mean) : max - min);
   }
 
   public class CorrelateProgress
@@ -1300,7 +1300,7 @@ public partial class Correlator4
         this.TotalFoundPoints += foundPoints;
         // Each finished sector adds 1/total of the bar, so the bar reaches full when every sector
         // of the run has reported.
-        this.progressBar?.IncrementProgress(1.0 / (double) this.totalSectorCount);
+        this.progressBar?.IncrementProgress(1.0 / this.totalSectorCount);
         this.progressBar?.SetStatus($"{this.TotalFoundPoints} valuables found");
         return this.TotalFoundPoints;
       }
@@ -1343,11 +1343,11 @@ public partial class Correlator4
       this.worker = correlator.WorkerProvider.CreateWorker(this.correlSetting.Filtersize, this.correlSetting.SearchsizeX, this.correlSetting.SearchsizeY, this.correlator.correlatorProject.maxNoDataPerc);
       // Each worker gets its own read-only view of the mask and the DEM, so threads do not share
       // raster state.
-      this.tmpExcludeMask = excludeMask?.CreateThreadedReadonlyRaster((CacheManager) null);
+      this.tmpExcludeMask = excludeMask?.CreateThreadedReadonlyRaster(null);
       this.toExcludeMaskTransform = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(this.correlator.correlatorProject.spatialReference, this.tmpExcludeMask?.SpatRef);
       this.excludePolygon = excludePolygon;
       this.points = points;
-      this.tmpDem = dem?.CreateThreadedReadonlyRaster((CacheManager) null);
+      this.tmpDem = dem?.CreateThreadedReadonlyRaster(null);
       this.toDemTransform = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(this.correlator.correlatorProject.spatialReference, this.tmpDem?.SpatRef);
       // The WGS84 transform is used for the geoid-to-ellipsoid conversion of heights.
       this.toWgs84Transform = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(this.correlator.correlatorProject.spatialReference, SpatRefHelpers.GcsWgs84);
@@ -1410,7 +1410,7 @@ public partial class Correlator4
     {
       this.correlateProgress = correlateProgress;
       this.correlator = correlator;
-      this.tmpExcludeMask = excludeMask?.CreateThreadedReadonlyRaster((CacheManager) null);
+      this.tmpExcludeMask = excludeMask?.CreateThreadedReadonlyRaster(null);
       this.toExcludeMaskTransform = SpatRefHelpers.GetReprojectionTransformIfNeededAndPossible(this.correlator.correlatorProject.spatialReference, this.tmpExcludeMask?.SpatRef);
       // Pre-correlation workers use the pre-correlation window sizes, not those of any run.
       this.worker = correlator.WorkerProvider.CreateWorker(settings.Filtersize, settings.SearchsizeX, settings.SearchsizeY, this.correlator.correlatorProject.maxNoDataPerc);

@@ -452,7 +452,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                     xfl = (int)Math.Round(ynum, 0);
                     // Adding .9999 before truncating rounds up, so rows × columns is at least
                     // numsector. For example, 10/3 gives 4.
-                    ynum_tmp = (int)((double)numsector / (double)xfl + .9999);
+                    ynum_tmp = (int)(numsector / (double)xfl + .9999);
                     // When one row or column would already hold every sector, the grid becomes a
                     // single line of numsector cells.
                     if (numsector <= xfl)
@@ -464,7 +464,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                 else
                 {
                     ynum_tmp = (int)Math.Round(xnum, 0);
-                    xfl = (int)((double)numsector / (double)ynum_tmp + .9999);
+                    xfl = (int)(numsector / (double)ynum_tmp + .9999);
                     if (numsector <= ynum_tmp)
                     {
                         ynum_tmp = numsector;
