@@ -326,7 +326,7 @@ public partial class Correlator4
               if (this.correlatorProject.correlSettings[runIndex].Filtersize != this.correlatorProject.correlSettings[runIndex - 1].Filtersize || this.correlatorProject.correlSettings[runIndex].SearchsizeX != this.correlatorProject.correlSettings[runIndex - 1].SearchsizeX || this.correlatorProject.correlSettings[runIndex].SearchsizeY != this.correlatorProject.correlSettings[runIndex - 1].SearchsizeY)
                 entries.ForEach(se => se.correlSectorRasterPairs.ForEach(p => p.Correlations.Clear()));
             }
-            ThreadLock threadLock2 = CurrentThread.CreateLock();
+            ThreadLock threadLock = CurrentThread.CreateLock();
             try
             {
               using (IProgressBar progressBar = processInfo.Pbc?.Create("Correlating Sectors"))
@@ -360,7 +360,7 @@ public partial class Correlator4
             }
             finally
             {
-              ((IDisposable) threadLock2)?.Dispose();
+              ((IDisposable) threadLock)?.Dispose();
             }
             // Success is measured per master raster over the sectors of this run. For example, 3
             // of 4 sectors at the cap gives 0.75, and with a rate of 0.7 that master is finished
@@ -504,19 +504,19 @@ public partial class Correlator4
                 // shift tests.
                 if (valid && dem != null)
                 {
-                  DVector2 vec2 = correlInfo.slaveMapCoord.Vec2;
+                  DVector2 demPosition = correlInfo.slaveMapCoord.Vec2;
                   if (toDemTransform != null)
-                    vec2 = toDemTransform.Transform(vec2);
+                    demPosition = toDemTransform.Transform(demPosition);
                   using (IBandPixels demPixels = dem[0].GetPixels())
-                    correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(vec2, correlSetting.DeltaHSize, demPixels, out correlInfo.slaveHeight);
+                    correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(demPosition, correlSetting.DeltaHSize, demPixels, out correlInfo.slaveHeight);
                   // Geoidal DEM heights are converted to ellipsoidal heights at the slave position
                   // in WGS84 coordinates, so stored heights share one vertical datum.
                   if (this.correlatorProject.DEMisGeoidal)
                   {
-                    DVector2 vector2 = correlInfo.slaveMapCoord.Vec2;
+                    DVector2 wgs84Position = correlInfo.slaveMapCoord.Vec2;
                     if (toWgs84Transform != null)
-                      vector2 = toWgs84Transform.Transform(vector2);
-                    correlInfo.slaveHeight = GeoidHelpers.GeoidToEllipsoid(new DVector3(vector2.X, vector2.Y, correlInfo.slaveHeight)).Z;
+                      wgs84Position = toWgs84Transform.Transform(wgs84Position);
+                    correlInfo.slaveHeight = GeoidHelpers.GeoidToEllipsoid(new DVector3(wgs84Position.X, wgs84Position.Y, correlInfo.slaveHeight)).Z;
                   }
                   // deltaH may equal MaxDeltaH, while the shift limits above are strict.
                   valid = correlInfo.correlPoint.deltaH <= (double) correlSetting.MaxDeltaH;
@@ -753,7 +753,7 @@ public partial class Correlator4
             // The pair caches are kept between runs here.
             if (runIndex > 0)
               entries = correlSectorRastersList.Where<CorrelSectorRasters>(cs => cs.valuablesCount < this.correlatorProject.maxValPerSector && !finishedMasters.Contains(cs.MasterRaster)).ToList<CorrelSectorRasters>();
-            ThreadLock threadLock2 = CurrentThread.CreateLock();
+            ThreadLock threadLock = CurrentThread.CreateLock();
             try
             {
               using (IProgressBar progressBar = processInfo.Pbc?.Create("Correlating Sectors"))
@@ -783,7 +783,7 @@ public partial class Correlator4
             }
             finally
             {
-              ((IDisposable) threadLock2)?.Dispose();
+              ((IDisposable) threadLock)?.Dispose();
             }
             if (this.correlatorProject.minSuccesRate < 1.0)
             {
@@ -903,17 +903,17 @@ public partial class Correlator4
             // first pair involve a raster that was still initializing.
             if (valid && dem != null && correlSector.isMultiPointReferenceSector)
             {
-              DVector2 vec2 = correlInfo.slaveMapCoord.Vec2;
+              DVector2 demPosition = correlInfo.slaveMapCoord.Vec2;
               if (toDemTransform != null)
-                vec2 = toDemTransform.Transform(vec2);
+                demPosition = toDemTransform.Transform(demPosition);
               using (IBandPixels demPixels = dem[0].GetPixels())
-                correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(vec2, correlSetting.DeltaHSize, demPixels, out correlInfo.slaveHeight);
+                correlInfo.correlPoint.deltaH = RasterAlgorithms.GetDeltaH(demPosition, correlSetting.DeltaHSize, demPixels, out correlInfo.slaveHeight);
               if (this.correlatorProject.DEMisGeoidal)
               {
-                DVector2 vector2 = correlInfo.slaveMapCoord.Vec2;
+                DVector2 wgs84Position = correlInfo.slaveMapCoord.Vec2;
                 if (toWgs84Transform != null)
-                  vector2 = toWgs84Transform.Transform(vector2);
-                correlInfo.slaveHeight = GeoidHelpers.GeoidToEllipsoid(new DVector3(vector2.X, vector2.Y, correlInfo.slaveHeight)).Z;
+                  wgs84Position = toWgs84Transform.Transform(wgs84Position);
+                correlInfo.slaveHeight = GeoidHelpers.GeoidToEllipsoid(new DVector3(wgs84Position.X, wgs84Position.Y, correlInfo.slaveHeight)).Z;
               }
               valid = correlInfo.correlPoint.deltaH <= (double) correlSetting.MaxDeltaH;
             }
