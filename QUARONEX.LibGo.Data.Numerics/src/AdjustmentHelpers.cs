@@ -80,13 +80,13 @@ namespace QUARONEX.LibGo.Data.Numerics
 
         public static Matrix<double> calculateStdDevUnknowns(Matrix<double> Qxx, double m0aposteriori)
         {
-            Matrix<double> matrix2 = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(Qxx.RowCount);
+            Matrix<double> stdDevs = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(Qxx.RowCount);
             for (int i = 0; i < Qxx.ColumnCount; i++)
             {
-                matrix2.At(i, 0, m0aposteriori * Math.Sqrt(Qxx.At(i, i)));
+                stdDevs.At(i, 0, m0aposteriori * Math.Sqrt(Qxx.At(i, i)));
             }
 
-            return matrix2;
+            return stdDevs;
         }
 
         public static Matrix<double> calculateAtPv(Matrix<double> Aneu, Matrix<double> P, Matrix<double> v)
@@ -100,9 +100,9 @@ namespace QUARONEX.LibGo.Data.Numerics
         /// </summary>
         public static double calculateM0aposteriori(Matrix<double> v, Matrix<double> P, double redundanz)
         {
-            Matrix<double> matrix = P.Multiply(v);
-            Matrix<double> matrix2 = v.Transpose().Multiply(matrix);
-            return Math.Sqrt((matrix2 * (1 / redundanz)).At(0, 0));
+            Matrix<double> Pv = P.Multiply(v);
+            Matrix<double> vtPv = v.Transpose().Multiply(Pv);
+            return Math.Sqrt((vtPv * (1 / redundanz)).At(0, 0));
         }
 
         /// <summary>
@@ -120,11 +120,11 @@ namespace QUARONEX.LibGo.Data.Numerics
         public static Matrix<double> netzAnalyse(Matrix<double> A, Matrix<double> Qxx, Matrix<double> P,
             Matrix<double> Qll, Matrix<double> v, int u, int n, double redundanz, double m0apriori, TextWriter log)
         {
-            Matrix<double> matrix = createQlqlq(A, Qxx);
-            kontrolleSpurQlqlqPnurElementeDiag(matrix, P, u, n, log);
-            Matrix<double> matrix2 = createMatrixQvv(Qll, matrix);
-            kontrolleSpurQvvPnurElementeDiag(matrix2, P, n, redundanz, log);
-            return calculateNormierteVerbesserungen(matrix2, v, m0apriori, n);
+            Matrix<double> Qlqlq = createQlqlq(A, Qxx);
+            kontrolleSpurQlqlqPnurElementeDiag(Qlqlq, P, u, n, log);
+            Matrix<double> Qvv = createMatrixQvv(Qll, Qlqlq);
+            kontrolleSpurQvvPnurElementeDiag(Qvv, P, n, redundanz, log);
+            return calculateNormierteVerbesserungen(Qvv, v, m0apriori, n);
         }
 
         public static Matrix<double> createQlqlq(Matrix<double> A, Matrix<double> Qxx)
