@@ -38,26 +38,26 @@ public static class FileAssociation
 			catch
 			{
 			}
-			using RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Classes");
-			using (RegistryKey registryKey2 = registryKey.CreateSubKey(extension))
+			using RegistryKey classesKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Classes");
+			using (RegistryKey extensionKey = classesKey.CreateSubKey(extension))
 			{
-				registryKey2.SetValue(null, progID);
+				extensionKey.SetValue(null, progID);
 			}
-			using (RegistryKey registryKey3 = registryKey.CreateSubKey(progID))
+			using (RegistryKey progIdKey = classesKey.CreateSubKey(progID))
 			{
 				if (description != null)
 				{
-					registryKey3.SetValue(null, description);
+					progIdKey.SetValue(null, description);
 				}
 				if (icon != null)
 				{
-					using RegistryKey registryKey4 = registryKey3.CreateSubKey("DefaultIcon");
-					registryKey4.SetValue(null, "\"" + icon + "\"");
+					using RegistryKey iconKey = progIdKey.CreateSubKey("DefaultIcon");
+					iconKey.SetValue(null, "\"" + icon + "\"");
 				}
 				if (application != null)
 				{
-					using RegistryKey registryKey5 = registryKey3.CreateSubKey("Shell\\Open\\Command");
-					registryKey5.SetValue(null, "\"" + application + "\" \"%1\"");
+					using RegistryKey commandKey = progIdKey.CreateSubKey("Shell\\Open\\Command");
+					commandKey.SetValue(null, "\"" + application + "\" \"%1\"");
 				}
 			}
 			// Tells Explorer that associations changed, so icons and open commands refresh without
@@ -74,39 +74,39 @@ public static class FileAssociation
 	{
 		try
 		{
-			using RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Classes");
-			if (registryKey == null)
+			using RegistryKey classesKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Classes");
+			if (classesKey == null)
 			{
 				return false;
 			}
-			using (RegistryKey registryKey2 = registryKey.OpenSubKey(extension))
+			using (RegistryKey extensionKey = classesKey.OpenSubKey(extension))
 			{
-				if (registryKey2 == null || registryKey2.GetValue(null) as string != progID)
+				if (extensionKey == null || extensionKey.GetValue(null) as string != progID)
 				{
 					return false;
 				}
 			}
-			using RegistryKey registryKey3 = registryKey.OpenSubKey(progID);
-			if (registryKey3 == null)
+			using RegistryKey progIdKey = classesKey.OpenSubKey(progID);
+			if (progIdKey == null)
 			{
 				return false;
 			}
-			if (description != null && registryKey3.GetValue(null) as string != description)
+			if (description != null && progIdKey.GetValue(null) as string != description)
 			{
 				return false;
 			}
 			if (icon != null)
 			{
-				using RegistryKey registryKey4 = registryKey3.OpenSubKey("DefaultIcon");
-				if (registryKey4 == null || registryKey4.GetValue(null) as string != "\"" + icon + "\"")
+				using RegistryKey iconKey = progIdKey.OpenSubKey("DefaultIcon");
+				if (iconKey == null || iconKey.GetValue(null) as string != "\"" + icon + "\"")
 				{
 					return false;
 				}
 			}
 			if (application != null)
 			{
-				using RegistryKey registryKey5 = registryKey3.OpenSubKey("Shell\\Open\\Command");
-				if (registryKey5 == null || registryKey5.GetValue(null) as string != "\"" + application + "\" \"%1\"")
+				using RegistryKey commandKey = progIdKey.OpenSubKey("Shell\\Open\\Command");
+				if (commandKey == null || commandKey.GetValue(null) as string != "\"" + application + "\" \"%1\"")
 				{
 					return false;
 				}
