@@ -398,7 +398,7 @@ namespace QUARONEX.CyraVel
                     GDALInitializer.UserConfigFolder = appConfig.UserFolderPath;
                     // UserConfigFolder must be set before InitializeDefault so that GDAL picks up the
                     // user configuration folder.
-                    GDALInitializer.InitializeDefault((IEnumerable<string>)null);
+                    GDALInitializer.InitializeDefault(null);
 
                     // init Numerics library
                     NumericsInitializer.InitializeDefault();
@@ -657,7 +657,7 @@ namespace QUARONEX.CyraVel
             string infoAboutUndisposed = UndisposedObjectTracker.GetInfoAboutUndisposed();
             if (infoAboutUndisposed != null)
             {
-                GlobalLog.LogWarning((Exception)null, infoAboutUndisposed);
+                GlobalLog.LogWarning(null, infoAboutUndisposed);
                 MessageBoxEx.Show(infoAboutUndisposed, "Undisposed Objects", MessageBoxExButtons.OK, MessageBoxExIcon.Error);
             }
 

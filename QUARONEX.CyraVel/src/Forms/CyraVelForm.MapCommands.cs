@@ -47,10 +47,9 @@ namespace QUARONEX.CyraVel.Forms
             new CreatePrintLayoutCommand(manager, true, null, null);
 
             PanTool panTool = new PanTool(manager, true, null, null);
-            // The cast throws InvalidCastException if manager is not a MapViewerManagerSettings.
             // The pan tool is held in a local only so it can also be bound to the InstantPan
             // special key, in addition to its normal registration.
-            manager.SetOtherTool(panTool, ((MapViewerManagerSettings)manager).SpecialKeyControls.InstantPan);
+            manager.SetOtherTool(panTool, manager.SpecialKeyControls.InstantPan);
 
             new ZoomInTool(manager, true, null, null);
             new ZoomOutTool(manager, true, null, null);

@@ -1140,14 +1140,14 @@ namespace QUARONEX.CyraVel.Helpers
             linker.SetHelpTopic(topic_3_4_1, typeof(SettingsForm));
             // This settings tab is keyed by the name of its TabPage enum member, so renaming a
             // member changes the key and breaks the link to this chapter.
-            linker.SetHelpTopic(topic_3_4_1_1, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Layers).ToString());            
-            linker.SetHelpTopic(topic_3_4_1_2, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Gps).ToString());
-            linker.SetHelpTopic(topic_3_4_1_3, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Viewing).ToString());            
-            linker.SetHelpTopic(topic_3_4_1_4, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Edit).ToString());            
-            linker.SetHelpTopic(topic_3_4_1_5, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Shortcut).ToString());            
-            linker.SetHelpTopic(topic_3_4_1_6, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Toolbar).ToString());            
-            linker.SetHelpTopic(topic_3_4_1_7, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Credentials).ToString());
-            linker.SetHelpTopic(topic_3_4_1_8, typeof(SettingsForm), ((SettingsForm.TabPage)SettingsForm.TabPage.Other).ToString());
+            linker.SetHelpTopic(topic_3_4_1_1, typeof(SettingsForm), SettingsForm.TabPage.Layers.ToString());            
+            linker.SetHelpTopic(topic_3_4_1_2, typeof(SettingsForm), SettingsForm.TabPage.Gps.ToString());
+            linker.SetHelpTopic(topic_3_4_1_3, typeof(SettingsForm), SettingsForm.TabPage.Viewing.ToString());            
+            linker.SetHelpTopic(topic_3_4_1_4, typeof(SettingsForm), SettingsForm.TabPage.Edit.ToString());            
+            linker.SetHelpTopic(topic_3_4_1_5, typeof(SettingsForm), SettingsForm.TabPage.Shortcut.ToString());            
+            linker.SetHelpTopic(topic_3_4_1_6, typeof(SettingsForm), SettingsForm.TabPage.Toolbar.ToString());            
+            linker.SetHelpTopic(topic_3_4_1_7, typeof(SettingsForm), SettingsForm.TabPage.Credentials.ToString());
+            linker.SetHelpTopic(topic_3_4_1_8, typeof(SettingsForm), SettingsForm.TabPage.Other.ToString());
             linker.SetHelpTopic(topic_3_4_1_8, typeof(TmsCacheForm));
        
             linker.SetHelpTopic(topic_4_1_8, typeof(GoToForm));
