@@ -73,8 +73,8 @@ namespace QUARONEX.LibGo.Data.DirectXTex
             {
                 // For example, a 10 to 4 shrink gives a scale of 2.5 and an offset of 0.75. x = 0
                 // blends columns 0 and 1 as 0.25 and 0.75.
-                float fX = (float) prevLevel.Size.X / (float) level.Size.X;
-                float fY = (float) prevLevel.Size.Y / (float) level.Size.Y;
+                float fX = prevLevel.Size.X / (float) level.Size.X;
+                float fY = prevLevel.Size.Y / (float) level.Size.Y;
                 float oX = fX / 2 - 0.5f;
                 float oY = fY / 2 - 0.5f;
 

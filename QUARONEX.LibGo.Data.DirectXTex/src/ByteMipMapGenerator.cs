@@ -42,7 +42,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
                             ref byte bl = ref prevLevel[2 * x + stepX, 2 * y + stepY];
                             // The sum is done in int because four bytes reach up to 1020. Integer
                             // division then rounds down, so 1+1+1+2 gives 1.
-                            level[x, y] = (byte) (((int)tr + (int)tl + (int)br + (int)bl) / 4);
+                            level[x, y] = (byte) ((tr + tl + br + bl) / 4);
                         }
                     });
                 }
@@ -56,7 +56,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
                             ref byte tl = ref prevLevel[2 * x + stepX, 2 * y];
                             ref byte br = ref prevLevel[2 * x, 2 * y + stepY];
                             ref byte bl = ref prevLevel[2 * x + stepX, 2 * y + stepY];
-                            level[x, y] = (byte) (((int)tr + (int)tl + (int)br + (int)bl) / 4);
+                            level[x, y] = (byte) ((tr + tl + br + bl) / 4);
                         }
                     }
                 }
@@ -65,8 +65,8 @@ namespace QUARONEX.LibGo.Data.DirectXTex
             {
                 // This is the source-to-target scale per axis. For 5 to 2 the scale is 2.5, and
                 // the offset oX of 0.75 centres each target pixel over its source span.
-                float fX = (float) prevLevel.Size.X / (float) level.Size.X;
-                float fY = (float) prevLevel.Size.Y / (float) level.Size.Y;
+                float fX = prevLevel.Size.X / (float) level.Size.X;
+                float fY = prevLevel.Size.Y / (float) level.Size.Y;
                 float oX = fX / 2 - 0.5f;
                 float oY = fY / 2 - 0.5f;
 

@@ -58,8 +58,8 @@ namespace QUARONEX.LibGo.Data.DirectXTex
             {
                 // For example, a 3 to 2 shrink gives a scale of 1.5 and an offset of 0.25. x = 1
                 // samples at 1.75 and blends columns 1 and 2 as 0.25 and 0.75.
-                float fX = (float) prevLevel.Size.X / (float) level.Size.X;
-                float fY = (float) prevLevel.Size.Y / (float) level.Size.Y;
+                float fX = prevLevel.Size.X / (float) level.Size.X;
+                float fY = prevLevel.Size.Y / (float) level.Size.Y;
                 float oX = fX / 2 - 0.5f;
                 float oY = fY / 2 - 0.5f;
 

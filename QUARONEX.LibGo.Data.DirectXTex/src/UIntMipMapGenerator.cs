@@ -58,8 +58,8 @@ namespace QUARONEX.LibGo.Data.DirectXTex
             {
                 // For example, a 6 to 4 shrink gives fX = 1.5 and oX = 0.25. x = 0 samples at
                 // 0.25, which weights column 0 by 0.75 and column 1 by 0.25.
-                float fX = (float) prevLevel.Size.X / (float) level.Size.X;
-                float fY = (float) prevLevel.Size.Y / (float) level.Size.Y;
+                float fX = prevLevel.Size.X / (float) level.Size.X;
+                float fY = prevLevel.Size.Y / (float) level.Size.Y;
                 float oX = fX / 2 - 0.5f;
                 float oY = fY / 2 - 0.5f;
 

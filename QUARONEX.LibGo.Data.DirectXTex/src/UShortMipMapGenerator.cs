@@ -37,7 +37,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
                             ref ushort bl = ref prevLevel[2 * x + stepX, 2 * y + stepY];
                             // The values are widened to int before adding because four ushorts can
                             // sum to 262140, past the ushort range. The division truncates.
-                            level[x, y] = (ushort) (((int) tr + (int) tl + (int) br + (int) bl) / 4);
+                            level[x, y] = (ushort) ((tr + tl + br + bl) / 4);
                         }
                     });
                 }
@@ -51,7 +51,7 @@ namespace QUARONEX.LibGo.Data.DirectXTex
                             ref ushort tl = ref prevLevel[2 * x + stepX, 2 * y];
                             ref ushort br = ref prevLevel[2 * x, 2 * y + stepY];
                             ref ushort bl = ref prevLevel[2 * x + stepX, 2 * y + stepY];
-                            level[x, y] = (ushort) (((int) tr + (int) tl + (int) br + (int) bl) / 4);
+                            level[x, y] = (ushort) ((tr + tl + br + bl) / 4);
                         }
                     }
                 }
@@ -60,8 +60,8 @@ namespace QUARONEX.LibGo.Data.DirectXTex
             {
                 // This is the scale between level sizes. For 7 to 3 it is about 2.333, with an
                 // offset of about 0.667 that puts each sample at the centre of its source span.
-                float fX = (float) prevLevel.Size.X / (float) level.Size.X;
-                float fY = (float) prevLevel.Size.Y / (float) level.Size.Y;
+                float fX = prevLevel.Size.X / (float) level.Size.X;
+                float fY = prevLevel.Size.Y / (float) level.Size.Y;
                 float oX = fX / 2 - 0.5f;
                 float oY = fY / 2 - 0.5f;
 
