@@ -44,13 +44,13 @@ namespace QUARONEX.LibGo.Data.Json.Geometry
       }
       if (geo is not null && transform is not null)
       {
-        geo = (DGeometry)geo.CreateTransformed(transform);
+        geo = geo.CreateTransformed(transform);
       }
       // Adjustment runs last, after retyping and transforming, and only when the target reference
       // differs from the one the geometry now carries.
       if (geo is not null && targetSpatRef != geo.SpatRef)
       {
-        geo = (DGeometry)geo.CreateAdjusted(targetSpatRef, geo.IsZAware);
+        geo = geo.CreateAdjusted(targetSpatRef, geo.IsZAware);
       }
       return geo;
     }

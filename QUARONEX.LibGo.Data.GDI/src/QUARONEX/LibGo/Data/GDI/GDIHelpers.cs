@@ -33,9 +33,9 @@ public static class RasterBitmapHelpers {
             var stride = bitmapData.Stride;
             var bitmap0 = (byte*)bitmapData.Scan0;
 
-            var index = (int)0;
-            var xf = (double)raster.Width / (double)width;
-            var yf = (double)raster.Height / (double)height;
+            var index = 0;
+            var xf = raster.Width / (double)width;
+            var yf = raster.Height / (double)height;
 
             // Band indices clamp to the last band, so a one-band raster maps 0 to all three
             // channels and gives grey. Two bands give blue=0 and green=red=1.
@@ -100,7 +100,7 @@ public static class RasterBitmapHelpers {
                             // The scale factor is the source size over the target size. For
                             // example, a 1000-pixel raster drawn at 250 gives xf=4, so output
                             // column 10 samples source column 40.0.
-                            y = (double)h * yf;
+                            y = h * yf;
                             index = stride * h;
                             for (int w = 0; w < width; w++) {
                                 x = w * xf;
@@ -128,10 +128,10 @@ public static class RasterBitmapHelpers {
                     }
                     else {
                         for (int h = 0; h < height; h++) {
-                            y = (double)h * yf;
+                            y = h * yf;
                             index = stride * h;
                             for (int w = 0; w < width; w++) {
-                                x = (double)w * xf;
+                                x = w * xf;
                                 // Byte imagery is not stretched. The interpolated value is
                                 // truncated by the cast, not rounded.
                                 bitmap0[index++] = (byte)pixels[red].GetBilinear(x, y);

@@ -348,7 +348,7 @@ namespace QUARONEX.LibGo.Data.GDAL.CoordinateSystems
             origWkt = origWkt?.Trim();
             if (!string.IsNullOrEmpty(origWkt))
             {
-                OSGeo.OSR.SpatialReference spatRef = new OSGeo.OSR.SpatialReference((string)null);
+                OSGeo.OSR.SpatialReference spatRef = new OSGeo.OSR.SpatialReference(null);
                 // ImportFromUserInput takes WKT as well as other forms the library accepts as user
                 // input.
                 spatRef.ImportFromUserInput(origWkt);
@@ -372,7 +372,7 @@ namespace QUARONEX.LibGo.Data.GDAL.CoordinateSystems
         /// <returns></returns>
         public static GDALSpatRef CreateFromEpsg(int epsg, bool checkToWgs84Units = true)
         {
-            var spatRef = new OSGeo.OSR.SpatialReference((string)null);
+            var spatRef = new OSGeo.OSR.SpatialReference(null);
             // No range check: an unknown code is left to ImportFromEPSG to report.
             spatRef.ImportFromEPSG(epsg);
             // Fixes bug where some CRS may not have flipped axes when they should

@@ -500,7 +500,7 @@ namespace QUARONEX.LibGo.Data.GDAL.Vector {
             using (GeosGeometry geos = mp.GetGeos(geoCheckBase)) {
                 // Without an extent the envelope is null and the backend picks its own bounds.
                 // With an extent, the cells are clipped to that rectangle.
-                using (GeosGeometry geosEnvelope = ((DMultiPolygon)(extent == null ? null : new DMultiPolygon(extent.Value, mp.SpatRef))).GetGeos()) {
+                using (GeosGeometry geosEnvelope = (extent == null ? null : new DMultiPolygon(extent.Value, mp.SpatRef)).GetGeos()) {
                     // PRESERVE_ORDER keeps the cells in the same order as the input points, so
                     // cell i belongs to point i.
                     using (GeosGeometry geosResult = geos.VoronoiDiagram(geosEnvelope, tolerance, GEOSVoronoiFlags.GEOS_VORONOI_PRESERVE_ORDER)) {
