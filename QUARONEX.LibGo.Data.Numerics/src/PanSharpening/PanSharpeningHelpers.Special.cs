@@ -51,7 +51,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
 
             var newInformation = new RasterInformation(targetInfo.Width, targetInfo.Height, RasterPixelType.PT_FLOAT,
                 float.MinValue, orig.BandCount, targetInfo.Origin, targetInfo.CellSize, targetInfo.SpatRef);
-            var newRaster = RasterCreator.CreateRaster<float, TBandData>(null, newInformation) as DataRaster<float, TBandData>;
+            var newRaster = RasterCreator.CreateRaster<float, TBandData>(null, newInformation);
             if (needsStats)
             {
                 newRaster.EnableComputeBlockStatsWhenUnloadingBlock();

@@ -212,7 +212,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                     float panMean = (float)panRaster[0].ComputeStats(processInfo, false).mean;
 
                     using var l_msRasterNew = RasterCreator.CreateRaster<float, TBandData>(null,
-                        new RasterInformation(msRaster, RasterPixelType.PT_FLOAT, float.MinValue, 1)) as DataRaster<float, TBandData>;
+                        new RasterInformation(msRaster, RasterPixelType.PT_FLOAT, float.MinValue, 1));
 
                     if (csOptions.DownScalingMode == DownScalingMode.Gauss)
                     {
@@ -231,7 +231,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                         }
                         else
                         {
-                            using var tmpPan = RasterCreator.CreateRaster<float, TBandData>(null, panRaster) as DataRaster<float, TBandData>;
+                            using var tmpPan = RasterCreator.CreateRaster<float, TBandData>(null, panRaster);
                             FilterBand(processInfo, panRaster[0], tmpPan[0], 1, filterLine);
                             l_msRasterNew.InsertResampled(processInfo, tmpPan, null, ResamplingTypes.Bilinear, 0.4, true, l_msRasterNew.getFullIndexExtent(), false);
                         }
@@ -284,7 +284,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                                         // Mean-centring makes the regression intercept close to
                                         // zero; the resulting weights apply to uncentred values
                                         // later, so intercept plus weighted sum stays comparable.
-                                        sampleRow[b] = v - (float)bandMeans[b];
+                                        sampleRow[b] = v - bandMeans[b];
                                     }
 
                                     if (!hasNoData)
@@ -321,9 +321,9 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
 
                         for (int b = 0; b < bandCount; b++)
                         {
-                            weights[b] = (float)regressionResult[b + 1];
+                            weights[b] = regressionResult[b + 1];
                         }
-                        intercept = (float)regressionResult[0];
+                        intercept = regressionResult[0];
 
                         for (int b = 0; b < bandCount; b++)
                         {
@@ -490,7 +490,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                         float panMean = (float)panRaster[0].ComputeStats(processInfo, false).mean;
 
                         using var tmpResult = RasterCreator.CreateRaster<float, TBandData>(null,
-                            new RasterInformation(panRaster, RasterPixelType.PT_FLOAT, float.MinValue, bandCount)) as DataRaster<float, TBandData>;
+                            new RasterInformation(panRaster, RasterPixelType.PT_FLOAT, float.MinValue, bandCount));
 
                         tmpResult.EnableComputeBlockStatsWhenUnloadingBlock();
 
@@ -691,7 +691,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                                 if (doPolyUpscaling && fusionHelper_glp.ResampleFilteredPan)
                                 {
                                     using var tmpPan = RasterCreator.CreateRaster<float, TBandData>(null,
-                                        new RasterInformation(msRaster, RasterPixelType.PT_FLOAT, float.MinValue, 1)) as DataRaster<float, TBandData>;
+                                        new RasterInformation(msRaster, RasterPixelType.PT_FLOAT, float.MinValue, 1));
 
                                     FilterBand(processInfo, panRaster[0], tmpPan[0], panToMsStep, filterLine);
                                     panRasterScaled = UpscaleImageSpecial(processInfo, tmpPan, panRaster, false);
@@ -706,7 +706,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
                                     // Otherwise the pan is low-passed at full resolution without
                                     // decimation.
                                     panRasterScaled = RasterCreator.CreateRaster<float, TBandData>(null,
-                                        panRaster) as DataRaster<float, TBandData>;
+                                        panRaster);
                                     FilterBand(processInfo, panRaster[0], panRasterScaled[0], 1, filterLine);
                                 }
                                 filteredPanRasters.Add(gny, panRasterScaled);
@@ -982,7 +982,7 @@ namespace QUARONEX.LibGo.Data.Numerics.PanSharpening
             var newInformation = new RasterInformation(targetInfo.Width, targetInfo.Height, RasterPixelType.PT_FLOAT,
                 float.MinValue, orig.BandCount, targetInfo.Origin, targetInfo.CellSize, targetInfo.SpatRef);
 
-            var newRaster = RasterCreator.CreateRaster<float, TBandData>(null, newInformation) as DataRaster<float, TBandData>;
+            var newRaster = RasterCreator.CreateRaster<float, TBandData>(null, newInformation);
             if (needsStats)
             {
                 newRaster.EnableComputeBlockStatsWhenUnloadingBlock();

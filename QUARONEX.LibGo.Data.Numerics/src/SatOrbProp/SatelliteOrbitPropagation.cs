@@ -194,7 +194,7 @@ public static partial class SatelliteOrbitPropagation
             }
             catch (Exception e)
             {
-                ((ILogger)processInfo).LogDebug(e, $"Could not add closest point for {satelliteProperties.Name} on path starting {points[0].Time}.");
+                processInfo.LogDebug(e, $"Could not add closest point for {satelliteProperties.Name} on path starting {points[0].Time}.");
             }
         }
 
@@ -214,7 +214,7 @@ public static partial class SatelliteOrbitPropagation
         catch(OperationCanceledException) { throw; }
         catch(Exception e)
         {
-            ((ILogger)processInfo).LogDebug(e, $"Could not generate swath polygon for {satelliteProperties.Name} on path starting {points[0].Time}.");
+            processInfo.LogDebug(e, $"Could not generate swath polygon for {satelliteProperties.Name} on path starting {points[0].Time}.");
             swathPolygon = null;
         }
 

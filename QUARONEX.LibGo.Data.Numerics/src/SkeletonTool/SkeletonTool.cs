@@ -133,12 +133,12 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 			{
 				// This is the tile count. For example, 250 vertices with a limit of 100 give 3
 				// tiles, arranged into rows and columns by GetRowsCols.
-				int tileCount = (int)Math.Ceiling((double)polygon.PointCount / (double)maxVertCount);
+				int tileCount = (int)Math.Ceiling(polygon.PointCount / (double)maxVertCount);
 				QUARONEX.LibGo.Indices.Index2 rowsCols = QUARONEX.LibGo.Helpers.MiscHelpers.GetRowsCols(polygon.Extent, tileCount);
 				// Rows and columns come from the polygon extent, but tile sizes come from
 				// cutExtent, so the tiles always cover exactly the cut extent.
-				double tileWidth = cutExtent.Width / (double)rowsCols.X;
-				double tileHeight = cutExtent.Height / (double)rowsCols.Y;
+				double tileWidth = cutExtent.Width / rowsCols.X;
+				double tileHeight = cutExtent.Height / rowsCols.Y;
 				for (int i = 0; i < rowsCols.Y; i++)
 				{
 					for (int j = 0; j < rowsCols.X; j++)
@@ -147,7 +147,7 @@ namespace QUARONEX.LibGo.Data.Numerics.SkeletonTool
 						{
 							QUARONEX.LibGo.Helpers.UnstructedLoggerExtensions.LogTrace(processInfoIn, $"Generate tile with index x: {j}, y:{i}: recursion: {recursion}");
 						}
-						QUARONEX.LibGo.Vector.Extent extent = new QUARONEX.LibGo.Vector.Extent(cutExtent.Min.X + (double)j * tileWidth, cutExtent.Min.Y + (double)i * tileHeight, cutExtent.Min.X + (double)(j + 1) * tileWidth, cutExtent.Min.Y + (double)(i + 1) * tileHeight);
+						QUARONEX.LibGo.Vector.Extent extent = new QUARONEX.LibGo.Vector.Extent(cutExtent.Min.X + j * tileWidth, cutExtent.Min.Y + i * tileHeight, cutExtent.Min.X + (j + 1) * tileWidth, cutExtent.Min.Y + (i + 1) * tileHeight);
 						// The clip window is enlarged by the buffer so neighbouring tiles overlap.
 						// The unbuffered extent is kept as the tile's own area.
 						QUARONEX.LibGo.Vector.Extent extent2 = extent.GetExpanded(buffer, buffer, false);
