@@ -131,7 +131,7 @@ internal sealed class DGeometryStreamingConverter<T> : PgStreamingConverter<T> w
 
 	public override void Write(PgWriter writer, T value)
 	{
-		var buffer = ((IGeometryConverter<byte[]>)GeometryConverter.EWkbConverter).ToSource(value, value.SpatRef);
+		var buffer = GeometryConverter.EWkbConverter.ToSource(value, value.SpatRef);
 		writer.GetStream(true).Write(buffer, 0, buffer.Length);
 	}
 

@@ -123,7 +123,7 @@ public class CreateQuicklookApp : RasterCreationApp<AppResult> {
         else if (Mode == SizeMode.PixelCount) {
             // Scales both sides by sqrt(PixelCount / input pixels), keeping the aspect ratio.
             // Example: 4000x2000 and 1000000 gives 4000*sqrt(0.125), truncated to 1414.
-            usedWidth = (int)(raster.Width * Math.Sqrt((double)PixelCount / ((double)raster.Width * raster.Height)));
+            usedWidth = (int)(raster.Width * Math.Sqrt(PixelCount / ((double)raster.Width * raster.Height)));
         }
         else if (Mode == SizeMode.CellsizeFactor) {
             // A factor of 20 on a 4000 wide raster gives width 200; a factor below 1 enlarges.

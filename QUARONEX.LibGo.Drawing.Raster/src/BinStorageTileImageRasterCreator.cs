@@ -126,7 +126,7 @@ public static class BinStorageTileImageRasterCreator
                             // Row stride is lastWidth, so the pixels are contiguous rows that
                             // match what the encoder and the stats loop expect.
                             var span = new PinnedSpan.PinnedSpan2D<ARGB>(ptrToBuffer, new(lastWidth, lastHeight),
-                                new(1, (long)lastWidth));
+                                new(1, lastWidth));
 
                             render.Render(span, tilePartExtent, maxThreads, out var hasTransparentPixels);
                             if (createBandStats)

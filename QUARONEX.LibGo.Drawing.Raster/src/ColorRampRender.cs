@@ -39,7 +39,7 @@ public sealed class ColorRampRender<TPixelType, TBandData> : BaseRasterRender
     {
         bandIdx = band;
         this.raster = raster;
-        double dNoDataValue = ((RasterInformation)this.raster).DoubleNoDataValue;
+        double dNoDataValue = this.raster.DoubleNoDataValue;
         if (stretchType == StretchType.MinMax)
             colorRampTransfer = new(colorRamp, 0, 1 / 255.0, dNoDataValue, 1, alphaFac,
                 backgroundValue, backgroundTolerance, noDataColor, new(0, 255));

@@ -48,7 +48,7 @@ public class SatelliteSceneSearcher
 		// Workers report without progress bars, since many searches run at once.
 		var processInfoNoProgress = processInfo.NoProgressBars();
 		// Parallelism is capped by the configured number of simultaneous connections.
-		Parallel.ForEach(searches, processInfo.WithWorkerThreadCount((int)Parameters.GetNumberOfSimultaneousConnections()).CreateParallelOptions(), search => search.DoSearch(processInfoNoProgress));
+		Parallel.ForEach(searches, processInfo.WithWorkerThreadCount(Parameters.GetNumberOfSimultaneousConnections()).CreateParallelOptions(), search => search.DoSearch(processInfoNoProgress));
 
 		var discardedArea = 0d;
 		// Results are written sequentially after all searches finish, so the table is edited from
