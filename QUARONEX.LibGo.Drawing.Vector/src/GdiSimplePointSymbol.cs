@@ -157,7 +157,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 }
                 if (LinePen.Width > 0)
                 {
-                    LinePen.DrawRing(graphics, (DrawMapInfo)null, verts);
+                    LinePen.DrawRing(graphics, null, verts);
                 }
             }
 
@@ -181,7 +181,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
                 // This is the angular step between vertices, for example 120 degrees for a
                 // triangle.
                 float increm = 360.0f / sides;
-                float start = (float)startingAngle;
+                float start = startingAngle;
                 for (double i = startingAngle; i < startingAngle + 360.0; i += increm)
                 {
                     vertices_polar.Add(DegreesToXY(start, radius, center));
@@ -213,8 +213,8 @@ namespace QUARONEX.LibGo.Drawing.Vector
 
                     // SymbolWidthInt and SymbolHeightInt are even, so the half values are whole
                     // pixels and the arms cross on a pixel boundary.
-                    LinePen.DrawLine(graphics, (DrawMapInfo)null, origin_x, origin_y + (SymbolHeightInt / 2), origin_x + SymbolWidthInt, origin_y + (SymbolHeightInt / 2));
-                    LinePen.DrawLine(graphics, (DrawMapInfo)null, origin_x + (SymbolWidthInt / 2), origin_y, origin_x + (SymbolWidthInt / 2), origin_y + SymbolHeightInt);
+                    LinePen.DrawLine(graphics, null, origin_x, origin_y + (SymbolHeightInt / 2), origin_x + SymbolWidthInt, origin_y + (SymbolHeightInt / 2));
+                    LinePen.DrawLine(graphics, null, origin_x + (SymbolWidthInt / 2), origin_y, origin_x + (SymbolWidthInt / 2), origin_y + SymbolHeightInt);
                 }
             }
 

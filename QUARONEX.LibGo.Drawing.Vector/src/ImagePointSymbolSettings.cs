@@ -71,12 +71,12 @@ namespace QUARONEX.LibGo.Drawing.Vector
                     if (image.Width > image.Height)
                     {
                         width = value;
-                        height = Math.Max(1, (float) Math.Round(width *((float) image.Height) / (float) image.Width));
+                        height = Math.Max(1, (float) Math.Round(width * image.Height / image.Width));
                     }
                     else
                     {
                         height = value;
-                        width = Math.Max(1, (float) Math.Round(height *((float) image.Width) / (float) image.Height));
+                        width = Math.Max(1, (float) Math.Round(height * image.Width / image.Height));
                     }
 
                     propertiesChanged();

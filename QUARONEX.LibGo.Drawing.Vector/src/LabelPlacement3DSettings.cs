@@ -341,7 +341,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             labelSizeSceneFactor = placement.SizeSceneFactor;
             // RestrictSize packs the min mode in bits 0–1 and the max mode in bits 2–3. For
             // example, flags 9 (binary 1001) give min 1 and max 2.
-            restrictMinSize = (RestrictLabelSizeMode)(byte)((byte)placement.RestrictSize & (byte)3);
+            restrictMinSize = (RestrictLabelSizeMode)(byte)((byte)placement.RestrictSize & 3);
             restrictMaxSize = (RestrictLabelSizeMode)(byte)(((byte)placement.RestrictSize & 12) >> 2);
             minPixelFactor = placement.MinPixelFactor;
             maxPixelFactor = placement.MaxPixelFactor;

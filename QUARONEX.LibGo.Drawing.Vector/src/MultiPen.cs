@@ -89,7 +89,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
             Symbology.SetPreviewMode(graphics);
             GdiMultiPen pen = GetGdiMultiPen(new SymbolSettings(cacheInstance, dpi), transparency);
             float y = rectangle.Top + rectangle.Height / 2f;
-            pen.DrawLine(graphics, (DrawMapInfo)null, rectangle.Left + 4f, y, rectangle.Right - 4f, y);
+            pen.DrawLine(graphics, null, rectangle.Left + 4f, y, rectangle.Right - 4f, y);
         }
 
         public override string ToString()

@@ -355,7 +355,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
 			{
 				FillBrush = Vector.FillBrush.CreateSolid(name, null, fillCol),
 				LinePen = MultiPen.CreateSimplePen(name, null, lineCol, 1),
-				Labeling = Labeling.Create(name, (string)null, labelColor)
+				Labeling = Labeling.Create(name, null, labelColor)
 			};
 		}
 
@@ -421,7 +421,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
 				PointSymbol = MultiPointSymbol.Empty,
 				LinePen = MultiPen.Default,
 				FillBrush = Vector.FillBrush.Hollow,
-				Labeling = Labeling.Create(name, (string)null, col),
+				Labeling = Labeling.Create(name, null, col),
 				ShowLabel = true
 			};
 		}
@@ -470,7 +470,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
 			Graphics g = Graphics.FromImage(bmp);
 			// Draws with the symbology's own transparency into a square icon the size of
 			// DefaultIconSize.
-			DrawPreview(cacheInstance, symbologyType, g, new Rectangle(0, 0, DefaultIconSize, DefaultIconSize), DisplayDpi, (float)transparency, simplified, centerAndScale);
+			DrawPreview(cacheInstance, symbologyType, g, new Rectangle(0, 0, DefaultIconSize, DefaultIconSize), DisplayDpi, transparency, simplified, centerAndScale);
 			g.Dispose();
 			return bmp;
 		}
@@ -634,7 +634,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
 			}
 			if (symbologyParts.HasFlag(SymbologyPart.Labeling))
 			{
-				Labeling = Labeling.Create(symbName, (string)null, color);
+				Labeling = Labeling.Create(symbName, null, color);
 			}
 			if (symbologyParts.HasFlag(SymbologyPart.FillBrush))
 			{
@@ -1040,7 +1040,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
 					symbol.FillBrush.SetRenderingOrigin(g, r.X, r.Y);
 					symbol.FillBrush.FillPolygon(g, points);
 				}
-				symbol.LinePen.DrawRing(g, (DrawMapInfo)null, points);
+				symbol.LinePen.DrawRing(g, null, points);
 			}
 			finally
 			{
@@ -1071,7 +1071,7 @@ namespace QUARONEX.LibGo.Drawing.Vector
 					symbol.FillBrush.SetRenderingOrigin(g, r.X, r.Y);
 					symbol.FillBrush.FillPolygon(g, points);
 				}
-				symbol.LinePen.DrawRing(g, (DrawMapInfo)null, points);
+				symbol.LinePen.DrawRing(g, null, points);
 			}
 			finally
 			{
@@ -1111,8 +1111,8 @@ namespace QUARONEX.LibGo.Drawing.Vector
 					// screen DPI. Example: both at 96 gives dd = 2. Drawing at 192 on a 96 screen
 					// gives 4.
 					int dd = (int)(dpi / DisplayDpi * 2);
-					symbol.LinePen.DrawLine(g, (DrawMapInfo)null, cx - dd, cy - dd, cx + dd, cy + dd);
-					symbol.LinePen.DrawLine(g, (DrawMapInfo)null, cx + dd, cy - dd, cx - dd, cy + dd);
+					symbol.LinePen.DrawLine(g, null, cx - dd, cy - dd, cx + dd, cy + dd);
+					symbol.LinePen.DrawLine(g, null, cx + dd, cy - dd, cx - dd, cy + dd);
 				}
 			}
 			finally

@@ -121,7 +121,7 @@ namespace QUARONEX.LibGo.Drawing.Vector.UI
             }
             else
             {
-                this.propBagManager.LoadProperties((PropBag) null);
+                this.propBagManager.LoadProperties(null);
             }
         }
 
