@@ -1355,7 +1355,7 @@ namespace QUARONEX.LibGo.WinForms
             // handler.
             cms.Closed += (sender, args) =>
                 {
-                    ((Control)cms).BeginInvoke(new Action(((System.ComponentModel.Component)cms).Dispose));
+                    cms.BeginInvoke(new Action(cms.Dispose));
                 };
         }
 
@@ -1423,7 +1423,7 @@ namespace QUARONEX.LibGo.WinForms
                                     {
                                         COMBOBOXINFO info = new COMBOBOXINFO();
                                         info.cbSize = Marshal.SizeOf(info);
-                                        SendMessageCb(((Control)comboBox).Handle, /* CB_GETCOMBOBOXINFO */0x164, IntPtr.Zero, out info);
+                                        SendMessageCb(comboBox.Handle, /* CB_GETCOMBOBOXINFO */0x164, IntPtr.Zero, out info);
                                         RECT rc;
                                         GetWindowRect(info.hwndList, out rc);
                                         // Right-aligns the list with the working area: with Right

@@ -503,7 +503,7 @@ namespace QUARONEX.LibGo.WinForms.UITypeEditors {
         public class IntegerEditor : NumberTypeEditor {
             public override decimal GetValue() {
                 var valObj = spec.GetValue(instance);
-                return valObj == null ? 0 : (decimal)(int)valObj;
+                return valObj == null ? 0 : (int)valObj;
             }
 
             public override void SetValue(decimal d) {

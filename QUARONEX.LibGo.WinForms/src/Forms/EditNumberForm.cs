@@ -85,7 +85,7 @@ public partial class EditNumberForm : Form
         if (fromTrackbar)
         {
             // https://math.stackexchange.com/questions/914823/shift-numbers-into-a-different-range#
-            numericUpDown1.Value = Math.Round((((decimal)trackBar1.Value * (numericUpDown1.Maximum - numericUpDown1.Minimum)) / 200) + numericUpDown1.Minimum, numericUpDown1.DecimalPlaces);
+            numericUpDown1.Value = Math.Round(((trackBar1.Value * (numericUpDown1.Maximum - numericUpDown1.Minimum)) / 200) + numericUpDown1.Minimum, numericUpDown1.DecimalPlaces);
         }
         else
         {

@@ -24,7 +24,7 @@ namespace QUARONEX.LibGo.WinForms.Helpers
 
         public bool SetHelpTopic(string chapter, Type relatedType)
         {
-            return SetHelpTopic(chapter, relatedType, (string)null);
+            return SetHelpTopic(chapter, relatedType, null);
         }
 
         public bool SetHelpTopic(string chapter, Type relatedType, string subTopic)

@@ -35,7 +35,7 @@ public class DelayedTimer
 	private void timer_Tick(object sender, EventArgs e)
 	{
 		timer.Stop();
-		((Component)timer).Dispose();
+		timer.Dispose();
 		// BeginInvoke queues the call, so it runs after the current message rather than inside the
 		// tick handler.
 		control.BeginInvoke(del, args);
