@@ -94,13 +94,13 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     {
         // Extra options are appended after the Npgsql string and the prefix is restored, so the
         // result can be passed back into the constructor.
-        string text = connection.ConnectionString;
+        string connectionInfo = connection.ConnectionString;
         if (base.AdditionalOptions.Count != 0)
         {
-            text = text + ";" + string.Join(';', base.AdditionalOptions.Select((KeyValuePair<string, string> o) => o.Key + "=" + o.Value));
+            connectionInfo = connectionInfo + ";" + string.Join(';', base.AdditionalOptions.Select((KeyValuePair<string, string> o) => o.Key + "=" + o.Value));
         }
 
-        return "PostgreSQL:" + text;
+        return "PostgreSQL:" + connectionInfo;
     }
 
     /// <summary>
@@ -262,23 +262,23 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
         if (loader != null)
         {
-            string text = command.CommandText;
+            string commandText = command.CommandText;
             foreach (NpgsqlParameter item in command.Parameters.Cast<NpgsqlParameter>())
             {
                 // PostgreSQL has no equality operator for json, so comparisons against json
                 // parameters are rewritten to compare the text forms.
                 if (item.NpgsqlDbType == NpgsqlTypes.NpgsqlDbType.Json)
                 {
-                    text = text.ReplaceWholeWord("(\"" + item.SourceColumn + "\" = " + item.ParameterName, $"(\"{item.SourceColumn}\"::text = {item.ParameterName}::text", StringComparison.InvariantCulture);
+                    commandText = commandText.ReplaceWholeWord("(\"" + item.SourceColumn + "\" = " + item.ParameterName, $"(\"{item.SourceColumn}\"::text = {item.ParameterName}::text", StringComparison.InvariantCulture);
                 }
             }
 
-            if (text != command.CommandText)
+            if (commandText != command.CommandText)
             {
                 // The builder's command is cloned before the text is changed, so the builder's
                 // cached instance is left untouched.
                 command = command.Clone();
-                command.CommandText = text;
+                command.CommandText = commandText;
             }
         }
 
@@ -412,26 +412,26 @@ public class WrappedPgSQLConnection : WrappedDBConnection
                         DataColumn dataColumn = dataTable.Columns[columnName];
                         if (dataColumn != null)
                         {
-                            string text = (string)npgsqlDataReader[1];
-                            if (text.StartsWith('\''))
+                            string columnDefault = (string)npgsqlDataReader[1];
+                            if (columnDefault.StartsWith('\''))
                             {
                                 // Doubled quotes are masked first so the first remaining quote
                                 // ends the literal, e.g. 'it''s'::text becomes "it's".
-                                text = text.Substring(1).Replace("''", "[EscapedSingleQuote]");
-                                int quoteIndex = text.IndexOf('\'', 0);
+                                columnDefault = columnDefault.Substring(1).Replace("''", "[EscapedSingleQuote]");
+                                int quoteIndex = columnDefault.IndexOf('\'', 0);
                                 // An empty literal (quoteIndex == 0) sets no default.
                                 if (quoteIndex > 0)
                                 {
-                                    dataColumn.DefaultValue = Convert.ChangeType(text.Substring(0, quoteIndex).Replace("[EscapedSingleQuote]", "'"), dataColumn.DataType);
+                                    dataColumn.DefaultValue = Convert.ChangeType(columnDefault.Substring(0, quoteIndex).Replace("[EscapedSingleQuote]", "'"), dataColumn.DataType);
                                 }
                             }
                             else if (dataColumn.DataType == typeof(bool))
                             {
-                                if ("true".Equals(text, StringComparison.OrdinalIgnoreCase))
+                                if ("true".Equals(columnDefault, StringComparison.OrdinalIgnoreCase))
                                 {
                                     dataColumn.DefaultValue = true;
                                 }
-                                else if ("false".Equals(text, StringComparison.OrdinalIgnoreCase))
+                                else if ("false".Equals(columnDefault, StringComparison.OrdinalIgnoreCase))
                                 {
                                     dataColumn.DefaultValue = false;
                                 }
@@ -458,7 +458,7 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     public void GetSchemaAndTableName(string tableName, out string schema, out string table)
     {
         schema = null;
-        string[] array;
+        string[] nameParts;
         if (!tableName.Contains('"'))
         {
             int dotIndex = tableName.IndexOf('.');
@@ -475,23 +475,23 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             return;
         }
 
-        array = tableName.Split('"', StringSplitOptions.RemoveEmptyEntries);
-        switch (array.Length)
+        nameParts = tableName.Split('"', StringSplitOptions.RemoveEmptyEntries);
+        switch (nameParts.Length)
         {
             case 1:
                 table = tableName;
                 break;
             case 2:
-                schema = FixName((from o in array
+                schema = FixName((from o in nameParts
                     select o.Trim('.')).FirstOrDefault());
-                table = FixName((from o in array
+                table = FixName((from o in nameParts
                     select o.Trim('.')).LastOrDefault());
                 break;
             default:
-                if (array[1] == ".")
+                if (nameParts[1] == ".")
                 {
-                    schema = FixName(array[0]);
-                    table = FixName(array[2]);
+                    schema = FixName(nameParts[0]);
+                    table = FixName(nameParts[2]);
                 }
                 else
                 {
@@ -504,21 +504,21 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
     public override string GetTableQuery(string tableName)
     {
-        string text = "";
+        string schemaPrefix = "";
         // Names that already contain quotes are used exactly as given.
         if (!tableName.Contains('"'))
         {
             int dotIndex = tableName.IndexOf('.');
             if (dotIndex > 0 && dotIndex < tableName.Length - 1)
             {
-                text = FixName(tableName.Substring(0, dotIndex)) + ".";
+                schemaPrefix = FixName(tableName.Substring(0, dotIndex)) + ".";
                 tableName = tableName.Substring(dotIndex + 1);
             }
 
             tableName = FixName(tableName);
         }
 
-        return "SELECT * FROM " + text + tableName;
+        return "SELECT * FROM " + schemaPrefix + tableName;
     }
 
     private static string FixName(string name)
