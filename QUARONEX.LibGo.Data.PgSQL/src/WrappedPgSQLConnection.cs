@@ -138,20 +138,20 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             // Quotes are removed because geometry_columns stores bare identifiers.
             schema = schema.Replace("\"", "");
             tableName = tableName.Replace("\"", "");
-            using (DbCommand dbCommand = CreateCommand("SELECT f_geometry_column, type, coord_dimension, srid FROM geometry_columns where f_table_schema = @schema and f_table_name = @table"))
+            using (DbCommand geometryCommand = CreateCommand("SELECT f_geometry_column, type, coord_dimension, srid FROM geometry_columns where f_table_schema = @schema and f_table_name = @table"))
             {
-                dbCommand.Parameters.Add(new NpgsqlParameter("schema", schema));
-                dbCommand.Parameters.Add(new NpgsqlParameter("table", tableName));
-                using (DbDataReader dbDataReader = dbCommand.ExecuteReader())
+                geometryCommand.Parameters.Add(new NpgsqlParameter("schema", schema));
+                geometryCommand.Parameters.Add(new NpgsqlParameter("table", tableName));
+                using (DbDataReader geometryReader = geometryCommand.ExecuteReader())
                 {
-                    if (dbDataReader.Read())
+                    if (geometryReader.Read())
                     {
-                        geometryColumn = dbDataReader.GetString(0);
-                        geometryType = PostgisGeometryConverter.GetGeometryType(dbDataReader.GetString(1));
+                        geometryColumn = geometryReader.GetString(0);
+                        geometryType = PostgisGeometryConverter.GetGeometryType(geometryReader.GetString(1));
                         // A coord_dimension of 3 marks a Z-aware column; 4 (XYZM) is not treated
                         // as Z-aware here.
-                        zaware = dbDataReader.GetInt32(2) == 3;
-                        int srid = dbDataReader.GetInt32(3);
+                        zaware = geometryReader.GetInt32(2) == 3;
+                        int srid = geometryReader.GetInt32(3);
                         // An SRID of 0 or below means no coordinate system is declared, so spatRef
                         // stays null.
                         if (srid > 0)
@@ -165,21 +165,21 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             }
 
             // Geography columns are only looked up when no geometry_columns row matched the table.
-            using (DbCommand dbCommand2 = CreateCommand("SELECT f_geography_column, type, coord_dimension, srid FROM geography_columns where f_table_schema = @schema and f_table_name = @table"))
+            using (DbCommand geographyCommand = CreateCommand("SELECT f_geography_column, type, coord_dimension, srid FROM geography_columns where f_table_schema = @schema and f_table_name = @table"))
             {
-                dbCommand2.Parameters.Add(new NpgsqlParameter("schema", schema));
-                dbCommand2.Parameters.Add(new NpgsqlParameter("table", tableName));
-                using (DbDataReader dbDataReader2 = dbCommand2.ExecuteReader())
+                geographyCommand.Parameters.Add(new NpgsqlParameter("schema", schema));
+                geographyCommand.Parameters.Add(new NpgsqlParameter("table", tableName));
+                using (DbDataReader geographyReader = geographyCommand.ExecuteReader())
                 {
-                    if (dbDataReader2.Read())
+                    if (geographyReader.Read())
                     {
-                        geometryColumn = dbDataReader2.GetString(0);
-                        geometryType = PostgisGeometryConverter.GetGeometryType(dbDataReader2.GetString(1));
-                        zaware = dbDataReader2.GetInt32(2) == 3;
-                        int srid2 = dbDataReader2.GetInt32(3);
-                        if (srid2 > 0)
+                        geometryColumn = geographyReader.GetString(0);
+                        geometryType = PostgisGeometryConverter.GetGeometryType(geographyReader.GetString(1));
+                        zaware = geographyReader.GetInt32(2) == 3;
+                        int srid = geographyReader.GetInt32(3);
+                        if (srid > 0)
                         {
-                            spatRef = SpatRefHelpers.CreateFromEpsg(srid2, true);
+                            spatRef = SpatRefHelpers.CreateFromEpsg(srid, true);
                         }
 
                         return true;
