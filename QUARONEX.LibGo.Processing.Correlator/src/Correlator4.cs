@@ -367,20 +367,20 @@ public partial class Correlator4
             // and skipped in later runs. A rate of 1 or more disables the check.
             if (this.correlatorProject.minSuccesRate < 1.0)
             {
-              Dictionary<object, Correlator4.MasterCount> dictionary = new Dictionary<object, Correlator4.MasterCount>();
+              Dictionary<object, Correlator4.MasterCount> countsByMaster = new Dictionary<object, Correlator4.MasterCount>();
               foreach (CorrelSectorRasters correlSectorRasters in entries)
               {
                 Correlator4.MasterCount masterCount;
-                if (!dictionary.TryGetValue(correlSectorRasters.MasterRaster, out masterCount))
+                if (!countsByMaster.TryGetValue(correlSectorRasters.MasterRaster, out masterCount))
                 {
                   masterCount = new Correlator4.MasterCount();
-                  dictionary.Add(correlSectorRasters.MasterRaster, masterCount);
+                  countsByMaster.Add(correlSectorRasters.MasterRaster, masterCount);
                 }
                 if (correlSectorRasters.valuablesCount >= this.correlatorProject.maxValPerSector)
                   ++masterCount.SuccessCount;
                 ++masterCount.TotalCount;
               }
-              foreach (KeyValuePair<object, Correlator4.MasterCount> keyValuePair in dictionary)
+              foreach (KeyValuePair<object, Correlator4.MasterCount> keyValuePair in countsByMaster)
               {
                 if (keyValuePair.Value.SuccessCount / (double) keyValuePair.Value.TotalCount >= this.correlatorProject.minSuccesRate)
                   finishedMasters.Add(keyValuePair.Key);
@@ -629,13 +629,13 @@ public partial class Correlator4
       List<(CorrelRaster, DMultiPolygon)> initializingRasters = new List<(CorrelRaster, DMultiPolygon)>();
       foreach (CorrelExtent extent in extents.Where<CorrelExtent>(e => e.polygon != null))
       {
-        (CorrelRaster, DMultiPolygon) tuple = (new CorrelRaster(extent.raster.Get(), extent.uniqueN, extent.band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal), extent.polygon);
+        (CorrelRaster, DMultiPolygon) rasterAndPolygon = (new CorrelRaster(extent.raster.Get(), extent.uniqueN, extent.band - 1, this.correlatorProject.spatialReference, this.correlatorProject.ignore1A, this.correlatorProject.noDataValue, demUsage?.OfferShare(), this.correlatorProject.DEMisGeoidal), extent.polygon);
         // Rasters still initializing are kept apart. They can only be the slave of a reference
         // pair.
         if (extent.status < 2)
-          readyRasters.Add(tuple);
+          readyRasters.Add(rasterAndPolygon);
         else
-          initializingRasters.Add(tuple);
+          initializingRasters.Add(rasterAndPolygon);
       }
       List<CorrelSectorRasters> correlSectorRastersList = new List<CorrelSectorRasters>();
       try
@@ -651,21 +651,21 @@ public partial class Correlator4
               List<CorrelRaster> correlRasterList = new List<CorrelRaster>();
               CorrelRaster bestRaster = null;
               int sectorIx = sector.SectorIx;
-              foreach ((CorrelRaster, DMultiPolygon) valueTuple in readyRasters)
+              foreach ((CorrelRaster, DMultiPolygon) rasterAndPolygon in readyRasters)
               {
-                if (GeometryOperator.Overlaps(valueTuple.Item2, sector.polygon))
-                  correlRasterList.Add(valueTuple.Item1);
+                if (GeometryOperator.Overlaps(rasterAndPolygon.Item2, sector.polygon))
+                  correlRasterList.Add(rasterAndPolygon.Item1);
               }
-              foreach ((CorrelRaster, DMultiPolygon) valueTuple in initializingRasters)
+              foreach ((CorrelRaster, DMultiPolygon) rasterAndPolygon in initializingRasters)
               {
-                Extent rasterExtent = valueTuple.Item2.Extent;
+                Extent rasterExtent = rasterAndPolygon.Item2.Extent;
                 Extent sectorExtent = sector.polygon.Extent;
                 Extent overlap = Extent.Intersect(ref rasterExtent, ref sectorExtent);
                 // The initializing raster whose bounding box overlaps the sector most becomes the
                 // reference slave. Bounding boxes are compared, not true shapes.
                 if (!overlap.isEmpty && overlap.Width * overlap.Height > maxOverlapArea)
                 {
-                  bestRaster = valueTuple.Item1;
+                  bestRaster = rasterAndPolygon.Item1;
                   maxOverlapArea = overlap.Width * overlap.Height;
                 }
               }
@@ -787,20 +787,20 @@ public partial class Correlator4
             }
             if (this.correlatorProject.minSuccesRate < 1.0)
             {
-              Dictionary<object, Correlator4.MasterCount> dictionary = new Dictionary<object, Correlator4.MasterCount>();
+              Dictionary<object, Correlator4.MasterCount> countsByMaster = new Dictionary<object, Correlator4.MasterCount>();
               foreach (CorrelSectorRasters correlSectorRasters in entries)
               {
                 Correlator4.MasterCount masterCount;
-                if (!dictionary.TryGetValue(correlSectorRasters.MasterRaster, out masterCount))
+                if (!countsByMaster.TryGetValue(correlSectorRasters.MasterRaster, out masterCount))
                 {
                   masterCount = new Correlator4.MasterCount();
-                  dictionary.Add(correlSectorRasters.MasterRaster, masterCount);
+                  countsByMaster.Add(correlSectorRasters.MasterRaster, masterCount);
                 }
                 if (correlSectorRasters.valuablesCount >= this.correlatorProject.maxValPerSector)
                   ++masterCount.SuccessCount;
                 ++masterCount.TotalCount;
               }
-              foreach (KeyValuePair<object, Correlator4.MasterCount> keyValuePair in dictionary)
+              foreach (KeyValuePair<object, Correlator4.MasterCount> keyValuePair in countsByMaster)
               {
                 if (keyValuePair.Value.SuccessCount / (double) keyValuePair.Value.TotalCount >= this.correlatorProject.minSuccesRate)
                   finishedMasters.Add(keyValuePair.Key);
