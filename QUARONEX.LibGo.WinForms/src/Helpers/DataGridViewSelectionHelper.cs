@@ -169,8 +169,8 @@ public class DataGridViewSelectionHelper<T> : IDisposable
 				{
 					if (anchorRowIndex != -1)
 					{
-						List<T> items = getFeatures(anchorRowIndex, newRowIndex, (int i) => true);
-						SetSelectedRows(add: false, removeIfSelected: false, items);
+						List<T> rangeItems = getFeatures(anchorRowIndex, newRowIndex, (int i) => true);
+						SetSelectedRows(add: false, removeIfSelected: false, rangeItems);
 					}
 					else
 					{
