@@ -220,16 +220,16 @@ public partial class Correlator4
             ExtentExtensions.Include(ref queryExtent, ref sectorExtent);
           });
           FeatureTable featureTable = FeatureTableHelpers.OpenFeatureTableLoader(this.correlatorProject.excludeLayer).GetWithAdjustedFilterGeometry(new DEnvelope(queryExtent, sectors.FirstOrDefault<CorrelSector>()?.polygon.SpatRef)).OpenExisting(ProcessInfo.NoDialog, this.correlatorProject.spatialReference, null, null);
-          List<DSinglePolygon> list = new List<DSinglePolygon>();
+          List<DSinglePolygon> excludePolygons = new List<DSinglePolygon>();
           foreach (FeatureRow validFeature in featureTable.ValidFeatures)
           {
             if (validFeature.Geometry is DMultiPolygon geometry)
-              list.AddRange(geometry.Polygons);
+              excludePolygons.AddRange(geometry.Polygons);
           }
           featureTable.Dispose();
           // With no polygon features, excludePolygon stays null and nothing is excluded by vector.
-          if (list.Count > 0)
-            excludePolygon = new DMultiPolygon(list.ToImmutableArray());
+          if (excludePolygons.Count > 0)
+            excludePolygon = new DMultiPolygon(excludePolygons.ToImmutableArray());
         }
       }
       List<CorrelInfo> points = new List<CorrelInfo>();
@@ -611,15 +611,15 @@ public partial class Correlator4
             ExtentExtensions.Include(ref queryExtent, ref sectorExtent);
           });
           FeatureTable featureTable = FeatureTableHelpers.OpenFeatureTableLoader(this.correlatorProject.excludeLayer).GetWithAdjustedFilterGeometry(new DEnvelope(queryExtent, sectors.FirstOrDefault<CorrelSectorBase>()?.polygon.SpatRef)).OpenExisting(ProcessInfo.NoDialog, this.correlatorProject.spatialReference, null, null);
-          List<DSinglePolygon> list = new List<DSinglePolygon>();
+          List<DSinglePolygon> excludePolygons = new List<DSinglePolygon>();
           foreach (FeatureRow validFeature in featureTable.ValidFeatures)
           {
             if (validFeature.Geometry is DMultiPolygon geometry)
-              list.AddRange(geometry.Polygons);
+              excludePolygons.AddRange(geometry.Polygons);
           }
           featureTable.Dispose();
-          if (list.Count > 0)
-            excludePolygon = new DMultiPolygon(list.ToImmutableArray());
+          if (excludePolygons.Count > 0)
+            excludePolygon = new DMultiPolygon(excludePolygons.ToImmutableArray());
         }
       }
       List<CorrelInfo> points = new List<CorrelInfo>();
