@@ -314,13 +314,13 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     {
         using (ReOpenIfClosed())
         {
-            List<string> list = new List<string>();
-            list.AddRange(QueryTableNames("pg_tables", "tablename"));
+            List<string> tableNames = new List<string>();
+            tableNames.AddRange(QueryTableNames("pg_tables", "tablename"));
             if (includeViews)
             {
                 try
                 {
-                    list.AddRange(QueryTableNames("pg_views", "viewname"));
+                    tableNames.AddRange(QueryTableNames("pg_views", "viewname"));
                 }
                 catch (Exception ex)
                 {
@@ -329,15 +329,15 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
                 try
                 {
-                    list.AddRange(QueryTableNames("pg_matviews", "matviewname"));
+                    tableNames.AddRange(QueryTableNames("pg_matviews", "matviewname"));
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    GlobalLog.LogWarning(ex2, "Could not get MatViews.");
+                    GlobalLog.LogWarning(ex, "Could not get MatViews.");
                 }
             }
 
-            return list.ToArray();
+            return tableNames.ToArray();
         }
     }
 
@@ -347,7 +347,7 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     /// </summary>
     private List<string> QueryTableNames(string queryName, string nameColName)
     {
-        List<string> list = new List<string>();
+        List<string> tableNames = new List<string>();
         string commandText =
             "SELECT schemaname, {0} FROM {1} WHERE schemaname <> 'information_schema' AND schemaname <> 'pg_catalog'";
         NpgsqlCommand npgsqlCommand = connection.CreateCommand();
@@ -372,12 +372,12 @@ public class WrappedPgSQLConnection : WrappedDBConnection
                         schemaPrefix = FixName(schemaName) + ".";
                     }
 
-                    list.Add(schemaPrefix + tableName);
+                    tableNames.Add(schemaPrefix + tableName);
                 }
             }
         }
 
-        return list;
+        return tableNames;
     }
 
     /// <summary>
@@ -598,7 +598,7 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     public override Dictionary<DataColumn, string> GetForeignKeyReferenceTableNames(string table,
         DataColumnCollection columns)
     {
-        Dictionary<DataColumn, string> dictionary = base.GetForeignKeyReferenceTableNames(table, columns);
+        Dictionary<DataColumn, string> referenceTableNames = base.GetForeignKeyReferenceTableNames(table, columns);
         using (ReOpenIfClosed())
         {
             NpgsqlCommand npgsqlCommand = connection.CreateCommand();
@@ -630,18 +630,18 @@ public class WrappedPgSQLConnection : WrappedDBConnection
                         // columns[...] returns null for a column that is not in the collection,
                         // and a null key makes the dictionary add throw.
                         DataColumn key = columns[columnName];
-                        if (dictionary.ContainsKey(key))
+                        if (referenceTableNames.ContainsKey(key))
                         {
-                            dictionary[key] = referencedSchema + "." + referencedTable;
+                            referenceTableNames[key] = referencedSchema + "." + referencedTable;
                         }
                         else
                         {
-                            dictionary.Add(key, referencedSchema + "." + referencedTable);
+                            referenceTableNames.Add(key, referencedSchema + "." + referencedTable);
                         }
                     }
                 }
 
-                return dictionary;
+                return referenceTableNames;
             }
         }
     }

@@ -86,11 +86,11 @@ public class WrappedSQLiteConnection : WrappedDBConnection
 		using (ReOpenIfClosed())
 		{
 			DataTable schema = Connection.GetSchema("Tables");
-			List<string> list = new List<string>(schema.Rows.Count);
+			List<string> tableNames = new List<string>(schema.Rows.Count);
 			for (int i = 0; i < schema.Rows.Count; i++)
 			{
 				// Column 2 of the Tables and Views schema holds the table name.
-				list.Add(schema.Rows[i][2].ToString());
+				tableNames.Add(schema.Rows[i][2].ToString());
 			}
 			schema.Dispose();
 			if (includeViews)
@@ -102,7 +102,7 @@ public class WrappedSQLiteConnection : WrappedDBConnection
 					schema = Connection.GetSchema("Views");
 					for (int j = 0; j < schema.Rows.Count; j++)
 					{
-						list.Add(schema.Rows[j][2].ToString());
+						tableNames.Add(schema.Rows[j][2].ToString());
 					}
 					schema.Dispose();
 				}
@@ -111,7 +111,7 @@ public class WrappedSQLiteConnection : WrappedDBConnection
 					GlobalLog.LogWarning(ex, "Could not get Views.");
 				}
 			}
-			return list.ToArray();
+			return tableNames.ToArray();
 		}
 	}
 
