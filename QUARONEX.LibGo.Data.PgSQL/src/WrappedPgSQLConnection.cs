@@ -221,14 +221,14 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             npgsqlDataAdapter.UpdateCommand = CheckCommand(npgsqlCommandBuilder.GetUpdateCommand(), loader);
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
             if (!string.IsNullOrEmpty(readOnlyAdapterReason))
             {
                 readOnlyAdapterReason += "; ";
             }
 
-            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine UpdateCommand (" + ex2.Message + ")";
+            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine UpdateCommand (" + ex.Message + ")";
             npgsqlDataAdapter.UpdateCommand = null;
         }
 
@@ -236,14 +236,14 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             npgsqlDataAdapter.DeleteCommand = CheckCommand(npgsqlCommandBuilder.GetDeleteCommand(), loader);
         }
-        catch (Exception ex3)
+        catch (Exception ex)
         {
             if (!string.IsNullOrEmpty(readOnlyAdapterReason))
             {
                 readOnlyAdapterReason += "; ";
             }
 
-            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine DeleteCommand (" + ex3.Message + ")";
+            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine DeleteCommand (" + ex.Message + ")";
             npgsqlDataAdapter.DeleteCommand = null;
         }
 
@@ -438,9 +438,9 @@ public class WrappedPgSQLConnection : WrappedDBConnection
                             }
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
-                        GlobalLog.LogWarning(ex2, $"Problem initializing default for {npgsqlDataReader[0]} of {tableName}");
+                        GlobalLog.LogWarning(ex, $"Problem initializing default for {npgsqlDataReader[0]} of {tableName}");
                     }
                 }
             }

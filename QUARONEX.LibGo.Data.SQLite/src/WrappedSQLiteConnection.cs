@@ -45,26 +45,26 @@ public class WrappedSQLiteConnection : WrappedDBConnection
 		{
 			dataAdapter.UpdateCommand = CheckCommand(cmdBuilder.GetUpdateCommand(), loader);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			if (!string.IsNullOrEmpty(readOnlyAdapterReason))
 			{
 				readOnlyAdapterReason += "; ";
 			}
-			readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine UpdateCommand (" + ex2.Message + ")";
+			readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine UpdateCommand (" + ex.Message + ")";
 			dataAdapter.UpdateCommand = null;
 		}
 		try
 		{
 			dataAdapter.DeleteCommand = CheckCommand(cmdBuilder.GetDeleteCommand(), loader);
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
 			if (!string.IsNullOrEmpty(readOnlyAdapterReason))
 			{
 				readOnlyAdapterReason += "; ";
 			}
-			readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine DeleteCommand (" + ex3.Message + ")";
+			readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine DeleteCommand (" + ex.Message + ")";
 			dataAdapter.DeleteCommand = null;
 		}
 		return dataAdapter;
