@@ -23,63 +23,63 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     {
         // A leading "PostgreSQL:" prefix, matched in any case, is stripped so the remainder is a
         // plain Npgsql connection string.
-        string text = ((!connectionString.StartsWith("PostgreSQL:", StringComparison.InvariantCultureIgnoreCase))
+        string plainConnectionString = ((!connectionString.StartsWith("PostgreSQL:", StringComparison.InvariantCultureIgnoreCase))
             ? connectionString
             : connectionString.Remove(0, "PostgreSQL:".Length));
         // Entries are split on ';' only, so a value that itself contains ';' is cut into separate
         // entries.
-        string[] array = text.Split(';', StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0; i < array.Length; i++)
+        string[] entries = plainConnectionString.Split(';', StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0; i < entries.Length; i++)
         {
-            if (array[i].ContainsNoCase("="))
+            if (entries[i].ContainsNoCase("="))
             {
                 // Only the part before the first '=' is the option name; later parts are rejoined
                 // with '=' so values containing '=' survive.
-                string[] array2 = array[i].Split('=', StringSplitOptions.None);
-                string optionName = array2[0].Trim();
+                string[] nameAndValue = entries[i].Split('=', StringSplitOptions.None);
+                string optionName = nameAndValue[0].Trim();
                 if (optionName.Equals("SubTypeDomains", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // SubTypeDomains is recorded only when its entry contains "true" anywhere; any
                     // other value drops the option silently. The first occurrence wins over later
                     // duplicates.
-                    if (!base.AdditionalOptions.ContainsKey("SubTypeDomains") && array[i].ContainsNoCase("true"))
+                    if (!base.AdditionalOptions.ContainsKey("SubTypeDomains") && entries[i].ContainsNoCase("true"))
                     {
                         base.AdditionalOptions.Add("SubTypeDomains", "true");
                     }
 
                     // Library-specific options are nulled out so they never reach Npgsql, which
                     // would reject unknown keywords.
-                    array[i] = null;
+                    entries[i] = null;
                 }
                 else if (optionName.Equals("SubTypeDomainSchema", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (!base.AdditionalOptions.ContainsKey("SubTypeDomainSchema"))
                     {
-                        base.AdditionalOptions.Add("SubTypeDomainSchema", string.Join('=', array2.Skip(1)).Trim());
+                        base.AdditionalOptions.Add("SubTypeDomainSchema", string.Join('=', nameAndValue.Skip(1)).Trim());
                     }
 
-                    array[i] = null;
+                    entries[i] = null;
                 }
                 else if (optionName.Equals("SubTypeFieldName", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (!base.AdditionalOptions.ContainsKey("SubTypeFieldName"))
                     {
-                        base.AdditionalOptions.Add("SubTypeFieldName", string.Join('=', array2.Skip(1)).Trim());
+                        base.AdditionalOptions.Add("SubTypeFieldName", string.Join('=', nameAndValue.Skip(1)).Trim());
                     }
 
-                    array[i] = null;
+                    entries[i] = null;
                 }
             }
         }
 
         // The string is rebuilt only when something was removed, so an untouched connection string
         // keeps its exact original text.
-        if (array.Any(delegate(string p)
+        if (entries.Any(delegate(string p)
             {
                 return p == null;
             }))
         {
-            text = string.Join(';', array.Where(delegate(string p)
+            plainConnectionString = string.Join(';', entries.Where(delegate(string p)
             {
                 return p != null;
             }));
@@ -87,20 +87,20 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
         // The connection is opened eagerly here; the constructor throws if the server cannot be
         // reached.
-        connection = DataSourceCache.GetDataSource(text).OpenConnection();
+        connection = DataSourceCache.GetDataSource(plainConnectionString).OpenConnection();
     }
 
     public override string GetConnectionInfo()
     {
         // Extra options are appended after the Npgsql string and the prefix is restored, so the
         // result can be passed back into the constructor.
-        string text = connection.ConnectionString;
+        string connectionInfo = connection.ConnectionString;
         if (base.AdditionalOptions.Count != 0)
         {
-            text = text + ";" + string.Join(';', base.AdditionalOptions.Select((KeyValuePair<string, string> o) => o.Key + "=" + o.Value));
+            connectionInfo = connectionInfo + ";" + string.Join(';', base.AdditionalOptions.Select((KeyValuePair<string, string> o) => o.Key + "=" + o.Value));
         }
 
-        return "PostgreSQL:" + text;
+        return "PostgreSQL:" + connectionInfo;
     }
 
     /// <summary>
@@ -126,32 +126,32 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             // Unqualified names fall back to the "public" schema. The split ignores dots inside
             // double quotes, so "a.b" stays one name.
-            string text = "public";
-            string text2 = table;
+            string schema = "public";
+            string tableName = table;
             int firstIndextOfNotWithin = table.GetFirstIndextOfNotWithin('.', '"');
             if (firstIndextOfNotWithin > 0 && firstIndextOfNotWithin < table.Length - 1)
             {
-                text = table.Substring(0, firstIndextOfNotWithin);
-                text2 = table.Substring(firstIndextOfNotWithin + 1);
+                schema = table.Substring(0, firstIndextOfNotWithin);
+                tableName = table.Substring(firstIndextOfNotWithin + 1);
             }
 
             // Quotes are removed because geometry_columns stores bare identifiers.
-            text = text.Replace("\"", "");
-            text2 = text2.Replace("\"", "");
-            using (DbCommand dbCommand = CreateCommand("SELECT f_geometry_column, type, coord_dimension, srid FROM geometry_columns where f_table_schema = @schema and f_table_name = @table"))
+            schema = schema.Replace("\"", "");
+            tableName = tableName.Replace("\"", "");
+            using (DbCommand geometryCommand = CreateCommand("SELECT f_geometry_column, type, coord_dimension, srid FROM geometry_columns where f_table_schema = @schema and f_table_name = @table"))
             {
-                dbCommand.Parameters.Add(new NpgsqlParameter("schema", text));
-                dbCommand.Parameters.Add(new NpgsqlParameter("table", text2));
-                using (DbDataReader dbDataReader = dbCommand.ExecuteReader())
+                geometryCommand.Parameters.Add(new NpgsqlParameter("schema", schema));
+                geometryCommand.Parameters.Add(new NpgsqlParameter("table", tableName));
+                using (DbDataReader geometryReader = geometryCommand.ExecuteReader())
                 {
-                    if (dbDataReader.Read())
+                    if (geometryReader.Read())
                     {
-                        geometryColumn = dbDataReader.GetString(0);
-                        geometryType = PostgisGeometryConverter.GetGeometryType(dbDataReader.GetString(1));
+                        geometryColumn = geometryReader.GetString(0);
+                        geometryType = PostgisGeometryConverter.GetGeometryType(geometryReader.GetString(1));
                         // A coord_dimension of 3 marks a Z-aware column; 4 (XYZM) is not treated
                         // as Z-aware here.
-                        zaware = dbDataReader.GetInt32(2) == 3;
-                        int srid = dbDataReader.GetInt32(3);
+                        zaware = geometryReader.GetInt32(2) == 3;
+                        int srid = geometryReader.GetInt32(3);
                         // An SRID of 0 or below means no coordinate system is declared, so spatRef
                         // stays null.
                         if (srid > 0)
@@ -165,21 +165,21 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             }
 
             // Geography columns are only looked up when no geometry_columns row matched the table.
-            using (DbCommand dbCommand2 = CreateCommand("SELECT f_geography_column, type, coord_dimension, srid FROM geography_columns where f_table_schema = @schema and f_table_name = @table"))
+            using (DbCommand geographyCommand = CreateCommand("SELECT f_geography_column, type, coord_dimension, srid FROM geography_columns where f_table_schema = @schema and f_table_name = @table"))
             {
-                dbCommand2.Parameters.Add(new NpgsqlParameter("schema", text));
-                dbCommand2.Parameters.Add(new NpgsqlParameter("table", text2));
-                using (DbDataReader dbDataReader2 = dbCommand2.ExecuteReader())
+                geographyCommand.Parameters.Add(new NpgsqlParameter("schema", schema));
+                geographyCommand.Parameters.Add(new NpgsqlParameter("table", tableName));
+                using (DbDataReader geographyReader = geographyCommand.ExecuteReader())
                 {
-                    if (dbDataReader2.Read())
+                    if (geographyReader.Read())
                     {
-                        geometryColumn = dbDataReader2.GetString(0);
-                        geometryType = PostgisGeometryConverter.GetGeometryType(dbDataReader2.GetString(1));
-                        zaware = dbDataReader2.GetInt32(2) == 3;
-                        int srid2 = dbDataReader2.GetInt32(3);
-                        if (srid2 > 0)
+                        geometryColumn = geographyReader.GetString(0);
+                        geometryType = PostgisGeometryConverter.GetGeometryType(geographyReader.GetString(1));
+                        zaware = geographyReader.GetInt32(2) == 3;
+                        int srid = geographyReader.GetInt32(3);
+                        if (srid > 0)
                         {
-                            spatRef = SpatRefHelpers.CreateFromEpsg(srid2, true);
+                            spatRef = SpatRefHelpers.CreateFromEpsg(srid, true);
                         }
 
                         return true;
@@ -221,14 +221,14 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             npgsqlDataAdapter.UpdateCommand = CheckCommand(npgsqlCommandBuilder.GetUpdateCommand(), loader);
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
             if (!string.IsNullOrEmpty(readOnlyAdapterReason))
             {
                 readOnlyAdapterReason += "; ";
             }
 
-            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine UpdateCommand (" + ex2.Message + ")";
+            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine UpdateCommand (" + ex.Message + ")";
             npgsqlDataAdapter.UpdateCommand = null;
         }
 
@@ -236,14 +236,14 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             npgsqlDataAdapter.DeleteCommand = CheckCommand(npgsqlCommandBuilder.GetDeleteCommand(), loader);
         }
-        catch (Exception ex3)
+        catch (Exception ex)
         {
             if (!string.IsNullOrEmpty(readOnlyAdapterReason))
             {
                 readOnlyAdapterReason += "; ";
             }
 
-            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine DeleteCommand (" + ex3.Message + ")";
+            readOnlyAdapterReason = readOnlyAdapterReason + "Could not determine DeleteCommand (" + ex.Message + ")";
             npgsqlDataAdapter.DeleteCommand = null;
         }
 
@@ -262,23 +262,23 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
         if (loader != null)
         {
-            string text = command.CommandText;
+            string commandText = command.CommandText;
             foreach (NpgsqlParameter item in command.Parameters.Cast<NpgsqlParameter>())
             {
                 // PostgreSQL has no equality operator for json, so comparisons against json
                 // parameters are rewritten to compare the text forms.
                 if (item.NpgsqlDbType == NpgsqlTypes.NpgsqlDbType.Json)
                 {
-                    text = text.ReplaceWholeWord("(\"" + item.SourceColumn + "\" = " + item.ParameterName, $"(\"{item.SourceColumn}\"::text = {item.ParameterName}::text", StringComparison.InvariantCulture);
+                    commandText = commandText.ReplaceWholeWord("(\"" + item.SourceColumn + "\" = " + item.ParameterName, $"(\"{item.SourceColumn}\"::text = {item.ParameterName}::text", StringComparison.InvariantCulture);
                 }
             }
 
-            if (text != command.CommandText)
+            if (commandText != command.CommandText)
             {
                 // The builder's command is cloned before the text is changed, so the builder's
                 // cached instance is left untouched.
                 command = command.Clone();
-                command.CommandText = text;
+                command.CommandText = commandText;
             }
         }
 
@@ -314,13 +314,13 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     {
         using (ReOpenIfClosed())
         {
-            List<string> list = new List<string>();
-            list.AddRange(QueryTableNames("pg_tables", "tablename"));
+            List<string> tableNames = new List<string>();
+            tableNames.AddRange(QueryTableNames("pg_tables", "tablename"));
             if (includeViews)
             {
                 try
                 {
-                    list.AddRange(QueryTableNames("pg_views", "viewname"));
+                    tableNames.AddRange(QueryTableNames("pg_views", "viewname"));
                 }
                 catch (Exception ex)
                 {
@@ -329,15 +329,15 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
                 try
                 {
-                    list.AddRange(QueryTableNames("pg_matviews", "matviewname"));
+                    tableNames.AddRange(QueryTableNames("pg_matviews", "matviewname"));
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    GlobalLog.LogWarning(ex2, "Could not get MatViews.");
+                    GlobalLog.LogWarning(ex, "Could not get MatViews.");
                 }
             }
 
-            return list.ToArray();
+            return tableNames.ToArray();
         }
     }
 
@@ -347,7 +347,7 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     /// </summary>
     private List<string> QueryTableNames(string queryName, string nameColName)
     {
-        List<string> list = new List<string>();
+        List<string> tableNames = new List<string>();
         string commandText =
             "SELECT schemaname, {0} FROM {1} WHERE schemaname <> 'information_schema' AND schemaname <> 'pg_catalog'";
         NpgsqlCommand npgsqlCommand = connection.CreateCommand();
@@ -357,27 +357,27 @@ public class WrappedPgSQLConnection : WrappedDBConnection
         {
             while (npgsqlDataReader.Read())
             {
-                string text = (string)npgsqlDataReader[1];
+                string tableName = (string)npgsqlDataReader[1];
                 // PostGIS metadata tables and views are hidden from the list.
-                if (text != "spatial_ref_sys" && text != "geography_columns" && text != "geometry_columns" &&
-                    text != "raster_columns" && text != "raster_overviews")
+                if (tableName != "spatial_ref_sys" && tableName != "geography_columns" && tableName != "geometry_columns" &&
+                    tableName != "raster_columns" && tableName != "raster_overviews")
                 {
-                    text = FixName(text);
-                    string text2 = (string)npgsqlDataReader[0];
-                    string text3 = "";
+                    tableName = FixName(tableName);
+                    string schemaName = (string)npgsqlDataReader[0];
+                    string schemaPrefix = "";
                     // Names in "public" are returned unqualified; any other schema gets a prefix,
                     // e.g. "Roads" in schema gis becomes gis."Roads".
-                    if (text2 != "public")
+                    if (schemaName != "public")
                     {
-                        text3 = FixName(text2) + ".";
+                        schemaPrefix = FixName(schemaName) + ".";
                     }
 
-                    list.Add(text3 + text);
+                    tableNames.Add(schemaPrefix + tableName);
                 }
             }
         }
 
-        return list;
+        return tableNames;
     }
 
     /// <summary>
@@ -412,35 +412,35 @@ public class WrappedPgSQLConnection : WrappedDBConnection
                         DataColumn dataColumn = dataTable.Columns[columnName];
                         if (dataColumn != null)
                         {
-                            string text = (string)npgsqlDataReader[1];
-                            if (text.StartsWith('\''))
+                            string columnDefault = (string)npgsqlDataReader[1];
+                            if (columnDefault.StartsWith('\''))
                             {
                                 // Doubled quotes are masked first so the first remaining quote
                                 // ends the literal, e.g. 'it''s'::text becomes "it's".
-                                text = text.Substring(1).Replace("''", "[EscapedSingleQuote]");
-                                int num = text.IndexOf('\'', 0);
-                                // An empty literal (num == 0) sets no default.
-                                if (num > 0)
+                                columnDefault = columnDefault.Substring(1).Replace("''", "[EscapedSingleQuote]");
+                                int quoteIndex = columnDefault.IndexOf('\'', 0);
+                                // An empty literal (quoteIndex == 0) sets no default.
+                                if (quoteIndex > 0)
                                 {
-                                    dataColumn.DefaultValue = Convert.ChangeType(text.Substring(0, num).Replace("[EscapedSingleQuote]", "'"), dataColumn.DataType);
+                                    dataColumn.DefaultValue = Convert.ChangeType(columnDefault.Substring(0, quoteIndex).Replace("[EscapedSingleQuote]", "'"), dataColumn.DataType);
                                 }
                             }
                             else if (dataColumn.DataType == typeof(bool))
                             {
-                                if ("true".Equals(text, StringComparison.OrdinalIgnoreCase))
+                                if ("true".Equals(columnDefault, StringComparison.OrdinalIgnoreCase))
                                 {
                                     dataColumn.DefaultValue = true;
                                 }
-                                else if ("false".Equals(text, StringComparison.OrdinalIgnoreCase))
+                                else if ("false".Equals(columnDefault, StringComparison.OrdinalIgnoreCase))
                                 {
                                     dataColumn.DefaultValue = false;
                                 }
                             }
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
-                        GlobalLog.LogWarning(ex2, $"Problem initializing default for {npgsqlDataReader[0]} of {tableName}");
+                        GlobalLog.LogWarning(ex, $"Problem initializing default for {npgsqlDataReader[0]} of {tableName}");
                     }
                 }
             }
@@ -458,14 +458,14 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     public void GetSchemaAndTableName(string tableName, out string schema, out string table)
     {
         schema = null;
-        string[] array;
+        string[] nameParts;
         if (!tableName.Contains('"'))
         {
-            int num = tableName.IndexOf('.');
-            if (num > 0 && num < tableName.Length - 1)
+            int dotIndex = tableName.IndexOf('.');
+            if (dotIndex > 0 && dotIndex < tableName.Length - 1)
             {
-                schema = FixName(tableName.Substring(0, num));
-                table = FixName(tableName.Substring(num + 1));
+                schema = FixName(tableName.Substring(0, dotIndex));
+                table = FixName(tableName.Substring(dotIndex + 1));
             }
             else
             {
@@ -475,23 +475,23 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             return;
         }
 
-        array = tableName.Split('"', StringSplitOptions.RemoveEmptyEntries);
-        switch (array.Length)
+        nameParts = tableName.Split('"', StringSplitOptions.RemoveEmptyEntries);
+        switch (nameParts.Length)
         {
             case 1:
                 table = tableName;
                 break;
             case 2:
-                schema = FixName((from o in array
+                schema = FixName((from o in nameParts
                     select o.Trim('.')).FirstOrDefault());
-                table = FixName((from o in array
+                table = FixName((from o in nameParts
                     select o.Trim('.')).LastOrDefault());
                 break;
             default:
-                if (array[1] == ".")
+                if (nameParts[1] == ".")
                 {
-                    schema = FixName(array[0]);
-                    table = FixName(array[2]);
+                    schema = FixName(nameParts[0]);
+                    table = FixName(nameParts[2]);
                 }
                 else
                 {
@@ -504,21 +504,21 @@ public class WrappedPgSQLConnection : WrappedDBConnection
 
     public override string GetTableQuery(string tableName)
     {
-        string text = "";
+        string schemaPrefix = "";
         // Names that already contain quotes are used exactly as given.
         if (!tableName.Contains('"'))
         {
-            int num = tableName.IndexOf('.');
-            if (num > 0 && num < tableName.Length - 1)
+            int dotIndex = tableName.IndexOf('.');
+            if (dotIndex > 0 && dotIndex < tableName.Length - 1)
             {
-                text = FixName(tableName.Substring(0, num)) + ".";
-                tableName = tableName.Substring(num + 1);
+                schemaPrefix = FixName(tableName.Substring(0, dotIndex)) + ".";
+                tableName = tableName.Substring(dotIndex + 1);
             }
 
             tableName = FixName(tableName);
         }
 
-        return "SELECT * FROM " + text + tableName;
+        return "SELECT * FROM " + schemaPrefix + tableName;
     }
 
     private static string FixName(string name)
@@ -575,15 +575,15 @@ public class WrappedPgSQLConnection : WrappedDBConnection
             }
 
             // When both options are set, SubTypeDomainSchema replaces the SubTypeDomains result.
-            if (base.AdditionalOptions.TryGetValue("SubTypeDomainSchema", out var value2))
+            if (base.AdditionalOptions.TryGetValue("SubTypeDomainSchema", out var domainSchema))
             {
                 string code_PropertyName = "fcsubtype";
-                if (base.AdditionalOptions.TryGetValue("SubTypeFieldName", out var value3))
+                if (base.AdditionalOptions.TryGetValue("SubTypeFieldName", out var fieldName))
                 {
-                    code_PropertyName = value3;
+                    code_PropertyName = fieldName;
                 }
 
-                subTypeDomainsSchema = SubTypeDomainsSchema.Create(value2, code_PropertyName, this);
+                subTypeDomainsSchema = SubTypeDomainsSchema.Create(domainSchema, code_PropertyName, this);
             }
 
             if (subTypeDomainsSchema != null)
@@ -598,50 +598,50 @@ public class WrappedPgSQLConnection : WrappedDBConnection
     public override Dictionary<DataColumn, string> GetForeignKeyReferenceTableNames(string table,
         DataColumnCollection columns)
     {
-        Dictionary<DataColumn, string> dictionary = base.GetForeignKeyReferenceTableNames(table, columns);
+        Dictionary<DataColumn, string> referenceTableNames = base.GetForeignKeyReferenceTableNames(table, columns);
         using (ReOpenIfClosed())
         {
             NpgsqlCommand npgsqlCommand = connection.CreateCommand();
             string schema = "public";
-            string text = table;
+            string tableName = table;
             int firstIndextOfNotWithin = table.GetFirstIndextOfNotWithin('.', '"');
             if (firstIndextOfNotWithin > 0 && firstIndextOfNotWithin < table.Length - 1)
             {
                 schema = table.Substring(0, firstIndextOfNotWithin);
-                text = table.Substring(firstIndextOfNotWithin + 1);
+                tableName = table.Substring(firstIndextOfNotWithin + 1);
             }
 
             schema = schema.Replace("\"", "");
-            text = text.Replace("\"", "");
+            tableName = tableName.Replace("\"", "");
             npgsqlCommand.CommandText = "\r\nSELECT pk.table_name,\r\n       pk.table_schema,\r\n       cu.column_name\r\nFROM information_schema.referential_constraints rc\r\n    INNER JOIN information_schema.table_constraints fk ON rc.constraint_name = fk.constraint_name\r\n        AND rc.constraint_schema = fk.constraint_schema\r\n    INNER JOIN information_schema.table_constraints pk ON rc.unique_constraint_name = pk.constraint_name\r\n        AND rc.unique_constraint_schema = pk.constraint_schema\r\n    INNER JOIN information_schema.key_column_usage cu ON rc.constraint_name = cu.constraint_name\r\n        AND rc.constraint_schema = cu.constraint_schema\r\nWHERE EXISTS\r\n        (SELECT 1\r\n         FROM\r\n             (SELECT i1.table_name,\r\n                     i1.table_schema,\r\n                     i2.column_name\r\n              FROM information_schema.table_constraints i1\r\n              INNER JOIN information_schema.key_column_usage i2 ON i1.constraint_name = i2.constraint_name\r\n              AND i1.constraint_schema = i2.constraint_schema\r\n              WHERE i1.constraint_type = 'PRIMARY KEY') as pt\r\n         WHERE pt.table_name = pk.table_name\r\n             AND pt.table_schema = pk.table_schema)\r\n    AND fk.table_name = @table\r\n    AND fk.table_schema = @schema";
-            npgsqlCommand.Parameters.AddWithValue("table", text);
+            npgsqlCommand.Parameters.AddWithValue("table", tableName);
             npgsqlCommand.Parameters.AddWithValue("schema", schema);
             using (NpgsqlDataReader npgsqlDataReader = npgsqlCommand.ExecuteReader(CommandBehavior.Default))
             {
                 while (npgsqlDataReader.Read())
                 {
-                    string text2 = (string)npgsqlDataReader[0];
+                    string referencedTable = (string)npgsqlDataReader[0];
                     // Only references to other tables named LUT_ or SYS_ (in any case) count as
                     // lookup tables. A later row for the same column overwrites the earlier one.
-                    if (text2 != null && !text2.Equals(text, StringComparison.InvariantCultureIgnoreCase) && (text2.StartsWith("LUT_", StringComparison.InvariantCultureIgnoreCase) || text2.StartsWith("SYS_", StringComparison.InvariantCultureIgnoreCase)))
+                    if (referencedTable != null && !referencedTable.Equals(tableName, StringComparison.InvariantCultureIgnoreCase) && (referencedTable.StartsWith("LUT_", StringComparison.InvariantCultureIgnoreCase) || referencedTable.StartsWith("SYS_", StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        string text3 = (string)npgsqlDataReader[1];
-                        string text4 = (string)npgsqlDataReader[2];
+                        string referencedSchema = (string)npgsqlDataReader[1];
+                        string columnName = (string)npgsqlDataReader[2];
                         // columns[...] returns null for a column that is not in the collection,
                         // and a null key makes the dictionary add throw.
-                        DataColumn key = columns[text4];
-                        if (dictionary.ContainsKey(key))
+                        DataColumn key = columns[columnName];
+                        if (referenceTableNames.ContainsKey(key))
                         {
-                            dictionary[key] = text3 + "." + text2;
+                            referenceTableNames[key] = referencedSchema + "." + referencedTable;
                         }
                         else
                         {
-                            dictionary.Add(key, text3 + "." + text2);
+                            referenceTableNames.Add(key, referencedSchema + "." + referencedTable);
                         }
                     }
                 }
 
-                return dictionary;
+                return referenceTableNames;
             }
         }
     }

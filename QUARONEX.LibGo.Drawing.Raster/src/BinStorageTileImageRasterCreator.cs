@@ -126,7 +126,7 @@ public static class BinStorageTileImageRasterCreator
                             // Row stride is lastWidth, so the pixels are contiguous rows that
                             // match what the encoder and the stats loop expect.
                             var span = new PinnedSpan.PinnedSpan2D<ARGB>(ptrToBuffer, new(lastWidth, lastHeight),
-                                new(1, (long)lastWidth));
+                                new(1, lastWidth));
 
                             render.Render(span, tilePartExtent, maxThreads, out var hasTransparentPixels);
                             if (createBandStats)
@@ -183,15 +183,15 @@ public static class BinStorageTileImageRasterCreator
                     statsComputer.hist[noDataVal] = 0;
                 }
 
-                ulong num = 0;
+                ulong pixelCount = 0;
                 foreach (var v in statsComputer.hist)
-                    num += v;
+                    pixelCount += v;
 
-                // With num being zero, for example when every pixel is no-data, the result is NaN
+                // With pixelCount being zero, for example when every pixel is no-data, the result is NaN
                 // or infinity.
-                var dAvg = statsComputer.sum / num;
+                var dAvg = statsComputer.sum / pixelCount;
                 var dStdDev =
-                    MiscHelpers.SqrtSafe(statsComputer.sumSquared / num - dAvg * dAvg);
+                    MiscHelpers.SqrtSafe(statsComputer.sumSquared / pixelCount - dAvg * dAvg);
                 var gdalBandStats = new BandStats(true, (long)nodataCount, statsComputer.min,
                     statsComputer.max,
                     dAvg, dStdDev, false);
