@@ -79,4 +79,14 @@ public class CachedSettingTests
         Assert.Equal("s3", map["B3"]);
         Assert.Equal(new[] { "s1", "s3" }, map.Values);
     }
+
+    [Fact]
+    public void OrderedListDictionary_ReadOnlyView_RefusesSetByPosition()
+    {
+        var map = new OrderedListDictionary<string, string>();
+        map.Add("B1", "s1");
+
+        Assert.Throws<NotSupportedException>(() => map.AsReadOnly()[0] = "x");
+        Assert.Equal("s1", map[0]);
+    }
 }

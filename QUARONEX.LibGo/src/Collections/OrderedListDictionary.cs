@@ -76,7 +76,13 @@ namespace QUARONEX.LibGo.Collections
 
         public TValue this[int index] {
             get => _list[index];
-            set => _list[index] = value;
+            set {
+                if (_readonly) {
+                    throw new NotSupportedException();
+                }
+
+                _list[index] = value;
+            }
         }
 
         ICollection<TKey> IDictionary<TKey, TValue>.Keys => _keysRead;
