@@ -96,4 +96,17 @@ public class ReprojectRasterGeoRefTests
             folder.Delete(true);
         }
     }
+
+    // An image's RPT sidecar gives its corners for the 1A transform and extent, in the order UL, UR, LR, LL of the IMD
+    // sidecar and of the raster corners they are paired with.
+    [Fact]
+    public void RptSidecar_CornersReadInOrderULURLRLL()
+    {
+        var tif = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tif");
+        File.WriteAllLines(tif[..^3] + "RPT", ["Top left corner Lat/Long: 48.2 11.1", "Top right corner Lat/Long: 48.2 11.4",
+            "Bottom right corner Lat/Long: 48.0 11.4", "Bottom left corner Lat/Long: 48.0 11.1"]);
+
+        Assert.True(QUARONEX.LibGo.Data.Raster.MetaData.A1Helpers.readRPTfile(tif, out var c, null));
+        Assert.Equal([(11.1, 48.2), (11.4, 48.2), (11.4, 48.0), (11.1, 48.0)], c.Select(v => (v.X, v.Y)));
+    }
 }

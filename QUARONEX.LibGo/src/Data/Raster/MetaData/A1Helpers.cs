@@ -379,9 +379,10 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData
                         string temp1 = temp.Substring(0, temp.IndexOf(' ')).Trim();
                         string temp2 = temp.Substring(temp.IndexOf(' ')).Trim();
 
-                        // Bottom right is stored in slot 3 and bottom left in slot 2.
-                        toPoints[3].Y = double.Parse(temp1, System.Globalization.CultureInfo.InvariantCulture);
-                        toPoints[3].X = double.Parse(temp2, System.Globalization.CultureInfo.InvariantCulture);
+                        // Bottom right is stored in slot 2 and bottom left in slot 3, giving the
+                        // UL, UR, LR, LL order.
+                        toPoints[2].Y = double.Parse(temp1, System.Globalization.CultureInfo.InvariantCulture);
+                        toPoints[2].X = double.Parse(temp2, System.Globalization.CultureInfo.InvariantCulture);
                     }
 
                     if (inLine.IndexOf("Bottom left corner Lat/Long") > -1)
@@ -391,8 +392,8 @@ namespace QUARONEX.LibGo.Data.Raster.MetaData
                         string temp1 = temp.Substring(0, temp.IndexOf(' ')).Trim();
                         string temp2 = temp.Substring(temp.IndexOf(' ')).Trim();
 
-                        toPoints[2].Y = double.Parse(temp1, System.Globalization.CultureInfo.InvariantCulture);
-                        toPoints[2].X = double.Parse(temp2, System.Globalization.CultureInfo.InvariantCulture);
+                        toPoints[3].Y = double.Parse(temp1, System.Globalization.CultureInfo.InvariantCulture);
+                        toPoints[3].X = double.Parse(temp2, System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
                 sr.Close();
