@@ -1,12 +1,14 @@
 using System.Runtime.InteropServices;
 using QUARONEX.LibGo.ComputeDevice;
+using QUARONEX.LibGo.Indices;
 
 
 namespace QUARONEX.LibGo.Processing.Correlator
 {
     /// <summary>
     /// This is the work-group form of determineBest. Each thread scans a perThreadX x perThreadY
-    /// tile, then the tile maxima are reduced in tmpData.
+    /// tile, then the tile maxima are reduced in tmpData. localId and localSize are the thread's
+    /// place in its work group and the group's size (get_local_id and get_local_size on a device).
     /// </summary>
     public static class DetermineBestReduceKernel {
 
@@ -20,15 +22,15 @@ namespace QUARONEX.LibGo.Processing.Correlator
             public float K;
         }
 
-        public static unsafe void determineBestReduce(float* output, int searchSizeX, int searchSizeY, BestResult* result, int perThreadX, int perThreadY, CorrPos* tmpData) 
+        public static unsafe void determineBestReduce(Index2 localId, Index2 localSize, float* output, int searchSizeX, int searchSizeY, BestResult* result, int perThreadX, int perThreadY, CorrPos* tmpData) 
         {
 
 
-            int threadX = 1;
-            int threadY = 1;
+            int threadX = localId.X;
+            int threadY = localId.Y;
 
-            int nThreadsX = 2;
-            int nThreadsY = 2;
+            int nThreadsX = localSize.X;
+            int nThreadsY = localSize.Y;
             
             int i = threadX + threadY * nThreadsX;
 
@@ -77,7 +79,7 @@ namespace QUARONEX.LibGo.Processing.Correlator
                 size = (size + 1) / 2;
 
 
-                if (i < size)
+                if (i < size && i + size < nThreads)
                 {
                     CorrPos tmp = tmpData[i + size];
 

@@ -7,6 +7,7 @@ using QUARONEX.LibGo.Data.Feature;
 using QUARONEX.LibGo.Data.GDAL.Feature;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
+using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Processing.Correlator;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Vector;
@@ -157,5 +158,26 @@ public class CoRegAppTests
         {
             folder.Delete(true);
         }
+    }
+
+    // The work-group search for the best correlation, by a group of 2 x 2 threads over a 5 x 5 map (on the processor
+    // the barrier waits for nothing, so the threads run one after the other, the last first): the peak of 0.9 at (3, 3),
+    // in the last thread's tile, is found and fitted between its 0.5 neighbours.
+    [Fact]
+    public unsafe void DetermineBestReduce_WorkGroup_FindsThePeak()
+    {
+        float[] map = new float[25];
+        Array.Fill(map, 0.1f);
+        map[18] = 0.9f;
+        map[13] = map[17] = map[19] = map[23] = 0.5f;
+        var result = new BestResult();
+        var tmp = new DetermineBestReduceKernel.CorrPos[4];
+        fixed (float* output = map)
+        fixed (DetermineBestReduceKernel.CorrPos* tmpData = tmp)
+            for (int i = 3; i >= 0; i--)
+                DetermineBestReduceKernel.determineBestReduce(new Index2(i % 2, i / 2), new Index2(2, 2), output, 5, 5, &result, 3, 3, tmpData);
+        Assert.Equal(0.9f, result.BestK);
+        Assert.Equal(3f, result.BestShiftX);
+        Assert.Equal(3f, result.BestShiftY);
     }
 }
