@@ -31,4 +31,17 @@ public class HelperRuleTests
         MiscHelpers.nextName(ref name, 2);
         Assert.Equal("report_3", name);
     }
+
+    // 1D inverse-distance lines weigh cell d by 1/|d|, 1/d² and 1/d⁴ (after the centre's 4), as their 2D kernels do.
+    [Fact]
+    public void FilterLines_InverseDistanceWeightsFollowTheirPower()
+    {
+        foreach (var (type, power) in new[] { (DataFilter.FilterType.InverseDist, 1), (DataFilter.FilterType.InvDistSquared, 2), (DataFilter.FilterType.InvDistQuad, 4) })
+        {
+            float[] line = DataFilter.createFilterLine(type, 5);
+            double[] lineDouble = DataFilter.createFilterLineDouble(type, 5);
+            Assert.Equal(Math.Pow(2, power), line[3] / line[4], 4);
+            Assert.Equal(Math.Pow(2, power), lineDouble[3] / lineDouble[4], 9);
+        }
+    }
 }

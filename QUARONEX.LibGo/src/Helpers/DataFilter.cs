@@ -169,9 +169,8 @@ namespace QUARONEX.LibGo.Helpers
                     t = 4;//2*sqrt(2)+1
                 else
                 {
-                    // For integer offsets this equals 1/|d|, and squaring it gives 1/d². Example:
-                    // offset 2 gives 0.25.
-                    t = (float)Math.Sqrt(1.0 / ((ix - middle) * (ix - middle)));
+                    // This is 1/d², and squaring it gives 1/d⁴. Example: offset 2 gives 0.0625.
+                    t = (float)(1.0 / ((ix - middle) * (ix - middle)));
                     t *= t;
                 }
                 // Sums in double before normalizing, so the weights add up to 1.
@@ -198,11 +197,11 @@ namespace QUARONEX.LibGo.Helpers
 
             for (int ix = 0; ix < filterSize; ix++)
             {
-                // The centre gets the fixed weight 4. The other cells get 1/|d|, not 1/d².
+                // The centre gets the fixed weight 4. The other cells get 1/d², computed in float.
                 if (ix == middle)
                     t = 4;//2*sqrt(2)+1
                 else
-                    t = (float)Math.Sqrt(1.0 / ((ix - middle) * (ix - middle)));
+                    t = 1f / ((ix - middle) * (ix - middle));
                 sum += t;
                 filter[ix] = t;
             }
@@ -225,11 +224,11 @@ namespace QUARONEX.LibGo.Helpers
 
             for (int ix = 0; ix < filterSize; ix++)
             {
-                // The centre gets the fixed weight 4. The other cells get 1/d², computed in float.
+                // The centre gets the fixed weight 4. The other cells get 1/|d|.
                 if (ix == middle)
                     t = 4;//2*sqrt(2)+1
                 else
-                    t = 1f / ((ix - middle) * (ix - middle));
+                    t = (float)Math.Sqrt(1.0 / ((ix - middle) * (ix - middle)));
                 sum += t;
                 filter[ix] = t;
             }
@@ -537,8 +536,7 @@ namespace QUARONEX.LibGo.Helpers
                     t = 4;//2*sqrt(2)+1
                 else
                 {
-                    // For integer offsets this equals 1/|d|.
-                    t = Math.Sqrt(1.0 / ((ix - middle) * (ix - middle)));
+                    t = 1.0 / ((ix - middle) * (ix - middle));
                 }
                 sum += t;
                 filter[ix] = t;
@@ -565,8 +563,8 @@ namespace QUARONEX.LibGo.Helpers
                     t = 4;//2*sqrt(2)+1
                 else
                 {
-                    // Squaring 1/|d| gives 1/d².
-                    t = Math.Sqrt(1.0 / ((ix - middle) * (ix - middle)));
+                    // Squaring 1/d² gives 1/d⁴.
+                    t = 1.0 / ((ix - middle) * (ix - middle));
                     t *= t;
                 }
                 sum += t;
@@ -594,7 +592,7 @@ namespace QUARONEX.LibGo.Helpers
                 if (ix == middle)
                     t = 4;//2*sqrt(2)+1
                 else
-                    t = 1.0 / ((ix - middle) * (ix - middle));
+                    t = Math.Sqrt(1.0 / ((ix - middle) * (ix - middle)));
                 sum += t;
                 filter[ix] = t;
             }
