@@ -114,4 +114,20 @@ public class GeometryTests
         Assert.Same(far, parts.Single(p => Math.Round(p.Area, 9) == 12.5));
         Assert.Equal(2, new DMultiPolygon(square).SplitPolygon(uLine).Count);
     }
+
+    // A patch without indices merges equal vertices into its triangles: moving a vertex onto another changes which
+    // triangles each vertex is in, so the built patch keeps no triangle membership of the vertices before the move.
+    [Fact]
+    public void MultiPatchBuilder_VertexMovedOntoAnother_DropsTriangleMembership()
+    {
+        var verts = ImmutableArray.Create(new DVector3(0, 0, 0), new DVector3(1, 0, 0), new DVector3(0, 1, 0), new DVector3(5, 0, 0), new DVector3(6, 0, 0), new DVector3(5, 1, 0));
+        var merged = verts;
+        var indices = default(ImmutableArray<int>);
+        DMultiPatchBuilder.computeIndices(ref merged, ref indices, out int[][] inTriangles);
+        var builder = new DMultiPatchBuilder(new DMultiPatch(verts, default, default, true, null, null, null, inTriangles));
+
+        builder.SetVertex(3, verts[0]);
+
+        Assert.Null(builder.BuildMultiPatch().CachedInTriangles);
+    }
 }

@@ -37,12 +37,14 @@ namespace QUARONEX.LibGo.Vector
 		}
 
 		/// <summary>
-		/// Moving a vertex keeps the triangle membership valid because indices are unchanged.
+		/// With indices, moving a vertex keeps the triangle membership valid because indices are
+		/// unchanged; without them equal vertices are merged, so the membership is dropped.
 		/// </summary>
 		public void SetVertex(int i, DVector3 v)
 		{
 			verts[i] = v;
 
+			if (indices == null) CachedInTriangles = null;
 			CachedWorldBox = null;
 			CachedVolume   = null;
 		}
