@@ -78,11 +78,11 @@ public abstract class BaseRasterRender : IDisposable
 
 	/// <summary>
 	/// Output keeps the source size, origin, cell size and spatial reference, so each rendered
-	/// pixel lines up with one source cell; it has four bands.
+	/// pixel lines up with one source cell; it has four byte bands, the channels of the ARGB pixels.
 	/// </summary>
 	public RasterInformation GetRenderedRasterInfo()
 		=> new(origRasterInfo.Width, origRasterInfo.Height,
-			RasterPixelType.PT_FLOAT, null, 4,
+			RasterPixelType.PT_UCHAR, null, 4,
 			origRasterInfo.Origin, origRasterInfo.CellSize,
 			origRasterInfo.SpatRef);
 

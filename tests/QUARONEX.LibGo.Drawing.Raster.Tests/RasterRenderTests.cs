@@ -1,9 +1,11 @@
+using QUARONEX.LibGo.Data.Helpers;
 using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Data.Raster.Algorithms;
 using QUARONEX.LibGo.Data.Raster.Algorithms.Helpers;
 using QUARONEX.LibGo.Drawing;
 using QUARONEX.LibGo.Drawing.Raster;
 using QUARONEX.LibGo.Drawing.Raster.Helpers;
+using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Helpers.PinnedSpan;
 using QUARONEX.LibGo.Indices;
 using QUARONEX.LibGo.Raster;
@@ -112,5 +114,42 @@ public class RasterRenderTests
         Assert.Equal(Red, px[0]);
         Assert.Equal(Blue, px[1]);
         Assert.Equal(0, px[2].Alpha);
+    }
+
+    sealed class RawTileEncoder : ImageTileEncoder, IEncodedImageData
+    {
+        byte[] bytes = [];
+        public override RasterStoredObjectDataFormat Format => RasterStoredObjectDataFormat.Png;
+        public override float Quality => -1;
+        public override int ResultingBandCount => 4;
+        public override CompressionType DataCompression => CompressionType.None;
+        public ReadOnlySpan<byte> Span => bytes;
+        public void Dispose() { }
+        public override unsafe IEncodedImageData Encode(ARGB* pixels, int width, int height, bool hasTransparentPixels)
+        {
+            bytes = new ReadOnlySpan<byte>(pixels, width * height * 4).ToArray();
+            return this;
+        }
+    }
+
+    // Rendered tiles (pack and go) are stored as 8-bit channels: the stored raster says Byte, as its tiles and statistics are.
+    [Fact]
+    public void RenderedTiles_StoredAsBytePixels()
+    {
+        using var r = Create(3, 2, 1, (_, x, _) => x * 50);
+        var path = Path.Combine(Path.GetTempPath(), "render_" + Guid.NewGuid().ToString("N") + ".cmp");
+        try
+        {
+            using var storage = BinStoragePool.Default.OpenStorage(path, true);
+            BinStorageTileImageRasterCreator.Create(ProcessInfo.NoDialog, _ => RasterRenderCreator.CreateRasterRender(null!, r, r.getFullIndexExtent(),
+                RendererType.Classified, StretchType.MinMax, null!, 2, 1, StretchStatsType.Dataset, null!, null, [0], null, TwoClasses(60), 1, -1e30, 0, NoDataColor),
+                0, null, null, storage.OfferShare(), "tiles", CompressionType.None, new RawTileEncoder());
+            var level = storage.Resource.GetObjects<RasterStoredObject>().Single().Levels[0];
+            Assert.Equal(RasterPixelType.PT_UCHAR, level.Info.PixelType);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
     }
 }
