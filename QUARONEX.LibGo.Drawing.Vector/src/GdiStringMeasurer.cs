@@ -31,7 +31,7 @@ public static class GdiStringMeasurer
 
     /// <summary>
     /// Returns the axis-aligned box of the rotated text. For example, at 90 degrees a 40x10 size
-    /// becomes 10x40. Negative angles can give negative components.
+    /// becomes 10x40, and so it does at -90 degrees.
     /// </summary>
     public static SizeF MeasureString(string text, Font font, float rotation)
     {
@@ -39,8 +39,8 @@ public static class GdiStringMeasurer
         SizeF size = measureGraphics.MeasureString(text, font);
 
         return new SizeF(
-                (float)Math.Cos(GeometryHelpers.DegreeToRadian(rotation)) * size.Width + (float)Math.Sin(GeometryHelpers.DegreeToRadian(rotation)) * size.Height,
-                (float)Math.Sin(GeometryHelpers.DegreeToRadian(rotation)) * size.Width + (float)Math.Cos(GeometryHelpers.DegreeToRadian(rotation)) * size.Height
+                (float)Math.Abs(Math.Cos(GeometryHelpers.DegreeToRadian(rotation))) * size.Width + (float)Math.Abs(Math.Sin(GeometryHelpers.DegreeToRadian(rotation))) * size.Height,
+                (float)Math.Abs(Math.Sin(GeometryHelpers.DegreeToRadian(rotation))) * size.Width + (float)Math.Abs(Math.Cos(GeometryHelpers.DegreeToRadian(rotation))) * size.Height
            );
     }
 
