@@ -239,10 +239,6 @@ namespace QUARONEX.LibGo.Data.Odbc
                     {
                         tables.Add(tableName);
                     }
-                    // Every table name is also added unqualified. A table with a catalog therefore
-                    // appears twice, once qualified and once plain, and a table without a catalog
-                    // appears twice as its plain name.
-                    tables.Add(tableName);
                 }
                 dTable.Dispose();
 
