@@ -145,6 +145,27 @@ public class ViewerTerrainAnalysisTests(ViewerFixture viewer)
         Assert.Equal(3, pixels.GetDouble(3, 1));
     }
 
+    /// <summary>Entering the raster's own no-data value has nothing to do and leaves a file at the output path as it was.</summary>
+    [Fact]
+    public void NoDataValueUnchangedKeepsExistingOutput()
+    {
+        string dir = TempDir(), output = Path.Combine(dir, "nodata.rale");
+        File.WriteAllText(output, "kept");
+        var messages = new List<string>();
+        viewer.Run(() =>
+        {
+            ShowDem(WriteRaster(Path.Combine(dir, "a.rale"), (x, y) => x));
+            var form = Open<SetNoDataValueForm, SetNoDataValueCommand>();
+            Ui.Find<TextBox>(form, "textBox_NoDataValue").Text = "-9999";
+            Ui.Find<TextBox>(form, "textBox_file").Text = output;
+            using (ViewerTestHelpers.AnswerMessageBoxes(messages))
+                Ui.Find<Button>(form, "button_start").PerformClick();
+            form.Close();
+        });
+        Assert.Equal([ResLibViewerStrings.Nothing_to_do_], messages);
+        Assert.Equal("kept", File.ReadAllText(output));
+    }
+
     /// <summary>Clicks the command as the user does in Express (a button of the "Modules" toolbar, added as the
     /// toolbar customisation adds it) and returns the form it opened.</summary>
     private TForm Open<TForm, TCommand>() where TForm : Form where TCommand : ButtonBaseCommand

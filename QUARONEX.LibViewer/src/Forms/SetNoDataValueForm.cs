@@ -76,18 +76,6 @@ namespace QUARONEX.LibViewer.Forms
                 MessageBoxEx.Show(ResLibViewerStrings.No_file_path_specified, Text, icon: MessageBoxExIcon.Exclamation);
                 return;
             }
-            try
-            {
-                // Any existing output at the target path is removed first. If that fails, the run
-                // stops before anything else happens.
-                FileHelpers.DeleteRasterFiles(textBox_file.Text);
-            }
-            catch
-            {
-                MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, textBox_file.Text),
-                                Text, icon: MessageBoxExIcon.Information);
-                return;
-            }
             double? newNoDataValue = null;
             // An empty text box leaves the value null, meaning the output gets no no-data value.
             if (!string.IsNullOrEmpty(textBox_NoDataValue.Text))
@@ -114,6 +102,18 @@ namespace QUARONEX.LibViewer.Forms
                 MessageBoxEx.Show(ResLibViewerStrings.Nothing_to_do_, Text, icon: MessageBoxExIcon.Exclamation);
                 if (main.OtherSettings.CloseToolWindowsOnSuccess)
                     Close();
+                return;
+            }
+            try
+            {
+                // Any existing output at the target path is removed once the input is valid. If
+                // that fails, the run stops before anything is written.
+                FileHelpers.DeleteRasterFiles(textBox_file.Text);
+            }
+            catch
+            {
+                MessageBoxEx.Show(string.Format(ResLibViewerStrings.Can_not_overwrite_0, textBox_file.Text),
+                                Text, icon: MessageBoxExIcon.Information);
                 return;
             }
             using (ProcessInfo.Create(out ProcessInfo info, Text))
