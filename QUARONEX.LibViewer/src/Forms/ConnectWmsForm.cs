@@ -306,7 +306,7 @@ namespace QUARONEX.LibViewer.Forms
                         }
                         // Only the first checked layer's info is kept for the combined layer.
                         if (string.IsNullOrEmpty(info))
-                            info = layer.GetInfo(textBox_User.Text, textBox_Password.Text);
+                            info = layer.GetInfo(textBox_User.Text, textBox_Password.Text, textBox_url.Text);
                     }
 
                     ISpatRef spatRef = null;
@@ -476,7 +476,7 @@ namespace QUARONEX.LibViewer.Forms
                                 raster.UseScaleRange = true;
                             }
                             raster.PreferDirectWmsMode = true;
-                            raster.LayerInfo = layer.GetInfo(textBox_User.Text, textBox_Password.Text);
+                            raster.LayerInfo = layer.GetInfo(textBox_User.Text, textBox_Password.Text, textBox_url.Text);
                             raster.UpdatePropertyVisibility();
                             main.AddLayers(new QUARONEX.LibViewer.Layer.BaseLayer[] { raster });
                         }
@@ -686,7 +686,7 @@ namespace QUARONEX.LibViewer.Forms
         {
             // This uses the highlighted item, not the checked ones.
             if (checkedListBox_layers.SelectedItem is WmsLayerInfo layer)
-                new BrowserForm(ResLayerProperties.LayerInfo_DisplayName, layer.GetInfo(textBox_User.Text, textBox_Password.Text)).ShowAtCenterOf(this);
+                new BrowserForm(ResLayerProperties.LayerInfo_DisplayName, layer.GetInfo(textBox_User.Text, textBox_Password.Text, textBox_url.Text)).ShowAtCenterOf(this);
         }
 
         private void textBoxFilter_TextChanged(object sender, EventArgs e)

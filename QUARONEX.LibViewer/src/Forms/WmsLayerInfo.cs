@@ -201,7 +201,7 @@ public class WmsLayerInfo
         }
         return extent;
     }
-    public string GetInfo(string userName, string password)
+    public string GetInfo(string userName, string password, string serviceUrl)
     {
         string result = "<body>";
         if (!string.IsNullOrWhiteSpace(Abstract))
@@ -229,6 +229,8 @@ public class WmsLayerInfo
             if (!string.IsNullOrEmpty(userName))
             {
                 headers.Add("Username", userName);
+                // Credentials go only to the service's own host, not to another host the capabilities name.
+                headers.Add(OpenOptions.CredentialUrlPrefix, new Uri(serviceUrl).GetLeftPart(UriPartial.Authority) + "/");
             }
             if (!string.IsNullOrEmpty(password))
             {
