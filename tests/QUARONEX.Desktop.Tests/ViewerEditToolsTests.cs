@@ -50,6 +50,30 @@ public class ViewerEditToolsTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>Rivers a (0 - 40 m) and b (40 - 80 m): clicks at (5, 5) and (45, 5) pick both; a right click takes the
+    /// second click back and with it b, while a, which holds the first click, stays picked.</summary>
+    [Fact]
+    public void CentreLineRightClickDropsOnlyTheRiverOfTheRemovedClick()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        viewer.Run(() =>
+        {
+            string dir = TempDir();
+            var (axis, river) = Open(Shp(dir, "axis", OGRwkbGeometryType.wkbLineString, ["NAME:s"]),
+                Shp(dir, "river", OGRwkbGeometryType.wkbPolygon, ["NAME:s"], ["POLYGON ((0 0, 40 0, 40 10, 0 10, 0 0))", "a"],
+                    ["POLYGON ((40 0, 80 0, 80 10, 40 10, 40 0))", "b"]));
+            Edit(axis);
+            var tool = Command<CenterLineTool>();
+            tool.OnClick(null, EventArgs.Empty);
+            Click(tool, 5, 5);
+            Click(tool, 45, 5);
+            Assert.Equal(2, river.SelectedFeatures.Count);
+            Map.MapInfo.MapToPixel(45, 5, out int x, out int y);
+            tool.OnMouseDown(Map, new MouseEventArgs(MouseButtons.Right, 1, x, y, 0));
+            Assert.Equal(["a"], river.SelectedFeatures.Select(f => (string)f["NAME"]));
+        });
+    }
+
     /// <summary>The roads, the work layer (Worklayer constraint), close the triangle (0 0, 10 0, 5 8); Fill, clicked
     /// at (5, 2), makes it a parcel of 10 * 8 / 2 = 40 m².</summary>
     [Fact]

@@ -69,12 +69,11 @@ namespace QUARONEX.LibViewer.MapTools
 					for (int i = 0; i < selected.Length; i++)
 					{
 						var selectedFeature = selected[i];
-						// Compares the X coordinate of each step with the list index and drops
-						// each selection whose index matches no step.
-						if (!sketch.Steps.Any(p => p.BestSnapPosition.X == i))
+						// Drops each selected polygon that no remaining step lies in.
+						if (!sketch.Steps.Any(p => selectedFeature.Item2.Geometry is DMultiPolygon g && g.IsInsideSimple(p.BestSnapPosition.getVec2())))
 						{
 							selectedFeatures.Remove(selectedFeature);
-							selectedFeature.Item1.SetFeatureSelection(false, true, selectedFeature.Item2);
+							selectedFeature.Item1.SetFeatureSelection(true, true, selectedFeature.Item2);
 						}
 					}
 				}
