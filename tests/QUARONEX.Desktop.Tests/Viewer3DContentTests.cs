@@ -66,6 +66,16 @@ public class Viewer3DContentTests(ViewerFixture viewer)
         });
     }
 
+    /// <summary>An old project's Z-up model (no up-axis rotation) keeps its heading 30°, tilt 20°, roll 10° and scale 1
+    /// when the model's up axis is taken in.</summary>
+    [Fact]
+    public void OldProjectZUpModelKeepsItsOrientation()
+    {
+        var (scaling, heading, tilt, roll) = (new DVector3(1, 1, 1), 30.0, 20.0, 10.0);
+        ModelReference.AdjustModelAnglesAndScalingForOldProjects(ModelUpAxis.Z, ref scaling, ref heading, ref tilt, ref roll);
+        Assert.Equal((30.0, 20.0, 10.0, new DVector3(1, 1, 1)), (heading, tilt, roll, scaling));
+    }
+
     /// <summary>
     /// Model files the Add Model tool opens: a Collada box whose top is a triangle fan, its bottom a triangle strip and a
     /// side's outline a line strip (count: one fan or strip each) loads with 2 + 2 triangles and 4 lines; a glTF box

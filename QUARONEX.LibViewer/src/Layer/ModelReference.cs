@@ -116,8 +116,8 @@ namespace QUARONEX.LibViewer.Layer
             float rollRad = -(float)GeometryHelpers.DegreeToRadian(roll);
 
             Matrix4x4 unadjustedMatrix =
-                Matrix4x4.CreateRotationX(tiltRad) *
                 Matrix4x4.CreateRotationY(rollRad) *
+                Matrix4x4.CreateRotationX(tiltRad) *
                 Matrix4x4.CreateRotationZ(headingRad);
             // Applies the inverse of the inherent up-axis rotation to the old heading/tilt/roll
             // matrix. The orientation is re-expressed this way because Model.InherentModelMatrix
