@@ -5,6 +5,7 @@ using QUARONEX.LibGo.AppRunner;
 using QUARONEX.LibGo.Data.AppRunner;
 using QUARONEX.LibGo.Data.GDAL.CoordinateSystems;
 using QUARONEX.LibGo.Data.Raster;
+using QUARONEX.LibGo.Data.Raster.MetaData;
 using QUARONEX.LibGo.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Vector;
@@ -206,6 +207,68 @@ public class GeoTiffTests
         Assert.True(a.Intersects(b));
         Assert.True(cut.Within(a) && cut.Within(b));
         Assert.False(cut.Equals(a));
+    }
+
+    // A raster without a known metadata file beside it gives null, whatever its name.
+    [Theory]
+    [InlineData("imagery.tif")]
+    [InlineData("orthoscene.tif")]
+    [InlineData("a_b_c.tif")]
+    public void SceneMetaData_NoMetadataFileGivesNull(string name)
+    {
+        var folder = Directory.CreateTempSubdirectory("meta");
+        try
+        {
+            Assert.Null(MetaDataOld.getMetaData(Path.Combine(folder.FullName, name)));
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void SceneMetaData_PleiadesDimFileNamesItsImagePattern()
+    {
+        var folder = Directory.CreateTempSubdirectory("meta");
+        try
+        {
+            File.WriteAllText(Path.Combine(folder.FullName, "DIM_PHR1A_P_001.xml"), "<Dimap_Document><Dataset_Sources><Source_Identification>" +
+                "<SOURCE_ID>S</SOURCE_ID><Strip_Source><INSTRUMENT>PHR</INSTRUMENT><INSTRUMENT_INDEX>1A</INSTRUMENT_INDEX>" +
+                "<IMAGING_DATE>2020-01-02</IMAGING_DATE><IMAGING_TIME>10:00:00</IMAGING_TIME></Strip_Source></Source_Identification></Dataset_Sources>" +
+                "<Processing_Information><Product_Settings><PROCESSING_LEVEL>SENSOR</PROCESSING_LEVEL></Product_Settings></Processing_Information>" +
+                "<Product_Information><Delivery_Identification><Order_Identification><COMMERCIAL_REFERENCE>R</COMMERCIAL_REFERENCE>" +
+                "<COMMERCIAL_ITEM>I</COMMERCIAL_ITEM></Order_Identification></Delivery_Identification></Product_Information>" +
+                "<Raster_Data><Raster_Dimensions><NCOLS>10</NCOLS><NROWS>20</NROWS></Raster_Dimensions><Data_Access><Data_Files><Data_File>" +
+                "<DATA_FILE_PATH href=\"IMG_PHR1A_P_001_R1C1.JP2\"/></Data_File></Data_Files></Data_Access></Raster_Data></Dimap_Document>");
+
+            var meta = MetaDataOld.getMetaData(Path.Combine(folder.FullName, "IMG_PHR1A_P_001.tif"));
+
+            Assert.Equal(Path.Combine(folder.FullName, "IMG_PHR1A_P_001*.JP2"), meta!.filepath);
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void SceneMetaData_LandsatTmFileGivesItsListedBands()
+    {
+        var folder = Directory.CreateTempSubdirectory("meta");
+        try
+        {
+            var file = Path.Combine(folder.FullName, "L5_MTL.txt");
+            File.WriteAllLines(file, ["BAND1_FILE_NAME = \"L5_B10.TIF\"", "SPACECRAFT_ID = \"Landsat5\""]);
+
+            var band = Assert.Single(MetaDataOld.readMETADATALandsatMETFile(file));
+
+            Assert.Equal(("Landsat5", "L5"), (band.sensor, band.sourceid));
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
     }
 
     private static unsafe GeosGeometry ToGeos(string wkt)

@@ -521,7 +521,8 @@ public class MetaDataOld
         // image with several matching metadata files is therefore described by the earliest one in
         // this sequence. The test requires "imagery.tif" after position 0, so a bare "imagery.tif"
         // with no directory does not match.
-        if (rasterfilepath.ToLower().IndexOf("imagery.tif") > 0)
+        if (rasterfilepath.ToLower().IndexOf("imagery.tif") > 0
+            && File.Exists(rasterfilepath.ToLower().Replace("imagery.tif", "metadata.dim")))
         {
             // Lower-casing the whole path before replacing means the .dim path is passed in lower
             // case. That matters on case-sensitive file systems.
@@ -561,11 +562,11 @@ public class MetaDataOld
 
         // Two trailing "_" segments are stripped so a per-band file can find a scene-level
         // _inf.txt. For example, "SCENE_B2_x" becomes "SCENE". A name with fewer than two
-        // underscores makes Substring throw.
+        // underscores becomes empty and skips this probe.
         var filenameWithoutChannel = filename
-            .Substring(0, filename.LastIndexOf('_'));
-        filenameWithoutChannel = filenameWithoutChannel.Substring(0, filenameWithoutChannel.LastIndexOf('_'));
-        if (File.Exists(directoryPath + filenameWithoutChannel + "_inf.txt"))
+            .Substring(0, Math.Max(filename.LastIndexOf('_'), 0));
+        filenameWithoutChannel = filenameWithoutChannel.Substring(0, Math.Max(filenameWithoutChannel.LastIndexOf('_'), 0));
+        if (filenameWithoutChannel.Length > 0 && File.Exists(directoryPath + filenameWithoutChannel + "_inf.txt"))
         {
             var meta188m = readMETADATAP6File(directoryPath + filenameWithoutChannel + "_inf.txt");
             if (meta188m.Count > 0)
@@ -584,8 +585,8 @@ public class MetaDataOld
         }
 
         // The last six characters of the raster name are dropped so a file name with a suffix
-        // still reaches its scene's _metadata.xml. The name must have at least six characters.
-        if (File.Exists(directoryPath + filename[..^6] + "_metadata.xml"))
+        // still reaches its scene's _metadata.xml. A name shorter than six characters skips this probe.
+        if (filename.Length >= 6 && File.Exists(directoryPath + filename[..^6] + "_metadata.xml"))
         {
             var metaRE = readMETADATARapidEyeFile(directoryPath + filename[..^6] + "_metadata.xml");
             if (metaRE.Count > 0)
@@ -1902,6 +1903,14 @@ public class MetaDataOld
         }
 
         sr.Close();
+        // A band the file does not list, such as 61, 62 and 8 of a TM scene, gets a placeholder
+        // record so the second pass can fill every slot; only the listed bands are returned.
+        var listed = metaData.Where(m => m != null).ToList();
+        for (int i = 0; i < 9; i++)
+        {
+            metaData[i] ??= new MetaDataOld(string.Empty, false);
+        }
+
         double ULX = 0;
         double ULY = 0;
         double URX = 0;
@@ -2200,7 +2209,7 @@ public class MetaDataOld
             metaData[i].setExtent(ULX, ULY, URX, URY, LRX, LRY, LLX, LLY);
         }
 
-        reslist.AddRange(metaData);
+        reslist.AddRange(listed);
         return reslist;
     }
 
@@ -2216,9 +2225,9 @@ public class MetaDataOld
         {
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.Load(file);
-            // The raster path replaces DIM_ with IMG_ and ".XML" with "*". The real extension is
+            // The raster path replaces DIM_ with IMG_ and ".XML", in any case, with "*". The real extension is
             // appended at the end from DATA_FILE_PATH.
-            var metaData = new MetaDataOld(file.Replace("DIM_", "IMG_").Replace(".XML", "*"), false)
+            var metaData = new MetaDataOld(file.Replace("DIM_", "IMG_").Replace(".XML", "*", StringComparison.OrdinalIgnoreCase), false)
             { metaDataName = Path.GetFileName(file) };
             var element = xmldoc.DocumentElement!.SelectSingleNode("Dataset_Sources/Source_Identification/Strip_Source/INSTRUMENT");
             metaData.sensor = element!.InnerText;
