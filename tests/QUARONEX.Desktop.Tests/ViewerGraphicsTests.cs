@@ -100,6 +100,19 @@ public class ViewerGraphicsTests(ViewerFixture viewer)
         });
     }
 
+    // The multipoint tool (no menu entry today) makes a multipoint layer of the clicked points.
+    [Fact]
+    public void MultiPointToolDrawsItsPoints()
+    {
+        var folder = Directory.CreateTempSubdirectory("cv23m");
+        viewer.Run(() =>
+        {
+            NewWgs84Project(viewer.Viewer, folder.FullName);
+            Sketch(new GraphicsMultiPointTool(viewer.Viewer, false, null, null), Map(), (10.01, 50.01), (10.02, 50.0), (10.02, 50.02));
+            Assert.Equal(3, (Graphics().OfType<MultiPointLayer>().Single().Geometry as DMultiPoint)?.PointCount);
+        });
+    }
+
     private List<GraphicsElementLayer> Graphics() => viewer.Viewer.AllLayers.OfType<GraphicsElementLayer>().ToList();
 
     private void NewProject() => NewProject(viewer.Viewer);

@@ -19,7 +19,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// <param name="_main">Reference to main map viewer</param>
         public GraphicsMultiPointTool(MapViewerManager _main, bool arrangeable, ToolStripItem _button, ToolStripMenuItem _menuItem, params string[] requiredExtensions)
             : base(_main, ResLibViewerStrings.Draw_Multipoint, ResLibViewerImages.GraphicsPointTool, arrangeable, _button, _menuItem, true,
-                  GeometryType.Polygon, false, false, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
+                  GeometryType.MultiPoint, false, false, false, SnappingOption.Always, SnappingOption.Always, SnappingOption.OnlyWhenShiftPressed, null, requiredExtensions)
         {
             Category = ResLibViewerStrings.Graphics;
         }
@@ -29,7 +29,7 @@ namespace QUARONEX.LibViewer.MapTools
         /// </summary>
         protected override void GeometrySketched(DGeometry geometry)
         {
-            // Although the sketch type is polygon, the result is read as a multipoint; any other
+            // The sketch type is multipoint, so the result is read as a multipoint; any other
             // geometry reaches the layer as null.
             try
             {
