@@ -98,8 +98,8 @@ namespace QUARONEX.LibViewer
                     return MinWaitMs;
                 // After the last high-priority holder leaves, low-priority entry stays blocked for
                 // a grace period measured from that moment. With MinWaitMs = 25, at 30 ms elapsed
-                // w is 5 and the caller sleeps 5 ms; only once elapsed exceeds 50 ms is the gate
-                // opened.
+                // w is 5 and the caller sleeps 5 ms; before 25 ms it sleeps MinWaitMs; only once
+                // elapsed exceeds 50 ms is the gate opened.
                 long w = highPrioSw.ElapsedMilliseconds - MinWaitMs;
                 if (w > MinWaitMs)
                 {
@@ -109,7 +109,7 @@ namespace QUARONEX.LibViewer
                     return 0;
                 }
                 else
-                    return (int)w;
+                    return w > 0 ? (int)w : MinWaitMs;
             }
         }
         private void incrementHighPrioWaitingCounter()

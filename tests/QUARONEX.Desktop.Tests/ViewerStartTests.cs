@@ -41,4 +41,16 @@ public class ViewerStartTests(ViewerFixture viewer)
             form.Width -= 100;
         });
     }
+
+    /// <summary>Right after the last high-priority holder leaves the map lock, low-priority work is told to wait.</summary>
+    [Fact]
+    public void LowPriorityLockWaitsAfterAHighPriorityHolder()
+    {
+        viewer.Run(() =>
+        {
+            viewer.Viewer.EnterLock();
+            viewer.Viewer.ExitLock();
+            Assert.True(viewer.Viewer.WaitBeforeLowPrioLockIsAllowed() > 0);
+        });
+    }
 }
