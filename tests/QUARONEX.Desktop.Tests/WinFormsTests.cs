@@ -48,4 +48,20 @@ public class WinFormsTests
             Assert.Equal(new[] { "a", "b" }, (string[])edited!);
         });
     }
+
+    /// <summary>
+    /// EditorFuncHelper's number editor (an entry of a module's number list option): Cancel keeps the old number.
+    /// </summary>
+    [Fact]
+    public void NumberEditorKeepsTheNumberOnCancel()
+    {
+        Ui.Run(() =>
+        {
+            Ui.WhenShown<GetStringForm>(form => Ui.Find<Button>(form, "btnCancel").PerformClick());
+            var edited = QUARONEX.LibViewer.UITypeEditors.EditorFuncHelper.CreateEditorFunc("n", typeof(int))(5);
+            Ui.Rethrow();
+
+            Assert.Equal(5, edited);
+        });
+    }
 }

@@ -23,8 +23,8 @@ namespace QUARONEX.LibViewer.UITypeEditors
 				return obj => {
 					string value = GuiHelpers.GetUserString(title, obj?.ToString());
 
-					// A cancelled prompt returns null, which clears a nullable number.
-					return value == null ? null : value.ChangeTypeEx(itemType);
+					// A cancelled prompt keeps the old object.
+					return value == null ? obj : value.ChangeTypeEx(itemType);
 				};
 			}
 			else
@@ -34,7 +34,7 @@ namespace QUARONEX.LibViewer.UITypeEditors
 
 		private static Func<object, object> createStringEditorFunc(string title)
 		{
-			// A cancelled prompt keeps the old object, unlike the numeric editor.
+			// A cancelled prompt keeps the old object, as in the numeric editor.
 			return obj => GuiHelpers.GetUserString(title, obj as string) ?? obj;
 		}
 	}
