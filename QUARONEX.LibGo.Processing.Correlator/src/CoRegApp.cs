@@ -123,12 +123,15 @@ namespace QUARONEX.LibGo.Processing.Correlator {
                 RpcTransform rpcTransform = null;
                 // The filters must be set before the tables are reset or written to. Otherwise
                 // ResetTable would delete rows of every job, not just this one. No filter is set
-                // when JobID is blank.
+                // when JobID is blank, so the point tables are not reset then (no points are
+                // written to them without a job id either).
                 SetJobFilter(GcpTable, "jobid", JobID);
                 SetJobFilter(ResultTable, "id", JobID);
                 SetJobFilter(CheckPointTable, "jobid", JobID);
-                ResetTable(GcpTable?.Get());
-                ResetTable(CheckPointTable?.Get());
+                if (!string.IsNullOrWhiteSpace(JobID)) {
+                    ResetTable(GcpTable?.Get());
+                    ResetTable(CheckPointTable?.Get());
+                }
                 // The result columns are cleared before processing starts, so a failed run does
                 // not leave values from an earlier run for the same job.
                 WriteToTable(ResultTable?.Get(), new Dictionary<string, object> { { "rmsei", DBNull.Value }, { "rmser", DBNull.Value }, { "numgcp", DBNull.Value } });

@@ -160,6 +160,55 @@ public class CoRegAppTests
         }
     }
 
+    // A GCP table holding a point of another job, and no job id given: CoReg writes no points without a job id and
+    // leaves the rows of the other jobs in the table.
+    [Fact]
+    public void CoReg_WithoutJobId_KeepsTheGcpsOfOtherJobs()
+    {
+        var folder = Directory.CreateTempSubdirectory("coreg");
+        try
+        {
+            var spatRef = SpatRefHelpers.CreateFromEpsg(32632);
+            string file(string name) => Path.Combine(folder.FullName, name);
+            writeRaster(file("input.tif"), spatRef, 0, 0);
+            writeRaster(file("reference.tif"), spatRef, 3, 2);
+            using (var raster = RasterCreator.CreateRaster(file("dem.tif"), new RasterInformation(12, 12, RasterPixelType.PT_FLOAT, -9999, 1, new DVector2(500000, 5000000), new DVector2(100, 100), spatRef), RasterCreationOptions.Optimal))
+                raster[0].SetAllTo(ProcessInfo.NoDialog, 100, true);
+            writeReferences(file("references.gpkg"), file("reference.tif"));
+            new CorrelatorProject
+            {
+                masterFolder = folder.FullName, slaveFolder = folder.FullName, outputFolder = folder.FullName, pairNameSchema = "", destRes = 10,
+                numSectors = 4, maxValPerSector = 5, multiCore = false, completeLog = false, lineScale1 = 0, lineScale2 = 0,
+            }.ExportToXml(file("correl.xml"));
+            using (var driver = Gdal.GdalGetDriverByName("GPKG"))
+            using (var created = driver.Create(file("gcps.gpkg"), 0, 0, 0, GDALDataType.GDT_Unknown, null))
+            {
+                var layer = created.CreateLayer("gcps", null, OGRwkbGeometryType.wkbPoint, null);
+                using (var field = new FieldDefn("jobid", OGRFieldType.OFTString))
+                    layer.CreateField(field, 1);
+                using var feature = new OSGeo.OGR.Feature(layer.GetLayerDefn());
+                feature.SetFieldString(0, "other");
+                feature.SetGeometryDirectlyAndDispose(Ogr.GeometryCreateFromWkt("POINT (500100 5000100)"));
+                layer.CreateFeature(feature);
+            }
+
+            using (var app = new CoRegApp
+            {
+                InputRaster = new EventualRaster(file("input.tif")), WorkingDir = file("work"), ReferenceTable = new EventualTable(file("references.gpkg")),
+                GcpTable = new EventualTable(file("gcps.gpkg")), DEM = new EventualRasterLevels(file("dem.tif")),
+                CoRegConfig = new EventualXml<CoRegConfig>(null, new CoRegConfig { RefRMSEThresh = 1000, ReprojToRefBelowThresh = false, MinGcp = 4 }),
+                RefCorrelConfig = file("correl.xml"), CheckCorrelConfig = file("correl.xml"),
+            })
+            using (app.RunBase(ProcessInfo.NoDialog)) { }
+            using var gcps = file("gcps.gpkg").OpenFeatureTableLoader().OpenExisting(ProcessInfo.NoDialog);
+            Assert.Equal("other", Assert.Single(gcps.Rows.Cast<FeatureRow>())["jobid"]);
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+
     // The work-group search for the best correlation, by a group of 2 x 2 threads over a 5 x 5 map (on the processor
     // the barrier waits for nothing, so the threads run one after the other, the last first): the peak of 0.9 at (3, 3),
     // in the last thread's tile, is found and fitted between its 0.5 neighbours.
