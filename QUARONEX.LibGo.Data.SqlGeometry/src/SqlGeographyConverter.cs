@@ -25,11 +25,11 @@ namespace QUARONEX.LibGo.Data.SqlGeometry
             // convert geometry to source object.
             if (geo == null) return null;
             // The WKB is written without a spatial reference and in the machine's byte order; the
-            // SRID is passed separately here. A null spatRef gives SRID 0 rather than the
-            // geometry's own reference.
+            // SRID is passed separately here. A null spatRef takes the geometry's own reference
+            // (SRID 0 when it has none).
             return SqlGeography.STGeomFromWKB(
                 new System.Data.SqlTypes.SqlBytes(GeometryConverter.WkbConverter.ToSource(geo, null, default(WkbStyle), BitConverter.IsLittleEndian)),
-                spatRef == null ? 0 : spatRef.GetEPSG());
+                (spatRef ?? geo.SpatRef)?.GetEPSG() ?? 0);
         }
 
         /// <summary>
