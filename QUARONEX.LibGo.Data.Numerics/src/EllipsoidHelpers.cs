@@ -239,13 +239,13 @@ namespace QUARONEX.LibGo.Data.Numerics
             // MinValue is the most negative double, which is the correct seed for the maximum.
             double maxHeight = double.MinValue;
 
-            // Theta and phi advance together along a single spiral, not a full grid, so the
-            // extremes are only approximated. numPoints must be at least 2, because 1 divides by
-            // zero.
+            // Theta and phi each take numPoints steps over a full grid. numPoints must be at
+            // least 2, because 1 divides by zero.
             for (int i = 0; i < numPoints; i++)
+            for (int j = 0; j < numPoints; j++)
             {
                 double theta = thetaMin + (thetaMax - thetaMin) * i / (numPoints - 1);
-                double phi = phiMin + (phiMax - phiMin) * i / (numPoints - 1);
+                double phi = phiMin + (phiMax - phiMin) * j / (numPoints - 1);
 
                 double xStd = ellipsoid.SemiAxis1[0] * Math.Sin(theta) * Math.Cos(phi) + ellipsoid.SemiAxis2[0] * Math.Sin(theta) * Math.Sin(phi) + ellipsoid.SemiAxis3[0] * Math.Cos(theta);
                 double yStd = ellipsoid.SemiAxis1[1] * Math.Sin(theta) * Math.Cos(phi) + ellipsoid.SemiAxis2[1] * Math.Sin(theta) * Math.Sin(phi) + ellipsoid.SemiAxis3[1] * Math.Cos(theta);

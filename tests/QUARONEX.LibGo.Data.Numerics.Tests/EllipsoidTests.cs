@@ -46,4 +46,24 @@ public class EllipsoidTests
 
         Assert.All(EllipsoidHelpers.IntersectRayEllipsoid(ellipsoid, origin, direction), t => Assert.Equal(1, Level(origin + t * direction), 6));
     }
+
+    [Fact]
+    public void HeightRangeReachesTheEllipsoidsTopAndBottom()
+    {
+        // Centred on the ground at 0°N 0°E; the first semi-axis points up, 50 m long.
+        var ellipsoid = new EllipsoidParameters
+        {
+            Center = Vector<double>.Build.Dense([6378137, 0, 0]),
+            SemiAxis1 = Vector<double>.Build.Dense([50, 0, 0]),
+            SemiAxis2 = Vector<double>.Build.Dense([0, 100, 0]),
+            SemiAxis3 = Vector<double>.Build.Dense([0, 0, 100]),
+        };
+
+        // Heights come through WGS 84, which RpcRefinementTests registers from GDAL.
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RpcRefinementTests).TypeHandle);
+        var (minHeight, maxHeight) = EllipsoidHelpers.CalculateEllipsoidHeightRange(ellipsoid);
+
+        Assert.Equal(-50, minHeight, 2);
+        Assert.Equal(50, maxHeight, 2);
+    }
 }
