@@ -130,4 +130,16 @@ public class GeometryTests
 
         Assert.Null(builder.BuildMultiPatch().CachedInTriangles);
     }
+
+    [Fact]
+    public void MultiPatchBuilder_IndicesDropped_DropsTriangleCache()
+    {
+        var verts = ImmutableArray.Create(new DVector3(0, 0, 0), new DVector3(1, 0, 0), new DVector3(0, 1, 0));
+        var builder = new DMultiPatchBuilder(new DMultiPatch(verts, ImmutableArray.Create(0, 1, 2, 2, 1, 0), default, true, null, null, null,
+            new Cached<int[][]>([[0, 1], [0, 1], [0, 1]])));
+
+        builder.UseIndices = false;
+
+        Assert.Null(builder.BuildMultiPatch().CachedInTriangles);
+    }
 }

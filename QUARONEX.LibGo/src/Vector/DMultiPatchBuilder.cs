@@ -111,6 +111,9 @@ namespace QUARONEX.LibGo.Vector
 				{
 					indices = null;
 				}
+
+				CachedInTriangles = null;
+				CachedVolume      = null;
 			}
 		}
 
