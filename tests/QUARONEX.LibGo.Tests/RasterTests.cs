@@ -1,6 +1,9 @@
 using System.Collections.Concurrent;
+using QUARONEX.LibGo.Data.Raster;
 using QUARONEX.LibGo.Helpers;
 using QUARONEX.LibGo.Indices;
+using QUARONEX.LibGo.Raster;
+using QUARONEX.LibGo.Vector;
 
 namespace QUARONEX.LibGo.Tests;
 
@@ -39,5 +42,34 @@ public class RasterTests
         var split = IndexExtentParts.GetParts(new IndexExtent(0, 0, 1023, 1023), 2048, 4, 256);
         Assert.Equal(4, split.GetPartCount());
         Assert.Equal(1024L * 1024, split.EnumerateParts().Sum(p => p.TotalNumber));
+    }
+
+    [Fact]
+    public void CatalogInExtent_DifferentBandCount_Throws()
+    {
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        try
+        {
+            // A 2-band raster outside the extent, then 1-band rasters inside it.
+            void Create(string name, int bands, double x)
+            {
+                using var r = RasterCreator.CreateRaster(Path.Combine(dir, name),
+                    new RasterInformation(4, 4, RasterPixelType.PT_FLOAT, 0, bands, new DVector2(x, 0), new DVector2(1, 1), null));
+                for (int b = 0; b < bands; b++)
+                    using (var p = r[b].GetPixels())
+                        p.SetDouble(0, 0, 1);
+            }
+            Create("a.rale", 2, 100);
+            Create("b.rale", 1, 0);
+            var extent = new DEnvelope(new Extent(-1, -10, 20, 10), null);
+            Assert.Single(RasterCatalogHelpers.GetRasters(dir, "*.rale", extent, true));
+
+            Create("c.rale", 2, 5);
+            Assert.Throws<NotSupportedException>(() => RasterCatalogHelpers.GetRasters(dir, "*.rale", extent, true));
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
     }
 }

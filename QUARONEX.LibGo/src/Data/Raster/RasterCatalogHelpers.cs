@@ -25,7 +25,7 @@ public static class RasterCatalogHelpers
     /// </summary>
     /// <param name="folder">Folder containing raster files.</param>
     /// <param name="searchPatterns">Wildcard filter for rasters to evaluate.</param>
-    /// <param name="extent">Extent to evaluate intersection. If specified, band count is not evaluated.</param>
+    /// <param name="extent">Extent to evaluate intersection.</param>
     /// <param name="throwIfDifferentBandCount">Throw <see cref="NotSupportedException"/> if non-null extent is specified determines that files have differing band count . </param>
     public static string[] GetRasters(string folder, string searchPatterns, DEnvelope? extent = null, bool throwIfDifferentBandCount = false)
     {
@@ -38,8 +38,8 @@ public static class RasterCatalogHelpers
 
         // Get a list of rasters that intersect the specified extent
         List<string> r = [];
-        // A zero count means no reference has been taken yet, so the first raster opened sets the
-        // band count every later file is compared with.
+        // Until a raster is listed, each raster opened sets the band count, so the first listed
+        // raster sets the one every later file is compared with.
         int bandCount = 0;
         foreach (var raster in rasters)
         {
@@ -47,16 +47,15 @@ public static class RasterCatalogHelpers
             // matched file.
             var info = RasterCreator.OpenRasterInfo(raster);
 
-            if (bandCount == 0)
+            if (r.Count == 0)
                 bandCount = info.BandCount;
 
             if (extent is { } x)
             {
                 DEnvelope rasterExtent = new(info.GetExtentPolygon().Extent, info.SpatRef);
 
-                // The empty catch also swallows the band-count NotSupportedException thrown inside
-                // it. With an extent, a mismatched raster that intersects is therefore dropped
-                // silently instead of aborting the listing.
+                // The catch lets the band-count NotSupportedException through, so a mismatched
+                // raster that intersects aborts the listing.
                 try
                 {
                     if (GeometryHelpers.EnvelopeIntersects(x, rasterExtent))
@@ -67,7 +66,7 @@ public static class RasterCatalogHelpers
                         r.Add(raster);
                     }
                 }
-                catch { }   // Ignore rasters that don't match the projection
+                catch (Exception e) when (e is not NotSupportedException) { }   // Ignore rasters that don't match the projection
             }
             else
             {
