@@ -98,6 +98,32 @@ public class Viewer3DContentTests(ViewerFixture viewer)
         Assert.NotNull(Primitives(gltf.Root).Single().Material.AlbedoTexture);
     }
 
+    /// <summary>A Collada box whose triangles have normals and texture coordinates loads them as its normals and colour
+    /// texture coordinates (the normals went to the colour texture coordinates, the texture coordinates to the vertex
+    /// colours).</summary>
+    [Fact]
+    public void ColladaNormalsAndTexCoordsLoadAsNormalsAndTexCoords()
+    {
+        var dae = QUARONEX.LibViewer.View3D.Drawables.Components.Collada.ColladaLoader.LoadModel(WriteColladaBox(Path.Combine(TempDir(), "normals.dae"), 40, 30,
+            $"""<triangles material="mat" count="12"><input semantic="VERTEX" source="#box-vtx" offset="0"/><input semantic="NORMAL" source="#box-pos" offset="0"/><input semantic="TEXCOORD" source="#box-pos" offset="0"/><p>{string.Join(" ", BoxIndices)}</p></triangles>"""));
+        var part = Primitives(dae.Root).Single();
+        Assert.Equal(("NORMAL", "TEXCOORD"), (part.Normals?.Semantic.Value, part.ColorTexCoords?.Semantic.Value));
+    }
+
+    /// <summary>Two nodes instance the Collada box, binding its material symbol to the blue and to a red material: each
+    /// keeps its own (the shared part took the last one bound).</summary>
+    [Fact]
+    public void ColladaInstancesOfOneGeometryKeepTheirBoundMaterials()
+    {
+        string dae = WriteColladaBox(Path.Combine(TempDir(), "two.dae"), 40, 30);
+        File.WriteAllText(dae, File.ReadAllText(dae)
+            .Replace("</library_effects>", """<effect id="red-fx"><profile_COMMON><technique sid="common"><phong><diffuse><color>1 0 0 1</color></diffuse></phong></technique></profile_COMMON></effect></library_effects>""")
+            .Replace("</library_materials>", """<material id="red"><instance_effect url="#red-fx"/></material></library_materials>""")
+            .Replace("</visual_scene>", """<node id="box2"><instance_geometry url="#box"><bind_material><technique_common><instance_material symbol="mat" target="#red"/></technique_common></bind_material></instance_geometry></node></visual_scene>"""));
+        var parts = Primitives(QUARONEX.LibViewer.View3D.Drawables.Components.Collada.ColladaLoader.LoadModel(dae).Root).ToList();
+        Assert.Equal(2, parts.Select(p => p.Material).Distinct().Count());
+    }
+
     private static IEnumerable<QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelPrimitives> Primitives(
         QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelNode node)
         => (node.Mesh ?? Enumerable.Empty<QUARONEX.LibViewer.View3D.Drawables.Components.DrawableModel.ModelPrimitives>())
@@ -274,6 +300,64 @@ public class Viewer3DContentTests(ViewerFixture viewer)
             var transform = viewer.Viewer.View3dExtension.Session!.Transform;
             Assert.True(transform.ClipWithLoadedWorldExtent);
             Assert.Equal(visible, transform.LoadedWorldExtent);
+        });
+    }
+
+    /// <summary>The 3D drawable of a line layer with its point symbols on (DrawPointsMode), in the 3D viewer's session:
+    /// the 3D point symbol at its vertices keeps the scale 1 of a layer without scaling (it took the rotation's 0 and
+    /// was not drawn).</summary>
+    [Fact]
+    public void LinePointSymbolsKeepTheirScale()
+    {
+        string dir = TempDir();
+        viewer.Run(() =>
+        {
+            NewUtmProject(dir);
+            var lines = AddGeoJson(viewer, Path.Combine(dir, "lines.geojson"),
+                ["""{"type":"Feature","properties":{},"geometry":{"type":"LineString","coordinates":[[500000,5300000],[500200,5300200]]}}"""]);
+            lines.DrawPointsMode = DrawSymbolMode.On;
+            var session = Open3DViewer();
+            using var drawable = new QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.LineFeatClassDrawable(session, lines, new Extent(499000, 5299000, 501000, 5301000));
+            Assert.False(drawable.WorldBBox.isEmpty); // builds the features' buffers
+            var buffers = (System.Collections.IDictionary)drawable.GetType().BaseType!.GetField("cachedBuffers",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(drawable)!;
+            var buffer = (QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers.PolylineBuffer)buffers.Values.Cast<object>().Single();
+            var options = new QUARONEX.LibViewer.View3D.Helpers.Symbols.SymbolRenderOptions();
+            buffer.Parts![0].PointSymbols.SetSymbolRenderOptions(ref options);
+            Assert.Equal(System.Numerics.Vector3.One, options.AdditionalScale);
+        });
+    }
+
+    /// <summary>A seismic profile layer of an RGB image, red all over, along a line at y 5300100 (top 100 m, 50 m deep): the
+    /// 3D view's pick across the line hits it with blue as its transparent colour and passes through it with red (red was
+    /// matched against the blue band).</summary>
+    [Fact]
+    public void ProfileLayerTransparentColourIsMatchedByItsBands()
+    {
+        Assert.SkipWhen(viewer.GdalFailure != null, "GDAL did not start (no gdal.dll bridge)");
+        string dir = TempDir(), png = Path.Combine(dir, "red.png");
+        using (var image = new Bitmap(10, 10, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+        {
+            using (var g = Graphics.FromImage(image))
+                g.Clear(Color.Red);
+            image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+        }
+        viewer.Run(() =>
+        {
+            NewUtmProject(dir);
+            var profile = ProfileLayer.CreateProfileLayer(png, 100, 50, viewer.Viewer.SpatialReference,
+                [new QUARONEX.LibGo.Data.Raster.ShotPoint(0, 500000, 5300100), new QUARONEX.LibGo.Data.Raster.ShotPoint(9, 500200, 5300100)], viewer.Viewer);
+            viewer.Viewer.AddLayers(profile);
+            var session = Open3DViewer();
+            BaseLayer? Pick(Color transparent)
+            {
+                profile.TransparentColor = transparent;
+                Frames(session, 5);
+                return session.UserInput.getObjectAt(IntersectMode.Normal, new QUARONEX.LibViewer.View3D.Helpers.DRay(
+                    new DVector3(500100, 5300000, 75), new DVector3(0, 200, 0)), out _);
+            }
+            Assert.IsType<ProfileLayer>(Pick(Color.Blue));
+            Assert.IsNotType<ProfileLayer>(Pick(Color.Red));
         });
     }
 

@@ -232,10 +232,10 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                     var transColor = column.drble.layer.TransparentColor;
                     if (transColor != System.Drawing.Color.Transparent)
                     {
-                        // Bands are stored blue, green, red, so index 2 is red.
-                        if (pixels[2].GetNearestNeighbor(srcPosX, srcPosY) == transColor.R
+                        // Bands are stored red, green, blue, so index 0 is red.
+                        if (pixels[0].GetNearestNeighbor(srcPosX, srcPosY) == transColor.R
                             && pixels[1].GetNearestNeighbor(srcPosX, srcPosY) == transColor.G
-                            && pixels[0].GetNearestNeighbor(srcPosX, srcPosY) == transColor.B)
+                            && pixels[2].GetNearestNeighbor(srcPosX, srcPosY) == transColor.B)
                             return false;
                     }
 
@@ -265,9 +265,9 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                 using (var buffer = BufferHandler.CreateTemp<byte>(SIZESQ * 4))
                 {
                     var rgbaData = buffer.GetSpan();
-                    using (var pixelsR = data[2].GetPixels())
+                    using (var pixelsR = data[0].GetPixels())
                     using (var pixelsG = data[1].GetPixels())
-                    using (var pixelsB = data[0].GetPixels())
+                    using (var pixelsB = data[2].GetPixels())
                     {
                         bool hasAlpha = data.BandCount == 4;
                         // pixelsA is null without an alpha band; the using statement accepts that.
@@ -311,9 +311,9 @@ namespace QUARONEX.LibViewer.View3D.Drawables.Components
                                     if (hasTransColor && r == transR && g == transG && b == transB)
                                         a = 0;
 
-                                    rgbaData[sp++] = r;
-                                    rgbaData[sp++] = g;
                                     rgbaData[sp++] = b;
+                                    rgbaData[sp++] = g;
+                                    rgbaData[sp++] = r;
                                     rgbaData[sp++] = a;
                                 }
                             }

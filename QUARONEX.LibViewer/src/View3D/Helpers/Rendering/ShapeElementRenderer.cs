@@ -182,8 +182,8 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
             options.SetPosition(pt);
             pointSymbol3D.Render(view, context, effectMode, in options, ref renderData, out _);
           }
+          return; //done
         }
-        return; //done
       }
 
       //if there is no 3d point symbol, we fall back to the current screen space representation
@@ -240,10 +240,11 @@ namespace QUARONEX.LibViewer.View3D.Helpers.Rendering
         options.DoNotRenderIfHeadInside = false;
         options.SetPosition(pos);
         SymbolRenderData renderData = default;
-        // Unlike renderPoints there is no IsEmpty check here; the symbol is rendered as returned
-        // by the cache.
+        // An empty symbol draws nothing, so as in renderPoints it falls back to the screen-space
+        // point below.
         pointSymbol3D.Render(view, context, EffectModeHelpers.NoShadowOrViewshed(view.EffectMode), in options, ref renderData, out _);
-        return; //done
+        if (!pointSymbol3D.IsEmpty)
+          return; //done
       }
 
       //if there is no 3d point symbol, we fall back to the current screen space representation

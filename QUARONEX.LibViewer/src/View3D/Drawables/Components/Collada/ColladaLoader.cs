@@ -353,21 +353,22 @@ public static partial class ColladaLoader
             foreach (var part in geometry)
             {
                 ModelMaterial mat = null;
+                var mesh = part.Mesh;
                 if (part.MaterialName != null)
                 {
                     if (instanceMaterials != null)
                     {
                         if (instanceMaterials.TryGetValue(part.MaterialName, out mat))
                         {
-                            // This sets the material on the shared mesh part itself, so the last
-                            // instance to bind a material to a geometry decides it for every node
-                            // that uses that geometry.
-                            part.Mesh.Material = mat;
+                            // The mesh part is shared by every node that instances the geometry,
+                            // so this instance gets its own part over the same data with the
+                            // material it binds.
+                            mesh = new ModelPrimitives(mesh.PrimitiveType, mesh.PolyInfo, mesh.Positions, mesh.ColorTexCoords, mesh.OcRoMeTexCoords, mesh.NormalTexCoords, mesh.Colors, mesh.Normals, mesh.Tangents, null, mat);
                         }
                     }
                 }
 
-                geometryPartNodes.Add(part.Mesh);
+                geometryPartNodes.Add(mesh);
             }
         }
     }
@@ -710,7 +711,8 @@ public static partial class ColladaLoader
 
         ModelMaterial instanceDefaultMaterial = null;
         // One default material object is shared by every part this geometry creates;
-        // LoadGeometryPartNodes replaces it per part when an instance binds a material by symbol.
+        // LoadGeometryPartNodes gives an instance that binds a material by symbol its own part
+        // with that material.
         instanceDefaultMaterial = new ModelMaterial(true, EffectMode.FlipTexcY | EffectMode.AlphaClip);
 
         if (geo.Mesh.Polylist != null)
@@ -745,7 +747,7 @@ public static partial class ColladaLoader
                     var poly_info = PolyInfo.CreatePolyInfo(vcount, out PrimitiveType type);
 
                     var mesh = new ColladaGeometryPartNode(new ModelPrimitives(type,
-                        poly_info, positions, normals, null, null, texcoords, colors,
+                        poly_info, positions, texcoords, null, null, colors, normals,
                         null, null,
                         instanceDefaultMaterial,
                         null), polylist.Material);
@@ -774,7 +776,7 @@ public static partial class ColladaLoader
 
                     GetVertexInputs(modelData.RegisterDisposable(ModelBufferView.CreateFromManaged<int>(indices, indexStride)), triangles.Input, vertexInputs, floatArrays, out ModelPrimitivesAttribute positions, out ModelPrimitivesAttribute normals, out ModelPrimitivesAttribute texcoords, out ModelPrimitivesAttribute colors);
 
-                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.TriangleList, null, positions, normals, null, null, texcoords, colors, null, null, instanceDefaultMaterial, null), triangles.Material);
+                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.TriangleList, null, positions, texcoords, null, null, colors, normals, null, null, instanceDefaultMaterial, null), triangles.Material);
 
                     meshes.Add(mesh);
                 }
@@ -800,7 +802,7 @@ public static partial class ColladaLoader
                     checkIndices(indices, indexStride, trifans.Input, vertexInputs, sourceCounts);
 
                     GetVertexInputs(modelData.RegisterDisposable(ModelBufferView.CreateFromManaged<int>(indices, indexStride)), trifans.Input, vertexInputs, floatArrays, out ModelPrimitivesAttribute positions, out ModelPrimitivesAttribute normals, out ModelPrimitivesAttribute texcoords, out ModelPrimitivesAttribute colors);
-                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.TriangleFan, null, positions, normals, null, null, texcoords, colors, null, null, instanceDefaultMaterial, null), trifans.Material);
+                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.TriangleFan, null, positions, texcoords, null, null, colors, normals, null, null, instanceDefaultMaterial, null), trifans.Material);
 
                     meshes.Add(mesh);
                 }
@@ -823,7 +825,7 @@ public static partial class ColladaLoader
                     checkIndices(indices, indexStride, tristrips.Input, vertexInputs, sourceCounts);
 
                     GetVertexInputs(modelData.RegisterDisposable(ModelBufferView.CreateFromManaged<int>(indices, indexStride)), tristrips.Input, vertexInputs, floatArrays, out ModelPrimitivesAttribute positions, out ModelPrimitivesAttribute normals, out ModelPrimitivesAttribute texcoords, out ModelPrimitivesAttribute colors);
-                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.TriangleStrip, null, positions, normals, null, null, texcoords, colors, null, null, instanceDefaultMaterial, null), tristrips.Material);
+                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.TriangleStrip, null, positions, texcoords, null, null, colors, normals, null, null, instanceDefaultMaterial, null), tristrips.Material);
 
                     meshes.Add(mesh);
                 }
@@ -849,7 +851,7 @@ public static partial class ColladaLoader
                     checkIndices(indices, indexStride, lines.Input, vertexInputs, sourceCounts);
 
                     GetVertexInputs(modelData.RegisterDisposable(ModelBufferView.CreateFromManaged<int>(indices, indexStride)), lines.Input, vertexInputs, floatArrays, out ModelPrimitivesAttribute positions, out ModelPrimitivesAttribute normals, out ModelPrimitivesAttribute texcoords, out ModelPrimitivesAttribute colors);
-                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.LineList, null, positions, normals, null, null, texcoords, colors, null, null, instanceDefaultMaterial, null), lines.Material);
+                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.LineList, null, positions, texcoords, null, null, colors, normals, null, null, instanceDefaultMaterial, null), lines.Material);
 
                     meshes.Add(mesh);
                 }
@@ -877,7 +879,7 @@ public static partial class ColladaLoader
                     checkIndices(indices, indexStride, linestrips.Input, vertexInputs, sourceCounts);
 
                     GetVertexInputs(modelData.RegisterDisposable(ModelBufferView.CreateFromManaged<int>(indices, indexStride)), linestrips.Input, vertexInputs, floatArrays, out ModelPrimitivesAttribute positions, out ModelPrimitivesAttribute normals, out ModelPrimitivesAttribute texcoords, out ModelPrimitivesAttribute colors);
-                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.LineStrip, null, positions, normals, null, null, texcoords, colors, null, null, instanceDefaultMaterial, null), linestrips.Material);
+                    var mesh = new ColladaGeometryPartNode(new ModelPrimitives(PrimitiveType.LineStrip, null, positions, texcoords, null, null, colors, normals, null, null, instanceDefaultMaterial, null), linestrips.Material);
 
                     meshes.Add(mesh);
                 }

@@ -82,7 +82,7 @@ namespace QUARONEX.LibViewer.View3D.Drawables.FeatClassDrawables.Helpers
                     var verts = PolyBufferHelpers.
                                 CreatePathVertices(!UseBaseHeight, worldOffsetTransform, worldOffsetTransformMirror,
                                                    line);
-                    part.PointSymbols = new(drawSymbol, verts, topColor, sideColor, localExtrusionH);
+                    part.PointSymbols = new(drawSymbol, verts, sideColor, topColor, localExtrusionH);
                 }
                 Parts[i] = part;
             }
