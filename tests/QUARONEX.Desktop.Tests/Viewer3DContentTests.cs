@@ -349,6 +349,7 @@ public class Viewer3DContentTests(ViewerFixture viewer)
                 [new QUARONEX.LibGo.Data.Raster.ShotPoint(0, 500000, 5300100), new QUARONEX.LibGo.Data.Raster.ShotPoint(9, 500200, 5300100)], viewer.Viewer);
             viewer.Viewer.AddLayers(profile);
             var session = Open3DViewer();
+            session.Viewer.SetChecked(profile, true); // as its check box in the 3D layer tree
             BaseLayer? Pick(Color transparent)
             {
                 profile.TransparentColor = transparent;
